@@ -1,0 +1,13 @@
+namespace NaviModel.Ixrario.WPF {
+    
+    
+    /// <summary>
+    /// InspectionResultsRequestWindow
+    /// </summary>
+    public partial class InspectionResultsRequestWindow : System.Windows.Window {
+
+        public InspectionResultsRequestWindow() {
+            InitializeComponent();
+        }
+    }
+}

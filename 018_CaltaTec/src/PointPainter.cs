@@ -1,0 +1,98 @@
+using System.Collections.Generic;
+
+using static eGl;
+
+namespace CaltaTec
+{
+    public class PointPainter
+    {
+        double[] xyz = new double[] { };
+
+        List<double> newxyz = new List<double>();
+        int cnt, colorCnt;
+
+        byte[] rgba = null;
+        List<byte> newRgba = new List<byte>();
+
+        public PointPainter()
+        {
+
+        }
+
+        public void clear()
+        {
+            cnt = 0;
+            colorCnt = 0;
+        }
+
+        public void DrawGL(GLParameters glp)
+        {
+            // Points added while the array was full are appended here, growing the array once per
+            // draw.
+            if (newxyz.Count > 0)
+            {
+                var lxyz = new List<double>(xyz);
+                lxyz.AddRange(newxyz);
+                newxyz = new List<double>();
+                xyz = lxyz.ToArray();
+            }
+
+            // Colours are taken only while rgba is still null; later queued colours stay in
+            // newRgba and are not drawn.
+            if (rgba == null & newRgba.Count > 0)
+            {
+                var lrgba = new List<byte>();
+                lrgba.AddRange(newRgba);
+                newRgba = new List<byte>();
+                rgba = lrgba.ToArray();
+            }
+
+            var vCameraPosition_cm = glp.Camera.TargetENZ_cm;
+            int i_xyz = 0;
+            while (i_xyz < xyz.Length)
+            {
+                // Coordinates are shifted relative to the camera target in place, so each call
+                // subtracts the target again from values already shifted.
+                xyz[i_xyz++] -= vCameraPosition_cm.x;
+                xyz[i_xyz++] -= vCameraPosition_cm.y;
+                xyz[i_xyz++] -= vCameraPosition_cm.z;
+            }
+            // cnt counts doubles, so cnt / 3 is the number of points written since the last clear.
+            eGl.DrawVertexArray(xyz, rgba, cnt / 3);
+        }
+
+        /// <summary>
+        /// After clear the existing array slots are overwritten in place; only once it is full do
+        /// points queue for the next DrawGL.
+        /// </summary>
+        public void addPoint(double x, double y, double z, byte[] rgbaColor = null)
+        {
+            if (cnt < xyz.Length)
+            {
+                xyz[cnt++] = x; xyz[cnt++] = y; xyz[cnt++] = z;
+                if (rgba != null && rgbaColor != null)
+                {
+                    if (colorCnt < rgba.Length)
+                    {
+                        rgba[colorCnt++] = rgbaColor[0];
+                        rgba[colorCnt++] = rgbaColor[1];
+                        rgba[colorCnt++] = rgbaColor[2];
+                        rgba[colorCnt++] = rgbaColor[3];
+                    }
+                }
+            }
+            else
+            {
+                newxyz.Add(x); newxyz.Add(y); newxyz.Add(z);
+                if (rgbaColor != null)
+                {
+                    newRgba.Add(rgbaColor[0]);
+                    newRgba.Add(rgbaColor[1]);
+                    newRgba.Add(rgbaColor[2]);
+                    newRgba.Add(rgbaColor[3]);
+                }
+            }
+        }
+
+    }
+}

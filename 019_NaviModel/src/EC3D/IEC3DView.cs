@@ -1,0 +1,28 @@
+using Alvetro.Common.ESerializer;
+using NaviModel.DockableViews;
+using Alvetro.Utils;
+using Alvetro.Utils.Extensions;
+using SelroNor.AutoControl;
+using SelroNor;
+using static NaviModel.EC3D.EC3DSource;
+using Alvetro.Utils.EventHandler;
+using Alvetro.Common.MGeometry;
+using Alvetro.GDAL;
+using Alvetro.Common.BasicStructure;
+using Alvetro.DBIO;
+using Alvetro.DBIO.Filtering.FilterUtils;
+using Alvetro.DBIO.Filtering.MarkingFilter;
+
+namespace NaviModel.EC3D
+{
+    /// <summary>
+    /// A view that is given its presenter after it is created.
+    /// </summary>
+    public interface IEC3DView
+    {
+        /// <summary>
+        /// Write-only, so the presenter wires itself to the view.
+        /// </summary>
+        EC3DPresenter Presenter { set; }
+    }
+}

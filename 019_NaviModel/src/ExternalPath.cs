@@ -1,0 +1,9 @@
+namespace NaviModel
+{
+	/// <summary>
+	/// Has no members.
+	/// </summary>
+	public class ExternalPath
+	{
+	}
+}

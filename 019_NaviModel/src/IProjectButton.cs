@@ -1,0 +1,13 @@
+using System.Drawing;
+
+namespace NaviModel
+{
+    /// <summary>
+    /// Action button setting.
+    /// </summary>
+    public interface IProjectButton : IProjectProperty
+    {
+        Bitmap Icon();
+        void execute();
+    }
+}

@@ -1,0 +1,264 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Collections.ObjectModel;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using Alvetro.Utils;
+using SelroNor.WPF.Controls;
+
+namespace NaviModel
+{
+    public partial class IconThemeViewer : AlvetroWindow, INotifyPropertyChanged
+    {
+        private ObservableCollection<Bitmap> _icons = new ObservableCollection<Bitmap>();
+        public IconThemeViewer(string name)
+        {
+            this._themeName = name;
+            this._themeFolder = ThemeManager.themeFolder + "\\" + name;
+            this.UpdateColors();
+            System.Drawing.Color menuBar = System.Drawing.SystemColors.MenuBar;
+            this.BackgroundColor = System.Windows.Media.Color.FromRgb(menuBar.R, menuBar.G, menuBar.B);
+            this.w1 = new EFileSystemWatcher();
+            // Any change under the theme folder rebuilds the icon lists through MF_BeginInvoke.
+            this.w1.start(ThemeManager.themeFolder, "*.*", delegate
+            {
+                GlobalSingleton.MF_BeginInvoke(delegate
+                {
+                    this.onSkinChanged();
+                });
+            }, true);
+            // Stops the watcher so file changes no longer rebuild a closed window.
+            this.Closed += delegate(object sender, EventArgs args)
+            {
+                this.w1.stop();
+            };
+            this.InitializeComponent();
+            this.UpdateIcons();
+            // DataContext is set last, after ColorList, IconNames and Icons2 already hold values.
+            base.DataContext = this;
+        }
+        private void onSkinChanged()
+        {
+            // Delays the rebuild by 200 ms after a file event.
+            Thread.Sleep(200);
+            this.UpdateIcons();
+        }
+        private void UpdateColors()
+        {
+            PropertyInfo[] properties = typeof(System.Drawing.SystemColors).GetProperties();
+            List<ColorInfo> list = new List<ColorInfo>();
+            foreach (PropertyInfo propertyInfo in properties)
+            {
+                // SystemColors exposes only static Color properties, so GetValue(null) needs no
+                // instance. The name reads "PropertyName - R;G;B", and alpha is dropped.
+                System.Drawing.Color color = (System.Drawing.Color)propertyInfo.GetValue(null);
+                System.Windows.Media.Color color2 = System.Windows.Media.Color.FromRgb(color.R, color.G, color.B);
+                list.Add(new ColorInfo
+                {
+                    Color = color2,
+                    Name = string.Format("{0} - {1};{2};{3}", new object[]
+                    {
+                        propertyInfo.Name,
+                        color.R,
+                        color.G,
+                        color.B
+                    })
+                });
+            }
+            this.ColorList = list;
+        }
+        private void UpdateIcons()
+        {
+            List<string> themes = ThemeManager.getThemes();
+            Dictionary<string, Dictionary<string, Bitmap>> dictionary = new Dictionary<string, Dictionary<string, Bitmap>>();
+            Dictionary<string, AlvetroTheme> dictionary2 = new Dictionary<string, AlvetroTheme>();
+            int num = 0;
+            foreach (string text in themes)
+            {
+                num++;
+                AlvetroTheme alvetroTheme = ThemeManager.createTheme(text);
+                // Add throws if getThemes returns the same name twice.
+                dictionary2.Add(text, alvetroTheme);
+                string path = Path.Combine(ThemeManager.themeFolder, text);
+                List<Bitmap> list = new List<Bitmap>();
+                List<string> list2 = new List<string>();
+                // Every theme also gets all icons from DefaultIcons, searched in subfolders too.
+                foreach (string text2 in Directory.EnumerateFiles(path, "*.png", SearchOption.AllDirectories).Concat(Directory.EnumerateFiles(Path.Combine(ThemeManager.themeFolder, "DefaultIcons"), "*.png", SearchOption.AllDirectories)))
+                {
+                    bool flag = true;
+                    // A file ending in another theme's suffix belongs only to that theme and is
+                    // skipped here. With themes Dark and Light, "save_light.png" is left out while
+                    // building Dark.
+                    foreach (string text3 in themes.Where((string x)=>{return x != text;}).Select((string x)=>{return "_" + x.ToLower() + ".png";}))
+                    {
+                        if (text2.EndsWith(text3))
+                        {
+                            flag = false;
+                            break;
+                        }
+                    }
+                    if (flag)
+                    {
+                        Bitmap themeBitmap = alvetroTheme.GetThemeBitmap(Path.GetFileNameWithoutExtension(text2));
+                        // The file name without extension becomes the key used for grouping below.
+                        themeBitmap.Tag = Path.GetFileNameWithoutExtension(text2);
+                        list.Add(themeBitmap);
+                        list2.Add(Path.GetFileNameWithoutExtension(text2));
+                    }
+                }
+                // Base names that also exist with the suffix of this window's theme name are
+                // dropped, so only the suffixed variant is kept. With "save" and "save_dark"
+                // present and _themeName "Dark", "save" is excluded.
+                IEnumerable<string> explicitDefineIcons = list2.Where((string x)=>{return list2.Contains(x + "_" + this._themeName.ToLower());});
+                foreach (Bitmap bitmap2 in list.Where((Bitmap x)=>{return !explicitDefineIcons.Contains((string)x.Tag);}))
+                {
+                    // Removes the current theme's suffix, so "save_dark" and "save" in different
+                    // themes share the key "save".
+                    bitmap2.Tag = ((string)bitmap2.Tag).Replace("_" + (text.ToLower() ?? ""), "");
+                    if (!dictionary.ContainsKey((string)bitmap2.Tag))
+                    {
+                        dictionary[(string)bitmap2.Tag] = new Dictionary<string, Bitmap>();
+                    }
+                    // Each key maps theme name to bitmap. A later file with the same key replaces
+                    // the earlier one, and files from DefaultIcons come after the theme's own
+                    // files.
+                    dictionary[(string)bitmap2.Tag][text] = bitmap2;
+                }
+            }
+            // IconNames fixes the row order. Each theme's Icons list is built in this same order,
+            // so entries line up by index across themes.
+            this.IconNames = dictionary.Select((x)=>{return x.Key;}).Distinct().OrderBy((string x)=>{return x;}).ToList<string>();
+            this.OnPropertyChanged("IconNames");
+            List<ThemeIcons> list3 = new List<ThemeIcons>();
+            foreach (string text5 in themes)
+            {
+                ThemeIcons themeIcons = new ThemeIcons();
+                themeIcons.Name = text5;
+                System.Drawing.Color systemColor = dictionary2[text5].getSystemColor("MenuBar");
+                // Color.Empty means the theme defines no MenuBar colour, so a light grey of
+                // 240;240;240 is used instead.
+                if (systemColor == System.Drawing.Color.Empty)
+                {
+                    themeIcons.MenuBackground = System.Windows.Media.Color.FromRgb(240, 240, 240);
+                }
+                else
+                {
+                    themeIcons.MenuBackground = System.Windows.Media.Color.FromRgb(systemColor.R, systemColor.G, systemColor.B);
+                }
+                foreach (string text6 in this.IconNames)
+                {
+                    Bitmap bitmap3;
+                    if (dictionary[text6].TryGetValue(text5, out bitmap3))
+                    {
+                        // Only icons of the theme named "Dark" keep their name in Tag.
+                        if (text5 != "Dark")
+                        {
+                            bitmap3.Tag = null;
+                        }
+                        themeIcons.Icons.Add(bitmap3);
+                    }
+                    else
+                    {
+                        // A null placeholder keeps the index alignment when a theme has no icon
+                        // for this name.
+                        themeIcons.Icons.Add(null);
+                    }
+                }
+
+                list3.Add(themeIcons);
+            }
+            this.Icons2 = list3;
+        }
+        public event PropertyChangedEventHandler PropertyChanged;
+        protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
+            if (propertyChanged != null)
+            {
+                propertyChanged(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
+        private void BitmapSaveAs(object sender, RoutedEventArgs e)
+        {
+            string text = EFile.saveFileDialog("*.png|*.png", "c:\\ALVETRO\\Themes", null, null);
+            // A cancelled dialog yields no path, and nothing is saved.
+            if (string.IsNullOrEmpty(text))
+            {
+                return;
+            }
+            (((dynamic)sender).Parent.DataContext as Bitmap).Save(text);
+        }
+        public List<string> IconNames { get; set; }
+        public List<ThemeIcons> Icons2 { 
+            get => this._icons2;
+            set
+            {
+                this._icons2 = value;
+                this.OnPropertyChanged("Icons2");
+            }
+        }
+        public ObservableCollection<Bitmap> Icons
+        {
+            get
+            {
+                return this._icons;
+            }
+            set
+            {
+                this._icons = value;
+                this.OnPropertyChanged("Icons");
+            }
+        }
+        public List<ColorInfo> ColorList
+        {
+            get
+            {
+                return this._colorList;
+            }
+            set
+            {
+                this._colorList = value;
+                this.OnPropertyChanged("ColorList");
+            }
+        }
+        public System.Windows.Media.Color BackgroundColor
+        {
+            get
+            {
+                return this._backgroundColor;
+            }
+            set
+            {
+                this._backgroundColor = value;
+                this.OnPropertyChanged("BackgroundColor");
+            }
+        }
+        public class ColorInfo
+        {
+            public System.Windows.Media.Color Color { get; set; }
+            public string Name { get; set; }
+        }
+        public class ThemeIcons
+        {
+            public string Name { get; set; }
+            public System.Windows.Media.Color MenuBackground { get; set; }
+            public List<Bitmap> Icons { get; set; } = new List<Bitmap>();
+        }
+        private string _themeName;
+        private string _themeFolder;
+        private EFileSystemWatcher w1;
+        private System.Windows.Media.Color _backgroundColor;
+        private List<ColorInfo> _colorList;
+
+        private List<ThemeIcons> _icons2;
+    }
+}

@@ -1,0 +1,36 @@
+using CaltaTec;
+using Alvetro.Utils;
+using Alvetro.Utils.Extensions;
+using Alvetro.Common.MGeometry;
+using NaviModel.NaviPacStaticObjects;
+using NaviModel.ImageProcessing.Pattern;
+using NaviModel.DrawingStructure.ImageProcessing.Debug;
+using static NaviModel.Geofences.GeoFence;
+using Alvetro.Common.ESerializer;
+using SelroNor.AutoControl;
+using SelroNor;
+using Alvetro.Utils.ProgressForm;
+using NaviModel.Behaviors;
+using Alvetro.Utils.EventHandler;
+using Alvetro.DBIO.Behaviors;
+using NaviModel.GPRHazard.SaberTooth;
+using Alvetro.Common.MGeometry.RayTracing;
+using Alvetro.Lock;
+using System.Xml.Schema;
+
+namespace NaviModel.ImageProcessing
+{
+    namespace Detector
+    {
+        /// <summary>
+        /// Sensitivity levels for the detector, from the highest to the lowest.
+        /// </summary>
+        public enum DetectionSensitivity
+        {
+            Ultra,
+            High,
+            Medium,
+            Low
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using NaviModel.MissionPlan.MissionItems;
+using NaviPac.Interfaces;
+using System.Xml.Linq;
+
+namespace NaviModel.MissionPlan.Behaviors
+{
+    /// <summary>
+    /// Builds the export as an XML element.
+    /// </summary>
+    public interface iSynefenBehavior
+    {
+        XElement GetSaberToothExportString();
+    }
+}

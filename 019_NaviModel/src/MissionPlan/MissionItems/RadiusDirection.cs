@@ -1,0 +1,14 @@
+using Alvetro.Utils.Extensions;
+
+namespace NaviModel.MissionPlan.MissionItems
+{
+    /// <summary>
+    /// Circling direction; Anticlockwise is shown as Anti-Clockwise.
+    /// </summary>
+    public enum RadiusDirection
+    {
+        Clockwise,
+        [FriendlyName("Anti-Clockwise")]
+        Anticlockwise,
+    }
+}

@@ -1,0 +1,10 @@
+namespace NaviModel
+{
+    /// <summary>
+    /// Declares no members.
+    /// </summary>
+    class NaviPacSupervisor
+    {
+
+    }
+}

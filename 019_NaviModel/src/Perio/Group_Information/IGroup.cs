@@ -1,0 +1,16 @@
+using SelroNor;
+using SelroNor.AutoControl;
+using NaviModel.Perio.Clustering;
+
+namespace NaviModel.Perio.Group_Information
+{
+    /// <summary>
+    /// A group that is stored in the cluster config.
+    /// </summary>
+    interface IGroup : IClusterSerializable
+    {
+        GroupSettings Settings { get; set; }
+
+        void GetDynamicGrid(dynamicGridContent dgc);
+    }
+}

@@ -1,0 +1,6 @@
+namespace NaviModel.Perio.Message_Bus
+{
+    public class RadioUpdated : BasePerioMessage
+    {
+    }
+}

@@ -1,0 +1,27 @@
+using NaviModel.Perio.Clustering;
+using NaviModel.Perio.DTO;
+
+namespace NaviModel.Perio
+{
+	public abstract class PerioState
+    {
+		public enum ServerState
+		{
+			Passive,
+			BecomingActive,
+			Active
+		}
+
+		/// <summary>
+		/// Shared by every PerioState instance, since it is static. Only subclasses can change it.
+		/// </summary>
+		protected static ServerState state;
+
+		public static ServerState Get()
+		{
+			return state;
+		}
+
+		protected PerioState() { }
+	}
+}

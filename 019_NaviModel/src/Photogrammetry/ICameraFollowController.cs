@@ -1,0 +1,10 @@
+namespace NaviModel.Photogrammetry
+{
+    /// <summary>
+    /// Makes the camera follow the vehicle.
+    /// </summary>
+    internal interface ICameraFollowController
+    {
+        void EngageCameraFollow();
+    }
+}

@@ -1,0 +1,11 @@
+using NaviModel.Photogrammetry.Overlay;
+namespace NaviModel.Photogrammetry.Interface
+{
+    /// <summary>
+    /// Makes camera feed overlay dashboards.
+    /// </summary>
+    public interface ICameraFeedOverlayDashboardFactory
+    {
+        ICameraFeedOverlayDashboard Create();
+    }
+}

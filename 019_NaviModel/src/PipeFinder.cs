@@ -1,0 +1,12 @@
+using Alvetro.Utils;
+using System.Windows.Forms;
+
+namespace NaviModel
+{
+	internal class PipeFinder : ENMSelectable
+	{
+		public PipeFinder()
+		{
+		}
+	}
+}

@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace NaviModel.PipesAndFilters
+{
+    /// <summary>
+    /// Each step runs on its own task and reads from its own blocking buffer. A result goes into
+    /// the next buffer, or is raised through Finished at the last step. A step that returns null
+    /// drops the item.
+    /// </summary>
+    public class PipeLineBuilder<TIn, TOut> : IPipeline<TIn, TOut>
+    {
+        private readonly List<Func<object, object>> _pipelineSteps = new List<Func<object, object>>();
+        private BlockingCollection<object>[] _buffers;
+        private ManualResetEventSlim _manualResetEvent;
+
+        public PipeLineBuilder()
+        {
+        }
+
+        public PipeLineBuilder(IEnumerable<Func<object, object>> filters)
+        {
+            foreach (var filter in filters)
+            {
+                AddStep(filter);
+            }
+        }
+
+        //builds the pipeline for each calculation
+        public void AddStep<TStepIn, TStepOut>(Func<TStepIn, TStepOut> stepFunction)
+        {
+            // Steps are stored untyped, so a type mismatch between steps shows up as an
+            // InvalidCastException at run time.
+            _pipelineSteps.Add(input => stepFunction((TStepIn)input));
+        }
+
+        public void Execute(TIn input)
+        {
+            // GetPipeline must be called first, since the buffers only exist after that call.
+            _buffers[0].Add(input);
+        }
+
+        public IPipeline<TIn, TOut> GetPipeline()
+        {
+            _buffers = _pipelineSteps.Select(step => new BlockingCollection<object>()).ToArray();
+            if (_buffers.Length == 0)
+            {
+                throw new Exception("No steps added to pipeline builder.");
+            }
+
+            int bufferIndex = 0;
+            foreach (var pipelineStep in _pipelineSteps)
+            {
+                var bufferIndexLocal = bufferIndex;
+                Task.Run(() =>
+                {
+                    foreach (var item in _buffers[bufferIndexLocal].GetConsumingEnumerable())
+                    {
+                        var result = pipelineStep(item);
+                        bool isLastBuffer = bufferIndexLocal == _pipelineSteps.Count - 1;
+                        if (result != null)
+                        {
+                            if (isLastBuffer)
+                            {
+                                Finished?.Invoke((TOut)result);
+                            }
+                            else
+                            {
+                                _buffers[bufferIndexLocal + 1].Add(result);
+                            }
+
+                            //Terminates the pipeline if the proper condition is met
+                            int prevBufferIndex = bufferIndexLocal - 1 < 0 ? 0 : bufferIndexLocal - 1;
+                            if (_buffers[prevBufferIndex].IsCompleted)
+                            {
+                                _buffers[bufferIndexLocal].CompleteAdding();
+                                if (isLastBuffer)
+                                {
+                                    OnTerminated?.Invoke();
+                                    _manualResetEvent?.Set();
+                                }
+                            }
+                        }
+                    }
+                });
+                bufferIndex++;
+            }
+
+            return this;
+        }
+
+        /// <summary>
+        /// Completes the input buffer. Later buffers are completed from the front only while they
+        /// are empty, and the scan stops at the first one that still holds items.
+        /// </summary>
+        public void Terminate()
+        {
+            _buffers[0].CompleteAdding();
+            if (!_buffers[0].IsCompleted)
+            {
+                return;
+            }
+
+            bool isEmpty = true;
+            foreach (var buffer in _buffers.Skip(1))
+            {
+                if (!isEmpty)
+                {
+                    break;
+                }
+
+                if (buffer.Count == 0)
+                {
+                    buffer.CompleteAdding();
+                }
+                else
+                {
+                    isEmpty = false;
+                }
+            }
+        }
+
+        public void TerminateWait(int? timeOut = null)
+        {
+            Terminate();
+
+            if (_buffers[_buffers.Length - 1].IsCompleted)
+            {
+                return;
+            }
+
+            // The event is created after Terminate, so if the last step finishes in between, Set
+            // is never called on it and an untimed wait does not return.
+            _manualResetEvent = new ManualResetEventSlim(false);
+            if (timeOut.HasValue)
+            {
+                _manualResetEvent.Wait(timeOut.Value);
+            }
+            else
+            {
+                _manualResetEvent.Wait();
+            }
+        }
+
+        public event Action<TOut> Finished;
+        public event Action OnTerminated;
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using System.Windows.Forms;
+using Alvetro.Common.MGeometry;
+using SelroNor;
+using Alvetro.Utils;
+using NaviModel.Pointcloud.Registration;
+
+namespace NaviModel.Pointcloud.Memory
+{
+    public partial class MemoryPointCloud
+    {
+        private void UpdateCacheNodes(EVector3D cameraPosition = null, bool updateRotation = false)
+        {
+            // Without a camera position the origin is used.
+            if (cameraPosition == null)
+                cameraPosition = new EVector3D();
+
+            m_rootNode?.UpdateCacheNodes(cameraPosition, updateRotation, out var _);
+
+            // The manipulator is told about the change even when there is no tree.
+            manipulator?.NotifyChanged();
+        }
+    }
+}

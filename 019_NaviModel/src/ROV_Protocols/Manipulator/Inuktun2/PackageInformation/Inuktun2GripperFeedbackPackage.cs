@@ -1,0 +1,35 @@
+namespace NaviModel.ROV_Protocols.Manipulator.Inuktun2.PackageInformation {
+    using System;
+    using static NaviModel.ROV_Protocols.Manipulator.Inuktun2.HeaderInformation.Inuktun2Header;
+
+    internal class Inuktun2GripperFeedbackPackage {
+        private HeaderInformation.Inuktun2Header gripperFeedbackHeader = new HeaderInformation.Inuktun2Header(SUBCOMPONENT.GRIPPER, INTERFACE.ENVIRONMENTAL_PARAMETER);
+        private ushort payloadData = 0xFFFF;
+
+        /// <summary>
+        /// Encodes the fields of the header into a 'payload' consisting of 10 bytes.
+        /// 'gripperFeedbackHeader' (8 bytes), payloadData (2 bytes), checksum (2 bytes).
+        /// </summary>
+        public byte[] ToByteArray() {
+            // The packet is 14 bytes but only the first 12 are filled, so the last two stay zero,
+            // while the header Length says 12.
+            byte[] packet = new byte[14];
+            byte[] payload = new byte[10];
+
+            byte[] headerBytes = gripperFeedbackHeader.ToByteArray();
+            byte[] dataBytes = BitConverter.GetBytes(payloadData);
+            // The 0xFFFF mask is the same in either byte order.
+            Array.Reverse(dataBytes);
+            Buffer.BlockCopy(headerBytes, 0, payload, 0, 8);
+            Buffer.BlockCopy(dataBytes, 0, payload, 8 , 2);
+
+            //Calculates the 16-bit ushort checksum based on the bytes in payload.
+            byte[] checksum = Utility.Inuktun2CRC(payload);
+            Array.Reverse(checksum);
+
+            Buffer.BlockCopy(payload, 0, packet, 0, 10);
+            Buffer.BlockCopy(checksum, 0, packet, 10, 2);
+            return packet;
+        }
+    }
+}

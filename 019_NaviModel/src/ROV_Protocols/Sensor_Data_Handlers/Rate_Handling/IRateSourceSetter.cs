@@ -1,0 +1,20 @@
+namespace NaviModel.ROV_Protocols.Sensor_Data_Handlers.Rate_Handling
+{
+    /// <summary>
+    /// The axes are set one at a time, so a reader can see some axes updated and others not.
+    /// </summary>
+    interface IRateSourceSetter
+    {
+        bool HasSource { get; }
+
+        void SetX(double x);
+
+        void SetY(double y);
+
+        void SetZ(double z);
+
+        void SetInstrumentSource(RateInstrumentSource rateInstrumentSource);
+
+        void SetSource(IRateSource rateSource);
+    }
+}

@@ -1,0 +1,13 @@
+using SelroNor.AutoControl;
+using SelroNor.AutoForm;
+
+namespace NaviModel
+{
+    /// <summary>
+    /// Per-source-type options shown in the export settings form.
+    /// </summary>
+    public abstract class SourceSettings : Host
+    {
+        public abstract void ExposeGui(Handler v);
+    }
+}

@@ -1,0 +1,898 @@
+using Alvetro.MGeodesy;
+using Alvetro.Common.MGeometry;
+using SelroNor;
+using SelroNor.AutoControl;
+using Alvetro.Utils;
+using NaviModel.Event;
+using NaviModel.ProjectTree;
+using NaviModel.Runline;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Windows.Forms;
+
+namespace NaviModel
+{
+	/// <summary>
+	/// Builds the drawing exchange file: a Header tag, then one tag per chosen content, written in
+	/// the order pipe data, events, track.
+	/// </summary>
+	public class StarfixExport
+	{
+		/// <summary>
+		/// Dialog model for the export options. Which controls appear depends on the content flags
+		/// passed to the constructor.
+		/// </summary>
+		public class Settings : AutoForm.Host
+		{
+			public int rlResult = 0;
+
+			public int pResult = 0;
+
+			public int etResult;
+
+			public bool useFirstProfile;
+
+			public bool useLastProfile;
+
+			public List<NMRunline> rl = GlobalSingleton.DataModel.getSelectables<NMRunline>();
+
+			public List<string> rlList = new List<string>();
+
+			public List<EPipeLine> p = GlobalSingleton.DataModel.getSelectables<EPipeLine>();
+
+			public List<string> pList = new List<string>();
+
+			public List<ETrack> tracks = GlobalSingleton.DataModel.getSelectables<ETrack>();
+
+			public List<string> etList = new List<string>();
+
+			public int noOfPoints = 500;
+
+			public int betweenNodes_m = 25;
+
+			public double width_m = 2.5;
+
+			/// <summary>
+			/// The constructor replaces this list with the caller's flags. Index 1 is Track,
+			/// indices 2 to 7 are the pipe-related contents and index 7 is Cross Profiles.
+			/// </summary>
+			public List<bool> bContents = new List<bool>
+			{
+				false, false, false, false, false, false, false, false
+			};
+
+			public int res;
+
+			public Settings(List<bool> c)
+			{
+				bContents = c;
+				etList = Enumerable.Select(tracks, (ETrack x) => x.EModel.Name).ToList();
+				rlList = Enumerable.Select(rl, (NMRunline x) => x.EModel.Name).ToList();
+				pList = Enumerable.Select(p, (EPipeLine x) => x.EModel.Name).ToList();
+				if (rlList.Count == 1)
+				{
+					rlResult = 0;
+				}
+				else
+				{
+					// IndexOf gives -1 when the current KP provider's name is not in the list. The
+					// stored value read next overrides this choice.
+					rlResult = rlList.IndexOf(GlobalSingleton.DataModel.GetKpProvider().EModel.Name);
+				}
+				rlResult = Recent.getInt("StarfixExchangeRunline", rlResult);
+				// Only the upper bound is clamped. The stored index may still point past a list
+				// that has shrunk since it was saved.
+				if (rlResult >= rl.Count)
+				{
+					rlResult = 0;
+				}
+				etResult = Recent.getInt("StarfixExchangeTrack", etResult);
+				if (etResult >= tracks.Count)
+				{
+					etResult = 0;
+				}
+				pResult = Recent.getInt("StarfixExchangePipe", pResult);
+				if (pResult >= p.Count)
+				{
+					pResult = 0;
+				}
+				// 0 takes profile deltas from raw survey points and 1 from the current DTM
+				// surface. This matches the radio order in ExposeGui.
+				res = Recent.getInt("StarfixExchangeRawPoints", res);
+			}
+
+			public void ExposeGui(AutoControl.Handler v)
+			{
+				if (bContents[7])
+				{
+					v.Radio("Source", ref res, new List<string>
+					{
+						"Point Data", "Current DTM Surface"
+					});
+				}
+				v.Combo("KP Provider", ref rlResult, rlList);
+				if (bContents[1])
+				{
+					v.Combo("Track", ref etResult, etList);
+				}
+				// Any pipe-derived content (TOP, BOP, MADJ, MSBL, TOC, cross profiles) needs a
+				// pipe selection.
+				if (bContents[2] || bContents[3] || bContents[4] || bContents[5] || bContents[6] || bContents[7])
+				{
+					if (Enumerable.Any(pList))
+					{
+						v.Combo("Pipe", ref pResult, pList);
+					}
+					else
+					{
+						v.Label("No Pipe found!");
+					}
+				}
+				if (bContents[7])
+				{
+					v.Section("Cross Profile", startWithLeft: false);
+					v.Int("Along-track Cross Profile Distance (Sfx.Edit ‘MFC’ Interval)", ref betweenNodes_m, "m");
+					v.Int("Number of Points", ref noOfPoints);
+					v.DoubleWithXYUnit("Width", ref width_m);
+					v.Check("Export First Cross Profile", ref useFirstProfile);
+					v.Check("Use Last Cross Profile", ref useLastProfile);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Bundles what the worker needs, so the background command takes a single argument.
+		/// </summary>
+		public class TagSettings
+		{
+			public EPipeLine pipe;
+
+			public double startKP;
+
+			public double endKP;
+
+			public List<bool> b_contents;
+
+			public EFlagLine innerleft;
+
+			public EFlagLine innerright;
+
+			public EFlagLine outerleft;
+
+			public EFlagLine outerright;
+
+			public EFlagLine cover;
+
+			public PipetrackerManager pipeTrackerManager;
+
+			public Settings settings;
+
+			public NMRunline kpProvider;
+		}
+
+		/// <summary>
+		/// Entry point. It collects the content flags, checks that the needed data exists, shows
+		/// the settings form, then builds and writes the file.
+		/// </summary>
+		public static void s_onExportStarfix()
+		{
+			DataModel dataModel = GlobalSingleton.DataModel;
+			if (dataModel.GetKpProvider() == null)
+			{
+				EMessageBox.Show("No runline found", "Exiting export", "OK", MessageIcon.Error);
+				return;
+			}
+			// A null result means the save dialog was cancelled.
+			string sFilename = EFile.saveFileDialog("StarfixNG.Drawing Exchange File (*.pid)|*.pid");
+			if (sFilename == null)
+			{
+				return;
+			}
+			List<string> l = new List<string> { "Events", "Track", "Top of Pipe (TOP)", "Bottom of Pipe (BOP)", "Mean Adjacent Seabed Level (MADJ)", "Mean (Undisturbed) Seabed Level (MSBL)", "Top of Cover (TOC)", "Cross Profiles", "Raw PipeTracker" };
+			// Nine flags, one per entry in l and in the same order. The indices are used
+			// throughout this class.
+			List<bool> list = new List<bool> { false, false, false, false, false, false, false, false, false };
+			for (int i = 0; i < list.Count; i++)
+			{
+				list[i] = Recent.getBool("StarfixContents" + i, false);
+			}
+			if (new CheckBoxWindow(l, list, "Choose data to export").ShowDialog() != DialogResult.OK)
+			{
+				return;
+			}
+			for (int j = 0; j < list.Count; j++)
+			{
+				Recent.setBool("StarfixContents" + j, list[j]);
+			}
+			// Checked before the settings form opens, so the Track combo is never shown empty.
+			if (list[1] && !Enumerable.Any(GlobalSingleton.DataModel.getSelectables<ETrack>()))
+			{
+				EMessageBox.Show("No Track Found", "Exiting export", "OK", MessageIcon.Error);
+				return;
+			}
+			List<PipetrackerManager> selectables = dataModel.getSelectables<PipetrackerManager>();
+			if (list[8] && selectables.Count == 0)
+			{
+				EMessageBox.Show("No Pipe Tracker Found", "Exiting export", "OK", MessageIcon.Error);
+				return;
+			}
+			if (list[2] || list[3] || list[4] || list[5] || list[6] || list[7])
+			{
+				if (!Enumerable.Any(GlobalSingleton.DataModel.getSelectables<EPipeLine>()))
+				{
+					EMessageBox.Show("No Pipe Found", "Exiting export", "OK", MessageIcon.Error);
+					return;
+				}
+			}
+			Settings settings = new Settings(list);
+			if (!new AutoForm(settings, "Configure Export", 400, true, acsk: null, "StarfixExchangeExport", 600).ShowDialog(GlobalSingleton.MF))
+			{
+				return;
+			}
+			NMRunline nMRunline = settings.rl[settings.rlResult];
+			double startKP = nMRunline.StartKP;
+			double endKP = nMRunline.EndKP;
+			// When any pipe exists, the selected pipe's KP range replaces the runline range for
+			// the header and for filtering.
+			if (settings.p.Count != 0)
+			{
+				EPipeLine ePipeLine = settings.p[settings.pResult];
+				startKP = ePipeLine.m_minKP;
+				endKP = ePipeLine.maxKP;
+			}
+			string text = "";
+			for (int k = 0; k < list.Count; k++)
+			{
+				if (list[k])
+				{
+					text = text + l[k] + ",";
+				}
+			}
+			if (string.IsNullOrEmpty(text))
+			{
+				return;
+			}
+			// Drops the trailing comma. The text is known to be non-empty here, so the length is
+			// at least 1.
+			text = text.Remove(Enumerable.Count(text) - 1);
+			SimpleGeodesy geodesy = dataModel.GetGeodesy();
+			simpleXMLWriter simpleXMLWriter = new simpleXMLWriter();
+			((simpleXMLTag)simpleXMLWriter).addTag("Header").setParam("FileVersion", "1.0").setContent("\nPipeCode = " + nMRunline.EModel.Name + " \nStartKP = " + startKP.ToString(System.Globalization.CultureInfo.InvariantCulture) + "\nEndKP = " + endKP.ToString(System.Globalization.CultureInfo.InvariantCulture) + "\nSpheroid = " + geodesy.DatumName + "\nProjection = " + geodesy.ProjectionName + "\nVertical Datum = \nContents = " + text + "\n");
+			// Button index 1 is "Cancel", the second choice.
+			if (EMessageBox.Show("This process can be long, and locks NaviModel to keep data integrity", "Starfix Export", "Continue|Cancel", MessageIcon.Information) == 1)
+			{
+				return;
+			}
+			GlobalSingleton.LogMessage(DateTime.Now.ToStringHH() + " StarfixNG.Drawing Exchange File Export Started ");
+			if (list[2] || list[3] || list[4] || list[5] || list[6] || list[7] || list[8])
+			{
+				ExportData exportData = new ExportData();
+				EPipeLine p = null;
+				EFlagLine innerleft = null;
+				EFlagLine innerright = null;
+				EFlagLine outerleft = null;
+				EFlagLine outerright = null;
+				EFlagLine cover = null;
+				if (settings.p.Count != 0)
+				{
+					p = settings.p[settings.pResult];
+				}
+				try
+				{
+					if (p != null)
+					{
+						innerleft = Enumerable.FirstOrDefault(Enumerable.OfType<EFlagLine>((IEnumerable<EDigitizedLine>)p.m_Children), (Func<EFlagLine, bool>)((EFlagLine x) => x.m_type == EDigitizedLine.Types.LeftSeabedInner));
+						innerright = Enumerable.FirstOrDefault(Enumerable.OfType<EFlagLine>((IEnumerable<EDigitizedLine>)p.m_Children), (Func<EFlagLine, bool>)((EFlagLine x) => x.m_type == EDigitizedLine.Types.RightSeabedInner));
+						outerleft = Enumerable.FirstOrDefault(Enumerable.OfType<EFlagLine>((IEnumerable<EDigitizedLine>)p.m_Children), (Func<EFlagLine, bool>)((EFlagLine x) => x.m_type == EDigitizedLine.Types.LeftSeabedOuter));
+						outerright = Enumerable.FirstOrDefault(Enumerable.OfType<EFlagLine>((IEnumerable<EDigitizedLine>)p.m_Children), (Func<EFlagLine, bool>)((EFlagLine x) => x.m_type == EDigitizedLine.Types.RightSeabedOuter));
+						cover = Enumerable.FirstOrDefault(Enumerable.OfType<EFlagLine>((IEnumerable<EDigitizedLine>)p.m_Children), (Func<EFlagLine, bool>)((EFlagLine x) => x.m_type == EDigitizedLine.Types.Cover));
+					}
+					TagSettings tagSettings = new TagSettings
+					{
+						pipe = p,
+						startKP = startKP,
+						endKP = endKP,
+						b_contents = list,
+						innerleft = innerleft,
+						innerright = innerright,
+						outerleft = outerleft,
+						outerright = outerright,
+						cover = cover,
+						pipeTrackerManager = (Enumerable.Any(selectables) ? selectables[0] : null),
+						settings = settings,
+						kpProvider = nMRunline
+					};
+					ProgressForm pf = new ProgressForm("Exporting", "Please wait" + Environment.NewLine);
+					pf.DisableCancel();
+					pf.Show(GlobalSingleton.MF);
+					// The work runs as a queued command, and WaitForFinished blocks until it is
+					// done. exportData is filled before the tags below read it.
+					GlobalSingleton.addCommand("Exporting", delegate
+					{
+						CreateTagContent(tagSettings, pf, ref exportData);
+					}).WaitForFinished();
+					pf.Close();
+					// Each tag is added only when its flag is set. Its content may still be empty
+					// if the matching flag lines or records were absent.
+					if (list[2])
+					{
+						((simpleXMLTag)simpleXMLWriter).addTag("topofpipe").setParam("Version", "1").setParam("Format", "Kp,Easting,Northing,Height")
+							.setContent(exportData.s_topofpipe);
+					}
+					if (list[3])
+					{
+						((simpleXMLTag)simpleXMLWriter).addTag("bottomofpipe").setParam("Version", "1").setParam("Format", "Kp,Easting,Northing,Height")
+							.setContent(exportData.s_bottomofpipe);
+					}
+					if (list[4])
+					{
+						((simpleXMLTag)simpleXMLWriter).addTag("meanadjacent").setParam("Version", "1").setParam("Format", "Kp,Easting,Northing,Height")
+							.setContent(exportData.s_meanadjacent);
+					}
+					if (list[5])
+					{
+						((simpleXMLTag)simpleXMLWriter).addTag("meanseabed").setParam("Version", "1").setParam("Format", "Kp,Easting,Northing,Height")
+							.setContent(exportData.s_meanseabed);
+					}
+					if (list[6])
+					{
+						((simpleXMLTag)simpleXMLWriter).addTag("topofcover").setParam("Version", "1").setParam("Format", "Kp,Easting,Northing,Height")
+							.setContent(exportData.s_cover);
+					}
+					if (list[7])
+					{
+						((simpleXMLTag)simpleXMLWriter).addTag("CrossProfiles").setParam("Version", "1").setParam("Format", "DateTime,Kp,Easting,Northing,Height,Heading,PipeDiameter,NoPoints,Delta ENZArrays")
+							.setContent(exportData.s_profile);
+					}
+					if (list[8])
+					{
+						((simpleXMLTag)simpleXMLWriter).addTag("PipeTracker").setParam("Version", "1").setParam("Format", "Kp,Easting,Northing,Height")
+							.setContent(exportData.s_pipe);
+					}
+				}
+				catch (Exception)
+				{
+				}
+			}
+			if (list[0])
+			{
+				string text2 = "\n";
+				List<NaviModel.Event.Event> selectables2 = dataModel.getSelectables<NaviModel.Event.Event>();
+				// The value is read but not used.
+				string _ = GlobalSingleton.DataModel.projectSettings.exportSettings.m_sPipeLineSystem;
+				foreach (NaviModel.Event.Event e in selectables2)
+				{
+					string text3 = "";
+					if (e.LinkedEvent != null)
+					{
+						text3 += ((double)e.LinkedEvent.GetDynamicData(DynamicEventData.DynamicEventTypes.KP)).ToString();
+					}
+					// KP is taken from the data model's current KP provider, not from the runline
+					// chosen in the form. Events outside [startKP, endKP] are dropped, and the
+					// bounds themselves are kept.
+					double num = dataModel.GetKpProvider().PositionToKp(e.Location_m);
+					if (num < startKP || num > endKP)
+					{
+						continue;
+					}
+					// The names come from the fourth and second ancestors of the event in the
+					// project tree. This assumes that depth of nesting.
+					string text4 = e.m_Parent.m_Parent.m_Parent.m_Parent.EModel.Name;
+					string text5 = e.m_Parent.m_Parent.EModel.Name;
+					string text6 = "";
+					string text7 = "";
+					string text8 = "";
+					string text9 = "";
+					string text10 = "";
+					string text11 = "";
+					string text12 = "";
+					string text13 = "";
+					string text14 = "";
+					string text15 = "";
+					foreach (string dynamicKey in e.GetDynamicKeys())
+					{
+						string text16 = e.GetDynamicValueObject($"[{dynamicKey}]", 5, "yyyy/MM/dd HH:mm:ss.fff").ToString();
+						// The placeholder "not defined" is written as an empty field.
+						if (text16.ToLower() == "not defined")
+						{
+							text16 = "";
+						}
+						if (dynamicKey.ToLower() == "anomaly number")
+						{
+							text8 += text16;
+						}
+						else if (dynamicKey.ToLower() == "field joint number")
+						{
+							text9 += text16;
+						}
+						else if (dynamicKey.ToLower() == "comment")
+						{
+							text10 += text16;
+						}
+						else if (dynamicKey.ToLower() == "potential")
+						{
+							text11 += text16;
+						}
+						else if (dynamicKey.ToLower() == "wear")
+						{
+							text12 += text16;
+						}
+						else if (dynamicKey.ToLower() == "activity")
+						{
+							text13 += text16;
+						}
+						else if (dynamicKey.ToLower() == "videonumber")
+						{
+							text14 += text16;
+						}
+						else if (dynamicKey.ToLower() == "divenumber")
+						{
+							text15 += text16;
+						}
+					}
+					foreach (string staticKey in e.GetStaticKeys())
+					{
+						string text17 = e.GetDynamicValueObject($"[{staticKey}]", 5, "yyyy/MM/dd HH:mm:ss.fff").ToString();
+						if (text17.ToLower() == "not defined")
+						{
+							text17 = "";
+						}
+						// These two keys are separate ifs, so a key can also fall through to the
+						// anomaly chain. Dynamic keys never feed these two columns.
+						if (staticKey.ToLower() == "drametix code")
+						{
+							text6 += text17;
+						}
+						if (staticKey.ToLower() == "client code")
+						{
+							text7 += text17;
+						}
+						if (staticKey.ToLower() == "anomaly number")
+						{
+							text8 += text17;
+						}
+						else if (staticKey.ToLower() == "field joint number")
+						{
+							text9 += text17;
+						}
+						else if (staticKey.ToLower() == "comment")
+						{
+							text10 += text17;
+						}
+						else if (staticKey.ToLower() == "potential")
+						{
+							text11 += text17;
+						}
+						else if (staticKey.ToLower() == "wear")
+						{
+							text12 += text17;
+						}
+						else if (staticKey.ToLower() == "activity")
+						{
+							text13 += text17;
+						}
+						else if (staticKey.ToLower() == "videonumber")
+						{
+							text14 += text17;
+						}
+						else if (staticKey.ToLower() == "divenumber")
+						{
+							text15 += text17;
+						}
+					}
+					// The order here fixes the column order of each event row. The extra columns
+					// inserted below follow the Format header.
+					List<DynamicEventData.DynamicEventTypes> list2 = new List<DynamicEventData.DynamicEventTypes>();
+					list2.Add(DynamicEventData.DynamicEventTypes.Date);
+					list2.Add(DynamicEventData.DynamicEventTypes.KP);
+					list2.Add(DynamicEventData.DynamicEventTypes.Easting);
+					list2.Add(DynamicEventData.DynamicEventTypes.Northing);
+					list2.Add(DynamicEventData.DynamicEventTypes.Depth);
+					list2.Add(DynamicEventData.DynamicEventTypes.Length);
+					list2.Add(DynamicEventData.DynamicEventTypes.Width);
+					list2.Add(DynamicEventData.DynamicEventTypes.Height);
+					string text18 = "";
+					if (e.LinkedEvent != null)
+					{
+						text18 = e.LinkedEvent.GetDynamicValueObject($"[{DynamicEventData.DynamicEventTypes.KP}]", 5, "yyyy/MM/dd HH:mm:ss.fff").ToString();
+					}
+					// The query is lazy, so values are read during the loop below.
+					IEnumerable<Tuple<DynamicEventData.DynamicEventTypes, object>> enumerable = Enumerable.Select(list2, (DynamicEventData.DynamicEventTypes x) => new Tuple<DynamicEventData.DynamicEventTypes, object>(x, e.GetDynamicValueObject($"[{x}]", 5, "yyyy/MM/dd HH:mm:ss.fff")));
+					string text19 = "";
+					foreach (Tuple<DynamicEventData.DynamicEventTypes, object> item in enumerable)
+					{
+						text19 = text19 + item.Item2 + ",";
+						// After DateTime come the code column and the two ancestor names, filling
+						// the three header columns after DateTime.
+						if (item.Item1 == DynamicEventData.DynamicEventTypes.Date)
+						{
+							text19 = text19 + text6 + ",";
+							text19 = text19 + text4 + ",";
+							text19 = text19 + text5 + ",";
+						}
+						// EndKp is the linked event's KP, or empty when there is no linked event.
+						if (item.Item1 == DynamicEventData.DynamicEventTypes.KP)
+						{
+							text19 = text19 + text18 + ",";
+						}
+						// VideoNumber and DiveNumber follow Height.
+						if (item.Item1 == DynamicEventData.DynamicEventTypes.Height)
+						{
+							text19 = text19 + text14 + ",";
+							text19 = text19 + text15 + ",";
+						}
+					}
+					// Removes the trailing comma before the fixed trailing fields are appended.
+					text19 = text19.Remove(Enumerable.Count(text19) - 1);
+					text2 = text2 + text19 + "," + text8 + "," + text7 + "," + text9 + "," + text11 + "," + text12 + "," + text13 + "," + text10 + "\n";
+				}
+				((simpleXMLTag)simpleXMLWriter).addTag(l[0]).setParam("Version", "1").setParam("Format", "DateTime, DrametixCode, Type, Description, Kp, EndKp, Easting, Northing, Depth, Length, Width, Height, VideoNumber, DiveNumber, AnomalyNumber, ExportCode, FieldJointNumber, Potential, Wear, Activity, Comment")
+					.setContent(text2);
+			}
+			if (list[1])
+			{
+				ETrack eTrack = settings.tracks[settings.etResult];
+				double kpbeg1 = 0.0;
+				double kpend = 0.0;
+				string trackdata = "\n";
+				ProgressForm progressForm = new ProgressForm("Exporting track", $"Please wait{Environment.NewLine}");
+				progressForm.DisableCancel();
+				progressForm.Show(GlobalSingleton.MF);
+				object[] o = new object[2] { eTrack, settings.rl[settings.rlResult] };
+				GlobalSingleton.addCommand("Exporting track", delegate
+				{
+					getTrackData(o, progressForm, ref trackdata, ref kpbeg1, ref kpend);
+				}).WaitForFinished();
+				progressForm.Close();
+				((simpleXMLTag)simpleXMLWriter).addTag(l[1]).setParam("Name", eTrack.EModel.Name)
+					.setParam("Version", "1")
+					.setParam("Format", "Kp,Easting,Northing,Height")
+					.setContent(trackdata);
+			}
+			simpleXMLWriter.write(sFilename);
+			GlobalSingleton.LogMessage(DateTime.Now.ToStringHH() + " StarfixNG.Drawing Exchange File Export Ended ");
+			EMessageBox.Show("Exporting Process Finished", "Starfix Export", "OK", MessageIcon.Information);
+		}
+
+		/// <summary>
+		/// Fills exportData with pipe vertex rows, then cross profiles, then raw tracker records,
+		/// each only when its flag is set.
+		/// </summary>
+		private static void CreateTagContent(TagSettings tagSettings, ProgressForm progressForm, ref ExportData exportData)
+		{
+			EPipeLine pipe = tagSettings.pipe;
+			if (pipe != null)
+			{
+				AddPipeDataToTag(tagSettings, progressForm, ref exportData, pipe);
+			}
+			if (tagSettings.b_contents[7])
+			{
+				AddCrossProfileToTag(tagSettings, progressForm, exportData, pipe);
+			}
+			if (tagSettings.b_contents[8])
+			{
+				AddPipeTrackerToTag(progressForm, exportData);
+			}
+		}
+
+		/// <summary>
+		/// Uses only the first pipe tracker manager.
+		/// </summary>
+		private static void AddPipeTrackerToTag(ProgressForm progressForm, ExportData exportData)
+		{
+			List<PipetrackerManager> selectables = GlobalSingleton.DataModel.getSelectables<PipetrackerManager>();
+			if (selectables.Count <= 0)
+			{
+				return;
+			}
+			PipContainer allRecords = selectables[0]?.getAllRecords();
+			if (allRecords == null)
+			{
+				return;
+			}
+			List<EVector3D> vPoints = allRecords.m_vPoints;
+			int count = vPoints.Count;
+			for (int i = 0; i < count; i++)
+			{
+				// The loop stops early if the progress form stops running. The rows written so far
+				// are kept.
+				progressForm.onProgress((double)i / (double)count, $"{i + 1}/{count}");
+				if (!progressForm.running)
+				{
+					break;
+				}
+				// Records are in centimetres and scaled to metres. Z is negated so depth becomes
+				// height. Example: Z = 1250 cm gives -12.5.
+				exportData.s_pipe = exportData.s_pipe + allRecords.m_vKp[i].ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(vPoints[i].X * 0.01, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(vPoints[i].Y * 0.01, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(0.0 - vPoints[i].Z * 0.01, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "\n";
+			}
+		}
+
+		/// <summary>
+		/// Walks along the pipe at a fixed KP interval and writes one cross profile row per step,
+		/// with seabed deltas across the pipe.
+		/// </summary>
+		private static void AddCrossProfileToTag(TagSettings tagSettings, ProgressForm progressForm, ExportData exportData, EPipeLine pipe)
+		{
+			double num = pipe.minKP;
+			double num2 = pipe.maxKP;
+			Settings settings = tagSettings.settings;
+			ETrack track = getTrack(settings);
+			// Without the first profile, the start moves to the first interval multiple strictly
+			// above min KP. Example: 25 m = 0.025 km and min KP 1.010 give a start of 1.025.
+			if (!settings.useFirstProfile)
+			{
+				double num3 = 0.0;
+				while (num3 <= num)
+				{
+					num3 += (double)settings.betweenNodes_m * 0.001;
+				}
+				num = num3;
+			}
+			double num4 = Math.Abs(num2 - num);
+			int num5 = 0;
+			for (double num6 = num; num6 <= num2; num6 += (double)settings.betweenNodes_m * 0.001)
+			{
+				EVector3D position_m = pipe.KpToPipePoint(num6);
+				EVector3D eVector3D = new EVector3D(position_m.X * 0.01, position_m.Y * 0.01, position_m.Z * 0.01);
+				// The fraction is KP divided by range length, not progress from the start, so it
+				// can exceed 1.
+				progressForm.onProgress(num6 / num4, num6.ToString() + "/" + num4);
+				if (!progressForm.running)
+				{
+					break;
+				}
+				bool flag = settings.res == 0;
+				// Whole seconds since 1970-01-01 (10,000,000 ticks per second), taken from the
+				// track time nearest this position.
+				long num7 = (track.getTimeForPosition(position_m, out var _, forward: false).Ticks - new DateTime(1970, 1, 1).Ticks) / 10000000;
+				string deltas = "";
+				EVector3D delta = new EVector3D();
+				BaseSurvey sur = GlobalSingleton.DataModel.GetSurvey();
+				EVector3D nonOneNormalizedNormal = pipe.getInterpolatedNormalAt(num6);
+				// Scales the normal so one step is width*100/noOfPoints cm. Example: 2.5 m and 500
+				// points give 0.5 cm, so noOfPoints steps span the full width.
+				nonOneNormalizedNormal.normalize((double)settings.width_m * 100.0 / (double)settings.noOfPoints);
+				EVector3D eVector3D2 = new EVector3D();
+				// Rotates the normal by 90 degrees in plan to get the along-pipe direction. Its
+				// heading is written as Heading.
+				eVector3D2.set(0.0 - nonOneNormalizedNormal.y, nonOneNormalizedNormal.x, 0.0);
+				double r = eVector3D2.heading();
+				int numpoints = settings.noOfPoints;
+				// Depths are positive down in cm. Top of pipe is the centre depth minus half the
+				// diameter.
+				double depth_topOfPipe_cm = position_m.Z - pipe.getPipeDiameterAtKp_cm(num6) * 0.5;
+				if (flag)
+				{
+					deltas = DeltasFromRawPointsForCrossProfile(tagSettings, position_m, nonOneNormalizedNormal, sur, depth_topOfPipe_cm, deltas, ref numpoints);
+				}
+				else
+				{
+					deltas = DeltasFromCurrentDTMSurfaceForCrossProfile(tagSettings, delta, position_m, nonOneNormalizedNormal, sur, depth_topOfPipe_cm, deltas, ref numpoints);
+				}
+				string text = num6.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(eVector3D.X, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(eVector3D.Y, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
+				double num8 = 0.0 - depth_topOfPipe_cm * 0.01;
+				exportData.s_profile = exportData.s_profile + num7 + "," + text + Math.Round(num8, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(r, 2).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + (pipe.getPipeDiameterAtKp_cm(num6) * 0.01).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + numpoints.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + deltas + "\n";
+				// After the profile at exact min KP, the position jumps to the first interval
+				// multiple at or above min KP, and the loop step then adds one interval. Example:
+				// min 1.010 gives 1.025, and the next profile is at 1.050.
+				if (num5 == 0 && settings.useFirstProfile)
+				{
+					double num9 = 0.0;
+					while (num9 < num)
+					{
+						num9 += (double)settings.betweenNodes_m * 0.001;
+					}
+					num6 = Math.Round(num9, 4);
+				}
+				num5++;
+				// When the next step would pass max KP, the position is pulled back so the step
+				// lands exactly on max KP. Example: max 2.010 and current 2.000 give 1.985, so the
+				// next profile is at 2.010.
+				if (settings.useLastProfile && num6 + (double)settings.betweenNodes_m * 0.001 > num2 && num6 + (double)settings.betweenNodes_m * 0.001 < num2 + (double)settings.betweenNodes_m * 0.001)
+				{
+					num6 = Math.Round(num2 - (double)settings.betweenNodes_m * 0.001, 4);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Falls back to the ROV info provider only when the list entry is null. It does not fall
+		/// back for an out-of-range index.
+		/// </summary>
+		private static ETrack getTrack(Settings settings)
+		{
+			ETrack eTrack = settings.tracks[settings.etResult];
+			if (eTrack == null)
+			{
+				eTrack = GlobalSingleton.DataModel.GetRovInfoProvider() as ETrack;
+			}
+			return eTrack;
+		}
+
+		private static string DeltasFromCurrentDTMSurfaceForCrossProfile(TagSettings tagSettings, EVector3D delta, EVector3D record_cm, EVector3D NonOneNormalizedNormal, BaseSurvey sur, double depth_topOfPipe_cm, string deltas, ref int numOfPoints)
+		{
+			// Samples from -n/2 to n/2-1. For odd n, integer division gives n-1 samples.
+			for (int i = -(tagSettings.settings.noOfPoints / 2); i < tagSettings.settings.noOfPoints / 2; i++)
+			{
+				delta.x = record_cm.x + NonOneNormalizedNormal.x * (double)i;
+				delta.y = record_cm.y + NonOneNormalizedNormal.y * (double)i;
+				delta.z = sur.GetDTMZ(delta.x, delta.y);
+				// Positions with no surface value are skipped, and the reported point count is
+				// lowered to match.
+				if (delta.z != -2147483648.0)
+				{
+					// Deltas are in metres relative to the pipe point. The vertical delta is
+					// top-of-pipe depth minus seabed depth.
+					double num = (0.0 - (record_cm.X - delta.X)) / 100.0;
+					double num2 = (0.0 - (record_cm.Y - delta.Y)) / 100.0;
+					double num3 = (depth_topOfPipe_cm - delta.Z) / 100.0;
+					string text = Math.Round(num, 3).ToString(System.Globalization.CultureInfo.InvariantCulture);
+					string text2 = Math.Round(num2, 3).ToString(System.Globalization.CultureInfo.InvariantCulture);
+					string text3 = Math.Round(num3, 3).ToString(System.Globalization.CultureInfo.InvariantCulture);
+					deltas = deltas + text + ",";
+					deltas = deltas + text2 + ",";
+					deltas = deltas + text3 + ",";
+				}
+				else
+				{
+					numOfPoints--;
+				}
+			}
+			return deltas;
+		}
+
+		/// <summary>
+		/// Track KPs use the runline chosen in the form. kpbeg and kpend are computed but not used
+		/// by the caller.
+		/// </summary>
+		private static void getTrackData(object[] o, ProgressForm pf, ref string trackdata, ref double kpbeg, ref double kpend)
+		{
+			ETrack eTrack = o[0] as ETrack;
+			NMRunline nMRunline = o[1] as NMRunline;
+			var readOnlyList = eTrack.getRecords();
+			TrackRecord trackRecord = readOnlyList[0];
+			TrackRecord trackRecord2 = readOnlyList[readOnlyList.Count - 1];
+			EVector3D startPoint = new EVector3D((double)trackRecord.x * 0.01, (double)trackRecord.y * 0.01, (double)trackRecord.z * 0.01);
+			EVector3D endPoint = new EVector3D((double)trackRecord2.x * 0.01, (double)trackRecord2.y * 0.01, (double)trackRecord2.z * 0.01);
+			kpbeg = nMRunline.PositionToKp(startPoint);
+			kpend = nMRunline.PositionToKp(endPoint);
+			int count = readOnlyList.Count;
+			for (int i = 0; i < count; i++)
+			{
+				var obj = readOnlyList[i];
+				EVector3D point = new EVector3D((double)obj.x * 0.01, (double)obj.y * 0.01, (double)obj.z * 0.01);
+				double num = nMRunline.PositionToKp(point);
+				// Values use the current culture and are not rounded, unlike the other tags.
+				trackdata = trackdata + num + "," + point.x + "," + point.y + "," + -point.z + "\n";
+				pf.onProgress((double)i / (double)count, $"{i + 1}/{count}");
+				if (!pf.running)
+				{
+					break;
+				}
+			}
+		}
+
+		private static void AddPipeDataToTag(TagSettings tagSettings, ProgressForm progressForm, ref ExportData exportData, EPipeLine pipe)
+		{
+			int count = pipe.m_vPoints_cm.Count;
+			for (int i = 0; i < count; i++)
+			{
+				progressForm.onProgress((double)i / (double)count, $"{i + 1}/{count}");
+				if (!progressForm.running)
+				{
+					break;
+				}
+				EVector3D eVector3D = pipe.m_vPoints_cm[i];
+				EVector3D eVector3D2 = new EVector3D(eVector3D.X * 0.01, eVector3D.Y * 0.01, eVector3D.Z * 0.01);
+				double num = tagSettings.kpProvider.PositionToKp(eVector3D2);
+				// The bounds are strict, so vertices at exactly startKP or endKP are left out.
+				if (!(num <= tagSettings.startKP) && !(num >= tagSettings.endKP))
+				{
+					string s_ = num.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(eVector3D2.X, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(eVector3D2.Y, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
+					if (tagSettings.b_contents[2])
+					{
+						AddTopOfPipeToTag(ref exportData.s_topofpipe, eVector3D, pipe, i, s_);
+					}
+					if (tagSettings.b_contents[3])
+					{
+						AddBottomOfPipeToTag(ref exportData.s_bottomofpipe, eVector3D, pipe, i, s_);
+					}
+					if (tagSettings.b_contents[4])
+					{
+						AddMeanAdjacentToTag(tagSettings, ref exportData.s_meanadjacent, i, s_);
+					}
+					if (tagSettings.b_contents[5])
+					{
+						AddMeanSeabedToTag(tagSettings, ref exportData.s_meanseabed, i, s_);
+					}
+					if (tagSettings.b_contents[6])
+					{
+						AddCoverToTag(tagSettings, ref exportData.s_cover, eVector3D, pipe, i, s_);
+					}
+				}
+			}
+		}
+
+		private static void AddTopOfPipeToTag(ref string s_topofpipe, EVector3D record_cm, EPipeLine pipe, int i, string s)
+		{
+			// The top of pipe is the centre depth minus half the diameter, negated to metres.
+			// Example: 1000 cm with a 40 cm diameter gives -9.8.
+			double num = record_cm.Z - pipe.getPipeDiameterAt_cm(i) * 0.5;
+			s_topofpipe = s_topofpipe + s + Math.Round(0.0 - num * 0.01, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "\n";
+		}
+
+		private static void AddCoverToTag(TagSettings tagSettings, ref string s_cover, EVector3D record_cm, EPipeLine pipe, int i, string s)
+		{
+			if (tagSettings.cover != null && tagSettings.innerleft != null && tagSettings.innerright != null)
+			{
+				double num = record_cm.Z - pipe.getPipeDiameterAt_cm(i) * 0.5;
+				// Flag line points are indexed with the pipe vertex index i. This relies on the
+				// flag lines having one point per pipe vertex.
+				double num2 = (tagSettings.innerleft.m_vPointList_cm[i].Z + tagSettings.innerright.m_vPointList_cm[i].Z) * 0.5;
+				// A row is written only where the top of pipe lies deeper than the mean adjacent
+				// seabed, that is, where the pipe is below the adjacent seabed.
+				if (num - num2 > 0.0)
+				{
+					s_cover = s_cover + s + Math.Round(tagSettings.cover.m_vPointList_cm[i].Z * -0.01, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "\n";
+				}
+			}
+		}
+
+		private static void AddMeanSeabedToTag(TagSettings tagSettings, ref string s_meanseabed, int i, string s)
+		{
+			if (tagSettings.outerleft != null && tagSettings.outerright != null)
+			{
+				double num = 0.0 - (tagSettings.outerleft.m_vPointList_cm[i].Z + tagSettings.outerright.m_vPointList_cm[i].Z) * 0.5 * 0.01;
+				s_meanseabed = s_meanseabed + s + Math.Round(num, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "\n";
+			}
+		}
+
+		private static void AddMeanAdjacentToTag(TagSettings tagSettings, ref string s_meanadjacent, int i, string s)
+		{
+			if (tagSettings.innerleft != null && tagSettings.innerright != null)
+			{
+				double num = 0.0 - (tagSettings.innerleft.m_vPointList_cm[i].Z + tagSettings.innerright.m_vPointList_cm[i].Z) * 0.5 * 0.01;
+				s_meanadjacent = s_meanadjacent + s + Math.Round(num, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "\n";
+			}
+		}
+
+		private static void AddBottomOfPipeToTag(ref string s_bottomofpipe, EVector3D record_cm, EPipeLine pipe, int i, string s)
+		{
+			// The bottom of pipe is the centre plus half the diameter. Example: 1000 cm with a 40
+			// cm diameter gives -10.2.
+			double num = 0.0 - (record_cm.Z - pipe.getPipeDiameterAt_cm(i) * 0.5 + pipe.getPipeDiameterAt_cm(i)) * 0.01;
+			s_bottomofpipe = s_bottomofpipe + s + Math.Round(num, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "\n";
+		}
+
+		private static string DeltasFromRawPointsForCrossProfile(TagSettings tagSettings, EVector3D record_cm, EVector3D NonOneNormalizedNormal, BaseSurvey sur, double depth_topOfPipe_cm, string deltas, ref int numpoints)
+		{
+			// The rectangle spans the profile width across the pipe and ±6 cm in grid Y around
+			// each end. Raw points inside it become the profile.
+			EVector2D corner1 = new EVector2D(record_cm.x + NonOneNormalizedNormal.x * (double)tagSettings.settings.noOfPoints / 2.0, record_cm.y + (NonOneNormalizedNormal.y * (double)tagSettings.settings.noOfPoints / 2.0 - 6.0));
+			EVector2D corner2 = new EVector2D(record_cm.x + NonOneNormalizedNormal.x * (double)tagSettings.settings.noOfPoints / 2.0, record_cm.y + (NonOneNormalizedNormal.y * (double)tagSettings.settings.noOfPoints / 2.0 + 6.0));
+			EVector2D corner4 = new EVector2D(record_cm.x + NonOneNormalizedNormal.x * (double)(-tagSettings.settings.noOfPoints / 2), record_cm.y + (NonOneNormalizedNormal.y * (double)(-tagSettings.settings.noOfPoints / 2) - 6.0));
+			EVector2D corner3 = new EVector2D(record_cm.x + NonOneNormalizedNormal.x * (double)(-tagSettings.settings.noOfPoints / 2), record_cm.y + (NonOneNormalizedNormal.y * (double)(-tagSettings.settings.noOfPoints / 2) + 6.0));
+			EPolygon2D polygon_cm = new EPolygon2D(new List<EVector2D> { corner1, corner2, corner3, corner4 });
+			List<EVector3D> rawPoints = sur.GetRawPoints(polygon_cm);
+			for (int i = 0; i < rawPoints.Count; i++)
+			{
+				EVector3D eVector3D = rawPoints[i];
+				double num = (0.0 - (record_cm.X - eVector3D.X)) / 100.0;
+				double num2 = (0.0 - (record_cm.Y - eVector3D.Y)) / 100.0;
+				double num3 = (depth_topOfPipe_cm - eVector3D.Z) / 100.0;
+				string text = Math.Round(num, 3).ToString(System.Globalization.CultureInfo.InvariantCulture);
+				string text2 = Math.Round(num2, 3).ToString(System.Globalization.CultureInfo.InvariantCulture);
+				string text3 = Math.Round(num3, 3).ToString(System.Globalization.CultureInfo.InvariantCulture);
+				deltas = deltas + text + ",";
+				deltas = deltas + text2 + ",";
+				deltas = deltas + text3 + ",";
+			}
+			// The point count is replaced by the number of raw points found, which can differ from
+			// the setting.
+			numpoints = rawPoints.Count;
+			return deltas;
+		}
+	}
+}

@@ -1,0 +1,612 @@
+using Alvetro.Common.DTM.Maps;
+using Alvetro.Common.DTM.Maps.ColorModes;
+using Alvetro.Common.Model.ColorModes;
+using Alvetro.Common.MGeometry;
+using Alvetro.Utils;
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+
+namespace NaviModel.TPUTPE
+{
+	internal class CHRTDepthMapReader
+	{
+		public class LowResolutionResult
+		{
+			public int Row;
+
+			public int Column;
+
+			public double Depth_m;
+
+			public double UncertaintyVariance;
+
+			public EVector3D CellCenter;
+
+			public int hypothesisCount;
+
+			public double hypothesisStrength;
+
+			public int primaryHypothesisSoundingCount;
+
+			public int highResolutionCellNumber;
+
+			public double highCUBECellResolution;
+
+			public double highCUBECellSize;
+
+			public List<LowResolutionResult> HighResolutionCellList = new List<LowResolutionResult>();
+		}
+
+		private double m_CUBEMaxResolution;
+
+		private int m_NMMapSize;
+
+		private int m_cellSize_cm;
+
+		private LowResolutionResult closestNode;
+
+		private string m_strfilePath = "";
+
+		private List<int[]> Maps = new List<int[]>();
+
+		private List<int[]> surfaceMapsLowRes = new List<int[]>();
+
+		private List<int[]> surfaceMapsHighRes = new List<int[]>();
+
+		private List<int[]> surfaceMapsHighHypothsisCount = new List<int[]>();
+
+		private List<int[]> surfaceMapsHighVariance = new List<int[]>();
+
+		private List<int[]> surfaceMapsHighHypothsisStrength = new List<int[]>();
+
+		private List<int[]> surfaceMapsHighSoundingCount = new List<int[]>();
+
+		private List<DBSurvey> v = new List<DBSurvey>();
+
+		public List<EVector3D> position = new List<EVector3D>();
+
+		/// <summary>
+		/// All reading and surface creation run inside the constructor. Each surface is created
+		/// only when its flag is set, using the tile list produced by the read.
+		/// </summary>
+		public CHRTDepthMapReader(string filePath, double CUBEMinResolution, double CUBEMaxResolution, int NMMapSizeNumber, int NMCellSize_cm, bool CHRTdepth, bool CHRTVariance, bool CHRTHypothsis, bool CHRTStrength, bool CHRTsoundingCount, List<DBSurvey> surveyList, string DepthCHRTname, string VarianceCHRTname, string HypothsisnumberCHRTname, string HypothsisstrengthCHRTname, string SoundingcountCHRTname)
+		{
+			m_strfilePath = filePath;
+			m_CUBEMaxResolution = CUBEMaxResolution;
+			m_NMMapSize = NMMapSizeNumber;
+			m_cellSize_cm = NMCellSize_cm;
+			v = surveyList;
+			position = readDepthFileInterpolated();
+			if (position.Count >= 0)
+			{
+				if (CHRTdepth)
+				{
+					generateSurface(surfaceMapsHighRes, Maps, DepthCHRTname + ".map");
+				}
+				if (CHRTVariance)
+				{
+					generateSurface(surfaceMapsHighVariance, Maps, VarianceCHRTname + ".map");
+				}
+				if (CHRTHypothsis)
+				{
+					generateSurface(surfaceMapsHighHypothsisCount, Maps, HypothsisnumberCHRTname + ".map");
+				}
+				if (CHRTStrength)
+				{
+					generateSurface(surfaceMapsHighHypothsisStrength, Maps, HypothsisstrengthCHRTname + ".map");
+				}
+				if (CHRTsoundingCount)
+				{
+					generateSurface(surfaceMapsHighSoundingCount, Maps, SoundingcountCHRTname + ".map");
+				}
+			}
+		}
+
+		/// <summary>
+		/// Converts a grid centre to its first-cell centre. For example, centre 100, width 5 and
+		/// resolution 2 give 100 − 4 × 2 / 2 = 96.
+		/// </summary>
+		public void TranslateGeoref(double centre_x, double centre_y, int width, int height, double resolution, out double x0, out double y0)
+		{
+			x0 = centre_x - (double)(width - 1) * resolution / 2.0;
+			y0 = centre_y - (double)(height - 1) * resolution / 2.0;
+		}
+
+		private double BilinearInterpolation(double x, double y, double x1, double x2, double y1, double y2, double z11, double z12, double z21, double z22)
+		{
+			// z11 is at (x1,y1), z21 at (x2,y1), z12 at (x1,y2) and z22 at (x2,y2). At a corner
+			// the result equals that corner's value.
+			return 1.0 / ((x2 - x1) * (y2 - y1)) * (z11 * (x2 - x) * (y2 - y) + z21 * (x - x1) * (y2 - y) + z12 * (x2 - x) * (y - y1) + z22 * (x - x1) * (y - y1));
+		}
+
+		public void generateSurface(List<int[]> surfaceMaps, List<int[]> MapsIDs, string surfaceName)
+		{
+			if (v.Count > 0)
+			{
+				// The surface file is registered on the UI thread first. Tile creation is queued
+				// as a command only if that succeeds.
+				_ = v[0].tree.db.m_mapInfo;
+				bool result = true;
+				GeometryMapDisplayer.getnames(surfaceName, out var per, out var fn);
+				GlobalSingleton.MF_Invoke(delegate
+				{
+					result = SurfaceBuilding.addExtraSurface(fn, per, v[0].tree.db, false, false);
+				});
+				if (result)
+				{
+					GlobalSingleton.CmdManager.Add("Creating Surface", v[0].wCreateSurfaceFromTiles, new object[] { surfaceMaps, surfaceName, MapsIDs });
+					GlobalSingleton.MF_Invoke(delegate
+					{
+						v[0].onSurfaceCreated(surfaceName, true);
+					});
+				}
+			}
+			else
+			{
+				EMessageBox.Show("No survey node in three.", "Error");
+			}
+		}
+
+		public List<EVector3D> readDepthFileInterpolated()
+		{
+			List<EVector3D> list = new List<EVector3D>();
+			if (!File.Exists(m_strfilePath))
+			{
+				return list;
+			}
+			StreamReader streamReader = new StreamReader(m_strfilePath);
+			bool flag = true;
+			double num = 0.0;
+			double num2 = 0.0;
+			int num3 = 0;
+			int num4 = int.MaxValue;
+			int num5 = int.MaxValue;
+			LowResolutionResult cHRTChartEntry = new LowResolutionResult();
+			List<LowResolutionResult> list2 = new List<LowResolutionResult>();
+			double num6 = 0.0;
+			int num7 = 1;
+			int num8 = -1;
+			int[] array = new int[0];
+			int[] array2 = new int[0];
+			EVector3D eVector3D = new EVector3D();
+			double num10 = 0.0;
+			double num11 = 0.0;
+			string text;
+			while ((text = streamReader.ReadLine()) != null)
+			{
+				string[] array3 = text.Split(' ');
+				// Columns are space-separated and parsed with the invariant culture, so a decimal
+				// point is expected whatever the machine locale. Each value is rounded to 6
+				// decimals. Column 6 is read only after the first two lines, because those lines
+				// may be shorter.
+				double num12 = Math.Round(Convert.ToDouble(array3[0], CultureInfo.InvariantCulture), 6);
+				double num13 = Math.Round(Convert.ToDouble(array3[1], CultureInfo.InvariantCulture), 6);
+				double num14 = Math.Round(Convert.ToDouble(array3[2], CultureInfo.InvariantCulture), 6);
+				double num15 = Math.Round(Convert.ToDouble(array3[3], CultureInfo.InvariantCulture), 6);
+				double num16 = Math.Round(Convert.ToDouble(array3[4], CultureInfo.InvariantCulture), 6);
+				double num17 = Math.Round(Convert.ToDouble(array3[5], CultureInfo.InvariantCulture), 6);
+				if (flag)
+				{
+					// The first line holds the grid origin in metres in columns 2 and 3. It is
+					// stored in centimetres, so 1234.5 m becomes 123450. Every tile index below
+					// depends on it.
+					num = Math.Round(Convert.ToDouble(array3[2], CultureInfo.InvariantCulture), 6) * 100.0;
+					num2 = Math.Round(Convert.ToDouble(array3[3], CultureInfo.InvariantCulture), 6) * 100.0;
+					flag = false;
+					num3++;
+					continue;
+				}
+				// The second line is always skipped. It carries no cell data.
+				if (num3 == 1)
+				{
+					num3++;
+					continue;
+				}
+				double num18 = Math.Round(Convert.ToDouble(array3[6], CultureInfo.InvariantCulture), 4);
+				// While the header's line count is positive, each line is a high-resolution cell
+				// of the current low-resolution entry. Those lines are never treated as headers or
+				// new cells.
+				if (num8 > 0)
+				{
+					int row = (int)num13;
+					int column = (int)num12;
+					double depth_m = num14;
+					double uncertaintyVariance = num15;
+					int hypothesisCount = (int)num16;
+					double hypothesisStrength = num17;
+					int primaryHypothesisSoundingCount = (int)num18;
+					// num10/num11 are the low-resolution cell corner in centimetres, so 0.01 turns
+					// them into metres. For example, a corner of 1000 cm, row 2 and spacing 0.5 m
+					// give 10 + 2.5 × 0.5 = 11.25 m. High-resolution centres are therefore in
+					// metres, while low-resolution centres are in centimetres.
+					double num19 = num10 * 0.01 + ((double)row + 0.5) * num6;
+					double num20 = num11 * 0.01 + ((double)column + 0.5) * num6;
+					LowResolutionResult item = new LowResolutionResult
+					{
+						CellCenter = new EVector3D(num19, num20, depth_m),
+						Row = row,
+						Column = column,
+						Depth_m = depth_m,
+						hypothesisCount = hypothesisCount,
+						UncertaintyVariance = uncertaintyVariance,
+						hypothesisStrength = hypothesisStrength,
+						primaryHypothesisSoundingCount = primaryHypothesisSoundingCount,
+						highCUBECellResolution = num6
+					};
+					cHRTChartEntry.HighResolutionCellList.Add(item);
+					num8--;
+				}
+				else if (Math.Abs(num12 - (double)num4) < 0.01 && Math.Abs(num13 - (double)num5) < 0.01 && num18 == 0.0)
+				{
+					num6 = num14;
+					num7 = (int)num15;
+					num8 = (int)num17;
+					cHRTChartEntry.highResolutionCellNumber = num8;
+				}
+				else
+				{
+					if (array2.Length > 1 && Math.Abs(num6) < 1E-10)
+					{
+						num4 = (int)num12;
+						num5 = (int)num13;
+						continue;
+					}
+					// Tile index is position in cm divided by tile width in cm. Both sides are
+					// int, so this is integer division. With 64 cells of 50 cm (3200 cm per tile),
+					// 7000 cm falls in tile 2.
+					int num21 = (int)(num13 * m_CUBEMaxResolution * 100.0 + num);
+					eVector3D.X = num21 / (m_NMMapSize * m_cellSize_cm);
+					eVector3D.Y = (int)(num12 * m_CUBEMaxResolution * 100.0 + num2) / (m_NMMapSize * m_cellSize_cm);
+					eVector3D.Z = 32.0;
+					array = new int[m_NMMapSize * m_NMMapSize];
+					for (int i = 0; i < array.Length; i++)
+					{
+						// The low-resolution depth is truncated to whole metres before scaling to
+						// centimetres.
+						array[i] = (int)num14 * 100;
+					}
+					Maps.Add(new int[3] { (int)eVector3D.x, (int)eVector3D.y, (int)eVector3D.z });
+					surfaceMapsLowRes.Add(array);
+					num4 = (int)num12;
+					num5 = (int)num13;
+					int num22 = (int)num12;
+					int num23 = (int)num13;
+					double depth_m = num14;
+					double uncertaintyVariance = num15;
+					int hypothesisCount = (int)num16;
+					double hypothesisStrength = num17;
+					int num9 = (int)num18;
+					// Corner = origin + (index − 0.5) × resolution in cm. GetHighResolutionMaps
+					// later adds half a cell to move this to the centre.
+					num10 = num + ((double)num23 - 0.5) * m_CUBEMaxResolution * 100.0;
+					num11 = num2 + ((double)num22 - 0.5) * m_CUBEMaxResolution * 100.0;
+					// The finished entry is stored only when the next low-resolution line starts.
+					// The very first store is the empty initial entry with a null CellCenter,
+					// which is why null centres are filtered later.
+					list2.Add(cHRTChartEntry);
+					cHRTChartEntry = new LowResolutionResult
+					{
+						CellCenter = new EVector3D(num10, num11, depth_m),
+						Row = num22,
+						Column = num23,
+						Depth_m = depth_m,
+						hypothesisCount = hypothesisCount,
+						UncertaintyVariance = uncertaintyVariance,
+						hypothesisStrength = hypothesisStrength,
+						primaryHypothesisSoundingCount = num9,
+						highCUBECellResolution = num6,
+						highCUBECellSize = 0.5 * num6 * (double)num7
+					};
+				}
+			}
+			// Flushes the last low-resolution entry, which no following line would store.
+			list2.Add(cHRTChartEntry);
+			// Maps is replaced here by the leaf tiles of the existing depth surface. The
+			// low-resolution tiles collected above are not what the surfaces are built from.
+			GetHighResolutionMaps(list2, m_CUBEMaxResolution, out surfaceMapsHighRes, out surfaceMapsHighHypothsisCount, out surfaceMapsHighVariance, out surfaceMapsHighHypothsisStrength, out surfaceMapsHighSoundingCount, out Maps);
+			streamReader.Close();
+			return list;
+		}
+
+		private void GetHighResolutionMaps(List<LowResolutionResult> results, double highResolution, out List<int[]> surfaceMapsHighRes1, out List<int[]> surfaceMapsHighHypothsisCount1, out List<int[]> surfaceMapsHighVariance1, out List<int[]> surfaceMapsHighHypothsisStrength1, out List<int[]> surfaceMapsHighSoundingCount1, out List<int[]> maps)
+		{
+			surfaceMapsHighRes1 = new List<int[]>();
+			surfaceMapsHighHypothsisCount1 = new List<int[]>();
+			surfaceMapsHighVariance1 = new List<int[]>();
+			surfaceMapsHighHypothsisStrength1 = new List<int[]>();
+			surfaceMapsHighSoundingCount1 = new List<int[]>();
+			maps = new List<int[]>();
+			foreach (LowResolutionResult result in results)
+			{
+				if (result.CellCenter != null)
+				{
+					// Moves each low-resolution corner to its centre by half a cell in cm. For
+					// example, a 2 m resolution shifts it by 100 cm.
+					result.CellCenter.x += m_CUBEMaxResolution * 50.0;
+					result.CellCenter.y += m_CUBEMaxResolution * 50.0;
+				}
+			}
+			List<int[]> leafMaps = new List<int[]>();
+			if (v.Count > 0)
+			{
+				int fileID = v[0].tree.db.getFileID("depth.map", createIfNotExists: false);
+				leafMaps = v[0].getLeafMaps(fileID);
+			}
+			bool insideMap = false;
+			ColorModeSlope cMap = new ColorModeSlope
+			{
+				Id = Guid.NewGuid(),
+				RevisionNumber = 0,
+				Name = "Slope",
+				dMax_deg = 45.0
+			};
+			foreach (int[] item in leafMaps)
+			{
+				maps.Add(item);
+				double[] nodeData = v[0].tree.GetNodeData(item[0], item[1], item[2], new ColMode_SlopeDisplayer(cMap));
+				int num = 0;
+				// Node data may not be ready on the first request. The call is retried up to 25
+				// more times, and the tile gets no arrays if it stays null.
+				while (nodeData == null && num < 25)
+				{
+					nodeData = v[0].tree.GetNodeData(item[0], item[1], item[2], new ColMode_SlopeDisplayer(cMap));
+					num++;
+				}
+				if (nodeData == null)
+				{
+					continue;
+				}
+				int[] array = new int[m_NMMapSize * m_NMMapSize];
+				int[] array2 = new int[m_NMMapSize * m_NMMapSize];
+				int[] array3 = new int[m_NMMapSize * m_NMMapSize];
+				int[] array4 = new int[m_NMMapSize * m_NMMapSize];
+				int[] array5 = new int[m_NMMapSize * m_NMMapSize];
+				for (int i = 0; i < array.Length; i++)
+				{
+					array[i] = int.MinValue;
+					array2[i] = int.MinValue;
+					array3[i] = int.MinValue;
+					array4[i] = int.MinValue;
+					array5[i] = int.MinValue;
+				}
+				bool onEdge = true;
+				for (int j = 0; j < m_NMMapSize; j++)
+				{
+					for (int k = 0; k < m_NMMapSize; k++)
+					{
+						// int.MinValue in the terrain data marks a cell without depth. Such cells
+						// get values only under the stricter neighbour rules in
+						// GetChrtValuesFromMap.
+						insideMap = (int)nodeData[k * m_NMMapSize + j] != int.MinValue;
+						if (j == 0 || k == 0 || j == m_NMMapSize - 1 || k == m_NMMapSize - 1)
+						{
+							onEdge = true;
+						}
+						else
+						{
+							onEdge = false;
+						}
+						// Cell centre in cm = tile index × tile width + (cell + 0.5) × cell size.
+						// For example, tile 2, 64 cells and 50 cm give 6400 + 25 = 6425 cm for
+						// cell 0.
+						double num2 = ((double)item[0] * (double)m_NMMapSize * (double)m_cellSize_cm) + ((double)j + 0.5) * (double)m_cellSize_cm;
+						double num3 = ((double)item[1] * (double)m_NMMapSize * (double)m_cellSize_cm) + ((double)k + 0.5) * (double)m_cellSize_cm;
+						GetChrtValuesFromMap(results, insideMap, onEdge, num2, num3, out var depth, out var hypoCount, out var variance, out var hypoStrength, out var soundingCount);
+						// Stored as integers: depth, hypothesis values and sounding density are in
+						// hundredths, and variance in ten-thousandths. Values beyond the int range
+						// do not fit these scales.
+						array[j + m_NMMapSize * k] = (int)(depth * 100.0);
+						array2[j + m_NMMapSize * k] = (int)(hypoStrength * 100.0);
+						array3[j + m_NMMapSize * k] = (int)(hypoCount * 100.0);
+						array4[j + m_NMMapSize * k] = (int)(variance * 10000.0);
+						array5[j + m_NMMapSize * k] = (int)(soundingCount * 100.0);
+					}
+				}
+				surfaceMapsHighRes.Add(array);
+				surfaceMapsHighHypothsisCount.Add(array3);
+				surfaceMapsHighVariance.Add(array4);
+				surfaceMapsHighHypothsisStrength.Add(array2);
+				surfaceMapsHighSoundingCount.Add(array5);
+			}
+		}
+
+		/// <summary>
+		/// closestNode is kept between calls, since neighbouring cells usually share the same
+		/// low-resolution entry. A full linear search over results runs only when the point leaves
+		/// that entry's window or nothing is cached yet.
+		/// </summary>
+		private void GetChrtValuesFromMap(List<LowResolutionResult> results, bool insideMap, bool onEdge, double Easting_cm, double Northing_cm, out double depth, out double hypoCount, out double variance, out double hypoStrength, out double soundingCount)
+		{
+			depth = double.MinValue;
+			hypoCount = double.MinValue;
+			variance = double.MinValue;
+			hypoStrength = double.MinValue;
+			soundingCount = double.MinValue;
+			double num = double.MaxValue;
+			bool flag = false;
+			if (closestNode != null)
+			{
+				double num2 = Math.Abs(closestNode.CellCenter.x - Easting_cm);
+				double num3 = Math.Abs(closestNode.CellCenter.y - Northing_cm);
+				double num4 = closestNode.highCUBECellSize * 100.0 - num2 - 0.5 * (double)m_cellSize_cm;
+				double num5 = closestNode.highCUBECellSize * 100.0 - num3 - 0.5 * (double)m_cellSize_cm;
+				bool flag2 = num4 > 0.0 && num5 > 0.0;
+				bool flag3 = num4 < closestNode.highCUBECellSize && num5 < closestNode.highCUBECellSize;
+				if (!(flag2 && flag3))
+				{
+					flag = true;
+				}
+			}
+			if (flag || closestNode == null)
+			{
+				foreach (LowResolutionResult result in results)
+				{
+					if (result != null && result.CellCenter != null)
+					{
+						double num6 = result.CellCenter.x - Easting_cm;
+						double num7 = result.CellCenter.y - Northing_cm;
+						double num8 = Math.Sqrt(num6 * num6 + num7 * num7);
+						if (num8 < num)
+						{
+							num = num8;
+							closestNode = result;
+						}
+					}
+				}
+			}
+			double num9 = double.MaxValue;
+			LowResolutionResult lowResolutionResult = null;
+			if (closestNode == null)
+			{
+				return;
+			}
+			LowResolutionResult lowResolutionResult2 = null;
+			LowResolutionResult lowResolutionResult3 = null;
+			LowResolutionResult lowResolutionResult4 = null;
+			LowResolutionResult lowResolutionResult5 = null;
+			double num10 = double.MaxValue;
+			// num10 is the smallest Chebyshev spacing among the first five high-resolution cells,
+			// in metres. It stays double.MaxValue when fewer than two cells exist.
+			for (int i = 0; i < Math.Min(5, closestNode.HighResolutionCellList.Count); i++)
+			{
+				LowResolutionResult lowResolutionResult6 = closestNode.HighResolutionCellList[i];
+				for (int j = 0; j < Math.Min(5, closestNode.HighResolutionCellList.Count); j++)
+				{
+					if (i != j)
+					{
+						LowResolutionResult lowResolutionResult7 = closestNode.HighResolutionCellList[j];
+						double num11 = Math.Max(Math.Abs(lowResolutionResult6.CellCenter.x - lowResolutionResult7.CellCenter.x), Math.Abs(lowResolutionResult6.CellCenter.y - lowResolutionResult7.CellCenter.y));
+						if (num11 < num10)
+						{
+							num10 = num11;
+						}
+					}
+				}
+			}
+			double num12 = closestNode.CellCenter.x - Easting_cm;
+			double num13 = closestNode.CellCenter.y - Northing_cm;
+			// The tile half-width is fixed at 32 cells here, independent of m_NMMapSize.
+			double num14 = (double)m_cellSize_cm * 32.0 - 0.5 * num10 * 100.0;
+			if (num12 > num14 || num13 > num14)
+			{
+				onEdge = true;
+			}
+			foreach (LowResolutionResult highResolutionCell in closestNode.HighResolutionCellList)
+			{
+				// High-resolution centres are in metres, so they are scaled to cm before comparing
+				// with the cell position.
+				double num15 = highResolutionCell.CellCenter.x * 100.0 - Easting_cm;
+				double num16 = highResolutionCell.CellCenter.y * 100.0 - Northing_cm;
+				double num17 = Math.Max(Math.Abs(num15), Math.Abs(num16));
+				if (num17 <= num10 * 100.0)
+				{
+					// A cell within one spacing is sorted into the quadrant around the point. A
+					// zero offset matches the first fitting branch, so one cell can fill only one
+					// corner.
+					if (num15 <= 0.0 && num16 <= 0.0)
+					{
+						lowResolutionResult2 = highResolutionCell;
+					}
+					else if (num15 >= 0.0 && num16 <= 0.0)
+					{
+						lowResolutionResult4 = highResolutionCell;
+					}
+					else if (num15 <= 0.0 && num16 >= 0.0)
+					{
+						lowResolutionResult3 = highResolutionCell;
+					}
+					else if (num15 >= 0.0 && num16 >= 0.0)
+					{
+						lowResolutionResult5 = highResolutionCell;
+					}
+				}
+				double num18 = Math.Sqrt(num15 * num15 + num16 * num16);
+				if (num18 < num9)
+				{
+					num9 = num18;
+					lowResolutionResult = highResolutionCell;
+				}
+			}
+			int num19 = 0;
+			if (lowResolutionResult2 != null)
+			{
+				num19++;
+			}
+			if (lowResolutionResult4 != null)
+			{
+				num19++;
+			}
+			if (lowResolutionResult3 != null)
+			{
+				num19++;
+			}
+			if (lowResolutionResult5 != null)
+			{
+				num19++;
+			}
+			// Interpolation needs all four corners. Corner 2 supplies (x1,y1) and corner 5
+			// supplies (x2,y2).
+			if (num19 == 4)
+			{
+				depth = BilinearInterpolation(Easting_cm, Northing_cm, lowResolutionResult2.CellCenter.x * 100.0, lowResolutionResult5.CellCenter.x * 100.0, lowResolutionResult2.CellCenter.y * 100.0, lowResolutionResult5.CellCenter.y * 100.0, lowResolutionResult2.Depth_m, lowResolutionResult3.Depth_m, lowResolutionResult4.Depth_m, lowResolutionResult5.Depth_m);
+				hypoCount = BilinearInterpolation(Easting_cm, Northing_cm, lowResolutionResult2.CellCenter.x * 100.0, lowResolutionResult5.CellCenter.x * 100.0, lowResolutionResult2.CellCenter.y * 100.0, lowResolutionResult5.CellCenter.y * 100.0, lowResolutionResult2.hypothesisCount, lowResolutionResult3.hypothesisCount, lowResolutionResult4.hypothesisCount, lowResolutionResult5.hypothesisCount);
+				variance = BilinearInterpolation(Easting_cm, Northing_cm, lowResolutionResult2.CellCenter.x * 100.0, lowResolutionResult5.CellCenter.x * 100.0, lowResolutionResult2.CellCenter.y * 100.0, lowResolutionResult5.CellCenter.y * 100.0, lowResolutionResult2.UncertaintyVariance, lowResolutionResult3.UncertaintyVariance, lowResolutionResult4.UncertaintyVariance, lowResolutionResult5.UncertaintyVariance);
+				hypoStrength = BilinearInterpolation(Easting_cm, Northing_cm, lowResolutionResult2.CellCenter.x * 100.0, lowResolutionResult5.CellCenter.x * 100.0, lowResolutionResult2.CellCenter.y * 100.0, lowResolutionResult5.CellCenter.y * 100.0, lowResolutionResult2.hypothesisStrength, lowResolutionResult3.hypothesisStrength, lowResolutionResult4.hypothesisStrength, lowResolutionResult5.hypothesisStrength);
+				// Dividing by the squared spacing in metres gives soundings per square metre. For
+				// example, 10 soundings at 0.5 m spacing give 40.
+				if (num10 < double.MaxValue)
+				{
+					soundingCount = BilinearInterpolation(Easting_cm, Northing_cm, lowResolutionResult2.CellCenter.x * 100.0, lowResolutionResult5.CellCenter.x * 100.0, lowResolutionResult2.CellCenter.y * 100.0, lowResolutionResult5.CellCenter.y * 100.0, lowResolutionResult2.primaryHypothesisSoundingCount, lowResolutionResult3.primaryHypothesisSoundingCount, lowResolutionResult4.primaryHypothesisSoundingCount, lowResolutionResult5.primaryHypothesisSoundingCount) / (num10 * num10);
+				}
+				else
+				{
+					soundingCount = BilinearInterpolation(Easting_cm, Northing_cm, lowResolutionResult2.CellCenter.x * 100.0, lowResolutionResult5.CellCenter.x * 100.0, lowResolutionResult2.CellCenter.y * 100.0, lowResolutionResult5.CellCenter.y * 100.0, lowResolutionResult2.primaryHypothesisSoundingCount, lowResolutionResult3.primaryHypothesisSoundingCount, lowResolutionResult4.primaryHypothesisSoundingCount, lowResolutionResult5.primaryHypothesisSoundingCount);
+				}
+			}
+			else if (lowResolutionResult != null && num9 < num10 * 100.0)
+			{
+				// Outside the existing model the value is written only with enough support. That
+				// means three corners with spacing under about two grid cells, an edge cell with
+				// two corners or fine spacing, or one corner with spacing under about one grid
+				// cell. Otherwise every output stays double.MinValue.
+				if (!insideMap)
+				{
+					bool flag4 = false;
+					if (num19 == 3)
+					{
+						if (num10 * 100.0 < (double)m_cellSize_cm * 2.01)
+						{
+							flag4 = true;
+						}
+					}
+					else if (onEdge && (num19 >= 2 || num10 * 100.0 < (double)m_cellSize_cm * 2.01))
+					{
+						flag4 = true;
+					}
+					else if (num10 * 100.0 < (double)m_cellSize_cm * 1.01 && num19 >= 1)
+					{
+						flag4 = true;
+					}
+					if (!flag4)
+					{
+						return;
+					}
+				}
+				depth = lowResolutionResult.Depth_m;
+				hypoCount = lowResolutionResult.hypothesisCount;
+				variance = lowResolutionResult.UncertaintyVariance;
+				hypoStrength = lowResolutionResult.hypothesisStrength;
+				if (num10 < double.MaxValue)
+				{
+					soundingCount = (double)lowResolutionResult.primaryHypothesisSoundingCount / (num10 * num10);
+				}
+				else
+				{
+					soundingCount = lowResolutionResult.primaryHypothesisSoundingCount;
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+
+
+namespace NaviModel.eboss
+{
+	/// <summary>
+	/// Finds one seabed pixel for each sonar scan, then scores and smooths that line.
+	/// </summary>
+	public class BottomDetector
+	{
+		public List<int> bottom;
+		private double score;
+		/// <summary>
+		/// Sets bottom to one entry per scan index from 0 to ww-1; -1 marks a scan where nothing
+		/// was found.
+		/// </summary>
+		public void calculateBottom(double bottomslope, Func<int, Scan> getScan, Func<Scan, int, int, float> getIntensity, int ww)
+		{
+			List<int> list = new List<int>();
+			for (int i = 0; i < ww; i++)
+			{
+				Scan scan = getScan(i);
+				list.Add(getBottomPixel(scan, getIntensity, bottomslope));
+			}
+			bottom = list;
+		}
+
+		/// <summary>
+		/// Returns the first row where the intensity in column 0 rises by more than bottomslope
+		/// from the row before; a null scan or a scan with no such rise gives -1.
+		/// </summary>
+		private static int getBottomPixel(Scan scan, Func<Scan, int, int, float> getIntensity, double bottomslope)
+		{
+			if (scan != null)
+			{
+				float ff = getIntensity(scan, 0, 0);
+				for (int i = 1; i < scan.h; i++)
+				{
+					float num = getIntensity(scan, 0, i);
+					if ((double)(num - ff) > bottomslope)
+					{
+						return i;
+					}
+					ff = num;
+				}
+			}
+			return -1;
+		}
+		internal void calculatescore()
+		{
+			score = score_numstable();
+		}
+
+		/// <summary>
+		/// Counts neighbouring scan pairs whose bottom rows differ by less than 2; pairs with a -1
+		/// are not counted.
+		/// </summary>
+		public double score_numstable()
+		{
+			int result = 0;
+			for (int i = 1; i < bottom.Count; i++)
+			{
+				int num = bottom[i - 1];
+				int num2 = bottom[i];
+				if (num != -1 && num2 != -1 && Math.Abs(num2 - num) < 2)
+				{
+					result++;
+				}
+			}
+
+			return result;
+		}
+
+		public double score_averagechange()
+		{
+			int num = 0;
+			int num2 = 0;
+			for (int i = 1; i < bottom.Count; i++)
+			{
+				int num3 = bottom[i - 1];
+				int num4 = bottom[i];
+				if (num3 != -1 && num4 != -1)
+				{
+					num += Math.Abs(num4 - num3);
+					num2++;
+				}
+			}
+			// Fewer than 5 valid pairs give NaN, because the average would not be reliable.
+			if (num2 < 5)
+			{
+				return double.NaN;
+			}
+			return 1.0 * (double)num / (double)num2;
+		}
+
+		public List<int> medianfilter(int kernelr)
+		{
+			KernelList kernellist = new KernelList(bottom);
+			List<int> list = new List<int>(bottom);
+			List<int> list2 = new List<int>(5);
+			// The last entry is never filtered and keeps its own value.
+			for (int i = 0; i < bottom.Count - 1; i++)
+			{
+				list2.Clear();
+				for (int j = -kernelr; j <= kernelr; j++)
+				{
+
+					// Neighbours that are missing or outside the list are taken out of the window
+					// before the median is found; with an even count the upper middle value is
+					// used.
+					int at = kernellist.getAt(i + j);
+					if (at != -1)
+					{
+						list2.Add(at);
+					}
+				}
+				if (list2.Count <= 0)
+				{
+					continue;
+				}
+				list2.Sort();
+				list[i] = list2[list2.Count / 2];
+			}
+			return list;
+		}
+
+		public class KernelList
+		{
+			private List<int> v;
+			public KernelList(List<int> v)
+			{
+				this.v = v;
+			}
+
+			/// <summary>
+			/// Outside the list, values are mirrored about the end value, e.g. with v[0]=10 and
+			/// v[1]=12, getAt(-1)=8. A -1 entry at an end also gets mirrored.
+			/// </summary>
+			public int getAt(int i)
+			{
+				if (i < 0)
+				{
+					return v[0] - (getAt(-i) - v[0]);
+
+				}
+				if (i >= v.Count)
+				{
+					int num = v.Count - 1;
+					int num2 = i - num;
+					int i2 = num - num2;
+					return v[num] - (getAt(i2) - v[num]);
+				}
+				return v[i];
+			}
+		}
+	}
+}

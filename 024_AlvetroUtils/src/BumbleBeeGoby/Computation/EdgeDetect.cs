@@ -1,0 +1,33 @@
+using System;
+using System.Text;
+using Alvetro.Utils.BumbleBeeGoby.HelperClasses;
+
+namespace Alvetro.Utils.BumbleBeeGoby.Computation
+{
+    public class EdgeDetect : IComputation
+    {
+        public TaskResult GetCompute(int TaskID, byte[] Data)
+        {
+            byte[] res;
+            try
+            {
+                //write temp file, then delete//
+                string thisTmp = "task" + TaskID + ".jpg";
+                System.IO.File.WriteAllBytes(thisTmp, Data);
+                EdgeDetector.EdgeEntry result = EdgeDetector.burnEdgesToPipeImage(thisTmp, false);
+                res = Encoding.Unicode.GetBytes(result.toString());
+                System.IO.File.Delete(thisTmp);
+            }
+            catch (Exception)
+            {
+                // On any error a one-byte array is returned, not null, so ResultHelper treats it
+                // as success rather than retrying, and the temp file may be left behind.
+                res = new byte[1];
+            }
+
+            return new TaskResult(TaskID, res);
+        }
+
+        
+    }
+}

@@ -1,0 +1,33 @@
+using System.Windows.Forms;
+using Alvetro.Common.MGeometry;
+using DataModel;
+using SelroNor;
+using CaltaTec;
+using NaviModel.ActionItems;
+using Alvetro.Common.BasicStructure;
+
+namespace NaviModel
+{
+	class SomeSelectableNew : ENMSelectable
+	{
+		///////////////////////////////////////////////////////////////////////
+		public override void GetActions(ActionCollection ac)
+		{
+			base.GetActions(ac);
+			// Each action is bound to a named method instead of a lambda; all are gated on the
+			// same program feature.
+			ac.Add("A", programFeatures.NAVIMODEL, onA);
+			ac.Add("B", programFeatures.NAVIMODEL, onB);
+			ac.Add("C", programFeatures.NAVIMODEL, onC);
+		}
+
+		private void onA() { GlobalSingleton.LogMessage("A"); }
+		private void onB() { GlobalSingleton.LogMessage("B"); }
+		private void onC() { GlobalSingleton.LogMessage("C"); }
+
+		static public void s_onSomeSelectableNew()
+		{
+				new SomeSelectableNew().addToProject();
+		}
+	}
+}

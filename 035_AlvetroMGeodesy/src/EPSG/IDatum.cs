@@ -1,0 +1,16 @@
+using System;
+using MGeodesy;
+using Alvetro.MGeodesy.Definitions;
+
+namespace Alvetro.MGeodesy.EPSG
+{
+    public interface IDatum
+    {
+        /// <summary>
+        /// Datum properties; RealisationEpoch is a DateTime.
+        /// </summary>
+        String Source { get; }
+        DateTime RealisationEpoch { get; set; }
+        GeodeticObject Type { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using Tuple = System.ValueTuple;
+using MGeodesy;
+using Alvetro.MGeodesy.Definitions;
+
+namespace Alvetro.MGeodesy.EPSG
+{
+    public interface IPrimeMeridian
+    {
+        /// <summary>
+        /// Longitude relative to Greenwich, expressed in Unit.
+        /// </summary>
+        Double GreenwichLongitude { get; set; }
+
+        String Source { get; }
+        IUnit Unit { get; set; }
+    }
+}

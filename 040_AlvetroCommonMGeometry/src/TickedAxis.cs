@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+
+namespace Alvetro.Common.MGeometry
+{
+	public class TickedAxis
+	{
+		public double m_dStep;
+
+		private double m_dCenter = 1E+300;
+
+		private double m_dWindow = 1E+300;
+
+		private double m_dOptimalStep = 1E+300;
+
+		private Func<double, double> m_convertUnitForward = (double v) => v;
+
+		private Func<double, double> m_convertUnitBackward = (double v) => v;
+
+		public List<double> m_vTicks = new List<double>();
+
+		public int m_nNumDecimals;
+
+		public void Setup(double dCenter, double dWindow, double dOptimalStep)
+		{
+			Setup(dCenter, dWindow, dOptimalStep, m_convertUnitForward, m_convertUnitBackward);
+		}
+
+		public void Setup(double dCenter, double dWindow, double dOptimalStep, Func<double, double> convertUnitForward, Func<double, double> convertUnitBackward)
+		{
+			// Skips the rebuild when every input matches; delegates compare by target and method.
+			if (m_dCenter != dCenter || m_dWindow != dWindow || m_dOptimalStep != dOptimalStep || m_convertUnitForward != convertUnitForward || m_convertUnitBackward != convertUnitBackward)
+			{
+				m_dCenter = dCenter;
+				m_dWindow = dWindow;
+				m_dOptimalStep = dOptimalStep;
+				m_convertUnitForward = convertUnitForward;
+				m_convertUnitBackward = convertUnitBackward;
+				UpdateTicks();
+			}
+		}
+
+		private void UpdateTicks()
+		{
+			m_vTicks.Clear();
+			double num = Math.Abs(m_dWindow);
+			double val = m_dCenter - num * 0.5;
+			double num2 = val + num;
+			double dOptimalStep_out_unit = m_convertUnitForward(m_dOptimalStep);
+			m_dStep = Geometry.FindNiceStep(dOptimalStep_out_unit, out m_nNumDecimals, 1.0);
+			m_dStep = m_convertUnitBackward(m_dStep);
+			// A MaxValue step after conversion means no usable step, so the tick list stays empty.
+			if (m_dStep == double.MaxValue)
+			{
+				return;
+			}
+			// Anchors ticks on the step multiple nearest the centre so labels come out round.
+			double num3 = Math.Round(m_dCenter / m_dStep) * m_dStep;
+			int num4 = 0;
+			while (true)
+			{
+				int num5 = 0;
+				// Walks outward one step at a time, taking the tick below and above; at the centre
+				// only one is taken.
+				for (int i = -1; i <= 1; i += 2)
+				{
+					double num6 = num3 + (double)(num4 * i) * m_dStep;
+					bool flag = val <= num6 && num6 <= num2;
+					if (!flag)
+					{
+						num5++;
+					}
+					if (flag)
+					{
+						m_vTicks.Add(num6);
+					}
+					if (num4 == 0)
+					{
+						break;
+					}
+				}
+				// Stops once both candidates of a ring fall outside the window.
+				if (num5 == 2)
+				{
+					break;
+				}
+				// Gives up with no ticks when a tiny step would yield too many.
+				if (m_vTicks.Count > 200)
+				{
+					m_vTicks.Clear();
+					break;
+				}
+				num4++;
+			}
+			m_vTicks.Sort();
+		}
+	}
+}

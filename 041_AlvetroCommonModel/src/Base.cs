@@ -1,0 +1,25 @@
+using System;
+
+namespace Alvetro.Common.Model
+{
+    /// <summary>
+    /// Root of every named, versioned model object; subclasses inherit Name, Id and RevisionNumber
+    /// rather than declaring their own.
+    /// </summary>
+    public class Base
+    {
+
+        public String Name { get; set; }
+
+        public Guid Id { get; set; }
+
+        public int RevisionNumber { get; set; }
+
+
+        public Base()
+        {
+
+        }
+
+    }
+}

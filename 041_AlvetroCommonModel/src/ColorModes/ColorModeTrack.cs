@@ -1,0 +1,13 @@
+using System;
+
+namespace Alvetro.Common.Model.ColorModes
+{
+    /// <summary>
+    /// Colour mode with a palette and nothing else to configure.
+    /// </summary>
+    public class ColorModeTrack : Base
+    {
+        public Palette Palette { get; set; }
+        public System.Guid PaletteId { get; set; }
+    }
+}
