@@ -17,7 +17,7 @@ namespace LanroTor
 
         public BradanexApiManager()
         {
-            bradanexApi = new BradanexApiControllerWrapperMapper(onNewConnectionCallback, onDeviceHealthIssueCallback, HEADER_VERSION: 42, BradanexQosXmlPath: "BradanexQos.xml");
+            bradanexApi = new BradanexApiControllerWrapperMapper(onNewConnectionCallback, onDeviceHealthIssueCallback, ddsDomain: 42, QosProfilePath: "BradanexQos.xml");
         }
 
         ~BradanexApiManager()

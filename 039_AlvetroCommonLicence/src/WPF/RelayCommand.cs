@@ -1,5 +1,4 @@
 using ZenbeDex;
-using ZenbeDex.Models;
 using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
 using Microsoft.Win32;

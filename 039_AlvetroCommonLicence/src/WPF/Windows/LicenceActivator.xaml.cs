@@ -22,6 +22,7 @@ using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
 using Alvetro.Common.Licence.EUtil;
 using Alvetro.Common.Licence.WPF.Controls;
+using Alvetro.Common.Licence.WPF.ListSelectWindow;
 using ZenbeDex;
 using Newtonsoft.Json;
 

@@ -22,7 +22,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media.Imaging;
-using static AlvetroLock;
+using static Alvetro.AlvetroLock;
 using Application = System.Windows.Application;
 using MessageBox = System.Windows.MessageBox;
 using UserControl = System.Windows.Controls.UserControl;

@@ -8,7 +8,7 @@ namespace JalriNor.Api
     /// public delegate has a private native twin, and the matching wrap method converts the native
     /// data to the managed value.
     /// </summary>
-    public class BradanexApiControllerWrapper : IDisposable
+    public partial class BradanexApiControllerWrapper : IDisposable
     {
 
         // Pointer to the native C++ API class
