@@ -10,7 +10,7 @@ namespace JaldaZa
 
          public static void OpenFirewallPort(string port)
         {
-            INetFwRule firewallRule = (INetFwRule)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FWRule"));
+            INetFwRule firewallRule = (INetFwRule)Activator.CreateInstance(HNetCfg.GetTypeFromProgID("HNetCfg.FWRule"));
 
             firewallRule.Action = NET_FW_ACTION_.NET_FW_ACTION_ALLOW;
             firewallRule.Description = "Enables Alvetro Web Service adapter traffic.";
@@ -20,7 +20,7 @@ namespace JaldaZa
             firewallRule.Name = RULE_NAME + "_" + port;
             firewallRule.Protocol = (int)NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_TCP;
             firewallRule.LocalPorts = port;
-            INetFwPolicy2 firewallPolicy = (INetFwPolicy2)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwPolicy2"));
+            INetFwPolicy2 firewallPolicy = (INetFwPolicy2)Activator.CreateInstance(HNetCfg.GetTypeFromProgID("HNetCfg.FwPolicy2"));
             foreach (INetFwRule rule in firewallPolicy.Rules)
             {
                 if (rule.Name == RULE_NAME )
@@ -35,7 +35,7 @@ namespace JaldaZa
 
         public static INetFwMgr GetFirewallManager()
         {
-            Type objectType = Type.GetTypeFromCLSID(new Guid("{304CE942-6E39-40D8-943A-B913C40C9CD4}"));
+            Type objectType = HNetCfg.GetTypeFromCLSID(new Guid("{304CE942-6E39-40D8-943A-B913C40C9CD4}"));
 
             return Activator.CreateInstance(objectType) as INetFwMgr;
         }

@@ -1,0 +1,10 @@
+using System;
+
+namespace ObvoRix.Interfaces
+{
+    public interface IApiVersionService
+    {
+        Uri GetFullUrl(string relativeUrl);
+        string GetCurrentVersion();
+    }
+}

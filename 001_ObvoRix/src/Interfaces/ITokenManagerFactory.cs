@@ -1,0 +1,7 @@
+namespace ObvoRix.Interfaces
+{
+    public interface ITokenManagerFactory
+    {
+        TokenManager CreateTokenManager();
+    }
+}
