@@ -8,12 +8,22 @@ using PdfSharp.Drawing.BarCodes;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.Advanced;
 using PdfSharp.Pdf.IO;
+// PDFsharp 6 names the XFont style enum XFontStyleEx.
+using XFontStyle = PdfSharp.Drawing.XFontStyleEx;
 
 namespace EPDF
 {
     public class PDFWriter
 	{
         private readonly string filepath;
+
+        static PDFWriter()
+        {
+            // PDFsharp draws text only with fonts a resolver finds.
+            if (PdfSharp.Fonts.GlobalFontSettings.FontResolver == null)
+                PdfSharp.Fonts.GlobalFontSettings.FontResolver = new SystemFontResolver();
+        }
+
         public PDFWriter(string filepath)
         {
             this.filepath = filepath;

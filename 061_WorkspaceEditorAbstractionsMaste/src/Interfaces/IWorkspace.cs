@@ -1,0 +1,7 @@
+namespace WorkspaceEditorAbstractions.MasterCsvEditor.Interfaces
+{
+    public interface IWorkspace
+    {
+        string Name { get; set; }
+    }
+}
