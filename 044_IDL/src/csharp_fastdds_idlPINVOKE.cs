@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 /// Holds every native entry point of the csharp_fastdds_idl library, plus the plumbing that turns
 /// native errors into managed exceptions thrown on the calling thread.
 /// </summary>
-class csharp_fastdds_idlPINVOKE {
+partial class csharp_fastdds_idlPINVOKE {
 
   /// <summary>
   /// Registers one callback per managed exception type with the native library; native code reports

@@ -19,7 +19,7 @@ namespace EMWFastDDS
         /// </summary>
         public Node(uint domainId) 
         {
-            m_Factory = DomainParticipantFactory.instance;
+            m_Factory = DomainParticipantFactory.get_instance();
             var qos = fastdds.PARTICIPANT_QOS_DEFAULT;
 
             m_Participant = m_Factory.create_participant(domainId, qos, null);
@@ -30,7 +30,7 @@ namespace EMWFastDDS
         /// </summary>
         public Node(uint domainId, string domainName)
         {
-            m_Factory = DomainParticipantFactory.instance;
+            m_Factory = DomainParticipantFactory.get_instance();
  
             var qos = new DomainParticipantQos();
             qos.name(domainName);

@@ -15,7 +15,7 @@ namespace EMWFastDDS
         {
             TotalCount = (int)status.total_count;
             TotalCountChange = (int)status.total_count_change;
-            LastPolicyId = status.last_policy_id;
+            LastPolicyId = (EQosPolicyId)status.last_policy_id;
         }
 
         public int TotalCount { get; }

@@ -48,14 +48,14 @@ namespace EMWFastDDS
             var registerType = m_TypeSupport.register_type(node);
             if (FastDDS.fastdds.RETCODE_OK != registerType)
             {
-                throw new InvalidOperationException($"Failed to register type '{m_TypeSupport.type_name}' (return code: {registerType})");
+                throw new InvalidOperationException($"Failed to register type '{m_TypeSupport.get_type_name()}' (return code: {registerType})");
             }
 
             var topicQos = FastDDS.fastdds.TOPIC_QOS_DEFAULT;
             // An existing topic with this name is reused, since creating the same topic name twice
             // on one participant fails.
             m_Topic = m_Participant.find_topic(topicName, FastDDS.fastdds.c_TimeZero) ??
-                      m_Participant.create_topic(topicName, m_TypeSupport.type_name, topicQos);
+                      m_Participant.create_topic(topicName, m_TypeSupport.get_type_name(), topicQos);
 
             var publisherQos = FastDDS.fastdds.PUBLISHER_QOS_DEFAULT;
 
@@ -118,7 +118,7 @@ namespace EMWFastDDS
 
         public string GetTypeName()
         {
-            return m_TypeSupport.type_name;
+            return m_TypeSupport.get_type_name();
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace EMWFastDDS
         {
             TotalCount = (int)status.total_count;
             TotalCountChange = (int)status.total_count_change;
-            LastReason = status.last_reason;
+            LastReason = (ESampleRejectedKind)status.last_reason;
         }
 
         public ESampleRejectedKind LastReason { get; }

@@ -51,14 +51,14 @@ namespace EMWFastDDS
             int err = m_TypeSupport.register_type(node);
             if (fastdds.RETCODE_OK != err)
             {
-                throw new InvalidOperationException($"Failed to register type '{m_TypeSupport.type_name}' (return code: {err})");
+                throw new InvalidOperationException($"Failed to register type '{m_TypeSupport.get_type_name()}' (return code: {err})");
             }
 
             TopicQos tQos = fastdds.TOPIC_QOS_DEFAULT;
             // An existing topic of this name on the participant is reused with a zero wait, so
             // several subscribers can share one topic; otherwise a new topic is created with
             // default QoS.
-            this.m_Topic = m_Participant.find_topic(topicName, fastdds.c_TimeZero) ?? m_Participant.create_topic(topicName, m_TypeSupport.type_name, tQos);
+            this.m_Topic = m_Participant.find_topic(topicName, fastdds.c_TimeZero) ?? m_Participant.create_topic(topicName, m_TypeSupport.get_type_name(), tQos);
             FastDDS.SubscriberQos qos = fastdds.SUBSCRIBER_QOS_DEFAULT;
             // A null listener and an empty status mask mean no callbacks fire; all status handling
             // goes through the wait set instead.
@@ -156,7 +156,7 @@ namespace EMWFastDDS
 
         public string GetTypeName()
         {
-            return m_TypeSupport.type_name;
+            return m_TypeSupport.get_type_name();
         }
 
         /// <summary>

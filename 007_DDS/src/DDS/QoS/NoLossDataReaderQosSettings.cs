@@ -11,8 +11,8 @@ namespace DDS.QoS
     {
         public NoLossDataReaderQosSettings()
         {
-            Durability.Kind = EDurabilityKind.TRANSIENT_LOCAL;
-            History.Kind = EHistoryKind.KEEP_ALL;
+            Durability.Kind = EDurabilityKind.TransientLocal;
+            History.Kind = EHistoryKind.KeepAll;
         }
     }
 }

@@ -1,0 +1,42 @@
+namespace IDL.ALVETRO.NaviScanOutput {
+
+public class _SidescanWaterfall_tSeq : FastDDS.LoanableCollection {
+  private global::System.Runtime.InteropServices.HandleRef swigCPtr;
+
+  internal _SidescanWaterfall_tSeq(global::System.IntPtr cPtr, bool cMemoryOwn) : base(csharp_fastdds_idlPINVOKE.ALVETRO_NaviScanOutput__SidescanWaterfall_tSeq_SWIGUpcast(cPtr), cMemoryOwn) {
+    swigCPtr = new global::System.Runtime.InteropServices.HandleRef(this, cPtr);
+  }
+
+  internal static new global::System.Runtime.InteropServices.HandleRef getCPtr(_SidescanWaterfall_tSeq obj) {
+    return (obj == null) ? new global::System.Runtime.InteropServices.HandleRef(null, global::System.IntPtr.Zero) : obj.swigCPtr;
+  }
+
+  internal static new global::System.Runtime.InteropServices.HandleRef swigRelease(_SidescanWaterfall_tSeq obj) {
+    if (obj != null) {
+      if (!obj.swigCMemOwn)
+        throw new global::System.ApplicationException("Cannot release ownership as memory is not owned");
+      global::System.Runtime.InteropServices.HandleRef ptr = obj.swigCPtr;
+      obj.swigCMemOwn = false;
+      obj.Dispose();
+      return ptr;
+    } else {
+      return new global::System.Runtime.InteropServices.HandleRef(null, global::System.IntPtr.Zero);
+    }
+  }
+
+  protected override void Dispose(bool disposing) {
+    lock(this) {
+      if (swigCPtr.Handle != global::System.IntPtr.Zero) {
+        if (swigCMemOwn) {
+          swigCMemOwn = false;
+          csharp_fastdds_idlPINVOKE.delete_ALVETRO_NaviScanOutput__SidescanWaterfall_tSeq(swigCPtr);
+        }
+        swigCPtr = new global::System.Runtime.InteropServices.HandleRef(null, global::System.IntPtr.Zero);
+      }
+      base.Dispose(disposing);
+    }
+  }
+
+}
+
+}

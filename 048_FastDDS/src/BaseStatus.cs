@@ -1,0 +1,73 @@
+namespace FastDDS {
+
+public class BaseStatus : global::System.IDisposable {
+  private global::System.Runtime.InteropServices.HandleRef swigCPtr;
+  protected bool swigCMemOwn;
+
+  internal BaseStatus(global::System.IntPtr cPtr, bool cMemoryOwn) {
+    swigCMemOwn = cMemoryOwn;
+    swigCPtr = new global::System.Runtime.InteropServices.HandleRef(this, cPtr);
+  }
+
+  internal static global::System.Runtime.InteropServices.HandleRef getCPtr(BaseStatus obj) {
+    return (obj == null) ? new global::System.Runtime.InteropServices.HandleRef(null, global::System.IntPtr.Zero) : obj.swigCPtr;
+  }
+
+  internal static global::System.Runtime.InteropServices.HandleRef swigRelease(BaseStatus obj) {
+    if (obj != null) {
+      if (!obj.swigCMemOwn)
+        throw new global::System.ApplicationException("Cannot release ownership as memory is not owned");
+      global::System.Runtime.InteropServices.HandleRef ptr = obj.swigCPtr;
+      obj.swigCMemOwn = false;
+      obj.Dispose();
+      return ptr;
+    } else {
+      return new global::System.Runtime.InteropServices.HandleRef(null, global::System.IntPtr.Zero);
+    }
+  }
+
+  ~BaseStatus() {
+    Dispose(false);
+  }
+
+  public void Dispose() {
+    Dispose(true);
+    global::System.GC.SuppressFinalize(this);
+  }
+
+  protected virtual void Dispose(bool disposing) {
+    lock(this) {
+      if (swigCPtr.Handle != global::System.IntPtr.Zero) {
+        if (swigCMemOwn) {
+          swigCMemOwn = false;
+          fastddsPINVOKE.delete_BaseStatus(swigCPtr);
+        }
+        swigCPtr = new global::System.Runtime.InteropServices.HandleRef(null, global::System.IntPtr.Zero);
+      }
+    }
+  }
+
+  public int total_count {
+    set {
+      fastddsPINVOKE.BaseStatus_total_count_set(swigCPtr, value);
+    }
+    get {
+      return fastddsPINVOKE.BaseStatus_total_count_get(swigCPtr);
+    }
+  }
+
+  public int total_count_change {
+    set {
+      fastddsPINVOKE.BaseStatus_total_count_change_set(swigCPtr, value);
+    }
+    get {
+      return fastddsPINVOKE.BaseStatus_total_count_change_get(swigCPtr);
+    }
+  }
+
+  public BaseStatus() : this(fastddsPINVOKE.new_BaseStatus(), true) {
+  }
+
+}
+
+}

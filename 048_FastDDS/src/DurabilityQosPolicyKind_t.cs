@@ -1,0 +1,10 @@
+namespace FastDDS {
+
+public enum DurabilityQosPolicyKind_t : byte {
+  VOLATILE_DURABILITY_QOS,
+  TRANSIENT_LOCAL_DURABILITY_QOS,
+  TRANSIENT_DURABILITY_QOS,
+  PERSISTENT_DURABILITY_QOS
+}
+
+}

@@ -1,0 +1,9 @@
+namespace FastDDS {
+
+public enum InstanceStateKind {
+  ALIVE_INSTANCE_STATE=1,
+  NOT_ALIVE_DISPOSED_INSTANCE_STATE=2,
+  NOT_ALIVE_NO_WRITERS_INSTANCE_STATE=4
+}
+
+}

@@ -1,0 +1,9 @@
+namespace FastDDS {
+
+public enum LivelinessQosPolicyKind {
+  AUTOMATIC_LIVELINESS_QOS,
+  MANUAL_BY_PARTICIPANT_LIVELINESS_QOS,
+  MANUAL_BY_TOPIC_LIVELINESS_QOS
+}
+
+}

@@ -1,0 +1,8 @@
+namespace FastDDS {
+
+public enum OwnershipQosPolicyKind {
+  SHARED_OWNERSHIP_QOS,
+  EXCLUSIVE_OWNERSHIP_QOS
+}
+
+}

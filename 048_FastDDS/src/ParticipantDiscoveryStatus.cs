@@ -1,0 +1,11 @@
+namespace FastDDS {
+
+public enum ParticipantDiscoveryStatus {
+  DISCOVERED_PARTICIPANT,
+  CHANGED_QOS_PARTICIPANT,
+  REMOVED_PARTICIPANT,
+  DROPPED_PARTICIPANT,
+  IGNORED_PARTICIPANT
+}
+
+}

@@ -1,0 +1,10 @@
+namespace FastDDS {
+
+public enum SampleRejectedStatusKind {
+  NOT_REJECTED,
+  REJECTED_BY_INSTANCES_LIMIT,
+  REJECTED_BY_SAMPLES_LIMIT,
+  REJECTED_BY_SAMPLES_PER_INSTANCE_LIMIT
+}
+
+}

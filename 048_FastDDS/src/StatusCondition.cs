@@ -1,0 +1,49 @@
+namespace FastDDS {
+
+public class StatusCondition : Condition {
+  private global::System.Runtime.InteropServices.HandleRef swigCPtr;
+
+  internal StatusCondition(global::System.IntPtr cPtr, bool cMemoryOwn) : base(fastddsPINVOKE.StatusCondition_SWIGUpcast(cPtr), cMemoryOwn) {
+    swigCPtr = new global::System.Runtime.InteropServices.HandleRef(this, cPtr);
+  }
+
+  internal static new global::System.Runtime.InteropServices.HandleRef getCPtr(StatusCondition obj) {
+    return (obj == null) ? new global::System.Runtime.InteropServices.HandleRef(null, global::System.IntPtr.Zero) : obj.swigCPtr;
+  }
+
+  internal static new global::System.Runtime.InteropServices.HandleRef swigRelease(StatusCondition obj) {
+    if (obj != null) {
+      if (!obj.swigCMemOwn)
+        throw new global::System.ApplicationException("Cannot release ownership as memory is not owned");
+      global::System.Runtime.InteropServices.HandleRef ptr = obj.swigCPtr;
+      obj.swigCMemOwn = false;
+      obj.Dispose();
+      return ptr;
+    } else {
+      return new global::System.Runtime.InteropServices.HandleRef(null, global::System.IntPtr.Zero);
+    }
+  }
+
+  protected override void Dispose(bool disposing) {
+    lock(this) {
+      if (swigCPtr.Handle != global::System.IntPtr.Zero) {
+        if (swigCMemOwn) {
+          swigCMemOwn = false;
+          fastddsPINVOKE.delete_StatusCondition(swigCPtr);
+        }
+        swigCPtr = new global::System.Runtime.InteropServices.HandleRef(null, global::System.IntPtr.Zero);
+      }
+      base.Dispose(disposing);
+    }
+  }
+
+public Entity entity {
+    get {
+      global::System.IntPtr cPtr = fastddsPINVOKE.StatusCondition_get_entity(swigCPtr);
+      return (cPtr == global::System.IntPtr.Zero) ? null : new Entity(cPtr, false);
+    }
+  }
+
+}
+
+}

@@ -1,0 +1,7 @@
+namespace FastDDS {
+
+public enum TopicKind_t {
+
+}
+
+}
