@@ -2122,6 +2122,16 @@ namespace Alvetro.Common.MGeometry
            initIndex++;
        }
 
+       /// <summary>
+       /// One row of three values in a collection initialiser.
+       /// </summary>
+       public void Add(double x, double y, double z)
+       {
+           Add(x);
+           Add(y);
+           Add(z);
+       }
+
        public bool hasNaN()
        {
            bool hasNaN = false;

@@ -295,7 +295,7 @@ namespace Alvetro.Common.MGeometry
         /// Stored points are scaled to cm here before comparing, unlike FindNearestAlong, which
         /// scales the query the other way.
         /// </summary>
-        public int FindNearestPoint(EVector3D pos_cm, EVector3D ray)
+        public int FindNearestPoint(EVector3D pos_cm, EVector3D ray = null)
         {
             var candidates = collectCandidates(pos_cm, ray);
             if (candidates.Count == 0)
@@ -420,7 +420,7 @@ namespace Alvetro.Common.MGeometry
         /// Nodes wholly inside the volume go straight into intersecting; only those partly in it
         /// are listed in potential and tested point by point.
         /// </summary>
-        public List<IndexRange> TouchVolume(ITouchVolume volume, double point_radius_cm)
+        public List<IndexRange> TouchVolume(ITouchVolume volume, double point_radius_cm = 0.0)
         {
             // First touch nodes against volumes bounding box
             List<IndexRange> intersecting = new List<IndexRange>();
@@ -509,6 +509,16 @@ namespace Alvetro.Common.MGeometry
                 dNear = distance - d;
                 dFar = distance + d;
             }
+        }
+    }
+
+    /// <summary>
+    /// An ETouchTree over plain points.
+    /// </summary>
+    public class ETouchTree : ETouchTree<EVector3D>
+    {
+        public ETouchTree(List<EVector3D> v, double dResolution_m) : base(v, dResolution_m)
+        {
         }
     }
 

@@ -1,12 +1,9 @@
-using Alvetro.Common.Utility;
-using Alvetro.Common.VectorMath;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using static System.Math;
 using System.Diagnostics;
 using System.Data;
-using Alvetro.Common.COMMON;
 
 namespace Alvetro.Common.MGeometry
 {
@@ -451,7 +448,7 @@ namespace Alvetro.Common.MGeometry
         /// <returns>route with corners smoothed out</returns>
         public static List<EVector2D> SoftenToAcceptableTurnRadius(List<EVector2D> fullRoute, double turnradius, int maxIterations, SoftenDiagnostics dia = null)
         {
-            List<EVector3D> _3DLists = ConvertTo3D(fullRoute).ToList();
+            List<EVector3D> _3DLists = ConvertTo3D(fullRoute, 0).ToList();
             TurnRadiusProvider t = new TurnRadiusProvider() { Radius = turnradius };
             int rev = 0;
             // The route is first resampled at a spacing of a tenth of the radius, so corners have

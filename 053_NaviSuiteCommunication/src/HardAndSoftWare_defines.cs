@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-using Alvetro.Utils.Extensions;
+using static Alvetro.Utils.Extensions;
 
 namespace NaviSuiteCommunication
 {

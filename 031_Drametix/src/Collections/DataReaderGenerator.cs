@@ -56,7 +56,7 @@ namespace Drametix.Collections {
         }
 
         public Cache(int capacity) {
-            ArgumentHelper.AssertPositiveOrZero(value: capacity, name: "capacity");
+            ArgumentHelper.AssertPositiveOrZero(argument: capacity, argumentName: "capacity");
             m_Capacity = capacity;
             m_EntryList = new LinkedList<CacheEntry<TKey, TValue>>();
             m_EntryTable = new Dictionary<TKey, LinkedListNode<CacheEntry<TKey, TValue>>>(capacity);
@@ -109,7 +109,7 @@ namespace Drametix.Collections {
 
         [JetBrains.Annotations.CanBeNull]
         public CacheEntry<TKey, TValue> Add(TKey key, [JetBrains.Annotations.NotNull] TValue item) {
-            ArgumentHelper.AssertNotNull(value: item, name: "item");
+            ArgumentHelper.AssertNotNull(argument: item, argumentName: "item");
             lock (m_EntryList) {
                 // MakeSpaceForNewEntry is called inside the lock so the count it checks cannot
                 // change before the new entry is inserted.
@@ -141,7 +141,7 @@ namespace Drametix.Collections {
         /// Like Exchange but disposes the displaced value.
         /// </summary>
         public void Replace(TKey key, [JetBrains.Annotations.NotNull] TValue item) {
-            ArgumentHelper.AssertNotNull(value: item, name: "item");
+            ArgumentHelper.AssertNotNull(argument: item, argumentName: "item");
             TValue oldValue = Exchange(key: key, item: item);
 
             if (oldValue != null) {
@@ -157,7 +157,7 @@ namespace Drametix.Collections {
         /// </summary>
         [JetBrains.Annotations.CanBeNull]
         public TValue Exchange(TKey key, [JetBrains.Annotations.NotNull] TValue item) {
-            ArgumentHelper.AssertNotNull(value: item, name: "item");
+            ArgumentHelper.AssertNotNull(argument: item, argumentName: "item");
             TValue oldValue;
             oldValue = null;
 
@@ -187,7 +187,7 @@ namespace Drametix.Collections {
         }
 
         public void UnlockIf([JetBrains.Annotations.NotNull] Predicate<CacheEntry<TKey, TValue>> condition) {
-            ArgumentHelper.AssertNotNull(value: condition, name: "condition");
+            ArgumentHelper.AssertNotNull(argument: condition, argumentName: "condition");
 
             ForEach(action: entry => {
                 if (condition(obj: entry)) {
@@ -201,7 +201,7 @@ namespace Drametix.Collections {
         /// change the list during enumeration.
         /// </summary>
         public void ForEach([JetBrains.Annotations.NotNull] Action<CacheEntry<TKey, TValue>> action) {
-            ArgumentHelper.AssertNotNull(value: action, name: "action");
+            ArgumentHelper.AssertNotNull(argument: action, argumentName: "action");
 
             lock (m_EntryList) {
                 foreach (CacheEntry<TKey, TValue> entry in m_EntryList) {
@@ -286,7 +286,7 @@ namespace Drametix.Collections {
         }
 
         public ImmutableDictionary([JetBrains.Annotations.NotNull] IDictionary<TKey, TValue> source) {
-            ArgumentHelper.AssertNotNull(value: source, name: "source");
+            ArgumentHelper.AssertNotNull(argument: source, argumentName: "source");
             m_InnerDictionary = new Dictionary<TKey, TValue>(dictionary: source);
         }
 
@@ -426,7 +426,7 @@ namespace Drametix.Collections {
             }
 
             public DebugView([JetBrains.Annotations.NotNull] IDictionary<TKey, TValue> dictionary) {
-                ArgumentHelper.AssertNotNull(value: dictionary, name: "dictionary");
+                ArgumentHelper.AssertNotNull(argument: dictionary, argumentName: "dictionary");
                 m_Dictionary = dictionary;
             }
         }
@@ -541,7 +541,7 @@ namespace Drametix.Collections {
         }
 
         public static TValue GetOrAdd<TKey, TValue>([JetBrains.Annotations.NotNull] this IDictionary<TKey, TValue> dictionary, [JetBrains.Annotations.NotNull] TKey key, [JetBrains.Annotations.NotNull] Func<TKey, TValue> create) {
-            ArgumentHelper.AssertNotNull(value: create, name: "create");
+            ArgumentHelper.AssertNotNull(argument: create, argumentName: "create");
 
             TValue result;
             if (!dictionary.NotNull(parameterName: "dictionary").TryGetValue(key: key, value: out result)) {
@@ -562,7 +562,7 @@ namespace Drametix.Collections {
         /// insert what it returns.
         /// </summary>
         public static TValue GetOrAdd<TKey, TValue>([JetBrains.Annotations.NotNull] this IDictionary<TKey, TValue> dictionary, [JetBrains.Annotations.NotNull] TKey key, [JetBrains.Annotations.NotNull] Func<IDictionary<TKey, TValue>, TKey, TValue> add) {
-            ArgumentHelper.AssertNotNull(value: add, name: "add");
+            ArgumentHelper.AssertNotNull(argument: add, argumentName: "add");
 
             TValue result;
             if (!dictionary.NotNull(parameterName: "dictionary").TryGetValue(key: key, value: out result)) {
@@ -578,8 +578,8 @@ namespace Drametix.Collections {
         /// dictionary are kept.
         /// </summary>
         public static void ReplaceWith<TKey, TValue>([JetBrains.Annotations.NotNull] this IDictionary<TKey, TValue> dictionary, [JetBrains.Annotations.NotNull] IDictionary<TKey, TValue> replacements) {
-            ArgumentHelper.AssertNotNull(value: dictionary, name: "dictionary");
-            ArgumentHelper.AssertNotNull(value: replacements, name: "replacements");
+            ArgumentHelper.AssertNotNull(argument: dictionary, argumentName: "dictionary");
+            ArgumentHelper.AssertNotNull(argument: replacements, argumentName: "replacements");
 
             foreach (KeyValuePair<TKey, TValue> entry in replacements) {
                 dictionary[key: entry.Key] = entry.Value;
@@ -587,7 +587,7 @@ namespace Drametix.Collections {
         }
 
         public static void RemoveAll<TKey, TValue>([JetBrains.Annotations.NotNull] this IDictionary<TKey, TValue> dictionary, [JetBrains.Annotations.NotNull] IEnumerable<TKey> keysToRemove) {
-            ArgumentHelper.AssertNotNull(value: dictionary, name: "dictionary");
+            ArgumentHelper.AssertNotNull(argument: dictionary, argumentName: "dictionary");
 
             foreach (TKey key in keysToRemove.NotNull(parameterName: "keysToRemove")) {
                 // Keys that are not present are ignored.
@@ -611,9 +611,9 @@ namespace Drametix.Collections {
 
         [JetBrains.Annotations.NotNull]
         public static ImmutableDictionary<TKey, TValue> ToImmutableDictionary<TSource, TKey, TValue>([JetBrains.Annotations.NotNull] this IEnumerable<TSource> collection, [JetBrains.Annotations.NotNull] Func<TSource, TKey> getKey, [JetBrains.Annotations.NotNull] Func<TSource, TValue> getValue) {
-            ArgumentHelper.AssertNotNull(value: collection, name: "collection");
-            ArgumentHelper.AssertNotNull(value: getKey, name: "getKey");
-            ArgumentHelper.AssertNotNull(value: getValue, name: "getValue");
+            ArgumentHelper.AssertNotNull(argument: collection, argumentName: "collection");
+            ArgumentHelper.AssertNotNull(argument: getKey, argumentName: "getKey");
+            ArgumentHelper.AssertNotNull(argument: getValue, argumentName: "getValue");
 
             // ToDictionary throws on a duplicate key, so each getKey result must be unique.
             return new ImmutableDictionary<TKey, TValue>(source: collection.ToDictionary(keySelector: getKey, elementSelector: getValue));

@@ -349,7 +349,7 @@ namespace Drametix.MsgFormat
 			// count can't be applied.
 			if (!String.IsNullOrEmpty(name))
 			{
-				Add(new Field(FieldType.StructureStart, FieldPurpose.None, numberOfArrayElements, name));
+				Add(new Field(FieldType.StructureStart, FieldPurpose.Normal, numberOfArrayElements, name));
 			}
 			else if (numberOfArrayElements != 0)
 			{

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using Drametix.ApplicationSupport;
 using JetBrains.Annotations;
 
 namespace Drametix.MsgFormat
@@ -135,7 +134,7 @@ namespace Drametix.MsgFormat
                     && (type != FieldType.BitFieldEnd)
                     && (type != FieldType.ArrayIndexStart)
                     && (type != FieldType.ArrayIndexEnd)
-                    && ((type != FieldType.None) || (purpose != FieldPurpose.Align)))
+                    && ((type != FieldType.Unknown) || (purpose != FieldPurpose.Align)))
                 {
                     throw new ArgumentNullException("name", "Name can only be empty for fields with 'end' types");
                 }
@@ -259,7 +258,7 @@ namespace Drametix.MsgFormat
         /// <see cref="Field.NumberOfArrayElements"/> will always contain the value zero (0).
         /// </note>
         public Field(FieldType type, [NotNull] string name) 
-            : this(type, FieldPurpose.None, 0, name)
+            : this(type, FieldPurpose.Normal, 0, name)
         {
         }
 
@@ -268,7 +267,7 @@ namespace Drametix.MsgFormat
         /// </summary>
         /// <param name="type">The type.</param>
         public Field(FieldType type)
-            : this(type, FieldPurpose.None, 0, null)
+            : this(type, FieldPurpose.Normal, 0, null)
         {
         }
 

@@ -62,7 +62,7 @@ namespace Drametix.MsgFormat
         }
 
         public FieldAttribute()
-            : this(FieldPurpose.None)
+            : this(FieldPurpose.Normal)
         {
         }
 
@@ -72,7 +72,7 @@ namespace Drametix.MsgFormat
         }
 
         public FieldAttribute(int numberOfArrayElements)
-            : this(FieldPurpose.None, numberOfArrayElements)
+            : this(FieldPurpose.Normal, numberOfArrayElements)
         {
         }
 
@@ -85,7 +85,7 @@ namespace Drametix.MsgFormat
         }
 
         public FieldAttribute([NotNull] string name)
-            : this(name, FieldPurpose.None, 0)
+            : this(name, FieldPurpose.Normal, 0)
         {
         }
 

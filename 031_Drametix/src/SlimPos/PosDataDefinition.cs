@@ -61,7 +61,7 @@ namespace Drametix.SlimPos
             {
                 // Only the purpose changes; the field type, array size and name are kept, so the
                 // combined definition has the same byte layout as the raw groups.
-                return new Field(field.FieldType, FieldPurpose.TimeGpsDouble, field.NumberOfArrayElements, field.Name);
+                return new Field(field.FieldType, FieldPurpose.TimeGps, field.NumberOfArrayElements, field.Name);
             }
             return field;
         }

@@ -27,20 +27,20 @@ namespace Drametix.SlimPos
             var enumBuilder = new DataDefinitionBuilder();
 
             enumBuilder.Start();
-            enumBuilder.Add(new Field(FieldType.Enumeration, part.Name));
+            enumBuilder.Add(new Field(FieldType.EnumerationStart, part.Name));
             var split = enumScope.Content.Split(',');
             foreach (var v in split)
             {
                 var value = v;
                 // For an entry such as "A = 3" only the name before '=' is kept; the assigned
-                // number is discarded and every value is added as a UInt8.
+                // number is discarded and every value is added as a member with value 0.
                 if (v.Contains('='))
                     value = DefinitionScope.CleanWhiteSpaces(v.Split('=').First());
 
-                enumBuilder.Add(FieldType.UInt8, FieldPurpose.EnumerationValue, 0, value);
+                enumBuilder.Add(FieldType.EnumerationMember, FieldPurpose.Normal, 0, value);
             }
 
-            enumBuilder.Add(new Field(FieldType.EndOfEnumeration));
+            enumBuilder.Add(new Field(FieldType.EnumerationEnd));
             builder.Add(enumBuilder.Finish());
         }
 

@@ -372,13 +372,13 @@ namespace Drametix.SlimPos
                 {
                     // Start and end markers must stay paired, because the writer matches them when
                     // producing the description again.
-                    builder.Add(FieldType.StructureStart, FieldPurpose.None, numberOfElements, line.NameElement.Name);
+                    builder.Add(FieldType.StructureStart, FieldPurpose.Normal, numberOfElements, line.NameElement.Name);
                     foreach (DefinitionPart e in structure)
                     {
                         AddElement(builder, e);
                     }
 
-                    builder.Add(FieldType.StructureEnd, FieldPurpose.None, 0, string.Empty);
+                    builder.Add(FieldType.StructureEnd, FieldPurpose.Normal, 0, string.Empty);
                     return;
                 }
             }
@@ -388,13 +388,13 @@ namespace Drametix.SlimPos
             {
                 var nameElement = DefinitionElement.Create(scope.Name);
 
-                builder.Add(FieldType.StructureStart, FieldPurpose.None, nameElement.NumberOfElements, nameElement.Name);
+                builder.Add(FieldType.StructureStart, FieldPurpose.Normal, nameElement.NumberOfElements, nameElement.Name);
                 foreach (DefinitionPart e in scope.Elements)
                 {
                     AddElement(builder, e);
                 }
 
-                builder.Add(FieldType.StructureEnd, FieldPurpose.None, 0, string.Empty);
+                builder.Add(FieldType.StructureEnd, FieldPurpose.Normal, 0, string.Empty);
                 return;
             }
 

@@ -187,10 +187,10 @@ namespace Alvetro.Common.MGeometry.KalmanFilter
                 EMatrix x = (EMatrix)((State)T_cage_cage_auv_save - (State)T_cage_cage_auv_Temp);
                 double error_cur = (v.t() * pN * v + x.t() * pP * x)[0, 0];
 
-                EMatrix CTr = C_auv_auv.t();
-                EMatrix pA = EMatrix.pinv(CTr* pN* C_auv_auv + pP, kEpsilon);
+                EMatrix CTri = C_auv_auv.t();
+                EMatrix pA = EMatrix.pinv(CTri* pN* C_auv_auv + pP, kEpsilon);
                 // Normal-equation step (CᵀN⁻¹C + P⁻¹)⁻¹(CᵀN⁻¹v + P⁻¹x), scaled by alpha.
-                EMatrix newE = alpha * pA * (CTr * pN * v + pP * x);
+                EMatrix newE = alpha * pA * (CTri * pN * v + pP * x);
 
                 T_cage_cage_auv_Temp = (EMatrix)((State)T_cage_cage_auv_Temp + (State)newE);
                 EMatrix v_temp = sensor.MeasurementError(measurement, T_cage_cage_auv_Temp);

@@ -1,0 +1,9 @@
+namespace Drametix
+{
+   /// <summary>
+   /// Marks a type whose instances never change once constructed.
+   /// </summary>
+   public interface IImmutable
+   {
+   }
+}
