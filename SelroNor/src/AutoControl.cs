@@ -1,0 +1,495 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Globalization;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace SelroNor
+{
+    /// <summary>
+    /// A panel whose rows are described by an AutoForm.Host. The host's ExposeGui is run again on
+    /// every edit: a row the user changed writes its value into the ref the host passes for it,
+    /// then every row shows the value the host hands over now. Rows are matched by position, kind
+    /// and caption, so a host may add or drop rows depending on its values.
+    /// </summary>
+    public class AutoControl : UserControl
+    {
+        private readonly AutoForm.Host host;
+        private readonly Handler handler;
+        private readonly TableLayoutPanel table;
+        internal List<Row> rows = new List<Row>();
+        private readonly Dictionary<string, bool> sectionExpanded = new Dictionary<string, bool>();
+        private bool syncing;
+
+        public AutoControl(AutoForm.Host host)
+        {
+            this.host = host;
+            handler = new Handler(this);
+            table = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Top, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink };
+            table.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
+            table.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100));
+            AutoScroll = true;
+            Controls.Add(table);
+            Run(null);
+        }
+
+        /// <summary>First error of a visible or hidden row (own validation or the host's), null if none.</summary>
+        public string FirstError => rows.Select(r => r.ErrorText).FirstOrDefault(e => e != null);
+
+        /// <summary>Height the rows need, for forms sizing themselves to their content.</summary>
+        public int ContentHeight => table.GetPreferredSize(new Size(Width, 0)).Height;
+
+        /// <summary>Runs the host once: pending edits go into the host, then the controls show the host's values.</summary>
+        internal void Run(Row source)
+        {
+            List<Row> old = rows;
+            handler.Begin(old);
+            host.ExposeGui(handler);
+            List<Row> now = handler.End();
+            bool relayout = now.Count != old.Count;
+            for (int i = 0; i < now.Count && !relayout; i++)
+                relayout = now[i] != old[i] || now[i].VisibleChanged;
+            rows = now;
+            foreach (Row r in old.Except(now))
+                r.Dispose();
+            if (relayout)
+                Arrange(now);
+            syncing = true;
+            try
+            {
+                // The text being typed is left as it is; every other control shows the host's value.
+                foreach (Row r in now)
+                    if (r != source || r.Kind != RowKind.Text)
+                        Sync(r);
+                if (source != null)
+                    ShowError(source);
+            }
+            finally
+            {
+                syncing = false;
+            }
+        }
+
+        private void Arrange(List<Row> now)
+        {
+            table.SuspendLayout();
+            table.Controls.Clear();
+            table.RowStyles.Clear();
+            table.RowCount = 0;
+            foreach (Row r in now)
+            {
+                r.VisibleChanged = false;
+                if (r.Label == null)
+                    Create(r);
+                if (!r.Visible)
+                    continue;
+                int at = table.RowCount++;
+                table.RowStyles.Add(new RowStyle(SizeType.AutoSize));
+                if (r.Editor == null)
+                {
+                    table.Controls.Add(r.Label, 0, at);
+                    table.SetColumnSpan(r.Label, 2);
+                }
+                else
+                {
+                    table.Controls.Add(r.Label, 0, at);
+                    table.Controls.Add(r.Editor, 1, at);
+                }
+            }
+            table.ResumeLayout();
+        }
+
+        private void Create(Row r)
+        {
+            r.Label = new Label { Text = r.Caption, AutoSize = true, Anchor = AnchorStyles.Left, Padding = new Padding(0, 4, 0, 0) };
+            switch (r.Kind)
+            {
+                case RowKind.Section:
+                    r.Label.Font = new Font(Font, FontStyle.Bold);
+                    r.Label.Cursor = Cursors.Hand;
+                    r.Label.Click += (s, e) => { sectionExpanded[r.Caption] = !sectionExpanded[r.Caption]; Run(null); };
+                    break;
+                case RowKind.Header:
+                    r.Label.Font = new Font(Font, FontStyle.Bold);
+                    break;
+                case RowKind.Separator:
+                    r.Label = new Label { Text = "", AutoSize = false, Height = 2, BorderStyle = BorderStyle.Fixed3D, Dock = DockStyle.Fill, Margin = new Padding(3, 6, 3, 6) };
+                    break;
+                case RowKind.Check:
+                    var cb = new CheckBox { AutoSize = true };
+                    cb.CheckedChanged += (s, e) => Edited(r, cb.Checked);
+                    r.Editor = cb;
+                    break;
+                case RowKind.Text:
+                    var tb = new TextBox { Dock = DockStyle.Fill };
+                    tb.TextChanged += (s, e) => { if (!syncing) TextEdited(r, tb.Text); };
+                    r.Editor = tb;
+                    break;
+                case RowKind.Combo:
+                    var co = new ComboBox { Dock = DockStyle.Fill, DropDownStyle = r.Editable ? ComboBoxStyle.DropDown : ComboBoxStyle.DropDownList };
+                    co.SelectedIndexChanged += (s, e) => { if (co.SelectedIndex >= 0) Edited(r, r.Items[co.SelectedIndex]); };
+                    if (r.Editable)
+                        co.TextChanged += (s, e) => { if (!syncing && co.SelectedIndex < 0) Edited(r, co.Text); };
+                    r.Editor = co;
+                    break;
+                case RowKind.Button:
+                    var b = new Button { Text = r.Caption, AutoSize = true };
+                    b.Click += (s, e) => { r.Click?.Invoke(); Run(null); };
+                    r.Label.Text = "";
+                    r.Editor = b;
+                    break;
+                case RowKind.Buttons:
+                    var flow = new FlowLayoutPanel { AutoSize = true, WrapContents = false };
+                    for (int i = 0; i < r.ButtonLabels.Length; i++)
+                    {
+                        int id = i;
+                        var bi = new Button { Text = r.ButtonLabels[i], AutoSize = true };
+                        bi.Click += (s, e) => { r.ClickIndex?.Invoke(id); Run(null); };
+                        flow.Controls.Add(bi);
+                    }
+                    r.Editor = flow;
+                    break;
+                case RowKind.Slider:
+                    var tr = new TrackBar { Minimum = 0, Maximum = SliderSteps, TickStyle = TickStyle.None, Dock = DockStyle.Fill };
+                    tr.ValueChanged += (s, e) => Edited(r, r.Min + (r.Max - r.Min) * tr.Value / SliderSteps);
+                    r.Editor = tr;
+                    break;
+            }
+        }
+
+        internal const int SliderSteps = 1000;
+
+        private void Edited(Row r, object value)
+        {
+            if (syncing)
+                return;
+            r.Pending = value;
+            r.Dirty = true;
+            Run(r);
+        }
+
+        private void TextEdited(Row r, string text)
+        {
+            r.Text = text;
+            object value;
+            string error = r.Parse(text, out value);
+            r.ParseError = error;
+            if (error == null)
+            {
+                r.Pending = value;
+                r.Dirty = true;
+            }
+            Run(r);
+        }
+
+        private void Sync(Row r)
+        {
+            if (r.Editor != null)
+                r.Editor.Enabled = r.Enabled;
+            switch (r.Kind)
+            {
+                case RowKind.Check:
+                    ((CheckBox)r.Editor).Checked = (bool)r.Value;
+                    break;
+                case RowKind.Text:
+                    var tb = (TextBox)r.Editor;
+                    tb.ReadOnly = r.ReadOnly;
+                    // A refused text stays, with its error, until the user mends it.
+                    if (r.ParseError == null && tb.Text != r.Text)
+                        tb.Text = r.Text;
+                    break;
+                case RowKind.Combo:
+                    var co = (ComboBox)r.Editor;
+                    if (!co.Items.Cast<string>().SequenceEqual(r.ItemTexts))
+                    {
+                        co.Items.Clear();
+                        co.Items.AddRange(r.ItemTexts);
+                    }
+                    int idx = Array.FindIndex(r.Items, x => Equals(x, r.Value));
+                    co.SelectedIndex = idx;
+                    if (idx < 0 && r.Editable)
+                        co.Text = r.Value as string ?? "";
+                    break;
+                case RowKind.Slider:
+                    var tr = (TrackBar)r.Editor;
+                    double v = Convert.ToDouble(r.Value);
+                    int pos = r.Max > r.Min ? (int)Math.Round((v - r.Min) / (r.Max - r.Min) * SliderSteps) : 0;
+                    tr.Value = Math.Max(0, Math.Min(SliderSteps, pos));
+                    r.Label.Text = r.Caption + " (" + v.ToString("G4", CultureInfo.InvariantCulture) + ")";
+                    break;
+            }
+            ShowError(r);
+        }
+
+        private void ShowError(Row r)
+        {
+            if (r.Editor == null)
+                return;
+            string e = r.ErrorText;
+            r.Editor.BackColor = e == null ? SystemColors.Window : Color.MistyRose;
+            r.Label.ForeColor = e == null ? SystemColors.ControlText : Color.Red;
+        }
+
+        internal bool IsExpanded(string section, bool expanded)
+        {
+            if (!sectionExpanded.ContainsKey(section))
+                sectionExpanded[section] = expanded;
+            return sectionExpanded[section];
+        }
+
+        internal enum RowKind { Section, Header, Separator, Check, Text, Combo, Button, Buttons, Slider }
+
+        /// <summary>One row of the panel: what the host asked for in the last run and its controls.</summary>
+        internal class Row
+        {
+            public RowKind Kind;
+            public string Caption;
+            public Label Label;
+            public Control Editor;
+            public bool Dirty;
+            public object Pending;
+            public object Value;
+            public string Text;
+            public string ParseError;
+            public string Error;
+            public bool Enabled = true;
+            public bool ReadOnly;
+            public bool Visible = true;
+            public bool VisibleChanged;
+            public bool Editable;
+            public object[] Items;
+            public string[] ItemTexts;
+            public string[] ButtonLabels;
+            public Action Click;
+            public Action<int> ClickIndex;
+            public double Min, Max;
+            public Func<string, (string error, object value)> Parser;
+
+            public string ErrorText => ParseError ?? Error;
+
+            public string Parse(string text, out object value)
+            {
+                var p = Parser(text);
+                value = p.value;
+                return p.error;
+            }
+
+            public void Dispose()
+            {
+                Label?.Dispose();
+                Editor?.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Handed to AutoForm.Host.ExposeGui. Each call stands for one row; a value the user changed
+        /// in that row since the last run is written into the ref before the call returns.
+        /// </summary>
+        public class Handler
+        {
+            private readonly AutoControl owner;
+            private List<Row> old;
+            private List<Row> now;
+            private bool sectionOpen = true;
+
+            internal Handler(AutoControl owner)
+            {
+                this.owner = owner;
+            }
+
+            internal void Begin(List<Row> old)
+            {
+                this.old = old;
+                now = new List<Row>();
+                sectionOpen = true;
+            }
+
+            internal List<Row> End() => now;
+
+            private Row Next(RowKind kind, string caption)
+            {
+                int i = now.Count;
+                Row r = i < old.Count && old[i].Kind == kind && old[i].Caption == caption ? old[i] : new Row { Kind = kind, Caption = caption };
+                now.Add(r);
+                return r;
+            }
+
+            private void SetVisible(Row r, bool visible)
+            {
+                visible &= sectionOpen || r.Kind == RowKind.Section;
+                if (r.Visible != visible)
+                    r.VisibleChanged = true;
+                r.Visible = visible;
+            }
+
+            /// <summary>Starts a titled group; clicking the title folds the rows up to the next section.</summary>
+            public void Section(string caption, bool expanded = true)
+            {
+                Row r = Next(RowKind.Section, caption);
+                SetVisible(r, true);
+                sectionOpen = owner.IsExpanded(caption, expanded);
+            }
+
+            public void LabelHeader(string caption)
+            {
+                SetVisible(Next(RowKind.Header, caption), true);
+            }
+
+            public void Separator(string name)
+            {
+                SetVisible(Next(RowKind.Separator, name), true);
+            }
+
+            public void Check(string caption, ref bool value)
+            {
+                Row r = Next(RowKind.Check, caption);
+                if (r.Dirty)
+                {
+                    value = (bool)r.Pending;
+                    r.Dirty = false;
+                }
+                r.Value = value;
+                SetVisible(r, true);
+            }
+
+            public void String(string caption, ref string value, string error = null, bool enabled = true, Func<string, string> validationFunction = null, bool readOnly = false, bool wantsUndoState = true)
+            {
+                Row r = TextRow(caption, enabled, readOnly, true, error, text =>
+                {
+                    string e = validationFunction?.Invoke(text);
+                    return (e, text);
+                });
+                if (r.Dirty)
+                {
+                    value = (string)r.Pending;
+                    r.Dirty = false;
+                }
+                r.Text = value ?? "";
+            }
+
+            /// <summary>A number shown as value * scale in the given unit, with precision decimals (-1: as many as needed).</summary>
+            public void Double(string caption, ref double value, string unit = "", double scale = 1, string error = null, bool enabled = true, int precision = -1, bool visible = true)
+            {
+                Row r = TextRow(Titled(caption, unit), enabled, false, visible, error, text => ParseDouble(text, scale));
+                if (r.Dirty)
+                {
+                    value = (double)r.Pending;
+                    r.Dirty = false;
+                }
+                r.Text = FormatDouble(value * scale, precision);
+            }
+
+            /// <summary>A horizontal distance held in metres.</summary>
+            public void DoubleWithXYUnit(string caption, ref double value_m, double scale = 1, string error = null, bool enabled = true, int precision = -1, bool visible = true)
+            {
+                Double(caption, ref value_m, XYUnit, scale, error, enabled, precision, visible);
+            }
+
+            /// <summary>A vertical distance held in metres.</summary>
+            public void DoubleWithZUnit(string caption, ref double value_m, double scale = 1, string error = null, bool enabled = true, int precision = -1, bool visible = true)
+            {
+                Double(caption, ref value_m, ZUnit, scale, error, enabled, precision, visible);
+            }
+
+            /// <summary>A travel time held in seconds.</summary>
+            public void DoubleWithTravelTimeUnit(string caption, ref double value_s, double scale = 1, string error = null, bool enabled = true, int precision = -1, bool visible = true)
+            {
+                Double(caption, ref value_s, TravelTimeUnit, scale, error, enabled, precision, visible);
+            }
+
+            /// <summary>A choice among the values of an enum.</summary>
+            public void Combo<T>(string caption, ref T value, string error = null, bool enabled = true, bool wantsUndoState = true) where T : struct, Enum
+            {
+                T[] items = (T[])Enum.GetValues(typeof(T));
+                Combo(caption, ref value, items, null, false, error, enabled, wantsUndoState);
+            }
+
+            /// <summary>A choice among items, shown through toText (ToString when null); an editable string combo also takes typed text.</summary>
+            public void Combo<T>(string caption, ref T value, IEnumerable<T> items, Func<T, string> toText = null, bool editable = false, string error = null, bool enabled = true, bool wantsUndoState = true)
+            {
+                Row r = Next(RowKind.Combo, caption);
+                r.Editable = editable && typeof(T) == typeof(string);
+                if (r.Dirty)
+                {
+                    value = (T)r.Pending;
+                    r.Dirty = false;
+                }
+                T[] list = items.ToArray();
+                r.Items = list.Cast<object>().ToArray();
+                r.ItemTexts = list.Select(x => toText != null ? toText(x) : x?.ToString() ?? "").ToArray();
+                r.Value = value;
+                r.Error = error;
+                r.Enabled = enabled;
+                SetVisible(r, true);
+            }
+
+            public void Button(string caption, Action onClick)
+            {
+                Row r = Next(RowKind.Button, caption);
+                r.Click = onClick;
+                SetVisible(r, true);
+            }
+
+            /// <summary>A row of buttons; onClick gets the index of the one pressed.</summary>
+            public void Buttons(string caption, string[] labels, Action<int> onClick)
+            {
+                Row r = Next(RowKind.Buttons, caption);
+                if (r.ButtonLabels != null && !r.ButtonLabels.SequenceEqual(labels))
+                    r = now[now.Count - 1] = new Row { Kind = RowKind.Buttons, Caption = caption };
+                r.ButtonLabels = labels;
+                r.ClickIndex = onClick;
+                SetVisible(r, true);
+            }
+
+            public void Slider(string caption, ref double value, double min, double max)
+            {
+                Row r = Next(RowKind.Slider, caption);
+                if (r.Dirty)
+                {
+                    value = (double)r.Pending;
+                    r.Dirty = false;
+                }
+                r.Min = min;
+                r.Max = max;
+                r.Value = value;
+                SetVisible(r, true);
+            }
+
+            public void Slider(string caption, ref float value, double min, double max)
+            {
+                double d = value;
+                Slider(caption, ref d, min, max);
+                value = (float)d;
+            }
+
+            private Row TextRow(string caption, bool enabled, bool readOnly, bool visible, string error, Func<string, (string, object)> parser)
+            {
+                Row r = Next(RowKind.Text, caption);
+                r.Enabled = enabled;
+                r.ReadOnly = readOnly;
+                r.Error = error;
+                r.Parser = parser;
+                SetVisible(r, visible);
+                return r;
+            }
+
+            private static string Titled(string caption, string unit) => string.IsNullOrEmpty(unit) ? caption : caption + " [" + unit + "]";
+
+            private static (string, object) ParseDouble(string text, double scale)
+            {
+                double d;
+                if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out d))
+                    return ("Not a number", null);
+                return (null, d / scale);
+            }
+
+            private static string FormatDouble(double d, int precision) =>
+                precision >= 0 ? d.ToString("F" + precision, CultureInfo.InvariantCulture) : d.ToString("R", CultureInfo.InvariantCulture);
+        }
+
+        internal const string XYUnit = "m";
+        internal const string ZUnit = "m";
+        internal const string TravelTimeUnit = "s";
+    }
+}

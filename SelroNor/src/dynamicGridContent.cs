@@ -1,0 +1,249 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Reflection;
+
+namespace SelroNor
+{
+    /// <summary>
+    /// The rows a PropertyGrid shows for an object: each add call binds a row to a field or
+    /// property (public or not) of currentClientObject, or of the object passed, by name. Set as a
+    /// PropertyGrid's SelectedObject, edits are written straight into those members.
+    /// </summary>
+    public class dynamicGridContent : ICustomTypeDescriptor
+    {
+        /// <summary>An object that lists its own rows.</summary>
+        public interface IPropertyHost
+        {
+            void GetDynamicGrid(dynamicGridContent dgc);
+        }
+
+        /// <summary>The object later add calls bind to.</summary>
+        public object currentClientObject;
+
+        private string category = "";
+        private readonly List<dynamicEntry> entries = new List<dynamicEntry>();
+
+        public dynamicGridContent()
+        {
+        }
+
+        public dynamicGridContent(IPropertyHost host)
+        {
+            currentClientObject = host;
+            host.GetDynamicGrid(this);
+        }
+
+        /// <summary>Rows added from now on go under this category.</summary>
+        public void addCategory(string name)
+        {
+            category = name;
+        }
+
+        /// <summary>Adds the rows of another host, bound to that host, under the current category.</summary>
+        public void addClass(object o)
+        {
+            var host = o as IPropertyHost;
+            if (host == null)
+                return;
+            object keep = currentClientObject;
+            currentClientObject = o;
+            host.GetDynamicGrid(this);
+            currentClientObject = keep;
+        }
+
+        /// <summary>A row that shows a fixed text.</summary>
+        public dynamicEntry add(string name, string value)
+        {
+            return Add(new dynamicEntry(name, category, "", value));
+        }
+
+        public dynamicEntry addBool(string name, string property, string help = "") => Member(name, currentClientObject, property, help);
+
+        public dynamicEntry addBool(string name, object target, string property) => Member(name, target, property, "");
+
+        public dynamicEntry addColor(string name, string property, string help = "") => Member(name, currentClientObject, property, help);
+
+        public dynamicEntry addColor(string name, object target, string property) => Member(name, target, property, "");
+
+        public dynamicEntry addEnum(string name, string property, string help = "") => Member(name, currentClientObject, property, help);
+
+        public dynamicEntry addString(string name, string property, string help = "") => Member(name, currentClientObject, property, help);
+
+        public dynamicEntry addDouble(string name, string property, string unit = "", double step = 1, string help = "") => Member(name + Unit(unit), currentClientObject, property, help);
+
+        /// <summary>A number shown as member * scale with the given decimals.</summary>
+        public dynamicEntry addDouble(string name, object target, string property, string unit, double scale, int decimals) => Member(name + Unit(unit), target, property, "", scale, decimals);
+
+        public dynamicEntry addFloat(string name, string property, string unit = "", double step = 1, string help = "") => Member(name + Unit(unit), currentClientObject, property, help);
+
+        public dynamicEntry addInt(string name, string property, string unit = "", double step = 1, string help = "") => Member(name + Unit(unit), currentClientObject, property, help);
+
+        public dynamicEntry addIntReadOnly(string name, int value, string unit = "", double step = 1, string help = "")
+        {
+            return Add(new dynamicEntry(name + Unit(unit), category, help, value));
+        }
+
+        /// <summary>A horizontal distance: member * scale is metres (0.01 for a member in cm).</summary>
+        public dynamicEntry addDoubleWithXYUnit(string name, string property, double scale, string help = "") => Member(name + Unit(AutoControl.XYUnit), currentClientObject, property, help, scale);
+
+        public dynamicEntry addIntWithXYUnit(string name, string property, double scale, string help = "") => Member(name + Unit(AutoControl.XYUnit), currentClientObject, property, help, scale);
+
+        /// <summary>A vertical distance: member * scale is metres.</summary>
+        public dynamicEntry addDoubleWithZUnit(string name, string property, double scale, string help = "") => Member(name + Unit(AutoControl.ZUnit), currentClientObject, property, help, scale);
+
+        /// <summary>A number kept within min..max.</summary>
+        public dynamicEntry addSlider(string name, object target, string property, string unit, double step, double min, double max)
+        {
+            dynamicEntry e = Member(name + Unit(unit), target, property, "");
+            e.min = min;
+            e.max = max;
+            return e;
+        }
+
+        private static string Unit(string unit) => string.IsNullOrEmpty(unit) ? "" : " [" + unit + "]";
+
+        private dynamicEntry Member(string name, object target, string property, string help, double scale = 1, int decimals = -1)
+        {
+            return Add(new dynamicEntry(name, category, help, target, property, scale, decimals));
+        }
+
+        private dynamicEntry Add(dynamicEntry e)
+        {
+            e.key = "p" + entries.Count;
+            entries.Add(e);
+            return e;
+        }
+
+        public PropertyDescriptorCollection GetProperties() => new PropertyDescriptorCollection(entries.ToArray());
+
+        public PropertyDescriptorCollection GetProperties(Attribute[] attributes) => GetProperties();
+
+        public object GetPropertyOwner(PropertyDescriptor pd) => this;
+
+        public AttributeCollection GetAttributes() => TypeDescriptor.GetAttributes(this, true);
+
+        public string GetClassName() => TypeDescriptor.GetClassName(this, true);
+
+        public string GetComponentName() => TypeDescriptor.GetComponentName(this, true);
+
+        public TypeConverter GetConverter() => TypeDescriptor.GetConverter(this, true);
+
+        public EventDescriptor GetDefaultEvent() => TypeDescriptor.GetDefaultEvent(this, true);
+
+        public PropertyDescriptor GetDefaultProperty() => null;
+
+        public object GetEditor(Type editorBaseType) => TypeDescriptor.GetEditor(this, editorBaseType, true);
+
+        public EventDescriptorCollection GetEvents() => TypeDescriptor.GetEvents(this, true);
+
+        public EventDescriptorCollection GetEvents(Attribute[] attributes) => TypeDescriptor.GetEvents(this, attributes, true);
+    }
+
+    /// <summary>
+    /// One row of a dynamicGridContent: a field or property of an object, or a fixed value. A
+    /// numeric member is shown as member * scale and written back divided by scale.
+    /// </summary>
+    public class dynamicEntry : PropertyDescriptor
+    {
+        internal string key;
+        private readonly string name;
+        private readonly object target;
+        private readonly FieldInfo fieldInfo;
+        private readonly PropertyInfo propInfo;
+        private readonly object fixedValue;
+        private readonly double scale = 1;
+        private readonly int decimals = -1;
+        private bool readOnly;
+        internal double min = double.NegativeInfinity, max = double.PositiveInfinity;
+
+        /// <summary>Run after an edit has been written into the member.</summary>
+        public Action onChanged;
+
+        internal dynamicEntry(string name, string category, string help, object value)
+            : base(name, Attrs(category, help))
+        {
+            this.name = name;
+            fixedValue = value;
+            readOnly = true;
+        }
+
+        internal dynamicEntry(string name, string category, string help, object target, string member, double scale, int decimals)
+            : base(name, Attrs(category, help))
+        {
+            this.name = name;
+            this.target = target;
+            this.scale = scale;
+            this.decimals = decimals;
+            const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+            for (Type t = target.GetType(); t != null && fieldInfo == null && propInfo == null; t = t.BaseType)
+            {
+                fieldInfo = t.GetField(member, all | BindingFlags.DeclaredOnly);
+                propInfo = fieldInfo == null ? t.GetProperty(member, all | BindingFlags.DeclaredOnly) : null;
+            }
+            if (fieldInfo == null && propInfo == null)
+                throw new ArgumentException("No fieldInfo or property '" + member + "' in " + target.GetType().Name);
+            readOnly = propInfo != null && !propInfo.CanWrite;
+        }
+
+        private static Attribute[] Attrs(string category, string help) =>
+            new Attribute[] { new CategoryAttribute(category), new DescriptionAttribute(help ?? "") };
+
+        public void setReadOnly(bool value)
+        {
+            readOnly = value;
+        }
+
+        private Type MemberType => fieldInfo?.FieldType ?? propInfo?.PropertyType ?? fixedValue?.GetType() ?? typeof(string);
+
+        private bool Scaled => scale != 1 || decimals >= 0;
+
+        public override string Name => key ?? name;
+
+        public override string DisplayName => name;
+
+        public override Type ComponentType => typeof(dynamicGridContent);
+
+        public override bool IsReadOnly => readOnly;
+
+        public override Type PropertyType => Scaled ? typeof(double) : MemberType;
+
+        public override bool CanResetValue(object component) => false;
+
+        public override void ResetValue(object component)
+        {
+        }
+
+        public override bool ShouldSerializeValue(object component) => false;
+
+        public override object GetValue(object component)
+        {
+            if (fieldInfo == null && propInfo == null)
+                return fixedValue;
+            object v = fieldInfo != null ? fieldInfo.GetValue(target) : propInfo.GetValue(target, null);
+            if (!Scaled)
+                return v;
+            double d = Convert.ToDouble(v) * scale;
+            return decimals >= 0 ? Math.Round(d, decimals) : d;
+        }
+
+        public override void SetValue(object component, object value)
+        {
+            object v = value;
+            if (Scaled || !double.IsInfinity(min) || !double.IsInfinity(max))
+            {
+                double d = Math.Max(min, Math.Min(max, Convert.ToDouble(value) / scale));
+                Type t = MemberType;
+                bool whole = t == typeof(int) || t == typeof(long) || t == typeof(short) || t == typeof(byte);
+                v = Convert.ChangeType(whole ? Math.Round(d) : d, t);
+            }
+            if (fieldInfo != null)
+                fieldInfo.SetValue(target, v);
+            else
+                propInfo.SetValue(target, v, null);
+            onChanged?.Invoke();
+            OnValueChanged(component, EventArgs.Empty);
+        }
+    }
+}
