@@ -1,7 +1,7 @@
 using System;
 
 using NaviScanCommunication.Instruments;
-using NaviScanPackages;
+using static NaviScanCommunication.NaviScanPackages;
 using IDL.ALVETRO.Core;
 using IDL.ALVETRO.Geometry;
 using IDL.ALVETRO.NaviScanOutput;

@@ -54,6 +54,24 @@ public class NaviScanTimestamp_t : global::System.IDisposable, global::FastDDS.I
   public NaviScanTimestamp_t() : this(csharp_fastdds_idlPINVOKE.new_ALVETRO_Core_NaviScanTimestamp_t__SWIG_0(), true) {
   }
 
+  public void Seconds(int _Seconds) {
+    csharp_fastdds_idlPINVOKE.ALVETRO_Core_NaviScanTimestamp_t_Seconds__SWIG_0(swigCPtr, _Seconds);
+  }
+
+  public int Seconds() {
+    int ret = csharp_fastdds_idlPINVOKE.ALVETRO_Core_NaviScanTimestamp_t_Seconds__SWIG_1(swigCPtr);
+    return ret;
+  }
+
+  public void Microseconds(int _Microseconds) {
+    csharp_fastdds_idlPINVOKE.ALVETRO_Core_NaviScanTimestamp_t_Microseconds__SWIG_0(swigCPtr, _Microseconds);
+  }
+
+  public int Microseconds() {
+    int ret = csharp_fastdds_idlPINVOKE.ALVETRO_Core_NaviScanTimestamp_t_Microseconds__SWIG_1(swigCPtr);
+    return ret;
+  }
+
 }
 
 }

@@ -54,6 +54,24 @@ public class NorthingEasting64f_t : global::System.IDisposable, global::FastDDS.
   public NorthingEasting64f_t() : this(csharp_fastdds_idlPINVOKE.new_ALVETRO_Geometry_NorthingEasting64f_t__SWIG_0(), true) {
   }
 
+  public void Northing(double _Northing) {
+    csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_NorthingEasting64f_t_Northing__SWIG_0(swigCPtr, _Northing);
+  }
+
+  public double Northing() {
+    double ret = csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_NorthingEasting64f_t_Northing__SWIG_1(swigCPtr);
+    return ret;
+  }
+
+  public void Easting(double _Easting) {
+    csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_NorthingEasting64f_t_Easting__SWIG_0(swigCPtr, _Easting);
+  }
+
+  public double Easting() {
+    double ret = csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_NorthingEasting64f_t_Easting__SWIG_1(swigCPtr);
+    return ret;
+  }
+
 }
 
 }

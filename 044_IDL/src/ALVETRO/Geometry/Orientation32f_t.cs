@@ -54,6 +54,33 @@ public class Orientation32f_t : global::System.IDisposable, global::FastDDS.IRTP
   public Orientation32f_t() : this(csharp_fastdds_idlPINVOKE.new_ALVETRO_Geometry_Orientation32f_t__SWIG_0(), true) {
   }
 
+  public void Roll(float _Roll) {
+    csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_Orientation32f_t_Roll__SWIG_0(swigCPtr, _Roll);
+  }
+
+  public float Roll() {
+    float ret = csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_Orientation32f_t_Roll__SWIG_1(swigCPtr);
+    return ret;
+  }
+
+  public void Pitch(float _Pitch) {
+    csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_Orientation32f_t_Pitch__SWIG_0(swigCPtr, _Pitch);
+  }
+
+  public float Pitch() {
+    float ret = csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_Orientation32f_t_Pitch__SWIG_1(swigCPtr);
+    return ret;
+  }
+
+  public void Yaw(float _Yaw) {
+    csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_Orientation32f_t_Yaw__SWIG_0(swigCPtr, _Yaw);
+  }
+
+  public float Yaw() {
+    float ret = csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_Orientation32f_t_Yaw__SWIG_1(swigCPtr);
+    return ret;
+  }
+
 }
 
 }

@@ -54,6 +54,16 @@ public class Pose32f_t : global::System.IDisposable, global::FastDDS.IRTPSData {
   public Pose32f_t() : this(csharp_fastdds_idlPINVOKE.new_ALVETRO_Geometry_Pose32f_t__SWIG_0(), true) {
   }
 
+  // The returned proxy does not own its native memory: it is the member inside this object.
+  public Position32f_t Position() {
+    return new Position32f_t(csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_Pose32f_t_Position__SWIG_1(swigCPtr), false);
+  }
+
+  // The returned proxy does not own its native memory: it is the member inside this object.
+  public Orientation32f_t Orientation() {
+    return new Orientation32f_t(csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_Pose32f_t_Orientation__SWIG_1(swigCPtr), false);
+  }
+
 }
 
 }

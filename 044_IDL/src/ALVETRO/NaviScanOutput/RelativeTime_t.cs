@@ -54,6 +54,15 @@ public class RelativeTime_t : global::System.IDisposable, global::FastDDS.IRTPSD
   public RelativeTime_t() : this(csharp_fastdds_idlPINVOKE.new_ALVETRO_NaviScanOutput_RelativeTime_t__SWIG_0(), true) {
   }
 
+  public void Milliseconds(ulong _Milliseconds) {
+    csharp_fastdds_idlPINVOKE.ALVETRO_NaviScanOutput_RelativeTime_t_Milliseconds__SWIG_0(swigCPtr, _Milliseconds);
+  }
+
+  public ulong Milliseconds() {
+    ulong ret = csharp_fastdds_idlPINVOKE.ALVETRO_NaviScanOutput_RelativeTime_t_Milliseconds__SWIG_1(swigCPtr);
+    return ret;
+  }
+
 }
 
 }

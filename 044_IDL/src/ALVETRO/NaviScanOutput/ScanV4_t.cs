@@ -1,0 +1,68 @@
+namespace IDL.ALVETRO.NaviScanOutput {
+
+public class ScanV4_t : global::System.IDisposable, global::FastDDS.IRTPSData {
+  private global::System.Runtime.InteropServices.HandleRef swigCPtr;
+  protected bool swigCMemOwn;
+
+  internal ScanV4_t(global::System.IntPtr cPtr, bool cMemoryOwn) {
+    swigCMemOwn = cMemoryOwn;
+    swigCPtr = new global::System.Runtime.InteropServices.HandleRef(this, cPtr);
+  }
+
+  internal static global::System.Runtime.InteropServices.HandleRef getCPtr(ScanV4_t obj) {
+    return (obj == null) ? new global::System.Runtime.InteropServices.HandleRef(null, global::System.IntPtr.Zero) : obj.swigCPtr;
+  }
+
+  internal static global::System.Runtime.InteropServices.HandleRef swigRelease(ScanV4_t obj) {
+    if (obj != null) {
+      if (!obj.swigCMemOwn)
+        throw new global::System.ApplicationException("Cannot release ownership as memory is not owned");
+      global::System.Runtime.InteropServices.HandleRef ptr = obj.swigCPtr;
+      obj.swigCMemOwn = false;
+      obj.Dispose();
+      return ptr;
+    } else {
+      return new global::System.Runtime.InteropServices.HandleRef(null, global::System.IntPtr.Zero);
+    }
+  }
+
+  ~ScanV4_t() {
+    Dispose(false);
+  }
+
+  public void Dispose() {
+    Dispose(true);
+    global::System.GC.SuppressFinalize(this);
+  }
+
+  protected virtual void Dispose(bool disposing) {
+    lock(this) {
+      if (swigCPtr.Handle != global::System.IntPtr.Zero) {
+        if (swigCMemOwn) {
+          swigCMemOwn = false;
+          csharp_fastdds_idlPINVOKE.delete_ALVETRO_NaviScanOutput_ScanV4_t(swigCPtr);
+        }
+        swigCPtr = new global::System.Runtime.InteropServices.HandleRef(null, global::System.IntPtr.Zero);
+      }
+    }
+  }
+
+  public global::System.IntPtr GetHandle() {
+    return swigCPtr.Handle;
+  }
+
+  public ScanV4_t() : this(csharp_fastdds_idlPINVOKE.new_ALVETRO_NaviScanOutput_ScanV4_t__SWIG_0(), true) {
+  }
+
+  public ScanV4_t(ScanV4_t x) : this(csharp_fastdds_idlPINVOKE.new_ALVETRO_NaviScanOutput_ScanV4_t__SWIG_1(ScanV4_t.getCPtr(x)), true) {
+    if (csharp_fastdds_idlPINVOKE.SWIGPendingException.Pending) throw csharp_fastdds_idlPINVOKE.SWIGPendingException.Retrieve();
+  }
+
+  // The returned proxy does not own its native memory: it is the member inside this object.
+  public CommonInstrumentData_t CommonInstrumentData() {
+    return new CommonInstrumentData_t(csharp_fastdds_idlPINVOKE.ALVETRO_NaviScanOutput_ScanV4_t_CommonInstrumentData__SWIG_1(swigCPtr), false);
+  }
+
+}
+
+}
