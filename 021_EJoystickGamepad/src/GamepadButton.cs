@@ -7,7 +7,9 @@ namespace EJoystick.Gamepad
         {
             BUTTON,
             DPAD,
-            UNBOUND
+            UNBOUND,
+            // Named by NaviModel's KudaCore button registrations; appended so stored values keep theirs.
+            SHOULDER
         }
 
         public int ButtonIndex;

@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.IO;
 using PdfSharp.Fonts;
@@ -11,10 +12,19 @@ namespace EPDF
     /// </summary>
     internal class SystemFontResolver : IFontResolver
     {
+        private static readonly bool onWindows = Environment.OSVersion.Platform == PlatformID.Win32NT;
+
+        public SystemFontResolver()
+        {
+            // PDFsharp looks in the Windows font folder only when asked to.
+            if (onWindows)
+                GlobalFontSettings.UseWindowsFontsUnderWindows = true;
+        }
+
         public FontResolverInfo ResolveTypeface(string familyName, bool isBold, bool isItalic)
         {
             var info = PlatformFontResolver.ResolveTypeface(familyName, isBold, isItalic);
-            if (info != null)
+            if (info != null || onWindows)
                 return info;
 
             string pattern = familyName + (isBold ? ":bold" : "") + (isItalic ? ":italic" : "");

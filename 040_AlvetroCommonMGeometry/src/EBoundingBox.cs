@@ -20,11 +20,22 @@ namespace Alvetro.Common.MGeometry
             Reset();
         }
 
+        /// <summary>
+        /// An empty box labelled with what it bounds.
+        /// </summary>
+        public EBoundingBox(string name) : this()
+        {
+            this.name = name;
+        }
+
+        public string name;
+
         public EBoundingBox(EBoundingBox bb)
         {
             xmin = bb.xmin; xmax = bb.xmax;
             ymin = bb.ymin; ymax = bb.ymax;
             zmin = bb.zmin; zmax = bb.zmax;
+            name = bb.name;
         }
 
         /// <summary>
@@ -125,6 +136,14 @@ namespace Alvetro.Common.MGeometry
             Add(p.x, p.y, p.z);
         }
 
+        /// <summary>
+        /// Adds a point given as an x, y, z array (a model node's min/max corner).
+        /// </summary>
+        public void Add(float[] p)
+        {
+            Add(p[0], p[1], p[2]);
+        }
+
         public void Add(IEnumerable<EVector3D> v)
         {
             foreach (EVector3D p in v)
@@ -169,9 +188,14 @@ namespace Alvetro.Common.MGeometry
 
         public void Scale(double f)
         {
-            xmin *= f; xmax *= f;
-            ymin *= f; ymax *= f;
-            zmin *= f; zmax *= f;
+            Scale(f, f, f);
+        }
+
+        public void Scale(double sx, double sy, double sz)
+        {
+            xmin *= sx; xmax *= sx;
+            ymin *= sy; ymax *= sy;
+            zmin *= sz; zmax *= sz;
         }
 
         /// <summary>
@@ -200,9 +224,12 @@ namespace Alvetro.Common.MGeometry
             return xmin <= x && x <= xmax && ymin <= y && y <= ymax;
         }
 
+        /// <summary>
+        /// Half-open test: a point on the max edges is outside (Contains keeps it).
+        /// </summary>
         public bool contains(double x, double y)
         {
-            return Contains(x, y);
+            return xmin <= x && x < xmax && ymin <= y && y < ymax;
         }
 
         public bool Contains(EVector2D p)
@@ -241,6 +268,19 @@ namespace Alvetro.Common.MGeometry
         public bool contains3D(EVector3D p)
         {
             return contains3D(p.x, p.y, p.z);
+        }
+
+        public bool Contains(EVector3D p)
+        {
+            return contains3D(p.x, p.y, p.z);
+        }
+
+        /// <summary>
+        /// True when bb lies wholly inside this box.
+        /// </summary>
+        public bool Contains(EBoundingBox bb)
+        {
+            return Contains2D(bb) && zmin <= bb.zmin && bb.zmax <= zmax;
         }
 
         /// <summary>
@@ -293,13 +333,24 @@ namespace Alvetro.Common.MGeometry
         /// </summary>
         public EVector3D[] GetCorners()
         {
-            return new EVector3D[]
-            {
-                new EVector3D(xmin, ymin, zmin), new EVector3D(xmax, ymin, zmin),
-                new EVector3D(xmax, ymax, zmin), new EVector3D(xmin, ymax, zmin),
-                new EVector3D(xmin, ymin, zmax), new EVector3D(xmax, ymin, zmax),
-                new EVector3D(xmax, ymax, zmax), new EVector3D(xmin, ymax, zmax),
-            };
+            EVector3D[] c = new EVector3D[8];
+            GetCorners(c);
+            return c;
+        }
+
+        /// <summary>
+        /// Writes the eight corners into the first eight places of corners.
+        /// </summary>
+        public void GetCorners(EVector3D[] corners)
+        {
+            corners[0] = new EVector3D(xmin, ymin, zmin);
+            corners[1] = new EVector3D(xmax, ymin, zmin);
+            corners[2] = new EVector3D(xmax, ymax, zmin);
+            corners[3] = new EVector3D(xmin, ymax, zmin);
+            corners[4] = new EVector3D(xmin, ymin, zmax);
+            corners[5] = new EVector3D(xmax, ymin, zmax);
+            corners[6] = new EVector3D(xmax, ymax, zmax);
+            corners[7] = new EVector3D(xmin, ymax, zmax);
         }
 
         /// <summary>
@@ -328,6 +379,27 @@ namespace Alvetro.Common.MGeometry
             if ((i & 1) == 0) q.xmax = cx; else q.xmin = cx;
             if ((i & 2) == 0) q.ymax = cy; else q.ymin = cy;
             return q;
+        }
+
+        /// <summary>
+        /// The square root box of a quad tree over the boundary: its lower left corner aligned to
+        /// tileSize and its side tileSize times a power of two, so that quartering it again and
+        /// again ends on boxes exactly one tile wide.
+        /// </summary>
+        public static EBoundingBox CalculateQuadRootBox(EPolygon2D boundary, double tileSize)
+        {
+            EBoundingBox b = boundary.getBoundingBox();
+            double x0 = Math.Floor(b.xmin / tileSize) * tileSize;
+            double y0 = Math.Floor(b.ymin / tileSize) * tileSize;
+            double size = tileSize;
+            while (x0 + size < b.xmax || y0 + size < b.ymax)
+                size *= 2;
+            return new EBoundingBox(x0, x0 + size, y0, y0 + size);
+        }
+
+        public ERect getRect()
+        {
+            return new ERect(this);
         }
 
         /// <summary>

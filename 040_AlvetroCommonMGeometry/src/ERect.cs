@@ -17,6 +17,13 @@ namespace Alvetro.Common.MGeometry
         public EVector2D[] m_Corners = new EVector2D[4];
         public EBoundingBox m_BoundingBox = new EBoundingBox();
 
+        /// <summary>
+        /// A rectangle of no size at (0, 0).
+        /// </summary>
+        public ERect() : this(new EVector2D(), 0.0, 0.0)
+        {
+        }
+
         public ERect(EVector2D center, double w, double h, double angle_deg = 0.0)
         {
             m_center = new EVector2D(center);

@@ -46,6 +46,28 @@ namespace Alvetro.Common.MGeometry
                 m_vValues.Add(v);
         }
 
+        public void Add(double v)
+        {
+            AddValue(v);
+        }
+
+        /// <summary>
+        /// Takes in all values of other: one by one when other keeps them, else as its totals.
+        /// </summary>
+        public void Add(EStatistics other)
+        {
+            if (other.m_bKeepValues)
+            {
+                AddValue(other.m_vValues);
+                return;
+            }
+            m_nNum += other.m_nNum;
+            m_dSum += other.m_dSum;
+            m_dSqSum += other.m_dSqSum;
+            m_dMin = Math.Min(m_dMin, other.m_dMin);
+            m_dMax = Math.Max(m_dMax, other.m_dMax);
+        }
+
         public void AddValue(IEnumerable<double> values)
         {
             foreach (double v in values)

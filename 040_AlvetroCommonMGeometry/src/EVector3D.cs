@@ -17,9 +17,10 @@ namespace Alvetro.Common.MGeometry
         public double x, y, z;
 
         /// <summary>
-        /// Marks a point whose z is not known, to be interpolated from its neighbours.
+        /// Marks a point whose z is not known, to be interpolated from its neighbours: int.MinValue,
+        /// the value an unknown DTM cell reads.
         /// </summary>
-        public const double INVALID_Z_COORD = -1e300;
+        public const double INVALID_Z_COORD = int.MinValue;
 
         /// <summary>
         /// Number of vectors created so far, for memory diagnostics.
@@ -169,6 +170,13 @@ namespace Alvetro.Common.MGeometry
             CultureInfo ci = CultureInfo.InvariantCulture;
             string f = "F" + decimals;
             return x.ToString(f, ci) + " ; " + y.ToString(f, ci) + " ; " + z.ToString(f, ci);
+        }
+
+        public string ToString(char separator, int decimals)
+        {
+            CultureInfo ci = CultureInfo.InvariantCulture;
+            string f = "F" + decimals;
+            return x.ToString(f, ci) + separator + y.ToString(f, ci) + separator + z.ToString(f, ci);
         }
 
         public double this[int index]
@@ -337,6 +345,30 @@ namespace Alvetro.Common.MGeometry
         }
 
         public double squaredHorizontalDistance(EVector3D p)
+        {
+            double dx = p.x - x;
+            double dy = p.y - y;
+            return dx * dx + dy * dy;
+        }
+
+        public double horizontalDistance(double px, double py)
+        {
+            double dx = px - x;
+            double dy = py - y;
+            return Math.Sqrt(dx * dx + dy * dy);
+        }
+
+        public double Distance(double px, double py, double pz)
+        {
+            return Distance(new EVector3D(px, py, pz));
+        }
+
+        public double horizontalDistance(EVector2D p)
+        {
+            return Math.Sqrt(squaredHorizontalDistance(p));
+        }
+
+        public double squaredHorizontalDistance(EVector2D p)
         {
             double dx = p.x - x;
             double dy = p.y - y;

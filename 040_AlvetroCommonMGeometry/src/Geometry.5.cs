@@ -309,7 +309,7 @@ namespace Alvetro.Common.MGeometry
 
         //******************************************************
         //Interpolate invalid values
-        public static int InterpolateInvalid_z(List<EVector3D> v, double dInvalidValue)
+        public static int InterpolateInvalid_z(List<EVector3D> v, double dInvalidValue = EVector3D.INVALID_Z_COORD)
         {
             if (v == null)
             {

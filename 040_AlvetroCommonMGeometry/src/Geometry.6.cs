@@ -553,7 +553,7 @@ namespace Alvetro.Common.MGeometry {
       /// Same rules as the array version, but it grows a list instead. Null or empty input gives an
       /// empty list.
       /// </summary>
-      public static List<double> parseLine( string line, double scale ) {
+      public static List<double> parseLine( string line, double scale = 1.0 ) {
          var result = new List<double>();
          var i = 0;
 

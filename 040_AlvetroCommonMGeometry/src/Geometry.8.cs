@@ -581,7 +581,7 @@ namespace Alvetro.Common.MGeometry
             {
                 string ls = sr.ReadLine();
                 if (ls == null) break;
-                List<double> parsedLs = parseLine(ls, 1);
+                List<double> parsedLs = parseLine(ls);
                 if (parsedLs.Count != 3) continue;
                 EVector3D add = new EVector3D(parsedLs);
                 result.Add(add);

@@ -906,7 +906,7 @@ namespace Alvetro.Common.MGeometry
             return Math.Tan(slope_deg* Math.PI/180);
         }
 
-        public static List<List<double>> Smooth(List<List<double>> a, int nStrength, geometryProgress progress)
+        public static List<List<double>> Smooth(List<List<double>> a, int nStrength, geometryProgress progress = null)
         {
             List<List<double>> r = new List<List<double>>();
             foreach(var l in a)
@@ -915,7 +915,7 @@ namespace Alvetro.Common.MGeometry
             }
             return r;
         }
-        public static List<double> Smooth(List<double> a, int nStrength, geometryProgress progress)
+        public static List<double> Smooth(List<double> a, int nStrength, geometryProgress progress = null)
         {
            
             for (int i = 0; i < nStrength; i++)
@@ -962,7 +962,7 @@ namespace Alvetro.Common.MGeometry
             return result;
         }
 
-        public static List<EVector3D> Smooth(List<EVector3D> v, int nAxisMask, int nStrength, geometryProgress progress)
+        public static List<EVector3D> Smooth(List<EVector3D> v, int nAxisMask, int nStrength, geometryProgress progress = null)
         {
             if(v == null)
                 return null;

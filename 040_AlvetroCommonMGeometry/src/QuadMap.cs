@@ -70,12 +70,22 @@ namespace Alvetro.Common.MGeometry
     }
 
     /// <summary>
-    /// A QuadMap of int heights, unset pixels reading 0.
+    /// A QuadMap of int values; a pixel never set reads int.MinValue, the mark callers test for.
     /// </summary>
     public class QuadMap : QuadMap<int>
     {
-        public QuadMap() : base(0)
+        public QuadMap() : base(int.MinValue)
         {
+        }
+
+        /// <summary>
+        /// A copy with every set value multiplied by factor (rounded); unset pixels stay unset.
+        /// </summary>
+        public QuadMap scale(double factor)
+        {
+            QuadMap m = new QuadMap();
+            iterateValues((x, y, v) => m.setPixel(x, y, (int)Math.Round(v * factor)));
+            return m;
         }
     }
 }

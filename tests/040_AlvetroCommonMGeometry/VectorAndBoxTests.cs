@@ -66,6 +66,22 @@ namespace Tests.MGeometry
         }
 
         [Fact]
+        public void BoundingBox_QuadRootBoxQuartersDownToTiles()
+        {
+            var poly = new EPolygon2D(new List<EVector2D> { new EVector2D(130, 70), new EVector2D(420, 90), new EVector2D(300, 380) });
+
+            var root = EBoundingBox.CalculateQuadRootBox(poly, 64);
+
+            Assert.Equal(128, root.xmin);
+            Assert.Equal(64, root.ymin);
+            Assert.Equal(512, root.dx);
+            Assert.True(root.Contains2D(poly.getBoundingBox()));
+            var q = root.GetQuad(3).GetQuad(3).GetQuad(3);
+            Assert.Equal(64, q.dx);
+            Assert.Equal(576, q.ymax);
+        }
+
+        [Fact]
         public void LinePlaneIntersect_HitsTriangleOnlyInsideAndAhead()
         {
             var p0 = new EVector3D(0, 0, 0);
