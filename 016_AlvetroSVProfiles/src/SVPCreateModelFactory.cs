@@ -14,7 +14,7 @@ namespace Alvetro.SVProfiles
             ISVPModelGenerationStrategy modelGenerationStrategy = null;
             switch (modelType)
             {
-                case SVModelType.NaviEditSVModel:
+                case SVModelType.SoundVelocityNaviEdit:
                     modelGenerationStrategy = new SVPModelGenerationStrategyNaviEdit(modelType);
                     break;
                 default:

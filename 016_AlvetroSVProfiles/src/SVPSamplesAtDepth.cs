@@ -2,7 +2,7 @@ namespace Alvetro.SVProfiles
 {
     /// <summary>
     /// Holds all quantities measured at one depth. Each defaults to NaN, which the profile
-    /// statistics treat as not measured, so pass NaN for any absent quantity.
+    /// statistics treat as not measured; an absent quantity is passed as NaN or left out.
     /// </summary>
     public class SVPSamplesAtDepth
     {
@@ -14,11 +14,11 @@ namespace Alvetro.SVProfiles
         private double temperature_celcius = double.NaN;
         
         public SVPSamplesAtDepth(double soundVelocity_mps,
-            double pressure,
-            double density,
-            double salinity,
-            double conductivity,
-            double temperature_celcius)
+            double pressure = double.NaN,
+            double density = double.NaN,
+            double salinity = double.NaN,
+            double conductivity = double.NaN,
+            double temperature_celcius = double.NaN)
         {
             this.soundVelocity_mps = soundVelocity_mps;
             this.pressure = pressure;

@@ -259,7 +259,7 @@ namespace Alvetro.MGeodesy.Definitions
 
             // In the one-parallel case FirstParallel is left unset. In the two-parallel case Scale
             // keeps 1.0 without a label, so Save omits it.
-            if (lmb.LambertType == Lambert.LambertTypes.OneTP)
+            if (lmb.LambertType == Lambert.LambertTypes.OneParallel)
             {
                 Projection.Name = "Lambert Conformal Conic (One parallel)";
                 Projection.ProjectionType = AlvetroProjection.ProjectionTypes.LAMBERTS_CONICAL_ONE;
@@ -738,7 +738,7 @@ namespace Alvetro.MGeodesy.Definitions
         {
             if (Projection.IsTransverseMercator)
             {
-                return new TransverseMercator(lat0: Projection.Latitude, lon0: Projection.Longitude, scale0: Projection.Scale, FalseE: Projection.Easting, FalseN: Projection.Northing, iF: Ellipsoid.InverseFlattening, semiMajor: Ellipsoid.SemiMajor, useDegrees: true);
+                return new TransverseMercator(orgLat_deg: Projection.Latitude, orgLon_deg: Projection.Longitude, scale: Projection.Scale, falseE: Projection.Easting, falseN: Projection.Northing, invFlat: Ellipsoid.InverseFlattening, semiMajor: Ellipsoid.SemiMajor, degrees: true);
             }
             // The overload with both parallels is for two-parallel Lambert; the shorter one is for
             // the one-parallel form.

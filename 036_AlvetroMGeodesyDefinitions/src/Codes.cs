@@ -29,6 +29,7 @@ namespace Alvetro.MGeodesy.Definitions
         ordinal,    //peudo-type for CS
         spherical,    //peudo-type for CS
         polar,    //peudo-type for CS
+        INVALID,    // not (yet) known which kind
     }
 
     /// <summary>
@@ -63,6 +64,9 @@ namespace Alvetro.MGeodesy.Definitions
         ProjLib,
         Proj,
         CPlusPlus,
-        CSharp
+        CSharp,
+        MGeodesy,   // the native calculation bridge
+        Default,    // whatever the chosen code base uses by default
+        Automatic   // the code base picks the engine
     }
 }

@@ -212,7 +212,7 @@ namespace Alvetro.MGeodesy.Definitions
         {
             Geodesy.WKT rt = new Geodesy.WKT();
             rt.type = "SPHEROID";
-            if (amount == Geodesy.saveAmount.all) {
+            if (amount == Geodesy.saveAmount.Full) {
                 // The name is written only for the full save amount. Other amounts emit just the
                 // values and the authority.
                 rt.name = name;

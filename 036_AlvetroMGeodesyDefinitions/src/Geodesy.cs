@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using SimpleSQLReader;
+using static Alvetro.MGeodesy.Definitions.SimpleSQLReader;
 using System.Data;
 using System.Collections.Generic;
 using System.Text;
@@ -1054,7 +1054,7 @@ CONSTRAINT pk_versionhistory PRIMARY KEY ( version_history_code ) );
                 return child;
             }
 
-            public string getParameter(int idx, string def)
+            public string getParameter(int idx, string def = null)
             {
                 // An index out of range, including a negative one, gives def instead of throwing.
                 if (idx < 0 || idx >= parameters.Count) return def;

@@ -454,6 +454,7 @@ CONSTRAINT pk_versionhistory PRIMARY KEY ( version_history_code ) );
         public override bool Initialise(Geodesy.geoSource mySource)
         {
             System.Data.Common.DbConnection con = null;
+            bool epsgDone = false;
             if (!File.Exists(mySource.Connection))
                 return false;
             
@@ -463,7 +464,7 @@ CONSTRAINT pk_versionhistory PRIMARY KEY ( version_history_code ) );
                 con = Activator.CreateInstance(typeof(System.Data.SQLite.SQLiteConnection), "Data Source = " + mySource.Connection) as System.Data.Common.DbConnection;
                 con.Open();
                 SQLReader reader = new SQLReader(con,Geodesy.connectionType.sqlite);
-                reader.LoadSQL();
+                epsgDone = reader.LoadSQL();
             }
             catch (Exception)
             {
@@ -473,7 +474,7 @@ CONSTRAINT pk_versionhistory PRIMARY KEY ( version_history_code ) );
             if (con == null || con.State == System.Data.ConnectionState.Closed)
                 return false;
             con.Close();
-            return true;
+            return epsgDone;
         }
     }
     /// <summary>

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Data.SQLite;
 using Alvetro.MGeodesy.Definitions;
 using System.Data.Common;
-using SimpleSQLReader;
+using static Alvetro.MGeodesy.Definitions.SimpleSQLReader;
 
 namespace Alvetro.MGeodesy.Definitions
 {

@@ -1,7 +1,7 @@
 using System.Data.SQLite;
 using Alvetro.MGeodesy.Definitions;
 using System.Data.Common;
-using SimpleSQLReader;
+using static Alvetro.MGeodesy.Definitions.SimpleSQLReader;
 
 namespace Alvetro.MGeodesy.Definitions
 {

@@ -22,6 +22,8 @@ namespace Alvetro.MGeodesy.Definitions
     {
         [Description("Unknown")]
         unknown = 0,
+        [Description("Not found")]
+        NotFound = -1,
         //
         // Projections
         //

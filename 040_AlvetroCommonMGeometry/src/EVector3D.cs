@@ -114,7 +114,7 @@ namespace Alvetro.Common.MGeometry
         }
 
         /// <summary>
-        /// Parses the text ToString writes ("x ; y ; z"); text that does not parse leaves (0, 0, 0).
+        /// Parses the text ToString writes ("x ; y ; z", or with ',' or ' ' between); text that does not parse leaves (0, 0, 0).
         /// </summary>
         public EVector3D(string s)
         {
@@ -131,7 +131,8 @@ namespace Alvetro.Common.MGeometry
         {
             if (string.IsNullOrEmpty(s))
                 return null;
-            string[] parts = s.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            // Callers write the components separated by ';' (ToString), ',' or ' ' (ToString(separator)).
+            string[] parts = s.Split(new[] { ';', ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length != 3)
                 return null;
             double[] v = new double[3];
@@ -170,6 +171,20 @@ namespace Alvetro.Common.MGeometry
             CultureInfo ci = CultureInfo.InvariantCulture;
             string f = "F" + decimals;
             return x.ToString(f, ci) + " ; " + y.ToString(f, ci) + " ; " + z.ToString(f, ci);
+        }
+
+        /// <summary>
+        /// Full-precision components separated by separator, e.g. ToString(",") gives "x,y,z".
+        /// </summary>
+        public string ToString(string separator)
+        {
+            CultureInfo ci = CultureInfo.InvariantCulture;
+            return x.ToString(ci) + separator + y.ToString(ci) + separator + z.ToString(ci);
+        }
+
+        public string ToString(char separator)
+        {
+            return ToString(separator.ToString());
         }
 
         public string ToString(char separator, int decimals)

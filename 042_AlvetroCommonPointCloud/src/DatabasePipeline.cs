@@ -992,7 +992,7 @@ namespace Alvetro.Common.PointCloud
                     EPolygon2D.ClipCodes clipCode = polygon.calculateClipCode(octreeBb);
                     // Nodes fully outside the polygon are skipped along with their whole subtree;
                     // partial and inside nodes are unpacked and filtered.
-                    if (clipCode != EPolygon2D.ClipCodes.NotInSide)
+                    if (clipCode != EPolygon2D.ClipCodes.BoxOusidePolygon)
                     {
                         foreach (var child in pick.children)
                         {

@@ -2,7 +2,6 @@ using Alvetro.Common.BasicStructure;
 using Alvetro.Common.BasicStructure.Helpers;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.PointCloud.Helpers;
-using Alvetro.Common.TreeHierarchy;
 using Alvetro.Common.Utils;
 using System;
 using System.Collections.Concurrent;
@@ -2191,7 +2190,7 @@ namespace Alvetro.Common.PointCloud
                             // for it.
                             if (!internalIDTranslation.ContainsKey(oldID))
                             {
-                                internalIDTranslation.Add(oldID, name.GetUniqueHashCode());
+                                internalIDTranslation.Add(oldID, UtilMethods.GetUniqueHashCode(name));
                             }
                         }
                     }

@@ -14,7 +14,7 @@ public static class ParsingTool
 	public static bool ParseColor(string sColor, ref int rgb)
 	{
 		double[] d = new double[3];
-		if (Geometry.parseLine(sColor,d)!=3) { return false; }
+		if (Geometry.parseLine(sColor,d,1)!=3) { return false; }
 		for (int i=0; i<3; i++) { if (!(0<=d[i] && d[i]<=255)) { return false; }}
 		// Fractions are truncated, so "10.9 0 0" gives red 10.
 		int r = (int) d[0];

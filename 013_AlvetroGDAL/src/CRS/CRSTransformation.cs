@@ -1,4 +1,3 @@
-using EUtils.Strings;
 using OSGeo.OSR;
 using System.Linq;
 

@@ -156,9 +156,8 @@ namespace Alvetro.GDAL.Raster
         public string GetWKT2()
         {
             string wkt = string.Empty;
-            // The option is passed straight to ExportToWkt to ask for WKT2 output rather than the
-            // default dialect.
-            string[] version = {"WKT2"};
+            // The FORMAT option asks ExportToWkt for WKT2 output rather than the default dialect.
+            string[] version = {"FORMAT=WKT2"};
             if (srs.ExportToWkt(out wkt, version) == 0)
             {
                 return wkt;

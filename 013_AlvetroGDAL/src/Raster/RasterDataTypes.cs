@@ -1,6 +1,6 @@
 using OSGeo.GDAL;
 using System;
-using Alvetro.Utils.Extensions;
+using static Alvetro.Utils.Extensions;
 
 namespace Alvetro.GDAL.Raster
 {

@@ -28,7 +28,7 @@ namespace Alvetro.GDAL.Raster
                 noDataValue = ConvertValue<T>(theNoDataValue);
             }
 
-            WriteAndFlushRasterBlock2(posX, posY, width, height, band, xyz, noDataValue, scaleFactor);
+            WriteAndFlushRasterBlock2(posX, posY, width, height, band, xyz, xyzNoDataValue, scaleFactor);
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace Alvetro.GDAL.Raster
         /// scale. Float and double buffers are multiplied in the caller's array instead, and the
         /// band scale is left alone.
         /// </summary>
-        private void WriteAndFlushRasterBlock2(int posX, int posY, int width, int height, Band band, T[] buffer, T noDataValue, double scaleFactor)
+        private void WriteAndFlushRasterBlock2(int posX, int posY, int width, int height, Band band, T[] buffer, T xyzNoDataValue, double scaleFactor)
         {
             Type bufferType = typeof(T);
             // Only the first width*height cells are scaled, and a shorter buffer throws.
@@ -115,12 +115,12 @@ namespace Alvetro.GDAL.Raster
             }
             else if (bufferType == typeof(Single))
             {
-                ApplyScalingOnBlockButNotNoData(buffer, this.noDataValue, scaleFactor, xyzLength);
+                ApplyScalingOnBlockButNotNoData(buffer, xyzNoDataValue, scaleFactor, xyzLength);
                 band.WriteRaster(posX, posY, width, height, buffer as float[], width, height, 0, 0);
             }
             else if (bufferType == typeof(Double))
             {
-                ApplyScalingOnBlockButNotNoData(buffer, this.noDataValue, scaleFactor, xyzLength);
+                ApplyScalingOnBlockButNotNoData(buffer, xyzNoDataValue, scaleFactor, xyzLength);
                 band.WriteRaster(posX, posY, width, height, buffer as double[], width, height, 0, 0);
             }
             else

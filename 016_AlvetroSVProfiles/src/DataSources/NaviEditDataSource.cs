@@ -123,7 +123,7 @@ namespace Alvetro.SVProfiles.DataSources
             {
 
                 // Only sound velocity blocks become profiles; other block types are skipped.
-                if (block.blockType == NaviEditBlockType.SoundVelocity)
+                if (block.blockType == NEDBAccess.blockTypes.SOUND_VEL)
                 {
                     DateTime timeStamp = block.StartTime;
                     // The profile position is taken from the block's tide reference and offset.

@@ -56,22 +56,22 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
                     case 8811:
                         // Parameter values arrive in SI units (radians) and are stored here in
                         // degrees; initialiseCalculations converts them back.
-                        LatitudeCentre = p.valueSI * Rad2Deg;
+                        LatitudeCentre = p.valueSI * MW.Geometry.RAD2DEG;
                         break;
                     case 8812:
-                        LongitudeCentre = p.valueSI * Rad2Deg;
+                        LongitudeCentre = p.valueSI * MW.Geometry.RAD2DEG;
                         break;
                     case 8815:
                         OrgScale = p.valueSI;
                         break;
                     case 8813:
-                        Azimuth = p.valueSI * Rad2Deg;
+                        Azimuth = p.valueSI * MW.Geometry.RAD2DEG;
                         // A 90 degree azimuth takes a separate branch for uC and for the variant B
                         // forward shift, because the general formula for uC does not apply there.
                         AzimuthIs90 = Math.Abs(Azimuth - 90.0) < 1.0e-7;
                         break;
                     case 8814:
-                        SkewAngle = p.valueSI * Rad2Deg;
+                        SkewAngle = p.valueSI * MW.Geometry.RAD2DEG;
                         break;
                     case 8806://EPSG:8806 rectified to skewed grid refence
                     case 8807://EPSG:8807
@@ -136,9 +136,9 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
             double flat = 1.0 / invFlat;
             e2 = (2.0 * flat) - flat * flat;
             e = Math.Sqrt(e2);
-            PhiC = LatitudeCentre * Deg2Rad;
-            LambdaC = LongitudeCentre * Deg2Rad;
-            SkewAngleRAD = SkewAngle * Deg2Rad;
+            PhiC = LatitudeCentre * MW.Geometry.DEG2RAD;
+            LambdaC = LongitudeCentre * MW.Geometry.DEG2RAD;
+            SkewAngleRAD = SkewAngle * MW.Geometry.DEG2RAD;
 
             double cosPhiC = Math.Cos(PhiC), sinPhiC = Math.Sin(PhiC);
             B = Math.Sqrt(1 + (e2 * Math.Pow(cosPhiC, 4)) / (1.0 - e2));
@@ -157,7 +157,7 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
             H = F * Math.Pow(t0, B);
             G = (F - 1.0 / F) * 0.5;
 
-            gamma0 = Math.Asin(Math.Sin(Azimuth * Deg2Rad) / D);
+            gamma0 = Math.Asin(Math.Sin(Azimuth * MW.Geometry.DEG2RAD) / D);
             Lambda0 = LambdaC - Math.Asin(G * Math.Tan(gamma0)) / B;
 
             double e2_2 = e2 * e2, e2_3 = e2_2 * e2, e2_4 = e2_3 * e2;
@@ -180,14 +180,14 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
                 }
                 else
                 {
-                    uC = A / B * Math.Atan(Math.Sqrt(DD - 1.0) / Math.Cos(Azimuth * Deg2Rad)) * Math.Sign(PhiC);
+                    uC = A / B * Math.Atan(Math.Sqrt(DD - 1.0) / Math.Cos(Azimuth * MW.Geometry.DEG2RAD)) * Math.Sign(PhiC);
                 }
                 // Variant B measures u from the projection centre; this signed offset is
                 // subtracted forward and added back in projectBackward.
                 ABS_uC_SIGN_latC = Math.Abs(uC) * Math.Sign(PhiC);
             }
 
-            double _skewAngleRAD = SkewAngle * Deg2Rad;
+            double _skewAngleRAD = SkewAngle * MW.Geometry.DEG2RAD;
             sinSkewAngle = Math.Sin(_skewAngleRAD);
             cosSkewAngle = Math.Cos(_skewAngleRAD);
 
@@ -212,8 +212,8 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
         /// </summary>
         public override double PointScaleFactor(MW.EVector3D lonlat_deg)
         {
-            double phi = lonlat_deg.Y * Deg2Rad;
-            double Lambda = lonlat_deg.X * Deg2Rad;
+            double phi = lonlat_deg.Y * MW.Geometry.DEG2RAD;
+            double Lambda = lonlat_deg.X * MW.Geometry.DEG2RAD;
 
             double esinPhi = e * Math.Sin(phi);
             double t = Math.Tan(Math.PI * 0.25 - phi * 0.5) / Math.Pow((1.0 - esinPhi) / (1.0 + esinPhi), e * 0.5);
@@ -239,8 +239,8 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
         /// </summary>
         public override double MeridianConvergence(MW.EVector3D lonlat_deg)
         {
-            double phi = lonlat_deg.Y * Deg2Rad;
-            double Lambda = lonlat_deg.X * Deg2Rad;
+            double phi = lonlat_deg.Y * MW.Geometry.DEG2RAD;
+            double Lambda = lonlat_deg.X * MW.Geometry.DEG2RAD;
 
 
             double esinPhi = e * Math.Sin(phi);
@@ -279,7 +279,7 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
         {
             double u, v;
             u = v = 0.0;
-            double Lambda = lonLat_deg.X * Deg2Rad, phi = lonLat_deg.Y * Deg2Rad;
+            double Lambda = lonLat_deg.X * MW.Geometry.DEG2RAD, phi = lonLat_deg.Y * MW.Geometry.DEG2RAD;
             // Any exception leaves u and v at zero and returns the point (0, 0), not an error; NaN
             // results from bad input are not exceptions and come back as they are.
             try
@@ -354,7 +354,7 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
 
             double Lambda = 0.0;
             Lambda = Lambda0 - Math.Atan2((S * cosGamma0 - V * sinGamma0), Math.Cos(B * h / A)) / B;
-            return new MW.EVector3D(Adjust2Pi(Lambda) * Rad2Deg, phi * Rad2Deg, en_m.z);
+            return new MW.EVector3D(Adjust2Pi(Lambda) * MW.Geometry.RAD2DEG, phi * MW.Geometry.RAD2DEG, en_m.z);
         }
 
         /// <summary>

@@ -60,8 +60,8 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
                 {
                     // Angles arrive in radians in valueSI and are stored in degrees because Init
                     // takes degrees.
-                    if (p.code == 8801) OrgLat = p.valueSI * Defines.Radians2Deg;
-                    if (p.code == 8802) CentralMeridian = p.valueSI * Defines.Radians2Deg;
+                    if (p.code == 8801) OrgLat = p.valueSI * Geometry.RAD2DEG;
+                    if (p.code == 8802) CentralMeridian = p.valueSI * Geometry.RAD2DEG;
                     if (p.code == 8805) ScaleFac = p.valueSI;
                     if (p.code == 8806) FalseEasting = p.valueSI;
                     if (p.code == 8807) FalseNorthing = p.valueSI;
@@ -81,16 +81,16 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
                     switch (p.code)
                     {
                         case 8821:
-                            OrgLat = p.valueSI * Defines.Radians2Deg;
+                            OrgLat = p.valueSI * Geometry.RAD2DEG;
                             break;
                         case 8822:
-                            CentralMeridian = p.valueSI * Defines.Radians2Deg;
+                            CentralMeridian = p.valueSI * Geometry.RAD2DEG;
                             break;
                         case 8823:
-                            firstParalell = p.valueSI * Defines.Radians2Deg;
+                            firstParalell = p.valueSI * Geometry.RAD2DEG;
                             break;
                         case 8824:
-                            secondParalell = p.valueSI * Defines.Radians2Deg;
+                            secondParalell = p.valueSI * Geometry.RAD2DEG;
                             break;
                         case 8826:
                             FalseEasting = p.valueSI;
@@ -151,8 +151,8 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
             this._ecc = Math.Sqrt(this._ecc_2);
             this._esp = this._ecc_2 / (1.0 - this._ecc_2);
 
-            this.OrgLambda = originLongitude_deg * Defines.Deg2Radians;
-            this.OrgPhi = originLatitude_deg * Defines.Deg2Radians;
+            this.OrgLambda = originLongitude_deg * Geometry.DEG2RAD;
+            this.OrgPhi = originLatitude_deg * Geometry.DEG2RAD;
             this.CentralMeridian = originLongitude_deg;
             this.OriginLatitude = originLatitude_deg;
 
@@ -168,8 +168,8 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
 
             if (standardParallelOne_deg != null && standardParallelTwo_deg != null)
             {
-                FirstParallel_rad = (double)standardParallelOne_deg * Defines.Deg2Radians;
-                SecondParallel_rad = (double)standardParallelTwo_deg * Defines.Deg2Radians;
+                FirstParallel_rad = (double)standardParallelOne_deg * Geometry.DEG2RAD;
+                SecondParallel_rad = (double)standardParallelTwo_deg * Geometry.DEG2RAD;
                 // Coincident parallels make both logs zero, so they keep the one-parallel
                 // constants.
                 if (Math.Abs(FirstParallel_rad - SecondParallel_rad) > CloseToZeroConical)
@@ -366,12 +366,12 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
         {
             // Convergence in radians, γ = n·(λ − λ0), taken without wrapping the longitude
             // difference.
-            return _n_conical * (point.x * Defines.Deg2Radians - OrgLambda);
+            return _n_conical * (point.x * Geometry.DEG2RAD - OrgLambda);
         }
 
         public override double PointScaleFactor(EVector3D point)
         {
-            double phi = point.y * Defines.Deg2Radians;
+            double phi = point.y * Geometry.DEG2RAD;
 
             phi = Geometry.limit(phi, -HalfPi, HalfPi);
 

@@ -65,12 +65,12 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
                 switch (p.code)
                 {
                     case 8805: SkalFak = p.valueSI; break;
-                    case 8801: OrgPhi = p.valueSI * Defines.Radians2Deg; MercatorType = MercatorTypes.A; break;
-                    case 8821: OrgPhi = p.valueSI * Defines.Radians2Deg; MercatorType = MercatorTypes.C; break;
+                    case 8801: OrgPhi = p.valueSI * Geometry.RAD2DEG; MercatorType = MercatorTypes.A; break;
+                    case 8821: OrgPhi = p.valueSI * Geometry.RAD2DEG; MercatorType = MercatorTypes.C; break;
                     // 8823 also seeds OrgPhi. If 8821 comes later it overwrites it; if 8821 comes
                     // earlier, this value replaces the origin latitude.
-                    case 8823: PPhi = p.valueSI * Defines.Radians2Deg; OrgPhi = PPhi; break;
-                    case 8802: OrgLambda = p.valueSI * Defines.Radians2Deg; break;
+                    case 8823: PPhi = p.valueSI * Geometry.RAD2DEG; OrgPhi = PPhi; break;
+                    case 8802: OrgLambda = p.valueSI * Geometry.RAD2DEG; break;
                     case 8806: PPix8807 = p.valueSI; break;
                     case 8807: PPiy8827 = p.valueSI; break;
                     // Both easting/northing code pairs fill the same slots, so the last one read
@@ -119,7 +119,7 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
             this._ecc = Math.Sqrt(_ecc_2);
 
             this.LongitudeOrigin = originLongitude_deg;
-            this.OrgLambda = LongitudeOrigin * Defines.Deg2Radians;
+            this.OrgLambda = LongitudeOrigin * Geometry.DEG2RAD;
 
             this.FalseEasting = false_Easting;
             this.FalseNorthing = false_Northing;
@@ -131,18 +131,18 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
                 // For variant A the cast depends on the check in the constructor; the public
                 // constructor passes the latitude through unchecked.
                 this.LatitudeOrigin = (double)originLatitude_deg;
-                this.OrgPhi = LatitudeOrigin * Defines.Deg2Radians;
+                this.OrgPhi = LatitudeOrigin * Geometry.DEG2RAD;
                 localScale = (double)ScaleFactor;
             }
             else
             {
                 this.Parallel = (double)parallel_deg;
-                this.ParallelPhi = Parallel * Defines.Deg2Radians;
+                this.ParallelPhi = Parallel * Geometry.DEG2RAD;
 
                 if (this.MercatorType == MercatorTypes.C)
                 {
                     this.LatitudeOrigin = (double)originLatitude_deg;
-                    this.OrgPhi = LatitudeOrigin * Defines.Deg2Radians;
+                    this.OrgPhi = LatitudeOrigin * Geometry.DEG2RAD;
                 }
 
                 double sinPhi = Math.Sin(Math.Abs(this.ParallelPhi));
@@ -222,16 +222,16 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
             var t = HalfPi - 2.0 * Math.Atan(fnpt);
             // Conformal latitude corrected to geodetic latitude by the four-term sine series.
             double fai = t + Constants[0] * Math.Sin(2.0 * t) + Constants[1] * Math.Sin(4.0 * t) + Constants[2] * Math.Sin(6.0 * t) + Constants[3] * Math.Sin(8.0 * t);
-            var o = new EVector3D() { x = (Adjust2Pi(deltl) * Defines.Radians2Deg), y = (fai) * Defines.Radians2Deg, z = v.z };
+            var o = new EVector3D() { x = (Adjust2Pi(deltl) * Geometry.RAD2DEG), y = (fai) * Geometry.RAD2DEG, z = v.z };
             return o;
         }
 
         public override EVector3D projectForward(EVector3D lonLat_deg)
         {
-            double fai = Adjust2DoubleBounds(lonLat_deg.y * Defines.Deg2Radians, -HalfPi, HalfPi);
+            double fai = Adjust2DoubleBounds(lonLat_deg.y * Geometry.DEG2RAD, -HalfPi, HalfPi);
             // The forward longitude is not wrapped, so inputs across the antimeridian give
             // eastings beyond the half-width.
-            double deltl = (lonLat_deg.x * Defines.Deg2Radians - this.OrgLambda);
+            double deltl = (lonLat_deg.x * Geometry.DEG2RAD - this.OrgLambda);
 
             return new EVector3D() { x = this.FalseEasting + this._aK0 * deltl, y = this.FalseNorthing - this.Constants[4] + this._aK0 * Math.Log(Constant_T(fai)), z = lonLat_deg.z };
         }
@@ -244,7 +244,7 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
 
         public override double PointScaleFactor(EVector3D point)
         {
-            double fai = point.Y * Defines.Deg2Radians;
+            double fai = point.Y * Geometry.DEG2RAD;
 
             // Near the poles the scale is unbounded, so the origin scale is returned.
             if (Math.Abs(fai) >= CloseToNinety)

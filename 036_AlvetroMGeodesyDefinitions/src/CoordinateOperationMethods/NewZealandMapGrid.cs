@@ -6,7 +6,7 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
     /// <summary>
     /// Keeps the parameter list it is given but defines no conversion of its own.
     /// </summary>
-    class NewZealandMapGrid : CoordinateOperationMethod
+    abstract class NewZealandMapGrid : CoordinateOperationMethod
     {
         List<opParam> pars;
 

@@ -38,9 +38,9 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
             foreach (opParam par in pars)
             {
                 if (par.code == 8801)
-                    orgLat_deg = par.valueSI * Mathf.toDEG;
+                    orgLat_deg = par.valueSI * Geometry.RAD2DEG;
                 else if (par.code == 8802)
-                    orgLon_deg = par.valueSI * Mathf.toDEG;
+                    orgLon_deg = par.valueSI * Geometry.RAD2DEG;
                 else if (par.code == 8805)
                     scale = par.valueSI;
                 else if (par.code == 8806)
@@ -49,7 +49,7 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
                     falseN = par.valueSI;
             }
             // Origin latitude goes in as radians because CalcMZero works in radians.
-            init(ellipse.invFlat, ellipse.semiMajor, orgLat_deg * Mathf.toRAD);
+            init(ellipse.invFlat, ellipse.semiMajor, orgLat_deg * Geometry.DEG2RAD);
         }
         /// <summary>
         /// Origin angles are stored in degrees; when degrees is false they are taken as radians and
@@ -63,13 +63,13 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
             this.orgLon_deg = orgLon_deg;
             if (!degrees)
             {
-                this.orgLat_deg = orgLat_deg * Mathf.toDEG;
-                this.orgLon_deg = orgLon_deg * Mathf.toDEG;
+                this.orgLat_deg = orgLat_deg * Geometry.RAD2DEG;
+                this.orgLon_deg = orgLon_deg * Geometry.RAD2DEG;
             }
             this.scale = scale;
             this.falseE = falseE;
             this.falseN = falseN;
-            init(invFlat, semiMajor, this.orgLat_deg * Mathf.toRAD);
+            init(invFlat, semiMajor, this.orgLat_deg * Geometry.DEG2RAD);
 
         }
 
@@ -187,9 +187,9 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
         /// </summary>
         public override EVector3D projectForward(EVector3D lonLat_deg)
         {
-            double lon = lonLat_deg.x * Mathf.toRAD;
-            double lat = lonLat_deg.y * Mathf.toRAD;
-            double L0 = orgLon_deg * Mathf.toRAD;
+            double lon = lonLat_deg.x * Geometry.DEG2RAD;
+            double lat = lonLat_deg.y * Geometry.DEG2RAD;
+            double L0 = orgLon_deg * Geometry.DEG2RAD;
             // asinh(tan φ) is the isometric latitude of the sphere; subtracting e·atanh(e·sin φ)
             // makes it the ellipsoidal value.
             double t1 = asinh(Math.Tan(lat));
@@ -245,9 +245,9 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
                 t2 = t1 + e * atanh(e * Math.Tanh(t2));
             }
             double t3 = Math.Asin(Math.Tanh(n1) / Math.Cos(ksi1));
-            double t4 = Math.Atan(Math.Sinh(t2)) * Mathf.toDEG;
+            double t4 = Math.Atan(Math.Sinh(t2)) * Geometry.RAD2DEG;
             double resultLat, resultLon;
-            resultLon = orgLon_deg + t3 * Mathf.toDEG;
+            resultLon = orgLon_deg + t3 * Geometry.RAD2DEG;
             resultLat = t4;
             return new EVector3D(resultLon, resultLat, en_m.z);
         }

@@ -18,9 +18,9 @@ namespace Alvetro.Common.BasicStructure.Helpers
             // Point box is built in metres and scaled to centimetres to match the polygon.
             var bb = calculateBoundingBox(pts);
             var cc = polygon.calculateClipCode(bb);
-            if (cc == EPolygon2D.ClipCodes.INSIDE)
+            if (cc == EPolygon2D.ClipCodes.BoxInsidePolygon)
                 return pts;
-            if (cc == EPolygon2D.ClipCodes.OUTSIDE)
+            if (cc == EPolygon2D.ClipCodes.BoxOusidePolygon)
                 return emptylist;
 
             var selection = new List<DatabaseRecord>();

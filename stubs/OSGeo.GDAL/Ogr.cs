@@ -1,0 +1,11 @@
+// Stands for OSGeo.OGR of the GDAL C# bindings: vector driver registration, handed on to libgdal.
+namespace OSGeo.OGR
+{
+    public static class Ogr
+    {
+        public static void RegisterAll()
+        {
+            Native.OGRRegisterAll();
+        }
+    }
+}
