@@ -1,3 +1,4 @@
+using Alvetro.Common.DTM.Maps.DAL;
 using Alvetro.Common.DTM.Maps.Tiles;
 using Alvetro.Common.MGeometry;
 using System;

@@ -1,3 +1,4 @@
+using Alvetro.Common.DTM.Maps.DAL;
 using Alvetro.Common.DTM.Maps.Tiles;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model.ColorModes;
@@ -31,7 +32,7 @@ namespace Alvetro.Common.DTM.Maps.ColorModes
             // colorMapValues is filled by both modes, so it has to be allocated before the branch.
             mesh.allocateColorMapValues();
 
-            if (CModel.mode == ColorModeDensityConstants.pointsPerSquareMeter)
+            if (CModel.mode == ColorModeDensityConstants.PtsPerSquareMeter)
             {
                 createPointsPerSquareMeterTexture(db, mesh, out textureData, out textureSize, colors, angleMap, applyLightFunc);
             }
@@ -159,7 +160,7 @@ namespace Alvetro.Common.DTM.Maps.ColorModes
         {
             try
             {
-                if (CModel.mode == ColorModeDensityConstants.pointsPerSquareMeter) return;
+                if (CModel.mode == ColorModeDensityConstants.PtsPerSquareMeter) return;
 
                 double optimalStepval = (double)Geometry.FindNiceStep(v2 / (double)numcolors, 1);
                 // Counts are whole numbers, so a step below 1 point per colour is rounded up to 1.

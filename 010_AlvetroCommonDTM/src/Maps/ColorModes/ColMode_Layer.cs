@@ -1,7 +1,5 @@
 using System;
-using Alvetro.Common.DTM.Maps.CalculatorMap;
 using Alvetro.Common.DTM.Maps.Tiles;
-using Alvetro.Common.Settings;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model.ColorModes;
 using Alvetro.Common.Utils;

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Alvetro.Common.DTM.Maps.CalculatorMap;
 using Alvetro.Common.DTM.Maps.Helpers;
 using Alvetro.Common.DTM.Maps.Tiles;
-using Alvetro.Common.Settings;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model.ColorModes;
 

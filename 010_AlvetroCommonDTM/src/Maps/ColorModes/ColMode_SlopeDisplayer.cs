@@ -1,8 +1,6 @@
 using System;
-using Alvetro.Common.DTM.Maps.CalculatorMap;
 using Alvetro.Common.DTM.Maps.Helpers;
 using Alvetro.Common.DTM.Maps.Tiles;
-using Alvetro.Common.Settings;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model.ColorModes;
 

@@ -1,9 +1,6 @@
 using System;
-using Alvetro.Common.DTM.Maps.CalculatorMap;
 using Alvetro.Common.DTM.Maps.Tiles;
-using Alvetro.Common.Settings;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.BasicStructure.Interface;
 using Alvetro.Common.Model.ColorModes;
 
 namespace Alvetro.Common.DTM.Maps.ColorModes

@@ -1,9 +1,7 @@
 using System;
-using Alvetro.Common.DTM.Maps.CalculatorMap;
 using Alvetro.Common.DTM.Maps.Tiles;
 using Alvetro.Common.Model.ColorModes;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.Settings;
 using Alvetro.Common.Utils;
 
 namespace Alvetro.Common.DTM.Maps.ColorModes

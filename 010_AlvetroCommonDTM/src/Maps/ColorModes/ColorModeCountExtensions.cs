@@ -13,9 +13,9 @@ namespace Alvetro.Common.DTM.Maps.ColorModes
         {
             switch (mode)
             {
-                case ColorModeDensityConstants.pointsPerSquareMeter:
+                case ColorModeDensityConstants.PtsPerSquareMeter:
                     return "pts/m2";
-                case ColorModeDensityConstants.pointsPerCell:
+                case ColorModeDensityConstants.PtsPerCell:
                     return "pts/cell";
                 default:
                     throw new ArgumentException("Invalid mode");
@@ -27,9 +27,9 @@ namespace Alvetro.Common.DTM.Maps.ColorModes
             switch (modeString)
             {
                 case "pts/m2":
-                    return ColorModeDensityConstants.pointsPerSquareMeter;
+                    return ColorModeDensityConstants.PtsPerSquareMeter;
                 case "pts/cell":
-                    return ColorModeDensityConstants.pointsPerCell;
+                    return ColorModeDensityConstants.PtsPerCell;
                 default:
                     throw new ArgumentException("Invalid modeString");
             }

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using Alvetro.Common.DTM.Maps.CalculatorMap;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.Settings;
 
 namespace Alvetro.Common.DTM.Maps.ColorModes
 {

@@ -13,6 +13,7 @@ namespace Alvetro.Common.DTM.Maps.DAL
     /// </summary>
     public class pixelHandler
     {
+        public const int invalidPixel = int.MinValue;
         public int mapSize;
         public int mapSizeShift;
         public int fileid;

@@ -98,9 +98,9 @@ namespace Alvetro.Common.DTM.Points.DAL
             {
                 var cl = boundary.calculateClipCode(bb);
 
-                if (cl == EPolygon2D.ClipCodes.not_intersecting)
+                if (cl == EPolygon2D.ClipCodes.BoxOusidePolygon)
                     return;
-                if (cl == EPolygon2D.ClipCodes.intersecting)
+                if (cl == EPolygon2D.ClipCodes.BoxIntersecting)
                 {
                     inside(bb);
                     return;

@@ -111,7 +111,7 @@ namespace Alvetro.Common.DTM.Points.Indexation
             }
         }
 
-        public override void addPoints(System.Collections.Generic.List<DatabaseRecord> pts, DatabaseRecordUtilities.EditPointMethod editMethod = DatabaseRecordUtilities.EditPointMethod.doNotEdit)
+        public override void addPoints(System.Collections.Generic.List<DatabaseRecord> pts, DatabaseRecordUtilities.EditPointMethod editMethod = DatabaseRecordUtilities.EditPointMethod.Default)
         {
             addPoints(pts);
         }

@@ -97,7 +97,7 @@ namespace Alvetro.Common.DTM.Points.Indexation
             }
         }
 
-        public override void addPoints(List<DatabaseRecord> pts, DatabaseRecordUtilities.EditPointMethod editMethod = DatabaseRecordUtilities.EditPointMethod.None)
+        public override void addPoints(List<DatabaseRecord> pts, DatabaseRecordUtilities.EditPointMethod editMethod = DatabaseRecordUtilities.EditPointMethod.Default)
         {
             addPoints(pts);
         }

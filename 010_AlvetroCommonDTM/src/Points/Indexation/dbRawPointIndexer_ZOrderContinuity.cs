@@ -33,10 +33,10 @@ namespace Alvetro.Common.DTM.Points.Indexation
             var z = ZOrderUtils.zfromEN(rec.E_cm_asInteger, rec.N_cm_asInteger, db.cellSize);
             ZOrderRawPoint qp = new ZOrderRawPoint(z, rec);
 
-            insertPoint(qp, DatabaseRecordUtilities.EditPointMethod.None);
+            insertPoint(qp, DatabaseRecordUtilities.EditPointMethod.Default);
         }
 
-        public override void addPoints(List<DatabaseRecord> points, DatabaseRecordUtilities.EditPointMethod editMethod = DatabaseRecordUtilities.EditPointMethod.None)
+        public override void addPoints(List<DatabaseRecord> points, DatabaseRecordUtilities.EditPointMethod editMethod = DatabaseRecordUtilities.EditPointMethod.Default)
         {
             List<ZOrderRawPoint> zpoints = new List<ZOrderRawPoint>();
 
@@ -65,7 +65,7 @@ namespace Alvetro.Common.DTM.Points.Indexation
 
         public override void addPoints(List<DatabaseRecord> pts)
         {
-            addPoints(pts, DatabaseRecordUtilities.EditPointMethod.None);
+            addPoints(pts, DatabaseRecordUtilities.EditPointMethod.Default);
         }
 
         /// <summary>
@@ -167,24 +167,25 @@ namespace Alvetro.Common.DTM.Points.Indexation
                 return zlow <= z && z <= zhigh;
             }
 
-            public void add(ZOrderRawPoint zp, DatabaseRecordUtilities.EditPointMethod editMethod = DatabaseRecordUtilities.EditPointMethod.None)
+            public void add(ZOrderRawPoint zp, DatabaseRecordUtilities.EditPointMethod editMethod = DatabaseRecordUtilities.EditPointMethod.Default)
             {
                 try
                 {
                     bool addPoint = true;
 
                     // Remove or discard old point
-                    if (editMethod == DatabaseRecordUtilities.EditPointMethod.RemoveOldPoint ||
-                        editMethod == DatabaseRecordUtilities.EditPointMethod.IgnoreOldPoint)
+                    if (editMethod == DatabaseRecordUtilities.EditPointMethod.RemoveAllHigherInWater ||
+                        editMethod == DatabaseRecordUtilities.EditPointMethod.RemoveAllDeeperInWater)
                     {
                         for (int i = 0; i < points.Count; i++)
                         {
                             if (points[i].z == zp.z)
                             {
-                                // RemoveOldPoint keeps the larger Z and IgnoreOldPoint keeps the
-                                // smaller Z; when the old point wins, the new point is dropped.
-                                if ((editMethod == DatabaseRecordUtilities.EditPointMethod.RemoveOldPoint && points[i].p.Z < zp.p.Z) ||
-                                    (editMethod == DatabaseRecordUtilities.EditPointMethod.IgnoreOldPoint && points[i].p.Z > zp.p.Z))
+                                // RemoveAllHigherInWater keeps the larger Z (depth) and
+                                // RemoveAllDeeperInWater keeps the smaller Z; when the old point wins, the new
+                                // point is dropped.
+                                if ((editMethod == DatabaseRecordUtilities.EditPointMethod.RemoveAllHigherInWater && points[i].p.Z < zp.p.Z) ||
+                                    (editMethod == DatabaseRecordUtilities.EditPointMethod.RemoveAllDeeperInWater && points[i].p.Z > zp.p.Z))
                                 {
                                     points.RemoveAt(i);
                                     i--;

@@ -1,0 +1,26 @@
+#!/usr/bin/env bash
+# Builds the solution, then runs the tests of each part in a test process of its own: the parts load
+# native libraries (two SQLite builds, GDAL, GStreamer, the DDS stand-in, gRPC) that must not share
+# one Mono process. Prints one closing line: "N passed, N failed".
+set -u
+cd "$(dirname "$0")/.."
+export MONO_IOMAP=all
+dotnet build NaviModel.sln -nologo -v q -clp:ErrorsOnly || exit 1
+groups=$(xvfb-run -a dotnet test tests/Tests.csproj --no-build --list-tests 2>/dev/null \
+  | sed -n 's/^ *\(Tests\.[A-Za-z0-9_]*\)\..*/\1/p' | sort -u)
+passed=0; failed=0; broken=""
+for g in $groups; do
+  out=$(xvfb-run -a dotnet test tests/Tests.csproj --no-build --filter "FullyQualifiedName~$g." 2>&1)
+  rc=$?
+  p=$(echo "$out" | sed -n 's/.*Passed: *\([0-9]*\),.*/\1/p' | tail -1)
+  f=$(echo "$out" | sed -n 's/.*Failed: *\([0-9]*\),.*/\1/p' | tail -1)
+  passed=$((passed + ${p:-0})); failed=$((failed + ${f:-0}))
+  echo "$g: ${p:-0} passed, ${f:-0} failed"
+  if [ $rc -ne 0 ]; then
+    broken="$broken $g"
+    echo "$out" | grep -E '\[FAIL\]|Error Message|Aborted|crashed' -A3 | head -40
+  fi
+done
+[ -n "$broken" ] && echo "failing groups:$broken"
+echo "$passed passed, $failed failed"
+[ -z "$broken" ]
