@@ -1,6 +1,7 @@
 using Alvetro.Common.MGeometry;
 using Alvetro.MGeodesy.Definitions;
 using Alvetro.MGeodesy.EPSG;
+using Ellipsoid = Alvetro.MGeodesy.EPSG.Ellipsoid;
 using System;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -115,7 +116,7 @@ namespace Alvetro.MGeodesy
     /// <summary>
     /// Public interface for setting up ProjInformationType on epsg driven ComConnection
     /// </summary>
-    public static ConversionConnectionBridge Create(Ellipsoid myEllipsoid, Conversion myConversion, int engine = 0) =>
+    public static ConversionConnectionBridge Create(Ellipsoid myEllipsoid, EPSG.Conversion myConversion, int engine = 0) =>
       CreateBridge(convertEPSGStructure_ToProjInformationType(ref myEllipsoid, ref myConversion), engine);
 
     /// <summary>
@@ -157,10 +158,10 @@ namespace Alvetro.MGeodesy
 
         ProjectionName = GetFixedSizeArray(erfs.Projection.Name, STRING80),
         ProjectionType = (byte)erfs.Projection.ProjectionType,
-        OrgPhi = erfs.Projection.Latitude * Geodesy.Deg2Rad,
-        OrgLambda = erfs.Projection.Longitude * Geodesy.Deg2Rad,
-        FirstParallel = erfs.Projection.FirstParallel * Geodesy.Deg2Rad,
-        SecondParallel = erfs.Projection.SecondParallel * Geodesy.Deg2Rad,
+        OrgPhi = erfs.Projection.Latitude * Geometry.DEG2RAD,
+        OrgLambda = erfs.Projection.Longitude * Geometry.DEG2RAD,
+        FirstParallel = erfs.Projection.FirstParallel * Geometry.DEG2RAD,
+        SecondParallel = erfs.Projection.SecondParallel * Geometry.DEG2RAD,
         OrgEasting = erfs.Projection.Easting,
         OrgNorthing = erfs.Projection.Northing,
         OrgScale = erfs.Projection.Scale
@@ -171,7 +172,7 @@ namespace Alvetro.MGeodesy
     /// <summary>
     /// Convert info from ConversionParameters to the MGLib bridge specific ProjInformation
     /// </summary>
-    static ConversionInformation convertEPSGStructure_ToProjInformationType(ref Ellipsoid myEllipsoid, ref Conversion myConversion)
+    static ConversionInformation convertEPSGStructure_ToProjInformationType(ref Ellipsoid myEllipsoid, ref EPSG.Conversion myConversion)
     {
       var m = new ConversionInformation();
       m.EllipsoidName = GetFixedSizeArray(myEllipsoid.Name, STRING80);
@@ -187,93 +188,93 @@ namespace Alvetro.MGeodesy
       switch (myConversion.Method)
       {
 
-        case MethodCode.LambertConicConformal_1SP:
-        case MethodCode.MercatorVariant_A:
-        case MethodCode.MercatorVariant_B:
+        case MethodCode.Lambert_Conic_Conformal_1SP:
+        case MethodCode.Mercator_A:
+        case MethodCode.Mercator_B:
         case MethodCode.TransverseMercator: // Transverse Mercator
-        case MethodCode.ObliqueStereographic:
+        case MethodCode.Oblique_Stereographic:
           switch (myConversion.Method)
           {
             // Variant A has no standard parameter, so the natural-origin latitude goes into
             // FirstParallel and the origin latitude is forced to 0.
-            case MethodCode.MercatorVariant_A:
-              m.FirstParallel = myConversion.Parameters.Find(x => x.Code == ParameterCode.LatitudeOfNaturalOrigin).Value;
+            case MethodCode.Mercator_A:
+              m.FirstParallel = myConversion.Parameters.Find(x => x.Code == ParameterCode.latitude_of_natural_origin).Value;
               m.OrgPhi = 0.0;
               break;
             // Variant B defines scale through the standard parallel, so that latitude serves as
             // both FirstParallel and origin, and OrgScale is set to 1 below.
-            case MethodCode.MercatorVariant_B:
-              m.FirstParallel = myConversion.Parameters.Find(x => x.Code == ParameterCode.LatitudeOfStdParallel_1).Value;
+            case MethodCode.Mercator_B:
+              m.FirstParallel = myConversion.Parameters.Find(x => x.Code == ParameterCode.latitude_of_1st_standard_parallel).Value;
               m.OrgPhi = m.FirstParallel;
               break;
-            case MethodCode.LambertConicConformal_1SP:
-              m.FirstParallel = myConversion.Parameters.Find(x => x.Code == ParameterCode.LatitudeOfNaturalOrigin).Value;
+            case MethodCode.Lambert_Conic_Conformal_1SP:
+              m.FirstParallel = myConversion.Parameters.Find(x => x.Code == ParameterCode.latitude_of_natural_origin).Value;
               m.OrgPhi = m.FirstParallel;
               break;
             case MethodCode.TransverseMercator:
             // For these methods the origin latitude is OrgPhi and FirstParallel is unused and
             // cleared.
-            case MethodCode.ObliqueStereographic:
-              m.OrgPhi = myConversion.Parameters.Find(x => x.Code == ParameterCode.LatitudeOfNaturalOrigin).Value;
+            case MethodCode.Oblique_Stereographic:
+              m.OrgPhi = myConversion.Parameters.Find(x => x.Code == ParameterCode.latitude_of_natural_origin).Value;
               m.FirstParallel = 0.0;
               break;
           }
 
-          m.OrgLambda = myConversion.Parameters.Find(x => x.Code == ParameterCode.LongitudeOfNaturalOrigin).Value;
+          m.OrgLambda = myConversion.Parameters.Find(x => x.Code == ParameterCode.longitude_of_natural_origin).Value;
 
-          if (myConversion.Method == MethodCode.MercatorVariant_B)
+          if (myConversion.Method == MethodCode.Mercator_B)
           {
             m.OrgScale = 1.0;
           }
           else
           {
             // EPSG Guidence Note 7-2 page 67
-            m.OrgScale = myConversion.Parameters.Find(x => x.Code == ParameterCode.ScaleFactorAtNaturalOrigin).Value;
+            m.OrgScale = myConversion.Parameters.Find(x => x.Code == ParameterCode.scale_factor_at_natural_origin).Value;
           }
 
-          m.OrgEasting = myConversion.Parameters.Find(x => x.Code == ParameterCode.FalseEasting).Value;
-          m.OrgNorthing = myConversion.Parameters.Find(x => x.Code == ParameterCode.FalseNorthing).Value;
+          m.OrgEasting = myConversion.Parameters.Find(x => x.Code == ParameterCode.false_easting).Value;
+          m.OrgNorthing = myConversion.Parameters.Find(x => x.Code == ParameterCode.false_northing).Value;
 
           break;
 
         // The two-parallel form has no scale parameter; the scale is implied by the parallels, so
         // it is fixed at 1.
-        case MethodCode.LambertConicConformal_2SP:
-          m.OrgPhi = myConversion.Parameters.Find(x => x.Code == ParameterCode.LatitudeOfFalseOrigin).Value;
-          m.OrgLambda = myConversion.Parameters.Find(x => x.Code == ParameterCode.LongitudeOfFalseOrigin).Value;
-          m.FirstParallel = myConversion.Parameters.Find(x => x.Code == ParameterCode.LatitudeOfStdParallel_1).Value;
-          m.SecondParallel = myConversion.Parameters.Find(x => x.Code == ParameterCode.LatitudeOfStdParallel_2).Value;
-          m.OrgEasting = myConversion.Parameters.Find(x => x.Code == ParameterCode.EastingAtFalseOrigin).Value;
-          m.OrgNorthing = myConversion.Parameters.Find(x => x.Code == ParameterCode.NorthingAstFalseOrigin).Value;
+        case MethodCode.Lambert_Conic_Conformal_2SP:
+          m.OrgPhi = myConversion.Parameters.Find(x => x.Code == ParameterCode.latitude_of_false_origin).Value;
+          m.OrgLambda = myConversion.Parameters.Find(x => x.Code == ParameterCode.longitude_of_false_origin).Value;
+          m.FirstParallel = myConversion.Parameters.Find(x => x.Code == ParameterCode.latitude_of_1st_standard_parallel).Value;
+          m.SecondParallel = myConversion.Parameters.Find(x => x.Code == ParameterCode.latitude_of_2nd_standard_parallel).Value;
+          m.OrgEasting = myConversion.Parameters.Find(x => x.Code == ParameterCode.easting_at_false_origin).Value;
+          m.OrgNorthing = myConversion.Parameters.Find(x => x.Code == ParameterCode.northing_at_false_origin).Value;
           m.OrgScale = 1.0;
           break;
-        case MethodCode.CassiniSoldner:
-        case MethodCode.AmericanPolyconic:
+        case MethodCode.Cassini_Soldner:
+        case MethodCode.American_Polyconic:
         // OrgScale stays at its default 0 for these methods because no scale parameter is read.
-        case MethodCode.LambertAzimuthalEqualArea:
-          m.OrgPhi = myConversion.Parameters.Find(x => x.Code == ParameterCode.LatitudeOfNaturalOrigin).Value;
-          m.OrgLambda = myConversion.Parameters.Find(x => x.Code == ParameterCode.LongitudeOfNaturalOrigin).Value;
-          m.OrgEasting = myConversion.Parameters.Find(x => x.Code == ParameterCode.FalseEasting).Value;
-          m.OrgNorthing = myConversion.Parameters.Find(x => x.Code == ParameterCode.FalseNorthing).Value;
+        case MethodCode.Lambert_Azimuthal_Equal_Area:
+          m.OrgPhi = myConversion.Parameters.Find(x => x.Code == ParameterCode.latitude_of_natural_origin).Value;
+          m.OrgLambda = myConversion.Parameters.Find(x => x.Code == ParameterCode.longitude_of_natural_origin).Value;
+          m.OrgEasting = myConversion.Parameters.Find(x => x.Code == ParameterCode.false_easting).Value;
+          m.OrgNorthing = myConversion.Parameters.Find(x => x.Code == ParameterCode.false_northing).Value;
           break;
-        case MethodCode.HotineObliqueMercatorVariant_A:
-        case MethodCode.HotineObliqueMercatorVariant_B:
-          m.OrgPhi = myConversion.Parameters.Find(x => x.Code == ParameterCode.LatitudeOfProjectionCentre).Value;
-          m.OrgLambda = myConversion.Parameters.Find(x => x.Code == ParameterCode.LongitudeOfProjectionCentre).Value;
-          m.OrgScale = myConversion.Parameters.Find(x => x.Code == ParameterCode.ScaleFactorOnInitialLine).Value;
+        case MethodCode.Hotine_Oblique_Mercator_A:
+        case MethodCode.Hotine_Oblique_Mercator_B:
+          m.OrgPhi = myConversion.Parameters.Find(x => x.Code == ParameterCode.latitude_of_projection_centre).Value;
+          m.OrgLambda = myConversion.Parameters.Find(x => x.Code == ParameterCode.longitude_of_projection_centre).Value;
+          m.OrgScale = myConversion.Parameters.Find(x => x.Code == ParameterCode.scale_factor_on_initial_line).Value;
           // For Hotine the parallel fields hold other values: FirstParallel carries the
           // initial-line azimuth and SecondParallel the rectified-to-skew angle.
-          m.FirstParallel = myConversion.Parameters.Find(x => x.Code == ParameterCode.AzimuthOfInitialLine).Value;
-          m.SecondParallel = myConversion.Parameters.Find(x => x.Code == ParameterCode.AngleFromRectifiedToSkewGrid).Value;
+          m.FirstParallel = myConversion.Parameters.Find(x => x.Code == ParameterCode.azimuth_of_initial_line).Value;
+          m.SecondParallel = myConversion.Parameters.Find(x => x.Code == ParameterCode.angle_from_rectified_to_skew_grid).Value;
           switch (myConversion.Method)
           {
-            case MethodCode.HotineObliqueMercatorVariant_A:
-              m.OrgEasting = myConversion.Parameters.Find(x => x.Code == ParameterCode.FalseEasting).Value;
-              m.OrgNorthing = myConversion.Parameters.Find(x => x.Code == ParameterCode.FalseNorthing).Value;
+            case MethodCode.Hotine_Oblique_Mercator_A:
+              m.OrgEasting = myConversion.Parameters.Find(x => x.Code == ParameterCode.false_easting).Value;
+              m.OrgNorthing = myConversion.Parameters.Find(x => x.Code == ParameterCode.false_northing).Value;
               break;
-            case MethodCode.HotineObliqueMercatorVariant_B:
-              m.OrgEasting = myConversion.Parameters.Find(x => x.Code == ParameterCode.EastingAtProjectionCentre).Value;
-              m.OrgNorthing = myConversion.Parameters.Find(x => x.Code == ParameterCode.NorthingAtProjectionCentre).Value;
+            case MethodCode.Hotine_Oblique_Mercator_B:
+              m.OrgEasting = myConversion.Parameters.Find(x => x.Code == ParameterCode.easting_at_projection_centre).Value;
+              m.OrgNorthing = myConversion.Parameters.Find(x => x.Code == ParameterCode.northing_at_projection_centre).Value;
               break;
           }
           break;
@@ -297,7 +298,7 @@ namespace Alvetro.MGeodesy
           // A UTM conversion whose false northing is 0 is treated as the northern hemisphere (5);
           // any other value, such as 10000000, is treated as southern (6). A missing parameter
           // falls back to 0.
-          var tmp = myConversion.Parameters.Find(x => x.Code == ParameterCode.FalseNorthing);
+          var tmp = myConversion.Parameters.Find(x => x.Code == ParameterCode.false_northing);
 
           if (tmp == null)
           {
@@ -305,21 +306,21 @@ namespace Alvetro.MGeodesy
           }
           bool isNorth = tmp.Value == 0;
           return (byte)(isNorth ? 5 : 6);
-        case MethodCode.MercatorVariant_A:
+        case MethodCode.Mercator_A:
           return 18;
-        case MethodCode.MercatorVariant_B:
+        case MethodCode.Mercator_B:
           return 1;
-        case MethodCode.HotineObliqueMercatorVariant_A:
+        case MethodCode.Hotine_Oblique_Mercator_A:
           return 16;
-        case MethodCode.HotineObliqueMercatorVariant_B:
+        case MethodCode.Hotine_Oblique_Mercator_B:
           return 17;
-        case MethodCode.LambertConicConformal_1SP:
+        case MethodCode.Lambert_Conic_Conformal_1SP:
           return 12;
-        case MethodCode.LambertConicConformal_2SP:
+        case MethodCode.Lambert_Conic_Conformal_2SP:
           return 11;
-        case MethodCode.AmericanPolyconic:
+        case MethodCode.American_Polyconic:
           return 15;
-        case MethodCode.ObliqueStereographic:
+        case MethodCode.Oblique_Stereographic:
           return 4;
       }
 
@@ -352,7 +353,7 @@ namespace Alvetro.MGeodesy
     /// </summary>
     public double MeridianConvergence(EVector3D lonLat_deg)
     {
-      var v_rad = lonLat_deg * Geodesy.Deg2Rad;
+      var v_rad = lonLat_deg * Geometry.DEG2RAD;
       return EMeridianConvergence(_calcLibPtr, v_rad.X, v_rad.Y);
     }
 
@@ -361,7 +362,7 @@ namespace Alvetro.MGeodesy
     /// </summary>
     public double PointScaleFactor(EVector3D lonLat_deg)
     {
-      var v_rad = lonLat_deg * Geodesy.Deg2Rad;
+      var v_rad = lonLat_deg * Geometry.DEG2RAD;
       return EPointScaleFactor(_calcLibPtr, v_rad.X, v_rad.Y);
     }
 
@@ -373,7 +374,7 @@ namespace Alvetro.MGeodesy
       EN2LL(_calcLibPtr, en_m.X, en_m.Y, out var lon, out var lat);
       // Z is excluded from the degree scaling by being zeroed first and then restored as the input
       // height.
-      var retval = new EVector3D(lon, lat, 0.0) * Geodesy.Rad2Deg;
+      var retval = new EVector3D(lon, lat, 0.0) * Geometry.RAD2DEG;
       retval.z = en_m.Z;
       return retval;
     }
@@ -384,7 +385,7 @@ namespace Alvetro.MGeodesy
     public EVector2D EN2LonLat_deg(EVector2D en_m)
     {
       EN2LL(_calcLibPtr, en_m.x, en_m.y, out var lon, out var lat);
-      return new EVector2D(lon, lat) * Geodesy.Rad2Deg;
+      return new EVector2D(lon, lat) * Geometry.RAD2DEG;
     }
 
     /// <summary>
@@ -392,7 +393,7 @@ namespace Alvetro.MGeodesy
     /// </summary>
     public EVector3D LonLat2EN_m(EVector3D lonLat_deg)
     {
-      var lonLat_rad = lonLat_deg * Geodesy.Deg2Rad;
+      var lonLat_rad = lonLat_deg * Geometry.DEG2RAD;
       LL2EN(_calcLibPtr, lonLat_rad.X, lonLat_rad.Y, out var e, out var n);
       return new EVector3D(e, n, lonLat_deg.Z);
     }
@@ -402,7 +403,7 @@ namespace Alvetro.MGeodesy
     /// </summary>
     public EVector2D LonLat2EN_m(EVector2D lonLat_deg)
     {
-      LL2EN(_calcLibPtr, lonLat_deg.x * Geodesy.Deg2Rad, lonLat_deg.y * Geodesy.Deg2Rad, out var e, out var n);
+      LL2EN(_calcLibPtr, lonLat_deg.x * Geometry.DEG2RAD, lonLat_deg.y * Geometry.DEG2RAD, out var e, out var n);
       return new EVector2D(e, n);
     }
 
@@ -431,7 +432,7 @@ namespace Alvetro.MGeodesy
     public EVector3D EN2LonLat(EVector3D en)
     {
       EN2LL(_calcLibPtr, en.X, en.Y, out var lon, out var lat);
-      var retval = new EVector3D(lon, lat, 0.0) * Geodesy.Rad2Deg;
+      var retval = new EVector3D(lon, lat, 0.0) * Geometry.RAD2DEG;
       retval.z = en.Z;
       return retval;
     }

@@ -66,7 +66,7 @@ namespace Alvetro.MGeodesy
         /// <summary>
         /// Is a NADCON datum shift defined ?
         /// </summary>
-        public bool IsNADCONTransformation => _erfs.DatumShift != null && _erfs.DatumShift.Name != "None" && _erfs.DatumShift.Method == AlvetroDatumShift.Methods.NADCON;
+        public bool IsNADCONTransformation => _erfs.DatumShift != null && _erfs.DatumShift.Name != "None" && _erfs.DatumShift.Method == AlvetroDatumShift.Methods.DS_NADCON;
 
         /// <summary>
         /// Provide the reference system that was used to instantiate this class.
@@ -243,11 +243,11 @@ namespace Alvetro.MGeodesy
                 // matched case-insensitively. A System 1934 name without "jutland" or "zealand"
                 // gets NoHack.
                 if (_erfs.Projection.Name.ToLower().Contains("jutland"))
-                    _erfs.System34Hack = AlvetroReferenceSystem.System34Hacks.Jutland;
+                    _erfs.System34Hack = AlvetroReferenceSystem.System34Hacks.JutlandFunen;
                 else if (_erfs.Projection.Name.ToLower().Contains("zealand"))
                     _erfs.System34Hack = AlvetroReferenceSystem.System34Hacks.Zealand;
                 else
-                    _erfs.System34Hack = AlvetroReferenceSystem.System34Hacks.NoHack;
+                    _erfs.System34Hack = AlvetroReferenceSystem.System34Hacks.None;
             }
         }
         #endregion BasicConstructorLogic
@@ -329,13 +329,13 @@ namespace Alvetro.MGeodesy
         {
             // Only the Jutland and Zealand hacks transform. NoHack returns the input unchanged, so
             // non-S34 systems can call this freely.
-            if (_erfs.System34Hack == AlvetroReferenceSystem.System34Hacks.NoHack)
+            if (_erfs.System34Hack == AlvetroReferenceSystem.System34Hacks.None)
                 return utmLatLon_rad;   // No hack.
             // Zealand coefficients are the default. Any hack value other than Jutland and NoHack
             // uses them.
             double y0 = zS34y0, x0 = zS34x0;
             double[] a = zS34a, b = zS34b;
-            if (_erfs.System34Hack == AlvetroReferenceSystem.System34Hacks.Jutland)
+            if (_erfs.System34Hack == AlvetroReferenceSystem.System34Hacks.JutlandFunen)
             {
                 y0 = jS34y0;
                 x0 = jS34x0;
@@ -372,10 +372,10 @@ namespace Alvetro.MGeodesy
         {
             // Same dispatch as UTMtoS34: NoHack is an identity, Jutland selects the
             // j-coefficients, and anything else selects the z-coefficients.
-            if (_erfs.System34Hack == AlvetroReferenceSystem.System34Hacks.NoHack)
+            if (_erfs.System34Hack == AlvetroReferenceSystem.System34Hacks.None)
                 return s34_m;
             double[] a1 = zS34a1, b1 = zS34b1;
-            if (_erfs.System34Hack == AlvetroReferenceSystem.System34Hacks.Jutland)
+            if (_erfs.System34Hack == AlvetroReferenceSystem.System34Hacks.JutlandFunen)
             {
                 a1 = jS34a1;
                 b1 = jS34b1;
@@ -430,7 +430,7 @@ namespace Alvetro.MGeodesy
             // Both a missing shift and the None method print the same text.
             if (_erfs.DatumShift == null)
                 return ("Datumshift: None");
-            else if (_erfs.DatumShift.Method == AlvetroDatumShift.Methods.None)
+            else if (_erfs.DatumShift.Method == AlvetroDatumShift.Methods.NO_DATUM_SHIFT)
                 return ("Datumshift: None");
             // Rotations are stored in arc seconds and printed in degrees; for example, 1.8 sec
             // becomes 0.0005. Scale is stored in ppm and printed as a factor; for example, 2.5 ppm
@@ -562,12 +562,12 @@ namespace Alvetro.MGeodesy
                 // are stored in radians and converted here.
                 switch (mergeType)
                 {
-                    case Mercator.MercatorTypes.variantA:
+                    case Mercator.MercatorTypes.A:
                         header.addChild("PROJECTION", "Mercator_Variant_A");
                         header.addChild("PARAMETER", "latitude_of_origin")
                             .addOptions((mercator.OrgPhi * (180 / Math.PI)).ToString(CultureInfo.InvariantCulture));
                         break;
-                    case Mercator.MercatorTypes.variantC:
+                    case Mercator.MercatorTypes.C:
                         header.addChild("PROJECTION", "Mercator_Variant_C");
                         header.addChild("PARAMETER", "latitude_of_origin")
                             .addOptions((mercator.OrgPhi * (180 / Math.PI)).ToString(CultureInfo.InvariantCulture));
@@ -582,7 +582,7 @@ namespace Alvetro.MGeodesy
                 }
                 header.addChild("PARAMETER", "longitude_of_origin")
                     .addOptions((mercator.OrgLambda * (180 / Math.PI)).ToString(CultureInfo.InvariantCulture));
-                if (mergeType == Mercator.MercatorTypes.variantA)
+                if (mergeType == Mercator.MercatorTypes.A)
                 {
                     header.addChild("PARAMETER", "scale_factor")
                         .addOptions(mercator.OrgScale.ToString(CultureInfo.InvariantCulture));
@@ -598,7 +598,7 @@ namespace Alvetro.MGeodesy
                 HotineObliqueMercator formula = projection as HotineObliqueMercator;
                 string mapType = "Hotine_Oblique_Mercator_";
                 // Any type other than HOM_Variant_B is written as variant A.
-                mapType += formula.projType == AlvetroProjection.ProjectionTypes.HOM_Variant_B ? "B" : "A";
+                mapType += formula.projType == AlvetroProjection.ProjectionTypes.HotineObliqueMercator_B ? "B" : "A";
                 header.addChild("PROJECTION", mapType);
                 header.addChild("PARAMETER", "latitude_of_centre")
                     .addOptions(formula.LatitudeCentre.ToString(CultureInfo.InvariantCulture));
@@ -613,7 +613,7 @@ namespace Alvetro.MGeodesy
                 // Variant B writes the centre as easting/northing_at_centre, and variant A writes
                 // false_easting/northing. FromWKT reads both through the "easting" and "northing"
                 // substrings.
-                if (formula.projType == AlvetroProjection.ProjectionTypes.HOM_Variant_B)
+                if (formula.projType == AlvetroProjection.ProjectionTypes.HotineObliqueMercator_B)
                 {
                     header.addChild("PARAMETER", "easting_at_centre")
                         .addOptions(formula.RefEasting.ToString(CultureInfo.InvariantCulture));
@@ -822,9 +822,9 @@ namespace Alvetro.MGeodesy
                 {
                     // The variant is taken from the last letter of the projection name. Only a
                     // trailing "B" selects variant B, matching what ToWKT writes.
-                    AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes projType = AlvetroProjection.ProjectionTypes.HOM_Variant_A;
+                    AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes projType = AlvetroProjection.ProjectionTypes.HotineObliqueMercator_A;
                     if (projWkt.name.ToUpper().EndsWith("B"))
-                        projType = AlvetroProjection.ProjectionTypes.HOM_Variant_B;
+                        projType = AlvetroProjection.ProjectionTypes.HotineObliqueMercator_B;
 
                     int i = 0;
                     WKT parameter;
@@ -1220,8 +1220,8 @@ namespace Alvetro.MGeodesy
         {
             // Only the two stereographic projection types are limited. All other types always
             // pass.
-            if (GetAlvetroReferenceSystem().Projection.ProjectionType == AlvetroProjection.ProjectionTypes.Stereographic_SD_Orthographic
-                || GetAlvetroReferenceSystem().Projection.ProjectionType == AlvetroProjection.ProjectionTypes.Same_Projection_as_29003)
+            if (GetAlvetroReferenceSystem().Projection.ProjectionType == AlvetroProjection.ProjectionTypes.POLAR_STEREOGRAPHIC
+                || GetAlvetroReferenceSystem().Projection.ProjectionType == AlvetroProjection.ProjectionTypes.EQUATORIAL_STEREOGRAPHIC)
             {
                 // Points whose absolute point scale factor lies outside [0.6, 1.4] are refused.
                 // For example, k = 1.5 makes WGS84LonLat2EN_m return null.

@@ -1,7 +1,9 @@
 using Alvetro.Common.MGeometry;
 using Alvetro.MGeodesy.Definitions;
-using Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem;
+using static Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem;
 using Alvetro.MGeodesy.EPSG;
+using Ellipsoid = Alvetro.MGeodesy.EPSG.Ellipsoid;
+using Transformation = Alvetro.MGeodesy.EPSG.Transformation;
 using System;
 using System.Runtime.InteropServices;
 
@@ -175,17 +177,17 @@ namespace Alvetro.MGeodesy
             // Methods not listed here leave DatumshiftType at zero and all parameters unset.
             switch (method)
             {
-                case MethodCode.GeocentricTransformation:
-                case MethodCode.GeocentricTransformationGeog3D:
-                case MethodCode.PositionVector:
-                case MethodCode.MolodenskyBadekas:
+                case MethodCode.Geocentric_Translation_2D:
+                case MethodCode.Geocentric_Translation_3D:
+                case MethodCode.Position_Vector_Transformation_2D:
+                case MethodCode.Molodensky_Badekas_2D:
                     info.DatumshiftType = (byte)Geodesy.TransformationMethod.SevenParameter;
                     // Position vector and Molodensky-Badekas use the opposite rotation sign to the
                     // other methods here, so their rotations are negated to fit the single
                     // convention the native seven-parameter type expects.
                     double sign = 1;
-                    if (method == MethodCode.PositionVector ||
-                        method == MethodCode.MolodenskyBadekas)
+                    if (method == MethodCode.Position_Vector_Transformation_2D ||
+                        method == MethodCode.Molodensky_Badekas_2D)
                         sign = -1;
                     // Each Find throws if no parameter has the code, because Find then returns
                     // null before .Value is read.
@@ -197,7 +199,7 @@ namespace Alvetro.MGeodesy
                     info.RotationZ = sign * myParameters.Find(x => (int)x.Code == 8610).Value;
                     info.ScaleFactor = myParameters.Find(x => (int)x.Code == 8611).Value;
                     break;
-                case MethodCode.GridshiftGeogToGeog:
+                case MethodCode.NADCON_2D:
                     info.DatumshiftType = (byte)Geodesy.TransformationMethod.GridShift;
                     string gridFileName = myParameters.Find(x => (int)x.Code == 8657).SValue;
                     // Falls back to the second grid-file parameter when the first is empty.
@@ -207,7 +209,7 @@ namespace Alvetro.MGeodesy
                     // its extension forced to .laa. A full path keeps its directory, and only a
                     // .loa name is switched to .laa.
                     if (System.IO.Path.GetDirectoryName(gridFileName).Length == 0)
-                        gridFileName = System.IO.Path.Combine(Geodesy.GetTransformationDirectory(Geodesy.transformation.NADCON55),
+                        gridFileName = System.IO.Path.Combine(Geodesy.GetTransformationDirectory(Geodesy.transformation.NADCON),
                             System.IO.Path.GetFileNameWithoutExtension(gridFileName) + ".laa");
                     else
                     if (gridFileName.EndsWith(".loa"))
@@ -250,7 +252,7 @@ namespace Alvetro.MGeodesy
             // NADCON directory.
             if (datumShift.NadConPath != null)
             {
-                var nadconFilePath = System.IO.Path.Combine(Geodesy.GetTransformationDirectory(Geodesy.transformation.NADCON55),
+                var nadconFilePath = System.IO.Path.Combine(Geodesy.GetTransformationDirectory(Geodesy.transformation.NADCON),
                     System.IO.Path.GetFileNameWithoutExtension(datumShift.NadConPath) + ".laa");
                 info.DatumshiftFileName = GetFixedSizeArray(nadconFilePath, STRING255);
 

@@ -145,7 +145,7 @@ namespace Alvetro.MGeodesy
             AlvetroPRojection.Name = this.Conversion.Name;
             if (AlvetroPRojection.EPSGProjectionType == 9807)
             {
-                AlvetroPRojection.ProjectionType = AlvetroProjection.ProjectionTypes.gk;
+                AlvetroPRojection.ProjectionType = AlvetroProjection.ProjectionTypes.GAUSS_KRUEGER;
                 AlvetroPRojection.Latitude = Parameter(8801) * 57.29577951308232;
                 AlvetroPRojection.LatitudeLabel = "Latitude of natural origin";
                 AlvetroPRojection.LatitudeEditable = true;
@@ -174,7 +174,7 @@ namespace Alvetro.MGeodesy
                         AlvetroPRojection.EastingEditable = false;
                         AlvetroPRojection.NorthingEditable = false;
                         AlvetroPRojection.ProjectionType = AlvetroPRojection.Northing == 0 ?
-                            AlvetroProjection.ProjectionTypes.utmN : AlvetroProjection.ProjectionTypes.utmS;
+                            AlvetroProjection.ProjectionTypes.UTM_NORTH : AlvetroProjection.ProjectionTypes.UTM_SOUTH;
 
                     }
                 }

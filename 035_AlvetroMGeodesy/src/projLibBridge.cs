@@ -120,8 +120,8 @@ namespace Alvetro.MGeodesy
             pit.SecondParallel = proj.SecondParallel;
             // The native side takes the origin angles in radians, while the projection stores
             // degrees.
-            pit.OrgLambda = proj.Longitude * Geometry.c_degree2rad;
-            pit.OrgPhi = proj.Latitude * Geometry.c_degree2rad;
+            pit.OrgLambda = proj.Longitude * Geometry.DEG2RAD;
+            pit.OrgPhi = proj.Latitude * Geometry.DEG2RAD;
             pit.OrgEasting = proj.Easting;
             pit.OrgNorthing = proj.Northing;
             pit.UTMzone = (byte)proj.Zone;
@@ -190,14 +190,14 @@ namespace Alvetro.MGeodesy
         {
             // The native calls take radians; this class takes and returns degrees. Only X and Y
             // are used, and Z is ignored.
-            var lonLat_rad = lonLat_deg * Geometry.c_degree2rad;
+            var lonLat_rad = lonLat_deg * Geometry.DEG2RAD;
             return EMeridianConvergence
                 (_projLibPtr, lonLat_rad.X, lonLat_rad.Y);
         }
 
         public double PointScaleFactor(EVector3D lonLat_deg)
         {
-            var lonLat_rad = lonLat_deg * Geometry.c_degree2rad;
+            var lonLat_rad = lonLat_deg * Geometry.DEG2RAD;
             return EPointScaleFactor
                 (_projLibPtr, lonLat_rad.X, lonLat_rad.Y);
         }
@@ -210,7 +210,7 @@ namespace Alvetro.MGeodesy
             EN2LL(_projLibPtr, en_m.X, en_m.Y,
                 out double lon, out double lat);
             EVector3D lonLat_deg = new Alvetro.Common.MGeometry.EVector3D
-                (lon, lat, 0) * Geometry.c_rad2degree;
+                (lon, lat, 0) * Geometry.RAD2DEG;
             // Set after scaling, so the height is not multiplied by the radians-to-degrees factor.
             lonLat_deg.z = en_m.Z;
 
@@ -221,7 +221,7 @@ namespace Alvetro.MGeodesy
         {
             // Z is scaled along with X and Y here, but the unscaled lonLat_deg.z is what gets
             // returned.
-            var lonLat_rad = lonLat_deg * Geometry.c_degree2rad;
+            var lonLat_rad = lonLat_deg * Geometry.DEG2RAD;
             LL2EN(_projLibPtr, lonLat_rad.X, lonLat_rad.Y,
                 out double e, out double n);
             return new Alvetro.Common.MGeometry.EVector3D
@@ -233,9 +233,9 @@ namespace Alvetro.MGeodesy
             // The height is kept apart before scaling, because the native shift reads and updates
             // it in metres and it must not be scaled to radians.
             double h = lonLat_deg.Z;
-            var tmp = lonLat_deg * Geometry.c_degree2rad;
+            var tmp = lonLat_deg * Geometry.DEG2RAD;
             ShiftForward(_projLibPtr, ref tmp.x, ref tmp.y, ref h);
-            lonLat_deg = tmp * Geometry.c_rad2degree;
+            lonLat_deg = tmp * Geometry.RAD2DEG;
             // The height written by the native shift replaces the value that was scaled back to
             // degrees.
             lonLat_deg.z = h;
@@ -245,9 +245,9 @@ namespace Alvetro.MGeodesy
         public EVector3D ShiftBackward_deg(EVector3D lonLat_deg)
         {
             double h = lonLat_deg.Z;
-            var tmp = lonLat_deg * Geometry.c_degree2rad;
+            var tmp = lonLat_deg * Geometry.DEG2RAD;
             ShiftBackward(_projLibPtr, ref tmp.x, ref tmp.y, ref h);
-            lonLat_deg = tmp * Geometry.c_rad2degree;
+            lonLat_deg = tmp * Geometry.RAD2DEG;
             lonLat_deg.z = h;
             return lonLat_deg;
         }

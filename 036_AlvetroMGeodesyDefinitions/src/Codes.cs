@@ -30,6 +30,31 @@ namespace Alvetro.MGeodesy.Definitions
         spherical,    //peudo-type for CS
         polar,    //peudo-type for CS
         INVALID,    // not (yet) known which kind
+        // Kinds the EPSG (P1/11) object model of Alvetro.MGeodesy.EPSG tells apart.
+        ProjectedCoordinateSystem,
+        GeodeticCoordinateSystem,
+        GeodeticCoordinateSystem3D,
+        GeocentricCoordinateSystem,
+        VerticalCoordinateSystem,
+        EngineeringCoordinateSystem,
+        CompoundCoordinateSystem,
+        AffineCoordinateSystem,
+        CartesianCoordinateSystem,
+        EllipsoidalCoordinateSystem,
+        LinearCoordinateSystem,
+        NotDefined,
+        ProjectedCoordinateReferenceSystem,
+        GeographicCoordinateReferenceSystem,
+        GeographicCoordinateReferenceSystem3,
+        GeocentricCRS,
+        Cartesian,
+        Cartesian_2D,
+        Cartesian_3D,
+        Ellipsoidal,
+        GeodeticDatum,
+        GeodeticHorizontalEllipsoid,
+        ELLIPSOID,
+        SPHERE,
     }
 
     /// <summary>
@@ -53,7 +78,10 @@ namespace Alvetro.MGeodesy.Definitions
         sourceVersion,
         sourceDate,
         sourceUnitCode,
-        other
+        other,
+        InformationSource,
+        ScopeDescription,
+        CommentDescription
     }
 
     /// <summary>

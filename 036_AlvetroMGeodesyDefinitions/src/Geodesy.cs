@@ -496,6 +496,12 @@ CONSTRAINT pk_versionhistory PRIMARY KEY ( version_history_code ) );
 
         public enum transformation { NADCON = 1 }
 
+        /// <summary>
+        /// Datum shift kinds of the native calculation bridge; numbered as AlvetroDatumShift.Methods,
+        /// whose values are handed to it as they are.
+        /// </summary>
+        public enum TransformationMethod { SevenParameter = 1, GridShift = 4 }
+
         public class tranformationLocation
         {
             public tranformationLocation() { }

@@ -63,44 +63,44 @@ namespace Alvetro.MGeodesy.EPSG
             {
 
                 case "position vector transformation (geocentric domain)":
-                    return MethodCode.PositionVectorGeocentric;
+                    return MethodCode.Position_Vector_Transformation_XYZ;
                 case "position vector transformation (geog3d domain)":
-                    return MethodCode.PositionVectorGeographic3D;
+                    return MethodCode.Position_Vector_Transformation_3D;
                 case "position vector transformation (geog2d domain)":
                 case "position vector transformation":
-                    return MethodCode.PositionVector;
+                    return MethodCode.Position_Vector_Transformation_2D;
                 case "coordinate frame rotation (geocentric domain)":
                     // The geocentric-domain variant returns the same code as the geog2d form. It
                     // does not have a separate geocentric value the way position vector does.
-                    return MethodCode.CoordinateFrameRotation;
+                    return MethodCode.Coordinate_Frame_Rotation_2D;
                 case "coordinate frame rotation (geog3d domain)":
-                    return MethodCode.CoordinateFrameRotationGeographic3D;
+                    return MethodCode.Coordinate_Frame_Rotation_3D;
                 case "coordinate frame rotation (geog2d domain)":
                 case "coordinate frame rotation":
-                    return MethodCode.CoordinateFrameRotation; ;
+                    return MethodCode.Coordinate_Frame_Rotation_2D; ;
                 case "nadcon5 (3d)":
-                    return MethodCode.NADCON5Geographic3D;
+                    return MethodCode.NADCON5_3D;
                 case "nadcon5 (2d)":
-                    return MethodCode.NADCON5;
+                    return MethodCode.NADCON5_2D;
                 case "nadcon":
-                    return MethodCode.NADCON; ;
+                    return MethodCode.NADCON_2D; ;
                 case "ntv1":
-                    return MethodCode.NTV1;
+                    return MethodCode.NTv1_Transformation;
                 case "ntv2":
-                    return MethodCode.NTV2;
+                    return MethodCode.NTv2_Transformation;
                 case "geocentric translations (geocentric domain)":
 
-                    return MethodCode.GeocentricTranslationsGeocentricDomain;
+                    return MethodCode.Geocentric_Translation_XYZ;
                 case "geocentric translations (geog3d domain)":
-                    return MethodCode.GeocentricTranslationsGeog3dDomain;
+                    return MethodCode.Geocentric_Translation_3D;
                 case "geocentric translations (geog2d domain)":
                 case "geocentric translation":
-                    return MethodCode.GeocentricTranslationsGeog2dDomain;
+                    return MethodCode.Geocentric_Translation_2D;
 
                 default:
                     break;
             }
-            return MethodCode.NotDefined;
+            return MethodCode.unknown;
         }
  
 

@@ -7,7 +7,7 @@ using System.Globalization;
 using Alvetro.Common.MGeometry;
 using Alvetro.MGeodesy.Definitions;
 using Alvetro.MGeodesy.EPSG.P1;
-using GeodesyCheck;
+using static Alvetro.MGeodesy.EPSG.GeodesyCheck;
 using EPSG_Format = Alvetro.Common.MGeometry.Geometry.EPSG_Format;
 
 
@@ -250,7 +250,7 @@ from Header Control (index data):
                 double offset;
                 if (!double.TryParse(data[10], NumberStyles.Any, CultureInfo.InvariantCulture, out offset)) offset = 0;
 
-                if (data[14].Trim().Length > 0) extData.Add(GeodeticDescription.Description, data[14]);
+                if (data[14].Trim().Length > 0) extData.Add(GeodeticDescription.description, data[14]);
 
                 int unitMeasure;
                 // If no EPSG code is present, the unit gets an internal code so it can still be
@@ -267,16 +267,16 @@ from Header Control (index data):
                     if (version > myGeodesy.EPSGversion) myGeodesy.EPSGversion = version;
                 }
 
-                if (data[18].Trim().Length > 0) extData.Add(GeodeticDescription.RemarksDescription, data[18]);
+                if (data[18].Trim().Length > 0) extData.Add(GeodeticDescription.remarks, data[18]);
 
-                if (unitType == MeasurementType.Angle)
+                if (unitType == MeasurementType.angle)
                 {
                     // Unit 9122 is forced to the LatLon format regardless of the axis-order field.
-                    if (unitMeasure == 9122) importedAxisUnitOfMeasure = EPSG_Format.LatLon; // Degree (supplier to define representation)
+                    if (unitMeasure == 9122) importedAxisUnitOfMeasure = EPSG_Format.FloatingPoint; // Degree (supplier to define representation)
                     // DMS-style angle units are given pi/180 so that values converted from degrees
                     // come out in radians. For example, 90 gives 90 * 3.14159... / 180 = 1.5708
                     // rad.
-                    if (importedAxisUnitOfMeasure >= EPSG_Format.DMS && importedAxisUnitOfMeasure <= EPSG_Format.DMSH)
+                    if (importedAxisUnitOfMeasure >= EPSG_Format.D_M_S && importedAxisUnitOfMeasure <= EPSG_Format.D_M_S_H)
                     {
                         //Degrees, minutes and seconds (dimensions and decimal places in DMS in this category)
                         conversionFactorToSI = Math.PI; //"0174532925199433" rad
@@ -321,17 +321,17 @@ from Header Control (index data):
             switch (inString)
             {
                 case "length":
-                    return MeasurementType.Length;
+                    return MeasurementType.length;
                 case "angle":
-                    return MeasurementType.Angle;
+                    return MeasurementType.angle;
                 case "scale":
                     // "scale" is mapped to Angle, not to a scale type. Scale units therefore pass
                     // the Angle checks in Process_H_1_1_0.
-                    return MeasurementType.Angle;
+                    return MeasurementType.angle;
                 case "time":
-                    return MeasurementType.Time;
+                    return MeasurementType.time;
                 default:
-                    return MeasurementType.NotSet;
+                    return MeasurementType.unknown;
             }	
         }
 
@@ -862,7 +862,7 @@ from Header Control (index data):
                         myGeodesy.DataSource,
                         GeodesyFactory.CreateSource(data[10].Trim())))]),
                     code,
-                    MethodCode.NotDefined,
+                    MethodCode.unknown,
                     false,
                     extData));
 

@@ -1,5 +1,6 @@
+using System;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeometry.Geometry;
+using static Alvetro.Common.MGeometry.Geometry;
 using Alvetro.MGeodesy.Definitions;
 
 namespace Alvetro.MGeodesy.EPSG
@@ -61,8 +62,8 @@ namespace Alvetro.MGeodesy.EPSG
         public TransformationParameter(ParameterCode code, Unit unit, object value, bool reversible = false)
         {
             Code = code;
-            if (code == ParameterCode.ParameterFileName || code == ParameterCode.OrdinateErrorCorrectionFile
-                || code == ParameterCode.LatitudeDifferenceFile || code == ParameterCode.LongitudeDifferenceFile)
+            if (code == ParameterCode.latitude_longitude_difference_file || code == ParameterCode.ellipsoidal_height_difference_file
+                || code == ParameterCode.latitude_difference_file || code == ParameterCode.longitude_difference_file)
                 SValue = value.ToString();
             else
             {

@@ -1,4 +1,4 @@
-using Alvetro.Common.MGeometry.Geometry;
+using static Alvetro.Common.MGeometry.Geometry;
 using Alvetro.MGeodesy.Definitions;
 using Alvetro.MGeodesy.EPSG.P1;
 using System;

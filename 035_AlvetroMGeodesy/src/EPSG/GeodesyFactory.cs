@@ -1,4 +1,4 @@
-using Alvetro.Common.MGeometry.Geometry;
+using static Alvetro.Common.MGeometry.Geometry;
 using Alvetro.MGeodesy.Definitions;
 using Alvetro.MGeodesy.EPSG.P1;
 using System;
@@ -40,7 +40,7 @@ namespace Alvetro.MGeodesy.EPSG
         /// <param name="descriptions">Additional descriptions related to this unit</param>
         /// <param name="abbreviations">Additional abbreviations for this unit either standard abbreviaiotn(s) or commonly used abbr.</param>
         public static Unit CreateUnit(int code, Source dataSource, string name, MeasurementType type,
-            double a, double b, double c, double d, int target = 0, EPSG_Format format = EPSG_Format.Undefined, 
+            double a, double b, double c, double d, int target = 0, EPSG_Format format = default(EPSG_Format), 
             bool deprecated = false, Dictionary<GeodeticDescription, string> descriptions = null, Dictionary<NamingSystem, string> abbreviations = null)
         {
             // For angular units, the a/b ratio is the factor when c is 0. For example, a = pi and

@@ -1,6 +1,6 @@
 using System;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeometry.Geometry;
+using static Alvetro.Common.MGeometry.Geometry;
 using Alvetro.MGeodesy.Definitions;
 
 namespace Alvetro.MGeodesy.EPSG

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Alvetro.Common.MGeometry.Geometry;
+using static Alvetro.Common.MGeometry.Geometry;
 using Alvetro.MGeodesy.Definitions;
 
 namespace Alvetro.MGeodesy.EPSG

@@ -1,5 +1,5 @@
 using System;
-using MGeodesy;
+using Alvetro.MGeodesy;
 using Alvetro.MGeodesy.Definitions;
 
 namespace Alvetro.MGeodesy.EPSG

@@ -1,6 +1,6 @@
 using System;
 using Tuple = System.ValueTuple;
-using MGeodesy;
+using Alvetro.MGeodesy;
 using Alvetro.MGeodesy.Definitions;
 
 namespace Alvetro.MGeodesy.EPSG

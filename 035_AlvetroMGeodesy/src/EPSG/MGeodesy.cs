@@ -1,5 +1,5 @@
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeometry.Geometry;
+using static Alvetro.Common.MGeometry.Geometry;
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
@@ -57,13 +57,13 @@ namespace Alvetro.MGeodesy.EPSG
             Source mySource = DataSource[AddSource(DataSource, GeodesyFactory.CreateSource("EPSG"))];
 
             // Add default units
-            AddObject(GeodesyFactory.CreateUnit(9001, mySource, "metre", Definitions.MeasurementType.Length, 0, 1, 1, 0, 0, EPSG_Format.EPSG, false));
-            AddObject(GeodesyFactory.CreateUnit(9101, mySource, "radian", Definitions.MeasurementType.Angle, 0, 1, 1, 0, 0, EPSG_Format.EPSG, false));
+            AddObject(GeodesyFactory.CreateUnit(9001, mySource, "metre", Definitions.MeasurementType.length, 0, 1, 1, 0, 0, EPSG_Format.FloatingPoint, false));
+            AddObject(GeodesyFactory.CreateUnit(9101, mySource, "radian", Definitions.MeasurementType.angle, 0, 1, 1, 0, 0, EPSG_Format.FloatingPoint, false));
             // Degree is defined against unit 9101 (radian) with factors pi and 180, so one degree
             // is pi/180 = 0.01745 radians.
-            AddObject(GeodesyFactory.CreateUnit(9102, mySource, "degree", Definitions.MeasurementType.Angle, 0, Math.PI, 180, 0, 9101, EPSG_Format.EPSG, false));
+            AddObject(GeodesyFactory.CreateUnit(9102, mySource, "degree", Definitions.MeasurementType.angle, 0, Math.PI, 180, 0, 9101, EPSG_Format.FloatingPoint, false));
 
-            AddObject(GeodesyFactory.CreateUnit(9201, mySource, "unity", Definitions.MeasurementType.Scale, 0, 1, 1, 0, 0, EPSG_Format.EPSG, false));
+            AddObject(GeodesyFactory.CreateUnit(9201, mySource, "unity", Definitions.MeasurementType.scale, 0, 1, 1, 0, 0, EPSG_Format.FloatingPoint, false));
         }
 
         /// <summary>
@@ -306,7 +306,7 @@ namespace Alvetro.MGeodesy.EPSG
                 newName = (axis == 1) ? "X" : (axis == 2) ? "Y" : "Z";
                 newAbbreviation = newName;
                 newDirection = (axis == 1) ? "geocentricX" : (axis == 2) ? "geocntricY" : "geocentricZ";
-                unitCode = GetDefaultUnit(Definitions.MeasurementType.Length);
+                unitCode = GetDefaultUnit(Definitions.MeasurementType.length);
             }
 
             if (CoordinateSystems[CoordinateSystem].Type == Definitions.GeodeticObject.Ellipsoidal)
@@ -314,7 +314,7 @@ namespace Alvetro.MGeodesy.EPSG
                 newName = (axis == 1) ? "Geodetic Latitude" : (axis == 2) ? "Geodetic Longitude" : "Ellipsoidal Height";
                 newAbbreviation = (axis == 1) ? "Lat" : (axis == 2) ? "Lon" : "h";
                 newDirection = (axis == 1) ? "north" : (axis == 2) ? "east" : "up";
-                unitCode = GetDefaultUnit(Definitions.MeasurementType.Angle);
+                unitCode = GetDefaultUnit(Definitions.MeasurementType.angle);
             }
 
             if (CoordinateSystems[CoordinateSystem].Type == Definitions.GeodeticObject.Cartesian_2D)
@@ -322,7 +322,7 @@ namespace Alvetro.MGeodesy.EPSG
                 newName = (axis == 1) ? "Easting" : "Northing";
                 newAbbreviation = (axis == 1) ? "E" : "N";
                 newDirection = (axis == 1) ? "east" : "north";
-                unitCode = GetDefaultUnit(Definitions.MeasurementType.Length);
+                unitCode = GetDefaultUnit(Definitions.MeasurementType.length);
             }
 
             // If the system type matches none of the branches above, unitCode stays 0 and the
@@ -341,17 +341,17 @@ namespace Alvetro.MGeodesy.EPSG
             if (CoordinateReferenceSystems[Code].Type == Definitions.GeodeticObject.GeographicCoordinateReferenceSystem || CoordinateReferenceSystems[Code].Type == Definitions.GeodeticObject.GeographicCoordinateReferenceSystem3)
                 CoordinateSystems.Add(newCode, GeodesyFactory.CreateCoordinateSystem(newCode, mySource, "", Definitions.GeodeticObject.Ellipsoidal,
                     CoordinateReferenceSystems[Code].Type == Definitions.GeodeticObject.GeographicCoordinateReferenceSystem ? 2 : 3,
-                    Units[GetDefaultUnit(Definitions.MeasurementType.Angle)]));
+                    Units[GetDefaultUnit(Definitions.MeasurementType.angle)]));
 
             // This compares a CRS type with coordinate-system type values, so a CRS gets a default
             // system only when its Type holds one of these values.
             if (CoordinateReferenceSystems[Code].Type == Definitions.GeodeticObject.Cartesian_2D)
                 CoordinateSystems.Add(newCode, GeodesyFactory.CreateCoordinateSystem(newCode, mySource, "", Definitions.GeodeticObject.Cartesian_2D, 2,
-                    Units[GetDefaultUnit(Definitions.MeasurementType.Length)]));
+                    Units[GetDefaultUnit(Definitions.MeasurementType.length)]));
 
             if (CoordinateReferenceSystems[Code].Type == Definitions.GeodeticObject.Cartesian)
                 CoordinateSystems.Add(newCode, GeodesyFactory.CreateCoordinateSystem(newCode, mySource, "", Definitions.GeodeticObject.Cartesian_3D, 3,
-                    Units[GetDefaultUnit(Definitions.MeasurementType.Length)]));
+                    Units[GetDefaultUnit(Definitions.MeasurementType.length)]));
 
             CoordinateReferenceSystems[Code].CoordinateSystem = CoordinateSystems[newCode];
         }
@@ -362,13 +362,13 @@ namespace Alvetro.MGeodesy.EPSG
         public int GetDefaultUnit(Definitions.GeodeticObject mySearch)
         {
             if (mySearch == Definitions.GeodeticObject.Cartesian_2D)
-                return GetDefaultUnit(Definitions.MeasurementType.Length);
+                return GetDefaultUnit(Definitions.MeasurementType.length);
 
             if (mySearch == Definitions.GeodeticObject.GeocentricCRS)
-                return GetDefaultUnit(Definitions.MeasurementType.Length);
+                return GetDefaultUnit(Definitions.MeasurementType.length);
 
             if (mySearch == Definitions.GeodeticObject.Ellipsoidal)
-                return GetDefaultUnit(Definitions.MeasurementType.Angle);
+                return GetDefaultUnit(Definitions.MeasurementType.angle);
 
             return 0;
         }
@@ -377,13 +377,13 @@ namespace Alvetro.MGeodesy.EPSG
         /// </summary>
         public int GetDefaultUnit(Definitions.MeasurementType mySearch)
         {
-            if (mySearch == Definitions.MeasurementType.Length)
+            if (mySearch == Definitions.MeasurementType.length)
                 return 9001;
 
-            if (mySearch == Definitions.MeasurementType.Angle)
+            if (mySearch == Definitions.MeasurementType.angle)
                 return 9102;
 
-            if (mySearch == Definitions.MeasurementType.Scale)
+            if (mySearch == Definitions.MeasurementType.scale)
                 return 9201;
 
             return 0;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Alvetro.MGeodesy.Definitions;
-using Alvetro.Common.MGeometry.Geometry;
+using static Alvetro.Common.MGeometry.Geometry;
 
 namespace Alvetro.MGeodesy.EPSG
 {
@@ -89,7 +89,7 @@ namespace Alvetro.MGeodesy.EPSG
         /// </summary>
         public Unit(Int32 code, ISource dataSource, String name, MeasurementType type,
             Double a, Double b, Double c, Double d,
-            Int32 target = 0, EPSG_Format format = EPSG_Format.binary,
+            Int32 target = 0, EPSG_Format format = default(EPSG_Format),
             Boolean deprecated = false,
              Dictionary<GeodeticDescription, string> descriptions = null,
              Dictionary<NamingSystem, string> abbreviations = null)
