@@ -4,7 +4,6 @@ using System.Linq;
 using System.Drawing.Imaging;
 using System.Globalization;
 using Alvetro.Common.Utils;
-using Alvetro.Common.Plot;
 
 
 namespace Alvetro.Utils

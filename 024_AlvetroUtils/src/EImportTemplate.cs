@@ -417,7 +417,7 @@ namespace Alvetro.Utils
         /// <param name="indexN"></param>
         /// <param name="geo"></param>
         /// <returns></returns>
-        public bool ParseEN(string[] aColumns, string indexE, string indexN, out double easting_m, out double northing_m, SimpleGeodesy geo)
+        public bool ParseEN(string[] aColumns, string indexE, string indexN, out double easting_m, out double northing_m, SimpleGeodesy geo = null)
         {
             easting_m=0;
             northing_m=0;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using Alvetro.Garden;
 using System.Runtime.Remoting.Messaging;
 namespace Alvetro.Utils
 {

@@ -12,7 +12,7 @@ using System.IO;
 using Microsoft.Win32;
 using Alvetro.Common.MGeometry;
 using System.Security.Principal;
-using MGeodesy;
+using Alvetro.MGeodesy;
 using System.Xml.Linq;
 
 namespace Alvetro.Utils

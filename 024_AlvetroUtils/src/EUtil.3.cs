@@ -15,7 +15,6 @@ using System.Windows.Interop;
 using ImageSource = System.Windows.Media.ImageSource;
 using BitmapSizeOptions = System.Windows.Media.Imaging.BitmapSizeOptions;
 using Alvetro.Utils.AboutBox;
-using Alvetro.Common.ElibHelp;
 using System.Xml.Linq;
 using System.Linq;
 using System.Collections;

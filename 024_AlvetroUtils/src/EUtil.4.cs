@@ -598,7 +598,7 @@ namespace Alvetro.Utils {
 			public string GetUserString(string sMessage,string sCaption,string sDefaultValue,string recentKey)
 			{
 				// The remembered value for recentKey takes priority over the given default.
-				sDefaultValue = Alvetro.Common.Recent.getString(recentKey,sDefaultValue);
+				sDefaultValue = Recent.getString(recentKey,sDefaultValue);
 				string res = null;
 				var ebd = new EditBoxDialog() {
 					UserInputText = sDefaultValue
@@ -609,7 +609,7 @@ namespace Alvetro.Utils {
 					return null;
 				}
 				// The entered value is saved only when the user confirms with OK.
-				Alvetro.Common.Recent.setString(recentKey, res);
+				Recent.setString(recentKey, res);
 
 				return res;
 

@@ -106,7 +106,7 @@ namespace Alvetro.Utils
 		/// Scientific output is left without separators, since splitting the mantissa would corrupt
 		/// it.
 		/// </summary>
-		public static string Format(double dValue, string sUnit, double dScale, int nNumDecimals)
+		public static string Format(double dValue, string sUnit = null, double dScale = 1, int nNumDecimals = -1)
 		{
 			string s;
 			if (nNumDecimals == -1)

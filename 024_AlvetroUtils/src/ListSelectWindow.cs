@@ -26,7 +26,7 @@ namespace Alvetro.Utils
                                 List<List<string>> rows,
                                 bool multiSelect,
                                 string caption,
-                                int initialSortColumn,
+                                int initialSortColumn = 0,
                                 ColumnHeaderAutoResizeStyle resizeStyle = ColumnHeaderAutoResizeStyle.ColumnContent,
                                 List<Color> rowColors = null,
                                 List<int> selectedRows = null,

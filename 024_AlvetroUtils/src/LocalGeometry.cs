@@ -848,13 +848,13 @@ namespace Alvetro.Utils
             var c = boundary.calculateClipCode(bb);
             // Disjoint tiles are dropped. Fully inside tiles are kept whole at any size. Only
             // tiles that cross the boundary are split further.
-            if (c == EPolygon2D.ClipCodes.Disjunct)
+            if (c == EPolygon2D.ClipCodes.BoxOusidePolygon)
             {
                 // no overlap whatsoever
             }
             else
             {
-                if (c == EPolygon2D.ClipCodes.BBInside)
+                if (c == EPolygon2D.ClipCodes.BoxInsidePolygon)
                 {
                     // bb is completely within the boundary
                     inside.Add(bb);
@@ -974,7 +974,7 @@ namespace Alvetro.Utils
             }
 
             // Plane-fit all remaining samples
-            var fit = new EPlane(samples, EPlane.FitMethod.MEANSQUAREROOT);
+            var fit = new EPlane(samples, EPlane.FitMethod.LeastSquare);
             var downVector = new EVector3D(0, 0, 1);
             // This is the angle between the plane normal and +Z, so a level fit gives 0 or 180
             // depending on which way the normal faces.

@@ -440,7 +440,7 @@ namespace Alvetro.Utils
             var last = new EVector3D(255, 100, 100);
 
             int min_e = 0, min_n = 0, max_e = 0, max_n = 0;
-            valueMap.getBounds(ref min_e, ref min_n, ref max_e, ref max_n);
+            valueMap.getBounds(out min_e, out min_n, out max_e, out max_n);
             // The maximum bounds are exclusive, so w and h are plain differences.
             w = max_e - min_e;
             h = max_n - min_n;

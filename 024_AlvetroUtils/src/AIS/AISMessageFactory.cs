@@ -557,7 +557,7 @@ namespace Alvetro.Utils.AIS
 			// Bits 31 to 100 hold either the corner coordinates or two destination identifiers,
 			// chosen by the flag read at bit 101. The flag must therefore be read before this
 			// block, and the report will carry only one of the two key sets.
-			if (addressed == Addressed.Broadcasted)
+			if (addressed == Addressed.Broadcast)
 			{
 				var ne1 = AISParserUtility.ToGeographicCoordinate(payload, 31, 18);
 				var ne2 = AISParserUtility.ToGeographicCoordinate(payload, 49, 17);

@@ -152,7 +152,7 @@ namespace Alvetro.Utils.AboutBox {
         /// </summary>
         public static string GetVersionInfoFilePath() {
             string fullPath = null;
-            string path = DorvoVel.GetInstallFolder();
+            string path = EUtil.GetInstallFolder();
 
             while(true) {
                 fullPath = path + "\\version.$$$";
@@ -180,7 +180,7 @@ namespace Alvetro.Utils.AboutBox {
         static IEnumerable<string> GetInfoFiles(string workingDir = null) {
             string fullPath = null;
             if(workingDir == null)
-                workingDir = DorvoVel.GetInstallFolder();
+                workingDir = EUtil.GetInstallFolder();
             while(true) {
                 fullPath = workingDir + "\\version.$$$";
                 if(File.Exists(fullPath))

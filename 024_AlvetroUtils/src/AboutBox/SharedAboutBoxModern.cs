@@ -296,7 +296,7 @@ namespace Alvetro.Utils.AboutBox
             }
             this.AppendDetailText("Application Version", EUtil.GetApplicationVersionSVNRevCompensated());
 
-            if (vi.Bundle != ProductBundle.None)
+            if (vi.Bundle != Bundle.None)
             {
                 this.AppendDetailText("Bundle", vi.Bundle.Description());
             }

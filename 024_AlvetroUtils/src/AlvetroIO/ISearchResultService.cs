@@ -1,5 +1,5 @@
-using Alvetro.Lock;
-using AlvetroOnline;
+using static Alvetro.AlvetroLock;
+using static Alvetro.Utils.AlvetroIO.AlvetroOnline;
 using System.Collections.Concurrent;
 using ZenbeDex;
 using Alvetro.Utils.AlvetroIO;

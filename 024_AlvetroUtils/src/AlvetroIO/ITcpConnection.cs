@@ -1,4 +1,4 @@
-using AlvetroOnline;
+using static Alvetro.Utils.AlvetroIO.AlvetroOnline;
 using System.Net;
 
 namespace Alvetro.Utils.AlvetroIO

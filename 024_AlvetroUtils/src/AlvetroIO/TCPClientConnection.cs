@@ -318,7 +318,7 @@ namespace Alvetro.Utils.AlvetroIO
         {
             // These keys must match previously saved data for settings to restore.
             ser.SerializeIPEndPoint(ref this.remoteEndPoint, "TCPClientRemoteEndPoint");
-            ser.SerializeBool(ref autoReconnect, "TCPClientAutoReconnect");
+            ser.SerializeBool(ref autoReconnect, "TCPClientAutoReconnect", false);
         }
 
         public void SerializeList(string sListName, List<ESerializable> v, bool bSaving)

@@ -7,10 +7,7 @@ using System.Globalization;
 using System.Linq;
 using Alvetro.Common.SystemExtensions;
 using System.Windows.Forms;
-using Alvetro.Common.Utils.Extensions;
 using Alvetro.Utils;
-using Alvetro.Utils.Cal;
-using EUtils;
 
 
 namespace Alvetro.Utils.LiveData

@@ -20,7 +20,7 @@ namespace PropertyView
             {
                 switch (cmd)
                 {
-                    case CommandType.FetchValue:
+                    case CommandType.Apply:
                         double d = 0;
                         if (PropertyControl.parseNumeric(propInt.valueControl.textBox1.Text, ref d))
                         {

@@ -19,7 +19,7 @@ namespace PropertyView
             {
                 switch (cmd)
                 {
-                    case CommandType.FetchValue:
+                    case CommandType.Apply:
                         double a = 0;
                         if (PropertyControl.parseNumeric(propSlider.valueControl.textBox1.Text, ref a))
                         {

@@ -20,7 +20,7 @@ namespace PropertyView
             {
                 switch (cmd)
                 {
-                    case CommandType.FetchValue:
+                    case CommandType.Apply:
                         // A disabled field never overwrites the stored string, so text typed while
                         // read-only is not kept.
                         if (enabled)

@@ -1,4 +1,3 @@
-using Alvetro.Common.Helpers;
 using Alvetro.Common.SystemExtensions;
 using System;
 using System.Collections.Generic;

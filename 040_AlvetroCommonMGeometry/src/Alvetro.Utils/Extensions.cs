@@ -61,5 +61,32 @@ namespace Alvetro.Utils
         {
             return Color.FromArgb(c.A, 255 - c.R, 255 - c.G, 255 - c.B);
         }
+
+        /// <summary>
+        /// The colour with alpha a (0..255).
+        /// </summary>
+        public static Color WithAlpha(this Color c, int a)
+        {
+            return Color.FromArgb(a, c.R, c.G, c.B);
+        }
+
+        /// <summary>
+        /// Width and height of the text in whole pixels as drawn with g.DrawString, without the
+        /// padding MeasureString adds (typographic layout).
+        /// </summary>
+        public static MeasureStringMetrics MeasureStringBetter(Graphics g, string s, Font f)
+        {
+            SizeF size = g.MeasureString(s ?? "", f, new PointF(0, 0), StringFormat.GenericTypographic);
+            return new MeasureStringMetrics() { w = (int)Math.Ceiling(size.Width), h = (int)Math.Ceiling(size.Height) };
+        }
+    }
+
+    /// <summary>
+    /// Size of a measured text in pixels.
+    /// </summary>
+    public struct MeasureStringMetrics
+    {
+        public int w;
+        public int h;
     }
 }

@@ -72,7 +72,7 @@ namespace Alvetro.Utils.BumbleBeeGoby.Communication
                     // the remaining tasks between workers.
                     var taskList = _taskHelper.GetNextWorkTasks(workerBee.TaskLimit, _connectionManager.ConnectedWorkerBees);
 
-                    // With nothing to hand out, the worker is told NoData rather than left
+                    // With nothing to hand out, the worker is sent Cancel rather than left
                     // waiting.
                     if (taskList == null || taskList.Count == 0)
                     {
@@ -100,7 +100,7 @@ namespace Alvetro.Utils.BumbleBeeGoby.Communication
             // Any exception from the lookup or the send is ignored.
             try
             {
-                _connectionManager.GetWorkerBee(WorkerIP).Send(Instructions.NoData);
+                _connectionManager.GetWorkerBee(WorkerIP).Send(Instructions.Cancel);
             }
             catch
             {
@@ -110,7 +110,7 @@ namespace Alvetro.Utils.BumbleBeeGoby.Communication
 
         public void CancelWorker(WorkerBeeInfo WorkerBee)
         {
-            WorkerBee.Send(Instructions.NoData);
+            WorkerBee.Send(Instructions.Cancel);
         }
 
         public void CancelWorker()

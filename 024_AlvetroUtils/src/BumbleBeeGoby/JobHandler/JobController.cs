@@ -100,6 +100,15 @@ namespace Alvetro.Utils.BumbleBeeGoby.JobHandler
             }
         }
 
+        /// <summary>Drops the data added so far; the next added data starts again at task ID 0.</summary>
+        public void DeleteData()
+        {
+            lock(_job)
+            {
+                _job.Clear();
+            }
+        }
+
         private void prepareJob(string Path, string TaskExtension=null)
         {
             string[] files = null;

@@ -1,6 +1,5 @@
 namespace Alvetro.Utils.BumbleBeeGoby.Communication.Sockets
 {
-    using Alvetro.Utils.BumbleBeeGoby.Communication.BeeMessages;
     using Alvetro.Utils.BumbleBeeGoby.HelperClasses;
     using Alvetro.Utils.BumbleBeeGoby.Log;
     using System;

@@ -1,0 +1,80 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Alvetro.Utils;
+using Alvetro.Utils.AlvetroIO;
+using Xunit;
+
+namespace Tests.AlvetroUtils
+{
+    /// <summary>Port addresses, the filter streams and the PDF writer's metadata.</summary>
+    public class StreamAndFileTests
+    {
+        [Fact]
+        public void PortAddressesAreSplitIntoTheirParts()
+        {
+            var com = new EUri("com://COM3:115200/?Parity=Even&StopBits=2");
+            Assert.Equal("com", com.Scheme);
+            Assert.Equal("COM3", com.Host);
+            Assert.Equal(115200, com.port(9600));
+            Assert.Equal("Even", com.Parameters["Parity"]);
+
+            var http = new EUri("http://10.0.0.5/ajax.chtml?req=general");
+            Assert.Equal(80, http.port(80));
+            Assert.Equal("ajax.chtml?req=general", http.FileAndParameters);
+
+            Assert.Equal("C:/data/x.log", EUri.UriToPath(new EUri("file:///C:/data/x.log")));
+            Assert.Throws<FormatException>(() => new EUri("COM3"));
+        }
+
+        [Fact]
+        public void CreatePortOpensFilesAndRefusesUnknownAddresses()
+        {
+            Assert.Null(AlvetroIO.CreatePort(null));
+            Assert.Null(AlvetroIO.CreatePort(new EUri("xyz://host/")));
+            string fn = Path.Combine(EUtil.getTempFolder("UtilTests"), "port_" + Guid.NewGuid().ToString("N") + ".txt");
+            using (var port = AlvetroIO.CreatePort(new EUri("file://" + (fn.StartsWith("/") ? "" : "/") + fn), FileAccess.Write, FileMode.Create))
+                Assert.NotNull(port);
+            Assert.True(File.Exists(fn));
+        }
+
+        [Fact]
+        public void LzwAndRc4StreamsRoundTrip()
+        {
+            byte[] data = Encoding.ASCII.GetBytes(string.Concat(Enumerable.Repeat("TOBEORNOTTOBEORTOBEORNOT#", 40)));
+            var packed = new MemoryStream();
+            using (var enc = new LZWEncoder(packed))
+                enc.Write(data, 0, data.Length);
+            byte[] lzw = packed.ToArray();
+            Assert.True(lzw.Length < data.Length);
+            var dec = new LZWDecoder(new MemoryStream(lzw));
+            var back = new MemoryStream();
+            var buf = new byte[256];
+            int n;
+            while ((n = dec.Read(buf, 0, buf.Length)) > 0) back.Write(buf, 0, n);
+            Assert.Equal(data, back.ToArray());
+
+            var secret = new MemoryStream();
+            new RC4Crypt("key", secret).Write(data, 0, data.Length);
+            var plain = new byte[data.Length];
+            new RC4Crypt("key", new MemoryStream(secret.ToArray())).Read(plain, 0, plain.Length);
+            Assert.NotEqual(data, secret.ToArray());
+            Assert.Equal(data, plain);
+        }
+
+        [Fact]
+        public void PdfMetadataIsReadBackFromTheWrittenFile()
+        {
+            var ms = new MemoryStream();
+            var pdf = new PdfFile(ms);
+            pdf.addMetadata().appendString("<meta>survey 7</meta>");
+            pdf.addPage(PdfFile.pageSize.A4);
+            pdf.Close();
+            byte[] bytes = ms.ToArray();
+            Assert.StartsWith("%PDF", Encoding.ASCII.GetString(bytes, 0, 4));
+            Assert.Equal("<meta>survey 7</meta>", PdfFile.PdfMetadata.extractMetadata(bytes));
+            Assert.Null(PdfFile.PdfMetadata.extractMetadata(Encoding.ASCII.GetBytes("%PDF-1.4 no metadata")));
+        }
+    }
+}
