@@ -462,6 +462,14 @@ namespace Alvetro.Postgres
             return pointDB.getFileName(fileID);
         }
 
+        /// <summary>
+        /// File names are kept by the point store (see getFileName), so the rename goes there too.
+        /// </summary>
+        public override void updateFileName(int fileID, string fileName)
+        {
+            ((PostgresPointDBV2)pointDB).updateFileName(fileID, fileName);
+        }
+
         public override int getMaxFileID()
         {
             var res = 0;
@@ -1088,6 +1096,41 @@ namespace Alvetro.Postgres
         public override bool getCellSize(int fileID, out int value)
         {
             return int.TryParse(getSetting(fileID, 0, -1, "cellSize"), out value);
+        }
+
+        /// <summary>
+        /// Kept per tile in Settings under "numcells" + surface id; a count of zero removes the row.
+        /// </summary>
+        public override void setNumCells(DTMTileInfo t, int numcells)
+        {
+            if (numcells == 0)
+            {
+                removeSetting(t.tX, t.tY, t.level, "numcells" + t.mapID);
+                return;
+            }
+            setSetting(t.tX, t.tY, t.level, "numcells" + t.mapID, numcells.ToString());
+        }
+
+        /// <summary>
+        /// Sums the per-tile counts of the top level (32), as the other stores do.
+        /// </summary>
+        public override int getNumCells(int surfaceid)
+        {
+            var res = 0;
+            using (var conn = new NpgsqlConnection(connectionString))
+            {
+                conn.Open();
+                var cmd = new NpgsqlCommand("SELECT value FROM Settings WHERE z=32 AND key=@key", conn);
+                cmd.Parameters.Add("@key", NpgsqlDbType.Text).Value = "numcells" + surfaceid;
+                using (var reader = cmd.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        if (int.TryParse(reader.GetString(0), out var p)) res += p;
+                    }
+                }
+            }
+            return res;
         }
     }
 }

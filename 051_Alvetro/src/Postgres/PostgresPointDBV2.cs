@@ -457,19 +457,19 @@ namespace Alvetro.Postgres
             EPolygon2D.ClipCodes clipCode = boundary.calculateClipCode(bb);
             switch (clipCode)
             {
-                case EPolygon2D.ClipCodes.Outside:
+                case EPolygon2D.ClipCodes.BoxOusidePolygon:
                     {
                         // The boundary is outside this bounding box.
                         break;
                     }
                 // Once the box is wholly inside the polygon, its blobs are collected without
                 // further splitting.
-                case EPolygon2D.ClipCodes.CompletelyInside:
+                case EPolygon2D.ClipCodes.BoxInsidePolygon:
                     {
                         bl.AddRange(getBlobsInBoundingBox(bb)); // All good, all are completely within.
                         break;
                     }
-                case EPolygon2D.ClipCodes.Intersecting:
+                case EPolygon2D.ClipCodes.BoxIntersecting:
                 default:
                     {
                         // A database existence check on the box prunes empty subtrees. This keeps
@@ -566,6 +566,18 @@ namespace Alvetro.Postgres
             catch (NpgsqlException)
             {
                 return false;
+            }
+        }
+
+        public void updateFileName(int fileID, string fileName)
+        {
+            using (NpgsqlConnection conn = new NpgsqlConnection(connectionString))
+            {
+                conn.Open();
+                NpgsqlCommand cmd = new NpgsqlCommand("UPDATE pointsnames SET name=@name WHERE id=@id;", conn);
+                cmd.Parameters.Add("@name", NpgsqlDbType.Varchar).Value = fileName;
+                cmd.Parameters.Add("@id", NpgsqlDbType.Integer).Value = fileID;
+                cmd.ExecuteNonQuery();
             }
         }
 

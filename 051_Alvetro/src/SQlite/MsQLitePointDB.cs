@@ -63,9 +63,8 @@ namespace Alvetro.SQlite
 					// record in a group must share that file's layout.
 					byte[] blob = blobPackerFactory.CreateBlobPacker(DBRevisionNumber, GetAttributesInfo(fileid)).points2blob(points, points.Count);
 					long zlow = 0, zhigh = 0;
-					// The Z range is computed after packing; getZOrder takes the list by ref, so
-					// the packing step sees the list as it was passed in.
-					ZOrderUtils.getZOrder(ref points, cellSize, ref zlow, ref zhigh);
+					// The Z range is computed after packing; getZOrder only reads the list.
+					ZOrderUtils.getZOrder(points, cellSize, out zlow, out zhigh);
 
 					SqliteCommand sql = new SqliteCommand(
 							@"UPDATE BeamData SET zlow=@zlow, zhigh=@zhigh, nbeams=@nbeams, data=@data WHERE id=@blobid;"
@@ -94,7 +93,7 @@ namespace Alvetro.SQlite
 			{
 				blob = blobPackerFactory.CreateBlobPacker(DBRevisionNumber, GetAttributesInfo(fileID)).points2blob(points, points.Count);
 				long zlow = 0, zhigh = 0;
-				ZOrderUtils.getZOrder(ref points, cellSize, ref zlow, ref zhigh);
+				ZOrderUtils.getZOrder(points, cellSize, out zlow, out zhigh);
 
 				SqliteCommand sql = new SqliteCommand(
 						@"INSERT INTO BeamData (zlow, zhigh, nbeams, fileid, data) VALUES(@zlow,@zhigh,@nbeams,@fileid,@blob);"
@@ -492,6 +491,25 @@ namespace Alvetro.SQlite
 			// is read.
 			MSQLiteUtils.GetFirstRowInt32FromQuery(string.Format("SELECT EXISTS(SELECT 1 FROM BeamData WHERE(zlow <= {0} AND zhigh >= {1}))", z1, z0), connection, out a);
 			return a == 1;
+		}
+
+		/// <summary>
+		/// Builds, on its own connection in the background, the covering index of the Z-range
+		/// search (getBlobsInRange) that databases from before version 5 lack; optimize builds the
+		/// same one.
+		/// </summary>
+		public void createIntensitySearchIndexAsync()
+		{
+			// ReadWrite: never creates the file anew should it be gone by then.
+			string connectionString = new SqliteConnectionStringBuilder(connection.ConnectionString) { Mode = SqliteOpenMode.ReadWrite }.ToString();
+			System.Threading.Tasks.Task.Run(() =>
+			{
+				using (var c = new SqliteConnection(connectionString))
+				{
+					c.Open();
+					MSQLiteUtils.ExecuteQuery("CREATE INDEX IF NOT EXISTS BeamData_zlzh_id_fileid ON BeamData (zlow, zhigh, id, fileid);", c);
+				}
+			});
 		}
 
 		public void closeConnection()

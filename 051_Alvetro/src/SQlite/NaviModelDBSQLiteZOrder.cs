@@ -401,7 +401,7 @@ namespace Alvetro.SQlite
 
             // pointDB shares this connection. disposeSQLite closes both.
             pointDB = new MSQLitePointDB(blobPackerFactory, DBRevisionNumber, FileName, connection, DBRevisionNumber, cellSize);
-            pointDB.createIntensitySearchIndexAsync();
+            ((MSQLitePointDB)pointDB).createIntensitySearchIndexAsync();
         }
 
         protected override void setSetting(int x, int y, int z, string key, string value)

@@ -1,0 +1,173 @@
+using Alvetro.Common.DTM.Points.DAL;
+using Npgsql;
+using NpgsqlTypes;
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
+namespace Alvetro.Postgres
+{
+    /// <summary>
+    /// Query helpers of the PostgreSQL stores; each call opens its own connection from the
+    /// connection string (Npgsql pools them). The Try forms report a failed query as false.
+    /// </summary>
+    public static class PostgresUtils
+    {
+        private static string ServerConnectionString(string host, string login, string password)
+        {
+            return "Host=" + host + ";Username=" + login + ";Password=" + password + ";Database=postgres";
+        }
+
+        private static string QuoteIdentifier(string name)
+        {
+            return "\"" + name.Replace("\"", "\"\"") + "\"";
+        }
+
+        /// <summary>
+        /// Creates the database when it does not exist; with overwrite an existing one is dropped
+        /// first.
+        /// </summary>
+        public static void CreateDatabase(string host, string login, string password, string dbName, bool overwrite)
+        {
+            using (var conn = new NpgsqlConnection(ServerConnectionString(host, login, password)))
+            {
+                conn.Open();
+                if (overwrite)
+                {
+                    // Idle pooled connections to the database would make the drop fail.
+                    NpgsqlConnection.ClearAllPools();
+                    new NpgsqlCommand("DROP DATABASE IF EXISTS " + QuoteIdentifier(dbName), conn).ExecuteNonQuery();
+                }
+
+                var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname=@name", conn);
+                exists.Parameters.Add("@name", NpgsqlDbType.Text).Value = dbName;
+                if (exists.ExecuteScalar() == null)
+                {
+                    new NpgsqlCommand("CREATE DATABASE " + QuoteIdentifier(dbName), conn).ExecuteNonQuery();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Name and size of every database on the server, one row each.
+        /// </summary>
+        public static List<List<string>> getAllDatabases(string host, string login, string password)
+        {
+            var rows = new List<List<string>>();
+            using (var conn = new NpgsqlConnection(ServerConnectionString(host, login, password)))
+            {
+                conn.Open();
+                var cmd = new NpgsqlCommand("SELECT datname, pg_size_pretty(pg_database_size(datname)) FROM pg_database WHERE NOT datistemplate ORDER BY datname", conn);
+                using (var reader = cmd.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        rows.Add(new List<string> { reader.GetString(0), reader.GetString(1) });
+                    }
+                }
+            }
+            return rows;
+        }
+
+        public static bool ExecuteQuery(string query, string connectionString)
+        {
+            try
+            {
+                using (var conn = new NpgsqlConnection(connectionString))
+                {
+                    conn.Open();
+                    new NpgsqlCommand(query, conn).ExecuteNonQuery();
+                }
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// The first column of the first row, or null when no row (or a NULL) comes back.
+        /// </summary>
+        private static object GetFirstValue(string query, string connectionString)
+        {
+            using (var conn = new NpgsqlConnection(connectionString))
+            {
+                conn.Open();
+                var value = new NpgsqlCommand(query, conn).ExecuteScalar();
+                return value == DBNull.Value ? null : value;
+            }
+        }
+
+        public static string GetFirstRowStringFromQuery(string query, string connectionString)
+        {
+            return Convert.ToString(GetFirstValue(query, connectionString), CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// False, with value 0, when no row or a NULL comes back.
+        /// </summary>
+        public static bool GetFirstRowInt32FromQuery(string query, out int value, string connectionString)
+        {
+            var res = GetFirstValue(query, connectionString);
+            value = res == null ? 0 : Convert.ToInt32(res, CultureInfo.InvariantCulture);
+            return res != null;
+        }
+
+        public static bool GetFirstRowBoolFromQuery(string query, out bool value, string connectionString)
+        {
+            var res = GetFirstValue(query, connectionString);
+            value = res != null && Convert.ToBoolean(res, CultureInfo.InvariantCulture);
+            return res != null;
+        }
+
+        public static bool TryGetFirstRowStringFromQuery(string query, out string value, string connectionString)
+        {
+            try
+            {
+                value = GetFirstRowStringFromQuery(query, connectionString);
+                return true;
+            }
+            catch (Exception)
+            {
+                value = null;
+                return false;
+            }
+        }
+
+        public static bool TryGetFirstRowInt32FromQuery(string query, out int value, string connectionString)
+        {
+            try
+            {
+                // True when the query ran, whether or not a row came back (value is then 0).
+                GetFirstRowInt32FromQuery(query, out value, connectionString);
+                return true;
+            }
+            catch (Exception)
+            {
+                value = 0;
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Reads (blob id, file id) rows into a blob list.
+        /// </summary>
+        public static BlobList readBlockCollection(string sql, string connectionString)
+        {
+            var l = new BlobList();
+            using (var conn = new NpgsqlConnection(connectionString))
+            {
+                conn.Open();
+                using (var reader = new NpgsqlCommand(sql, conn).ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        l.Add(reader.GetInt32(0), reader.GetInt32(1));
+                    }
+                }
+            }
+            return l;
+        }
+    }
+}
