@@ -1,5 +1,4 @@
 using Alvetro.Common.MGeometry;
-using EUtils;
 using System;
 using System.Collections.Generic;
 

@@ -42,6 +42,7 @@ namespace Alvetro.GeneralObject
             GREATCIRCLE = 1u << 13,
             RHUMBLINE = 1u << 14,
             SPLIT = 1u << 15,
+            AS_PLANNED = 1u << 27,
             AS_FACTUAL = 1u << 28
         }
 
@@ -1365,7 +1366,7 @@ namespace Alvetro.GeneralObject
 
         public class Straight : Segment
         {
-            private ESegment2D _line;
+            private ELine2D _line;
 
             public override double LineBearingOrArcLength => BearingOUT;
 
@@ -1406,7 +1407,7 @@ namespace Alvetro.GeneralObject
                 Waypoint end = End;
 
                 // straight is specified as an implicit line (start, end) -- faster calculations
-                _line = new ESegment2D(start.Coordinate, end.Coordinate);
+                _line = new ELine2D(start.Coordinate, end.Coordinate);
 
                 ResetKP(inverted, start, end);
             }

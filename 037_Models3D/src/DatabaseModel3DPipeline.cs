@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using Alvetro.Common.BasicStructure.Models3D;
 using Alvetro.Common.BasicStructure.Models3D.Util;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.PointCloud.DatabasePipeline;
+using static Alvetro.Common.PointCloud.DatabasePipeline;
 using Alvetro.Common.SystemExtensions;
 
 namespace Models3D

@@ -1,9 +1,9 @@
-using DatabaseModel3DUtilities;
+using static Models3D.DatabaseModel3DUtilities;
 using Alvetro.Common.BasicStructure.Models3D;
 using Alvetro.Common.BasicStructure.Models3D.Util;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.PointCloud;
-using Alvetro.Common.PointCloud.DatabasePipeline;
+using static Alvetro.Common.PointCloud.DatabasePipeline;
 using Alvetro.Common.SystemExtensions;
 using System;
 using System.Collections.Concurrent;
@@ -128,7 +128,7 @@ namespace Models3D
             }
 
             //If creating a new database - create the tables
-            if (this.dbState == DatabaseState.CreateAndCompleted)
+            if (this.dbState == DatabaseState.newDb)
             {
                 // This runs outside the try block, so a failure here throws to the caller instead
                 // of being logged.

@@ -8,7 +8,7 @@ using Alvetro.Utils;
 
 namespace Alvetro.SVToolbox.GST
 {
-    public class OverlapStatResult : IOverlapStatistics, ESerializable, ISvtReportItem
+    public class OverlapStatResult : IOverlapStatistics, SVToolbox.IOverlapStatistics, ESerializable, ISvtReportItem
     {
         private EVector3D pos_cm;
         private ICrossCheckResults crossCheckResults;

@@ -2,7 +2,6 @@ using EDDS;
 using EMW;
 using EMWCore.Extensions.IDL;
 using EMWCore.Interfaces;
-using EUtils;
 using System;
 
 namespace SLAMBridge

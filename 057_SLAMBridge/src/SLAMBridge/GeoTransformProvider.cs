@@ -1,4 +1,3 @@
-using EUtils;
 using IDL.ALVETRO.VSLAM;
 
 namespace SLAMBridge

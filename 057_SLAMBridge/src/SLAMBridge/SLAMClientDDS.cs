@@ -8,7 +8,6 @@ using IDL.ALVETRO.Sensor.Camera;
 using Alvetro.Utils;
 
 using DDS;
-using EUtils;
 
 using EMWCore.Interfaces;
 using EDDS;
@@ -858,7 +857,7 @@ namespace SLAMBridge
         public void Pause(bool pause)
         {
             var status = new Status();
-            status.state(State_e.PAUSED);
+            status.state(State_e.PAUSE);
             statusPublisher?.Publish(ref status);
         }
 
@@ -878,7 +877,7 @@ namespace SLAMBridge
         public void Stop()
         {
             var status = new Status();
-            status.state(State_e.STOPPED);
+            status.state(State_e.STOP);
             statusPublisher?.Publish(ref status);
         }
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO.Compression;
 using System.Linq;
 using Google.Protobuf.WellKnownTypes;
+using Grpc.Core;
 
 namespace SLAMBridge
 {

@@ -1,6 +1,6 @@
 namespace IDL.ALVETRO.Sensor.Camera {
 
-public class EncodedImage : global::System.IDisposable, global::FastDDS.IRTPSData {
+public partial class EncodedImage : global::System.IDisposable, global::FastDDS.IRTPSData {
   private global::System.Runtime.InteropServices.HandleRef swigCPtr;
   protected bool swigCMemOwn;
 

@@ -1,0 +1,18 @@
+// Stand-in for the native Fast DDS wrapper libraries: element access of the IDL module's arrays and
+// sequences of scalars (kept as the Obj's items, one raw value each).
+#include "obj.h"
+
+template <class T> static void setitem(Obj* o, int i, T v) {
+  if (o->items.size() <= (size_t)i) o->items.resize(i + 1, std::string(sizeof(T), '\0'));
+  o->items[i] = std::string((const char*)&v, sizeof v);
+}
+template <class T> static T getitem(Obj* o, int i) {
+  T v{};
+  if ((size_t)i < o->items.size()) memcpy(&v, o->items[i].data(), sizeof v);
+  return v;
+}
+
+EXPORT void CSharp_double_16_array_setitem(Obj* o, int i, double v) { setitem(o, i, v); }
+EXPORT void CSharp_double_9_array_setitem(Obj* o, int i, double v) { setitem(o, i, v); }
+EXPORT uint32_t CSharp_uint8_t_vector_size(Obj* o) { return (uint32_t)o->items.size(); }
+EXPORT uint8_t CSharp_uint8_t_vector_getitem(Obj* o, int i) { return getitem<uint8_t>(o, i); }

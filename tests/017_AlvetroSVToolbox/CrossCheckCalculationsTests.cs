@@ -1,0 +1,70 @@
+using System;
+using Alvetro.SVToolbox.CrossCheckCalculator;
+using Xunit;
+
+namespace Tests.SVToolbox
+{
+    public class CrossCheckCalculationsTests
+    {
+        private static double Tan2(double deg) => Math.Pow(Math.Tan(deg * Math.PI / 180.0), 2);
+
+        /// <summary>
+        /// Two swaths over a flat 30 m seabed (cm units): the reference line looks across E, the
+        /// cross line across N. The cross line reads 20 cm deep everywhere, and the reference line
+        /// has a sound-velocity (refraction) error: 1% of the depth, fading as 1 - tan^2 of its
+        /// beam angle.
+        /// </summary>
+        [Fact]
+        public void TwoProfiles_GiveTheirDepthOffsetAndSoundVelocityError()
+        {
+            var calc = new CrossCheckCalculations();
+            calc.AddBlock(0, 0);
+            calc.AddBlock(1, 0);
+            for (int e = 0; e <= 2000; e += 25)
+                for (int n = 0; n <= 2000; n += 25)
+                {
+                    float angleRef = (e - 1000) * 0.04f, angleCross = (n - 1000) * 0.04f;
+                    calc.LoadOverlapData(0, e, n, 3000 - 30 * (1 - Tan2(angleRef)), angleRef);
+                    calc.LoadOverlapData(1, e, n, 3020.0, angleCross);
+                }
+
+            CrossCheckResults r = calc.ComputeCrossCheck(0, 1);
+
+            Assert.Equal(0, r.Status);
+            Assert.True(r.Observations > 100);
+            Assert.Equal(-0.20, r.DepthDifference_m, 2);
+            Assert.InRange(r.LineSVError_mps, 0.009 * 1465, 0.011 * 1465);
+            Assert.Equal(0.0, r.CrossSVError_mps, 0);
+            Assert.Equal(r.LineCellCount, r.Observations);
+            Assert.InRange(r.Position_m.x, 5.0, 10.0);
+            Assert.InRange(r.Position_m.y, 5.0, 10.0);
+        }
+
+        [Fact]
+        public void LinesWithoutCommonCells_AreRejectedWhenTheGridIsNarrowed()
+        {
+            var calc = new CrossCheckCalculations();
+            calc.AddBlock(0, 0);
+            calc.AddBlock(1, 0);
+            for (int i = 0; i <= 1000; i += 50)
+            {
+                calc.LoadOverlapData(0, i, 0, 3000, 0f);
+                calc.LoadOverlapData(1, i, 500, 3000, 0f);
+            }
+            calc.LoadOverlapData(1, 1000, 1000, 3000, 0f);
+
+            Assert.Throws<DivideByZeroException>(() => calc.ComputeCrossCheck(0, 1));
+        }
+
+        [Fact]
+        public void Frexp_SplitsIntoMantissaAndPowerOfTwo()
+        {
+            Assert.Equal(0.75, AdditionalMathsFunctions.frexp_mantissa(12.0));
+            Assert.Equal(4, AdditionalMathsFunctions.frexp_exponent(12.0));
+            Assert.Equal(-0.5, AdditionalMathsFunctions.frexp_mantissa(-0.25f));
+            Assert.Equal(-1, AdditionalMathsFunctions.frexp_exponent(-0.25f));
+            Assert.Equal(-1073, AdditionalMathsFunctions.frexp_exponent(double.Epsilon));
+            Assert.Equal(0, AdditionalMathsFunctions.frexp_exponent(0.0));
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Concurrent;
+using EDDS;
+using EMWCore.Enums;
+using IDL.ALVETRO.VSLAM;
+using SLAMBridge;
+using Xunit;
+
+namespace Tests.SLAMBridgePart
+{
+    public class SLAMClientDDSTests
+    {
+        static string Topic(string name) => Environment.MachineName + "/VSLAM/" + name;
+
+        [Fact]
+        public void LiveDataOnTheMachinesTopic_ReachesTheLiveDataProvider()
+        {
+            using (var client = new SLAMClientDDS())
+            {
+                var received = new BlockingCollection<LiveData>();
+                client.LiveDataProvider.OnLiveDataReceived += received.Add;
+                var qos = EMW.DDS.DataWriterQosDefault();
+                qos.DataRepresentation.Kind = EDataRepresentationKind.XCDR;
+                using (var publisher = DDSParticipantSingleton.Instance.CreatePublisher<LiveData>(Topic("LiveData"), qos))
+                {
+                    publisher.Publish(new LiveData());
+                    Assert.True(received.TryTake(out _, 5000));
+                }
+            }
+        }
+
+        [Fact]
+        public void SetGeo_ReachesTheGeoTransformProviderOfTheClient()
+        {
+            using (var client = new SLAMClientDDS())
+            {
+                var received = new BlockingCollection<double[]>();
+                client.GeoTransformProvider.GeoTransformUpdate += gt => received.Add(new[] { gt.longitude(), gt.latitude(), gt.depth() });
+
+                GeoSetter.SetGeo();
+
+                Assert.True(received.TryTake(out var values, 30000));
+                Assert.Equal(new double[] { 9, 56, 1 }, values);
+            }
+        }
+
+        [Fact]
+        public void PauseAndStop_PublishTheStateOnTheStatusTopic()
+        {
+            using (var client = new SLAMClientDDS())
+            {
+                var qos = EMW.DDS.DataReaderQosDefault();
+                qos.Durability.Kind = EDurabilityKind.TransientLocal;
+                qos.Reliability.Kind = EReliabilityKind.Reliable;
+                qos.DataRepresentation.Kind = EDataRepresentationKind.XCDR;
+                using (var subscriber = DDSParticipantSingleton.Instance.CreateSubscriber<Status>(Topic("Status"), qos))
+                {
+                    var states = new BlockingCollection<State_e>();
+                    subscriber.DataAvailable += s => states.Add(s.state());
+                    subscriber.StartListening();
+
+                    client.Pause(true);
+                    client.Stop();
+
+                    Assert.True(states.TryTake(out var first, 5000));
+                    Assert.True(states.TryTake(out var second, 5000));
+                    Assert.Equal(new[] { State_e.PAUSE, State_e.STOP }, new[] { first, second });
+                    subscriber.StopListening();
+                }
+            }
+        }
+    }
+}
