@@ -98,9 +98,8 @@ namespace EOpenCL.OpenCL
                     }
                     PlatformInformation.DeviceExtensions = strList1;
 
-                   // Only the default device type is enumerated here, while SetupCalculation
-                   // collects GPU devices. The index positions of the two lists may therefore
-                   // differ.
+                   // The default device type is enumerated here, as in SetupCalculation, so a
+                   // device index taken from this list selects the same device there.
                    var type = DeviceType.Default;
                    var platformdevices = Cl.GetDeviceIDs(platform, type, out err1);
                     foreach (var device in platformdevices)
@@ -306,16 +305,16 @@ namespace EOpenCL.OpenCL
             foreach (var platform in platforms)
             {
                 CheckErr(err, "Platform ", null);
-                var platformdevices = Cl.GetDeviceIDs(platform, DeviceType.Gpu, out err);
+                var platformdevices = Cl.GetDeviceIDs(platform, DeviceType.Default, out err);
                 foreach (var device in platformdevices)
                 {
                     CheckErr(err, "Device: " + device.ToString(), null);
                     DeviceList.Add(device);
                 }
             }
-            // deviceNumber indexes the GPUs of all platforms concatenated in platform order. For
-            // example, with two GPUs on the first platform and one on the second, index 2 is the
-            // second platform's GPU.
+            // deviceNumber indexes the default devices of all platforms concatenated in platform
+            // order. For example, with two devices on the first platform and one on the second,
+            // index 2 is the second platform's device.
             if (DeviceList.Count <= deviceNumber)
             {
                 CheckErr(err, "No devices found");

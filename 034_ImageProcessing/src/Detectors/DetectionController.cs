@@ -406,7 +406,7 @@ namespace ImageProcessing.Detectors
             return res;
         }
 
-        public (byte[], int, int) GetCroppedImage(byte[] image, int iWidth, int iHeight)
+        public (byte[] croppedImage, int width, int height) GetCroppedImage(byte[] image, int iWidth, int iHeight)
         {
             if(!_applyCropping)
                 return (image, iWidth, iHeight);
