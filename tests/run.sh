@@ -10,7 +10,9 @@ groups=$(xvfb-run -a dotnet test tests/Tests.csproj --no-build --list-tests 2>/d
   | sed -n 's/^ *\(Tests\.[A-Za-z0-9_]*\)\..*/\1/p' | sort -u)
 passed=0; failed=0; broken=""
 for g in $groups; do
-  out=$(xvfb-run -a dotnet test tests/Tests.csproj --no-build --filter "FullyQualifiedName~$g." 2>&1)
+  # OpenTK's window creation needs the entry assembly, which xunit's test AppDomain lacks under Mono.
+  case $g in Tests.CaltaTecPart) extra="xUnit.AppDomain=denied" ;; *) extra="" ;; esac
+  out=$(xvfb-run -a dotnet test tests/Tests.csproj --no-build --filter "FullyQualifiedName~$g." -- $extra 2>&1)
   rc=$?
   p=$(echo "$out" | sed -n 's/.*Passed: *\([0-9]*\),.*/\1/p' | tail -1)
   f=$(echo "$out" | sed -n 's/.*Failed: *\([0-9]*\),.*/\1/p' | tail -1)

@@ -91,7 +91,7 @@ namespace CaltaTec {
             //-----
             commitMapData mapdata = new commitMapData(mdb);
 
-            PatchCommitResult commitResult = tree.db.commitCleaningPatch(saver, progress, mapdata, area);
+            PatchCommitResult commitResult = Cleaning.commitCleaningPatch(tree.db, saver, progress, mapdata, area);
 
             //-----------
 			mdb.createMapsFromPoints(progress, mapdata);

@@ -4,7 +4,7 @@ using Alvetro.Common.DTM;
 using Alvetro.Common.DTM.Maps;
 using Alvetro.Common.DTM.Maps.Helpers;
 using Alvetro.Common.MGeometry;
-using CaltaTec.CleanColor;
+using static CaltaTec.CleanColor;
 using Alvetro.Utils;
 using Alvetro.Common.BasicStructure;
 

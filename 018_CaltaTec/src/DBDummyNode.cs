@@ -1,5 +1,4 @@
 using Alvetro.Common.DTM.Maps.Tiles;
-using Alvetro.Common.MDataStructures.BasicStructures;
 using Alvetro.Common.MGeometry;
 
 namespace CaltaTec

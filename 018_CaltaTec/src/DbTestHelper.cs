@@ -70,7 +70,7 @@ namespace CaltaTec
 			// Points go in through addFileToDb, and maps are built from them only afterwards.
 			var db = new MemDB("T", 100);
 			addFileToDb("A", pts_m, db);
-			db.createMapsFromPoints();
+			db.createMapsFromPoints(null, null);
 			return db;
 		}
 

@@ -129,7 +129,7 @@ namespace CaltaTec
                             }
                         }
 
-                        ew2.Close();
+                        ew2.Dispose();
                     }
                 }
 
@@ -174,7 +174,7 @@ namespace CaltaTec
                     }
                 }
 
-                ew.Close();
+                ew.Dispose();
             }
         }
 
@@ -217,7 +217,7 @@ namespace CaltaTec
                 ew.WriteOneLineWithTheseElements(new object[] { "f", 1, 2, 4 });
                 ew.WriteOneLineWithTheseElements(new object[] { "f", 4, 3, 1 });
 
-                ew.Close();
+                ew.Dispose();
             }
 
             using (FileStream fs = File.Create(mtlPath))
@@ -233,7 +233,7 @@ namespace CaltaTec
                 // OBJ's folder.
                 ew.WriteOneLineWithTheseElements(new object[] { "map_Kd", fileName + extension});
 
-                ew.Close();
+                ew.Dispose();
             }
         }
 

@@ -11,7 +11,7 @@ using System.Text;
 
 namespace CaltaTec
 {
-    public class E3DSFile : IModel3DParser
+    public partial class E3DSFile : IModel3DParser
     {
         static Dictionary<ushort, string> s_aChunkNames;
         public string m_sFile;

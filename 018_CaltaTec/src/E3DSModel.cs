@@ -367,7 +367,7 @@ namespace CaltaTec {
             }
             int[] id = null; // Mesh Id not included here
 
-            CaltaTec.Model3DStructure.OldDeprecated3DStructure.GMesh mesh = new CaltaTec.Model3DStructure.OldDeprecated3DStructure.GMesh(m_sName, aPoints, aFaces, uv, id, null);
+            CaltaTec.Model3DStructure.OldDeprecated3DStructure.GMesh mesh = new CaltaTec.Model3DStructure.OldDeprecated3DStructure.GMesh(m_sName, aPoints, aFaces, uv, null, null);
 
             if (m_vMaterialGroups != null) {
                 if (mesh.m_vMaterialGroups == null)

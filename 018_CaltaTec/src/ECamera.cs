@@ -12,8 +12,6 @@ using Alvetro.Utils;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using Alvetro.Common.Model;
-using Alvetro.Common.Model.Primitives;
-using EUtils;
 using Alvetro.Common.SystemExtensions;
 
 using CaltaTec.ExtensionMethods;
@@ -898,7 +896,7 @@ namespace CaltaTec
             trans |= (e.Button == MouseButtons.Middle);
             // Right button with Ctrl pans instead of rotating, but only when right-button rotation
             // is enabled.
-            trans |= (e.Button == MouseButtons.Right) && m_bRightMouseRotation && Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.ControlKey).IsPressed;
+            trans |= (e.Button == MouseButtons.Right) && m_bRightMouseRotation && Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.ControlKey).IsPressed;
 
             if (trans)
             {
@@ -933,7 +931,7 @@ namespace CaltaTec
                 double dTranslationCoeff_cmPerPx = 2 * Math.Tan(m_dFOVy_deg * 0.5 * Math.PI / 180.0) * this.CameraDistance_cm / (double)(m_nWindowSizeY_px);
                 double tTranslationForward_cm = dTranslationCoeff_cmPerPx * (double)dy;
                 double tTranslationRight_cm = dTranslationCoeff_cmPerPx * (double)dx;
-                if (this.DisplaySideView || Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.ShiftKey).IsPressed)
+                if (this.DisplaySideView || Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.ShiftKey).IsPressed)
                 {
                     MoveUp(tTranslationForward_cm);
                 }
@@ -1119,27 +1117,27 @@ namespace CaltaTec
             speed lra = new speed(m_dAZSpeed, this.hardCamera, c2, rotac, acceleration2);
             speed uda = new speed(m_dAXSpeed, this.hardCamera, c2, rotac, acceleration2);
 
-            var l = Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.ControlKey).IsPressed;
+            var l = Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.ControlKey).IsPressed;
 
             // Ctrl disables the movement keys, and so does a key still held from another consumer
             // (keytaken).
             if (bFocused && isKeyboardAvailable() && !l)
             {
-                if (Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.Escape).IsPressed)
+                if (Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.Escape).IsPressed)
                 {
                     circulateSpeed = 0;
                 }
-                if (Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.ShiftKey).IsPressed)
+                if (Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.ShiftKey).IsPressed)
                 {
-                    if (Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.W).IsPressed || Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.Up).IsPressed)
+                    if (Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.W).IsPressed || Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.Up).IsPressed)
                     {
                         ScaleZoomTarget(1 / zoomscale);
                     }
-                    if (Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.S).IsPressed || Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.Down).IsPressed)
+                    if (Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.S).IsPressed || Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.Down).IsPressed)
                     {
                         ScaleZoomTarget(zoomscale);
                     }
-                    if (Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.R).IsPressed)
+                    if (Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.R).IsPressed)
                     {
                         var t = new EVector3D(this.TargetENZ_cm) { z = 0 };
                         this.SetTarget(t);
@@ -1150,47 +1148,47 @@ namespace CaltaTec
                     if (DisplaySideView)
                     {
                         //in sideview, W and S move the camera up/down
-                        if (Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.S).IsPressed || Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.Down).IsPressed)
+                        if (Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.S).IsPressed || Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.Down).IsPressed)
                         {
                             ud.backward();
                         }
-                        if (Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.W).IsPressed || Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.Up).IsPressed)
+                        if (Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.W).IsPressed || Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.Up).IsPressed)
                         {
                             ud.forward();
                         }
                     }
                     else
                     {
-                        if (Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.S).IsPressed || Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.Down).IsPressed)
+                        if (Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.S).IsPressed || Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.Down).IsPressed)
                         {
                             fb.backward();
                         }
-                        if (Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.W).IsPressed || Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.Up).IsPressed)
+                        if (Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.W).IsPressed || Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.Up).IsPressed)
                         {
                             fb.forward();
                         }
                     }
-                    if (Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.A).IsPressed || Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.Left).IsPressed)
+                    if (Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.A).IsPressed || Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.Left).IsPressed)
                     {
                         lr.backward();
                     }
-                    if (Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.D).IsPressed || Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.Right).IsPressed)
+                    if (Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.D).IsPressed || Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.Right).IsPressed)
                     {
                         lr.forward();
                     }
-                    if (Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.V).IsPressed)
+                    if (Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.V).IsPressed)
                     {
                         ud.backward();
                     }
-                    if (Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.R).IsPressed)
+                    if (Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.R).IsPressed)
                     {
                         ud.forward();
                     }
-                    if (Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.Q).IsPressed)
+                    if (Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.Q).IsPressed)
                     {
                         lra.backward();
                     }
-                    if (Alvetro.Utils.KeyboardInfo.GetKeyState(Keys.E).IsPressed)
+                    if (Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState(Keys.E).IsPressed)
                     {
                         lra.forward();
                     }
@@ -1313,7 +1311,7 @@ namespace CaltaTec
             // Scans every Keys value, so this costs one key-state query per enumeration member.
             foreach (var keyObj in Enum.GetValues(typeof(Keys)))
             {
-                if (Alvetro.Utils.KeyboardInfo.GetKeyState((Keys)keyObj).IsPressed) return true;
+                if (Alvetro.Utils.EUtil.KeyboardInfo.GetKeyState((Keys)keyObj).IsPressed) return true;
             }
             return false;
         }

@@ -1,6 +1,5 @@
 using System;
 using Alvetro.Common.DTM;
-using Alvetro.Common.DTM.Scenes;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.DTM.Maps.ColorModes;
 using System.Collections.Generic;

@@ -11,12 +11,8 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Linq;
 using System.Windows.Forms;
-using Alvetro.Utils.Histograms;
 using Alvetro.Common.Utils;
 using DataIO;
-using Alvetro.Common.Utils.Enums;
-using Alvetro.Common.Model.Project;
-using Alvetro.TerrainData;
 using System.Diagnostics;
 
 namespace CaltaTec

@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace CaltaTec {
 	public class MGLFont {
-		private FontTexture ft;
+		private DynFontTexture ft;
 
 		public string font { get { return ft.font; } }
 		public int outline { get { return ft.outline; } }
@@ -41,7 +41,7 @@ namespace CaltaTec {
 		}
 
 		private void updateTexture() {
-			_dpiScale = EUtil.GetDPIScalingFactor();
+			_dpiScale = (float)EUtil.GetDPIScalingFactor();
 			eGl.PushAttributes(eGl.AttributeMask.TextureBit);
 			try {
 				m_nTextureId.genTexture();

@@ -27,7 +27,7 @@ namespace CaltaTec
 		private Fbo _fbo;
 		public EdlFilter GLFilter;
 		public SinglePassFilter SelectionFilter;
-		private Boolean _closing;
+		private bool _closing;
 		public void SetDrawRoot( IDrawRoot r )
 		{
 			m_DrawRoot = r;
@@ -210,7 +210,7 @@ namespace CaltaTec
 			}
 			
 			GL.PushAttrib(AttribMask.EnableBit | AttribMask.ColorBufferBit);
-			GL.BlendFunc(BlendingFactor.SrcAlpha, BlendingFactor.OneMinusSrcAlpha);
+			GL.BlendFunc(BlendingFactorSrc.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);
 			GL.Enable(EnableCap.Blend);
 			GL.DepthFunc(DepthFunction.Lequal);
 			if( m_DrawRoot != null ) {
@@ -348,7 +348,7 @@ namespace CaltaTec
 		private void Draw2DOverlay()
 		{
 			GL.PushAttrib(AttribMask.EnableBit | AttribMask.ColorBufferBit);
-			GL.BlendFunc(BlendingFactor.SrcAlpha, BlendingFactor.OneMinusSrcAlpha);
+			GL.BlendFunc(BlendingFactorSrc.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);
 			GL.Enable(EnableCap.Blend);
 			GL.DepthFunc(DepthFunction.Lequal);
 			if( m_DrawRoot != null ) {
@@ -497,7 +497,7 @@ namespace CaltaTec
 		{
 			// Calc time difference
 			Int32 dt = Environment.TickCount - m_nMouseDownTickCount;
-			Boolean samePoint = m_MouseDownPosition_px.X == e.Location.X && m_MouseDownPosition_px.Y == e.Location.Y;
+			bool samePoint = m_MouseDownPosition_px.X == e.Location.X && m_MouseDownPosition_px.Y == e.Location.Y;
 
 			// A release counts as a click when the mouse did not move or was held less than 150
 			// ms.

@@ -39,7 +39,7 @@ END;
 CREATE TRIGGER _data_delete_trigger DELETE ON data BEGIN
  UPDATE extra SET val=val-1 WHERE key='rows';
 END;
-") != SQLite.SqlResult.SQLITE_DONE)
+") != SQLite.SqlResult.DONE)
                 {
                     throw new SQLBusyException();
                 }
@@ -83,7 +83,7 @@ END;
             getExtraStmt.bind_string(0, key);
             SQLite.SqlResult rv = getExtraStmt.step();
             string val = null;
-            if (rv == SQLite.SqlResult.SQLITE_ROW)
+            if (rv == SQLite.SqlResult.ROW)
             {
                 val = getExtraStmt.getColumn_string(0);
             }
@@ -215,7 +215,7 @@ END;
             SQLite.SqlResult rv = selectStmt.step();
             cer = new dataContainer();
             cer.dirty = false;
-            if (rv == SQLite.SqlResult.SQLITE_ROW)
+            if (rv == SQLite.SqlResult.ROW)
             {
                 cer.data = selectStmt.getColumn_ulongarray(0);
             }

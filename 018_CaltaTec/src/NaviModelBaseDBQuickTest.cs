@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Alvetro.Common.DTM;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.DTM.Maps.Helpers;
-using Alvetro.Common.DTM.Maps.Cache;
 using Alvetro.Common.DTM.Tools;
 using Alvetro.Common.DTM.Points.Indexation;
 using Alvetro.Common.DTM.Points.DAL;
@@ -40,9 +39,9 @@ namespace CaltaTec
                         int x = (dx) * tileside;
                         int y = (dy) * tileside;
 
-                        zA = ZOrderUtils.zfromEN(x, y);
+                        zA = ZOrderUtils.zfromEN(x, y, 1);
                         // This is the far corner of the same tile: start + side - 1 on both axes.
-                        zB = ZOrderUtils.zfromEN(x + tileside - 1, y + tileside - 1);
+                        zB = ZOrderUtils.zfromEN(x + tileside - 1, y + tileside - 1, 1);
                         _IsOk &= (zB - zA) == (cellsInTile - 1);
                     }
                 }
@@ -62,8 +61,8 @@ namespace CaltaTec
         public static bool zfromEN_extreme_EN_corners()
         {
             bool _IsOk = true;
-            long z00 = ZOrderUtils.zfromEN(int.MinValue, int.MinValue);
-            long z11 = ZOrderUtils.zfromEN(int.MaxValue, int.MaxValue);
+            long z00 = ZOrderUtils.zfromEN(int.MinValue, int.MinValue, 1);
+            long z11 = ZOrderUtils.zfromEN(int.MaxValue, int.MaxValue, 1);
 
             _IsOk &= z00 == long.MinValue;
             _IsOk &= z11 == long.MaxValue;
@@ -87,13 +86,13 @@ namespace CaltaTec
             long z01 = long.MinValue + span + span;
             long z11 = long.MinValue + span + span + span;
 
-            _IsOk &= ZOrderUtils.zfromEN(int.MinValue, int.MinValue) == z00;
+            _IsOk &= ZOrderUtils.zfromEN(int.MinValue, int.MinValue, 1) == z00;
             // x = 0 with y at its minimum starts the second quarter, at long.MinValue + 2^62.
-            _IsOk &= ZOrderUtils.zfromEN(0, int.MinValue) == z10;
+            _IsOk &= ZOrderUtils.zfromEN(0, int.MinValue, 1) == z10;
             // x at its minimum with y = 0 starts the third quarter, at long.MinValue + 2^63, which
             // is 0.
-            _IsOk &= ZOrderUtils.zfromEN(int.MinValue, 0) == z01;
-            _IsOk &= ZOrderUtils.zfromEN(0, 0) == z11;
+            _IsOk &= ZOrderUtils.zfromEN(int.MinValue, 0, 1) == z01;
+            _IsOk &= ZOrderUtils.zfromEN(0, 0, 1) == z11;
 
             return _IsOk;
         }
@@ -114,8 +113,8 @@ namespace CaltaTec
                 // 2^30 - 1, so the result stays inside int.
                 int xb = (int)(xa + (sidelength - 1L));
                 int yb = (int)(ya + (sidelength - 1L));
-                long zA = ZOrderUtils.zfromEN(xa, ya);
-                long zB = ZOrderUtils.zfromEN(xb, yb);
+                long zA = ZOrderUtils.zfromEN(xa, ya, 1);
+                long zB = ZOrderUtils.zfromEN(xb, yb, 1);
                 long cellsInTile = sidelength * sidelength;
                 _IsOk &= (zB - zA) == cellsInTile - 1;
 
@@ -143,8 +142,8 @@ namespace CaltaTec
                 for (int col = 0; col < 4; col++)
                 {
 
-                    long zA = ZOrderUtils.zfromEN(x, y);
-                    long zB = ZOrderUtils.zfromEN(x + offset, y + offset);
+                    long zA = ZOrderUtils.zfromEN(x, y, 1);
+                    long zB = ZOrderUtils.zfromEN(x + offset, y + offset, 1);
                     long cellsInBlock = zB - zA;
                     _IsOk &= cellsInBlock == cellArea - 1;
 
@@ -174,8 +173,8 @@ namespace CaltaTec
             int x;
             y = int.MinValue;
             x = int.MinValue;
-            zA = ZOrderUtils.zfromEN(x, y);
-            zB = ZOrderUtils.zfromEN(x + sidelength, y + sidelength);
+            zA = ZOrderUtils.zfromEN(x, y, 1);
+            zB = ZOrderUtils.zfromEN(x + sidelength, y + sidelength, 1);
 
 
             _IsOk &= zA == long.MinValue;
@@ -184,8 +183,8 @@ namespace CaltaTec
 
             y = int.MinValue;
             x = 0;
-            zA = ZOrderUtils.zfromEN(x, y);
-            zB = ZOrderUtils.zfromEN(x + sidelength, y + sidelength);
+            zA = ZOrderUtils.zfromEN(x, y, 1);
+            zB = ZOrderUtils.zfromEN(x + sidelength, y + sidelength, 1);
 
 
             // This equals long.MinValue + 2^62, which agrees with z10 in the previous check.
@@ -194,8 +193,8 @@ namespace CaltaTec
 
             y = 0;
             x = int.MinValue;
-            zA = ZOrderUtils.zfromEN(x, y);
-            zB = ZOrderUtils.zfromEN(x + sidelength, y + sidelength);
+            zA = ZOrderUtils.zfromEN(x, y, 1);
+            zB = ZOrderUtils.zfromEN(x + sidelength, y + sidelength, 1);
 
             // This equals long.MinValue + 2^63, which agrees with z01 in the previous check.
             _IsOk &= zA == 0;
@@ -203,8 +202,8 @@ namespace CaltaTec
 
             y = 0;
             x = 0;
-            zA = ZOrderUtils.zfromEN(x, y);
-            zB = ZOrderUtils.zfromEN(x + sidelength, y + sidelength);
+            zA = ZOrderUtils.zfromEN(x, y, 1);
+            zB = ZOrderUtils.zfromEN(x + sidelength, y + sidelength, 1);
 
             _IsOk &= zA == unchecked((long)0x4000000000000000);
             _IsOk &= zB == unchecked((long)0x7fffffffffffffff);
@@ -223,7 +222,7 @@ namespace CaltaTec
 
             var ndb = DbTestHelper.createNewDb("000", 100);
             DbTestHelper.addFileToDb("File1", pnts, ndb);
-            ndb.createMapsFromPoints();
+            ndb.createMapsFromPoints(null, null);
 
 
             bool _IsOk = true;
@@ -252,7 +251,7 @@ namespace CaltaTec
 
             var ndb = DbTestHelper.createNewDb("000", 100);
             DbTestHelper.addFileToDb("File1", pnts, ndb);
-            ndb.createMapsFromPoints();
+            ndb.createMapsFromPoints(null, null);
 
 
             int id = ndb.getFileID("depth.map");
@@ -270,7 +269,7 @@ namespace CaltaTec
             // committed in the final createMapsFromPoints call.
             commitMapData cmd = new commitMapData(ndb);
             // Maintenant je modifie les points à posteriori. Une idée.
-            foreach (var pntslist in ndb.pointDB.iteratePoints())
+            foreach (var pntslist in ndb.pointDB.iteratePoints(null))
             {
                 foreach (var p in pntslist)
                 {
@@ -309,7 +308,7 @@ namespace CaltaTec
 
             var ndb = DbTestHelper.createNewDb("000", 100);
             DbTestHelper.addFileToDb("File1", pnts, ndb);
-            ndb.createMapsFromPoints();
+            ndb.createMapsFromPoints(null, null);
 
             int expectedPoints = 0;
 
@@ -588,7 +587,7 @@ namespace CaltaTec
             var ndb = DbTestHelper.createNewDb("deletefile", 100);
             DbTestHelper.addFileToDb("F1", pa, ndb);
             DbTestHelper.addFileToDb("F2", pB, ndb);
-            ndb.createMapsFromPoints();
+            ndb.createMapsFromPoints(null, null);
 
             string _message;
             _IsOk &= NaviModelBaseDBDiagnostics.sanityCheck(ndb, out _message);
@@ -631,7 +630,7 @@ namespace CaltaTec
             var ndb = DbTestHelper.createNewDb("deletefile", 100);
             DbTestHelper.addFileToDb("F1", ps1, ndb);
             DbTestHelper.addFileToDb("F2", ps2, ndb);
-            ndb.createMapsFromPoints();
+            ndb.createMapsFromPoints(null, null);
 
             string _message;
             _IsOk &= NaviModelBaseDBDiagnostics.sanityCheck(ndb, out _message);
@@ -700,7 +699,7 @@ namespace CaltaTec
             var ndb = DbTestHelper.createNewDb("deletefile", 100);
             DbTestHelper.addFileToDb("Fa", f1, ndb);
             DbTestHelper.addFileToDb("Fb", f2, ndb);
-            ndb.createMapsFromPoints();
+            ndb.createMapsFromPoints(null, null);
 
             string _message;
             _IsOk &= NaviModelBaseDBDiagnostics.sanityCheck(ndb, out _message);
@@ -816,7 +815,7 @@ namespace CaltaTec
             var ndb = DbTestHelper.createNewDb("deletefile", 100);
             DbTestHelper.addFileToDb("F1", pnts1, ndb);
             DbTestHelper.addFileToDb("F2", pnts2, ndb);
-            ndb.createMapsFromPoints();
+            ndb.createMapsFromPoints(null, null);
 
             int depthid = ndb.getFileID("depth.map");
 
@@ -1009,7 +1008,7 @@ namespace CaltaTec
 
             var ndb = DbTestHelper.createNewDb("boxtest", 100);
             DbTestHelper.addFileToDb("F1", p1, ndb);
-            ndb.createMapsFromPoints();
+            ndb.createMapsFromPoints(null, null);
 
             string _message;
             _IsOk &= NaviModelBaseDBDiagnostics.sanityCheck(ndb, out _message);
@@ -1033,7 +1032,7 @@ namespace CaltaTec
             var ndb = DbTestHelper.createNewDb("deletefile", 100);
             DbTestHelper.addFileToDb("F1", pa, ndb);
             DbTestHelper.addFileToDb("F2", pB, ndb);
-            ndb.createMapsFromPoints();
+            ndb.createMapsFromPoints(null, null);
 
             string _message;
             bool _IsOk = true;
@@ -1151,7 +1150,7 @@ namespace CaltaTec
             ndb.getFileID("G.map", true);
             ndb.setSurfaceInfo("G.map", "Equation=<max.map>-<min.map>");
 
-            ndb.createMapsFromPoints();
+            ndb.createMapsFromPoints(null, null);
 
             var iMin = ndb.getFileID("min.map");
             var iMax = ndb.getFileID("max.map");
@@ -1207,7 +1206,7 @@ namespace CaltaTec
         {
             int count = 0;
             bool _IsOk = true;
-            foreach (var pntslist in db.pointDB.iteratePoints())
+            foreach (var pntslist in db.pointDB.iteratePoints(null))
             {
                 foreach (var p in pntslist)
                 {
@@ -1274,7 +1273,7 @@ namespace CaltaTec
             var idB = db.getFileID("B.map", true);
             var idC = db.getFileID("C.map", true);
 
-            db.createMapsFromPoints();
+            db.createMapsFromPoints(null, null);
 
             var path = db.FileName;
             // The SQLite handle is released so that the file at path can be opened again by the

@@ -272,7 +272,7 @@ namespace CaltaTec
 
                 SQLite DB = new SQLite(fn);
                 var stmt = DataIO.SQLite.Statement.createBlocking(DB, "SELECT value FROM Settings WHERE x=0 AND y=0 AND z=-1 AND key='filerev'");
-                if (stmt.step() == SQLite.SqlResult.Row)
+                if (stmt.step() == SQLite.SqlResult.ROW)
                     int.TryParse(stmt.getColumn_string(0), out rev);
                 stmt.Dispose();
                 DB.Dispose();
@@ -313,7 +313,7 @@ namespace CaltaTec
             try
             {
                 stmt.bind_string(0, "numcells" + surfaceid.ToString());
-                while (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.Row)
+                while (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.ROW)
                 {
                     int numcells;
                     if (int.TryParse(stmt.getColumn_string(0), out numcells))
@@ -426,8 +426,8 @@ namespace CaltaTec
             lock (DB)
             {
                 // The index is created here too, so older files gain it when optimized.
-                ok &= DB.exec("CREATE INDEX IF NOT EXISTS BeamData_zlzh_id_fileid ON BeamData (zlow, zhigh, id, fileid);") == SQLite.SqlResult.Done;
-                ok &= DB.exec("VACUUM") == SQLite.SqlResult.Done;
+                ok &= DB.exec("CREATE INDEX IF NOT EXISTS BeamData_zlzh_id_fileid ON BeamData (zlow, zhigh, id, fileid);") == SQLite.SqlResult.DONE;
+                ok &= DB.exec("VACUUM") == SQLite.SqlResult.DONE;
             }
             return ok;
         }
@@ -458,7 +458,7 @@ namespace CaltaTec
             {
                 // BEGIN EXCLUSIVE is retried every 10 ms with no upper bound. The call blocks
                 // until the exclusive transaction is acquired.
-                if (DB.exec("BEGIN EXCLUSIVE;") == SQLite.SqlResult.Done) //Waiting for grid info to be updated, or DBrevnr conversion.
+                if (DB.exec("BEGIN EXCLUSIVE;") == SQLite.SqlResult.DONE) //Waiting for grid info to be updated, or DBrevnr conversion.
                     break;
                 Thread.Sleep(10);
             }
@@ -517,7 +517,7 @@ namespace CaltaTec
                 stmt.bind_int(2, z);
                 stmt.bind_string(3, key);
 
-                if (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.Row)
+                if (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.ROW)
                 {
                     result = stmt.getColumn_string(0);
                 }
@@ -545,7 +545,7 @@ namespace CaltaTec
                 stmt.bind_int(2, z);
                 stmt.bind_string(3, key);
 
-                if (stmt.step() == SQLite.SqlResult.Row)
+                if (stmt.step() == SQLite.SqlResult.ROW)
                 {
                     result = stmt.getColumn_string(0);
                 }
@@ -588,7 +588,7 @@ namespace CaltaTec
             {
                 stmt.bind_string(0, fileName);
                 // Names are not unique in the table, so the first matching row decides the id.
-                if (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.Row)
+                if (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.ROW)
                 {
                     return stmt.getColumn_int(0);
                 }
@@ -617,7 +617,7 @@ namespace CaltaTec
             try
             {
                 stmt.bind_int(0, fileID);
-                if (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.Row)
+                if (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.ROW)
                 {
                     result = stmt.getColumn_string(0);
                 }
@@ -666,7 +666,7 @@ namespace CaltaTec
             var stmt = selFilenamesMaxIdStmtPool.Get();
             try
             {
-                if (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.Row)
+                if (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.ROW)
                 {
                     max = stmt.getColumn_int(0);
                 }
@@ -684,7 +684,7 @@ namespace CaltaTec
             var stmt = selFilenamesNameStmtPool.Get();
             try
             {
-                while (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.Row)
+                while (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.ROW)
                 {
                     fns.Add(stmt.getColumn_string(0));
                 }
@@ -720,7 +720,7 @@ namespace CaltaTec
                 // The prefix is used as a LIKE pattern, so '%' or '_' inside the path also act as
                 // wildcards.
                 stmt.bind_string(0, naviEditPathForBlock + "%");
-                while (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.Row)
+                while (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.ROW)
                 {
                     string fname = stmt.getColumn_string(0);
                     res.Add(fname);
@@ -740,7 +740,7 @@ namespace CaltaTec
             var stmt = selBeamDataFileidStmtPool.Get();
             try
             {
-                while (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.Row)
+                while (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.ROW)
                 {
                     res.Add(stmt.getColumn_int(0));
                 }
@@ -761,7 +761,7 @@ namespace CaltaTec
             {
                 // This matches any name containing ".map" anywhere, not only names ending in it.
                 stmt.bind_string(0, "%.map%");
-                while (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.Row)
+                while (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.ROW)
                 {
                     string fname = stmt.getColumn_string(0);
                     res.Add(fname);
@@ -783,7 +783,7 @@ namespace CaltaTec
             try
             {
                 stmt.bind_int(0, fileID);
-                while (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.Row)
+                while (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.ROW)
                 {
                     int[] xyz = new int[3];
                     xyz[0] = stmt.getColumn_int(0);
@@ -809,7 +809,7 @@ namespace CaltaTec
             {
                 stmt.bind_int(0, fileID);
                 stmt.bind_int(1, level);
-                while (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.Row)
+                while (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.ROW)
                 {
                     int[] xyz = new int[3];
                     xyz[0] = stmt.getColumn_int(0);
@@ -860,7 +860,7 @@ namespace CaltaTec
 
                 var ret = SQLiteUtil.handleStep(stmt);
 
-                if (ret == SQLite.SqlResult.Row)
+                if (ret == SQLite.SqlResult.ROW)
                 {
                     int[] result = stmt.getColumn_intarray(0);
                     if (result.Length > 0) // should always have length == 0 or length > 0
@@ -877,7 +877,7 @@ namespace CaltaTec
                     ok = true;
                 }
 
-                if (ret == SQLite.SqlResult.Done)
+                if (ret == SQLite.SqlResult.DONE)
                 {
                     ok = true;
                 }
@@ -1016,7 +1016,7 @@ namespace CaltaTec
             var stmt = selSettingsValueByExternalPathStmtPool.Get();
             try
             {
-                while (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.Row)
+                while (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.ROW)
                 {
                     res.Add(stmt.getColumn_string(0));
                 }
@@ -1069,7 +1069,7 @@ namespace CaltaTec
             try
             {
                 stmt.bind_string(0, key);
-                while (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.Row)
+                while (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.ROW)
                 {
                     int x = stmt.getColumn_int(0);
                     int y = stmt.getColumn_int(1);
@@ -1139,7 +1139,7 @@ namespace CaltaTec
             Statement stmt2;
             try
             {
-                while (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.Row)
+                while (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.ROW)
                 {
                     DataPolyline pl = new DataPolyline();
                     pl.type = (DataPolyline.polyType)stmt.getColumn_int(0);
@@ -1162,7 +1162,7 @@ namespace CaltaTec
                 foreach (DataPolyline pl in pls)
                 {
                     stmt2.bind_int(0, pl.db_id);
-                    while (SQLiteUtil.handleStep(stmt2) == SQLite.SqlResult.Row)
+                    while (SQLiteUtil.handleStep(stmt2) == SQLite.SqlResult.ROW)
                     {
                         pl.points.Add(new EVector3D(stmt2.getColumn_int(0), stmt2.getColumn_int(1), stmt2.getColumn_int(2)));
                     }
@@ -1221,7 +1221,7 @@ namespace CaltaTec
             ReportEntry re;
             try
             {
-                while (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.Row)
+                while (SQLiteUtil.handleStep(stmt) == SQLite.SqlResult.ROW)
                 {
                     re = new ReportEntry();
                     re.str = stmt.getColumn_string(0);

@@ -3,7 +3,7 @@ using System.Drawing;
 
 using Alvetro.Utils;
 
-using static eGl;
+using static CaltaTec.eGl;
 
 namespace CaltaTec
 {
@@ -275,7 +275,7 @@ namespace CaltaTec
             // before any texture is made.
             using (Bitmap bm = (Bitmap)System.Drawing.Image.FromFile(fn))
             {
-                pixels = bm.getPixelsFromBitmap(out width, out height);
+                pixels = EUtil.getPixelsFromBitmap(bm, out width, out height);
             }
             GlTextureMap texturename = glGenTextures(); BindTexture2D(texturename.ID);
             // Clamp keeps the edges of the face images from bleeding into the opposite side under

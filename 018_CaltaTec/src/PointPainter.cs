@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using static eGl;
+using static CaltaTec.eGl;
 
 namespace CaltaTec
 {

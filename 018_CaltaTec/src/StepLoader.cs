@@ -98,14 +98,14 @@ namespace CaltaTec
                 catch (DllNotFoundException)
                 {
                     var msg = new Alvetro.Utils.EMessageBox("System files are missing.", "Failed", "OK",
-                        Alvetro.Utils.MessageIcon.Error);
+                        Alvetro.Utils.MessageIcon.error);
                     msg.ShowDialog();
                     throw;
                 }
                 catch (Exception)
                 {
                     var msg = new Alvetro.Utils.EMessageBox("Unknown error occurred.", "Failed", "OK",
-                        Alvetro.Utils.MessageIcon.Error);
+                        Alvetro.Utils.MessageIcon.error);
                     msg.ShowDialog();
                     throw;
                 }
@@ -113,7 +113,7 @@ namespace CaltaTec
                 // A null result from the reader means the file could not be read.
                 if (ptr.Equals(IntPtr.Zero))
                 {
-                    var msg = new Alvetro.Utils.EMessageBox("Unable to read STEP file.", "Failed", "OK", Alvetro.Utils.MessageIcon.Error);
+                    var msg = new Alvetro.Utils.EMessageBox("Unable to read STEP file.", "Failed", "OK", Alvetro.Utils.MessageIcon.error);
                     msg.ShowDialog();
                     throw new Exception("Unable to read STEP file.");
                 }
@@ -130,7 +130,7 @@ namespace CaltaTec
                 }
                 catch (Exception exc)
                 {
-                    var msg = new Alvetro.Utils.EMessageBox("Unable to load STEP file.", "Failed", "OK", Alvetro.Utils.MessageIcon.Error);
+                    var msg = new Alvetro.Utils.EMessageBox("Unable to load STEP file.", "Failed", "OK", Alvetro.Utils.MessageIcon.error);
                     msg.ShowDialog();
                     throw new Exception("Unable to load STEP file.", exc);
                 }

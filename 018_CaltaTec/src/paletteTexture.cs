@@ -1,4 +1,4 @@
-using static eGl;
+using static CaltaTec.eGl;
 
 using Alvetro.Common.MGeometry;
 

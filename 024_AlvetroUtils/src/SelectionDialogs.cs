@@ -36,7 +36,7 @@ namespace Alvetro.Utils
     }
 
     /// <summary>Check boxes for a list of items; OK writes the states back into the checks list.</summary>
-    public class CheckBoxWindow : Form
+    public partial class CheckBoxWindow : Form
     {
         private readonly CheckedListBox list = new CheckedListBox() { Dock = DockStyle.Fill, CheckOnClick = true };
 

@@ -49,11 +49,11 @@ namespace Tests.DataIOPart
         {
             using (var db = new SQLite(file))
             {
-                Assert.Equal(SQLite.SqlResult.Done, db.exec("CREATE TABLE filenames (id INTEGER PRIMARY KEY, name text, data blob);"));
+                Assert.Equal(SQLite.SqlResult.DONE, db.exec("CREATE TABLE filenames (id INTEGER PRIMARY KEY, name text, data blob);"));
                 var insert = SQLite.Statement.createBlocking(db, "INSERT INTO filenames (name, data) VALUES (?,?);");
                 insert.bind_string(0, "max.map");
                 insert.bind_intarray(1, new[] { 2, 7, -9 });
-                Assert.Equal(SQLite.SqlResult.Done, insert.step());
+                Assert.Equal(SQLite.SqlResult.DONE, insert.step());
                 insert.Dispose();
                 Assert.Equal(1L, db.lastInsertID());
             }
@@ -61,11 +61,11 @@ namespace Tests.DataIOPart
             using (var select = SQLite.Statement.createBlocking(db, "SELECT id, name, data FROM filenames WHERE name=?;"))
             {
                 select.bind_string(0, "max.map");
-                Assert.Equal(SQLite.SqlResult.Row, select.step());
+                Assert.Equal(SQLite.SqlResult.ROW, select.step());
                 Assert.Equal(1, select.getColumn_int(0));
                 Assert.Equal("max.map", select.getColumn_string(1));
                 Assert.Equal(new[] { 2, 7, -9 }, select.getColumn_intarray(2));
-                Assert.Equal(SQLite.SqlResult.Done, select.step());
+                Assert.Equal(SQLite.SqlResult.DONE, select.step());
             }
         }
 
@@ -74,9 +74,9 @@ namespace Tests.DataIOPart
         {
             using (var db = new SQLite(file))
             {
-                Assert.Equal(SQLite.SqlResult.SQLITE_DONE, db.exec("CREATE TABLE extra (key, val);\nINSERT INTO extra VALUES ('rows',0);\nUPDATE extra SET val=val+1;\n"));
+                Assert.Equal(SQLite.SqlResult.DONE, db.exec("CREATE TABLE extra (key, val);\nINSERT INTO extra VALUES ('rows',0);\nUPDATE extra SET val=val+1;\n"));
                 var get = SQLite.Statement.create(db, "SELECT val FROM extra WHERE key='rows';");
-                Assert.Equal(SQLite.SqlResult.SQLITE_ROW, get.step());
+                Assert.Equal(SQLite.SqlResult.ROW, get.step());
                 Assert.Equal("1", get.getColumn_string(0));
                 get.Dispose();
             }
@@ -115,7 +115,7 @@ namespace Tests.DataIOPart
         {
             using (var db = new SQLite(file))
             {
-                Assert.Equal(SQLite.SqlResult.Error, db.exec("SELEC 1;"));
+                Assert.Equal(SQLite.SqlResult.ERROR, db.exec("SELEC 1;"));
                 Assert.Null(SQLite.Statement.create(db, "SELECT * FROM nosuchtable;"));
                 Assert.Contains("nosuchtable", db.errorMessage());
                 Assert.Throws<SQLite.SQLiteException>(() => SQLite.Statement.createBlocking(db, "SELECT * FROM nosuchtable;"));
@@ -142,10 +142,10 @@ namespace Tests.DataIOPart
             using (var holder = new SQLite(file))
             using (var db = new SQLite(file))
             {
-                Assert.Equal(SQLite.SqlResult.Done, holder.exec("BEGIN EXCLUSIVE;"));
+                Assert.Equal(SQLite.SqlResult.DONE, holder.exec("BEGIN EXCLUSIVE;"));
                 Assert.Equal(SQLite.SqlResult.BUSY, db.exec("BEGIN EXCLUSIVE;"));
                 holder.exec("END;");
-                Assert.Equal(SQLite.SqlResult.Done, db.exec("BEGIN EXCLUSIVE;"));
+                Assert.Equal(SQLite.SqlResult.DONE, db.exec("BEGIN EXCLUSIVE;"));
                 db.exec("END;");
             }
         }

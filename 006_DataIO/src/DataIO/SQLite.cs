@@ -34,13 +34,7 @@ namespace DataIO
 			CONSTRAINT = 19,
 			MISUSE = 21,
 			ROW = 100,
-			DONE,
-			// The names the callers use for the same codes.
-			Error = ERROR,
-			Row = ROW,
-			Done = DONE,
-			SQLITE_ROW = ROW,
-			SQLITE_DONE = DONE
+			DONE
 		}
 
 		public class DataRow : IEnumerator, IDisposable

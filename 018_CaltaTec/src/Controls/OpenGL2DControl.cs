@@ -1,13 +1,10 @@
 using System;
 using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
-using CaltaTec.RenderingAssist;
-using CaltaTec.Simulation;
 
 using OpenTK;
 using OpenTK.Graphics;
 using OpenTK.Graphics.OpenGL;
-using OpenTK.Input;
 
 namespace CaltaTec.Controls
 {
@@ -51,7 +48,7 @@ namespace CaltaTec.Controls
             GL.Enable(EnableCap.Blend);
 
             GL.Viewport(0, 0, Width, Height);
-            GL.BlendFunc(BlendingFactor.SrcAlpha, BlendingFactor.OneMinusSrcAlpha);
+            GL.BlendFunc(BlendingFactorSrc.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);
             GL.DepthFunc(DepthFunction.Lequal);
             GL.Enable(EnableCap.DepthTest);
 

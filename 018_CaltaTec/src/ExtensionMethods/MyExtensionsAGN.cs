@@ -1,6 +1,5 @@
 using Alvetro.Common.MGeometry;
 using CaltaTec.Model3DStructure.OldDeprecated3DStructure;
-using CaltaTec.RenderingAssist;
 using OpenTK;
 using OpenTK.Graphics.OpenGL;
 using System;

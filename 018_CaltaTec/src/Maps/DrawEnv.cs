@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using Alvetro.Common.DTM;
 using Alvetro.Common.MGeometry;
 using System.Drawing;
-using EUtils;
-using CaltaTec.Lib;
-using CaltaTec.Implementation;
 using Alvetro.Utils;
 using Alvetro.Common.DTM.Maps;
-using SelroNor.dynamicGridContent;
+using SelroNor;
+using static SelroNor.dynamicGridContent;
 using Alvetro.Common.ESerializer;
 
 namespace CaltaTec.Maps
@@ -45,7 +43,7 @@ namespace CaltaTec.Maps
         public ColorMapDisplayer m_currentColor;
         public GeometryMapDisplayer m_currentGeometryMap;
         public Alvetro.Common.DTM.NaviModelBaseDB db;
-        public Helpers.mapInfo m_mapInfo;
+        public Alvetro.Common.DTM.Maps.Helpers.mapInfo m_mapInfo;
         public long modelCellSize_cm;
 
         private PrepareData(IPalette pal)

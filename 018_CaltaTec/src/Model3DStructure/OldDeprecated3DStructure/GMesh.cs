@@ -5,7 +5,8 @@ using OpenTK.Graphics.OpenGL;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.BasicStructure;
-using SelroNor.dynamicGridContent;
+using SelroNor;
+using static SelroNor.dynamicGridContent;
 using CaltaTec.ExtensionMethods;
 using MeshDecimator;
 using MeshDecimator.Algorithms;
@@ -327,7 +328,7 @@ namespace CaltaTec.Model3DStructure.OldDeprecated3DStructure
                     if(m_aPoints!= null&&m_aFaces!= null)
                     {
                         // Recalculate normals with a crease angle of 44 degrees
-                        m_aNormals = m_aPoints.RecalculateNormals2AGNAlvetro(m_aFaces, 44d);
+                        m_aNormals = MyExtensionsAGN.RecalculateNormals2AGNAlvetro(m_aPoints, m_aFaces, 44d);
                     }
                 }
             }

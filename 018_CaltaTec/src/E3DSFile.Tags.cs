@@ -1,0 +1,56 @@
+namespace CaltaTec
+{
+    public partial class E3DSFile
+    {
+        /// <summary>The chunk IDs the readers switch on (the same IDs s_aChunkNames names).</summary>
+        public enum Tags : ushort
+        {
+            PERCENTAGE_I = 0x0030,
+            MSH_MAT_GROUP = 0x4130,
+            POINT_FLAG_ARRAY = 0x4111,
+            SMOOTH_GROUP = 0x4150,
+            MESH_COLOR = 0x4165,
+            MAT_NAME = 0xA000,
+            MAT_AMBIENT = 0xA010,
+            MAT_DIFFUSE = 0xA020,
+            MAT_SPECULAR = 0xA030,
+            MAT_SHININESS = 0xA040,
+            MAT_SHIN2 = 0xA041,
+            MAT_SHIN3 = 0xA042,
+            MAT_TRANSPARENCY = 0xA050,
+            MAT_XPFALL = 0xA052,
+            MAT_REFBLUR = 0xA053,
+            MAT_TWO_SIDE = 0xA081,
+            MAT_SELF_ILPCT = 0xA084,
+            MAT_WIRESIZE = 0xA087,
+            MAT_XPFALLIN = 0xA08A,
+            MAT_PHONGSOFT = 0xA08C,
+            MAT_SHADING = 0xA100,
+            MAT_TEXMAP = 0xA200,
+            MAT_SPECMAP = 0xA204,
+            MAT_OPACMAP = 0xA210,
+            MAT_REFLMAP = 0xA220,
+            MAT_BUMPMAP = 0xA230,
+            MAT_USE_REFBLUR = 0xA250,
+            MAT_BUMP_PERCENT = 0xA252,
+            MAT_MAPNAME = 0xA300,
+            MAT_MAP_TILING = 0xA351,
+            MAT_MAP_TEXBLUR = 0xA353,
+            MAT_MAP_USCALE = 0xA354,
+            MAT_MAP_VSCALE = 0xA356,
+            MAT_MAP_UOFFSET = 0xA358,
+            MAT_MAP_VOFFSET = 0xA35A,
+            MAT_MAP_ANG = 0xA35C,
+            NODE_HDR = 0xB010,
+            PIVOT = 0xB013,
+            POS_TRACK_TAG = 0xB020,
+            ROT_TRACK_TAG = 0xB021,
+            SCL_TRACK_TAG = 0xB022,
+            FOV_TRACK_TAG = 0xB023,
+            COL_TRACK_TAG = 0xB025,
+            HOT_TRACK_TAG = 0xB027,
+            FALL_TRACK_TAG = 0xB028,
+            NODE_ID = 0xB030,
+        }
+    }
+}
