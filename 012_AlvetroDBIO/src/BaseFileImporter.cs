@@ -14,7 +14,6 @@ using Alvetro.Utils;
 using HIPS_IO;
 using Alvetro.MGeodesy;
 using Alvetro.Common.BasicStructure;
-using CaltaTec.DTMRenderer;
 using Alvetro.MGeodesy.Definitions;
 using Alvetro.MGeodesy.Definitions.CoordinateOperationMethods;
 using Drametix.Alvetro.PosReader;

@@ -43,7 +43,7 @@ namespace Alvetro.DBIO
                 return;
             }
                 
-            var fileId = _baseDb.getFileID(filename, import: true);
+            var fileId = _baseDb.getFileID(filename, create: true);
             // getFileID returns -1 when the database file is locked. Nothing is imported in that
             // case.
             if(fileId == -1)

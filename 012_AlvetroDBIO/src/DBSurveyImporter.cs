@@ -64,6 +64,7 @@ namespace Alvetro.DBIO
             commitData = new Common.DTM.Maps.Helpers.commitMapData(base_db);
             List<string> files2open = new List<string>();
             List<ISurveyReader> readerList = new List<ISurveyReader>();
+            ModelImporterSettings.IModelImporterSettings settings = null;
 
             int i = 0;
             //Do screening of the data before importing
@@ -74,7 +75,7 @@ namespace Alvetro.DBIO
                 if (filename == null)
                     continue;
                 
-                int fileId = base_db.getFileID(filename, import: true);
+                int fileId = base_db.getFileID(filename, create: true);
                 // A locked database aborts the whole batch, including files already screened, and
                 // no command is queued.
                 if (fileId == -1)
@@ -90,7 +91,7 @@ namespace Alvetro.DBIO
                     if (!prompt)
                     {
                         prompt = true;
-                        int result = EMessageBox.Show("What to do with already existing files?", "One or more files already exist", "Replace existing files|Skip existing files|Cancel", MessageIcon.Question);
+                        int result = EMessageBox.Show("What to do with already existing files?", "One or more files already exist", "Replace existing files|Skip existing files|Cancel", MessageIcon.question);
                         // Button index 2 is Cancel and aborts the whole batch. Index 1 sets
                         // alwaysDoReplace.
                         if (result == 2)
@@ -109,6 +110,8 @@ namespace Alvetro.DBIO
                 // Files with no matching reader are dropped and are not counted in maxFiles.
                 if (reader != null)
                 {
+                    if (!HandleUserInteraction(reader, ref settings))
+                        return;
                     importIds.Add(fileId);
                     files2open.Add(file);
                     readerList.Add(reader);

@@ -39,7 +39,7 @@ namespace Alvetro.DBIO
                 return;
             }
                 
-            int fileID = base_db.getFileID(filename, import: true);
+            int fileID = base_db.getFileID(filename, create: true);
             // -1 from getFileID means the database is locked. The file is skipped and an error is
             // logged.
             if(fileID == -1)

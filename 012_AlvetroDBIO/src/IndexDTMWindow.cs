@@ -438,17 +438,17 @@ namespace Alvetro.DBIO {
 			/// under the old key are no longer found.
 			/// </summary>
 			public void ListSettings(ESettingsFile sf)	{
-				sf.Double (ref s.cellSize_m, "cellsize");
-				sf.Boolean (ref s.differentIntensityCellSize, "differentintensitycellsize");
-				sf.Double (ref s.intensityCellSize_m, "cellsizeintensity");
-				sf.Boolean (ref s.surfaces.minimum, "Minimum");
-				sf.Boolean (ref s.surfaces.maximum, "Maximum");
-				sf.Boolean (ref s.surfaces.median, "Median");
-				sf.Boolean (ref s.surfaces.std, "Std");
-				sf.Boolean (ref s.surfaces.variance, "Variance");
-				sf.Boolean (ref s.surfaces.backscatter, "Backscatter");
-				sf.Boolean (ref s.surfaces.backscatterEqualized, "BackscatterEqualized");
-				sf.Boolean (ref s.surfaces.quality, "Quality");
+				sf.Double (ref s.cellSize_m, "cellsize", s.cellSize_m);
+				sf.Boolean (ref s.differentIntensityCellSize, "differentintensitycellsize", s.differentIntensityCellSize);
+				sf.Double (ref s.intensityCellSize_m, "cellsizeintensity", s.intensityCellSize_m);
+				sf.Boolean (ref s.surfaces.minimum, "Minimum", s.surfaces.minimum);
+				sf.Boolean (ref s.surfaces.maximum, "Maximum", s.surfaces.maximum);
+				sf.Boolean (ref s.surfaces.median, "Median", s.surfaces.median);
+				sf.Boolean (ref s.surfaces.std, "Std", s.surfaces.std);
+				sf.Boolean (ref s.surfaces.variance, "Variance", s.surfaces.variance);
+				sf.Boolean (ref s.surfaces.backscatter, "Backscatter", s.surfaces.backscatter);
+				sf.Boolean (ref s.surfaces.backscatterEqualized, "BackscatterEqualized", s.surfaces.backscatterEqualized);
+				sf.Boolean (ref s.surfaces.quality, "Quality", s.surfaces.quality);
 			}
 		}
 

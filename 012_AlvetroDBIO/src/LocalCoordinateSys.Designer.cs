@@ -1,9 +1,6 @@
 using System;
-using EUtils;
-using SelroNor.Net;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.MGeometry;
-using MGeodesy;
 using System.Windows.Forms;
 using Alvetro.Common.ESerializer;
 

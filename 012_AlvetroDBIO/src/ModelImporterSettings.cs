@@ -1,6 +1,5 @@
-using Alvetro.ConvMath;
-using SelroNor.AutoForm;
-using SelroNor.AutoControl;
+using static SelroNor.AutoForm;
+using static SelroNor.AutoControl;
 using SelroNor;
 using Alvetro.Common.Utils;
 using Alvetro.Utils;
@@ -131,7 +130,7 @@ namespace Alvetro.DBIO
             /// </summary>
             private void Initialize()
             {
-                this.regridMethod = RasterDataTypes.RasterResamplingTypes.NearestNeighbor;
+                this.regridMethod = RasterDataTypes.RasterResamplingTypes.none;
                 this.minZ = double.NaN;
                 this.maxZ = double.NaN;
 
@@ -529,16 +528,16 @@ namespace Alvetro.DBIO
                 }
                 if (host.IssueCrsMismatchWarning())
                 {
-                    if (EMessageBox.Show("CRS mismatch detected. Continue importing raster?", "CRS Mismatch", "OK|Cancel", MessageIcon.Question, null) == 1)
+                    if (EMessageBox.Show("CRS mismatch detected. Continue importing raster?", "CRS Mismatch", "OK|Cancel", MessageIcon.question, null) == 1)
                     {
                         e.Cancel = true;
                         return;
                     }
-                    // Nearest neighbour is treated as no re-grid here, so a mismatch with this
-                    // method gets a second confirmation.
-                    if (host.RegridMethod == RasterDataTypes.RasterResamplingTypes.NearestNeighbor)
+                    // Without a re-grid method the raster is not warped to the model CRS, so a
+                    // mismatch then gets a second confirmation.
+                    if (host.RegridMethod == RasterDataTypes.RasterResamplingTypes.none)
                     {
-                        if (EMessageBox.Show("In order to apply CRS transformation a re-grid method must be specified (="+host.RegridMethod.ToString()+"). Continue importing raster?", "CRS Mismatch", "OK|Cancel", MessageIcon.Question, null) == 1)
+                        if (EMessageBox.Show("In order to apply CRS transformation a re-grid method must be specified (="+host.RegridMethod.ToString()+"). Continue importing raster?", "CRS Mismatch", "OK|Cancel", MessageIcon.question, null) == 1)
                         {
                             e.Cancel = true;
                             return;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Alvetro.Common.DTM;
-using Alvetro.Common.DTM.Data;
 using Alvetro.Common.DTM.Maps;
 using Alvetro.Common.DTM.Maps.Helpers;
 using Alvetro.Common.DTM.Points.Indexation;
@@ -15,7 +14,6 @@ using Alvetro.DBIO.Filtering;
 using Alvetro.GDAL.Raster;
 using Alvetro.MGeodesy;
 using Alvetro.Utils;
-using Alvetro.ConvMath;
 using Alvetro.Common.AlertCenter;
 
 namespace Alvetro.DBIO

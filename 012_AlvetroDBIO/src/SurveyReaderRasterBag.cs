@@ -14,7 +14,7 @@ using Alvetro.Common.BasicStructure;
 using Alvetro.Utils;
 using Alvetro.MGeodesy;
 using Alvetro.GDAL.Raster;
-using Alvetro.DBIO.ModelImporterSettings;
+using static Alvetro.DBIO.ModelImporterSettings;
 
 namespace Alvetro.DBIO
 {
@@ -152,9 +152,9 @@ namespace Alvetro.DBIO
                 if (this.geo.GetAlvetroReferenceSystem().RefSystemEpsg.HasValue)
                     raster_croid = this.geo.GetAlvetroReferenceSystem().RefSystemEpsg.Value;
 
-                RasterCRS raster_crs = new RasterCRS(raster_croid);
+                RasterCRS nm_crs = new RasterCRS(raster_croid);
 
-                string reasonForFail = rasterFacade.GdalRegridRaster(tempFileName, rasterImportRegridMethod, ref errMessage, raster_crs, rasterImportUserdefinedCrs);
+                string reasonForFail = rasterFacade.GdalRegridRaster(tempFileName, rasterImportRegridMethod, ref errMessage, nm_crs, rasterImportUserdefinedCrs);
                 // The regrid result is treated as the path of the written file: a non-empty value
                 // opens it, and an empty value aborts the import. errMessage may have been set by
                 // the call through ref.

@@ -11,7 +11,6 @@ using Alvetro.MGeodesy;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
-using Alvetro.Common.mvalues;
 
 using Alvetro.Common.DTM;
 using Alvetro.Common.DTM.DTM.Points;
@@ -22,7 +21,7 @@ using Alvetro.Utils;
 
 using Alvetro.Common.DTM.Maps.Indexers;
 using Alvetro.DBIO.Filtering;
-using ModelImporterSettings;
+using static Alvetro.DBIO.ModelImporterSettings;
 using CaltaTec;
 using Alvetro.Common.AlertCenter;
 

@@ -29,7 +29,7 @@ namespace OSGeo.GDAL
         GA_Update = 1
     }
 
-    public static class Gdal
+    public static partial class Gdal
     {
         public static void AllRegister()
         {
@@ -53,7 +53,7 @@ namespace OSGeo.GDAL
         }
     }
 
-    public class Driver
+    public partial class Driver
     {
         private readonly IntPtr handle;
 
@@ -79,7 +79,7 @@ namespace OSGeo.GDAL
         }
     }
 
-    public class Dataset : IDisposable
+    public partial class Dataset : IDisposable
     {
         private IntPtr handle;
 
@@ -117,7 +117,7 @@ namespace OSGeo.GDAL
         }
     }
 
-    public class Band
+    public partial class Band
     {
         private readonly IntPtr handle;
         // Bands belong to their dataset; the reference keeps it alive while the band is used.

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 namespace OSGeo
 {
-    internal static class Native
+    internal static partial class Native
     {
         internal const string Lib = "libgdal.so.32";
 

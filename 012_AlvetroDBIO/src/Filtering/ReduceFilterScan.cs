@@ -3,6 +3,7 @@ using System.Linq;
 
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.ESerializer;
+using SelroNor;
 
 namespace Alvetro.DBIO.Filtering
 {
@@ -10,7 +11,7 @@ namespace Alvetro.DBIO.Filtering
    /// A scan filter is a saved, grid-editable step; DoFilter may return null to drop the whole
    /// scan.
    /// </summary>
-   public abstract class ScanFilterBase : ESerializable, Ctrls.IDynamicGridContentProvider
+   public abstract class ScanFilterBase : ESerializable, dynamicGridContent.IPropertyHost
    {
 
       public abstract void Serialize(ESerializer ser);
@@ -21,7 +22,7 @@ namespace Alvetro.DBIO.Filtering
       public abstract string GetTypeName();
       public abstract ScanToFilter DoFilter(ScanToFilter s);
 
-      public abstract void GetDynamicGrid(Ctrls.dynamicGridContent dgc);
+      public abstract void GetDynamicGrid(dynamicGridContent dgc);
    }
 
    //-------------------------------------------------------
@@ -53,7 +54,7 @@ namespace Alvetro.DBIO.Filtering
          return "Remove every N'th scan";
       }
 
-      public override void GetDynamicGrid(Ctrls.dynamicGridContent dgc)
+      public override void GetDynamicGrid(dynamicGridContent dgc)
       {
          // The grid allows values from 1, but the change handler then clamps them to 2..100.
          var refProp = dgc.addInt("N'th scan", "RemoveNScan", "", 1, "Remove every N'th scan");
@@ -109,7 +110,7 @@ namespace Alvetro.DBIO.Filtering
          return "Keep only every N'th scan";
       }
 
-      public override void GetDynamicGrid(Ctrls.dynamicGridContent dgc)
+      public override void GetDynamicGrid(dynamicGridContent dgc)
       {
          var refProp = dgc.addInt("N'th scan", "RemoveNScan", "", 1, "Keep every N'th scan");
          refProp.onChanged += delegate
@@ -166,7 +167,7 @@ namespace Alvetro.DBIO.Filtering
          return "Remove every N'th point";
       }
 
-      public override void GetDynamicGrid(Ctrls.dynamicGridContent dgc)
+      public override void GetDynamicGrid(dynamicGridContent dgc)
       {
          dgc.addInt("N'th point", "RemoveNPoint", "", 1, "Remove every N'th point in scan");
       }
@@ -214,7 +215,7 @@ namespace Alvetro.DBIO.Filtering
          return "Keep only every N'th point";
       }
 
-      public override void GetDynamicGrid(Ctrls.dynamicGridContent dgc)
+      public override void GetDynamicGrid(dynamicGridContent dgc)
       {
          dgc.addInt("N'th point", "RemoveNPoint", "", 1, "Keep every N'th point in scan");
       }
@@ -287,7 +288,7 @@ namespace Alvetro.DBIO.Filtering
          return "Median depth";
       }
 
-      public override void GetDynamicGrid(Ctrls.dynamicGridContent dgc)
+      public override void GetDynamicGrid(dynamicGridContent dgc)
       {
          var refProp = dgc.addDoubleWithXYUnit("Min. threshold", "MinThreshold_cm", 0.01, "Define min. depth threshold value from median");
          // The handlers keep Min below Max by moving the other limit 100 away.
@@ -349,7 +350,7 @@ namespace Alvetro.DBIO.Filtering
          return "Average depth";
       }
 
-      public override void GetDynamicGrid(Ctrls.dynamicGridContent dgc)
+      public override void GetDynamicGrid(dynamicGridContent dgc)
       {
          // The fields are doubles but are edited through the integer control.
          var refProp = dgc.addIntWithXYUnit("Min. threshold", "MinThreshold_cm", 0.01, "Define min. depth threshold value from average");
