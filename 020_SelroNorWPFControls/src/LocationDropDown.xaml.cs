@@ -11,6 +11,7 @@ using System.Windows.Media;
 
 using Alvetro.Utils;
 using Alvetro.Utils.WPF;
+using Alvetro.Common.Licence.WPF;
 
 namespace SelroNor.WPF.Controls
 {

@@ -8,7 +8,7 @@ namespace EJoystick.Gamepad
             BUTTON,
             DPAD,
             UNBOUND,
-            // Named by NaviModel's KudaCore button registrations; appended so stored values keep theirs.
+            // Named by the main program's button registrations; appended so stored values keep theirs.
             SHOULDER
         }
 

@@ -52,18 +52,3 @@ namespace Alvetro.Utils
         }
     }
 }
-
-namespace Alvetro.Utils
-{
-    /// <summary>Display texts of enum values.</summary>
-    public static class EnumDescriptionExtensions
-    {
-        /// <summary>The value's [Description] text, else its name.</summary>
-        public static string Description(this Enum value)
-        {
-            var field = value.GetType().GetField(value.ToString());
-            var attr = field == null ? null : (System.ComponentModel.DescriptionAttribute)Attribute.GetCustomAttribute(field, typeof(System.ComponentModel.DescriptionAttribute));
-            return attr?.Description ?? value.ToString();
-        }
-    }
-}

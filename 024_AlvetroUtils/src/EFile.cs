@@ -103,10 +103,11 @@ namespace Alvetro.Utils
         /// Asks where to save; the folder chosen last under settingName (kept in Recent) is offered
         /// again. Returns the chosen path, or null when cancelled.
         /// </summary>
-        public static string saveFileDialog(string filter, string defaultPath = null, string settingName = null)
+        public static string saveFileDialog(string filter, string defaultPath = null, string settingName = null, string title = null)
         {
             using (var dialog = new SaveFileDialog { Filter = filter })
             {
+                if (title != null) dialog.Title = title;
                 if (!string.IsNullOrEmpty(defaultPath))
                 {
                     if (Directory.Exists(defaultPath)) dialog.InitialDirectory = defaultPath;
@@ -120,6 +121,7 @@ namespace Alvetro.Utils
                 if (last != null && Directory.Exists(last)) dialog.InitialDirectory = last;
                 if (dialog.ShowDialog() != DialogResult.OK) return null;
                 if (settingName != null) Recent.setString("EFile." + settingName, Path.GetDirectoryName(dialog.FileName));
+                onFileSave?.Invoke(dialog.FileName);
                 return dialog.FileName;
             }
         }

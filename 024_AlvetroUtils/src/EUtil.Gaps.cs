@@ -291,7 +291,7 @@ namespace Alvetro.Utils
         }
 
         /// <summary>A copy of the image with hue turned by hue degrees and saturation and value shifted (each clamped to 0..1).</summary>
-        public static Bitmap AdjustHSV(Bitmap image, double hue, double saturation, double value)
+        public static Bitmap AdjustHSV(this Bitmap image, double hue, double saturation, double value)
         {
             var result = new Bitmap(image.Width, image.Height);
             for (int y = 0; y < image.Height; y++)
@@ -399,23 +399,10 @@ namespace Alvetro.Utils
             }
         }
 
-        /// <summary>True when the first 4 KB hold no zero byte (a text file); false for missing files.</summary>
-        public static bool IsAsciiFile(string file)
+        /// <summary>True for a text file (FileUtilities.IsAsciiFile); a missing file gives false unless silent is off.</summary>
+        public static bool IsAsciiFile(string file, bool silent = true)
         {
-            try
-            {
-                using (var fs = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-                {
-                    var buf = new byte[4096];
-                    int n = fs.Read(buf, 0, buf.Length);
-                    for (int i = 0; i < n; i++) if (buf[i] == 0) return false;
-                    return true;
-                }
-            }
-            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
-            {
-                return false;
-            }
+            return Alvetro.Common.FileUtilities.FileUtilities.IsAsciiFile(file, silent);
         }
 
         /// <summary>Draws text with GDI (TextRenderer) at a pixel position; alignx/aligny 0/1/2 as in DrawString.</summary>

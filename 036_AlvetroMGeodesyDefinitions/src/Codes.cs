@@ -31,7 +31,6 @@ namespace Alvetro.MGeodesy.Definitions
         polar,    //peudo-type for CS
         INVALID,    // not (yet) known which kind
         // Kinds the EPSG (P1/11) object model of Alvetro.MGeodesy.EPSG tells apart.
-        ProjectedCoordinateSystem,
         GeodeticCoordinateSystem,
         GeodeticCoordinateSystem3D,
         GeocentricCoordinateSystem,
@@ -42,18 +41,13 @@ namespace Alvetro.MGeodesy.Definitions
         CartesianCoordinateSystem,
         EllipsoidalCoordinateSystem,
         LinearCoordinateSystem,
-        NotDefined,
         ProjectedCoordinateReferenceSystem,
         GeographicCoordinateReferenceSystem,
         GeographicCoordinateReferenceSystem3,
         GeocentricCRS,
-        Cartesian,
         Cartesian_2D,
         Cartesian_3D,
-        Ellipsoidal,
-        GeodeticDatum,
         GeodeticHorizontalEllipsoid,
-        ELLIPSOID,
         SPHERE,
     }
 

@@ -141,11 +141,11 @@ namespace Alvetro.Common.Licence {
                     }
 
                     // ask for the external folder path
-                    externalLicencePath = EUtil.EFile.saveFileDialog("Legacy softdongle|softdongle.txt", "c:\\alvetro\\softdongle.txt", "externalLicencePath", null);
+                    externalLicencePath = Alvetro.Utils.EFile.saveFileDialog("Legacy softdongle|softdongle.txt", "c:\\alvetro\\softdongle.txt", "externalLicencePath", null);
                     data.Add("Compatible310", "true");
                 } else {
                     // ask for the external folder path
-                    externalLicencePath = EUtil.EFile.saveFileDialog("ALVETRO licence|*.licence", null, "externalLicencePath", null);
+                    externalLicencePath = Alvetro.Utils.EFile.saveFileDialog("ALVETRO licence|*.licence", null, "externalLicencePath", null);
                 }
 
                 if (string.IsNullOrEmpty(externalLicencePath)) {
@@ -244,7 +244,7 @@ namespace Alvetro.Common.Licence {
                     Licence = numbersOnly
                 };
             } catch (Exception e) {
-                EUtil.ECrashLog.sLogMessage(":::" + e);
+                Alvetro.Utils.ECrashLog.sLogMessage(":::" + e);
                 return new LicenceStatus {
                     Error = "Could not connect to ALVETRO",
                     IsValid = false,
@@ -307,7 +307,7 @@ namespace Alvetro.Common.Licence {
                     list.Add(GetProduct(product));
                 }
             } catch {
-                EUtil.ECrashLog.sLogMessage(responseString);
+                Alvetro.Utils.ECrashLog.sLogMessage(responseString);
                 throw;
             }
 
@@ -329,12 +329,12 @@ namespace Alvetro.Common.Licence {
                 }
 
                 var fileName = dongleText.Substring(0, dongleText.IndexOf('\n')).Replace("dongleid=", "").Replace("id=", "").Trim();
-                EUtil.ECrashLog.sLogMessage("Saving dongle: " + fileName + newExtension);
+                Alvetro.Utils.ECrashLog.sLogMessage("Saving dongle: " + fileName + newExtension);
 
 
-                var legalFileName = EUtil.EUtil.GetLegalFileName(fileName);
+                var legalFileName = Alvetro.Utils.EUtil.GetLegalFileName(fileName);
                 if (legalFileName != fileName) {
-                    EUtil.ECrashLog.sLogMessage("legal: " + legalFileName);
+                    Alvetro.Utils.ECrashLog.sLogMessage("legal: " + legalFileName);
                 }
 
                 var licencePath = Path.Combine(AlvetroLock.GetDonglesFolder(), legalFileName + newExtension);
@@ -346,7 +346,7 @@ namespace Alvetro.Common.Licence {
 
                 return licencePath;
             } catch (Exception e) {
-                EUtil.ECrashLog.sLogMessage("Could not save dongle: " + e);
+                Alvetro.Utils.ECrashLog.sLogMessage("Could not save dongle: " + e);
                 throw;
             }
         }
@@ -381,7 +381,7 @@ namespace Alvetro.Common.Licence {
                 File.WriteAllText(licencePath, dongleText);
                 return licencePath;
             } catch (Exception e) {
-                EUtil.ECrashLog.sLogMessage("Could not save external dongle: " + e);
+                Alvetro.Utils.ECrashLog.sLogMessage("Could not save external dongle: " + e);
                 // ignored
             }
 
@@ -414,7 +414,7 @@ namespace Alvetro.Common.Licence {
                 var built = chain.Build(new X509Certificate2(certificate));
                 return built;
             } catch (Exception exception) {
-                EUtil.ECrashLog.sLogMessage(exception.ToString());
+                Alvetro.Utils.ECrashLog.sLogMessage(exception.ToString());
                 Console.WriteLine(exception.ToString());
                 return false;
             }
@@ -530,7 +530,7 @@ namespace Alvetro.Common.Licence {
         public static void UpdateServerURL(string licenceServerTmp) {
             if (Uri.TryCreate(licenceServerTmp, UriKind.Absolute, out var uriResult)) {
                 var val = uriResult.ToString().TrimEnd('/');
-                EUtil.ECrashLog.sLogMessage($"Updating service URI to {val}");
+                Alvetro.Utils.ECrashLog.sLogMessage($"Updating service URI to {val}");
                 _licenceServer = val;
             }
         }

@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using Alvetro.Common.Licence.WPF;
 using WorkspaceEditorAbstractions.MasterCsvEditor.Interfaces;
 using WorkspaceEditorAbstractions.MasterCsvEditor.Models;
 

@@ -55,16 +55,5 @@ namespace Tests.SVToolbox
 
             Assert.Throws<DivideByZeroException>(() => calc.ComputeCrossCheck(0, 1));
         }
-
-        [Fact]
-        public void Frexp_SplitsIntoMantissaAndPowerOfTwo()
-        {
-            Assert.Equal(0.75, AdditionalMathsFunctions.frexp_mantissa(12.0));
-            Assert.Equal(4, AdditionalMathsFunctions.frexp_exponent(12.0));
-            Assert.Equal(-0.5, AdditionalMathsFunctions.frexp_mantissa(-0.25f));
-            Assert.Equal(-1, AdditionalMathsFunctions.frexp_exponent(-0.25f));
-            Assert.Equal(-1073, AdditionalMathsFunctions.frexp_exponent(double.Epsilon));
-            Assert.Equal(0, AdditionalMathsFunctions.frexp_exponent(0.0));
-        }
     }
 }

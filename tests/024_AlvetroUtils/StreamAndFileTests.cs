@@ -20,7 +20,7 @@ namespace Tests.AlvetroUtils
             Assert.Equal(115200, com.port(9600));
             Assert.Equal("Even", com.Parameters["Parity"]);
 
-            var http = new EUri("http://10.0.0.5/ajax.chtml?req=general");
+            var http = new EUri("http://127.0.0.1/ajax.chtml?req=general");
             Assert.Equal(80, http.port(80));
             Assert.Equal("ajax.chtml?req=general", http.FileAndParameters);
 

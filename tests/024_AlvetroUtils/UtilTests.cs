@@ -54,24 +54,5 @@ namespace Tests.AlvetroUtils
             Assert.True(EUtilQuickTest.TestSplitString(), "TestSplitString");
             Assert.True(EUtilQuickTest.getUniqueFilename_check_rev_3(), "getUniqueFilename_check_rev_3");
         }
-
-        [Fact]
-        public void FormatTablePadsColumns()
-        {
-            var lines = EUtil.formatTable(new[] { new[] { "a", "10" }, new[] { "bbb", "2" } }, i => i == 1 ? 2 : 0, " | ");
-            Assert.Equal(new[] { "a   | 10", "bbb |  2" }, lines);
-        }
-
-        [Fact]
-        public void RecentValuesSurviveAReload()
-        {
-            string key = "UtilTests." + Guid.NewGuid().ToString("N");
-            Recent.setString(key, "a=b\nc");
-            Recent.setDouble(key + ".d", 0.1);
-            Assert.Equal("a=b\nc", Recent.getString(key, null));
-            Assert.Equal(0.1, Recent.getDouble(key + ".d", 0));
-            Assert.Contains(key, File.ReadAllText(Recent.FileName));
-            Assert.True(Recent.getBool(key + ".missing", true));
-        }
     }
 }

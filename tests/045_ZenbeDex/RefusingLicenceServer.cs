@@ -9,7 +9,8 @@ using System.Threading.Tasks;
 namespace Tests.Licence
 {
     /// <summary>
-    /// A licence server for tests on 127.0.0.1: it refuses every request (403) except the paths given an answer.
+    /// A licence server for tests on 127.0.0.1: it refuses every request (403); only the settings path
+    /// (/getSettings) may be answered, with its entry in Answers. Licence paths are refused whatever Answers holds.
     /// </summary>
     public sealed class RefusingLicenceServer : IDisposable
     {
@@ -58,7 +59,8 @@ namespace Tests.Licence
                         read += reader.Read(body, read, length - read);
                     lock (Requests) Requests.Add(path + " " + new string(body));
 
-                    var ok = Answers.TryGetValue(path, out var answer);
+                    string answer = null;
+                    var ok = path == "/getSettings" && Answers.TryGetValue(path, out answer);
                     var bytes = Encoding.UTF8.GetBytes(ok ? answer : "Refused");
                     var head = Encoding.ASCII.GetBytes((ok ? "HTTP/1.1 200 OK" : "HTTP/1.1 403 Forbidden") +
                         "\r\nContent-Type: text/plain\r\nConnection: close\r\nContent-Length: " + bytes.Length + "\r\n\r\n");

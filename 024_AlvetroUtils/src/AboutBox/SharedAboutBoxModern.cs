@@ -5,6 +5,7 @@ using System.Text;
 using System.Drawing;
 using System.Windows.Forms;
 using Alvetro.Utils.AboutBox.Resources;
+using Alvetro.MGeodesy.Definitions;
 
 namespace Alvetro.Utils.AboutBox
 {
@@ -298,7 +299,7 @@ namespace Alvetro.Utils.AboutBox
 
             if (vi.Bundle != Bundle.None)
             {
-                this.AppendDetailText("Bundle", vi.Bundle.Description());
+                this.AppendDetailText("Bundle", vi.Bundle.itemDescription());
             }
             if (vi.BundleVersion != null)
             {

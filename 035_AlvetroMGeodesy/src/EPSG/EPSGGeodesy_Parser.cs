@@ -23,7 +23,7 @@ namespace Alvetro.MGeodesy.EPSG
             switch (inString.Trim().ToLower())
             {
                 case "projected":
-                    return GeodeticObject.ProjectedCoordinateSystem;
+                    return GeodeticObject.projected;
                 case "geographic 2d":
                     return GeodeticObject.GeodeticCoordinateSystem;
                 case "geographic 3d":
@@ -47,7 +47,7 @@ namespace Alvetro.MGeodesy.EPSG
                 default:
                     break;
             }
-            return GeodeticObject.NotDefined;
+            return GeodeticObject.unknown;
         }
 
         /// <summary>
@@ -116,7 +116,7 @@ namespace Alvetro.MGeodesy.EPSG
             switch (inValue)
             {
                 case 1:
-                    return GeodeticObject.ProjectedCoordinateSystem;
+                    return GeodeticObject.projected;
                 case 2:
                     return GeodeticObject.GeodeticCoordinateSystem;
                 case 3:
@@ -132,7 +132,7 @@ namespace Alvetro.MGeodesy.EPSG
                 default:
                     break;
             }
-            return GeodeticObject.NotDefined;
+            return GeodeticObject.unknown;
         }
 
         /// <summary>
@@ -159,7 +159,7 @@ namespace Alvetro.MGeodesy.EPSG
                 default:
                     break;
             }
-            return GeodeticObject.NotDefined;
+            return GeodeticObject.unknown;
         }
     }
 }

@@ -271,7 +271,7 @@ from Header Control (index data):
 
                 if (unitType == MeasurementType.angle)
                 {
-                    // Unit 9122 is forced to the LatLon format regardless of the axis-order field.
+                    // Unit 9122 is read as plain floating-point degrees regardless of the axis-order field.
                     if (unitMeasure == 9122) importedAxisUnitOfMeasure = EPSG_Format.FloatingPoint; // Degree (supplier to define representation)
                     // DMS-style angle units are given pi/180 so that values converted from degrees
                     // come out in radians. For example, 90 gives 90 * 3.14159... / 180 = 1.5708
@@ -338,7 +338,7 @@ from Header Control (index data):
  
         private GeodeticObject SetObjectType(string inString)
         {
-            return GeodeticObject.NotDefined;
+            return GeodeticObject.unknown;
         }
  
 
@@ -426,7 +426,7 @@ from Header Control (index data):
                 }
 
                 if (data[9].Trim().Length > 0) extData.Add(GeodeticDescription.ScopeDescription, data[9]);
-                GeodeticObject type = GeodeticObject.NotDefined;
+                GeodeticObject type = GeodeticObject.unknown;
                 // The comment field is optional. Shorter records omit it without failing.
                 if (data.Length >= 12 && data[11].Trim().Length > 0) extData.Add(GeodeticDescription.CommentDescription, data[11]);
                 myGeodesy.AddObject(GeodesyFactory.CreateCoordinateReferenceSystem(
@@ -551,7 +551,7 @@ from Header Control (index data):
                                             (myGeodesy.DataSource[(myGeodesy.AddSource(
                                                 myGeodesy.DataSource,
                                                 GeodesyFactory.CreateSource("EPSG")))]),
-                                            GeodeticObject.GeodeticDatum,
+                                            GeodeticObject.datum,
                                             codeDatum,
                                             datumDate))) return false;
                                     myGeodesy.CoordinateReferenceSystems[conversionCode].Datum = myGeodesy.Datums[code];
@@ -751,7 +751,7 @@ from Header Control (index data):
                         int code;
                         code = int.TryParse(data[6], out code) ? code : myGeodesy.SetInternalCode();
 
-                        GeodeticObject isoType = GeodeticObject.NotDefined;
+                        GeodeticObject isoType = GeodeticObject.unknown;
                         int res;
                         if (int.TryParse(data[8], out res))
                         {

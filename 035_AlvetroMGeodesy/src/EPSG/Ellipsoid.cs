@@ -47,7 +47,7 @@ namespace Alvetro.MGeodesy.EPSG
         public double InverseFlattening
         {
             get {
-                if (Type == GeodeticObject.ELLIPSOID) {
+                if (Type == GeodeticObject.ellipsoid) {
                     if (Definition == 1) {
                         return (SemiMajor) / (SemiMajor - SecondParameter);
                     }
@@ -77,7 +77,7 @@ namespace Alvetro.MGeodesy.EPSG
         /// Create ellipsoid based on semimajor and inverse flattening parameters 
         /// </summary>
         /// <param name="name">Name of this ellipsoid</param>
-        public Ellipsoid(double semiMajor, double invFlattening, string name = "") : this(0, null, GeodeticObject.ELLIPSOID, name, semiMajor, invFlattening, null, 0) { }
+        public Ellipsoid(double semiMajor, double invFlattening, string name = "") : this(0, null, GeodeticObject.ellipsoid, name, semiMajor, invFlattening, null, 0) { }
         /// <summary>
         /// Initialize full featured ellipsoid object described in EPSG dataset
         /// </summary>

@@ -300,7 +300,7 @@ namespace Alvetro.MGeodesy.EPSG
             string newDirection = "";
 
             // Determine type of axis to create
-            if (CoordinateSystems[CoordinateSystem].Type == Definitions.GeodeticObject.Cartesian)
+            if (CoordinateSystems[CoordinateSystem].Type == Definitions.GeodeticObject.cartesian)
             {
                 // Any axis number above 2 maps to Z, or to the third name in the other branches.
                 newName = (axis == 1) ? "X" : (axis == 2) ? "Y" : "Z";
@@ -309,7 +309,7 @@ namespace Alvetro.MGeodesy.EPSG
                 unitCode = GetDefaultUnit(Definitions.MeasurementType.length);
             }
 
-            if (CoordinateSystems[CoordinateSystem].Type == Definitions.GeodeticObject.Ellipsoidal)
+            if (CoordinateSystems[CoordinateSystem].Type == Definitions.GeodeticObject.ellipsoidal)
             {
                 newName = (axis == 1) ? "Geodetic Latitude" : (axis == 2) ? "Geodetic Longitude" : "Ellipsoidal Height";
                 newAbbreviation = (axis == 1) ? "Lat" : (axis == 2) ? "Lon" : "h";
@@ -339,7 +339,7 @@ namespace Alvetro.MGeodesy.EPSG
             Source mySource = GeodesyFactory.CreateSource("ALVETRO");
 
             if (CoordinateReferenceSystems[Code].Type == Definitions.GeodeticObject.GeographicCoordinateReferenceSystem || CoordinateReferenceSystems[Code].Type == Definitions.GeodeticObject.GeographicCoordinateReferenceSystem3)
-                CoordinateSystems.Add(newCode, GeodesyFactory.CreateCoordinateSystem(newCode, mySource, "", Definitions.GeodeticObject.Ellipsoidal,
+                CoordinateSystems.Add(newCode, GeodesyFactory.CreateCoordinateSystem(newCode, mySource, "", Definitions.GeodeticObject.ellipsoidal,
                     CoordinateReferenceSystems[Code].Type == Definitions.GeodeticObject.GeographicCoordinateReferenceSystem ? 2 : 3,
                     Units[GetDefaultUnit(Definitions.MeasurementType.angle)]));
 
@@ -349,7 +349,7 @@ namespace Alvetro.MGeodesy.EPSG
                 CoordinateSystems.Add(newCode, GeodesyFactory.CreateCoordinateSystem(newCode, mySource, "", Definitions.GeodeticObject.Cartesian_2D, 2,
                     Units[GetDefaultUnit(Definitions.MeasurementType.length)]));
 
-            if (CoordinateReferenceSystems[Code].Type == Definitions.GeodeticObject.Cartesian)
+            if (CoordinateReferenceSystems[Code].Type == Definitions.GeodeticObject.cartesian)
                 CoordinateSystems.Add(newCode, GeodesyFactory.CreateCoordinateSystem(newCode, mySource, "", Definitions.GeodeticObject.Cartesian_3D, 3,
                     Units[GetDefaultUnit(Definitions.MeasurementType.length)]));
 
@@ -367,7 +367,7 @@ namespace Alvetro.MGeodesy.EPSG
             if (mySearch == Definitions.GeodeticObject.GeocentricCRS)
                 return GetDefaultUnit(Definitions.MeasurementType.length);
 
-            if (mySearch == Definitions.GeodeticObject.Ellipsoidal)
+            if (mySearch == Definitions.GeodeticObject.ellipsoidal)
                 return GetDefaultUnit(Definitions.MeasurementType.angle);
 
             return 0;

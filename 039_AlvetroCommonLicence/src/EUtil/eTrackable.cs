@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Alvetro.Utils;
 
 namespace Alvetro.Common.Licence.EUtil
 {

@@ -35,7 +35,7 @@ namespace Alvetro.Common.Licence.Etil
                 {
                     // With no folder given, the file goes to the temp folder under a name hashed
                     // from the URL, so the same URL always maps to the same temporary path.
-                    LocalFile = EUtil.EUtil.getTempFolder(null) + "\\" + EUtil.EUtil.GetHashCode32(sFtpFile);
+                    LocalFile = Alvetro.Utils.EUtil.getTempFolder(null) + "\\" + Alvetro.Utils.EUtil.GetHashCode32(sFtpFile);
                 }
                 else
                 {

@@ -41,7 +41,7 @@ namespace Alvetro.Common.Licence.WPF
             this.canExecute = canExecute;
         }
 
-        public RelayCommand(Action<object> execute, Func<object, bool> canExecute)
+        public RelayCommand(Action<object> execute, Func<object, bool> canExecute = null)
         {
             if (execute == null)
             {

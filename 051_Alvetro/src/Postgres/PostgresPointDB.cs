@@ -40,9 +40,9 @@ namespace Alvetro.Postgres
             AttributesInfoCache = new ConcurrentDictionary<int, AttributesInfo>();
         }
 
-        private bool ExecuteQuery(string query)
+        private bool ExecuteQuery(string query, params NpgsqlParameter[] parameters)
         {
-            return PostgresUtils.ExecuteQuery(query, connectionString);
+            return PostgresUtils.ExecuteQuery(query, connectionString, parameters);
         }
 
         private object writeBlob(string sql, int id, int fileID, List<DatabaseRecord> points)
@@ -155,7 +155,7 @@ namespace Alvetro.Postgres
 
         public string getFileName(int fileID)
         {
-            if (PostgresUtils.TryGetFirstRowStringFromQuery("SELECT name FROM filenames WHERE id=" + fileID, out string result, connectionString))
+            if (PostgresUtils.TryGetFirstRowStringFromQuery("SELECT name FROM filenames WHERE id=@id", out string result, connectionString, new NpgsqlParameter("@id", fileID)))
             {
                 return result;
             }
@@ -171,23 +171,23 @@ namespace Alvetro.Postgres
 
             foreach (int id in ids)
             {
-                ExecuteQuery(string.Format("DELETE FROM BeamData WHERE fileid={0}", id));
+                ExecuteQuery("DELETE FROM BeamData WHERE fileid=@fileid", new NpgsqlParameter("@fileid", id));
             }
             foreach (int id in ids)
             {
-                ExecuteQuery(string.Format("DELETE FROM filenames WHERE id={0}", id));
+                ExecuteQuery("DELETE FROM filenames WHERE id=@id", new NpgsqlParameter("@id", id));
             }
             foreach (int id in ids)
             {
-                ExecuteQuery(string.Format("DELETE FROM Settings WHERE x={0} AND y=0 AND z=-1", id));
+                ExecuteQuery("DELETE FROM Settings WHERE x=@fileid AND y=0 AND z=-1", new NpgsqlParameter("@fileid", id));
             }
         }
 
         public void deleteRawPoints(int fileID)
         {
-            ExecuteQuery("DELETE FROM BeamData WHERE fileid=" + fileID + ";");
+            ExecuteQuery("DELETE FROM BeamData WHERE fileid=@fileid;", new NpgsqlParameter("@fileid", fileID));
             AttributesInfoCache.TryRemove(fileID, out var _);
-            ExecuteQuery("DELETE FROM Settings WHERE x=" + fileID + " AND y=0 AND z=-2 AND key='AttributesInfo';");
+            ExecuteQuery("DELETE FROM Settings WHERE x=@fileid AND y=0 AND z=-2 AND key='AttributesInfo';", new NpgsqlParameter("@fileid", fileID));
         }
 
         #endregion files
@@ -229,7 +229,8 @@ namespace Alvetro.Postgres
 
             foreach (var u in updates)
             {
-                ExecuteQuery(string.Format("UPDATE BeamData SET zlow={0}, zhigh={1} WHERE id={2}", u[0], u[1], u[2]));
+                ExecuteQuery("UPDATE BeamData SET zlow=@zlow, zhigh=@zhigh WHERE id=@id",
+                    new NpgsqlParameter("@zlow", u[0]), new NpgsqlParameter("@zhigh", u[1]), new NpgsqlParameter("@id", (int)u[2]));
             }
         }
 
@@ -255,12 +256,14 @@ namespace Alvetro.Postgres
         /// </summary>
         public BlobList getBlobsInRange(long zl, long zh)
         {
-            return PostgresUtils.readBlockCollection("SELECT id, fileid FROM BeamData WHERE zlow<=" + zh + " AND zhigh>=" + zl, connectionString);
+            return PostgresUtils.readBlockCollection("SELECT id, fileid FROM BeamData WHERE zlow<=@zh AND zhigh>=@zl", connectionString,
+                new NpgsqlParameter("@zh", zh), new NpgsqlParameter("@zl", zl));
         }
 
         public bool rangeTouched(long z0, long z1)
         {
-            PostgresUtils.GetFirstRowBoolFromQuery(string.Format("SELECT EXISTS(SELECT 1 FROM BeamData WHERE (zlow <= {0} AND zhigh >= {1}))", z1, z0), out bool touched, connectionString);
+            PostgresUtils.GetFirstRowBoolFromQuery("SELECT EXISTS(SELECT 1 FROM BeamData WHERE (zlow <= @z1 AND zhigh >= @z0))", out bool touched, connectionString,
+                new NpgsqlParameter("@z1", z1), new NpgsqlParameter("@z0", z0));
             return touched;
         }
 
@@ -349,7 +352,7 @@ namespace Alvetro.Postgres
             var blockIDs = new BlobList();
             foreach (int pointSourceID in pointSourceIDs)
             {
-                blockIDs.AddRange(PostgresUtils.readBlockCollection("SELECT id, fileid FROM BeamData WHERE fileid=" + pointSourceID, connectionString));
+                blockIDs.AddRange(PostgresUtils.readBlockCollection("SELECT id, fileid FROM BeamData WHERE fileid=@fileid", connectionString, new NpgsqlParameter("@fileid", pointSourceID)));
             }
             return new BlobIterator(blockIDs, new BlobFetcher(this), null, cb);
         }

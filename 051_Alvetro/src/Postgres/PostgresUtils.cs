@@ -69,14 +69,24 @@ namespace Alvetro.Postgres
             return rows;
         }
 
-        public static bool ExecuteQuery(string query, string connectionString)
+        /// <summary>
+        /// The command of a query, with the values it takes as parameters (@name in the SQL).
+        /// </summary>
+        private static NpgsqlCommand Command(string query, NpgsqlConnection conn, NpgsqlParameter[] parameters)
+        {
+            var cmd = new NpgsqlCommand(query, conn);
+            cmd.Parameters.AddRange(parameters);
+            return cmd;
+        }
+
+        public static bool ExecuteQuery(string query, string connectionString, params NpgsqlParameter[] parameters)
         {
             try
             {
                 using (var conn = new NpgsqlConnection(connectionString))
                 {
                     conn.Open();
-                    new NpgsqlCommand(query, conn).ExecuteNonQuery();
+                    Command(query, conn, parameters).ExecuteNonQuery();
                 }
                 return true;
             }
@@ -89,43 +99,43 @@ namespace Alvetro.Postgres
         /// <summary>
         /// The first column of the first row, or null when no row (or a NULL) comes back.
         /// </summary>
-        private static object GetFirstValue(string query, string connectionString)
+        private static object GetFirstValue(string query, string connectionString, NpgsqlParameter[] parameters)
         {
             using (var conn = new NpgsqlConnection(connectionString))
             {
                 conn.Open();
-                var value = new NpgsqlCommand(query, conn).ExecuteScalar();
+                var value = Command(query, conn, parameters).ExecuteScalar();
                 return value == DBNull.Value ? null : value;
             }
         }
 
-        public static string GetFirstRowStringFromQuery(string query, string connectionString)
+        public static string GetFirstRowStringFromQuery(string query, string connectionString, params NpgsqlParameter[] parameters)
         {
-            return Convert.ToString(GetFirstValue(query, connectionString), CultureInfo.InvariantCulture);
+            return Convert.ToString(GetFirstValue(query, connectionString, parameters), CultureInfo.InvariantCulture);
         }
 
         /// <summary>
         /// False, with value 0, when no row or a NULL comes back.
         /// </summary>
-        public static bool GetFirstRowInt32FromQuery(string query, out int value, string connectionString)
+        public static bool GetFirstRowInt32FromQuery(string query, out int value, string connectionString, params NpgsqlParameter[] parameters)
         {
-            var res = GetFirstValue(query, connectionString);
+            var res = GetFirstValue(query, connectionString, parameters);
             value = res == null ? 0 : Convert.ToInt32(res, CultureInfo.InvariantCulture);
             return res != null;
         }
 
-        public static bool GetFirstRowBoolFromQuery(string query, out bool value, string connectionString)
+        public static bool GetFirstRowBoolFromQuery(string query, out bool value, string connectionString, params NpgsqlParameter[] parameters)
         {
-            var res = GetFirstValue(query, connectionString);
+            var res = GetFirstValue(query, connectionString, parameters);
             value = res != null && Convert.ToBoolean(res, CultureInfo.InvariantCulture);
             return res != null;
         }
 
-        public static bool TryGetFirstRowStringFromQuery(string query, out string value, string connectionString)
+        public static bool TryGetFirstRowStringFromQuery(string query, out string value, string connectionString, params NpgsqlParameter[] parameters)
         {
             try
             {
-                value = GetFirstRowStringFromQuery(query, connectionString);
+                value = GetFirstRowStringFromQuery(query, connectionString, parameters);
                 return true;
             }
             catch (Exception)
@@ -135,12 +145,12 @@ namespace Alvetro.Postgres
             }
         }
 
-        public static bool TryGetFirstRowInt32FromQuery(string query, out int value, string connectionString)
+        public static bool TryGetFirstRowInt32FromQuery(string query, out int value, string connectionString, params NpgsqlParameter[] parameters)
         {
             try
             {
                 // True when the query ran, whether or not a row came back (value is then 0).
-                GetFirstRowInt32FromQuery(query, out value, connectionString);
+                GetFirstRowInt32FromQuery(query, out value, connectionString, parameters);
                 return true;
             }
             catch (Exception)
@@ -153,13 +163,13 @@ namespace Alvetro.Postgres
         /// <summary>
         /// Reads (blob id, file id) rows into a blob list.
         /// </summary>
-        public static BlobList readBlockCollection(string sql, string connectionString)
+        public static BlobList readBlockCollection(string sql, string connectionString, params NpgsqlParameter[] parameters)
         {
             var l = new BlobList();
             using (var conn = new NpgsqlConnection(connectionString))
             {
                 conn.Open();
-                using (var reader = new NpgsqlCommand(sql, conn).ExecuteReader())
+                using (var reader = Command(sql, conn, parameters).ExecuteReader())
                 {
                     while (reader.Read())
                     {

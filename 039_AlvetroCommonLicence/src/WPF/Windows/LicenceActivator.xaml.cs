@@ -300,7 +300,7 @@ namespace Alvetro.Common.Licence.WPF.Windows
                 // when the theme value is 0.
                 if ((int)AlvetroThemeColors.Theme == 0)
                 {
-                    sprite = EUtil.EUtil.AdjustHSV(sprite, 0, -1, 0);
+                    sprite = Alvetro.Utils.EUtil.AdjustHSV(sprite, 0, -1, 0);
                 }
                 
                 return Imaging.CreateBitmapSourceFromHBitmap(
@@ -475,7 +475,7 @@ namespace Alvetro.Common.Licence.WPF.Windows
 
         private void OnAddLicenceFile(object sender, RoutedEventArgs routedEventArgs)
         {
-            var someFile = EUtil.EUtil.showOpenFileDialog(null, "LicenceFilePath",
+            var someFile = Alvetro.Utils.EUtil.showOpenFileDialog(null, "LicenceFilePath",
                 "ALVETRO licence (*.licence)|*.licence|ALVETRO checkout licence (*.checkout)|*.checkout|ALVETRO softdongle (*.txt)|*.txt");
 
             if (string.IsNullOrEmpty(someFile))

@@ -1,5 +1,6 @@
 using Alvetro.Common.Licence;
 using Alvetro.Common.Licence.EUtil;
+using Alvetro.Utils;
 using System;
 using System.Diagnostics;
 using System.IO;

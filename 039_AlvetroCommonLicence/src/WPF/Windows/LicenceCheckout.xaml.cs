@@ -1,5 +1,7 @@
 using Alvetro.Common.Licence.EUtil;
 using Alvetro.Common.Licence.EUtil.UI.AboutBox;
+using Alvetro.Utils;
+using Alvetro.Utils.AboutBox;
 using Alvetro.Common.Licence.WPF.Controls;
 using Alvetro.Common.Licence.WPF.ListSelectWindow;
 using ZenbeDex;

@@ -1,4 +1,5 @@
 using Alvetro.Common.Licence.EUtil;
+using Alvetro.Utils;
 using System;
 using System.Windows;
 
