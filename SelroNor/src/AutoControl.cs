@@ -13,24 +13,43 @@ namespace SelroNor
     /// then every row shows the value the host hands over now. Rows are matched by position, kind
     /// and caption, so a host may add or drop rows depending on its values.
     /// </summary>
-    public class AutoControl : UserControl
+    public partial class AutoControl : UserControl
     {
-        private readonly AutoForm.Host host;
+        private AutoForm.Host host;
         private readonly Handler handler;
         private readonly TableLayoutPanel table;
         internal List<Row> rows = new List<Row>();
         private readonly Dictionary<string, bool> sectionExpanded = new Dictionary<string, bool>();
         private bool syncing;
 
-        public AutoControl(AutoForm.Host host)
+        public AutoControl(AutoForm.Host host, ACSkin skin = null)
         {
             this.host = host;
+            this.skin = skin ?? defaultSkin;
             handler = new Handler(this);
             table = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Top, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink };
             table.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
             table.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100));
             AutoScroll = true;
+            BackColor = this.skin.bgColor;
+            Padding = new Padding(this.skin.margin);
+            BorderStyle = this.skin.border ? BorderStyle.FixedSingle : BorderStyle.None;
             Controls.Add(table);
+            Run(null);
+        }
+
+        /// <summary>An empty panel; setHost gives it its rows.</summary>
+        public AutoControl() : this(null)
+        {
+        }
+
+        /// <summary>Shows the rows of another host.</summary>
+        public void setHost(AutoForm.Host host)
+        {
+            this.host = host;
+            rows.ForEach(r => r.Dispose());
+            rows = new List<Row>();
+            table.Controls.Clear();
             Run(null);
         }
 
@@ -43,10 +62,20 @@ namespace SelroNor
         /// <summary>Runs the host once: pending edits go into the host, then the controls show the host's values.</summary>
         internal void Run(Row source)
         {
+            if (host == null)
+                return;
             List<Row> old = rows;
-            handler.Begin(old);
+            handler.Begin(old, source != null);
             host.ExposeGui(handler);
             List<Row> now = handler.End();
+            if (handler.dirty || handler.varsChanged())
+            {
+                // An edit was stored (or the host changed values while storing it): run the host
+                // once more, so errors and rows that depend on the new value show it.
+                handler.Begin(now, false);
+                host.ExposeGui(handler);
+                now = handler.End();
+            }
             bool relayout = now.Count != old.Count;
             for (int i = 0; i < now.Count && !relayout; i++)
                 relayout = now[i] != old[i] || now[i].VisibleChanged;
@@ -155,6 +184,9 @@ namespace SelroNor
                     tr.ValueChanged += (s, e) => Edited(r, r.Min + (r.Max - r.Min) * tr.Value / SliderSteps);
                     r.Editor = tr;
                     break;
+                default:
+                    CreateMore(r);
+                    break;
             }
         }
 
@@ -218,6 +250,9 @@ namespace SelroNor
                     tr.Value = Math.Max(0, Math.Min(SliderSteps, pos));
                     r.Label.Text = r.Caption + " (" + v.ToString("G4", CultureInfo.InvariantCulture) + ")";
                     break;
+                default:
+                    SyncMore(r);
+                    break;
             }
             ShowError(r);
         }
@@ -227,7 +262,7 @@ namespace SelroNor
             if (r.Editor == null)
                 return;
             string e = r.ErrorText;
-            r.Editor.BackColor = e == null ? SystemColors.Window : Color.MistyRose;
+            r.Editor.BackColor = e == null ? (r.Kind == RowKind.Text ? skin.textBoxBackgroundColor : BackColor) : Color.MistyRose;
             r.Label.ForeColor = e == null ? SystemColors.ControlText : Color.Red;
         }
 
@@ -238,10 +273,10 @@ namespace SelroNor
             return sectionExpanded[section];
         }
 
-        internal enum RowKind { Section, Header, Separator, Check, Text, Combo, Button, Buttons, Slider }
+        internal enum RowKind { Section, Header, Separator, Check, Text, Combo, Button, Buttons, Slider, Info, Radio, Path }
 
         /// <summary>One row of the panel: what the host asked for in the last run and its controls.</summary>
-        internal class Row
+        internal partial class Row
         {
             public RowKind Kind;
             public string Caption;
@@ -286,7 +321,7 @@ namespace SelroNor
         /// Handed to AutoForm.Host.ExposeGui. Each call stands for one row; a value the user changed
         /// in that row since the last run is written into the ref before the call returns.
         /// </summary>
-        public class Handler
+        public partial class Handler
         {
             private readonly AutoControl owner;
             private List<Row> old;
@@ -298,11 +333,14 @@ namespace SelroNor
                 this.owner = owner;
             }
 
-            internal void Begin(List<Row> old)
+            internal void Begin(List<Row> old, bool storing)
             {
                 this.old = old;
                 now = new List<Row>();
                 sectionOpen = true;
+                action = storing ? exposeaction.store : exposeaction.configtoview;
+                changed = false;
+                dirty = false;
             }
 
             internal List<Row> End() => now;
@@ -324,7 +362,7 @@ namespace SelroNor
             }
 
             /// <summary>Starts a titled group; clicking the title folds the rows up to the next section.</summary>
-            public void Section(string caption, bool expanded = true)
+            public void Section(string caption, bool expanded = true, bool startWithLeft = true)
             {
                 Row r = Next(RowKind.Section, caption);
                 SetVisible(r, true);
@@ -347,7 +385,7 @@ namespace SelroNor
                 if (r.Dirty)
                 {
                     value = (bool)r.Pending;
-                    r.Dirty = false;
+                    Stored(r);
                 }
                 r.Value = value;
                 SetVisible(r, true);
@@ -363,7 +401,7 @@ namespace SelroNor
                 if (r.Dirty)
                 {
                     value = (string)r.Pending;
-                    r.Dirty = false;
+                    Stored(r);
                 }
                 r.Text = value ?? "";
             }
@@ -375,7 +413,7 @@ namespace SelroNor
                 if (r.Dirty)
                 {
                     value = (double)r.Pending;
-                    r.Dirty = false;
+                    Stored(r);
                 }
                 r.Text = FormatDouble(value * scale, precision);
             }
@@ -413,7 +451,7 @@ namespace SelroNor
                 if (r.Dirty)
                 {
                     value = (T)r.Pending;
-                    r.Dirty = false;
+                    Stored(r);
                 }
                 T[] list = items.ToArray();
                 r.Items = list.Cast<object>().ToArray();
@@ -424,7 +462,7 @@ namespace SelroNor
                 SetVisible(r, true);
             }
 
-            public void Button(string caption, Action onClick)
+            public void Button(string caption, Action onClick = null)
             {
                 Row r = Next(RowKind.Button, caption);
                 r.Click = onClick;
@@ -448,7 +486,7 @@ namespace SelroNor
                 if (r.Dirty)
                 {
                     value = (double)r.Pending;
-                    r.Dirty = false;
+                    Stored(r);
                 }
                 r.Min = min;
                 r.Max = max;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Reflection;
 
 namespace SelroNor
@@ -11,7 +12,7 @@ namespace SelroNor
     /// property (public or not) of currentClientObject, or of the object passed, by name. Set as a
     /// PropertyGrid's SelectedObject, edits are written straight into those members.
     /// </summary>
-    public class dynamicGridContent : ICustomTypeDescriptor
+    public partial class dynamicGridContent : ICustomTypeDescriptor
     {
         /// <summary>An object that lists its own rows.</summary>
         public interface IPropertyHost
@@ -53,70 +54,75 @@ namespace SelroNor
             currentClientObject = keep;
         }
 
-        /// <summary>A row that shows a fixed text.</summary>
+        /// <summary>
+        /// A row for the member of currentClientObject named value when there is one, else a row
+        /// that shows value as a fixed text.
+        /// </summary>
         public dynamicEntry add(string name, string value)
         {
+            if (currentClientObject != null && dynamicEntry.HasMember(currentClientObject, value))
+                return Member(name, currentClientObject, value, "");
             return Add(new dynamicEntry(name, category, "", value));
         }
 
-        public dynamicEntry addBool(string name, string property, string help = "") => Member(name, currentClientObject, property, help);
+        public dynamicEntry addBool(string name, string property, string description = "") => Member(name, currentClientObject, property, description);
 
         public dynamicEntry addBool(string name, object target, string property) => Member(name, target, property, "");
 
-        public dynamicEntry addColor(string name, string property, string help = "") => Member(name, currentClientObject, property, help);
+        public dynamicEntry addColor(string name, string property, string description = "") => Member(name, currentClientObject, property, description);
 
         public dynamicEntry addColor(string name, object target, string property) => Member(name, target, property, "");
 
-        public dynamicEntry addEnum(string name, string property, string help = "") => Member(name, currentClientObject, property, help);
+        public dynamicEntry addEnum(string name, string property, string description = "") => Member(name, currentClientObject, property, description);
 
-        public dynamicEntry addString(string name, string property, string help = "") => Member(name, currentClientObject, property, help);
+        public dynamicEntry addString(string name, string property, string description = "") => Member(name, currentClientObject, property, description);
 
-        public dynamicEntry addDouble(string name, string property, string unit = "", double step = 1, string help = "") => Member(name + Unit(unit), currentClientObject, property, help);
+        public dynamicEntry addDouble(string name, string property, string unit = "", double step = 1, string description = "") => Member(name + Unit(unit), currentClientObject, property, description);
 
         /// <summary>A number shown as member * scale with the given decimals.</summary>
         public dynamicEntry addDouble(string name, object target, string property, string unit, double scale, int decimals) => Member(name + Unit(unit), target, property, "", scale, decimals);
 
-        public dynamicEntry addFloat(string name, string property, string unit = "", double step = 1, string help = "") => Member(name + Unit(unit), currentClientObject, property, help);
+        public dynamicEntry addFloat(string name, string property, string unit = "", double step = 1, string description = "") => Member(name + Unit(unit), currentClientObject, property, description);
 
-        public dynamicEntry addInt(string name, string property, string unit = "", double step = 1, string help = "") => Member(name + Unit(unit), currentClientObject, property, help);
+        public dynamicEntry addInt(string name, string property, string unit = "", double step = 1, string description = "") => Member(name + Unit(unit), currentClientObject, property, description);
 
-        public dynamicEntry addIntReadOnly(string name, int value, string unit = "", double step = 1, string help = "")
+        public dynamicEntry addIntReadOnly(string name, int value, string unit = "", double step = 1, string description = "")
         {
-            return Add(new dynamicEntry(name + Unit(unit), category, help, value));
+            return Add(new dynamicEntry(name + Unit(unit), category, description, value));
         }
 
         /// <summary>A horizontal distance: member * scale is metres (0.01 for a member in cm).</summary>
-        public dynamicEntry addDoubleWithXYUnit(string name, string property, double scale, string help = "") => Member(name + Unit(AutoControl.XYUnit), currentClientObject, property, help, scale);
+        public dynamicEntry addDoubleWithXYUnit(string name, string property, double scale = 1, string description = "") => Member(name + Unit(AutoControl.XYUnit), currentClientObject, property, description, scale);
 
-        public dynamicEntry addIntWithXYUnit(string name, string property, double scale, string help = "") => Member(name + Unit(AutoControl.XYUnit), currentClientObject, property, help, scale);
+        public dynamicEntry addIntWithXYUnit(string name, string property, double scale, string description = "") => Member(name + Unit(AutoControl.XYUnit), currentClientObject, property, description, scale);
 
         /// <summary>A vertical distance: member * scale is metres.</summary>
-        public dynamicEntry addDoubleWithZUnit(string name, string property, double scale, string help = "") => Member(name + Unit(AutoControl.ZUnit), currentClientObject, property, help, scale);
+        public dynamicEntry addDoubleWithZUnit(string name, string property, double scale = 1, string description = "") => Member(name + Unit(AutoControl.ZUnit), currentClientObject, property, description, scale);
 
         /// <summary>A number kept within min..max.</summary>
-        public dynamicEntry addSlider(string name, object target, string property, string unit, double step, double min, double max)
+        public dynamicEntry addSlider(string name, object target, string property, string unit, double step, double min, double max, string description = "", bool logarithmic = false)
         {
-            dynamicEntry e = Member(name + Unit(unit), target, property, "");
+            dynamicEntry e = Member(name + Unit(unit), target, property, description);
             e.min = min;
             e.max = max;
             return e;
         }
 
-        private static string Unit(string unit) => string.IsNullOrEmpty(unit) ? "" : " [" + unit + "]";
+        internal static string Unit(string unit) => string.IsNullOrEmpty(unit) ? "" : " [" + unit + "]";
 
-        private dynamicEntry Member(string name, object target, string property, string help, double scale = 1, int decimals = -1)
+        internal dynamicEntry Member(string name, object target, string property, string description, double scale = 1, int decimals = -1)
         {
-            return Add(new dynamicEntry(name, category, help, target, property, scale, decimals));
+            return Add(new dynamicEntry(name, category, description, target, property, scale, decimals));
         }
 
-        private dynamicEntry Add(dynamicEntry e)
+        internal dynamicEntry Add(dynamicEntry e)
         {
             e.key = "p" + entries.Count;
             entries.Add(e);
             return e;
         }
 
-        public PropertyDescriptorCollection GetProperties() => new PropertyDescriptorCollection(entries.ToArray());
+        public PropertyDescriptorCollection GetProperties() => new PropertyDescriptorCollection(entries.Where(e => e.isVisible).ToArray());
 
         public PropertyDescriptorCollection GetProperties(Attribute[] attributes) => GetProperties();
 
@@ -145,57 +151,55 @@ namespace SelroNor
     /// One row of a dynamicGridContent: a field or property of an object, or a fixed value. A
     /// numeric member is shown as member * scale and written back divided by scale.
     /// </summary>
-    public class dynamicEntry : PropertyDescriptor
+    public partial class dynamicEntry : PropertyDescriptor
     {
         internal string key;
         private readonly string name;
         private readonly object target;
         private readonly FieldInfo fieldInfo;
         private readonly PropertyInfo propInfo;
-        private readonly object fixedValue;
+        private object fixedValue;
         private readonly double scale = 1;
         private readonly int decimals = -1;
         private bool readOnly;
         internal double min = double.NegativeInfinity, max = double.PositiveInfinity;
 
-        /// <summary>Run after an edit has been written into the member.</summary>
-        public Action onChanged;
+        public delegate void onChangedDel();
 
-        internal dynamicEntry(string name, string category, string help, object value)
-            : base(name, Attrs(category, help))
+        /// <summary>Run after an edit has been written into the member.</summary>
+        public onChangedDel onChanged;
+
+        internal dynamicEntry(string name, string category, string description, object value)
+            : base(name, Attrs(category, description))
         {
             this.name = name;
             fixedValue = value;
             readOnly = true;
         }
 
-        internal dynamicEntry(string name, string category, string help, object target, string member, double scale, int decimals)
-            : base(name, Attrs(category, help))
+        internal dynamicEntry(string name, string category, string description, object target, string member, double scale, int decimals)
+            : base(name, Attrs(category, description))
         {
             this.name = name;
             this.target = target;
             this.scale = scale;
             this.decimals = decimals;
-            const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-            for (Type t = target.GetType(); t != null && fieldInfo == null && propInfo == null; t = t.BaseType)
-            {
-                fieldInfo = t.GetField(member, all | BindingFlags.DeclaredOnly);
-                propInfo = fieldInfo == null ? t.GetProperty(member, all | BindingFlags.DeclaredOnly) : null;
-            }
+            Find(target, member, out fieldInfo, out propInfo);
             if (fieldInfo == null && propInfo == null)
                 throw new ArgumentException("No fieldInfo or property '" + member + "' in " + target.GetType().Name);
             readOnly = propInfo != null && !propInfo.CanWrite;
         }
 
-        private static Attribute[] Attrs(string category, string help) =>
-            new Attribute[] { new CategoryAttribute(category), new DescriptionAttribute(help ?? "") };
+        private static Attribute[] Attrs(string category, string description) =>
+            new Attribute[] { new CategoryAttribute(category), new DescriptionAttribute(description ?? "") };
 
-        public void setReadOnly(bool value)
+        public dynamicEntry setReadOnly(bool readOnly = true)
         {
-            readOnly = value;
+            this.readOnly = readOnly;
+            return this;
         }
 
-        private Type MemberType => fieldInfo?.FieldType ?? propInfo?.PropertyType ?? fixedValue?.GetType() ?? typeof(string);
+        internal Type MemberType => fieldInfo?.FieldType ?? propInfo?.PropertyType ?? fixedValue?.GetType() ?? typeof(string);
 
         private bool Scaled => scale != 1 || decimals >= 0;
 
@@ -217,33 +221,51 @@ namespace SelroNor
 
         public override bool ShouldSerializeValue(object component) => false;
 
-        public override object GetValue(object component)
-        {
-            if (fieldInfo == null && propInfo == null)
-                return fixedValue;
-            object v = fieldInfo != null ? fieldInfo.GetValue(target) : propInfo.GetValue(target, null);
-            if (!Scaled)
-                return v;
-            double d = Convert.ToDouble(v) * scale;
-            return decimals >= 0 ? Math.Round(d, decimals) : d;
-        }
+        public override object GetValue(object component) => val;
 
         public override void SetValue(object component, object value)
         {
-            object v = value;
-            if (Scaled || !double.IsInfinity(min) || !double.IsInfinity(max))
-            {
-                double d = Math.Max(min, Math.Min(max, Convert.ToDouble(value) / scale));
-                Type t = MemberType;
-                bool whole = t == typeof(int) || t == typeof(long) || t == typeof(short) || t == typeof(byte);
-                v = Convert.ChangeType(whole ? Math.Round(d) : d, t);
-            }
-            if (fieldInfo != null)
-                fieldInfo.SetValue(target, v);
-            else
-                propInfo.SetValue(target, v, null);
-            onChanged?.Invoke();
+            val = value;
             OnValueChanged(component, EventArgs.Empty);
+        }
+
+        /// <summary>The row's value (member * scale for scaled rows); setting it writes the member and runs onChanged.</summary>
+        public virtual object val
+        {
+            get
+            {
+                if (textFunc != null)
+                    return textFunc();
+                if (fieldInfo == null && propInfo == null)
+                    return fixedValue;
+                object v = fieldInfo != null ? fieldInfo.GetValue(target) : propInfo.GetValue(target, null);
+                if (!Scaled)
+                    return v;
+                double d = Convert.ToDouble(v) * scale;
+                return decimals >= 0 ? Math.Round(d, decimals) : d;
+            }
+            set
+            {
+                if (textFunc != null)
+                    return;
+                object v = value;
+                if (Scaled || !double.IsInfinity(min) || !double.IsInfinity(max))
+                {
+                    double d = Math.Max(min, Math.Min(max, Convert.ToDouble(value) / scale));
+                    Type t = MemberType;
+                    bool whole = t == typeof(int) || t == typeof(long) || t == typeof(short) || t == typeof(byte);
+                    v = Convert.ChangeType(whole ? Math.Round(d) : d, t);
+                }
+                if (onPreChanged != null && !onPreChanged(target, v))
+                    return;
+                if (fieldInfo != null)
+                    fieldInfo.SetValue(target, v);
+                else if (propInfo != null)
+                    propInfo.SetValue(target, v, null);
+                else
+                    fixedValue = v;
+                onChanged?.Invoke();
+            }
         }
     }
 }

@@ -1,0 +1,78 @@
+using System;
+using WeifenLuo.WinFormsUI.Docking;
+
+namespace SelroNor
+{
+    /// <summary>
+    /// A dockable view of the document. The document tells its open views about selections
+    /// (OnSelect), redraws of a node (OnRefresh), updates (OnUpdate) and general events (Notify);
+    /// a view overrides the ones it reacts to. A view may belong to a tree node (getOwner).
+    /// </summary>
+    public class EDockForm : DockContent, IView
+    {
+        public enum NotifyCode
+        {
+            Activate, CameraParameters, CameraPositionChanged, NmLoadChanged, NotifyProperty, OnDataLoaded,
+            OnTimer, Paint, Refresh, Run, Timer, TIMER_UPDATE, ViewUpdate, mycode_RunlineCameraChanged, mycode_Tick
+        }
+
+        protected IDocument document;
+
+        public EDockForm()
+        {
+        }
+
+        /// <summary>A view of doc (none when null), named name; it attaches itself to the document.</summary>
+        public EDockForm(IDocument doc, string name)
+        {
+            Name = name;
+            Text = name;
+            doc?.Attach(this);
+        }
+
+        public virtual void SetDocument(IDocument doc)
+        {
+            document = doc;
+        }
+
+        /// <summary>The key the layout file stores this view under.</summary>
+        public string PublicGetPersistString() => GetPersistString();
+
+        /// <summary>The tree node this view belongs to, null for a view of the whole document.</summary>
+        public virtual ESelectable getOwner() => null;
+
+        /// <summary>Called by the document; a view is not told about its own selections.</summary>
+        public virtual void OnSelect(object sender, ESelectable selectedObject)
+        {
+            if (sender != this)
+                OnSelect(selectedObject);
+        }
+
+        public virtual void OnSelect(ESelectable selectedObject) { }
+
+        public virtual void OnRefresh(object sender, ESelectable selectedObject)
+        {
+            if (sender != this)
+                OnRefresh(selectedObject);
+        }
+
+        public virtual void OnRefresh(ESelectable selectedObject) { }
+
+        public virtual void OnUpdate(object sender, object param)
+        {
+            if (sender != this)
+                OnUpdate(param);
+        }
+
+        public virtual void OnUpdate(object param) { }
+
+        public virtual void Notify(NotifyCode nCode, IDocument doc) { }
+
+        /// <summary>Size the view wants when it floats; by default its present client size.</summary>
+        public virtual void GetPreferredFloatingSize(out float width, out float height)
+        {
+            width = ClientSize.Width;
+            height = ClientSize.Height;
+        }
+    }
+}
