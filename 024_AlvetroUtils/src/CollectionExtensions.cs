@@ -9,7 +9,7 @@ using System.Reflection;
 namespace Alvetro.Utils
 {
     /// <summary>Small helpers on framework types that the library's files call as extensions.</summary>
-    public static class CollectionExtensions
+    public static partial class CollectionExtensions
     {
         /// <summary>Rows of cells as a [row, column] array; short rows leave null cells.</summary>
         public static T[,] To2DArray<T>(this List<List<T>> rows)

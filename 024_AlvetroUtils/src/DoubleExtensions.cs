@@ -3,7 +3,7 @@ using System;
 
 namespace Alvetro.Utils
 {
-    public static class DoubleExtensions
+    public static partial class DoubleExtensions
     {
         public static bool isValid(this double m)
         {

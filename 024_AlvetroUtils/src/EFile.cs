@@ -121,6 +121,7 @@ namespace Alvetro.Utils
                 if (last != null && Directory.Exists(last)) dialog.InitialDirectory = last;
                 if (dialog.ShowDialog() != DialogResult.OK) return null;
                 if (settingName != null) Recent.setString("EFile." + settingName, Path.GetDirectoryName(dialog.FileName));
+                onFileSave?.Invoke(dialog.FileName);
                 return dialog.FileName;
             }
         }

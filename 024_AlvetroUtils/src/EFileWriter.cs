@@ -9,7 +9,7 @@ namespace Alvetro.Utils
     /// Writes text lines whose elements are joined by one separator character; numbers are written
     /// with the invariant culture (a '.' decimal point in every locale).
     /// </summary>
-    public class EFileWriter : IDisposable
+    public partial class EFileWriter : IDisposable
     {
         private readonly StreamWriter writer;
         private readonly char separator;

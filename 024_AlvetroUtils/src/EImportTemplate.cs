@@ -14,7 +14,7 @@ namespace Alvetro.Utils
     /// <summary>
     /// Good base class for all kinds of import templates.
     /// </summary>
-    public class EImportTemplate:ESerializable
+    public partial class EImportTemplate:ESerializable
     {
         public ImportResult result;
 

@@ -14,7 +14,7 @@ namespace Alvetro.Utils
     /// Modal or modeless dialog with a heading, text, an icon and buttons given as a '|'-separated
     /// string. The result is the zero-based index of the chosen button in that string, or -1.
     /// </summary>
-    public class EMessageBox : Form
+    public partial class EMessageBox : Form
     {
         int textboxborder = 20;
         int buttonPanelh = 48;

@@ -216,7 +216,7 @@ namespace Alvetro.Utils {
 		/// <summary>
 		/// Holds input .ini file variables which can be passed to the program. 
 		/// </summary>
-		public class InputVar
+		public partial class InputVar
 		{
 			/// <summary>
 			/// Description.

@@ -98,7 +98,13 @@ namespace Alvetro.Utils {
 		error,
 		check,
 		locked,
-		delete
+		delete,
+		// the names the program's callers use for the same icons
+		Information = information, Info = information, info = information, INFORMATION = information,
+		Question = question, Query_subtle = question,
+		Warning = warning, WARNING = warning, Exclamation = warning,
+		Error = error, ERROR = error, Stop = error, Hand = error, StopSign_14x14 = error,
+		Success = check
 	}
 
 	public enum NodeType {

@@ -13,7 +13,7 @@ namespace Alvetro.Utils
     public static partial class EdgeDetector
     {
         /// <summary>An edge line x = a*y + b in pixels of the image.</summary>
-        public class edgeline
+        public partial class edgeline
         {
             public double a, b;
             public bool valid;

@@ -77,7 +77,7 @@ namespace Alvetro.Utils
         /// milliseconds, seconds, minutes, hours, days, months, years) and the label shows the part
         /// of the date that changes at that step.
         /// </summary>
-        public class dateTimeNumberFormatter : numberFormatter
+        public partial class dateTimeNumberFormatter : numberFormatter
         {
             private readonly DateTime reference;
             private string format = "yyyy-MM-dd HH:mm:ss";
@@ -190,7 +190,7 @@ namespace Alvetro.Utils
 
             public override string format_label(double v)
             {
-                return toDate(v).ToString(format, CultureInfo.InvariantCulture);
+                return toDate(v).ToString(fixedFormat ?? format, CultureInfo.InvariantCulture);
             }
         }
     }

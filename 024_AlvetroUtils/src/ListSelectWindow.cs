@@ -13,7 +13,7 @@ namespace Alvetro.Utils
     /// Dialog that wraps a ListSelectControl and sizes itself to the row count and the screen. It
     /// can add a column of filter checkboxes on the right that edit the search text.
     /// </summary>
-    public class ListSelectWindow : System.Windows.Forms.Form
+    public partial class ListSelectWindow : System.Windows.Forms.Form
     {
         private Func<int, bool> _dblAction;
         public System.Boolean m_bSelectionRequired = true;

@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace Alvetro.Utils
 {
-    public static class LocalGeometry
+    public static partial class LocalGeometry
     {
         //==========================================================================================================
         // LAWN MOWER1

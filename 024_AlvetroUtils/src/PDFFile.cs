@@ -529,7 +529,8 @@ namespace Alvetro.Utils
         {
             Left,
             Center,
-            Right
+            Right,
+            CENTER = Center
         }
         public PdfPage AddAlvetroStyleFrontPage(Bitmap image, string title, string subtitle, string authors, bool upperCaseTitles = true)
         {
@@ -698,6 +699,7 @@ namespace Alvetro.Utils
         public enum compressTypes
         {
             None,
+            none = None,
             LZW,
             Flate
         }

@@ -18,7 +18,7 @@ namespace Alvetro.Utils
         }
 
         /// <summary>Handed to a job: reports its progress to the form (if any) and ends it on cancel.</summary>
-        public class ThreadInfo
+        public partial class ThreadInfo
         {
             private readonly ProgressForm form;
 
@@ -31,7 +31,7 @@ namespace Alvetro.Utils
 
             public void onProgress(double pcnt, string message)
             {
-                if (cancelled) throw new CancelThreadException();
+                if (cancelled && !(form != null && form.bDontThrowExceptions)) throw new CancelThreadException();
                 form?.onProgress(pcnt, message);
             }
         }

@@ -7,7 +7,7 @@ namespace Alvetro.Utils.AlvetroIO
     /// Address of a port as AlvetroIO.CreatePort reads it: scheme://host:port/file?key=val&amp;...
     /// (com://COM3:115200/?Parity=Even, tcp://10.0.0.1:4001/, file:///C:/log.txt, http://host/page?x=1).
     /// </summary>
-    public class EUri
+    public partial class EUri
     {
         public string Scheme;
         public string Host = "";

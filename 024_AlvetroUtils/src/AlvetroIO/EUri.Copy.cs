@@ -1,0 +1,8 @@
+namespace Alvetro.Utils.AlvetroIO
+{
+    public partial class EUri
+    {
+        /// <summary>A copy of the address (parsed again from its text form).</summary>
+        public EUri(EUri other) : this(other.ToString()) { }
+    }
+}

@@ -1,0 +1,64 @@
+using System.IO;
+using System.Windows.Forms;
+using Alvetro.Utils;
+using Xunit;
+
+namespace Tests.AlvetroUtils
+{
+    // Jobs the program (NaviModel) hands to Alvetro.Utils: unit conversions, widget layout, file moves, form binding.
+    public class ProgramCallsTests
+    {
+        private class AzimuthForm : GuiObject
+        {
+            public double azimuth_deg = 30;
+            public readonly TextBox text = new TextBox();
+            public void SerializeControls(GuiLinker g) => g.Double(ref azimuth_deg, "deg", 1, text, true);
+        }
+
+        [Fact]
+        public void FormReadsTypedNumberAndPointsAtBadInput()
+        {
+            var f = new AzimuthForm();
+            GuiLinker.copyToControls(f);
+            f.text.Text = "45";
+            Assert.Null(GuiLinker.copyToVariables(f));
+            Assert.Equal(45.0, f.azimuth_deg, 9);
+            f.text.Text = "east";
+            Assert.Same(f.text, GuiLinker.copyToVariables(f));
+            Assert.Equal(45.0, f.azimuth_deg, 9);
+        }
+
+        [Fact]
+        public void SpeedAndDistanceConversions()
+        {
+            Assert.Equal(1.0, EUtil.mps2knots(EUtil.knots2mps(1.0)), 12);
+            Assert.Equal(1.943844, 1.0.mps2knots(), 6);
+            Assert.Equal(1.0, EUtil.m2nauticalmile(1852), 12);
+            Assert.Equal(3937.0, EUtil.m2usft(1200), 9);
+            Assert.Equal(270.0, (-90.0).Mod(360), 12);
+        }
+
+        [Fact]
+        public void RowsShareWhatIsLeft()
+        {
+            var rows = new ERectangle(0, 10, 100, 100).SplitVertical(new double[] { 20, -1, -1 }, 10);
+            Assert.Equal(new[] { 10.0, 40.0, 80.0 }, new[] { rows[0].Top, rows[1].Top, rows[2].Top });
+            Assert.Equal(30.0, rows[2].Height, 9);
+            Assert.Equal(100.0, rows[2].Width, 9);
+        }
+
+        [Fact]
+        public void MoveReplacesTargetOnlyWhenAsked()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            string a = Path.Combine(dir, "a.txt"), b = Path.Combine(dir, "b.txt");
+            File.WriteAllText(a, "new"); File.WriteAllText(b, "old");
+            Assert.False(EFile.Move(a, b, false));
+            Assert.Equal("old", File.ReadAllText(b));
+            Assert.True(EFile.Move(a, b, true));
+            Assert.Equal("new", File.ReadAllText(b));
+            Directory.Delete(dir, true);
+        }
+    }
+}
