@@ -29,6 +29,25 @@ namespace Alvetro.Common.AlertCenter
             return instance;
         }
 
+        private bool closed;
+
+        /// <summary>Starts (again) handing alerts to the observers; the program calls it when its main window opens.</summary>
+        public void Initialize()
+        {
+            lock (observers)
+                closed = false;
+        }
+
+        /// <summary>At program close: the observers are dropped and later alerts go nowhere.</summary>
+        public void Uninitialize()
+        {
+            lock (observers)
+            {
+                closed = true;
+                observers.Clear();
+            }
+        }
+
         public void Register(IAlertObserver observer)
         {
             lock (observers)
@@ -45,7 +64,11 @@ namespace Alvetro.Common.AlertCenter
         {
             IAlertObserver[] current;
             lock (observers)
+            {
+                if (closed)
+                    return;
                 current = observers.ToArray();
+            }
             foreach (var observer in current)
                 observer.OnNewAlertData(data);
         }
@@ -56,12 +79,45 @@ namespace Alvetro.Common.AlertCenter
     /// </summary>
     public static class AlertAbout
     {
-        /// <summary>Lower values are more severe.</summary>
+        /// <summary>
+        /// Lower values are more severe. The values from Critical (-2) to Undefined (3) are the ones an
+        /// alert can be forwarded to NaviPac with; the other names are the same levels under the names
+        /// their callers use.
+        /// </summary>
         public enum AlertType
         {
-            Error,
-            Warning,
-            Information
+            Critical = -2,
+            Severe = -1,
+            Error = 0,
+            Warning = 1,
+            Information = 2,
+            Undefined = 3,
+            Debug = 4,
+            Info = Information,
+            Message = Information,
+            DatabaseError = Error,
+            Boat = Warning
+        }
+
+        public static void Alert(AlertType type, string id, string message, DateTime? time = null)
+        {
+            EAlertCenter.Instance().Post(new EAlertCenter.AlertData { IdStr = id, Message = message, AlertPriority = type, Time = time ?? DateTime.Now });
+        }
+
+        public static void Warning(string id, string message)
+        {
+            Alert(AlertType.Warning, id, message);
+        }
+
+        public static void Info(string id, string message)
+        {
+            Alert(AlertType.Information, id, message);
+        }
+
+        /// <summary>A finished request reported to the user, at information level.</summary>
+        public static void Success(string id, string message)
+        {
+            Alert(AlertType.Information, id, message);
         }
 
         public static void Error(string id, string message, DateTime? time = null)
