@@ -1,6 +1,6 @@
 namespace IDL {
 
-public class double_vector : global::System.IDisposable {
+public partial class double_vector : global::System.IDisposable {
   private global::System.Runtime.InteropServices.HandleRef swigCPtr;
   protected bool swigCMemOwn;
 

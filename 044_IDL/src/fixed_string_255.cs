@@ -47,6 +47,15 @@ public class fixed_string_255 : global::System.IDisposable {
     }
   }
 
+
+  public string to_string() {
+    string ret = csharp_fastdds_idlPINVOKE.fixed_string_255_to_string(swigCPtr);
+    return ret;
+  }
+
+  public fixed_string_255(string text) : this(csharp_fastdds_idlPINVOKE.new_fixed_string_255__SWIG_1(text), true) {
+  }
+
 }
 
 }

@@ -1,6 +1,6 @@
 namespace IDL {
 
-public class float_vector : global::System.IDisposable {
+public partial class float_vector : global::System.IDisposable {
   private global::System.Runtime.InteropServices.HandleRef swigCPtr;
   protected bool swigCMemOwn;
 

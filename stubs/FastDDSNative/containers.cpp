@@ -16,3 +16,15 @@ EXPORT void CSharp_double_16_array_setitem(Obj* o, int i, double v) { setitem(o,
 EXPORT void CSharp_double_9_array_setitem(Obj* o, int i, double v) { setitem(o, i, v); }
 EXPORT uint32_t CSharp_uint8_t_vector_size(Obj* o) { return (uint32_t)o->items.size(); }
 EXPORT uint8_t CSharp_uint8_t_vector_getitem(Obj* o, int i) { return getitem<uint8_t>(o, i); }
+EXPORT uint32_t CSharp_double_vector_size(Obj* o) { return (uint32_t)o->items.size(); }
+EXPORT double CSharp_double_vector_getitem(Obj* o, int i) { return getitem<double>(o, i); }
+EXPORT uint32_t CSharp_float_vector_size(Obj* o) { return (uint32_t)o->items.size(); }
+EXPORT float CSharp_float_vector_getitem(Obj* o, int i) { return getitem<float>(o, i); }
+EXPORT double CSharp_double_16_array_getitem(Obj* o, int i) { return getitem<double>(o, i); }
+
+// A fixed-length text made from a string; its text is the Obj's "value", as for text fields.
+EXPORT Obj* CSharp_new_fixed_string_255__SWIG_1(const char* s) { Obj* o = new Obj(); o->sets("value", s); return o; }
+// The VSLAM LiveData value union: setting the text or the number also sets the discriminator
+// (_d: 1 text, 2 number).
+EXPORT void CSharp_ALVETRO_VSLAM_LiveDataUnion_text__SWIG_0(Obj* o, Obj* v) { *o->kid("text") = *v; o->set<int32_t>("_d", 1); }
+EXPORT void CSharp_ALVETRO_VSLAM_LiveDataUnion_number__SWIG_0(Obj* o, double v) { o->set<double>("number", v); o->set<int32_t>("_d", 2); }

@@ -54,6 +54,34 @@ public class OrientationRPY_t : global::System.IDisposable, global::FastDDS.IRTP
   public OrientationRPY_t() : this(csharp_fastdds_idlPINVOKE.new_ALVETRO_Geometry_OrientationRPY_t__SWIG_0(), true) {
   }
 
+
+  public void roll(double _roll) {
+    csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_OrientationRPY_t_roll__SWIG_0(swigCPtr, _roll);
+  }
+
+  public double roll() {
+    double ret = csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_OrientationRPY_t_roll__SWIG_1(swigCPtr);
+    return ret;
+  }
+
+  public void pitch(double _pitch) {
+    csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_OrientationRPY_t_pitch__SWIG_0(swigCPtr, _pitch);
+  }
+
+  public double pitch() {
+    double ret = csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_OrientationRPY_t_pitch__SWIG_1(swigCPtr);
+    return ret;
+  }
+
+  public void yaw(double _yaw) {
+    csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_OrientationRPY_t_yaw__SWIG_0(swigCPtr, _yaw);
+  }
+
+  public double yaw() {
+    double ret = csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_OrientationRPY_t_yaw__SWIG_1(swigCPtr);
+    return ret;
+  }
+
 }
 
 }

@@ -54,6 +54,34 @@ public class Point3D_t : global::System.IDisposable, global::FastDDS.IRTPSData {
   public Point3D_t() : this(csharp_fastdds_idlPINVOKE.new_ALVETRO_Geometry_Point3D_t__SWIG_0(), true) {
   }
 
+
+  public void x(double _x) {
+    csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_Point3D_t_x__SWIG_0(swigCPtr, _x);
+  }
+
+  public double x() {
+    double ret = csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_Point3D_t_x__SWIG_1(swigCPtr);
+    return ret;
+  }
+
+  public void y(double _y) {
+    csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_Point3D_t_y__SWIG_0(swigCPtr, _y);
+  }
+
+  public double y() {
+    double ret = csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_Point3D_t_y__SWIG_1(swigCPtr);
+    return ret;
+  }
+
+  public void z(double _z) {
+    csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_Point3D_t_z__SWIG_0(swigCPtr, _z);
+  }
+
+  public double z() {
+    double ret = csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_Point3D_t_z__SWIG_1(swigCPtr);
+    return ret;
+  }
+
 }
 
 }

@@ -54,6 +54,31 @@ public class PoseRPY : global::System.IDisposable, global::FastDDS.IRTPSData {
   public PoseRPY() : this(csharp_fastdds_idlPINVOKE.new_ALVETRO_Geometry_PoseRPY__SWIG_0(), true) {
   }
 
+
+
+  public IDL.ALVETRO.Core.Header_t header() {
+    // A non-owning view into this message: usable while the message lives.
+    return new IDL.ALVETRO.Core.Header_t(csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_PoseRPY_header__SWIG_1(swigCPtr), false);
+  }
+
+  public void position(Point3D_t _position) {
+    csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_PoseRPY_position__SWIG_0(swigCPtr, Point3D_t.getCPtr(_position));
+  }
+
+  public Point3D_t position() {
+    // A non-owning view into this message: usable while the message lives.
+    return new Point3D_t(csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_PoseRPY_position__SWIG_1(swigCPtr), false);
+  }
+
+  public void orientation(OrientationRPY_t _orientation) {
+    csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_PoseRPY_orientation__SWIG_0(swigCPtr, OrientationRPY_t.getCPtr(_orientation));
+  }
+
+  public OrientationRPY_t orientation() {
+    // A non-owning view into this message: usable while the message lives.
+    return new OrientationRPY_t(csharp_fastdds_idlPINVOKE.ALVETRO_Geometry_PoseRPY_orientation__SWIG_1(swigCPtr), false);
+  }
+
 }
 
 }

@@ -54,6 +54,16 @@ public class StringStatus : global::System.IDisposable, global::FastDDS.IRTPSDat
   public StringStatus() : this(csharp_fastdds_idlPINVOKE.new_ALVETRO_Status_StringStatus__SWIG_0(), true) {
   }
 
+
+  public void message(string _message) {
+    csharp_fastdds_idlPINVOKE.ALVETRO_Status_StringStatus_message__SWIG_0(swigCPtr, _message);
+  }
+
+  public string message() {
+    string ret = csharp_fastdds_idlPINVOKE.ALVETRO_Status_StringStatus_message__SWIG_1(swigCPtr);
+    return ret;
+  }
+
 }
 
 }

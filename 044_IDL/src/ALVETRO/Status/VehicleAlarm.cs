@@ -54,6 +54,13 @@ public class VehicleAlarm : global::System.IDisposable, global::FastDDS.IRTPSDat
   public VehicleAlarm() : this(csharp_fastdds_idlPINVOKE.new_ALVETRO_Status_VehicleAlarm__SWIG_0(), true) {
   }
 
+
+
+  public IDL.fixed_string_255 description() {
+    // A non-owning view into this message: usable while the message lives.
+    return new IDL.fixed_string_255(csharp_fastdds_idlPINVOKE.ALVETRO_Status_VehicleAlarm_description__SWIG_1(swigCPtr), false);
+  }
+
 }
 
 }

@@ -54,6 +54,19 @@ public class VehicleEvent : global::System.IDisposable, global::FastDDS.IRTPSDat
   public VehicleEvent() : this(csharp_fastdds_idlPINVOKE.new_ALVETRO_Status_VehicleEvent__SWIG_0(), true) {
   }
 
+
+
+  public IDL.fixed_string_255 description() {
+    // A non-owning view into this message: usable while the message lives.
+    return new IDL.fixed_string_255(csharp_fastdds_idlPINVOKE.ALVETRO_Status_VehicleEvent_description__SWIG_1(swigCPtr), false);
+  }
+
+
+  public IDL.ALVETRO.Geometry.Point3D_t position() {
+    // A non-owning view into this message: usable while the message lives.
+    return new IDL.ALVETRO.Geometry.Point3D_t(csharp_fastdds_idlPINVOKE.ALVETRO_Status_VehicleEvent_position__SWIG_1(swigCPtr), false);
+  }
+
 }
 
 }

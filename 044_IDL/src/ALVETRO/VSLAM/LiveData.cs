@@ -54,6 +54,33 @@ public class LiveData : global::System.IDisposable, global::FastDDS.IRTPSData {
   public LiveData() : this(csharp_fastdds_idlPINVOKE.new_ALVETRO_VSLAM_LiveData__SWIG_0(), true) {
   }
 
+  public void name(string _name) {
+    csharp_fastdds_idlPINVOKE.ALVETRO_VSLAM_LiveData_name__SWIG_0(swigCPtr, _name);
+  }
+
+  public IDL.fixed_string_255 name() {
+    // A non-owning view into this message: usable while the message lives.
+    return new IDL.fixed_string_255(csharp_fastdds_idlPINVOKE.ALVETRO_VSLAM_LiveData_name__SWIG_1(swigCPtr), false);
+  }
+
+  public void category(string _category) {
+    csharp_fastdds_idlPINVOKE.ALVETRO_VSLAM_LiveData_category__SWIG_0(swigCPtr, _category);
+  }
+
+  public IDL.fixed_string_255 category() {
+    // A non-owning view into this message: usable while the message lives.
+    return new IDL.fixed_string_255(csharp_fastdds_idlPINVOKE.ALVETRO_VSLAM_LiveData_category__SWIG_1(swigCPtr), false);
+  }
+
+  public void data(LiveDataUnion _data) {
+    csharp_fastdds_idlPINVOKE.ALVETRO_VSLAM_LiveData_data__SWIG_0(swigCPtr, LiveDataUnion.getCPtr(_data));
+  }
+
+  public LiveDataUnion data() {
+    // A non-owning view into this message: usable while the message lives.
+    return new LiveDataUnion(csharp_fastdds_idlPINVOKE.ALVETRO_VSLAM_LiveData_data__SWIG_1(swigCPtr), false);
+  }
+
 }
 
 }

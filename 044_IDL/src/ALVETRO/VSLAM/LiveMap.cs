@@ -54,6 +54,26 @@ public class LiveMap : global::System.IDisposable, global::FastDDS.IRTPSData {
   public LiveMap() : this(csharp_fastdds_idlPINVOKE.new_ALVETRO_VSLAM_LiveMap__SWIG_0(), true) {
   }
 
+  public IDL.double_vector points_xyz() {
+    // A non-owning view into this message: usable while the message lives.
+    return new IDL.double_vector(csharp_fastdds_idlPINVOKE.ALVETRO_VSLAM_LiveMap_points_xyz__SWIG_1(swigCPtr), false);
+  }
+
+  public IDL.uint8_t_vector colors_rgb() {
+    // A non-owning view into this message: usable while the message lives.
+    return new IDL.uint8_t_vector(csharp_fastdds_idlPINVOKE.ALVETRO_VSLAM_LiveMap_colors_rgb__SWIG_1(swigCPtr), false);
+  }
+
+  public IDL.double_16_array H_frame_0() {
+    // A non-owning view into this message: usable while the message lives.
+    return new IDL.double_16_array(csharp_fastdds_idlPINVOKE.ALVETRO_VSLAM_LiveMap_H_frame_0__SWIG_1(swigCPtr), false);
+  }
+
+  public int num_points() {
+    int ret = csharp_fastdds_idlPINVOKE.ALVETRO_VSLAM_LiveMap_num_points__SWIG_1(swigCPtr);
+    return ret;
+  }
+
 }
 
 }
