@@ -1,14 +1,14 @@
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 using Alvetro.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using CaltaTec;
-using Alvetro.Utils.GraphPainter;
+using static Alvetro.Utils.GraphPainter;
 using System.Drawing;
 using System.Windows.Forms;
 

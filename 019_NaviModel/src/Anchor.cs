@@ -15,6 +15,7 @@ using SelroNor;
 using NaviModel.NaviPac;
 using NaviModel.Runline;
 using NaviSuiteCommunication;
+using Geometry = Alvetro.Common.MGeometry.Geometry;
 
 namespace NaviModel
 {
@@ -273,7 +274,7 @@ namespace NaviModel
             // is sent as 2000. The anchor must sit under a NaviPacConnectionNode, because
             // getParent is dereferenced directly, as at 407, 424 and 434.
             message.proposed = new HK2_POSITION { easting = proposedPosition_m.x / units.m_per_u_xy, northing = proposedPosition_m.y / units.m_per_u_xy };
-            SendAnchorMessage(message, HK_CMD.HK_CMD_RM_PROPOSED_ANCHOR);
+            SendAnchorMessage(message, HK_CMD.CMD_RM_PROPOSED);
         }
 
         public static void ActOnAnchorRigMoveMessageCmd(TypedMessageEventArgs<HK2_RIGMOVE_DATA> e, Anchor anchor)
@@ -281,7 +282,7 @@ namespace NaviModel
             // Only anchor updates are handled. Other commands and a null anchor are ignored.
             switch (e.header.cmd)
             {
-                case HK_CMD.HK_CMD_RM_UPDATE_ANCHOR://stupidly calling them anchor updates, they are not.
+                case HK_CMD.CMD_RM_UPDATE_ANCHOR://stupidly calling them anchor updates, they are not.
                     anchor?.UpdateAnchor(e.value);
                     break;
             }
@@ -492,7 +493,7 @@ namespace NaviModel
             var units = getParent<NaviPacConnectionNode>().npUnits;
             GlobalSingleton.LogMessage(
                 $"{GlobalSingleton.DataModel.MyNaviSuitConnectionNode?.CurrentNaviPacNaviPacMode}: Sending {cmd.FriendlyName()} For Anchor {Name} {RigMoveDataAsString(message, units)}");
-            var packet = new HK2_PACKET { data = new HK2_MSG_DATA { rm = message } };
+            var packet = new HK2_PACKET { data = new HK2_PACKET.UNION_data { rm = message } };
             GlobalSingleton.DataModel.SendMessage(ref packet, cmd, typeof(HK2_RIGMOVE_DATA));
         }
 
@@ -1233,7 +1234,7 @@ namespace NaviModel
             }
             
                        
-            HK_CMD command = HK_CMD.HK_CMD_RM_UPDATE_ANCHOR;
+            HK_CMD command = HK_CMD.CMD_RM_UPDATE_ANCHOR;
             switch (newState)
             {
                 // Each state picks its command, then jumps to the shared send under
@@ -1255,13 +1256,13 @@ namespace NaviModel
                     command = HK_CMD.HK_CMD_RM_ANCHOR_RECALLED;
                     goto case HK_WAYPOINT_STATE.ANCHOR_DEPLOYED;
                 case HK_WAYPOINT_STATE.ANCHOR_PROPOSED:
-                    command = HK_CMD.HK_CMD_RM_PROPOSED_ANCHOR;
+                    command = HK_CMD.CMD_RM_PROPOSED;
                     goto case HK_WAYPOINT_STATE.ANCHOR_DEPLOYED;
                 // When a tug is assigned, the anchor is released by sending NEW_ANCHOR with
                 // objectNo -1. When none is assigned, the user picks an object to assign instead.
                 // Cancelling that pick returns with nothing sent and the form not reopened.
                 case HK_WAYPOINT_STATE.ANCHOR_NEW:
-                    command = HK_CMD.HK_CMD_RM_NEW_ANCHOR;
+                    command = HK_CMD.CMD_RM_ASSIGN;
                     if (Assigned)
                     {
                         rmd.objectNo = -1;
@@ -1287,7 +1288,7 @@ namespace NaviModel
                         if (DepStateChangingFromTugToShip)
                         {
                             rmd.objectNo = -1;
-                            SendAnchorMessage(rmd, HK_CMD.HK_CMD_RM_NEW_ANCHOR);
+                            SendAnchorMessage(rmd, HK_CMD.CMD_RM_ASSIGN);
                         }
 
                         break;
@@ -1302,7 +1303,7 @@ namespace NaviModel
         {
             var rmd = CreateRigMovePacket();
             rmd.objectNo = vehicleID;
-            SendAnchorMessage(rmd, HK_CMD.HK_CMD_RM_NEW_ANCHOR);
+            SendAnchorMessage(rmd, HK_CMD.CMD_RM_ASSIGN);
         }
         #endregion
         #region Base callbacks (Not Sure what these contribute atm)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
 using CaltaTec;
-using AlvetroRenderEngine;
 using Alvetro.Utils;
 
 namespace NaviModel

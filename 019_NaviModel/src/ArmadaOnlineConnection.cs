@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Armada;
 using ArmadaProtocol;
-using ArmadaProtocol.ArmadaBackend;
+using static ArmadaProtocol.ArmadaBackend;
 using Alvetro.Common.AlertCenter;
 using Alvetro.Common.ESerializer;
 using SelroNor;
@@ -174,7 +174,7 @@ namespace NaviModel
 				// A None status is the lost-link case. Properties are marked disconnected only on
 				// the transition from connected, so repeated failures do not invalidate them again
 				// on every beat.
-				if (status.Status == eResponseStatus.None)
+				if (status.Status == eResponseStatus.ResponseUndefined)
 				{
 					heartBeatStatus = $"No Heartbeat.";
 					if(connected)
@@ -223,7 +223,7 @@ namespace NaviModel
 					}
 
 					heartBeatStatus = (status.Status + " at " + DateTimeOffset.FromUnixTimeMilliseconds(status.When).UtcDateTime.ToString() + "Z");
-					if (status.Status == eResponseStatus.Ok)
+					if (status.Status == eResponseStatus.ResponseOk)
 					{
 						heartBeatMessage = "OK";
 					}
@@ -672,7 +672,7 @@ namespace NaviModel
 			string parameterName = nameArray.Last();
 			string CommandOrSetting = nameArray[nameArray.Length-2];
 
-			var result = new RequestStatus();
+			var result = new ArmadaProtocol.RequestStatus();
 
 			// Any other category, such as State, sends nothing, and the panel is then fed the
 			// Value of an empty RequestStatus.
@@ -726,7 +726,7 @@ namespace NaviModel
 							AlertAbout.Error("AB_823554499", $"Error in retrieving value of {nameValue.Name} on {instrumentName}: Unknown entry.");
 						}
 						dialog?.getProperty(myKey)?.setReceivedValue(nameValue.Value, success: true, force: true);
-						if(nameValue.Status == eResponseStatus.Ok)
+						if(nameValue.Status == eResponseStatus.ResponseOk)
 						{
 							dialog?.getProperty(myKey)?.setConnectedAndEnabled(true);	
 						}
@@ -791,7 +791,7 @@ namespace NaviModel
 						case eType.Double:
 							dialogn?.addDouble(propertyid, catagoryid, command.Value, command.Min.ToString(), command.Max.ToString(), command.Unit);
 							break;
-						case eType.Choice:
+						case eType.Enum:
 							dialogn?.addEnum(propertyid, catagoryid, command.Value, string.Join(",", command.Choices));
 							break;
 						case eType.Bool:
@@ -800,7 +800,7 @@ namespace NaviModel
 						case eType.Button:
 							dialogn?.addButton(propertyid, catagoryid);
 							break;
-						case eType.TextCommand:
+						case eType.String:
 							dialogn?.addTextCommand(propertyid, catagoryid);
 							break;
 					}
@@ -827,7 +827,7 @@ namespace NaviModel
 						case eType.Double:
 							dialogn?.addDouble(propertyid, catagoryid, setting.SettingValue.Value, setting.Min.ToString(), setting.Max.ToString(), setting.Unit);
 							break;
-						case eType.Choice:
+						case eType.Enum:
 							dialogn?.addEnum(propertyid, catagoryid, setting.SettingValue.Value, string.Join(",", setting.Choices));
 							break;
 						case eType.Bool:
@@ -836,7 +836,7 @@ namespace NaviModel
 						case eType.Button:
 							dialogn?.addButton(propertyid, catagoryid);
 							break;
-						case eType.TextCommand:
+						case eType.String:
 							// A TextCommand setting is shown as an editable string, while a
 							// TextCommand command gets a text-command field.
 							dialogn?.addString(propertyid, catagoryid, setting.SettingValue.Value);
@@ -881,7 +881,7 @@ namespace NaviModel
 						case eType.Double:
 							dialog?.addDouble(propertyid, catagoryid, command.Value, command.Min.ToString(), command.Max.ToString(), command.Unit);
 							break;
-						case eType.Choice:
+						case eType.Enum:
 							dialog?.addEnum(propertyid, catagoryid, command.Value, string.Join(",", command.Choices));
 							break;
 						case eType.Bool:
@@ -890,7 +890,7 @@ namespace NaviModel
 						case eType.Button:
 							dialog?.addButton(propertyid, catagoryid);
 							break;
-						case eType.TextCommand:
+						case eType.String:
 							dialog?.addTextCommand(propertyid, catagoryid);
 							break;
 					}
@@ -927,7 +927,7 @@ namespace NaviModel
 						case eType.Double:
 							dialog?.addDouble(propertyid, catagoryid, setting.SettingValue.Value, setting.Min.ToString(), setting.Max.ToString(), setting.Unit);
 							break;
-						case eType.Choice:
+						case eType.Enum:
 							dialog?.addEnum(propertyid, catagoryid, setting.SettingValue.Value, string.Join(",", setting.Choices));
 							break;
 						case eType.Bool:
@@ -936,7 +936,7 @@ namespace NaviModel
 						case eType.Button:
 							dialog?.addButton(propertyid, catagoryid);
 							break;
-						case eType.TextCommand:
+						case eType.String:
 							dialog?.addString(propertyid, catagoryid, setting.SettingValue.Value);
 							break;
 					}
@@ -980,13 +980,13 @@ namespace NaviModel
 		
 		private async void SendActionList(UsvActionList c)
 		{
-			RequestStatus status = await backendClient.ExecuteUploadActionListAsync(c);
+			ArmadaProtocol.RequestStatus status = await backendClient.ExecuteUploadActionListAsync(c);
 			dialog?.getProperty("Vessel")?.setReceivedValue(status.Value, success: true, force: true);
 		}
 
 		private async void SendActionControlList(ActionListControl c)
 		{
-			RequestStatus status = await backendClient.ExecuteUploadActionListControlAsync(c);
+			ArmadaProtocol.RequestStatus status = await backendClient.ExecuteUploadActionListControlAsync(c);
 			dialog?.getProperty("Vessel")?.setReceivedValue(status.Value, success: true, force: true);
 		}
 		
@@ -1022,28 +1022,28 @@ namespace NaviModel
 
 		public void AbortMission()
 		{
-			var mission = new ActionListControl { Control = eActionListControl.AbortMission };
+			var mission = new ActionListControl { Control = eActionListControl.Abort };
 
 			SendActionControlList(mission);
 		}
 
 		public void GoTOIDControl()
 		{
-			var mission = new ActionListControl { Control = eActionListControl.GoToIdx };
+			var mission = new ActionListControl { Control = eActionListControl.GoToId };
 			SendActionControlList(mission);
 		}
 
 		public void UpdateIdControl()
 		{
 
-			var mission = new ActionListControl { Control = eActionListControl.UpdateActionIdx };
+			var mission = new ActionListControl { Control = eActionListControl.UpdateId };
 
 			SendActionControlList(mission);
 		}
 
 		public void ModeControl()
 		{
-			var mission = new ActionListControl { Control = eActionListControl.ModeChange};
+			var mission = new ActionListControl { Control = eActionListControl.Mode};
 
 			SendActionControlList(mission);
 		}

@@ -1,4 +1,4 @@
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 using System;
 using System.Windows.Forms;
 using Alvetro.Common.Model;

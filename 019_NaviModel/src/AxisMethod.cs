@@ -2,7 +2,7 @@ using Alvetro.Common.MGeometry;
 using SelroNor;
 using Alvetro.Common.ESerializer;
 using System.Collections.Generic;
-using Alvetro.Utils.GraphPainter;
+using static Alvetro.Utils.GraphPainter;
 
 namespace NaviModel
 {

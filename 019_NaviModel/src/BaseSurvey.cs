@@ -1,14 +1,13 @@
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using Alvetro.Lock;
+using static Alvetro.AlvetroLock;
 using Alvetro.Utils;
 using CaltaTec;
-using CaltaTec.CleanColor;
+using static CaltaTec.CleanColor;
 using NaviModel;
 using NaviModel.Dredging.ReferenceSurvey;
 using NaviModel.SafetyZones;
-using NMGUIWindows.DataWindow.ProjectTreeView;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

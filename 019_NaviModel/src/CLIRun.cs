@@ -7,7 +7,6 @@ using Alvetro.Common.DTM;
 using Alvetro.Common.Utils;
 using Alvetro.Utils;
 using System.Collections.Generic;
-using EMW.NaviScan2.Logic;
 using static NaviModel.CliEvents;
 
 namespace NaviModel

@@ -1,8 +1,8 @@
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using SelroNor.dynamicGridContent;
+using static SelroNor.dynamicGridContent;
 using Alvetro.Utils;
-using Alvetro.Utils.GraphPainter;
+using static Alvetro.Utils.GraphPainter;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -1,8 +1,8 @@
 using Alvetro.Common.MGeometry;
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 using CaltaTec;
-using CaltaTec.GLParameters;
+using static CaltaTec.GLParameters;
 using Alvetro.Utils;
 using System;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Alvetro.Common.DTM;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using CaltaTec;
 using static NaviModel.CreateChartGrid;
 

@@ -16,7 +16,7 @@ using NaviModel.Commands;
 using System.Globalization;
 using NaviModel.Panels;
 using NaviModel.ProjectTree;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 
 namespace NaviModel
 {

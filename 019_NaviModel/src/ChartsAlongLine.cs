@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using SelroNor;
 using Alvetro.Utils;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 
 namespace NaviModel {
     /// <summary>

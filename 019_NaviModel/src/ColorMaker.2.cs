@@ -5,7 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing.Design;
 using Alvetro.Common.MGeometry;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 
 namespace NaviModel
 {

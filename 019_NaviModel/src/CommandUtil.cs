@@ -274,7 +274,7 @@ namespace NaviModel
                 cols.Add(new List<string>() { pi.Name, "=", s });
             }
 
-            foreach (var txt in cols.formatTable())
+            foreach (var txt in EUtil.formatTable(cols))
             {
                 Log.message(txt.TrimEnd());
             }

@@ -1,11 +1,10 @@
-using MGeodesyDefinitions;
+using Alvetro.MGeodesy.Definitions;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using Alvetro.Utils;
-using DtmView;
 using CaltaTec;
 using NaviModel.Runline;
 

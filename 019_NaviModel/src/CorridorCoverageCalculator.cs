@@ -1,4 +1,4 @@
-using MGeodesyDefinitions;
+using Alvetro.MGeodesy.Definitions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

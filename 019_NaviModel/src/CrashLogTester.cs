@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Alvetro.Utils.ECrashLog;
+using static Alvetro.Utils.ECrashLog;
 
 namespace NaviModel
 {

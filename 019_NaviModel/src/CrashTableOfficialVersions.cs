@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using static ENMSelectable;
+using static NaviModel.ENMSelectable;
 
 namespace NaviModel
 {

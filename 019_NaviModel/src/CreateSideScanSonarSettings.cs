@@ -2,8 +2,8 @@ using System;
 using System.Linq;
 using System.Data;
 
-using SelroNor.AutoForm;
-using SelroNor.AutoControl;
+using static SelroNor.AutoForm;
+using static SelroNor.AutoControl;
 
 using NaviModel.Event;
 

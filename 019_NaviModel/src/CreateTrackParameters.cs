@@ -1,7 +1,6 @@
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using SelroNor;
-using Alvetro.Model;
 using Alvetro.Utils;
 using CaltaTec;
 using System;

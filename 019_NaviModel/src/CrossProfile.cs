@@ -6,7 +6,6 @@ using NaviModel.ProjectTree;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using NaviModel.MVVM.ViewModel;
 using Alvetro.Common.MGeometry;
 
 namespace NaviModel

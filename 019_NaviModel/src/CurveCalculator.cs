@@ -1,6 +1,6 @@
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
-using SelroNor.dynamicGridContent;
+using static SelroNor.dynamicGridContent;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -9,7 +9,7 @@ using Alvetro.Common.DTM.DTM;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using Models3D;
 

@@ -1,6 +1,6 @@
 using SelroNor;
 using Alvetro.Common.MGeometry;
-using Alvetro.Utils.GraphPainter;
+using static Alvetro.Utils.GraphPainter;
 
 namespace NaviModel
 {

@@ -717,7 +717,7 @@ namespace NaviModel
         {
             base.getInfo(iw);
 
-            ENMDBSurveyViewSettings evs = getInstance();
+            DBSurvey evs = getInstance();
             evs?.getColorMode()?.getInfo(iw);
 
             EBoundingBox bb = GetBoundingBox();

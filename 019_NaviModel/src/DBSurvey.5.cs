@@ -19,19 +19,17 @@ using Alvetro.Common.DTM.Maps.Tiles.Dao;
 using Alvetro.Common.DTM.Maps.Tiles.Data;
 using Alvetro.Common.DTM.Paths;
 using Alvetro.Common.DTM.Tiles;
-using Alvetro.Common.DTM.Utils;
-using Alvetro.Common.DTM.Utils.DataUnpacker;
 using Alvetro.Common.Geom;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model.Survey;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.GDAL;
 using Alvetro.Utils;
 using CaltaTec;
 using EJoystick;
-using ENMSelectable;
-using MGeodesy;
+using static NaviModel.ENMSelectable;
+using Alvetro.MGeodesy;
 using NaviModel.EC3D;
 using Newtonsoft.Json;
 using OpenTK.Graphics;
@@ -654,12 +652,12 @@ namespace NaviModel
                 {
                     sqlCmd = "SELECT * from sqlite_master;";
                 }
-                SQLite.SqlResult res = SQLite.SqlResult.Error;
+                SQLite.SqlResult res = SQLite.SqlResult.ERROR;
                 SQLite.Statement select = SQLite.Statement.create(db, sqlCmd);
                 if (select != null)
                 {
                     List<String[]> rows = new List<string[]>();
-                    while ((res = select.step()) == SQLite.SqlResult.Row)
+                    while ((res = select.step()) == SQLite.SqlResult.ROW)
                     {
                         String[] row = new string[select.getColumnCount()];
                         // On the first data row, a header of column names and a dashed separator
@@ -743,7 +741,7 @@ namespace NaviModel
                 String r1 = res.ToString();
                 // Error text comes from the connection, which covers both a failed prepare and a
                 // failed step.
-                if (res == SQLite.SqlResult.Error)
+                if (res == SQLite.SqlResult.ERROR)
                 {
                     r1 = db.errorMessage();
                 }

@@ -24,9 +24,9 @@ using Alvetro.Common.DTM.Maps.Tiles;
 using Alvetro.Common.DTM.Maps.Helpers;
 using Alvetro.Common.Utils;
 using CaltaTec.Maps;
-using CaltaTec.Cleaning;
-using CaltaTec.CleanColor;
-using CaltaTec.CleanSlider;
+using static CaltaTec.Cleaning;
+using static CaltaTec.CleanColor;
+using static CaltaTec.CleanSlider;
 using Alvetro.Common.BasicStructure;
 
 

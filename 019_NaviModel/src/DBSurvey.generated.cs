@@ -2,6 +2,7 @@ using SelroNor;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Alvetro.Utils;
 namespace NaviModel
 {
   [Serializable]

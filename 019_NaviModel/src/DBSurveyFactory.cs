@@ -11,7 +11,7 @@ using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using Alvetro.DBIO;
 using Alvetro.DBIO.Filtering;
-using NaviModel.Belrolio.PostgresHelp;
+using static NaviModel.Belrolio.PostgresHelp;
 using NaviModel.ProjectTree;
 using NaviModel.OnlineCleaning;
 

@@ -9,7 +9,6 @@ using Alvetro.MGeodesy;
 using Alvetro.Common.DTM;
 using Alvetro.Common.DTM.Maps.Helpers;
 using Alvetro.Common.MGeometry;
-using NaviDataModelInterface;
 
 namespace NaviModel
 {

@@ -20,14 +20,12 @@ using Alvetro.Common.Utils.Calculator;
 using NaviModel.Workspace;
 using RenriNix.ObjectModel;
 using NaviModel.MOVE3;
-using CommonDS.Sensors;
 using NaviModel.MBE_Calibration;
 using NaviModel.Runline;
-using Alvetro.Utils.ECrashLog.Method;
+using static Alvetro.Utils.ECrashLog.Method;
 using NaviModel;
 using Newtonsoft.Json;
-using IxbeLia.Enums;
-using Alvetro.Utils.ECrashLog;
+using static Alvetro.Utils.ECrashLog;
 using Alvetro.Common.Utils;
 using System.Windows.Forms;
 

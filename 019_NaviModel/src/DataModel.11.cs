@@ -4,17 +4,12 @@ using Alvetro.Common.BasicStructure;
 using Alvetro.Common.DTM.Maps;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeo;
 using Alvetro.Common.Model;
 using Alvetro.Common.Utils;
 using SelroNor;
 using SelroNor.Licenses;
 using SelroNor.Containers;
-using Alvetro.gdal;
-using Alvetro.Mesh;
-using Alvetro.Multibeam;
 using Alvetro.ParamUtils;
-using Alvetro.Slice;
 using Alvetro.Utils;
 using Alvetro;
 using CaltaTec;
@@ -30,8 +25,6 @@ using System.Windows.Forms;
 
 using ZenbeDex;
 
-using NaviModel.Attributes;
-using NaviModel.ParserUtil;
 using NaviModel.Runline;
 using NaviModel.SurveyManager;
 using NaviModel.VideoImaging;

@@ -12,51 +12,29 @@ using System.Windows.Forms;
 
 
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using SelroNor.AutoControl.Event;
 using SelroNor.Controls;
 using Alvetro.EJoystick.EJoystickDeviceReader;
 using Alvetro.Common.ESerializer;
-using Alvetro.Logger.LoggerDistributor;
-using Alvetro.NaviCat.Offline.NaviCatDownloader;
-using Alvetro.NaviCat.Offline.NaviCatLteDownloader;
-using Alvetro.NaviCat.Offline.NaviCatConverter;
-using Alvetro.NMClasses;
-using Alvetro.NMClasses.Synchronize;
-using Alvetro.Parsers;
-using Alvetro.SBPC.EProtocol;
 
 
 using CaltaTec;
-using CaltaTec.ECamera;
-using CaltaTec.GLParameters;
+using static CaltaTec.ECamera;
+using static CaltaTec.GLParameters;
 using CaltaTec.Graph.IsoLine2D;
 
-using LoggerToDatabase.Services;
 
-using MGeodesy;
+using Alvetro.MGeodesy;
 
 using NaviModel.WPF;
-using Alvetro.NMClasses.Sales;
-using Alvetro.NMClasses.Renew;
-using Alvetro.Utils.JConfig;
 using Alvetro.Utils;
 
 using AsciiExportForm;
 using Alvetro.Utils.TestRobotTasks;
-using Alvetro.Utils.PSImport;
-using Damageview.Shared.MetaTypes;
-using EmeraldGrpc.Server.Contracts;
-using Alvetro.Armada.Client;
-using Alvetro.MISPositionControlFactory;
-using Alvetro.NMClasses.jobAutomation;
 using System.Timers;
-using ArmadaHelpers;
-using base400;
-using Alvetro.GV;
 using Alvetro.Utils.ECrashLog.Method;
-using Alvetro.MTerrainMapEditor.TreeEditorOnly;
-using Alvetro.Utils.GraphPainter;
+using static Alvetro.Utils.GraphPainter;
 using Alvetro.Common.MGeometry;
 
 

@@ -5,7 +5,7 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Alvetro.Utils.GraphPainter;
+using static Alvetro.Utils.GraphPainter;
 using NaviModel.AutoCad;
 using System.Drawing;
 using CaltaTec;
@@ -557,10 +557,6 @@ namespace NaviModel
       EUtil.showFileReadyMessage(file, "export grid", true, false);
     }
 
-    public class ControlWalker
-    {
-      public string indent = "";
-    }
 
     private void onTestControlHierarchy()
     {

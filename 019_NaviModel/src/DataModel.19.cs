@@ -5,39 +5,21 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using Alvetro.GDAL;
-using Alvetro.GDAL.Earth_Rendering.TileProvider;
 using ZenbeDex;
 using Alvetro.Utils;
-using Alvetro.Utils.ECrashLog.Method;
-using Alvetro.Utils.EUtil;
+using static Alvetro.Utils.ECrashLog.Method;
+using static Alvetro.Utils.EUtil;
 using CaltaTec;
-using CaltaTec.ECamera;
-using CaltaTec.Earth_Rendering;
-using CaltaTec.Earth_Rendering.ImageProvider;
-using CaltaTec.GLTools;
-using ES;
-using ES.DataProcessing_2;
-using ES.ReportFromTemplate;
-using ES.ShowRoute;
-using ES.VideoReview;
-using ES.VideoReview.AnalyseVideo;
+using static CaltaTec.ECamera;
 using SelroNor.WebServices.StatusWebServices;
-using EMWNet.Controller;
 using SymeMex;
 using JaldaZa;
 using La = DataIO;
-using MGeodesyDefinitions;
-using ModelMem;
+using Alvetro.MGeodesy.Definitions;
 using NAudio.Wave;
-using Net49.csharp.data;
-using NSPropEdit;
 using OpenTK;
 using OpenTK.Platform.Windows;
-using SYNEFEN.NaviSuiteCom.Utility.Net49;
 using PhotogrammetryUtils;
-using IxbeLia.Nautical;
-using Shared;
-using Shared.Nativ;
 using SkinSoft.VisualStyler;
 using System;
 using System.Collections.Generic;
@@ -53,7 +35,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml.Linq;
-using WebServices;
 
 namespace NaviModel
 {
@@ -394,7 +375,7 @@ namespace NaviModel
 			insert.reset();
 			DataIO.SQLite.Statement select = DataIO.SQLite.Statement.createBlocking(db, "SELECT id,somedouble,somedata FROM sometable WHERE id=?");
 			select.bind_long(0, 1234L);
-			if (select.step() == DataIO.SQLite.SqlResult.SQLITE_ROW)
+			if (select.step() == DataIO.SQLite.SqlResult.ROW)
 			{
 				select.getColumn_long(0);
 				select.getColumn_double(1);

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Xml.Linq;
 using SelroNor.Supervisor;
 using Alvetro.Common.Utils;
-using Alvetro.Common.Utils.xml;
 using Alvetro.Utils;
 using EUtils;
 

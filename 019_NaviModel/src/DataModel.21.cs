@@ -1,4 +1,5 @@
 using System.Net.NetworkInformation;
+using static NaviModel.DataViewWindowNode;
 using System.Collections.Generic;
 using System.ComponentModel;
 using SelroNor;
@@ -16,14 +17,12 @@ using Alvetro.Common.DTM;
 using System.Runtime.Serialization.Formatters.Binary;
 using Alvetro.Utils.ECrashLog.Method;
 using Microsoft.CSharp;
-using Alvetro.Utils.ECrashLog;
+using static Alvetro.Utils.ECrashLog;
 using System.IO.Compression;
 using WeifenLuo.WinFormsUI.Docking;
 using NaviModel.ProjectTree;
-using ApplicationUseLicense;
 using Microsoft.Win32;
 using NaviModel.Event;
-using DataViewWindowNode;
 namespace NaviModel {
     public partial class DataModel : ENMSelectable, IDocument, IDrawRoot, IObjectFactory, GLParameters.IGraphicsErrorListener, ECamera.IListener, AsciiExportForm.ErrorListener, ECrashLog.Method.ObjectFormater {
 
@@ -282,7 +281,34 @@ namespace NaviModel {
             PointCloudAutoRegister,
             PointCloudRemoveNoise,
 
-            VSLAM
+            VSLAM,
+
+            // Features the product tables (BuildLicenseTable) and command attributes name; granted only where a table lists them.
+            ROVProject,
+            NaviEditControllers,
+            BlueRov2,
+            BlueROVSimulator,
+            VRPRO4,
+            VRPRO5,
+            VRDefender,
+            Citadel,
+            Acomar,
+            UCA,
+            LoadOdrProfiles,
+            LoadPanorama,
+            DiscoMode,
+            SnookStream,
+            LVC,
+            VIDEO,
+            VIDEOGRAPH,
+            SynchTimeOfArrival,
+            LoadVpsTpuResults,
+            Encom,
+            recordStandardDeviationInDTMat,
+            outputTransmitModeLVC,
+            DisconnectTransmitter,
+            ConnectTransmitter,
+            NaviScanCommunications
         }
 
         class SphereSettings : AutoForm.Host {

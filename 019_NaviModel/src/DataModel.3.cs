@@ -17,7 +17,6 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Linq;
 using DataIO;
-using Alvetro.Characterize;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
@@ -25,83 +24,42 @@ using Alvetro.Common.Model;
 using Alvetro.Common.Utils;
 using SelroNor;
 using Alvetro.DBIO;
-using Alvetro.EMWCore;
-using Alvetro.Eoclid;
 using Alvetro.EOpenCL;
 using Alvetro.GDAL;
 using Alvetro.Geodesy.Geodesy.GeoCoding;
 using ZenbeDex;
-using Alvetro.MGeodeticSystemPack;
-using Alvetro.Modding;
 using Alvetro.SVProfiles;
 using Alvetro.Utils;
 using Alvetro.Utils.ECrashLog.Method;
 using Alvetro.Utils.LiveData;
 using CaltaTec;
-using CaltaTec.EClip;
-using CaltaTec.ECreator;
-using CaltaTec.ETools;
-using CaltaTec.ETools.Analyse;
-using CaltaTec.ETools.Optimize;
-using CaltaTec.GLCamera;
-using CaltaTec.GLMath;
-using CaltaTec.GLParameters;
-using CaltaTec.Primitives;
-using VeltavelProtoBuf;
-using GDAL;
-using GDALPack;
+using static CaltaTec.GLParameters;
 using Google.Protobuf.WellKnownTypes;
 using GrpcServices;
 using MetadataExtractor;
 using Models3D;
-using ModBusCom;
 using mxUtils;
-using NaviModel.AddOns;
 using NaviModel.Background;
-using NaviModel.CommunicationProvider;
-using NaviModel.CommunicationProvider.ObjectCreationProvider;
 using NaviModel.Dashboard;
-using NaviModel.Dashboard.Live_data_source;
-using NaviModel.Dashboard.Live_data_source.Core;
-using NaviModel.Dashboard.Live_data_source.Data_sources;
 using NaviModel.Dashboard.Settings.GraphsTab;
 using NaviModel.Eventing;
-using NaviModel.FloorMap.Floors;
-using NaviModel.FloorMap.items;
-using NaviModel.FloorMap.items.Items;
 using NaviModel.Geometry;
-using NaviModel.Globals;
-using NaviModel.odato.api.survey;
-using NaviModel.odato.schema;
 using NaviModel.Photogrammetry;
-using NaviModel.Photogrammetry.OrthoPhoto;
 using NaviModel.ProjectStyles;
 using NaviModel.ProjectTree;
-using NaviModel.Routines.ExportMatera;
-using NaviModel.Routines.LidarAnalysis.O4538.AD;
-using NaviModel.Routines.Pile3D;
-using NaviModel.Routines.PipeAnalysis;
-using NaviModel.Routines.PipeAnalysis.PipeAnalysis_Core;
-using NaviModel.Routines.PipeAnalysis.PipeDefectDetection;
-using NaviModel.Routines.SpectrumAnalyzer;
-using NaviModel.Routines.SpectrumAnalyzer.Microphone;
-using NaviModel.Routines.SpectrumAnalyzer.Other;
 using NaviModel.Runline;
 using NaviModel.Serialization;
 using NaviModel.SurfaceAnalysis;
-using NaviModel.ToppingModels.Event;
-using NaviModel.ToppingModels.PEX;
 using NaviModel.UI;
 using NaviModel.Utils.Common;
-using NaviModel.Voice;
 using NaviModel.Workspace;
 using NaviSuite.Plugin;
 using NaviSuite.Plugin.Eventing.Event;
 using NaviSuite.Plugin.ObjectCreationProvider;
-using net.emgu.cv;
-using scalgobin;
-using Zennovik.CADInteraction.Messaging.ProtoFiles.Robot;
 using ESerializable = Alvetro.Common.ESerializer.ESerializable;
+using Directory = System.IO.Directory;
+using Type = System.Type;
+using Enum = System.Enum;
 
 namespace NaviModel
 {
@@ -602,7 +560,7 @@ namespace NaviModel
             {
                 // Only managers whose parent is a toppings manager, which in turn sits under a
                 // project, are moved.
-                if (!(manager.m_Parent is NaviModel.ToppingModels.EToppingManager eToppingManager)) continue;
+                if (!(manager.m_Parent is EToppingManager eToppingManager)) continue;
                 if (!(eToppingManager.m_Parent is EProject project)) continue;
                 eToppingManager.m_Children.Remove(manager);
                 if (firstInRoot != null) project.RemoveChildNoLog(firstInRoot, ESelectable.RemoveEvents.OnItems | ESelectable.RemoveEvents.OnSelectMgr);
@@ -617,8 +575,8 @@ namespace NaviModel
             if (pipesManager == null) return;
             // The pipes manager moves only when it sits under a toppings manager that is itself
             // under the project.
-            if (!(pipesManager.m_Parent is NaviModel.ToppingModels.EToppingManager eToppingManager)) return;
-            if (!(eToppingManager.m_Parent is NaviModel.ProjectTree.EProject project)) return;
+            if (!(pipesManager.m_Parent is EToppingManager eToppingManager)) return;
+            if (!(eToppingManager.m_Parent is NaviModel.EProject project)) return;
 
             eToppingManager.m_Children.Remove(pipesManager);
             project.AddChild(pipesManager);
@@ -626,7 +584,7 @@ namespace NaviModel
 
         private void update9()
         {
-            var eproject = this.getSelectable<NaviModel.ProjectTree.EProject>();
+            var eproject = this.getSelectable<NaviModel.EProject>();
             if (eproject == null) return;
             var waypoints = eproject.getSelectable<obsolete_E3DModelList>();
 
@@ -640,7 +598,7 @@ namespace NaviModel
             // An empty legacy list is dropped without creating a waypoint file.
             if(waypoints.m_Children.Count == 0)
                 return;
-            var waypointsfile = new NaviModel.ProjectTree.WaypointFile();
+            var waypointsfile = new NaviModel.WaypointFile();
             waypointsfile.EModel.Name = waypoints.EModel.Name;
             foreach (var waypoint in waypoints.getSelectables<Waypoint>())
             {
@@ -682,7 +640,7 @@ namespace NaviModel
 
         private void update6()
         {
-            NaviModel.ProjectTree.EProject project = this.getChild<NaviModel.ProjectTree.EProject>();
+            NaviModel.EProject project = this.getChild<NaviModel.EProject>();
             if (project is null) return;
             NaviModel.ProjectTree.obsolete_EProfiles profiles = project.getChild<NaviModel.ProjectTree.obsolete_EProfiles>();
             if (profiles is null) return;
@@ -721,7 +679,7 @@ namespace NaviModel
         {
             try
             {
-                NaviModel.ProjectTree.EProject project = this.getSelectable<NaviModel.ProjectTree.EProject>();
+                NaviModel.EProject project = this.getSelectable<NaviModel.EProject>();
                 if (project == null)
                 {
                     return;

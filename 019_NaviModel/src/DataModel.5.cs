@@ -9,10 +9,9 @@ using Alvetro.Common.MGeometry;
 using CaltaTec;
 using Alvetro.Common.Utils;
 using Alvetro.Common.DTM;
-using NaviIO.Metadata;
 using PhotogrammetryUtils;
 using System;
-using MGeodesy;
+using Alvetro.MGeodesy;
 using System.Text;
 using OpenTK;
 namespace NaviModel

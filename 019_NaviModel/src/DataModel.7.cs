@@ -9,13 +9,13 @@ using CaltaTec;
 using Alvetro.Common.MGeometry;
 using System.Runtime.InteropServices;
 using Alvetro.MGeodesy;
-using NaviModel.Utils;
 using System.Drawing;
 using System.Threading.Tasks;
 using System.Management;
 using Alvetro.Common.ESerializer;
 using NaviSuiteCom;
 using TrackRecord = NaviModel.Tracking.TrackRecord;
+using Alvetro.Utils;
 
 namespace NaviModel
 {

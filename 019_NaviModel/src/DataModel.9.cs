@@ -20,8 +20,8 @@ using TrackFile;
 using Alvetro.PCIO;
 using Alvetro.ImageIO;
 using Alvetro.MGeodesy.Definitions;
-using CaltaTec.ECamera;
-using CaltaTec.GLParameters;
+using static CaltaTec.ECamera;
+using static CaltaTec.GLParameters;
 using NaviModel.ProjectStyles;
 
 using Alvetro.Common.Model;
@@ -629,13 +629,13 @@ namespace NaviModel {
 				// Forward WGS84 to ED50 Helmert shift. Further down it is paired with a second
 				// transform whose parameters are all negated.
 				CoordinateOperationMethod op2_toED50 = new Alvetro.MGeodesy.Definitions.CoordinateOperationMethods.HelmertTransform(
-					new List<CoordinateOperationMethod.opParam>() { new CoordinateOperationMethod.opParam(CoordinateOperationMethodParameters.Helmert_XAxisTranslation, 89.5),
-						new CoordinateOperationMethod.opParam(CoordinateOperationMethodParameters.Helmert_YAxisTranslation, 93.8),
-						new CoordinateOperationMethod.opParam(CoordinateOperationMethodParameters.Helmert_ZAxisTranslation, 123.1),
-						new CoordinateOperationMethod.opParam(CoordinateOperationMethodParameters.Helmert_XAxisRotation, 0),
-						new CoordinateOperationMethod.opParam(CoordinateOperationMethodParameters.Helmert_YAxisRotation, 0),
-						new CoordinateOperationMethod.opParam(CoordinateOperationMethodParameters.Helmert_ZAxisRotation, 0.156),
-						new CoordinateOperationMethod.opParam(CoordinateOperationMethodParameters.Helmert_Scale, -1.249)
+					new List<CoordinateOperationMethod.opParam>() { new CoordinateOperationMethod.opParam((int)ParameterCode.x_axis_translation, 89.5),
+						new CoordinateOperationMethod.opParam((int)ParameterCode.y_axis_translation, 93.8),
+						new CoordinateOperationMethod.opParam((int)ParameterCode.z_axis_translation, 123.1),
+						new CoordinateOperationMethod.opParam((int)ParameterCode.x_axis_rotation, 0),
+						new CoordinateOperationMethod.opParam((int)ParameterCode.y_axis_rotation, 0),
+						new CoordinateOperationMethod.opParam((int)ParameterCode.z_axis_rotation, 0.156),
+						new CoordinateOperationMethod.opParam((int)ParameterCode.scale_difference, -1.249)
 	}, wgs84.datum.ellipsoid, ed50.datum.ellipsoid);
 				// Both projections share the same transverse Mercator parameters and differ only
 				// in ellipsoid, so any difference in the result comes from the datum shift alone.
@@ -661,23 +661,23 @@ namespace NaviModel {
 
 				CoordinateOperationMethod toWGS84_1 = new Alvetro.MGeodesy.Definitions.CoordinateOperationMethods.HelmertTransform(
 					new List<CoordinateOperationMethod.opParam>() {
-						new CoordinateOperationMethod.opParam(CoordinateOperationMethodParameters.Helmert_XAxisTranslation, -89.5),
-						new CoordinateOperationMethod.opParam(CoordinateOperationMethodParameters.Helmert_YAxisTranslation, -93.8),
-						new CoordinateOperationMethod.opParam(CoordinateOperationMethodParameters.Helmert_ZAxisTranslation, -123.1),
-						new CoordinateOperationMethod.opParam(CoordinateOperationMethodParameters.Helmert_XAxisRotation, 0.0),
-						new CoordinateOperationMethod.opParam(CoordinateOperationMethodParameters.Helmert_YAxisRotation, 0.0),
-						new CoordinateOperationMethod.opParam(CoordinateOperationMethodParameters.Helmert_ZAxisRotation, -0.156),
-						new CoordinateOperationMethod.opParam(CoordinateOperationMethodParameters.Helmert_Scale, 1.249)
+						new CoordinateOperationMethod.opParam((int)ParameterCode.x_axis_translation, -89.5),
+						new CoordinateOperationMethod.opParam((int)ParameterCode.y_axis_translation, -93.8),
+						new CoordinateOperationMethod.opParam((int)ParameterCode.z_axis_translation, -123.1),
+						new CoordinateOperationMethod.opParam((int)ParameterCode.x_axis_rotation, 0.0),
+						new CoordinateOperationMethod.opParam((int)ParameterCode.y_axis_rotation, 0.0),
+						new CoordinateOperationMethod.opParam((int)ParameterCode.z_axis_rotation, -0.156),
+						new CoordinateOperationMethod.opParam((int)ParameterCode.scale_difference, 1.249)
 					}, ed50.datum, wgs84.datum);
 				toWGS84_1.projectForward(toWGS);
 				CoordinateOperationMethod old = new Alvetro.MGeodesy.Definitions.CoordinateOperationMethods.HelmertTransform(
-					new List<CoordinateOperationMethod.opParam>() { new CoordinateOperationMethod.opParam(CoordinateOperationMethodParameters.Helmert_XAxisTranslation, -116.641),
-						new CoordinateOperationMethod.opParam(CoordinateOperationMethodParameters.Helmert_YAxisTranslation, -56.931),
-						new CoordinateOperationMethod.opParam(CoordinateOperationMethodParameters.Helmert_ZAxisTranslation, -110.559),
-						new CoordinateOperationMethod.opParam(CoordinateOperationMethodParameters.Helmert_XAxisRotation, 0.893),
-						new CoordinateOperationMethod.opParam(CoordinateOperationMethodParameters.Helmert_YAxisRotation, 0.921),
-						new CoordinateOperationMethod.opParam(CoordinateOperationMethodParameters.Helmert_ZAxisRotation, -0.917),
-						new CoordinateOperationMethod.opParam(CoordinateOperationMethodParameters.Helmert_Scale, scale2ppm(0.99999648))}, ed50.datum.ellipsoid, wgs84.datum.ellipsoid);
+					new List<CoordinateOperationMethod.opParam>() { new CoordinateOperationMethod.opParam((int)ParameterCode.x_axis_translation, -116.641),
+						new CoordinateOperationMethod.opParam((int)ParameterCode.y_axis_translation, -56.931),
+						new CoordinateOperationMethod.opParam((int)ParameterCode.z_axis_translation, -110.559),
+						new CoordinateOperationMethod.opParam((int)ParameterCode.x_axis_rotation, 0.893),
+						new CoordinateOperationMethod.opParam((int)ParameterCode.y_axis_rotation, 0.921),
+						new CoordinateOperationMethod.opParam((int)ParameterCode.z_axis_rotation, -0.917),
+						new CoordinateOperationMethod.opParam((int)ParameterCode.scale_difference, scale2ppm(0.99999648))}, ed50.datum.ellipsoid, wgs84.datum.ellipsoid);
 
 				double x1 = ppm2scale(3.52);
 				double x2 = scale2ppm(0.99999648);

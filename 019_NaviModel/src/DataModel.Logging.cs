@@ -17,7 +17,6 @@ using NaviModel.KP_Recalculation;
 using NaviModel.VesselDetails.VesselQueryData;
 using NaviModel.DataReplay.DataReplayer;
 using NaviModel.Workspace;
-using NMDataModel.Vessel;
 using NaviModel.MOVE3;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.ESerializer;

@@ -15,97 +15,54 @@ using OpenTK.Graphics.OpenGL;
 
 using SelroNor;
 using Alvetro.Utils;
-using Alvetro.Common.Output;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.DTM;
 using Alvetro.Common.ESerializer;
 using Alvetro.MGeodesy;
-using Alvetro.DataAssurance;
 
-using Ecore.Menus;
 using CaltaTec;
 using CaltaTec.ShaderUtils;
-using CaltaTec.GLParameters;
-using CaltaTec.ECamera;
+using static CaltaTec.GLParameters;
+using static CaltaTec.ECamera;
 
 using Models3D;
 
-using PxgeoNode;
-using EspoTRPC;
 using NaviSuiteCommunication;
 
-using NavUtil;
-using PipeBase;
-using NPSig;
-using PipeObjects;
 
-using VentusScrDefiniton;
-using VentusScrDLL;
-using CogManagedCmd;
 
-using Pipetracker;
-using MemTest;
 
-using FlotillaAPI;
-using Encom_Interop;
-using WReader_Interop;
-using SerialComm;
-using PipeScan;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 using System.Security.Principal;
-using Ecore.Commands;
-using Alvetro.Utils.License;
-using Alvetro.Lock;
-using Alvetro.Utils.Nio;
-using NaviModel.NaviModelCommands;
-using NaviModel.Logger;
+using static Alvetro.AlvetroLock;
 using System.Linq.Expressions;
 using Alvetro.Common.DataModel;
 using AsciiExportForm;
-using NCDF_Interop;
 using KPAxisRangeManager;
 using System.Windows;
-using AltimeterTrackLoader;
 using static System.Security.Principal.WellKnownSidType;
 using System.IO.Compression;
-using NaviModel.Navigator;
 using System.Runtime.Remoting.Channels;
-using NaviModel.SoPreq;
-using NaviModel.Visio.File;
-using Alvetro.Common.DVRS;
 using NaviModel.Workspace.tools;
-using NaviModel.Navigator.Labels;
-using NaviModel.Navigator.Common;
-using NaviModel.Widgts;
-using NaviModel.Syncronization;
 using NaviModel.Serialization;
 using Alvetro.Common.DataModel.V1.ProjectStyles;
 using NaviSuite.Interop;
 using NaviSuite.Interop.Communication;
-using Alvetro.GDAL.GeoFileRepresentations;
-using Alvetro.Common.Utils.V1.Model;
 using Alvetro.Common.Common.V1.PickControl;
 using NaviModel.VideoDisplay;
-using Alvetro.Common.Message;
-using CaltaTec.ENM.Selectables;
 using NaviModel.Common.SeismicSource;
 using NaviSuite.Application;
 
 
 namespace NaviModel
 {
-    using Menus.FileMenu;
-    using Render;
-    using VHF;
     using VideoDisplay;
-    using Widgts;
     using static AltimeterTrackLoader.AltimeterTrackLoader;
     using static GlobalSingleton;
     using static NaviModel.FHandling.FileHandler;
 
     using static NaviModel.Widgts.PKeyException;
-    using iable = NaviModel.Widgts.iable;
 
     public partial class DataModel : ENMSelectable, SelroNor.IDocument, CaltaTec.IDrawRoot, Alvetro.Common.ESerializer.IObjectFactory, CaltaTec.GLParameters.IGraphicsErrorListener, CaltaTec.ECamera.IListener, AsciiExportForm.ErrorListener, Alvetro.Utils.ECrashLog.Method.ObjectFormater
     {
@@ -326,7 +283,6 @@ namespace NaviModel
                 }
             }
         }
-        NMReference<NaviSuiteConnectionNode> _navisuiteConnectionNodRef;
 
 
         private static System.Nullable<bool> _requireDongle = null;

@@ -11,17 +11,14 @@ using Alvetro.Utils;
 using System.Security.Cryptography;
 using System.Drawing;
 using SelroNor;
-using NaviModel.Tools.ClipCutLayer;
 using NaviModel.ProjectTree;
 using NaviModel.Event;
 using NaviModel.Workspace;
 using Alvetro.MGeodesy;
 using System.Threading;
-using Alvetro3DUI;
-using NaviModel.Tools.PCDistanceChecker;
 using NaviModel.Tools;
 using NaviModel.Pointcloud;
-using NaviModel.Workspace.Functions;
+using static NaviModel.Workspace.Functions;
 using Alvetro.Common.Model.ImageReader;
 
 namespace NaviModel

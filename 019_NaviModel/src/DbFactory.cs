@@ -3,7 +3,6 @@ using System.IO;
 using Alvetro.Common.DTM;
 using Alvetro.Common.DTM.DTM;
 using Alvetro.Common.DTM.DTM.Points.Serialization;
-using Alvetro.Common.DTM.DTM.VesselTrack;
 using Alvetro.Common.Utils;
 using Alvetro.Utils;
 using System.Windows.Forms;

@@ -1,7 +1,7 @@
 using Alvetro.Common.ESerializer;
-using SelroNor.dynamicGridContent;
+using static SelroNor.dynamicGridContent;
 using OpenTK.Graphics.OpenGL;
-using tracklinefile;
+using SelroNor;
 
 namespace NaviModel
 {

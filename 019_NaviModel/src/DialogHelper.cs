@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Linq;
 
 using SelroNor;
-using SelroNor.InfoWindow;
+using static SelroNor.InfoWindow;
 
 namespace NaviModel
 {

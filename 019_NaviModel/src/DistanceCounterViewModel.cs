@@ -1,4 +1,3 @@
-using Alvetro.CaS_Client_AppUtil.AppUtil;
 
 namespace NaviModel 
 {

@@ -6,7 +6,7 @@ using Alvetro.Common.DTM;
 using Alvetro.Common.DTM.Maps.Helpers;
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using CaltaTec;
 

@@ -1,4 +1,5 @@
-using DataModel;
+using NaviModel.RovMission;
+using static NaviModel.DataModel;
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using NaviModel.ActionItems;

@@ -11,7 +11,6 @@ using Alvetro.Common.MGeometry;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
-using Alvetro.Common.Utils.Bezier;
 using System.Drawing;
 using System.Linq;
 using Alvetro.Common.BasicStructure.Models3D.Util;
@@ -200,9 +199,9 @@ namespace NaviModel
             cb?.Invoke(-1, "Creating database readers for " + modelName);
 
             bool pcDatabaseRes;
-            pcDatabaseReader = NaviModel.Pointcloud.Database.DatabaseManager.GetConverter(model3DInput.databaseDir, modelName, DatabasePipeline.DatabaseState.Read, out pcDatabaseRes, null);
+            pcDatabaseReader = NaviModel.Pointcloud.Database.DatabaseManager.GetConverter(model3DInput.databaseDir, modelName, DatabasePipeline.DatabaseState.viewer, out pcDatabaseRes, null);
             bool modelDatabaseRes;
-            modelDatabaseReader = new DatabaseModel3D_SQL(model3DInput.databaseDir, modelName, DatabasePipeline.DatabaseState.Read, out modelDatabaseRes, model3DInput.logError);
+            modelDatabaseReader = new DatabaseModel3D_SQL(model3DInput.databaseDir, modelName, DatabasePipeline.DatabaseState.viewer, out modelDatabaseRes, model3DInput.logError);
 
             res &= pcDatabaseRes;
             if (!res)
@@ -400,8 +399,8 @@ namespace NaviModel
             cb?.Invoke(-1, "Creating database readers for " + modelName);
 
             bool res;
-            pcDatabaseReader = NaviModel.Pointcloud.Database.DatabaseManager.GetConverter(model3DInput.databaseDir, modelName, DatabasePipeline.DatabaseState.Read, out res, null);
-            modelDatabaseReader = new DatabaseModel3D_SQL(model3DInput.databaseDir, modelName, DatabasePipeline.DatabaseState.Read, out res, model3DInput.logError);
+            pcDatabaseReader = NaviModel.Pointcloud.Database.DatabaseManager.GetConverter(model3DInput.databaseDir, modelName, DatabasePipeline.DatabaseState.viewer, out res, null);
+            modelDatabaseReader = new DatabaseModel3D_SQL(model3DInput.databaseDir, modelName, DatabasePipeline.DatabaseState.viewer, out res, model3DInput.logError);
 
             cb?.Invoke(-1, "Initialize 3D model structure");
 
@@ -597,10 +596,10 @@ namespace NaviModel
             var importOptions = NaviModel.Pointcloud.Database.DatabaseManager.GetPointcloudImportOptions(model3DInput.srcTransform);
             DatabasePipeline pcDatabase;
             bool pcDatabaseRes;
-            pcDatabase = NaviModel.Pointcloud.Database.DatabaseManager.GetConverter(model3DInput.databaseDir, modelName, DatabasePipeline.DatabaseState.Create, out pcDatabaseRes, null, importOptions, DatabaseModel3DUtilities.nodeIDAtt);
+            pcDatabase = NaviModel.Pointcloud.Database.DatabaseManager.GetConverter(model3DInput.databaseDir, modelName, DatabasePipeline.DatabaseState.newDb, out pcDatabaseRes, null, importOptions, DatabaseModel3DUtilities.nodeIDAtt);
             DatabaseModel3DPipeline modelDatabase;
             bool modelDatabaseRes;
-            modelDatabase = new DatabaseModel3D_SQL(targetDir, modelName, DatabasePipeline.DatabaseState.Create, out modelDatabaseRes, logError);
+            modelDatabase = new DatabaseModel3D_SQL(targetDir, modelName, DatabasePipeline.DatabaseState.newDb, out modelDatabaseRes, logError);
 
             if (pcDatabaseRes && modelDatabaseRes)
             {
@@ -668,7 +667,7 @@ namespace NaviModel
 
             {
                 bool res;
-                pcDatabase = NaviModel.Pointcloud.Database.DatabaseManager.GetConverter(model3DInput.databaseDir, modelName, DatabasePipeline.DatabaseState.Read, out res, null);
+                pcDatabase = NaviModel.Pointcloud.Database.DatabaseManager.GetConverter(model3DInput.databaseDir, modelName, DatabasePipeline.DatabaseState.viewer, out res, null);
                 res &= pcDatabase.LoadMetadataInfo();
             }
             foreach (var n in allNodes)
@@ -1902,9 +1901,9 @@ namespace NaviModel
             modelDatabaseReader?.CloseDatabase();
 
             bool pcDatabaseRes;
-            pcDatabaseReader = NaviModel.Pointcloud.Database.DatabaseManager.GetConverter(model3DInput.databaseDir, modelName, DatabasePipeline.DatabaseState.Read, out pcDatabaseRes, null);
+            pcDatabaseReader = NaviModel.Pointcloud.Database.DatabaseManager.GetConverter(model3DInput.databaseDir, modelName, DatabasePipeline.DatabaseState.viewer, out pcDatabaseRes, null);
             bool modelDatabaseRes;
-            modelDatabaseReader = new DatabaseModel3D_SQL(targetDir, modelName, DatabasePipeline.DatabaseState.Read, out modelDatabaseRes, model3DInput.logError);
+            modelDatabaseReader = new DatabaseModel3D_SQL(targetDir, modelName, DatabasePipeline.DatabaseState.viewer, out modelDatabaseRes, model3DInput.logError);
 
             res &= pcDatabaseRes;
             res &= modelDatabaseRes;

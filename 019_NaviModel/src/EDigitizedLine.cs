@@ -14,7 +14,7 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.MGeodesy;
 using Alvetro.Utils;
 using CaltaTec;

@@ -5,7 +5,6 @@ using Alvetro.Utils;
 using CaltaTec;
 using System;
 using System.Collections.Generic;
-using EAutoSerialize;
 using System.Windows.Forms;
 using SelroNor;
 using EVector3DInBoxSelector = NaviModel.ModelBoxvSelector<Alvetro.Common.MGeometry.EVector3D, Alvetro.Common.MGeometry.EBox>;

@@ -5,7 +5,6 @@ using SelroNor;
 using CaltaTec;
 using EUtils;
 using NaviModel.CrossProfileAnalyzers;
-using NaviModel.Kernel;
 using NaviModel.ProjectTree;
 using System;
 using System.Collections.Generic;

@@ -9,19 +9,16 @@ using SelroNor;
 using Alvetro.Utils;
 using CaltaTec;
 using NaviModel.Event;
-using NaviModel.Helper;
 using NaviModel.ProjectTree;
 using NaviModel.Tools;
 using MetadataExtractor;
 using NaviModel.Logging;
 using WeifenLuo.WinFormsUI.Docking;
 using Alvetro.Common.BasicStructure;
-using NaviModel.Tools.ImportTools;
-using NaviModel.PipetrackerEngine.Sorters;
 using Alvetro.Common.MGeometry.Filters;
 using System.IO;
 using NaviModel.CrossProfileAnalyzers;
-using NaviModel.CrossProfileAnalyzers.CrossProfileStatistic;
+using static NaviModel.CrossProfileAnalyzers.CrossProfileStatistic;
 using Alvetro.Common.PointCloud.NaviModel;
 
 namespace NaviModel

@@ -16,7 +16,7 @@ using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
 
 using NaviModel.CrossProfileAnalyzers;
-using NaviModel.CrossProfileAnalyzers.Profile;
+using static NaviModel.CrossProfileAnalyzers.Profile;
 using NaviModel.Profiles;
 using PipelineAutomation.Tolerance;
 using System.Drawing.Drawing2D;

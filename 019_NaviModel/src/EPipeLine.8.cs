@@ -15,8 +15,8 @@ using PolyEdit;
 using NaviModel.Event;
 using CaltaTec;
 using System.Diagnostics;
-using SelroNor.AutoForm;
-using SelroNor.AutoControl;
+using static SelroNor.AutoForm;
+using static SelroNor.AutoControl;
 using NaviModel.ProjectTree;
 
 namespace NaviModel

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 using EUtils;
 using System.Drawing;
-using ENavi;
 using System.Resources;
 using System.Xml.Serialization;
 using EProperties = EUtils.EProperties;
@@ -24,35 +23,26 @@ namespace NaviModel
         using Alvetro.Utils;
         using Alvetro.Common.MGeometry;
         using Alvetro.Common.MGeometry.Filters;
-        using Alvetro.Common.MGeometry.Filters.LineFilter;
+        using static Alvetro.Common.MGeometry.Filters.LineFilter;
         using Alvetro.Common.DTM;
 
         using CaltaTec;
 
-        using static Geometry;
-        using Utils;
+        using static Alvetro.Common.MGeometry.Geometry;
         using ProjectTree;
         using static EModel;
 
         using Newtonsoft.Json;
-        using PointCloud;
-        using SensorData;
         using System.Xml.Serialization;
         using EProperties = Alvetro.Utils.EProperties;
 
         using NaviModel.CrossProfileAnalyzers;
-        using EFPC;
         using System.Collections.Concurrent;
-        using EFPC.Events;
-        using EFPC.SoundPlayer;
         using SelroNor.Charts;
         using Alvetro.GeneralObject;
 
-    using ENavi;
-    using NaviCat.Online.UserSettings;
     using System.Data.SqlTypes;
 
-    using ENaviIO;
 
 
     

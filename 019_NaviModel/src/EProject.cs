@@ -11,9 +11,8 @@ using Alvetro.Common.Model;
 using Alvetro.Common.Utils;
 using Alvetro.Utils;
 using System.IO;
-using FishDesignerTwo;
 using Alvetro.MGeodesy;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using NaviModel.ProjectStyles;
 using NaviModel.Photogrammetry;
 using NaviModel.Dredging;
@@ -22,7 +21,6 @@ using NaviModel.AIS.VirtualBuoyInformation;
 using System.Data.Common;
 using NaviModel;
 using NaviModel.AIS;
-using NaviModel.Simulator;
 using NaviModel.ProjectTree;
 using NaviModel.Runline;
 using NaviModel.Tools;
@@ -67,7 +65,7 @@ namespace NaviModel
         {
             List<string> toReturn = new List<string>();
 
-            if (GlobalSingleton.RenriNixApplication.GetApplicationType() == Alvetro.Common.Utils.ApplicationType.DiscoveryPoweredbyNaviSuite)
+            if (GlobalSingleton.RenriNixApplication.GetApplicationType() == ApplicationType.DiscoveryPoweredbyNaviSuite)
             {
                 toReturn.Add(VSLAMManager.s_GetTypeName());
             }
@@ -115,7 +113,7 @@ namespace NaviModel
             items.Add(new ToolStripSeparator());
             items.Add("Enable Video Manager");
 
-            if (GlobalSingleton.CurrentWorkspace.GetWorkspaceSetting("HAS_REMOTES", false) || GlobalSingleton.RenriNixApplication.GetApplicationType() == Alvetro.Common.Utils.ApplicationType.Mobula)
+            if (GlobalSingleton.CurrentWorkspace.GetWorkspaceSetting("HAS_REMOTES", false) || GlobalSingleton.RenriNixApplication.GetApplicationType() == ApplicationType.Mobula)
             {
                 items.Add(new ToolStripSeparator());
                 items.Add("Export to NaviModel");
@@ -158,7 +156,7 @@ namespace NaviModel
             if (nIndex-- == 0) onEnableVideoManager();
             // This repeats the condition used when the export item was added. If the two differ,
             // the test items that follow are shifted by one.
-            if (GlobalSingleton.CurrentWorkspace.GetWorkspaceSetting("HAS_REMOTES", false) || GlobalSingleton.RenriNixApplication.GetApplicationType() == Alvetro.Common.Utils.ApplicationType.Mobula)
+            if (GlobalSingleton.CurrentWorkspace.GetWorkspaceSetting("HAS_REMOTES", false) || GlobalSingleton.RenriNixApplication.GetApplicationType() == ApplicationType.Mobula)
                 if (nIndex-- == 0) onExportProjectToNavimodelFormat();
             if (DataModel.IsTestVersion() || TestRobotForm.playing)
             {

@@ -5,7 +5,7 @@ using Alvetro.Common.Utils;
 using SelroNor;
 using Alvetro.MGeodesy;
 using Alvetro.Utils;
-using Alvetro.Utils.GraphPainter;
+using static Alvetro.Utils.GraphPainter;
 using Alvetro.Utils.LiveData;
 using CaltaTec;
 using NaviModel.ActionItems;

@@ -1,4 +1,4 @@
-using DropGeneration2_jek;
+using static NaviModel.DropGeneration2_jek;
 using Alvetro.Common.Utils;
 using SelroNor;
 using System;

@@ -11,8 +11,6 @@ using System.Drawing;
 using NaviModel.ProjectTree;
 using Alvetro.MGeodesy;
 using Alvetro.Utils;
-using Alvetro.Utils.Interfaces;
-using Alvetro.Utils.ESelectablePanels;
 
 namespace NaviModel
 {

@@ -5,10 +5,10 @@ using Alvetro.Common.MGeometry;
 using SelroNor;
 using Alvetro.Common.ESerializer;
 using System.Drawing;
-using SelroNor.dynamicGridContent;
+using static SelroNor.dynamicGridContent;
 using Alvetro.Utils;
-using SelroNor.dynamicEntry;
-using SelroNor.AutoControl;
+using static SelroNor.dynamicEntry;
+using static SelroNor.AutoControl;
 using Alvetro.Common.Utils;
 using LinkedDoubleExtensions = NaviModel.Geofences.LinkedDoubleExtensions;
 

@@ -1,6 +1,6 @@
 using Alvetro.Common.MGeometry;
 using Alvetro.GDAL.Raster;
-using Alvetro.GDAL.Raster.RasterDataTypes;
+using static Alvetro.GDAL.Raster.RasterDataTypes;
 using Alvetro.MGeodesy;
 using Alvetro.Utils;
 using NaviModel.DTM.Exporters;

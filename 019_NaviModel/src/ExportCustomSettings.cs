@@ -4,14 +4,14 @@ namespace NaviModel
 	using System.Collections.Generic;
 	using System.Linq;
 
-	using SelroNor.AutoControl;
-	using SelroNor.AutoForm;
+	using static SelroNor.AutoControl;
+	using static SelroNor.AutoForm;
 
 	using Alvetro.Common.MGeometry;
 	using Alvetro.Common.Utils;
 
 	using Alvetro.Utils;
-	using Alvetro.Utils.Extensions;
+	using static Alvetro.Utils.Extensions;
 
 	/// <summary>
 	/// Export settings shown in the form: which sources, output format, coordinate transform, file

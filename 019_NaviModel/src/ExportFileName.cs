@@ -1,6 +1,6 @@
 using SelroNor;
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 using SelroNor.Utility;
 using Alvetro.Utils;
 using System;

@@ -1,5 +1,5 @@
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 using SelroNor.Utility;
 using Alvetro.Utils;
 using System.Collections.Generic;

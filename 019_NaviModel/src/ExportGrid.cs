@@ -2,7 +2,7 @@ using Alvetro.Common.DTM;
 using Alvetro.Common.DTM.Maps;
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.MGeodesy;
 using Alvetro.Utils;
 using NaviModel.Commands;

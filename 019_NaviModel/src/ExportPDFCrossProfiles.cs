@@ -100,10 +100,10 @@ namespace NaviModel
 			}
 
 
-			// The step is stored per unit under "XPDF-Step" plus the unit name. Feet defaults to
-			// 0.001 and all other units to 1.0.
+			// The step is stored per unit under "XPDF-Step" plus the unit name. Kp (in km) defaults
+			// to 0.001 and Meter to 1.0.
 			double def = 1.0;
-			if (unit == ExportPDFOptions.unit.Feet)
+			if (unit == ExportPDFOptions.unit.Kp)
 			{
 				def = 0.001;
 				textBoxStep.Text		= EUtil.Format(Recent.getDouble("XPDF-Step"+unit.ToString(), def), unit.ToString());

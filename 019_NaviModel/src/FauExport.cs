@@ -1,8 +1,8 @@
 using Alvetro.Common.DTM;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
-using SelroNor.AutoForm;
-using SelroNor.AutoControl;
+using static SelroNor.AutoForm;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using System;
 using System.Collections.Generic;

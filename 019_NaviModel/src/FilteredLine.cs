@@ -4,10 +4,9 @@ using System.Drawing;
 using CaltaTec;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
-using Alvetro.GeneralObject.GPipe;
+using static Alvetro.GeneralObject.GPipe;
 using System.Linq;
-using Alvetro.GeneralObject.GXmlIO;
-using MGeodesy;
+using Alvetro.MGeodesy;
 
 namespace NaviModel
 {

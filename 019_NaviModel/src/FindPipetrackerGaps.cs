@@ -5,9 +5,10 @@ using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.SystemExtensions;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using NaviModel.Event;
+using NaviModel.ProjectTree;
 
 namespace NaviModel
 {

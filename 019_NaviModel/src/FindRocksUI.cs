@@ -1,6 +1,6 @@
 using Alvetro.Common;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using CaltaTec;
 using NaviModel.Event;

@@ -1,8 +1,6 @@
 using SelroNor;
-using SelroNor.EDockForm;
+using static SelroNor.EDockForm;
 using Alvetro.Utils;
-using Alvetro.Utils.Declarations.Mutats;
-using naviCAT;
 using NaviModel;
 using NaviModel.Workspace;
 using System;

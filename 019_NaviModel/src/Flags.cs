@@ -10,7 +10,6 @@ using System.Drawing;
 using System.Xml.Serialization;
 using System.ComponentModel;
 using Alvetro.Common.MGeometry;
-using NaviModel.MVVM.ViewModel;
 
 namespace NaviModel
 {

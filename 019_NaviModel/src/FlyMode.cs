@@ -3,7 +3,6 @@ using Alvetro.Common.Utils;
 using SelroNor;
 using Alvetro.Utils;
 using WeifenLuo.WinFormsUI.Docking;
-using NaviSuiteCom;
 using NaviModel.GUI.ContextMenu;
 using System;
 using System.Collections.Generic;

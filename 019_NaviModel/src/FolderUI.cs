@@ -1,4 +1,4 @@
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 using Alvetro.Utils;
 using System;
 

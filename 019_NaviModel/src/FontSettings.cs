@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Text;
 using CaltaTec;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
 

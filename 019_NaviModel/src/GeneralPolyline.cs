@@ -1,4 +1,5 @@
 using System;
+using static NaviModel.KpAxisWindow;
 using System.Collections.Generic;
 using CaltaTec;
 using Alvetro.Utils;
@@ -8,14 +9,13 @@ using System.Drawing;
 using SelroNor;
 using Alvetro.Common.ESerializer;
 using System.Globalization;
-using EProfile;
+using static NaviModel.EProfile;
 using System.ComponentModel;
 using Microsoft.SqlServer.Server;
 using SelroNor.TreeView;
 using System.Drawing.Design;
 using System.Security.Policy;
 using System.Linq;
-using KpAxisWindow;
 using Alvetro.MGeodesy;
 
 namespace NaviModel

@@ -8,7 +8,7 @@ using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using SelroNor;
 using CaltaTec;
-using CaltaTec.eGl;
+using static CaltaTec.eGl;
 using CaltaTec.Files;
 using Alvetro.DBIO;
 using Alvetro.Utils;

@@ -12,7 +12,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using DataModel = NaviModel.DataModel;
-using NaviModel.Utils;
 using NaviModel.MissionPlan.MissionItems;
 using SelroNor;
 

@@ -6,7 +6,6 @@ using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 using System.IO;
-using Alvetro.Common.M3D;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
 using Alvetro.Common.DTM;

@@ -1,3 +1,4 @@
+using Alvetro.Common.Utils;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -7,7 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using CaltaTec.GLParameters;
+using static CaltaTec.GLParameters;
 using Alvetro.Utils;
 using Alvetro.Common.MGeometry;
 

@@ -1,6 +1,6 @@
 using Alvetro.Common.ESerializer;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Common.MGeometry;
 using System;
 using Alvetro.Common.Utils;

@@ -6,8 +6,8 @@ using WeifenLuo.WinFormsUI.Docking;
 using System.Drawing;
 using System.Windows.Forms;
 using Alvetro;
-using MGeodesyDefinitions;
-using MGeodesy;
+using Alvetro.MGeodesy.Definitions;
+using Alvetro.MGeodesy;
 using Alvetro.Common.Utils;
 
 

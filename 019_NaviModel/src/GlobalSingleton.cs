@@ -11,7 +11,7 @@ using System.Xml.Linq;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using Alvetro.AlvetroLock;
+using static Alvetro.AlvetroLock;
 using Alvetro.GDAL;
 using Alvetro.Models;
 using Alvetro.Utils;

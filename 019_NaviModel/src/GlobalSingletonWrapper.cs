@@ -1,12 +1,10 @@
 using SelroNor;
-using Alvetro.AlvetroLock;
+using static Alvetro.AlvetroLock;
 using Alvetro.GDAL;
 using Alvetro.Utils;
 using Alvetro.Utils.LiveData;
 using CaltaTec;
 using NaviModel.GUI.Menu;
-using NaviModel.ProjectTree.NaviCatProject;
-using NaviModel.ProjectTree.ScantrolProject;
 using NaviModel.Workspace;
 using PhotogrammetryUtils;
 using System.Windows.Forms;

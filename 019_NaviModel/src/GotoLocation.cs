@@ -1,8 +1,8 @@
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 using Alvetro.MGeodesy;
 using Alvetro.Utils;
 using CaltaTec;

@@ -4,7 +4,7 @@ using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using SelroNor;
 using Alvetro.Utils;
-using Alvetro.Utils.GraphPainter;
+using static Alvetro.Utils.GraphPainter;
 using Alvetro.Utils.LiveData;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using SelroNor;
 using WeifenLuo.WinFormsUI.Docking;
 using Alvetro.Common.Utils;
-using Alvetro.Utils.GraphPainter;
+using static Alvetro.Utils.GraphPainter;
 
 namespace NaviModel {
   public class GraphForm : EGraphWindow {

@@ -1,6 +1,6 @@
 using Alvetro.Common.MGeometry;
-using SelroNor.AutoForm;
-using SelroNor.ESelectable;
+using static SelroNor.AutoForm;
+using static SelroNor.ESelectable;
 using SelroNor.ESelectable.IO;
 using Alvetro.Utils;
 using Alvetro.Utils.msgBox;
@@ -272,7 +272,7 @@ namespace NaviModel
                 }
                 // The along-line distance attribute is computed before Refresh so the drawing can
                 // show the direction of travel.
-                _line.m_aAttributeArray = _line.m_vPoints.calculateDal();
+                _line.m_aAttributeArray = Geometry.calculateDal(_line.m_vPoints);
                 Refresh(this);
             }
 
@@ -282,7 +282,7 @@ namespace NaviModel
         public void Hack()
         {
             _line = getPath();
-            _line.m_aAttributeArray = _line.m_vPoints.calculateDal();
+            _line.m_aAttributeArray = Geometry.calculateDal(_line.m_vPoints);
             Refresh(this);
         }
 

@@ -1,7 +1,6 @@
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
 using CaltaTec;
-using CaltaTec.GLPrimitives;
 namespace NaviModel {
     /// <summary>
     /// Global grid drawing style, cycled between 0 and 1 by s_onGridStyle.

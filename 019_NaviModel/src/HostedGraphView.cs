@@ -1,7 +1,7 @@
 using Alvetro.Common.ESerializer;
 using SelroNor;
 using Alvetro.Utils;
-using Alvetro.Utils.GraphPainter;
+using static Alvetro.Utils.GraphPainter;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,6 @@
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
-using Alvetro.Utils.Extensions;
-using Alvetro.Utils.Tasks;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
+using static Alvetro.Utils.Extensions;
 using NaviModel.MissionPlan.Behaviors;
 
 namespace NaviModel

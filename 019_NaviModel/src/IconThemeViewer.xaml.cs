@@ -14,6 +14,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Alvetro.Utils;
 using SelroNor.WPF.Controls;
+using AlvetroWindow = Alvetro.Common.Licence.WPF.Controls.AlvetroWindow;
 
 namespace NaviModel
 {

@@ -158,12 +158,12 @@ namespace NaviModel
                     state = 0
                 };
 
-                GlobalSingleton.LogMessage($"{GlobalSingleton.DataModel.MyNaviSuitConnectionNode?.CurrentNaviPacNaviPacMode}: Sending {HK_CMD.RIGMOVE_DATA_REPORT.FriendlyName()} For Intended Position {Name}");
+                GlobalSingleton.LogMessage($"{GlobalSingleton.DataModel.MyNaviSuitConnectionNode?.CurrentNaviPacNaviPacMode}: Sending {HK_CMD.CMD_RM_UPDATE_BARGE.FriendlyName()} For Intended Position {Name}");
 
 
                 HK2_PACKET intendedPacket = default(HK2_PACKET);
                 intendedPacket.data.rm = data;
-                GlobalSingleton.DataModel.SendMessage(ref intendedPacket, HK_CMD.RIGMOVE_DATA_REPOSITION, data.GetType(), true);
+                GlobalSingleton.DataModel.SendMessage(ref intendedPacket, HK_CMD.CMD_RM_UPDATE_BARGE, data.GetType(), true);
             }
 
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Alvetro.Common.MGeometry;
 using ZenbeDex;
 using Alvetro.MGeodesy;
-using Alvetro.Utils.Model;
-using Alvetro.Utils.Model.Emitter;
 using Alvetro.Utils;
 
 namespace NaviModel

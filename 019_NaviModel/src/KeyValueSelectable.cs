@@ -1,4 +1,4 @@
-using SelroNor.dynamicGridContent;
+using static SelroNor.dynamicGridContent;
 using Alvetro.Common.ESerializer;
 using SelroNor;
 using Alvetro.Common.MGeometry;

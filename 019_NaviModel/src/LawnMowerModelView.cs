@@ -1,7 +1,7 @@
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using System;
 using static Alvetro.Common.MGeometry.Geometry;

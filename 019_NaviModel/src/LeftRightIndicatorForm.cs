@@ -1,8 +1,7 @@
 using SelroNor;
-using SelroNor.AutoForm;
-using Alvetro.ExceptionTracking;
+using static SelroNor.AutoForm;
 using Alvetro.Utils;
-using Alvetro.Utils.Extensions;
+using static Alvetro.Utils.Extensions;
 using Alvetro.Utils.LiveData;
 using System.Linq;
 using System.Windows.Forms;

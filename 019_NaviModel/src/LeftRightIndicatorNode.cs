@@ -2,7 +2,7 @@ using Alvetro.Common.Model;
 using Alvetro.Common.Utils;
 using SelroNor;
 using Alvetro.Utils;
-using Alvetro.Utils.Extensions;
+using static Alvetro.Utils.Extensions;
 using Alvetro.Utils.LiveData;
 using System;
 using System.Linq;

@@ -1,7 +1,5 @@
-using Alvetro.Common.DTM.Render;
 using SelroNor;
 using Alvetro.Utils;
-using NaviModel.GlobalModelManager;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,6 +1,6 @@
 using System.Windows.Forms;
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 
 namespace NaviModel
 {

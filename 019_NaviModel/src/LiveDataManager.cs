@@ -6,8 +6,8 @@ namespace NaviModel
     using System.Linq;
     using System.Windows.Forms;
     using SelroNor;
-    using SelroNor.AutoControl;
-    using SelroNor.AutoForm;
+    using static SelroNor.AutoControl;
+    using static SelroNor.AutoForm;
     using Alvetro.Utils;
     using Alvetro.Utils.LiveData;
     using JetBrains.Annotations;

@@ -1,8 +1,8 @@
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.Utils;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using SelroNor.Dialogs;
-using Alvetro.Lock;
+using static Alvetro.AlvetroLock;
 using Alvetro.Utils;
 using Alvetro.Utils.LiveData;
 using System;

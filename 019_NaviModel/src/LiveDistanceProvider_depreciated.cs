@@ -10,7 +10,7 @@ using CaltaTec;
 using SelroNor;
 using EOpenCL;
 using EJoystick;
-using MGeodesy;
+using Alvetro.MGeodesy;
 
 namespace NaviModel
 {

@@ -2,11 +2,10 @@ using System;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils.LiveData;
 using CaltaTec;
 using NaviModel.Live_Data;
-using Alvetro.Common.Utils.Unicode;
 
 namespace NaviModel
 {

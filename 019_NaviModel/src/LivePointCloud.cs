@@ -6,13 +6,12 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using DataIO.Utilities;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.SystemExtensions;
 using Alvetro.Common.Utils;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.MGeodesy;
 using Alvetro.Utils;
 using Alvetro.Utils.LiveData;
@@ -20,6 +19,7 @@ using NaviModel.Pointcloud;
 using NaviModel.Pointcloud.Memory;
 using OpenTK.Graphics.OpenGL;
 using StreamWriter = System.IO.StreamWriter;
+using Alvetro.Common.BasicStructure;
 
 #endregion
 

@@ -1,7 +1,7 @@
 #region Using
 
 using Alvetro.Common.MGeometry;
-using SelroNor.EDockForm;
+using static SelroNor.EDockForm;
 using Alvetro.Utils;
 using CaltaTec;
 using RenriNix.model;

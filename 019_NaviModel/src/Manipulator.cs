@@ -348,9 +348,9 @@ namespace NaviModel
 		void DrawRotateTool(GLParameters glp)
 		{
 			var v = _drawPoint - glp.Camera.PositionENZ_cm;
-			_angleX = Math.Atan2(v.z, v.y - 1) * MGlobal.RAD_TO_DEG;
-			_angleY = Math.Atan2(v.z, v.x - 1) * MGlobal.RAD_TO_DEG;
-			_angleZ = Math.Atan2(v.y, v.x - 1) * MGlobal.RAD_TO_DEG;
+			_angleX = Math.Atan2(v.z, v.y - 1) * Alvetro.Common.MGeometry.Geometry.RAD2DEG;
+			_angleY = Math.Atan2(v.z, v.x - 1) * Alvetro.Common.MGeometry.Geometry.RAD2DEG;
+			_angleZ = Math.Atan2(v.y, v.x - 1) * Alvetro.Common.MGeometry.Geometry.RAD2DEG;
 
 			double rotCircleSize = _dLogicSize;
 
@@ -417,7 +417,7 @@ namespace NaviModel
 			// The caller draws the other half grey at +180.
 			for (double a = angle + 90; a <= angle + 270; a += 5)
 			{
-				double rad = a * MGlobal.DEG_TO_RAD;
+				double rad = a * Alvetro.Common.MGeometry.Geometry.DEG2RAD;
 				eGl.glVertex(Math.Cos(rad) * radius, Math.Sin(rad) * radius);
 			}
 			eGl.End();
@@ -431,7 +431,7 @@ namespace NaviModel
 			List<EVector3D> positions = new List<EVector3D>();
 			for (double a = rotAngle - 10; a <= rotAngle + 10; a += 8)
 			{
-				double rad = a * MGlobal.DEG_TO_RAD;
+				double rad = a * Alvetro.Common.MGeometry.Geometry.DEG2RAD;
 				positions.Add(new EVector3D(Math.Cos(rad) * _dLogicSize, Math.Sin(rad) * _dLogicSize, 0));
 			}
 			WGle.gle.DrawPipe(eGl.newPositionArray(positions, null), positions.Count, _dLogicSize * 0.1);
@@ -469,15 +469,15 @@ namespace NaviModel
 
 			for (double a = start; a <= stop; a += 1)
 			{
-				double rad = a * MGlobal.DEG_TO_RAD;
+				double rad = a * Alvetro.Common.MGeometry.Geometry.DEG2RAD;
 				eGl.glVertex(Math.Cos(rad) * _dLogicSize, Math.Sin(rad) * _dLogicSize);
 			}
-			double radToAngle = stop * MGlobal.DEG_TO_RAD;
+			double radToAngle = stop * Alvetro.Common.MGeometry.Geometry.DEG2RAD;
 			eGl.glVertex(Math.Cos(radToAngle) * _dLogicSize, Math.Sin(radToAngle) * _dLogicSize);
 			eGl.End();
 
 			eGl.glColor(255, 255, 255, 255);
-			double radToAngle2 = toAngleDeg * MGlobal.DEG_TO_RAD;
+			double radToAngle2 = toAngleDeg * Alvetro.Common.MGeometry.Geometry.DEG2RAD;
 			eGl.glTranslate(Math.Cos(radToAngle2) * _dLogicSize, Math.Sin(radToAngle2) * _dLogicSize, 0);
 			string s = string.Format("{0:0.##}�", (stop - start));
 			GlobalSingleton.glp.DrawString(s, 2);
@@ -556,7 +556,7 @@ namespace NaviModel
 				// The hit angle on the ring is kept only when it is more than 90 degrees from the
 				// camera-facing angle. This matches DrawCircle, which draws only the half from
 				// angle+90 to angle+270, so the hidden back half cannot be grabbed.
-				double rotAngle = Math.Atan2(_rotInter.z, _rotInter.y - 1) * MGlobal.RAD_TO_DEG;
+				double rotAngle = Math.Atan2(_rotInter.z, _rotInter.y - 1) * Alvetro.Common.MGeometry.Geometry.RAD2DEG;
 				if (rotAngle < 0)
 					rotAngle += 360;
 				double diff = rotAngle - _angleX;
@@ -573,7 +573,7 @@ namespace NaviModel
 			}
 			if (_enabledTools.HasFlag(TransformType.RotY) & MouseOverRotate(y))
 			{
-				double rotAngle = Math.Atan2(_rotInter.z, _rotInter.x - 1) * MGlobal.RAD_TO_DEG;
+				double rotAngle = Math.Atan2(_rotInter.z, _rotInter.x - 1) * Alvetro.Common.MGeometry.Geometry.RAD2DEG;
 				if (rotAngle < 0)
 					rotAngle += 360;
 				double diff = rotAngle - _angleY;
@@ -590,7 +590,7 @@ namespace NaviModel
 			}
 			if (_enabledTools.HasFlag(TransformType.RotZ) & MouseOverRotate(z))
 			{
-				double rotAngle = Math.Atan2(_rotInter.y, _rotInter.x - 1) * MGlobal.RAD_TO_DEG;
+				double rotAngle = Math.Atan2(_rotInter.y, _rotInter.x - 1) * Alvetro.Common.MGeometry.Geometry.RAD2DEG;
 				if (rotAngle < 0)
 					rotAngle += 360;
 				double diff = rotAngle - _angleZ;
@@ -717,7 +717,7 @@ namespace NaviModel
 						if (xPlane.RayIntersection3D(p, d, ref intPoint))
 						{
 							intPoint -= _drawPoint;
-							double val = Math.Atan2(intPoint.z, intPoint.y - 1) * MGlobal.RAD_TO_DEG;
+							double val = Math.Atan2(intPoint.z, intPoint.y - 1) * Alvetro.Common.MGeometry.Geometry.RAD2DEG;
 
 							if (val < 0)
 								val += 360;
@@ -763,7 +763,7 @@ namespace NaviModel
 							// The Y axis takes Atan2 with the Z term offset, unlike the hover code
 							// for Y. OnMouseUp and ApplyTempTransformations negate Y rotations to
 							// match.
-							double val = Math.Atan2(intPoint.z - 1, intPoint.x) * MGlobal.RAD_TO_DEG;
+							double val = Math.Atan2(intPoint.z - 1, intPoint.x) * Alvetro.Common.MGeometry.Geometry.RAD2DEG;
 							if (val < 0)
 								val += 360;
 							if (Alvetro.Utils.KeyboardInfo.GetKeyState(System.Windows.Forms.Keys.ControlKey).IsPressed)
@@ -797,7 +797,7 @@ namespace NaviModel
 						if (zPlane.RayIntersection3D(p, d, ref intPoint))
 						{
 							intPoint -= _drawPoint;
-							double val = Math.Atan2(intPoint.y, intPoint.x - 1) * MGlobal.RAD_TO_DEG;
+							double val = Math.Atan2(intPoint.y, intPoint.x - 1) * Alvetro.Common.MGeometry.Geometry.RAD2DEG;
 							if (val < 0)
 								val += 360;
 							if (Alvetro.Utils.KeyboardInfo.GetKeyState(System.Windows.Forms.Keys.ControlKey).IsPressed)

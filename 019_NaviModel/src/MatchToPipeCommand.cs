@@ -4,7 +4,6 @@ using Alvetro.Common.Utils;
 using SelroNor;
 using Alvetro.Utils;
 using CaltaTec;
-using CaltaTec.draw;
 using System;
 using System.Collections.Generic;
 

@@ -5,8 +5,8 @@ using System.IO;
 using System.Linq;
 
 using SelroNor;
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 using SelroNor.StandardDialogs;
 
 using Alvetro.Common.BasicStructure;
@@ -18,9 +18,6 @@ using Alvetro.Utils;
 
 using CaltaTec;
 
-using NaviModel.MM;
-using NaviModel.Result;
-using NaviModel.TaskDialogs;
 
 namespace NaviModel
 {

@@ -2,7 +2,6 @@ using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model;
 using SelroNor.Net;
 using Alvetro.Common.PointCloud;
-using Alvetro.Utils.Progress;
 using CaltaTec;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

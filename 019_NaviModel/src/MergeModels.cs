@@ -15,8 +15,8 @@ using Alvetro.Common.DTM.Points.Indexation;
 using Alvetro.Utils;
 using CaltaTec;
 using SelroNor;
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 
 namespace NaviModel
 {

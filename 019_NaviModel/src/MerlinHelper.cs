@@ -244,7 +244,7 @@ namespace NaviModel
             } catch(Exception e) {
                 AlertAbout.Error("E693241", e.Message);
                 if (status != null) {
-                    status.state = RequestStatus.estate.Red;
+                    status.state = estate.Red;
                     status.status = "ERROR";
                 }
             }
@@ -282,7 +282,7 @@ namespace NaviModel
             catch(Exception e)
             {
                 if (status != null)
-                    status.state = RequestStatus.estate.Red;
+                    status.state = estate.Red;
                 AlertAbout.Error("E693241", e.Message);
             }
             return null;
@@ -294,17 +294,17 @@ namespace NaviModel
             // Yellow and everything else Red.
             status.status = response.ReasonPhrase;
             if (response.StatusCode == HttpStatusCode.OK) {
-                status.state = RequestStatus.estate.Green;
+                status.state = estate.Green;
             } else if (response.StatusCode==HttpStatusCode.Accepted) {
-                status.state = RequestStatus.estate.Yellow;
+                status.state = estate.Yellow;
             }else if (response.StatusCode==HttpStatusCode.Conflict) {
-                status.state = RequestStatus.estate.Red;
+                status.state = estate.Red;
             } else if (response.StatusCode==HttpStatusCode.InternalServerError) {
-                status.state = RequestStatus.estate.Red;
+                status.state = estate.Red;
             } else if (response.StatusCode==HttpStatusCode.NotFound) {
-                status.state = RequestStatus.estate.Red;
+                status.state = estate.Red;
             } else {
-                status.state = RequestStatus.estate.Red;
+                status.state = estate.Red;
             }
         }
         private string combine(string baseurl, string command) {

@@ -6,7 +6,7 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using NaviModel;
 using NaviModel.ActionItems;

@@ -3,7 +3,6 @@ using SelroNor;
 using SelroNor.FileManagement;
 using System;
 using System.Collections.Generic;
-using eutil = Alvetro.Common.Utils.EUtils;
 
 namespace NaviModel
 {

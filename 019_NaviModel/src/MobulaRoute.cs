@@ -1,24 +1,17 @@
 using EMWCore;
 using Alvetro.Utils;
 using NaviModel.MissionPlan.Behaviors;
-using NaviModel.MissionPlan.MissionItems.MobulaMissionItems.Optimize;
 using System;
 using CaltaTec;
 using NaviModel.Runline;
-using SelroNor.AutoForm;
-using SelroNor.ESelectable;
+using static SelroNor.AutoForm;
+using static SelroNor.ESelectable;
 using Alvetro.Common.MGeometry;
-using NaviScanCommunication.MissionFetch;
 using System.Windows.Forms;
 using NaviModel.ProjectTree;
 using NaviModel.MissionPlan;
 using NaviModel.MissionPlan.MissionItems;
-using NaviModel.MissionPlan.MissionPlanStatus.Components;
-using NaviScanCommunication.MissionFetch.Models;
-using NaviModel.MissionPlan.MissionItems.MobulaMissionItems.Missions;
-using NaviModel.MissionPlan.MissionItems.MobulaMissionItems.MVPs;
 using Alvetro.Common.ESerializer;
-using NaviModel.MissionPlan.MissionItems.MobulaMissionItems.RPP;
 
 namespace NaviModel
 {

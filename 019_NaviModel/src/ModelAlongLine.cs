@@ -1,18 +1,17 @@
 using SelroNor;
 using Alvetro.Common.ESerializer;
 using System;
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 using System.Drawing.Design;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using CaltaTec;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
 using Alvetro.Common.Utils;
 using System.Windows.Forms;
-using SelroNor.ESelectable;
+using static SelroNor.ESelectable;
 using System.Collections.Generic;
 using System.Text;
-using NaviModel.History;
 
 namespace NaviModel
 {

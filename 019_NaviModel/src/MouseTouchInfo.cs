@@ -1,7 +1,7 @@
 using System;
 using CaltaTec;
 using Alvetro.Common.MGeometry;
-using SelroNor.ESelectable;
+using static SelroNor.ESelectable;
 using Alvetro.Utils;
 using NaviModel.Runline;
 using System.Windows.Forms;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using SelroNor;
 using Alvetro.Common.ESerializer;
 using NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehavior;

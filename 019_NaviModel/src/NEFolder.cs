@@ -15,7 +15,6 @@ using SelroNor;
 using Alvetro.GDAL;
 using Alvetro.GeneralObject;
 using Alvetro.MGeodesy;
-using Alvetro.Models3D.DTMViewer;
 using Alvetro.Utils;
 using PhotogrammetryUtils;
 using static SelroNor.NEDBAccess;
@@ -23,7 +22,6 @@ using System.Data.SqlClient;
 using NaviModel.AdvancedPointCloud.Utils;
 using CaltaTec;
 using NaviModel.SVProfiles;
-using NaviModel.SVToolbox.SvGisAnalysis;
 
 namespace NaviModel
 {

@@ -1,7 +1,6 @@
 using System;
 using SelroNor;
 using Alvetro.Common.Model.ColorModes;
-using Alvetro.Common.ModelProcessor.Tools;
 using Alvetro.Common.DTM.Tools;
 using Alvetro.Utils;
 using Alvetro.Common.DTM;

@@ -6,7 +6,7 @@ using System;
 using System.Collections.Generic;
 using Alvetro.Common.ESerializer;
 using SelroNor;
-using Alvetro.Utils.EventSender;
+using static Alvetro.Utils.EventSender;
 using WeifenLuo.WinFormsUI.Docking;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Utils;

@@ -9,7 +9,7 @@ namespace NaviModel
     /// <summary>
     /// The layer based color modes refer to a survey piece, like Backscatter, Intensity and Backscatter equalized.
     /// </summary>
-    abstract class NMColorMode_LayerBased : NMColorMode
+    abstract partial class NMColorMode_LayerBased : NMColorMode
     {
         /// <summary>
         /// Unit shown in the range label and legend title; an empty unit omits the parenthesised

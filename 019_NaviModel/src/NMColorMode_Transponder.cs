@@ -5,7 +5,7 @@ using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model.ColorModes;
 using Alvetro.Common.Utils;
 using SelroNor;
-using SelroNor.InfoWindow;
+using static SelroNor.InfoWindow;
 using CaltaTec;
 using System.Collections.Generic;
 

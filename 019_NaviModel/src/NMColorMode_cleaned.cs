@@ -1,6 +1,5 @@
 using SelroNor;
 using Alvetro.Common.Model.ColorModes;
-using Alvetro.Common.ModelProcessor.Tools;
 using Alvetro.Common.DTM.Tools;
 using Alvetro.Utils;
 using Alvetro.Common.DTM.Maps;

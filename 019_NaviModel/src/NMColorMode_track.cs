@@ -3,7 +3,6 @@ using Alvetro.Common.DTM.Maps.ColorModes;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model.ColorModes;
-using Alvetro.Localization;
 using Alvetro.Utils;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -14,7 +14,7 @@ namespace NaviModel
     using Alvetro.Common.ESerializer;
     using Alvetro.Common.MGeometry;
     using SelroNor;
-    using SelroNor.AutoControl;
+    using static SelroNor.AutoControl;
     using Alvetro.DBIO;
     using Alvetro.GDAL.Raster;
     using Alvetro.MGeodesy;
@@ -22,7 +22,7 @@ namespace NaviModel
     using CaltaTec;
 
     using EUtils;
-    using MGeodesy;
+    using Alvetro.MGeodesy;
 
     using NaviModel.ProjectTree;
 

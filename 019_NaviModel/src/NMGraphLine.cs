@@ -3,7 +3,7 @@ using SelroNor;
 using Alvetro.Utils;
 using Alvetro.Common.ESerializer;
 using System.Drawing;
-using Alvetro.Utils.GraphPainter;
+using static Alvetro.Utils.GraphPainter;
 
 namespace NaviModel
 {

@@ -8,7 +8,7 @@ using Alvetro.Utils;
 using Alvetro.Common.ESerializer;
 using SelroNor;
 using Alvetro.Common.MGeometry;
-using SelroNor.InfoWindow;
+using static SelroNor.InfoWindow;
 using NaviModel.VideoImaging;
 using NaviModel.ProjectTree;
 using System.Linq;

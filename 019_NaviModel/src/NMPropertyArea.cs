@@ -2,6 +2,7 @@ using Alvetro.Common.ESerializer;
 using SelroNor;
 using System.Collections.Generic;
 using System.Drawing;
+using Alvetro.Utils;
 
 namespace NaviModel
 {

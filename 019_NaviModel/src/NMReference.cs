@@ -1,8 +1,7 @@
 using DataIO;
-using DataIO.Instrument;
 using Alvetro.Common.Utils;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Platform.Devices.JoystickInputDevice;
 using Alvetro.Utils;
 using CaltaTec;

@@ -2,7 +2,7 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using SelroNor;
-using SelroNor.InfoWindow;
+using static SelroNor.InfoWindow;
 using Alvetro.MGeodesy;
 using Alvetro.Utils;
 using CaltaTec;

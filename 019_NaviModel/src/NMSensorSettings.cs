@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SelroNor.AutoForm;
-using SelroNor.AutoControl;
+using static SelroNor.AutoForm;
+using static SelroNor.AutoControl;
 using System.Drawing.Drawing2D;
 
 using gl = CaltaTec.eGl;
 using System.Windows.Forms;
-using SelroNor.InfoWindow;
+using static SelroNor.InfoWindow;
 using SelroNor;
 using System.Text;
 using NaviScanCommunication;

@@ -10,7 +10,7 @@ using System.IO;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.SystemExtensions;
 using Alvetro.MGeodesy;
-using Alvetro.MGeodesy.Definitions.Geodesy;
+using static Alvetro.MGeodesy.Definitions.Geodesy;
 using SelroNor;
 using Alvetro.Utils;
 using static Alvetro.Utils.dBase;

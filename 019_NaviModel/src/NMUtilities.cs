@@ -11,7 +11,7 @@ namespace NaviModel
         /// <summary>
         /// Determines if an item is checked as visible in the given view
         /// </summary>
-        public static bool IsTreeItemVisible(SelroNor.ENMSelectable item, int viewIndex)
+        public static bool IsTreeItemVisible(ENMSelectable item, int viewIndex)
         {
             // The first view setting whose index matches decides the result; later duplicates for
             // the same view are ignored.

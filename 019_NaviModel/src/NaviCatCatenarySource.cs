@@ -1,4 +1,4 @@
-using SelroNor.dynamicGridContent;
+using static SelroNor.dynamicGridContent;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,7 +10,7 @@ using SelroNor;
 using Alvetro.Common.ESerializer;
 using NaviModel.OnlineConnection;
 using NaviModel.NaviCat;
-using NaviModel.NaviCat.NaviCatOnline;
+using static NaviModel.NaviCat.NaviCatOnline;
 using Alvetro.Utils;
 
 namespace NaviModel

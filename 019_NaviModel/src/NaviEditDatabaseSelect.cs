@@ -1,7 +1,7 @@
 using Alvetro.Common.Utils;
 using SelroNor;
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 using static SelroNor.NEDBAccess;
 using Alvetro.Utils;
 using System;

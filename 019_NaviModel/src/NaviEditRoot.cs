@@ -1,7 +1,7 @@
 using Alvetro.Admin;
 using Alvetro.Common.Utils;
 using SelroNor;
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 using System;
 using System.Linq;
 using System.Collections.Generic;
@@ -10,7 +10,6 @@ using System.Threading;
 using System.Diagnostics;
 
 using Alvetro.Utils;
-using IxbeLia.Dto.Common;
 
 namespace NaviModel
 {

@@ -1,8 +1,8 @@
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using SelroNor.dynamicGridContent_namespace;
-using SelroNor.InfoWindow;
-using SelroNor.StatusBulbs;
+using static SelroNor.InfoWindow;
+using static SelroNor.StatusBulbs;
 using SelroNor.TreeNode_namespace;
 using ZenbeDex;
 using Alvetro.Utils;
@@ -33,6 +33,7 @@ using Alvetro.Common.SystemExtensions;
 using Alvetro.Common.Utils.Calculator.Scripter;
 using Alvetro.Common.Map;
 using WeifenLuo.WinFormsUI.Docking;
+using Type = System.Type;
 
 namespace NaviModel
 {
@@ -40,7 +41,7 @@ namespace NaviModel
      /// Base for every project-tree item. Visibility is stored per view in viewSettingsMap, keyed
      /// by the GLParameters id, so one item can be shown in one view and hidden in another.
      /// </summary>
-     public class ENMSelectable : ESelectable, ESerializable, Undoable, KpAxisDrawable, ITouchable, SmoothForm.Host, IScriptable, InfoWindow.Host, ILiveDataProvider, currenttool
+     public partial class ENMSelectable : ESelectable, ESerializable, Undoable, KpAxisDrawable, ITouchable, SmoothForm.Host, IScriptable, InfoWindow.Host, ILiveDataProvider, currenttool
      {
           /// <summary>
           /// Guards EModel.RevisionNumber so that increments and remote-driven overwrites cannot
@@ -3496,7 +3497,11 @@ namespace NaviModel
              // Notification that a new ENMSelectable has been created, e.g. by ENMSelectable.CreateAndNotify
              NewInstanceCreated,
              NewConnection,
-             SerializationLoadingDone
+             SerializationLoadingDone,
+
+             // Checked by TrackLine and EDigitizedLine; no sender of these is in the sources.
+             dataModelChanged,
+             OnNewRunReRun
          }
          
          public virtual void Notify( NotificationType nEvent, Object o )
@@ -4896,9 +4901,4 @@ namespace NaviModel
           #endregion
 
     }
-
-     public interface currenttool
-     {
-
-     }
 }

@@ -23,9 +23,8 @@ namespace NaviModel
     /// Base for modes coloured straight from a stored layer; touch text shows the mode name and the
     /// value in the mode unit.
     /// </summary>
-    public abstract class NMColorMode_LayerBased : NMColorMode
+    public abstract partial class NMColorMode_LayerBased : NMColorMode
     {
-        protected string unit = null;
         public override string getTouchInfoForColorValue(double colorValue)
         {
             // 1e300 marks a position without a value, so no touch text is shown.

@@ -9,33 +9,28 @@ using System.Runtime.InteropServices;
 
 using TB = Alvetro.Common.Utils.Immutable.TBoundingBoxI;
 using Alvetro.Utils;
-using Alvetro.BasicStructure;
 using Alvetro.EUtils;
 using Alvetro.Common.MGeometry;
 using Alvetro.CCommon.Model;
 using Alvetro.Common.Settings;
-using NaviModel.Geometries;
 using Alvetro.Common.DTM;
 using Alvetro.Common.ESerializer;
-using Alvetro.Common.DataAccess;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.DTM.Maps;
 using Alvetro.ECommon.Database;
 using Models3D;
 using Alvetro.Common.DTM.Points;
-using Alvetro.Common.Points;
 using Alvetro.GeneralObject;
 using CaltaTec;
 using Alvetro.MGeodesy;
 using NaviSuiteCom;
 using Alvetro.Common.DTM.DBTree;
-using Alvetro.Common.Files;
 using Alvetro.Common.MGeometry.Conversion;
 using Alvetro.Common.Utils;
 using SelroNor;
 using Alvetro.Common.PointCloud;
 using Google.Protobuf.Collections;
-using Alvetro.Lock;
+using static Alvetro.AlvetroLock;
 
 namespace NaviModel
 {

@@ -1,6 +1,6 @@
 namespace NaviModel
 {
-	using MGeodesy;
+	using Alvetro.MGeodesy;
 	using System.Windows.Media.Media3D;
 
 	/// <summary>

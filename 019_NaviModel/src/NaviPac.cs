@@ -4,7 +4,7 @@ using Alvetro.Common.Utils;
 using SelroNor;
 using Alvetro.EModels;
 using CaltaTec;
-using EProfile;
+using static NaviModel.EProfile;
 using NaviModel.Runline;
 using NaviPacModule;
 using NaviSuiteCommunication;

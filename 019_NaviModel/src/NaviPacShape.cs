@@ -7,7 +7,6 @@ using Alvetro.Utils;
 using CaltaTec;
 using System.Drawing;
 using System.Drawing.Imaging;
-using Alvetro.Drawing;
 using NaviModel;
 using Alvetro.Common.Utils;
 using static Alvetro.Utils.GraphicsWrapper;

@@ -10,7 +10,7 @@ using Alvetro.Utils;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model;
 using CaltaTec;
-using MGeodesy;
+using Alvetro.MGeodesy;
 using NaviModel.ProjectTree;
 using RXLogParser;
 

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
 using CaltaTec;
-using AlvetroRenderEngine;
 
 namespace NaviModel
 {

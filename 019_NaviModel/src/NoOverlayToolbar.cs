@@ -1,4 +1,4 @@
-using CaltaTec.Overlay;
+using static CaltaTec.Overlay;
 using Alvetro.Utils;
 
 namespace NaviModel

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using ArmadaClient;
 using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
 using CaltaTec;

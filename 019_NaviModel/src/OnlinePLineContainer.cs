@@ -1,4 +1,3 @@
-using ArmadaClient;
 using SelroNor;
 using Alvetro.Common.MGeometry;
 using CaltaTec;

@@ -3,7 +3,7 @@ using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using SelroNor;
 using Alvetro.Utils;
-using CaltaTec.Overlay;
+using static CaltaTec.Overlay;
 using NaviModel.Photogrammetry.Interface;
 using NaviModel.VideoDisplay;
 using System;

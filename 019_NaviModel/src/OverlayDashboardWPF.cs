@@ -1,5 +1,3 @@
-using ENM;
-using ENM.Misc;
 
 using NaviModel.VideoDisplay.InterfacesAbstractsStructs;
 

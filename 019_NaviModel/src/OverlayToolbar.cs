@@ -1,15 +1,14 @@
 using System.Collections.Generic;
 
-using CaltaTec.Overlay;
+using static CaltaTec.Overlay;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
 using System.Linq;
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 using SelroNor;
 using System;
 using System.Windows.Forms;
 using System.Drawing;
-using Alvetro.Common.MBasicStructure;
 using Alvetro.Common.ESerializer;
 
 namespace NaviModel

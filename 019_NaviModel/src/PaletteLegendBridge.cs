@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.Utils;
 using SelroNor;
-using SelroNor.dynamicGridContent;
+using static SelroNor.dynamicGridContent;
 using CaltaTec;
 using NaviModel.Pointcloud.Memory;
 

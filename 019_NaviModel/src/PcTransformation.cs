@@ -1,6 +1,4 @@
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MModelNS;
-using Alvetro.Common.MRenderNS;
 using CaltaTec.E3DModelUtilities;
 using Models3D.E3DModelUtilities;
 using Alvetro.Common.PointCloud;

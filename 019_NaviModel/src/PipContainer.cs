@@ -6,8 +6,8 @@ using CaltaTec;
 using Alvetro.Common.MGeometry;
 using Alvetro.GeneralObject.GXmlIO;
 using Alvetro.Utils;
-using Alvetro.GeneralObject.GPipe;
-using MGeodesy;
+using static Alvetro.GeneralObject.GPipe;
+using Alvetro.MGeodesy;
 using NaviModel.Runline;
 using NaviModel.HMD_DataStructures;
 

@@ -1,5 +1,5 @@
 using SelroNor;
-using Alvetro.GeneralObject.GPipe;
+using static Alvetro.GeneralObject.GPipe;
 using Alvetro.Utils;
 using Alvetro.Common.MGeometry;
 using NaviModel.ProjectTree;

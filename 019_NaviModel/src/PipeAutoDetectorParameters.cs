@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using Alvetro.Common.Utils;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using CaltaTec;
 

@@ -1,8 +1,7 @@
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using Alvetro.Lock;
+using static Alvetro.AlvetroLock;
 using Alvetro.Utils;
-using Alvetro.Utils.FileDependable;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

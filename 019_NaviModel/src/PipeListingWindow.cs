@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using SelroNor;
 using Alvetro.Common.MGeometry;
-using DataModel;
+using static NaviModel.DataModel;
 using WeifenLuo.WinFormsUI.Docking;
 
 namespace NaviModel

@@ -1,6 +1,6 @@
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using EProfile;
+using static NaviModel.EProfile;
 using CaltaTec;
 using Alvetro.Utils;
 using System.Collections.Generic;
@@ -9,7 +9,7 @@ using System.Linq;
 using NaviModel.ProjectTree;
 using System;
 using System.Diagnostics;
-using Alvetro.GeneralObject.GPipe;
+using static Alvetro.GeneralObject.GPipe;
 
 namespace NaviModel
 {

@@ -8,6 +8,7 @@ using NaviModel.VideoImaging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Alvetro.Utils;
 
 namespace NaviModel
 {

@@ -12,12 +12,6 @@ namespace NaviModel
 {
     public partial class EPipeLine : ETopping
     {
-        public class StatusRange
-        {
-            public double kp0;
-            public double kp1;
-        }
-
         public enum BurialStatus
         {
             Freespan,
@@ -25,7 +19,6 @@ namespace NaviModel
             Exposed
         }
 
-        public enum missing { All, Some, None }
         public partial class PipeInformation
         {
             public class Quality

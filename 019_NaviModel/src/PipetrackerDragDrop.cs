@@ -1,6 +1,5 @@
 using CaltaTec;
 using Alvetro.Utils;
-using NaviModel.PipeTracker;
 using NaviModel.ProjectTree;
 using System.Collections.Generic;
 using System.Linq;

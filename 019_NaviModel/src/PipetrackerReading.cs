@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
 using System.Runtime.CompilerServices;
-using Alvetro.GeneralObject.GPipe;
+using static Alvetro.GeneralObject.GPipe;
 
 namespace NaviModel
 {

@@ -1,4 +1,4 @@
-using Alvetro.GeneralObject.GPipe;
+using static Alvetro.GeneralObject.GPipe;
 using Alvetro.Utils;
 using NaviModel;
 using System;

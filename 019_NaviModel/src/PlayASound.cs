@@ -7,7 +7,7 @@ using System.Windows.Forms ;
 using Alvetro.Common.ESerializer ;
 using SelroNor ;
 using Alvetro.GeneralObject ;
-using Alvetro.Lock ;
+using static Alvetro.AlvetroLock;
 using Alvetro.Utils ;
 
 namespace NaviModel {

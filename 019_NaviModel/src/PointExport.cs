@@ -6,27 +6,22 @@ using System.Windows.Forms;
 using Alvetro.Utils;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.BasicStructure;
-using Alvetro.ECommon.Database;
 using Alvetro.Common.DTM;
 
 using DatabaseDate = System.Int32;
 using DatabaseTime = System.Int32;
-using ECommon = Alvetro.ECommon.ECommon;
 
-using Alvetro.CCommon.Model;
 using Alvetro.Utils.Dialogs;
-using Alvetro.EUtils;
 using Alvetro.Common.Utils;
 using SelroNor.DynamicDropDown;
 using Models3D.Geometries;
 using CaltaTec;
-using Alvetro.Common.Settings;
 using Settings = NaviModel.Properties.Settings;
 using SelroNor;
 using NaviModel.SettingsPanels;
 using Alvetro.Common;
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 
 using AColor = System.Windows.Media.Color;
 using Alvetro.Common.LASHelpers;

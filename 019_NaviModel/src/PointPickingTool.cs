@@ -3,7 +3,6 @@ using Alvetro.Common.MGeometry;
 using SelroNor.Edit;
 using Alvetro.Utils;
 using CaltaTec;
-using AlvetroRenderEngine;
 using Alvetro.Common.Utils;
 
 namespace NaviModel

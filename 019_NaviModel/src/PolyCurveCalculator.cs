@@ -1,8 +1,8 @@
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
-using SelroNor.dynamicGridContent;
-using Alvetro.Utils.thirdparty;
+using static SelroNor.dynamicGridContent;
 using System.Collections.Generic;
+using SelroNor;
 
 namespace NaviModel
 {

@@ -1,7 +1,6 @@
 using System;
 using Alvetro.Common.ESerializer;
 using SelroNor;
-using NaviModel.ComponentData;
 
 namespace NaviModel
 {

@@ -14,6 +14,7 @@ using System.Windows.Forms;
 using Alvetro.Common.Licence;
 using Alvetro.Common.Licence.LicenceActivator;
 using Alvetro.Common.Licence.WPF.Windows;
+using LicenceActivator = Alvetro.Common.Licence.LicenceActivator.LicenceActivator;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using Alvetro.GDAL;

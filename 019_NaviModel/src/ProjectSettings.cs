@@ -13,10 +13,9 @@ using SelroNor;
 using static SelroNor.dynamicGridContent;
 using Alvetro.Utils;
 using static Alvetro.Utils.UnitScheme;
-using Alvetro.Utils.Extensions;
+using static Alvetro.Utils.Extensions;
 using NaviModel.Event;
 using Newtonsoft.Json;
-using PointLineBinding;
 
 namespace NaviModel
 {

@@ -2,12 +2,10 @@ using System;
 using System.Windows.Forms;
 using System.Collections.Generic;
 
-using Alvetro.BasicStructure;
 using SelroNor;
 using System.Drawing;
-using Alvetro.Resourcing;
 
-using MGeodesyDefinitions;
+using Alvetro.MGeodesy.Definitions;
 using Alvetro.Utils.Properties;
 using RenriNix;
 using System.Windows.Forms.Design;

@@ -1,5 +1,5 @@
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeometry.Geometry;
+using static Alvetro.Common.MGeometry.Geometry;
 using System;
 using System.Collections.Generic;
 

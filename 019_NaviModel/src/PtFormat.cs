@@ -3,7 +3,7 @@ using Alvetro.Utils;
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
-using Alvetro.GeneralObject.GPipe;
+using static Alvetro.GeneralObject.GPipe;
 
 namespace NaviModel
 {

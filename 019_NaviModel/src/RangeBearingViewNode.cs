@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using SelroNor.AutoForm_Helpers;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using SelroNor;
 using Alvetro.Common.ESerializer;
 using Alvetro.Utils;
@@ -15,7 +15,7 @@ using Alvetro.Common.Model.MGeometry;
 using NaviModel.Dashboard;
 using NaviModel.Geofences;
 using NaviModel.Live_Data;
-using NaviModelOptions;
+using static NaviModel.NaviModelOptions;
 
 namespace NaviModel
 {

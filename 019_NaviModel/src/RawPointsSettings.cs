@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using SelroNor.AutoForm;
-using SelroNor.AutoControl;
+using static SelroNor.AutoForm;
+using static SelroNor.AutoControl;
 using Alvetro.GeneralObject;
 using CaltaTec;
 using Alvetro.Common.MGeometry;

@@ -1,5 +1,5 @@
-using SelroNor.AutoForm;
-using SelroNor.AutoControl;
+using static SelroNor.AutoForm;
+using static SelroNor.AutoControl;
 using Alvetro.GeneralObject;
 
 namespace NaviModel

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ENMSelectable.RefManager;
+using static NaviModel.ENMSelectable.RefManager;
 
 
 namespace NaviModel

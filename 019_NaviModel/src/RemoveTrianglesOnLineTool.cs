@@ -1,5 +1,5 @@
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeometry.Triangulator;
+using static Alvetro.Common.MGeometry.Triangulator;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;

@@ -8,10 +8,9 @@ using DataExRobotPacObjects;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.Utils;
 using SelroNor;
-using SelroNor.InfoWindow;
+using static SelroNor.InfoWindow;
 using Alvetro.Utils;
 using NaviSuiteCommunication;
-using NaviSuiteInside.RigMove;
 using PxcNodeNav;
 
 namespace NaviModel
@@ -110,13 +109,13 @@ namespace NaviModel
         {
             switch (state)
             {
-                case HK_WAYPOINT_STATE.RACKED:
+                case HK_WAYPOINT_STATE.WPS_RACKED:
                     return RackedSettings;
-                case HK_WAYPOINT_STATE.TRACKING:
+                case HK_WAYPOINT_STATE.WPS_TRACKING:
                     return TrackingSettings;
-                case HK_WAYPOINT_STATE.LAID:
+                case HK_WAYPOINT_STATE.WPS_LAID:
                     return LaidSettings;
-                case HK_WAYPOINT_STATE.PROPOSED:
+                case HK_WAYPOINT_STATE.WPS_PROPOSED:
                     return ProposedSettings;
                 case HK_WAYPOINT_STATE.OUT_OF_BOTTOM:
                 case HK_WAYPOINT_STATE.DRIVING:

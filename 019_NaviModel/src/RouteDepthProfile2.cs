@@ -1,5 +1,6 @@
-using Alvetro.Common.MGeometry.Geometry;
+using static Alvetro.Common.MGeometry.Geometry;
 using Alvetro.Utils;
+using Alvetro.Common.MGeometry;
 
 namespace NaviModel
 {

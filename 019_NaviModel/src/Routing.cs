@@ -6,9 +6,10 @@ using Alvetro.Common.MGeode;
 using Alvetro.Common.MGeometry;
 using CaltaTec;
 using Alvetro.Common.DTM;
-using Alvetro.Common.MGeometry.Geometry;
+using static Alvetro.Common.MGeometry.Geometry;
 using Alvetro.Common.LinePointCloud;
 using System.Linq;
+using Alvetro.Utils;
 
 namespace NaviModel
 {

@@ -1,4 +1,4 @@
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Common.MGeometry;
 using NaviModel.MissionPlan.Behaviors;
 using NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehavior;

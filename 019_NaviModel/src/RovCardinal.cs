@@ -1,9 +1,8 @@
-using Armada.MiscTasks;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using NaviModel;
 using NaviModel.MissionPlan;
@@ -14,7 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Alvetro.Utils.Extensions;
+using static Alvetro.Utils.Extensions;
 
 
 namespace NaviModel 

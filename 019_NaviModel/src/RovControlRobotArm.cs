@@ -1,13 +1,13 @@
 using Alvetro.Common.ESerializer;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using NaviModel;
 using NaviModel.MissionPlan;
 using NaviModel.MissionPlan.Behaviors;
 using NaviModel.RovMission;
 using System;
 using System.Globalization;
-using Alvetro.Utils.Extensions;
+using static Alvetro.Utils.Extensions;
 
 
 namespace NaviModel

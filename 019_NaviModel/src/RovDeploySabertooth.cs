@@ -1,7 +1,7 @@
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
-using SelroNor.AutoControl;
-using SelroNor.ESelectable;
+using static SelroNor.AutoControl;
+using static SelroNor.ESelectable;
 using Alvetro.Utils;
 using NaviModel.ActionItems;
 using NaviModel.MissionPlan;
@@ -167,7 +167,7 @@ namespace NaviModel
             // Replaces the list and keeps the caller's list object instead of copying it.
             EModel.IntendedLocations = nodes;
         }
-        public List<OceanBottomNodeDto> AddNodes(string rovName, PxgeoDatabaseClient databaseClient, int numberOfNodes)
+        public List<OceanBottomNodeDto> AddNodes(string rovName, SynefenDatabaseClient databaseClient, int numberOfNodes)
         {
             return GetIntendedLocations(rovName, databaseClient, numberOfNodes);
         }
@@ -176,7 +176,7 @@ namespace NaviModel
         /// Blocks the calling thread until the reservation finishes. An empty result shows an error
         /// box and returns an empty list, never null.
         /// </summary>
-        public static List<OceanBottomNodeDto> GetIntendedLocations(string rovName, PxgeoDatabaseClient databaseClient, int numberOfNodes)
+        public static List<OceanBottomNodeDto> GetIntendedLocations(string rovName, SynefenDatabaseClient databaseClient, int numberOfNodes)
         {
             string error = "";
             var intendedlocations = new List<OceanBottomNodeDto> { };
@@ -252,7 +252,7 @@ namespace NaviModel
         /// </summary>
         public static bool StartDeploy(List<Guid> nodeIds)
         {
-            var databaseClient = GlobalSingleton.DataModel.getSelectable<PxgeoDatabaseClient>();
+            var databaseClient = GlobalSingleton.DataModel.getSelectable<SynefenDatabaseClient>();
             string error = "";
             Task.Run(async () =>
             {
@@ -284,7 +284,7 @@ namespace NaviModel
                 // times out, the local status and the base removal are both skipped.
                 case RemoveEvents.OnMissionCancel:
                     {
-                        var databaseClient = GlobalSingleton.DataModel.getSelectable<PxgeoDatabaseClient>();
+                        var databaseClient = GlobalSingleton.DataModel.getSelectable<SynefenDatabaseClient>();
                         var parent = getParent<OceanBottomNodeMission>();
 
                         var missionCoordinatorDescription = parent.MissionCoordinator?.EModel.Name;

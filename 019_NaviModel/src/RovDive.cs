@@ -2,11 +2,10 @@ using CaltaTec;
 using System.Globalization;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using NaviModel.ActionItems;
 using NaviModel.MissionPlan;
 using NaviModel.MissionPlan.Behaviors;
-using NaviModel.MissionPlan.Datamodel.AutoControl;
 using NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehavior;
 using NaviModel.RovMission;
 

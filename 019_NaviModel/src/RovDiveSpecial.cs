@@ -1,6 +1,6 @@
 namespace NaviModel
 {
-    using SelroNor.AutoControl;
+    using static SelroNor.AutoControl;
     using MissionPlan.Behaviors;
 
 

@@ -7,7 +7,7 @@ using System.Globalization;
 
 namespace NaviModel
 {
-    using SelroNor.AutoControl;
+    using static SelroNor.AutoControl;
 
 
     /// <summary>

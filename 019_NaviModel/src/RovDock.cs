@@ -11,8 +11,8 @@ namespace NaviModel
         {
             string command;
 
-            // DOCK1 is sent once docking is Completed; every other state sends DOCK2.
-            if (_dockingState == DockingStates.Completed)
+            // DOCK1 is sent for Docking 1 and DOCK2 for Docking 2, as RovDocking sends DOCKING1/DOCKING2.
+            if (_dockingState == RovDocking.DockingState.Docking1)
             {
                 command = "DOCK1";
             }

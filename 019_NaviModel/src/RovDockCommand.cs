@@ -1,5 +1,5 @@
 using Alvetro.Common.ESerializer;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using SelroNor;
 using NaviModel.ActionItems;
 using System;

@@ -6,7 +6,7 @@ using System.Xml.Linq;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using NaviModel.MissionPlan.BusinessLogic;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using System.Linq;
 using System.Globalization;

@@ -1,7 +1,7 @@
 using Alvetro.Common.ESerializer;
 using NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehavior;
 using NaviModel.MissionPlan.Behaviors;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 
 namespace NaviModel

@@ -7,7 +7,7 @@ using Alvetro.Common.Utils;
 using System.Globalization;
 using NaviModel.MissionPlan.BusinessLogic;
 using Alvetro.Utils;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using SelroNor;
 using System.Xml.Linq;
 using NaviModel.MissionPlan;

@@ -11,21 +11,15 @@ using Alvetro.Common.MGeometry;
 using Alvetro.Common.NoutUtils;
 using Alvetro.Common.Utils;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using CaltaTec;
-using NaiLib;
 using NaviModel.ActionItems;
-using NaviModel.Gui;
-using NaviModel.Gui.TrackPlanning;
 using NaviModel.Geofences;
-using NaviModel.MapTools;
 using NaviModel.MissionPlan.AutoPilotUploader;
 using NaviModel.MissionPlan.BusinessLogic;
 using NaviModel.MissionPlan.MissionItems;
 using NaviModel.MissionPlan.MissionTypes;
-using NaviModel.Projects_BackEnd.NavigationSurveyData;
 using NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehavior;
-using NaviModel.Scene_BackEnd;
 
 namespace NaviModel
 {

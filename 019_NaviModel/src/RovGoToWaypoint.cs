@@ -1,7 +1,7 @@
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
-using SelroNor.AutoControl;
-using SelroNor.ESelectable;
+using static SelroNor.AutoControl;
+using static SelroNor.ESelectable;
 using NaviModel.MissionPlan.Behaviors;
 using System;
 using System.Collections.Generic;

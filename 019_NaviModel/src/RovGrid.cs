@@ -8,7 +8,7 @@ using System.Xml.Linq;
 #region Armada
 using Alvetro;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using OpenTK; 
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
@@ -23,7 +23,6 @@ using NaviModel.ActionItems;
 using NaviModel.MissionPlan;
 using NaviModel.MissionPlan.Behaviors;
 using NaviModel.MissionPlan.MissionTypes;
-using AlvetroCommon.src.Alvetro.DataModel.HardwareSettings;
 #endregion
 
 namespace NaviModel

@@ -7,7 +7,6 @@ using Newtonsoft.Json;
 using NaviModel.RovMission;
 using Alvetro.Common.ESerializer;
 using System.Globalization;
-using PropertiesExtensions = Alvetro.Common.MGeometry.PropertiesExtensions;
 namespace NaviModel
 {
     /// <summary>

@@ -1,6 +1,5 @@
 using System.Linq;
 using CaltaTec;
-using Model;
 using NaviModel.MissionPlan.Behaviors;
 using NaviSuiteCom;
 using NaviModel.RovMission;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using CaltaTec;
-using Model;
 using MerlinDesktop = PhotogrammetryUtils.MerlinDesktop;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;

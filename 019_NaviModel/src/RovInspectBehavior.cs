@@ -1,6 +1,6 @@
 using System;
 using System.Globalization;
-using DataModel;
+using static NaviModel.DataModel;
 using Model;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;

@@ -3,7 +3,7 @@ using System.Drawing;
 using System;
 using Alvetro.Common.MGeometry;
 using NaviModel.ActionItems;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Common.ESerializer;
 using NaviModel.MissionPlan.Datamodel.MissionPlanning;
 using System.Drawing.Design;
@@ -13,22 +13,17 @@ using Alvetro.Utils;
 using NaviModel.MissionPlan.BusinessLogic;
 using Alvetro.Common.Utils;
 using System.Xml.Serialization;
-using Alvetro.Common.Logging;
 using NaviModel.MissionPlan.MissionTypes;
 using System.Collections.Concurrent;
 using ArmadaClient.DataTransfere;
 using Alvetro.GeneralObject;
 using Alvetro.Common.Model;
-using NaviModel.Surveys;
-using NaviModel.PlanDialogs;
 using NaviModel.MissionPlan.Behaviors;
-using NaviModel.Dialogs;
 using NaviModel.MissionPlan.Sensors;
-using IxbeLia.Dto.Taskmanager;
 using System.Windows;
 using System.Windows.Controls;
 using OpenTK;
-using QGroundControl;
+using NaviModel.RovMission;
 
 namespace NaviModel
 {

@@ -1,3 +1,4 @@
+using NaviModel.RovMission;
 using NaviModel.ActionItems;
 using NaviModel.MissionPlan.Behaviors;
 using System.Drawing.Design;

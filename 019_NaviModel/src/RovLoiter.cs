@@ -1,6 +1,6 @@
 using Alvetro.Common.ESerializer;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using NaviModel.ActionItems;
 using NaviModel.MissionPlan.BusinessLogic;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using Alvetro.DataIO;
 using Alvetro.GeneralObject;
 using Alvetro.Utils;
 using NaviModel.MissionPlan.Behaviors;

@@ -3,7 +3,7 @@ namespace NaviModel
     using Alvetro.Common.ESerializer;
     using Alvetro.Common.MGeometry;
     using Alvetro.Common.Utils;
-    using SelroNor.AutoControl;
+    using static SelroNor.AutoControl;
     using System.Collections.Generic;
     using System.Globalization;
     using System.Linq;

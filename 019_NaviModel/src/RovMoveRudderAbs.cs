@@ -2,7 +2,7 @@ namespace NaviModel
 {
     using Alvetro.Common.ESerializer;
     using Alvetro.Common.MGeometry;
-    using SelroNor.AutoControl;
+    using static SelroNor.AutoControl;
     using System.Globalization;
     using Alvetro.Utils;
     using CaltaTec;

@@ -1,7 +1,7 @@
 using System;
 using Alvetro;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using CaltaTec;
@@ -10,8 +10,6 @@ using NaviModel.ActionItems;
 using NaviModel.MissionPlan.Behaviors;
 using System.Windows.Forms;
 using Alvetro.Utils;
-using ArmadaModel.Model;
-using Alvetro.Common.Utils.ToposCalc;
 using NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehavior;
 using Alvetro.Common.Model;
 using Alvetro.GeneralObject;

@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MGeodesy;
+using Alvetro.MGeodesy;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.ESerializer;
-using SelroNor.AutoForm;
-using SelroNor.AutoControl;
-using static Alvetro.Math.RovMath;
+using static SelroNor.AutoForm;
+using static SelroNor.AutoControl;
 using System.Xml.Linq;
 using System.Globalization;
 using Alvetro.Utils;
@@ -20,7 +19,6 @@ using Alvetro.GDAL;
 using System.Linq;
 using NaviModel.MissionPlan.MissionTypes;
 using NaviModel.MissionPlan.MissionItems;
-using AlvetroMathLibrary64;
 using NaviModel.RovMission;
 using NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehavior;
 

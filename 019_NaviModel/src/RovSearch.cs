@@ -1,6 +1,6 @@
 using System;
-using MGeodesy;
-using SelroNor.AutoControl;
+using Alvetro.MGeodesy;
+using static SelroNor.AutoControl;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using CaltaTec;
@@ -8,9 +8,7 @@ using OpenTK.Graphics.OpenGL;
 using NaviModel.MissionPlan.BusinessLogic;
 using NaviModel.MissionPlan.Behaviors;
 using Alvetro.Utils;
-using AlvetroMathLibrary64;
 using JsonRovMissionClasses;
-using static Alvetro.Math.RovMath;
 using Alvetro.Common.Utils;
 
 namespace NaviModel

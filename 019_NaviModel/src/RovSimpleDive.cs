@@ -1,14 +1,13 @@
 using System;
 using System.Linq;
-using MGeodesy;
+using Alvetro.MGeodesy;
 using Alvetro.Common.MGeometry;
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 using Alvetro.Common.ESerializer;
-using static Alvetro.Math.RovMath;
 using System.Xml.Linq;
 using System.Globalization;
 using Alvetro.Utils;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using NaviModel.ActionItems;
 using NaviModel.MissionPlan.BusinessLogic;
 using NaviModel.MissionPlan.Behaviors;

@@ -1,25 +1,19 @@
+using static NaviModel.DataModel;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using Alvetro.Common.ESerializer;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
-using NaviCat.Online.Common;
-using NaviCommunication.Mission.MissionBehavior;
 using NaviModel.ActionItems;
 using NaviModel.MissionPlan.BusinessLogic;
 using NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehavior;
 using NaviModel.RovMission;
-using DataModel;
-using static NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehaviorProperties.InstrumentBehaviorProperty;
-using static NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehaviorProperties.EventBehaviorProperty;
-using NaviModel.MissionPlan.Datamodel.Datatypes.TimingTriggering;
 using NaviModel.MissionPlan.Datamodel.MissionPlanning;
 using NaviModel.MissionPlan.Behaviors;
 using NaviModel.MissionPlan.MissionTypes;
-using static NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehaviorProperties.RovBehaviorProperty;
 using System.Windows.Forms;
 
 namespace NaviModel

@@ -1,23 +1,15 @@
 using System;
 using Alvetro.Common.ESerializer;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using NaviModel.ActionItems;
 using NaviModel.MissionPlan.BusinessLogic;
 using NaviModel.MissionPlan.Behaviors;
-using static NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehaviorProperties.EventBehaviorProperty;
-using static DataModel.DataModel;
-using NaviCat.Online.Common;
-using DataModel;
-using NaviCommunication.Mission.MissionBehavior;
+using static NaviModel.DataModel;
 using System.Windows.Forms;
 using NaviModel.MissionPlan.Datamodel.MissionPlanning;
-using static NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehaviorProperties.AnimationBehaviorProperty;
-using NaviModel.MissionPlan.Datamodel.Datatypes;
 using NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehavior;
 using Alvetro.Utils;
-using static NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehaviorProperties.PathBehaviorProperty;
 using Newtonsoft.Json;
-using NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehaviorProperties;
 using NaviModel.MissionPlan.MissionTypes;
 
 namespace NaviModel

@@ -1,18 +1,13 @@
-using NaviCommunication.Mission.MissionBehavior;
-using DataModel;
-using NaviCat.Online.Common;
 using NaviModel.MissionPlan.Datamodel.MissionPlanning;
 using NaviModel.ActionItems;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehavior;
 using Alvetro.Common.ESerializer;
 using System.Windows.Forms;
 using Alvetro.Utils;
 using NaviModel.MissionPlan.Behaviors;
-using NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehaviorProperties;
 using NaviModel.MissionPlan.BusinessLogic;
 using NaviModel.MissionPlan.MissionTypes;
-using NaviModel.MissionPlan.Datamodel.UploadToRov;
 
 namespace NaviModel
 {

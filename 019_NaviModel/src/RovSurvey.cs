@@ -8,7 +8,7 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.Model;
 using System.Drawing;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using System.Globalization;
 using Alvetro.Common.DataObject;
 using Alvetro.Utils;

@@ -1,5 +1,4 @@
 using System;
-using Alvetro.Common.DataObject;
 using Alvetro.Common.ESerializer;
 using SelroNor;
 using Alvetro.Utils;

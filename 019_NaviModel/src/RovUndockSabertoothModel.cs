@@ -1,5 +1,4 @@
 using NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehavior;
-using NaviModel.MissionPlan.Enums;
 
 namespace NaviModel
 {

@@ -1,10 +1,9 @@
 using System.Globalization;
 using NaviModel.ActionItems;
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 using NaviModel.MissionPlan.Behaviors;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using NaviModel.MissionPlan.BusinessLogic;
-using NaviSuite.MissionPlanning.Models;
 
 namespace NaviModel
 {

@@ -1,6 +1,6 @@
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using Alvetro.Utils.GraphPainter;
+using static Alvetro.Utils.GraphPainter;
 
 namespace NaviModel
 {

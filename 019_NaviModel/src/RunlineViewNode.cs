@@ -8,9 +8,9 @@ using SelroNor;
 using Alvetro.Utils;
 using Alvetro.Utils.LiveData;
 using NaviModel.Dashboard;
-using NaviModelOptions;
+using static NaviModel.NaviModelOptions;
 using static Alvetro.Common.ESerializer.ESerializer.SerializeFlags;
-using static NaviModelOptions.GeneralSettings;
+using static NaviModel.NaviModelOptions.GeneralSettings;
 
 namespace NaviModel
 {

@@ -8,7 +8,7 @@ using Alvetro;
 using CaltaTec;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
-using Alvetro.Lock;
+using static Alvetro.AlvetroLock;
 using Alvetro.Utils;
 using Alvetro.Common.ESerializer;
 using System.Globalization;
@@ -16,11 +16,9 @@ using Alvetro.Utils.AlvetroIO;
 using SelroNor;
 using System.Management;
 using System.Linq;
-using NaviModel.SymeMex;
 using System.IO;
 using Alvetro.Utils.LiveData;
 using static NaviModel.SFReceive_old;
-using NaviModel.surfaces;
 
 namespace NaviModel
 {

@@ -4,9 +4,9 @@ using System.Linq;
 using System.Xml.Linq;
 using System.Globalization;
 using Alvetro.Common.ESerializer;
-using SelroNor.AutoForm;
-using SelroNor.AutoControl;
-using Alvetro.Utils.Extensions;
+using static SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static Alvetro.Utils.Extensions;
 
 namespace NaviModel
 {

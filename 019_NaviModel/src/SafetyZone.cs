@@ -2,7 +2,6 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
 using CaltaTec;
-using CaltaTec.BasicTypes;
 using eGl = CaltaTec.eGl;
 using System;
 using System.Collections.Generic;

@@ -38,7 +38,7 @@ namespace NaviModel
             {
                 // Rebuilds the name of the last file without overwrite handling, so the message
                 // shows a path that was actually written.
-                var exampleFile = settings.exportfn.getFn(settings.v.Last().sur, settings.extension, overWrite:false);
+                var exampleFile = settings.exportfn.getFn(settings.v.Last().sur, settings.extension, useUniqueFileName:false);
                 if (EMessageBox.Show(exampleFile, msgtitle, "OK|Open containing folder{folder}", MessageIcon.Information, null) == 1)
                     EUtil.OpenFolder(exampleFile);
             }

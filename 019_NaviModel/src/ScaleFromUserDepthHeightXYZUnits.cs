@@ -1,5 +1,5 @@
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using static SelroNor.AutoForm;
 using static Alvetro.Utils.UnitScheme;

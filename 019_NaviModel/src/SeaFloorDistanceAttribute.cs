@@ -5,7 +5,6 @@ using CaltaTec;
 using Alvetro.Utils;
 using SelroNor;
 using Alvetro.Common.MGeometry;
-using Alvetro.DataIO.Formats;
 
 using PingsT = System.Collections.Generic.SortedDictionary< double, float >;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using DataModel;
+using static NaviModel.DataModel;
 using SelroNor;
 using Alvetro.Common.Utils;
 using Alvetro.Common.ESerializer;

@@ -18,7 +18,7 @@ namespace NaviModel
 		{
 			get
 			{
-				return PathTool.getRelativePath(filepath, DataModel.DataModel.getProjectPath());
+				return PathTool.getRelativePath(filepath, DataModel.getProjectPath());
 			}
 		}
 	}

@@ -1,6 +1,6 @@
 using SelroNor;
+using static NaviModel.NMShapeFile;
 using NaviModel.DrawingStructure;
-using NMShapeFile;
 using System;
 
 namespace NaviModel

@@ -1,7 +1,7 @@
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using Alvetro.MGeodesy;
-using Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem;
+using static Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem;
 using Alvetro.Utils;
 using CaltaTec;
 using System;
@@ -488,6 +488,23 @@ namespace NaviModel
 
 			return result;
         }
+
+		/// <summary>
+		/// Starts a new line at location ({lat, lon}) when it can be projected; changeItem is the
+		/// coordinate the line runs along, so the other one (a whole 10 degrees or not) gives the
+		/// line type, as in getGridLinesEN_Method1. False leaves the start to the next point.
+		/// </summary>
+		private static bool generateStartSegment(ref List<polyline> lines, SimpleGeodesy geo, int changeItem, double[] location, double interval)
+		{
+			EVector2D en = geo.WGS84LonLat2EN_m(new EVector2D(location[1], location[0]));
+			if (en == null)
+				return false;
+			var line = new polyline();
+			line.type = location[1 - changeItem] % 10 == 0 ? 1 : 2;
+			line.Add(new EVector3D(en.x, en.y, 0));
+			lines.Add(line);
+			return true;
+		}
 
 		/// <summary>
 		/// When the new point turns the line more than 30 degrees, steps by tenths of the interval

@@ -6,10 +6,9 @@ using Alvetro.Utils.LiveData;
 using Alvetro.Common.MGeometry;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Bson;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using SelroNor.ChartPlot.Util;
 using Alvetro.Common.ESerializer;
-using DataUtils;
 using Alvetro.Utils;
 
 namespace NaviModel

@@ -1,9 +1,8 @@
 using SelroNor;
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 using Alvetro.Common.ESerializer;
 using CaltaTec;
-using DataUtils;
 using System;
 using System.Windows.Forms;
 using Alvetro.Common.MGeometry;

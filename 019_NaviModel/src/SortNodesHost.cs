@@ -1,7 +1,7 @@
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 using Alvetro.GeneralObject;
 using System;
 

@@ -1,5 +1,5 @@
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 
 namespace NaviModel
 {

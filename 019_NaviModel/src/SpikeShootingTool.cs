@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.BasicStructure;
 using NaviModel;
-using Alvetro.Common.RandomOperationTree;
 using CaltaTec;
 using Alvetro.Common.ESerializer;
 using SelroNor;

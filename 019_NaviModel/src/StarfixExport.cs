@@ -1,7 +1,7 @@
 using Alvetro.MGeodesy;
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using NaviModel.Event;
 using NaviModel.ProjectTree;

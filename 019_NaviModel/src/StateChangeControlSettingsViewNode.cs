@@ -141,7 +141,7 @@ namespace NaviModel
                     // separate check below notifies only when the value really differs.
                     DeAssignAfterAction =
                         (Anchor?.AnchorState == NaviSuiteCommunication.HK_WAYPOINT_STATE.hkWaypointState_granted ||
-                        Anchor?.AnchorState == NaviSuiteCommunication.HK_WAYPOINT_STATE.hkWaypointState_assigned);
+                        Anchor?.AnchorState == NaviSuiteCommunication.HK_WAYPOINT_STATE.WPS_ASSIGNED);
 
                     OnPropertyChanged(nameof(AvailableChoices));
                     OnPropertyChanged(nameof(State));
@@ -180,7 +180,7 @@ namespace NaviModel
             return Anchor.AnchorState switch
             {
                 NaviSuiteCommunication.HK_WAYPOINT_STATE.hkWaypointState_unacknowledged => new List<bool>() { false, true, false, false },//cancel
-                NaviSuiteCommunication.HK_WAYPOINT_STATE.hkWaypointState_assigned => new List<bool>() { true, false, false, true },//execute
+                NaviSuiteCommunication.HK_WAYPOINT_STATE.WPS_ASSIGNED => new List<bool>() { true, false, false, true },//execute
                 NaviSuiteCommunication.HK_WAYPOINT_STATE.hkWaypointState_granted => new List<bool>() {!isTug, false, true, false },//release
                 _ => new List<bool>() { false, false, false, false },//empty
             };

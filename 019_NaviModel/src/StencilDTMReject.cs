@@ -1,6 +1,6 @@
 using System.Drawing;
 using SelroNor;
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 
 namespace NaviModel
 {

@@ -1,6 +1,5 @@
 using ENMSelectable;
 using Alvetro.Utils;
-using NaviModel.Renderer;
 using System;
 using System.Diagnostics;
 using System.Net.Http;

@@ -5,7 +5,7 @@ using Alvetro.Common.DTM.Maps;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using NaviModel.NaviScan.Instruments;
 using NaviModel.OnlineConnection;

@@ -8,8 +8,6 @@ using Alvetro.Utils;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.DTM;
 using PhotogrammetryUtils;
-using Alvetro.Common.Model.Interfaces;
-using Alvetro.Common.Model.Model;
 using MGeodesyDefinitions.Utils;
 
 namespace NaviModel

@@ -4,6 +4,7 @@ using Alvetro.Utils;
 using System.Collections.Generic;
 using System.Linq;
 using Alvetro.Common.MGeometry;
+using Maps = Alvetro.Common.DTM.Maps;
 
 namespace NaviModel
 {

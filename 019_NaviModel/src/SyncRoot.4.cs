@@ -16,8 +16,7 @@ using System.Xml.Linq;
 using SelroNor;
 using Alvetro.Utils;
 using JaldaZa;
-using MGeodesy;
-using MGeodesy.Nav;
+using Alvetro.MGeodesy;
 using NaviModel.ProjectTree;
 using NaviModel.Vehicles;
 
@@ -425,24 +424,6 @@ namespace NaviModel
             {
                 if (response != null)
                     response.Close();
-            }
-        }
-
-        /// <summary>
-        /// A trailing separator is forced on the base so "C:\proj" does not accept "C:\project2\x".
-        /// Comparison ignores case, matching Windows paths, and any path error counts as outside.
-        /// </summary>
-        private static bool IsInsideFolder(string folder, string path)
-        {
-            try
-            {
-                string baseFull = Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
-                string full = Path.GetFullPath(path);
-                return full.StartsWith(baseFull, StringComparison.OrdinalIgnoreCase);
-            }
-            catch (Exception)
-            {
-                return false;
             }
         }
 

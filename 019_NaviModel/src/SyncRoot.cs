@@ -5,7 +5,7 @@ using Alvetro.DBIO.MongoDB;
 using Alvetro.GeneralObject;
 using Alvetro.Utils;
 using JaldaZa;
-using JaldaZa.Extensions;
+using static JaldaZa.Extensions;
 using JaldaZa.InstrumentManager;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Bson;
@@ -844,7 +844,7 @@ namespace NaviModel
                 // updated.
                 projectSelectables = new Dictionary<string, SelectablesInfo>();
                 var datamodel = GlobalSingleton.DataModel;
-                var selectables = datamodel.getProject<EProject>();
+                var selectables = datamodel.getSelectable<EProject>();
                 int removeIndex = -1;
                 // CreateProjectSelectableDictionary is called again until it returns -1,
                 // restarting from the index it returns each time.

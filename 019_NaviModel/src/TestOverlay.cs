@@ -1,6 +1,6 @@
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
-using CaltaTec.Overlay;
+using static CaltaTec.Overlay;
 using System;
 using System.Drawing;
 using System.Drawing.Text;

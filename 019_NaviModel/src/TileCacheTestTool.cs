@@ -4,8 +4,8 @@ using System.Linq;
 using System.Windows.Forms;
 using Alvetro;
 using Alvetro.Common.MGeometry;
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 using Alvetro.Utils;
 using CaltaTec;
 

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Alvetro.Common.MGeometry;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
-using Alvetro.Utils.Extensions;
+using static Alvetro.Utils.Extensions;
 
 namespace NaviModel
 {

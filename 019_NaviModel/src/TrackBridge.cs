@@ -1,6 +1,6 @@
 using Alvetro.Common.ESerializer;
 using SelroNor;
-using SelroNor.dynamicGridContent;
+using static SelroNor.dynamicGridContent;
 using System;
 using System.Collections.Generic;
 using System.Drawing.Design;

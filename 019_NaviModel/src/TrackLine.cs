@@ -2,7 +2,7 @@ using Alvetro.Utils;
 using System;
 using System.Collections.Generic;
 using Alvetro.Common.MGeometry;
-using EProfile;
+using static NaviModel.EProfile;
 using System.Linq;
 using System.Windows.Forms;
 using SelroNor;

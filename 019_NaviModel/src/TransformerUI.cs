@@ -1,8 +1,8 @@
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using SelroNor;
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 using Alvetro.MGeodesy;
 using Alvetro.Utils;
 using System.Collections.Generic;

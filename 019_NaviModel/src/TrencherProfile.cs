@@ -9,7 +9,6 @@ using Alvetro.GDAL;
 using Alvetro.GeneralObject;
 using Alvetro.Common.Model;
 using Alvetro.Common.PointCloud;
-using Alvetro.GeneralObject.Measures;
 using Alvetro.Utils;
 
 namespace NaviModel

@@ -3,7 +3,7 @@ using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model;
 using Alvetro.Common.Utils;
 using SelroNor;
-using Alvetro.Lock;
+using static Alvetro.AlvetroLock;
 using Alvetro.Utils;
 using Alvetro.Utils.LiveData;
 using CaltaTec;

@@ -6,7 +6,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Bson;
-using SyncRoot;
+using static NaviModel.SyncRoot;
 
 namespace NaviModel
 {

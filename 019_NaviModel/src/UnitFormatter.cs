@@ -4,7 +4,7 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.Utils;
 using SelroNor;
 using Alvetro.Utils;
-using GlobalSingleton;
+using static NaviModel.GlobalSingleton;
 
 namespace NaviModel
 {

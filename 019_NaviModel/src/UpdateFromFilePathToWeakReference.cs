@@ -8,12 +8,9 @@ using Alvetro.Utils;
 using NaviModel.ProjectTree;
 using Alvetro.Common.BasicStructure;
 using System.Windows.Forms;
-using NaviModel.ComponentData;
 using Alvetro.Common.PointCloud;
-using NaviModel.DataProvider;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using static Alvetro.Utils.GraphicsWrapper;
-using NaviModel.ComponentData.DataManagers;
 namespace NaviModel
 {
     /// <summary>

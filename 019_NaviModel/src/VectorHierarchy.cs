@@ -1,5 +1,4 @@
 using System.Linq;
-using galvarix.types;
 using System.ComponentModel;
 using SelroNor;
 using Alvetro.Common.MGeometry;

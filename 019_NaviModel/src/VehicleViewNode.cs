@@ -4,7 +4,7 @@ using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using Alvetro.Utils.LiveData;
 using NaviModel.Dashboard;
-using NaviModel.NaviModelOptions;
+using static NaviModel.NaviModelOptions;
 using NaviModel.WPF.Forms;
 using System;
 using System.Collections.Generic;

@@ -1,8 +1,6 @@
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
 
-using ENM;
-using ENM.Misc;
 
 using NaviModel.VideoDisplay;
 using NaviModel.VideoDisplay.InterfacesAbstractsStructs;

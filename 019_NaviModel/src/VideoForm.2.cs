@@ -5,11 +5,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
  
-using PlayerControl;
 using SelroNor;
 using Alvetro.Utils;
-using NaviPlot;
-using Alvetro.Common.EStream;
 using System.Threading;
 using VLC.Utils;
 using System.Drawing.Imaging;

@@ -1,4 +1,3 @@
-using NaviCommon.Model.Converter;
 using System.Windows;
 using WeifenLuo.WinFormsUI.Docking;
 using System.IO;

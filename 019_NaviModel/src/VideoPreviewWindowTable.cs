@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using SelroNor;
 using System.Globalization;
-using VLC.Utils;
 using MetadataExtractor.Formats.QuickTime;
 
 

@@ -4,6 +4,7 @@ using Alvetro.Common.MGeometry;
 using Alvetro.Utils.Annotations;
 using Alvetro.Common.Model;
 using System.Runtime.CompilerServices;
+using JetBrains.Annotations;
 
 namespace NaviModel
 {

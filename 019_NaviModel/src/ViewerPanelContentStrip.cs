@@ -1,8 +1,6 @@
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using CaltaTec;
-using AlvetroGs;
-using NaviModel.Models.NotificationModels;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

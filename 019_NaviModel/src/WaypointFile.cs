@@ -1,6 +1,6 @@
 using Alvetro.Common.ESerializer;
 using SelroNor;
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 using SelroNor.AutoForm.Interfaces;
 using SelroNor.AutoForm.Types;
 using SelroNor.ESelection;
@@ -21,6 +21,7 @@ using System.Xml.Linq;
 using OpenTK.Graphics.OpenGL;
 using NaviModel.ActionItems;
 using Alvetro.Common.MGeometry;
+using Boolean = System.Boolean;
 
 namespace NaviModel
 {

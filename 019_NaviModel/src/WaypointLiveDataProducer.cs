@@ -5,7 +5,6 @@ using Alvetro.Common.Utils;
 using ZenbeDex;
 using Alvetro.Utils;
 using Alvetro.Utils.LiveData;
-using NaviModel.Vessel_Nodes;
 
 namespace NaviModel
 {

@@ -2,7 +2,6 @@ using Alvetro.Common.BasicStructure;
 using Alvetro.DBIO;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model;
-using NaviCom;
 using System;
 using System.Collections.Generic;
 

@@ -1,5 +1,5 @@
 using SelroNor;
-using SelroNor.dynamicGridContent;
+using static SelroNor.dynamicGridContent;
 using Alvetro.Common.Utils;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using Alvetro.Common.DTM;
 using System;
 using System.IO;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.Utils.export;
 using Alvetro.MGeodesy;
 using Alvetro.DBIO;
 using Alvetro.Utils;

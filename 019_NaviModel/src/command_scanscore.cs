@@ -9,8 +9,8 @@ using Alvetro.Common.DTM.Points.Helpers;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
 using CaltaTec;
-using CaltaTec.Cleaning;
-using CaltaTec.CleanColor;
+using static CaltaTec.Cleaning;
+using static CaltaTec.CleanColor;
 
 namespace NaviModel
 {

@@ -8,7 +8,7 @@ using Alvetro.Common.Utils;
 using Alvetro.MGeodesy;
 using Alvetro.MGeodesy.Definitions;
 using Alvetro.Utils;
-using Alvetro.Utils.TiffWriter;
+using static Alvetro.Utils.TiffWriter;
 
 namespace NaviModel
 {

@@ -4,9 +4,9 @@ using System.Linq;
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using Alvetro.MGeodesy;
-using Alvetro.ReaderLib;
 using Alvetro.Utils;
 using System.Xml.Linq;
+using ReaderLib;
 
 namespace NaviModel
 {

@@ -2,6 +2,9 @@ using System;
 using Alvetro.Utils;
 using SelroNor;
 using Alvetro.Common.Utils;
+using Alvetro.DBIO;
+using CaltaTec;
+using System.Drawing;
 namespace NaviModel {
     class nmhacks : AutoForm.Host {
         public void ExposeGui(AutoControl.Handler v) {

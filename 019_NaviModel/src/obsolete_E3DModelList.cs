@@ -1,4 +1,3 @@
-using Alvetro.Common.MModelNS;
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using Alvetro.Utils;

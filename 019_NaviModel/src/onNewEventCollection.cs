@@ -1,4 +1,3 @@
-using ArmadaClient;
 using SelroNor;
 using Newtonsoft.Json;
 using System;

@@ -1,8 +1,5 @@
 using EUtils;
-using MGeodesy;
-using NaviModel.Explorer;
-using NaviModel.Explorer.Explorer;
-using NaviModel.MenuItems;
+using Alvetro.MGeodesy;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;

@@ -1,6 +1,6 @@
-using DataModel;
+using static NaviModel.DataModel;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using static SelroNor.AutoForm;
 using CaltaTec;
 using Alvetro.Utils;

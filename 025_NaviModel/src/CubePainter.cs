@@ -1,9 +1,9 @@
 using SelroNor;
 using CaltaTec;
 using Alvetro.Common.MGeometry;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using System.Windows.Forms;
-using DataModel;
+using static NaviModel.DataModel;
 using Alvetro.Common.BasicStructure;
 
 namespace NaviModel

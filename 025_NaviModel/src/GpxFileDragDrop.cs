@@ -1,13 +1,11 @@
-using MGeodesyDefinitions;
+using Alvetro.MGeodesy.Definitions;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using DataModel;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.BasicStructure;
-using Alvetro.Common.DTM.Controllers;
 
 namespace NaviModel
 {

@@ -1,16 +1,12 @@
 using Alvetro.Common.DTM;
-using DataModel;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
-using NaviModel.Shared;
 using SelroNor;
-using Alvetro.Common.MGeometry.Track;
 using CaltaTec;
 using Alvetro.Common.ESerializer;
 using OpenTK.Graphics.OpenGL;
 using SelroNor;
 using NaviModel.Pointcloud;
-using Alvetro.Common.MModel;
 using System.Windows.Forms;
 using Alvetro.Common.BasicStructure;
 

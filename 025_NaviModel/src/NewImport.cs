@@ -1,6 +1,6 @@
 using Alvetro.Common.DTM;
 using Alvetro.Common.DTM.Maps;
-using DataModel;
+using static NaviModel.DataModel;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
 using System;
@@ -8,7 +8,7 @@ using Alvetro.Common.DTM.Maps.Helpers;
 using System.Collections.Concurrent;
 using SelroNor;
 using System.Collections.Concurrent;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Common.MGeometry;
 using System.Windows.Forms;
 using static SelroNor.AutoForm;

@@ -1,6 +1,6 @@
+using static NaviModel.DataModel;
 using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
-using DataModel;
 using SelroNor;
 using CaltaTec;
 using NaviModel.ActionItems;

@@ -1,4 +1,4 @@
-using DataModel;
+using static NaviModel.DataModel;
 using Alvetro.Common.BasicStructure;
 using System;
 using System.Collections.Generic;

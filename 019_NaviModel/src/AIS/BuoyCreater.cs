@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using Alvetro;
 using SelroNor;
 using Alvetro.Common.MGeometry;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using NaviModel.AIS.MyExtensions;
 using NaviModel.AIS.TCP_Communication;
 using NaviModel.AIS.NavSimCommunicationProtocol.NavSimSentences.RequestSentences;
@@ -394,7 +394,7 @@ namespace NaviModel.AIS
             {
                 // The message box is shown synchronously before the failure event is queued, so
                 // the user sees the reason even when no handler is subscribed.
-                Utils.EMessageBox.Show("Transmitter is not connected. Operation was not performed.", "Operation not performed");
+                Alvetro.Utils.EMessageBox.Show("Transmitter is not connected. Operation was not performed.", "Operation not performed");
                 GlobalSingleton.MF_BeginInvoke(() =>
                 {
                     this.BuoyCreateFailed?.Invoke("Transmitter is not connected.");
@@ -405,7 +405,7 @@ namespace NaviModel.AIS
             // command is refused here rather than sent.
             if (!BuoyManager.TransmitterGNNSFixReceived)
             {
-                Utils.EMessageBox.Show("Transmitter has not yet received its GNNS fix. Operation was not performed.", "Operation not performed");
+                Alvetro.Utils.EMessageBox.Show("Transmitter has not yet received its GNNS fix. Operation was not performed.", "Operation not performed");
                 GlobalSingleton.MF_BeginInvoke(() =>
                 {
                     this.BuoyCreateFailed?.Invoke("Transmitter has not yet received its GNNS fix.");

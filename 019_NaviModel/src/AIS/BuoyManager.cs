@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using NaviModel.AIS.NavSimCommunicationProtocol;
 using NaviModel.AIS.NavSimCommunicationProtocol.NavSimSentences.ResponseSentences;
-using NaviModel.AIS.NavSimCommunicationProtocol.NavSimValueTypes;
 using NaviModel.AIS.TCP_Communication;
 using NaviModel.AIS.VirtualBuoyInformation;
 using System;

@@ -1,8 +1,7 @@
 using ObvoRix;
 using ObvoRix.Interfaces;
 using ObvoRix.Models.Domain;
-using ObvoRix.Models.Options;
-using Alvetro.Utils.Extensions;
+using static Alvetro.Utils.Extensions;
 using Alvetro.Common.Utils;
 using Microsoft.Extensions.DependencyInjection;
 using System;
@@ -227,7 +226,7 @@ namespace NaviModel.AbsoluteOcean
             int timeOut = 30;
             string version = "v1";
 
-            serviceCollection.AddAbsoluteOceanServices(baseUri, timeOut, version);
+            serviceCollection.AddBrabeNexServices(baseUri, timeOut, version);
 
             m_serviceProvider = serviceCollection.BuildServiceProvider();
 

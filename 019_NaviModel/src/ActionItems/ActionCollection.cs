@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using NaviModel.NaviSuite.Organiser;
 
 using static NaviModel.DataModel;
 

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Controls;
 using Alvetro.Utils;
-using NaviModel.NaviSuite.Organiser;
 using static NaviModel.DataModel;
 using Image = System.Windows.Controls.Image;
 

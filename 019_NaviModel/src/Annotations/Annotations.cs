@@ -1,4 +1,5 @@
 using System;
+using JetBrains.Annotations;
 
 // ReSharper disable once CheckNamespace
 namespace NaviModel.Annotations

@@ -212,9 +212,9 @@ namespace Armada
         public ArmadaProtocol.Response GetLatestData(string instruments)
         {
             var response = new ArmadaProtocol.Response();
-            // Preset to Failure so that a failed call returns a response the caller can recognise.
+            // Preset to Error so that a failed call returns a response the caller can recognise.
             // A freshly built Response would otherwise carry the enum's zero value.
-            response.Status = ArmadaProtocol.eResponseStatus.Failure;
+            response.Status = ArmadaProtocol.eResponseStatus.Error;
             try
             {
                 var c = new ArmadaProtocol.Instrument
@@ -287,9 +287,9 @@ namespace Armada
                 };
                 var value = client.GetState(state);
                 lastCommunication = DateTime.UtcNow;
-                // Only a Valid status exposes the value. Any other status is reduced to an empty
+                // Only a ResponseOk status exposes the value. Any other status is reduced to an empty
                 // string with no alert.
-                if (ArmadaProtocol.eResponseStatus.Valid == value.Status)
+                if (ArmadaProtocol.eResponseStatus.ResponseOk == value.Status)
                 {
                     return value.StateValue.Value;
                 }
@@ -313,7 +313,7 @@ namespace Armada
                 };
                 var value = client.GetSetting(setting);
                 lastCommunication = DateTime.UtcNow;
-                if (ArmadaProtocol.eResponseStatus.Valid == value.Status)
+                if (ArmadaProtocol.eResponseStatus.ResponseOk == value.Status)
                 {
                     // Reads two nested message fields. A Valid reply without a SettingDescription
                     // would throw NullReferenceException, which is not caught here.

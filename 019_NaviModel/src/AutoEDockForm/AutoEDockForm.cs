@@ -1,8 +1,7 @@
 using System.Drawing;
 using System.Windows.Forms;
 using SelroNor;
-using SelroNor.AutoForm;
-using Alvetro.Lock.Utils;
+using static SelroNor.AutoForm;
 using NaviModel.ProjectTree;
 using WeifenLuo.WinFormsUI.Docking;
 

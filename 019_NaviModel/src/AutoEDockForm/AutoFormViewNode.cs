@@ -1,8 +1,7 @@
 using System;
 using SelroNor;
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 using SelroNor.AutoForm.Controls;
-using Alvetro.Lock.Utils;
 using NaviModel.ProjectTree;
 
 namespace NaviModel.AutoEDockForm

@@ -1,7 +1,7 @@
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using CaltaTec;
-using CaltaTec.ECamera;
+using static CaltaTec.ECamera;
 using NaviModel.BackgroundMap;
 using System;
 using System.Collections.Generic;

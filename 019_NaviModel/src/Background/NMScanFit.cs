@@ -1,6 +1,6 @@
 using Alvetro.Common.Scanfit;
 using Alvetro.Lock.Utils;
-using MGeodesy;
+using Alvetro.MGeodesy;
 using NaviModel.ProjectTree;
 using System.Collections.Generic;
 using System.Windows;

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SelroNor;
 using Alvetro.Utils;
-using ET = NaviModel.Base.EnumHelperTranslate;
-using CT = NaviModel.Base.CommandTranslator;
 
 namespace NaviModel.BehindTheScene
 {

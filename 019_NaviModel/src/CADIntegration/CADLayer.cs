@@ -1,6 +1,3 @@
-using CADLib.FileIO.CADElements.Shapes;
-using CADLib.FileIO.CADElements.Texts;
-using CADLib.FileIO.DwgFormat;
 using Alvetro.Common.DTM;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model;
@@ -9,7 +6,6 @@ using Alvetro.Utils;
 using CaltaTec;
 using NaviModel.DrawingStructure;
 using static NaviModel.DrawingStructure.DrawingUtilities;
-using NaviModel.Settings.Managed.DataModel;
 using OpenTK.Graphics.OpenGL;
 using System;
 using System.Collections.Concurrent;

@@ -1,9 +1,9 @@
+using static NaviModel.DropGeneration2_jek;
 using System;
 using SelroNor;
 using System.Xml;
 using Alvetro.Common.MGeometry;
 using System.Collections.Generic;
-using DropGeneration2_belrolio;
 
 namespace NaviModel.CodeGraveyard
 {

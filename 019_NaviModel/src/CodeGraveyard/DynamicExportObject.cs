@@ -7,8 +7,6 @@ using Alvetro.Utils;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using ET = NaviModel.Base.EnumHelperTranslate;
-using CT = NaviModel.Base.CommandTranslator;
 
 namespace NaviModel.CodeGraveyard
 {

@@ -1,3 +1,4 @@
+using static NaviModel.ENMSelectable;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,7 +7,6 @@ using Alvetro.Utils;
 using System.Collections;
 using Alvetro.Common.MGeometry;
 using NaviModel.DataExportFormats;
-using ENMSelectable;
 
 namespace NaviModel.Commands
 {

@@ -10,7 +10,7 @@ using System.Globalization;
 using NaviModel.ProjectTree;
 using Alvetro.Utils;
 using Alvetro.Common.MGeometry;
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 
 namespace NaviModel.CrossProfileAnalyzers
 {

@@ -1,5 +1,5 @@
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using static SelroNor.AutoForm;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.DTM;
@@ -11,7 +11,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Alvetro.Common.Model;
 using Alvetro.Utils;
-using Alvetro.Utils.GraphPainter;
+using static Alvetro.Utils.GraphPainter;
 
 namespace NaviModel.CrossProfileAnalyzers
 {

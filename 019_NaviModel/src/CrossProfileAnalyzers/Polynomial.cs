@@ -9,9 +9,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Alvetro.Common.Model;
 using Alvetro.Common.Utils;
-using SelroNor.AutoControl;
-using NaviModel.Misc;
-using NaviModel.IO.SexySurvey.CPOL;
+using static SelroNor.AutoControl;
 
 namespace NaviModel.CrossProfileAnalyzers
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using Alvetro.Utils;
-using Alvetro.Common.Messages;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.Model;
 using Alvetro.Common.BasicStructure;

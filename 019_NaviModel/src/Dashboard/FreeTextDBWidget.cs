@@ -1,5 +1,4 @@
 using Alvetro.Utils;
-using Alvetro.Common.Messages;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.Model;
 using Alvetro.Common.BasicStructure;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 
 namespace NaviModel.DeepLearning {
     internal class DLAddEventType {

@@ -1,7 +1,7 @@
 using SelroNor;
 using Alvetro.Utils;
 using NaviModel.Event;
-using NaviModel.ProjectTree.VideoManager;
+using static NaviModel.ProjectTree.VideoManager;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Linq;
@@ -651,7 +651,7 @@ namespace NaviModel.DeepLearning
                 };
                 }
                 // Assumes every node's tag is a DlEventType; any other tag throws here.
-                if (((DlEventType)selectedNode.Tag).TreeType == DlTreeType.dlEventTriggerType) // eventtype chosen
+                if (((DlEventType)selectedNode.Tag).TreeType == DlTreeType.eventType) // eventtype chosen
                 {
                     return new[]
                     {
@@ -715,7 +715,7 @@ namespace NaviModel.DeepLearning
                             {
                                 if (e.KeyCode == Keys.Return)
                                 {
-                                    if (selNodeTag.TreeType == DlTreeType.dlEventTriggerType)
+                                    if (selNodeTag.TreeType == DlTreeType.eventType)
                                     {
                                         this.AddBtnClick(selNode);
                                     }
@@ -745,7 +745,7 @@ namespace NaviModel.DeepLearning
                     DlEventType tag = e.Node?.Tag as DlEventType;
                     if (tag != null)
                     {
-                        if (tag.TreeType == DlTreeType.dlEventTriggerType)
+                        if (tag.TreeType == DlTreeType.eventType)
                         {
                             this.AddBtnClick(e.Node);
                         }

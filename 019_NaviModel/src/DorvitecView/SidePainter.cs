@@ -1,8 +1,5 @@
-using CefSharp.DevTools.DOM;
 using Alvetro.Common.MGeometry;
-using Alvetro.EObject.TypeReflection;
 using Alvetro.Utils;
-using Alvetro.Viewer;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Linq;

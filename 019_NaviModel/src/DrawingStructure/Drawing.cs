@@ -1,4 +1,4 @@
-using CADManager.CADInfo;
+using static CADManager.CADInfo;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using SelroNor;

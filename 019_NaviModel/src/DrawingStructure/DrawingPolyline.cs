@@ -12,7 +12,7 @@ using Alvetro.Common.Utils;
 using System.Windows.Forms;
 using SelroNor;
 using NaviModel.DrawingStructure;
-using CADManager.CADInfo;
+using static CADManager.CADInfo;
 
 namespace NaviModel.DrawingStructure
 {

@@ -1,11 +1,8 @@
-using CADManager.CADInfo;
-using DXFToOpenGL;
+using static CADManager.CADInfo;
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using Alvetro.Utils;
 using CaltaTec;
-using EUtils;
-using EUtils.EGeometry;
 using NaviModel.CADIntegration;
 using NaviModel.ProjectTree;
 using ProtoBuf;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Drawing;
 using CaltaTec;
-using Alvetro.Utils.Extensions;
+using static Alvetro.Utils.Extensions;
 using Alvetro.Common.MGeometry;
 
 namespace NaviModel.DrawingStructure

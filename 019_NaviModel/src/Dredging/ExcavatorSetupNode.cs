@@ -10,7 +10,7 @@ using System.Xml.Linq;
 
 using Alvetro.Common.Utils;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using Alvetro.Utils.LiveData;
 using Alvetro.Common.AlertCenter;

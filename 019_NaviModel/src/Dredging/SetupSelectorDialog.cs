@@ -7,8 +7,8 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.Resources;
 using Alvetro.Common.Utils;
 using SelroNor;
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 using Alvetro.Utils;
 using NaviPacServer;
 

@@ -1,4 +1,4 @@
-using AlvetroUtils;
+using AlvetroUtils = Alvetro.Utils;
 using EOpenCL.OpenCL;
 using System.Windows.Forms;
 using SelroNor;

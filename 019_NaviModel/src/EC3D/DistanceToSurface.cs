@@ -1,4 +1,4 @@
-using AlvetroUtils;
+using AlvetroUtils = Alvetro.Utils;
 using EOpenCL.OpenCL;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Alvetro.Common.MGeometry;
-using Alvetro.Utils.ProgressForm;
+using static Alvetro.Utils.ProgressForm;
 using Alvetro.DBIO;
 
 namespace NaviModel.EC3D

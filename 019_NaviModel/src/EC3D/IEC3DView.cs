@@ -1,8 +1,8 @@
 using Alvetro.Common.ESerializer;
 using NaviModel.DockableViews;
 using Alvetro.Utils;
-using Alvetro.Utils.Extensions;
-using SelroNor.AutoControl;
+using static Alvetro.Utils.Extensions;
+using static SelroNor.AutoControl;
 using SelroNor;
 using static NaviModel.EC3D.EC3DSource;
 using Alvetro.Utils.EventHandler;

@@ -2,7 +2,7 @@ namespace NaviModel.Equalization
 {
     using Alvetro.Common.ESerializer;
     using Alvetro.Common.MGeometry;
-    using SelroNor.AutoControl;
+    using static SelroNor.AutoControl;
     using Alvetro.Utils;
     using System;
     using System.Collections.Generic;

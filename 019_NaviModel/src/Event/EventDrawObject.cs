@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
-using Alvetro.Utils.Extensions;
+using static Alvetro.Utils.Extensions;
 using CaltaTec;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using SelroNor;
 
 namespace NaviModel.Event

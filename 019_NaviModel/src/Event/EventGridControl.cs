@@ -1540,9 +1540,9 @@ DataGridViewCellContextMenuStripNeededEventArgs dataGridViewCellContextMenuStrip
                 }
             }
 
-            // Without a property choice, relocation uses RightAheadTime and an empty property
+            // Without a property choice, relocation uses Time and an empty property
             // name.
-            EventRelocation.RelocateEvent(vThings,basedOn, propertyType ?? EventRelocation.PropertyType.RightAheadTime, propertyName ?? "");
+            EventRelocation.RelocateEvent(vThings,basedOn, propertyType ?? EventRelocation.PropertyType.Time, propertyName ?? "");
 
         }
         public List<Event> GetSelectedEvents()
@@ -1706,7 +1706,7 @@ DataGridViewCellContextMenuStripNeededEventArgs dataGridViewCellContextMenuStrip
             {
                 // Only time-based property types are accepted; anything else shows a warning and
                 // stops.
-                if(recalcForm.PropertyType != EventRelocation.PropertyType.RightAheadTime)
+                if(recalcForm.PropertyType != EventRelocation.PropertyType.Time)
                 {
                     EMessageBox.ShowWarning("Only Available for time, not " + GlobalUnitScheme.GetKPUnitShortName() + ", canceling operation",
                         "Relocate to Track based on Static Property");

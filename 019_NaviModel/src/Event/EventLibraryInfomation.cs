@@ -1,11 +1,11 @@
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using SelroNor.dynamicGridContent;
+using static SelroNor.dynamicGridContent;
 using Alvetro.Utils;
 using Google.Protobuf;
 using NaviModel.ProjectTree;
-using ProjectSettings;
+using static NaviModel.ProjectSettings;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -16,7 +16,8 @@ using SelroNor;
 using Alvetro.Utils;
 using GlobalSingleton = NaviModel.GlobalSingleton;
 using OpenTK;
-using EventHelp;
+using static NaviModel.Event.EventHelp;
+using Functions = NaviModel.Workspace.Functions;
 
 namespace NaviModel.Event
 {

@@ -1,5 +1,4 @@
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.ModelIO;
 using Alvetro.MGeodesy.Definitions;
 using Alvetro.Utils;
 using NaviModel.UI;
@@ -26,7 +25,7 @@ namespace NaviModel.Event
             if (!DataModel.CheckProgramFeature(true, DataModel.programFeatures.EventingExportKmz, null))
                 return;
 
-            var filename = GUI.saveFileDialog(host, ".kmz", "Export kmz");
+            var filename = UI.GUI.saveFileDialog(host, ".kmz", "Export kmz");
             if (filename == null)
                 return;
 

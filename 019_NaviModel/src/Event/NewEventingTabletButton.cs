@@ -7,12 +7,11 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using NaviModel.Properties;
-using NaviModelOptions;
+using static NaviModel.NaviModelOptions;
 using NaviModel.ProjectTree;
 
 namespace NaviModel.Event
 {
-    using NaviGadgets;
     using ProjectTree;
 
     /// <summary>

@@ -23,7 +23,7 @@ namespace NaviModel.Event
         {
             if (!DataModel.CheckProgramFeature(true, DataModel.programFeatures.EventingExportShp, null))
                 return;
-            string filename = GUI.saveFileDialog(root, ".shp", "Export shp");
+            string filename = UI.GUI.saveFileDialog(root, ".shp", "Export shp");
             if (filename == null)
                 return;
 

@@ -20,9 +20,6 @@ using NaviModel.GeoFences.NoGoZones;
 using NaviModel.Live_Data;
 using NaviModel.ProjectSettings.pcsProject;
 using NaviModel.Runline;
-using NaviModel.Runline.Hull;
-using NaviModel.ShapeProfiles;
-using NvDataIO.NvInfo.SurveyInformation;
 using EPolyline3D = CaltaTec.EPolyline3D;
 
 namespace NaviModel.Geofences

@@ -2,7 +2,6 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using SelroNor;
-using Alvetro.UIControls;
 using NaviModel.Live_Data;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,21 +1,21 @@
 using CaltaTec;
 using Alvetro.Utils;
-using Alvetro.Utils.Extensions;
+using static Alvetro.Utils.Extensions;
 using Alvetro.Common.MGeometry;
 using NaviModel.NaviPacStaticObjects;
 using NaviModel.ImageProcessing.Pattern;
 using NaviModel.DrawingStructure.ImageProcessing.Debug;
 using static NaviModel.Geofences.GeoFence;
 using Alvetro.Common.ESerializer;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using SelroNor;
-using Alvetro.Utils.ProgressForm;
+using static Alvetro.Utils.ProgressForm;
 using NaviModel.Behaviors;
 using Alvetro.Utils.EventHandler;
 using Alvetro.DBIO.Behaviors;
 using NaviModel.GPRHazard.SaberTooth;
 using Alvetro.Common.MGeometry.RayTracing;
-using Alvetro.Lock;
+using static Alvetro.AlvetroLock;
 using System.Xml.Schema;
 
 namespace NaviModel.ImageProcessing

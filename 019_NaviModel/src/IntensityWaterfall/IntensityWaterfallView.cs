@@ -1,6 +1,7 @@
+using Alvetro.Common.Utils;
 using Alvetro.Common.MGeometry;
 using GeoidModel;
-using MGeodesy;
+using Alvetro.MGeodesy;
 using Model;
 using NaviModel.ProjectTree;
 using NaviModel.ViewFrustum;
@@ -10,6 +11,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using WeifenLuo.WinFormsUI.Docking;
+using static NaviModel.IntensityWaterfall.IntensityWaterfall;
 
 namespace NaviModel.IntensityWaterfall
 {

@@ -1,7 +1,7 @@
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.BasicStructure.Helpers;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeometry.SE3;
+using static Alvetro.Common.MGeometry.SE3;
 using SelroNor;
 using Alvetro.Utils;
 using CaltaTec;

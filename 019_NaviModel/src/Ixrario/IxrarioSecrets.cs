@@ -1,3 +1,4 @@
+using AlvetroIO = Alvetro.Utils.AlvetroIO;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -6,7 +7,6 @@ using System.Windows.Forms;
 using Alvetro;
 using SelroNor;
 using Alvetro.MGeodesy;
-using Alvetro.Common.AssetBrowser;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
@@ -15,7 +15,6 @@ using WeifenLuo.WinFormsUI.Docking;
 using System.IO;
 using Alvetro.Common.Model;
 using Alvetro.Common.BasicStructure.Helpers;
-using Alvetro.Common.DTM.Create;
 using static Alvetro.Utils.AlvetroIO.AlvetroOnline;
 
 namespace NaviModel.Ixrario

@@ -1,12 +1,11 @@
+using static NaviModel.Ixrario.Utilities;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.BasicStructure;
-using NaviModel.Frames;
 using System.Collections.Generic;
 using System;
 using System.Linq;
 using SelroNor;
 using Alvetro.Common.ESerializer;
-using Utilities;
 using Alvetro.Common.BasicStructure.Helpers;
 using System.Collections.Concurrent;
 

@@ -115,11 +115,11 @@ namespace NaviModel.KudaCore
             if (existingAction == null)
             {
                 // If the button already holds another action, the new action is stored under the
-                // button with its type changed to TOTAL_TYPES.
+                // button with its type changed to UNBOUND.
                 if (!currentButtonActions.TryAdd(button, action))
                 {
                     //Button already exists
-                    button.ButtonType = GamepadButton.BUTTON_TYPE.TOTAL_TYPES;
+                    button.ButtonType = GamepadButton.BUTTON_TYPE.UNBOUND;
                     currentButtonActions.TryAdd(button, action);
                 }
             }
@@ -181,22 +181,22 @@ namespace NaviModel.KudaCore
 
             switch (axisType)
             {
-                case GamepadAnalogStick.AxisType.Roll:
+                case GamepadAnalogStick.AxisType.X:
                     axisValue = state.AxisState.X;
                     break;
-                case GamepadAnalogStick.AxisType.Pitch:
+                case GamepadAnalogStick.AxisType.Y:
                     axisValue = state.AxisState.Y;
                     break;
-                case GamepadAnalogStick.AxisType.Yaw:
+                case GamepadAnalogStick.AxisType.Z:
                     axisValue = state.AxisState.Z;
                     break;
-                case GamepadAnalogStick.AxisType.XRotation:
+                case GamepadAnalogStick.AxisType.X_ROTATION:
                     axisValue = state.RotationState.XRotation;
                     break;
-                case GamepadAnalogStick.AxisType.YRotation:
+                case GamepadAnalogStick.AxisType.Y_ROTATION:
                     axisValue = state.RotationState.YRotation;
                     break;
-                case GamepadAnalogStick.AxisType.ZRotation:
+                case GamepadAnalogStick.AxisType.Z_ROTATION:
                     axisValue = state.RotationState.ZRotation;
                     break;
                 default:

@@ -4,6 +4,7 @@ using System.Threading;
 using System.Windows.Forms;
 using SelroNor;
 using Alvetro.Utils.LiveData;
+using NaviModel.LanviraCore;
 
 namespace NaviModel.KudaCore
 {

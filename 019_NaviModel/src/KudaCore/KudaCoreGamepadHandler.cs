@@ -13,9 +13,9 @@ namespace NaviModel.KudaCore
         {
             return new ConcurrentDictionary<DegreeOfFreedom, GamepadAnalogStick.AxisType>()
             {
-                [DegreeOfFreedom.Surge] = GamepadAnalogStick.AxisType.Roll,
-                [DegreeOfFreedom.Yaw] = GamepadAnalogStick.AxisType.Pitch,
-                [DegreeOfFreedom.Sway] = GamepadAnalogStick.AxisType.YRotation,
+                [DegreeOfFreedom.Surge] = GamepadAnalogStick.AxisType.X,
+                [DegreeOfFreedom.Yaw] = GamepadAnalogStick.AxisType.Y,
+                [DegreeOfFreedom.Sway] = GamepadAnalogStick.AxisType.Y_ROTATION,
             };
         }
 

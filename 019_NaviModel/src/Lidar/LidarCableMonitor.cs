@@ -7,7 +7,7 @@ using Alvetro.Utils;
 using Alvetro.Utils.LiveData;
 using Newtonsoft.Json.Linq;
 using NaviModel.Dashboard;
-using NaviScanCommunication.NaviScanPackages;
+using static NaviScanCommunication.NaviScanPackages;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -634,7 +634,7 @@ namespace NaviModel.Lidar
 
             // The yaw is atan(x/y), which folds opposite directions onto the same angle in the
             // range -90 to 90. When y is 0, division gives ±infinity, so the result is ±90.
-            double dyaw = System.Math.Atan(d.x / d.y) * EMath.degPerRad;
+            double dyaw = System.Math.Atan(d.x / d.y) * Alvetro.Common.MGeometry.Geometry.RAD2DEG;
             
             double planarvec_len = d.lenXY();
             double Z_value = d.z;
@@ -642,7 +642,7 @@ namespace NaviModel.Lidar
             // The pitch is measured from the z axis: a vertical cable gives 0 and a horizontal one
             // gives 90. For example a unit vector (0.6, 0, 0.8) gives atan(0.6/0.8) ≈ 36.9
             // degrees.
-            double dpitch = System.Math.Abs(System.Math.Atan(planarvec_len / Z_value) * EMath.degPerRad);
+            double dpitch = System.Math.Abs(System.Math.Atan(planarvec_len / Z_value) * Alvetro.Common.MGeometry.Geometry.RAD2DEG);
 
             return (dyaw, dpitch);
         }

@@ -1,4 +1,4 @@
-using NaviScanCommunication.NaviScanPackages;
+using static NaviScanCommunication.NaviScanPackages;
 using System.Collections.Generic;
 
 namespace NaviModel.Lidar

@@ -101,7 +101,7 @@ namespace NaviModel.Live_Data_Diagnostics {
 			row.Add(format("ProductVersionInfo.Global.getHumanReadableApplicationNameAndVersion()", ProductVersionInfo.Global.getHumanReadableApplicationNameAndVersion()));
 
 
-			var lines = table.formatTable(columnSpacing:" ");
+			var lines = EUtil.formatTable(table, separator: " ");
 			foreach(string line in lines) {
 				GlobalSingleton.LogMessage(line);
 			}

@@ -1,7 +1,7 @@
 using SelroNor;
-using SelroNor.NEDBAccess;
+using static SelroNor.NEDBAccess;
 using Alvetro.Utils;
-using Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem;
+using static Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem;
 using Alvetro.MGeodesy;
 using System;
 using System.Collections.Generic;

@@ -10,7 +10,7 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using MBE_Click_to_Move_Pipe;
 using System.Linq;
-using MBECalibration;
+using static NaviModel.MBE.MBECalibration;
 
 namespace NaviModel.MBE
 {

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Alvetro.Utils.GraphPainter;
+using static Alvetro.Utils.GraphPainter;
 using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Common.MGeometry.Filters;
 
 namespace NaviModel.MBE_Calibration

@@ -2,7 +2,6 @@
  * Here we are going to define a container for surveys obsservation
  */
 
-using ArmadaClient;
 using Alvetro.Common.ESerializer;
 using Alvetro.GeneralObject;
 using Alvetro.GeodeticNetworks.Readers;
@@ -10,7 +9,6 @@ using Alvetro.Utils;
 using Alvetro.Common.MGeometry;
 using MOVE3COMLib;
 using NaviModel.MOVE3.SoundVelocity;
-using NaviModel.MOVE3.WebService;
 using PhotogrammetryUtils.DataStructures;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.GeodeticNetworks.Readers;

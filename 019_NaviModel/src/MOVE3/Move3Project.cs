@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Threading;
 using Alvetro.GeodeticNetworks.MOVE3;
-using InfrastructureModel.MarineGNSS.Definitions;
 using MOVE3COMLib;
 
 namespace NaviModel.MOVE3

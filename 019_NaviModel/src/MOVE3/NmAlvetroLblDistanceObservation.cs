@@ -5,7 +5,6 @@ using SelroNor;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.ESerializer;
 using Alvetro.GeodeticNetworks.Readers;
-using SVP.BaseClasses;
 
 namespace NaviModel.MOVE3
 {

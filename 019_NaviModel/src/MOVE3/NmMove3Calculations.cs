@@ -1,14 +1,11 @@
 using SelroNor;
 using Alvetro.Utils;
-using MGeodesy;
+using Alvetro.MGeodesy;
 using System;
 using System.Windows.Forms;
 using Alvetro.Common.ESerializer;
-using GdrFormat;
 using NaviModel.MOVE3.Config;
 using NaviModel.MOVE3.Helper;
-using NaviModel.MOVE3.Helper.MGeodesy;
-using NaviModel.MOVE3.Project;
 using Move3.Estimation;
 using System.Text;
 

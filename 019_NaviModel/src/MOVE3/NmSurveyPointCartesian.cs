@@ -8,7 +8,6 @@ using NaviModel.MOVE3.Helper;
 using Alvetro.Common.MGeometry;
 using CaltaTec;
 using System.Drawing;
-using NaviModel.SVP3D;
 
 namespace NaviModel.MOVE3
 {

@@ -11,10 +11,7 @@ using Alvetro.Common.MGeometry;
 using Alvetro.Common.MGeodesy;
 using MOVE3COMLib;
 using NaviModel.MOVE3;
-using NaviScanCom;
-using NaviScanCom.AtlantidaCom;
 using NaviScanCommunication;
-using NaviScanCommunication.NmAtlantidaConfig;
 using Alvetro.GeodeticNetworks.Readers;
 
 namespace NaviModel.MOVE3

@@ -1,7 +1,6 @@
 using System;
 
 using MOVE3COMLib;
-using NaviScanCommunication.NmAtlantidaConfig;
 
 namespace NaviModel.MOVE3
 {

@@ -2,11 +2,9 @@ using System;
 
 using MOVE3COMLib;
 using NaviModel.MOVE3.SoundVelocity;
-using NaviScanCom.AtlantidaCom;
 
 using Alvetro.Common.MGeometry;
 using Alvetro.GeodeticNetworks.Readers;
-using NaviScanCommunication.NmAtlantidaConfig;
 
 namespace NaviModel.MOVE3
 {

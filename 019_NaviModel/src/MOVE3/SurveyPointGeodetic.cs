@@ -1,10 +1,7 @@
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
-using Alvetro.Common.Utils.Collection;
 using Alvetro.GeneralObject;
 using MOVE3COMLib;
-using NaviModel.DataModelCore;
-using NaviModel.DataModelCore.Editor;
 using System;
 
 namespace NaviModel.MOVE3

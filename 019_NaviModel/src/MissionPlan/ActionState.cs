@@ -1,5 +1,4 @@
-using Alvetro.Utils.Extensions;
-using NaviModel.Events.EventHandlers;
+using static Alvetro.Utils.Extensions;
 using NaviModel.Util;
 
 namespace NaviModel.MissionPlan

@@ -1,5 +1,3 @@
-using Alvetro.Color4D;
-using SelroNor.TreeView;
 using NaviModel.MissionPlan.Datamodel;
 using NaviModel.MissionPlan.MissionTypes;
 

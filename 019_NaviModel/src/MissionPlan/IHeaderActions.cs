@@ -1,5 +1,3 @@
-using SelroNor.MakePopup;
-using NaviModel.Contextmenus.fkcMenue;
 using NaviModel.DrawingStructure;
 using Alvetro.Utils;
 using NaviModel.ActionItems;

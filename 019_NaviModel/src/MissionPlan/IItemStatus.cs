@@ -1,21 +1,15 @@
 using Alvetro.Common.ESerializer;
-using NaviModel.WPF.ViewModels.ListItemViewModels;
 using NaviModel.MissionPlan.ExportBehaviors;
 using Alvetro.Utils;
-using NaviModel.Util;
 using SelroNor;
-using static NaviModel.Util.Utilities;
 using System.Windows;
 using Alvetro.GDAL;
 using Alvetro.GDAL.Raster;
 using Alvetro.Common.MGeometry;
-using SelroNor.MakePopup;
-using SelroNor.AutoForm;
-using SelroNor.IconMenu;
-using Alvetro.Utils.Extensions;
+using static SelroNor.AutoForm;
+using static Alvetro.Utils.Extensions;
 using NaviModel.DrawingStructure;
 using NaviModel.WPF.ViewModels;
-using NaviModel.Events.EventHandlers;
 
 namespace NaviModel.MissionPlan
 {

@@ -2,7 +2,6 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.Model;
 using Alvetro.Common.Utils;
 using SelroNor;
-using LockCore;
 using NaviModel.ActionItems;
 using NaviModel.MissionPlan;
 using NaviModel.WPF.ViewModels;

@@ -23,7 +23,7 @@ namespace NaviModel.MissionPlan
         /// </summary>
         public static void StartSaberToothMissionControl()
         {
-            if (!DataModel.CheckProgramFeature(true, DataModel.programFeatures.MissionPlanner, null))
+            if (!NaviModel.DataModel.CheckProgramFeature(true, NaviModel.DataModel.programFeatures.MissionPlanner, null))
                 return;
             var missionPlan = GlobalSingleton.DataModel.GetManager<MissionPlan>();
             // When a plan already exists, the first plan view found is made visible and the method
@@ -190,7 +190,7 @@ namespace NaviModel.MissionPlan
         private static bool IsDebugOrRobotTest()
         {
             // Test builds or a playing test robot unlock the extra actions and the view-count log.
-            return DataModel.IsTestVersion() || TestRobotForm.playing;
+            return NaviModel.DataModel.IsTestVersion() || TestRobotForm.playing;
         }
     }
 }

@@ -7,15 +7,11 @@ using System.Reflection;
 using System.Windows.Forms;
 using Alvetro.Utils;
 using Alvetro.Common.Utils;
-using NaviModel.EGetDataModel;
 using NaviModel.RovMission;
-using NaviModel.Csv;
 using NaviModel.ActionItems;
 using Newtonsoft.Json;
 using System.Xml.Linq;
 using NaviModel.MissionPlan.Datamodel.MissionPlanning.VesselConfigurations;
-using NaviModel.MissionPlan.CameraInstruments;
-using NaviModel.MissionPlan.ParameterGroupUpdater;
 using NaviModel.MissionPlan.MissionTypes;
 using Alvetro.Common.BasicStructure;
 using NaviModel.WPF;
@@ -191,7 +187,7 @@ namespace NaviModel.MissionPlan
         public override void GetActions(ActionCollection actionCollection)
         {
             base.GetActions(actionCollection);
-            if (DataModel.IsTestVersion() || TestRobotForm.playing)
+            if (NaviModel.DataModel.IsTestVersion() || TestRobotForm.playing)
             {
                 GetHeaderActions(actionCollection);
                 actionCollection.AddSeparator();
@@ -390,7 +386,7 @@ namespace NaviModel.MissionPlan
         #region IHeaderActions
         public virtual void GetHeaderActions(ActionCollection ac)
         {
-            ac.Add(new ActionItem("Add Mission", DataModel.programFeatures.General, CreateMission, "Add_icon" ));
+            ac.Add(new ActionItem("Add Mission", NaviModel.DataModel.programFeatures.General, CreateMission, "Add_icon" ));
         }
 
         public virtual void GetFootActions(ActionCollection actionCollection)

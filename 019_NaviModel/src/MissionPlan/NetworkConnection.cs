@@ -4,8 +4,6 @@ using System.Linq;
 using System.Threading;
 using System.IO;
 using Alvetro.Utils.AlvetroIO;
-using NaviModel.MissionPlan.CommunicationInterpreters;
-using NaviModel.MissionPlan.CommunicationCollectors;
 
 namespace NaviModel.MissionPlan
 {

@@ -1,8 +1,7 @@
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
-using NaviModel.DataModel;
+using static NaviModel.DataModel;
 using NaviModel.MissionPlan.MissionItems;
-using NaviModel.MissionPlan.NMVessel;
 
 namespace NaviModel.MissionPlan
 {

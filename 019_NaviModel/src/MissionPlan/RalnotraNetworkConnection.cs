@@ -1,6 +1,5 @@
 using Alvetro.Common;
 using Alvetro.Common.AlertCenter;
-using NaviModel.Connection;
 using NaviModel.MissionPlan;
 using NaviModel.MissionPlan.MissionTypes;
 using System;
@@ -9,7 +8,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
-using static Alvetro.Common.AlertCenter.Alert;
 
 namespace NaviModel.MissionPlan
 {

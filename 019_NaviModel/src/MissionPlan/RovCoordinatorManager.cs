@@ -2,9 +2,8 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using NaviModel.ActionItems;
-using NaviModel.DataModel;
+using static NaviModel.DataModel;
 using NaviModel.MissionPlan.Datamodel.MissionPlanning.VesselConfigurations;
-using NaviModel.MissionPlan.MissionVehicleHelper;
 using NaviModel.OceanBottomNode;
 using IxbeLia.Dto;
 

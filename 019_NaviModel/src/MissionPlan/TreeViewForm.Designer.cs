@@ -1,5 +1,4 @@
 using SelroNor;
-using NaviModel.WPF.MissionControl;
 
 namespace NaviModel.MissionPlan
 {

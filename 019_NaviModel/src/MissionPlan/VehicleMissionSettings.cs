@@ -114,7 +114,7 @@ namespace NaviModel.MissionPlan
                             MissionState = MissionPlanStates.None;
                             break;
 
-                        case eActionListControl.AbortMission:
+                        case eActionListControl.Abort:
                             MissionState = MissionPlanStates.Aborted;
                             break;
 
@@ -122,11 +122,11 @@ namespace NaviModel.MissionPlan
                             MissionState = MissionPlanStates.Started;
                             break;
 
-                        case eActionListControl.MissionAccepted:
+                        case eActionListControl.Accepted:
                             MissionState = MissionPlanStates.Accepted;
                             break;
 
-                        case eActionListControl.MissionDenied:
+                        case eActionListControl.Denied:
                             MissionState = MissionPlanStates.Denied;
                             break;
 

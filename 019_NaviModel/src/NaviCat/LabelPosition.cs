@@ -2,14 +2,12 @@ using Alvetro.Common.BasicStructure;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using NaviModel.WebService.Sync.Export;
 using NaviModel.Events.EventHandlers;
 using NaviModel.Common.WPF.Utils;
-using NaviModel.StructDefinitions;
 using Alvetro.Utils.EventHandler;
 using SelroNor.FontPicker;
-using NaviModel.PamPa.ArmadaNaviCatConnection;
 
 namespace NaviModel.NaviCat
 {

@@ -161,7 +161,7 @@ namespace NaviModel.NaviCat
 							try
 							{
 								System.IO.MemoryStream str = new System.IO.MemoryStream( data, 0, bytes_received );
-                                Alvetro.NaviCat.Online.ICatenarySerializer ser = factory.CreateSerializer();
+                                Alvetro.NaviCat.Online.ICatenaryPackageSerializer ser = factory.CreateSerializer();
 
                                 Alvetro.NaviCat.Online.CatenaryPackage ncPck = ser.Deserialize(ref str);
 								if (OnData != null)

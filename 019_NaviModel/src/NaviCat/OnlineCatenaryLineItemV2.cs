@@ -6,13 +6,10 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using Alvetro.GeneralObject;
-using Alvetro.Network;
 using Alvetro.Utils;
 using CaltaTec;
 using NaviModel;
-using NaviModel.HistoricData;
 using NaviModel.NaviCat;
-using NaviModel.NavigationScreen.MessageHeaders;
 using NaviModel.SafetyZones;
 
 using Alvetro.NaviCat;

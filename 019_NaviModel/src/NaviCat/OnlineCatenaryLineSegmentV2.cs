@@ -2,8 +2,6 @@ using System.Windows.Forms;
 
 using Alvetro;
 using SelroNor;
-using Alvetro.Net;
-using Alvetro.Network;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.Utils;
@@ -11,7 +9,7 @@ using Alvetro.Utils;
 using NaviModel;
 using NaviModel.SafetyZones;
 using CaltaTec;
-using EProfile;
+using static NaviModel.EProfile;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using Alvetro.NaviCat;

@@ -1,5 +1,3 @@
-using NaviProfile;
-using NaviSuiteProfile;
 using SelroNor;
 
 using Alvetro.NaviCat.Online;

@@ -34,7 +34,7 @@ namespace NaviModel.NaviEdit
 			default:
 			{
 				// The generic block takes no settings.
-				return new NaviModel.NaviEdit.NEBlock(block);
+				return new NaviModel.NEBlock(block);
 			} // Default
 
 			} // Switch

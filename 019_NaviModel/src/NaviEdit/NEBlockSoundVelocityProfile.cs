@@ -6,9 +6,7 @@ using SelroNor;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model;
 using Alvetro.Common.DTM;
-using Alvetro.OpenGL.Graphics;
 using Alvetro.Utils;
-using Alvetro.OpenGL;
 using Alvetro.MGeodesy;													// SimpleGeodesy
 
 namespace NaviModel.NaviEdit
@@ -17,7 +15,7 @@ namespace NaviModel.NaviEdit
 	/// Shows a sound velocity profile as a single point, with its position and collection time, in
 	/// the grid and info window.
 	/// </summary>
-	public class NEBlockSoundVelocityProfile : NaviModel.NaviEdit.NEBlock
+	public class NEBlockSoundVelocityProfile : NaviModel.NEBlock
 	{
 		// Internals.
 		private SimpleGeodesy geodesy;

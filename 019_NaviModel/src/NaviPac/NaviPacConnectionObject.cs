@@ -92,12 +92,12 @@ namespace NaviModel.NaviPac
             return s_GetTypeName();
         }
 
-        public void PositionMessage(NaviSuiteCommunication.HK2_POS_DATA value, NaviModel.NaviPac.NaviPacUnits nps)
+        public void PositionMessage(NaviSuiteCommunication.HK2_POS_DATA value, NaviPacUnits nps)
         {
             // The last-seen time is stamped before the quality checks, so even rejected messages
             // keep OnTimer from timing the object out.
             _lastSeen = System.DateTime.Now;
-            PositionQualityStatus = NaviModel.NaviPac.NaviPacConnectionNode.GetNPStatus(value.valid);
+            PositionQualityStatus = NaviPacConnectionNode.GetNPStatus(value.valid);
             // Unknown or no-good fixes are dropped, and _LastData keeps the previous good record.
             if (PositionQualityStatus == NP_Status.NP_NOGOOD || PositionQualityStatus == NP_Status.NP_UNKNOWN)
                 return;
@@ -208,8 +208,8 @@ namespace NaviModel.NaviPac
             double gyro = GetGyro(value.heading, value.meridConv);
 
             double smg = (value.smg * nps.m_per_u_xy);
-            double latitude_deg = value.latitude * MGeodesy.MLatticeConv.RAD_TO_DEG;
-            double longitude_deg = value.longitude * MGeodesy.MLatticeConv.RAD_TO_DEG;
+            double latitude_deg = value.latitude * Alvetro.Common.MGeometry.Geometry.RAD2DEG;
+            double longitude_deg = value.longitude * Alvetro.Common.MGeometry.Geometry.RAD2DEG;
 
             Vessel.SendToLiveData(sender, pos_m, gyro, value.roll, value.pitch, value.heave, new EVector2D(longitude_deg, latitude_deg), timestamp, nps);
             double stddev = (value.stdDev * nps.m_per_u_xy);
@@ -268,17 +268,17 @@ namespace NaviModel.NaviPac
             this.viewablePositionalData.Depth = -viewablePositionalData.Height;
             // Unlike GetGyro there is no +360 here, so a negative sum stays negative.
             this.viewablePositionalData.Gyro = (value.heading + value.meridConv) % 360.0;
-            this.viewablePositionalData.Lat_deg = value.latitude * MGeodesy.MLatticeConv.RAD_TO_DEG;
-            this.viewablePositionalData.Lon_deg = value.longitude * MGeodesy.MLatticeConv.RAD_TO_DEG;
+            this.viewablePositionalData.Lat_deg = value.latitude * Alvetro.Common.MGeometry.Geometry.RAD2DEG;
+            this.viewablePositionalData.Lon_deg = value.longitude * Alvetro.Common.MGeometry.Geometry.RAD2DEG;
             int latitudeDeg, latituteMin;
             double latituteSec;
             Alvetro.Common.MGeometry.Geometry.getDegreesMinutesSeconds(
-                value.latitude * MGeodesy.MLatticeConv.RAD_TO_DEG,
+                value.latitude * Alvetro.Common.MGeometry.Geometry.RAD2DEG,
                 out latitudeDeg, out latituteMin, out latituteSec);
             int longitudeDeg, longitudeMin;
             double longitudeSec;
             Alvetro.Common.MGeometry.Geometry.getDegreesMinutesSeconds(
-                value.longitude * MGeodesy.MLatticeConv.RAD_TO_DEG,
+                value.longitude * Alvetro.Common.MGeometry.Geometry.RAD2DEG,
                 out longitudeDeg, out longitudeMin, out longitudeSec);
 
             string latitude_nmea_format = string.Format(@"{0:00}:{1:00}:{2:00.000}", latitudeDeg, latituteMin, latituteSec);
@@ -468,7 +468,7 @@ namespace NaviModel.NaviPac
         public override void GetContextMenuItems(System.Windows.Forms.ToolStripItemCollection items)
         {
             base.GetContextMenuItems(items);
-            NaviModel.NaviPac.NaviSuiteConnectionNode node = GlobalSingleton.DataModel.MyNaviSuitConnectionNode;
+            NaviSuiteConnectionNode node = GlobalSingleton.DataModel.MyNaviSuitConnectionNode;
             if ((node?.CurrentNaviPacNaviPacMode == DLL_HK.HK_NPC.NaviPacMode.RIG_MOVE_ACTUAL_MODE)
                 || (node?.CurrentNaviPacNaviPacMode == DLL_HK.HK_NPC.NaviPacMode.RIG_MOVE_PROP_MODE))
             {
@@ -542,7 +542,7 @@ namespace NaviModel.NaviPac
             {
                 packetToSend.data.rm = rigMoveData;
 
-                GlobalSingleton.DataModel.SendMessage(ref packetToSend, NaviSuiteCommunication.HK_CMD.REQ_HK2_RIGMOVE_DATA, rigMoveData.GetType(), true);
+                GlobalSingleton.DataModel.SendMessage(ref packetToSend, NaviSuiteCommunication.HK_CMD.CMD_RM_REFRESH_TUG, rigMoveData.GetType(), true);
             }
         }
 

@@ -1,5 +1,5 @@
 using NaviModel.Waterfall;
-using NaviScanCommunication.NaviScanPackages;
+using static NaviScanCommunication.NaviScanPackages;
 
 namespace NaviModel.NaviScan
 {

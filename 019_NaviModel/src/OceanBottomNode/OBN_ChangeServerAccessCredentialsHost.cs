@@ -1,7 +1,6 @@
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using NaviModel.OceanBottomNode.ServerAccessStorage;
-using NaviPlotDriver;
 using System;
 using System.Net;
 using System.Windows.Forms;
@@ -19,7 +18,7 @@ namespace NaviModel.OceanBottomNode
         public string ObnServerPassword = string.Empty;
         public IPAddress IPAddress = IPAddress.Any;
         public bool Success = false;
-        PxgeoDatabaseClient obnClient = new PxgeoDatabaseClient();
+        SynefenDatabaseClient obnClient = new SynefenDatabaseClient();
         SelroNor.AutoForm form;
 
         /// <summary>

@@ -1,7 +1,6 @@
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.GeneralObject;
 using Alvetro.Utils;
-using NaviModel.Model;
 using NaviModel.OceanBottomNode;
 using NaviModel.OceanBottomNode.ServerAccessStorage;
 namespace NaviModel.OceanBottomNode

@@ -51,7 +51,7 @@ namespace NaviModel.OceanBottomNode
             /// </summary>
             string[] buttons = { "Cancel" };
             bool[] enableButtons = { true };
-            private PxgeoDatabaseClient obnClient = new PxgeoDatabaseClient();
+            private SynefenDatabaseClient obnClient = new SynefenDatabaseClient();
             public IPEndPoint ObnServerEndPoint;
             private List<ObnDataSetListItem> datasetList = new List<ObnDataSetListItem>();
             public bool DrapeNodesToDtm = false;
@@ -492,7 +492,7 @@ namespace NaviModel.OceanBottomNode
                 errorMessageTmp = string.Empty;
                 // This reads from whatever NaviPac data the connection node now holds. The call
                 // has to come after the node is created.
-                if (!(PxgeoDatabaseClient.TryGetVesselAndVehiclesFromNaviPacData(out surfaceVessel, out underwaterVehicles, out errorMessageTmp)))
+                if (!(SynefenDatabaseClient.TryGetVesselAndVehiclesFromNaviPacData(out surfaceVessel, out underwaterVehicles, out errorMessageTmp)))
                 {
                     EMessageBox.Show(errorMessageTmp, "The NaviPac configuration is missing required objects");
                     Cursor.Current = Cursors.Default;
@@ -585,7 +585,7 @@ namespace NaviModel.OceanBottomNode
                     isConnected = GlobalSingleton.DataModel.MyNaviSuitConnectionNode?.isConnected() == true;
                     if (isConnected
                         && ((IPEndPoint)info).Address.ToString().Equals(GlobalSingleton.DataModel.MyNaviSuitConnectionNode.GetConnectionHost())
-                         && PxgeoDatabaseClient.TryGetVesselAndVehiclesFromNaviPacData(out surfaceVessel, out underwaterVehicles, out errorMessageTmp))
+                         && SynefenDatabaseClient.TryGetVesselAndVehiclesFromNaviPacData(out surfaceVessel, out underwaterVehicles, out errorMessageTmp))
                     {
                         success = true;
                         break;
@@ -655,7 +655,7 @@ namespace NaviModel.OceanBottomNode
                 // The checks run in order, and each failure restores the cursor and Cancel before
                 // returning. The order is the server-side name rules, then a duplicate against the
                 // listed datasets, then the surface, then the file extension, then the import.
-                if (!PxgeoDatabaseClient.ValidateDatasetName(DatasetName, out validationResult, out errorMessageTmp))
+                if (!SynefenDatabaseClient.ValidateDatasetName(DatasetName, out validationResult, out errorMessageTmp))
                 {
                     EMessageBox.Show(errorMessageTmp, "Invalid name of dataset", MessageIcon.error);
                     Cursor.Current = Cursors.Default;
@@ -694,7 +694,7 @@ namespace NaviModel.OceanBottomNode
 
                 Sps_Document importedData = null;
                 errorMessageTmp = string.Empty;
-                importedData = PxgeoDatabaseClient.ImportFileToDocument(ImportDatasetFilePath, out errorMessageTmp);
+                importedData = SynefenDatabaseClient.ImportFileToDocument(ImportDatasetFilePath, out errorMessageTmp);
                 if (importedData == null)
                 {
                     EMessageBox.Show(errorMessageTmp, "Failed to import file", MessageIcon.error);
@@ -765,7 +765,7 @@ namespace NaviModel.OceanBottomNode
             /// Returns null only on a timeout, and that is what callers treat as failure. Other
             /// exceptions are not caught here and propagate out of Wait.
             /// </summary>
-            private List<ObnDataSetListItem> GetListOfObnDataSets(PxgeoDatabaseClient obn, out string errorMessage)
+            private List<ObnDataSetListItem> GetListOfObnDataSets(SynefenDatabaseClient obn, out string errorMessage)
             {
                 List<ObnDataSetListItem> datasets = new List<ObnDataSetListItem>();
                 errorMessage = string.Empty;

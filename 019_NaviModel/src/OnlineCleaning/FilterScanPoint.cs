@@ -1,10 +1,10 @@
 using Alvetro.Common.ESerializer;
 using Alvetro.DBIO.Filtering;
 using SelroNor;
-using Alvetro.Utils.Extensions;
+using static Alvetro.Utils.Extensions;
 using Alvetro.Common.MGeometry;
 using System.Collections.Concurrent;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using Alvetro.DBIO.Filtering.FilterUtils;
 using Alvetro.DBIO.Filtering.MarkingFilter;

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using Alvetro.Common.BasicStructure;
 using Alvetro.DBIO.Filtering;
 using Alvetro.Utils;
-using NaviScanCommunication.NaviScanPackages;
+using static NaviScanCommunication.NaviScanPackages;
 
 namespace NaviModel.OnlineCleaning;
 

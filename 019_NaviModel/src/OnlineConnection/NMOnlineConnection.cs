@@ -6,7 +6,7 @@ using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model;
 using Alvetro.Common.Utils;
 using SelroNor;
-using SelroNor.InfoWindow;
+using static SelroNor.InfoWindow;
 using Alvetro.DBIO;
 using Alvetro.SVProfiles;
 using Alvetro.Utils;
@@ -19,7 +19,6 @@ using NaviModel.Dashboard;
 using NaviModel.Event;
 using NaviModel.GUI.Menu;
 using NaviModel.NaviScan.Instruments;
-using NaviModel.Notice;
 using NaviModel.OnlineCleaning;
 using NaviModel.Pointcloud.Database.Loaders;
 using NaviModel.VesselSimulator;
@@ -28,8 +27,7 @@ using NaviModel.Workspace;
 using NaviModel.Lidar;
 using NaviScanCommunication;
 using NaviScanCommunication.Instruments;
-using NaviScanCommunication.NaviScanPackages;
-using NaviScanCommunication.scan3;
+using static NaviScanCommunication.NaviScanPackages;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Bson;
 using System;
@@ -50,10 +48,8 @@ using System.Windows.Forms;
 using WeifenLuo.WinFormsUI.Docking;
 using System.Security.Cryptography;
 using Alvetro.Common.PointCloud;
-using NaviScanCommunication.common;
 using NaviSuiteCommunication;
 using NaviModel.OnlineConnection.ConnectionHandlers;
-using NaviScanCommunication.scan4;
 using NaviModel.NaviScan.SideScan;
 using System.Drawing.Drawing2D;
 using SMath = System.Math;
@@ -3093,7 +3089,7 @@ namespace NaviModel.OnlineConnection
                     {
                         BroadCast2Packet p = new BroadCast2Packet
                         {
-                            type = (int)BroadCast2PacketType.NotifyRemotes,
+                            type = (int)BroadCast2PayloadType.RemoteNotification,
                             data = new BroadCast2PacketData()
                             {
                                 NotifyRemotes = new NotifyRemotes_Packet()
@@ -3653,7 +3649,7 @@ namespace NaviModel.OnlineConnection
             Alive_Packet Alive = new Alive_Packet();
             var p = new BroadCast2Packet()
             {
-                type = (int) BroadCast2PacketType.Alive,
+                type = (int) BroadCast2PayloadType.RemoteSeen,
                 data = new BroadCast2PacketData()
                 {
                     AlivePacket = Alive

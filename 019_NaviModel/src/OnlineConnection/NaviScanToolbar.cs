@@ -1,5 +1,5 @@
-using SelroNor.Dialog;
-using NaviScanCommunication.NaviScanPackages;
+using static SelroNor.Dialog;
+using static NaviScanCommunication.NaviScanPackages;
 using System.Collections.Generic;
 
 namespace NaviModel.OnlineConnection

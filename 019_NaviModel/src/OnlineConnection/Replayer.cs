@@ -1,6 +1,6 @@
 using System.IO;
 using System.Threading;
-using NaviScanCommunication.NaviScanPackages;
+using static NaviScanCommunication.NaviScanPackages;
 
 namespace NaviModel.OnlineConnection
 {

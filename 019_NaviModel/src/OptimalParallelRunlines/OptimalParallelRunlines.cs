@@ -2,7 +2,7 @@ using Alvetro.Common.DTM;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using CaltaTec;
 using System;

@@ -3,7 +3,7 @@ using Alvetro.Utils;
 using System.Collections.Generic;
 using System.Linq;
 
-using NaviModel.NaviCommon;
+using static NaviModel.OptimalParallelRunlines.OptimalParallelRunlines;
 
 namespace NaviModel.OptimalParallelRunlines
 {

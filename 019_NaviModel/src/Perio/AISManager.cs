@@ -6,7 +6,6 @@ using System.Collections.Concurrent;
 using System.Threading; 
 using Alvetro.Utils.AIS;
 using CaltaTec;
-using CaltaTec.Exceptions;
 using Alvetro.Common.MGeometry;
 
 namespace NaviModel.Perio

@@ -1,5 +1,4 @@
 using NaviModel.Perio.Clustering;
-using NaviModel.Perio.DTO;
 
 namespace NaviModel.Perio
 {

@@ -50,7 +50,7 @@ internal class CurrentSettingsSender {
         currentSettings = CreateDefaultSettingsNonNull();
         this.bradanexApiInstance = bradanexApiInstance;
         dirtySettingscallback = dirtySettingsCallback;
-        bradanexApiInstance.SetCallback<SettingsRequest>(BradanexCallbackTypes.Settings, SettingsCallback);
+        bradanexApiInstance.SetCallback<SettingsRequest>(BradanexCallbackTypes.CurrentSettingsCallback, SettingsCallback);
 
         sendTaskCancelTokenSource = new CancellationTokenSource();
         sendTaskManualResetEvent = new ManualResetEvent(false);
@@ -121,7 +121,7 @@ internal class CurrentSettingsSender {
                     var code = bradanexApiInstance.SendNewSettingsRequest(SettingsRequestNonNull.ToNullable(currentSettings), 4f)
                         .code;
 
-                    if (code != RETURN_CODE.GOOD)
+                    if (code != RETURN_CODE.Success)
                         continue;
 
                     if (cancellationToken.IsCancellationRequested)
@@ -201,7 +201,7 @@ internal class CurrentSettingsSender {
                 exposure_time_ms = 2,
                 gain_db = 1,
                 undistort = true,
-                auto_white_balance = WhiteBalanceMode.ContinuousAuto,
+                auto_white_balance = WhiteBalanceMode.WB_DYNAMIC,
                 auto_gain = new AutoGainSettings {
                     on = true,
                     max_gain_db = 10,
@@ -217,7 +217,7 @@ internal class CurrentSettingsSender {
             streaming_settings = new StreamingSettings {
                 data_publishing_rate_hz = 4,
                 max_bit_rate_Mbps = 20,
-                video_scale_factor = VideoScaleFactor.Hd
+                video_scale_factor = VideoScaleFactor.HALF
             },
             device_logging_settings = new DeviceLoggingSettings {
                 data_saving_rate_hz = 0,
@@ -235,7 +235,7 @@ internal class CurrentSettingsSender {
         sendTaskCancelTokenSource.Cancel();
         // Wakes the loop so that it sees the cancellation instead of waiting forever.
         sendTaskManualResetEvent.Set();
-        bradanexApiInstance.RemoveCallback<SettingsRequest>(BradanexCallbackTypes.Settings, SettingsCallback);
+        bradanexApiInstance.RemoveCallback<SettingsRequest>(BradanexCallbackTypes.CurrentSettingsCallback, SettingsCallback);
         changeRequest = SettingsChangeRequest.Disconnected;
     }
 }

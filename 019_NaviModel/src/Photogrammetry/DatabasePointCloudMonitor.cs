@@ -4,7 +4,7 @@ using System.IO;
 using System.Threading;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeometry.SE3;
+using static Alvetro.Common.MGeometry.SE3;
 using Alvetro.Common.PointCloud;
 using IDL.ALVETRO.VSLAM;
 using NaviModel.Pointcloud.Database;

@@ -4,7 +4,7 @@ using SelroNor;
 using Alvetro.Utils;
 using Alvetro.Utils.LiveData;
 using CaltaTec;
-using MGeodesy;
+using Alvetro.MGeodesy;
 using OpenTK.Graphics.OpenGL;
 using System;
 using System.Collections.Generic;

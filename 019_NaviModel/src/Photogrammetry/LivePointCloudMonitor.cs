@@ -2,7 +2,7 @@ using Alvetro.Common.MGeometry;
 using SelroNor;
 using Alvetro.Utils;
 using CaltaTec;
-using NaviModel.EProfile;
+using static NaviModel.EProfile;
 using NaviModelSLAMrpc;
 using SLAMBridge;
 using System;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CaltaTec;
 using System.Drawing;
-using Alvetro.Common.MGeometry.SE3;
+using static Alvetro.Common.MGeometry.SE3;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
 using System.Windows.Forms;

@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using YamlDotNet.Serialization;
-using NaviModel.ROV_Protocols.Utility;
+using static NaviModel.ROV_Protocols.Utility;
 using Convert = NaviModel.ROV_Protocols.Utility.Convert;
 using static NaviModel.Photogrammetry.NavDataProvider;
 

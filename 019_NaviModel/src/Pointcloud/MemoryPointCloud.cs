@@ -8,7 +8,7 @@ using System.Linq;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using Alvetro.Utils;
-using Alvetro.Utils.EventSender;
+using static Alvetro.Utils.EventSender;
 
 namespace NaviModel.Pointcloud
 {

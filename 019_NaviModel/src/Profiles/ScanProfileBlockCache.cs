@@ -4,7 +4,7 @@ using Alvetro.Common.DTM.Points.Helpers;
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using Alvetro.Utils;
-using RawPointEater;
+using static NaviModel.RawPointEater;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

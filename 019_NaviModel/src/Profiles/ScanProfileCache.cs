@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using NaviModel;
-using RawPointEater;
+using static NaviModel.RawPointEater;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
 using Alvetro.Common.DTM;

@@ -1,4 +1,4 @@
-using RawPointEater;
+using static NaviModel.RawPointEater;
 using System;
 using System.Linq;
 using Alvetro.Common.BasicStructure;

@@ -8,8 +8,6 @@ using System.Text;
 
 using Alvetro.Utils;
 using SelroNor;
-using Alvetro.Geospatials;
-using NaviModel.Shapes;
 
 namespace NaviModel.ProjectTree
 {

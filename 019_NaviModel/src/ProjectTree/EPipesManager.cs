@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.Linq;
 using Alvetro.Common.MGeometry;
 using CaltaTec;
-using NaviModel.Surveys;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
 

@@ -1,5 +1,4 @@
 using Alvetro.Utils;
-using NaviModel.Geometry;
 
 namespace NaviModel.ProjectTree
 {

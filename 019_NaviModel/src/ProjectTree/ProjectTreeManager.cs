@@ -5,10 +5,8 @@ using Alvetro.Common.Utils;
 using SelroNor;
 using Alvetro.Utils;
 using CaltaTec;
-using NaviModel.GlobalSingletonUtils;
 using NaviModel.MissionPlan.GeoFenceManagement;
 using NaviModel.ProjectStyles;
-using NaviModel.SurveyParameters.Projection;
 using OpenTK.Graphics.OpenGL;
 
 namespace NaviModel.ProjectTree

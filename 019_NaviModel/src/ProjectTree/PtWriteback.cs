@@ -5,7 +5,6 @@ using Alvetro.Common.MGeometry;
 using SelroNor;
 using static SelroNor.NEDBAccess;
 using Alvetro.Utils;
-using NaviModel.ProjectTree.Interfaces;
 
 namespace NaviModel.ProjectTree
 {

@@ -1,16 +1,14 @@
+using static NaviModel.DropGeneration2_jek;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using DropGeneration2_jek;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using SelroNor;
 using Alvetro.GeneralObject;
-using Alvetro.Model;
 using Alvetro.Utils;
 using CaltaTec;
-using NaviModel.GlobalSingletonUtils;
 using NaviModel.MissionPlan.GeoFenceManagement;
 using NaviModel.ProjectStyles;
 using NaviModel.Runline;

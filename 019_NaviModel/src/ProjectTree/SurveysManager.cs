@@ -9,7 +9,7 @@ using System.IO;
 using Alvetro.Common.Utils;
 using NaviModel.ProjectTree;
 using Alvetro.Common.MGeometry;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using static Alvetro.DBIO.IndexDTMWindow;
 using System.Linq;
 using Alvetro.Common.DTM;

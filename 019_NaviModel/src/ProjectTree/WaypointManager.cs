@@ -2,17 +2,11 @@ using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using SelroNor;
 using Alvetro.Utils;
-using GlobalSingletons;
-using GlobalSingletons.MarkPoints;
 using NaviModel.ProjectTree;
-using NaviModel.Services;
-using NaviModel.Services.Messages;
-using NaviModel.Services.Messages.KeyStrokeMessages;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using utils5;
 
 namespace NaviModel.ProjectTree
 {

@@ -6,7 +6,7 @@ using Alvetro.Common.MGeometry;
 using SelroNor;
 using ZenbeDex;
 using Alvetro.Utils;
-using Alvetro.Utils.GraphPainter;
+using static Alvetro.Utils.GraphPainter;
 using CaltaTec;
 using NaviModel.DPProcessing;
 using NaviModel.ProjectTree;

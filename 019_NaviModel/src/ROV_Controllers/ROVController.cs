@@ -32,7 +32,7 @@ namespace NaviModel.ROV_Controllers
             var rov = GlobalSingleton.DataModel.GetManager<BlueROV>(true);
             // Setup runs in this order on each new manager: pin windows, then setup, then
             // components.
-            rov.OpenPinWindows();
+            rov.OpenToolWindows();
             rov.InitializeSetup();
             rov.InitializeComponents(false);
         }
@@ -46,7 +46,7 @@ namespace NaviModel.ROV_Controllers
 
             // Create since it is not existing
             var rov = GlobalSingleton.DataModel.GetManager<Simulator>(true);
-            rov.OpenPinWindows();
+            rov.OpenToolWindows();
             rov.InitializeSetup();
             rov.InitializeComponents(false);
         }
@@ -69,7 +69,7 @@ namespace NaviModel.ROV_Controllers
             if (GlobalSingleton.DataModel.getSelectable<VideoRayDefender>() != null) return; // Does not support mutilple at the moment
 
             var videoRayManager = GlobalSingleton.DataModel.GetManager<VideoRayDefender>(true);
-            videoRayManager.OpenPinWindows();
+            videoRayManager.OpenToolWindows();
             videoRayManager.InitializeSetup();
             videoRayManager.InitializeComponents(false);
         }

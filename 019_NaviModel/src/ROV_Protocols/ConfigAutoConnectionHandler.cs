@@ -6,7 +6,6 @@ using Alvetro.Utils.AlvetroIO;
 using RenriNix.Plugin.Extensions;
 using NaviModel.OnlineConnection;
 using NaviModel.Utils;
-using PLogger;
 
 namespace NaviModel.ROV_Protocols {
   /// <summary>

@@ -1,6 +1,5 @@
 using Alvetro.EJoystick;
 using NaviModel.ROV_Protocols.Joystick_Information;
-using NaviModel.ROV_Protocols.Laser_Information;
 using System;
 using System.Collections.Generic;
 

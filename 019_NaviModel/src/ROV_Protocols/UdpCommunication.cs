@@ -109,7 +109,7 @@ namespace NaviModel.ROV_Protocols
 					if (ReceivedMavLinkV2StartOfFrameByte(receiveBytes))
 					{
 						SendSetMAVLinkV1Message(remoteIPEndPoint);
-                        AlertCenter.AlertAbout.Alert(AlertCenter.AlertAbout.AlertType.Boat, "MAVLink Version", "Mobula discovered the wrong MAVLink version is being used to communicate. " +
+                        Alvetro.Common.AlertCenter.AlertAbout.Alert(Alvetro.Common.AlertCenter.AlertAbout.AlertType.Boat, "MAVLink Version", "Mobula discovered the wrong MAVLink version is being used to communicate. " +
                             "If you are receiving no sensor data and is unable to control the ROV, this is likely the reason. Mobula has attempted to set the correct version. " +
                             "Mobula and ROV restart is needed for this to take effect.");
 					}

@@ -1,7 +1,7 @@
 using Alvetro.Common.DTM.DataIO;
 using Alvetro.Common.DTM.Model;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeometry.SE3;
+using static Alvetro.Common.MGeometry.SE3;
 using Alvetro.Common.SystemExtensions;
 using Alvetro.Common.Utils;
 using SelroNor;
@@ -22,7 +22,7 @@ using NaviModel.ROV_Protocols.Manipulator.Inuktun2.HeaderInformation;
 using Models3D;
 using Point = System.Drawing.Point;
 using Point3D = Alvetro.Common.MGeometry.EVector3D;
-using Alvetro.Lock;
+using static Alvetro.AlvetroLock;
 using Matrix = Alvetro.Common.MGeometry.EMatrix;
 using PhotogrammetryUtils;
 

@@ -1,6 +1,6 @@
 using WeifenLuo.WinFormsUI.Docking;
 
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using SelroNor;
 
 using EM = NaviModel;

@@ -1,7 +1,4 @@
 using SelroNor;
-using Alvetro2GlobalModel;
-using Alvetro2GlobalModel.RawIoMonitor;
-using AlvetroHMD;
 using NaviModel.ActionItems;
 using NaviModel.DDS.Subscribers;
 using NaviModel.MissionPlan;

@@ -5,7 +5,7 @@ using Alvetro.Common.MGeometry;
 using SelroNor;
 using static SelroNor.AutoControl;
 using static SelroNor.AutoForm;
-using SelroNor.ESelectable;
+using static SelroNor.ESelectable;
 using Alvetro.Utils;
 using CaltaTec;
 using EUtils;

@@ -3,7 +3,7 @@ using Alvetro.Common.AlertCenter;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.Utils;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Quarantine;
 using NaviModel;
 using NaviModel.ActionItems;

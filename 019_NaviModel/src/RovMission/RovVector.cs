@@ -1,7 +1,7 @@
 using System;
 using System.Xml.Linq;
 using Alvetro.Common.ESerializer;
-using ENMSelectable;
+using static NaviModel.ENMSelectable;
 using NaviModel.ActionItems;
 using NaviModel.MissionPlan.BusinessLogic;
 using NaviModel.MissionPlan.Behaviors;

@@ -7,8 +7,6 @@ using SelroNor;
 using Alvetro.GeneralObject;
 using Alvetro.Utils;
 using CaltaTec;
-using RenriNix;
-using NaviModel.DataModel.Runline;
 using Alvetro.Common.MGeometry;
 using static CaltaTec.eGl;
 

@@ -21,7 +21,6 @@ using NaviModel;
 using NaviModel.MissionPlan.GeoFenceManagement;
 using NaviModel.NaviPacStaticObjects;
 using NaviModel.ProjectTree;
-using NaviSuiteCom;
 
 namespace NaviModel.Runline
 {

@@ -1,7 +1,7 @@
 using Alvetro.Common.DTM.Maps;
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using SelroNor.InfoWindow;
+using static SelroNor.InfoWindow;
 using Alvetro.SVProfiles;
 using Alvetro.Utils;
 using CaltaTec;

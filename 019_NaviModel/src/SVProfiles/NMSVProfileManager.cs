@@ -12,7 +12,7 @@ using Alvetro.SVProfiles;
 using CaltaTec;
 using SelroNor;
 using Alvetro.Common.MGeometry;
-using SelroNor.InfoWindow;
+using static SelroNor.InfoWindow;
 using Alvetro.Common.Utils;
 using Alvetro.Utils;
 

@@ -1,7 +1,7 @@
 using System;
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.SVToolbox;
 using Alvetro.SVToolbox.CrossCheckCalculator;
 

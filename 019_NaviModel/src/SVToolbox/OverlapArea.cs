@@ -7,6 +7,7 @@ using Alvetro.Common.ESerializer;
 using Alvetro.SVToolbox;
 using Alvetro.SVToolbox.GST;
 using Alvetro.SVToolbox.CrossCheckCalculator;
+using IOverlapStatistics = Alvetro.SVToolbox.IOverlapStatistics;
 
 namespace NaviModel.SVToolbox
 {

@@ -21,6 +21,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using ISvtReportWriter = Alvetro.SVToolbox.GST.ISvtReportWriter;
 
 namespace NaviModel.SVToolbox
 {

@@ -6,7 +6,7 @@ using System;
 using System.Linq;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.ESerializer;
-using SelroNor.ESelectable;
+using static SelroNor.ESelectable;
 using Alvetro.Utils;
 using System.Drawing;
 using OpenTK.Graphics.OpenGL;

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using CaltaTec;
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using SegY;
+using static NaviModel.SegY;
 using Alvetro.Utils;
 
 namespace NaviModel.Segy

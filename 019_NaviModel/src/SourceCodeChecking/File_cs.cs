@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Alvetro.Utils;
-using Alvetro.SourceCodeChecking;
 
 namespace NaviModel.SourceCodeChecking {
     class File_cs {

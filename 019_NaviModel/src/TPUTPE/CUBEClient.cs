@@ -2,7 +2,7 @@
 using DataModel;
 using DataModel.Maps;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Common.DTM.Maps;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;

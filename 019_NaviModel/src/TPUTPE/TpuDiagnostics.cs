@@ -1,6 +1,6 @@
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-using SelroNor.NaviEditBlock;
+using static SelroNor.NaviEditBlock;
 
 namespace NaviModel.TPUTPE
 {

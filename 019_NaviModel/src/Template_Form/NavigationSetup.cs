@@ -1,5 +1,5 @@
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using SelroNor.IOselector;
 using Alvetro.Utils.AlvetroIO;
 using System.Collections.Generic;

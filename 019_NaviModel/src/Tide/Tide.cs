@@ -7,10 +7,11 @@ using System.Windows.Forms;
 using DataIO;
 using Alvetro.GeneralObject;
 using SelroNor;
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 using Alvetro.DBIO;
 using Alvetro.Utils;
 using Alvetro.Utils.Annotations;
+using JetBrains.Annotations;
 using Alvetro.Common.MGeometry;
 using NaviModel;
 using NaviModel.Tide;
@@ -71,12 +72,12 @@ namespace NaviModel.Tide
 				return;
 			}
 
-			var m_dockPanel = DataModelAndManagers.GlobalSingleton.MF.DockPanel;
+			var m_dockPanel = GlobalSingleton.MF.DockPanel;
 			TideDataView tdv = new TideDataView(graphInfoList);
 			tdv.SetName(GraphName);
 
 			if (m_dockPanel != null) tdv.Show(m_dockPanel, DockState.Document);
-			else tdv.Show(DataModelAndManagers.GlobalSingleton.MF);
+			else tdv.Show(GlobalSingleton.MF);
 		}
 
 		/// <summary>
@@ -239,7 +240,7 @@ namespace NaviModel.Tide
 			//Add possibiloty to JumpTo in the help
 			f2.SetHelpUrl(DataModel.GetHelpFile(), "Tide_PortAndTidalParametres.htm#TideAddPortAndTidalParams");
 			f2.FormClosed += f_FormClosed;
-			f2.ShowDialog(DataModelAndManagers.GlobalSingleton.MF);
+			f2.ShowDialog(GlobalSingleton.MF);
 		}
 
 		/// <summary>
@@ -598,7 +599,7 @@ namespace NaviModel.Tide
 
 		static void onDropFiles(IEnumerable<EFileInfo> v)
 		{
-			Tide m = DataModelAndManagers.GlobalSingleton.DataModel.GetManager<Tide>(true);
+			Tide m = GlobalSingleton.DataModel.GetManager<Tide>(true);
 			foreach (var f in v)
 			{
 				PortList p = m.load(f);

@@ -1,7 +1,7 @@
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using Alvetro.Utils;
-using Alvetro.Utils.GraphPainter;
+using static Alvetro.Utils.GraphPainter;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -13,7 +13,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using TideHelper;
+using static NaviModel.Tide.TideHelper;
 
 
 //________________________________________________________________________________________________

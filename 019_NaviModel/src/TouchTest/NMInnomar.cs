@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using SelroNor;
-using SelroNor.InfoWindow;
+using static SelroNor.InfoWindow;
 
 namespace NaviModel.TouchTest
 {

@@ -1,6 +1,6 @@
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using SelroNor.InfoWindow;
+using static SelroNor.InfoWindow;
 using Alvetro.Utils;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 using Alvetro.Common.ESerializer;
 using Alvetro.Utils;
-using SelroNor.dynamicGridContent;
+using static SelroNor.dynamicGridContent;
 using Alvetro.Common.MGeometry;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,7 @@ using Alvetro.Common.AlertCenter;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 
 namespace NaviModel.Touchpad {

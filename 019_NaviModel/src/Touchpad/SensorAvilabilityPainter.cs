@@ -1,5 +1,5 @@
 using Alvetro.Common.MGeometry;
-using MGeodesy;
+using Alvetro.MGeodesy;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

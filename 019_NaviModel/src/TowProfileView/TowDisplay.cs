@@ -5,7 +5,7 @@ using SelroNor;
 using Alvetro.Utils;
 using NaviModel.ActionItems;
 using NaviModel.Runline;
-using SFAltimeter;
+using static NaviModel.SFAltimeter;
 using System;
 using System.Collections;
 using System.Collections.Generic;

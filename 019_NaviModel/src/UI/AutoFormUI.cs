@@ -1,7 +1,6 @@
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
-using LibOgc;
 using NaviModel.Logging;
 using NaviModel.ProjectTree;
 using System;

@@ -1,4 +1,3 @@
-using LibOgc;
 using NaviModel.ProjectTree;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,7 @@ using Alvetro.Common.MGeometry;
 using SelroNor;
 using Alvetro.GeneralObject;
 using Alvetro.Utils;
-using Alvetro.Utils.Extensions;
+using static Alvetro.Utils.Extensions;
 using Alvetro.Utils.LiveData;
 using Newtonsoft.Json;
 using NaviModel.Dashboard;
@@ -22,8 +22,9 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using WeifenLuo.WinFormsUI.Docking;
-using NaviScanCommunication.NaviScanPackages;
+using static NaviScanCommunication.NaviScanPackages;
 using NaviModel.OnlineConnection;
+using NaviModel.LanviraCore;
 using Alvetro.Utils.EFileLock;
 using NaviModel.TreeNodeStatus;
 using NaviModel.AutoEDockForm;
@@ -35,7 +36,7 @@ using NaviModel.GlobalSingelton;
 using Alvetro.Utils.AlvetroIOPorts;
 using NaviModel.NaviPac;
 using Alvetro.SVProfiles;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using System.Collections.Concurrent;
 
 namespace NaviModel.Vehicles
@@ -880,8 +881,8 @@ namespace NaviModel.Vehicles
             };
             BroadCast2Packet PacketData = new BroadCast2Packet()
             {
-                type = (int)ControlType.ManualHeadingControl,
-                data = new BroadCast2Packet.Data()
+                type = (int)BroadCast2PayloadType.ManualHeading,
+                data = new BroadCast2PacketData()
                 {
                     ManualHeadingControlPacket = mhcp
                 }
@@ -902,8 +903,8 @@ namespace NaviModel.Vehicles
             };
             BroadCast2Packet PacketData = new BroadCast2Packet()
             {
-                type = (int)ControlType.ManualSpeedControl,
-                data = new BroadCast2Packet.Data()
+                type = (int)BroadCast2PayloadType.ManualSpeed,
+                data = new BroadCast2PacketData()
                 {
                     ManualSpeedControlPacket = msc
                 }
@@ -1109,8 +1110,8 @@ namespace NaviModel.Vehicles
             };
             BroadCast2Packet PacketData = new BroadCast2Packet()
             {
-                type = (int)ControlType.Mode,
-                data = new BroadCast2Packet.Data()
+                type = (int)BroadCast2PayloadType.Mode,
+                data = new BroadCast2PacketData()
                 {
                     ModePacket = mp
                 }
@@ -1131,8 +1132,8 @@ namespace NaviModel.Vehicles
             };
             BroadCast2Packet PacketData = new BroadCast2Packet()
             {
-                type = (int)ControlType.Take_Control,
-                data = new BroadCast2Packet.Data()
+                type = (int)BroadCast2PayloadType.TakeControl,
+                data = new BroadCast2PacketData()
                 {
                     TakeControlPacket = tcp
                 }
@@ -1152,8 +1153,8 @@ namespace NaviModel.Vehicles
             };
             BroadCast2Packet PacketData = new BroadCast2Packet()
             {
-                type = (int)ControlType.Take_Control,
-                data = new BroadCast2Packet.Data()
+                type = (int)BroadCast2PayloadType.TakeControl,
+                data = new BroadCast2PacketData()
                 {
                     TakeControlPacket = tcp
                 }
@@ -1169,8 +1170,8 @@ namespace NaviModel.Vehicles
             }
             BroadCast2Packet PacketData = new BroadCast2Packet()
             {
-                type = (int)ControlType.Speed,
-                data = new BroadCast2Packet.Data()
+                type = (int)BroadCast2PayloadType.Speed,
+                data = new BroadCast2PacketData()
                 {
                     speedPacket = speedPacket
                 }
@@ -1210,8 +1211,8 @@ namespace NaviModel.Vehicles
             }
             BroadCast2Packet PacketData = new BroadCast2Packet()
             {
-                type = (int)ControlType.Thrusters,
-                data = new BroadCast2Packet.Data()
+                type = (int)BroadCast2PayloadType.Thruster,
+                data = new BroadCast2PacketData()
                 {
                     thrusterPacket = new Thruster_Packet()
                     {
@@ -1226,8 +1227,8 @@ namespace NaviModel.Vehicles
         {
             BroadCast2Packet PacketData = new BroadCast2Packet()
             {
-                type = (int)ControlType.AutoEmergencyStopTimeChange,
-                data = new BroadCast2Packet.Data()
+                type = (int)BroadCast2PayloadType.AutoEmergencyStopTime,
+                data = new BroadCast2PacketData()
                 {
                     AutoEmergencyStopTimePacket = new AutoEmergencyStopTimePacket()
                     {
@@ -1481,8 +1482,8 @@ namespace NaviModel.Vehicles
             var val = ReceivedAutopilotData;
             BroadCast2Packet PacketData = new BroadCast2Packet()
             {
-                type = (int)ControlType.AutoPilotOutput,
-                data = new BroadCast2Packet.Data()
+                type = (int)BroadCast2PayloadType.AutoPilotOutput,
+                data = new BroadCast2PacketData()
                 {
                     AutoPilotOutputPacket = new AutoPilotOutput_Packet()
                     { 

@@ -1,5 +1,5 @@
 using SelroNor;
-using Alvetro.Lock;
+using static Alvetro.AlvetroLock;
 using Alvetro.Utils.Logging;
 using NaviModel;
 using NaviModel.Dds;

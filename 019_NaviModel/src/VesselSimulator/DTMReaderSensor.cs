@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.DTM;
 using Alvetro.Common.MGeometry;

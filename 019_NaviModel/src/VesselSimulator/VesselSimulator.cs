@@ -14,7 +14,7 @@ using NaviModel.Survey;
 using NaviModel.Vehicles;
 using NaviScanCommunication;
 using NaviScanCommunication.Instruments;
-using NaviScanCommunication.NaviScanPackages;
+using static NaviScanCommunication.NaviScanPackages;
 using NaviSuiteCommunication;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Bson;

@@ -1,6 +1,6 @@
 using System;
+using static NaviModel.DropGeneration2_jek;
 using System.Collections.Generic;
-using DropGeneration2_jek;
 
 namespace NaviModel.VideoDisplay
 {

@@ -4,7 +4,7 @@ using Alvetro.Common;
 using Alvetro.Common.AlertCenter;
 using Alvetro.Common.ESerializer;
 using SelroNor;
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 using Alvetro.Gstreamer;
 using Alvetro.Utils;
 using EGstreamer;

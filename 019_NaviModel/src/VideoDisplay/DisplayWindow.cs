@@ -272,7 +272,7 @@ namespace NaviModel.VideoDisplay
         {
             this.DoubleBuffered = true;
 
-            this.videoSlider1 = new NaviModel.VideoDisplay.VideoSlider(this);
+            this.videoSlider1 = new NaviModel.VideoSlider(this);
             this.panel1 = new System.Windows.Forms.Panel();
             this.elementHost1 = new System.Windows.Forms.Integration.ElementHost();
             this.SuspendLayout();

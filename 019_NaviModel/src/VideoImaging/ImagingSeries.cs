@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.IO;
 using System.Threading.Tasks;
-using CaltaTec.eGl;
+using static CaltaTec.eGl;
 using Alvetro.Common.ESerializer;
 using Alvetro.ESerializable;
 using Alvetro.Common.MGeometry;

@@ -1,3 +1,4 @@
+using ViewModelBase = WorkspaceEditorAbstractions.ViewModels.ViewModelBase;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

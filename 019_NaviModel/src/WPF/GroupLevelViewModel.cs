@@ -1,3 +1,4 @@
+using ViewModelBase = WorkspaceEditorAbstractions.ViewModels.ViewModelBase;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using SelroNor;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using SelroNor.DataTree;
-using NaviModel.Surface;
+using static NaviModel.Surface;
 using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
 using IxbeLia.DSM.Asset;

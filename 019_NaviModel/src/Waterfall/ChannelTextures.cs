@@ -15,6 +15,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using static NaviModel.GlobalSingleton;
+using static NaviModel.Waterfall.Waterfall;
 
 namespace NaviModel.Waterfall
 {

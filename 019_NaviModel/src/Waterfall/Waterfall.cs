@@ -12,7 +12,7 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using Alvetro.DBIO.Uniform;
-using Alvetro.Lock;
+using static Alvetro.AlvetroLock;
 using Alvetro.Utils;
 
 using NaviModel.DeepLearning;
@@ -37,7 +37,7 @@ using CaltaTec;
 using System.Drawing;
 using System.Drawing.Imaging;
 using NaviModel.Event;
-using EProfile;
+using static NaviModel.EProfile;
 
 namespace NaviModel.Waterfall
 {
@@ -47,6 +47,8 @@ namespace NaviModel.Waterfall
 
         public class WaterfallHeader
         {
+            /// <summary>Floats per scan in the info texture: three scan values and the average speed.</summary>
+            public const int InfoSize = 4;
             public EVector3D CRP_m;
             public float Altitude_m;
             public float SampleInterval_sec;
@@ -407,7 +409,7 @@ namespace NaviModel.Waterfall
                 GL.ClearColor(0, 0, 0, 1);
                 GL.Enable(EnableCap.Blend);
                 GL.Viewport(0, 0, width, height);
-                GL.BlendFunc(BlendingFactor.SrcAlpha, BlendingFactor.OneMinusSrcAlpha);
+                GL.BlendFunc(BlendingFactorSrc.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);
                 GL.CullFace(CullFaceMode.FrontAndBack);
                 GL.DepthFunc(DepthFunction.Lequal);
                 GL.Enable(EnableCap.DepthTest);

@@ -8,7 +8,7 @@ namespace NaviModel.Workspace
     /// <summary>
     /// Base Class for workspace functions
     /// </summary>
-    public class Functions
+    public partial class Functions
     {
         /// <summary>
         /// One entry a menu or toolbar can show. Text is the label, and the delegates get a string

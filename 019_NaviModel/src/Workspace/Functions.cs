@@ -1,26 +1,13 @@
 using Alvetro.Common.Utils;
 using Alvetro.Utils;
-using NaviModel.MapObjects;
-using NaviModel.ModelControl;
-using NaviModel.ModelControl.PanoramicImages;
-using NaviModel.ModelControl.Sequences;
 using NaviModel.Pointcloud;
 using NaviModel.Pointcloud.Database;
-using NaviModel.Widgets;
-using NaviModel.Workspace.Widgets;
-using NaviModel.Workspace.Widgets.MeasuringGadget;
-using NaviModel.Workspace.Widgets.MeasuringGadget.Models;
-using NaviModel.Workspace.Widgets.Profile;
-using NaviModel.Workspace.Widgets.SQL;
-using Screen;
-using Scripting;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Runtime.ConstrainedExecution;
 using System.Windows.Forms;
-using static Alvetro.Common.MGeometry.GeoJSonMultiGraphFormat;
 using static WeifenLuo.WinFormsUI.Docking.DockPanel;
 
 namespace NaviModel.Workspace

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using RenriNix;
 using Alvetro.Utils;
 using NaviModel.GUI.Menu;
 

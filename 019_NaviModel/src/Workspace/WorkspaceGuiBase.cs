@@ -1,7 +1,5 @@
-using EUtils.ErrorMessages;
-using EUtils.Helpers;
 using NaviModel.GUI.Menu;
-using NaviModel.Functions;
+using static NaviModel.Workspace.Functions;
 using NaviModel.GUI;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using SelroNor.WPF.Controls;
-using NaviModel.Functions;
+using AlvetroWindow = Alvetro.Common.Licence.WPF.Controls.AlvetroWindow;
 using WorkspaceEditorAbstractions.MasterCsvEditor.ViewModels;
 using MessageBox = System.Windows.MessageBox;
 using MenuItem = WorkspaceEditorAbstractions.MasterCsvEditor.ViewModels.MenuItem;

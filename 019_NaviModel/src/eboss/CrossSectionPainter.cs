@@ -1,5 +1,4 @@
 using Alvetro.GDAL;
-using RenriNix.eboss;
 using System.Windows.Forms;
 
 namespace NaviModel.eboss

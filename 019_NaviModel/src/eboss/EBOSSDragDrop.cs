@@ -5,7 +5,6 @@ using System.IO;
 using System.Windows.Forms;
 using WeifenLuo.WinFormsUI.Docking;
 using SelroNor;
-using Alvetro.Common.ADT;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model;
 using Alvetro.MGeodesy;

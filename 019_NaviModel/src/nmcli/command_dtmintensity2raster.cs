@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 
-using NaviModel.DTM.DataIO;
 using NaviModel.DTM.Exporters;
-using NaviModel.DTM.Wfm;
-using Alvetro.InputOutput;
 
 using System.IO;
 using Alvetro.MGeodesy;

@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml.Linq;
-using Alvetro.InputOutput;
-using NaviModel.DTM.DataIO;
 using NaviModel.DTM.Exporters;
-using NaviModel.DTM.Wfm;
 using Alvetro.MGeodesy;
 using Alvetro.MGeodesy.Definitions;
 

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
 using CaltaTec;
-using Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem;
+using static Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem;
 using Alvetro.MGeodesy;
 using Alvetro;
 

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using Alvetro.Utils.AlvetroIO;
 using Alvetro.Utils.AIS;

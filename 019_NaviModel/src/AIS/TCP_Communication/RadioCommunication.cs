@@ -1,6 +1,4 @@
 using SelroNor;
-using Alvetro.ITable;
-using Alvetro.Serializer;
 using Alvetro.Utils;
 using Alvetro.Utils.AIS;
 using Alvetro.Utils.AlvetroIO;

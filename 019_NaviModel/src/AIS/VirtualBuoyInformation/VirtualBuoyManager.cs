@@ -1,6 +1,5 @@
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using Alvetro.Serializer;
 using Alvetro.Utils;
 using NaviModel.AIS.NavSimCommunicationProtocol;
 using System;

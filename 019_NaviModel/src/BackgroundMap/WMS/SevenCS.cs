@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SelroNor;
-using RenriNix;
 using Alvetro.Utils;
 using Alvetro.Common.ESerializer;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Common.MGeometry;
 
 #nullable disable

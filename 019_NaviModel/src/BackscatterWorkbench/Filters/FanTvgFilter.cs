@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.DTM.Maps.Indexers;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Common.MGeometry;
 
 #nullable disable

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Common.MGeometry;
 
 #nullable disable

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Windows.Forms;
 using IDL.ALVETRO.Sensor;
-using NaviModel.NaviScan.Architecture;
 using NaviModel.NaviScan.Instruments;
 using NaviModel.DDS.Forms;
 using NaviModel.DDS.Utils;

@@ -2,7 +2,6 @@ using IDL.ALVETRO.Status;
 using EMWCore.Interfaces;
 using Alvetro.Common.ESerializer;
 using Alvetro.Utils.LiveData;
-using NaviModel.NaviScan.Architecture;
 
 namespace NaviModel.DDS.Subscribers
 {

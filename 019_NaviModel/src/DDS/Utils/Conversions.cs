@@ -1,5 +1,5 @@
 using System;
-using NaviScanCommunication.NaviScanPackages;
+using static NaviScanCommunication.NaviScanPackages;
 using IDL.ALVETRO.Geometry;
 using IDL.ALVETRO.Sensor;
 

@@ -5,9 +5,10 @@ namespace NaviModel.DTM.Exporters
     using Alvetro.Common.MGeometry;
     using Alvetro.Common.Utils;
     using SelroNor;
-    using SelroNor.AutoControl;
+    using static SelroNor.AutoControl;
     using SelroNor.ControlExt;
     using Alvetro.GDAL.Raster;
+    using static Alvetro.GDAL.Raster.RasterDataTypes;
     using Alvetro.Utils;
     using Alvetro.Utils.ExtCS.Enum;
     using Alvetro.Utils.ELogger;

@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using CaltaTec;
 using Alvetro.Common.DTM;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.MGeodesy;
 using System.Linq;
 using Alvetro.Common.MGeometry;
 using Alvetro.GDAL.Raster;
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 
 namespace NaviModel.DTM.Exporters
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.MGeometry;
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 using Alvetro.GDAL.ArmadaCore;
 using Alvetro.GDAL.Raster;
 using NaviModel.Util;

@@ -1,7 +1,7 @@
 using Alvetro.Common.ESerializer;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using SelroNor;
-using Alvetro.Utils.Extensions;
+using static Alvetro.Utils.Extensions;
 using NaviModel.Events.EventHandlers;
 using Alvetro.Utils.EventHandler;
 using static NaviModel.Events.EventHandlers.ExportEventDefinition;
@@ -12,7 +12,7 @@ using Alvetro.DBIO.Filtering.FilterUtils;
 using NaviModel.GPRHazard.Utils;
 using Alvetro.SVProfiles;
 using Alvetro.Lock.Extensions;
-using Alvetro.Lock;
+using static Alvetro.AlvetroLock;
 using Alvetro.DBIO;
 using NaviModel.DTM.ExtraAttributes;
 using NaviModel.Util;

@@ -1,12 +1,12 @@
 using SelroNor;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
-using SelroNor.AutoForm;
-using SelroNor.InfoWindow;
+using static SelroNor.AutoForm;
+using static SelroNor.InfoWindow;
 using Alvetro.Utils;
 using CaltaTec;
 using Media;
-using MGeodesyDefinitions;
+using Alvetro.MGeodesy.Definitions;
 using Newtonsoft.Json;
 using System.Windows.Forms;
 

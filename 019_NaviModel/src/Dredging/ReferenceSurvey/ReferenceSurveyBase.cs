@@ -8,13 +8,13 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils.Calculator.Scripter;
 using SelroNor;
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
-using SelroNor.InfoWindow;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
+using static SelroNor.InfoWindow;
 using Alvetro.Utils;
-using Alvetro.Utils.UnitScheme;
+using static Alvetro.Utils.UnitScheme;
 using CaltaTec;
-using EProfile;
+using static NaviModel.EProfile;
 using Host = SelroNor.AutoForm.Host;
 
 namespace NaviModel.Dredging.ReferenceSurvey

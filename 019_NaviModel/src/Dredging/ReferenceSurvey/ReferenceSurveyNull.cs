@@ -6,11 +6,11 @@ using System.Windows.Forms;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
-using SelroNor.InfoWindow;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
+using static SelroNor.InfoWindow;
 using Alvetro.Utils;
-using Alvetro.Utils.UnitScheme;
+using static Alvetro.Utils.UnitScheme;
 using CaltaTec;
 
 namespace NaviModel.Dredging.ReferenceSurvey

@@ -2,7 +2,6 @@ using Alvetro.Common.Utils;
 using SelroNor;
 using GongSolutions.Wpf.DragDrop;
 using GongSolutions.Wpf.DragDrop.Utilities;
-using NaviModel.Registration;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -10,7 +9,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Forms;
-using static NaviModel.Event.ButtonTagData;
+using static NaviModel.ButtonTagData;
 using static NaviModel.Event.NMEventTablet.ESelectableExtensions;
 
 namespace NaviModel.Event.NMEventTablet

@@ -143,18 +143,18 @@ namespace NaviModel.Event.NMEventTablet
         private void ButtonRelocateToCameraTarget_Click()
         {
             var obj = GlobalSingleton.DataModel.GetSelectedItem();
-            if (obj is Event.Event)
+            if (obj is Event)
             {
-                (obj as Event.Event).RecalcPosition(Event.Event.EventRelocation.BasedOn.CameraTarget);
+                (obj as Event).RecalcPosition(EventRelocation.BasedOn.CameraTarget);
             }
         }
 
         private void ButtonRelocateToTrack_Click()
         {
             var obj = GlobalSingleton.DataModel.GetSelectedItem();
-            if (obj is Event.Event)
+            if (obj is Event)
             {
-                (obj as Event.Event).RecalcPosition(Event.Event.EventRelocation.BasedOn.Track);
+                (obj as Event).RecalcPosition(EventRelocation.BasedOn.Track);
             }
         }
 
@@ -164,16 +164,16 @@ namespace NaviModel.Event.NMEventTablet
         private void ButtonRecalcRelocateToTrackBasedOnStatic_Click()
         {
             var obj = GlobalSingleton.DataModel.GetSelectedItem();
-            if (obj is Event.Event)
+            if (obj is Event)
             {
-                var evt = (obj as Event.Event);
+                var evt = (obj as Event);
                 var form = new RecalculateBasedOnPropertyForm(evt.GetStaticKeys(), "Static", 0);
                 if (form.ShowDialog() == DialogResult.OK)
                 {
                     // The move to the track runs before the static-property recalculation, so the
                     // static step runs last. Swapping the two calls changes which result is kept.
-                    evt.RecalcPosition(Event.Event.EventRelocation.BasedOn.Track);
-                    evt.RecalcPosition(Event.Event.EventRelocation.BasedOn.StaticProperty, form.PropertyType, form.PropertyName);
+                    evt.RecalcPosition(EventRelocation.BasedOn.Track);
+                    evt.RecalcPosition(EventRelocation.BasedOn.StaticProperty, form.PropertyType, form.PropertyName);
                 }
             }
         }
@@ -182,23 +182,23 @@ namespace NaviModel.Event.NMEventTablet
         {
             var obj = GlobalSingleton.DataModel.GetSelectedItem();
             // Without at least one pipeline in the model, the click is ignored.
-            if ((obj is Event.Event) &&
+            if ((obj is Event) &&
                 (GlobalSingleton.DataModel.getSelectables<EPipeLine>().Count > 0))
             {
-                (obj as Event.Event).RecalcPosition(Event.Event.EventRelocation.BasedOn.Pipe);
+                (obj as Event).RecalcPosition(EventRelocation.BasedOn.Pipe);
             }
         }
 
         private void ButtonRecalcStatic_Click()
         {
             var obj = GlobalSingleton.DataModel.GetSelectedItem();
-            if (obj is Event.Event)
+            if (obj is Event)
             {
-                var evt = (obj as Event.Event);
+                var evt = (obj as Event);
                 var form = new RecalculateBasedOnPropertyForm(evt.GetStaticKeys(), "Static", 0);
                 if (form.ShowDialog() == DialogResult.OK)
                 {
-                    evt.RecalcPosition(Event.Event.EventRelocation.BasedOn.StaticProperty, form.PropertyType, form.PropertyName);
+                    evt.RecalcPosition(EventRelocation.BasedOn.StaticProperty, form.PropertyType, form.PropertyName);
                 }
             }
         }
@@ -207,13 +207,13 @@ namespace NaviModel.Event.NMEventTablet
         {
 
             var obj = GlobalSingleton.DataModel.GetSelectedItem();
-            if (obj is Event.Event)
+            if (obj is Event)
             {
-                var evt = (obj as Event.Event);
+                var evt = (obj as Event);
                 var form = new RecalculateBasedOnPropertyForm(evt.GetDynamicKeys(), "Dynamic", 0);
                 if (form.ShowDialog() == DialogResult.OK)
                 {
-                    evt.RecalcPosition(Event.Event.EventRelocation.BasedOn.Dynamicproperty, form.PropertyType, form.PropertyName);
+                    evt.RecalcPosition(EventRelocation.BasedOn.Dynamicproperty, form.PropertyType, form.PropertyName);
                 }
             }
         }
@@ -222,9 +222,9 @@ namespace NaviModel.Event.NMEventTablet
         {
             var obj = GlobalSingleton.DataModel.GetSelectedItem();
             // This needs at least one loaded video; otherwise nothing moves.
-            if (obj is Event.Event && ProjectTree.VideoManager.VideoCount() > 0)
+            if (obj is Event && ProjectTree.VideoManager.VideoCount() > 0)
             {
-                (obj as Event.Event).RecalcPosition(Event.Event.EventRelocation.BasedOn.VideoCursor);
+                (obj as Event).RecalcPosition(EventRelocation.BasedOn.VideoCursor);
             }
         }
 
@@ -233,23 +233,23 @@ namespace NaviModel.Event.NMEventTablet
 
             var obj = GlobalSingleton.DataModel.GetSelectedItem();
             // This needs a survey. Without one, no drape is attempted.
-            if (obj is Event.Event && GlobalSingleton.DataModel.GetSurvey() != null)
-                (obj as Event.Event).RecalcPosition(Event.Event.EventRelocation.BasedOn.DTM);
+            if (obj is Event && GlobalSingleton.DataModel.GetSurvey() != null)
+                (obj as Event).RecalcPosition(EventRelocation.BasedOn.DTM);
         }
 
         private static void ButtonLinkEvents_Click()
         {
             var obj = GlobalSingleton.DataModel.GetSelectedItem();
-            if (obj is Event.Event)
-                (obj as Event.Event).getParent<EventCollection>().LinkEvents();
+            if (obj is Event)
+                (obj as Event).getParent<EventCollection>().LinkEvents();
         }
 
         private static void ButtonPopupProperties_Click()
         {
             var obj = GlobalSingleton.DataModel.GetSelectedItem();
-            if (obj is Event.Event)
+            if (obj is Event)
             {
-                Event.Event evt = obj as Event.Event;
+                Event evt = obj as Event;
                 // Only events whose direct parent is an EventType open properties. Others are
                 // ignored.
                 EventType eType = evt.m_Parent as EventType;

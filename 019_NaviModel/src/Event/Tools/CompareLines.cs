@@ -301,7 +301,7 @@ namespace NaviModel.Event.Tools
 
             internal string initEventTypes()
             {
-                var em = GlobalSingleton.DataModel.GetEventManager();
+                var em = GlobalSingleton.DataModel.GetEventManager(true);
                 // A unique root name keeps repeated runs from mixing events under one path.
                 string nmgraph = em.getUniqueChildName("Compare lines");
                 if (createHorizontal)

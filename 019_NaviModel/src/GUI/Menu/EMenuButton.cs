@@ -4,7 +4,7 @@ namespace NaviModel.GUI.Menu
     using System.Collections.Generic;
     using System.Drawing;
 
-    using NaviModel.Workspace.Functions;
+    using static NaviModel.Workspace.Functions;
 
     /// <summary>
     /// Menu button whose checked, enabled, visible and icon state comes from optional delegates

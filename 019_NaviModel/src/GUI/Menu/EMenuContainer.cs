@@ -5,7 +5,7 @@ namespace NaviModel.GUI.Menu
     using System.Drawing;
     using System.Linq;
 
-    using NaviModel.Workspace.Functions;
+    using static NaviModel.Workspace.Functions;
 
     /// <summary>
     /// Menu group whose items come from a factory delegate and can be refreshed when the workspace

@@ -6,7 +6,6 @@ using Alvetro.Common.ESerializer;
 using SelroNor;
 using Alvetro.Utils;
 using Alvetro.Utils.AlvetroIO;
-using Alvetro.Utils.AlvetroIO.Resource;
 
 namespace NaviModel.Live_Data.Live_Data_Logger {
     /// <summary>

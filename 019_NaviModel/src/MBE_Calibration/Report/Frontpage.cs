@@ -1,6 +1,6 @@
 using SelroNor.VesselSetup;
 using Alvetro.Utils;
-using Alvetro.Utils.Extensions;
+using static Alvetro.Utils.Extensions;
 
 namespace NaviModel.MBE_Calibration.Report
 {

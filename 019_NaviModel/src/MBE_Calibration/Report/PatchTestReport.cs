@@ -1,7 +1,7 @@
 using SelroNor;
 using SelroNor.VesselSetup;
 using Alvetro.Utils;
-using Alvetro.Utils.Extensions;
+using static Alvetro.Utils.Extensions;
 using Newtonsoft.Json.Linq;
 using System.Linq;
 

@@ -1,6 +1,6 @@
 using SelroNor;
 using Alvetro.Utils;
-using Alvetro.Utils.Extensions;
+using static Alvetro.Utils.Extensions;
 using NaviModelOptions;
 using System;
 using System.Globalization;
@@ -33,7 +33,7 @@ namespace NaviModel.MBE_Calibration.Settings
         private int NumberOfStepsAutoFind_time = 10 + 1;
         private double BruteForceInterval_time = 0.64;
         private OutPutResults OutPutResult = OutPutResults.Stddev;
-        private NaviModel.MBE.MBECalibration.SteppingTypes steppingType = NaviModel.MBE.MBECalibration.SteppingTypes.Bracketing;
+        private NaviModel.MBE.MBECalibration.SteppingTypes steppingType = NaviModel.MBE.MBECalibration.SteppingTypes.Symmetrical;
 
         private string estimatedResolution_deg = "Select the number of steps to reach the result.";
         private string estimatedResolution_time = "Select the number of steps to reach the result.";
@@ -311,7 +311,7 @@ namespace NaviModel.MBE_Calibration.Settings
             double step = 0;
             switch (steppingType)
             {
-                case NaviModel.MBE.MBECalibration.SteppingTypes.Bracketing:
+                case NaviModel.MBE.MBECalibration.SteppingTypes.Symmetrical:
                     double st = interval;
                     // Step counts of 2 or less do no halving and return the whole interval.
                     for (int i = 1; i < (stepNumber - 1); i++)

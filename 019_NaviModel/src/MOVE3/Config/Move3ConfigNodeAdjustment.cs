@@ -12,8 +12,6 @@ using Alvetro.Common.ESerializer;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 
-using Alvetro.Common.Geo;
-using Alvetro.Common.GeoUtils;
 
 using MOVE3COMLib;
 

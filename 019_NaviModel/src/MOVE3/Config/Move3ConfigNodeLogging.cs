@@ -1,6 +1,6 @@
 using SelroNor.OptionsDialog;
-using Alvetro.Lock;
-using Alvetro.Utils.UnitScheme;
+using static Alvetro.AlvetroLock;
+using static Alvetro.Utils.UnitScheme;
 using System;
 using System.Drawing.Design;
 using System.Windows.Forms;

@@ -1,7 +1,7 @@
 using NaviModel.MOVE3.Helper;
 using System.Collections.Generic;
 using SelroNor.MakePopup;
-using Alvetro.Utils.Extensions;
+using static Alvetro.Utils.Extensions;
 using NaviModel.DrawingStructure;
 using Alvetro.Utils;
 using SelroNor;

@@ -1,5 +1,4 @@
 using NaviModel.MissionPlan.MissionItems;
-using NaviPac.Interfaces;
 using System.Xml.Linq;
 
 namespace NaviModel.MissionPlan.Behaviors

@@ -1,19 +1,9 @@
+using static NaviModel.ENMSelectable;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
-using ENMSelectable;
 using NaviModel.MBE;
-using NaviModel.MissionPlan.BusinessLogic.DTO;
 using NaviModel.MissionPlan.Datamodel.MissionPlanning.Instrument;
-using NaviModel.MissionPlan.Datamodel.MissionPlanning.validation;
-using NaviModel.Onshore.PathDesigner;
 using NaviModel.RovMission;
-using NaviModelLib.Data;
-using NaviModelLib.Data.Model.SubseaControl;
-using NaviModelLib.OrientationFilter;
-using NaviModelLib.PathDesigner;
-using NaviModelLib.Properties;
-using NaviModels;
-using NaviModels.MBE;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -25,7 +15,6 @@ using System.Reflection;
 using System.Text.Json;
 using System.Windows;
 using System.Windows.Media.TextFormatting;
-using Alvetro.Common.Interfaces;
 using Alvetro.Utils;
 
 namespace NaviModel.MissionPlan.BusinessLogic

@@ -1,17 +1,10 @@
-using SelroNor.FalseTabTool;
 using Alvetro.Common.ESerializer;
 using SelroNor;
-using Alvetro.Utils.Extensions;
-using NaviModel.DrawingStructure.ImageProcessing;
-using SelroNor.AutoControl;
+using static Alvetro.Utils.Extensions;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using System.Windows;
-using NaviModel.WebService.Sync.Export;
-using NaviModel.WebService;
 using Alvetro.Common.MGeometry;
-using Alvetro.Utils.EventHandler;
-using NaviModel.Util;
-using SelroNor.Wizard;
 
 namespace NaviModel.MissionPlan.ExportBehaviors
 {

@@ -10,7 +10,7 @@ using NaviModel.RovMission;
 using System.IO;
 using System.Net;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using NaviModel.MissionPlan.Behaviors;
 using NaviModel.MissionPlan.MissionTypes;
 using AlvetroIO = Alvetro.Utils.AlvetroIO;

@@ -1,5 +1,4 @@
 using Alvetro.Utils;
-using NaviModel.MissionExport;
 using NaviModel.MissionPlan.Behaviors;
 using NaviModel.MissionPlan.MissionItems;
 using System;

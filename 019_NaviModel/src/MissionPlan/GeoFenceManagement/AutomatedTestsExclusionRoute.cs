@@ -1,6 +1,5 @@
 using Alvetro.Common.MGeometry;
 using Alvetro.GeneralObject;
-using Alvetro.HmdServices.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using Alvetro;
 using Alvetro.Common.MGeometry;
-using Alvetro.Model;
 using Alvetro.Utils;
 using CaltaTec;
 using NaviModel.MissionPlan.Roads.RoadMagnetTool.MagnetTool;

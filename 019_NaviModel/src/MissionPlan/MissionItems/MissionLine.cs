@@ -5,15 +5,14 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using SelroNor;
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
-using SelroNor.StatusBulbs;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
+using static SelroNor.StatusBulbs;
 using Alvetro.GeneralObject;
 using Alvetro.Utils;
 using CaltaTec;
-using Alvetro2;
 using NaviModel.ActionItems;
-using NaviModel.DataModel;
+using static NaviModel.DataModel;
 using NaviModel.MissionPlan.Behaviors;
 using NaviModel.MissionPlan.ExportBehaviors;
 using NaviModel.RovMission;
@@ -21,6 +20,8 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using String = System.String;
+using Type = System.Type;
 
 #endregion
 

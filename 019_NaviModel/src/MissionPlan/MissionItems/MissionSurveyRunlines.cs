@@ -2,8 +2,7 @@ using Alvetro.Common.Utils;
 using Alvetro.Utils;
 using CaltaTec;
 using NaviModel.ActionItems;
-using NaviModel.DataModel;
-using NaviModel.GL;
+using static NaviModel.DataModel;
 using NaviModel.Runline;
 
 namespace NaviModel.MissionPlan.MissionItems

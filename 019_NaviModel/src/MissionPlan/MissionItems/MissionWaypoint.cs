@@ -9,15 +9,13 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using CaltaTec;
 using NaviModel.ActionItems;
-using NaviModel.Extensions;
 using NaviModel.MissionPlan.Behaviors;
 using NaviModel.MissionPlan.BusinessLogic;
 using NaviModel.MissionPlan.MissionTypes;
-using NaviModel.Protocols.VehicleCommands.Log;
 using NaviModel.RovMission;
 using NaviModel.Vehicles;
 
@@ -198,10 +196,10 @@ namespace NaviModel.MissionPlan.MissionItems
 
         public override void GetHeaderActions(ActionCollection ac)
         {
-            ac.Add(new ActionItem("Settings", DataModel.programFeatures.General, OnSettings, "Armada_settings_icon"));
+            ac.Add(new ActionItem("Settings", NaviModel.DataModel.programFeatures.General, OnSettings, "Armada_settings_icon"));
 
             if (Waypoint != null)
-                ac.Add("Edit", DataModel.programFeatures.General, OnEdit).SetChecked(Waypoint.IsInEditingMode());
+                ac.Add("Edit", NaviModel.DataModel.programFeatures.General, OnEdit).SetChecked(Waypoint.IsInEditingMode());
             Mission.GetUploadAction(this, ac);
         }
 
@@ -371,7 +369,7 @@ namespace NaviModel.MissionPlan.MissionItems
         public override void GetActions(ActionCollection ac)
         {
             GetHeaderActions(ac);
-            ac.Add("Reset Completion Status Manually", DataModel.programFeatures.General,
+            ac.Add("Reset Completion Status Manually", NaviModel.DataModel.programFeatures.General,
                     ResetCompletionStatusManually)
                 .SetVisible(m_Parent is MissionLine line && !line.CanReintroduceWaypointToUncompletedMission(this));
             ac.Add(new ActionSeparator());

@@ -1,4 +1,4 @@
-using Alvetro.Utils.Extensions;
+using static Alvetro.Utils.Extensions;
 
 namespace NaviModel.MissionPlan.MissionItems
 {

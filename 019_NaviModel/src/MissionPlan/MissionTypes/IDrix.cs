@@ -1,6 +1,5 @@
-using EUtils;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Common.ESerializer;
 using NaviModel.ActionItems;
 using NaviModel.MissionPlan.ExportBehaviors;
@@ -10,7 +9,6 @@ using NaviModel.RovMission;
 using System;
 using System.Collections.Generic;
 using System.Net;
-using static NaviModel.NaviSchema.MissionSchema;
 
 namespace NaviModel.MissionPlan.MissionTypes
 {

@@ -1,5 +1,3 @@
-using NaviModel.NaviSchema;
-using EUtils;
 using SelroNor;
 using Alvetro.Utils;
 using NaviModel.ActionItems;

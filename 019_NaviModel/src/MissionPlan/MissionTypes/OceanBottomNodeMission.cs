@@ -13,7 +13,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Windows.Documents;
-using NaviCore;
 using NaviModel.MissionPlan.Datamodel;
 using NaviModel.MissionPlan.Datamodel.MissionPlanning.VesselConfigurations;
 using NaviModel.OceanBottomNode;
@@ -65,23 +64,23 @@ namespace NaviModel.MissionPlan.MissionTypes
             // internet. Request Data needs internet only, because it calls the node database.
             if (hasControl && (isAcoustic || isInternet))
             {
-                ac.Add("Abort Mission", DataModel.programFeatures.General, AbortMission)
+                ac.Add("Abort Mission", NaviModel.DataModel.programFeatures.General, AbortMission)
                     .SetEnabled(true);
             }
             else
             {
-                ac.Add("Abort Mission", DataModel.programFeatures.General, AbortMission)
+                ac.Add("Abort Mission", NaviModel.DataModel.programFeatures.General, AbortMission)
                     .SetEnabled(false);
             }
 
             if (isInternet)
             {
-                ac.Add("Request Data", DataModel.programFeatures.General, OnRequestData)
+                ac.Add("Request Data", NaviModel.DataModel.programFeatures.General, OnRequestData)
                     .SetEnabled(true);
             }
             else
             {
-                ac.Add("Request Data", DataModel.programFeatures.General, OnRequestData)
+                ac.Add("Request Data", NaviModel.DataModel.programFeatures.General, OnRequestData)
                     .SetEnabled(false);
             }
         }

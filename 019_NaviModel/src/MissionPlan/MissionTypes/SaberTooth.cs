@@ -1,10 +1,6 @@
-using NaviModel.MissionPlan.Analyzers;
 using NaviModel.MissionPlan.Behaviors;
 using NaviModel.MissionPlan.BusinessLogic;
-using NaviModel.MissionPlan.BusinessLogic.Analyzers;
-using NaviModel.MissionPlan.BusinessLogic.MessageParsers;
 using NaviModel.MissionPlan.Datamodel;
-using NaviModel.MissionPlan.Datamodel.MissionPlanning.VesselConfig;
 using NaviModel.MissionPlan.Datamodel.MissionPlanning.VesselConfigurations;
 using NaviModel.MissionPlan.ExportBehaviors;
 using NaviModel.MissionPlan.MissionTypes;
@@ -14,10 +10,8 @@ using System.Collections.Generic;
 using Alvetro.Common.ESerializer;
 using SelroNor;
 using System.Linq;
-using NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionConfigViews;
 using Alvetro.Utils;
 using System.IO;
-using NaviCore;
 using NaviModel.ActionItems;
 
 namespace NaviModel.MissionPlan.MissionTypes

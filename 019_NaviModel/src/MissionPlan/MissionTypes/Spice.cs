@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using Alvetro.Common.ESerializer;
 using SelroNor;
 using System.Linq;
-using Alvetro.Common.ESerializer.StdSer;
 using NaviModel.MissionPlan.Behaviors;
 
 namespace NaviModel.MissionPlan.MissionTypes

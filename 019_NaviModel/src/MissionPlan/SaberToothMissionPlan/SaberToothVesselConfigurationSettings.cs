@@ -1,4 +1,4 @@
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using static SelroNor.AutoForm;
 using System.IO;
 using Alvetro.Common.ESerializer;

@@ -1,6 +1,6 @@
 using Alvetro.Common.AlertCenter;
 using SelroNor;
-using SelroNor.ESelectable;
+using static SelroNor.ESelectable;
 using SelroNor.XmlSerializableHelp;
 using NaviModel.MissionPlan.Testing;
 using System;

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
-using SelroNor.AutoForm;
-using SelroNor.AutoControl;
+using static SelroNor.AutoForm;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using Alvetro.Common.MGeometry;
 

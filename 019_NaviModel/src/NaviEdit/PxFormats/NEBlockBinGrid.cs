@@ -8,10 +8,10 @@ using System.Linq;
 using System.Text;
 using SelroNor;
 using SelroNor.DynamicGrid;
-using SelroNor.InfoWindow;
+using static SelroNor.InfoWindow;
 using SelroNor.NodeMove;
 using SelroNor.PolylineCollectionParameters;
-using SelroNor.StatusBulbs;
+using static SelroNor.StatusBulbs;
 using SelroNor.TreeManip;
 using Alvetro.Common.MGeometry;
 using Alvetro.GDAL.Vector;
@@ -19,7 +19,6 @@ using Alvetro.Utils;
 using CaltaTec;
 using NaviModel.ActionItems;
 using NaviModel.Pointcloud.Database;
-using NaviModel.RouteAndSurveyLine;
 using NaviModel.Workspace;
 using Alvetro.MGeodesy;
 using Alvetro.MGeodesy.Definitions;
@@ -649,7 +648,7 @@ namespace NaviModel.NaviEdit.PxFormats
                 iw.addDoubleWithXYUnit("Origin Northing", binGridDef.OriginNorthing);
 
                 // MapBearingJ is stored in radians and is shown in degrees.
-                iw.addDouble("Bearing J", binGridDef.MapBearingJ, Functions.RAD_TO_DEG_MULTIPLIER, DegAsString());
+                iw.addDouble("Bearing J", binGridDef.MapBearingJ, Alvetro.Common.MGeometry.Geometry.RAD2DEG, DegAsString());
 
                 string binGridTransformationMethod = GenerateBinGridTransformationMethodString(binGridDef.Method);
                 iw.addString("Transformation Method", binGridTransformationMethod);
@@ -951,7 +950,7 @@ namespace NaviModel.NaviEdit.PxFormats
             // Vertices are drawn relative to the camera target (world cm minus TargetENZ_cm). The
             // translation here applies that same offset, so the lines appear at the grid origin.
             eGl.glTranslate(p_cm.x - eyeToTarget.x, p_cm.y - eyeToTarget.y, p_cm.z - eyeToTarget.z);
-            double angle = def.MapBearingJ * Functions.RAD_TO_DEG_MULTIPLIER;
+            double angle = def.MapBearingJ * Alvetro.Common.MGeometry.Geometry.RAD2DEG;
             // MapBearingJ is in radians, measured clockwise from north, while the GL rotation
             // about Z is counterclockwise. So the angle is negated as 360 - angle. Example: a
             // bearing of 30° rotates by 330° (that is, -30°), which puts local +Y (the J axis) 30°

@@ -1,4 +1,3 @@
-using RenriNix;
 using System.Collections.Generic;
 using System.Linq;
 using SelroNor;

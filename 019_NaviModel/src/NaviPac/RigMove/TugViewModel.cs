@@ -3,7 +3,6 @@ using Alvetro.Common.ESerializer;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Alvetro.Utils.VesselsModes;
 using Alvetro.Utils.LiveData;
 using WeifenLuo.WinFormsUI.Docking;
 using CaltaTec;
@@ -14,9 +13,9 @@ using static Alvetro.Common.Utils.DirtyCheck;
 using Alvetro;
 using Alvetro.Common.MGeometry;
 using System.Windows.Forms;
-using static NaviModel.NaviPac.RigMove.NaviPacConnectionObject;
+using static NaviModel.NaviPac.NaviPacConnectionObject;
 using NaviSuiteCommunication;
-using NaviPacConnectionObject = NaviModel.NaviPac.RigMove.NaviPacConnectionObject;
+using NaviPacConnectionObject = NaviModel.NaviPac.NaviPacConnectionObject;
 using NaviModel.Dashboard;
 using NaviModelOptions.GeneralSettings;
 
@@ -31,7 +30,7 @@ namespace NaviModel.NaviPac.RigMove
 
         public override string GetLabel() { return EModel.Name; }
 
-        TugDefaultView _tugViewSettings = new TugDefaultView();
+        NaviModelOptions.GeneralSettings.TugDefaultView _tugViewSettings = new NaviModelOptions.GeneralSettings.TugDefaultView();
         /// <summary>
         /// Knots per metre per second, times the XY unit scale. With a scale of 1, a speed of 2 m/s
         /// gives about 3.888.

@@ -1,6 +1,6 @@
 using IDL.ALVETRO.NaviScanOutput;
 using NaviModel.DDS.Subscribers;
-using NaviScanCommunication.NaviScanPackages;
+using static NaviScanCommunication.NaviScanPackages;
 
 namespace NaviModel.NaviScan.Instruments
 {

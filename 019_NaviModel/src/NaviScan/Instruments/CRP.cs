@@ -3,7 +3,7 @@ using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using SelroNor;
 using Alvetro.Utils.LiveData;
-using NaviScanCommunication.NaviScanPackages;
+using static NaviScanCommunication.NaviScanPackages;
 using System;
 
 namespace NaviModel.NaviScan.Instruments

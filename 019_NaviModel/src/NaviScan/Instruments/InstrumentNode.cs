@@ -1,7 +1,7 @@
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using NaviScanCommunication.NaviScanPackages;
+using static NaviScanCommunication.NaviScanPackages;
 using System.Windows.Forms;
 
 namespace NaviModel.NaviScan.Instruments

@@ -1,7 +1,7 @@
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using NaviModel.DDS.Subscribers;
-using NaviScanCommunication.NaviScanPackages;
+using static NaviScanCommunication.NaviScanPackages;
 using System.Linq;
 using System.Windows.Forms;
 

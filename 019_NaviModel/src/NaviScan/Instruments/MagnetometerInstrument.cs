@@ -3,8 +3,7 @@ using Alvetro.Common.Model;
 using Alvetro.Common.Utils;
 using SelroNor;
 using Alvetro.Utils.LiveData;
-using NaviModel.NaviScan.CrpInstruments;
-using NaviScanCommunication.NaviScanPackages;
+using static NaviScanCommunication.NaviScanPackages;
 using Alvetro.Common.MGeometry;
 
 namespace NaviModel.NaviScan.Instruments

@@ -3,7 +3,7 @@ using SelroNor;
 using Alvetro.Utils;
 using IDL.ALVETRO.NaviScanOutput;
 using NaviModel.DDS.Subscribers;
-using NaviScanCommunication.NaviScanPackages;
+using static NaviScanCommunication.NaviScanPackages;
 using System;
 using System.Linq;
 using System.Windows.Forms;

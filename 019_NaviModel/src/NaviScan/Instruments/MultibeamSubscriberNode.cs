@@ -1,7 +1,7 @@
 using IDL.ALVETRO.NaviScanOutput;
 using NaviModel.DDS;
 using NaviModel.DDS.Subscribers;
-using NaviScanCommunication.NaviScanPackages;
+using static NaviScanCommunication.NaviScanPackages;
 
 namespace NaviModel.NaviScan.Instruments
 {

@@ -3,8 +3,7 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using Alvetro.DBIO.Filtering;
-using EModel;
-using EProfile;
+using static NaviModel.EProfile;
 using CaltaTec;
 using NaviModel.Commands;
 using NaviModel.OnlineCleaning;
@@ -20,7 +19,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using GlobalSingleton = EModel.GlobalSingleton;
+using GlobalSingleton = NaviModel.GlobalSingleton;
 using Pen = System.Drawing.Pen;
 
 namespace NaviModel.NaviScan.Instruments
@@ -149,7 +148,7 @@ namespace NaviModel.NaviScan.Instruments
 
             for (int i = 0; i < numberOfPoints; i++)
             {
-                var pointStatus = scan.getPoint(i, pi);
+                scan.getPoint(i, pi);
 
                 beamIdxs.Add(pi.beamIdx);
 

@@ -10,7 +10,7 @@ using Alvetro.Utils;
 using CaltaTec;
 using CaltaTec.Shaders;
 using ImageProcessing.Utils;
-using NaviScanCommunication.NaviScanPackages;
+using static NaviScanCommunication.NaviScanPackages;
 using OpenTK.Graphics.OpenGL;
 using static SelroNor.dynamicGridContent;
 using static CaltaTec.eGl;

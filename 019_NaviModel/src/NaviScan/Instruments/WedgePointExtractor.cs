@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using NaviScanCommunication.NaviScanPackages;
+using static NaviScanCommunication.NaviScanPackages;
 using static SelroNor.dynamicGridContent;
 
 //NaviModel

@@ -1,6 +1,6 @@
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using NaviScanCommunication.NaviScanPackages;
+using static NaviScanCommunication.NaviScanPackages;
 using System.Collections.Generic;
 
 namespace NaviModel.NaviScan.Instruments

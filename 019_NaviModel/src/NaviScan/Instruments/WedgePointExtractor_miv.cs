@@ -1,5 +1,5 @@
 using Alvetro.Common.MGeometry;
-using NaviScanCommunication.NaviScanPackages;
+using static NaviScanCommunication.NaviScanPackages;
 using System;
 using System.Collections.Generic;
 
@@ -46,8 +46,8 @@ namespace NaviModel.NaviScan.Instruments
 
             int totalPoints = 0;
             int maxStep_n_beams = stepSize / 2;
-            sinbg = Math.Sin(gyro * MGeodesy.MLatticeConv.DEG_TO_RAD);
-            cosbg = Math.Cos(gyro * MGeodesy.MLatticeConv.DEG_TO_RAD);
+            sinbg = Math.Sin(gyro * Alvetro.Common.MGeometry.Geometry.DEG2RAD);
+            cosbg = Math.Cos(gyro * Alvetro.Common.MGeometry.Geometry.DEG2RAD);
             x = mountingInfo.mnt_x;
             y = mountingInfo.mnt_y;
             // The mounting offset is rotated by the gyro and added to the position. This changes
@@ -61,8 +61,8 @@ namespace NaviModel.NaviScan.Instruments
             for (int beam = 0; beam < beams && beam < packet.BeamBearings_deg.Length; beam++)
             {
                 double b = gyro + mountingInfo.mnt_heading + packet.BeamBearings_deg[beam];
-                sinbg = Math.Sin(b * MGeodesy.MLatticeConv.DEG_TO_RAD);
-                cosbg = Math.Cos(b * MGeodesy.MLatticeConv.DEG_TO_RAD);
+                sinbg = Math.Sin(b * Alvetro.Common.MGeometry.Geometry.DEG2RAD);
+                cosbg = Math.Cos(b * Alvetro.Common.MGeometry.Geometry.DEG2RAD);
                 x = 0;
                 y = R;
                 xTmp = cosbg * x + sinbg * y;

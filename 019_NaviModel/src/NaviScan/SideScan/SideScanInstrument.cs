@@ -2,7 +2,7 @@ using Alvetro.Common.ESerializer;
 using SelroNor;
 using NaviModel.NaviScan.Instruments;
 using NaviModel.Waterfall;
-using NaviScanCommunication.NaviScanPackages;
+using static NaviScanCommunication.NaviScanPackages;
 using static NaviModel.Waterfall.Waterfall;
 
 namespace NaviModel.NaviScan.SideScan

@@ -8,10 +8,8 @@ using System.Windows.Forms;
 using OpenTK.Graphics.OpenGL;
 using System.Threading;
 
-using Alvetro.Common.Import;
 using Alvetro.Utils;
-using Alvetro.Utils.Extensions;
-using Alvetro.Utils.Mathx;
+using static Alvetro.Utils.Extensions;
 using Alvetro.Common.Utils;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.ESerializer;
@@ -20,13 +18,8 @@ using Alvetro.Common.Model;
 using CaltaTec;
 using CaltaTec.Textures;
 using CaltaTec.Shaders;
-using Alvetro.WorldSystem;
 
 using NaviModel;
-using NaviModel.TrackDancer;
-using NaviModel.NaviScan.TrackDancer;
-using NaviModel.PointCloud.MISSION;
-using NaviModel.PointCloud.BasicPointCloudData;
 using NaviModel.Event;
 using NaviModel.Waterfall;
 using Alvetro.Common.SystemExtensions;

@@ -1,5 +1,3 @@
-using NaviModel.NaviScan.OnlineConnection;
-using NaviModel.OnlineConnection.OnlineConnectionCollection;
 
 namespace NaviModel.OnlineConnection.ConnectionHandlers
 {

@@ -1,7 +1,7 @@
-using NaviScanCommunication.NaviScanPackages;
+using static NaviScanCommunication.NaviScanPackages;
 using System.Net;
 using Alvetro.Utils.AlvetroIO;
-using Alvetro.Utils.AlvetroIO.AlvetroOnline;
+using static Alvetro.Utils.AlvetroIO.AlvetroOnline;
 
 namespace NaviModel.OnlineConnection.ConnectionHandlers
 {

@@ -14,7 +14,7 @@ using NaviModel.DDS.Subscribers;
 using NaviModel.NaviScan.Instruments;
 using NaviScanCommunication;
 using NaviScanCommunication.Instruments;
-using NaviScanCommunication.NaviScanPackages;
+using static NaviScanCommunication.NaviScanPackages;
 
 namespace NaviModel.OnlineConnection.ConnectionHandlers
 {

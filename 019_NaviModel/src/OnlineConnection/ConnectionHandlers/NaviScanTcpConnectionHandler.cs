@@ -1,11 +1,10 @@
-using Alvetro.Vehicles.Controls;
 
 using NaviModel.Online;
 using NaviModel.Vehicles;
 
 using NaviScanCommunication;
 using NaviScanCommunication.Instruments;
-using NaviScanCommunication.NaviScanPackages;
+using static NaviScanCommunication.NaviScanPackages;
 
 using NaviSuiteCommunication;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Xml.Linq;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using NaviModel.Perio.Clustering;
 using NaviModel.Perio.Group_Information;

@@ -1,7 +1,7 @@
 using System.Xml.Linq;
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using NaviModel.Perio.Group_Information;
 using NaviModel.Perio.Importer_Information;
 using NaviModel.Perio.Channel_Information;

@@ -1,5 +1,5 @@
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using NaviModel.Perio.Clustering;
 using System;
 using System.Xml.Linq;

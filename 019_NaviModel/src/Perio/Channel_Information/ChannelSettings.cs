@@ -1,4 +1,4 @@
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using SelroNor;
 using System;
 using System.Xml.Linq;

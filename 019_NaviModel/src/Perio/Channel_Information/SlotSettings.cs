@@ -1,6 +1,6 @@
 using System.Xml.Linq;
 using NaviModel.Perio.UI_Objects;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 
 namespace NaviModel.Perio.Channel_Information
 {

@@ -1,8 +1,7 @@
-using NaviModel.Perio.Base.Database;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using static NaviModel.Perio.Clustering.PerioState;
+using static NaviModel.Perio.PerioState;
 
 namespace NaviModel.Perio.Clustering
 {

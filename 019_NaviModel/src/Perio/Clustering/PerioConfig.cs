@@ -1,4 +1,3 @@
-using NaviModel.Rockets.Base;
 using System.Xml.Linq;
 using System.Collections.Generic;
 using System;

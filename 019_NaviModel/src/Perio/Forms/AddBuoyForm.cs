@@ -1,3 +1,9 @@
+using NaviModel.Perio.Buoy_Information;
+using NaviModel.Perio.Group_Information;
+using NaviModel.Perio.Logging;
+using static SelroNor.AutoControl;
+using Ctrls = SelroNor;
+
 namespace NaviModel.Perio.Forms;
 
 /// <summary>

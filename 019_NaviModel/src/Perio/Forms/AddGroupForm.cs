@@ -1,3 +1,8 @@
+using System.Collections.Generic;
+using NaviModel.Perio.Group_Information;
+using static SelroNor.AutoControl;
+using Ctrls = SelroNor;
+
 namespace NaviModel.Perio.Forms;
 
 /// <summary>

@@ -1,3 +1,8 @@
+using NaviModel.Perio.Radio_Information;
+using NaviModel.Perio.Logging;
+using static SelroNor.AutoControl;
+using Ctrls = SelroNor;
+
 namespace NaviModel.Perio.Forms;
 
 /// <summary>

@@ -94,11 +94,11 @@ namespace NaviModel.Perio.Forms
             get { return _contextMenuCommand ?? (_contextMenuCommand = new RelayCommand(OnContextMenu, CanExecute)); }
         }
         /// <summary>
-        /// Both commands are disabled while State is None.
+        /// Both commands are disabled while State is Disabled.
         /// </summary>
         bool CanExecute()
         {
-            return State != ItemStateType.None;
+            return State != ItemStateType.Disabled;
         }
 
         void OnContextMenu()

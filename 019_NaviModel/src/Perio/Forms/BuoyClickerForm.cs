@@ -1,3 +1,8 @@
+using NaviModel.Perio.Buoy_Information;
+using NaviModel.Perio.Clicker_Information;
+using static SelroNor.AutoControl;
+using Ctrls = SelroNor;
+
 namespace NaviModel.Perio.Forms;
 
 /// <summary>

@@ -1,3 +1,8 @@
+using System;
+using Alvetro.Utils;
+using static SelroNor.AutoControl;
+using Ctrls = SelroNor;
+
 namespace NaviModel.Perio.Forms;
 
 /// <summary>

@@ -1,3 +1,6 @@
+using System.Linq;
+using System.Windows;
+
 namespace NaviModel.Perio.Forms
 {
     /// <summary>

@@ -1,3 +1,6 @@
+using static SelroNor.AutoControl;
+using Ctrls = SelroNor;
+
 namespace NaviModel.Perio.Forms;
 
 /// <summary>

@@ -1,3 +1,6 @@
+using System.Windows;
+using System.Windows.Controls;
+
 namespace NaviModel.Perio.Forms;
 
 /// <summary>

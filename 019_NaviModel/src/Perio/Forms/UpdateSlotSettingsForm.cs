@@ -1,6 +1,6 @@
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
-using NaviModel.Rockets.UpdateDataManagement.Base;
+using SelroNor;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 using System.Xml.Serialization;
 using NaviModel.Perio.Channel_Information;
 

@@ -1,5 +1,5 @@
 using System.Xml.Linq;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using NaviModel.Perio.Channel_Information;
 

@@ -10,13 +10,13 @@ namespace NaviModel.Perio.Logging {
 
         public static void Log(string logMessage) {
             // A state not listed here, such as one meaning logging is off, drops the message.
-            // LoggingToFileAndDisplay only reaches the display call.
+            // LoggingToFileAndConsole and LoggingAll only reach the display call.
             switch (PerioManager.DebugLoggingState) {
                 case PerioManager.LoggingState.LoggingToFile:
                     Alvetro.Utils.ECrashLog.sLogMessage(logMessage);
                     break;
-                case PerioManager.LoggingState.LoggingToDisplay:
-                case PerioManager.LoggingState.LoggingToFileAndDisplay:
+                case PerioManager.LoggingState.LoggingToFileAndConsole:
+                case PerioManager.LoggingState.LoggingAll:
                     GlobalSingleton.LogError(logMessage);
                     break;
             }

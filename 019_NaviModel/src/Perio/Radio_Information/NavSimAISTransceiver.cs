@@ -7,7 +7,6 @@ using static Alvetro.Common.AlertCenter.AlertAbout;
 using SelroNor;
 using Alvetro.Utils.AIS;
 using NaviModel.Perio.Buoy_Information;
-using NaviModel.Perio.Common;
 using NaviModel.Perio.Network_communication.Connection_Events;
 using NaviModel.Perio.NavSim_Protocol.Response;
 using NaviModel.Perio.UI_Objects;
@@ -105,7 +104,7 @@ namespace NaviModel.Perio.Radio_Information
                 PerioLogger.Log("AISTransceiver-StatusCallback", "Flushing is required");
             }
 
-            PositionFixState = status.GNSSPositionFixReceived ? Common.PositionFixState.PositionFixed : Common.PositionFixState.NotPositionFixed;
+            PositionFixState = status.GNSSPositionFixReceived ? PositionFixState.Received : PositionFixState.NotReceived;
             Refresh?.Invoke();
         }
 

@@ -139,7 +139,7 @@ namespace NaviModel.Perio.Radio_Information
 				return ActionResult.Timeout;
             }
 
-            if (responseMessage.Response != ResponseCode.Success)
+            if (responseMessage.Response != ResponseType.Success)
             {
                 return ActionResult.Error;
             }
@@ -256,7 +256,7 @@ namespace NaviModel.Perio.Radio_Information
                         {
                             if (UIPerio.NewVersion)
                             {
-                                if (responseMessage.Response != ResponseCode.Success)
+                                if (responseMessage.Response != ResponseType.Success)
                                 {
                                     Alert(AlertType.Message, settings.Name + ": Response", $"{invokingCommand} was successful", null);
                                 }
@@ -265,7 +265,7 @@ namespace NaviModel.Perio.Radio_Information
                                     Alert(AlertType.Error, settings.Name + ": Response", $"{invokingCommand} was rejected and not executed as it caused an error: {responseMessage.Response.FriendlyName()}. Remove or edit the buoy and correct the issue", null);
                                 }
                             }
-                            else if (responseMessage.Response == ResponseCode.Success)
+                            else if (responseMessage.Response == ResponseType.Success)
                             {
                                 Alert(AlertType.Message, settings.Name + ": Response", $"{invokingCommand} was successful", null);
                             }
@@ -274,7 +274,7 @@ namespace NaviModel.Perio.Radio_Information
                                 Alert(AlertType.Error, settings.Name + ": Response", $"{invokingCommand} was rejected and not executed as it caused an error: {responseMessage.Response.FriendlyName()}. Remove or edit the buoy and correct the issue", null);
                             }
                         }
-                        else if (responseMessage.Response == ResponseCode.Success)
+                        else if (responseMessage.Response == ResponseType.Success)
                         {
                             Alert(AlertType.Message, settings.Name + ": Response", $"{invokingCommand} was successful", null);
                         }

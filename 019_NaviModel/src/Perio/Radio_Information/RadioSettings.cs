@@ -1,5 +1,5 @@
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using NaviModel.Perio.Network_communication.Network_Settings;
 using System;

@@ -12,7 +12,6 @@ using System.Windows.Media.Media3D;
 using NaviModel.ActionItems;
 using CaltaTec;
 using NaviModel.Perio.Buoy_Information;
-using NaviModel.Perio.VirtualBoundary;
 using NaviModel.Perio.Logging;
 using NaviModel.Perio.Clustering;
 

@@ -1,7 +1,7 @@
 using EGstreamer.Pipelines;
 using Alvetro.Common.ESerializer;
 using SelroNor;
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 using Alvetro.Utils;
 using NaviModel.ActionItems;
 using NaviModel.Photogrammetry.GstreamerPipelines;

@@ -1,6 +1,6 @@
 using System;
 using System.Threading;
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 using Alvetro.Common.ESerializer;
 using NaviModel.Photogrammetry.GstreamerPipelines;
 using NaviModel.Photogrammetry.Data_Handling;
@@ -9,7 +9,7 @@ using LanroTor;
 using NaviModel.Photogrammetry.VideoStreamer;
 using JalriNor.Api;
 using EGstreamer;
-using SelroNor.ESelectable;
+using static SelroNor.ESelectable;
 using Alvetro.Utils;
 using NaviModel.Photogrammetry.NavDataProvider;
 using NaviModel.Photogrammetry.Interface;

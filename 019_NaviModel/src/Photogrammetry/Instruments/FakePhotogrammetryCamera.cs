@@ -1,4 +1,4 @@
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 using EGstreamer.Pipelines;
 using Alvetro.Common.ESerializer;
 using NaviModel.Photogrammetry.Interface;

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 using Alvetro.Utils;
 using EGstreamer.Pipelines;
 using Alvetro.Common.ESerializer;

@@ -1,5 +1,5 @@
 using System;
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 using EGstreamer.Pipelines;
 using Alvetro.Common.ESerializer;
 using NaviModel.Photogrammetry.Interface;

@@ -1,5 +1,5 @@
 using Alvetro.Utils.LiveData;
-using NaviModel.DrawInfo;
+using static NaviModel.DrawInfo;
 using NaviModel.Photogrammetry.Overlay;
 
 namespace NaviModel.Photogrammetry.Interface

@@ -27,14 +27,14 @@ namespace NaviModel.Photogrammetry.NavDataProvider
             this.bradanexApiInstance = bradanexApiInstance;
 
             attitudeProvider = new BradanexAttitudeDataProvider(bradanexApiInstance);
-            bradanexApiInstance.SetCallback<NavData>(BradanexCallbackTypes.nav_data, OnNavDataReceived);
-            bradanexApiInstance.SetCallback<SystemStatus>(BradanexCallbackTypes.system_status, OnSystemStatusReceived);
+            bradanexApiInstance.SetCallback<NavData>(BradanexCallbackTypes.NavDataCallback, OnNavDataReceived);
+            bradanexApiInstance.SetCallback<SystemStatus>(BradanexCallbackTypes.SystemStatusCallback, OnSystemStatusReceived);
         }
 
         public void Dispose()
         {
-            bradanexApiInstance.RemoveCallback<NavData>(BradanexCallbackTypes.nav_data, OnNavDataReceived);
-            bradanexApiInstance.RemoveCallback<SystemStatus>(BradanexCallbackTypes.system_status, OnSystemStatusReceived);
+            bradanexApiInstance.RemoveCallback<NavData>(BradanexCallbackTypes.NavDataCallback, OnNavDataReceived);
+            bradanexApiInstance.RemoveCallback<SystemStatus>(BradanexCallbackTypes.SystemStatusCallback, OnSystemStatusReceived);
         }
 
         public event EventHandler NavDataUpdated;

@@ -3,7 +3,7 @@ using System.Linq;
 using Alvetro.Common.ESerializer;
 using SelroNor;
 using Alvetro.Utils.LiveData;
-using NaviModel.DrawInfo;
+using static NaviModel.DrawInfo;
 using NaviModel.Photogrammetry.Interface;
 
 namespace NaviModel.Photogrammetry.Overlay

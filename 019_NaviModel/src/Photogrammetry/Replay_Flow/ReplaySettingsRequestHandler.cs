@@ -39,7 +39,7 @@ namespace NaviModel.Photogrammetry.Replay_Flow
 				{
 					data_publishing_rate_hz = 4,
 					max_bit_rate_Mbps = 20,
-					video_scale_factor = VideoScaleFactor.Original
+					video_scale_factor = VideoScaleFactor.ONE
 				},
 				device_logging_settings = new DeviceLoggingSettings
 				{

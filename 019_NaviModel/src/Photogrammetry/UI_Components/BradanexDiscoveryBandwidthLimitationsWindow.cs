@@ -1,6 +1,6 @@
 using Alvetro.Common.MGeometry;
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 using System.Drawing;
 
 namespace NaviModel.Photogrammetry.UI_Components

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 using LanroTor;
 using LanroTor.CustomSettings;
 using JalriNor.Api;
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 using Alvetro.Common.Utils;
 using NaviModel.Photogrammetry.VideoStreamer;
 using NaviModel.Photogrammetry.Interface;
@@ -135,7 +135,7 @@ namespace NaviModel.Photogrammetry.UI_Components
                 // EnqueueVideoResolution uses the same mapping in reverse.
                 videoResolutionIndex =
                     bradanexSettingsManager.CurrentSettings.streaming_settings.Value.video_scale_factor ==
-                    VideoScaleFactor.Full ? 0 : 1;
+                    VideoScaleFactor.ONE ? 0 : 1;
             }
             else
             {
@@ -725,7 +725,7 @@ namespace NaviModel.Photogrammetry.UI_Components
             SettingsRequest settingsRequest = new SettingsRequest();
             settingsRequest.streaming_settings = new StreamingSettings
             {
-                video_scale_factor = videoResolutionIndex == 0 ? VideoScaleFactor.Full : VideoScaleFactor.LowLatency
+                video_scale_factor = videoResolutionIndex == 0 ? VideoScaleFactor.ONE : VideoScaleFactor.HALF
             };
 
             bradanexSettingsManager.EnqueueSettingsRequest(settingsRequest);

@@ -1,5 +1,5 @@
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 using NaviModel;
 using NaviModel.Photogrammetry.Data_Handling;
 using NaviModel.Photogrammetry.NavDataProvider;

@@ -1,6 +1,6 @@
 using System;
-using SelroNor.AutoForm;
-using SelroNor.AutoControl;
+using static SelroNor.AutoForm;
+using static SelroNor.AutoControl;
 using Alvetro.Common.Utils;
 using NaviModel.ROV_Protocols;
 using JalriNor.Api;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using SelroNor.AutoForm;
-using SelroNor.AutoControl;
+using static SelroNor.AutoForm;
+using static SelroNor.AutoControl;
 using Alvetro.Common.Utils;
 using JalriNor.Api;
 

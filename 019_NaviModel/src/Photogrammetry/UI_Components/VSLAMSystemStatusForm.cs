@@ -1,5 +1,5 @@
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 using NaviModel.Photogrammetry.LogDownloader;
 using Alvetro.Utils;
 using System;
@@ -112,13 +112,13 @@ namespace NaviModel.Photogrammetry.UI_Components
             string formattedProductType = string.Empty;
             switch (productType)
             {
-                case ProductType.DiscoveryStereo:
+                case ProductType.DISCOVERY_STEREO:
                     formattedProductType = "Discovery Stereo";
                     break;
-                case ProductType.DiscoveryMono:
+                case ProductType.DISCOVERY_MONO:
                     formattedProductType = "Discovery Mono";
                     break;
-                case ProductType.None:
+                case ProductType.UNKNOWN:
                     formattedProductType = "";
                     break;
                 default:

@@ -1,4 +1,4 @@
-using Alvetro.Common.MGeometry.SE3;
+using static Alvetro.Common.MGeometry.SE3;
 
 namespace NaviModel.Photogrammetry.Update
 {

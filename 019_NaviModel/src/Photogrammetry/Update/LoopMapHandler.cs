@@ -1,5 +1,5 @@
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeometry.SE3;
+using static Alvetro.Common.MGeometry.SE3;
 using IDL;
 using SLAMBridge;
 

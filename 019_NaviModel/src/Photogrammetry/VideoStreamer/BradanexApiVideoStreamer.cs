@@ -28,7 +28,7 @@ namespace NaviModel.Photogrammetry.VideoStreamer
         public void StartVideoStream()
         {
             bradanexApiInstance.SetCallback<VideoPacket>(
-                BradanexCallbackTypes.VideoStream,
+                BradanexCallbackTypes.VideoPacketCallback,
                 InternalVideoStreamCallback);
             IsStreaming = true;
         }
@@ -40,7 +40,7 @@ namespace NaviModel.Photogrammetry.VideoStreamer
         public void StopVideoStream()
         {
             bradanexApiInstance?.RemoveCallback<VideoPacket>(
-                BradanexCallbackTypes.VideoStream,
+                BradanexCallbackTypes.VideoPacketCallback,
                 InternalVideoStreamCallback);
             IsStreaming = false;
             videoPipeline?.Stop();

@@ -9,9 +9,9 @@ using static Alvetro.Common.PointCloud.OctreeLoader;
 using Alvetro.Utils;
 using NaviModel.Pointcloud.Database.ColorModes;
 using CaltaTec;
-using CaltaTec.ECamera;
+using static CaltaTec.ECamera;
 using OpenTK.Graphics.OpenGL;
-using static GlobalSingleton;
+using static NaviModel.GlobalSingleton;
 
 namespace NaviModel.Pointcloud.Database
 {

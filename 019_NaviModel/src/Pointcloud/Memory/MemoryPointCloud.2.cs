@@ -1,7 +1,7 @@
 using Alvetro;
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using CaltaTec;
 using NaviScanCommunication.DataModels;
@@ -670,7 +670,7 @@ namespace NaviModel.Pointcloud.Memory
         {
             if (m_Children.Count == 0)
             {
-                m_rootNode.SelectByIntensity(min, max);
+                m_rootNode.SelectByIntensity(min, max, selectionModes.New);
             }
             else
             {

@@ -1,3 +1,4 @@
+using Alvetro.Common.Utils;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -7,7 +7,7 @@ using System.IO;
 using System.Linq;
 using Alvetro.Common.MGeometry;
 using CaltaTec;
-using CaltaTec.ECamera;
+using static CaltaTec.ECamera;
 using ZenbeDex;
 using Alvetro.DBIO;
 using Alvetro.Utils;

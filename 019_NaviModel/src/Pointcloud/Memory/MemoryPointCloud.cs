@@ -35,7 +35,7 @@ namespace NaviModel.Pointcloud.Memory
     using Container = Alvetro.Common.ESerializer.ContainerV1;
     using ContainerV2 = Alvetro.Common.ESerializer.ContainerV0;
     using Alvetro.Common.Model;
-    using MGeodesy;
+    using Alvetro.MGeodesy;
     using Alvetro.MGeodesy;
     using Alvetro.MGeodesy.Definitions;
     using Alvetro.SVProfiles;

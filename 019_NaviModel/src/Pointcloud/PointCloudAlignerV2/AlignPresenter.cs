@@ -587,9 +587,9 @@ namespace NaviModel.Pointcloud.PointCloudAlignerV2
             _editIdx = rowIndex;
             Cursor cur = DataModel.getCursorFromResources("AddFix.cur");
 
-            if (_view.EditStyle == EditStyle.Pointcloud || buttonName == "Click to add point")
+            if (_view.EditStyle == EditStyle.PointSelect || buttonName == "Click to add point")
             {
-                if (_view.SelectMode == SelectMode.Pointcloud)
+                if (_view.SelectMode == SelectMode.PointSnap)
                 {
                     _target_waypoint = true;
                     _pEdit = true;
@@ -660,7 +660,7 @@ namespace NaviModel.Pointcloud.PointCloudAlignerV2
             Cursor cur = DataModel.getCursorFromResources("AddFix.cur");
             _maps._targetNode.mapView.Cursor =  cur;
 
-            if (_view.SelectMode == SelectMode.Pointcloud)
+            if (_view.SelectMode == SelectMode.PointSnap)
             {
                 _target_waypoint = true;
                 GlobalSingleton.DataModel.Select(_targetDbPointcloud);
@@ -748,9 +748,9 @@ namespace NaviModel.Pointcloud.PointCloudAlignerV2
 
             _editIdx = rowIndex;
             _maps._srcNode.SetSelected(true);
-            if (_view.EditStyle == EditStyle.Pointcloud || buttonName == "Click to add point")
+            if (_view.EditStyle == EditStyle.PointSelect || buttonName == "Click to add point")
             {
-                if (_view.SelectMode == SelectMode.Pointcloud)
+                if (_view.SelectMode == SelectMode.PointSnap)
                 {
                     _pEdit = true;
                     GlobalSingleton.DataModel.Select(_srcDbPointcloud);
@@ -786,7 +786,7 @@ namespace NaviModel.Pointcloud.PointCloudAlignerV2
             }
             else if (_view.EditStyle == EditStyle.Drag)
             {
-                if (_view.SelectMode == SelectMode.Pointcloud) {
+                if (_view.SelectMode == SelectMode.PointSnap) {
                     EMessageBox.ShowError("Point select does not have a drag edit mode implemented. Please select Point Select for editing", "Incorrect edit method");
                     return;
                 }
@@ -806,7 +806,7 @@ namespace NaviModel.Pointcloud.PointCloudAlignerV2
             }
             else if (_view.EditStyle == EditStyle.DataInput)
             {
-                if (_view.SelectMode == SelectMode.Pointcloud)
+                if (_view.SelectMode == SelectMode.PointSnap)
                 {
                     EMessageBox.ShowError("Point select does not have a drag edit mode implemented. Please select Point Select for editing", "Incorrect edit method");
                     return;
@@ -825,7 +825,7 @@ namespace NaviModel.Pointcloud.PointCloudAlignerV2
 
             _maps._srcNode.mapView.Cursor = cur;
 
-            if (_view.SelectMode == SelectMode.Pointcloud)
+            if (_view.SelectMode == SelectMode.PointSnap)
             {
                 GlobalSingleton.DataModel.Select(_srcDbPointcloud);
                 _srcDbPointcloud.onMouseDownEvent += OnMouseDownClickedSrcPoint;

@@ -1,7 +1,7 @@
 using System;
 
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 
 namespace NaviModel.ROV_Controllers.Forms; 
 

@@ -1,8 +1,7 @@
 using System;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Utils;
-using ENavi;
 
 namespace NaviModel.ROV_Controllers.Forms;
 

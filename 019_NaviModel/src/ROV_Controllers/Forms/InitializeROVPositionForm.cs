@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
+using SelroNor;
 
-using ENavi;
 
 namespace NaviModel.ROV_Controllers.Forms; 
 

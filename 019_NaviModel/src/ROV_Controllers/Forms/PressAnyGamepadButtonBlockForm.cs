@@ -1,5 +1,5 @@
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 
 namespace NaviModel.ROV_Controllers.Forms; 
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using EJoystick.Gamepad;
 using EJoystick.Gamepad.Event_Arguments;
 using NaviModel.ROV_Protocols.Joystick_Information;
@@ -82,9 +82,9 @@ namespace NaviModel.ROV_Controllers.Forms
 					// Gives each physical axis to at most one entry: whichever entry held the
 					// moved axis is set to Unknown first.
 					KeyValuePair<JoystickAxis, GamepadAnalogStick.AxisType> existingAxis = GetExistingAxis();
-					if (existingAxis.Value != GamepadAnalogStick.AxisType.Unknown)
+					if (existingAxis.Value != GamepadAnalogStick.AxisType.Unbound)
 					{
-						axisControls[existingAxis.Key] = GamepadAnalogStick.AxisType.Unknown;
+						axisControls[existingAxis.Key] = GamepadAnalogStick.AxisType.Unbound;
 					}
 					axisControls.Remove(keyValuePair.Key);
 					axisControls.Add(keyValuePair.Key, analogAxisMoved);
@@ -111,7 +111,7 @@ namespace NaviModel.ROV_Controllers.Forms
 				}
 			}
 			// Yaw is only a placeholder key here; callers test for Unknown, not for the key.
-			return new KeyValuePair<JoystickAxis, GamepadAnalogStick.AxisType>(JoystickAxis.Yaw, GamepadAnalogStick.AxisType.Unknown);
+			return new KeyValuePair<JoystickAxis, GamepadAnalogStick.AxisType>(JoystickAxis.Yaw, GamepadAnalogStick.AxisType.Unbound);
 		}
 
 		private void OnDefaultClick()
@@ -179,7 +179,7 @@ namespace NaviModel.ROV_Controllers.Forms
 				}
 				// A later axis past the threshold in the same event overwrites this choice, so the
 				// last qualifying axis wins.
-				analogAxisMoved = GamepadAnalogStick.AxisType.XAxis;
+				analogAxisMoved = GamepadAnalogStick.AxisType.X;
 				dialogBlockForm.Close();
 			}
 			if (args.AnalogState.AxisState.Y >= gamepadRange * REGISTER_THRESHOLD || args.AnalogState.AxisState.Y <= -gamepadRange * REGISTER_THRESHOLD)
@@ -188,7 +188,7 @@ namespace NaviModel.ROV_Controllers.Forms
 				{
 					return;
 				}
-				analogAxisMoved = GamepadAnalogStick.AxisType.YAxis;
+				analogAxisMoved = GamepadAnalogStick.AxisType.Y;
 				dialogBlockForm.Close();
 			}
 			if (args.AnalogState.AxisState.Z >= gamepadRange * REGISTER_THRESHOLD || args.AnalogState.AxisState.Z <= -gamepadRange * REGISTER_THRESHOLD)
@@ -197,7 +197,7 @@ namespace NaviModel.ROV_Controllers.Forms
 				{
 					return;
 				}
-				analogAxisMoved = GamepadAnalogStick.AxisType.ZAxis;
+				analogAxisMoved = GamepadAnalogStick.AxisType.Z;
 				dialogBlockForm.Close();
 			}
 			if (args.AnalogState.RotationState.XRotation >= gamepadRange * REGISTER_THRESHOLD || args.AnalogState.RotationState.XRotation <= -gamepadRange * REGISTER_THRESHOLD)
@@ -206,7 +206,7 @@ namespace NaviModel.ROV_Controllers.Forms
 				{
 					return;
 				}
-				analogAxisMoved = GamepadAnalogStick.AxisType.XRotation;
+				analogAxisMoved = GamepadAnalogStick.AxisType.X_ROTATION;
 				dialogBlockForm.Close();
 			}
 			// When ignoreYRotation is set, Y rotation is never picked, however far it moves.
@@ -216,7 +216,7 @@ namespace NaviModel.ROV_Controllers.Forms
 				{
 					return;
 				}
-				analogAxisMoved = GamepadAnalogStick.AxisType.YRotation;
+				analogAxisMoved = GamepadAnalogStick.AxisType.Y_ROTATION;
 				dialogBlockForm.Close();
 			}
 			if (args.AnalogState.RotationState.ZRotation >= gamepadRange * REGISTER_THRESHOLD || args.AnalogState.RotationState.ZRotation <= -gamepadRange * REGISTER_THRESHOLD)
@@ -225,7 +225,7 @@ namespace NaviModel.ROV_Controllers.Forms
 				{
 					return;
 				}
-				analogAxisMoved = GamepadAnalogStick.AxisType.ZRotation;
+				analogAxisMoved = GamepadAnalogStick.AxisType.Z_ROTATION;
 				dialogBlockForm.Close();
 			}
 		}

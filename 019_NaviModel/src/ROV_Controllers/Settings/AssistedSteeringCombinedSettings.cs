@@ -1,8 +1,8 @@
 using Alvetro.Common.Utils;
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 
-using Alvetro.Common.MGeometry.SE3;
+using static Alvetro.Common.MGeometry.SE3;
 
 using NaviModel.ROV_Controllers.Settings;
 using NaviModel.ROV_Protocols;

@@ -1,6 +1,6 @@
 using Alvetro.Common.Utils;
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 using NaviModel.ROV_Protocols;
 using NaviModel.ROV_Protocols.Controllers.Complex_Controllers;
 using NaviModel.ROV_Protocols.Controllers.Interfaces;

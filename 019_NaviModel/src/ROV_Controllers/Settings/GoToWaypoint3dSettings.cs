@@ -1,4 +1,4 @@
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 using NaviModel.ROV_Protocols;
 using NaviModel.ROV_Protocols.Controllers.Complex_Controllers;
 using NaviModel.ROV_Protocols.Controllers.Interfaces;

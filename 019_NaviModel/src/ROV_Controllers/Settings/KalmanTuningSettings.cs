@@ -1,4 +1,4 @@
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 using NaviModel.ROV_Protocols.Control_Allocation;
 using NaviModel.ROV_Protocols.ROV_Simulator;
 

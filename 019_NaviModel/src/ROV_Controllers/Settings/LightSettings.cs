@@ -1,29 +1,20 @@
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 using SelroNor.AutoForm.Attributes;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using Alvetro.DBIO.Settings;
-using Alvetro.Model3DIO.Model;
 using Alvetro.Utils;
 using NaviModel.ROV_Controllers.Settings;
+using NaviModel.ROV_Protocols;
 using NaviModel.ROV_Protocols.BLUEROVPROTOCOL;
 using NaviModel.ROV_Protocols.Calibrators;
-using NaviModel.ROV_Protocols.Calibrators.FRNAV_Calibrator;
 using NaviModel.ROV_Protocols.Control_Allocation;
-using NaviModel.ROV_Protocols.ControlSystemPartitions;
 using NaviModel.ROV_Protocols.Controllers.Complex_Controllers;
 using NaviModel.ROV_Protocols.Controllers.Interfaces;
-using NaviModel.ROV_Protocols.Controllers.SimpleControllers;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Instrument_Information;
-using NaviModel.ROV_Protocols.ROV_Frame_Information.ROV_Instruments;
-using NaviModel.ROV_Protocols.ROV_Physics.ROV_Hydrodynamics;
-using NaviModel.ROV_Protocols.ROV_Physics.ROV_Simulator.DataPackets;
 using NaviModel.ROV_Protocols.ROV_Simulator;
-using NaviModel.ROV_Protocols.ROV_Simulator.ROV_Environment.SEnvironmentModel;
-using NaviModel.ROV_Protocols.ROV_Simulator.ROV_Tools;
 using NaviModel.ROV_Protocols.ROV_Simulator.ROV_Tools.SingleRovTools.Manipulator;
-using NaviModel.ROV_Protocols.SPC;
 using System;
 
 namespace NaviModel.ROV_Controllers.Settings

@@ -1,8 +1,7 @@
 using SelroNor;
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 using Alvetro.Utils;
-using Alvetro.Common.Utils.Collections;
 using MissionDesigner;
 using MissionDesigner.MissionProperties;
 using NaviModel.ROV_Controllers.Forms;

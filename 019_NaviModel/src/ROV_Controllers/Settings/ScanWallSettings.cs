@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Alvetro.Common.Utils;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using static SelroNor.AutoForm;
 using NaviModel.ROV_Protocols;
 using NaviModel.ROV_Protocols.Controllers.Complex_Controllers;

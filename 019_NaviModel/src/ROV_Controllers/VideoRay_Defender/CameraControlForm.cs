@@ -1,8 +1,8 @@
 using NaviModel.ROV_Protocols;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Instrument_Information;
 using NaviModel.ROV_Protocols.VideoRay_Protocol.VideoRay_Defender;
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 
 namespace NaviModel.ROV_Controllers.VideoRay_Defender
 {

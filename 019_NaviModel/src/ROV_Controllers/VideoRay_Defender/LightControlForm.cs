@@ -1,5 +1,5 @@
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Instrument_Information;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 
 namespace NaviModel.ROV_Controllers.VideoRay_Defender
 {

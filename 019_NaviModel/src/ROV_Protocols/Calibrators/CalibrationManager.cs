@@ -278,10 +278,10 @@ namespace NaviModel.ROV_Protocols.Calibrators
                 foreach (ICalibratableSensor sensor in payload.SensorPayload
                     .GetCalibratableSensors())
                 {
-                    if (sensor is ICalibratableAccelerometer accelerometer)
+                    if (sensor is ICalibratableAccelerometer)
                     {
                         KeyValuePair<int, string> newProgressStage =
-                            accelerometer.GetCalibrationProgress().ProgressStage;
+                            sensor.GetCalibrationProgress().ProgressStage;
                         if (newProgressStage.Key < progressStage.Key)
                         {
                             progressStage =

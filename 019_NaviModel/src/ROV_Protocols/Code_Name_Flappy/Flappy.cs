@@ -9,7 +9,7 @@ using CaltaTec;
 using ENMSelectable;
 using Alvetro.Utils;
 using SelroNor;
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 using Alvetro.Common.MGeometry;
 using Alvetro.Teledyne_Bowtech_LED_K_3200.Protocol;
 using NaviModel.ROV_Protocols.BLUEROVPROTOCOL.MAVLink_Components;
@@ -159,7 +159,7 @@ namespace NaviModel.ROV_Protocols.Code_Name_Flappy
                 return;
 
             Flappy sea = GlobalSingleton.DataModel.GetManager<Flappy>(true);
-            sea.OpenPinWindows();
+            sea.OpenToolWindows();
             sea.InitializeSetup();
             sea.InitializeComponents(false);
         }

@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using BowTech.CANControl;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using static SelroNor.AutoForm;
 using Alvetro.Common.Utils;
 using NaviModel.ROV_Protocols.Lights;

@@ -1,8 +1,7 @@
 using System.Linq;
 using System.Collections.Generic;
-using BowTech.CANControl;
 using SelroNor;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using static SelroNor.AutoForm;
 
 using Alvetro.Common.Utils;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeometry.SE3;
+using static Alvetro.Common.MGeometry.SE3;
 using Alvetro.Utils;
 using NaviModel.Perio;
 using NaviModel.ROV_Protocols.Controllers.Basic_Controllers;
@@ -250,11 +250,11 @@ namespace NaviModel.ROV_Protocols.Controllers
             }
         }
 
-        public object UpdateComplexController(object updates)
+        public object UpdateComplexController(params object[] updates)
         {
             lock (controllerLock)
             {
-                return this.complexController?.Update(updates);
+                return this.complexController?.Update(updates.Length == 1 ? updates[0] : updates);
             }
         }
 

@@ -1,7 +1,5 @@
 using Alvetro.Utils;
-using EUtils;
 
-using GlobCoordinates;
 using MissionDesigner;
 using MissionDesigner.Missions;
 

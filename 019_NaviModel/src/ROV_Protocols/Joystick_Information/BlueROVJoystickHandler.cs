@@ -55,18 +55,18 @@ namespace NaviModel.ROV_Protocols.Joystick_Information
                 this.JoystickButtonHandler.AddDefault(new ButtonAction(Category.AssistedSteering, Action.PitchDown), null);
 
                 // Camera
-                this.JoystickButtonHandler.AddDefault(new ButtonAction(Category.Camera, Action.CameraTiltUp), new EJoystick.Gamepad.GamepadButton(EJoystick.Gamepad.GamepadButton.BUTTON_TYPE.Y, 3));
-                this.JoystickButtonHandler.AddDefault(new ButtonAction(Category.Camera, Action.CameraTiltDown), new EJoystick.Gamepad.GamepadButton(EJoystick.Gamepad.GamepadButton.BUTTON_TYPE.Y, 0));
+                this.JoystickButtonHandler.AddDefault(new ButtonAction(Category.Camera, Action.CameraTiltUp), new EJoystick.Gamepad.GamepadButton(EJoystick.Gamepad.GamepadButton.BUTTON_TYPE.BUTTON, 3));
+                this.JoystickButtonHandler.AddDefault(new ButtonAction(Category.Camera, Action.CameraTiltDown), new EJoystick.Gamepad.GamepadButton(EJoystick.Gamepad.GamepadButton.BUTTON_TYPE.BUTTON, 0));
 
                 // Manip
-                this.JoystickButtonHandler.AddDefault(new ButtonAction(Category.Manip, Action.ManipulatorOpen), new EJoystick.Gamepad.GamepadButton(EJoystick.Gamepad.GamepadButton.BUTTON_TYPE.Y, 2));
-                this.JoystickButtonHandler.AddDefault(new ButtonAction(Category.Manip, Action.ManipulatorClose), new EJoystick.Gamepad.GamepadButton(EJoystick.Gamepad.GamepadButton.BUTTON_TYPE.Y, 1));
+                this.JoystickButtonHandler.AddDefault(new ButtonAction(Category.Manip, Action.ManipulatorOpen), new EJoystick.Gamepad.GamepadButton(EJoystick.Gamepad.GamepadButton.BUTTON_TYPE.BUTTON, 2));
+                this.JoystickButtonHandler.AddDefault(new ButtonAction(Category.Manip, Action.ManipulatorClose), new EJoystick.Gamepad.GamepadButton(EJoystick.Gamepad.GamepadButton.BUTTON_TYPE.BUTTON, 1));
 
                 // Lights1 (screw-light)
                 this.JoystickButtonHandler.AddDefault(new ButtonAction(Category.Lights, Action.LightsEnable), null);
                 this.JoystickButtonHandler.AddDefault(new ButtonAction(Category.Lights, Action.LightsDisable), null);
-                this.JoystickButtonHandler.AddDefault(new ButtonAction(Category.Lights, Action.Lights1Up), new EJoystick.Gamepad.GamepadButton(EJoystick.Gamepad.GamepadButton.BUTTON_TYPE.X, 1));
-                this.JoystickButtonHandler.AddDefault(new ButtonAction(Category.Lights, Action.Lights1Down), new EJoystick.Gamepad.GamepadButton(EJoystick.Gamepad.GamepadButton.BUTTON_TYPE.X, 3));
+                this.JoystickButtonHandler.AddDefault(new ButtonAction(Category.Lights, Action.Lights1Up), new EJoystick.Gamepad.GamepadButton(EJoystick.Gamepad.GamepadButton.BUTTON_TYPE.DPAD, 1));
+                this.JoystickButtonHandler.AddDefault(new ButtonAction(Category.Lights, Action.Lights1Down), new EJoystick.Gamepad.GamepadButton(EJoystick.Gamepad.GamepadButton.BUTTON_TYPE.DPAD, 3));
                 this.JoystickButtonHandler.AddDefault(new ButtonAction(Category.Lights, Action.Lights1On), null);
                 this.JoystickButtonHandler.AddDefault(new ButtonAction(Category.Lights, Action.Lights1Off), null);
 
@@ -95,9 +95,9 @@ namespace NaviModel.ROV_Protocols.Joystick_Information
         {
             base.PopulateAxisList();
 
-            // Pitch and roll both read the left stick.
-            this.JoystickAxisHandler.Add(JoystickAxis.Pitch, EJoystick.Gamepad.GamepadAnalogStick.AxisType.Left);
-            this.JoystickAxisHandler.Add(JoystickAxis.Roll, EJoystick.Gamepad.GamepadAnalogStick.AxisType.Left);
+            // Pitch and roll are left unbound (they read 0).
+            this.JoystickAxisHandler.Add(JoystickAxis.Pitch, EJoystick.Gamepad.GamepadAnalogStick.AxisType.Unbound);
+            this.JoystickAxisHandler.Add(JoystickAxis.Roll, EJoystick.Gamepad.GamepadAnalogStick.AxisType.Unbound);
         }
 
         /// <summary>

@@ -69,34 +69,34 @@ namespace NaviModel.ROV_Protocols.Joystick_Information
             // in this method, so no two default actions share a button.
             this.JoystickButtonHandler.AddDefault
                 (new ButtonAction(Category.AssistedSteering, Action.PitchUp),
-                new GamepadButton() { Type = GamepadButton.BUTTON_TYPE.NORMAL, Value = 6 });
+                new GamepadButton(GamepadButton.BUTTON_TYPE.BUTTON, 6));
             this.JoystickButtonHandler.AddDefault
                 (new ButtonAction(Category.AssistedSteering, Action.PitchDown),
-                new GamepadButton() { Type = GamepadButton.BUTTON_TYPE.NORMAL, Value = 7 });
+                new GamepadButton(GamepadButton.BUTTON_TYPE.BUTTON, 7));
             this.JoystickButtonHandler.AddDefault
                 (new ButtonAction(Category.AssistedSteering, Action.PitchRollReset),
-                new GamepadButton() { Type = GamepadButton.BUTTON_TYPE.NORMAL, Value = 10 });
+                new GamepadButton(GamepadButton.BUTTON_TYPE.BUTTON, 10));
             this.JoystickButtonHandler.AddDefault
                 (new ButtonAction(Category.AssistedSteering, Action.AllAutosOff),
-                new GamepadButton() { Type = GamepadButton.BUTTON_TYPE.NORMAL, Value = 4 });
+                new GamepadButton(GamepadButton.BUTTON_TYPE.BUTTON, 4));
             this.JoystickButtonHandler.AddDefault
                 (new ButtonAction(Category.Manip, Action.ManipulatorOpen),
-                new GamepadButton() { Type = GamepadButton.BUTTON_TYPE.NORMAL, Value = 1 });
+                new GamepadButton(GamepadButton.BUTTON_TYPE.BUTTON, 1));
             this.JoystickButtonHandler.AddDefault
                 (new ButtonAction(Category.Manip, Action.ManipulatorClose),
-                new GamepadButton() { Type = GamepadButton.BUTTON_TYPE.NORMAL, Value = 0 });
+                new GamepadButton(GamepadButton.BUTTON_TYPE.BUTTON, 0));
             this.JoystickButtonHandler.AddDefault
                 (new ButtonAction(Category.Camera, Action.CameraTiltUp),
-                new GamepadButton() { Type = GamepadButton.BUTTON_TYPE.NORMAL, Value = 3 });
+                new GamepadButton(GamepadButton.BUTTON_TYPE.BUTTON, 3));
             this.JoystickButtonHandler.AddDefault
                 (new ButtonAction(Category.Camera, Action.CameraTiltDown),
-                new GamepadButton() { Type = GamepadButton.BUTTON_TYPE.NORMAL, Value = 8 });
+                new GamepadButton(GamepadButton.BUTTON_TYPE.BUTTON, 8));
             this.JoystickButtonHandler.AddDefault
                 (new ButtonAction(Category.Camera, Action.CameraFocusIn),
-                new GamepadButton() { Type = GamepadButton.BUTTON_TYPE.NORMAL, Value = 9 });
+                new GamepadButton(GamepadButton.BUTTON_TYPE.BUTTON, 9));
             this.JoystickButtonHandler.AddDefault
                 (new ButtonAction(Category.Camera, Action.CameraFocusOut),
-                new GamepadButton() { Type = GamepadButton.BUTTON_TYPE.NORMAL, Value = 2 });
+                new GamepadButton(GamepadButton.BUTTON_TYPE.BUTTON, 2));
             this.JoystickButtonHandler.AddDefault
                 (new ButtonAction(Category.Camera, Action.CameraZoomIn), null);
 
@@ -109,10 +109,10 @@ namespace NaviModel.ROV_Protocols.Joystick_Information
             this.JoystickButtonHandler.AddDefault(new ButtonAction(Category.Lights, Action.LightsDisable), null);
             this.JoystickButtonHandler.AddDefault
                 (new ButtonAction(Category.Recordings, Action.ToggleRecord),
-                new GamepadButton() { Type = GamepadButton.BUTTON_TYPE.NORMAL, Value = 11 });
+                new GamepadButton(GamepadButton.BUTTON_TYPE.BUTTON, 11));
             this.JoystickButtonHandler.AddDefault
                 (new ButtonAction(Category.Recordings, Action.Snapshot),
-                new GamepadButton() { Type = GamepadButton.BUTTON_TYPE.NORMAL, Value = 5 });
+                new GamepadButton(GamepadButton.BUTTON_TYPE.BUTTON, 5));
         }
 
         /// <summary>
@@ -126,12 +126,12 @@ namespace NaviModel.ROV_Protocols.Joystick_Information
             switch (this.joystickType)
             {
                 case JoystickType.VideoRayIndustrial:
-                    this.JoystickAxisHandler.Add(JoystickAxis.Yaw, GamepadAnalogStick.AxisType.Z_AXIS);
-                    this.JoystickAxisHandler.Add(JoystickAxis.Surge, GamepadAnalogStick.AxisType.RIGHT_STICK_Y);
-                    this.JoystickAxisHandler.Add(JoystickAxis.Sway, GamepadAnalogStick.AxisType.LEFT_STICK_X);
+                    this.JoystickAxisHandler.Add(JoystickAxis.Yaw, GamepadAnalogStick.AxisType.Z);
+                    this.JoystickAxisHandler.Add(JoystickAxis.Surge, GamepadAnalogStick.AxisType.Y);
+                    this.JoystickAxisHandler.Add(JoystickAxis.Sway, GamepadAnalogStick.AxisType.X);
                     this.JoystickAxisHandler.Add(JoystickAxis.Heave, GamepadAnalogStick.AxisType.Z_ROTATION);
-                    this.JoystickAxisHandler.Add(JoystickAxis.Pitch, GamepadAnalogStick.AxisType.UNKNOWN);
-                    this.JoystickAxisHandler.Add(JoystickAxis.Roll, GamepadAnalogStick.AxisType.UNKNOWN);
+                    this.JoystickAxisHandler.Add(JoystickAxis.Pitch, GamepadAnalogStick.AxisType.Unbound);
+                    this.JoystickAxisHandler.Add(JoystickAxis.Roll, GamepadAnalogStick.AxisType.Unbound);
                     // Only the VideoRayIndustrial layout drives lights from an axis, using the Y
                     // rotation that the other layouts give to heave.
                     this.JoystickAxisHandler.Add(JoystickAxis.Light, GamepadAnalogStick.AxisType.Y_ROTATION);
@@ -139,20 +139,20 @@ namespace NaviModel.ROV_Protocols.Joystick_Information
 
                 case JoystickType.XBox:
                     this.JoystickAxisHandler.Add(JoystickAxis.Yaw, GamepadAnalogStick.AxisType.X_ROTATION);
-                    this.JoystickAxisHandler.Add(JoystickAxis.Surge, GamepadAnalogStick.AxisType.RIGHT_STICK_Y);
-                    this.JoystickAxisHandler.Add(JoystickAxis.Sway, GamepadAnalogStick.AxisType.LEFT_STICK_X);
+                    this.JoystickAxisHandler.Add(JoystickAxis.Surge, GamepadAnalogStick.AxisType.Y);
+                    this.JoystickAxisHandler.Add(JoystickAxis.Sway, GamepadAnalogStick.AxisType.X);
                     this.JoystickAxisHandler.Add(JoystickAxis.Heave, GamepadAnalogStick.AxisType.Y_ROTATION);
-                    this.JoystickAxisHandler.Add(JoystickAxis.Pitch, GamepadAnalogStick.AxisType.UNKNOWN);
-                    this.JoystickAxisHandler.Add(JoystickAxis.Roll, GamepadAnalogStick.AxisType.UNKNOWN);
+                    this.JoystickAxisHandler.Add(JoystickAxis.Pitch, GamepadAnalogStick.AxisType.Unbound);
+                    this.JoystickAxisHandler.Add(JoystickAxis.Roll, GamepadAnalogStick.AxisType.Unbound);
                     break;
 
                 case JoystickType.Logitec:
                     this.JoystickAxisHandler.Add(JoystickAxis.Yaw, GamepadAnalogStick.AxisType.X_ROTATION);
-                    this.JoystickAxisHandler.Add(JoystickAxis.Surge, GamepadAnalogStick.AxisType.RIGHT_STICK_Y);
-                    this.JoystickAxisHandler.Add(JoystickAxis.Sway, GamepadAnalogStick.AxisType.LEFT_STICK_X);
+                    this.JoystickAxisHandler.Add(JoystickAxis.Surge, GamepadAnalogStick.AxisType.Y);
+                    this.JoystickAxisHandler.Add(JoystickAxis.Sway, GamepadAnalogStick.AxisType.X);
                     this.JoystickAxisHandler.Add(JoystickAxis.Heave, GamepadAnalogStick.AxisType.Y_ROTATION);
-                    this.JoystickAxisHandler.Add(JoystickAxis.Pitch, GamepadAnalogStick.AxisType.UNKNOWN);
-                    this.JoystickAxisHandler.Add(JoystickAxis.Roll, GamepadAnalogStick.AxisType.UNKNOWN);
+                    this.JoystickAxisHandler.Add(JoystickAxis.Pitch, GamepadAnalogStick.AxisType.Unbound);
+                    this.JoystickAxisHandler.Add(JoystickAxis.Roll, GamepadAnalogStick.AxisType.Unbound);
                     break;
             }
         }

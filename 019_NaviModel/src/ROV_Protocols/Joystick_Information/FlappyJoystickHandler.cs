@@ -39,26 +39,26 @@ namespace NaviModel.ROV_Protocols.Joystick_Information
                 (new ButtonAction(Category.AssistedSteering, Action.PitchDown), null);
                 this.JoystickButtonHandler.AddDefault
                     (new ButtonAction(Category.Camera, Action.CameraTiltUp),
-                    new GamepadButton() { Type = GamepadButton.BUTTON_TYPE.NORMAL, Value = 3 });
+                    new GamepadButton(GamepadButton.BUTTON_TYPE.BUTTON, 3));
                 this.JoystickButtonHandler.AddDefault
                     (new ButtonAction(Category.Camera, Action.CameraTiltDown),
-                    new GamepadButton() { Type = GamepadButton.BUTTON_TYPE.NORMAL, Value = 0 });
+                    new GamepadButton(GamepadButton.BUTTON_TYPE.BUTTON, 0));
                 this.JoystickButtonHandler.AddDefault
                     (new ButtonAction(Category.Manip, Action.ManipulatorOpen),
-                    new GamepadButton() { Type = GamepadButton.BUTTON_TYPE.NORMAL, Value = 2 });
+                    new GamepadButton(GamepadButton.BUTTON_TYPE.BUTTON, 2));
                 this.JoystickButtonHandler.AddDefault
                     (new ButtonAction(Category.Manip, Action.ManipulatorClose),
-                    new GamepadButton() { Type = GamepadButton.BUTTON_TYPE.NORMAL, Value = 1 });
+                    new GamepadButton(GamepadButton.BUTTON_TYPE.BUTTON, 1));
                 this.JoystickButtonHandler.AddDefault(new ButtonAction(Category.Lights, Action.LightsEnable), null);
                 this.JoystickButtonHandler.AddDefault(new ButtonAction(Category.Lights, Action.LightsDisable), null);
                 // POV-type buttons map to hat directions, not numbered buttons. Values 1 and 3 are
                 // used for lights up and down.
                 this.JoystickButtonHandler.AddDefault
                     (new ButtonAction(Category.Lights, Action.LightsUp),
-                    new GamepadButton() { Type = GamepadButton.BUTTON_TYPE.POV, Value = 1 });
+                    new GamepadButton(GamepadButton.BUTTON_TYPE.DPAD, 1));
                 this.JoystickButtonHandler.AddDefault
                     (new ButtonAction(Category.Lights, Action.LightsDown),
-                    new GamepadButton() { Type = GamepadButton.BUTTON_TYPE.POV, Value = 3 });
+                    new GamepadButton(GamepadButton.BUTTON_TYPE.DPAD, 3));
                 this.JoystickButtonHandler.AddDefault(new ButtonAction(Category.Lights, Action.LightsOn), null);
                 this.JoystickButtonHandler.AddDefault(new ButtonAction(Category.Lights, Action.LightsOff), null);
             }
@@ -84,8 +84,8 @@ namespace NaviModel.ROV_Protocols.Joystick_Information
             // throws.
             base.PopulateAxisList();
 
-            this.JoystickAxisHandler.Add(JoystickAxis.Pitch, GamepadAnalogStick.AxisType.UNKNOWN);
-            this.JoystickAxisHandler.Add(JoystickAxis.Roll, GamepadAnalogStick.AxisType.UNKNOWN);
+            this.JoystickAxisHandler.Add(JoystickAxis.Pitch, GamepadAnalogStick.AxisType.Unbound);
+            this.JoystickAxisHandler.Add(JoystickAxis.Roll, GamepadAnalogStick.AxisType.Unbound);
         }
 
         public delegate void ManipHandler(bool startManip);

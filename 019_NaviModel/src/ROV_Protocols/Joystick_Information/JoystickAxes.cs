@@ -1,4 +1,4 @@
-using Alvetro.Utils.Extensions;
+using static Alvetro.Utils.Extensions;
 using System;
 
 namespace NaviModel.ROV_Protocols.Joystick_Information

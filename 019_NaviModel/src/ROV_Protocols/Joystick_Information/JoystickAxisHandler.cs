@@ -90,15 +90,15 @@ namespace NaviModel.ROV_Protocols.Joystick_Information
 
             switch (axisType)
             {
-                case GamepadAnalogStick.AxisType.LEFT_STICK_X:
+                case GamepadAnalogStick.AxisType.X:
                     axisValue = state.AxisState.X;
                     break;
 
-                case GamepadAnalogStick.AxisType.RIGHT_STICK_Y:
+                case GamepadAnalogStick.AxisType.Y:
                     axisValue = state.AxisState.Y;
                     break;
 
-                case GamepadAnalogStick.AxisType.Z_AXIS:
+                case GamepadAnalogStick.AxisType.Z:
                     axisValue = state.AxisState.Z;
                     break;
 

@@ -284,7 +284,7 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information
                 motorNode.AppendChild(thrusterBasePropComment);
             }
             motorNode.AppendChild(thrusterBaseProp);
-            thrusterBaseProp.InnerText = thruster.SpinDirection == Thruster_Frame_Information.Thruster_Information.BaseThruster.SpinDir.CLK_WISE ? "cw" : "ccw";
+            thrusterBaseProp.InnerText = thruster.SpinDirection == Thruster_Frame_Information.Thruster_Information.SpinDirection.Clockwise ? "cw" : "ccw";
         }
 
         private static void AddType(XmlDocument doc, XmlNode motorNode, Thruster_Frame_Information.BaseActuator actuator, bool isCommentRequired)

@@ -1,14 +1,13 @@
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeometry.SE3;
+using static Alvetro.Common.MGeometry.SE3;
 using Alvetro.Utils.LiveData;
-using MGeodesy;
+using Alvetro.MGeodesy;
 using NaviModel.ROV_Protocols.Manipulator.BluePrintLab.ReachAlpha5Mini.Message_Information;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Instrument_Information.Instrument_Geometry;
 using NaviModel.ROV_Protocols.ROV_Information.Live_Data;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Attitude_Handling;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Heave_Handling;
-using NaviModel.ROV_Protocols.Sensor_Data_Handlers.INS_Handling;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Position_Handling;
 using PhotogrammetryUtils;
 using System;
@@ -17,7 +16,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
-using Utility;
 
 namespace NaviModel.ROV_Protocols.ROV_Information
 {

@@ -31,9 +31,9 @@ namespace NaviModel.ROV_Protocols.ROV_Simulator
             subscriber = node.CreateSubscriber<IDL.ALVETRO.Sensor.Camera.EncodedImage>(DDSTopicName, EMW.DDS.DataReaderQosDefault());
 
             EQosSettings qos = EMW.DDS.DataReaderQosDefault();
-            qos.Reliability.Kind = EReliabilityKind.RELIABLE;
-            qos.Durability.Kind = EDurabilityKind.VOLATILE;
-            qos.History.Kind = EHistoryKind.KEEP_LAST;
+            qos.Reliability.Kind = EReliabilityKind.Reliable;
+            qos.Durability.Kind = EDurabilityKind.Volatile;
+            qos.History.Kind = EHistoryKind.KeepLast;
             qos.History.Depth = 1;
             qos.DataRepresentation.Kind = EDataRepresentationKind.XCDR;
             // Reliable, volatile and keep-last depth 1 means only the newest frame is queued and

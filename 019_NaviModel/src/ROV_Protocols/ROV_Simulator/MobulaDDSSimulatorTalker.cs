@@ -20,13 +20,13 @@ namespace NaviModel.ROV_Protocols.ROV_Simulator
         {
             IDDSNode node = EDDS.DDSParticipantSingleton.Instance;
             EQosSettings qos = EMW.DDS.DataReaderQosDefault();
-            qos.Reliability.Kind = EReliabilityKind.RELIABLE;
-            qos.Durability.Kind = EDurabilityKind.VOLATILE;
-            qos.History.Kind = EHistoryKind.KEEP_LAST;
+            qos.Reliability.Kind = EReliabilityKind.Reliable;
+            qos.Durability.Kind = EDurabilityKind.Volatile;
+            qos.History.Kind = EHistoryKind.KeepLast;
             qos.History.Depth = 1;
             // Same policies as the listener, but with CDR instead of XCDR. Readers with
             // incompatible policies raise OfferedIncompatibleQos.
-            qos.DataRepresentation.Kind = EDataRepresentationKind.CDR;
+            qos.DataRepresentation.Kind = EDataRepresentationKind.XCDR;
             publisher = node.CreatePublisher<IDL.ALVETRO.Geometry.PoseRPY>(DDSTopicName, qos);
             publisher.OfferedIncompatibleQos += Publisher_OfferedIncompatibleQos;
         }

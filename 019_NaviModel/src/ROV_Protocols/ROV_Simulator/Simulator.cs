@@ -18,7 +18,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using Cesium;
 using Alvetro.Common.ESerializer;
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 using CaltaTec;
 using Alvetro.Common.BasicStructure.THS;
 using Alvetro.Utils;

@@ -1,4 +1,3 @@
-using NaviModel.ROV_Protocols.VideoRay_Protocol.VideoRay_PRO4.Packet_Information;
 
 namespace NaviModel.ROV_Protocols.VideoRay_Protocol
 {

@@ -1,3 +1,4 @@
+using ViewModelBase = WorkspaceEditorAbstractions.ViewModels.ViewModelBase;
 using Alvetro.Utils.WPF;
 using NaviModel.ActionItems;
 using System;

@@ -1,3 +1,4 @@
+using ViewModelBase = WorkspaceEditorAbstractions.ViewModels.ViewModelBase;
 using NaviModel.MissionPlan;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -7,7 +8,6 @@ using System.Windows.Input;
 
 using Alvetro.Common.Utils;
 using SelroNor;
-using Alvetro.GlobalSingleton;
 using Alvetro.Utils.WPF;
 using MSwinFormsKeys = System.Windows.Forms.Keys;
 using MSwinFormsKeyEventArgs = System.Windows.Forms.KeyEventArgs;

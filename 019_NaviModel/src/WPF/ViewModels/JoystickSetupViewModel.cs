@@ -11,6 +11,7 @@ using System.Windows.Media;
 using PrisaVex.WpfControlLibrary.UserControls;
 using Alvetro.Utils;
 using NaviModel.WPF.UserControls;
+using Action = System.Action;
 
 namespace NaviModel.WPF.ViewModels
 {

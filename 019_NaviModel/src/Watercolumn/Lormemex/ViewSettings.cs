@@ -1,6 +1,6 @@
 using SelroNor;
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 using System.Windows.Forms;
 
 namespace NaviModel.Watercolumn.Lormemex

@@ -1,5 +1,5 @@
-using VelraNex.Ixrario.Interfaces;
-using VelraNex.Ixrario.Model;
+using NaviModel.Ixrario.Interfaces;
+using NaviModel.Ixrario.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;

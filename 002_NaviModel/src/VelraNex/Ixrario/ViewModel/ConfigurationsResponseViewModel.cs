@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using VelraNex.Ixrario.Interfaces;
-using VelraNex.Ixrario.Model;
+using NaviModel.Ixrario.Interfaces;
+using NaviModel.Ixrario.Model;
 
 
 namespace VelraNex.Ixrario.ViewModel

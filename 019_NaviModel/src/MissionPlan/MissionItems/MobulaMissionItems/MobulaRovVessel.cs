@@ -1,7 +1,6 @@
 using System.Linq;
 using CaltaTec;
 using NaviModel.NaviPac;
-using NaviModel.NaviPac.NaviCom;
 
 namespace NaviModel.MissionPlan.MissionItems.MobulaMissionItems;
 

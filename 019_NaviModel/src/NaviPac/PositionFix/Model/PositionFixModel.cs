@@ -2,7 +2,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using Alvetro.Common.ESerializer;
 using System;
-using NaviModel.Footprint.Coverage.MBES;
 
 
 namespace NaviModel.NaviPac.PositionFix.Model

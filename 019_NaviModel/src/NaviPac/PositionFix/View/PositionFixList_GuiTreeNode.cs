@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using NaviModel.NaviPac.PositionFix.BusinessLogic;
 using NaviModel.NaviPac.PositionFix.Model;
 using NaviModel.NaviPac.PositionFix.View.PositionFixUI;
-using NaviTreeManagerWindowsForms;
 using Alvetro.Utils;
 
 namespace NaviModel.NaviPac.PositionFix.View

@@ -5,14 +5,12 @@ using Alvetro.Utils;
 using System;
 using System.Windows.Forms;
 using NaviModel;
-using NaviModel.NaviPac.Config;
 using NaviModel.NaviPac.PositionFix.BusinessLogic;
 using NaviModel.NaviPac.PositionFix.Model;
 using NaviModel.NaviPac.PositionFix.View;
 using NaviModel.NaviPac.PositionFix.View.PositionFixUI;
 using System.Drawing.Drawing2D;
 using CaltaTec;
-using NaviModel.Vesselworld;
 
 namespace NaviModel.NaviPac.PositionFix.View
 {

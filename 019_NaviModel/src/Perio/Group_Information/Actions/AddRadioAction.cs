@@ -1,3 +1,6 @@
+using System;
+using NaviModel.Perio.Radio_Information;
+
 namespace NaviModel.Perio.Group_Information.Actions;
 
 /// <summary>

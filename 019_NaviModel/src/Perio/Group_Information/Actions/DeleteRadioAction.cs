@@ -1,3 +1,5 @@
+using System;
+
 namespace NaviModel.Perio.Group_Information.Actions;
 
 /// <summary>

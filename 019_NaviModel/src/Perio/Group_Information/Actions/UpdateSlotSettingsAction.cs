@@ -1,3 +1,5 @@
+using NaviModel.Perio.Channel_Information;
+
 namespace NaviModel.Perio.Group_Information.Actions;
 
 /// <summary>

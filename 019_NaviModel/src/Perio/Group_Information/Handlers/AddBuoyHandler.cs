@@ -3,7 +3,6 @@ using System.Linq;
 using System.Xml;
 using Alvetro.Common.AlertCenter;
 using Alvetro.Utils;
-using NaviModel.Perio.Activity_Monitoring;
 using NaviModel.Perio.Buoy_Information;
 using NaviModel.Perio.Channel_Information;
 using NaviModel.Perio.Clustering;
@@ -151,10 +150,10 @@ namespace NaviModel.Perio.Group_Information.Handlers
                                 PerioLogger.Log(nameof(AddBuoyHandler) + "-" + nameof(Handle), "Group: " + utility.Owner.Settings.Name + ", device: " + tx.Name +
                                     ", and buoy: " + buoy.Settings.BuoyName + " " + (success ? "was registered successfully" : "failed to register properly"));
                                 break;
-                            // On a checksum error or no response, the allocation is released. Any
+                            // On an error answer or no response, the allocation is released. Any
                             // other result keeps it and registers nothing.
-                            case ActionResult.ChecksumError:
-                            case ActionResult.HasNotResponded:
+                            case ActionResult.Error:
+                            case ActionResult.Timeout:
                                 utility.FreeChannelSettings(buoy.Id);
                                 break;
                         }

@@ -1,3 +1,10 @@
+using System;
+using System.Collections.Generic;
+using Alvetro.Utils;
+using NaviModel.Perio.Clustering;
+using NaviModel.Perio.Group_Information.Actions;
+using NaviModel.Perio.Radio_Information;
+
 namespace NaviModel.Perio.Group_Information.Handlers;
 
 /// <summary>

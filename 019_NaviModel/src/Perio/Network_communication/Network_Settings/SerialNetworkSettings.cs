@@ -4,7 +4,7 @@ using System.IO.Ports;
 using System.Linq;
 using System.Xml.Linq;
 
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using NaviModel.Perio.Logging;
 
 namespace NaviModel.Perio.Network_communication.Network_Settings

@@ -1,7 +1,7 @@
 using System;
 using System.Xml.Linq;
 
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using NaviModel.Perio.Logging;
 using NaviModel.Perio.Network_communication.Network_Settings.Simulator;
 using NaviModel.Perio.Radio_Information;
@@ -47,7 +47,7 @@ namespace NaviModel.Perio.Network_communication.Network_Settings
 
             foreach (IRadio radio in manager.GetRadios())
             {
-                if (radio.Settings.ProtocolType == NetworkProtocol.TCP)
+                if (radio.Settings.ProtocolType == RadioProtocolType.TCP)
                 {
                     TCPNetworkSettings settings = radio.GetNetworkSettings() as TCPNetworkSettings;
 

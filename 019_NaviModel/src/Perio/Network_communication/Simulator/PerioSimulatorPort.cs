@@ -13,7 +13,7 @@ namespace NaviModel.Perio.Network_communication.Simulator
         }
         public void SetConnectionState(bool connected)
         {
-            ConnectionState = connected ? PortConnectionState.Open : PortConnectionState.Closed;
+            ConnectionState = connected ? PortConnectionState.Connected : PortConnectionState.Disconnected;
         }
 
         public override bool Close()

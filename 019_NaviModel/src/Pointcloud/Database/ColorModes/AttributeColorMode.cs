@@ -10,7 +10,7 @@ using Alvetro.Common.Utils;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
-using Alvetro.Common.PointCloud.OctreeLoader;
+using static Alvetro.Common.PointCloud.OctreeLoader;
 
 namespace NaviModel.Pointcloud.Database.ColorModes
 {

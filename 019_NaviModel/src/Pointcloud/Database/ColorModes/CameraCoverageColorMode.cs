@@ -9,7 +9,7 @@ using Alvetro.Common.Utils;
 using Alvetro.Common.ESerializer;
 using Alvetro.Utils;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.PointCloud.OctreeLoader;
+using static Alvetro.Common.PointCloud.OctreeLoader;
 using NaviModel.Ixrario;
 
 namespace NaviModel.Pointcloud.Database.ColorModes

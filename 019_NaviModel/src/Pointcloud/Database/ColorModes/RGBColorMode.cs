@@ -3,7 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Alvetro.Common.BasicStructure;
-using Alvetro.Common.PointCloud.OctreeLoader;
+using static Alvetro.Common.PointCloud.OctreeLoader;
 using SelroNor;
 using Alvetro.Common.ESerializer;
 using CaltaTec;

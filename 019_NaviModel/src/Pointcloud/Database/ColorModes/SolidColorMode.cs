@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using Alvetro.Common.ESerializer;
-using Alvetro.Common.PointCloud.OctreeLoader;
+using static Alvetro.Common.PointCloud.OctreeLoader;
 using SelroNor;
 using Alvetro.Common.BasicStructure;
 

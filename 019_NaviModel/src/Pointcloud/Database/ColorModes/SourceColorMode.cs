@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using Alvetro.Common.ESerializer;
-using Alvetro.Common.PointCloud.OctreeLoader;
-using Alvetro.Common.PointCloud.DatabasePipelineUtil;
+using static Alvetro.Common.PointCloud.OctreeLoader;
+using static Alvetro.Common.PointCloud.DatabasePipelineUtil;
 using SelroNor;
 using Alvetro.Common.BasicStructure;
 

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using static SelroNor.AutoForm;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Instrument_Information;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Payload_information;

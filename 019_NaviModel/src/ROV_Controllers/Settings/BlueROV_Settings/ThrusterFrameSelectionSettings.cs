@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using static SelroNor.AutoForm;
 using NaviModel.ROV_Protocols.ROV_Frame_Information;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Thruster_Frame_Information;

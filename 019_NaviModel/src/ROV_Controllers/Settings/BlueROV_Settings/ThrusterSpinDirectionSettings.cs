@@ -1,7 +1,7 @@
 namespace NaviModel.ROV_Controllers.Settings.BlueROV_Settings {
 	using System.Linq;
 	using SelroNor;
-	using SelroNor.AutoControl;
+	using static SelroNor.AutoControl;
 	using Alvetro.Utils;
 	using NaviModel.ROV_Protocols.Control_Allocation;
 	using NaviModel.ROV_Protocols.Cross_Platform_Interconnections;

@@ -1,4 +1,4 @@
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using static SelroNor.AutoForm;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Thruster_Frame_Information;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Thruster_Frame_Information.Flap_Information;

@@ -1,6 +1,6 @@
 using Alvetro.Common.MGeometry;
 using static Alvetro.Common.MGeometry.SO3;
-using Utility;
+using static NaviModel.ROV_Protocols.Utility;
 
 namespace NaviModel.ROV_Protocols.Calibrators.Calibration_Parameters
 {

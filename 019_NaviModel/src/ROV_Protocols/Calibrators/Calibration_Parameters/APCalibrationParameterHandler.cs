@@ -2,7 +2,7 @@ using System;
 using Alvetro.Common.MGeometry;
 using NaviModel.ROV_Protocols.BLUEROVPROTOCOL;
 using Utility;
-using Alvetro.Common.MGeometry.SO3;
+using static Alvetro.Common.MGeometry.SO3;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Sensor_Information;
 using Convert = Utility.Convert;
 

@@ -1,7 +1,7 @@
 using System;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeometry.SE3;
-using Alvetro.Common.MGeometry.SO3;
+using static Alvetro.Common.MGeometry.SE3;
+using static Alvetro.Common.MGeometry.SO3;
 
 namespace NaviModel.ROV_Protocols.Controllers.Basic_Controllers {
     internal abstract class BaseBasicController : Controllers.Interfaces.IBasicController {

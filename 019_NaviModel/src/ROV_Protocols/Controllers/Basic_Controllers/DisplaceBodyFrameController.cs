@@ -1,6 +1,6 @@
 using System;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeometry.SE3;
+using static Alvetro.Common.MGeometry.SE3;
 using PhotogrammetryUtils.Robotics_Mathematics;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Heave_Handling;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Attitude_Handling;

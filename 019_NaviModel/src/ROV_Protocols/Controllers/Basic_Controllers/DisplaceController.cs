@@ -1,6 +1,6 @@
 using System;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeometry.SE3;
+using static Alvetro.Common.MGeometry.SE3;
 
 using NaviModel.ROV_Protocols.Controllers.Controller_Parameters;
 using NaviModel.ROV_Protocols.Controllers.Trajectory_Handling;

@@ -1,5 +1,5 @@
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeometry.SE3;
+using static Alvetro.Common.MGeometry.SE3;
 using NaviModel.ROV_Protocols.Controllers.Controller_Parameters;
 using NaviModel.ROV_Protocols.Joystick_Information;
 using NaviModel.ROV_Protocols.ROV_Information;

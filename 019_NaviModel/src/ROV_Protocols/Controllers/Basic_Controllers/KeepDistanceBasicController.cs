@@ -1,5 +1,5 @@
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeometry.SE3;
+using static Alvetro.Common.MGeometry.SE3;
 using Miscellaneous;
 using NaviModel.ROV_Protocols.Controllers.Controller_Parameters;
 using NaviModel.ROV_Protocols.Controllers.Interfaces;
@@ -241,7 +241,7 @@ namespace NaviModel.ROV_Protocols.Controllers.Basic_Controllers
                     return new Wrench(keepBackguard);
                 }
 
-                if (source.DistanceInstrumentSource == DistanceSourceType.Altimeter)
+                if (source.DistanceInstrumentSource == DistanceInstrumentSource.Altimeter)
                 { 
                     if(((IAltimeterSource)source).Error == AltimeterError.UnderRange)
                     {

@@ -7,7 +7,7 @@ using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Attitude_Handling;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Rate_Handling;
 using Utility;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeometry.SE3;
+using static Alvetro.Common.MGeometry.SE3;
 using System;
 namespace NaviModel.ROV_Protocols.Controllers.Basic_Controllers
 {
@@ -70,6 +70,21 @@ namespace NaviModel.ROV_Protocols.Controllers.Basic_Controllers
         /// The default rate of the ROVs pitch value. (Measured in Hz)
         /// </summary>
         private const double DefaultRate = 1.0;
+
+        /// <summary>
+        /// The interval between set point steps at full stick, one step per 1/DefaultRate seconds.
+        /// </summary>
+        private const int DefaultStepStepRateInMS = (int)(1000 / DefaultRate);
+
+        /// <summary>
+        /// A stick axis at full deflection (the gamepad's range).
+        /// </summary>
+        private const double MaxAxisValue = 1000;
+
+        /// <summary>
+        /// The period the vehicle loop runs the controllers at (seconds).
+        /// </summary>
+        private const double DefaultControlLoopTimestepInS = ROV.SampleTime;
 
         private bool isLocked;
         private double maxPitchReference;
@@ -144,7 +159,7 @@ namespace NaviModel.ROV_Protocols.Controllers.Basic_Controllers
                 // example, with gainValue equal to half of MaxAxisValue the interval doubles and
                 // is then clamped back to the default; at full deflection it equals the default.
                 msRate = (int)(DefaultStepStepRateInMS * (MaxAxisValue / Math.Abs(gainValue)));
-                msRate = (int)Utility.Utility.Clamp(msRate, 1, DefaultStepStepRateInMS);
+                msRate = (int)Utility.Clamp(msRate, 1, DefaultStepStepRateInMS);
             }
 
             // The reference only moves on clock ticks, so the rate of change depends on msRate and
@@ -248,7 +263,7 @@ namespace NaviModel.ROV_Protocols.Controllers.Basic_Controllers
             // Adds the deadzone in the direction of the moment and then clamps again, so a small
             // nonzero demand still clears the thruster deadzone. A moment of exactly zero stays
             // zero because Math.Sign(0) is 0.
-            moment = Utility.Utility.Clamp(moment + deadzone * Math.Sign(moment), minMoment, maxMoment);
+            moment = Utility.Clamp(moment + deadzone * Math.Sign(moment), minMoment, maxMoment);
 
             // The moment goes in row 1 of the six-element wrench; the other rows are zero.
             return new Wrench(new EMatrix(6, 1)
@@ -354,7 +369,7 @@ namespace NaviModel.ROV_Protocols.Controllers.Basic_Controllers
             {
                 // A direct reference is clamped to the current maximum, and the filter is
                 // re-seeded from the measured pitch.
-                pitchReference = Utility.Utility.Clamp((double)update, -maxPitchReference, maxPitchReference);
+                pitchReference = Utility.Clamp((double)update, -maxPitchReference, maxPitchReference);
                 ResetFilterState ();                
             }
             return null;

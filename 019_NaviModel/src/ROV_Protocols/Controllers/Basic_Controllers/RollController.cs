@@ -6,7 +6,7 @@ using NaviModel.ROV_Protocols.ROV_Information;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Attitude_Handling;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Rate_Handling;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeometry.SE3;
+using static Alvetro.Common.MGeometry.SE3;
 using System;
 namespace NaviModel.ROV_Protocols.Controllers.Basic_Controllers
 {
@@ -64,6 +64,21 @@ namespace NaviModel.ROV_Protocols.Controllers.Basic_Controllers
         /// The default rate of the ROVs roll value. (Measured in Hz)
         /// </summary>
         private const double DefaultRate = 1.0;
+
+        /// <summary>
+        /// The interval between set point steps at full stick, one step per 1/DefaultRate seconds.
+        /// </summary>
+        private const int DefaultStepStepRateInMS = (int)(1000 / DefaultRate);
+
+        /// <summary>
+        /// A stick axis at full deflection (the gamepad's range).
+        /// </summary>
+        private const double MaxAxisValue = 1000;
+
+        /// <summary>
+        /// The period the vehicle loop runs the controllers at (seconds).
+        /// </summary>
+        private const double DefaultControlLoopTimestepInS = ROV.SampleTime;
         private bool isLocked;
         private double maxRollReference;
 
@@ -125,7 +140,7 @@ namespace NaviModel.ROV_Protocols.Controllers.Basic_Controllers
                 // The step interval shrinks as deflection grows and is clamped to between 1 ms and
                 // the default.
                 msRate = (int)(DefaultStepStepRateInMS * (MaxAxisValue / Math.Abs(gainValue)));
-                msRate = (int)Utility.Utility.Clamp(msRate, 1, DefaultStepStepRateInMS);
+                msRate = (int)Utility.Clamp(msRate, 1, DefaultStepStepRateInMS);
             }
 
             if (clock.Tic(msRate))

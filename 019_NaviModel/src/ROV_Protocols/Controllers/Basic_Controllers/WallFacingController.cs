@@ -4,9 +4,8 @@ using NaviModel.ROV_Protocols.Controllers.Interfaces;
 using NaviModel.ROV_Protocols.ROV_Information;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Distance_Handling;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Rate_Handling;
-using Utility;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeometry.SE3;
+using static Alvetro.Common.MGeometry.SE3;
 using System;
 namespace NaviModel.ROV_Protocols.Controllers.Basic_Controllers
 {

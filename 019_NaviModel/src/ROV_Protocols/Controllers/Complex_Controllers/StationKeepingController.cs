@@ -7,7 +7,6 @@ using NaviModel.ROV_Protocols.ROV_Information;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Attitude_Handling;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Heave_Handling;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Position_Handling;
-using ROV_Protocols;
 
 namespace NaviModel.ROV_Protocols.Controllers.Complex_Controllers
 {

@@ -1,5 +1,4 @@
 using Alvetro.Common.MGeometry;
-using Alvetro.Utility;
 using NaviModel.ROV_Protocols.Controllers.Controller_Parameters;
 using NaviModel.ROV_Protocols.Controllers.Interfaces;
 using NaviModel.ROV_Protocols.Controllers.Trajectory_Handling;

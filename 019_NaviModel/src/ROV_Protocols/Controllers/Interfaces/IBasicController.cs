@@ -1,5 +1,5 @@
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeometry.SE3;
+using static Alvetro.Common.MGeometry.SE3;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Thruster_Frame_Information;
 
 namespace NaviModel.ROV_Protocols.Controllers.Interfaces

@@ -29,7 +29,11 @@ namespace NaviModel.ROV_Protocols.Controllers.Interfaces
         /// </summary>
         object UpdateBasicController(BasicControllerType type, object updates);
         void UpdateJoystickController(object updates);
-        object UpdateComplexController(object updates);
+        /// <summary>
+        /// One value is handed to the complex controller as it is; several (a key and its values)
+        /// as one object[].
+        /// </summary>
+        object UpdateComplexController(params object[] updates);
         object UpdateTrimController(object updates);
 
         void ResetBasicController(BasicControllerType type);

@@ -1,5 +1,4 @@
 namespace NaviModel.ROV_Protocols.Manipulator.Inuktun2 {
-    using BasicImporter;
     using Alvetro.Common.MGeometry;
 
     internal class Inuktun2PackageParser {

@@ -1,6 +1,5 @@
 namespace NaviModel.ROV_Protocols.Manipulator.Inuktun2 {
 
-    using BasicImporter;
     using Alvetro.Common.MGeometry;
     using NaviModel.ROV_Protocols.Manipulator.Inuktun2.HeaderInformation;
     using NaviModel.ROV_Protocols.ROV_Information;

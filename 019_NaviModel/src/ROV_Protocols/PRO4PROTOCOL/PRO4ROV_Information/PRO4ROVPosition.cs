@@ -1,6 +1,5 @@
 using Alvetro.Common.MGeometry;
 using NaviModel.ROV_Protocols.PRO4PROTOCOL.Helper_Classes;
-using NaviModel.Utils;
 using System;
 
 namespace NaviModel.ROV_Protocols.PRO4PROTOCOL.PRO4ROV_Information

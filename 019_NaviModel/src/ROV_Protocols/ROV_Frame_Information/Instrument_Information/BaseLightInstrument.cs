@@ -1,10 +1,7 @@
 using System;
-using MGeodesy;
-using MGeometry;
-using EUtils;
+using Alvetro.MGeodesy;
 
 
-using NaviModel.ROV_Protocols.ROV_Frame_Information.Generic_Information;
 using NaviModel.ROV_Protocols.ROV_Frame_Information;
 
 namespace NaviModel.ROV_Protocols.ROV_Frame_Information.Instrument_Information

@@ -1,10 +1,9 @@
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Instrument_Information;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Instrument_Information.Instrument_Geometry;
-using NaviModel.ROV_Protocols.ROV_Frame_Information.Instrument_Information.Instrument_Options;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Sensor_Information.Defender_Sensors;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Sensor_Information.Sensors;
-using Alvetro.Common.MGeometry.SO3;
-using Alvetro.Common.MGeometry.SE3;
+using static Alvetro.Common.MGeometry.SO3;
+using static Alvetro.Common.MGeometry.SE3;
 
 namespace NaviModel.ROV_Protocols.ROV_Frame_Information.Payload_information
 {

@@ -1,6 +1,6 @@
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeometry.SE3;
+using static Alvetro.Common.MGeometry.SE3;
 using Alvetro.Utils;
 using NaviModel.ROV_Protocols.Calibrators;
 using NaviModel.ROV_Protocols.Calibrators.Calibration_Parameters;

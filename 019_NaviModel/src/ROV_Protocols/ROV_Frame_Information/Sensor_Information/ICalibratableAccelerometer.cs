@@ -1,4 +1,4 @@
-using Alvetro.Common.MGeometry.SO3;
+using static Alvetro.Common.MGeometry.SO3;
 
 namespace NaviModel.ROV_Protocols.ROV_Frame_Information.Sensor_Information
 {

@@ -10,7 +10,7 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information.Sensor_Information
     /// Magnetometer that can run its own compass calibration on a background task and holds the
     /// resulting calibration for correcting readings.
     /// </summary>
-    class NavigatorMagnetometer : Sensors.Magnetometer, ICalibratableSensor
+    class NavigatorMagnetometer : Sensors.Magnetometer, ICalibratableSensor, ICalibratableMagnetometer
     {
         private Task calibrationTask;
         private CancellationTokenSource cancelSource;

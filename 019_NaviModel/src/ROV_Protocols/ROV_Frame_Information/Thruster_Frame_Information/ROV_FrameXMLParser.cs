@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 using System.Linq;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeometry.SE3;
+using static Alvetro.Common.MGeometry.SE3;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Instrument_Information.Instrument_Geometry;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Thruster_Frame_Information.Thruster_Information;
 

@@ -1,8 +1,6 @@
-using NaviModel.ROV_Protocols.NucScript;
 using System.Net.Sockets;
 using System.Reflection;
 using Alvetro.Common.ESerializer;
-using NaviCtrlOnline;
 
 namespace NaviModel.ROV_Protocols.ROV_Information.Live_Data
 {

@@ -3,7 +3,6 @@ using Alvetro.Utils.LiveData;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Payload_information;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Sensor_Information.Sensors;
 using NaviModel.ROV_Protocols.ROV_Information;
-using Utility;
 using Console = System.Console;
 
 namespace NaviModel.ROV_Protocols.Sensor_Data_Handlers.Attitude_Handling

@@ -3,11 +3,7 @@ using System.Linq;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils.LiveData;
 using NaviModel.ROV_Protocols.Instruments_Information.Instruments;
-using NaviModel.ROV_Protocols.Recorded_Data_Handling.Recordable_Properties.Recorded_Property_Perspective_States;
-using NaviModel.ROV_Protocols.Recorded_Data_Handling.Recording.Framerules;
 using NaviModel.ROV_Protocols.ROV_Information;
-using Utility;
-using static NaviModel.ROV_Protocols.Recorded_Data_Handling.Recordable_Properties.Recorded_Property_Perspective_States.RecordedPropertyStatus;
 
 namespace NaviModel.ROV_Protocols.Sensor_Data_Handlers.Distance_Handling
 {
@@ -218,8 +214,8 @@ namespace NaviModel.ROV_Protocols.Sensor_Data_Handlers.Distance_Handling
             // right beam of 10 at 30 degrees gives x = 10·cos60 = 5 and y = 10·sin60 ≈ 8.66.
             for (int i = 0; i < nrMeasurements / 2; i++)
             {
-                x_mat[i, 0] = -flsDistances[i] * Math.Cos(Convert.DegToRad(-90.0 - flsAngles[i]));
-                y_mat[i, 0] = -flsDistances[i] * Math.Sin(Convert.DegToRad(-90.0 - flsAngles[i]));
+                x_mat[i, 0] = -flsDistances[i] * Math.Cos(Utility.Convert.DegToRad(-90.0 - flsAngles[i]));
+                y_mat[i, 0] = -flsDistances[i] * Math.Sin(Utility.Convert.DegToRad(-90.0 - flsAngles[i]));
             }
 
             // The middle beam is placed straight ahead at its measured range, and its angle is not
@@ -228,8 +224,8 @@ namespace NaviModel.ROV_Protocols.Sensor_Data_Handlers.Distance_Handling
             y_mat[nrMeasurements / 2, 0] = flsDistances[nrMeasurements / 2];
             for (int i = nrMeasurements / 2 + 1; i < nrMeasurements; i++)
             {
-                x_mat[i, 0] = flsDistances[i] * Math.Cos(Convert.DegToRad(90.0 - flsAngles[i]));
-                y_mat[i, 0] = flsDistances[i] * Math.Sin(Convert.DegToRad(90.0 - flsAngles[i]));
+                x_mat[i, 0] = flsDistances[i] * Math.Cos(Utility.Convert.DegToRad(90.0 - flsAngles[i]));
+                y_mat[i, 0] = flsDistances[i] * Math.Sin(Utility.Convert.DegToRad(90.0 - flsAngles[i]));
             }
 
             double x_mean = x_mat.Sum() / (double) x_mat.Y;

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using NaviModel.Helpers.ROV_Protocols.VideoRay_Protocol;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Instrument_Information;
-using NaviModel.ROV_Protocols.ROV_Frame_Information.Light_Frame_Information;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Payload_information;
 using NaviModel.ROV_Protocols.VideoRay_Protocol.MSS_Protocol.Messages;
 

@@ -1,4 +1,3 @@
-using NaviModel.Helpers.ROV_Protocols.VideoRay_Protocol.VideoRay_PRO4.Packet_Information;
 using NaviModel.ROV_Protocols.VideoRay_Protocol.MSS_Protocol.Messages;
 using NaviModel.ROV_Protocols.ROV_Frame_Information;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Thruster_Frame_Information;

@@ -4,7 +4,7 @@ using NaviModel.ROV_Controllers.Settings;
 using NaviModel.ROV_Controllers.Settings.BlueROV_Settings;
 using CaltaTec;
 using SelroNor;
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 using Alvetro.Utils.AlvetroIO;
 using NaviModel.ROV_Protocols.VideoRay_Protocol.MSS_Protocol.Messages;
 using NaviModel.ROV_Protocols.VideoRay_Protocol.MSS_Protocol.Transport_Information;

@@ -1,6 +1,7 @@
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 using NaviModel.Event;
+using NaviModel.ProjectTree;
 using System;
 using System.Collections.Generic;
 using System.Linq;

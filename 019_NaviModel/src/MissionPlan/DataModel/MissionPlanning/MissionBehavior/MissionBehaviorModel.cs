@@ -1,7 +1,6 @@
 using Alvetro.Common.MGeometry;
 using Newtonsoft.Json;
 using System.Collections.Generic;
-using NaviModel.Datamodel;
 using NaviModel.MissionPlan;
 using NaviModel.RovMission;
 

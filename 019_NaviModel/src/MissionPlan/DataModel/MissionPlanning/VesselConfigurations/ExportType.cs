@@ -1,5 +1,5 @@
 using Alvetro.Common.ESerializer;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 
 namespace NaviModel.MissionPlan.Datamodel.MissionPlanning.VesselConfigurations
 {

@@ -1,5 +1,4 @@
 using Newtonsoft.Json; 
-using NaviModel.Datamodel;
 using NaviModel.MissionPlan;
 
 

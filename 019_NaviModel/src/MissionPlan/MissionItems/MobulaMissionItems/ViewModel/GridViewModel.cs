@@ -1,4 +1,4 @@
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using NaviModel.MissionPlan.MissionItems.MobulaMissionItems.Model;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Alvetro.Common.MGeometry;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using Alvetro.Common.ESerializer;
 using CaltaTec;
 using NaviModel.MissionPlan.MissionItems.MobulaMissionItems.BusinessLogic;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model;
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 using CaltaTec;
 using NaviModel.MissionPlan.MissionItems.MobulaMissionItems.BusinessLogic;
 using NaviModel.MissionPlan.MissionItems.MobulaMissionItems.Model;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using NaviModel.NaviPac.Configuration.DataModel.Shared;
 
 namespace NaviModel.NaviPac.Configuration.DataModel.Vehicles
 {

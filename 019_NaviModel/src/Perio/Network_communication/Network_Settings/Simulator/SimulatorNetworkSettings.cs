@@ -1,6 +1,6 @@
 using System.Xml.Linq;
 
-using SelroNor.AutoControl;
+using static SelroNor.AutoControl;
 
 namespace NaviModel.Perio.Network_communication.Network_Settings.Simulator
 {

@@ -1,4 +1,4 @@
-using Alvetro.Common.MGeometry.SO3;
+using static Alvetro.Common.MGeometry.SO3;
 using NaviModel.ROV_Protocols.Calibration;
 using NaviModel.ROV_Protocols.Calibrators;
 using System;

@@ -1,4 +1,4 @@
-using Alvetro.Common.MGeometry.SO3;
+using static Alvetro.Common.MGeometry.SO3;
 using NaviModel.ROV_Protocols.Calibration;
 using NaviModel.ROV_Protocols.Calibrators;
 using System;
@@ -6,7 +6,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeometry.SE3;
+using static Alvetro.Common.MGeometry.SE3;
 using NaviModel.ROV_Protocols.Calibrators.Calibration_Parameters;
 
 namespace NaviModel.ROV_Protocols.ROV_Frame_Information.Sensor_Information.Navigator_Board_Sensors

@@ -1,7 +1,6 @@
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Instrument_Information.Instrument_Diagnostics;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Instrument_Information.Instrument_Geometry;
 using Alvetro.Common.ESerializer;
-using NaviModel.ROV_Protocols.ROV_Frame_Information.Instrument_Information.Instrument_Serialization.Serializer;
 using static Alvetro.Common.MGeometry.SE3;
 using Alvetro.Common.MGeometry;
 

@@ -28,11 +28,11 @@ namespace NaviModel.ROV_Protocols.VideoRay_Protocol.MSS_Protocol.Messages
             switch (mssResponseType)
             {
 
-                case (byte)MSSResponseType.ThrusterStandard:
+                case (byte)MSSResponseType.Thruster:
                     payload = new MSSResponseThrusterStandard();
                     break;
 
-                case (byte)MSSResponseType.LEDStandard:
+                case (byte)MSSResponseType.LED:
                     payload = new MSSResponseLEDStandard();
                     break;
 

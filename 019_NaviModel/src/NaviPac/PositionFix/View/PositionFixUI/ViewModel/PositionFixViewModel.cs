@@ -12,7 +12,7 @@ using Alvetro.Common.MGeometry;
 using SelroNor;
 using CaltaTec;
 using Alvetro.Utils;
-using Alvetro.Utils.Extensions;
+using static Alvetro.Utils.Extensions;
 
 namespace NaviModel.NaviPac.PositionFix.View.PositionFixUI.ViewModel
 {

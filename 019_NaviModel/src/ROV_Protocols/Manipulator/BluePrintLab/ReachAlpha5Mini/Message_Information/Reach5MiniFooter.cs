@@ -1,6 +1,6 @@
 namespace NaviModel.ROV_Protocols.Manipulator.BluePrintLab.ReachAlpha5Mini.Message_Information
 {
-    using Alvetro.Utils.Extensions;
+    using static Alvetro.Utils.Extensions;
     using System;
 
     public class Reach5MiniFooter
