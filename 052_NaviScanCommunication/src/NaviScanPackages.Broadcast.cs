@@ -6,6 +6,7 @@ namespace NaviScanCommunication
     /// <summary>
     /// The broadcast the program instances of one vessel exchange over NaviScan (master and
     /// remotes): a packet type and one payload, sent as a 640-byte block.
+    /// That size and the layout below are this program's own: the first commit gives none.
     /// </summary>
     public static partial class NaviScanPackages
     {

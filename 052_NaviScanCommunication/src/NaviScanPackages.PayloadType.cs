@@ -6,6 +6,7 @@ namespace NaviScanCommunication
         /// The message type of the NaviScan TCP link: the first int32 of each message header (type, length,
         /// payload). Instrument data packages (NAVISCAN_*, TYPE_INSTRUMENT_*) come from NaviScan; the
         /// commands and requests go to it; the rest are project/vehicle messages both ways.
+        /// The numbers (1..., 100...) are this program's own: the first commit gives none.
         /// </summary>
         public enum PayloadType
         {

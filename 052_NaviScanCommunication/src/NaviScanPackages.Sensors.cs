@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace NaviScanCommunication
 {
@@ -7,6 +8,7 @@ namespace NaviScanCommunication
         /// <summary>
         /// The kind of sensor a package comes from (CommonInstrumentData.sensorType). The short names
         /// are those of the DDS topics (".../Gyro", ".../Position" ...) for the same sensors.
+        /// The byte values (1-10) are this program's own: the first commit gives none.
         /// </summary>
         public enum NSSensorType
         {
@@ -30,15 +32,13 @@ namespace NaviScanCommunication
             PipeTracker = NSPipeTrackerSensor
         }
 
-        /// <summary>Readable name of a sensorType byte, e.g. 4 -> "Gyro"; an unknown value gives its number.</summary>
+        /// <summary>Readable name of a sensorType byte from its NS...Sensor name (not an alias), e.g. 4 -> "Gyro"; an unknown value gives its number.</summary>
         public static string getSensorType(int sensorType)
         {
             if (!Enum.IsDefined(typeof(NSSensorType), sensorType))
                 return sensorType.ToString();
-            string name = ((NSSensorType)sensorType).ToString();
-            if (name.StartsWith("NS") && name.EndsWith("Sensor"))
-                name = name.Substring(2, name.Length - 8);
-            return name;
+            string name = Enum.GetNames(typeof(NSSensorType)).First(n => n.StartsWith("NS") && (int)Enum.Parse(typeof(NSSensorType), n) == sensorType);
+            return name.Substring(2, name.Length - 8);
         }
 
         public partial struct CommonInstrumentData

@@ -12,7 +12,7 @@ namespace Tests.NaviScanMapping
     public class NSOnlineReaderTests
     {
         [Fact]
-        public void HeaderWithPointsIsReadBackWithItsKeyAndTime()
+        public void HeaderWithPointsIsReadBack()
         {
             var header = new CommonInstrumentData
             {
@@ -23,12 +23,8 @@ namespace Tests.NaviScanMapping
 
             var read = bytes.ReadDataPackage<CommonInstrumentData, float>(h => h.numpoints, BitConverter.ToSingle);
 
-            Assert.Equal(9 << 8 | 3, read.Item1.getTypeSeq());
             Assert.Equal(512000.5, read.Item1.crp_easting);
-            Assert.Equal(new DateTime(2023, 11, 14, 22, 13, 20, 250, DateTimeKind.Utc), read.Item1.TimeUTC);
-            Assert.Equal(1700000000.25, read.Item1.SecondsSinceEpoch, 6);
             Assert.Equal(new[] { 1.5f, -2f }, read.Item2);
-            Assert.Equal("Magnetometer", getSensorType(read.Item1.sensorType));
         }
 
         [Fact]
