@@ -72,11 +72,11 @@ namespace NaviModel
       tni.sequenceState = 0;
       if (prev != null && prev.md1 == md0)
       {
-        tni.sequenceState |= 1;
+        tni.sequenceState |= TreeNodeInfo.eSequenceState.previous;
       }
       if (next != null && this.md1 == next.md0)
       {
-        tni.sequenceState |= 2;
+        tni.sequenceState |= TreeNodeInfo.eSequenceState.next;
       }
     }
 

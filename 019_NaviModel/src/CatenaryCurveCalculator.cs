@@ -2,6 +2,7 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using static SelroNor.dynamicGridContent;
 using System.Collections.Generic;
+using SelroNor;
 namespace NaviModel
 {
     internal class CatenaryCurveCalculator : CurveCalculator

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.IO.Compression;
 using System.Text;
-using EMW.NaviScan2.Logic;
 
 namespace NaviModel
 {

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml.Linq;
-using Alvetro.BasicStructure;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.DTM;
 using Alvetro.Common.MGeometry;

@@ -8,7 +8,6 @@ using static SelroNor.AutoControl;
 using static SelroNor.AutoForm;
 using static SelroNor.ESelectable;
 using static SelroNor.InfoWindow;
-using SelroNor.Plugin;
 using Alvetro.GeneralObject;
 using CaltaTec;
 using Alvetro.Common.MGeometry;
@@ -19,7 +18,6 @@ using NaviModel.Vehicles;
 using System.Drawing;
 using Alvetro.Common.Utils;
 using Alvetro.Utils;
-using SelroNor.dynamicGrid;
 using Microsoft.Extensions.Logging.Abstractions;
 using NaviModel.NaviScan.Instruments;
 using NaviSuiteCommunication;
@@ -27,7 +25,6 @@ using static NaviModel.EProfile;
 using GL=CaltaTec.eGl;
 using NaviModel.Runline;
 using NaviModel.Geofences;
-using NaviModel.Volumes;
 
 namespace NaviModel
 {

@@ -1,6 +1,7 @@
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using static SelroNor.dynamicGridContent;
+using SelroNor;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using Alvetro.Bathymetry;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.DTM;
 using Alvetro.Common.DTM.DTM.Points.Serialization;
@@ -23,7 +22,6 @@ using Alvetro.DBIO;
 using Alvetro.DBIO.Filtering;
 using Alvetro.Utils;
 using CaltaTec;
-using NaviModel.Points;
 
 namespace NaviModel
 {

@@ -1,4 +1,3 @@
-using Alvetro.Common.DTM.Helpers;
 using SelroNor;
 using Alvetro.GeneralObject;
 

@@ -1,5 +1,4 @@
 using CefSharp.WinForms;
-using SelroNor.Net;
 using IxbeLia.Dto;
 using System;
 using System.Collections.Generic;
@@ -18,7 +17,6 @@ using System.IO;
 using NMDataModel.Vessel;
 using Alvetro.Common.Utils.Calculator;
 using NaviModel.Workspace;
-using RenriNix.ObjectModel;
 using NaviModel.MOVE3;
 using NaviModel.MBE_Calibration;
 using NaviModel.Runline;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using AsciiExportForm;
+using static NaviModel.AsciiExportForm;
 using SelroNor;
 using Alvetro.Common.Cache;
 using Alvetro.Common.ESerializer;
@@ -21,7 +21,7 @@ using Alvetro.Utils.Annotations;
 using Alvetro.Utils.Config;
 using Alvetro.Utils.AlvetroIO;
 using static Alvetro.Utils.AlvetroIO.AlvetroOnline;
-using Alvetro.Utils.ECrashLog.Method;
+using static Alvetro.Utils.ECrashLog.Method;
 using static Alvetro.Utils.UnitScheme;
 using CaltaTec;
 using static CaltaTec.ECamera;
@@ -43,6 +43,7 @@ using NaviModel.VideoImaging;
 using NaviModel.VideoDisplay;
 using NaviScanCommunication.DataInterface;
 using WReaderLib;
+using JetBrains.Annotations;
 
 namespace NaviModel
 {

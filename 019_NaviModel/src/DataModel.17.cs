@@ -13,7 +13,6 @@ using System.Windows.Forms;
 
 using SelroNor;
 using static SelroNor.AutoControl;
-using SelroNor.AutoControl.Event;
 using SelroNor.Controls;
 using Alvetro.EJoystick.EJoystickDeviceReader;
 using Alvetro.Common.ESerializer;
@@ -30,10 +29,10 @@ using Alvetro.MGeodesy;
 using NaviModel.WPF;
 using Alvetro.Utils;
 
-using AsciiExportForm;
+using static NaviModel.AsciiExportForm;
 using Alvetro.Utils.TestRobotTasks;
 using System.Timers;
-using Alvetro.Utils.ECrashLog.Method;
+using static Alvetro.Utils.ECrashLog.Method;
 using static Alvetro.Utils.GraphPainter;
 using Alvetro.Common.MGeometry;
 

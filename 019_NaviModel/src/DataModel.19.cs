@@ -11,7 +11,6 @@ using static Alvetro.Utils.ECrashLog.Method;
 using static Alvetro.Utils.EUtil;
 using CaltaTec;
 using static CaltaTec.ECamera;
-using SelroNor.WebServices.StatusWebServices;
 using SymeMex;
 using JaldaZa;
 using La = DataIO;

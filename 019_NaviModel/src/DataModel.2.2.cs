@@ -31,6 +31,7 @@ using Alvetro.Common.Settings;
 using Alvetro.Common.DTM.Maps;
 using IxbeLia;
 using ChunkDescriptor = EMW.Geometry.ChunkDescriptor;
+using Alvetro.Common.ESerializer;
 
 namespace NaviModel
 {

@@ -2,10 +2,8 @@ using System;
 using System.Globalization;
 using System.Windows.Forms;
 using System.Xml.Linq;
-using SelroNor.Supervisor;
 using Alvetro.Common.Utils;
 using Alvetro.Utils;
-using EUtils;
 
 namespace NaviModel
 {

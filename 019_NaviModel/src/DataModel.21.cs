@@ -15,7 +15,7 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.DTM;
 using System.Runtime.Serialization.Formatters.Binary;
-using Alvetro.Utils.ECrashLog.Method;
+using static Alvetro.Utils.ECrashLog.Method;
 using Microsoft.CSharp;
 using static Alvetro.Utils.ECrashLog;
 using System.IO.Compression;

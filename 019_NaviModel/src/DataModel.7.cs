@@ -13,7 +13,6 @@ using System.Drawing;
 using System.Threading.Tasks;
 using System.Management;
 using Alvetro.Common.ESerializer;
-using NaviSuiteCom;
 using TrackRecord = NaviModel.Tracking.TrackRecord;
 using Alvetro.Utils;
 

@@ -38,7 +38,7 @@ using System.Security.Principal;
 using static Alvetro.AlvetroLock;
 using System.Linq.Expressions;
 using Alvetro.Common.DataModel;
-using AsciiExportForm;
+using static NaviModel.AsciiExportForm;
 using KPAxisRangeManager;
 using System.Windows;
 using static System.Security.Principal.WellKnownSidType;
@@ -561,7 +561,7 @@ namespace NaviModel
 
             GlobalSingleton.LogMessage("Start sent");
 
-            GlobalSingleton.DataModel.SendNaviPacMessage(ref message, NaviSuiteCommunication.HK_CMD.HK_CMD_HK2_START_STOP_SUPERVISOR_0);
+            GlobalSingleton.DataModel.SendNaviPacMessage(ref message, NaviSuiteCommunication.HK_CMD.CMD_HK_STARTSTOP_SUPERVISOR);
         }
 
         public void TransmitStopSupervisorMode(System.Net.IPAddress myip)
@@ -582,7 +582,7 @@ namespace NaviModel
 
             GlobalSingleton.LogMessage("Stop sent");
 
-            GlobalSingleton.DataModel.SendNaviPacMessage(ref message, NaviSuiteCommunication.HK_CMD.HK_CMD_HK2_START_STOP_SUPERVISOR_0);
+            GlobalSingleton.DataModel.SendNaviPacMessage(ref message, NaviSuiteCommunication.HK_CMD.CMD_HK_STARTSTOP_SUPERVISOR);
         }
 
         public void TransmitAcknowledge(NaviSuiteCommunication.SupervisedMasterAcknowledgeTypes ack_type, bool start, Guid g, bool e = false)
@@ -619,7 +619,7 @@ namespace NaviModel
 
             message.ipAddress = ip.GetAddressBytes();
 
-            GlobalSingleton.DataModel.SendNaviPacMessage(ref message, NaviSuiteCommunication.HK_CMD.HK_CMD_HK2_ACK_0);
+            GlobalSingleton.DataModel.SendNaviPacMessage(ref message, NaviSuiteCommunication.HK_CMD.CMD_HK_SUPERVISOR_ACKNOWLEDGE);
         }
 
         public void TransmitSendLocationFromSupervisorToRemote(System.Net.IPAddress ip)
@@ -679,7 +679,7 @@ namespace NaviModel
             // on a master.
             NaviPacConnectionNode.AlertAlarmWindow(this.MyNaviSuitConnectionNode.ExclusionZoneSnoozedAlerts, uniqueID, message, t);
 
-            GlobalSingleton.DataModel.SendNaviPacAlertMessage(ref alert, NaviSuiteCommunication.HK_CMD.HK_CMD_RAW_DATA_0);
+            GlobalSingleton.DataModel.SendNaviPacAlertMessage(ref alert, NaviSuiteCommunication.HK_CMD.CMD_KH_RAW_DATA);
 
         }
 

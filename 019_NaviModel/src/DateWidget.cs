@@ -1,7 +1,6 @@
 using System;
 using SelroNor;
 using Alvetro.Utils;
-using EUtils;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.BasicStructure;
 using System.Drawing;

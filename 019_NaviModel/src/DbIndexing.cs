@@ -3,7 +3,6 @@ using Alvetro.Utils;
 using DBIndexerFactory = Alvetro.Common.DTM.Points.Indexation.IDBIndexerFactory;
 using Alvetro.Common.DTM;
 using Alvetro.Common.DTM.Points.Indexation;
-using Alvetro.Common.DTM.Points.Indexation.Exceptions;
 
 namespace NaviModel
 {

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 
 using Alvetro.Common.DTM.Maps;
 
-using DataModel;
+using static NaviModel.DataModel;
 
 namespace NaviModel
 {

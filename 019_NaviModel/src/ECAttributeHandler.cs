@@ -8,7 +8,6 @@ using Alvetro;
 using ZenbeDex;
 using CaltaTec;
 using Alvetro.Common.ESerializer;
-using Ctrls;
 using SelroNor;
 using Alvetro.Utils;
 

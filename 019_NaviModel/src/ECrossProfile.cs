@@ -4,7 +4,6 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model;
 using Alvetro.Common.PointCloud;
-using Alvetro.Common.PointCloud2;
 using Alvetro.Common.Utils;
 using SelroNor;
 using ZenbeDex;

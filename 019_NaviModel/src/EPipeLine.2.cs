@@ -1,4 +1,3 @@
-using ArmadaClient;
 using CefSharp;
 using CefSharp.DevTools.Security;
 using CefSharp.SchemeHandler;

@@ -3,7 +3,6 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using CaltaTec;
-using EUtils;
 using NaviModel.CrossProfileAnalyzers;
 using NaviModel.ProjectTree;
 using System;

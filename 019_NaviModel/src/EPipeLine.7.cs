@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using System.Linq;
 
 
-using BaseLib;
 
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
@@ -18,8 +17,9 @@ using Alvetro.Utils;
 using NaviModel.CrossProfileAnalyzers;
 using static NaviModel.CrossProfileAnalyzers.Profile;
 using NaviModel.Profiles;
-using PipelineAutomation.Tolerance;
 using System.Drawing.Drawing2D;
+using NaviModel.Runline;
+using Alvetro.MGeodesy;
 
 
 namespace NaviModel

@@ -6,7 +6,6 @@ using Alvetro.RecordingAPI.Video;
 using Alvetro.RecordingAPI.VideoProjections;
 using Alvetro.RecordingAPI.VideoStab;
 using Alvetro.Utils;
-using RenriNix;
 using Alvetro.MGeodesy;
 using Models3D;
 using NaviModel.ProjectTree;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.ESerializer;
-using Alvetro.Common.Geometry.Polynomial;
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using static SelroNor.AutoControl;

@@ -5,7 +5,6 @@ using Alvetro.Common.Utils;
 using SelroNor;
 using Alvetro.Utils;
 using JaldaZa;
-using NaviModel.DataIO;
 using System;
 using System.IO;
 using System.Linq;

@@ -10,7 +10,7 @@ using Alvetro.Utils;
 using static SelroNor.dynamicEntry;
 using static SelroNor.AutoControl;
 using Alvetro.Common.Utils;
-using LinkedDoubleExtensions = NaviModel.Geofences.LinkedDoubleExtensions;
+using LinkedDoubleExtensions = NaviModel.LinkedDoubleExtensions;
 
 namespace NaviModel
 {

@@ -1,7 +1,6 @@
 using SelroNor;
 using static SelroNor.AutoControl;
 using static SelroNor.AutoForm;
-using SelroNor.Utility;
 using Alvetro.Utils;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using static SelroNor.AutoControl;
 using static SelroNor.AutoForm;
-using SelroNor.Utility;
 using Alvetro.Utils;
 using System.Collections.Generic;
 using System.Windows.Forms;

@@ -1,7 +1,6 @@
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using SelroNor;
-using Alvetro.Extensions;
 using Alvetro.GDAL;
 using Alvetro.MGeodesy;
 using Alvetro.Utils;

@@ -7,6 +7,7 @@ using Alvetro.Utils;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Alvetro.Common.BasicStructure;
 
 namespace NaviModel
 {

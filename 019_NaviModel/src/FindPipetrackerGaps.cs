@@ -9,6 +9,7 @@ using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using NaviModel.Event;
 using NaviModel.ProjectTree;
+using static Alvetro.GeneralObject.GPipe;
 
 namespace NaviModel
 {

@@ -13,7 +13,6 @@ using Alvetro.Common.MGeometry;
 using SelroNor;
 using static Alvetro.AlvetroLock;
 using Alvetro.GDAL;
-using Alvetro.Models;
 using Alvetro.Utils;
 using Alvetro.Utils.LiveData;
 using CaltaTec;
@@ -21,11 +20,9 @@ using Newtonsoft.Json;
 using NaviModel.GUI.Menu;
 using NaviModel.Logging;
 using NaviModel.Workspace;
-using NaviModel.ProjectTree.Exporters.Exporter;
 using NaviModel.ProjectStyles;
 using PhotogrammetryUtils;
 using Microsoft.Extensions.Logging;
-using GIS.ProjectTree;
 
 namespace NaviModel;
 

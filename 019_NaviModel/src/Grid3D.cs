@@ -3,7 +3,6 @@ using static SelroNor.AutoForm;
 using static SelroNor.ESelectable;
 using SelroNor.ESelectable.IO;
 using Alvetro.Utils;
-using Alvetro.Utils.msgBox;
 using CaltaTec;
 using NaviModel.MissionPlan.Behaviors;
 using NaviModel.MissionPlan.MissionItems.MobulaMissionItems.BusinessLogic;
@@ -12,6 +11,8 @@ using NaviModel.MissionPlan.MissionItems.MobulaMissionItems.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Alvetro.Common.ESerializer;
+using NaviModel.MissionPlan.MissionItems;
 
 namespace NaviModel
 {

@@ -3,6 +3,7 @@ using Alvetro.Utils;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using Alvetro.Utils.WPF;
+using ViewModelBase = WorkspaceEditorAbstractions.ViewModels.ViewModelBase;
 using NaviModel;
 using System.Linq;
 using System.Windows.Input;

@@ -1,6 +1,5 @@
 using System.Drawing.Design;
 using Alvetro.Common.MGeometry;
-using NaviModel.Modelling;
 
 namespace NaviModel
 {

@@ -1,6 +1,7 @@
 using System.Windows.Forms;
 using static SelroNor.AutoControl;
 using static SelroNor.AutoForm;
+using SelroNor;
 
 namespace NaviModel
 {

@@ -1,7 +1,6 @@
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.Utils;
 using static SelroNor.AutoControl;
-using SelroNor.Dialogs;
 using static Alvetro.AlvetroLock;
 using Alvetro.Utils;
 using Alvetro.Utils.LiveData;

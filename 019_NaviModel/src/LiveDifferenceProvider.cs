@@ -2,6 +2,7 @@ using Alvetro.Utils.LiveData;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Alvetro.Utils;
 
 namespace NaviModel
 {

@@ -11,6 +11,7 @@ using SelroNor;
 using EOpenCL;
 using EJoystick;
 using Alvetro.MGeodesy;
+using Alvetro.Utils;
 
 namespace NaviModel
 {

@@ -4,11 +4,9 @@ using Alvetro.Common.MGeometry;
 using static SelroNor.EDockForm;
 using Alvetro.Utils;
 using CaltaTec;
-using RenriNix.model;
 using NaviModel.Event;
 using NaviModel.ProjectTree;
 using NaviModel.Runline;
-using PipeTrackerModel.ProjectTree;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -17,6 +15,7 @@ using System.Drawing.Drawing2D;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
+using Alvetro.Common.Utils;
 #endregion
 namespace NaviModel
 {

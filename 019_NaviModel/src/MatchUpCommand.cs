@@ -7,7 +7,6 @@ using System.Linq;
 using SelroNor;
 using static SelroNor.AutoControl;
 using static SelroNor.AutoForm;
-using SelroNor.StandardDialogs;
 
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.DTM;

@@ -1,6 +1,5 @@
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model;
-using SelroNor.Net;
 using Alvetro.Common.PointCloud;
 using CaltaTec;
 using Newtonsoft.Json;

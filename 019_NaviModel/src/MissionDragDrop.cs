@@ -1,6 +1,5 @@
 using Alvetro.Common.ESerializer;
 using SelroNor;
-using SelroNor.FileManagement;
 using System;
 using System.Collections.Generic;
 

@@ -7,6 +7,7 @@ using SelroNor;
 using CaltaTec;
 using NaviModel.Runline;
 using Alvetro.Utils.LiveData;
+using Alvetro.Common.ESerializer;
 
 namespace NaviModel
 {

@@ -8,6 +8,8 @@ using CaltaTec;
 using Alvetro.Utils;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.Model;
+using Alvetro.Common.DTM.Maps.ColorModes;
+using Alvetro.Common.MGeometry;
 
 namespace NaviModel
 {

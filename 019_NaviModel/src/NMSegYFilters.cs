@@ -64,18 +64,18 @@ namespace NaviModel
 		#endregion
 		//----------------------------------------------------------------
 		#region Manager interface
-		public override bool getPolylineCollection(SelroNor.PolylineCollectionParameters pcp)
+		public override bool getPolylineCollection(NaviModel.PolylineCollectionParameters pcp)
 		{
-			if (pcp.t == SelroNor.PolylineCollectionParameters.polylineTask.getCount)
+			if (pcp.t == NaviModel.PolylineCollectionParameters.polylineTask.getCount)
 			{
 				// Nothing to get
 				return true;
 			}
-			else if (pcp.t == SelroNor.PolylineCollectionParameters.polylineTask.getPolylines)
+			else if (pcp.t == NaviModel.PolylineCollectionParameters.polylineTask.getPolylines)
 			{
 				// Polylines are collected from every selectable child; this manager contributes
 				// none of its own.
-				foreach (SelroNor.ENMSelectable sel in getSelectables<SelroNor.ENMSelectable>(true))
+				foreach (NaviModel.ENMSelectable sel in getSelectables<NaviModel.ENMSelectable>(true))
 				{
 					sel.getPolylineCollection(pcp);
 				}

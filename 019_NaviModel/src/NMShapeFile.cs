@@ -2743,7 +2743,7 @@ namespace NaviModel
             if (attributes == null)
                 return;
 
-            var dt = new DataTable();
+            var dt = new System.Data.DataTable();
 
             try
             {

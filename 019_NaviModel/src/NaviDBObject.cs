@@ -30,7 +30,6 @@ using Alvetro.ECommon.Database;
 using Models3D.Geometries;
 using Alvetro.Common.DTM.Points;
 using Alvetro.Common.DTM.DBTree.FileSystem;
-using NaviSuiteCom;
 using Alvetro.Common.Settings;
 using LabelManager;
 using Alvetro.Common.DataIO;

@@ -1,4 +1,3 @@
-using Alvetro.Admin;
 using Alvetro.Common.Utils;
 using SelroNor;
 using static SelroNor.AutoForm;

@@ -23,7 +23,6 @@ using Alvetro.Common.DTM.Points;
 using Alvetro.GeneralObject;
 using CaltaTec;
 using Alvetro.MGeodesy;
-using NaviSuiteCom;
 using Alvetro.Common.DTM.DBTree;
 using Alvetro.Common.MGeometry.Conversion;
 using Alvetro.Common.Utils;

@@ -8,7 +8,6 @@ using static NaviModel.EProfile;
 using NaviModel.Runline;
 using NaviPacModule;
 using NaviSuiteCommunication;
-using NaviSuiteCommunication.MMOptional;
 using Shell;
 using System;
 using System.Collections.Generic;

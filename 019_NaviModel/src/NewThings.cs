@@ -12,7 +12,6 @@ using Alvetro.Common.Model;
 using CaltaTec;
 using Alvetro.MGeodesy;
 using NaviModel.ProjectTree;
-using RXLogParser;
 
 #endregion
 

@@ -8,10 +8,8 @@ using System.Windows.Media;
 using System.Windows;
 using Alvetro.Utils;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeodesyFactory;
 using System.Linq;
 using System.Drawing.Text;
-using MGeodesy.Model;
 
 namespace NaviModel {
   /// <summary>

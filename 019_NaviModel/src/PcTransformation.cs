@@ -1,6 +1,4 @@
 using Alvetro.Common.MGeometry;
-using CaltaTec.E3DModelUtilities;
-using Models3D.E3DModelUtilities;
 using Alvetro.Common.PointCloud;
 
 #pragma warning disable CS0693

@@ -4,12 +4,10 @@ using System.Linq;
 
 using CaltaTec;
 using Alvetro.Common.MGeometry;
-using Alvetro.GeneralObject.GXmlIO;
 using Alvetro.Utils;
 using static Alvetro.GeneralObject.GPipe;
 using Alvetro.MGeodesy;
 using NaviModel.Runline;
-using NaviModel.HMD_DataStructures;
 
 using static Alvetro.Utils.Extensions_Strings;
 

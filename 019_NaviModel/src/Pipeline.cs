@@ -6,7 +6,6 @@ using SelroNor;
 using CaltaTec;
 using NaviModel.Runline;
 using Alvetro.Utils;
-using NaviModel.ChangeList;
 
 namespace NaviModel
 {

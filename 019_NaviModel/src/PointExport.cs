@@ -11,20 +11,15 @@ using Alvetro.Common.DTM;
 using DatabaseDate = System.Int32;
 using DatabaseTime = System.Int32;
 
-using Alvetro.Utils.Dialogs;
 using Alvetro.Common.Utils;
-using SelroNor.DynamicDropDown;
-using Models3D.Geometries;
 using CaltaTec;
 using Settings = NaviModel.Properties.Settings;
 using SelroNor;
-using NaviModel.SettingsPanels;
 using Alvetro.Common;
 using static SelroNor.AutoControl;
 using static SelroNor.AutoForm;
 
 using AColor = System.Windows.Media.Color;
-using Alvetro.Common.LASHelpers;
 using laszip.net;
 
 namespace NaviModel

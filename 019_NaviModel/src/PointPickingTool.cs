@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
-using SelroNor.Edit;
 using Alvetro.Utils;
 using CaltaTec;
 using Alvetro.Common.Utils;

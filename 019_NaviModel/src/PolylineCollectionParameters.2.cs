@@ -725,7 +725,7 @@ namespace NaviModel
             string sExtension = vFilters[1].Trim(new char[] { '*' });
             string sCaption = "Export " + vFilters[0];
 
-            string fn = GUI.saveFileDialog(_host, sExtension, sCaption);
+            string fn = UI.GUI.saveFileDialog(_host, sExtension, sCaption);
             if (fn == null) return;
 
             try

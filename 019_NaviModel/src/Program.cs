@@ -24,7 +24,6 @@ using Alvetro.Utils.AboutBox;
 using MetadataExtractor.Formats.Exif;
 using Microsoft.Win32;
 using NaviModel.Wizards;
-using NaviSuiteCom;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;

@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using DataIO;
-using SelroNor.Net;
 using Alvetro.Common.ESerializer;
 using SelroNor;
 using static SelroNor.dynamicGridContent;

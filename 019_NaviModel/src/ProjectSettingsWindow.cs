@@ -7,7 +7,6 @@ using System.Drawing;
 
 using Alvetro.MGeodesy.Definitions;
 using Alvetro.Utils.Properties;
-using RenriNix;
 using System.Windows.Forms.Design;
 using Alvetro.Utils;
 

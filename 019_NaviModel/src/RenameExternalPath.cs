@@ -3,6 +3,7 @@ using Alvetro.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Alvetro.Common.DTM;
 
 namespace NaviModel
 {

@@ -1,4 +1,3 @@
-using NaviModel.GUI.Dock;
 using SelroNor;
 using Alvetro.Utils;
 using System;

@@ -4,14 +4,12 @@ using System.Drawing;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using DataExRobotPacObjects;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.Utils;
 using SelroNor;
 using static SelroNor.InfoWindow;
 using Alvetro.Utils;
 using NaviSuiteCommunication;
-using PxcNodeNav;
 
 namespace NaviModel
 {

@@ -2,12 +2,10 @@ using SelroNor;
 using Alvetro.Common.ESerializer;
 using System;
 using System.Collections.Generic;
-using Alvetro.Common.MGeode;
 using Alvetro.Common.MGeometry;
 using CaltaTec;
 using Alvetro.Common.DTM;
 using static Alvetro.Common.MGeometry.Geometry;
-using Alvetro.Common.LinePointCloud;
 using System.Linq;
 using Alvetro.Utils;
 

@@ -15,7 +15,6 @@ using static SelroNor.AutoControl;
 using CaltaTec;
 using NaviModel.ActionItems;
 using NaviModel.Geofences;
-using NaviModel.MissionPlan.AutoPilotUploader;
 using NaviModel.MissionPlan.BusinessLogic;
 using NaviModel.MissionPlan.MissionItems;
 using NaviModel.MissionPlan.MissionTypes;

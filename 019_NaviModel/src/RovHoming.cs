@@ -1,8 +1,6 @@
 using Alvetro.Common.MGeometry;
 using CaltaTec;
-using MissionPlan.Datamodel.Common;
 using NaviModel.MissionPlan.Behaviors;
-using NaviSuiteCom;
 using Newtonsoft.Json;
 using NaviModel.RovMission;
 using Alvetro.Common.ESerializer;

@@ -1,7 +1,6 @@
 using System.Linq;
 using CaltaTec;
 using NaviModel.MissionPlan.Behaviors;
-using NaviSuiteCom;
 using NaviModel.RovMission;
 
 namespace NaviModel

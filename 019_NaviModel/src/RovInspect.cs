@@ -3,7 +3,7 @@ using CaltaTec;
 using MerlinDesktop = PhotogrammetryUtils.MerlinDesktop;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
-using JInspect = PhotogrammetryUtils.JsonRovMissionClasses.JInspect;
+using JInspect = JsonRovMissionClasses.JInspect;
 using PropertiesExtensions = Alvetro.Common.MGeometry.PropertiesExtensions;
 
 namespace NaviModel

@@ -1,13 +1,11 @@
 using System;
 using System.Globalization;
 using static NaviModel.DataModel;
-using Model;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using CaltaTec;
 using Alvetro.Utils;
-using MissionPlan.Datamodel.Common;
 using NaviModel.MissionPlan.Behaviors;
 using NaviModel.RovMission;
 

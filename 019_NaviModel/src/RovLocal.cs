@@ -12,16 +12,12 @@ using Alvetro.Common.Utils;
 using System.Xml.Serialization;
 using NaviModel.MissionPlan.MissionTypes;
 using System.Collections.Concurrent;
-using ArmadaClient.DataTransfere;
 using Alvetro.GeneralObject;
 using Alvetro.Common.Model;
 using NaviModel.MissionPlan.Behaviors;
-using NaviModel.MissionPlan.Sensors;
-using NaviModel.MissionPlan.Execution;
 using System.ComponentModel.Design;
 using System.Windows;
 using System.Windows.Controls;
-using Alvetro.IO;
 using OpenTK;
 
 

@@ -10,7 +10,6 @@ using System.Drawing;
 using SelroNor;
 using static SelroNor.AutoControl;
 using System.Globalization;
-using Alvetro.Common.DataObject;
 using Alvetro.Utils;
 using Newtonsoft.Json;
 using Alvetro.Common.Utils;
@@ -18,7 +17,6 @@ using NaviModel.MissionPlan.Behaviors;
 using NaviModel.MissionPlan.Datamodel;
 using NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehavior;
 using static NaviModel.PolylineCollectionParameters;
-using NaviModel.Misc;
 using NaviModel.Vehicles;
 
 namespace NaviModel

@@ -5,6 +5,7 @@ using Alvetro.Utils;
 using NaviModel;
 using NaviModel.ActionItems;
 using NaviModel.MissionPlan.Behaviors;
+using static SelroNor.AutoControl;
 
 namespace NaviModel
 {

@@ -7,11 +7,8 @@ using System;
 using System.Linq;
 using System.Xml.Linq;
 using System.Globalization;
-using SelroNor.AutoCore;
 using Alvetro.Common.ESerializer;
 using NaviModel.MissionPlan.BusinessLogic;
-using NaviSuite.MissionPlanning.Models;
-using NaviSuite.MissionPlanning.Models.Enums;
 
 namespace NaviModel
 {

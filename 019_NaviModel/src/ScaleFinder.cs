@@ -1,6 +1,5 @@
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.DTM;
-using Alvetro.Common.IM;
 using Alvetro.Common.Utils;
 using Alvetro.GDAL.CRS;
 using Alvetro.Utils;

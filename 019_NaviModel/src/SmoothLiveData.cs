@@ -7,7 +7,6 @@ using Alvetro.Common.MGeometry;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Bson;
 using static SelroNor.AutoControl;
-using SelroNor.ChartPlot.Util;
 using Alvetro.Common.ESerializer;
 using Alvetro.Utils;
 

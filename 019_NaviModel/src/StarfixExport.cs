@@ -227,7 +227,7 @@ namespace NaviModel
 				}
 			}
 			Settings settings = new Settings(list);
-			if (!new AutoForm(settings, "Configure Export", 400, true, acsk: null, "StarfixExchangeExport", 600).ShowDialog(GlobalSingleton.MF))
+			if (!new AutoForm(settings, "Configure Export", 400, true, skin: null, "StarfixExchangeExport", 600).ShowDialog(GlobalSingleton.MF))
 			{
 				return;
 			}

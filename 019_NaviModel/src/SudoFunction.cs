@@ -1,4 +1,4 @@
-using ENMSelectable;
+using static NaviModel.ENMSelectable;
 using Alvetro.Utils;
 using System;
 using System.Diagnostics;

@@ -8,7 +8,6 @@ using Alvetro.Utils;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.DTM;
 using PhotogrammetryUtils;
-using MGeodesyDefinitions.Utils;
 
 namespace NaviModel
 {

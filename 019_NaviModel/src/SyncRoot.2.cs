@@ -20,7 +20,6 @@ using NaviModel;
 using NaviModelPackagesManager;
 using NaviPac.Binary;
 using IxbeLia.Dto;
-using ArmadaClient;
 using ArmadaClient.NaviSuite.dto;
 
 namespace NaviModel

@@ -718,7 +718,7 @@ namespace NaviModel
 
         private Uri CreateUriFromFilePath(string filepath)
         {
-            string relativeFilePath = FileUtils.MakeRelativePath(ProjectPath, filepath);
+            string relativeFilePath = MakeRelativePath(ProjectPath, filepath);
 
             string filename = Path.GetFileName(filepath);
 

@@ -97,7 +97,7 @@ namespace NaviModel {
                     Guid g = new Guid(guidS);
                     var sendProjectInfo = new NaviSuiteCommunication.HK2_SupervisorSendStaticObjectFileToMaster() { ToppingContainerGuid = g, relpath = TempFileName };
 
-                    GlobalSingleton.DataModel.SendNaviPacMessage(ref sendProjectInfo, NaviSuiteCommunication.HK_CMD.CMD_SUPERVISOR_SEND_STATIC_OBJECT_FILE_TO_MASTER);
+                    GlobalSingleton.DataModel.SendNaviPacMessage(ref sendProjectInfo, NaviSuiteCommunication.HK_CMD.CMD_HK_SUPERVISOR_SEND_STATICOBJECT_FILE_TOMASTER);
                     return success;
                 }
                 else
@@ -292,7 +292,7 @@ namespace NaviModel {
                 LineGuid = line.GUID,
                 relpath = relPath
             };
-            GlobalSingleton.DataModel.SendNaviPacMessage(ref message, NaviSuiteCommunication.HK_CMD.CMD_SUPERVISOR_SEND_BOUNDARY_LINE_TO_MASTER);
+            GlobalSingleton.DataModel.SendNaviPacMessage(ref message, NaviSuiteCommunication.HK_CMD.CMD_HK_SUPERVISOR_SEND_BOUNDARY);
         }
 
         public static void TransmitSupervisorNaviPacVehicleControlMessage(Vessel npObj, VehicleControlWindow.VehicleControlMessages message, Guid guid) {
@@ -304,7 +304,7 @@ namespace NaviModel {
                 staticNPobjGuid = guid
             };
 
-            GlobalSingleton.DataModel.SendNaviPacMessage(ref msg, NaviSuiteCommunication.HK_CMD.CMD_SUPERVISOR_VEHICLE_CONTROL_MESSAGE);
+            GlobalSingleton.DataModel.SendNaviPacMessage(ref msg, NaviSuiteCommunication.HK_CMD.CMD_HK_SUPERVISOR_VEHICLE_CONTROL_MESSAGE);
         }
 
         public static void TransmitSupervisorNaviPacVehicleControlMessage(Vessel npObj, VehicleControlWindow.VehicleControlMessages message, Guid guid, int optionalMessage) {
@@ -318,7 +318,7 @@ namespace NaviModel {
                 optionalMessage = optionalMessage
             };
 
-            GlobalSingleton.DataModel.SendNaviPacMessage(ref msg, NaviSuiteCommunication.HK_CMD.CMD_SUPERVISOR_VEHICLE_CONTROL_MESSAGE);
+            GlobalSingleton.DataModel.SendNaviPacMessage(ref msg, NaviSuiteCommunication.HK_CMD.CMD_HK_SUPERVISOR_VEHICLE_CONTROL_MESSAGE);
         }
 
         public static void TransmitSupervisorNaviPacVehicleControlMessage(Vessel npObj, VehicleControlWindow.VehicleControlMessages message, Guid guid, Guid fileGuid, double x, double y, double z) {
@@ -335,7 +335,7 @@ namespace NaviModel {
                 z = z,
             };
 
-            GlobalSingleton.DataModel.SendNaviPacMessage(ref msg, NaviSuiteCommunication.HK_CMD.CMD_SUPERVISOR_VEHICLE_CONTROL_MESSAGE);
+            GlobalSingleton.DataModel.SendNaviPacMessage(ref msg, NaviSuiteCommunication.HK_CMD.CMD_HK_SUPERVISOR_VEHICLE_CONTROL_MESSAGE);
         }
 
         public static void TransmitSupervisorCoverageAssistRunlineMessage() {
@@ -343,7 +343,7 @@ namespace NaviModel {
                 return;
 
             var msg = new NaviSuiteCommunication.HK2_SupervisorCoverageAssistRunline();
-            GlobalSingleton.DataModel.SendNaviPacMessage(ref msg, NaviSuiteCommunication.HK_CMD.CMD_SUPERVISOR_COVERAGE_ASSIST_RUNLINE);
+            GlobalSingleton.DataModel.SendNaviPacMessage(ref msg, NaviSuiteCommunication.HK_CMD.CMD_HK_SUPERVISOR_COVERAGE_ASSIST_RUNLINE);
         }
 
         public static void TransmitSupervisorToggleCoverageAssisMessage() {
@@ -356,7 +356,7 @@ namespace NaviModel {
                     BoundaryLineGuid = Guid.Empty
                 };
 
-                GlobalSingleton.DataModel.SendNaviPacMessage(ref msg, NaviSuiteCommunication.HK_CMD.CMD_SUPERVISOR_COVERAGE_ASSIST_STOP);
+                GlobalSingleton.DataModel.SendNaviPacMessage(ref msg, NaviSuiteCommunication.HK_CMD.CMD_HK_SUPERVISOR_STOP_COVERAGE_ASSIST);
             }
             else {
                 var line = GlobalSingleton.DataModel.getBoundaryFromUser();
@@ -379,7 +379,7 @@ namespace NaviModel {
                 BoundaryLineGuid = boundaryLine.GUID
             };
 
-            GlobalSingleton.DataModel.SendNaviPacMessage(ref startCoverageAssistMessage, NaviSuiteCommunication.HK_CMD.CMD_SUPERVISOR_COVERAGE_ASSIST);
+            GlobalSingleton.DataModel.SendNaviPacMessage(ref startCoverageAssistMessage, NaviSuiteCommunication.HK_CMD.CMD_HK_SUPERVISOR_START_COVERAGE_ASSIST);
         }
 
         public static void TransmitSupervisorRequestCoverageAssistSettings() {
@@ -387,7 +387,7 @@ namespace NaviModel {
                 return;
 
             var message = new NaviSuiteCommunication.HK2_SupervisorCoverageAssistRequestSettings();
-            GlobalSingleton.DataModel.SendNaviPacMessage(ref message, NaviSuiteCommunication.HK_CMD.CMD_SUPERVISOR_COVERAGE_ASSIST_REQUEST_SETTINGS);
+            GlobalSingleton.DataModel.SendNaviPacMessage(ref message, NaviSuiteCommunication.HK_CMD.CMD_HK_SUPERVISOR_COVERAGE_ASSIST_REQUEST_SETTINGS);
         }
 
         public static void TransmitSupervisorCoverageAssistSendSettingsMessage(NaviSuiteCommunication.HK2_SupervisorCoverageAssistSettings message, NaviSuiteCommunication.HK_CMD cmd) {
@@ -420,7 +420,7 @@ namespace NaviModel {
                                 ObjectGuid = pc.GUID,
                                 OnlyWhileLogging = buildDTM.onlyWhileLogging
                             },
-                            NaviSuiteCommunication.HK_CMD.CMD_SUPERVISOR_BUILD_ONLINE_DTM);
+                            NaviSuiteCommunication.HK_CMD.CMD_HK_SUPERVISOR_BUILD_ONLINE_DTM);
                     }
                 }
             }
@@ -495,7 +495,7 @@ namespace NaviModel {
                 ObjectGuid = guidS
             };
 
-            GlobalSingleton.DataModel.SendNaviPacMessage(ref message, NaviSuiteCommunication.HK_CMD.CMD_SUPERVISOR_DELETE_OBJECT);
+            GlobalSingleton.DataModel.SendNaviPacMessage(ref message, NaviSuiteCommunication.HK_CMD.CMD_HK_SUPERVISOR_DELETEOBJECT);
         }
         #region Rename
         public static void onBuildOnlineDTMForAll_NS_Items(int cellSize_cm, Guid guid, bool valueOnlyWhileLogging) {

@@ -290,7 +290,7 @@ namespace NaviModel
                 ObjectGuid = guid
             };
 
-            GlobalSingleton.DataModel.SendNaviPacMessage(ref deleteObject, HK_CMD.HK2_Master_DeleteObject);
+            GlobalSingleton.DataModel.SendNaviPacMessage(ref deleteObject, HK_CMD.CMD_HK_MASTER_DELETEOBJECT);
         }
 
         private static XDocument GetXDocument(string projectFilepath)

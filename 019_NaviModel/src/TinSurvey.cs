@@ -575,7 +575,7 @@ namespace NaviModel
             string format   = filters[index].Split('|')[1];
 
 
-            string fn = GUI.saveFileDialog( this, format, fileType);
+            string fn = UI.GUI.saveFileDialog( this, format, fileType);
             if (fn == null)
                 return;
             try

@@ -17,6 +17,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Alvetro.Common.DTM;
 
 namespace NaviModel
 {

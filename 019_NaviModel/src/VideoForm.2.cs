@@ -8,7 +8,6 @@ using System.Text;
 using SelroNor;
 using Alvetro.Utils;
 using System.Threading;
-using VLC.Utils;
 using System.Drawing.Imaging;
 using System.Drawing;
 using MetadataExtractor.Formats.QuickTime;

@@ -4,7 +4,6 @@ using System.IO;
 using Alvetro.Common.Utils;
 using System.Collections.Generic;
 using Alvetro.Utils;
-using Alvetro.Common.Utils.JSON;
 using SelroNor;
 using Newtonsoft.Json.Linq;
 using System.Linq;

@@ -1,5 +1,4 @@
 using SelroNor;
-using NaviSuiteCom;
 using System;
 using System.Windows;
 using System.Windows.Controls;

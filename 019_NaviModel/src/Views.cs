@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Alvetro.Common.ESerializer;
-using EUtils;
 
 namespace NaviModel
 {

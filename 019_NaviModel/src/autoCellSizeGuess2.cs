@@ -2,6 +2,7 @@ using Alvetro.Common.BasicStructure;
 using Alvetro.DBIO;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model;
+using Alvetro.Utils;
 using System;
 using System.Collections.Generic;
 

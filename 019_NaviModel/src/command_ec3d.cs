@@ -8,7 +8,6 @@ using System.IO;
 using System.Globalization;
 using System.Xml.Linq;
 using NaviModel.EC3D;
-using Alvetro.Common.DTM.DTM.Indata;
 using Alvetro.Common.DTM;
 using NaviModel;
 using Alvetro.Common.MGeometry;

@@ -1,4 +1,3 @@
-using EUtils;
 using Alvetro.MGeodesy;
 using System.Collections.Generic;
 using System.Linq;

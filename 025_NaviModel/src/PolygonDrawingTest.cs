@@ -3,6 +3,7 @@ using OpenTK.Graphics.OpenGL;
 using System.Collections.Generic;
 using System.Linq;
 using CaltaTec;
+using SelroNor;
 
 namespace NaviModel
 {

@@ -4,7 +4,6 @@ using Alvetro;
 using SelroNor;
 using Alvetro.Common.MGeometry;
 using static SelroNor.AutoControl;
-using NaviModel.AIS.MyExtensions;
 using NaviModel.AIS.TCP_Communication;
 using NaviModel.AIS.NavSimCommunicationProtocol.NavSimSentences.RequestSentences;
 using NaviModel.AIS.NavSimCommunicationProtocol.NavSimSentences.ResponseSentences;

@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.Windows.Forms;
 using Alvetro;
-using Alvetro.Lock.Utils;
 using NaviModel.ProjectTree;
 using OpenTK.Graphics.OpenGL;
 using SelroNor;

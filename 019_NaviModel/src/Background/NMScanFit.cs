@@ -1,5 +1,3 @@
-using Alvetro.Common.Scanfit;
-using Alvetro.Lock.Utils;
 using Alvetro.MGeodesy;
 using NaviModel.ProjectTree;
 using System.Collections.Generic;

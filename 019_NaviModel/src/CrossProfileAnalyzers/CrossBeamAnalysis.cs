@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Alvetro.Common.MGeometry;
-using ArmadaClient;
 using System.Windows.Forms;
 using Alvetro.Utils;
 using Alvetro.GeneralObject;

@@ -1,6 +1,5 @@
 using SelroNor;
 using static SelroNor.AutoForm;
-using SelroNor.ResultTable;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.MGeometry;
 using NaviModel.Pointcloud;

@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Linq;
+using static NaviModel.DrawingStructure.DrawingUtilities;
 
 namespace NaviModel.DrawingStructure
 {

@@ -4,13 +4,11 @@ using System.IO;
 using System.Linq;
 using Alvetro.Common.AlertCenter;
 using Alvetro.Common.ESerializer;
-using Alvetro.Common.Resources;
 using Alvetro.Common.Utils;
 using SelroNor;
 using static SelroNor.AutoControl;
 using static SelroNor.AutoForm;
 using Alvetro.Utils;
-using NaviPacServer;
 
 namespace NaviModel.Dredging
 {

@@ -5,7 +5,6 @@ using Alvetro.Common.MGeometry;
 using EOpenCL.OpenCL;
 using NaviModel.Pointcloud.Memory;
 using NaviModel.Utils;
-using NaviModel.View;
 
 namespace NaviModel.EC3D
 {

@@ -13,7 +13,6 @@ using System.ComponentModel.Design.Serialization;
 using NaviModel.GUI.ContextMenu;
 using Alvetro.Common.PointCloud;
 using Alvetro.Common.Utils;
-using MGeodesy.Legacy;
 
 namespace NaviModel.EC3D
 {

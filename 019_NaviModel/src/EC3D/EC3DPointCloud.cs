@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Alvetro.ADto;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
-using NaviModel.Dataset;
 using NaviModel.Pointcloud.Memory;
 using System.Windows.Forms;
 using System.Collections.Concurrent;

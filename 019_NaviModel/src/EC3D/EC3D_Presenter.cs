@@ -5,15 +5,10 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
-using Alvetro.ADto;
-using Alvetro.ADto.EC3D;
 using Alvetro.Common.MGeometry;
 using static SelroNor.AutoControl;
 using static SelroNor.AutoForm;
 using Alvetro.Utils;
-using NaviModel.Dataset;
-using NaviModel.Dataset.Memory;
-using NaviModel.Dataset.Memory.Interfaces;
 using NaviModel.Pointcloud.Memory;
 
 namespace NaviModel.EC3D

@@ -1,13 +1,9 @@
-using NaviModel.DockableViews;
 using System.Collections.Generic;
 using Alvetro.Common.ESerializer;
 using Alvetro.Utils;
 using static Alvetro.Utils.Extensions;
 using SelroNor;
 using static SelroNor.AutoControl;
-using Alvetro.Utils.EventHandler;
-using NaviModel.WebService.Sync.Export;
-using NaviModel.Events.EventHandlers;
 
 namespace NaviModel.EC3D
 {

@@ -1,17 +1,13 @@
 using Alvetro.Common.ESerializer;
-using NaviModel.DockableViews;
 using Alvetro.Utils;
 using static Alvetro.Utils.Extensions;
 using static SelroNor.AutoControl;
 using SelroNor;
 using static NaviModel.EC3D.EC3DSource;
-using Alvetro.Utils.EventHandler;
 using Alvetro.Common.MGeometry;
 using Alvetro.GDAL;
 using Alvetro.Common.BasicStructure;
 using Alvetro.DBIO;
-using Alvetro.DBIO.Filtering.FilterUtils;
-using Alvetro.DBIO.Filtering.MarkingFilter;
 
 namespace NaviModel.EC3D
 {

@@ -1,4 +1,3 @@
-using Alvetro.Common.MGeodesy;
 using Alvetro.Common.MGeometry;
 using CaltaTec;
 using System;

@@ -2,7 +2,6 @@ using SelroNor;
 using NaviModel;
 using NaviModel.Event;
 using System.Windows.Forms;
-using NaviModel.Survey;
 
 namespace NaviModel.Event
 {

@@ -1,9 +1,6 @@
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.SystemExtensions;
 using SelroNor;
-using Alvetro.Log;
-using Alvetro.NaviModel.Event.Model;
-using Alvetro.NaviModel.Utils;
 using Alvetro.Utils;
 using Grpc.Core;
 using System;

@@ -4,8 +4,6 @@ using static SelroNor.dynamicGridContent;
 using Alvetro.Utils;
 using Alvetro.Utils.LiveData;
 using NaviModel.ProjectTree;
-using NaviModel.Settings;
-using PxgeoTranslated;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -1,8 +1,6 @@
 using SelroNor.GDI;
 using Alvetro.Common.Licence.EUtil;
 using Alvetro.Common.MGeometry;
-using NaviCat.Online.Common.Shared;
-using NaviCat.Online.Models;
 using NaviModel.Event;
 using NaviModel.Event.NMEventTablet;
 using NaviModel.ProjectTree;

@@ -1,4 +1,3 @@
-using SelroNor.BackstageNavigation;
 using Alvetro.Utils;
 using System;
 using System.Collections.Generic;

@@ -13,6 +13,7 @@ using System.Text;
 using System.Windows.Forms;
 using static NaviModel.CellClusters.CellClustering;
 using static NaviModel.FindGapsNS.FindGapsExport;
+using Alvetro.Common.Utils;
 
 
 namespace NaviModel.FindGapsNS

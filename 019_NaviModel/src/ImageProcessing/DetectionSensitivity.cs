@@ -11,7 +11,6 @@ using static SelroNor.AutoControl;
 using SelroNor;
 using static Alvetro.Utils.ProgressForm;
 using NaviModel.Behaviors;
-using Alvetro.Utils.EventHandler;
 using Alvetro.DBIO.Behaviors;
 using NaviModel.GPRHazard.SaberTooth;
 using Alvetro.Common.MGeometry.RayTracing;

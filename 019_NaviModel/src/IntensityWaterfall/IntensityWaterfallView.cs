@@ -1,10 +1,7 @@
 using Alvetro.Common.Utils;
 using Alvetro.Common.MGeometry;
-using GeoidModel;
 using Alvetro.MGeodesy;
-using Model;
 using NaviModel.ProjectTree;
-using NaviModel.ViewFrustum;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -6,7 +6,6 @@ using System.Windows.Input;
 using Alvetro.Common.ESerializer;
 using SelroNor;
 using CaltaTec;
-using EUtils;
 using NaviModel.Vehicles;
 
 namespace NaviModel.Joystick

@@ -1,7 +1,6 @@
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
-using RenriNix.External;
 using SelroNor;
 using Alvetro.Utils;
 using Alvetro.Utils.LiveData;
@@ -18,6 +17,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using static NaviModel.Dashboard.DataViewViewNode;
+using CaltaTec;
 
 namespace NaviModel.Lidar
 {

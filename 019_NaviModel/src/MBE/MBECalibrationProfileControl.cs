@@ -8,7 +8,6 @@ using Alvetro.Utils;
 using Newtonsoft.Json;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
-using MBE_Click_to_Move_Pipe;
 using System.Linq;
 using static NaviModel.MBE.MBECalibration;
 

@@ -14,7 +14,7 @@ namespace NaviModel.MBE_Calibration
     {
 
 
-        public class TabSerialize : SelroNor.ENMSelectable
+        public class TabSerialize : NaviModel.ENMSelectable
         {
             private readonly TabControl m_TabControl1;
             public Size Size;
@@ -46,7 +46,7 @@ namespace NaviModel.MBE_Calibration
             }
         }
 
-        public class TabPageSerialize : SelroNor.ENMSelectable
+        public class TabPageSerialize : NaviModel.ENMSelectable
         {
             public byte[] DockLayout;
 
@@ -98,7 +98,7 @@ namespace NaviModel.MBE_Calibration
             }
         }
 
-        public class DockWindowSerialize : SelroNor.ENMSelectable
+        public class DockWindowSerialize : NaviModel.ENMSelectable
         {
             bool isControl;
             NaviModel.MBE.MBECalibrationProfileControl.ProfileTypeEnum profileType;
@@ -172,7 +172,7 @@ namespace NaviModel.MBE_Calibration
 
         }
 
-        public class WrapperCtrlSerialize : SelroNor.ENMSelectable
+        public class WrapperCtrlSerialize : NaviModel.ENMSelectable
         {
             MBE_Calibration_MainWindow.ControlsToUse type;
             MBEControlDesignWrapper m_Ctrl;

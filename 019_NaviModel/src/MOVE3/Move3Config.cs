@@ -1,7 +1,6 @@
 using Alvetro;
 using MOVE3COMLib;
 using System;
-using SelroNor.Net;
 
 namespace NaviModel.MOVE3 {
 	/// <summary>

@@ -1,7 +1,6 @@
 using SelroNor;
 using Alvetro.Utils;
 using Alvetro.MGeodesy;
-using SelroNor.Net.Common;
 using Alvetro.Common.ESerializer;
 using NaviModel.MOVE3.Config;
 using NaviModel.MOVE3.Helper;

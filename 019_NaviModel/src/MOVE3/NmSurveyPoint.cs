@@ -7,6 +7,7 @@ using Alvetro.Utils;
 using MOVE3CLRLib;
 using MOVE3COMLib;
 using SkinSoft.VisualStyler.Skins.Office2007;
+using NaviModel.MOVE3.Helper;
 
 namespace NaviModel.MOVE3
 {

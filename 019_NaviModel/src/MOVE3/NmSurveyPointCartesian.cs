@@ -1,7 +1,6 @@
 using System;
 using Alvetro.Common.ESerializer;
 using MOVE3COMLib;
-using move3stl;
 using SelroNor;
 using Alvetro.Common.Utils;
 using NaviModel.MOVE3.Helper;

@@ -1,5 +1,4 @@
 using static Alvetro.Utils.Extensions;
-using NaviModel.Util;
 
 namespace NaviModel.MissionPlan
 {

@@ -1,4 +1,3 @@
-using SelroNor.TreeView;
 
 namespace NaviModel.MissionPlan
 {

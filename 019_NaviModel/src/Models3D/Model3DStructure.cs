@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Alvetro.Common.BasicStructure.Models3D;
-using Alvetro.Common.BasicStructure.OptionsDialog;
 using Alvetro.Common.PointCloud;
-using IxbeLia.Dto.nefs;
 
 namespace NaviModel.Models3D
 {

@@ -3,11 +3,6 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using static SelroNor.AutoControl;
-using NaviModel.WebService.Sync.Export;
-using NaviModel.Events.EventHandlers;
-using NaviModel.Common.WPF.Utils;
-using Alvetro.Utils.EventHandler;
-using SelroNor.FontPicker;
 
 namespace NaviModel.NaviCat
 {

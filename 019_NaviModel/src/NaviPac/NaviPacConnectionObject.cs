@@ -411,7 +411,7 @@ namespace NaviModel.NaviPac
         public override void DrawGL(global::CaltaTec.GLParameters glp)
         {
             base.DrawGL(glp);
-            NaviModel.NaviPac.RigMove.TailBuoy tmp = GetTailBuoy(false);
+            NaviModel.TailBuoy tmp = GetTailBuoy(false);
             tmp?.DrawBirds(glp);
 
             DrawAISVehicle(glp);

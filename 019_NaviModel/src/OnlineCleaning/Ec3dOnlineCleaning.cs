@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Alvetro.Common.Table3D;
 using Alvetro.Common.Model;
 
 using Alvetro.DBIO.Filtering;

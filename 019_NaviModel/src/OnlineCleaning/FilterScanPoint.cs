@@ -6,8 +6,6 @@ using Alvetro.Common.MGeometry;
 using System.Collections.Concurrent;
 using static SelroNor.AutoControl;
 using Alvetro.Utils;
-using Alvetro.DBIO.Filtering.FilterUtils;
-using Alvetro.DBIO.Filtering.MarkingFilter;
 using NaviModel.DrawingStructure;
 
 namespace NaviModel.OnlineCleaning

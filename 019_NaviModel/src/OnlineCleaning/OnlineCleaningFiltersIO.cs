@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Alvetro.Common.ESerializer;
 using Alvetro.DBIO.Filtering;
-using ENMSelectable;
+using static NaviModel.ENMSelectable;
 using NaviModel.EC3D;
 
 namespace NaviModel.OnlineCleaning;

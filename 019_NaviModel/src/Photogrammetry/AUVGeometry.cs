@@ -3,6 +3,7 @@ using Alvetro.Common.MGeometry.KalmanSE23;
 using SelroNor;
 using CaltaTec;
 using System.Collections.Generic;
+using Alvetro.Common.MGeometry.KalmanFilter;
 
 namespace NaviModel.Photogrammetry
 {

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using IDL.ALVETRO.VSLAM;
 using LanroTor;
 using JalriNor.Api;
+using LanroTor.CustomSettings;
 
 namespace NaviModel.Photogrammetry;
 

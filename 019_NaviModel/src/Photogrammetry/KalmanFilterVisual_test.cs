@@ -12,6 +12,7 @@ using static NaviModel.ENMSelectable;
 using NaviModel.Photogrammetry;
 using KalmanFilter = Alvetro.Common.MGeometry.KalmanFilter;
 using KalmanSE23 = Alvetro.Common.MGeometry.KalmanSE23;
+using Alvetro.Common.MGeometry.KalmanFilter;
 
 namespace NaviModel.Photogrammetry
 {

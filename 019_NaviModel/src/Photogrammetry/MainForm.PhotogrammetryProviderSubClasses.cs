@@ -1,12 +1,9 @@
 using NaviModel.Pointcloud;
 using NaviModel.Pointcloud.Database;
-using NaviModel.Pointcloud.Database.Data;
-using NaviModel.Pointcloud.Database.Models;
 using NaviModel.Pointcloud.Memory;
 using NaviModel.ProjectTree;
 using PhotogrammetryClient;
 using PhotogrammetryUtils.NodeAliceVision;
-using PhotogrammetryUtils.NodeMVE;
 using SLAMBridge;
 using System.Collections.Generic;
 using System.Collections.Concurrent;

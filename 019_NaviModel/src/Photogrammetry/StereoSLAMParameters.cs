@@ -7,6 +7,7 @@ using YamlDotNet.Serialization;
 using static NaviModel.ROV_Protocols.Utility;
 using Convert = NaviModel.ROV_Protocols.Utility.Convert;
 using static NaviModel.Photogrammetry.NavDataProvider;
+using NaviModel.Photogrammetry.NavDataProvider;
 
 namespace NaviModel.Photogrammetry
 {

@@ -11,7 +11,6 @@ using SelroNor;
 using System.Management;
 using Alvetro.Utils;
 using CaltaTec;
-using NaviModel.Laserscanning;
 using NaviModel.Pointcloud.Database;
 using NaviModel.Photogrammetry.Data_Publishing;
 using NaviModel.Photogrammetry.Settings;
@@ -24,6 +23,7 @@ using NaviModel.Photogrammetry.UI_Components;
 using NaviModel.Photogrammetry.Logging;
 using NaviModel.Photogrammetry.LogDownloader;
 using LanroTor;
+using static Alvetro.AlvetroLock;
 
 
 namespace NaviModel.Photogrammetry

@@ -16,7 +16,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using EGraphics = Alvetro.Utils.GraphicsWrapper;
 using static WeifenLuo.WinFormsUI.Docking.DockState;
-using Alvetro.Common.Model.Data.SurveyControl;
 using NaviModel.Runline;
 using NaviModel.ProjectTree;
 

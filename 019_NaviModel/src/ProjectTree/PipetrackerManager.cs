@@ -14,6 +14,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using CaltaTec;
 
 namespace NaviModel.ProjectTree
 {

@@ -3,9 +3,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Alvetro.Utils.AlvetroIO;
-using RenriNix.Plugin.Extensions;
 using NaviModel.OnlineConnection;
-using NaviModel.Utils;
 
 namespace NaviModel.ROV_Protocols {
   /// <summary>

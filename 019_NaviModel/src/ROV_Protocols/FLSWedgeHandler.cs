@@ -1,6 +1,7 @@
 using System;
 using NaviModel.NaviScan.Instruments;
 using NaviModel.ROV_Protocols.ROV_Information;
+using NaviModel.NaviScan;
 
 namespace NaviModel.ROV_Protocols
 {

@@ -1,4 +1,3 @@
-using Alvetro.EJoystick;
 using NaviModel.ROV_Protocols.Joystick_Information;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 using ArmadaProtocol;
-using DataModel;
+using static NaviModel.DataModel;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using SelroNor;

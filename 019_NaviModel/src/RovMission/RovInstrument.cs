@@ -1,4 +1,4 @@
-using ENMSelectable;
+using static NaviModel.ENMSelectable;
 using Alvetro.Common.AlertCenter;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.Utils;
@@ -23,6 +23,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using RovInstrumentModel = NaviModel.MissionPlan.DataModel.MissionPlanning.Instrument.RovInstrument;
+using InstrumentValueConfig = NaviModel.MissionPlan.Datamodel.MissionPlanning.Instrument.InstrumentValueConfig;
 
 namespace NaviModel.RovMission
 {

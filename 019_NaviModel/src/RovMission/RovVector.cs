@@ -6,6 +6,7 @@ using NaviModel.ActionItems;
 using NaviModel.MissionPlan.BusinessLogic;
 using NaviModel.MissionPlan.Behaviors;
 using NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehavior;
+using static SelroNor.AutoControl;
 
 namespace NaviModel.RovMission
 {

@@ -9,7 +9,6 @@ using SelroNor;
 using Alvetro.SVProfiles;
 using Alvetro.Utils;
 using NaviModel;
-using NaviModel.PCloud;
 
 #endregion
 

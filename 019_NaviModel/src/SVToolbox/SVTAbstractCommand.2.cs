@@ -5,7 +5,6 @@ using Alvetro.Common.MGeometry;
 using Alvetro.MGeodesy;
 using Alvetro.Utils;
 using NaviModel;
-using NaviModel.Scan;
 using Alvetro.DBIO;
 using Alvetro.Common.DTM;
 using Alvetro.Common.DTM.Maps.Helpers;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Alvetro.Common.MGeometry;
-using NaviModel.Scan;
 using Alvetro.DBIO;
 using Alvetro.Common.Utils;
 using Alvetro.DBIO.Filtering;

@@ -6,7 +6,6 @@ using Alvetro.Common.Utils;
 using SelroNor;
 using Alvetro.DBIO;
 using Alvetro.Utils;
-using NaviModel.Scan;
 
 namespace NaviModel.SVToolbox
 {

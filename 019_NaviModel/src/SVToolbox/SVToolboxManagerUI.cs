@@ -1,12 +1,8 @@
-using SelroNor.Net.GL.Rendering;
 using Mosst = SelroNor;
-using SelroNor.Net.Utils;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using SelroNor;
-using Alvetro.CtrlsNet.Utils;
-using Alvetro.CtrlsNet.wrap.ctrls.data;
 using Alvetro.DBIO;
 using Alvetro.DBIO.Filtering;
 using Alvetro.MGeodesy;

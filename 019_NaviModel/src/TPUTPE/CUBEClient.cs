@@ -1,5 +1,5 @@
 //EM5
-using DataModel;
+using static NaviModel.DataModel;
 using DataModel.Maps;
 using SelroNor;
 using static SelroNor.AutoControl;

@@ -1,12 +1,6 @@
 using Alvetro.Common.MGeometry;
 using Alvetro.GeneralObject;
-using Alvetro.GeneralObject.HelperClasses;
-using Alvetro.NaviModel;
-using Alvetro.Serialization;
-using Alvetro.SystemHelpers;
 using NaviModel.TPUTPE;
-using NaviSuite.Common;
-using SystemHelpers;
 using System;
 using System.Collections.Generic;
 

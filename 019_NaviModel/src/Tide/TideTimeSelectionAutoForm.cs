@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Windows.Forms;
+using static SelroNor.AutoControl;
 
 namespace NaviModel.Tide
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using SFAltimeter;
 
 namespace NaviModel.TowProfileView {
 	public class Kpz {

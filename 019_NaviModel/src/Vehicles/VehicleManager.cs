@@ -1,12 +1,8 @@
 using SelroNor;
 using static Alvetro.AlvetroLock;
-using Alvetro.Utils.Logging;
 using NaviModel;
-using NaviModel.Dds;
-using NaviModel.Linker;
 using NaviModel.NaviPac;
 using NaviModel.OnlineConnection;
-using NaviModel.OnlineConnection.Behaviors;
 using NaviSuiteCommunication;
 using System;
 using System.Collections.Generic;

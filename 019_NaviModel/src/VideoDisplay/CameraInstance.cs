@@ -15,7 +15,7 @@ using System;
 using System.Windows.Forms;
 using Gst;
 using GLib;
-using NaviModelOptions;
+using static NaviModel.NaviModelOptions;
 using static NaviModel.VideoDisplay.InterfacesAbstractsStructs.CameraInstanceSettingsBackup;
 using Control = System.Windows.Forms.Control;
 using Message = Gst.Message;

@@ -1,4 +1,4 @@
-using DataModel;
+using static NaviModel.DataModel;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model;

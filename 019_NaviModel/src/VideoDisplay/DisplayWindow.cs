@@ -1,4 +1,4 @@
-using DataModel;
+using static NaviModel.DataModel;
 using SelroNor;
 using Alvetro.Gstreamer;
 using NaviModel.VideoDisplay.InterfacesAbstractsStructs;

@@ -1,12 +1,10 @@
 using System;
 using System.Windows.Forms;
 
-using NaviModel.EventPublishing;
 using Alvetro.Utils;
 using NaviModel.ActionItems;
 using NaviModel.Workspace;
 using SelroNor;
-using NaviModel.EventRole;
 using WeifenLuo.WinFormsUI.Docking;
 
 namespace NaviModel.VideoDisplay

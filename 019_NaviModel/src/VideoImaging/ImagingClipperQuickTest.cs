@@ -1,4 +1,4 @@
-using StackPaintViewNode;
+using static NaviModel.VideoImaging.StackPaintViewNode;
 
 namespace NaviModel.VideoImaging
 {

@@ -1,4 +1,3 @@
-using SelroNor.Main.VideoImaging;
 using System;
 using System.Drawing;
 using System.IO;

@@ -1,4 +1,3 @@
-using Alvetro.Common.Diag;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
-using SelroNor.DataTree;
 using static NaviModel.Surface;
 using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
-using IxbeLia.DSM.Asset;
-using IxbeLia.SDM;
 using NaviModel.Watercolumn.R2Sonic;
 
 namespace NaviModel.Watercolumn

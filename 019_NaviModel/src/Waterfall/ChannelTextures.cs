@@ -123,7 +123,7 @@ namespace NaviModel.Waterfall
             }
             catch (IOException e)
             {
-                AlertCenter.AlertAbout.Error("E_ADDSCAN_IO", e.Message);
+                Alvetro.Common.AlertCenter.AlertAbout.Error("E_ADDSCAN_IO", e.Message);
             }
         }
 

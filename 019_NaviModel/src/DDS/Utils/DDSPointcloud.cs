@@ -86,14 +86,14 @@ namespace NaviModel.DDS.Utils
         {
             switch (type)
             {
-                case PointFieldDataType_e.Int16_t:
-                case PointFieldDataType_e.UInt16_t:
+                case PointFieldDataType_e.INT16:
+                case PointFieldDataType_e.UINT16:
                     return 2;
-                case PointFieldDataType_e.Int32_t:
-                case PointFieldDataType_e.UInt32_t:
-                case PointFieldDataType_e.Float:
+                case PointFieldDataType_e.INT32:
+                case PointFieldDataType_e.UINT32:
+                case PointFieldDataType_e.FLOAT32:
                     return 4;
-                case PointFieldDataType_e.Double:
+                case PointFieldDataType_e.FLOAT64:
                     return 8;
                 default:
                     return 0;
@@ -108,20 +108,20 @@ namespace NaviModel.DDS.Utils
         {
             switch (type)
             {
-                case PointFieldDataType_e.Int16_t:
+                case PointFieldDataType_e.INT16:
                     return BitConverter.ToInt16(m_LaserData, offset);
-                case PointFieldDataType_e.UInt16_t:
+                case PointFieldDataType_e.UINT16:
                     return BitConverter.ToUInt16(m_LaserData, offset);
-                case PointFieldDataType_e.Int32_t:
+                case PointFieldDataType_e.INT32:
                     return BitConverter.ToInt32(m_LaserData, offset);
-                case PointFieldDataType_e.UInt32_t:
+                case PointFieldDataType_e.UINT32:
                     return BitConverter.ToUInt32(m_LaserData, offset);
-                case PointFieldDataType_e.Float:
+                case PointFieldDataType_e.FLOAT32:
                     return BitConverter.ToSingle(m_LaserData, offset);
-                case PointFieldDataType_e.Double:
+                case PointFieldDataType_e.FLOAT64:
                     return BitConverter.ToDouble(m_LaserData, offset);
-                case PointFieldDataType_e.Int8_t:
-                case PointFieldDataType_e.UInt8_t:
+                case PointFieldDataType_e.INT8:
+                case PointFieldDataType_e.UINT8:
                     return 0.0f;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(type), type, null);

@@ -1,4 +1,3 @@
-using AlvetroNaviSuite.Utils;
 using System;
 
 namespace NaviModel.DTM.Exporters

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Alvetro.Common.MGeometry;
-using EUtils.Logging;
-using NaviModel.DTM.Database.PostgreSQL;
-using NaviContracts.Data.Models.DTM;
 
 namespace NaviModel.DTM.Exporters
 {

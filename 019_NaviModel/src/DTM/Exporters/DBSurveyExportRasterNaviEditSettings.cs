@@ -10,7 +10,6 @@ namespace NaviModel.DTM.Exporters
     using Alvetro.GDAL.Raster;
     using static Alvetro.GDAL.Raster.RasterDataTypes;
     using Alvetro.Utils;
-    using Alvetro.Utils.ExtCS.Enum;
     using Alvetro.Utils.ELogger;
     using System;
     using System.Collections.Generic;

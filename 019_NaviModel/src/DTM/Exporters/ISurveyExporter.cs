@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.MGeometry;
 using static SelroNor.AutoForm;
-using Alvetro.GDAL.ArmadaCore;
 using Alvetro.GDAL.Raster;
-using NaviModel.Util;
 
 using static NaviModel.DTM.Exporters.DBSurveExporterFactory;
 namespace NaviModel.DTM.Exporters

@@ -1,7 +1,6 @@
 using System;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.MGeometry;
-using Alvetro.GDAL.ArmadaCore;
 
 namespace NaviModel.DTM.Exporters
 {

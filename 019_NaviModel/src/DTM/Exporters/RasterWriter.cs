@@ -1,6 +1,5 @@
 using Alvetro.Common.Utils;
 using Alvetro.GDAL.Raster;
-using AlvetroNaviSuite.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

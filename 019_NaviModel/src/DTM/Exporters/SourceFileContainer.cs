@@ -23,7 +23,7 @@ namespace NaviModel.DTM.Exporters
 				return;
 
 			_headNumber = headNumber;
-			Selected = true;
+			Checked = true;
 		}
 
 		public SourceFileContainer(int headCounter, List<string> dbFileList) : this(headCounter)

@@ -5,7 +5,6 @@ using static SelroNor.AutoForm;
 using static SelroNor.InfoWindow;
 using Alvetro.Utils;
 using CaltaTec;
-using Media;
 using Alvetro.MGeodesy.Definitions;
 using Newtonsoft.Json;
 using System.Windows.Forms;

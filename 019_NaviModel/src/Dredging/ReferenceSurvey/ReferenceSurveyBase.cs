@@ -1034,12 +1034,12 @@ namespace NaviModel.Dredging.ReferenceSurvey
             return GetRefSurvey().collectDatabases();
         }
 
-        public override void collectKpAxisObjects(List<SelroNor.KpAxisWindow.KpAxisDrawable> v)
+        public override void collectKpAxisObjects(List<KpAxisDrawable> v)
         {
             GetRefSurvey().collectKpAxisObjects(v);
         }
 
-        public override List<SelroNor.KpAxisWindow.KPAxisRange> collectKpAxisStrip(string sNames, double kp0, double kp1)
+        public override List<KpAxisWindow.KPAxisRange> collectKpAxisStrip(string sNames, double kp0, double kp1)
         {
             return GetRefSurvey().collectKpAxisStrip(sNames, kp0, kp1);
         }

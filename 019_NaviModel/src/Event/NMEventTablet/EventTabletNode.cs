@@ -1,4 +1,3 @@
-using ArmadaClient;
 using SelroNor;
 using System;
 using System.Collections.Generic;

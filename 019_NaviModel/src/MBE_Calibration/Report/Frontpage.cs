@@ -1,4 +1,4 @@
-using SelroNor.VesselSetup;
+using static SelroNor.VesselSetup;
 using Alvetro.Utils;
 using static Alvetro.Utils.Extensions;
 

@@ -1,5 +1,5 @@
 using SelroNor;
-using SelroNor.VesselSetup;
+using static SelroNor.VesselSetup;
 using Alvetro.Utils;
 using static Alvetro.Utils.Extensions;
 using Newtonsoft.Json.Linq;

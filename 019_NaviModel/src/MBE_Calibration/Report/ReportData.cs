@@ -1,4 +1,4 @@
-using SelroNor.VesselSetup;
+using static SelroNor.VesselSetup;
 using System;
 using System.Collections.Generic;
 using SelroNor;

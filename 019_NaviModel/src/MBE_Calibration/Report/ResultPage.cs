@@ -5,7 +5,7 @@ using Alvetro.Utils;
 using System.Drawing;
 using SelroNor;
 using Alvetro.Common.MGeometry;
-using SelroNor.VesselSetup;
+using static SelroNor.VesselSetup;
 
 namespace NaviModel.MBE_Calibration.Report
 {

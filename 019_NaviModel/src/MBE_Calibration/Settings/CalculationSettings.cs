@@ -1,7 +1,7 @@
 using SelroNor;
 using Alvetro.Utils;
 using static Alvetro.Utils.Extensions;
-using NaviModelOptions;
+using static NaviModel.NaviModelOptions;
 using System;
 using System.Globalization;
 using System.Linq;

@@ -1,6 +1,5 @@
 using NaviModel.MOVE3.Helper;
 using System.Collections.Generic;
-using SelroNor.MakePopup;
 using static Alvetro.Utils.Extensions;
 using NaviModel.DrawingStructure;
 using Alvetro.Utils;

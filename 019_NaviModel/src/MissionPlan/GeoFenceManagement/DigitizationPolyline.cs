@@ -2,7 +2,6 @@ using Alvetro;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
 using CaltaTec;
-using NaviModel.MissionPlan.Roads.RoadMagnetTool.MagnetTool;
 using NaviModel.ROV_Protocols;
 using System;
 using System.Collections.Generic;

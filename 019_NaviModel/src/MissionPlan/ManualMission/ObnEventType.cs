@@ -135,7 +135,7 @@ namespace NaviModel.MissionPlan.ManualMission
             // The vehicle name comes from the mode the type was created under; if no vessel
             // matches, heading falls back to "0".
             var rovName = CreateAtModeAfterCreation;
-            var myVessel = GlobalSingleton.DataModel.MyNaviSuitConnectionNode.getSelectables<Vehicles.Vessel>().FirstOrDefault(o => o.Name == rovName);
+            var myVessel = GlobalSingleton.DataModel.MyNaviSuitConnectionNode.getSelectables<Vessel>().FirstOrDefault(o => o.Name == rovName);
 
             ev.AddStaticValue("ObnId", nodeParams.Id.ToString());
             // Sortable "s" format, e.g. 2024-05-01T13:45:10, which DateTime.Parse reads back on

@@ -1,4 +1,3 @@
-using EUtils;
 using SelroNor;
 using Alvetro.Utils;
 using NaviModel.ActionItems;
@@ -10,7 +9,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using static NaviModel.DataModel;
-using ENMSelectable = SelroNor.ENMSelectable;
+using ENMSelectable = NaviModel.ENMSelectable;
 using NaviModel.MissionPlan.BusinessLogic;
 
 namespace NaviModel.MissionPlan.MissionTypes

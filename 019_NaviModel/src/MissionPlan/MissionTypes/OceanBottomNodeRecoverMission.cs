@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using IxbeLia.Dto;
+using NaviModel.OceanBottomNode;
 
 namespace NaviModel.MissionPlan.MissionTypes
 {

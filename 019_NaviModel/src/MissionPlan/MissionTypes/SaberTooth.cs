@@ -13,6 +13,7 @@ using System.Linq;
 using Alvetro.Utils;
 using System.IO;
 using NaviModel.ActionItems;
+using static SelroNor.AutoControl;
 
 namespace NaviModel.MissionPlan.MissionTypes
 {

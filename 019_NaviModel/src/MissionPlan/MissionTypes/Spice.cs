@@ -8,6 +8,7 @@ using Alvetro.Common.ESerializer;
 using SelroNor;
 using System.Linq;
 using NaviModel.MissionPlan.Behaviors;
+using static SelroNor.AutoControl;
 
 namespace NaviModel.MissionPlan.MissionTypes
 {

@@ -1,4 +1,4 @@
-using ENMSelectable = SelroNor.ENMSelectable;
+using ENMSelectable = NaviModel.ENMSelectable;
 using ESelectable = SelroNor.ESelectable;
 using System.Linq;
 using NaviModel.MissionPlan.MissionTypes;

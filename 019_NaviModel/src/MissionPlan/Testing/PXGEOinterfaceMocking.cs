@@ -1,7 +1,6 @@
 using Alvetro.Common.AlertCenter;
 using SelroNor;
 using static SelroNor.ESelectable;
-using SelroNor.XmlSerializableHelp;
 using NaviModel.MissionPlan.Testing;
 using System;
 using System.Collections.Generic;

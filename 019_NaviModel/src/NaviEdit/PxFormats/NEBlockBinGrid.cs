@@ -10,7 +10,6 @@ using SelroNor;
 using SelroNor.DynamicGrid;
 using static SelroNor.InfoWindow;
 using SelroNor.NodeMove;
-using SelroNor.PolylineCollectionParameters;
 using static SelroNor.StatusBulbs;
 using SelroNor.TreeManip;
 using Alvetro.Common.MGeometry;
@@ -22,7 +21,7 @@ using NaviModel.Pointcloud.Database;
 using NaviModel.Workspace;
 using Alvetro.MGeodesy;
 using Alvetro.MGeodesy.Definitions;
-using IExportPolylineExtras = SelroNor.PolylineCollectionParameters.IExportPolylineExtras;
+using IExportPolylineExtras = NaviModel.PolylineCollectionParameters.IExportPolylineExtras;
 
 
 namespace NaviModel.NaviEdit.PxFormats

@@ -6,7 +6,7 @@ using System.Linq;
 using Alvetro.Utils.LiveData;
 using WeifenLuo.WinFormsUI.Docking;
 using CaltaTec;
-using NaviModelOptions;
+using static NaviModel.NaviModelOptions;
 using System.Drawing;
 using Alvetro.Utils;
 using static Alvetro.Common.Utils.DirtyCheck;
@@ -17,7 +17,7 @@ using static NaviModel.NaviPac.NaviPacConnectionObject;
 using NaviSuiteCommunication;
 using NaviPacConnectionObject = NaviModel.NaviPac.NaviPacConnectionObject;
 using NaviModel.Dashboard;
-using NaviModelOptions.GeneralSettings;
+using static NaviModel.NaviModelOptions.GeneralSettings;
 
 namespace NaviModel.NaviPac.RigMove
 {

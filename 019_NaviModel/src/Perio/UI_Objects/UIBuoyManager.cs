@@ -6,6 +6,7 @@ using System;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using CaltaTec;
 
 namespace NaviModel.Perio.UI_Objects
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using EMWCore.Interfaces;
 using IDL.ALVETRO.VSLAM;
 using NaviModel.Photogrammetry.DDS_Utility;
-using NaviModel.Photogrammetry.TypeSupport.VSLAM;
 
 namespace NaviModel.Photogrammetry.AttitudeDataProvider
 {

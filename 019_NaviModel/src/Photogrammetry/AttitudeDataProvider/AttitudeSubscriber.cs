@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using EMWCore.Interfaces;
 using IDL.ALVETRO.VSLAM;
-using NaviModel.Photogrammetry.TypeSupport.VSLAM;
 
 
 namespace NaviModel.Photogrammetry.AttitudeDataProvider

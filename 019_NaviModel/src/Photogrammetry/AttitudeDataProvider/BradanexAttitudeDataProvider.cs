@@ -23,7 +23,7 @@ namespace NaviModel.Photogrammetry.AttitudeDataProvider
             this.bradanexApiInstance = bradanexApiInstance;
 
             // The callback stays registered until Dispose removes it.
-            bradanexApiInstance.SetCallback<NavData>(BradanexCallbackTypes.BradanexNotifyNavData, OnNavDataReceived);
+            bradanexApiInstance.SetCallback<NavData>(BradanexCallbackTypes.NavDataCallback, OnNavDataReceived);
         }
         private void OnNavDataReceived(NavData data)
         {
@@ -102,7 +102,7 @@ namespace NaviModel.Photogrammetry.AttitudeDataProvider
 
         public void Dispose()
         {
-            bradanexApiInstance.RemoveCallback<NavData>(BradanexCallbackTypes.BradanexNotifyNavData, OnNavDataReceived);
+            bradanexApiInstance.RemoveCallback<NavData>(BradanexCallbackTypes.NavDataCallback, OnNavDataReceived);
         }
     }
 }

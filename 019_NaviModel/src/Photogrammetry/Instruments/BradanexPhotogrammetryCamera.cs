@@ -233,13 +233,13 @@ namespace NaviModel.Photogrammetry.Instruments
             if (on)
             {
                 // Removing first keeps repeated calls from registering the handler twice.
-                bradanexApiInstance.RemoveCallback<EncodedStereoImage>(BradanexCallbackTypes.EncodedStereoImageCallback, EncodedStereoImageStillsCallback);
+                bradanexApiInstance.RemoveCallback<EncodedStereoImage>(BradanexCallbackTypes.StereoImageStillsCallback, EncodedStereoImageStillsCallback);
 
-                bradanexApiInstance.SetCallback<EncodedStereoImage>(BradanexCallbackTypes.EncodedStereoImageCallback, EncodedStereoImageStillsCallback);
+                bradanexApiInstance.SetCallback<EncodedStereoImage>(BradanexCallbackTypes.StereoImageStillsCallback, EncodedStereoImageStillsCallback);
             }
             else
             {
-                bradanexApiInstance.RemoveCallback<EncodedStereoImage>(BradanexCallbackTypes.EncodedStereoImageCallback, EncodedStereoImageStillsCallback);
+                bradanexApiInstance.RemoveCallback<EncodedStereoImage>(BradanexCallbackTypes.StereoImageStillsCallback, EncodedStereoImageStillsCallback);
             }
         }        
 

@@ -17,6 +17,7 @@ using LanroTor;
 using Alvetro.Common.Model;
 using System.Drawing;
 using System.IO;
+using JalriNor.Api;
 
 namespace NaviModel.Photogrammetry.Instruments
 {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using Alvetro.Common.ESerializer;
-using Alvetro.Common.ESerializer.ESerialize;
 using SelroNor;
 using Alvetro.GeneralObject;
 using NaviModel.Photogrammetry.Overlay;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Drawing;
-using NaviModel.Output;
 using NaviModelSLAMrpc;
 using SLAMBridge;
 

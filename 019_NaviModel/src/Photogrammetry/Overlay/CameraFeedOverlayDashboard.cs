@@ -6,8 +6,6 @@ using Alvetro.Common.ESerializer;
 using SelroNor;
 using Alvetro.Utils;
 using Alvetro.Utils.LiveData;
-using FastDelegate;
-using NaviModel.Photogrammetry.Database;
 using NaviModel.Photogrammetry.Interface;
 using NaviModel.VideoDisplay.InterfacesAbstractsStructs;
 

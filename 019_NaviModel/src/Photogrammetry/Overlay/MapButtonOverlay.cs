@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Alvetro.Utils.LiveData;
-using FastDelegate;
 using static NaviModel.OverlayToolbar;
 
 namespace NaviModel.Photogrammetry.Overlay

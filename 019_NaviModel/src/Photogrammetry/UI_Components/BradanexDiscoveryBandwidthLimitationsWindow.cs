@@ -2,6 +2,7 @@ using Alvetro.Common.MGeometry;
 using static SelroNor.AutoControl;
 using static SelroNor.AutoForm;
 using System.Drawing;
+using Alvetro.Utils;
 
 namespace NaviModel.Photogrammetry.UI_Components
 {

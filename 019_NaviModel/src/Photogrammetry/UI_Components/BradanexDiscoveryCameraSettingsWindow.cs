@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using LanroTor;
 using JalriNor.Api;
 using static NaviModel.Photogrammetry.NavDataProvider.INavDataProvider;
+using LanroTor.CustomSettings;
 
 namespace NaviModel.Photogrammetry.UI_Components
 {

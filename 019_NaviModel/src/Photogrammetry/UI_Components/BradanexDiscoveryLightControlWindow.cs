@@ -3,6 +3,8 @@ using NaviModel;
 using System.Collections.Generic;
 using LanroTor;
 using JalriNor.Api;
+using static SelroNor.AutoControl;
+using LanroTor.CustomSettings;
 
 namespace NaviModel.Photogrammetry.UI_Components
 {

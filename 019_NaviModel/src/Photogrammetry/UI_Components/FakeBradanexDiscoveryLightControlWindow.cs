@@ -4,6 +4,7 @@ using static SelroNor.AutoForm;
 using static SelroNor.AutoControl;
 using Alvetro.Common.Utils;
 using JalriNor.Api;
+using LanroTor.CustomSettings;
 
 namespace NaviModel.Photogrammetry.UI_Components
 {

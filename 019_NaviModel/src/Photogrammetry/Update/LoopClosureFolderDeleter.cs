@@ -15,7 +15,6 @@ using ESdouble = System.Double;
 
 using ESbool = System.Boolean;
 
-using Eigen3;
 
 using CaltaTec;
 using Alvetro.Common.Utils;

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 
-using ENMSelectable;
+using static NaviModel.ENMSelectable;
 
 using Alvetro.Common.PointCloud;
 

@@ -6,7 +6,6 @@ using Alvetro.Utils;
 using CaltaTec;
 using NaviScanCommunication.DataModels;
 using NaviScanCommunication.Models;
-using NaviSuiteCom;
 using PhotogrammetryUtils.Models;
 using PointCloud.DTO.GLPointCloud;
 using System;

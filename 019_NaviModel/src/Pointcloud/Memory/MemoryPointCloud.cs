@@ -25,12 +25,10 @@ namespace NaviModel.Pointcloud.Memory
     using Alvetro.Common.ESerializer;
     using Alvetro.Common.PointCloud;
     using System.Collections.Immutable;
-    using NaviSuiteCom.Database;
     using Alvetro.Common.DTM;
     using GeoSample = MercuryDTM.GeoSample;
     using Triangle = MercuryDTM.Triangle;
     using SpatialIndex = MercuryDTM.SpatialIndex;
-    using NaviSuiteCom;
     using dbc = Alvetro.DBIO;
     using Container = Alvetro.Common.ESerializer.ContainerV1;
     using ContainerV2 = Alvetro.Common.ESerializer.ContainerV0;

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using Alvetro.Utils;
-using NaviModel.Pointcloud.Registration;
 
 namespace NaviModel.Pointcloud.Memory
 {

@@ -30,8 +30,6 @@ using NaviModel.Assembly;
 using NaviModel.ClassWrapper;
 using NaviModel.Creators;
 using NaviModel.ICP;
-using NaviModel.Pointcloud.Registration;
-using NaviSuiteCom.SvRatios;
 using NGIS.Common;
 using OpenTK;
 using ProtoBuf;

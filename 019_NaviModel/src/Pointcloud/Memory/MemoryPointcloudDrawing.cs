@@ -18,6 +18,7 @@ using OpenTK.Platform;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
 using Alvetro.Common.ESerializer;
+using CaltaTec;
 
 namespace NaviModel.Pointcloud.Memory
 {

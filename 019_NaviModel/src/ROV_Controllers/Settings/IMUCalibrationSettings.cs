@@ -2,7 +2,6 @@ using static SelroNor.AutoControl;
 using static SelroNor.AutoForm;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
-using Alvetro.DBIO.Settings;
 using Alvetro.Utils;
 using NaviModel.ROV_Protocols.BLUEROVPROTOCOL;
 using NaviModel.ROV_Protocols.Calibrators;
@@ -11,7 +10,6 @@ using NaviModel.ROV_Protocols.Controllers.Complex_Controllers;
 using NaviModel.ROV_Protocols.Controllers.Interfaces;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Instrument_Information;
 using NaviModel.ROV_Protocols.ROV_Simulator;
-using NaviModel.ROV_Protocols.ROV_Simulator.ROV_Tools.SingleRovTools.Manipulator;
 using System;
 using System.Drawing;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Alvetro.Common.MGeometry;
 using NaviModel.ROV_Protocols.Calibrators;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Sensor_Information;
-using NaviModel.ROV_Protocols.Settings;
 
 namespace NaviModel.ROV_Protocols.Calibration
 {

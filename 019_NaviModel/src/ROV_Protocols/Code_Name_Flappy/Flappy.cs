@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using WeifenLuo.WinFormsUI.Docking;
 using Alvetro.Common.ESerializer;
 using CaltaTec;
-using ENMSelectable;
+using static NaviModel.ENMSelectable;
 using Alvetro.Utils;
 using SelroNor;
 using static SelroNor.AutoForm;

@@ -1,7 +1,6 @@
 using System;
 using Alvetro.Common.MGeometry;
 using static Alvetro.Common.MGeometry.SE3;
-using NaviModel.ROV_Protocols.Config;
 using NaviModel.ROV_Protocols.Controllers.Controller_Parameters;
 using NaviModel.ROV_Protocols.Controllers.Controller_Parameters.T200_parameters;
 using NaviModel.ROV_Protocols.Controllers.Interfaces;

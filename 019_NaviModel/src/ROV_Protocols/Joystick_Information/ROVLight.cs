@@ -1,6 +1,4 @@
-using Alvetro.Common.Model.Instruments;
 using PrisaVex.WpfControlLibrary.Utilities;
-using NaviModel.GlobalSettings;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Instrument_Information;
 
 

@@ -1,6 +1,5 @@
 using EJoystick.Gamepad;
 using EJoystick.Gamepad.Event_Arguments;
-using NaviModel.GlobalSettings;
 using System;
 
 namespace NaviModel.ROV_Protocols.Joystick_Information

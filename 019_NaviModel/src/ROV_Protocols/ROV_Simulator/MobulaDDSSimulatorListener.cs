@@ -1,7 +1,6 @@
 using EMWCore.Enums;
 using EMWCore.Interfaces;
 using EMWCore.Models;
-using GstreamerUtils;
 using System;
 using System.Drawing.Imaging;
 using System.IO;

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using SelroNor;
-using Alvetro.SVProfiles.SVTree;
 
 namespace NaviModel.VideoDisplay.GUI
 {

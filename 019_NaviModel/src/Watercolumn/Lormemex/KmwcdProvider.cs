@@ -9,7 +9,6 @@ using Alvetro.DBIO.Kmall;
 using Alvetro.Utils;
 using System.Diagnostics;
 using System.Windows.Media.Media3D;
-using Alvetro.Geometry;
 using System.IO.MemoryMappedFiles;
 using System.IO;
 

@@ -3,9 +3,7 @@ using Alvetro.Common.PointCloud;
 using Alvetro.Common.Utils;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
-using Alvetro.DBIO.PointCloud.Common;
 using Alvetro.GDAL;
-using NaviModel.Utils;
 using System;
 
 namespace NaviModel.Pointcloud.Database.Loaders

@@ -1,10 +1,9 @@
 using System; 
 using Alvetro.Common.MGeometry;
 using NaviModel.ROV_Protocols.BLUEROVPROTOCOL;
-using Utility;
 using static Alvetro.Common.MGeometry.SO3;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Sensor_Information;
-using Convert = Utility.Convert;
+using Convert = NaviModel.ROV_Protocols.Utility.Convert;
 
 namespace NaviModel.ROV_Protocols.Calibrators.Calibration_Parameters
 {

@@ -7,6 +7,7 @@ using NaviModel.ROV_Protocols.ROV_Interface.SampleController;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Attitude_Handling;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Heave_Handling;
 using System;
+using NaviModel.ROV_Protocols.Controllers.Controller_Parameters.T200_parameters;
 
 namespace NaviModel.ROV_Protocols.Controllers.Basic_Controllers
 {

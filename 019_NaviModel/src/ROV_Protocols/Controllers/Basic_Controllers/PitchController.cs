@@ -5,7 +5,6 @@ using NaviModel.ROV_Protocols.Joystick_Information;
 using NaviModel.ROV_Protocols.ROV_Information;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Attitude_Handling;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Rate_Handling;
-using Utility;
 using Alvetro.Common.MGeometry;
 using static Alvetro.Common.MGeometry.SE3;
 using System;

@@ -2,7 +2,6 @@ using System;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using static Alvetro.Common.MGeometry.SE3;
-using NaviModel.Data;
 using NaviModel.Vehicles;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Instrument_Information;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Instrument_Information.Instrument_Geometry;

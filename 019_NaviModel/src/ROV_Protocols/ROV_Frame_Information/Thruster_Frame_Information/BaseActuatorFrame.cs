@@ -1,5 +1,4 @@
 using Alvetro.Common.ESerializer;
-using NaviModel.Data;
 using NaviModel.Vehicles;
 using System.Collections.Generic;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Instrument_Information.Instrument_Geometry;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils.LiveData;
-using NaviModel.ROV_Protocols.Instruments_Information.Instruments;
 using NaviModel.ROV_Protocols.ROV_Information;
 
 namespace NaviModel.ROV_Protocols.Sensor_Data_Handlers.Distance_Handling

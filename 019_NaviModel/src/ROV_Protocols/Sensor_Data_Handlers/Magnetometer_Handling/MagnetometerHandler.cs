@@ -1,5 +1,4 @@
 using Alvetro.Utils.LiveData;
-using NaviModel.ROV_Protocols.Instruments_Information.Instruments;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Payload_information;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Sensor_Information;
 using NaviModel.ROV_Protocols.ROV_Information;

@@ -1,5 +1,4 @@
 using Alvetro.Utils.LiveData;
-using NaviModel.ROV_Protocols.Instruments_Information.Instruments;
 using NaviModel.ROV_Protocols.ROV_Information;
 
 namespace NaviModel.ROV_Protocols.Sensor_Data_Handlers.Position_Handling

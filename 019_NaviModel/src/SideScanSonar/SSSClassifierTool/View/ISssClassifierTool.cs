@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using NaviModel.Event;
 using NaviModel.SideScanSonar.SSSClassifierTool.Presenter;
-using NaviModel.SideScanSonar.SSSClassifierTool.View.Controls;
 using SelroNor;
 
 namespace NaviModel.SideScanSonar.SSSClassifierTool.View

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using NaviModel.ROV_Protocols.Calibrators.Calibration_Parameters;
+using NaviModel.ROV_Protocols.ROV_Frame_Information.Sensor_Information.Sensors;
 
 namespace NaviModel.ROV_Protocols.ROV_Frame_Information.Sensor_Information.Navigator_Board_Sensors
 {

@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using Alvetro.Common.MGeometry;
 using static Alvetro.Common.MGeometry.SE3;
 using NaviModel.ROV_Protocols.Calibrators.Calibration_Parameters;
+using NaviModel.ROV_Protocols.ROV_Frame_Information.Sensor_Information.Sensors;
 
 namespace NaviModel.ROV_Protocols.ROV_Frame_Information.Sensor_Information.Navigator_Board_Sensors
 {

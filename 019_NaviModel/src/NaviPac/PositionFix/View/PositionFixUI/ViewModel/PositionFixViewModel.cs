@@ -12,6 +12,7 @@ using Alvetro.Common.MGeometry;
 using SelroNor;
 using CaltaTec;
 using Alvetro.Utils;
+using Alvetro.Utils.WPF;
 using static Alvetro.Utils.Extensions;
 
 namespace NaviModel.NaviPac.PositionFix.View.PositionFixUI.ViewModel
