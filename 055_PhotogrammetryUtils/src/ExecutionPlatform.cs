@@ -13,7 +13,7 @@ namespace PhotogrammetryUtils
         /// Monitoring continues while the referenced flag allows, running loopAction each pass.
         /// </summary>
         void MonitorProcess(EProcess p, ref bool processStatus, Action loopAction);
-        void MonitorProcess(EProcess p, CancellationToken token, Action loopAction);
+        void MonitorProcess(EProcess p, CancellationToken cancellationToken, Action cb);
         void SetupAndRunProcess(EProcess p, string exeFullPath, string args);
         void LogMessage(string info);
     }
