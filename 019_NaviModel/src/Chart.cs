@@ -1,3 +1,4 @@
+using Alvetro.Common.Utils;
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using static SelroNor.AutoControl;

@@ -1,4 +1,4 @@
-using EProfile;
+using static NaviModel.EProfile;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.DTM;
 using Alvetro.Common.DTM.Maps;

@@ -10,7 +10,7 @@ using static SelroNor.InfoWindow;
 using Alvetro.Utils;
 using Alvetro.Utils.LiveData;
 using CaltaTec;
-using EProfile;
+using static NaviModel.EProfile;
 using Google.Protobuf.WellKnownTypes;
 using NaviModel.ChangeTracking;
 using NaviModel.CoordSystem;

@@ -16,6 +16,7 @@ namespace NaviModel
     using SelroNor;
     using static SelroNor.AutoControl;
     using Alvetro.DBIO;
+    using Alvetro.Common.Utils;
     using Alvetro.GDAL.Raster;
     using Alvetro.MGeodesy;
     using Alvetro.Utils;
@@ -301,9 +302,9 @@ namespace NaviModel
         }
 
         #endregion
-        public override SelroNor.ENMSelectable.moveToOptions ableToMoveTo()
+        public override ENMSelectable.moveToOptions ableToMoveTo()
         {
-            return SelroNor.ENMSelectable.moveToOptions.toAll;
+            return ENMSelectable.moveToOptions.toAll;
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ using System.Drawing;
 
 namespace NaviModel
 {
-    class PerformanceTest : SelroNor.ENMSelectable
+    class PerformanceTest : ENMSelectable
     {
         /// <summary>
         /// Marks a point whose reference depth has not been found or could not be found.

@@ -5,7 +5,6 @@ using Alvetro.Common.MGeometry;
 using SelroNor;
 using CaltaTec;
 using NaviModel.MOVE3.Helper;
-using SkinSoft.VisualStyler.Skins.Office2007;
 using static NaviModel.MOVE3.NmSurveyPoint;
 
 namespace NaviModel.MOVE3

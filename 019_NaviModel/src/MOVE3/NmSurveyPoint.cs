@@ -4,9 +4,7 @@ using System.Linq;
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using Alvetro.Utils;
-using MOVE3CLRLib;
 using MOVE3COMLib;
-using SkinSoft.VisualStyler.Skins.Office2007;
 using NaviModel.MOVE3.Helper;
 
 namespace NaviModel.MOVE3

@@ -280,7 +280,7 @@ namespace NaviModel.Touchpad {
 		}
 
 
-		public override void onPaint(Alvetro.Utils.GraphicsWrapper gw, Alvetro.Common.MGeometry.ERectangle r, PaintArgs pa) {
+		public override void onPaint(Alvetro.Utils.GraphicsWrapper gw, ERectangle r, PaintArgs pa) {
 			base.onPaint(gw, r, pa);
 			this.pa = pa;
 			var now = getnow();
