@@ -117,6 +117,8 @@ namespace SelroNor
         public int TargetPriority;
         public Shortcuts Shortcut;
         public string PreCondition;
+        /// <summary>False for a command that is listed (menu, toolbar) but does not open a window of its own.</summary>
+        public bool IsWindowsTarget = true;
 
         public WindowsTargetAttribute() { }
 

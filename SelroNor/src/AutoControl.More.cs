@@ -20,7 +20,8 @@ namespace SelroNor
             each_frame, FromVal, kLoad, onchanged_finalvalue, runcommand
         }
 
-        private readonly ACSkin skin;
+        /// <summary>The look of the rows.</summary>
+        public readonly ACSkin skin;
 
         /// <summary>The look of controls made without a skin of their own; the user may change it.</summary>
         public static ACSkin defaultSkin = new ACSkin("Default");
@@ -60,7 +61,7 @@ namespace SelroNor
             }
         }
 
-        private void CreateMore(Row r)
+        private void CreateMore(Line r)
         {
             switch (r.Kind)
             {
@@ -97,10 +98,14 @@ namespace SelroNor
                     panel.Controls.Add(browse, 1, 0);
                     r.Editor = panel;
                     break;
+                case RowKind.Parts:
+                    r.Label.Text = r.Shown;
+                    r.Editor = new FlowLayoutPanel { AutoSize = true, WrapContents = false, Margin = Padding.Empty };
+                    break;
             }
         }
 
-        private void SyncMore(Row r)
+        private void SyncMore(Line r)
         {
             switch (r.Kind)
             {
@@ -117,6 +122,9 @@ namespace SelroNor
                     var tb = (TextBox)r.Editor.Controls[0];
                     if (tb.Text != r.Text)
                         tb.Text = r.Text;
+                    break;
+                case RowKind.Parts:
+                    SyncParts(r);
                     break;
             }
         }
@@ -135,7 +143,7 @@ namespace SelroNor
 
         internal const string SpeedUnit = "m/s";
 
-        internal partial class Row
+        internal partial class Line
         {
             public string Filter;
         }
@@ -143,7 +151,7 @@ namespace SelroNor
         public partial class Handler
         {
             private bool changed;
-            private Row lastStored;
+            private Line lastStored;
 
             /// <summary>The kind of the present run (see exposeaction).</summary>
             public exposeaction action { get; private set; }
@@ -154,7 +162,7 @@ namespace SelroNor
             /// <summary>True when a row stored a user's edit in this run so far.</summary>
             public bool varsChanged() => changed;
 
-            private void Stored(Row r)
+            private void Stored(Line r)
             {
                 r.Dirty = false;
                 changed = true;
@@ -180,9 +188,9 @@ namespace SelroNor
             /// <summary>A line of text; with a text, caption and text side by side.</summary>
             public void Label(string caption, string text = null)
             {
-                Row r = Next(RowKind.Info, caption);
+                Line r = Next(RowKind.Info, caption);
                 if ((r.Text == null) != (text == null) && r.Label != null)
-                    r = now[now.Count - 1] = new Row { Kind = RowKind.Info, Caption = caption };
+                    r = now[now.Count - 1] = new Line { Kind = RowKind.Info, Caption = caption };
                 r.Text = text;
                 SetVisible(r, true);
             }
@@ -209,7 +217,7 @@ namespace SelroNor
             public void Check(string caption, ref bool value, bool wantsUndoState, bool enabled = true, bool visible = true, bool hideIfUnchecked = false)
             {
                 Check(caption, ref value);
-                Row r = now[now.Count - 1];
+                Line r = now[now.Count - 1];
                 r.Enabled = enabled;
                 SetVisible(r, visible);
             }
@@ -218,7 +226,7 @@ namespace SelroNor
             public void Int(string caption, ref int value, string unit = "", int step = 1, string error = null, bool enabled = true, bool visible = true, string invalidReason = null)
             {
                 string e = string.IsNullOrEmpty(error) ? (string.IsNullOrEmpty(invalidReason) ? null : invalidReason) : error;
-                Row r = TextRow(Titled(caption, unit), enabled, false, visible, e, text =>
+                Line r = TextRow(Titled(caption, unit), enabled, false, visible, e, text =>
                 {
                     int n;
                     return int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out n) ? (null, (object)n) : ("Not a whole number", null);
@@ -242,9 +250,9 @@ namespace SelroNor
             public void Radio(string caption, ref int index, IEnumerable<string> options, bool horizontal = false, bool enabled = true)
             {
                 string[] labels = options.ToArray();
-                Row r = Next(RowKind.Radio, caption);
+                Line r = Next(RowKind.Radio, caption);
                 if (r.ButtonLabels != null && (!r.ButtonLabels.SequenceEqual(labels) || r.Editable != horizontal))
-                    r = now[now.Count - 1] = new Row { Kind = RowKind.Radio, Caption = caption };
+                    r = now[now.Count - 1] = new Line { Kind = RowKind.Radio, Caption = caption };
                 r.ButtonLabels = labels;
                 r.Editable = horizontal;
                 if (r.Dirty)
@@ -286,7 +294,7 @@ namespace SelroNor
             public void Buttons(string caption, string[] labels, Action<int> onClick, bool[] enabled, bool allEnabled = true)
             {
                 Buttons(caption ?? "", labels, onClick);
-                Row r = now[now.Count - 1];
+                Line r = now[now.Count - 1];
                 r.Enabled = allEnabled;
                 if (r.Editor != null && enabled != null)
                     for (int i = 0; i < labels.Length && i < enabled.Length; i++)
@@ -476,7 +484,7 @@ namespace SelroNor
 
             private void PathRow(string caption, ref string path, bool folder, string filter, bool enabled)
             {
-                Row r = Next(RowKind.Path, caption);
+                Line r = Next(RowKind.Path, caption);
                 r.Editable = folder;
                 r.Filter = filter;
                 r.Parser = text => (null, text);

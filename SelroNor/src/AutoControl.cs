@@ -18,7 +18,7 @@ namespace SelroNor
         private AutoForm.Host host;
         private readonly Handler handler;
         private readonly TableLayoutPanel table;
-        internal List<Row> rows = new List<Row>();
+        internal List<Line> rows = new List<Line>();
         private readonly Dictionary<string, bool> sectionExpanded = new Dictionary<string, bool>();
         private bool syncing;
 
@@ -48,7 +48,7 @@ namespace SelroNor
         {
             this.host = host;
             rows.ForEach(r => r.Dispose());
-            rows = new List<Row>();
+            rows = new List<Line>();
             table.Controls.Clear();
             Run(null);
         }
@@ -60,14 +60,32 @@ namespace SelroNor
         public int ContentHeight => table.GetPreferredSize(new Size(Width, 0)).Height;
 
         /// <summary>Runs the host once: pending edits go into the host, then the controls show the host's values.</summary>
-        internal void Run(Row source)
+        internal void Run(Line source)
         {
             if (host == null)
                 return;
-            List<Row> old = rows;
+            running++;
+            try
+            {
+                RunOnce(source);
+            }
+            finally
+            {
+                running--;
+            }
+            if (running == 0 && renewPending)
+            {
+                renewPending = false;
+                setHost(host);
+            }
+        }
+
+        private void RunOnce(Line source)
+        {
+            List<Line> old = rows;
             handler.Begin(old, source != null);
             host.ExposeGui(handler);
-            List<Row> now = handler.End();
+            List<Line> now = handler.End();
             if (handler.dirty || handler.varsChanged())
             {
                 // An edit was stored (or the host changed values while storing it): run the host
@@ -76,11 +94,13 @@ namespace SelroNor
                 host.ExposeGui(handler);
                 now = handler.End();
             }
-            bool relayout = now.Count != old.Count;
+            foreach (Line r in now)
+                r.Parts?.Trim();
+            bool relayout = now.Count != old.Count || now.Any(r => r.NeedsCell);
             for (int i = 0; i < now.Count && !relayout; i++)
                 relayout = now[i] != old[i] || now[i].VisibleChanged;
             rows = now;
-            foreach (Row r in old.Except(now))
+            foreach (Line r in old.Except(now))
                 r.Dispose();
             if (relayout)
                 Arrange(now);
@@ -88,9 +108,11 @@ namespace SelroNor
             try
             {
                 // The text being typed is left as it is; every other control shows the host's value.
-                foreach (Row r in now)
+                foreach (Line r in now)
                     if (r != source || r.Kind != RowKind.Text)
                         Sync(r);
+                    else if (r.PartsPanel != null)
+                        SyncParts(r);
                 if (source != null)
                     ShowError(source);
             }
@@ -100,13 +122,13 @@ namespace SelroNor
             }
         }
 
-        private void Arrange(List<Row> now)
+        private void Arrange(List<Line> now)
         {
             table.SuspendLayout();
             table.Controls.Clear();
             table.RowStyles.Clear();
             table.RowCount = 0;
-            foreach (Row r in now)
+            foreach (Line r in now)
             {
                 r.VisibleChanged = false;
                 if (r.Label == null)
@@ -115,7 +137,13 @@ namespace SelroNor
                     continue;
                 int at = table.RowCount++;
                 table.RowStyles.Add(new RowStyle(SizeType.AutoSize));
-                if (r.Editor == null)
+                if (r.Kind == RowKind.Parts && r.Shown == "")
+                {
+                    // A row without caption: its parts take the whole width.
+                    table.Controls.Add(r.Editor, 0, at);
+                    table.SetColumnSpan(r.Editor, 2);
+                }
+                else if (r.Editor == null)
                 {
                     table.Controls.Add(r.Label, 0, at);
                     table.SetColumnSpan(r.Label, 2);
@@ -123,13 +151,13 @@ namespace SelroNor
                 else
                 {
                     table.Controls.Add(r.Label, 0, at);
-                    table.Controls.Add(r.Editor, 1, at);
+                    table.Controls.Add(EditorCell(r), 1, at);
                 }
             }
             table.ResumeLayout();
         }
 
-        private void Create(Row r)
+        private void Create(Line r)
         {
             r.Label = new Label { Text = r.Caption, AutoSize = true, Anchor = AnchorStyles.Left, Padding = new Padding(0, 4, 0, 0) };
             switch (r.Kind)
@@ -151,7 +179,7 @@ namespace SelroNor
                     r.Editor = cb;
                     break;
                 case RowKind.Text:
-                    var tb = new TextBox { Dock = DockStyle.Fill };
+                    var tb = new TextBox { Dock = DockStyle.Fill, UseSystemPasswordChar = r.Secret };
                     tb.TextChanged += (s, e) => { if (!syncing) TextEdited(r, tb.Text); };
                     r.Editor = tb;
                     break;
@@ -192,17 +220,19 @@ namespace SelroNor
 
         internal const int SliderSteps = 1000;
 
-        private void Edited(Row r, object value)
+        private void Edited(Line r, object value)
         {
-            if (syncing)
+            if (syncing || ignoreEvents)
                 return;
             r.Pending = value;
             r.Dirty = true;
             Run(r);
         }
 
-        private void TextEdited(Row r, string text)
+        private void TextEdited(Line r, string text)
         {
+            if (ignoreEvents)
+                return;
             r.Text = text;
             object value;
             string error = r.Parse(text, out value);
@@ -215,7 +245,7 @@ namespace SelroNor
             Run(r);
         }
 
-        private void Sync(Row r)
+        private void Sync(Line r)
         {
             if (r.Editor != null)
                 r.Editor.Enabled = r.Enabled;
@@ -254,10 +284,12 @@ namespace SelroNor
                     SyncMore(r);
                     break;
             }
+            if (r.Kind != RowKind.Parts && r.PartsPanel != null)
+                SyncParts(r);
             ShowError(r);
         }
 
-        private void ShowError(Row r)
+        private void ShowError(Line r)
         {
             if (r.Editor == null)
                 return;
@@ -273,10 +305,10 @@ namespace SelroNor
             return sectionExpanded[section];
         }
 
-        internal enum RowKind { Section, Header, Separator, Check, Text, Combo, Button, Buttons, Slider, Info, Radio, Path }
+        internal enum RowKind { Section, Header, Separator, Check, Text, Combo, Button, Buttons, Slider, Info, Radio, Path, Parts }
 
         /// <summary>One row of the panel: what the host asked for in the last run and its controls.</summary>
-        internal partial class Row
+        internal partial class Line
         {
             public RowKind Kind;
             public string Caption;
@@ -314,6 +346,7 @@ namespace SelroNor
             {
                 Label?.Dispose();
                 Editor?.Dispose();
+                Cell?.Dispose();
             }
         }
 
@@ -324,8 +357,8 @@ namespace SelroNor
         public partial class Handler
         {
             private readonly AutoControl owner;
-            private List<Row> old;
-            private List<Row> now;
+            private List<Line> old;
+            private List<Line> now;
             private bool sectionOpen = true;
 
             internal Handler(AutoControl owner)
@@ -333,27 +366,27 @@ namespace SelroNor
                 this.owner = owner;
             }
 
-            internal void Begin(List<Row> old, bool storing)
+            internal void Begin(List<Line> old, bool storing)
             {
                 this.old = old;
-                now = new List<Row>();
+                now = new List<Line>();
                 sectionOpen = true;
                 action = storing ? exposeaction.store : exposeaction.configtoview;
                 changed = false;
                 dirty = false;
             }
 
-            internal List<Row> End() => now;
+            internal List<Line> End() => now;
 
-            private Row Next(RowKind kind, string caption)
+            private Line Next(RowKind kind, string caption)
             {
                 int i = now.Count;
-                Row r = i < old.Count && old[i].Kind == kind && old[i].Caption == caption ? old[i] : new Row { Kind = kind, Caption = caption };
+                Line r = i < old.Count && old[i].Kind == kind && old[i].Caption == caption ? old[i] : new Line { Kind = kind, Caption = caption };
                 now.Add(r);
                 return r;
             }
 
-            private void SetVisible(Row r, bool visible)
+            private void SetVisible(Line r, bool visible)
             {
                 visible &= sectionOpen || r.Kind == RowKind.Section;
                 if (r.Visible != visible)
@@ -364,7 +397,7 @@ namespace SelroNor
             /// <summary>Starts a titled group; clicking the title folds the rows up to the next section.</summary>
             public void Section(string caption, bool expanded = true, bool startWithLeft = true)
             {
-                Row r = Next(RowKind.Section, caption);
+                Line r = Next(RowKind.Section, caption);
                 SetVisible(r, true);
                 sectionOpen = owner.IsExpanded(caption, expanded);
             }
@@ -381,7 +414,7 @@ namespace SelroNor
 
             public void Check(string caption, ref bool value)
             {
-                Row r = Next(RowKind.Check, caption);
+                Line r = Next(RowKind.Check, caption);
                 if (r.Dirty)
                 {
                     value = (bool)r.Pending;
@@ -391,9 +424,9 @@ namespace SelroNor
                 SetVisible(r, true);
             }
 
-            public void String(string caption, ref string value, string error = null, bool enabled = true, Func<string, string> validationFunction = null, bool readOnly = false, bool wantsUndoState = true)
+            public Row String(string caption, ref string value, string error = null, bool enabled = true, Func<string, string> validationFunction = null, bool readOnly = false, bool wantsUndoState = true)
             {
-                Row r = TextRow(caption, enabled, readOnly, true, error, text =>
+                Line r = TextRow(caption, enabled, readOnly, true, error, text =>
                 {
                     string e = validationFunction?.Invoke(text);
                     return (e, text);
@@ -404,30 +437,32 @@ namespace SelroNor
                     Stored(r);
                 }
                 r.Text = value ?? "";
+                return Attach(r);
             }
 
             /// <summary>A number shown as value * scale in the given unit, with precision decimals (-1: as many as needed).</summary>
-            public void Double(string caption, ref double value, string unit = "", double scale = 1, string error = null, bool enabled = true, int precision = -1, bool visible = true)
+            public Row Double(string caption, ref double value, string unit = "", double scale = 1, string error = null, bool enabled = true, int precision = -1, bool visible = true)
             {
-                Row r = TextRow(Titled(caption, unit), enabled, false, visible, error, text => ParseDouble(text, scale));
+                Line r = TextRow(Titled(caption, unit), enabled, false, visible, error, text => ParseDouble(text, scale));
                 if (r.Dirty)
                 {
                     value = (double)r.Pending;
                     Stored(r);
                 }
                 r.Text = FormatDouble(value * scale, precision);
+                return Attach(r);
             }
 
             /// <summary>A horizontal distance held in metres.</summary>
-            public void DoubleWithXYUnit(string caption, ref double value_m, double scale = 1, string error = null, bool enabled = true, int precision = -1, bool visible = true)
+            public Row DoubleWithXYUnit(string caption, ref double value_m, double scale = 1, string error = null, bool enabled = true, int precision = -1, bool visible = true)
             {
-                Double(caption, ref value_m, XYUnit, scale, error, enabled, precision, visible);
+                return Double(caption, ref value_m, XYUnit, scale, error, enabled, precision, visible);
             }
 
             /// <summary>A vertical distance held in metres.</summary>
-            public void DoubleWithZUnit(string caption, ref double value_m, double scale = 1, string error = null, bool enabled = true, int precision = -1, bool visible = true)
+            public Row DoubleWithZUnit(string caption, ref double value_m, double scale = 1, string error = null, bool enabled = true, int precision = -1, bool visible = true)
             {
-                Double(caption, ref value_m, ZUnit, scale, error, enabled, precision, visible);
+                return Double(caption, ref value_m, ZUnit, scale, error, enabled, precision, visible);
             }
 
             /// <summary>A travel time held in seconds.</summary>
@@ -446,7 +481,7 @@ namespace SelroNor
             /// <summary>A choice among items, shown through toText (ToString when null); an editable string combo also takes typed text.</summary>
             public void Combo<T>(string caption, ref T value, IEnumerable<T> items, Func<T, string> toText = null, bool editable = false, string error = null, bool enabled = true, bool wantsUndoState = true)
             {
-                Row r = Next(RowKind.Combo, caption);
+                Line r = Next(RowKind.Combo, caption);
                 r.Editable = editable && typeof(T) == typeof(string);
                 if (r.Dirty)
                 {
@@ -464,7 +499,7 @@ namespace SelroNor
 
             public void Button(string caption, Action onClick = null)
             {
-                Row r = Next(RowKind.Button, caption);
+                Line r = Next(RowKind.Button, caption);
                 r.Click = onClick;
                 SetVisible(r, true);
             }
@@ -472,9 +507,9 @@ namespace SelroNor
             /// <summary>A row of buttons; onClick gets the index of the one pressed.</summary>
             public void Buttons(string caption, string[] labels, Action<int> onClick)
             {
-                Row r = Next(RowKind.Buttons, caption);
+                Line r = Next(RowKind.Buttons, caption);
                 if (r.ButtonLabels != null && !r.ButtonLabels.SequenceEqual(labels))
-                    r = now[now.Count - 1] = new Row { Kind = RowKind.Buttons, Caption = caption };
+                    r = now[now.Count - 1] = new Line { Kind = RowKind.Buttons, Caption = caption };
                 r.ButtonLabels = labels;
                 r.ClickIndex = onClick;
                 SetVisible(r, true);
@@ -482,7 +517,7 @@ namespace SelroNor
 
             public void Slider(string caption, ref double value, double min, double max)
             {
-                Row r = Next(RowKind.Slider, caption);
+                Line r = Next(RowKind.Slider, caption);
                 if (r.Dirty)
                 {
                     value = (double)r.Pending;
@@ -501,9 +536,9 @@ namespace SelroNor
                 value = (float)d;
             }
 
-            private Row TextRow(string caption, bool enabled, bool readOnly, bool visible, string error, Func<string, (string, object)> parser)
+            private Line TextRow(string caption, bool enabled, bool readOnly, bool visible, string error, Func<string, (string, object)> parser)
             {
-                Row r = Next(RowKind.Text, caption);
+                Line r = Next(RowKind.Text, caption);
                 r.Enabled = enabled;
                 r.ReadOnly = readOnly;
                 r.Error = error;
@@ -514,7 +549,7 @@ namespace SelroNor
 
             private static string Titled(string caption, string unit) => string.IsNullOrEmpty(unit) ? caption : caption + " [" + unit + "]";
 
-            private static (string, object) ParseDouble(string text, double scale)
+            internal static (string, object) ParseDouble(string text, double scale)
             {
                 double d;
                 if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out d))
@@ -522,7 +557,7 @@ namespace SelroNor
                 return (null, d / scale);
             }
 
-            private static string FormatDouble(double d, int precision) =>
+            internal static string FormatDouble(double d, int precision) =>
                 precision >= 0 ? d.ToString("F" + precision, CultureInfo.InvariantCulture) : d.ToString("R", CultureInfo.InvariantCulture);
         }
 

@@ -12,7 +12,7 @@ namespace SelroNor
     /// are made; OK (any button whose result is OK) is refused while a row holds a value its
     /// validation refused or the host reports an error, and onClosing may still cancel it.
     /// </summary>
-    public class AutoForm : Form
+    public partial class AutoForm : Form
     {
         /// <summary>An object that lists its editable values, one Handler call per row.</summary>
         public interface Host
@@ -78,6 +78,29 @@ namespace SelroNor
                     CancelButton = b;
             }
             bottom.Controls.Add(status);
+        }
+
+        /// <summary>F1 and the title bar's help button open topic (a page, "page.htm#anchor") of the help file.</summary>
+        public void SetHelpUrl(string helpFile, string topic)
+        {
+            HelpButton = true;
+            MaximizeBox = MinimizeBox = false;
+            HelpRequested += (s, e) =>
+            {
+                Help.ShowHelp(this, helpFile, HelpNavigator.Topic, topic);
+                e.Handled = true;
+            };
+        }
+
+        /// <summary>Builds the form's rows anew (see AutoControl.renewGui).</summary>
+        public void renewGui() => content.renewGui();
+
+        /// <summary>Hides the bottom row's Reset button, where the form's buttons have one.</summary>
+        public void HideResetButton()
+        {
+            foreach (Control b in bottom.Controls)
+                if (b is Button && b.Text == "Reset")
+                    b.Visible = false;
         }
 
         /// <summary>Shows a form for a new T; the T as the user left it on OK, null on cancel.</summary>

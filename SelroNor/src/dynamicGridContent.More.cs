@@ -14,7 +14,13 @@ namespace SelroNor
         public dynamicEntry add<T>(string name, T value) => Add(new dynamicEntry(name, category, "", value));
 
         /// <summary>Adds a row made elsewhere, under the current category.</summary>
-        public dynamicEntry add(dynamicEntry entry) => Add(entry);
+        /// <summary>Adds a row built by the caller; one without a category joins the current one.</summary>
+        public dynamicEntry add(dynamicEntry entry)
+        {
+            if (string.IsNullOrEmpty(entry.Category))
+                entry.setCategory(category);
+            return Add(entry);
+        }
 
         public dynamicEntry addBool(string name, object target, string property, string description) => Member(name, target, property, description);
 
@@ -45,12 +51,21 @@ namespace SelroNor
             addSlider(name, currentClientObject, property, unit, step, min, max, description, logarithmic);
 
         /// <summary>A member chosen from a list of texts (a string member takes the text, a number the index).</summary>
-        public dynamicEntry addList(string name, string property, IEnumerable<string> items, string description = "") => addList(name, currentClientObject, property, items, description);
+        public dynamicEntry addList(string name, string property, IEnumerable<string> listitems, string description = "") => addList(name, currentClientObject, property, listitems, description);
 
-        public dynamicEntry addList(string name, object target, string property, IEnumerable<string> items, string description = "")
+        /// <summary>A dropdown of objects (shown by ToString); the member holds the object chosen.</summary>
+        public dynamicEntry addList<T>(string name, string property, IEnumerable<T> listitems, string description = "")
+        {
+            dynamicEntry e = Member(name, currentClientObject, property, description);
+            e.choiceObjects = listitems.Cast<object>().ToList();
+            e.choices = e.choiceObjects.Select(o => o?.ToString() ?? "").ToList();
+            return e;
+        }
+
+        public dynamicEntry addList(string name, object target, string property, IEnumerable<string> listitems, string description = "")
         {
             dynamicEntry e = Member(name, target, property, description);
-            e.choices = items.ToList();
+            e.choices = listitems.ToList();
             return e;
         }
 
@@ -147,6 +162,7 @@ namespace SelroNor
         public CategoryAttribute categoryAttr => (CategoryAttribute)Attributes[typeof(CategoryAttribute)];
 
         internal List<string> choices;
+        internal List<object> choiceObjects;
         internal Func<string> textFunc;
         internal Action onButton;
         internal string fileFilter;
@@ -194,7 +210,8 @@ namespace SelroNor
 
             public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context) => new StandardValuesCollection(e.choices.Select(Value).ToList());
 
-            private object Value(string text) => e.MemberType == typeof(string) ? (object)text : Convert.ChangeType(e.choices.IndexOf(text), e.MemberType);
+            private object Value(string text) => e.choiceObjects != null ? e.choiceObjects[e.choices.IndexOf(text)]
+                : e.MemberType == typeof(string) ? (object)text : Convert.ChangeType(e.choices.IndexOf(text), e.MemberType);
 
             public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType) => sourceType == typeof(string);
 
@@ -208,6 +225,11 @@ namespace SelroNor
 
             public override object ConvertTo(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destinationType)
             {
+                if (destinationType == typeof(string) && value != null && e.choiceObjects != null)
+                {
+                    int k = e.choiceObjects.IndexOf(value);
+                    return k >= 0 ? e.choices[k] : value.ToString();
+                }
                 if (destinationType == typeof(string) && value != null && e.MemberType != typeof(string))
                 {
                     int i = Convert.ToInt32(value);

@@ -117,6 +117,7 @@ namespace SelroNor
 
         internal dynamicEntry Add(dynamicEntry e)
         {
+            e.owner = this;
             e.key = "p" + entries.Count;
             entries.Add(e);
             return e;
@@ -227,6 +228,7 @@ namespace SelroNor
         {
             val = value;
             OnValueChanged(component, EventArgs.Empty);
+            owner?.RaisePropertyChanged(this);
         }
 
         /// <summary>The row's value (member * scale for scaled rows); setting it writes the member and runs onChanged.</summary>
@@ -236,6 +238,8 @@ namespace SelroNor
             {
                 if (textFunc != null)
                     return textFunc();
+                if (overwrite != null)
+                    return overwrite;
                 if (fieldInfo == null && propInfo == null)
                     return fixedValue;
                 object v = fieldInfo != null ? fieldInfo.GetValue(target) : propInfo.GetValue(target, null);
@@ -264,6 +268,7 @@ namespace SelroNor
                     propInfo.SetValue(target, v, null);
                 else
                     fixedValue = v;
+                overwrite = null;
                 onChanged?.Invoke();
             }
         }

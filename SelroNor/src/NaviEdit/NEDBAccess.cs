@@ -9,10 +9,10 @@ namespace SelroNor
     /// Access to a NaviEdit survey database on SQL Server: folders, blocks and the data tables
     /// keyed by BlockID. A block is named by the URL "naviedit://server;database;blockID".
     /// </summary>
-    public class NEDBAccess
+    public partial class NEDBAccess
     {
         /// <summary>Where the database is.</summary>
-        public class DbLogin
+        public partial class DbLogin
         {
             public string SQLServerName { get; set; }
             public string SQLDataBase { get; set; }
@@ -48,7 +48,12 @@ namespace SelroNor
         {
             if (connection == null)
             {
-                var cs = new SqlConnectionStringBuilder { DataSource = dbLogin.SQLServerName, InitialCatalog = dbLogin.SQLDataBase, IntegratedSecurity = true, ConnectTimeout = 5 };
+                var cs = new SqlConnectionStringBuilder { DataSource = dbLogin.SQLServerName, InitialCatalog = dbLogin.SQLDataBase, IntegratedSecurity = !dbLogin.SqlServerLogin, ConnectTimeout = 5 };
+                if (dbLogin.SqlServerLogin)
+                {
+                    cs.UserID = dbLogin.userName ?? "";
+                    cs.Password = dbLogin.passWord ?? "";
+                }
                 connection = new SqlConnection(cs.ConnectionString);
             }
             if (connection.State != ConnectionState.Open)
@@ -97,7 +102,7 @@ namespace SelroNor
         internal List<NaviEditBlock> Blocks(string where, int id)
         {
             var list = new List<NaviEditBlock>();
-            string sql = "SELECT ID, Name, BlockType, StartTime, StartTimeMs, Duration, TideXreference, TideYreference, TideZoffset FROM Block WHERE " + where + " ORDER BY StartTime";
+            string sql = "SELECT ID, Name, BlockType, StartTime, StartTimeMs, Duration, TideXreference, TideYreference, TideZoffset, FolderID FROM Block WHERE " + where + " ORDER BY StartTime";
             using (SqlCommand cmd = Command(sql, id))
             using (SqlDataReader rd = cmd.ExecuteReader())
                 while (rd.Read())
@@ -114,6 +119,7 @@ namespace SelroNor
                         tideXReference = Convert.ToDouble(rd[6]),
                         tideYReference = Convert.ToDouble(rd[7]),
                         tideZOffset = Convert.ToDouble(rd[8]),
+                        folderID = Convert.ToInt32(rd[9]),
                     });
                 }
             return list;
@@ -152,7 +158,7 @@ namespace SelroNor
         public List<NaviEditBlock> getDataBlocks() => db.Blocks("FolderID = @id", ID);
     }
 
-    public class NaviEditBlock : NaviEditEntry
+    public partial class NaviEditBlock : NaviEditEntry
     {
         public NEDBAccess.blockTypes blockType;
         public DateTime StartTime;
