@@ -15,7 +15,7 @@ namespace Alvetro.Utils{
   /// typed methods below, and m_bLoading decides whether each call fills the variable from the file
   /// or copies it into the file.
   /// </summary>
-  public class ESettingsFile 
+  public partial class ESettingsFile 
   {
     #region sections and comments
     public class ESection : Dictionary<String,string>

@@ -62,7 +62,7 @@ namespace Alvetro.Utils
             return new ERectangle(x, y, r.Width, r.Height);
         }
 
-        public ERectangle[] SplitHorizontal(double[] widths) => SplitHorizontal(widths, 0);
+        public ERectangle[] SplitHorizontal(params double[] widths) => SplitHorizontal(widths, 0);
         /// <summary>Left to right into n cells of equal width with gap between them.</summary>
         public ERectangle[] SplitHorizontal(int n, double gap) => SplitHorizontal(Enumerable.Repeat(-1.0, n).ToArray(), gap);
         public ERectangle[] SplitHorizontal(List<double> widths, double gap = 0) => SplitHorizontal(widths.ToArray(), gap);
@@ -85,5 +85,8 @@ namespace Alvetro.Utils
             r1 = new ERectangle(Left, a.Left, Width, a.Width);
             r2 = new ERectangle(Left, b.Left, Width, b.Width);
         }
+
+        /// <summary>Same centre, width and height times f.</summary>
+        public ERectangle scale(double f) => new ERectangle(CenterX - Width * f * 0.5, CenterY - Height * f * 0.5, Width * f, Height * f);
     }
 }

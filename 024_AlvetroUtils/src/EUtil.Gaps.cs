@@ -442,12 +442,15 @@ namespace Alvetro.Utils
             public struct KeyStateInfo
             {
                 public bool IsPressed;
+                /// <summary>Caps/Num/Scroll Lock is on.</summary>
+                public bool IsToggled;
             }
 
             public static KeyStateInfo GetKeyState(Keys key)
             {
                 Keys mod = key == Keys.ControlKey ? Keys.Control : key == Keys.ShiftKey ? Keys.Shift : key == Keys.Menu ? Keys.Alt : Keys.None;
-                return new KeyStateInfo() { IsPressed = mod != Keys.None && (Control.ModifierKeys & mod) == mod };
+                return new KeyStateInfo() { IsPressed = mod != Keys.None && (Control.ModifierKeys & mod) == mod,
+                    IsToggled = (key == Keys.Scroll || key == Keys.CapsLock || key == Keys.NumLock) && Control.IsKeyLocked(key) };
             }
         }
     }

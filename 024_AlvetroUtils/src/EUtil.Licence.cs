@@ -9,6 +9,8 @@ namespace Alvetro.Utils
 {
     public static partial class EUtil
     {
+        public static string showOpenFileDialog(string initialFolder, string settingName) => showOpenFileDialog(initialFolder, settingName, "All files (*.*)|*.*");
+
         /// <summary>
         /// Asks for a file to open; the folder chosen last under settingName (kept in Recent) is
         /// offered first, else initialFolder. Returns null when cancelled.

@@ -118,6 +118,8 @@ namespace Alvetro.Utils
         // ---- text ----
         public static string leftAlign(string s, int width) => (s ?? "").PadRight(width);
         public static string rightAlign(string s, int width) => CollectionExtensions.rightAlign(s, width);
+        /// <summary>A value column of the volume table (21 wide: "Above   " plus a value ends under "Area [m2]").</summary>
+        public static string rightAlign(string s) => rightAlign(s, 21);
 
         /// <summary>rightAlign through a caller's scratch builder (reused between calls of one formatter).</summary>
         public static string rightAlign(string s, int width, StringBuilder sb)

@@ -110,6 +110,8 @@ namespace Alvetro.Utils {
 	public enum NodeType {
 		NODE_BORDER,//0
 		NODE_CORE,//1
+		Noise,//2: too few neighbours to be core (the OpenCL engine does not tell border points apart)
+		Core = NODE_CORE,
 	}
 
 	public enum ErrorKind {

@@ -8,6 +8,9 @@ namespace Alvetro.Utils
     // Grey-level images the program's pipe and text finders work on.
     public static partial class EdgeDetector
     {
+        /// <summary>The edge test on one image: its edges burnt into &lt;file&gt;.png.</summary>
+        public static void burn2(string fn) => burnEdgesToPipeImage(fn, true);
+
         /// <summary>A w x h intensity image, 0 (black) .. 65535 (white).</summary>
         public class Pixels
         {
@@ -27,6 +30,31 @@ namespace Alvetro.Utils
                 var r = new Pixels(rw, rh);
                 for (int yy = 0; yy < rh; yy++) Array.Copy(v, (y + yy) * w + x, r.v, yy * rw, rw);
                 return r;
+            }
+
+            /// <summary>Grey image, 0..65535 mapped straight to black..white.</summary>
+            public Bitmap getBitmap_linear() => toBitmap(q => Math.Max(0, Math.Min(255, q >> 8)));
+
+            /// <summary>Grey image with the values spread evenly over black..white (grey = share of pixels below the value).</summary>
+            public Bitmap getBitmap_histogram()
+            {
+                var sorted = (int[])v.Clone();
+                Array.Sort(sorted);
+                var below = new System.Collections.Generic.Dictionary<int, int>();
+                for (int i = sorted.Length - 1; i >= 0; i--) below[sorted[i]] = i;
+                return toBitmap(q => (int)(255L * below[q] / Math.Max(1, sorted.Length - 1)));
+            }
+
+            private Bitmap toBitmap(Func<int, int> grey)
+            {
+                var bm = new Bitmap(Math.Max(1, w), Math.Max(1, h), PixelFormat.Format32bppArgb);
+                for (int y = 0; y < h; y++)
+                    for (int x = 0; x < w; x++)
+                    {
+                        int g = grey(v[y * w + x]);
+                        bm.SetPixel(x, y, Color.FromArgb(g, g, g));
+                    }
+                return bm;
             }
         }
 

@@ -24,10 +24,13 @@ namespace Alvetro.Utils
 
         public enum LegendLocations { None, RightTop, RightBottom, LeftTop, LeftBottom }
 
-        public class GraphLine
+        public partial class GraphLine
         {
-            /// <summary>LINE: joined points; DASHED: joined with a dashed pen; POINTS: dots; CROSS: crosses; Both: line and dots.</summary>
-            public enum DrawType { LINE, DASHED, POINTS, CROSS, Both, SOLID = LINE, Line = LINE, Linear = LINE, full = LINE, drawPoints = POINTS, lineAndPoints = Both, Points = POINTS, points = POINTS, Dots = POINTS, AllPoints = POINTS, PointsAndLine = Both, LINES_W_DOT = Both }
+            /// <summary>LINE: joined points; DASHED: joined with a dashed pen; POINTS: dots; CROSS: crosses; Both: line and dots;
+            /// Bars: a bar from 0 to each point; Fill: the area between the line and 0; Line_Thick: a 3 px line;
+            /// DrawHorizontalAndVertical: steps (each value held until the next point); withLabel (added to another type):
+            /// the line's name written at its last point.</summary>
+            public enum DrawType { LINE, DASHED, POINTS, CROSS, Both, Bars, Fill, Line_Thick, DrawHorizontalAndVertical, withLabel = 0x100, SYMBOLS_LINE = Both, LINE_AND_MOUSE_SNAP = LINE, SOLID = LINE, Line = LINE, Linear = LINE, full = LINE, drawPoints = POINTS, lineAndPoints = Both, Points = POINTS, points = POINTS, Dots = POINTS, AllPoints = POINTS, PointsAndLine = Both, LINES_W_DOT = Both }
 
             public List<EVector2D> pts = new List<EVector2D>();
             public DrawType drawType = DrawType.full;
@@ -137,9 +140,9 @@ namespace Alvetro.Utils
             gw.DrawString(XLabel, font, text, plot.CenterX, gw.Height - 2, 1, 2);
             gw.DrawString(YLabel, font, text, 2, 2, 0, 0);
 
-            var all = lines.Where(l => l.visible).SelectMany(l => l.pts).Where(p => p != null && !double.IsNaN(p.x) && !double.IsNaN(p.y)).ToList();
-            if (all.Count == 0) return;
-            double x0 = all.Min(p => p.x), x1 = all.Max(p => p.x), y0 = all.Min(p => p.y), y1 = all.Max(p => p.y);
+            var view = forcedViewSize ?? getFittedView();
+            if (view == null) return;
+            double x0 = view.xmin, x1 = view.xmax, y0 = view.ymin, y1 = view.ymax;
             Action<double, double, Action<double, double>> zoom = (a, b, set) =>
             {
                 double c = (a + b) * 0.5, h = Math.Max((b - a) * 0.5, 1e-9) * 100.0 / Math.Max(zoom_percent, 1e-9);
@@ -149,6 +152,8 @@ namespace Alvetro.Utils
             zoom(y0, y1, (a, b) => { y0 = a; y1 = b; });
             Func<double, double> px = x => plot.Left + (x - x0) / (x1 - x0) * plot.Width;
             Func<double, double> py = y => invertedY ? plot.Top + (y - y0) / (y1 - y0) * plot.Height : plot.Bottom - (y - y0) / (y1 - y0) * plot.Height;
+            lastTransform = new Transform(new EVector2D(px(0), py(0)), new EVector2D(plot.Width / (x1 - x0), 0),
+                new EVector2D(0, (invertedY ? 1 : -1) * plot.Height / (y1 - y0)));
 
             var grid = gw.CreatePen(s.gridcolor);
             for (var i = xNumberFormat.calcSpacingX(x0, x1, plot.Width, 80); i.current <= x1; i.next())
@@ -170,11 +175,30 @@ namespace Alvetro.Utils
             foreach (var l in lines.Where(l => l.visible))
             {
                 var pts = l.pts.Where(p => p != null).Select(p => new EVector2D(px(p.x), py(p.y))).ToList();
-                var t = l.drawType;
+                var t = l.drawType & ~GraphLine.DrawType.withLabel;
                 var pen = gw.CreatePen(l.color);
-                pen.Width = l.penSize;
-                double d = l.drawTypeCircleSize;
-                if (t == GraphLine.DrawType.LINE || t == GraphLine.DrawType.DASHED || t == GraphLine.DrawType.Both)
+                pen.Width = t == GraphLine.DrawType.Line_Thick ? Math.Max(3, l.penSize) : l.penSize;
+                double d = l.drawTypeCircleSize, zero = Math.Max(plot.Top, Math.Min(plot.Bottom, py(0)));
+                if (t == GraphLine.DrawType.Bars)
+                    foreach (var p in pts) gw.DrawLine(pen, p.x, zero, p.x, p.y);
+                if (t == GraphLine.DrawType.Fill && pts.Count > 1)
+                {
+                    var poly = new List<EVector2D>(pts) { new EVector2D(pts[pts.Count - 1].x, zero), new EVector2D(pts[0].x, zero) };
+                    gw.FillPolygon(gw.CreateBrush(l.color), poly);
+                }
+                if (t == GraphLine.DrawType.DrawHorizontalAndVertical)
+                {
+                    var steps = new List<EVector2D>();
+                    for (int k = 0; k < pts.Count; k++)
+                    {
+                        if (k > 0) steps.Add(new EVector2D(pts[k].x, pts[k - 1].y));
+                        steps.Add(pts[k]);
+                    }
+                    gw.DrawLines(pen, steps);
+                }
+                if ((l.drawType & GraphLine.DrawType.withLabel) != 0 && pts.Count > 0)
+                    gw.DrawString(l.Name, font, gw.CreateBrush(l.color), pts[pts.Count - 1].x + d, pts[pts.Count - 1].y, 0, 1);
+                if (t == GraphLine.DrawType.LINE || t == GraphLine.DrawType.DASHED || t == GraphLine.DrawType.Both || t == GraphLine.DrawType.Line_Thick)
                 {
                     if (t == GraphLine.DrawType.DASHED) pen.LineDashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
                     gw.DrawLines(pen, pts);

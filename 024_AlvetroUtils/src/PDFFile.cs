@@ -1499,6 +1499,7 @@ namespace Alvetro.Utils
                 ModifyContent = 8,
                 ExtractData = 16,
                 AddContent = 32,
+                FLAG_MODIFY_ANNOTS = AddContent,
                 /// <summary>
                 /// This value includes bit 1, which the constructor already clears.
                 /// </summary>

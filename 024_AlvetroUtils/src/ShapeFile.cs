@@ -7,7 +7,7 @@ using System.IO;
 using System.Linq;
 
 namespace Alvetro.Utils {
-	public class ShapeFile {
+	public partial class ShapeFile {
 		public dBase attributes;
 
 		public List<ShapeItem> m_vItems = new List<ShapeItem>();
@@ -497,11 +497,11 @@ namespace Alvetro.Utils {
 			}
 		}
 
-		public class PolygonType : PartsItem {
+		public partial class PolygonType : PartsItem {
 			public PolygonType(int type) : base(type) { }
 		}
 
-		public class PolylineType : PartsItem {
+		public partial class PolylineType : PartsItem {
 			public PolylineType(int type) : base(type) { }
 		}
 

@@ -20,12 +20,15 @@ namespace Alvetro.Utils
             Controls.Add(saveButton);
             saveButton.Click += (s, e) =>
             {
-                string fn = EFile.saveFileDialog("Text files (*.txt)|*.txt|All files (*.*)|*.*", null, "SimpleTextEditor");
+                string fn = EFile.saveFileDialog("Text files (*.txt)|*.txt|All files (*.*)|*.*", DefaultFileName, "SimpleTextEditor");
                 if (fn == null) return;
                 using (var w = EFile.writeFile(fn))
                     w?.Write(textBox.Text);
             };
         }
+
+        /// <summary>The file name the save dialog proposes.</summary>
+        public string DefaultFileName;
 
         public string EditorText { get { return textBox.Text; } set { textBox.Text = value; } }
 

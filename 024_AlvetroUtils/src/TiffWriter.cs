@@ -8,12 +8,12 @@ using System.Runtime.InteropServices;
 
 namespace Alvetro.Utils
 {
-    public class TiffWriter
+    public partial class TiffWriter
     {
-        public enum StorageTypes { ScanLine = 0, Tiled = 1 }
-        public enum PixelFormats { RGBA=0, RGB=1, GrayScale=2, ColorMap=3}
-        public enum CompressionTypes { None = 1, LZW = 5}
-        public enum SampleFormats { UINT = 1, TwosCompliment = 2, FLOAT = 3, UNDEF = 4 }
+        public enum StorageTypes { ScanLine = 0, Tiled = 1, TILES = Tiled }
+        public enum PixelFormats { RGBA=0, RGB=1, GrayScale=2, ColorMap=3, ARGB = RGBA }
+        public enum CompressionTypes { None = 1, LZW = 5, Deflate = 8 }
+        public enum SampleFormats { UINT = 1, TwosCompliment = 2, FLOAT = 3, UNDEF = 4, BYTE = UINT }
         public class TiffOptions {
             public StorageTypes storageType;
             public PixelFormats pixelFormat;
@@ -299,6 +299,9 @@ namespace Alvetro.Utils
                     var lzw = new LZWEncoder(stream);
                     lzw.Write(pixels, 0, pixels.Length);
                     lzw.Close();
+                    break;
+                case CompressionTypes.Deflate:
+                    writeZlib(pixels, stream);
                     break;
             }
         }

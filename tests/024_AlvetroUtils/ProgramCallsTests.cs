@@ -60,5 +60,19 @@ namespace Tests.AlvetroUtils
             Assert.Equal("new", File.ReadAllText(b));
             Directory.Delete(dir, true);
         }
+
+        [Fact]
+        public void DeflateTiffTileIsAZlibStreamOfTheRgbaSamples()
+        {
+            var o = new TiffWriter.TiffOptions(2, 2) { storageType = TiffWriter.StorageTypes.TILES, TileWidth = 2, TileHeight = 2,
+                pixelFormat = TiffWriter.PixelFormats.ARGB, CompressionType = TiffWriter.CompressionTypes.Deflate };
+            byte[] z = new TiffWriter(o, new MemoryStream()).compressTile(new[] { 0x01020304, 0x01020304, 0x01020304, 0x01020304 });
+            Assert.Equal(new byte[] { 0x78, 0x9C }, new[] { z[0], z[1] });
+            Assert.Equal(new byte[] { 0x01, 0x68, 0x00, 0x29 }, new[] { z[z.Length - 4], z[z.Length - 3], z[z.Length - 2], z[z.Length - 1] });
+            var back = new MemoryStream();
+            using (var d = new System.IO.Compression.DeflateStream(new MemoryStream(z, 2, z.Length - 6), System.IO.Compression.CompressionMode.Decompress))
+                d.CopyTo(back);
+            Assert.Equal(new byte[] { 2, 3, 4, 1, 2, 3, 4, 1, 2, 3, 4, 1, 2, 3, 4, 1 }, back.ToArray());
+        }
     }
 }

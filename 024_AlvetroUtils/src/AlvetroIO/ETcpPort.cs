@@ -14,7 +14,7 @@ namespace Alvetro.Utils.AlvetroIO
     /// A TCP client connection that receives asynchronously, timestamps received data, and can
     /// reconnect on a timer after failures.
     /// </summary>
-    public class ETcpPort : ITCPPort, IDisposable
+    public partial class ETcpPort : ITCPPort, IDisposable
     {
         #region Private fields
         /// <summary>

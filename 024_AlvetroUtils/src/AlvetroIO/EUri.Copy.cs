@@ -4,5 +4,7 @@ namespace Alvetro.Utils.AlvetroIO
     {
         /// <summary>A copy of the address (parsed again from its text form).</summary>
         public EUri(EUri other) : this(other.ToString()) { }
+
+        public void setPort(int port) { Port = port; }
     }
 }

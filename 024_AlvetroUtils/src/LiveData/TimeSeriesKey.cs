@@ -10,6 +10,7 @@ namespace Alvetro.Utils.LiveData
     {
         public WeakReference DataProviderReference = new WeakReference(null);
         public TimeSeriesKey() {}
+        public TimeSeriesKey(ILiveDataProvider dataProvider, string dataName) : this(dataProvider, dataName, null, null) {}
         public TimeSeriesKey(ILiveDataProvider dataProvider, string dataName, string unit, Type dataType)
         {
             DataProviderReference.Target = dataProvider;
