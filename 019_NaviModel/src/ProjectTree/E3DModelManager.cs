@@ -1,3 +1,4 @@
+using System.Linq;
 namespace NaviModel.ProjectTree
 {
     /// <summary>
@@ -45,6 +46,22 @@ namespace NaviModel.ProjectTree
                 }
             }
             return target;
+        }
+        /// <summary>
+        /// A model node by its path "model/node/child/...": the model by label, then the node names
+        /// down its node tree. Null when a step is not found.
+        /// </summary>
+        public ENMSelectable GetChild(string path)
+        {
+            if (string.IsNullOrEmpty(path))
+                return null;
+            string[] parts = path.Split('/');
+            ENMSelectable current = m_Children.OfType<NM3DObject>().FirstOrDefault(o => o.GetLabel() == parts[0]);
+            if (current != null && parts.Length > 1)
+                current = current.m_Children.OfType<NM3DObject.NodeList>().FirstOrDefault();
+            for (int i = 1; i < parts.Length && current != null; i++)
+                current = current.m_Children.OfType<NM3DObject.NM3DNode>().FirstOrDefault(n => n.GetLabel() == parts[i]);
+            return current;
         }
         protected override void getPropertyFlags(ENMSelectable.PropertyFlags pf)
         {

@@ -160,7 +160,7 @@ namespace NaviModel.Pointcloud.Database
 
             // The warning box is passed as the user action, so an existing database can prompt the
             // user. everythingOK false aborts the import.
-            var pcDatabase = GetConverter(databaseDir, pcName, Alvetro.Common.PointCloud.DatabasePipeline.DatabaseState.New, out var everythingOK, EMessageBox.ShowWarning, pcImportInfo);
+            var pcDatabase = GetConverter(databaseDir, pcName, Alvetro.Common.PointCloud.DatabasePipeline.DatabaseState.newDb, out var everythingOK, EMessageBox.ShowWarning, pcImportInfo);
             if (!everythingOK)
                 return;
 
@@ -355,14 +355,14 @@ namespace NaviModel.Pointcloud.Database
                 pcDatabase.AddRecords(dbRecord, true);
             }
         }
-        public static void LoadPointCloudFromFile(string filepath, Alvetro.Common.PointCloud.DatabasePipeline pcDatabase, progressCallback cb, DatabaseManager.ImportTemplate template = null, SourceTransform transform = null)
+        public static void LoadPointCloudFromFile(string filepath, Alvetro.Common.PointCloud.DatabasePipeline pcDatabase, progressCallback cb = null, DatabaseManager.ImportTemplate template = null, SourceTransform transform = null)
         {
             var dbState = pcDatabase.GetDbState;
 
-            // Only a New or Unfinished database accepts points. Any other state returns without
+            // Only a newDb or append database accepts points. Any other state returns without
             // loading.
-            if (dbState != Alvetro.Common.PointCloud.DatabasePipeline.DatabaseState.New &&
-                dbState != Alvetro.Common.PointCloud.DatabasePipeline.DatabaseState.Unfinished)
+            if (dbState != Alvetro.Common.PointCloud.DatabasePipeline.DatabaseState.newDb &&
+                dbState != Alvetro.Common.PointCloud.DatabasePipeline.DatabaseState.append)
             {
                 return;
             }
@@ -426,10 +426,10 @@ namespace NaviModel.Pointcloud.Database
                 pcImportInfo = GetPointcloudImportOptions();
 
             Action<string> TrackProgreesHandler = null;
-            // Progress is logged only while building (New or Unfinished). Opening a finished
+            // Progress is logged only while building (newDb or append). Opening a finished
             // database stays quiet.
-            if (dbState == Alvetro.Common.PointCloud.DatabasePipeline.DatabaseState.New ||
-                dbState == Alvetro.Common.PointCloud.DatabasePipeline.DatabaseState.Unfinished)
+            if (dbState == Alvetro.Common.PointCloud.DatabasePipeline.DatabaseState.newDb ||
+                dbState == Alvetro.Common.PointCloud.DatabasePipeline.DatabaseState.append)
             {
                 TrackProgreesHandler = s => GlobalSingleton.MF_BeginInvoke(() => GlobalSingleton.LogMessage(s));
             }
@@ -437,8 +437,8 @@ namespace NaviModel.Pointcloud.Database
             return new Alvetro.Common.PointCloud.DatabaseSQL(databaseDir, pcName,
                 pcImportInfo,
                 dbState, out everythingOK,
-                trackProgress: TrackProgreesHandler,
-                actionCallback: userAction, splitBlobsByAttribute: splitBlobsByAttribute);
+                logError: TrackProgreesHandler,
+                userAction: userAction, splitBlobsByAttribute: splitBlobsByAttribute);
         }
         /// <summary>
         /// This function is used when creating a new PC in NaviEdit to store the sonar lines
@@ -449,7 +449,7 @@ namespace NaviModel.Pointcloud.Database
             // name.
             string databaseDir = GetDatabaseDirForCreation() + "\\" + pcName;
 
-            var pcDatabase = GetConverter(databaseDir, pcName, Alvetro.Common.PointCloud.DatabasePipeline.DatabaseState.New, out var everythingOK, EMessageBox.ShowWarning);
+            var pcDatabase = GetConverter(databaseDir, pcName, Alvetro.Common.PointCloud.DatabasePipeline.DatabaseState.newDb, out var everythingOK, EMessageBox.ShowWarning);
             // The cloud is added and the pipeline started with the sonar attributes only when the
             // converter reported success. The pipeline is returned in either case.
             if (everythingOK)

@@ -30,7 +30,7 @@ namespace NaviModel.Pointcloud.Database
                 var folder = @"C:\Users\jdoe\Documents\Pointclouds";
                 var source = Path.Combine(folder, "full_laser_9_2_8_(WithHeader).xyz");
                 var targetFileName = GetDatabaseName();
-                var converter = DatabaseManager.GetConverter(folder, targetFileName, out var converterStarted);
+                var converter = DatabaseManager.GetConverter(folder, targetFileName, DatabasePipeline.DatabaseState.newDb, out var converterStarted);
                 if (!converterStarted)
                 {
                     val = false;

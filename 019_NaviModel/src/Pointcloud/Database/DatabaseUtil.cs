@@ -195,6 +195,38 @@ namespace NaviModel.Pointcloud.Database
         }
 
         /// <summary>
+        /// Merges the point clouds into a new database cloud named after them (same attribute set
+        /// required), in a command; afterwards the sources are kept or removed (FinishedMerge).
+        /// </summary>
+        public static void MergePointclouds(List<DatabasePointcloud> pointclouds, bool keepSources)
+        {
+            if (!ProjectIsSaved())
+                return;
+            var mergedAttInfo = AttributesInfo.CopyWithDefaultMinMax(pointclouds[0].databaseViewer.attributesInfo);
+            foreach (DatabasePointcloud pc in pointclouds)
+            {
+                if (!mergedAttInfo.MergeAttributesInfo(pc.databaseViewer.attributesInfo))
+                {
+                    GlobalSingleton.LogError("Pointclouds with different attributes cannot be merged: " + pc.EModel.Name);
+                    return;
+                }
+            }
+            string pcName = string.Join("_", pointclouds.Select(pc => pc.EModel.Name));
+            string databaseDir = Path.Combine(DatabaseManager.GetDatabaseDirForCreation(), pcName);
+            var pcDatabase = DatabaseManager.GetConverter(databaseDir, pcName, DatabasePipeline.DatabaseState.newDb, out var everythingOK, Alvetro.Utils.EMessageBox.ShowWarning);
+            if (!everythingOK)
+                return;
+            AddPointCloudInProject(databaseDir, pcName, pcDatabase.DatabaseFinished, pcDatabase.GetCancellationToken);
+            var pointcloudsRecords = pointclouds.Select(pc => pc.GetRecords_IEnumerable_m()).ToList();
+            GlobalSingleton.addCommand("Merging point clouds into " + pcName,
+                delegate (object par, progressCallback cb)
+                {
+                    Merge(pcName, pointcloudsRecords, mergedAttInfo, pcDatabase, cb);
+                    NMUtilities.MainInvokeAsync(() => FinishedMerge(pointclouds, keepSources)).GetAwaiter().GetResult();
+                }, null).commandAborted = () => pcDatabase.onDone(null);
+        }
+
+        /// <summary>
         /// An action that merges the pointcloud
         /// </summary>
         /// <param name="pcName">Name of the new Pointcloud</param>
@@ -203,8 +235,8 @@ namespace NaviModel.Pointcloud.Database
         /// <param name="pcDatabase">The DatabasePipeline to use to merge the pointclouds</param>
         private static void Merge(string pcName, List<IEnumerable<DatabaseRecord>> pointcloudsRecords, AttributesInfo mergedAttInfo, DatabasePipeline pcDatabase, progressCallback cb)
         {
-            // Does nothing unless the pipeline is ready or only has unsaved changes.
-            if (pcDatabase.GetDbState is DatabasePipeline.DatabaseState.ReadyToRun or DatabasePipeline.DatabaseState.UnsavedChanges)
+            // Does nothing unless the pipeline takes records (newDb or append).
+            if (pcDatabase.GetDbState is DatabasePipeline.DatabaseState.newDb or DatabasePipeline.DatabaseState.append)
             {
                 pcDatabase.AddProviderSource(pointcloudsRecords);
 
