@@ -344,7 +344,7 @@ internal class AutoFormTests
             s.alignx = 1;
             s.text = "341";
             // The status turns to warning whenever any error text is set in Settings.
-            s.status = string.IsNullOrEmpty(Settings.error) ? AutoControl.LabelSettings.eStatus.ok : AutoControl.LabelSettings.eStatus.warning;
+            s.status = string.IsNullOrEmpty(Settings.error) ? AutoControl.LabelSettings.eStatus.Good : AutoControl.LabelSettings.eStatus.warning;
         }
 
         void SetupButton(string text, AutoControl.ButtonSettings s)

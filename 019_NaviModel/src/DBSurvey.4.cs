@@ -19,7 +19,6 @@ using NaviModel.IntensityWaterfall;
 using NaviModel.TPUTPE;
 using WeifenLuo.WinFormsUI.Docking;
 using Point = Alvetro.Common.MGeometry.Point;
-using SkinSoft.VisualStyler.Interface;
 using Alvetro.Common.DTM;
 using Alvetro.Common.DTM.Maps;
 using Alvetro.Common.DTM.Maps.Helpers;

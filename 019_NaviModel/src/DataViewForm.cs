@@ -18,7 +18,7 @@ namespace NaviModel {
 
 			ContextMenuStrip cms = new ContextMenuStrip();
 			cms.Items.Add("Add/Remove Live Data").Click+=(s, e) => {
-				this.owner.onAddLiveData(move: false);
+				this.owner.onAddLiveData();
 				return;
 			};
 			cms.Items.Add("-");

@@ -603,7 +603,7 @@ namespace NaviModel
 
         #region Track Drawing
         TrackDrawing trackdrawing = new TrackDrawing();
-        private partial class TrackDrawing : ESerializable, IDynamicGridContentProvider
+        private partial class TrackDrawing : ESerializable, dynamicGridContent.IPropertyHost
         {
             public bool IgnoreTimeLimit = false;
             List<DateTime> trackt = new List<DateTime>();

@@ -1,6 +1,4 @@
 using CefSharp;
-using CefSharp.DevTools.Security;
-using CefSharp.SchemeHandler;
 using Alvetro;
 using SelroNor;
 using Alvetro.EUtil;

@@ -571,7 +571,7 @@ namespace NaviModel
         /// One saved toolbar section: a grid position (0..2 on each axis), an orientation and a
         /// '|'-separated list of function keys.
         /// </summary>
-        public class OverlayToolbarSection : ESerializable, IDynamicGridContentProvider, Host
+        public class OverlayToolbarSection : ESerializable, dynamicGridContent.IPropertyHost, Host
         {
             string[] xPositions = { "Left", "Center", "Right" };
             string[] yPositions = { "Top", "Middle", "Bottom" };

@@ -15,7 +15,7 @@ namespace NaviModel {
 	/// Plays the configured sound file once or in a loop on a background task; playback errors are
 	/// swallowed.
 	/// </summary>
-	public class PlayASound : IDynamicGridContentProvider , ESerializable {
+	public class PlayASound : dynamicGridContent.IPropertyHost , ESerializable {
 
 		#region Operational
 

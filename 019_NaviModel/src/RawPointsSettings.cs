@@ -168,7 +168,7 @@ namespace NaviModel
         void vallabel(LabelSettings s, int arg2)
         {
             s.alignx = 1;
-            s.status = LabelSettings.eStatus.OK;
+            s.status = LabelSettings.eStatus.Good;
             s.text = iv < vv.Count ? vv[iv++] : "NA";
         }
 

@@ -1902,7 +1902,7 @@ namespace NaviModel
 			{
 				if (index == 0) m.text = "Softz";
 				if (index == 1) m.text = "Dtm z";
-				m.status = AutoControl.LabelSettings.eStatus.eNormal;
+				m.status = AutoControl.LabelSettings.eStatus.Normal;
 			}
 
 			private void valuelabel(AutoControl.LabelSettings s, int n)

@@ -16,7 +16,7 @@ namespace NaviModel.EC3D
     /// This class represents a cleaning method that can be performed on a 3D point cloud.
     /// It defines the necessary properties and methods that must be implemented by derived classes.
     /// </summary>
-    public abstract class CleaningMethod : ESerializable, IDynamicGridContentProvider
+    public abstract class CleaningMethod : ESerializable, dynamicGridContent.IPropertyHost
     {
         public bool IsOpenCl = true;
 

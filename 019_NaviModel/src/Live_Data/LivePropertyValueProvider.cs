@@ -4,7 +4,7 @@ using Alvetro.Common.ESerializer;
 using SelroNor;
 using Alvetro.Utils;
 using Alvetro.Utils.LiveData;
-using NM3DObject;
+using static NaviModel.NM3DObject;
 using NaviModel.ProjectTree;
 
 namespace NaviModel.Live_Data {

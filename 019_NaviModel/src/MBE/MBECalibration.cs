@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
 using CaltaTec;
-using SelroNor.VesselSetup;
+using static SelroNor.VesselSetup;
 
 namespace NaviModel.MBE
 {

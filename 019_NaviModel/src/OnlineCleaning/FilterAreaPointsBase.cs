@@ -16,7 +16,7 @@ namespace NaviModel.OnlineCleaning
     /// A filter applied to batches of scans. DoFilter returns the scan list with the filtered
     /// points.
     /// </summary>
-    public abstract class FilterAreaPointsBase : ESerializable, IDynamicGridContentProvider
+    public abstract class FilterAreaPointsBase : ESerializable, dynamicGridContent.IPropertyHost
     {
         public abstract List<ScanToFilter> DoFilter(List<ScanToFilter> pts);
         public abstract CleaningMethod GetCleaningMethod();

@@ -23,7 +23,7 @@ namespace NaviModel.OnlineCleaning
     /// </summary>
     [XmlInclude(typeof(DtmOutput))]
     [XmlInclude(typeof(DigitizedLineOutput))]
-    public abstract class FilterOutputBase : ESerializable, IDynamicGridContentProvider
+    public abstract class FilterOutputBase : ESerializable, dynamicGridContent.IPropertyHost
     {
         public abstract void Serialize(ESerializer ser);
         public abstract void SerializeList(string sListName, List<ESerializable> v, bool bSaving);

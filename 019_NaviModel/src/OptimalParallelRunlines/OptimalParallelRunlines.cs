@@ -665,7 +665,7 @@ namespace NaviModel.OptimalParallelRunlines {
             if (index == 0) {
                 m.text = "Points per DTM cell";
             }
-            m.status = LabelSettings.eStatus.NORMAL;
+            m.status = LabelSettings.eStatus.Normal;
         }
         int beams_per_ping = 256;
         double pings_per_sec = 10;
@@ -727,7 +727,7 @@ namespace NaviModel.OptimalParallelRunlines {
             if (index == 0) m.text = "Lines";
             if (index == 1) m.text = "Length";
             if (index == 2) m.text = "Time";
-            m.status = LabelSettings.eStatus.NORMAL;
+            m.status = LabelSettings.eStatus.Normal;
         }
 
         double speed = 1;

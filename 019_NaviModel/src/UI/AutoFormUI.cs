@@ -240,7 +240,7 @@ namespace NaviModel.UI
                 {
                     s.text = message;
                     s.alignx = 0;
-                    s.status = LabelSettings.eStatus.none;
+                    s.status = LabelSettings.eStatus.Normal;
                 }
             }
         }

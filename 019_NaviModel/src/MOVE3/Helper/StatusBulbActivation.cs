@@ -30,19 +30,19 @@ namespace NaviModel.MOVE3.Helper
             // called.
             if (selectionType == NmSurveyPoint.DeselectionType.Deactivated)
             {
-                this.Text = "Deactivated";
+                this.text = "Deactivated";
                 return deactivationColor;
             }
             else if (selectionType == NmSurveyPoint.DeselectionType.Deselected)
             {
-                this.Text = "Deselected";
+                this.text = "Deselected";
                 return deactivationColor;
             }
             else
             {
                 // Any other state clears the label and returns Color.Empty, so no state colour is
                 // shown.
-                this.Text = String.Empty;
+                this.text = String.Empty;
                 return Color.Empty;
             }
         }

@@ -19,8 +19,6 @@ using Alvetro.Common.PointCloud;
 using OpenTK.Graphics.OpenGL;
 using Alvetro.Common.PointCloud.Attributes;
 using NaviModel.Pointcloud.Interfaces;
-using SkinSoft.VisualStyler.Extensions;
-using SkinSoft.VisualStyler.Components.Controls;
 
 
 namespace NaviModel.Pointcloud.Memory

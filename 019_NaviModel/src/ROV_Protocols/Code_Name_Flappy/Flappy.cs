@@ -32,7 +32,7 @@ using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Attitude_Handling;
 using NaviModel.ROV_Controllers.Settings;
 using NaviModel.ROV_Controllers.Settings.BlueROV_Settings;
 using NaviModel.ROV_Controllers.Settings.Flappy_Settings;
-using MAVLink;
+using static MAVLink;
 
 namespace NaviModel.ROV_Protocols.Code_Name_Flappy
 {
