@@ -1,6 +1,8 @@
 namespace Alvetro.GeodeticNetworks.Readers;
 
-using EUtils;
+using System;
+using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// Reads a network from a Fusion 1 project database. Every query except GetGeodesy dereferences

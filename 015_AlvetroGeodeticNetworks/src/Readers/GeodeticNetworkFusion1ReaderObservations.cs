@@ -1,5 +1,8 @@
 namespace Alvetro.GeodeticNetworks.Readers;
 
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using Alvetro.Common.ESerializer;
 
 /// <summary>

@@ -1,7 +1,7 @@
 namespace Alvetro.GeodeticNetworks.Readers;
 
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 
 /// <summary>
 /// Import settings for Fusion 1. Both ExposeGui and the properties work on the same fields, so

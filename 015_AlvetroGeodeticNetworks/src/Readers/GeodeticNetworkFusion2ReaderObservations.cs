@@ -1,4 +1,9 @@
 namespace Alvetro.GeodeticNetworks.Readers;
+
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
 /// <summary>
 /// Measurements for one ordered station pair. observationType is never assigned, so it keeps the
 /// default value of the enum.

@@ -1,4 +1,9 @@
 namespace Alvetro.GeodeticNetworks.Readers;
+
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
 /// <summary>
 /// Reads a network from a Fusion 2 XML export. Each query takes the full station or observation
 /// list from the reader.

@@ -1,7 +1,7 @@
 namespace Alvetro.GeodeticNetworks.Readers;
 
-using SelroNor.AutoControl;
-using SelroNor.AutoForm;
+using static SelroNor.AutoControl;
+using static SelroNor.AutoForm;
 
 public class GeodeticNetworkFusion2ReaderXmlSettings : Host, IGeodeticNetworkReaderSettings
 {

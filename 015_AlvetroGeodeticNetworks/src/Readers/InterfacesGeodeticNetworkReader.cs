@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Alvetro.Common.MGeometry;
-using SelroNor.AutoForm;
+using static SelroNor.AutoForm;
 
 namespace Alvetro.GeodeticNetworks.Readers
 {

@@ -9,7 +9,7 @@ namespace Alvetro.GeodeticNetworks.MOVE3.MOVE3LicenseHandler
         {
             // Dongle permissions are read from the application's startup folder on every call, and
             // nothing is cached.
-            var prop = ZenbeDex.AlvetroLock.GetDonglePermissionsForAllKeys(Application.StartupPath);
+            var prop = Alvetro.AlvetroLock.GetDonglePermissionsForAllKeys(Application.StartupPath);
 
             return prop.MOVE3;
         }

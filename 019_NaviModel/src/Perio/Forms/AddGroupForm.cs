@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using NaviModel.Perio.Group_Information;
 using static SelroNor.AutoControl;
 using Ctrls = SelroNor;

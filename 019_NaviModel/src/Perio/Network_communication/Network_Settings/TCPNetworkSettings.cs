@@ -93,8 +93,8 @@ namespace NaviModel.Perio.Network_communication.Network_Settings
         public void ExposeGui(Handler handler)
         {
             handler.setNameSize(15);
-            handler.String("IP address", ref IP, checkProc: IsEndPointValid);
-            handler.String(XmlPort, ref Port, checkProc: IsPortValid);
+            handler.String("IP address", ref IP, validationFunction: IsEndPointValid);
+            handler.String(XmlPort, ref Port, validationFunction: IsPortValid);
         }
 
         public XElement Serialize()
