@@ -29,7 +29,7 @@ namespace NaviModel
             // stay in the unscaled units while the runline is stored scaled.
             pathClassic = Geometry.scale(pathClassic, 100);
 
-            return NMRunlineContainer.CreateNewRunlineFromPoints(new RunlineContainer(), pathClassic, 0, 0.4, "Runline");
+            return NMRunlineContainer.CreateNewRunlineFromPoints(new RunlineContainer(), pathClassic, 0, 0.4, "Runline", new NaviModelOptions.RunlineSettings());
         }
 
         /// <summary>
@@ -182,7 +182,7 @@ namespace NaviModel
             // Scaling is applied after rounding, so the corner rounding works in unscaled units.
             pathClassic = Geometry.scale(pathClassic, 100);
 
-            return NMRunlineContainer.CreateNewRunlineFromPoints(new RunlineContainer(), pathClassic, 0, 0.7, "Runline2");
+            return NMRunlineContainer.CreateNewRunlineFromPoints(new RunlineContainer(), pathClassic, 0, 0.7, "Runline2", new NaviModelOptions.RunlineSettings());
         }
 
 

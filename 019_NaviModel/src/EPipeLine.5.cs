@@ -163,8 +163,8 @@ namespace NaviModel
                     int b = rnd.Next(255);
                     line.m_nColor = System.Drawing.Color.FromArgb(r, g, b).ToArgb();
 
-                    // Anything other than M is taken as feet.
-                    line.SetDistanceType(o.enhed == UserFlagsWindow.distanceEnum.M ? EFlagLine.DistanceType.M : EFlagLine.DistanceType.FEET);
+                    // Anything other than M is taken as pipe radii.
+                    line.SetDistanceType(o.enhed == UserFlagsWindow.distanceEnum.M ? EFlagLine.DistanceType.Meter : EFlagLine.DistanceType.Radier);
                     line.SetDistance(o.dDistance);
                     retVal.Add(line);
                 }

@@ -118,6 +118,7 @@ namespace NaviModel
             InverseRunline = inverse;
             SetNavigationObject(rl);
             CurrentSurveyingState = rl == null ? SurveyingState.Passive : state;
+            ResetCurrentRunlineSegment();
             TransmitUpdateRunline(rl);
         }
 
