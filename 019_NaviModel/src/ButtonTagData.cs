@@ -1,3 +1,4 @@
+using Alvetro.MGeodesy.Definitions;
 using Alvetro.Utils;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -21,7 +22,7 @@ namespace NaviModel {
             toolbarLocation = toolbarPath;
             if (string.IsNullOrEmpty(createAtMode)) {
                 // A null or empty mode falls back to the "Mouse Cursor" description.
-                createAtMode = CreateAtModes.Modes.StartEventMode.Description();
+                createAtMode = CreateAtModes.Modes.StartEventMode.itemDescription();
             }
             if (ProjectTree.EventManager.ActiveChild == null) {
                 GlobalSingleton.DataModel.GetEventManager(true).AddNewEventCollection("EventTabletCollection");
@@ -67,7 +68,7 @@ namespace NaviModel {
                 List<PointOfInterest> POIs = GlobalSingleton.DataModel.getSelectables<PointOfInterest>();
                 // The list order matters: the mode descriptions come first, then CRPs, vessels and
                 // POIs, and the index arithmetic below depends on this order.
-                List<string> canBeString = System.Enum.GetValues(typeof(Modes)).Cast<Modes>().Select(o => o.Description()).ToList();
+                List<string> canBeString = System.Enum.GetValues(typeof(Modes)).Cast<Modes>().Select(o => o.itemDescription()).ToList();
                 canBeString.AddRange(crps.Select(o => o.Name.ToString()));
                 canBeString.AddRange(vessels.Select(o => o.Name.ToString()));
                 canBeString.AddRange(POIs.Select(o => o.Name.ToString()));

@@ -1,3 +1,4 @@
+using Alvetro.MGeodesy.Definitions;
 using System;
 using System.Linq;
 using System.Drawing;
@@ -332,7 +333,7 @@ namespace NaviModel.Event
                 // the line is split on load.
                 sb.AppendLine($"{c.Name}|{tag.type}|{tag.nmTreePath}|" +
                     $"{(string.IsNullOrEmpty(imageName) ? "" : Path.GetFileName(imageName))}|" +
-                    $"{eventButtonType?.CreateAtModeAfterCreation ?? ButtonTagData.CreateAtModes.Modes.StartEventMode.Description()}|" +
+                    $"{eventButtonType?.CreateAtModeAfterCreation ?? ButtonTagData.CreateAtModes.Modes.StartEventMode.itemDescription()}|" +
                     $"{tag.shortcut}|" +
                     $"{tag.toolbarLocation}|" +
                     $"{eventButtonType?.SnapToAfterCreation ?? ButtonTagData.SnapToEnum.NoSnap}|" +
@@ -517,7 +518,7 @@ namespace NaviModel.Event
                     { //This is for backward compatibility
                         if (Enum.TryParse(vField[4], true, out ButtonTagData.CreateAtModes.Modes mode))
                         {
-                            createMode = mode.Description();
+                            createMode = mode.itemDescription();
                         }
                     }
 
@@ -845,7 +846,7 @@ namespace NaviModel.Event
                 Location = new Point(0, 0),
                 Tag = new ButtonTagData(treePath,
                                         shape,
-                                        eventPath?.CreateAtModeAfterCreation ?? ButtonTagData.CreateAtModes.Modes.StartEventMode.Description(),
+                                        eventPath?.CreateAtModeAfterCreation ?? ButtonTagData.CreateAtModes.Modes.StartEventMode.itemDescription(),
                                         (Shortcut)(eventPath?.ShortcutKey ?? 0),
                                         "",
                                         eventPath?.SnapToAfterCreation ?? ButtonTagData.SnapToEnum.NoSnap,
@@ -891,7 +892,7 @@ namespace NaviModel.Event
                 Location = new Point(0, 0),
                 Tag = new ButtonTagData(treePath,
                                         shape,
-                                        eventPath?.CreateAtModeAfterCreation ?? ButtonTagData.CreateAtModes.Modes.StartEventMode.Description(),
+                                        eventPath?.CreateAtModeAfterCreation ?? ButtonTagData.CreateAtModes.Modes.StartEventMode.itemDescription(),
                                         Shortcut.None,
                                         "",
                                         ButtonTagData.SnapToEnum.NoSnap,

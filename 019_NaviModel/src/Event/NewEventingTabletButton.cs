@@ -1,3 +1,4 @@
+using Alvetro.MGeodesy.Definitions;
 using Alvetro.Utils;
 using System;
 using System.Collections.Generic;
@@ -163,7 +164,7 @@ namespace NaviModel.Event
 
             foreach (var item in Enum.GetValues(typeof(ButtonTagData.EventingStandardMode)).OfType<ButtonTagData.EventingStandardMode>())
             {
-                comboBoxEventingStandardMode.Items.Add(((Enum)item).Description());
+                comboBoxEventingStandardMode.Items.Add(((Enum)item).itemDescription());
             }
 
             comboBoxEventingStandardMode.SelectedIndex = 0;

@@ -36,17 +36,6 @@ namespace Alvetro.Utils
         }
 
         /// <summary>
-        /// The [Description] given to the enum value, else its identifier.
-        /// </summary>
-        public static string Description(this Enum value)
-        {
-            string name = value.ToString();
-            FieldInfo field = value.GetType().GetField(name);
-            System.ComponentModel.DescriptionAttribute a = field?.GetCustomAttribute<System.ComponentModel.DescriptionAttribute>();
-            return a != null ? a.Description : name;
-        }
-
-        /// <summary>
         /// Seconds since 1970-01-01 UTC; a local time is converted to UTC first, any other is taken
         /// as UTC.
         /// </summary>

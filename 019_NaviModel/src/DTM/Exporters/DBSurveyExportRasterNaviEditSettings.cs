@@ -2,6 +2,7 @@ namespace NaviModel.DTM.Exporters
 {
     using Alvetro.Common.DTM;
     using Alvetro.MGeodesy;
+    using Alvetro.MGeodesy.Definitions;
     using Alvetro.Common.MGeometry;
     using Alvetro.Common.Utils;
     using SelroNor;
@@ -49,7 +50,7 @@ namespace NaviModel.DTM.Exporters
         private static readonly Dictionary<NaviEditSurfaceTypes, string> _neSurfaceTypeDictionary
             = Enum.GetValues(typeof(NaviEditSurfaceTypes))
                   .Cast<NaviEditSurfaceTypes>()
-                  .ToDictionary(val => val, val => val.Description());
+                  .ToDictionary(val => val, val => val.itemDescription());
 
         public DBSurveyExportRasterNaviEditSettings(List<DBSurvey> surveyList, SimpleGeodesy geodesy) : base(surveyList, geodesy)
         {
@@ -205,7 +206,7 @@ namespace NaviModel.DTM.Exporters
 
             v.Buttons("SelectSurfaces", new[] { "Angle...", "Intensity...", "Range..." }, OnClick);
 
-            string surfaceTypeSelected = this._surfaceType.Description();
+            string surfaceTypeSelected = this._surfaceType.itemDescription();
             string surfaceSelectionString = UpdateSurfaceSelectionString(surfaceTypeSelected, this._selectedSurfaceMapDictionary.Count, this._surfaceMapDictionary.Count);
             v.Label(surfaceSelectionString);
 
@@ -358,7 +359,7 @@ namespace NaviModel.DTM.Exporters
             }
             else
             {
-                var surfaceName = this._surfaceType.Description();
+                var surfaceName = this._surfaceType.itemDescription();
                 return CreateDBSurveyMergeTilesValueProvider(dtmInfoList, surfaceName, selectedSurfaceMapDictionary, providerScaling);
             }
         }
