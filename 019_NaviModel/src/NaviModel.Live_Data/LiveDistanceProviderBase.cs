@@ -81,24 +81,10 @@ namespace NaviModel.Live_Data
         public void GetDynamicGrid(dynamicGridContent dgc)
         {
             dgc.addCategory("Display");
-            dgc.addList("Track Style", nameof(TrackStyle), GetTrackStyles(), "Style to draw the track with");
+            dgc.addList("Track Style", nameof(TrackStyle), NaviModel.Runline.NMRunline.GetTrackStyles(), "Style to draw the track with");
             dgc.addInt("Track Width", nameof(m_DisplayLineWidth), string.Empty, 1, "Width of track line");
             dgc.addColor("Color", nameof(_color), "Color of the distance line");
             dgc.addBool("Show Annotation", nameof(showAnnotation), "Toggle Annotation on and off");
-        }
-
-        private static IEnumerable<string> GetTrackStyles()
-        {
-            return new List<string>
-            {
-                "----------------",
-                "--------        ",
-                "----    ----    ",
-                "--  --  --  --  ",
-                "- - - - - - - - ",
-                "---     ---     ",
-                "------  ------  "
-            };
         }
 
         public void Serialize(ESerializer ser)
