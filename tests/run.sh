@@ -5,6 +5,8 @@
 set -u
 cd "$(dirname "$0")/.."
 export MONO_IOMAP=all
+# Windows sets NUMBER_OF_PROCESSORS, which 024's command queue reads; Linux does not.
+export NUMBER_OF_PROCESSORS=$(nproc)
 dotnet build NaviModel.sln -nologo -v q -clp:ErrorsOnly || exit 1
 groups=$(xvfb-run -a dotnet test tests/Tests.csproj --no-build --list-tests 2>/dev/null \
   | sed -n 's/^ *\(Tests\.[A-Za-z0-9_]*\)\..*/\1/p' | sort -u)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Threading;
 using EDDS;
 using EMWCore.Enums;
 using IDL.ALVETRO.VSLAM;
@@ -11,6 +12,14 @@ namespace Tests.SLAMBridgePart
     public class SLAMClientDDSTests
     {
         static string Topic(string name) => Environment.MachineName + "/VSLAM/" + name;
+
+        // The client's providers each block a thread-pool thread while they wait; the pool gets those threads
+        // up front, so the subscriber's listener starts at once however loaded the machine is.
+        static SLAMClientDDSTests()
+        {
+            ThreadPool.GetMinThreads(out var workers, out var io);
+            ThreadPool.SetMinThreads(Math.Max(workers, 64), io);
+        }
 
         [Fact]
         public void LiveDataOnTheMachinesTopic_ReachesTheLiveDataProvider()
