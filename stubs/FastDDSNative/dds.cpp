@@ -169,6 +169,7 @@ EXPORT void CSharp_delete_Topic(Topic*) {}
 
 // ---- topics ----
 EXPORT void* CSharp_DomainParticipant_create_topic__SWIG_2(Participant* p, const char* name, const char* type, Obj*) {
+  if (refuse_null(name, "topic_name") || refuse_null(type, "type_name")) return nullptr;
   std::lock_guard<std::recursive_mutex> l(mtx);
   if (!p->types.count(type)) return nullptr;
   for (auto* t : p->topics) if (t->name == name) return nullptr;
@@ -177,6 +178,7 @@ EXPORT void* CSharp_DomainParticipant_create_topic__SWIG_2(Participant* p, const
   return t;
 }
 EXPORT void* CSharp_DomainParticipant_find_topic(Participant* p, const char* name, void*) {
+  if (refuse_null(name, "topic_name")) return nullptr;
   std::lock_guard<std::recursive_mutex> l(mtx);
   for (auto* t : p->topics) if (t->name == name) return t;
   return nullptr;

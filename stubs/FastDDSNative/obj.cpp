@@ -42,9 +42,18 @@ const char* Obj::load(const char* p) {
 static StringCallback string_callback;
 char* make_string(const char* s) { return string_callback ? string_callback(s) : nullptr; }
 
+// As the SWIG layer of the wrapped library does, a null string argument is refused: the managed side's
+// ArgumentNullException is set pending and the call returns nothing.
+static ArgumentCallback argument_null_callback;
+bool refuse_null(const char* s, const char* param) {
+  if (s) return false;
+  if (argument_null_callback) argument_null_callback("null string", param);
+  return true;
+}
+
 #define REGISTER(MODULE) \
   EXPORT void SWIGRegisterExceptionCallbacks_##MODULE(void*, void*, void*, void*, void*, void*, void*, void*, void*, void*, void*, void*) {} \
-  EXPORT void SWIGRegisterExceptionArgumentCallbacks_##MODULE(void*, void*, void*) {} \
+  EXPORT void SWIGRegisterExceptionArgumentCallbacks_##MODULE(void*, ArgumentCallback null_cb, void*) { argument_null_callback = null_cb; } \
   EXPORT void SWIGRegisterStringCallback_##MODULE(StringCallback cb) { string_callback = cb; }
 REGISTER(fastdds)
 REGISTER(csharp_fastdds_idl)

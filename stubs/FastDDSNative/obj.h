@@ -56,3 +56,5 @@ struct TopicType { std::string name; };
 
 typedef char* (*StringCallback)(const char*);
 char* make_string(const char* s);
+typedef void (*ArgumentCallback)(const char* message, const char* param);
+bool refuse_null(const char* s, const char* param);

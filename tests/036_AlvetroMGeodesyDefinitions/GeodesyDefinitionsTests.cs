@@ -1,3 +1,4 @@
+using System.Linq;
 using Alvetro.Common.MGeometry;
 using Alvetro.MGeodesy.Definitions;
 using Xunit;
@@ -27,11 +28,10 @@ namespace Tests.MGeodesyDefinitions
         public void Ed50_to_Wgs84_goes_through_the_geocentric_translation()
         {
             Geodesy.init();
-            var chains = ReferenceSystem.ED50.convertTo(ReferenceSystem.WGS84);
-            Assert.Single(chains);
-            Assert.Equal(1133, chains[0].TransformationId);
+            // The registry holds several ED50 to WGS 84 transformations; 1133 is the DMA mean one.
+            var chain = ReferenceSystem.ED50.convertTo(ReferenceSystem.WGS84).Single(c => c.TransformationId == 1133);
 
-            GeodesyCalculator gc = GeodesyCalculator.create(chains[0]);
+            GeodesyCalculator gc = GeodesyCalculator.create(chain);
             EVector3D wgs = gc.Convert(new EVector3D(10, 60, 0));
             Assert.Equal(9.998541177, wgs.x, 7);
             Assert.Equal(59.999543828, wgs.y, 7);
@@ -39,6 +39,36 @@ namespace Tests.MGeodesyDefinitions
             EVector3D back = gc.ConvertBackward(wgs);
             Assert.Equal(10, back.x, 7);
             Assert.Equal(60, back.y, 7);
+        }
+
+        // The registry's systems (from PROJ's database): expected values are PROJ 9.1's (cs2cs) for the same points.
+        [Fact]
+        public void Registry_systems_project_as_PROJ_does()
+        {
+            Geodesy.init();
+            void Check(int epsg, double lon, double lat, double easting, double northing)
+            {
+                ReferenceSystem rs = ReferenceSystem.FromEPSG(epsg);
+                Assert.NotNull(rs);
+                EVector3D en = Geodesy.create(rs).Convert(new EVector3D(lon, lat, 0));
+                Assert.InRange(en.x, easting - 0.002, easting + 0.002);
+                Assert.InRange(en.y, northing - 0.002, northing + 0.002);
+            }
+            Check(32633, 16.5, 60, 583661.7469, 6652359.6819);        // WGS 84 / UTM zone 33N
+            Check(32734, 18.4, -33.9, 259583.2217, 6245888.0454);     // WGS 84 / UTM zone 34S
+            Check(3006, 18.0686, 59.3293, 674571.8664, 6580743.0083); // SWEREF99 TM
+            Check(27700, -0.1246, 51.5007, 530156.9542, 179694.7037); // OSGB36 / British National Grid
+        }
+
+        // OSGB36 to WGS 84 (6), a 7-parameter position vector transformation; expected: PROJ 9.1 (cct).
+        [Fact]
+        public void Osgb36_to_Wgs84_goes_through_the_seven_parameter_transformation()
+        {
+            Geodesy.init();
+            var chain = ReferenceSystem.FromEPSG(4277).convertTo(ReferenceSystem.WGS84).Single(c => c.TransformationId == 1314);
+            EVector3D wgs = GeodesyCalculator.create(chain).Convert(new EVector3D(-0.1246, 51.5007, 0));
+            Assert.Equal(-0.126206391, wgs.x, 7);
+            Assert.Equal(51.501211147, wgs.y, 7);
         }
 
         [Fact]

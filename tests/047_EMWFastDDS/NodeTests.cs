@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Concurrent;
 using EMWCore.Enums;
 using EMWCore.Interfaces;
@@ -29,6 +30,18 @@ namespace Tests.EMWFastDDSLayer
                 Assert.Equal(new[] { 1.5f, -2f, 30f }, got);
                 Assert.Equal("ALVETRO::Geometry::Position32f_t", subscriber.GetTypeName());
                 subscriber.StopListening();
+            }
+        }
+
+        // The program's test publisher (019 DDSPoseRPYPub) creates its publisher with a null topic name.
+        [Fact]
+        public void PublisherWithANullTopicName_IsRefusedAndTheProcessLivesOn()
+        {
+            using (var node = new Node(12, "null-topic-test"))
+            {
+                Assert.Throws<ArgumentNullException>(() => node.CreatePublisher<Position32f_t>(null));
+                using (var publisher = node.CreatePublisher<Position32f_t>("after-null"))
+                    Assert.NotNull(publisher);
             }
         }
     }
