@@ -39,7 +39,9 @@ namespace Tests.EMWFastDDSLayer
         {
             using (var node = new Node(12, "null-topic-test"))
             {
-                Assert.Throws<ArgumentNullException>(() => node.CreatePublisher<Position32f_t>(null));
+                // The node makes its publishers by reflection, so the wrapper's refusal comes wrapped.
+                var e = Assert.ThrowsAny<Exception>(() => node.CreatePublisher<Position32f_t>(null));
+                Assert.IsType<ArgumentNullException>(e.GetBaseException());
                 using (var publisher = node.CreatePublisher<Position32f_t>("after-null"))
                     Assert.NotNull(publisher);
             }
