@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
+using ProtoBuf;
 
 namespace CADManager
 {
@@ -7,7 +8,7 @@ namespace CADManager
     /// What CADLoader reads from one drawing: its layers with their entities (line strips, points,
     /// texts, meshes), the z range of the geometry and the errors met on the way.
     /// </summary>
-    public class CADInfo
+    public partial class CADInfo
     {
         public string filePath;
         public double angle_increment;
@@ -69,11 +70,13 @@ namespace CADManager
             }
         }
 
+        [ProtoContract(SkipConstructor = true)]
         public class Point
         {
-            public double[] position;
-            public double thickness;
+            [ProtoMember(1, IsPacked = true)] public double[] position;
+            [ProtoMember(2)] public double thickness;
             public Color color;
+            [ProtoMember(3)] private int colorArgb { get => color.ToArgb(); set => color = Color.FromArgb(value); }
 
             public Point(double[] position, double thickness, Color color)
             {
@@ -83,17 +86,23 @@ namespace CADManager
             }
         }
 
+        [ProtoContract(SkipConstructor = true)]
         public class Text
         {
-            public double[] position;
-            public double[] alignmentPoint;
+            [ProtoMember(1, IsPacked = true)] public double[] position;
+            [ProtoMember(2, IsPacked = true)] public double[] alignmentPoint;
             public double[][] boundingBox;
-            public double height;
-            public double thickness;
-            public double rotation_rad;
-            public string textContent;
+            [ProtoMember(4)] public double height;
+            [ProtoMember(5)] public double thickness;
+            [ProtoMember(6)] public double rotation_rad;
+            [ProtoMember(7)] public string textContent;
             public Color color;
+            [ProtoMember(8)] private int colorArgb { get => color.ToArgb(); set => color = Color.FromArgb(value); }
             public List<Letter> allLetters;
+
+            [ProtoMember(3)] private List<ProtoArray<double>> boundingBoxCorners;
+            [ProtoBeforeSerialization] private void BeforeSerialization() => boundingBoxCorners = ProtoArray<double>.Wrap(boundingBox);
+            [ProtoAfterDeserialization] private void AfterDeserialization() => boundingBox = ProtoArray<double>.Unwrap(boundingBoxCorners)?.ToArray();
 
             public Text(double[] position, double[] alignmentPoint, double[][] boundingBox, double height, double thickness, double rotation_rad, string textContent, Color color)
             {
@@ -119,25 +128,54 @@ namespace CADManager
             public int amountOfIndices;
         }
 
+        [ProtoContract]
         public class Mesh
         {
+            [ProtoContract]
             public class Material
             {
-                public float[] ambient;
-                public float[] diffusse;
-                public float[] specular;
-                public float shininess;
+                [ProtoMember(1, IsPacked = true)] public float[] ambient;
+                [ProtoMember(2, IsPacked = true)] public float[] diffusse;
+                [ProtoMember(3, IsPacked = true)] public float[] specular;
+                [ProtoMember(4)] public float shininess;
             }
 
-            public bool wipeOutMesh;
-            public double xmin = double.MaxValue, ymin = double.MaxValue, zmin = double.MaxValue;
-            public double xmax = double.MinValue, ymax = double.MinValue, zmax = double.MinValue;
+            [ProtoMember(1)] public bool wipeOutMesh;
+            [ProtoMember(2)] public double xmin = double.MaxValue;
+            [ProtoMember(10)] public double ymin = double.MaxValue;
+            [ProtoMember(11)] public double zmin = double.MaxValue;
+            [ProtoMember(3)] public double xmax = double.MinValue;
+            [ProtoMember(12)] public double ymax = double.MinValue;
+            [ProtoMember(13)] public double zmax = double.MinValue;
             public List<double[]> points = new List<double[]>();
             public List<int[]> facesIdxs = new List<int[]>();
             public List<float[]> normals = new List<float[]>();
             public List<float[]> uvIndxs = new List<float[]>();
-            public int amountOfVertices;
-            public Material material = new Material();
+            [ProtoMember(4)] public int amountOfVertices;
+            [ProtoMember(5)] public Material material = new Material();
+
+            [ProtoMember(6)] private List<ProtoArray<double>> pointsList;
+            [ProtoMember(7)] private List<ProtoArray<int>> facesList;
+            [ProtoMember(8)] private List<ProtoArray<float>> normalsList;
+            [ProtoMember(9)] private List<ProtoArray<float>> uvList;
+
+            [ProtoBeforeSerialization]
+            private void BeforeSerialization()
+            {
+                pointsList = ProtoArray<double>.Wrap(points);
+                facesList = ProtoArray<int>.Wrap(facesIdxs);
+                normalsList = ProtoArray<float>.Wrap(normals);
+                uvList = ProtoArray<float>.Wrap(uvIndxs);
+            }
+
+            [ProtoAfterDeserialization]
+            private void AfterDeserialization()
+            {
+                points = ProtoArray<double>.Unwrap(pointsList) ?? new List<double[]>();
+                facesIdxs = ProtoArray<int>.Unwrap(facesList) ?? new List<int[]>();
+                normals = ProtoArray<float>.Unwrap(normalsList) ?? new List<float[]>();
+                uvIndxs = ProtoArray<float>.Unwrap(uvList) ?? new List<float[]>();
+            }
         }
     }
 }

@@ -30,6 +30,9 @@ namespace Alvetro.DBIO
         /// Reads the six world file lines (x size, row rotation, column rotation, y size, x and y of the
         /// upper-left pixel centre); false when the file is missing or not six numbers.
         /// </summary>
+        /// <summary>Reads the image's georeferencing (pixel to metres) from its world file; readers of formats that carry it in the file override this.</summary>
+        public virtual bool readWorldCoordinates(string fn) => tryReadWorldfile(worldFileName(fn));
+
         public bool tryReadWorldfile(string wfn)
         {
             try

@@ -43,7 +43,44 @@ namespace Alvetro.GeneralObject
             RHUMBLINE = 1u << 14,
             SPLIT = 1u << 15,
             AS_PLANNED = 1u << 27,
-            AS_FACTUAL = 1u << 28
+            AS_FACTUAL = 1u << 28,
+            // Flags the program's runlines carry beside the ones above (no file shows their bits;
+            // these are this program's own, in the bits left free).
+            HAS_OFFSETS = 1u << 2,
+            HAS_LINESPACE = 1u << 16,
+            LAYBACK_RUNLINE = 1u << 17,
+            VIRTUAL_RUNLINE = 1u << 18,
+            Angle_runline = 1u << 19,
+            SURVEY_RUNLINE = 1u << 20,
+            Line_segment = 1u << 21,
+            TransitEndOfSegment = 1u << 22,
+            ContinueToNextSegment = 1u << 23,
+            ToBeSaved = 1u << 24,
+            SwitchFirstLast = 1u << 25,
+            Centerline = 1u << 26,
+            ProductionLine = 1u << 29,
+            MainLine = 1u << 30
+        }
+
+        /// <summary>
+        /// Row types of imported line files: a plain waypoint, or the rows of an arc (turn
+        /// direction, or circle start, centre and circle on the spot). The codes are this
+        /// program's own; no file shows them.
+        /// </summary>
+        public enum ArcType
+        {
+            NoArc = 0,
+            LeftTurn = 1,
+            RightTurn = 2,
+            Circle = 3,
+            Arc = 4,
+            CircleOnSpot = 5
+        }
+
+        public enum ClockwiseType
+        {
+            counterclockwise = 0,
+            clockwise = 1
         }
 
         private RunlineTypes _type = RunlineTypes.STRAIGHT;

@@ -1511,6 +1511,9 @@ namespace CaltaTec
             }
             return CalculateClipCode(box.GetCorners(), m_Model, m_Projection, m_TargetENZ_cm);
         }
+        /// <summary>Flies to x, y, z in 50 frames.</summary>
+        public void FlyTo(double x, double y, double z) { FlyTo(x, y, z, 50); }
+
         public void FlyTo(double x, double y, double z, int nNumFrames)
         {
             FlyTo(new EVector3D(x, y, z), nNumFrames);

@@ -1884,6 +1884,12 @@ namespace CaltaTec
             m_dPointsResolution_m = dResolution_m;
         }
 
+        /// <summary>A polyline through the points, at the default resolution.</summary>
+        public EPolyline3D(List<EVector3D> v)
+        {
+            SetPoints(v);
+        }
+
         public EPolyline3D(List<EVector3D> v, double resolution_m)
         {
             SetPoints(v, resolution_m);
@@ -2155,6 +2161,9 @@ namespace CaltaTec
             this.m_nListPoint = nList;
             this.m_dPointSize_m = dPointSize_m;
         }
+
+        /// <summary>Sets a new array for points, keeping the resolution.</summary>
+        public void SetPoints(List<EVector3D> v) { SetPoints(v, m_dPointsResolution_m); }
 
         /// <summary>
         /// Sets a new array for points

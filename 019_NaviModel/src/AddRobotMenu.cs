@@ -31,7 +31,7 @@ namespace NaviModel
 			// From here on w points at the submenu, so the following items land inside "Test
 			// Robot" rather than the outer menu.
 			w = w.addMenu("Test Robot");
-			w.add("Create new script...", onCreateNewRobotScript, true, shouldShowChar: false);
+			w.add("Create new script...", onCreateNewRobotScript, true);
 			w.addSeparator();
 			addVersions();
 		}
@@ -69,18 +69,18 @@ namespace NaviModel
 			{
 				actionEater.add(versiondir + " does not exist", delegate
 				{
-				}, false, shouldShowChar: false);
+				}, false);
 				return;
 			}
 			actionEater.add("List select...", delegate
 			{
 				FindScript(versiondir);
-			}, true, shouldShowChar: false);
+			}, true);
 			actionEater.addSeparator();
 			actionEater.add("Browse folder", delegate
 			{
 				EUtil.OpenFolder(versiondir);
-			}, true, shouldShowChar: false);
+			}, true);
 		}
 
 		private void FindScript(string versiondir)
@@ -151,7 +151,7 @@ namespace NaviModel
 
 		private void drop(string fn)
 		{
-			GlobalSingleton.DataModel.OnDragDrop(fn, test_is_not_drop: false);
+			GlobalSingleton.DataModel.OnDragDrop(fn);
 		}
 
 		private class Version

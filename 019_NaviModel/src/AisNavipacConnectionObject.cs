@@ -1,6 +1,5 @@
 using System;
 using Alvetro.Common.ESerializer;
-using Alvetro.Common.HydroOffice_LormemexTssTypes;
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using Alvetro.Utils;
@@ -82,7 +81,7 @@ namespace NaviModel
         public override void GetDynamicGrid(dynamicGridContent dgc)
         {
             base.GetDynamicGrid(dgc);
-            dgc.add("Show Arrow", "showDrawing", "");
+            dgc.addBool("Show Arrow", "showDrawing", "");
         }
 
         public override void Serialize(ESerializer ser)
@@ -114,7 +113,7 @@ namespace NaviModel
             eGl.glRotateToMotionSensor(Roll, Pitch, Gyro);
             // Dimensions are in metres and drawing is in centimetres, hence the factor 100.
             eGl.Scale(100d * dx, 100d * dy, 100d * dz);
-            eGl.PushAttributes(eGl.AttributeMask.EArc);
+            eGl.PushAttributes(eGl.AttributeMask.CurrentBit);
 
             //check triangle is CCW - defined from top
             eGl.BeginTriangles();

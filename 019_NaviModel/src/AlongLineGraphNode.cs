@@ -56,7 +56,7 @@ namespace NaviModel
         {
             if (form == null)
             {
-                form = new HostedGraphsForm(this);
+                form = new HostedGraphsForm(this, "");
             }
             return form;
         }
@@ -71,7 +71,7 @@ namespace NaviModel
             base.GetDynamicGrid(dgc);
 
             dgc.addCategory("Graph");
-            dgc.addReference("Reference line", refline);
+            dgc.addReference("Reference line", refline, "");
             dgc.addBool("Positive up", "positiveup");
 
             dgc.addCategory("Sync");
@@ -183,7 +183,7 @@ namespace NaviModel
             dirty = dirty | Alvetro.Common.Utils.DirtyCheck.begin(this, "ty5f6")
                 .add(positiveup)
                 .add(form.painter.lines.Count)
-                .add(GlobalSingleton.getTargetENZ_cm())
+                .add(GlobalSingleton.getTargetENZ_cm(null))
                 .add(MouseTouchInfo.Position_cm)
                 .isDirty();
             if (dirty)
@@ -200,7 +200,7 @@ namespace NaviModel
             try
             {
                 drawCursorLine(g, t, MouseTouchInfo.Position_cm, GlobalSingleton.getMouseCursorColor());
-                drawCursorLine(g, t, GlobalSingleton.getTargetENZ_cm(), GlobalSingleton.getTargetCursorColor());
+                drawCursorLine(g, t, GlobalSingleton.getTargetENZ_cm(null), GlobalSingleton.getTargetCursorColor());
             }
             catch (Exception) { }
         }

@@ -130,7 +130,12 @@ namespace NaviModel
         }
   
 
-        public Bitmap GetThemeBitmap(string resource, int? size)
+        public Bitmap GetThemeBitmap(string resource, int? size, Color? colorscale)
+        {
+            return GetThemeBitmap(resource, size, colorscale, emptybitmap);
+        }
+
+        public Bitmap GetThemeBitmap(string resource, int? size = null)
         {
             return GetThemeBitmap(resource, size, null, emptybitmap);
         }

@@ -133,7 +133,7 @@ namespace NaviModel
             Vessel vessel;
             // Waypoint live data is produced only while a TOGO anchor has a proposed location to
             // steer to.
-            if (AnchorState == HK_WAYPOINT_STATE.ANCHOR_TOGO && ProposedAnchorPosition != null)//We only want this when the proposed position is being plotted
+            if (AnchorState == HK_WAYPOINT_STATE.WPS_TRACKING && ProposedAnchorPosition != null)//We only want this when the proposed position is being plotted
             {
                 vessel = GetNaviPacConnectionObject(_vehicleNo);
                 if (vessel != null)
@@ -211,7 +211,7 @@ namespace NaviModel
             var proposedToggle = RigMoveViewModel.Current?.ViewToggle ?? false;
             // While awaiting deploy the anchor sits at the fairlead, so there is no bearing unless
             // the proposed view is shown.
-            if (_anchorState == HK_WAYPOINT_STATE.ANCHOR_AWAITING_DEPLOY && !proposedToggle)
+            if (_anchorState == HK_WAYPOINT_STATE.WPS_RACKED && !proposedToggle)
                 return double.NaN;
             var centerPos = proposedToggle ? getChild<ProposedAnchorLocation>().GetCenterPositionENZ_cm() : GetCenterPositionENZ_cm();
             var fairLead = GetFairleadPosition_cm();
@@ -348,7 +348,7 @@ namespace NaviModel
             {
                 // An anchor awaiting deploy follows its fairlead object, number 850 + Id - 1. The
                 // link is left unchanged if that object is absent.
-                case HK_WAYPOINT_STATE.ANCHOR_AWAITING_DEPLOY:
+                case HK_WAYPOINT_STATE.WPS_RACKED:
                     var fairleadNo = GetFairleadNumber(Id);
                     var fairlead = datamodel?.getSelectables<NaviPacConnectionObject>().FirstOrDefault(o => o.ObjectNo == (short)fairleadNo);
                     if (fairlead == null)
@@ -357,7 +357,7 @@ namespace NaviModel
                     break;
                 // A TOGO anchor follows its tug, found by objectNo, and can auto-zoom to the tug
                 // and proposed position.
-                case HK_WAYPOINT_STATE.ANCHOR_TOGO:
+                case HK_WAYPOINT_STATE.WPS_TRACKING:
                     var objectNo = _vehicleNo;
                     var npco = datamodel?.getSelectables<NaviPacConnectionObject>().FirstOrDefault(o => o.ObjectNo == (short)objectNo);
                     if (npco == null)
@@ -373,12 +373,12 @@ namespace NaviModel
                         ECrashLog.writeLogLine("Illegal CMD_RM_UPDATE_ANCHOR message from navipac\n" + RigMoveDataAsString(value, units));
                     break;
                 case HK_WAYPOINT_STATE.ANCHOR_NOT_READY:
-                case HK_WAYPOINT_STATE.ANCHOR_DEPLOYED:
+                case HK_WAYPOINT_STATE.WPS_LAID:
                 case HK_WAYPOINT_STATE.ANCHOR_RECALLED:
-                case HK_WAYPOINT_STATE.ANCHOR_NOT_USED:
+                case HK_WAYPOINT_STATE.WPS_UNUSED:
                 case HK_WAYPOINT_STATE.ANCHOR_BOUY_LOST:
                 case HK_WAYPOINT_STATE.ANCHOR_DEPRECIATED:
-                case HK_WAYPOINT_STATE.ANCHOR_PROPOSED:
+                case HK_WAYPOINT_STATE.WPS_PROPOSED:
                 case HK_WAYPOINT_STATE.ANCHOR_NEW:
                     break;
                 // The state is cast from the message's int, so a value outside the listed states
@@ -441,7 +441,7 @@ namespace NaviModel
         public override bool OnDoubleClick(GLParameters Glp, EventArgs e)
         {
             // In View mode, double-click does not start a move.
-            if (GlobalSingleton.DataModel.MyNaviSuitConnectionNode?.CurrentNaviPacNaviPacMode == NAVIPAC_MODE.View)
+            if (GlobalSingleton.DataModel.MyNaviSuitConnectionNode?.CurrentNaviPacNaviPacMode == HK_NAVIPAC_MODE.View)
                 return base.OnDoubleClick(Glp, e);
             // The second double-click places the anchor after confirmation. The first one, made on
             // the anchor, arms move mode with a cross cursor.
@@ -612,11 +612,11 @@ namespace NaviModel
                 new EPlane(cam.TargetENZ_cm, new EVector3D(0, 0, 1)).RayIntersection3D(cam.MouseRaySource, cam.MouseRayDirection, ref pos);
             eGl.PushMatrix();
             var t = cam.TargetENZ_cm;
-            eGl.PushAttributes(eGl.AttributeMask.ENABLE_BIT | eGl.AttributeMask.CURRENT_BIT);
+            eGl.PushAttributes(eGl.AttributeMask.EnableBit | eGl.AttributeMask.CurrentBit);
             eGl.glTranslate(pos - t);
             eGl.Rotate(-cam.ZAngle_deg, 0, 0, 1);
             eGl.Rotate(90 - cam.XAngle_deg, 1, 0, 0);
-            eGl.DrawString(0, 0, 1, name, 0, 0, 100 * 1.0, 0.0, eGl.xAlign.center, eGl.yAlign.bottom, System.Drawing.Color.White);
+            eGl.DrawString(0, 0, 1, name, 0, 0, 100 * 1.0, 0.0, eGl.xAlign.Middle, eGl.yAlign.Bottom, System.Drawing.Color.White);
             eGl.PopAttributes();
             eGl.PopMatrix();
         }
@@ -653,7 +653,7 @@ namespace NaviModel
             var p = ((m_Parent as RigMove)?.ShowProposed ?? true);
             // Proposed lines are hidden only when the parent RigMove turns them off and the anchor
             // is not TOGO. Anchors outside a RigMove always show them.
-            if (!p && _anchorState != HK_WAYPOINT_STATE.ANCHOR_TOGO)
+            if (!p && _anchorState != HK_WAYPOINT_STATE.WPS_TRACKING)
                 return;
             DrawDirectRouteFairleadToProposedPosition(c);
             DrawProposedPosition(c, Glp);
@@ -671,7 +671,7 @@ namespace NaviModel
         private static void PushGL(string s)
         {
             eGl.PushMatrix();
-            eGl.PushAttributes(eGl.AttributeMask.ENABLE_BIT | eGl.AttributeMask.CURRENT_BIT | eGl.AttributeMask.LINE_BIT);
+            eGl.PushAttributes(eGl.AttributeMask.EnableBit | eGl.AttributeMask.CurrentBit | eGl.AttributeMask.LineBit);
         }
 
         private static void PopGL(string s)
@@ -705,7 +705,7 @@ namespace NaviModel
         /// </summary>
         private void DrawDirectRouteFairleadToAnchor(EVector3D c)
         {
-            if (_anchorState == HK_WAYPOINT_STATE.ANCHOR_AWAITING_DEPLOY)
+            if (_anchorState == HK_WAYPOINT_STATE.WPS_RACKED)
                 return;
             var fairlead = GetFairleadPosition_cm();
             if (fairlead == null)
@@ -741,7 +741,7 @@ namespace NaviModel
 
         private void DrawDCC(EVector3D c)
         {
-            if (_anchorState != HK_WAYPOINT_STATE.ANCHOR_TOGO)
+            if (_anchorState != HK_WAYPOINT_STATE.WPS_TRACKING)
                 return;
             if (getChild<ProposedAnchorLocation>() == null)
                 return;
@@ -818,7 +818,7 @@ namespace NaviModel
             if (tugPos_cm == null)
                 return;
             ushort? pattern = null;
-            if (_anchorState == HK_WAYPOINT_STATE.ANCHOR_TOGO)
+            if (_anchorState == HK_WAYPOINT_STATE.WPS_TRACKING)
                 pattern = 0xFFFF;
             PushGL(nameof(DrawFairleadToTug));
             ApplyLineStyle(pattern);
@@ -831,7 +831,7 @@ namespace NaviModel
 
         private void DrawTugApproachingProposedPosition(EVector3D c)
         {
-            if (_anchorState != HK_WAYPOINT_STATE.ANCHOR_TOGO)
+            if (_anchorState != HK_WAYPOINT_STATE.WPS_TRACKING)
                 return;
             if (getChild<ProposedAnchorLocation>() == null)
                 return;
@@ -960,7 +960,7 @@ namespace NaviModel
         private eGLLineStyle GetLineStyleSettingsFromState() => Parent()?.GetSettingsFromState(_anchorState)
                                                            ?? new eGLLineStyle("", System.Drawing.Color.DarkGray, (ushort)0xF0F0, 1);
 
-        private eGLLineStyle GetProposedLineStyleSettingsFromState() => Parent()?.GetSettingsFromState(HK_WAYPOINT_STATE.ANCHOR_PROPOSED)
+        private eGLLineStyle GetProposedLineStyleSettingsFromState() => Parent()?.GetSettingsFromState(HK_WAYPOINT_STATE.WPS_PROPOSED)
                                                                        ?? new eGLLineStyle("", System.Drawing.Color.DarkGray, (ushort)0xF0F0, 1);
 
         private System.Drawing.Color GetColorFromState() => Parent()?.GetSettingsFromState(_anchorState).Color ?? System.Drawing.Color.DarkGray;
@@ -1049,7 +1049,7 @@ namespace NaviModel
             {
                 var dol = GlobalSingleton.LiveDataHandler.Last<double>(tug, "DOL");
                 if (dol?.Data == null) return double.NaN;
-                return dol.Data.GetValueOrDefault();
+                return dol.Data;
             }
             var fairleadPos_cm = GetFairleadPosition_cm();
             if (fairleadPos_cm == null) return double.NaN;
@@ -1066,7 +1066,7 @@ namespace NaviModel
 
             }
 
-            if (_anchorState != HK_WAYPOINT_STATE.ANCHOR_TOGO) return double.NaN;
+            if (_anchorState != HK_WAYPOINT_STATE.WPS_TRACKING) return double.NaN;
             if(getChild<ProposedAnchorLocation>()==null) return double.NaN;
             var proposedPosition = GetProposedPositionCenterPositionEnzCm();
             return CalculateDol_m(GlobalSingleton.glp.Camera.Display2D, fairleadPos_cm, proposedPosition, tugPos_cm);
@@ -1107,7 +1107,7 @@ namespace NaviModel
         }
         public double GetDAL_m()
         {
-            if (_anchorState != HK_WAYPOINT_STATE.ANCHOR_TOGO)
+            if (_anchorState != HK_WAYPOINT_STATE.WPS_TRACKING)
                 return double.NaN;
             var fairleadPos_cm = GetFairleadPosition_cm();
             if (fairleadPos_cm == null) return double.NaN;
@@ -1192,10 +1192,10 @@ namespace NaviModel
             // controlled, and an assigned one only when its tug number is 0.
             if (!(this is TestAnchor))
             {
-                if (!Assigned && naviPacConnectionNode?.CurrentNaviPacNaviPacMode == NAVIPAC_MODE.View)
+                if (!Assigned && naviPacConnectionNode?.CurrentNaviPacNaviPacMode == HK_NAVIPAC_MODE.View)
                     return;
 
-                if (Assigned && naviPacConnectionNode?.CurrentNaviPacNaviPacMode == NAVIPAC_MODE.View && _vehicleNo != 0)
+                if (Assigned && naviPacConnectionNode?.CurrentNaviPacNaviPacMode == HK_NAVIPAC_MODE.View && _vehicleNo != 0)
                     return;// cannot control a tugs anchor in planning.
             }
 
@@ -1220,16 +1220,16 @@ namespace NaviModel
         {
             var rmd = CreateRigMovePacket();
             // View mode always counts as deassign-after-action, whatever the form's setting.
-            bool oneWayDeassign = settingsViewNode.DeAssignAfterAction || naviPacConnectionNode?.CurrentNaviPacNaviPacMode == NAVIPAC_MODE.View;
+            bool oneWayDeassign = settingsViewNode.DeAssignAfterAction || naviPacConnectionNode?.CurrentNaviPacNaviPacMode == HK_NAVIPAC_MODE.View;
             rmd.state = (int)newState;
-            bool DepStateChangingFromTugToShip = (newState == HK_WAYPOINT_STATE.ANCHOR_LOST || newState == HK_WAYPOINT_STATE.ANCHOR_AWAITING_DEPLOY) & oneWayDeassign;
+            bool DepStateChangingFromTugToShip = (newState == HK_WAYPOINT_STATE.ANCHOR_LOST || newState == HK_WAYPOINT_STATE.WPS_RACKED) & oneWayDeassign;
 
             // With a one-way deassign, LOST clears objectNo in the first message. AWAITING_DEPLOY
             // keeps the tug number for the first message. Both then get a second
             // HK_CMD_RM_NEW_ANCHOR with objectNo -1 after the send below.
             if (DepStateChangingFromTugToShip)
             {
-                if (newState != HK_WAYPOINT_STATE.ANCHOR_AWAITING_DEPLOY)
+                if (newState != HK_WAYPOINT_STATE.WPS_RACKED)
                     rmd.objectNo = -1; //Going from anchor awaiting deploy to anchor to go you still need to be associated to send the message
             }
             
@@ -1242,22 +1242,22 @@ namespace NaviModel
                 // BOUY_LOST and DEPRECIATED keep the default HK_CMD_RM_UPDATE_ANCHOR.
                 case HK_WAYPOINT_STATE.ANCHOR_NOT_READY:
                     command = HK_CMD.HK_CMD_RM_ANCHOR_RECALLED;
-                    goto case HK_WAYPOINT_STATE.ANCHOR_DEPLOYED;
-                case HK_WAYPOINT_STATE.ANCHOR_AWAITING_DEPLOY:
+                    goto case HK_WAYPOINT_STATE.WPS_LAID;
+                case HK_WAYPOINT_STATE.WPS_RACKED:
                     command = HK_CMD.HK_CMD_RM_RESET_ANCHOR;
-                    goto case HK_WAYPOINT_STATE.ANCHOR_DEPLOYED;
-                case HK_WAYPOINT_STATE.ANCHOR_TOGO:
+                    goto case HK_WAYPOINT_STATE.WPS_LAID;
+                case HK_WAYPOINT_STATE.WPS_TRACKING:
                     command = HK_CMD.HK_CMD_RM_UNDERWAY;
-                    goto case HK_WAYPOINT_STATE.ANCHOR_DEPLOYED;
+                    goto case HK_WAYPOINT_STATE.WPS_LAID;
                 case HK_WAYPOINT_STATE.ANCHOR_LOST:
                     command = HK_CMD.HK_CMD_RM_ANCHOR_ONBOARD;
-                    goto case HK_WAYPOINT_STATE.ANCHOR_DEPLOYED;
+                    goto case HK_WAYPOINT_STATE.WPS_LAID;
                 case HK_WAYPOINT_STATE.ANCHOR_RECALLED:
                     command = HK_CMD.HK_CMD_RM_ANCHOR_RECALLED;
-                    goto case HK_WAYPOINT_STATE.ANCHOR_DEPLOYED;
-                case HK_WAYPOINT_STATE.ANCHOR_PROPOSED:
+                    goto case HK_WAYPOINT_STATE.WPS_LAID;
+                case HK_WAYPOINT_STATE.WPS_PROPOSED:
                     command = HK_CMD.CMD_RM_PROPOSED;
-                    goto case HK_WAYPOINT_STATE.ANCHOR_DEPLOYED;
+                    goto case HK_WAYPOINT_STATE.WPS_LAID;
                 // When a tug is assigned, the anchor is released by sending NEW_ANCHOR with
                 // objectNo -1. When none is assigned, the user picks an object to assign instead.
                 // Cancelling that pick returns with nothing sent and the form not reopened.
@@ -1266,7 +1266,7 @@ namespace NaviModel
                     if (Assigned)
                     {
                         rmd.objectNo = -1;
-                        goto case HK_WAYPOINT_STATE.ANCHOR_DEPLOYED;
+                        goto case HK_WAYPOINT_STATE.WPS_LAID;
                     }
                     else if (!Assigned)
                     {
@@ -1277,8 +1277,8 @@ namespace NaviModel
                     }
                     ShowControlForm();
                     break;
-                case HK_WAYPOINT_STATE.ANCHOR_DEPLOYED:
-                case HK_WAYPOINT_STATE.ANCHOR_NOT_USED:
+                case HK_WAYPOINT_STATE.WPS_LAID:
+                case HK_WAYPOINT_STATE.WPS_UNUSED:
                 case HK_WAYPOINT_STATE.ANCHOR_BOUY_LOST:
                 case HK_WAYPOINT_STATE.ANCHOR_DEPRECIATED:
                     {
@@ -1464,7 +1464,7 @@ namespace NaviModel
 
             public override bool OnDoubleClick(GLParameters Glp, EventArgs e)
             {
-                if (naviPacConnectionNode?.CurrentNaviPacNaviPacMode == NAVIPAC_MODE.View)
+                if (naviPacConnectionNode?.CurrentNaviPacNaviPacMode == HK_NAVIPAC_MODE.View)
                     return base.OnDoubleClick(Glp, e);
                 // A second double-click ends the move and sends the captured position. The next
                 // block can then re-arm the move if the cursor is still on the location.

@@ -21,5 +21,8 @@ namespace NaviModel
         Kuda = 13,
         KudaCore = 14,
         DiscoveryPoweredbyNaviSuite = 15,
+        Demo = 16,
+        NaviCom = 17,
+        ONLINE = 18,
     }
 }

@@ -167,7 +167,7 @@ namespace NaviModel
 			while (true) {
 				heartbeat++;
 				var start = HiPerfTimer.GetTime_ms();
-				var status = backendClient.GetHeartbeat();
+				var status = backendClient.GetHeartbeat(string.Empty);
 				var end = HiPerfTimer.GetTime_ms();
 				GlobalSingleton.LiveDataHandler.AddData(this, end - start, "Backend ping", "Performance");
 
@@ -1126,7 +1126,7 @@ namespace NaviModel
 		/// </summary>
 		public List<StripEvent> getEvents(string stripname, DateTime startTime, DateTime endTime, int numCells)
 		{
-			var levels = new List<ArmadaProtocol.eLogLevel>(){ArmadaProtocol.eLogLevel.Fatal,ArmadaProtocol.eLogLevel.Error,ArmadaProtocol.eLogLevel.Warning,ArmadaProtocol.eLogLevel.Info};
+			var levels = new List<ArmadaProtocol.eLogLevel>(){ArmadaProtocol.eLogLevel.Fatal,ArmadaProtocol.eLogLevel.LogError,ArmadaProtocol.eLogLevel.LogWarning,ArmadaProtocol.eLogLevel.LogInfo};
 			var states = new List<StripEvent>();
 			var names = new List<string>();
 			names.Add(stripname);

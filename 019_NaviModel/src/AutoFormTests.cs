@@ -164,8 +164,8 @@ internal class AutoFormTests
 
         public void GetDynamicGrid(dynamicGridContent dgc)
         {
-            dgc.addDoubleWithXYUnit("mydouble", "mydouble", comments: "dette er description for mydouble");
-            dgc.addBool("mycheck", "mycheck", comments: "dette er description for mydouble");
+            dgc.addDoubleWithXYUnit("mydouble", "mydouble", description: "dette er description for mydouble");
+            dgc.addBool("mycheck", "mycheck", description: "dette er description for mydouble");
         }
     }
 

@@ -107,7 +107,7 @@ namespace NaviModel
         Alvetro.Common.MGeometry.minmax beamMinMax = new Alvetro.Common.MGeometry.minmax();
         Alvetro.Common.MGeometry.Histogram h0 = new Alvetro.Common.MGeometry.Histogram();
         Alvetro.Common.MGeometry.Histogram h0_beam0 = new Alvetro.Common.MGeometry.Histogram();
-        foreach (var plist in db.pointDB.iteratePoints())
+        foreach (var plist in db.pointDB.iteratePoints(null))
         {
           foreach (var p in plist)
           {

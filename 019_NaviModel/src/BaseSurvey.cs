@@ -32,7 +32,7 @@ namespace NaviModel {
                 RevisionNumber = base.EModel.RevisionNumber,
                 m_ProfileDTMColor = AlvetroWebColors.getNextProfileColor(),
                 m_dProfilePenWidth = 1,
-                profileDrawMode = Alvetro.Common.Model.Survey.ProfileDrawMode.pdmLine
+                profileDrawMode = Alvetro.Common.Model.Survey.ProfileDrawMode.Line
             };
 
             m_Attributes = new ECAttributeHandler(this);
@@ -46,7 +46,7 @@ namespace NaviModel {
                 RevisionNumber = base.EModel.RevisionNumber,
                 m_ProfileDTMColor = AlvetroWebColors.getNextProfileColor(),
                 m_dProfilePenWidth = 1,
-                profileDrawMode = Alvetro.Common.Model.Survey.ProfileDrawMode.pdmLine
+                profileDrawMode = Alvetro.Common.Model.Survey.ProfileDrawMode.Line
             };
 
             m_Attributes = new ECAttributeHandler(this);
@@ -472,7 +472,7 @@ namespace NaviModel {
             GetDTMZ(vEN, currentsurface, iBeg, iEnd, nSampleSize_cm, progressCallback);
         }
 
-        public void GetDTMZ(List<EVector3D> vEND_cm, int nSampleSize, geometryProgress progressCallback) {
+        public void GetDTMZ(List<EVector3D> vEND_cm, int nSampleSize, geometryProgress progressCallback = null) {
             GetDTMZ(vEND_cm, currentsurface, 0, vEND_cm.Count - 1, nSampleSize, progressCallback);
         }
 
@@ -535,7 +535,7 @@ namespace NaviModel {
         /// <param name="profile"></param>
         public override void drawProfile(GraphicsWrapper g, EProfile.profileDefinition profile) {
 
-            if (EModel.profileDrawMode ==  Alvetro.Common.Model.Survey.ProfileDrawMode.pdmLine) {
+            if (EModel.profileDrawMode ==  Alvetro.Common.Model.Survey.ProfileDrawMode.Line) {
                 doDrawProfile(g, profile);
             }
         }
@@ -547,7 +547,7 @@ namespace NaviModel {
         /// <param name="profile"></param>
         public override void drawSolidProfile(GraphicsWrapper g, EProfile.profileDefinition profile) {
 
-            if (EModel.profileDrawMode ==  Alvetro.Common.Model.Survey.ProfileDrawMode.pdmSolid) {
+            if (EModel.profileDrawMode ==  Alvetro.Common.Model.Survey.ProfileDrawMode.Solid) {
                 doDrawProfile(g, profile);
             }
         }
@@ -558,7 +558,7 @@ namespace NaviModel {
 
             GraphicsWrapper.GraphPath path;
 
-            if (EModel.profileDrawMode ==  Alvetro.Common.Model.Survey.ProfileDrawMode.pdmSolid) {
+            if (EModel.profileDrawMode ==  Alvetro.Common.Model.Survey.ProfileDrawMode.Solid) {
                 path = new GraphicsWrapper.PathSolid(g, col, g.Height);
 
             } else {
@@ -850,7 +850,7 @@ namespace NaviModel {
             ser.SerializeEnum(
                 () => EModel.profileDrawMode,
                 (Alvetro.Common.Model.Survey.ProfileDrawMode n) => { EModel.profileDrawMode = n; },
-                "ProfileDrawMode", Alvetro.Common.Model.Survey.ProfileDrawMode.pdmLine);
+                "ProfileDrawMode", Alvetro.Common.Model.Survey.ProfileDrawMode.Line);
 
         }
 

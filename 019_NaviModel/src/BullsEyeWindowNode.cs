@@ -6,8 +6,6 @@ using Alvetro.Common.Utils;
 using System.Windows.Forms;
 using SelroNor;
 using WeifenLuo.WinFormsUI.Docking;
-using dbio;
-using Ctrls;
 using SelroNor.BullsEye;
 using ZenbeDex;
 namespace NaviModel

@@ -434,7 +434,7 @@ namespace NaviModel {
 			return nIndex;
 		}
 		public override void DrawGL(GLParameters Glp) {
-			eGl.PushAttributes(eGl.AttributeMask.Enable);
+			eGl.PushAttributes(eGl.AttributeMask.EnableBit);
 			eGl.DisableTexture2D();
 			// Geometry is recorded once, relative to the camera target at record time, and
 			// replayed translated, so it is not rebuilt each frame.

@@ -154,44 +154,44 @@ namespace NaviModel
         {
             // The forward names are the stored keys. Renaming one breaks loading of existing
             // files, while the field name itself can change freely.
-            ser.SerializeDouble(ref posx_m, forward: "posx");
-            ser.SerializeDouble(ref posy_m, forward: "posy");
-            ser.SerializeDouble(ref posz_m, forward: "posz");
+            ser.SerializeDouble(ref posx_m, "posx");
+            ser.SerializeDouble(ref posy_m, "posy");
+            ser.SerializeDouble(ref posz_m, "posz");
 
-            ser.SerializeDouble(ref heading, forward: "heading");
-            ser.SerializeDouble(ref pitch, forward: "pitch");
-            ser.SerializeDouble(ref roll, forward: "roll");
+            ser.SerializeDouble(ref heading, "heading");
+            ser.SerializeDouble(ref pitch, "pitch");
+            ser.SerializeDouble(ref roll, "roll");
 
-            ser.SerializeBool(ref calibrated, forward: "calibrated");
-            ser.SerializeBool(ref orientation_known, forward: "orientation_known");
+            ser.SerializeBool(ref calibrated, "calibrated");
+            ser.SerializeBool(ref orientation_known, "orientation_known");
 
-            ser.SerializeDouble(ref focal_length_x, forward: "focal_length_x");
-            ser.SerializeDouble(ref focal_length_y, forward: "focal_length_y");
-            ser.SerializeInt(ref resolution_x, forward: "resolution_x");
-            ser.SerializeInt(ref resolution_y, forward: "resolution_y");
+            ser.SerializeDouble(ref focal_length_x, "focal_length_x");
+            ser.SerializeDouble(ref focal_length_y, "focal_length_y");
+            ser.SerializeInt(ref resolution_x, "resolution_x");
+            ser.SerializeInt(ref resolution_y, "resolution_y");
 
-            ser.SerializeDouble(ref dist_k1, forward: "dist_k1");
-            ser.SerializeDouble(ref dist_k2, forward: "dist_k2");
-            ser.SerializeDouble(ref dist_k3, forward: "dist_k3");
+            ser.SerializeDouble(ref dist_k1, "dist_k1");
+            ser.SerializeDouble(ref dist_k2, "dist_k2");
+            ser.SerializeDouble(ref dist_k3, "dist_k3");
 
-            ser.SerializeDouble(ref dist_p1, forward: "dist_p1");
-            ser.SerializeDouble(ref dist_p2, forward: "dist_p2");
-            ser.SerializeInt(ref track_delay, forward: "track_delay");
-            ser.SerializeInt(ref camera_noise, forward: "camera_noise");
-            ser.SerializeString(ref text_mask_path, forward: "text_mask_path");
-            ser.SerializeDouble(ref orientation_std_rad, forward: "orientation_noise");
-            ser.SerializeDouble(ref position_std_m, forward: "position_noise");
+            ser.SerializeDouble(ref dist_p1, "dist_p1");
+            ser.SerializeDouble(ref dist_p2, "dist_p2");
+            ser.SerializeInt(ref track_delay, "track_delay");
+            ser.SerializeInt(ref camera_noise, "camera_noise");
+            ser.SerializeString(ref text_mask_path, "text_mask_path");
+            ser.SerializeDouble(ref orientation_std_rad, "orientation_noise");
+            ser.SerializeDouble(ref position_std_m, "position_noise");
 
-            ser.SerializeBool(ref display_arm, forward: "display_arm");
-            ser.SerializeBool(ref display_frustum, forward: "display_frustum");
-            ser.SerializeBool(ref display_trace, forward: "display_trace");
+            ser.SerializeBool(ref display_arm, "display_arm");
+            ser.SerializeBool(ref display_frustum, "display_frustum");
+            ser.SerializeBool(ref display_trace, "display_trace");
 
             // The defaults used when the key is absent on load differ slightly from the field
             // initialiser for the vertical angle (37.8 vs 37.7).
-            ser.SerializeDouble(ref _aovv, default_on_reverse: 37.8, forward: "AngleOfViewV");
-            ser.SerializeDouble(ref _aovh, default_on_reverse: 54.4, forward: "AngleOfViewH");
+            ser.SerializeDouble(ref _aovv, "AngleOfViewV", 37.8);
+            ser.SerializeDouble(ref _aovh, "AngleOfViewH", 54.4);
 
-            ser.SerializeReference(trackRef, forward: "Track");
+            ser.SerializeReference(trackRef, "Track");
         }
 
         public int track_delay = 3;

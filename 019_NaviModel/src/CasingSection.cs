@@ -121,7 +121,7 @@ namespace NaviModel
       bool ret = base.OnTimer(ticks);
 
 
-      if (DirtyCheck.begin(this, "w")
+      if (Alvetro.Common.Utils.DirtyCheck.begin(this, "w")
         .add(tvd0)
         .add(tvd1)
         .isDirty()
@@ -275,7 +275,7 @@ namespace NaviModel
     {
       switch (pcp.t)
       {
-        case PolylineCollectionParameters.polylineTask.singleLine:
+        case PolylineCollectionParameters.polylineTask.collectCapabilities:
           pcp.isSingleLine = true;
           return true;
         case PolylineCollectionParameters.polylineTask.getPolylines:

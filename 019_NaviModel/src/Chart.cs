@@ -547,7 +547,7 @@ namespace NaviModel
 
         public override bool getPolylineCollection(PolylineCollectionParameters pcp)
         {
-            if (pcp.t == PolylineCollectionParameters.polylineTask.getAreaInfo)
+            if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
             {
                 pcp.isBoundary = true;
                 return true;

@@ -358,7 +358,7 @@ namespace NaviModel
 		public ChartExportCommand.Settings GetExportSettingsFromUser()
 		{
             if (DataModel.CheckProgramFeature(true, DataModel.programFeatures.ExportShadedRelief)) {
-                var sef = new ShadedReliefExportForm(GetDataModel().ExportPath, "Export Charts");
+                var sef = new ShadedReliefExportForm(GetDataModel().ExportPath, "Export Charts", 0);
 				if (sef.ShowDialog(GlobalSingleton.MF) == DialogResult.OK) {
 					return sef.settings;
 				}
@@ -587,7 +587,7 @@ namespace NaviModel
                         // for Chart.
                         bbox.Scale(100);
 
-						Chart chart = new Chart(bbox,strings[0],angle);
+						Chart chart = new Chart(bbox,strings[0],angle, 0);
 						chart.m_Parent = this;
 						m_Children.Add(chart);
 					}					

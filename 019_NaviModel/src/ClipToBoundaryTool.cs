@@ -23,7 +23,7 @@ namespace NaviModel {
             }
             // Cut clears pixels inside the boundary, Crop clears pixels outside.
             crop = rws.mode == ClipToBoundarySettings.mm.Crop;
-            polygon = rws.boundary.getPolylineCollectionBoundary();
+            polygon = rws.boundary.getPolylineCollectionBoundary(1);
             execute();
         }
 

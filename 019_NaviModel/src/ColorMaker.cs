@@ -4,7 +4,6 @@ using System.ComponentModel;
 using Alvetro.Common.ESerializer;
 using SelroNor;
 using static SelroNor.AutoControl;
-using SelroNor.Dialogs;
 using Alvetro.Utils;
 using static Alvetro.AlvetroLock;
 using NaviModel;
@@ -16,7 +15,7 @@ namespace NaviModel
     public static class LinkedDoubleExtensions
     {
         #region ColorMaker
-        public static LinkedDoubleEditor addDoubleLiveDataLinked(this dynamicGridContent dgc, string name, LinkedDouble d, string unit, string desc)
+        public static LinkedDoubleEditor addDoubleLiveDataLinked(this dynamicGridContent dgc, string name, LinkedDouble d, string unit, string desc = "")
         {
             var de = new LinkedDoubleEditor(name, d, unit, 1, desc);
             dgc.add(de);
@@ -27,7 +26,7 @@ namespace NaviModel
         /// values in something other than metres, and the product is the factor used for both
         /// formatting and parsing.
         /// </summary>
-        public static LinkedDoubleEditor addDoubleLiveDataLinkedWithXYUnit(this dynamicGridContent dgc, string name, LinkedDouble d, double scale2meter, string desc)
+        public static LinkedDoubleEditor addDoubleLiveDataLinkedWithXYUnit(this dynamicGridContent dgc, string name, LinkedDouble d, double scale2meter = 1, string desc = "")
         {
             var de = new LinkedDoubleEditor(name, d, GlobalUnitScheme.GetXYUnitShortName(), GlobalUnitScheme.GetXYUnitScale()*scale2meter, desc);
             dgc.add(de);
@@ -37,7 +36,7 @@ namespace NaviModel
         /// Same as the XY variant but uses the global Z unit, so depths can be shown in a different
         /// unit from horizontal distances.
         /// </summary>
-        public static LinkedDoubleEditor addDoubleLiveDataLinkedWithZUnit(this dynamicGridContent dgc, string name, LinkedDouble d, double scale2meter, string desc)
+        public static LinkedDoubleEditor addDoubleLiveDataLinkedWithZUnit(this dynamicGridContent dgc, string name, LinkedDouble d, double scale2meter = 1, string desc = "")
         {
             var de = new LinkedDoubleEditor(name, d, GlobalUnitScheme.GetZUnitShortName(), GlobalUnitScheme.GetZUnitScale()*scale2meter, desc);
             dgc.add(de);
@@ -138,7 +137,7 @@ namespace NaviModel
             }
         }
 
-        public static void LinkedDouble(this ESerializer ser, LinkedDouble d, string name, double dDefaultValue)
+        public static void LinkedDouble(this ESerializer ser, LinkedDouble d, string name, double dDefaultValue = 0)
         {
             d.doSerialize(ser, name, dDefaultValue);
         }

@@ -22,7 +22,7 @@ namespace NaviModel
         /// <summary>
         /// Returns itself so further items can be chained onto the same menu.
         /// </summary>
-        public ActionEater add(string text, Action action, bool enabled, bool ischecked, string shortcut)
+        public ActionEater add(string text, Action action, bool enabled = true, bool ischecked = false, string shortcut = null)
         {
             var mnuSetAsMaster = additem(text);
             mnuSetAsMaster.Click += (a, b) => click(mnuSetAsMaster, action);

@@ -71,7 +71,7 @@ namespace NaviModel
         bool selected = IsSelected(this);
         if (selected)
         {
-          eGl.PushAttributes(eGl.AttributeMask.Widths);
+          eGl.PushAttributes(eGl.AttributeMask.LineBit);
           eGl.LineWidth(eGl.getLineWidth() + (float)1);
         }
         eGl.BeginLines();

@@ -282,8 +282,8 @@ namespace NaviModel
 
       dgc.addCategory("Coverage Assist");
 
-      dgc.addReference("Vessel", _currentVessel);
-      dgc.addBoundary("Boundary",boundary_wr);
+      dgc.addReference("Vessel", _currentVessel, "");
+      dgc.addBoundary("Boundary",boundary_wr, "");
       dgc.addReference("End Point", endPointRef, "Where to travel to when finished surveying");
 
       // The string names refer to the private properties K1 to K7 and fields, so renaming those
@@ -404,7 +404,7 @@ namespace NaviModel
 
       foreach (EPolyline3D pl in polylinesSuggested)
       {
-        profile.drawPolyline(this, g, pl, "Suggested line");
+        profile.drawPolyline(this, g, pl, "Suggested line", EProfile.profileDefinition.PointSymbol.None);
       }
 
       foreach (EProfile.ElementInfo o in profile.m_ElementCollection)
@@ -432,7 +432,7 @@ namespace NaviModel
 
       foreach (EPolyline3D pl in polylinesSmoothed)
       {
-        profile.drawPolyline(this, g, pl, "Suggested line");
+        profile.drawPolyline(this, g, pl, "Suggested line", EProfile.profileDefinition.PointSymbol.None);
       }
       
     }
@@ -514,8 +514,8 @@ namespace NaviModel
 
     public double calculateCoverage()
     {
-      NaviModelBaseDB db = GetDataModel().getDbSurvey()?.tree?.db;
-      EPolygon2D polygon = boundary?.getPolylineCollectionBoundary();
+      NaviModelBaseDB db = GetDataModel().getDbSurvey(null)?.tree?.db;
+      EPolygon2D polygon = boundary?.getPolylineCollectionBoundary(0.01);
 
       return CalculateCoverageStatic(db, polygon);
 
@@ -540,9 +540,9 @@ namespace NaviModel
         EBoundingBox boundingBox = db.getMapBoundingBox(tile);
 
         EPolygon2D.ClipCodes cc = polygon.calculateClipCode(boundingBox);
-        if (cc == EPolygon2D.ClipCodes.Invalid) { continue; }
+        if (cc == EPolygon2D.ClipCodes.BoxOusidePolygon) { continue; }
         int[] m = db.loadMap(new DTMTileInfo() { tX = tile[0], tY = tile[1], level = 32, mapID = mapID});
-        if (cc == EPolygon2D.ClipCodes.Success)
+        if (cc == EPolygon2D.ClipCodes.BoxInsidePolygon)
         {
           for (int i = 0; i < m.Length; i++)
           {
@@ -576,8 +576,8 @@ namespace NaviModel
 
     public static void s_onddd()
     {
-      NaviModelBaseDB db = GlobalSingleton.DataModel.getDbSurvey()?.tree?.db;
-      EPolygon2D polygon = GlobalSingleton.DataModel.getSelectable<EDigitizedLine>()?.getPolylineCollectionBoundary();
+      NaviModelBaseDB db = GlobalSingleton.DataModel.getDbSurvey(null)?.tree?.db;
+      EPolygon2D polygon = GlobalSingleton.DataModel.getSelectable<EDigitizedLine>()?.getPolylineCollectionBoundary(0.01);
 
       double d = CalculateCoverageStatic(db, polygon);
       GlobalSingleton.LogMessage(d.ToString());
@@ -682,7 +682,7 @@ namespace NaviModel
         //reroute
         var boundaryPoints = (((EDigitizedLine)boundary)?.m_vPointList_cm.ConvertTo2D().ToList());
 
-        var newRoute = ExclusionZone.GetReRoutedLine(v, ves, (int)(turnRadius_m * 100), (int)(_offsetFromExclusionZones_m * 100), boundaryPoints, GetDataModel().getDbSurvey());
+        var newRoute = ExclusionZone.GetReRoutedLine(v, ves, (int)(turnRadius_m * 100), (int)(_offsetFromExclusionZones_m * 100), boundaryPoints, GetDataModel().getDbSurvey(null));
         if (newRoute == null)
         {
           return;
@@ -815,7 +815,7 @@ namespace NaviModel
         return _currentVessel.Target;
       }
 
-      NaviScanVehicle na = GlobalSingleton.DataModel.GetManager<VehicleManager>()?.getSelectables<NaviScanVehicle>().FirstOrDefault();
+      NaviScanVehicle na = GlobalSingleton.DataModel.GetManager<VehicleManager>(false)?.getSelectables<NaviScanVehicle>().FirstOrDefault();
       _currentVessel.Target = na;
       return na;
     }
@@ -845,7 +845,7 @@ namespace NaviModel
         return true;
       }
 
-      NaviScanVehicle na = GlobalSingleton.DataModel.GetManager<VehicleManager>()?.getSelectables<NaviScanVehicle>().FirstOrDefault();
+      NaviScanVehicle na = GlobalSingleton.DataModel.GetManager<VehicleManager>(false)?.getSelectables<NaviScanVehicle>().FirstOrDefault();
       if (na != null)
       {
         _currentVessel.Target = na;
@@ -880,10 +880,10 @@ namespace NaviModel
       {
         container = new NMRunlineContainer();
         container.EModel.Name = "Assisted_" + DateTime.Now.ToStringFilename() + ".rlxp";
-        GlobalSingleton.DataModel.GetRunlineManager().AddChild(container);
+        GlobalSingleton.DataModel.GetRunlineManager(true).AddChild(container);
       }
       container.getSelectables<NMRunline>().ForEach(x => x.m_bVisible = false);
-      var rl = container.AddNewRunlineFromPoints(v_cm, 1e300, 1e300, GRunline.RunlineTypes.ordinary, 0, "Line " + (container.m_Children.Count + 1));
+      var rl = container.AddNewRunlineFromPoints(v_cm, 1e300, 1e300, GRunline.RunlineTypes.NONE, 0, "Line " + (container.m_Children.Count + 1), false);
       
       return rl;
     }

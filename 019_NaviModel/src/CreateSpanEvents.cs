@@ -208,7 +208,7 @@ namespace NaviModel
                 // One event at the midpoint of the gap. For example, a gap from 2.000 to 2.001
                 // gives KP 2.0005.
                 double kp_mid = (span.kpmin + span.kpmax) / 2;
-                Alvetro.Geo.Coords3D pos_mid = GlobalSingleton.DataModel.KpToPosition(kp_mid);
+                Alvetro.Common.MGeometry.EVector3D pos_mid = GlobalSingleton.DataModel.KpToPosition(kp_mid);
                 Event.PointEvent ee = new Event.PointEvent(etbeg.GetName(), pos_mid);
                 ee.RecalcPosition(Event.EventRelocation.BasedOn.Pipe, null, null, true);
                 ee.AddDynamicValue(Event.DynamicEventData.DynamicEventTypes.KP);
@@ -253,14 +253,14 @@ namespace NaviModel
             public override void add(Span span)
             {
                 double kpbeg = span.kpmin;
-                Alvetro.Geo.Coords3D posbeg = GlobalSingleton.DataModel.KpToPosition(kpbeg);
+                Alvetro.Common.MGeometry.EVector3D posbeg = GlobalSingleton.DataModel.KpToPosition(kpbeg);
                 Event.PointEvent eebeg = new Event.PointEvent(etbeg.GetName(), posbeg);
                 eebeg.RecalcPosition(Event.EventRelocation.BasedOn.Pipe, null, null, true);
                 eebeg.AddDynamicValue(Event.DynamicEventData.DynamicEventTypes.KP);
                 etbeg.AddEvent(eebeg, false, true);
 
                 double kpend = span.kpmax;
-                Alvetro.Geo.Coords3D posend = GlobalSingleton.DataModel.KpToPosition(kpend);
+                Alvetro.Common.MGeometry.EVector3D posend = GlobalSingleton.DataModel.KpToPosition(kpend);
                 Event.PointEvent eeend = new Event.PointEvent(etend.GetName(), posend);
                 eeend.RecalcPosition(Event.EventRelocation.BasedOn.Pipe, null, null, true);
                 eeend.AddDynamicValue(Event.DynamicEventData.DynamicEventTypes.KP);

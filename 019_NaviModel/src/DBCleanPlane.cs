@@ -156,8 +156,8 @@ namespace NaviModel
 				// minimum DTM depth and smoothing it, so the TIN follows the seabed along the
 				// boundary.
 				points_cm.Add(points_cm[0]);
-				points_cm = Geometry.interpolatePolyline(points_cm, sur.tree.db.cellSize, keepVertices: false, preserve3D: false);
-				sur.GetDTMZ(points_cm, "Minimum", 0, points_cm.Count - 1);
+				points_cm = Geometry.interpolatePolyline(points_cm, sur.tree.db.cellSize, keepOriginalPoints: false, horizontal: true);
+				sur.GetDTMZ(points_cm, "Minimum", 0, points_cm.Count - 1, sur.tree.db.cellSize, null);
 				Geometry.InterpolateInvalid_z(points_cm);
 				points_cm = Geometry.Smooth(points_cm, 4, 2);
 				points_cm = Geometry.SimplifyPolyline(points_cm, (double)sur.tree.db.cellSize * 0.1);
@@ -174,7 +174,7 @@ namespace NaviModel
 			EPolygon2D poly = new EPolygon2D(points_cm);
 			try
 			{
-				points = sur.tree.db.getPointsInBoundary(poly, addDeleted: true, addBad: false, ignoreDeleted: false);
+				points = sur.tree.db.getPointsInBoundary(poly, includeAccepted: true, includeDeleted: true, includeFiltered: false);
 				deleted = new bool[points.Count];
 				planeDistance_cm = new double[points.Count];
 				xyz = new float[points.Count * 3];

@@ -19,23 +19,11 @@ using SelroNor;
 using Alvetro.GDAL;
 using Alvetro.Utils;
 using CaltaTec;
-using AlvetroCommon.Maps;
-using NaviModel.DBSurveyModel;
 using NaviModel.DTM;
 using NaviModel.FindGapsNS;
 using NaviModel.FindGaps2;
-using NaviSuite.DataSourceManagement;
-using NaviSuite.FileExport;
-using NaviSuite.SetupForms;
 using IxbeLia.Dto;
-using Utils.Charting;
-using SelroNor.GDI32;
-using Utils.Volume;
-using Alvetro.Common.PointCloud.PointcloudWriter;
 using Cylinder = System.ValueTuple<Alvetro.Common.MGeometry.EVector3D, System.Collections.Generic.List<Alvetro.Utils.DataSource>>;
-using Utils;
-using CursorManager = Com.Synefen.Dmi.Tmt.Libs.UiControls.Canvas3DControl.CursorManager;
-using NaviSuite.ClippingPlaneSystem;
 
 namespace NaviModel
 {
@@ -499,7 +487,7 @@ namespace NaviModel
     {  
       // This goes straight to tree.db with no null check, unlike the read methods, so a survey
       // without a tree throws here.
-      tree.db.modifyPoints(pts);
+      tree.db.modifyPoints(pts, null);
       tree.Reset(GlobalSingleton.glp,true);
     }
 
@@ -807,7 +795,7 @@ namespace NaviModel
 
     private void onCreateConvexhull()
     {
-      ShapeFile shape = DBSurvey.createShape(this.GetConvexHull(this.tree.db.pointDB, null));
+      ShapeFile shape = DBSurvey.createShape(GetConvexHull(this.tree.db.pointDB, null));
       NMShapeFile nmShapeFile = new NMShapeFile()
       {
         EModel = {

@@ -11,8 +11,6 @@ using Alvetro.Common.DTM;
 using Alvetro.Common.DTM.DTM.Points.Serialization;
 using Alvetro.Common.DTM.Maps;
 using Alvetro.Common.DTM.Maps.Helpers;
-using Alvetro.Common.DTM.Models.Surfaces;
-using Alvetro.Common.DTM.NaviModelTools;
 using Alvetro.Common.DTM.Points.Indexation;
 using Alvetro.Common.Model.Survey;
 using Alvetro.Common.MGeometry;
@@ -491,7 +489,7 @@ namespace NaviModel
             if (syncFiles == null) return;
             foreach (DBSurveyFile file in syncFiles)
             {
-                file.getNaviEditExternalPath(out var nee);
+                file.getNaviEditExternalPath(out var nee, null);
 
                 try
                 {
@@ -508,7 +506,7 @@ namespace NaviModel
         private bool include(DBSurveyFile o)
         {
             NaviEditExternalPath nee;
-            return o.getNaviEditExternalPath(out nee);
+            return o.getNaviEditExternalPath(out nee, null);
         }
 
 

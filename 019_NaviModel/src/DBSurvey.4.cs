@@ -6,8 +6,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using ArmadaClient.CEF.ArmadaNode;
-using Alvetro.Ascii;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.Model;
 using Alvetro.Common.Model.Survey;
@@ -18,7 +16,6 @@ using CaltaTec;
 using NaviModel.IntensityWaterfall;
 using NaviModel.TPUTPE;
 using WeifenLuo.WinFormsUI.Docking;
-using Point = Alvetro.Common.MGeometry.Point;
 using Alvetro.Common.DTM;
 using Alvetro.Common.DTM.Maps;
 using Alvetro.Common.DTM.Maps.Helpers;
@@ -29,7 +26,6 @@ using ZenbeDex;
 using Alvetro.MGeodesy;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using Alvetro.Common.DTM.Model;
 using OpenTK;
 using Image = System.Drawing.Image;
 using System.Net.Http;
@@ -115,7 +111,7 @@ namespace NaviModel
         private void uuu(string mapfn, progressCallback cb)
         {
             //create the map
-            tree.db.createMapsFromPoints(cb);
+            tree.db.createMapsFromPoints(cb, null);
 
             //refresh
             // this last bit needs to be called after the surface is created
@@ -150,7 +146,7 @@ namespace NaviModel
             SetSurface(surfaceName);
 
             // - This will make the ccw changer to update itself
-            tree.Reset(GlobalSingleton.glp);
+            tree.Reset(GlobalSingleton.glp, true);
 
             // - Refresh
 
@@ -730,7 +726,7 @@ namespace NaviModel
             SetSurface(surfaceName);
 
             // - This will make the ccw changer to update itself
-            tree.Reset(GlobalSingleton.glp);
+            tree.Reset(GlobalSingleton.glp, true);
 
             // - Refresh
             Refresh();

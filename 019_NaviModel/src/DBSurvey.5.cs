@@ -8,18 +8,11 @@ using System.IO.Compression;
 using System.Linq;
 using System.Runtime.InteropServices;
 using DataIO;
-using SelroNor.OpenGLControl;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.DTM;
 using Alvetro.Common.DTM.Maps;
 using Alvetro.Common.DTM.Maps.Helpers;
-using Alvetro.Common.DTM.Maps.Points;
 using Alvetro.Common.DTM.Maps.Tiles;
-using Alvetro.Common.DTM.Maps.Tiles.Dao;
-using Alvetro.Common.DTM.Maps.Tiles.Data;
-using Alvetro.Common.DTM.Paths;
-using Alvetro.Common.DTM.Tiles;
-using Alvetro.Common.Geom;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model.Survey;
 using SelroNor;
@@ -33,7 +26,6 @@ using Alvetro.MGeodesy;
 using NaviModel.EC3D;
 using Newtonsoft.Json;
 using OpenTK.Graphics;
-using PlaneCleaning;
 using WeifenLuo.WinFormsUI.Docking;
 using MGeom = Alvetro.Common.MGeometry;
 
@@ -117,7 +109,7 @@ namespace NaviModel
 
             var rect = new ERect(GetBoundingBox());
 
-            var boundary = form.boundary.Target?.getPolylineCollectionBoundary();
+            var boundary = form.boundary.Target?.getPolylineCollectionBoundary(0.01);
 
             // With no user-drawn boundary, the outline is computed later on the worker thread by
             // flooding the source map.
@@ -242,7 +234,7 @@ namespace NaviModel
             var target = form.getTarget();
 
             CreateSmoothMapHelper creator;
-            var polygon = form.boundary.Target?.getPolylineCollectionBoundary();
+            var polygon = form.boundary.Target?.getPolylineCollectionBoundary(0.01);
             if (polygon == null)
             {
                 creator = new CreateSmoothMapHelper(numCells, target, source);
@@ -441,7 +433,7 @@ namespace NaviModel
 
         void wCollectPlaneCleanData(List<EVector3D> points_cm, string name, MGeom.progressCallback cb)
         {
-            var cp = DBCleanPlane.create(points_cm, this);
+            var cp = DBCleanPlane.create(points_cm, this, false);
 
             if (cp == null)
                 return;

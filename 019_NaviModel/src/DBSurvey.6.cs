@@ -8,11 +8,9 @@ using Alvetro.Common.DTM.Maps.Indexers;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model;
-using Alvetro.Common.Model.NaviWorks;
 using Alvetro.Common.Model.Survey;
 using Alvetro.Common.Utils;
 using SelroNor;
-using Alvetro.Data;
 using Alvetro.DBIO;
 using Alvetro.SVProfiles;
 using CaltaTec;
@@ -103,7 +101,7 @@ namespace NaviModel
                 if (delpoints.Count > 0)
                 {
                     db.modifyPoints(delpoints, null, false, null, true);
-                    tree.Reset(GlobalSingleton.glp);
+                    tree.Reset(GlobalSingleton.glp, true);
                 }
             }
             // Takes off the closing vertex added at the start.
@@ -787,7 +785,7 @@ namespace NaviModel
             if (cdm is NMColorMode_Intensity)
             {
                 var displayer = cdm.getDisplayer();
-                p.getTouchInfoIntensity(displayer as ColMode_IntensityDisplayer, ref colorval);
+                p.getTouchInfoIntensity(displayer as ColMode_IntensityDisplayer, out colorval);
             }
 
             var dispname = cdm?.getTouchInfoForColorValue(colorval);

@@ -12,7 +12,6 @@ using Alvetro.Common.DTM.Maps.Helpers;
 using Alvetro.Common.DTM.Points.DAL;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model.ColorModes;
-using Alvetro.Common.PointCloud.model;
 using Alvetro.Common.Utils;
 using SelroNor;
 using Alvetro.DBIO;
@@ -29,7 +28,6 @@ using NaviModel.Pointcloud.Memory;
 using NaviModel.TPUTPE;
 using Newtonsoft.Json;
 using OpenTK;
-using Polygon = Alvetro.Common.BasicStructure.Extensions.Polygon;
 
 namespace NaviModel
 {
@@ -361,7 +359,7 @@ namespace NaviModel
             // displayers pick up the new surfaces.
             db.createMapsFromPoints(progress, null);
             disps = GeometryMapDisplayer.getDisplayers(tree.db);
-            tree.Reset(GlobalSingleton.glp);
+            tree.Reset(GlobalSingleton.glp, true);
             InvokeRefresh();
         }
 
@@ -376,7 +374,7 @@ namespace NaviModel
 
             // One source descriptor is added per surface, using its human-readable name, then one
             // more for the raw points. Without a database, only the base descriptors are added.
-            string[] surfaces = tree.db.getAllSurfaces();
+            var surfaces = tree.db.getAllSurfaces();
             foreach(string surface in surfaces)
             {
                 sources.Add(new DtmSurfaceSourceDescriptor(this, TranslateSurfaceName.toHumanReadable(surface)));
@@ -387,7 +385,7 @@ namespace NaviModel
 
         private void onReloadFromDisk()
         {
-            tree.Reset(GlobalSingleton.glp);
+            tree.Reset(GlobalSingleton.glp, true);
         }
 
         private void onLevelCheck()

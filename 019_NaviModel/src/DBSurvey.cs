@@ -5,7 +5,6 @@ using Alvetro.DBIO.Filtering;
 using Alvetro.MGeodesy;
 using Alvetro.Utils;
 using CaltaTec;
-using NaviModel.BasicItem;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -31,7 +30,6 @@ using Alvetro.Common.BasicStructure;
 
 
 using Alvetro.Common.Model.Survey;
-using CaltaTec.Tools;
 
 namespace NaviModel
 {
@@ -72,7 +70,7 @@ namespace NaviModel
                 int cs = (int)Math.Ceiling(dim / imgw);
                 // Fills the z of each sample in place; samples with no surface come back as
                 // int.MinValue and are skipped below.
-                sur.GetDTMZ(d, cs, null, geometryMap.types.Average.ToString());
+                sur.GetDTMZ(d, cs, null, "Average");
                 //create shaded relief
                 ShadedRelief sr = new ShadedRelief(new ShadedRelief.MapSettings() { cellSize_cm = cs, cellSizeMode = CaltaTec.Utils.CellSizeMode.Grid });
                 int di = 0;
@@ -309,7 +307,7 @@ namespace NaviModel
         {
             if (tree == null)//surface builder dialog otherwise shows message
                 return;
-            tree.Reset(GlobalSingleton.glp);
+            tree.Reset(GlobalSingleton.glp, true);
             disps = GeometryMapDisplayer.getDisplayers(tree.db);
             if (importer != null && !string.IsNullOrEmpty(importer.defaultGeometry))
                 SetSurface(importer.defaultGeometry);
@@ -402,7 +400,7 @@ namespace NaviModel
         {
             progress(0, "Applying EC-3D cleaning threshold min: " + EUtil.FormatWithXYUnit(minthreshold_m, true) + " max : " + EUtil.FormatWithXYUnit(maxhreshold_m, true));
             var db = tree.db;
-            var points = tree.db.getPointsInEntireDtm(progress);
+            var points = tree.db.getPointsInEntireDtm(progress, false);
             var comitData = tree.db;
             int cDel = 0;
             bool[] eR;
@@ -475,7 +473,7 @@ namespace NaviModel
             GlobalSingleton.LogMessage(DateTime.Now.ToStringHH() + " EC-3D cleaned " + points.Count + " points with " + (points.Count - numDel) + " accepted and " + veryClean.Count + " rejected");
 
 
-            tree.Reset(GlobalSingleton.glp);
+            tree.Reset(GlobalSingleton.glp, true);
 
         }
         private void wApplyScoreForFiles(List<DBSurveyFile> v, double threshold_m, progressCallback progress)
@@ -492,7 +490,7 @@ namespace NaviModel
             }
             // Maps are rebuilt once after all patches share one commit, not per file.
             db.createMapsFromPoints(progress, comitie);
-            tree.Reset(GlobalSingleton.glp);
+            tree.Reset(GlobalSingleton.glp, true);
 
         }
 
@@ -515,8 +513,8 @@ namespace NaviModel
             // Line and colour state are saved so drawing by the base class cannot leak into later
             // items.
             draw.PushAttributes(
-            draw.AttributeMask.GL_LINE_BIT,
-            draw.AttributeMask.GL_CURRENT_BIT);
+            draw.AttributeMask.LineBit,
+            draw.AttributeMask.CurrentBit);
             base.DrawGL(Glp);
             draw.PopAttributes();
         }
@@ -646,8 +644,8 @@ namespace NaviModel
         private static void drawSamplingPoints(GLParameters glp, List<int[]> tiles, double cellSize_cm, int res, Color color, float ponitsize)
         {
             draw.PushAttributes(
-                  draw.AttributeMask.GL_CURRENT_BIT,
-                  draw.AttributeMask.GL_POINT_BIT);
+                  draw.AttributeMask.CurrentBit,
+                  draw.AttributeMask.PointBit);
 
             draw.PointSize(ponitsize);
             // Square side is res cells; corners t are scaled by it, e.g. 16 by 500 gives 8000.
@@ -700,8 +698,8 @@ namespace NaviModel
         private static void drawTiles(GLParameters glp, List<int[]> tiles, double tileSize_cm, Color color, float linew)
         {
             draw.PushAttributes(
-                   draw.AttributeMask.GL_CURRENT_BIT,
-                   draw.AttributeMask.GL_LINE_BIT);
+                   draw.AttributeMask.CurrentBit,
+                   draw.AttributeMask.LineBit);
             draw.LineWidth(linew);
             draw.glColor(color);
             foreach (var t in tiles)
@@ -761,7 +759,7 @@ namespace NaviModel
         }
         private void drawTree(GLParameters Glp)
         {
-            draw.PushAttributes(draw.AttributeMask.GL_CURRENT_BIT);
+            draw.PushAttributes(draw.AttributeMask.CurrentBit);
             draw.glColor(1, 1, 1, m_dOpacity);
             tree.DrawTransparentGL(Glp);
             draw.PopAttributes();

@@ -64,7 +64,7 @@ namespace NaviModel
           // that folder.
           if (DirectoryHasPermission(System.IO.Path.GetDirectoryName(sFile), System.Security.AccessControl.FileSystemRights.Write) == true)
           {
-            string backup = Alvetro.Utils.EUtil.removeExtension(sFile) + "_" + CaltaTec.DBUpdate.DBupdate._LatestRevision + CaltaTec.NaviModelDB.DBExtension();
+            string backup = Alvetro.Utils.EUtil.removeExtension(sFile) + "_" + CaltaTec.DBUpdate.DBupdate.LatestRevision() + CaltaTec.NaviModelDB.DBExtension();
             backup = Alvetro.Utils.EUtil.getUniqueFilename(backup);
             // The copy must finish before the upgrade starts, because the upgrade works on the
             // backup path and the original is left untouched.
@@ -559,7 +559,7 @@ namespace NaviModel
             
             reImportS_CAN(tree?.db, scanfile, pip, cb);
 
-            tree.ResetRawPoints();
+            tree.ResetRawPoints(true);
 
             int finalBuildPatch = Environment.TickCount;
             pointsPerSecond = 1000 * pointStats.totalPoints / Math.Max(1, finalBuildPatch - startBuildPatch);
@@ -765,8 +765,8 @@ namespace NaviModel
           // v2 takes its heights from s1 and v1 from s2. The names are swapped on purpose, so a is
           // s1 and b is s2 in the math below. Both lists were filled in the same order, so index
           // ii is the same cell in both.
-          s1.GetDTMZ(v2, 0, n - 1, nCellsize);
-          s2.GetDTMZ(v1, 0, n - 1, nCellsize);
+          s1.GetDTMZ(v2, 0, n - 1, nCellsize, null);
+          s2.GetDTMZ(v1, 0, n - 1, nCellsize, null);
 
           for (int ii = 0; ii < n; ii++)
           {
@@ -782,7 +782,7 @@ namespace NaviModel
               {
                 z = b.z + a.z;
               }
-              else if (calculationMode == DataModel.DTMCalculationMode.Subtraction)
+              else if (calculationMode == DataModel.DTMCalculationMode.Difference)
               {
                 // Subtraction gives s1 minus s2, so a positive z means s1 is higher at that cell.
                 // Any mode other than Additive or Subtraction leaves z at 0 for every shared cell.

@@ -638,7 +638,7 @@ namespace NaviModel
             if (s == null)
                 return;
             // If there is no survey or database, null is passed on to startPointsExport.
-            PointExport.startPointsExport(getParent<DBSurvey>()?.tree?.db, fileID, s);
+            PointExport.startPointsExport(getParent<DBSurvey>()?.tree?.db, fileID, s, null);
         }
         public override void getSourceDesctriptors(List<SourceDescriptor> sources)
         {

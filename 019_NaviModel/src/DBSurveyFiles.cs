@@ -248,7 +248,7 @@ namespace NaviModel
 
         public override bool getPolylineCollection(PolylineCollectionParameters pcp)
         {
-            if (pcp.t == PolylineCollectionParameters.polylineTask.listRequired)
+            if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
             {
                 pcp.isBoundary = true;
                 return true;

@@ -81,7 +81,7 @@ namespace NaviModel
             /// </summary>
             public override bool getPolylineCollection(PolylineCollectionParameters pcp)
             {
-                if (pcp.t == PolylineCollectionParameters.polylineTask.getCapabilities)
+                if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
                 {
                     pcp.canApplyChanges = false;
                     pcp.canChangeNumberOfPoints = false;

@@ -14,7 +14,6 @@ using System.Reflection;
 using Alvetro.GeneralObject;
 using Alvetro.Utils;
 using System.IO;
-using NMDataModel.Vessel;
 using Alvetro.Common.Utils.Calculator;
 using NaviModel.Workspace;
 using NaviModel.MOVE3;
@@ -165,8 +164,8 @@ namespace NaviModel
             }
 
             var ref_ell = new Ellipsoid(ReferenceSystem.WGS84.datum.ellipsoid.semiMajor, ReferenceSystem.WGS84.datum.ellipsoid.invFlat);
-            var toTimOFF = new CoordinateOperationMethods.HelmertTransform(new Ellipsoid(rFlat, a), ref_ell, dx, dy, dz, rotX, rotY, rotZ, rotScale);
-            var toTimer = new CoordinateOperationMethods.TransverseMercator(0, de, rfs, fe, fn, a, rFlat, true);
+            var toTimOFF = new Alvetro.MGeodesy.Definitions.CoordinateOperationMethods.HelmertTransform(new Ellipsoid(rFlat, a), ref_ell, dx, dy, dz, rotX, rotY, rotZ, rotScale);
+            var toTimer = new Alvetro.MGeodesy.Definitions.CoordinateOperationMethods.TransverseMercator(0, de, rfs, fe, fn, a, rFlat, true);
 
             // The point is built as (lat, lon) in that order and passed straight to the Helmert
             // step.

@@ -7,9 +7,6 @@ using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model;
 using Alvetro.Common.Utils;
 using SelroNor;
-using SelroNor.Licenses;
-using SelroNor.Containers;
-using Alvetro.ParamUtils;
 using Alvetro.Utils;
 using Alvetro;
 using CaltaTec;
@@ -26,7 +23,6 @@ using System.Windows.Forms;
 using ZenbeDex;
 
 using NaviModel.Runline;
-using NaviModel.SurveyManager;
 using NaviModel.VideoImaging;
 
 namespace NaviModel

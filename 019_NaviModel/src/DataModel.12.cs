@@ -154,7 +154,7 @@ namespace NaviModel
 
         public void DoNewNaviPacConnection(System.Net.IPEndPoint res)
         {
-            bool newProjectOnNewNaviPacConnection = GlobalSingleton.CurrentWorkspace.GetWorkspaceSetting<bool>("NEED_NEW_PROJECTON_NAVIPAC_CONNECTION", false);
+            bool newProjectOnNewNaviPacConnection = GlobalSingleton.CurrentWorkspace.GetWorkspaceSetting("NEED_NEW_PROJECTON_NAVIPAC_CONNECTION", false);
 
             string host = res.Address.ToString();
             // Every connection made here uses port 4884, whatever port the endpoint carries.
@@ -297,7 +297,7 @@ namespace NaviModel
             tfc_set.f1 = Recent.getString("TextFileComparerFile1", "");
             tfc_set.f2 = Recent.getString("TextFileComparerFile2", "");
 
-            var af = new AutoForm(tfc_set, "Text File Comparer", 300, bOkCancel: false, width: 600);
+            var af = new AutoForm(tfc_set, "Text File Comparer", bOkCancel: false, width: 600);
 
             if (!af.ShowDialog(GlobalSingleton.MF))
                 return;
@@ -335,14 +335,14 @@ namespace NaviModel
 
             var sss = new SbdSplitterSettings();
 
-            var digLines = DataModel.GetDataModel().getSelectables<EDigitizedLine>();
+            var digLines = GetDataModel().getSelectables<EDigitizedLine>();
 
             // The first digitized line is pre-filled as the boundary, and the user can change it
             // in the form.
             if (digLines.Count > 0)
                 sss.boundary = digLines[0];
             sss.sbdfile = Recent.getString("RecentSplitSBDFile", "");
-            var wnd = new AutoForm(sss, "SBD Splitter", 300, bOkCancel: false, width: 600);
+            var wnd = new AutoForm(sss, "SBD Splitter", bOkCancel: false, width: 600);
 
             wnd.Show(GlobalSingleton.MF, onStartSplit);
         }

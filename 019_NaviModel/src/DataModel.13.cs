@@ -24,43 +24,19 @@ using Alvetro.Common.DTM;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.Licence.LicenceActivator;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.PF;
 using Alvetro.Common.PointCloud;
-using Alvetro.Common.Utils.ECrashLog.Method;
 using SelroNor;
-using Alvetro.EArmada;
-using Alvetro.EC.M;
-using Alvetro.Grpc.RequiredVersions;
-using Alvetro.Model.RenriNixExtensions;
-using Alvetro.R3S;
-using Alvetro.Renderer.EMapView;
 using Alvetro.Utils;
 using static Alvetro.Utils.AlvetroIO.AlvetroOnline;
-using Alvetro.Utils.WinForms;
 using CaltaTec;
-using Infrastructure.Service.Startup;
-using MapTilerClient;
-using NaviModel.Catalogs;
 using NaviModel.Dredging;
-using NaviModel.EModelView;
-using NaviModel.External_Display;
-using NaviModel.Home_Tab;
-using NaviModel.HydropathyModel;
 using NaviModel.NaviScan.Instruments;
-using NaviModel.PanoramaAndCad;
 using NaviModel.Perio;
 using NaviModel.Pointcloud;
 using NaviModel.Profiles;
-using NaviModel.Report;
 using NaviModel.ROV_Controllers;
-using NaviModel.Scene;
-using NaviModel.Survey;
-using NaviModel.Template;
 using NaviModel.Template_Form;
 using NaviScanCommunication;
-using NMGDAL;
-using PointEditor;
-using SynefenDto.Projection;
 using WeifenLuo.WinFormsUI.Docking;
 using MessageIcon = Alvetro.Utils.MessageIcon;
 
@@ -149,7 +125,7 @@ namespace NaviModel
         /// This only succeeds when the active survey is a DBSurvey. Other survey types yield null,
         /// as does having no survey, and the message names the DTM model in both cases.
         /// </summary>
-        public DBSurvey getDbSurvey(string task)
+        public DBSurvey getDbSurvey(string task = null)
         {
             if (GetSurvey() is DBSurvey db)
             {
@@ -176,7 +152,7 @@ namespace NaviModel
         {
             // Each clamshell command broadcasts the same packet type. Only the key set to 1 tells
             // them apart: C1 close, C2 open, C3 top. Without an online manager, nothing is sent.
-            var packet = new onlinePacket(packetType.ClamshellStatus);
+            var packet = new onlinePacket(packetType.Continuous_EXCAV);
             packet.setDoubleValue("C1", 1);
             GlobalSingleton.DataModel.GetOnlineManager()?.BrodcastSceneServerMessage(packet);
         }
@@ -188,7 +164,7 @@ namespace NaviModel
         [Caption("Clamshell Open")]
         public void onClamshellOpen()
         {
-            var packet = new onlinePacket(packetType.ClamshellStatus);
+            var packet = new onlinePacket(packetType.Continuous_EXCAV);
             packet.setDoubleValue("C2", 1);
             GlobalSingleton.DataModel.GetOnlineManager()?.BrodcastSceneServerMessage(packet);
         }
@@ -200,7 +176,7 @@ namespace NaviModel
         [IconTarget("ClamShellTop_32", "Send clamshell top", true, true)]
         public void onClamshellAtTop()
         {
-            var packet = new onlinePacket(packetType.ClamshellStatus);
+            var packet = new onlinePacket(packetType.Continuous_EXCAV);
             packet.setDoubleValue("C3", 1);
             GlobalSingleton.DataModel.GetOnlineManager()?.BrodcastSceneServerMessage(packet);
         }
@@ -813,6 +789,9 @@ namespace NaviModel
             GlobalSingleton.currentMapView?.onToggle2D();
         }
 
+        /// <summary>The caption of the 3D toggle on the toolbar.</summary>
+        public const string TOOLBAR_3D_CAPTION_ALIAS = "3D";
+
         [Hotkey("3", "3D", "3D", Shortcuts.NUM3, Shortcuts.NUM3)]
         [ToolStripTarget(0)]
         [BigButton("Toggle3D_32", Caption = TOOLBAR_3D_CAPTION_ALIAS)]
@@ -1089,7 +1068,7 @@ namespace NaviModel
 
             if (GlobalSingleton.RenriNixApplication.GetApplicationType() == ApplicationType.DiscoveryPoweredbyNaviSuite)
             {
-                product = Alvetro.Utils.AboutBox.Product.Discovery;
+                product = Alvetro.Utils.AboutBox.Product.DiscoveryPoweredbyNaviSuite;
             }
 
             // The key is only looked up for network dongles. Any other licence passes null to the
@@ -1706,7 +1685,7 @@ namespace NaviModel
         /// Only the currently selected item counts. Anything that is not a point-cloud toolbar,
         /// including no selection, produces the warning. A null task suppresses the warning.
         /// </summary>
-        public static IPointcloudToolbar getSelectedPointCloud(string task)
+        public static IPointcloudToolbar getSelectedPointCloud(string task = null)
         {
             if (GlobalSingleton.DataModel.GetSelectedItem() is IPointcloudToolbar p)
             {

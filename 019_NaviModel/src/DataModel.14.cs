@@ -5,13 +5,11 @@ using System.Linq;
 using System.Net.Http;
 using static NaviModel.AsciiExportForm;
 using SelroNor;
-using Alvetro.Common.Cache;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.PointCloud;
 using Alvetro.Common.Utils;
 using Alvetro.DBIO;
-using Alvetro.DBIO.ServerKeys;
 using ZenbeDex;
 using Alvetro.MGeodesy;
 using Alvetro.MGeodesy.Definitions;
@@ -29,20 +27,12 @@ using EOpenCL;
 using Alvetro.Utils.LiveData;
 using Newtonsoft.Json;
 using NaviModel.Event;
-using NaviModel.Misc;
 using NaviModel.NaviPac;
 using NaviModel.NaviPac.RigMove;
-using NaviModel.NaviPac.Mbes;
-using NaviModel.NaviPac.Comms;
-using NaviModel.Recording;
 using NaviModel.Runline;
-using NaviModel.PointCloud;
 using NaviModel.Dashboard;
-using NaviModel.VesselHandler;
 using NaviModel.VideoImaging;
 using NaviModel.VideoDisplay;
-using NaviScanCommunication.DataInterface;
-using WReaderLib;
 using JetBrains.Annotations;
 
 namespace NaviModel
@@ -251,11 +241,11 @@ namespace NaviModel
             }
             switch (ConfigHelper.OpenNaviSuiteConfig(dir, navisuiteName, navisuiteName, filePath))
             {
-                case HelperResponse.nFound:
+                case HelperResponse.NotInstalled:
                     GlobalSingleton.LogError("Could not locate install directory of config program: " + dir);
                     EMessageBox.Show("Could not locate install directory of config program. Sonar setup not started.");
                     break;
-                case HelperResponse.Running:
+                case HelperResponse.AlreadyRunning:
                     EMessageBox.Show("Config is already open.");
                     break;
             }
@@ -265,12 +255,12 @@ namespace NaviModel
         {
             switch (ConfigHelper.OpenNaviPac(ConfigHelper.GetDefaultNaviPacProjectFilePath()))
             {
-                case HelperResponse.nFound:
+                case HelperResponse.NotInstalled:
                     var eivahome = Environment.GetEnvironmentVariable("EIVAHOME");
                     GlobalSingleton.LogError("Could not locate install directory of config program: " + (eivahome ?? "EIVAHOME not set"));
                     EMessageBox.Show("Could not locate install directory of navigation setup program. Navigation setup not started.");
                     break;
-                case HelperResponse.Running:
+                case HelperResponse.AlreadyRunning:
                     EMessageBox.Show("Navigation setup is already open.");
                     break;
             }
@@ -341,7 +331,7 @@ namespace NaviModel
 
         public static bool DisplayConfigToolbar()
         {
-            if (GlobalSingleton.CurrentWorkspace.GetWorkspaceSetting<bool>("HAS_REMOTES", false))
+            if (GlobalSingleton.CurrentWorkspace.GetWorkspaceSetting("HAS_REMOTES", false))
             {
                 return true;
             }
@@ -553,7 +543,7 @@ namespace NaviModel
 
         public void DoOnNewOnlineConnection(EOnline connection, AlvetroOnline.searchResult frmSelectedServer)
         {
-            var NeedsNewNaviSuiteConnection = GlobalSingleton.CurrentWorkspace.GetWorkspaceSetting<bool>("NEED_NEW_NAVISUIT_CONNECTION", false);
+            var NeedsNewNaviSuiteConnection = GlobalSingleton.CurrentWorkspace.GetWorkspaceSetting("NEED_NEW_NAVISUIT_CONNECTION", false);
             // The protocol is compared in lower case, so "NaviScan" and "SceneServer" match in any
             // casing. This throws if the server packet has no PROTOCOL key.
             var protocol = frmSelectedServer.pkt.keyVal["PROTOCOL"].ToLower();
@@ -974,7 +964,7 @@ namespace NaviModel
                             // For US feet the KP is taken to be in kilometres: it is multiplied by
                             // 1000 to get metres and then converted. For example, 1.5 becomes 1500
                             // m, which is about 4921 US ft.
-                            if (info.sType == LengthUnits.USFoot.ToString())
+                            if (info.sType == LengthUnits.USSurveyFeet.ToString())
                             {
                                 kp2 = EUtil.m2usft(kp2 * 1000);
                             }

@@ -13,15 +13,12 @@ using System.Windows.Forms;
 
 using SelroNor;
 using static SelroNor.AutoControl;
-using SelroNor.Controls;
-using Alvetro.EJoystick.EJoystickDeviceReader;
 using Alvetro.Common.ESerializer;
 
 
 using CaltaTec;
 using static CaltaTec.ECamera;
 using static CaltaTec.GLParameters;
-using CaltaTec.Graph.IsoLine2D;
 
 
 using Alvetro.MGeodesy;
@@ -422,11 +419,11 @@ namespace NaviModel
             }
             if (i-- == 0)
             {
-                this.onUcaSetupWizard();
+                onUcaSetupWizard();
             }
             if (i-- == 0)
             {
-                this.onNewExcavatorRoot();
+                onNewExcavatorRoot();
             }
 
         }

@@ -48,7 +48,10 @@ namespace NaviModel
 		public static bool runExitCodeOnNextTimer;
 		private static bool _geodesyWarningHide;
 		private static bool _geodesyWarningHide2;
-		public static bool testversion = Recent.getBool("IsTestVersion", isDefined: false);
+		public static bool testversion = Recent.getBool("IsTestVersion", false);
+		/// <summary>Slots of m_vTypes that the export checks name: the coordinates and the KP column.</summary>
+		public enum UserType { Easting = 0, Northing = 1, Depth = 2, SMOcKP = 5 }
+
 		/// <summary>
 		/// Index order matters: m_vDescription holds the description for the same index, so both
 		/// arrays must be changed together.
@@ -659,7 +662,7 @@ namespace NaviModel
 				ShadedRelief shadedRelief = new ShadedRelief(new ShadedRelief.MapSettings
 				{
 					cellSizeMode = 2,
-					cellSize_cm = 10.0
+					cellSize_cm = 10
 				});
 				StreamReader reader = EFile.readTextFile("C:\\temp\\kp303.989_kp304.165_P56_Draupner.ned.xyz");
 				if (reader == null)

@@ -2,17 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using SelroNor;
-using SelroNor.Supervisor;
 using Alvetro.Utils;
 using CaltaTec;
 using static CaltaTec.ECamera;
 using static CaltaTec.GLParameters;
+using Histogram = Alvetro.Common.MGeometry.Histogram;
 using static SelroNor.AutoForm;
 using Alvetro.Common.Utils;
 using static SelroNor.AutoControl;
 using System.Linq;
 using NaviModel.Background;
-using EUtils;
+using Alvetro.Utils;
 using Alvetro.Common.MGeometry;
 using System.Windows.Forms;
 using Alvetro.Common.Model;
@@ -22,15 +22,12 @@ using System.IO;
 
 using Newtonsoft.Json;
 
-using NaviModelLib.ControlSystemsHD;
 using System.Threading;
 using System.Runtime.InteropServices;
 using static CaltaTec.eGl;
 using static Alvetro.Utils.ECrashLog.Method;
-using Alvetro.Common.Settings;
 using Alvetro.Common.DTM.Maps;
 using IxbeLia;
-using ChunkDescriptor = EMW.Geometry.ChunkDescriptor;
 using Alvetro.Common.ESerializer;
 
 namespace NaviModel
@@ -90,7 +87,7 @@ namespace NaviModel
                 // replaces the earlier one.
                 m[s.GUID] = s;
 
-                foreach (var child in s.m_Children)
+                foreach (ENMSelectable child in s.m_Children)
                 {
                     add(child);
                 }

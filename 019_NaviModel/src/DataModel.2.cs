@@ -14,21 +14,10 @@ using NaviModel.Models3D;
 using NaviModel.NaviScan;
 using NaviModel.Profiles;
 using NaviModel.ProjectTree;
-using NaviModel.Route3D.Route;
 using NaviModel.Runline;
 using NaviModel.Serialization;
-using NaviModel.Surfaces;
 using NaviModel.Tools;
-using NaviModel.Tools.AIS;
-using NaviModel.Tools.Starfix;
-using NaviModel.Workspaces;
-using NaviScan;
-using NaviScan.Auv;
 using NaviScanCommunication;
-using IxbeLia.Dto.NaviSuite;
-using ROV_Common;
-using Starfix.Events;
-using Starfix.Events.DvlModules;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -869,6 +858,11 @@ namespace NaviModel
             if (nEvent == NotificationType.ProjectSettingsChanged)
                 Alvetro.Common.Utils.Temp.setBool("ForceRefresh", true);
             Refresh(_selectedItem);
+        }
+
+        public void Notify(NotificationType nEvent)
+        {
+            Notify(nEvent, null);
         }
 
         public void Notify_invoke(NotificationType nEvent, object o)

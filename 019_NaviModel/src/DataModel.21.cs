@@ -320,7 +320,7 @@ namespace NaviModel {
                 v.DoubleWithXYUnit("Radius", ref this.radius_m);
                 // A non-null last argument is the validation message, so the form flags any count
                 // of zero or below as invalid.
-                v.Int("Number of points", ref this.numPoints, "", 1.0, this.numPoints > 0 ? null : "Number of points must be > 0");
+                v.Int("Number of points", ref this.numPoints, "", 1, this.numPoints > 0 ? null : "Number of points must be > 0");
                 // Index into the list: 0 selects the top hemisphere and 1 the bottom.
                 v.Radio("Hemisphere", ref this.ihemissphere, new List<string> { "Top", "Bottom" });
                 v.Check("Make equator line", ref this.digline, false, true, true);

@@ -61,7 +61,7 @@ namespace NaviModel
             Glp.Camera.localZoom = GlobalSingleton.NaviModelOptions.GetGeneralSettings().m_bLocalZoom;
             Glp.Camera.localZoom3D = Glp.StaticPar.localzoom3D;
             Glp.Camera.movementSpeed = GlobalSingleton.NaviModelOptions.GetGeneralSettings().m_dMovementSpeed;
-            eGl.PushAttributes(eGl.AttributeMask.CURRENT_BIT, eGl.AttributeMask.ENABLE_BIT);
+            eGl.PushAttributes(eGl.AttributeMask.CurrentBit, eGl.AttributeMask.EnableBit);
 
             // The count is 0 only before its first increment, so the listener registration and
             // system logging run once per GLParameters.
@@ -328,7 +328,7 @@ namespace NaviModel
             if (Glp == GlobalSingleton.glp)
             {
                 var rect = Glp.m_MapView3D.ClientRectangle;
-                eGl.PushAttributes(eGl.AttributeMask.CURRENT_BIT, eGl.AttributeMask.LINE_BIT);
+                eGl.PushAttributes(eGl.AttributeMask.CurrentBit, eGl.AttributeMask.LineBit);
                 Glp.OrthoBeg();
                 // Inset by half of the 3 pixel line width so the whole frame stays inside the
                 // client rectangle.
@@ -386,7 +386,7 @@ namespace NaviModel
             // A box with zero longest edge has no extent to outline, so a cross of 10 logical
             // pixels is drawn at its center.
             bool isPointLike = bbox.LongestEdge() == 0;
-            eGl.PushAttributes(eGl.AttributeMask.CURRENT_BIT, eGl.AttributeMask.ENABLE_BIT);
+            eGl.PushAttributes(eGl.AttributeMask.CurrentBit, eGl.AttributeMask.EnableBit);
             float fLineWidth = eGl.getLineWidth();
             // A wider dark pass is drawn first and the yellow pass on top of it, which leaves a
             // dark outline visible against any background.
@@ -447,7 +447,7 @@ namespace NaviModel
         {
             Glp.Camera.m_iListener.Add(this);
             Glp.m_iGraphicsErrorListener = this;
-            GlobalSingleton.LogMessage("Application: " + AboutBox.ProductVersionInfo.Global.getHumanReadableApplicationNameAndVersion());
+            GlobalSingleton.LogMessage("Application: " + Alvetro.Utils.AboutBox.ProductVersionInfo.Global.getHumanReadableApplicationNameAndVersion());
             DateTime now = DateTime.Now;
             GlobalSingleton.LogMessage("Log Date:   " + String.Format("{0:0000}-{1:00}-{2:00} {3:00}:{4:00}", now.Year, now.Month, now.Day, now.Hour, now.Minute));
             GlobalSingleton.LogMessage("User hash:  " + EUtil.getUserAndMachineHash());
@@ -457,13 +457,13 @@ namespace NaviModel
             GlobalSingleton.LogMessage("Run Type:   " + (IntPtr.Size * 8) + " Bit");
             GlobalSingleton.LogMessage("Thread:     " + System.Threading.Thread.CurrentThread.ManagedThreadId);
 
-            float fDpi = EUtil.GetDPIScalingFactor() * 100f;
+            float fDpi = (float)(EUtil.GetDPIScalingFactor() * 100f);
             GlobalSingleton.LogMessage("DPI: " + fDpi.ToString("F0") + "%");
             GlobalSingleton.LogMessage("NaviEdit: " + getNaviEditCompatibilityString());
             string S = "OK";
             // Constructing a reader once shows in the log whether the database reader library can
             // be loaded.
-            try { var dummy = new Alvetro.ReaderLib.WReader(); } catch (System.Exception Ex) { S = "FAIL (" + Ex.Message + ")"; }
+            try { var dummy = new ReaderLib.WReader(); } catch (System.Exception Ex) { S = "FAIL (" + Ex.Message + ")"; }
             GlobalSingleton.LogMessage("DBReader: " + S);
 
             GlobalSingleton.LogMessage("Graphics Configuration:");
@@ -620,7 +620,7 @@ namespace NaviModel
                 }
 
 
-                eGl.PushAttributes(eGl.AttributeMask.ENABLE_BIT, eGl.AttributeMask.CURRENT_BIT);
+                eGl.PushAttributes(eGl.AttributeMask.EnableBit, eGl.AttributeMask.CurrentBit);
                 eGl.EnablePointSmooth();
 
                 if (dBobbleUpTime < dBubbleUpTimeMax)
@@ -661,7 +661,7 @@ namespace NaviModel
 
         private void DrawWaterSurface(GLParameters Glp)
         {
-            eGl.PushAttributes(eGl.AttributeMask.CURRENT_BIT);
+            eGl.PushAttributes(eGl.AttributeMask.CurrentBit);
             // The percentage is mapped to an alpha byte; 100 percent gives 255 and 50 percent
             // gives 127.
             byte nTransparency = (byte)(Glp.StaticPar.m_dWaterSurfaceTranparency_pct * 255 / 100);
@@ -839,7 +839,7 @@ namespace NaviModel
         }
         #endregion KpProvider
 
-        public LiveDataManager GetLiveDataManager(bool create)
+        public LiveDataManager GetLiveDataManager(bool create = true)
         {
             // Returns null when the realtime data feature is not licensed, even if create is true.
             if (!CheckProgramFeature(true, programFeatures.RealtimeData))

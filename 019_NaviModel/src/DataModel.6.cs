@@ -7,8 +7,6 @@ using CaltaTec;
 using Alvetro.Common.MGeometry;
 using System.Reflection;
 using Alvetro.Utils;
-using BaseSurvey = Alvetro.Common.DTM.BaseSurvey;
-using EProps = Alvetro.Utils.EPropertyStore;
 using DataIO;
 using NaviModel.ProjectTree;
 using Alvetro.Common.Utils;
@@ -22,12 +20,9 @@ using OpenTK;
 using OpenTK.Graphics;
 using Alvetro.GeneralObject;
 using Alvetro.Common.Model;
-using Alvetro.Common.Model.Face;
 using NaviModel.Background;
-using Alvetro.NaviSuiteCom;
 using NaviModel.VideoImaging;
 using IxbeLia.Dto;
-using Alvetro.Common.Model.Utils;
 using Newtonsoft.Json;
 using NaviModel.Runline;
 
@@ -136,7 +131,7 @@ namespace NaviModel
 		}
 
 
-		public EProject GetProjectManager(bool create)
+		public EProject GetProjectManager(bool create = true)
 		{
 			return GetManager<EProject>(create);
 		}
@@ -165,11 +160,11 @@ namespace NaviModel
 		{
 			return GetManager<NaviModel.ProjectTree.GraphsManager>(create);
 		}
-		public NaviModel.ProjectTree.VideoManager getVideoManager(bool create)
+		public NaviModel.ProjectTree.VideoManager getVideoManager(bool create = true)
 		{
 			return GetManager<NaviModel.ProjectTree.VideoManager>(create);
 		}
-		public NaviModel.ProjectTree.PipetrackerManager GetPipeTrackerManager(bool create)
+		public NaviModel.ProjectTree.PipetrackerManager GetPipeTrackerManager(bool create = true)
 		{
 			return GetManager<NaviModel.ProjectTree.PipetrackerManager>(create);
 		}
@@ -182,7 +177,7 @@ namespace NaviModel
 		{
 			return GetManager <NaviModel.ProjectTree.P5PipesManager>(create);
 		}
-		public NaviModel.ProjectTree.LinesManager GetDigitizedLineManager(bool create)
+		public NaviModel.ProjectTree.LinesManager GetDigitizedLineManager(bool create = true)
 		{
 			return GetManager<NaviModel.ProjectTree.LinesManager>(create);
 		}
@@ -198,13 +193,13 @@ namespace NaviModel
 		{
 			return GetManager<NaviModel.ProjectTree.CrossProfManager>(create);
 		}
-		public NaviModel.ProjectTree.E3DModelManager get3DModelManager(bool create)
+		public NaviModel.ProjectTree.E3DModelManager get3DModelManager(bool create = true)
 		{
 			return GetManager<NaviModel.ProjectTree.E3DModelManager>(create);
 		}
 		
 
-		public NaviModel.ProjectTree.SurveysManager GetSurveyManager(bool create)
+		public NaviModel.ProjectTree.SurveysManager GetSurveyManager(bool create = true)
 		{
 			return GetManager<NaviModel.ProjectTree.SurveysManager>(create);
 		}
@@ -249,12 +244,12 @@ namespace NaviModel
 		{
 			return GetManager<NaviModel.ProjectTree.CameraPathManager>(create);
 		}
-		public NaviModel.ProjectTree.WaypointManager GetWaypointManager(bool create)
+		public NaviModel.ProjectTree.WaypointManager GetWaypointManager(bool create = true)
 		{
 			return GetManager<NaviModel.ProjectTree.WaypointManager>(create);
 		}
 
-		public EOnline GetOnlineManager(bool create)
+		public EOnline GetOnlineManager(bool create = true)
 		{
 			return GetManager<EOnline>(create);
 		}
@@ -278,7 +273,7 @@ namespace NaviModel
 		/// constructor and adds it under the project. If there is no project node, the new manager
 		/// is returned without being added to the tree.
 		/// </summary>
-		public T GetManager<T>(bool create) where T : ENMSelectable
+		public T GetManager<T>(bool create = true) where T : ENMSelectable
 		{
 			var manager = getSelectable<T>();
 
@@ -297,7 +292,7 @@ namespace NaviModel
 			return manager;
 		}
 
-		public SyncRoot GetSyncRoot(bool create)
+		public SyncRoot GetSyncRoot(bool create = true)
 		{
 			var SyncRoot = getSelectable<SyncRoot>();
 			if (SyncRoot != null)
@@ -530,7 +525,7 @@ namespace NaviModel
 			}
 		}
 
-        public void SetInputListener(ENMSelectable inputListener, currenttool tool, string cursor)
+        public void SetInputListener(ENMSelectable inputListener, currenttool tool = null, string cursor = null)
         {
             var oldInput = m_InputListener;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Linq;
-using NaviModel.Rendering;
 using System.Windows.Forms;
 using SelroNor;
 using CaltaTec;
@@ -13,7 +12,6 @@ using System.Drawing;
 using System.Threading.Tasks;
 using System.Management;
 using Alvetro.Common.ESerializer;
-using TrackRecord = NaviModel.Tracking.TrackRecord;
 using Alvetro.Utils;
 
 namespace NaviModel
@@ -205,8 +203,8 @@ namespace NaviModel
                 if (geoid != null)
                 {
                     EVector3D V2 = geoid.EN2LonLat_deg(sEndPos_m * .01);
-                    sBRMessage += "\n" + fixedtag + "Lat " + EUtil.FormatWithLatUnit((double)V2.y);
-                    sBRMessage += "\n" + fixedtag + "Lon " + EUtil.FormatWithLonUnit((double)V2.x);
+                    sBRMessage += "\n" + fixedtag + "Lat " + ((double)V2.y).FormatWithLatUnit();
+                    sBRMessage += "\n" + fixedtag + "Lon " + ((double)V2.x).FormatWithLonUnit();
                 }
             }
             // MinValue means the frame has no time, so no time line is added.
@@ -350,6 +348,12 @@ namespace NaviModel
         public override void Update(ESelectable selectedObject)
         {
             OnUpdate(this, selectedObject);
+        }
+
+        /// <summary>Updates the views for the selected item.</summary>
+        public void Update()
+        {
+            Update(_selectedItem);
         }
         #endregion
         #region data
@@ -1040,7 +1044,7 @@ namespace NaviModel
 
             // Every 100th tick, a pending revision save runs on a master, remote or supervisor.
             // The flag is cleared before saving so a failed save is not retried every 100 ticks.
-            if ((ticks % 100 == 0) && Alvetro.Common.Utils.Temp.getBool("SaveProjectDueToRevisionNumberIncrement"))
+            if ((ticks % 100 == 0) && Alvetro.Common.Utils.Temp.getBool("SaveProjectDueToRevisionNumberIncrement", false))
             {
                 if (SyncRoot.IsMaster() || SyncRoot.IsRemote() || SyncRoot.IsSupervisor())
                 {

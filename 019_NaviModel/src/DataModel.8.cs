@@ -7,10 +7,8 @@ using Alvetro.Common.MGeometry;
 using Alvetro.MGeodesy;
 using Alvetro.Utils;
 using Alvetro.Utils.Usage;
-using NaviModel.CableBehaviour;
 using NaviModel.DrawingStructure;
 using NaviModel.Runline;
-using NaviModel.VesselInterface;
 using NaviModel.Workspace;
 using System;
 using System.Collections.Generic;
@@ -777,7 +775,7 @@ namespace NaviModel
 
         #region process
 
-        public void CalculateKP(List<EVector3D> vp, double dResolution_m, List<double> vkp, int i0, int i1)
+        public void CalculateKP(List<EVector3D> vp, double dResolution_m, List<double> vkp, int i0 = -1, int i1 = -1)
         {
             // Passing -1 for either index means the whole polyline is processed.
             if (i0 == -1 || i1 == -1)
@@ -1020,8 +1018,8 @@ namespace NaviModel
                 dss.method == NaviSuiteCommunication.dateshift.locatCorrect)
             {
                 eds = new Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem.AlvetroDatumShift();
-                eds.Name = Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem.AlvetroDatumShift.Methods.Bursa_Wolf_7_Param_Helmert.FriendlyName();
-                eds.Method = Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem.AlvetroDatumShift.Methods.Bursa_Wolf_7_Param_Helmert;
+                eds.Name = Alvetro.MGeodesy.Definitions.getReferenceSupport.itemDescription(Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem.AlvetroDatumShift.Methods.PARAMETERS_7);
+                eds.Method = Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem.AlvetroDatumShift.Methods.PARAMETERS_7;
                 eds.RotationX_sec = Geometry.rad2sec(dss.Rx);
                 eds.RotationY_sec = Geometry.rad2sec(dss.Ry);
                 eds.RotationZ_sec = Geometry.rad2sec(dss.Rz);
@@ -1035,11 +1033,11 @@ namespace NaviModel
             }
             // This is a separate if, not an else-if. The else branch below therefore applies to
             // every method other than NADCON, including the Helmert ones handled above.
-            if (dss.method == NaviSuiteCommunication.dateshift.NADCON)
+            if (dss.method == NaviSuiteCommunication.dateshift.DS_NADCON)
             {
                 eds = new Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem.AlvetroDatumShift();
 
-                eds.Method = Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem.AlvetroDatumShift.Methods.NADCON;
+                eds.Method = Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem.AlvetroDatumShift.Methods.DS_NADCON;
                 eds.NadConPath = "";
                 //  nadcon files are a pair with .laa and .loa extensions
                 //  - strip them off and look them up in the transformation directory instead.
@@ -1066,7 +1064,7 @@ namespace NaviModel
 
                 }
             }
-            else if (dss.method == NaviSuiteCommunication.dateshift.NoDateumShift)
+            else if (dss.method == NaviSuiteCommunication.dateshift.NO_DATUM_SHIFT)
             {
                 generalWarning = false;
             }

@@ -6,36 +6,26 @@ using Alvetro;
 using Alvetro.Common;
 using SelroNor;
 using Alvetro.Common.MGeometry;
-using NaviModel.SVS;
 using CaltaTec;
 using Alvetro.Common.ESerializer;
 using HIPS_IO;
 using Alvetro.Utils;
 using static SelroNor.NEDBAccess;
-using Alvetro.EMWCore;
 using Alvetro.DBIO;
 using System.IO.Compression;
 using System.Management;
-using TrackFile;
-using Alvetro.PCIO;
-using Alvetro.ImageIO;
 using Alvetro.MGeodesy.Definitions;
 using static CaltaTec.ECamera;
 using static CaltaTec.GLParameters;
 using NaviModel.ProjectStyles;
 
 using Alvetro.Common.Model;
-using Alvetro.Common.PDB;
 using Alvetro.Common.BasicStructure;
-using Alvetro.Common.Log;
 using Alvetro.Common.Utils;
 using System.Drawing;
 using NaviModel.Ixrario;
-using VideoUtils;
 using System.Reflection;
-using AlvetroEdits;
 
-using nmProtoLib;
 using Google.Protobuf.WellKnownTypes;
 
 namespace NaviModel {
@@ -379,7 +369,7 @@ namespace NaviModel {
 				af.ShowDialog();
 				return true;
 			} else if (command == "filetest") {
-				EStreamWriter sw = EFile.writeFile("c:\\temp\\filetest.txt");
+				System.IO.StreamWriter sw = EFile.writeFile("c:\\temp\\filetest.txt");
 				sw.WriteLine("TEST");
 				return true;
 			} else if (command == "donglerelease") {
@@ -616,7 +606,7 @@ namespace NaviModel {
 						TestRobotForm.iConnectionTestServer.StartTest();
 					}
 				} catch (Exception e) {
-					AlertCenter.AlertAbout.Error("517-975", e.Message);
+					Alvetro.Common.AlertCenter.AlertAbout.Error("517-975", e.Message);
 				}
 			}else if (command == "VelvorioConnectionTestStop") {
 				if (TestRobotForm.iConnectionTestServer != null) {

@@ -10,12 +10,7 @@ using NaviModel.Properties;
 using Alvetro.Common.Utils.Calculator;
 using System.Reflection;
 using System.Timers;
-using NaviModel.Navigate_Utilities;
 using NaviScanCommunication;
-using NaviModel.VesselDetails;
-using NaviModel.KP_Recalculation;
-using NaviModel.VesselDetails.VesselQueryData;
-using NaviModel.DataReplay.DataReplayer;
 using NaviModel.Workspace;
 using NaviModel.MOVE3;
 using Alvetro.Common.MGeometry;
@@ -490,7 +485,7 @@ namespace NaviModel
 
         internal void onNewPipe()
         {
-            PipesManager pm = GetPipesManager(true);
+            var pm = GetPipesManager(true);
             pm?.onNewPipe();
         }
 

@@ -21,7 +21,6 @@ using Alvetro.Common.ESerializer;
 using Alvetro.MGeodesy;
 
 using CaltaTec;
-using CaltaTec.ShaderUtils;
 using static CaltaTec.GLParameters;
 using static CaltaTec.ECamera;
 
@@ -37,32 +36,20 @@ using System.Runtime.ExceptionServices;
 using System.Security.Principal;
 using static Alvetro.AlvetroLock;
 using System.Linq.Expressions;
-using Alvetro.Common.DataModel;
 using static NaviModel.AsciiExportForm;
-using KPAxisRangeManager;
 using System.Windows;
 using static System.Security.Principal.WellKnownSidType;
 using System.IO.Compression;
 using System.Runtime.Remoting.Channels;
-using NaviModel.Workspace.tools;
 using NaviModel.Serialization;
-using Alvetro.Common.DataModel.V1.ProjectStyles;
-using NaviSuite.Interop;
-using NaviSuite.Interop.Communication;
-using Alvetro.Common.Common.V1.PickControl;
 using NaviModel.VideoDisplay;
-using NaviModel.Common.SeismicSource;
-using NaviSuite.Application;
 
 
 namespace NaviModel
 {
     using VideoDisplay;
-    using static AltimeterTrackLoader.AltimeterTrackLoader;
     using static GlobalSingleton;
-    using static NaviModel.FHandling.FileHandler;
 
-    using static NaviModel.Widgts.PKeyException;
 
     public partial class DataModel : ENMSelectable, SelroNor.IDocument, CaltaTec.IDrawRoot, Alvetro.Common.ESerializer.IObjectFactory, CaltaTec.GLParameters.IGraphicsErrorListener, CaltaTec.ECamera.IListener, AsciiExportForm.ErrorListener, Alvetro.Utils.ECrashLog.Method.ObjectFormater
     {

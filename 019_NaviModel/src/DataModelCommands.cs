@@ -19,7 +19,6 @@ using System.Threading;
 using NaviModel.Tools;
 using NaviModel.Pointcloud;
 using static NaviModel.Workspace.Functions;
-using Alvetro.Common.Model.ImageReader;
 
 namespace NaviModel
 {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Alvetro.DBIO;
 using Alvetro.Common.DTM;
 using Alvetro.Common.DTM.DTM;
 using Alvetro.Common.DTM.DTM.Points.Serialization;

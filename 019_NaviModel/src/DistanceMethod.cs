@@ -28,6 +28,15 @@ namespace NaviModel {
     public virtual void Serialize(ESerializer ser) {
 
     }
+
+    /// <summary>A distance method keeps no lists.</summary>
+    public virtual void SerializeList(string sListName, List<ESerializable> v, bool bSaving) {
+    }
+
+    /// <summary>The class name, which the project file stores to make the method again.</summary>
+    public virtual string GetTypeName() {
+      return GetType().Name;
+    }
     public virtual bool isDirty() {
       return false;
     }

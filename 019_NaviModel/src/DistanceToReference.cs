@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Alvetro.Common.MGeometry;
 using System.Windows.Forms;
 using Alvetro.Utils;
-using MGeod = MGeodesy;
+using MGeod = Alvetro.MGeodesy;
 using OpenTK.Graphics.OpenGL;
 
 

@@ -617,7 +617,7 @@ namespace NaviModel
 
             public void Serialize(ESerializer ser)
             {
-                ser.SerializeList<EVector3D>(ref track, "TrackPoints");
+                ser.SerializeList(ref track, "TrackPoints");
 
                 ser.SerializeList<DateTime>(ref trackt, "TrackTimes",
                 new Func<DateTime, string>(ToString),
@@ -1799,7 +1799,7 @@ namespace NaviModel
 
             if (!m_Object.IsValid())
                 return false;
-            eGl.PushAttributes(eGl.AttributeMask.Enable, eGl.AttributeMask.Current);
+            eGl.PushAttributes(eGl.AttributeMask.EnableBit, eGl.AttributeMask.CurrentBit);
             eGl.PushMatrix();
 
             EVector3D targetENZ = glp.Camera.TargetENZ_cm;
@@ -1967,7 +1967,7 @@ namespace NaviModel
                 drawFlatShape(Glp, p);
             }
             
-            eGl.PushAttributes(eGl.AttributeMask.Enable, eGl.AttributeMask.Current);
+            eGl.PushAttributes(eGl.AttributeMask.EnableBit, eGl.AttributeMask.CurrentBit);
 
             eGl.DisableLighting();
             eGl.DisableTexture2D();
@@ -2000,7 +2000,7 @@ namespace NaviModel
 
         private bool shouldDrawName(GLParameters Glp, EVector3D p)
         {
-            if (Glp.StaticPar.ClippingMode == EStaticParameters.ClippingModes.Off)
+            if (Glp.StaticPar.ClippingMode == EStaticParameters.ClippingModes.None)
                 return true;
 
             EVector3D normal = Glp.StaticPar.ClippingPlaneNormal;
@@ -2101,7 +2101,7 @@ namespace NaviModel
         /// <param name="p"></param>
         protected virtual void DrawLineModel(GLParameters Glp, EVector3D p)
         {
-            eGl.PushAttributes(eGl.AttributeMask.Line, eGl.AttributeMask.Current);
+            eGl.PushAttributes(eGl.AttributeMask.LineBit, eGl.AttributeMask.CurrentBit);
             eGl.PushMatrix();
 
             int width = 1;
@@ -2204,8 +2204,8 @@ namespace NaviModel
                 int[] p = EUtil.getPixelsFromBitmap(b, out w, out h);
                 shadow.genTexture();
                 eGl.BindTexture2D(shadow.ID);
-                eGl.Texture2DMinMagFilter(eGl.eTextureMinFilter.LINEAR);
-                eGl.Texture2DWrap(eGl.eTextureWrapMode.REPEAT);
+                eGl.Texture2DMinMagFilter(eGl.eTextureMinFilter.Linear);
+                eGl.Texture2DWrap(eGl.eTextureWrapMode.Repeat);
                 eGl.TexImage2DAlpha(w, h, p);
             }
         }

@@ -522,7 +522,7 @@ namespace NaviModel
         private void Draw3DModel(GLParameters glp)
         {
             // Objects outside the view are culled before any GL state is pushed.
-            if (glp.Camera.CalculateClipCode(GetBoundingBox()) == ECamera.ClipCode.OUTSIDE_SCREEN)
+            if (glp.Camera.CalculateClipCode(GetBoundingBox()) == ECamera.ClipCode.Outside)
                 return;
 
             if (Model3D == null)
@@ -531,7 +531,7 @@ namespace NaviModel
 
             if (!Model3D.IsValid())
                 return;
-            eGl.PushAttributes(eGl.AttributeMask.ENABLE_BIT, eGl.AttributeMask.CURRENT_BIT);
+            eGl.PushAttributes(eGl.AttributeMask.EnableBit, eGl.AttributeMask.CurrentBit);
             eGl.PushMatrix();
             var trans = glp.Camera.TargetENZ_cm;
             // Drawn relative to the camera target in centimetres, which keeps the numbers small

@@ -14,6 +14,7 @@ using System.Threading;
 using System.Drawing;
 using System.Linq;
 using Alvetro.Common.BasicStructure.Models3D.Util;
+using Utils = Alvetro.Common.Utils.Utils;
 using Alvetro.Common.Model3D.DataModels;
 using Alvetro.Common.BasicStructure.Models3D;
 using NaviModel.Models3D;
@@ -495,7 +496,7 @@ namespace NaviModel
             }
 
             var children = new List<INode3D>(eNode.ChildrenNodes.Count);
-            foreach (var enode in eNode.ChildrenNodes)
+            foreach (ENode enode in eNode.ChildrenNodes)
             {
                 var child = ConvertToModel3DNode(enode, allMaterials);
                 child.Parent = node;
@@ -575,7 +576,7 @@ namespace NaviModel
                 }
             }
 
-            foreach (var n in node.ChildrenNodes)
+            foreach (ENode n in node.ChildrenNodes)
                 AssignNodeIdToPointsRecursively(n);
         }
 
@@ -706,7 +707,7 @@ namespace NaviModel
 
             modelDatabase.AddNodes(node3D, false);
 
-            foreach (var n in node.ChildrenNodes)
+            foreach (ENode n in node.ChildrenNodes)
                 InsertInModel3DDatabaseRecursively(pcDatabase, modelDatabase, srcID, n, recordsPerNode);
         }
 
@@ -777,7 +778,7 @@ namespace NaviModel
                     AddRecordsInBuffer(pcDatabase, pb, atInfo, srcID, recordsPerNode[node.Name]);
             }
 
-            foreach (var n in node.ChildrenNodes)
+            foreach (ENode n in node.ChildrenNodes)
                 InsertInPointcloudDatabaseRecursively(pcDatabase, srcID, n, recordsPerNode);
         }
 
@@ -1225,7 +1226,7 @@ namespace NaviModel
                     }
 
                     eGl.PushMatrix();
-                    eGl.PushAttributes(eGl.AttributeMask.TEXTURE_BIT, eGl.AttributeMask.ENABLE_BIT);
+                    eGl.PushAttributes(eGl.AttributeMask.TextureBit, eGl.AttributeMask.EnableBit);
                     eGl.EnableTexture2D();
                     {
                         ShadersManager.modelShader.SetUniformMat4x4("modelViewMatrix", eGl.GetModelViewMatrixF(), false);
@@ -1413,7 +1414,7 @@ namespace NaviModel
                     {
                         // Texture state is pushed and popped so the binding and wrap or filter
                         // changes do not leak into other drawing.
-                        eGl.PushAttributes(eGl.AttributeMask.TEXTURE_BIT);
+                        eGl.PushAttributes(eGl.AttributeMask.TextureBit);
                         {
                             var texObject = GL.GenTexture();
                             GL.BindTexture(TextureTarget.Texture2D, texObject);

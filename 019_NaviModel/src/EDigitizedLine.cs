@@ -31,7 +31,7 @@ namespace NaviModel
 	/// A digitized survey line whose points are held in centimetres, with a KP (chainage) per
 	/// point, a KP-sorted copy for drawing, and QC ranges of bad cover or pipe data.
 	/// </summary>
-	public class EDigitizedLine : EDigitizer, Alvetro.Utils.Importable, IEVector3DList, PolylineCollectionParameters.IModifyPolylineExtras, IManipulatable
+	public partial class EDigitizedLine : EDigitizer, Alvetro.Utils.Importable, IEVector3DList, PolylineCollectionParameters.IModifyPolylineExtras, IManipulatable
 	{
 		/// <summary>
 		/// Default name of a digitized line
@@ -814,7 +814,7 @@ namespace NaviModel
 				{
 					{
 						Pen pen = new Pen(color);
-						vRet.Add(new KpAxisWindow.KPAxisRange(m_dMinKP, m_dMaxKP, color: pen, category: sNames));
+						vRet.Add(new KpAxisWindow.KPAxisRange(m_dMinKP, m_dMaxKP, pen, sNames));
 					}
 				}
 
@@ -823,7 +823,7 @@ namespace NaviModel
 					Pen pen = new Pen(Color.Red);
 					for (int i = 0; i < m_vBadCover.Count; ++i)
 					{
-						vRet.Add(new KpAxisWindow.KPAxisRange(m_vBadCover[i].kp0, m_vBadCover[i].kp1, color: pen, category: sNames));
+						vRet.Add(new KpAxisWindow.KPAxisRange(m_vBadCover[i].kp0, m_vBadCover[i].kp1, pen, sNames));
 					}
 				}
 
@@ -832,7 +832,7 @@ namespace NaviModel
 					Pen pen = new Pen(Color.Red);
 					for (int i = 0; i < m_vBadPipe.Count; ++i)
 					{
-						vRet.Add(new KpAxisWindow.KPAxisRange(m_vBadPipe[i].kp0, m_vBadPipe[i].kp1, color: pen, category: sNames));
+						vRet.Add(new KpAxisWindow.KPAxisRange(m_vBadPipe[i].kp0, m_vBadPipe[i].kp1, pen, sNames));
 					}
 				}
 			}
@@ -896,8 +896,8 @@ namespace NaviModel
 			EVector3D target = glp.Camera.TargetENZ_cm;
 			List<EarClippingTriangulation.Triangle> triangles = EarClippingTriangulation.ear_clipping(m_vPointList_cm);
 
-			eGl.PushAttributes(eGl.AttributeMask.kGlColorBufferBit);
-			eGl.glColor3(0x808080);
+			eGl.PushAttributes(eGl.AttributeMask.ColorBufferBit);
+			eGl.glColor(0x808080);
 			eGl.BeginTriangles();
 			for (int i = 0; i < triangles.Count; i++)
 			{
@@ -907,7 +907,7 @@ namespace NaviModel
 			}
 			eGl.End();
 
-			eGl.glColor3(0);
+			eGl.glColor(0);
 			for (int i = 0; i < triangles.Count; i++)
 			{
 				eGl.BeginLineLoop();
@@ -1004,7 +1004,7 @@ namespace NaviModel
 		private void drawClusters(GLParameters glp, double d_m, List<List<DBScanClustering.Point>> gg)
 		{
 			EVector3D target = glp.Camera.TargetENZ_cm;
-			eGl.PushAttributes(eGl.AttributeMask.kGlColorBufferBit);
+			eGl.PushAttributes(eGl.AttributeMask.ColorBufferBit);
 			eGl.PointSize(12);
 			Random rnd = new Random(123);
 			for (int i = 0; i < gg.Count; i++)
@@ -1131,7 +1131,7 @@ namespace NaviModel
 				source = smoothed;
 			}
 
-			eGl.PushAttributes(eGl.AttributeMask.kGlColorBufferBit, eGl.AttributeMask.kPointBit);
+			eGl.PushAttributes(eGl.AttributeMask.ColorBufferBit, eGl.AttributeMask.PointBit);
 			eGl.PointSize(3);
 			eGl.glColor((byte)255, (byte)0, (byte)0);
 			eGl.BeginLineStrip();
@@ -1376,7 +1376,7 @@ namespace NaviModel
 			if (c == null)
 				return;
 
-			eGl.PushAttributes(eGl.AttributeMask.kGlColorBufferBit, eGl.AttributeMask.kLineBit);
+			eGl.PushAttributes(eGl.AttributeMask.ColorBufferBit, eGl.AttributeMask.LineBit);
 			eGl.glColor(Color.DarkGoldenrod);
 			eGl.LineWidth(2);
 			glp.DrawSphereManip(new EVector3D(c.center), 1);
@@ -1410,14 +1410,14 @@ namespace NaviModel
 			box.Add(Glp.Camera.TargetENZ_cm);
 			box.Inflate(Glp.Camera.CameraDistance_cm * 0.03);
 			EPolygon2D.ClipCodes code = polygon.calculateClipCode(box);
-			eGl.PushAttributes(eGl.AttributeMask.kGlColorBufferBit);
-			if (code == EPolygon2D.ClipCodes.Inside)
+			eGl.PushAttributes(eGl.AttributeMask.ColorBufferBit);
+			if (code == EPolygon2D.ClipCodes.BoxInsidePolygon)
 				eGl.glColor((byte)0, (byte)255, (byte)0);
-			if (code == EPolygon2D.ClipCodes.Outside)
+			if (code == EPolygon2D.ClipCodes.BoxOusidePolygon)
 				eGl.glColor((byte)255, (byte)0, (byte)0);
-			if (code == EPolygon2D.ClipCodes.Intersects)
+			if (code == EPolygon2D.ClipCodes.BoxIntersecting)
 				eGl.glColor((byte)255, (byte)255, (byte)0);
-			if (code == EPolygon2D.ClipCodes.Surrounds)
+			if (code == EPolygon2D.ClipCodes.PolygonInsideBox)
 				eGl.glColor((byte)0, (byte)0, (byte)255);
 			Glp.DrawLineBoxAbs(box);
 			eGl.PopAttributes();
@@ -1558,7 +1558,7 @@ namespace NaviModel
 			List<int[]> innerCells = new List<int[]>();
 			List<int[]> boundaryCells = new List<int[]>();
 			Geometry.getTilesInBoundary(boundary, cellSize, boundaryCells, innerCells);
-			eGl.PushAttributes(eGl.AttributeMask.kGlColorBufferBit);
+			eGl.PushAttributes(eGl.AttributeMask.ColorBufferBit);
 			eGl.glColor((byte)255, (byte)0, (byte)0, (byte)255);
 			drawCells(cellSize, boundaryCells, glp);
 			eGl.glColor((byte)0, (byte)255, (byte)0, (byte)128);
@@ -1571,7 +1571,7 @@ namespace NaviModel
 			double cellSize = 100;
 			List<EBoundingBox> first, second;
 			LocalGeometry.getTilesInBoundary(getPolylineCollectionBoundary(0.01), cellSize, out first, out second);
-			eGl.PushAttributes(eGl.AttributeMask.kGlColorBufferBit);
+			eGl.PushAttributes(eGl.AttributeMask.ColorBufferBit);
 			eGl.glColor((byte)255, (byte)0, (byte)0, (byte)255);
 			drawCells(first, glp);
 			eGl.glColor((byte)0, (byte)255, (byte)0, (byte)128);
@@ -1708,7 +1708,7 @@ namespace NaviModel
 			if (points.Count < 3)
 				return;
 
-			eGl.PushAttributes(eGl.AttributeMask.kGlColorBufferBit);
+			eGl.PushAttributes(eGl.AttributeMask.ColorBufferBit);
 			List<EVector3D> rounded = new List<EVector3D>();
 			rounded.Add(points[0]);
 			double radius = GlobalSingleton.DataModel.getSliderValue("Radius", 0, 50000, 100, false);
@@ -2716,7 +2716,7 @@ namespace NaviModel
 			}
 			UpdateSortedLists();
 			NotifyRangeChanged(pme.kprangebeg, pme.kprangeend, pme.boxofchange);
-			GetDataModel().GetHistory().AddEvent(pme);
+			GetDataModel().GetHistory().AddEvent(pme, false);
 			Refresh();
 		}
 
@@ -2749,7 +2749,7 @@ namespace NaviModel
                     if (m_vKP[i] < pme.kprangebeg) pme.kprangebeg = m_vKP[i];
                     if (m_vKP[i] > pme.kprangeend) pme.kprangeend = m_vKP[i];
                 }
-                GetDataModel().GetHistory().AddEvent(pme);
+                GetDataModel().GetHistory().AddEvent(pme, false);
                 UpdateSortedLists();
                 NotifyRangeChanged(pme.kprangebeg, pme.kprangeend, pme.boxofchange);
             }
@@ -2783,7 +2783,7 @@ namespace NaviModel
                 if (m_vKP[i] < pme.kprangebeg) pme.kprangebeg = m_vKP[i];
                 if (m_vKP[i] > pme.kprangeend) pme.kprangeend = m_vKP[i];
             }
-            GetDataModel().GetHistory().AddEvent(pme);
+            GetDataModel().GetHistory().AddEvent(pme, false);
             UpdateSortedLists();
             NotifyRangeChanged(pme.kprangebeg, pme.kprangeend, pme.boxofchange);
         }
@@ -3208,8 +3208,8 @@ namespace NaviModel
 				bool bAllowNext = m_eMouseMode == mousemode.nothing || m_eMouseMode == mousemode.dragging && m_eDragMode == dragmode.towardsnext;
 
 				eGl.PushAttributes(
-					eGl.AttributeMask.kGlColorBufferBit,
-					eGl.AttributeMask.kLineBit);
+					eGl.AttributeMask.ColorBufferBit,
+					eGl.AttributeMask.LineBit);
 
 				eGl.LineWidth(4);
 
@@ -3443,7 +3443,7 @@ namespace NaviModel
 				ce.kprangeend = m_vKP.Count > 0 ? m_vKP.Last() : -1e300;
                 ce.boxofchange = new EBoundingBox();
                 ce.boxofchange.Add(m_vPointList_cm);
-                GetDataModel().GetHistory().AddEvent(ce);
+                GetDataModel().GetHistory().AddEvent(ce, false);
 
                 UpdateSortedLists();
                 NotifyRangeChanged(ce.kprangebeg, ce.kprangeend, ce.boxofchange);

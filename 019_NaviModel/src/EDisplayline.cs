@@ -268,7 +268,7 @@ namespace NaviModel
         {
             // Points pass to callers in metres, scaled by 0.01, and are scaled back by 100 when
             // changes are applied.
-            if (pcp.t == PolylineCollectionParameters.polylineTask.getPolylineCapabilities)
+            if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
             {
                 pcp.canApplyChanges = true;
                 pcp.isBoundary = true;

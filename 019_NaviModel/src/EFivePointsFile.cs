@@ -324,7 +324,7 @@ namespace NaviModel
         public override void DrawGL(GLParameters Glp)
         {
             // Colour and polygon state changed by the drawing steps are restored on pop.
-            eGl.PushAttributes(eGl.AttributeMask.CURRENT_BIT, eGl.AttributeMask.POLYGON_BIT);
+            eGl.PushAttributes(eGl.AttributeMask.CurrentBit, eGl.AttributeMask.PolygonBit);
             drawPipeTube(Glp);
             drawPolylines(Glp);
             drawDraggedPoint(Glp);

@@ -203,7 +203,7 @@ namespace NaviModel
 
 		public override bool getPolylineCollection(PolylineCollectionParameters pcp)
 		{
-			if (pcp.t == PolylineCollectionParameters.polylineTask.setup)
+			if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
 			{
 				pcp.canApplyChanges = true;
 				pcp.isSingleLine = true;
@@ -424,10 +424,10 @@ namespace NaviModel
 					EPipesManager.FindKpRange(ref dStartKP, ref dEndKP);
 				});
 			}
-			KpRange kpRange = GUI.GetKpRangeFromUser(RL.StartKP, RL.EndKP);
+			KpRange kpRange = UI.GUI.GetKpRangeFromUser(RL.StartKP, RL.EndKP);
 			if (kpRange != null)
 			{
-				if (kpRange.action == KpRange.Action.UseValues)
+				if (kpRange.action == KpRange.Action.OK)
 				{
 					MoveFlagToTrench(side, kpRange.kp0, kpRange.kp1);
 				}
@@ -725,16 +725,16 @@ namespace NaviModel
 			{
 				if(m_pipe.m_PipeInformation[index].m_sBurialStatus == "Covered")
 				{
-					return EPolyline3D.symbol.Flag;
+					return EPolyline3D.symbol.flag;
 				}
 				else
 				{
-					return EPolyline3D.symbol.None;
+					return EPolyline3D.symbol.none;
 				}
 			}
 			else
 			{
-				return EPolyline3D.symbol.Flag;
+				return EPolyline3D.symbol.flag;
 			}
 		}
 

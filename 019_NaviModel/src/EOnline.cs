@@ -10,7 +10,6 @@ using CaltaTec;
 using EJoystick;
 using NaviModel.DDS;
 using NaviModel.DeepLearning;
-using NaviModel.Helpers;
 using NaviModel.OceanBottomNode;
 using NaviModel.OnlineConnection;
 using NaviModel.Photogrammetry;
@@ -279,7 +278,7 @@ namespace NaviModel
 
                 if (online != null)
                 {
-                    AlvetroOnline.searchResult sr = online.SearchServer(ipep.Address);
+                    AlvetroOnline.searchResult sr = online.SearchServers(ipep.Address).FirstOrDefault();
                     if (sr != null)
                     {
                         online.connect(sr);

@@ -1,12 +1,10 @@
 using CefSharp;
 using Alvetro;
 using SelroNor;
-using Alvetro.EUtil;
-using Alvetro.EUtil.Conversion;
-using Alvetro.EUtil.Generic;
+using Alvetro.Utils;
 using Alvetro.Utils;
 using SelroNor;
-using EUtils;
+using Alvetro.Utils;
 using Google.Protobuf.WellKnownTypes;
 using Alvetro.MGeodesy;
 using Models3D;
@@ -65,7 +63,7 @@ namespace NaviModel
                 glp.DrawString(pt, hf.tostring(), DrawingAlignment_enum.TOPLEFT, 2, true);
                 // Colour and enable state are saved so that the lit highlight sphere does not leak
                 // state into later drawing.
-                CaltaTec.eGl.PushAttributes(new CaltaTec.eGl.AttributeMask[] { CaltaTec.eGl.AttributeMask.GL_CURRENT_BIT | CaltaTec.eGl.AttributeMask.GL_ENABLE_BIT });
+                CaltaTec.eGl.PushAttributes(new CaltaTec.eGl.AttributeMask[] { CaltaTec.eGl.AttributeMask.CurrentBit | CaltaTec.eGl.AttributeMask.EnableBit });
                 CaltaTec.eGl.PushMatrix();
                 CaltaTec.eGl.glTranslate(pt.x - targetENZ_cm.x, pt.y - targetENZ_cm.y, pt.z - targetENZ_cm.z);
                 glp.CameraLightBeg();
@@ -89,7 +87,7 @@ namespace NaviModel
 
             if (m_bTextureMapped)
             {
-                CaltaTec.eGl.PushAttributes(CaltaTec.eGl.AttributeMask.GL_TEXTURE_BIT);
+                CaltaTec.eGl.PushAttributes(CaltaTec.eGl.AttributeMask.TextureBit);
                 DataModel dataModel = GetDataModel();
                 // The texture is created once and shared through the data model by all pipes.
                 if (dataModel.m_PipeTexture == null)

@@ -68,13 +68,13 @@ namespace NaviModel
                                     ECrashLog.sLogAssert(m_vPoints_cm[i] != null, 67758431);
                                     switch (digiLine.EModel.m_GetZFrom)
                                     {
-                                        case GetZOptions.Average:
+                                        case GetZOptions.InterpolateZ:
                                             // With Average the XY comes from the digitized line,
                                             // but z is marked invalid so it gets interpolated from
                                             // neighbours after the loop.
                                             m_vPoints_cm[i].z = EVector3D.INVALID_Z_COORD;
                                             break;
-                                        case GetZOptions.UseBestZ:
+                                        case GetZOptions.PipetrackerZ:
                                             // With UseBestZ the XY is kept, and the pipetracker
                                             // step below may still replace z.
                                             bKeepTrying = true;
@@ -203,10 +203,10 @@ namespace NaviModel
                                     
                                     switch (digiLine.EModel.m_GetZFrom)
                                     {
-                                        case GetZOptions.Average:
+                                        case GetZOptions.InterpolateZ:
                                             tempvPoints_cm[i].z = EVector3D.INVALID_Z_COORD;
                                             break;
-                                        case GetZOptions.UseBestZ:
+                                        case GetZOptions.PipetrackerZ:
                                             bKeepTrying = true;
                                             break;
                                     }

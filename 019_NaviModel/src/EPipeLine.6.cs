@@ -828,7 +828,7 @@ namespace NaviModel
                         int Bottom = (int)(m_vPoints_cm[i].y - (m_dRawPointGatherWidth * 0.5));
                         int size = (int)Math.Ceiling(m_dRawPointGatherWidth);
 
-                        DatabaseRecord[] currentRecords = ((DBSurvey)sur).tree.db.getPointsInBox(Left, Bottom, size, int.MaxValue, true);
+                        var currentRecords = ((DBSurvey)sur).tree.db.getPointsInBox(Left, Bottom, size, int.MaxValue, true);
                         foreach (var item in currentRecords)
                             measuredPoints.Add(new EVector3D(item.E_cm_asInteger, item.N_cm_asInteger, item.Depth_cm_asInteger));
                     }

@@ -186,7 +186,7 @@ namespace NaviModel
                 // used throughout this file, and it is written even for a missing record. When a
                 // survey exists, GetDTMZ gets the raw centimetre coordinates and only its result
                 // is scaled.
-                EMWCore.BaseSurvey srvy = GetSurvey();
+                BaseSurvey srvy = GetSurvey();
                 for (int i = iBeg; i <= iEnd; i += ss)
                 {
                     TrackRecord rec = GetTrackRecord(i);
@@ -346,7 +346,7 @@ namespace NaviModel
 
 
                 EVector3D rov = new EVector3D();
-                EMWCore.BaseSurvey srvy = GetSurvey();
+                BaseSurvey srvy = GetSurvey();
                 for (int i = iBeg; i <= iEnd; i += ss)
                 {
                     string val = "0.00";
@@ -446,7 +446,7 @@ namespace NaviModel
                 cd.Properties.AddPropertie(new AsciiExportForm.PropertyObject.DGCObject("Number of points", this, "m_nNumberOfPoints", "Number of points", 1));
                 cd.Properties.AddPropertie(new AsciiExportForm.PropertyObject.DGCObject("Raw point profile thickness", this, "RawProfileThickness_m", "Raw point profile thickness", 1));
 
-                EMWCore.BaseSurvey srvy = GetSurvey();
+                BaseSurvey srvy = GetSurvey();
 
                 EVector3D rov = new EVector3D();
                 EVector2D normal = new EVector2D();

@@ -560,9 +560,9 @@ namespace NaviModel
 			}
 			
 			EventType startevent = (EventType)form.begCombo.SelectedItem;
-			EventType endevent = (EventType)form.endCombo.SelectedItem;
+			EventType stopevent = (EventType)form.endCombo.SelectedItem;
 			string begevent = startevent.EModel.Name;
-			string endevent = endevent.EModel.Name;
+			string endevent = stopevent.EModel.Name;
 			string action = form.actionCombo.SelectedItem.ToString();
 
 			// The choices are stored by event model name and action text, and are matched back by
@@ -572,7 +572,7 @@ namespace NaviModel
 			Recent.setString("ApplyBurialStatusAction", action);
 			
 			List<Event.Event> events = startevent.getSelectables<Event.Event>();
-			events.AddRange(endevent.getSelectables<Event.Event>());
+			events.AddRange(stopevent.getSelectables<Event.Event>());
 			// Start and end events are merged into one sorted list, so pairing relies on the Event
 			// ordering putting a start before its end.
 			events.Sort();
@@ -653,7 +653,7 @@ namespace NaviModel
         {
             switch (pcp.t)
             {
-                case PolylineCollectionParameters.polylineTask.capabilities:
+                case PolylineCollectionParameters.polylineTask.collectCapabilities:
                     return CollectCapabilities(pcp);
                 case PolylineCollectionParameters.polylineTask.getPolylines:
                     return GetPolylines(pcp);

@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using EUtils;
+using Alvetro.Utils;
 using System.Drawing;
 using System.Resources;
 using System.Xml.Serialization;
-using EProperties = EUtils.EProperties;
 
 // ReSharper disable ForCanBeConvertedToForeach
 // ReSharper disable InconsistentNaming
@@ -34,7 +33,6 @@ namespace NaviModel
 
         using Newtonsoft.Json;
         using System.Xml.Serialization;
-        using EProperties = Alvetro.Utils.EProperties;
 
         using NaviModel.CrossProfileAnalyzers;
         using System.Collections.Concurrent;
@@ -124,13 +122,13 @@ namespace NaviModel
         /// </summary>
         public EPipeLine()
         {
-            Name = "Pipe";
+            EModel.Name = "Pipe";
         }
 
 
         public EPipeLine(ProjectSettings q)
         {
-            Name = "Pipe";
+            EModel.Name = "Pipe";
 
             InitFromXML(q);
 
@@ -417,7 +415,7 @@ namespace NaviModel
 
         public override string ToString()
         {
-            return Name;
+            return EModel.Name;
         }
 
         public override void SetSelected(bool bSelected)
@@ -455,7 +453,7 @@ namespace NaviModel
             AlignAndCollectPipeInformation(ca.kp0, ca.kp1, true, true, true);
         }
 
-        public void CalculateIndexRange(double kp0, double kp1, out int i0, out int i1, bool plus)
+        public void CalculateIndexRange(double kp0, double kp1, out int i0, out int i1, bool plus = false)
         {
             Geometry.CalculateIndexRange(kp0, kp1, m_vKPList, out i0, out i1, plus);
         }
@@ -594,7 +592,7 @@ namespace NaviModel
             toPipe.m_minKP = fromPipe.m_minKP;
             toPipe.m_maxKP = fromPipe.m_maxKP;
             toPipe.m_deltaKp = fromPipe.m_deltaKp;
-            toPipe.Name = fromPipe.Name;
+            toPipe.EModel.Name = fromPipe.EModel.Name;
             toPipe.m_vNormals = cloneNormals(fromPipe);
             toPipe.m_nLoadedFromEFFVersion = fromPipe.m_nLoadedFromEFFVersion;
             toPipe.m_bRangeOrStepChanged = fromPipe.m_bRangeOrStepChanged;
@@ -686,7 +684,7 @@ namespace NaviModel
                 return;
             }
 
-            profile.drawPolyline(this, g, m_polyline, Name, EProfile.profileDefinition.PointSymbol.Circle, false);
+            profile.drawPolyline(this, g, m_polyline, EModel.Name, EProfile.profileDefinition.PointSymbol.Circle, false);
         }
 
         public override void collectKpAxisObjects(List<KpAxisDrawable> v)

@@ -981,7 +981,7 @@ namespace NaviModel
                 if (type == EDigitizedLine.Types.Pipe)
                     return mode == MouseMode.ClickToMoveDigiPipe;
 
-                if (type == EDigitizedLine.Types.Unknown)
+                if (type == EDigitizedLine.Types.None)
                     return mode == MouseMode.ClickToMoveDigiNone;
 
 

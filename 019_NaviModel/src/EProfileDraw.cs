@@ -603,7 +603,7 @@ namespace NaviModel
                                         continue;
 
 
-                                    if( line.getSymbolAtIndex( ic ) != ByteColor.Types.None )
+                                    if( (line.getSymbolAtIndexFunc?.Invoke( ic ) ?? EPolyline3D.symbol.none) != EPolyline3D.symbol.none )
                                     {
                                         double numPixelwidth = 0;
                                         double numPixelheigth = 0;

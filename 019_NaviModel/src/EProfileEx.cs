@@ -524,7 +524,7 @@ namespace NaviModel
             double size = glp.Camera.LogicSize_cm(100, pos);
             
             eGl.PushMatrix();
-            eGl.PushAttributes(eGl.AttributeMask.ENABLE_BIT, eGl.AttributeMask.LINE_BIT);
+            eGl.PushAttributes(eGl.AttributeMask.EnableBit, eGl.AttributeMask.LineBit);
             eGl.glColor(GlobalSingleton.getMouseCursorColor());
             eGl.LineWidth(3);
             eGl.glTranslate(pos.x - target.x, pos.y - target.y, pos.z - target.z);

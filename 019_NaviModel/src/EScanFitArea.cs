@@ -256,7 +256,7 @@ namespace NaviModel
                 // collect all points from overlapping chunks
                 List<Tuple<DatabaseRecord, RawPointEater.fullData>> rawP = new List<Tuple<DatabaseRecord, RawPointEater.fullData>>();
                 // for fast access always process whole chunks
-                var y = db.tree.db.pointDB.iteratePointsInPolygon(poly).Where(xx => xx.Count != 0);
+                var y = db.tree.db.pointDB.iteratePointsInPolygon(poly, null).Where(xx => xx.Count != 0);
                 foreach (var chunk in y)
                 {
                     foreach (var pRec in chunk)

@@ -416,11 +416,10 @@ namespace NaviModel
         public override void GetContextMenuItems(System.Windows.Forms.ToolStripItemCollection items)
         {
             base.GetContextMenuItems(items);
-            var sync = SyncRoot;
-            if (sync.IsMaster())
+            if (SyncRoot.IsMaster())
                 items.Add("Update Remotes");
 
-            if (sync.UsesRemoteService())
+            if (SyncRoot.UsesRemoteService())
             {
                 items.Add(new System.Windows.Forms.ToolStripSeparator());
 
@@ -435,8 +434,7 @@ namespace NaviModel
 			// "Update Remotes" first when master, then "Show Comparison with Master".
 			nIndex = base.OnContextMenuCommand(nIndex);
 
-            var sync = SyncRoot;
-            if (sync.IsMaster())
+            if (SyncRoot.IsMaster())
             {
                 if (nIndex-- == 0)
                 {
@@ -446,7 +444,7 @@ namespace NaviModel
 
             // The separators added in GetContextMenuItems are not counted here, so only the two
             // text items consume indices.
-            if (sync.UsesRemoteService())
+            if (SyncRoot.UsesRemoteService())
         {
             if (nIndex-- == 0)
             {

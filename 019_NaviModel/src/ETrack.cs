@@ -182,7 +182,7 @@ namespace NaviModel
 
         public override bool getPolylineCollection(PolylineCollectionParameters pcp)
         {
-            if (pcp.t == PolylineCollectionParameters.polylineTask.getPointList)
+            if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
             {
                 pcp.isSingleLine = true;
                 pcp.canApplyChanges = true;
@@ -699,15 +699,15 @@ namespace NaviModel
                 pitch = tr.m_pitch;
                 heading = tr.m_heading;
                 TrackLine.drawCS(Glp, tr);
-                GlobalSingleton.LiveDataHandler.AddPosition(this, new EVector3D(tr.x * 0.01, tr.y * 0.01, tr.z * 0.01), "Position");
+                GlobalSingleton.LiveDataHandler.AddPosition(this, new EVector3D(tr.x * 0.01, tr.y * 0.01, tr.z * 0.01), "Position", "Track");
             }
             else
             {
-                GlobalSingleton.LiveDataHandler.AddPosition(this, EVector3D.NaN, "Position");
+                GlobalSingleton.LiveDataHandler.AddPosition(this, EVector3D.NaN, "Position", "Track");
             }
-            GlobalSingleton.LiveDataHandler.AddDataWithDegreeUnit(this, roll, "Roll");
-            GlobalSingleton.LiveDataHandler.AddDataWithDegreeUnit(this, pitch, "Pitch");
-            GlobalSingleton.LiveDataHandler.AddDataWithDegreeUnit(this, heading, "Heading");
+            GlobalSingleton.LiveDataHandler.AddDataWithDegreeUnit(this, roll, "Roll", "Track");
+            GlobalSingleton.LiveDataHandler.AddDataWithDegreeUnit(this, pitch, "Pitch", "Track");
+            GlobalSingleton.LiveDataHandler.AddDataWithDegreeUnit(this, heading, "Heading", "Track");
         }
         public DateTime getTrackStartTime()
         {
@@ -2257,7 +2257,7 @@ namespace NaviModel
                 EVector3D p4 = plane.m_P + v2 * d - v1 * h;
 
 
-                eGl.PushAttributes(eGl.AttributeMask.GL_LIGHTING_BIT);
+                eGl.PushAttributes(eGl.AttributeMask.LightingBit);
                 eGl.glColor(100, 100, 255, 230);
                 EVector3D T = Glp.Camera.TargetENZ_cm;
                 eGl.BeginQuads();

@@ -100,7 +100,7 @@ namespace NaviModel
             base.GetDynamicGrid(dgc);
 
             dgc.addString("Name", "m_sName", "Name of this object").setReadOnly(true).onChanged += OnNameChangedFromGUI;
-            dgc.addIOPort("Sensor Uri", ref _uri, "", IOselector.EIOPortSelect.Schemes.UDP).onChanged =
+            dgc.addIOPort("Sensor Uri", ref _uri, "", SelroNor.IOselector.EIOPortSelect.Schemes.UDP).onChanged =
                 OnUriChanged;
 
             dgc.addString("Delimiter","_delimiter" , "Delimiter used to split the incoming string");

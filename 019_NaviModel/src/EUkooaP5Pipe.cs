@@ -720,7 +720,7 @@ namespace NaviModel
                 if (description.Contains("gauss kruger"))
                 {
                     
-                        myProjection.ProjectionType = AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes.TransverseMercatorGK;
+                        myProjection.ProjectionType = AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes.GAUSS_KRUEGER;
                     
                 
 
@@ -737,14 +737,14 @@ namespace NaviModel
                                 //UTM
                                 if (AlvetroReferenceSystem.CompareFloatingPointValue(myProjection.Easting, 0, 9))
                                 {
-                                    myProjection.ProjectionType = AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes.UTMNorth;
+                                    myProjection.ProjectionType = AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes.UTM_NORTH;
 
                                 }
                                 else
                                 {
                                     if (AlvetroReferenceSystem.CompareFloatingPointValue(myProjection.Easting, 10000000, 9))
                                     {
-                                        myProjection.ProjectionType = AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes.UTMSouth;
+                                        myProjection.ProjectionType = AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes.UTM_SOUTH;
                                     }
                                 }
                             }
@@ -778,7 +778,7 @@ namespace NaviModel
 
         public override bool getPolylineCollection(PolylineCollectionParameters pcp)
         {
-            if (pcp.t == PolylineCollectionParameters.polylineTask.getScreenPolylineNear)
+            if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
             {
                 pcp.isSingleLine = true;
                 return true;

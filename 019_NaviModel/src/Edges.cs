@@ -159,7 +159,7 @@ namespace NaviModel
                 {
                     // optimization: skip all tiles that we know are completely outside based on cc
                     // optimization: drop boundary completely if we know that all cells in the current tile will be inside
-                    if (ccs[i] == EPolygon2D.ClipCodes.Outside)
+                    if (ccs[i] == EPolygon2D.ClipCodes.BoxOusidePolygon)
                         continue;
                     int[] map = maps[i];
 
@@ -221,7 +221,7 @@ namespace NaviModel
                     return null;
 
                 // optimization: If all cells are inside boundary skip boudary
-                if (cc == EPolygon2D.ClipCodes.Inside)
+                if (cc == EPolygon2D.ClipCodes.BoxInsidePolygon)
                     return null;
 
                 // default: return the full boundary polygon
@@ -237,7 +237,7 @@ namespace NaviModel
                 {
                     // Everything is inside if no boundary exist
                     for (int i = 0; i < maps.Count; i++)
-                        res.Add(EPolygon2D.ClipCodes.Inside);
+                        res.Add(EPolygon2D.ClipCodes.BoxInsidePolygon);
                     return res;
                 }
                 // Boundary exist calculate the clip codes for each tile

@@ -297,7 +297,7 @@ namespace NaviModel
             else
             {
                 eGl.PushMatrix();
-                eGl.PushAttributes(eGl.AttributeMask.ENABLE_BIT | eGl.AttributeMask.LINE_BIT | eGl.AttributeMask.CURRENT_BIT);
+                eGl.PushAttributes(eGl.AttributeMask.EnableBit | eGl.AttributeMask.LineBit | eGl.AttributeMask.CurrentBit);
                 // Drawn relative to the camera target and lowered by Z, then turned by the owner's
                 // heading.
                 eGl.glTranslate(center_cm.X - camera.x, center_cm.Y - camera.y, center_cm.Z - e.Z*100 - camera.z);
@@ -313,7 +313,7 @@ namespace NaviModel
             // Do not render blank labels or if showName is false
             if (string.IsNullOrEmpty(_name) || !_showName) return;
             eGl.PushMatrix();
-            eGl.PushAttributes(eGl.AttributeMask.ENABLE_BIT, eGl.AttributeMask.CURRENT_BIT);
+            eGl.PushAttributes(eGl.AttributeMask.EnableBit, eGl.AttributeMask.CurrentBit);
             // The label sits on the east edge of the ellipse, one X radius from the centre.
             var namepos_ENZ = new EVector3D(center_cm.X + e.X * 100, center_cm.Y, center_cm.Z);
             eGl.glTranslate(namepos_ENZ.X - camera.x, namepos_ENZ.Y - camera.y, namepos_ENZ.Z - camera.z);

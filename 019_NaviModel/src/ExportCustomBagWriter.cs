@@ -37,21 +37,21 @@ namespace NaviModel {
         private RasterDataType toRasterDataType() {
             switch ( this.settings.rasterDataType ) {
                 case ExportCustomSettings.BagDescriptorSettings.RasterDataType.Byte:
-                    return RasterDataType.BYTE;
+                    return RasterDataType.Byte;
                 case ExportCustomSettings.BagDescriptorSettings.RasterDataType.UInt16:
-                    return RasterDataType.UINT16;
+                    return RasterDataType.UInt16;
                 case ExportCustomSettings.BagDescriptorSettings.RasterDataType.Int16:
-                    return RasterDataType.INT16;
+                    return RasterDataType.Int16;
                 case ExportCustomSettings.BagDescriptorSettings.RasterDataType.UInt32:
-                    return RasterDataType.UINT32;
+                    return RasterDataType.UInt32;
                 case ExportCustomSettings.BagDescriptorSettings.RasterDataType.Int32:
-                    return RasterDataType.INT32;
+                    return RasterDataType.Int32;
                 case ExportCustomSettings.BagDescriptorSettings.RasterDataType.Float32:
-                    return RasterDataType.FLOAT32;
+                    return RasterDataType.Float32;
                 case ExportCustomSettings.BagDescriptorSettings.RasterDataType.Float64:
-                    return RasterDataType.FLOAT64;
+                    return RasterDataType.Float64;
                 default:
-                    return RasterDataType.FLOAT32;
+                    return RasterDataType.Float32;
             }
         }
 

@@ -204,7 +204,7 @@ namespace NaviModel
         }
         private RasterTypes toRasterType()
         {
-            return settings.isSingleBand ? RasterTypes.Single : RasterTypes.Bands;
+            return settings.isSingleBand ? RasterTypes.SingleBand : RasterTypes.RGB;
         }
     }
 

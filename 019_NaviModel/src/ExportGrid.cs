@@ -374,7 +374,7 @@ namespace NaviModel
 			var mapInfo = db.m_mapInfo;
 			if (mapInfo == null)
 				return;
-			var tt = new rawPointExporter(db);
+			var tt = new rawPointExporter(db, null);
 			var cellsize = db.cellSize;
 			// The count map gives the default tile set and aa.tile, which calcfield uses for
 			// validity.

@@ -183,7 +183,7 @@ namespace NaviModel
 			int csize = db.cellSize;
 			// For example, a mapsize of 256 with a cell size of 100 gives an accuracy of 256.
 			double mapper_accuracy_m = (1.0 * db.m_mapInfo.mapsize) * csize * 0.01;
-			BuildSurface.execute(new CreateInterpolatedMapHelper(level, surfaceName, s0, ep2d, csize, mapper_accuracy_m), db);
+			BuildSurface.execute(new CreateInterpolatedMapHelper(level, surfaceName, s0, ep2d, csize, mapper_accuracy_m), db, null);
 			return db;
 		}
 	}

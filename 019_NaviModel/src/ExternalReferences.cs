@@ -10,7 +10,6 @@ using static SelroNor.EDockForm;
 using static SelroNor.InfoWindow;
 using Alvetro.Utils;
 using Newtonsoft.Json.Bson;
-using static SelroNor.DevExpressMenuExtensions;
 using static Alvetro.Utils.EUtil;
 using static NaviModel.GlobalSingleton;
 
@@ -435,6 +434,13 @@ namespace NaviModel
                 keyvallist = fromStringList(ls.ToArray());
             }
         }
+
+        /// <summary>A reference list is kept inside its owner's node, never as a list of its own.</summary>
+        public void SerializeList(string sListName, List<ESerializable> v, bool bSaving)
+        {
+        }
+
+        public string GetTypeName() => "ReferenceList";
         public bool empty()
         {
             return Count == 0;

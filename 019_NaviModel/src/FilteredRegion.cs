@@ -174,12 +174,12 @@ namespace NaviModel
             // opens nothing.
             if ( patchfn.ToLower().Contains( ".score.patch" ) )
             {
-                sur.openCleaningGui( CaltaTec.CleanColor.GUI.Score, patchfn, area );
+                sur.openCleaningGui( CaltaTec.CleanColor.GUI.Slider, patchfn, area );
                 return;
             }
             if ( patchfn.ToLower().Contains( ".components.patch" ) )
             {
-                sur.openCleaningGui( CaltaTec.CleanColor.GUI.Components, patchfn, area );
+                sur.openCleaningGui( CaltaTec.CleanColor.GUI.Chunks, patchfn, area );
             }
         }
 
@@ -280,11 +280,11 @@ namespace NaviModel
 
                 if ( region.patchfn.ToLower().Contains( ".score.patch" ) )
                 {
-                    sur.openCleaningGui( CaltaTec.CleanColor.GUI.Score, region.patchfn, area_cm );
+                    sur.openCleaningGui( CaltaTec.CleanColor.GUI.Slider, region.patchfn, area_cm );
                 }
                 else if ( region.patchfn.ToLower().Contains( ".components.patch" ) )
                 {
-                    sur.openCleaningGui( CaltaTec.CleanColor.GUI.Components, region.patchfn, area_cm );
+                    sur.openCleaningGui( CaltaTec.CleanColor.GUI.Chunks, region.patchfn, area_cm );
                 }
 
                 // The listener is cleared even when no cleaning window was opened, so every pick

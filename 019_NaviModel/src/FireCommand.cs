@@ -8,11 +8,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
-using static SelroNor.DevExpressMenuExtensions;
 using static NaviModel.GlobalSingleton;
 using System.Xml;
 using static NaviModel.ENMSelectable;
-using static NaviModel.Workspace.Storage.xml.parser.commandNodeParser;
 using System.Xml.Serialization;
 
 namespace NaviModel

@@ -79,7 +79,7 @@ namespace NaviModel
 				e.Graphics.DrawString("#" + paintcount + " " + dt.ToString("F0") + "ms",
 					Alvetro.Utils.AlvetroFonts.getFont("Roboto", 14),
 					Brushes.Yellow, 0,
-					gw.Height - 22);
+					(float)(gw.Height - 22));
 			}
 				
 		}

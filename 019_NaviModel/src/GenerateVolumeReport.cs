@@ -6,7 +6,6 @@ using System.IO;
 using System.Windows.Forms;
 using Alvetro.Common.DTM;
 using Alvetro.Common.DTM.Maps;
-using Alvetro.Common.DTM.MapSurfaceQueries;
 using Alvetro.Common.MGeometry;
 using Alvetro.MGeodesy;
 using Alvetro.Utils;

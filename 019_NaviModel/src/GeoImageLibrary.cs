@@ -9,7 +9,6 @@ using Alvetro.Common.Utils;
 using SelroNor;
 using CaltaTec;
 using static CaltaTec.eGl;
-using CaltaTec.Files;
 using Alvetro.DBIO;
 using Alvetro.Utils;
 using System.Windows.Forms;
@@ -538,7 +537,7 @@ namespace NaviModel {
 		}
 
 		public override void DrawGL(GLParameters glp) {
-			eGl.PushAttributes(eGl.AttributeMask.ENABLE_BIT);
+			eGl.PushAttributes(eGl.AttributeMask.EnableBit);
 			// Pending images are merged before sorting, so newly indexed images join the ranking
 			// on this frame.
 			lock(newImages) { // this matters when indexing a new folder

@@ -258,7 +258,7 @@ namespace NaviModel
 
             // With more than one boundary loop, the features are wrapped in a FeatureCollection. A
             // single loop is returned as a bare Feature.
-            if (_host.getPolylineCollectionBoundaryLoops().Count > 1)
+            if (_host.getPolylineCollectionBoundaryLoops(1).Count > 1)
             {
                 return GetGeoJsonGeoFenceZoneCoordinatesAsFeatureCollection(_host, geoConfitType);
             }
@@ -283,7 +283,7 @@ namespace NaviModel
         public static string GeoJsonGeoFenceZoneCoordinatesAsFeatures(ENMSelectable _host, geoJsonPolygonType polygonType)
         {
             string txt = "";
-            List<List<EVector3D>> bound = _host.getPolylineCollectionBoundaryLoops();
+            List<List<EVector3D>> bound = _host.getPolylineCollectionBoundaryLoops(1);
             List<List<EVector2D>> pRadians = new List<List<EVector2D>>();
             try
             {

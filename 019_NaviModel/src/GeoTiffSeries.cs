@@ -10,8 +10,7 @@ using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
 using Alvetro.Common.DTM;
 using Alvetro.Common.BasicStructure;
-using static Alvetro.Common.BasicStructure.ELanguage;
-using Color = Alvetro.Common.BasicStructure.EColor;
+using Color = Alvetro.Common.MGeometry.EColor;
 
 namespace NaviModel
 {

@@ -521,7 +521,7 @@ public class GlobalSingleton : IDisposable, TreeViewStrategy.Listener, LogWindow
         return cam.screenWidth_m;
     }
 
-    public static EVector3D getTargetENZ_cm(EVector3D defaultPosition)
+    public static EVector3D getTargetENZ_cm(EVector3D defaultPosition = null)
     {
         var glParameters = glp;
         if (glParameters == null) 
@@ -532,7 +532,7 @@ public class GlobalSingleton : IDisposable, TreeViewStrategy.Listener, LogWindow
             : eCamera.TargetENZ_cm;
     }
 
-    public static EVector3D getTargetENZ_m(EVector3D defaultPosition)
+    public static EVector3D getTargetENZ_m(EVector3D defaultPosition = null)
     {
         var v = getTargetENZ_cm(defaultPosition);
         // Keeps null when there is no camera and the default is null; otherwise converts cm to m.
@@ -662,7 +662,7 @@ public class GlobalSingleton : IDisposable, TreeViewStrategy.Listener, LogWindow
         return cam != null && cam.PositiveUp ? -1 : 1;
     }
 
-    public static SkinPalette getSkinColors(int skinid)
+    public static SkinPalette getSkinColors(int skinid = -1)
     {
         return SkinPalette.getPaletteQ(translate(skinid));
     }

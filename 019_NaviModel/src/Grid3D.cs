@@ -3,6 +3,7 @@ using static SelroNor.AutoForm;
 using static SelroNor.ESelectable;
 using SelroNor.ESelectable.IO;
 using Alvetro.Utils;
+using Alvetro.Common.Utils;
 using CaltaTec;
 using NaviModel.MissionPlan.Behaviors;
 using NaviModel.MissionPlan.MissionItems.MobulaMissionItems.BusinessLogic;
@@ -168,7 +169,7 @@ namespace NaviModel
             EPolyline3D line = _line;
             if (line != null)
             {
-                eGl.PushAttributes(eGl.AttributeMask.GL_LIGHTING_BIT);
+                eGl.PushAttributes(eGl.AttributeMask.LightingBit);
                 eGl.LineWidth(getCurrentLineWidth(this));
                 line.m_bDrawAttributeDirection = true;
                 line.SetColor(System.Drawing.Color.LightBlue);

@@ -70,12 +70,12 @@ namespace NaviModel {
 			EVector3D lineEnd_cm = xyz + dxyz * (len_cm * 100);
 
 			if(showArrow) {
-				eGl.PushAttributes(new eGl.AttributeMask[] { eGl.AttributeMask.COLOR_BUFFER_BIT, eGl.AttributeMask.LIGHTING_BIT });
+				eGl.PushAttributes(new eGl.AttributeMask[] { eGl.AttributeMask.ColorBufferBit, eGl.AttributeMask.LightingBit });
 				Glp.glColor(_color);
 				Glp.DrawArrow(xyz, lineEnd_cm);
 				eGl.PopAttributes();
 			} else {
-				eGl.PushAttributes(new eGl.AttributeMask[] { eGl.AttributeMask.COLOR_BUFFER_BIT, eGl.AttributeMask.LIGHTING_BIT });
+				eGl.PushAttributes(new eGl.AttributeMask[] { eGl.AttributeMask.ColorBufferBit, eGl.AttributeMask.LightingBit });
 				eGl.LineWidth(3);
 				eGl.glColor(_color);
 				eGl.BeginLines();
@@ -113,7 +113,7 @@ namespace NaviModel {
 				Glp.glColor(_color);
 				Glp.DrawArrow(xyz, lineEnd_cm);
 			} else {
-				eGl.PushAttributes(new eGl.AttributeMask[] { eGl.AttributeMask.COLOR_BUFFER_BIT, eGl.AttributeMask.LIGHTING_BIT });
+				eGl.PushAttributes(new eGl.AttributeMask[] { eGl.AttributeMask.ColorBufferBit, eGl.AttributeMask.LightingBit });
 				eGl.LineWidth(3);
 				eGl.glColor4(_color.ToArgb());
 				eGl.BeginLines();

@@ -14,6 +14,10 @@ using NaviModel.ProjectTree;
 namespace NaviModel {
   public partial class ImportedGraph : NMGraphLine, Alvetro.Utils.Importable {
 
+    public string GetFolderTypeName() {
+      return null;
+    }
+
     public static String s_GetTypeName() {
       return "ImportedGraph";
     }
@@ -190,7 +194,7 @@ namespace NaviModel {
       if (sw == null)
         return;
 
-      eList<EVector2D> points = graphLine.pts;
+      var points = graphLine.pts;
 
       StringBuilder builder = new StringBuilder();
       for (int i = 0; i < points.Count; i++) {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Alvetro.Common.M3D;
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using Alvetro.Utils;

@@ -86,7 +86,7 @@ namespace NaviModel
         {
             // Entering a position by hand is blocked while NaviPac is online, because the position
             // then comes from NaviPac.
-            if(naviPacConnectionNode?.CurrentNaviPacNaviPacMode == NaviPacMode.NAVIPAC_MODE_ONLINE)
+            if(naviPacConnectionNode?.CurrentNaviPacNaviPacMode == HK_NAVIPAC_MODE.NAVIPAC_MODE_ONLINE)
             {
                 return;
             }
@@ -100,7 +100,7 @@ namespace NaviModel
         private void Initialize()
         {
             WPColor = AlvetroThemeColors.RigMoveProposedColor;
-            if (naviPacConnectionNode?.CurrentNaviPacNaviPacMode == NaviPacMode.NAVIPAC_MODE_EDUCATIONAL)
+            if (naviPacConnectionNode?.CurrentNaviPacNaviPacMode == HK_NAVIPAC_MODE.NAVIPAC_MODE_EDUCATIONAL)
             {
                 // Object number 0 is the training-mode vessel whose shape this object copies.
                 NaviPacConnectionObject naviPacObj = naviPacConnectionNode?.getSelectables<NaviPacConnectionObject>().FirstOrDefault(o => o.ObjectNo == 0);
@@ -168,7 +168,7 @@ namespace NaviModel
 
 
             // Colour and shape follow the training vessel only in educational mode.
-            if (naviPacConnectionNode?.CurrentNaviPacNaviPacMode != NaviPacMode.NAVIPAC_MODE_EDUCATIONAL)
+            if (naviPacConnectionNode?.CurrentNaviPacNaviPacMode != HK_NAVIPAC_MODE.NAVIPAC_MODE_EDUCATIONAL)
             {
                 return base.OnTimer(ticks);
             }

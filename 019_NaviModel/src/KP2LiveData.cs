@@ -116,7 +116,7 @@ namespace NaviModel
                 }
                 //run a quick binary search. when read from file this lib is sorted for kp.
 
-                var ret = rows.BinarySearchForNearestIndex(kp, q => q.kp);
+                var ret = rows.BinarySearchForNearestIndex(kp, q => q.kp, false);
 
                 // Steps back two places from the search result so the forward scan starts at or
                 // before the first row above kp; the start is clamped to 1 because the scan reads

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using EUtils;
+using Alvetro.Utils;
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using System.Diagnostics;

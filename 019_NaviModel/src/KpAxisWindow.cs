@@ -47,7 +47,7 @@ namespace NaviModel
             {
 
             }
-            public KPAxisRange(double kp0, double kp1, System.Drawing.Pen p, string name)
+            public KPAxisRange(double kp0, double kp1, System.Drawing.Pen p = null, string name = null)
             {
                 // Ensures kp0 <= kp1 for ranges built here; ranges filled through the setters are
                 // not reordered.

@@ -21,7 +21,7 @@ namespace NaviModel
         public override void OnAdded()
         {
             base.OnAdded();
-            GlobalSingleton.LiveDataHandler.InitDouble(this, "KK", "SomeCat");
+            GlobalSingleton.LiveDataHandler.InitDouble(this, "KK", "SomeCat", null);
 
         }
 

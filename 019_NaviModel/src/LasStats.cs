@@ -93,8 +93,8 @@ namespace NaviModel
             {
                 numpoints = p,
                 creationday = reader.header.file_creation_year.ToString() + "-" + reader.header.file_creation_day.ToString("000"),
-                generating_software = reader.header.generating_software.stringFromByteArray(),
-                system_identifier = reader.header.system_identifier.stringFromByteArray(),
+                generating_software = EUtil.stringFromByteArray(reader.header.generating_software),
+                system_identifier = EUtil.stringFromByteArray(reader.header.system_identifier),
                 x = convert(st_x),
                 y = convert(st_y),
                 z = convert(st_z),

@@ -181,8 +181,8 @@ namespace NaviModel
             if (!LawnMowerPatterns.Any())
                 return;
 
-            var lrl = new EPolyline3D(Geometry.SimplifyPolyline(LawnMowerPatterns.FirstOrDefault())
-                                        ?.ConvertTo3D(z_cm * 0.01).ToList())
+            var lrl = new EPolyline3D(Geometry.SimplifyPolyline(LawnMowerPatterns.FirstOrDefault(), 0.01)
+                                        ?.ConvertTo3D(z_cm * 0.01).ToList(), 0.01)
             {
                 lineColor = Color.FromArgb(22, 219, 101)
             };
@@ -210,8 +210,8 @@ namespace NaviModel
             // line.
             for (int i = 0; i < LawnMowerPatterns.Count; i++)
             {
-                var lrl = new EPolyline3D(Geometry.SimplifyPolyline(LawnMowerPatterns[i])
-                                            .ConvertTo3D(z_cm * 0.01).ToList())
+                var lrl = new EPolyline3D(Geometry.SimplifyPolyline(LawnMowerPatterns[i], 0.01)
+                                            .ConvertTo3D(z_cm * 0.01).ToList(), 0.01)
                 {
                     lineColor = Color.FromArgb(22, 219, 101)
                 };
@@ -254,7 +254,7 @@ namespace NaviModel
             }
             else
             {
-                var rlm = GlobalSingleton.DataModel.GetRunlineManager();
+                var rlm = GlobalSingleton.DataModel.GetRunlineManager(true);
 
                 var container = rlm.AddNewContainer(pls.name);
                 for (int i = 0; i < lines.Count; i++)
@@ -276,9 +276,9 @@ namespace NaviModel
                                                         pls.startKP,
                                                         pls.endKP,
                                                         GRunline.RunlineTypes.SwitchFirstLast
-                                                        | ( i==0 ? GRunline.RunlineTypes.Centerline : GRunline.RunlineTypes.None),
+                                                        | ( i==0 ? GRunline.RunlineTypes.Centerline : GRunline.RunlineTypes.NONE),
                                                         pls.lineDistance,
-                                                        (i == 0 ? pls.name : GlobalUnitScheme.GetXYValue(i * pls.lineDistance) + " " + GlobalUnitScheme.GetXYUnitShortName()));
+                                                        (i == 0 ? pls.name : GlobalUnitScheme.GetXYValue(i * pls.lineDistance) + " " + GlobalUnitScheme.GetXYUnitShortName()), true);
                 }
             }
         }
@@ -320,7 +320,7 @@ namespace NaviModel
             {
                 try
                 {
-                    if (pls.ConnectionType == Geometry.LawnMowerLineSettings.ConnectionTypes.ShortestLengthUTurn)
+                    if (pls.ConnectionType == Geometry.LawnMowerLineSettings.ConnectionTypes.Arc)
                     {
                         // Each step inserts a connector after line i, so i += 2 moves to the next
                         // original line. The loop bound is read each pass and so takes the
@@ -365,7 +365,7 @@ namespace NaviModel
                             }
                         }
                     }
-                    else if (pls.ConnectionType == Geometry.LawnMowerLineSettings.ConnectionTypes.UTurn)
+                    else if (pls.ConnectionType == Geometry.LawnMowerLineSettings.ConnectionTypes.SinglePoint)
                     {
                         for (int i = 0; i < LawnMowerPatternsList.Count - 1; i += 2)
                         {
@@ -418,10 +418,9 @@ namespace NaviModel
 
             for (int i = 0; i < lmp.Count; i++)
             {
-                var points = lmp[i]
-                    .SimplifyPolyline(0.01)
+                var points = Geometry.SimplifyPolyline(lmp[i], 0.01)
                     .Select(o => o * 100)
-                    .ConvertTo3D()
+                    .ConvertTo3D(0)
                     .ToList();
 
                 EDigitizedLine dl = new EDigitizedLine(EDigitizedLine.Types.None, points);

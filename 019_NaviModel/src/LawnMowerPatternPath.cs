@@ -40,7 +40,7 @@ namespace NaviModel
       }
 
       var path_2d = Geometry.MakeLawnMoverPattern(boundary_m, holes, settings);
-      var path_m = Geometry.ConvertTo3D(path_2d).ToList();
+      var path_m = Geometry.ConvertTo3D(path_2d, 0).ToList();
 
       return path_m;
     }

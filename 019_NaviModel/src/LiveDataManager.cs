@@ -199,7 +199,7 @@ namespace NaviModel
             if (liveDataNode.Validate())
             {
                 this.AddChild(liveDataNode);
-                NaviModel.ENMSelectable.Refresh(this);
+                Refresh(this);
             }
         }
 

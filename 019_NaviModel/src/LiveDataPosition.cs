@@ -250,16 +250,16 @@ namespace NaviModel
             dgc.add(de);
             return de;
         }
-        public static LinkedPositionEditor addLinkedPositionWithXYZUnit(this dynamicGridContent dgc, string name, ref LinkedPosition d, string desc)
+        public static LinkedPositionEditor addLinkedPositionWithXYZUnit(this dynamicGridContent dgc, string name, ref LinkedPosition d, string desc = "")
         {
             var de = new LinkedPositionEditor(name, ref d, "", desc, true);
             de.TypeConverter = new System.ComponentModel.ExpandableObjectConverter();
             dgc.add(de);
             return de;
         }
-        public static void LinkedPosition(this ESerializer ser, LinkedPosition d, string name, EVector3D dDefaultValue)
+        public static void LinkedPosition(this ESerializer ser, LinkedPosition d, string name, EVector3D dDefaultValue = null)
         {
-            d.doSerialize(ser, name, dDefaultValue);
+            d.doSerialize(ser, name, dDefaultValue ?? new EVector3D());
         }
 
         //Allow LinkedPosition to be drawn in property handler with v.LinkedPosition("xyz", LinkedPositionParameter)

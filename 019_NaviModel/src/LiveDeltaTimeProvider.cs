@@ -21,7 +21,7 @@ namespace NaviModel
         {
             var ldp = new LiveDeltaTimeProvider();
             // One input: only the timestamps of that feed's records are used.
-            ldp.Init(1);
+            ldp.Init(1, false);
             return ldp;
         }
 

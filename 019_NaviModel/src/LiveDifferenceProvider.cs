@@ -1,3 +1,4 @@
+using Alvetro.Common.MGeometry;
 using Alvetro.Utils.LiveData;
 using System;
 using System.Collections.Generic;
@@ -49,7 +50,7 @@ namespace NaviModel
         {
             var ldp = new LiveDifferenceProvider();
             // Two inputs; nothing is calculated until both have sent at least one record.
-            ldp.Init(2);
+            ldp.Init(2, false);
             return ldp;
         }
 

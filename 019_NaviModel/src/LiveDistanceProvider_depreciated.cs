@@ -44,7 +44,7 @@ namespace NaviModel
         public static LiveDistanceProvider_depreciated GetLiveDataNode()
         {
             var ldp = new LiveDistanceProvider_depreciated();
-            ldp.Init(2);
+            ldp.Init(2, false);
             return ldp;
         }
 
@@ -129,7 +129,7 @@ namespace NaviModel
         }
 
         // Styles to show in drop-down box for Trackstyle
-        private IEnumerable GetTrackStyles()
+        private IEnumerable<string> GetTrackStyles()
         {
             return new List<string>()
             {

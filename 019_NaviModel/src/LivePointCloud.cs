@@ -472,7 +472,7 @@ namespace NaviModel
 				new Alvetro.Common.BasicStructure.AttributesBuffer(1,
 					onlineDTM.tree.db.pointDB.GetAttributesInfo(ldb.FileId)));
 			ldb.EnqueueNewPoints(new List<DatabaseRecord> { dr },
-				DatabaseRecordUtilities.EditPointMethod.Automatic);
+				DatabaseRecordUtilities.EditPointMethod.Default);
 			// Sideways widening only runs for a positive width.
 			if (_liveDTMExtrapolateWidth > 0)
 			{
@@ -493,7 +493,7 @@ namespace NaviModel
 			NaviModel.Runline.NMRunline prov = GlobalSingleton.DataModel.GetKpProvider();
 			if (prov == null)
 			{
-				AlertCenter.AlertAbout.Error("6316894684",
+				Alvetro.Common.AlertCenter.AlertAbout.Error("6316894684",
 					"[Live point cloud extrapolate] No runline to extrapolate from!",
 					default);
 				return;

@@ -49,7 +49,7 @@ namespace NaviModel
             if (line == null)
                 return;
             eGl.PushAttributes(
-                eGl.AttributeMask.Line
+                eGl.AttributeMask.LineBit
                 );
             eGl.LineWidth(getCurrentLineWidth(this, 1));
             line.DrawGL(Glp);
@@ -124,7 +124,7 @@ namespace NaviModel
 
         public override bool getPolylineCollection(PolylineCollectionParameters pcp)
         {
-            if (pcp.t == PolylineCollectionParameters.polylineTask.getNumPolylines)
+            if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
             {
                 pcp.isSingleLine = true;
                 return true;

@@ -161,7 +161,7 @@ namespace NaviModel
             dockPaneStripToolWindowGradient1.InactiveTabGradient = tabGradient7;
             dockPaneStripSkin1.ToolWindowGradient = dockPaneStripToolWindowGradient1;
             dockPanelSkin1.DockPaneStripSkin = dockPaneStripSkin1;
-            this._DockPanel.Skin = dockPanelSkin1;
+            this._DockPanel.Theme = new WeifenLuo.WinFormsUI.Docking.PlainTheme(dockPanelSkin1);
             this._DockPanel.TabIndex = 0;
             // 
             // m_MainFormMenu

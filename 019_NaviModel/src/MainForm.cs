@@ -35,25 +35,20 @@ using Alvetro.Common.MGeometry;
 using static NaviModel.UI.GUI;
 using Alvetro.Common.DTM;
 using System.Xml;
-using NaviModel.ProjectTree.NaviPac;
 using NaviModel.NaviPac;
 using NaviModel.UI;
 using Alvetro.Common.AlertCenter;
 using NaviModel.GUI.Menu;
 using NaviModel.GUI.GUIConverters;
-using SelroNor.Docking;
 using NaviModel.NaviPac.RigMove;
-using NaviModel.NaviPac.RigMove.NPRM_11_07_STATES.RIGMOVE_GRAPHS;
 using NaviModel.GUI.ContextMenu;
 using System.Management;
 using System.IO.Compression;
 using Alvetro.Common.ESerializer;
-using RouteStartEndSetter = NaviModel.NaviPac.RigMove.NPRM_11_07_STATES.RIGMOVE_GRAPHS.RouteStartEndSetter;
 using NaviModel.WPF;
 using System.Windows.Threading;
 using static Alvetro.Utils.ECmdManager;
 using Alvetro.Common.Model;
-using Alvetro.Common.DTM.WorkSpace;
 using NaviModel.SideScanSonar.SSSClassifierTool.Presenter;
 using NaviModel.SideScanSonar.SSSClassifierTool.Model;
 using NaviModel.SideScanSonar.SSSClassifierTool.View;
@@ -306,7 +301,7 @@ namespace NaviModel
             // form construction can already reach them.
             EMessageBox.MF = this;
             GlobalSingleton.MF = this;
-            Alvetro.Utils.Gui.factory = new RenriNixGuiFactory();
+            Alvetro.Utils.Gui.factory = new AlvetroCoreGuiFactory();
             AutoFormUI ui = new AutoFormUI();
             NaviModel.UI.GUI.ui = ui;
             EUtil.gui = ui;
@@ -1454,7 +1449,7 @@ namespace NaviModel
             NaviPacConnectionNode cn = GetDataModel().getSelectable<NaviPacConnectionNode>();
             if (cn != null)
             {
-                if (cn.ConnectionStatus != NaviSuiteCommunication.NaviSuiteComSocketEventKind.Connect)
+                if (cn.ConnectionStatus != NaviSuiteCommunication.NaviSuiteComSocketEventKind.Connected)
                 {
                     cs = NaviPacConnectionStatus.Invalid;
                 }
@@ -2206,6 +2201,7 @@ namespace NaviModel
 
                 // create a _new_ dock panel for the views
                 _DockPanel = new DockPanel();
+                _DockPanel.Theme = new PlainTheme();
                 // The replacement panel is always DockingSdi, whatever tabbed_windows says.
                 _DockPanel.DocumentStyle = DocumentStyle.DockingSdi;
                 _DockPanel.Dock = DockStyle.Fill;
@@ -3175,7 +3171,7 @@ namespace NaviModel
         }
 
         // store as jpg and provide worldfile also
-        public void createScreenShot(string fn, bool showMessage)
+        public void createScreenShot(string fn, bool showMessage = true)
         {
             GlobalSingleton.currentMapView.createScreenShot(fn, new QQ(showMessage));
         }

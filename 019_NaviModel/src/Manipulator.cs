@@ -480,7 +480,7 @@ namespace NaviModel
 			double radToAngle2 = toAngleDeg * Alvetro.Common.MGeometry.Geometry.DEG2RAD;
 			eGl.glTranslate(Math.Cos(radToAngle2) * _dLogicSize, Math.Sin(radToAngle2) * _dLogicSize, 0);
 			string s = string.Format("{0:0.##}�", (stop - start));
-			GlobalSingleton.glp.DrawString(s, 2);
+			GlobalSingleton.glp.DrawStringPost(s, 2);
 
 			eGl.PopMatrix();
 		}

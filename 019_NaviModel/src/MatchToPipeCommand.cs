@@ -158,7 +158,7 @@ namespace NaviModel
 
             if (pipe!=null)
             {
-                eGl.PushAttributes(eGl.AttributeMask.CURRENT_BIT);
+                eGl.PushAttributes(eGl.AttributeMask.CurrentBit);
                 eGl.glColor(255, 255, 255);
                 eGl.PushMatrix();
                 eGl.glTranslate(this.pipe * 100-ogl);
@@ -281,7 +281,7 @@ namespace NaviModel
                 
             }
             EVector2D bestPoint = null ;
-            var d = pd.calc(ps2);
+            var d = pd.calc(ps2, null);
             if (d.Count>0)
             {
                 // Only the first detection is used. Its y is flipped back to the down-pointing
@@ -291,7 +291,7 @@ namespace NaviModel
                 bestPoint = v*0.01 ;
             } else
             {
-                d = pd.calc(ps2);
+                d = pd.calc(ps2, null);
                 return null;
             }
             // The plane coordinates are turned back into a 3D point. The stored point is one

@@ -557,7 +557,7 @@ namespace NaviModel
 
 		public override bool getPolylineCollection(PolylineCollectionParameters pcp)
 		{
-			if (pcp.t == PolylineCollectionParameters.polylineTask.backgroundStarting) {
+			if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities) {
 				pcp.isBoundary = true;
 				pcp.isSingleLine = true;
 				return true;

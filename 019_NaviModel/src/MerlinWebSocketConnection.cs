@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using NaviScanCommunication.Instruments;
 using Alvetro.Common.AlertCenter;
-using NaviModel.Fennovik;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
 using Alvetro.Common.Utils;

@@ -1,6 +1,7 @@
 using SelroNor;
 using Alvetro.Common.ESerializer;
 using System;
+using System.Linq;
 using static SelroNor.AutoForm;
 using System.Drawing.Design;
 using static SelroNor.AutoControl;
@@ -209,7 +210,7 @@ namespace NaviModel
             profile = profile.createCrossProfileWithCenter();
 
 
-            var borders = Alvetro.Common.MGeometry.Geometry.createParallelLines(v, profile, separation_m).Select(o => o.points).ToList();
+            var borders = Alvetro.Common.MGeometry.Geometry.createParallelLines(v, profile, separation_m, false).Select(o => o.points).ToList();
 
             if (borders == null)
                 return null;

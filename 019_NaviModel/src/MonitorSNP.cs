@@ -95,7 +95,7 @@ namespace NaviModel
             if (DirtyCheck.begin(this, "p").add(p).isDirty())
             {
                 //get point
-                var survey = GetDataModel().getDbSurvey();
+                var survey = GetDataModel().getDbSurvey(null);
                 if (survey != null)
                 {
                     // The heading is turned into a unit vector and scaled from metres to
@@ -132,7 +132,7 @@ namespace NaviModel
         public override void GetDynamicGrid(dynamicGridContent dgc)
         {
             base.GetDynamicGrid(dgc);
-            dgc.addReference("Waypoint", _wp);
+            dgc.addReference("Waypoint", _wp, "");
             dgc.addDoubleWithXYUnit("Measure offset", "flagDistance_m", 1, "Distance from point to where measure of mean seabed is taken");
             dgc.addDoubleLiveDataLinked("Heading", heading, "deg", "Where to fetch the heading for calculating measure point positions");
         }

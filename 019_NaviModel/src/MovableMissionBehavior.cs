@@ -7,13 +7,11 @@ using NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehavior;
 using NaviModel.NaviPacStaticObjects;
 using Alvetro.Common.MGeometry;
 using static NaviModel.AutoFormObjectSelecter;
-using static NaviModel.FloatEx;
 using CaltaTec;
 using Alvetro.Common.Utils;
 
 using NaviModel.ActionItems;
 using System.Linq;
-using NaviModel.MissionPlan.Datamodel.MissionPlanning.Datamodel.Interfaces;
 
 namespace NaviModel
 {
@@ -142,7 +140,7 @@ namespace NaviModel
 
 			v.Section("Position");
 			
-			Selectable(v, "Position", waypointRef, "Waypoint");
+			v.Selectable("Position", waypointRef, "Waypoint");
 			if(waypointRef?.Target != null && ShowRadius)
             {
 				var r = Waypoint.Radius_m;
@@ -154,7 +152,7 @@ namespace NaviModel
 			// the fields below.
 			Hash h = GetHash();
 
-			if (DirtyCheck.begin(this, nameof(RovMoveAbsWaypoint)).add(h.val).isDirty())
+			if (DirtyCheck.begin(this, "RovMoveAbsWaypoint").add(h.val).isDirty())
 			{
 				v.dirty = true;
 				// Each coordinate keeps its stored value when no Waypoint is linked.

@@ -16,6 +16,7 @@ namespace NaviModel
         {
             this.Size = new System.Drawing.Size(1300, 500);
             this.dockPanel = new DockPanel();
+            this.dockPanel.Theme = new PlainTheme();
             this.dockPanel.ActiveAutoHideContent = null;
             this.dockPanel.Dock = System.Windows.Forms.DockStyle.Fill;
             this.dockPanel.DocumentStyle = DocumentStyle.DockingWindow;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using Alvetro.Utils;
 
 
 namespace NaviModel {
@@ -28,7 +29,7 @@ namespace NaviModel {
 			// NaN marks KP bounds that have not been computed yet. They are filled from the z of
 			// the position track. With an empty track they stay at MaxValue and MinValue.
 			if (double.IsNaN(bl.MinKP)) {
-				var track = bl.getSensorData(SelroNor.NaviEditBlock.Sensors.SENSOR_POSITION);
+				var track = bl.getSensorData(SelroNor.NaviEditBlock.Sensors.Primary_Navigation);
 				bl.MinKP = Double.MaxValue;
 				bl.MaxKP = Double.MinValue;
 				foreach (var td  in track) {
@@ -68,16 +69,16 @@ namespace NaviModel {
 
 			// Bit 1 is set when there is a previous block in the sequence, and bit 2 when there is
 			// a next one.
-			tni.sequenceState = 0;
+			tni.sequenceState = SelroNor.TreeNodeInfo.eSequenceState.none;
 			if (prev != null)
-				tni.sequenceState |= 1;
+				tni.sequenceState |= SelroNor.TreeNodeInfo.eSequenceState.previous;
 			if (next != null)
-				tni.sequenceState |= 2;
+				tni.sequenceState |= SelroNor.TreeNodeInfo.eSequenceState.next;
 
 			// The elapsed time is shown only on a block that has no successor, meaning the last
 			// block of a sequence or a block that stands alone. It walks back to the first block
 			// and measures from that block's start to this block's end.
-			if (tni.sequenceState == 0 || tni.sequenceState == 1) {
+			if (tni.sequenceState == SelroNor.TreeNodeInfo.eSequenceState.none || tni.sequenceState == SelroNor.TreeNodeInfo.eSequenceState.previous) {
 				NaviModel.NEBlock curr=this;
 				while(true) {
 					getSequenceNeighbors(curr, out prev, out next);
@@ -242,12 +243,12 @@ namespace NaviModel {
 
 		public bool isSvProfileBlock()
 		{
-			return getBlockType() == SelroNor.NEDBAccess.blockTypes.NEDB_SVPFILE;
+			return getBlockType() == SelroNor.NEDBAccess.blockTypes.SOUND_VEL;
 		}
 
 		public bool isSurveyBlock()
 		{
-			return getBlockType() == SelroNor.NEDBAccess.blockTypes.NEDB_POLYGON;
+			return getBlockType() == SelroNor.NEDBAccess.blockTypes.Survey;
 		}
 
 		public SelroNor.NEDBAccess.blockTypes getBlockType() {
@@ -257,7 +258,7 @@ namespace NaviModel {
 
 		void getGraphMenuItems(List<string> vals) {
 			foreach(SelroNor.NaviEditBlock.Sensors val in Enum.GetValues(typeof(SelroNor.NaviEditBlock.Sensors))) {
-				if (val == SelroNor.NaviEditBlock.Sensors.SENSOR_RAW)
+				if (val == SelroNor.NaviEditBlock.Sensors.Multibeam)
 					continue;
 				vals.Add("Show " + val.ToString());
 			}
@@ -266,7 +267,7 @@ namespace NaviModel {
 		}
 		void graphMenuItemClicked(int nIndex) {
 			foreach (SelroNor.NaviEditBlock.Sensors val in Enum.GetValues(typeof(SelroNor.NaviEditBlock.Sensors))) {
-				if (val == SelroNor.NaviEditBlock.Sensors.SENSOR_RAW)
+				if (val == SelroNor.NaviEditBlock.Sensors.Multibeam)
 					continue;
 				// Menu items map to positions in the order of the Sensors enum with SENSOR_RAW
 				// skipped. This must stay in step with getGraphMenuItems. The "-" separator takes
@@ -409,7 +410,7 @@ namespace NaviModel {
 			var manipulations = new List<UncertaintyManipulation>() ;
 			// posSigma is computed but is not used by any manipulation below, since the fixed
 			// offsets are passed instead.
-			double posSigma = getSensorError(block.getSensorData(SelroNor.NaviEditBlock.Sensors.SENSOR_POSE));
+			double posSigma = getSensorError(block.getSensorData(SelroNor.NaviEditBlock.Sensors.MotionBase));
 			manipulations.Add(new UncertaintyManipulation.fastList(beam, beam.vesselInfo.list_roll, 0.1));
 			manipulations.Add(new UncertaintyManipulation.fastList(beam, beam.vesselInfo.list_pitch, 0.1));
 			manipulations.Add(new UncertaintyManipulation.fastList(beam, beam.vesselInfo.list_gyro, 0.1));
@@ -495,7 +496,7 @@ namespace NaviModel {
 
 		public override void GetContextMenuItems(ToolStripItemCollection items) {
 			base.GetContextMenuItems(items);
-			if (this.getBlockType() == SelroNor.NEDBAccess.blockTypes.NEDB_POLYGON) {
+			if (this.getBlockType() == SelroNor.NEDBAccess.blockTypes.Survey) {
 				if (this.CanLoadHeaderEditorOrDataEditor(this.DatabaseName, this.ServerName))
 				{
 					items.Add("Header Editor...");
@@ -553,13 +554,13 @@ namespace NaviModel {
 		/// </summary>
 		public override int OnContextMenuCommand(int nIndex) {
 			nIndex = base.OnContextMenuCommand(nIndex);
-			if (getBlockType() == SelroNor.NEDBAccess.blockTypes.NEDB_POLYGON) {
+			if (getBlockType() == SelroNor.NEDBAccess.blockTypes.Survey) {
 				if (this.CanLoadHeaderEditorOrDataEditor(this.DatabaseName, this.ServerName))
 				{
 					if (nIndex-- == 0)
-						this.DataModel.onOpenNaviEditHeaderEditor(getID());
+						DataModel.onOpenNaviEditHeaderEditor(getID());
 					if (nIndex-- == 0)
-						this.DataModel.onOpenNaviEditDataEditor(getID());
+						DataModel.onOpenNaviEditDataEditor(getID());
 				}
 				if (nIndex-- == 0)
 					onPreviewTrack(this.posLine == null);
@@ -730,7 +731,7 @@ namespace NaviModel {
 		}
 
 		public override bool getPolylineCollection(PolylineCollectionParameters pcp) {
-			if (pcp.t == PolylineCollectionParameters.polylineTask.getIsSingleLine) {
+			if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities) {
 				pcp.isSingleLine = this.posLine != null;
 				return true;
 			}
@@ -797,12 +798,12 @@ namespace NaviModel {
 			var list = new List<SelroNor.NEDBAccess.timeVector>();
 			if (entry == null)
 				return list;
-			list = ((SelroNor.NaviEditBlock)this.entry).getSensorData(SelroNor.NaviEditBlock.Sensors.SENSOR_PIPETRACKER);
+			list = ((SelroNor.NaviEditBlock)this.entry).getSensorData(SelroNor.NaviEditBlock.Sensors.Pipetracker);
 			return list;
 		}
 
 		private void addGraphLine(SelroNor.NaviEditBlock.Sensors type) {
-			if (type == SelroNor.NaviEditBlock.Sensors.SENSOR_RAW)
+			if (type == SelroNor.NaviEditBlock.Sensors.Multibeam)
 				return;
 
 			if (entry == null)
@@ -811,12 +812,12 @@ namespace NaviModel {
 			if (list == null)
 				return;
 			var info = ((SelroNor.NaviEditBlock)this.entry).getSensorInfo(type);
-			if (info == null && type != SelroNor.NaviEditBlock.Sensors.SENSOR_PIPETRACKER)
+			if (info == null && type != SelroNor.NaviEditBlock.Sensors.Pipetracker)
 				return;
 
 			// Heading is unwrapped so that a pass through 0/360 does not draw as a vertical jump.
 			// This changes the values in the list itself.
-			if (type == SelroNor.NaviEditBlock.Sensors.SENSOR_GYRO) {
+			if (type == SelroNor.NaviEditBlock.Sensors.Gyro) {
 				makeContinuousAngle(list);
 			}
 
@@ -1005,7 +1006,7 @@ namespace NaviModel {
 			}
 
 			unsafe public bool run(Alvetro.MGeodesy.SimpleGeodesy geo) {
-				var reader = new Alvetro.ReaderLib.WReader();
+				var reader = new ReaderLib.WReader();
 				reader.onPipePosition += onPipe;
 				reader.onPipeData += onPipeData;
 				try {
@@ -1141,7 +1142,7 @@ namespace NaviModel {
 			}
 
 			public void run(Alvetro.MGeodesy.SimpleGeodesy geo) {
-				var reader = new Alvetro.ReaderLib.WReader();
+				var reader = new ReaderLib.WReader();
 				reader.onTrackData += onTrack;
 				reader.onProgress += onProgress;
 				

@@ -10,7 +10,6 @@ using ZenbeDex;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using Alvetro.Common.PointCloud;
-using Alvetro.DBIO.DTM;
 using SelroNor;
 using Alvetro.GDAL;
 using Alvetro.GeneralObject;
@@ -19,7 +18,6 @@ using Alvetro.Utils;
 using PhotogrammetryUtils;
 using static SelroNor.NEDBAccess;
 using System.Data.SqlClient;
-using NaviModel.AdvancedPointCloud.Utils;
 using CaltaTec;
 using NaviModel.SVProfiles;
 
@@ -285,7 +283,7 @@ namespace NaviModel
         {
             return false
                 || b.blockType == blockTypes.Survey
-                || b.blockType == blockTypes.SvProfile
+                || b.blockType == blockTypes.SOUND_VEL
                 || b.blockType == blockTypes.ImageCapture
                 || b.blockType == blockTypes.Navipac
                 || b.blockType == blockTypes.Custom
@@ -709,7 +707,7 @@ namespace NaviModel
 
         public void onWritePatchTesttoXYZ()
         {
-            List<NEBlock> blocks = this.getSelectablesFromUser(
+            List<NEBlock> blocks = this.getSelectablesFromUser<NEBlock>(
                                                 "Patch Test"
                                                 , isRelavantForPatchTest
                                                 );
@@ -732,7 +730,7 @@ namespace NaviModel
 
         public void onPatchTest()
         {
-            List<NEBlock> blocks = this.getSelectablesFromUser(
+            List<NEBlock> blocks = this.getSelectablesFromUser<NEBlock>(
                                                 "Patch Test"
                                                 , isRelavantForPatchTest
                                                 );
@@ -762,7 +760,7 @@ namespace NaviModel
         }
         public void onTpuPlanning()
         {
-            List<NEBlock> blocks = this.getSelectablesFromUser(
+            List<NEBlock> blocks = this.getSelectablesFromUser<NEBlock>(
                                                 "Blocks for TPU and CHRT"
                                                 , isRelavantForPatchTest
                                                 );
@@ -843,7 +841,7 @@ namespace NaviModel
 
         public override bool getPolylineCollection(PolylineCollectionParameters pcp)
         {
-            if (pcp.t == PolylineCollectionParameters.polylineTask.getTransLimmits)
+            if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
             {
                 pcp.isSingleLine = false;
                 return true;

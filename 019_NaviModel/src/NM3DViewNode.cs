@@ -102,7 +102,7 @@ namespace NaviModel
         {
 			var sp = frm.Map3D.GlParam.StaticPar;
 			if (sp == null) return;
-			sp.SetEnvironmentType(EStaticParameters.efog.NONE);
+			sp.SetEnvironmentType(EStaticParameters.efog.Solid);
 			sp.SetBackgroundColor(Color.FromArgb(r, g, b));
 		}
 		
@@ -503,7 +503,7 @@ namespace NaviModel
 			base.DrawGL(Glp);
 			if (ReferenceEquals(glp, Glp))
 				return; // Do not draw the view plane for yourself.
-			if (Glp.Camera.Display2D && glp.StaticPar.ClippingMode == EStaticParameters.ClippingModes.CUTOUTX)
+			if (Glp.Camera.Display2D && glp.StaticPar.ClippingMode == EStaticParameters.ClippingModes.Vertical)
             {
 				EVector3D center = glp.Camera.TargetENZ_cm;
 				EVector3D northish = glp.Camera.heading3D;
@@ -773,7 +773,7 @@ namespace NaviModel
 		public override bool OnTimer(int ticks)
         {
 			bool redraw = base.OnTimer(ticks);
-			if (glp.StaticPar.ClippingMode == EStaticParameters.ClippingModes.CUTOUTX)
+			if (glp.StaticPar.ClippingMode == EStaticParameters.ClippingModes.Vertical)
             {
 				var cam = glp.Camera;
 				double camdist = cam.CameraDistance_cm;
@@ -826,7 +826,7 @@ namespace NaviModel
 					foreach (var item in checkItems)
 					{
 						if (item.Checked)
-							OverlayToolbarSections.Remove(item.Tag as OverlayToolbarSection);
+							OverlayToolbarSections.Remove(item.Data as OverlayToolbarSection);
 					}
 
 				}

@@ -164,7 +164,7 @@ namespace NaviModel
                     if (sur.getColorMode() is NMColorMode_Intensity)
                     {
                         ColorMapDisplayer sm = sur.getColorMode().getDisplayer();
-                        p.getTouchInfoIntensity(sm as ColMode_IntensityDisplayer, ref val);
+                        p.getTouchInfoIntensity(sm as ColMode_IntensityDisplayer, out val);
                     }
 
                     // Int32.MinValue and 1e300 mark points without a usable value and are skipped.

@@ -33,7 +33,7 @@ namespace NaviModel
                 RevisionNumber = base.EModel.RevisionNumber,
 
                 Name = "Density",
-                mode = ColorModeDensityConstants.PtsM2,
+                mode = ColorModeDensityConstants.PtsPerSquareMeter,
                 dMax_ppm2 = 1000,
                 step = 1,
                 Fade = false
@@ -60,7 +60,7 @@ namespace NaviModel
 
         public override bool getRange(ref string title, ref double from, ref double to, ref bool fade)
         {
-            if (EModel.mode == ColorModeDensityConstants.PtsM2)
+            if (EModel.mode == ColorModeDensityConstants.PtsPerSquareMeter)
             {
                 // Without fading, the PtsM2 mode shows discrete labels from getColorLabels instead
                 // of a continuous range.
@@ -72,17 +72,17 @@ namespace NaviModel
                 // The last colour starts at step times (colours - 1); for example step 2 with 8
                 // colours gives 14.
                 to = EModel.step * (palette.colors.Length - 1);
-                title = "Density (" + ColorModeCountExtensions.AsString(ColorModeDensityConstants.PtsM2) + ")";
+                title = "Density (" + ColorModeCountExtensions.AsString(ColorModeDensityConstants.PtsPerSquareMeter) + ")";
                 fade = EModel.Fade;
                 return true;
             }
-            if (EModel.mode != ColorModeDensityConstants.DensityInCell)
+            if (EModel.mode != ColorModeDensityConstants.PtsPerCell)
             {
                 return false;
             }
             from = 0;
             to = EModel.dMax_ppm2;
-            title = "Density (" + ColorModeCountExtensions.AsString(ColorModeDensityConstants.DensityInCell) + ")";
+            title = "Density (" + ColorModeCountExtensions.AsString(ColorModeDensityConstants.PtsPerCell) + ")";
             fade = EModel.Fade;
             return true;
         }
@@ -94,13 +94,13 @@ namespace NaviModel
 
         public override string getTouchInfoForColorValue(double colorValue)
         {
-            if (EModel.mode != ColorModeDensityConstants.DensityInCell)
+            if (EModel.mode != ColorModeDensityConstants.PtsPerCell)
             {
                 // int.MinValue and 1e+300 are shown as 0 density.
                 int v = colorValue == int.MinValue || colorValue == 1e+300 ? 0 : (int)colorValue;
                 return "Density=" + v.ToString() + " pts/cell";
             }
-            if (EModel.mode != ColorModeDensityConstants.PtsM2)
+            if (EModel.mode != ColorModeDensityConstants.PtsPerSquareMeter)
             {
                 double v = colorValue == int.MinValue || colorValue == 1e+300 ? 0 : colorValue;
                 return "Density=" + v.ToString() + " pts/m2";
@@ -110,7 +110,7 @@ namespace NaviModel
 
         public override List<string> getColorLabels(int[] a, ref string title)
         {
-            if (EModel.mode != ColorModeDensityConstants.PtsM2)
+            if (EModel.mode != ColorModeDensityConstants.PtsPerSquareMeter)
             {
                 return null;
             }
@@ -150,7 +150,7 @@ namespace NaviModel
         {
             get
             {
-                return EModel.mode.AsString();
+                return ColorModeCountExtensions.AsString(EModel.mode);
             }
             set
             {
@@ -187,14 +187,14 @@ namespace NaviModel
         {
             base.GetDynamicGrid(dgc);
 
-            string[] modes = new string[] { ColorModeDensityConstants.DensityInCell.AsString(), ColorModeDensityConstants.PtsM2.AsString() };
+            string[] modes = new string[] { ColorModeCountExtensions.AsString(ColorModeDensityConstants.PtsPerCell), ColorModeCountExtensions.AsString(ColorModeDensityConstants.PtsPerSquareMeter) };
             dgc.addList("Mode", "SHITMODE", modes, "");
 
-            if (EModel.mode == ColorModeDensityConstants.DensityInCell)
+            if (EModel.mode == ColorModeDensityConstants.PtsPerCell)
             {
                 dgc.addSlider("Max", "SHITMAX", "pts/m2", 1, 1, 10000, "Last color in the palette represents this many points per square meter.", true);
             }
-            if (EModel.mode == ColorModeDensityConstants.PtsM2)
+            if (EModel.mode == ColorModeDensityConstants.PtsPerSquareMeter)
             {
                 dgc.addInt("Step", "SHITSTEP", "", 1, "Step in cell count per color in the palette.");
             }

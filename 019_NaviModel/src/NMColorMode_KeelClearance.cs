@@ -1,4 +1,5 @@
 using Alvetro.Common.DTM;
+using Alvetro.Common.DTM.Maps;
 using Alvetro.Common.DTM.Maps.ColorModes;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
@@ -83,7 +84,7 @@ namespace NaviModel
 
             from *= 100;
             to *= 100;
-            return ColorMapDisplayer.getPaletteColor(r, colors, from, to);
+            return ColorMapDisplayer.getPaletteColor(r, colors, from, to, false);
         }
 
         public override bool getRange(ref string title, ref double from, ref double to, ref bool fade)

@@ -45,7 +45,7 @@ namespace NaviModel
             // object for colours.
             displayer = new ColMode_TPU(EModel);
             displayer.m_TPUCalculation = this;
-            displayer.m_TPUScale = TPUReader.TPUScale;
+            displayer.m_TPUScale = (int)TPUReader.TPUScale;
         }
         public void initTPURUnner(TpuInspectionTool TheoryRunner)
         {

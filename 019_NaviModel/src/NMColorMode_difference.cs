@@ -56,7 +56,7 @@ namespace NaviModel
 			{
 				if (childSurvey?.tree?.m_currentColor is ColMode_DifferenceDisplayer)
 				{
-					childSurvey?.tree?.Reset(GlobalSingleton.glp);
+					childSurvey?.tree?.Reset(GlobalSingleton.glp, true);
 				}
 			}
 		}

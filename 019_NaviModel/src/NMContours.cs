@@ -1,3 +1,4 @@
+using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using Alvetro.Utils;
@@ -312,7 +313,7 @@ namespace NaviModel
 				return true;
 			}
 			SimpleGeodesy geodesy;
-			if (!global::DBSurvey.Helper.TryGetSimpleGeodesy(true, out geodesy))
+			if (!DBSurvey.Helper.TryGetSimpleGeodesy(true, out geodesy))
 			{
 				return false;
 			}
@@ -334,7 +335,7 @@ namespace NaviModel
 
 		public override bool getPolylineCollection(PolylineCollectionParameters pcp)
 		{
-			if (pcp.t == PolylineCollectionParameters.polylineTask.getType)
+			if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
 			{
 				pcp.canApplyChanges = true;
 				return true;
@@ -696,7 +697,7 @@ namespace NaviModel
 
 			public override bool getPolylineCollection(PolylineCollectionParameters pcp)
 			{
-				if (pcp.t == PolylineCollectionParameters.polylineTask.getType)
+				if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
 				{
 					pcp.isBoundary = true;
 					pcp.isSingleLine = true;

@@ -22,7 +22,7 @@ namespace NaviModel
     using Alvetro.Utils;
     using CaltaTec;
 
-    using EUtils;
+    using Alvetro.Utils;
     using Alvetro.MGeodesy;
 
     using NaviModel.ProjectTree;

@@ -54,7 +54,7 @@ namespace NaviModel
         /// </summary>
         public override bool getPolylineCollection(PolylineCollectionParameters pcp)
         {
-            if (pcp.t == PolylineCollectionParameters.polylineTask.getBoundingBox)
+            if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
             {
                 pcp.canApplyChanges = true;
                 pcp.canChangeNumberOfPoints = true;

@@ -176,7 +176,7 @@ namespace NaviModel
 
         GlobalSingleton.LiveDataHandler.AddData(this,
                                                 sb.ToString(),
-                                                seriesname);
+                                                seriesname, null);
 
         
       }

@@ -31,8 +31,8 @@ namespace NaviModel
             // The slider runs in hundredths of a grid unit, so the iso value ranges from 0 to
             // resx; the demo sphere is 31 cells wide, giving 0 to 31.
             double isovalue = 0.01 * GlobalSingleton.DataModel.getSliderValue("ISO value", 0, (int)(K.resx * 100), 300, false);
-            eGl.PushAttributes(eGl.AttributeMask.Color | 
-                eGl.AttributeMask.Point
+            eGl.PushAttributes(eGl.AttributeMask.CurrentBit | 
+                eGl.AttributeMask.PointBit
                 );
             if (shouldDrawPoints)
             {
@@ -43,12 +43,12 @@ namespace NaviModel
             var triangles = MarchingCubes.collectTriangles(K, isovalue);
             if (shouldDrawSurface)
             {
-                eGl.Color4(1, 1, 0, 1);
+                eGl.glColor(1f, 1f, 0f, 1f);
                 drawTriangles(Glp, triangles);
             }
             if (shouldDrawTriangles)
             {
-                eGl.Color4(0, 0, 0, 1);
+                eGl.glColor(0f, 0f, 0f, 1f);
                 // Polygon mode is left to PopAttributes to restore; the pushed mask names only
                 // colour and points.
                 eGl.PolygonModeFrontAndBack_Line();

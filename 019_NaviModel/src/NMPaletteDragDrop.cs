@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Alvetro.Utils;
 using NaviModel.ProjectStyles;
 
 namespace NaviModel

@@ -243,7 +243,7 @@ namespace NaviModel
         {
             base.DrawGL(Glp);
 
-            eGl.PushAttributes(eGl.AttributeMask.GL_LIGHTING_BIT, eGl.AttributeMask.GL_ENABLE_BIT);
+            eGl.PushAttributes(eGl.AttributeMask.LightingBit, eGl.AttributeMask.EnableBit);
             eGl.PushMatrix();
             var cameraPosition = Glp.Camera.TargetENZ_cm;
             Glp.CameraLightBeg();
@@ -255,7 +255,7 @@ namespace NaviModel
 
             Glp.CameraLightEnd();
 
-            eGl.glColor3(0xffffff);
+            eGl.glColor(0xffffff);
 
             eGl.LineWidth(5);
             eGl.BeginLines();
@@ -276,7 +276,7 @@ namespace NaviModel
             }
             eGl.End();
 
-            eGl.glColor3(0xffffff);
+            eGl.glColor(0xffffff);
             eGl.LineWidth(2);
             eGl.BeginLines();
             // Thin pass: the actual stretched span between the two particles.

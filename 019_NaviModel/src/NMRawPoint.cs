@@ -155,7 +155,7 @@ namespace NaviModel
 			{
 				// GetData returns -1 for remaining points, -2 for doublets and int.MinValue when
 				// no cleaning info exists; other values depend on the cleaning method.
-				int data = dBTree.m_Clean.GetData((uint)p.blobID, (uint)p.blobIndex);
+				int data = (int)dBTree.m_Clean.GetData((uint)p.blobID, (uint)p.blobIndex);
 				switch (data)
 				{
 				case -1:
@@ -274,7 +274,7 @@ namespace NaviModel
 			hoverTextFormatter.add("Status", value);
 			eGl.PushMatrix();
 			eGl.glTranslate(e_cm - targetENZ_cm.x, n_cm - targetENZ_cm.y, depth_cm - targetENZ_cm.z);
-			glp.DrawStringPost(hoverTextFormatter.tostring(), -1, -1, bAlignLeft: true, bFillRect: true);
+			glp.DrawStringPost(hoverTextFormatter.tostring(), -1, -1, blackBackground: true);
 			eGl.PopMatrix();
 		}
 

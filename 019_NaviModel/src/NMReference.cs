@@ -106,14 +106,14 @@ namespace NaviModel
             return reef;
         }
 
-        public static BoundaryEntry addBoundary(this dynamicGridContent dgc, string name, NMReference<ENMSelectable> boundary, string desc)
+        public static BoundaryEntry addBoundary(this dynamicGridContent dgc, string name, NMReference<ENMSelectable> boundary, string desc = "")
         {
             var be = new BoundaryEntry(boundary, name, desc);
             dgc.add(be);
             return be;
         }
 
-        public static void addSingleLine(this dynamicGridContent dgc, string name, NMReference<ENMSelectable> line, string desc)
+        public static void addSingleLine(this dynamicGridContent dgc, string name, NMReference<ENMSelectable> line, string desc = "")
         {
             var be = new SingleLineEntry(line, name, desc);
             dgc.add(be);

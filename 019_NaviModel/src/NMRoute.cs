@@ -561,7 +561,7 @@ namespace NaviModel
 		#region Route plotting...
 		public override bool getPolylineCollection(PolylineCollectionParameters pcp)
 			{
-			if (pcp.t == PolylineCollectionParameters.polylineTask.getDepth)
+			if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
 				{
 				pcp.isSingleLine = true;
 				return true;
@@ -912,7 +912,7 @@ namespace NaviModel
 			base.drawProfile(g, profile);
 
 
-			profile.drawPolyline(this, g, this._route?.cablePolyline3D, GetLabel()); 
+			profile.drawPolyline(this, g, this._route?.cablePolyline3D, GetLabel(), EProfile.profileDefinition.PointSymbol.None); 
 
 			}
 
@@ -941,7 +941,7 @@ namespace NaviModel
 
 			drawCatenaryCurves(Glp, v, c);
 
-			eGl.PushAttributes(eGl.AttributeMask.Depth);
+			eGl.PushAttributes(eGl.AttributeMask.DepthBufferBit);
 			eGl.LineWidth(3);
 			r.cablePolyline3D.m_dLineDiameter_cm = cableDiameter_m * 100;
 			r.cablePolyline3D.m_dPointSize_m = cableDiameter_m * 1.1;
@@ -1261,7 +1261,7 @@ namespace NaviModel
 			}
 		EPolygon2D? getNogoArea()
 			{
-			return this.nogo_boundary.Target?.getPolylineCollectionBoundary();
+			return this.nogo_boundary.Target?.getPolylineCollectionBoundary(0.01);
 			}
 
 		/// <summary>

@@ -5,7 +5,6 @@ using Alvetro.Utils;
 using CaltaTec;
 using NaviModel.Event;
 using NaviModel.Segy;
-using NaviModel.Settings;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -93,7 +92,7 @@ namespace NaviModel
                 drawpolyline = polyline;
             // Line state is pushed here so that the line width set below does not leak into later
             // drawing. It must be matched by the PopAttributes at the end.
-            eGl.PushAttributes(new[] { eGl.AttributeMask.line_bit });
+            eGl.PushAttributes(new[] { eGl.AttributeMask.LineBit });
 
             base.DrawGL(Glp);
 
@@ -140,7 +139,7 @@ namespace NaviModel
 
         public override bool getPolylineCollection(PolylineCollectionParameters pcp)
         {
-            if (pcp.t == PolylineCollectionParameters.polylineTask.none)
+            if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
             {
                 pcp.isSingleLine = true;
                 return true;

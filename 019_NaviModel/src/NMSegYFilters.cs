@@ -26,7 +26,7 @@ namespace NaviModel
 
 		//----------------------------------------------------------------
 		#region Drop file support
-		public static void _GetDropActions(EFileInfo.DropInfo di, EFileInfo.DropActions da)
+		public static void _GetDropActions(DropInfo di, DropActions da)
 		{
 			List<EFileInfo> files = new List<EFileInfo>();
 			foreach (EFileInfo fi in di.Files)
@@ -66,7 +66,7 @@ namespace NaviModel
 		#region Manager interface
 		public override bool getPolylineCollection(NaviModel.PolylineCollectionParameters pcp)
 		{
-			if (pcp.t == NaviModel.PolylineCollectionParameters.polylineTask.getCount)
+			if (pcp.t == NaviModel.PolylineCollectionParameters.polylineTask.collectCapabilities)
 			{
 				// Nothing to get
 				return true;

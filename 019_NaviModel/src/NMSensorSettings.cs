@@ -12,7 +12,7 @@ using SelroNor;
 using System.Text;
 using NaviScanCommunication;
 using Alvetro.Common.ESerializer;
-using EUtils = Alvetro.Common.Utils.EUtils;
+using EUtils = Alvetro.Utils.EUtil;
 
 namespace NaviModel
 {

@@ -363,7 +363,7 @@ namespace NaviModel
                 else if (gpuState == GPUstate.update)
                     StoreInfoInGPU(categories, true);
             }
-            eGl.PushAttributes(eGl.AttributeMask.Line_Bit, eGl.AttributeMask.Current_Bit);
+            eGl.PushAttributes(eGl.AttributeMask.LineBit, eGl.AttributeMask.CurrentBit);
 
             Glp.glColor(this.color);
             int renderedEntities = 0;
@@ -1003,7 +1003,7 @@ namespace NaviModel
             public override bool getPolylineCollection(PolylineCollectionParameters pcp)
             {
 
-                if (pcp.t == PolylineCollectionParameters.polylineTask.info)
+                if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
                 {
                     pcp.canApplyChanges = true;
                     pcp.isBoundary = true;
@@ -1063,7 +1063,7 @@ namespace NaviModel
             /// </summary>
             public override void DrawGL(GLParameters Glp)
             {
-                eGl.PushAttributes(eGl.AttributeMask.Line_Bit);
+                eGl.PushAttributes(eGl.AttributeMask.LineBit);
 
                 float addWidth = 0;
                 // Check if the parts is being hovered or clicked
@@ -1194,7 +1194,7 @@ namespace NaviModel
                         EVector3D m2 = hit_pos * 100;
                         EVector3D p2 = best_v * 100;
 
-                        eGl.PushAttributes(eGl.AttributeMask.Line_Bit);
+                        eGl.PushAttributes(eGl.AttributeMask.LineBit);
                         eGl.LineStrippleAAAA();
 
                         eGl.BeginLines();
@@ -1528,7 +1528,7 @@ namespace NaviModel
 
             public override bool getPolylineCollection(PolylineCollectionParameters pcp)
             {
-                if (pcp.t == PolylineCollectionParameters.polylineTask.info)
+                if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
                 {
                     pcp.canApplyChanges = false;
                 }
@@ -1773,7 +1773,7 @@ namespace NaviModel
             {
 
 
-                if (pcp.t == PolylineCollectionParameters.polylineTask.info)
+                if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
                 {
                     pcp.canApplyChanges = true;
                     pcp.isBoundary = true;
@@ -1877,7 +1877,7 @@ namespace NaviModel
                 // here must equal the centre used when the buffers were filled, otherwise every
                 // vertex of the category is drawn shifted.
                 eGl.glTranslate(drawCenter_cm - camTarget);
-                eGl.PushAttributes(eGl.AttributeMask.Current_Bit, eGl.AttributeMask.Line_Bit);
+                eGl.PushAttributes(eGl.AttributeMask.CurrentBit, eGl.AttributeMask.LineBit);
                 Glp.glColor(this._color);
 
                 // Bind buffers
@@ -2132,7 +2132,7 @@ namespace NaviModel
 
         public override bool getPolylineCollection(PolylineCollectionParameters pcp)
         {
-            if (pcp.t == PolylineCollectionParameters.polylineTask.info)
+            if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
             {
                 if (m_Children.Count > 0)
                 {

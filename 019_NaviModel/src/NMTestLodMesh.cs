@@ -81,7 +81,7 @@ namespace NaviModel
             if(next.m_EdgeTriangles.Contains(t))
                eGl.glColor(0, 255, 0);
             else
-               eGl.glColor((byte)(128 + t.m_nOriginalIndex % 8 * 7), 0, 0);
+               eGl.glColor((byte)(128 + t.m_nOriginalIndex % 8 * 7), (byte)0, (byte)0);
 
             foreach(GVertex v in t.m_aVertices)
             {

@@ -148,15 +148,15 @@ namespace NaviModel
         {
             switch (ncPck.packageType)
             {
-                case CatenaryPackageTypes.Container:
+                case CatenaryPackageTypes.LineSegment:
                     processLines(ncPck);
                     break;
 
-                case CatenaryPackageTypes.ClearContainer:
+                case CatenaryPackageTypes.LineClear:
                     clearLine(ncPck.GUID);
                     break;
 
-                case CatenaryPackageTypes.ClearAll:
+                case CatenaryPackageTypes.LineClearAll:
                     clearAllLines();
                     break;
             }

@@ -3,13 +3,11 @@ using System.Linq;
 using System.Windows.Forms;
 
 using Alvetro.Common.DTM;
-using Alvetro.Common.DTM.DBTree;
-using Alvetro.Common.DTM.MapClasses;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.PointCloud;
 using Alvetro.Common.Utils;
 using SelroNor;
-using Alvetro.EUtils;
+using Alvetro.Utils;
 using Alvetro.GeneralObject;
 using Alvetro.Utils;
 using CaltaTec;
@@ -19,31 +17,16 @@ using Grpc.Core;
 using Newtonsoft.Json;
 
 using Settings = NaviModel.Properties.Settings;
-using Alvetro.Common.DTM.Points.Structs;
 using Alvetro.Common.DTM.Points.Helpers;
-using Alvetro.Common.Points;
 using Alvetro.Common.ESerializer;
-using Alvetro.Common.DataAccess;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.DTM.Maps;
-using Alvetro.ECommon.Database;
-using Models3D.Geometries;
 using Alvetro.Common.DTM.Points;
-using Alvetro.Common.DTM.DBTree.FileSystem;
-using Alvetro.Common.Settings;
-using LabelManager;
-using Alvetro.Common.DataIO;
-using Alvetro.Common.Files;
-using Alvetro.Common.Utils.Immutable;
 using static SelroNor.AutoForm;
 using static SelroNor.AutoControl;
-using Alvetro.Common.MGeometry.Conversion;
-using Alvetro.Common.Files.Laz.Service;
-using Animated = Alvetro.Common.Points.AnimatedBoundingBox;
 using Color = System.Drawing.Color;
 using static NaviModel.DBSurvey;
 using static SelroNor.NaviEditBlock;
-using PointManager.Extensions;
 
 namespace NaviModel
 {
@@ -142,7 +125,7 @@ namespace NaviModel
             {
                point = gpoints,
                beamNumber = p.beamIndex,
-               headNumber = r.headIndex,
+               headNumber = (int)r.headIndex,
                fileid = p.sourceID,
             };
             return true;

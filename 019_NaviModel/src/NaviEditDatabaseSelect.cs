@@ -140,7 +140,7 @@ namespace NaviModel
 				// password are chosen above.
 				SqlConnection myConnection = new SqlConnection(new SqlConnectionStringBuilder() { DataSource = server, IntegratedSecurity = true }.ToString());
 				myConnection.Open();
-				DataTable databases = myConnection.GetSchema("Databases");
+				System.Data.DataTable databases = myConnection.GetSchema("Databases");
 				myConnection.Close();
 				List<Database> dbs = new List<Database>();
 				foreach (DataRow row in databases.Rows)
@@ -170,7 +170,7 @@ namespace NaviModel
 		void updateServerList()
 		{
 			List<Server> servers = new List<Server>();
-			DataTable networkTable = SqlDataSourceEnumerator.Instance.GetDataSources();
+			System.Data.DataTable networkTable = SqlDataSourceEnumerator.Instance.GetDataSources();
 
 			foreach (DataRow row in networkTable.Rows)
 			{

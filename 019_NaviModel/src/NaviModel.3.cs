@@ -400,7 +400,7 @@ namespace NaviModel
         }
         public override void Serialize( ESerializer ser ) {
             base.Serialize( ser );
-            ser.SerializeFileAndCopyToProject( ref picturepath, "ImageFile" );
+            ser.SerializeFileAndCopyToProject( ref picturepath, "ImageFile", NMExtensions.FileUse.Shared );
         }
         public override bool OnTimer( int ticks ) {
             bool tr = base.OnTimer( ticks );

@@ -1,17 +1,13 @@
 using SelroNor;
 using static SelroNor.AutoControl;
-using SelroNor.dynamicGridContent_namespace;
+using static SelroNor.dynamicGridContent;
 using static SelroNor.InfoWindow;
 using static SelroNor.StatusBulbs;
-using SelroNor.TreeNode_namespace;
 using ZenbeDex;
 using Alvetro.Utils;
-using Alvetro.Utils.Dialogs.SelectWindows;
 using Alvetro.Utils.LiveData;
-using Alvetro.Utils.UnitScheme_namespace;
+using static Alvetro.Utils.UnitScheme;
 using CaltaTec;
-using MMap2dRec;
-using MMap3dRec;
 using NaviModel.Runline;
 using System;
 using System.Collections;
@@ -31,7 +27,6 @@ using Alvetro.Common.Utils;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.SystemExtensions;
 using Alvetro.Common.Utils.Calculator.Scripter;
-using Alvetro.Common.Map;
 using WeifenLuo.WinFormsUI.Docking;
 using Type = System.Type;
 
@@ -2047,7 +2042,7 @@ namespace NaviModel
           /// Moves the children into this node's slot, taking them from the end and inserting each
           /// at the same index, so their order is kept. Then it removes the empty group.
           /// </summary>
-          private void onUngroup()
+          protected void onUngroup()
           {
                var parent = m_Parent;
                int index = parent.m_Children.IndexOf(this);
@@ -3333,7 +3328,7 @@ namespace NaviModel
             return null;
         }
 
-        public T GetChild<T>(bool create) where T : ENMSelectable
+        public T GetChild<T>(bool create = true) where T : ENMSelectable
         {
             var existing = getSelectable<T>();
             if (existing != null) return existing;

@@ -7,24 +7,18 @@ using System.Text;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 
-using TB = Alvetro.Common.Utils.Immutable.TBoundingBoxI;
 using Alvetro.Utils;
-using Alvetro.EUtils;
+using Alvetro.Utils;
 using Alvetro.Common.MGeometry;
-using Alvetro.CCommon.Model;
-using Alvetro.Common.Settings;
 using Alvetro.Common.DTM;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.DTM.Maps;
-using Alvetro.ECommon.Database;
 using Models3D;
 using Alvetro.Common.DTM.Points;
 using Alvetro.GeneralObject;
 using CaltaTec;
 using Alvetro.MGeodesy;
-using Alvetro.Common.DTM.DBTree;
-using Alvetro.Common.MGeometry.Conversion;
 using Alvetro.Common.Utils;
 using SelroNor;
 using Alvetro.Common.PointCloud;
@@ -60,6 +54,8 @@ namespace NaviModel
 		  public string m_sN = "";
 		  public string m_sD = "";
 		  public string m_sI = "";
+		  /// <summary>True when the columns hold latitude and longitude, projected with the project geodesy on import.</summary>
+		  public bool m_bGeographic;
       }
       private delegate void vdel();
       private class AcceptEverythingStats

@@ -6,9 +6,7 @@ using Alvetro.EModels;
 using CaltaTec;
 using static NaviModel.EProfile;
 using NaviModel.Runline;
-using NaviPacModule;
 using NaviSuiteCommunication;
-using Shell;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -492,7 +490,7 @@ namespace NaviModel
                 EVector3D pKp = null;
                 // Only the returned chainage is stored as KP; the out value dKp and the point pKp
                 // are not used.
-                double dKpPosition = runline.positionToEverything(pos, out pKp, out dDCC, out dKp);
+                double dKpPosition = runline.positionToEverything(pos, ref pKp, ref dDCC, ref dKp);
 
                 GlobalSingleton.LiveDataHandler.AddData(this, dDCC, "DCC", "NaviPac Object", "m", timeStamp);
                 GlobalSingleton.LiveDataHandler.AddData(this, dKpPosition, "KP", "NaviPac Object", string.Empty, timeStamp);

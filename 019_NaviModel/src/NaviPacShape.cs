@@ -206,7 +206,7 @@ namespace NaviModel
         /// </summary>
         public void DrawGL(GLParameters glp, bool selected,Color waypointColor)
         {
-            eGl.PushAttributes(eGl.AttributeMask.LINE_BIT, eGl.AttributeMask.CURRENT_BIT);
+            eGl.PushAttributes(eGl.AttributeMask.LineBit, eGl.AttributeMask.CurrentBit);
                 eGl.LineWidth(selected ? 3 : 2);
                 eGl.glColor(waypointColor);
                 if(vessel_playlist?.isRecorded() == false)

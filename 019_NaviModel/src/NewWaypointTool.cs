@@ -55,7 +55,7 @@ namespace NaviModel
         {
             // A click places a waypoint even where nothing is under the cursor, using the
             // always-available position.
-            execute(this.MouseTouchInfo.PositionAlways_cm);
+            execute(MouseTouchInfo.PositionAlways_cm);
         }
 
         public override string ToString()

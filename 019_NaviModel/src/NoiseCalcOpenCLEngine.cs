@@ -178,7 +178,7 @@ namespace NaviModel
 
                 // Dereferences the active device, so it throws when none is active; the catch
                 // block then reports the error.
-                long MaxMemmoryAlloc = eOpenClec3DEngine.ActiveDevice.DeviceInformationList[0].MaxMemAllocSize;
+                long MaxMemmoryAlloc = (long)eOpenClec3DEngine.ActiveDevice.DeviceInformationList[0].MaxMemAllocSize;
 
                 // Dims must be the total point length in all cuboids. Since we should only use one integer as indices.
                 int MaxPointNumber = (int)totalNodes;
@@ -451,7 +451,7 @@ namespace NaviModel
                 Array.Copy(informationPoints[i], 0, informationPointsArray, destIndex1, 6);
                 destIndex1 += 6;
             }
-            float[] resultPoints = method.DoCalculation(removeNoiseCL, informationPointsArray, combinedArray, combinedArrayGlobal, nodelength, destinationIndex, nodeInformationCount);
+            float[] resultPoints = method.DoCalculation(removeNoiseCL, informationPointsArray, combinedArray, combinedArrayGlobal, nodelength, destinationIndex, nodeInformationCount, null);
             writeErrorMessage(removeNoiseCL, CLI);
 
             return resultPoints;

@@ -460,7 +460,7 @@ namespace NaviModel
                 // done.
                 lock (v)
                 {
-                    polyline.SetPoints(v);
+                    polyline.SetPoints(v, polyline.m_dPointsResolution_m);
                 }
                 dirty = false;
             }

@@ -23,8 +23,8 @@ namespace NaviModel
 
             EVector3D TargetENZ_cm = glp.Camera.TargetENZ_cm;
 
-            eGL.PushAttributes(new eGL.AttributeMask[] { eGL.AttributeMask.GL_COLOR_BUFFER_BIT |
-                eGL.AttributeMask.GL_ENABLE_BIT});
+            eGL.PushAttributes(new eGL.AttributeMask[] { eGL.AttributeMask.ColorBufferBit |
+                eGL.AttributeMask.EnableBit});
 
             eGL.LineWidth(12);
             eGL.glColor(0, 100, 200, 120);

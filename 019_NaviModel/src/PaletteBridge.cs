@@ -174,7 +174,7 @@ namespace NaviModel
                 }
 
                 if (EModel.invert)
-                    temp = temp.Reverse().ToArray();
+                    temp = Enumerable.Reverse(temp).ToArray();
 
                 colors = temp;
             }

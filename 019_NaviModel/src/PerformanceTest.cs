@@ -651,7 +651,7 @@ namespace NaviModel
                 pl.endRecord();
             }
 
-            eGl.PushAttributes(eGl.AttributeMask.GL_CURRENT_BIT, eGl.AttributeMask.GL_ENABLE_BIT);
+            eGl.PushAttributes(eGl.AttributeMask.CurrentBit, eGl.AttributeMask.EnableBit);
             eGl.DisableTexture1D();
             double pxsize = Glp.StaticPar.m_dRawPointsCubeSize_px;
             // Point size is kept at no less than 1 pixel.

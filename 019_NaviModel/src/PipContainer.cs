@@ -325,8 +325,8 @@ namespace NaviModel
             var done = new List<string>();
 
 
-            var sStatus = MetaRecord.PipetrackerValues.Accepted.FriendlyName();
-            var sFlags = MetaRecord.PipetrackerValues.DataFlags.FriendlyName();
+            var sStatus = MetaRecord.PipetrackerValues.Status.FriendlyName();
+            var sFlags = MetaRecord.PipetrackerValues.Flags.FriendlyName();
 
             // A null key and value pair, as added above and below, inserts a blank separator row.
             result.Add(new PipeTrackerValueData("$KP", f.FormatWithKPUnit(m_vKp[index], 3, false)));

@@ -141,6 +141,25 @@ namespace NaviModel
             }
 
             /// <summary>
+            /// One row per property of the region above, grouped by category and ordered by
+            /// PropertyOrder, with its display name and description.
+            /// </summary>
+            public void GetDynamicGrid(dynamicGridContent dgc)
+            {
+                var rows = TypeDescriptor.GetProperties(this).Cast<PropertyDescriptor>()
+                    .Where(p => p.ComponentType == typeof(ImportTemplate) && p.Attributes[typeof(PropertyOrderAttribute)] != null)
+                    .OrderBy(p => p.Category).ThenBy(p => ((PropertyOrderAttribute)p.Attributes[typeof(PropertyOrderAttribute)]).Order);
+                foreach (PropertyDescriptor p in rows)
+                {
+                    dgc.addCategory(p.Category);
+                    if (p.PropertyType == typeof(bool))
+                        dgc.addBool(p.DisplayName, p.Name, p.Description);
+                    else
+                        dgc.addString(p.DisplayName, p.Name, p.Description);
+                }
+            }
+
+            /// <summary>
             /// Only the column names chosen by the user are added. The heading is listed even
             /// though LoadFromTemplate recomputes headings afterwards.
             /// </summary>

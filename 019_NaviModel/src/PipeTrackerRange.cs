@@ -285,7 +285,7 @@ namespace NaviModel
         /// </summary>
         public override bool getPolylineCollection(PolylineCollectionParameters pcp)
         {
-            if (pcp.t == PolylineCollectionParameters.polylineTask.getCount)
+            if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
             {
                 pcp.canApplyChanges = false;
                 pcp.isSingleLine = true;

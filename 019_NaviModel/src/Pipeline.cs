@@ -260,7 +260,7 @@ namespace NaviModel
             }
 
             // Depth-buffer state is saved around the hover marker and restored by PopAttributes.
-            eGl.PushAttributes(eGl.AttributeMask.DEPTH_BUFFER_BIT);
+            eGl.PushAttributes(eGl.AttributeMask.DepthBufferBit);
             eGl.LineWidth(2);
             if (glp.m_TerrainIntersectionPoint != null)
             {

@@ -28,8 +28,8 @@ namespace NaviModel
 
             var readat = PtFormat.loadPt(filename);
 
-            var j1 = original.object2json();
-            var j2 = readat.object2json();
+            var j1 = Alvetro.Utils.EUtil.object2json(original);
+            var j2 = Alvetro.Utils.EUtil.object2json(readat);
 
             return (j1 == j2);
 

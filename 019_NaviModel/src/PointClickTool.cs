@@ -38,7 +38,7 @@ namespace NaviModel
         }
         public void Enable()
         {
-            GlobalSingleton.DataModel.SetInputListener(this);
+            GlobalSingleton.DataModel.SetInputListener(this, this, null);
             // Left-drag rotation is turned off so left clicks pick points. Disable turns both left
             // and right rotation back on.
             GlobalSingleton.glp.Camera.m_bLeftMouseRotation = false;

@@ -93,8 +93,8 @@ namespace NaviModel
 				// touched.
 				if (lastWriteTime != File.GetLastWriteTime(text))
 				{
-					BinaryReader binaryReader = EFile.readFile(text, error_if_missing: false);
-					BinaryReader binaryReader2 = EFile.readFile(text2, error_if_missing: false);
+					BinaryReader binaryReader = EFile.readFile(text, false);
+					BinaryReader binaryReader2 = EFile.readFile(text2, false);
 					for (int i = 0; i < dtms.Count; i++)
 					{
 						long start = dtms[i].start;

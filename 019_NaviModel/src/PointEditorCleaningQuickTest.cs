@@ -62,8 +62,8 @@ namespace NaviModel
 			list2.Add(new E(mDB2));
 			string tempFolder = QuickTest.getTempFolder();
 			PointEditorCleaning.run(polygon_cm, list2, tempFolder, null, delete_all_points);
-			int[] array = mDB.loadMap(mDB.getFileID("depth.map", createIfNotExist: false), 0, 0, 32);
-			int[] array2 = mDB2.loadMap(mDB2.getFileID("depth.map", createIfNotExist: false), 0, 0, 32);
+			int[] array = mDB.loadMap(mDB.getFileID("depth.map", create: false), 0, 0, 32);
+			int[] array2 = mDB2.loadMap(mDB2.getFileID("depth.map", create: false), 0, 0, 32);
 			return 1 != 0 && array[0] == 0 && array[1] == 0 && array[2] == int.MinValue && array2[3] == int.MinValue && array2[4] == 0 && array2[5] == 0;
 		}
 
@@ -82,7 +82,7 @@ namespace NaviModel
 
 		private static List<rec> readpoints(string fn)
 		{
-			BinaryReader binaryReader = EFile.readFile(fn, error_if_missing: false);
+			BinaryReader binaryReader = EFile.readFile(fn, false);
 			// Each record is 28 bytes: seven ints in the ".dbpoints2" layout.
 			int num = (int)(binaryReader.BaseStream.Length / 28);
 			List<rec> list = new List<rec>();

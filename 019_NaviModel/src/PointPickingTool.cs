@@ -32,8 +32,7 @@ namespace NaviModel
                 return false;
             }
 
-            MouseTouchInfo ti = MouseTouchInfo;
-            EVector3D touchPoint = ti.Position_cm;
+            EVector3D touchPoint = MouseTouchInfo.Position_cm;
 
             if (touchPoint == null)
             {

@@ -410,7 +410,7 @@ namespace NaviModel
                 return;
             }
 
-            List<ENMSelectable> lss1 = data.Lines.Where(o => ((ListViewItem)o).Checked == true).Select(o => (ENMSelectable)o.Data).ToList();
+            List<ENMSelectable> lss1 = data.Lines.Where(o => o.Checked == true).Select(o => (ENMSelectable)o.Data).ToList();
 
             // With a resolution of 0.01 the boundary is scaled by 100, so it is built in
             // centimetres.
@@ -491,7 +491,7 @@ namespace NaviModel
                 return;
             }
 
-            List<ENMSelectable> lss1 = data.Lines.Where(o => ((ListViewItem)o).Checked == true).Select(o => (ENMSelectable)o.Data).ToList();
+            List<ENMSelectable> lss1 = data.Lines.Where(o => o.Checked == true).Select(o => (ENMSelectable)o.Data).ToList();
 
             // A resolution of 1 keeps the boundary in metres, the same unit as the line points;
             // the clip path above uses 0.01, which is centimetres.
@@ -2027,7 +2027,7 @@ namespace NaviModel
                     os.Add(op);
                 List<LineFilter.OptionsTypes> ot = new List<LineFilter.OptionsTypes>();
                 for (int i = 0; i < vvv_m.Count; i++)
-                    ot.Add(LineFilter.OptionsTypes.none);
+                    ot.Add(LineFilter.OptionsTypes.None);
                 List<double> vkp = Alvetro.Common.MGeometry.Geometry.calculateReasonableKpLine(vv);
                 double minKp = vkp.Min();
                 double maxKp = vkp.Max();
@@ -2436,7 +2436,7 @@ namespace NaviModel
                 List<EVector3D> v_m = pcLine.getPoints();
 
                 List<ParallelLine> lines =
-                    Alvetro.Common.MGeometry.Geometry.createParallelLines(v_m, parameters, plsettings.bulge);
+                    Alvetro.Common.MGeometry.Geometry.createParallelLines(v_m, parameters, plsettings.bulge, false);
 
                 // Clip the lines to the boundary
                 if (boundary1 != null)
@@ -2586,7 +2586,7 @@ namespace NaviModel
                     List<Alvetro.Common.MGeometry.EVector3D> pointList = offsetLine.points;
                     if (runline != null)
                     {
-                        runline.RunlineType |= NMRunline.RunlineTypes.ToBeSaved | NMRunline.RunlineTypes.Parallel;
+                        runline.RunlineType |= Alvetro.GeneralObject.GRunline.RunlineTypes.ToBeSaved | Alvetro.GeneralObject.GRunline.RunlineTypes.PARALLEL;
 
                         try
                         {
@@ -2601,7 +2601,7 @@ namespace NaviModel
                             pointList = Alvetro.Common.MGeometry.Geometry.scale(pointList, 100);
                             var newLine = (runline.m_Parent as Runline.NMRunlineContainer).AddNewRunlineFromPoints(
                                 pointList, runline.StartKP, runline.EndKP,
-                                NMRunline.RunlineTypes.Parallel, current_i,
+                                Alvetro.GeneralObject.GRunline.RunlineTypes.PARALLEL, current_i,
                                 indexString, true);
                             newLine.EModel.Name = indexString;
                             newLine.color = runline.color;

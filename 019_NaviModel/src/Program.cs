@@ -29,6 +29,7 @@ using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
 using static Alvetro.AlvetroLock;
 using Path = System.IO.Path;
+using WeifenLuo.WinFormsUI.Docking;
 
 namespace NaviModel
 {

@@ -100,7 +100,7 @@ namespace NaviModel
             if (File.Exists(sFile))
             {
                 var ser = new ESerializer(sFile);
-                ser.Load(this, "GenerelSettings");
+                ser.Load(this, "GenerelSettings", GlobalSingleton.DataModel);
             }
             else
                 return;
@@ -200,7 +200,7 @@ namespace NaviModel
 
             public LengthUnits _xyUnit;
             public LengthUnits _zUnit;
-            private LengthUnits _kpUnit = LengthUnits.Kilometer;
+            private LengthUnits _kpUnit = LengthUnits.KP;
             private AreaUnits _areaUnit;
             private VolumeUnits _volumeUnit;
             private DirectionUnits _directionUnit;
@@ -255,9 +255,9 @@ namespace NaviModel
                 // only unlocks the rows.
                 len.onChanged += OnLengthSchemeChanged;
                 dgc.addEnum("Easting/Northing", "_xyUnit", "Unit used for Easting/Northing values", null,
-                    new List<object>() {LengthUnits.Centimeter, LengthUnits.Millimeter, LengthUnits.Miles, LengthUnits.Kilometer}).setReadOnly(locked_scheme);
+                    new List<object>() {LengthUnits.Centimeter, LengthUnits.Millimeter, LengthUnits.Miles, LengthUnits.KP}).setReadOnly(locked_scheme);
                 dgc.addEnum("Depth", "_zUnit", "Unit used for Depth values", null,
-                    new List<object>() { LengthUnits.Centimeter, LengthUnits.Millimeter, LengthUnits.Miles, LengthUnits.Kilometer }).setReadOnly(locked_scheme);
+                    new List<object>() { LengthUnits.Centimeter, LengthUnits.Millimeter, LengthUnits.Miles, LengthUnits.KP }).setReadOnly(locked_scheme);
                 dgc.addEnum("Runline measure", "_kpUnit", "Unit used for displaying distance along runline.", null).setReadOnly(locked_scheme);
 
                 dgc.addCategory("Geographical");
@@ -440,24 +440,24 @@ namespace NaviModel
             {
                 schemes["Metric"] = new scheme()
                 {
-                    _xyUnit = LengthUnits.Meter, _zUnit = LengthUnits.Meter, _kpUnit = LengthUnits.Kilometer,
-                    _areaUnit = AreaUnits.Square_Meters, _volumeUnit = VolumeUnits.Cubic_Meters,
-                    _directionUnit = DirectionUnits.Degrees, _travelTimeUnit = TravelTimeUnits.Seconds,
-                    _speedUnit = SpeedUnits.Meters_per_second
+                    _xyUnit = LengthUnits.Meter, _zUnit = LengthUnits.Meter, _kpUnit = LengthUnits.KP,
+                    _areaUnit = AreaUnits.SquareMeter, _volumeUnit = VolumeUnits.CubicMeter,
+                    _directionUnit = DirectionUnits.Degree, _travelTimeUnit = TravelTimeUnits.Seconds,
+                    _speedUnit = SpeedUnits.Mps
                 };
                 schemes["US Survey Feet"] = new scheme()
                     {
                         _xyUnit = LengthUnits.USSurveyFeet, _zUnit = LengthUnits.USSurveyFeet, _kpUnit = LengthUnits.Miles,
-                        _areaUnit = AreaUnits.Square_USFeet, _volumeUnit = VolumeUnits.Cubic_USFeet,
-                        _directionUnit = DirectionUnits.Degrees, _travelTimeUnit = TravelTimeUnits.Seconds,
-                        _speedUnit = SpeedUnits.Meters_per_second
+                        _areaUnit = AreaUnits.SquareUSft, _volumeUnit = VolumeUnits.CubicUSft,
+                        _directionUnit = DirectionUnits.Degree, _travelTimeUnit = TravelTimeUnits.Seconds,
+                        _speedUnit = SpeedUnits.Mps
                     };
                 schemes["Imperial"] = new scheme()
                     {
-                        _xyUnit = LengthUnits.International_Feet, _zUnit = LengthUnits.International_Feet, _kpUnit = LengthUnits.Miles,
-                        _areaUnit = AreaUnits.Square_USFeet, _volumeUnit = VolumeUnits.Cubic_USFeet,
-                        _directionUnit = DirectionUnits.Degrees, _travelTimeUnit = TravelTimeUnits.Seconds,
-                        _speedUnit = SpeedUnits.Meters_per_second
+                        _xyUnit = LengthUnits.InternationalFeet, _zUnit = LengthUnits.InternationalFeet, _kpUnit = LengthUnits.Miles,
+                        _areaUnit = AreaUnits.SquareUSft, _volumeUnit = VolumeUnits.CubicUSft,
+                        _directionUnit = DirectionUnits.Degree, _travelTimeUnit = TravelTimeUnits.Seconds,
+                        _speedUnit = SpeedUnits.Mps
                     };
 
             }
@@ -1078,7 +1078,7 @@ namespace NaviModel
                     if (ser.IsSaving())
                         l = Categories.Select(o => o.Value).ToList();
 
-                    ser.SerializeList(ref l, "Categories", SerializeToString, SerializeFromString);
+                    ser.SerializeList(ref l, "Categories", SerializeToString, SerializeFromString, '\n');
 
                     // Rebuilds the dictionary keyed by each category's Id. Two saved categories
                     // with the same Id would make ToDictionary throw.

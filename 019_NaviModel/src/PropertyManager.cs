@@ -91,6 +91,12 @@ namespace NaviModel
             return null;
         }
 
+        /// <summary>The project's properties of the given types, sorted as the selection lists show them.</summary>
+        public static List<ProjectPropertyInfo> getProjectPropertyList(string[] types)
+        {
+            return getProjectProperties(types).v;
+        }
+
         private static ProjectPropertyIndex getProjectProperties(string[] types)
         {
             // The index is sorted only after all three sources are added; the table rows and the
@@ -143,7 +149,7 @@ namespace NaviModel
         /// </summary>
         private static void collectProjectProperties(ENMSelectable k, ProjectPropertyIndex v)
         {
-            foreach (var c in k.m_Children)
+            foreach (ENMSelectable c in k.m_Children)
             {
                 collectProjectProperties(c, v);
                 IProjectPropertyOwner o = c as IProjectPropertyOwner;

@@ -70,7 +70,7 @@ namespace NaviModel
             table.Add(getRow("NaviModel Producer", "4.2", entries, numquartals, y0, q0));
             table.Add(getRow("NaviModel Producer", "4.1", entries, numquartals, y0, q0));
 
-            string[] tableStr = Alvetro.Utils.EUtil.formatTable(table);
+            string[] tableStr = Alvetro.Utils.EUtil.formatTable(table).ToArray();
             foreach (var str in tableStr)
             {
                 GlobalSingleton.LogMessage(str);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using SelroNor.AutoForm_Helpers;
 using static SelroNor.AutoControl;
 using SelroNor;
 using Alvetro.Common.ESerializer;
@@ -11,7 +10,6 @@ using Alvetro.Utils.LiveData;
 using CaltaTec;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
-using Alvetro.Common.Model.MGeometry;
 using NaviModel.Dashboard;
 using NaviModel.Geofences;
 using NaviModel.Live_Data;
@@ -23,7 +21,7 @@ namespace NaviModel
     /// Dashboard widget that shows range, bearing and waypoint values between two linked objects as
     /// key/value child widgets, and draws the distance line.
     /// </summary>
-    class RangeBearingViewNode : NMDashboardView
+    class RangeBearingViewNode : NMDashboardView, System.ComponentModel.INotifyPropertyChanged
     {
         private readonly LiveDistanceSettings _liveDistanceSettings;
         private readonly WaypointLiveDataProducer _liveDataProducer;
@@ -43,6 +41,13 @@ namespace NaviModel
         /// The setters write through the references, which the constructors always create, so they
         /// never throw on a null reference.
         /// </summary>
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+        protected virtual void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
+        {
+            PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+        }
+
         public E3DLink From { get => _fromRef?.Target; set { _fromRef.Target = value; OnPropertyChanged(); } }
         public E3DLink To { get => _toRef?.Target; set { _toRef.Target = value; OnPropertyChanged(); } }
 
@@ -50,7 +55,7 @@ namespace NaviModel
         {
             _liveDistanceSettings = new LiveDistanceSettings();
             _rbViewSettings = GlobalSingleton.NaviModelOptions.GetGeneralSettings().RangeBearingViewSettings.Clone();
-            layout = new ListView();
+            layout = new Dashboard.ListView();
             _fromRef = new NMReference<E3DLink>();
             _toRef = new NMReference<E3DLink>();
             _liveDataProducer = new WaypointLiveDataProducer(GlobalSingleton.LiveDataHandler);
@@ -127,10 +132,10 @@ namespace NaviModel
             base.GetDynamicGrid(dgc);
 
             dgc.addCategory("Range/Bearing");
-            var fromEntry = dgc.addReference("From", _fromRef);
+            var fromEntry = dgc.addReference("From", _fromRef, "");
             fromEntry.onChanged += () => OnPropertyChanged();
 
-            var toEntry = dgc.addReference("To", _toRef);
+            var toEntry = dgc.addReference("To", _toRef, "");
             toEntry.onChanged += () => OnPropertyChanged();
 
             dgc.addClass(_liveDistanceSettings);
@@ -190,8 +195,8 @@ namespace NaviModel
         {
             base.Serialize(ser);
             _liveDistanceSettings.Serialize(ser);
-            _fromRef.SerializeReference(ser, "From");
-            _toRef.SerializeReference(ser, "To");
+            ser.SerializeReference(_fromRef, "From");
+            ser.SerializeReference(_toRef, "To");
 
             // The shown-widgets flags are saved as one string, and on load they replace the cloned
             // defaults only when a string was read.

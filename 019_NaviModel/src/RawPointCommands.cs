@@ -80,7 +80,7 @@ namespace NaviModel
             if (a + 4 >= niceSizes.Length)
                 a = niceSizes.Length - 1 - 4;
 
-            var theItems = niceSizes.SubArray(a, 5).Select(k => k.ToString()).ToList();
+            var theItems = ENMSelectable.SubArray(niceSizes, a, 5).Select(k => k.ToString()).ToList();
             
             GlobalSingleton.DataModel.getCurrentViewNode()?.cyclepainter?.set(niceSizes[i].ToString(), theItems);
         }

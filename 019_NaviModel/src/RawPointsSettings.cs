@@ -192,23 +192,23 @@ namespace NaviModel
         /// </summary>
         void initFromStaticPar(EStaticParameters sp)
         {
-              if (sp.m_eRawPointsColorMode == EStaticParameters.rawPointsColorMode.BlackRed)             cm = 0;
-              if (sp.m_eRawPointsColorMode == EStaticParameters.rawPointsColorMode.TimeBackScatter)      cm = 1;
-              if (sp.m_eRawPointsColorMode == EStaticParameters.rawPointsColorMode.HeadBackScatter)      cm = 2;
-              if (sp.m_eRawPointsColorMode == EStaticParameters.rawPointsColorMode.StatusBackScatter)    cm = 3;
-              if (sp.m_eRawPointsColorMode == EStaticParameters.rawPointsColorMode.DepthBackScatter)     cm = 4;
-              if (sp.m_eRawPointsColorMode == EStaticParameters.rawPointsColorMode.QualityBackScatter)   cm = 5;
+              if (sp.m_eRawPointsColorMode == EStaticParameters.rawPointsColorMode.Quality)             cm = 0;
+              if (sp.m_eRawPointsColorMode == EStaticParameters.rawPointsColorMode.Depth)      cm = 1;
+              if (sp.m_eRawPointsColorMode == EStaticParameters.rawPointsColorMode.Head)      cm = 2;
+              if (sp.m_eRawPointsColorMode == EStaticParameters.rawPointsColorMode.Beam)    cm = 3;
+              if (sp.m_eRawPointsColorMode == EStaticParameters.rawPointsColorMode.Block)     cm = 4;
+              if (sp.m_eRawPointsColorMode == EStaticParameters.rawPointsColorMode.Scan)   cm = 5;
         }
         void applyToStaticPar()
         {
             EStaticParameters sp = GlobalSingleton.glp.StaticPar;
 
-            if (cm == 0) sp.m_eRawPointsColorMode = EStaticParameters.rawPointsColorMode.BlackRed;
-            if (cm == 1) sp.m_eRawPointsColorMode = EStaticParameters.rawPointsColorMode.TimeBackScatter;
-            if (cm == 2) sp.m_eRawPointsColorMode = EStaticParameters.rawPointsColorMode.HeadBackScatter;
-            if (cm == 3) sp.m_eRawPointsColorMode = EStaticParameters.rawPointsColorMode.StatusBackScatter;
-            if (cm == 4) sp.m_eRawPointsColorMode = EStaticParameters.rawPointsColorMode.DepthBackScatter;
-            if (cm == 5) sp.m_eRawPointsColorMode = EStaticParameters.rawPointsColorMode.QualityBackScatter;
+            if (cm == 0) sp.m_eRawPointsColorMode = EStaticParameters.rawPointsColorMode.Quality;
+            if (cm == 1) sp.m_eRawPointsColorMode = EStaticParameters.rawPointsColorMode.Depth;
+            if (cm == 2) sp.m_eRawPointsColorMode = EStaticParameters.rawPointsColorMode.Head;
+            if (cm == 3) sp.m_eRawPointsColorMode = EStaticParameters.rawPointsColorMode.Beam;
+            if (cm == 4) sp.m_eRawPointsColorMode = EStaticParameters.rawPointsColorMode.Block;
+            if (cm == 5) sp.m_eRawPointsColorMode = EStaticParameters.rawPointsColorMode.Scan;
 
             // A what value outside 0..2 leaves both show flags unchanged.
             if (what == 0)

@@ -185,7 +185,7 @@ namespace NaviModel
             eGl.PushMatrix();
             // Offsets by the camera target so the GL coordinates stay small.
             eGl.glTranslate(cloud.center - center);
-            eGl.DrawVertexArray(cloud.pts);
+            eGl.DrawVertexArray(cloud.pts, null, false);
             eGl.PopMatrix();
             texture.endDrawing();
         }

@@ -78,7 +78,7 @@ namespace NaviModel
         {
             // The rebind waits until at least one child exists; until then the flag stays set and
             // is retried every tick.
-            if (Temp.getBool("SetRigMoveDataContext") && m_Children.Count > 0)
+            if (Temp.getBool("SetRigMoveDataContext", false) && m_Children.Count > 0)
             {
                 // Cleared before rebinding so one request causes one rebind, unless the check
                 // below sets it again.

@@ -69,7 +69,7 @@ namespace NaviModel
                     // With no connection node, the rig view is the default.
                     return true;
                 }
-                return node.CurrentNaviPacNaviPacMode != NaviPacMode.NAVIPAC_MODE_ONLINE;
+                return node.CurrentNaviPacNaviPacMode != NaviSuiteCommunication.HK_NAVIPAC_MODE.NAVIPAC_MODE_ONLINE;
             }
         }
 

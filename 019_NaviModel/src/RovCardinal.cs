@@ -388,7 +388,7 @@ namespace NaviModel
         {
             // The time estimate is path length divided by speed, in metres and m/s, so seconds.
             // For example, an 8 m path at 1 m/s gives 8 s.
-            return Geometry.calculateLength(this.GetPoints_m()) / EModel.speed_mps + 0;
+            return Geometry.calculateLength(this.GetPoints_m(), false) / EModel.speed_mps + 0;
         }
 
 

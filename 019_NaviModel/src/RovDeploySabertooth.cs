@@ -25,7 +25,7 @@ namespace NaviModel
     /// Mission step that reserves seabed nodes in the node database, marks them deployed or
     /// released, and exports its route as XML with one waypoint per reserved node.
     /// </summary>
-    public class RovDeploySabertooth : MissionBehavior, MissionPlan.Behaviors.iPxgeoBehavior
+    public class RovDeploySabertooth : MissionBehavior, MissionPlan.Behaviors.iSynefenBehavior
     {
         public new RovDeploySabertoothModel EModel
         {

@@ -67,7 +67,7 @@ namespace NaviModel
 		{
 			base.GetHeaderActions(ac);
 			ac.Add(new ActionItems.ActionItem("Settings", DataModel.programFeatures.General, OnSettings, "Armada_settings_icon"));
-			Missions.Mission.GetUploadAction(this, ac);
+			Mission.GetUploadAction(this, ac);
 		}
 
 		protected override void getLocalSettings(Handler v)

@@ -2,7 +2,6 @@ using Alvetro.Common.ESerializer;
 using System.Collections.Generic;
 using System.Linq;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeodesy;
 using Alvetro.Common.Utils;
 using System.Globalization;
 using NaviModel.MissionPlan.BusinessLogic;
@@ -65,7 +64,7 @@ namespace NaviModel
 		{
 			base.GetHeaderActions(ac);
 			ac.Add(new ActionItems.ActionItem("Settings", DataModel.programFeatures.General, OnSettings, "Armada_settings_icon"));
-			Missions.Mission.GetUploadAction(this, ac);
+			Mission.GetUploadAction(this, ac);
 		}
 
 		protected override void getLocalSettings(Handler v)

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Xml.Linq;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.NoutUtils;
 using Alvetro.Common.Utils;
 using SelroNor;
 using static SelroNor.AutoControl;
@@ -345,7 +344,7 @@ namespace NaviModel
 		}
 		public override bool getPolylineCollection(PolylineCollectionParameters pcp)
 		{
-			if (pcp.t == PolylineCollectionParameters.polylineTask.describePolylineCollection)
+			if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
 			{
 				pcp.canApplyChanges = false;
 				pcp.isBoundary = false;

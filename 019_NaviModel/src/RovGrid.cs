@@ -327,7 +327,7 @@ namespace NaviModel
             {
                 // Pushes line state so the width set below does not leak into later drawing. It
                 // must stay paired with PopAttributes.
-                eGl.PushAttributes(eGl.AttributeMask.Line);
+                eGl.PushAttributes(eGl.AttributeMask.LineBit);
                 eGl.LineWidth(getCurrentLineWidth(this,1.0));
 
                 line.m_bDrawAttributeDirection = true;

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using CaltaTec;
-using MerlinDesktop = PhotogrammetryUtils.MerlinDesktop;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using JInspect = JsonRovMissionClasses.JInspect;
-using PropertiesExtensions = Alvetro.Common.MGeometry.PropertiesExtensions;
 
 namespace NaviModel
 {
@@ -64,7 +62,7 @@ namespace NaviModel
             EPolyline3D path = getPath();
             if (path != null)
             {
-                eGl.PushAttributes(eGl.AttributeMask.Line);
+                eGl.PushAttributes(eGl.AttributeMask.LineBit);
                 eGl.LineWidth(getCurrentLineWidth(this, 1));
                 path.m_bDrawAttributeDirection = true;
                 path.DrawGL(glp);
@@ -104,7 +102,7 @@ namespace NaviModel
             // the translucent colour do not leak into later drawing.
             eGl.PushMatrix();
             moveToBox(glp);
-            eGl.PushAttributes(eGl.AttributeMask.Current);
+            eGl.PushAttributes(eGl.AttributeMask.CurrentBit);
             eGl.glColor(0.1, 0.6, 0.8, 0.3);
             drawSides();
             eGl.PopAttributes();

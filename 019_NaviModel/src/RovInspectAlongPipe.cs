@@ -13,13 +13,10 @@ using Alvetro.Common.Utils;
 using System.Xml.Serialization;
 using NaviModel.MissionPlan.MissionTypes;
 using System.Collections.Concurrent;
-using ArmadaClient.DataTransfere;
 using Alvetro.GeneralObject;
 using Alvetro.Common.Model;
 using System.Globalization;
 using NaviModel.MissionPlan.Behaviors;
-using NaviModel.MissionPlan.Sensors;
-using NaviModel.MissionPlan.Execution;
 using System.Windows;
 using System.Windows.Controls;
 using OpenTK;
@@ -33,11 +30,11 @@ namespace NaviModel
         /// Re-types the shared model held by MissionBehavior. Every read casts, so base.EModel must
         /// already hold a RovInspectAlongPibeModel before any setting or export runs.
         /// </summary>
-        public new MissionBehavior.RovInspectAlongPibeModel EModel
+        public new MissionPlan.Datamodel.MissionPlanning.MissionBehavior.RovInspectAlongPibeModel EModel
         {
             get
             {
-                return (MissionBehavior.RovInspectAlongPibeModel)base.EModel;
+                return (MissionPlan.Datamodel.MissionPlanning.MissionBehavior.RovInspectAlongPibeModel)base.EModel;
             }
             set
             {
@@ -53,7 +50,7 @@ namespace NaviModel
         /// </summary>
         public RovInspectAlongPipe()
         {
-            EModel = new MissionBehavior.RovInspectAlongPibeModel(base.EModel)
+            EModel = new MissionPlan.Datamodel.MissionPlanning.MissionBehavior.RovInspectAlongPibeModel(base.EModel)
             {
                 speed_min = 0,
                 speed_max = 0,

@@ -15,11 +15,9 @@ using Alvetro.Common.Utils;
 using System.Xml.Serialization;
 using NaviModel.MissionPlan.MissionTypes;
 using System.Collections.Concurrent;
-using ArmadaClient.DataTransfere;
 using Alvetro.GeneralObject;
 using Alvetro.Common.Model;
 using NaviModel.MissionPlan.Behaviors;
-using NaviModel.MissionPlan.Sensors;
 using System.Windows;
 using System.Windows.Controls;
 using OpenTK;
@@ -34,11 +32,11 @@ namespace NaviModel
     internal abstract class RovInspection : MissionBehavior, iSaberToothBehavior
     {
 
-        public new MissionBehavior.RovInspectionModel EModel
+        public new MissionPlan.Datamodel.MissionPlanning.MissionBehavior.RovInspectionModel EModel
         {
             get
             {
-                return (MissionBehavior.RovInspectionModel)base.EModel;
+                return (MissionPlan.Datamodel.MissionPlanning.MissionBehavior.RovInspectionModel)base.EModel;
             }
             set
             {
@@ -51,7 +49,7 @@ namespace NaviModel
         {
             // These defaults must match the fallbacks in Serialize, so a loaded value equal to its
             // default round-trips the same.
-            EModel = new MissionBehavior.RovInspectionModel(base.EModel)
+            EModel = new MissionPlan.Datamodel.MissionPlanning.MissionBehavior.RovInspectionModel(base.EModel)
             {
                 _z = 0,
                 zmode = "InitialDepth",

@@ -15,12 +15,10 @@ using System.Xml.Serialization;
 using System.Linq;
 using NaviModel.MissionPlan.MissionTypes;
 using System.Collections.Concurrent;
-using ArmadaClient.DataTransfere;
 using Alvetro.GeneralObject;
 using Alvetro.Common.Model;
 using System.Globalization;
 using NaviModel.MissionPlan.Behaviors;
-using NaviModel.MissionPlan.Sensors;
 using System.Windows;
 using System.Windows.Controls;
 using OpenTK;
@@ -34,11 +32,11 @@ namespace NaviModel
     internal class RovLocalInspection : RovInspection
     {
 
-        public new MissionBehavior.RovLocalInspectionModel EModel
+        public new MissionPlan.Datamodel.MissionPlanning.MissionBehavior.RovLocalInspectionModel EModel
         {
             get
             {
-                return (MissionBehavior.RovLocalInspectionModel)base.EModel;
+                return (MissionPlan.Datamodel.MissionPlanning.MissionBehavior.RovLocalInspectionModel)base.EModel;
             }
             set
             {
@@ -52,7 +50,7 @@ namespace NaviModel
         /// </summary>
         public RovLocalInspection()
         {
-            EModel = new MissionBehavior.RovLocalInspectionModel(base.EModel)
+            EModel = new MissionPlan.Datamodel.MissionPlanning.MissionBehavior.RovLocalInspectionModel(base.EModel)
             {
                 forward = 0,
                 port = 0

@@ -86,7 +86,7 @@ namespace NaviModel
       v.Check2("Obstacle Avoidance", () => EModel.obstacleAvoidance, (bool newValue) => EModel.obstacleAvoidance = newValue);
 
       // The avoidance radius
-      v.JekDoubleXY("Avoidance Radius", () => EModel.AvoidanceRadius_m, (double newValue) => EModel.AvoidanceRadius_m = newValue, MissionPlanningUtils.GetError(EModel.AvoidanceRadius_m, minValue: 5.0, maxValue: 25.0), true);
+      v.JekDoubleXY("Avoidance Radius", () => EModel.AvoidanceRadius_m, (double newValue) => EModel.AvoidanceRadius_m = newValue, MissionPlanningUtils.GetError(EModel.AvoidanceRadius_m, min: 5.0, max: 25.0), true);
 
       // default speed
       v.JekDoubleSpeed("Speed", () => EModel.speed_mps, (double newValue) => EModel.speed_mps = newValue, MissionPlanningUtils.GetErrorSpeedAndSpecifyMinMaxInKnot(EModel.speed_mps, 0.0, 20.0));

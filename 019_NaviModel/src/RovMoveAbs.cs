@@ -76,7 +76,7 @@ namespace NaviModel
         {
             base.GetHeaderActions(ac);
             ac.Add(new NaviModel.ActionItems.ActionItem("Settings", DataModel.programFeatures.General, OnSettings, "Armada_settings_icon")); // open Settings 
-            MissionCommands.GetUploadAction(this, ac);
+            Mission.GetUploadAction(this, ac);
         }
 
         protected override void getLocalSettings(Handler v)
@@ -85,7 +85,7 @@ namespace NaviModel
             string zUnit = "Z"; if (EModel.zmode == "altitude") { zUnit = "Zc"; }
             // A blank choice is allowed; with no waypoint selected the X, Y, Z fields below are
             // used instead.
-            AutoFormObjectSelecter.Selectable(v, "Position", waypointRef, select: "Waypoint", addBlank: true);
+            AutoFormObjectSelecter.Selectable(v, "Position", waypointRef, "Waypoint", true);
             // Marks the form dirty when the selected waypoint name changes, so the form rebuilds
             // and shows or hides the coordinate fields.
             bool hasChanged = DirtyCheck.begin(this, "RovMoveAbsWaypoint")

@@ -51,7 +51,7 @@ namespace NaviModel
         {
             base.GetHeaderActions(ac);
             ac.Add(new NaviModel.ActionItems.ActionItem("Settings", DataModel.programFeatures.General, OnSettings, "Armada_settings_icon")); // open Settings 
-            MissionCommands.GetUploadAction(this, ac);
+            Mission.GetUploadAction(this, ac);
         }
 
         protected override void getLocalSettings(Handler v)

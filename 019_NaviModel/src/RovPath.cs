@@ -221,7 +221,7 @@ namespace NaviModel
             {
                 // Line width is pushed and popped so this route's width does not carry over to
                 // later drawing.
-                eGl.PushAttributes(eGl.AttributeMask.eVIEWPORT_BIT);
+                eGl.PushAttributes(eGl.AttributeMask.ViewportBit);
                 eGl.LineWidth(getCurrentLineWidth(this));
                 path.m_bDrawAttributeDirection = true;
                 path.SetColor(Color.LightBlue);
@@ -242,7 +242,7 @@ namespace NaviModel
             var v = this.path?.m_vPoints;
             if (v == null)
                 return null;
-            var length = Geometry.calculateLength(v);
+            var length = Geometry.calculateLength(v, false);
             // Whole seconds of travel at constant speed. For example, 1200 m at 2 m/s gives 600 s,
             // shown as 10 minutes.
             var duration_s = (int)Math.Round(length / EModel.speed_mps);
@@ -390,7 +390,7 @@ namespace NaviModel
 
         public override bool getPolylineCollection(PolylineCollectionParameters pcp)
         {
-            if (pcp.t == PolylineCollectionParameters.polylineTask.Params)
+            if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
             {
                 pcp.canApplyChanges = false;
                 pcp.isBoundary = false;

@@ -14,11 +14,9 @@ using NaviModel.MissionPlan.Behaviors;
 using System.Windows.Forms;
 using Alvetro.Utils;
 using System.Linq;
-using Alvetro.Common.Utils.ToposCalc;
 using NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehavior;
 using Alvetro.Common.Model;
 using NaviModel.MissionPlan.BusinessLogic;
-using NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionTypes;
 using NaviModel.OceanBottomNode;
 using IxbeLia.Dto.Communication;
 using System.Threading.Tasks;
@@ -252,7 +250,7 @@ namespace NaviModel
             }
                 
             var databaseClient = GlobalSingleton.DataModel.getSelectable<SynefenDatabaseClient>();
-            var missionName = this.getParent<MissionTypes.OceanBottomNodeMission>().MissionCoordinator?.EModel.Name;
+            var missionName = this.getParent<MissionPlan.MissionTypes.OceanBottomNodeMission>().MissionCoordinator?.EModel.Name;
             var error = "";
             Task.Run(async () =>
             {

@@ -38,7 +38,7 @@ namespace NaviModel
             {
                 // Line state is pushed and popped so the wider line width does not carry over to
                 // later drawing.
-                eGl.PushAttributes(eGl.AttributeMask.GL_LINE_BIT);
+                eGl.PushAttributes(eGl.AttributeMask.LineBit);
                 eGl.LineWidth(getCurrentLineWidth(this, 1.0));
                 path.m_bDrawAttributeDirection = true;
                 path.DrawGL(glp);

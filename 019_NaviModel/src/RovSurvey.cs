@@ -164,7 +164,7 @@ namespace NaviModel
 
 			if ( pp != null)
             {
-				eGl.PushAttributes(eGl.AttributeMask.COLOR_BUFFER_BIT);
+				eGl.PushAttributes(eGl.AttributeMask.ColorBufferBit);
 				eGl.LineWidth(getCurrentLineWidth(this, 1));
 				pp.m_bDrawAttributeDirection = true;
 				pp.SetColor(Color.LightBlue);

@@ -26,7 +26,7 @@ namespace NaviModel
 
       // Colour, line and enable state are pushed and popped so this drawing does not change state
       // for later drawing.
-      CaltaTec.eGl.PushAttributes(eGl.AttributeMask.CURRENT_BIT | eGl.AttributeMask.LINE_BIT | eGl.AttributeMask.ENABLE_BIT);
+      CaltaTec.eGl.PushAttributes(eGl.AttributeMask.CurrentBit | eGl.AttributeMask.LineBit | eGl.AttributeMask.EnableBit);
       CaltaTec.eGl.glColor(1, 1, 0);
       CaltaTec.eGl.LineWidth(4.0f);
       // A line loop closes the last point back to the first. drawLine uses a strip and leaves it
@@ -51,7 +51,7 @@ namespace NaviModel
       List<EVector3D> points = line?.Target?.m_vPointList_cm;
       if (points == null) return;
 
-      CaltaTec.eGl.PushAttributes(eGl.AttributeMask.CURRENT_BIT | eGl.AttributeMask.LINE_BIT | eGl.AttributeMask.ENABLE_BIT);
+      CaltaTec.eGl.PushAttributes(eGl.AttributeMask.CurrentBit | eGl.AttributeMask.LineBit | eGl.AttributeMask.EnableBit);
       CaltaTec.eGl.glColor(1, 1, 0);
       CaltaTec.eGl.LineWidth(4.0f);
       CaltaTec.eGl.BeginLineStrip();
@@ -72,7 +72,7 @@ namespace NaviModel
     {
       // Unlike drawLine, the input here is in metres and has no null check, so a null path throws.
       EVector3D tr = glp.Camera.TargetENZ_cm;
-      CaltaTec.eGl.PushAttributes(eGl.AttributeMask.CURRENT_BIT | eGl.AttributeMask.LINE_BIT | eGl.AttributeMask.ENABLE_BIT);
+      CaltaTec.eGl.PushAttributes(eGl.AttributeMask.CurrentBit | eGl.AttributeMask.LineBit | eGl.AttributeMask.EnableBit);
       CaltaTec.eGl.glColor(1, 0, 0);
       CaltaTec.eGl.LineStripple(4, 0xAAAA);
       CaltaTec.eGl.LineWidth(2.0f);

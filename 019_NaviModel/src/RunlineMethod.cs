@@ -84,7 +84,7 @@ namespace NaviModel
 
         public override void GetDynamicGrid(dynamicGridContent dgc)
         {
-            dgc.addReference("Runline", runline);
+            dgc.addReference("Runline", runline, "");
         }
 
         public override void Serialize(Alvetro.Common.ESerializer.ESerializer ser)

@@ -9,7 +9,6 @@ using Alvetro.Utils;
 using Alvetro.Utils.LiveData;
 using NaviModel.Dashboard;
 using static NaviModel.NaviModelOptions;
-using static Alvetro.Common.ESerializer.ESerializer.SerializeFlags;
 using static NaviModel.NaviModelOptions.GeneralSettings;
 
 namespace NaviModel

@@ -71,7 +71,7 @@ namespace NaviModel
                 WaypointManager wayMgr = GlobalSingleton.DataModel.GetWaypointManager();
                 CreateWaypoints(rx_pos, wayMgr, s);
 
-                RunlineManager runMgr = GlobalSingleton.DataModel.GetRunlineManager();
+                RunlineManager runMgr = GlobalSingleton.DataModel.GetRunlineManager(true);
                 CreateRunlines(tx_pos, runMgr, s);
             }
         }
@@ -83,7 +83,7 @@ namespace NaviModel
             if (runC == null)
             {
                 runC = new NMRunlineContainer(RunlineName);
-                GlobalSingleton.DataModel.GetRunlineManager().AddChild(runC);
+                GlobalSingleton.DataModel.GetRunlineManager(true).AddChild(runC);
             }
 
             foreach (var coor in tx)

@@ -18,7 +18,6 @@ using System.Management;
 using System.Linq;
 using System.IO;
 using Alvetro.Utils.LiveData;
-using static NaviModel.SFReceive_old;
 
 namespace NaviModel
 {
@@ -1858,7 +1857,7 @@ namespace NaviModel
 
 			private void onManuallyEnterIP()
 			{
-				var c = new IOselector.EIOPortSelect(uri == null ? new EUri() : uri, IOselector.EIOPortSelect.Schemes.OPENFILE | IOselector.EIOPortSelect.Schemes.IPADRESS);
+				var c = new SelroNor.IOselector.EIOPortSelect(uri == null ? new EUri() : uri, SelroNor.IOselector.EIOPortSelect.Schemes.OPENFILE | SelroNor.IOselector.EIOPortSelect.Schemes.IPADRESS);
 				c.StartPosition = FormStartPosition.CenterParent;
 				var r = c.ShowDialog(GlobalSingleton.MF);
 				if (r != System.Windows.Forms.DialogResult.OK) return;

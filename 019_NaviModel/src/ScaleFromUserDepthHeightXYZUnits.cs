@@ -22,7 +22,7 @@ namespace NaviModel
         {
             // If the dialog is cancelled, the values returned are still those currently held by
             // the UI, not 1,1,1.
-            if (af.ShowDialog("OK") == DialogResult.OK)
+            if (af.ShowDialog("OK") == 0)
             {
                 if (ui.ChangeToManual)
                 {

@@ -72,7 +72,7 @@ namespace NaviModel
 
             var ENZ = Glp.Camera.TargetENZ_cm;
             eGl.PushMatrix();
-            eGl.PushAttributes(eGl.AttributeMask.GL_ENABLE_BIT);
+            eGl.PushAttributes(eGl.AttributeMask.EnableBit);
             eGl.DisableLighting();
             // Drawing is relative to the camera target, so world centimetres are shifted by the
             // target position.

@@ -7,7 +7,6 @@ using SelroNor;
 using Alvetro.Common.Utils;
 using Alvetro.Common.ESerializer;
 using Alvetro.Utils;
-using Alvetro.Common.Model.TimeSeries;
 using Alvetro.Common.MGeometry;
 using NaviModel.Event;
 using NaviModel.Segy;
@@ -411,13 +410,13 @@ namespace NaviModel
         public override void Serialize(ESerializer ser)
         {
 			base.Serialize(ser);
-			ser.SerializeReference("EventTarget", wpTarget);
+			ser.SerializeReference(wpTarget, "EventTarget");
 			ser.SerializeEnum_Int<AxisMode>("AxisMode", ref axismode, AxisMode.TraceIndex);
 			ser.SerializeEnum_Int<DigiLineMode>("DrawMode", ref drawmode, DigiLineMode.TracesUnderLine);
-			ser.SerializeString("PaletteName", ref paletteName, "GreyScale");
-			ser.SerializeDouble("HorizontalDepthValue", ref horizontalDepth_m, 0.0);
-			ser.SerializeDouble("Thickness", ref thickness_m, 1.0);
-			ser.SerializeReference("SelectionLine", lineq);
+			ser.SerializeString(ref paletteName, "PaletteName", "GreyScale");
+			ser.SerializeDouble(ref horizontalDepth_m, "HorizontalDepthValue", 0.0);
+			ser.SerializeDouble(ref thickness_m, "Thickness", 1.0);
+			ser.SerializeReference(lineq, "SelectionLine");
 		}
 
 		/// <summary>

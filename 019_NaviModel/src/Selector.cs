@@ -30,7 +30,7 @@ namespace NaviModel
 			}
 		}
 
-		public void onTimer(DataModel.DataModel dm)
+		public void onTimer(DataModel dm)
 		{
 			lock (lockobject)
 			{
@@ -40,7 +40,7 @@ namespace NaviModel
 				setSelected = false;
 
 				dm.SetSelectedItem(_selectable);
-				foreach (var item in DataModel.DataModel.getOpenForms())
+				foreach (var item in DataModel.getOpenForms())
 				{
 					// The sender already shows the item and is skipped. Individual property forms
 					// are only reached through HandleIndividualPropertyForm.

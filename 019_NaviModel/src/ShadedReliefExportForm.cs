@@ -170,7 +170,7 @@ namespace NaviModel
         public void insertGeneralTabPage_AF(int mode)
         {
             double cellsize = double.NaN;
-            BaseSurvey survey = GlobalSingleton.DataModel.getSurvey();
+            BaseSurvey survey = GlobalSingleton.DataModel.getSurvey(null);
             if (survey != null)
             {
                 cellsize = survey.GetCellsize();

@@ -68,7 +68,7 @@ namespace NaviModel
             // transform back to cm..
             path = Geometry.scale(path, 100.0);
 
-            eGL.PushAttributes(new eGL.AttributeMask[] { eGL.AttributeMask.GL_COLOR_BUFFER_BIT });
+            eGL.PushAttributes(new eGL.AttributeMask[] { eGL.AttributeMask.ColorBufferBit });
 
             PaintUtil.drawArrowHead(Glp, p0, p1, radius * 0.3);
             PaintUtil.drawArrowHead(Glp, p2, p3, radius * 0.3);
@@ -84,11 +84,11 @@ namespace NaviModel
                 rgb++;
                 // Candidate paths fade as alpha rises, while the chosen path gets brighter, so the
                 // one slider blends between them.
-                eGL.Color4(R * 1, G * 1, B * 1, 1 - alpha);
+                eGL.glColor(R * 1, G * 1, B * 1, 1 - alpha);
                 PaintUtil.drawPath(Glp, pp1);
             }
 
-            eGL.Color4(1.0, 1.0, 1.0, alpha);
+            eGL.glColor(1.0, 1.0, 1.0, alpha);
             PaintUtil.drawPath(Glp, path);
 
             for (int i = 0; i < path.Count; i++)

@@ -88,7 +88,7 @@ namespace NaviModel
             // later drawing.
             CaltaTec.eGl.PushAttributes(CaltaTec.eGl.AttributeMask.LineBit);
 
-            CaltaTec.eGl.Color3(255, 255, 0);
+            CaltaTec.eGl.glColor(255, 255, 0);
 
             var center = glp.Camera.TargetENZ_cm;
 
@@ -224,7 +224,7 @@ namespace NaviModel
             // with the seabed depth.
             var zs = points.Select(k => k.z).ToList();
 
-            var sur = GlobalSingleton.DataModel.getSurvey();
+            var sur = GlobalSingleton.DataModel.getSurvey(null);
             // With no survey loaded the points keep their own z, so every height comes out as 0
             // and the stands are drawn with zero size.
             sur?.GetDTMZ(points);
@@ -308,7 +308,7 @@ namespace NaviModel
                 // cost down.
                 if (dirty)
                 {
-                    var ss = GlobalSingleton.DataModel.getSurvey();
+                    var ss = GlobalSingleton.DataModel.getSurvey(null);
                     if (ss != null)
                     {
                         // The result is handed back by replacing the whole reference to dd, and

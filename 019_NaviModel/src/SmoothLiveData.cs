@@ -54,7 +54,7 @@ namespace NaviModel
             if (double.IsNaN(y)) return;
 
             Glp.CameraLightBeg();
-            eGl.glColor3(0xff0000);
+            eGl.glColor(0xff0000);
             // Coordinates are scaled by 100, so a published value of 1 is drawn at 100 scene
             // units.
             Glp.DrawSphereManip(new EVector3D(x * 100, y * 100, 0), 1);

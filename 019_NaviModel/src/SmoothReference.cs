@@ -55,7 +55,7 @@ namespace NaviModel {
               // The plane origin is scaled by 100 to match the scale the polylines are taken to
               // use.
               EPlaneCoordinateSystem pcs = new EPlaneCoordinateSystem(p * 100, ap.planeNormal);
-              EVector3D testPoint = evaluatedPath.planeIntersection2D(pcs, ref nrCrossing, ref fracCrossing);
+              EVector3D testPoint = evaluatedPath.planeIntersection2D(pcs, out nrCrossing, out fracCrossing);
               if (testPoint != null) {
                 //Push back results
                 double dist = ap.planeNormal.hatcw().dot(testPoint - p);
@@ -83,7 +83,7 @@ namespace NaviModel {
             EPlaneCoordinateSystem pcs = new EPlaneCoordinateSystem(p * 100, ap.planeNormal);
 
             //the itersection of the secant curve and the stripped curve using the plane coord
-            EVector3D testPoint = strippedPath.planeIntersection2D(pcs, ref nrCrossingStripped, ref fracCrossingStripped);
+            EVector3D testPoint = strippedPath.planeIntersection2D(pcs, out nrCrossingStripped, out fracCrossingStripped);
 
             if (testPoint != null) {
 

@@ -56,7 +56,7 @@ namespace NaviModel
         {
             if (e.KeyCode == System.Windows.Forms.Keys.Return)
             {
-                DBSurvey sur = GetDataModel().getDbSurvey();
+                DBSurvey sur = GetDataModel().getDbSurvey(null);
                 if (sur != null)
                 {
                     sur.ApplyPlaneCleaning("Spike shooting");
@@ -72,7 +72,7 @@ namespace NaviModel
         /// </summary>
         public override void LostInputListener()
         {
-            DBSurvey sur = GetDataModel().getDbSurvey();
+            DBSurvey sur = GetDataModel().getDbSurvey(null);
             if (sur != null)
             {
                 sur.OnPlaneCleaningFormClosing(true);

@@ -23,14 +23,14 @@ namespace NaviModel
         /// <summary>
         /// A missing connection node makes the comparison false, so the view counts as not tug.
         /// </summary>
-        public bool IsTug => GlobalSingleton.DataModel.MyNaviSuitConnectionNode?.CurrentNaviPacNaviPacMode == NaviSuiteCommunication.HK_NAVIPAC_MODE.hkNaviMode_tugAssist;
+        public bool IsTug => GlobalSingleton.DataModel.MyNaviSuitConnectionNode?.CurrentNaviPacNaviPacMode == NaviSuiteCommunication.HK_NAVIPAC_MODE.NPM_RIGMOVE_TUG;
         public bool IsNotTug => !IsTug;
 
         /// <summary>
         /// True only outside tug-assist mode and while flag 3 is set, which happens only for an
         /// assigned anchor in the assigned state.
         /// </summary>
-        public bool DeAssignAfterActionEnabled => (GlobalSingleton.DataModel.MyNaviSuitConnectionNode?.CurrentNaviPacNaviPacMode != NaviSuiteCommunication.HK_NAVIPAC_MODE.hkNaviMode_tugAssist)
+        public bool DeAssignAfterActionEnabled => (GlobalSingleton.DataModel.MyNaviSuitConnectionNode?.CurrentNaviPacNaviPacMode != NaviSuiteCommunication.HK_NAVIPAC_MODE.NPM_RIGMOVE_TUG)
             && AvailableChoices[3];
 
         public string Name
@@ -162,12 +162,12 @@ namespace NaviModel
         public override void GetDynamicGrid(SelroNor.dynamicGridContent dgc)
         {
             base.GetDynamicGrid(dgc);
-            dgc.addReference("Anchor", _host);
+            dgc.addReference("Anchor", _host, "");
         }
 
         public List<bool> GetChoiceEnabled()
         {
-            var isTug = GlobalSingleton.DataModel.MyNaviSuitConnectionNode?.CurrentNaviPacNaviPacMode == NaviSuiteCommunication.HK_NAVIPAC_MODE.hkNaviMode_tugAssist;
+            var isTug = GlobalSingleton.DataModel.MyNaviSuitConnectionNode?.CurrentNaviPacNaviPacMode == NaviSuiteCommunication.HK_NAVIPAC_MODE.NPM_RIGMOVE_TUG;
             // With no anchor or an unassigned anchor, every action stays disabled.
             if (Anchor == null)
                 return new List<bool>() { false, false, false, false };

@@ -4,7 +4,6 @@ using SelroNor;
 using CaltaTec;
 using Utils = Alvetro.Common.Utils;
 using Alvetro.Utils;
-using CaltaTec.GraphicsLib;
 
 namespace NaviModel
 {

@@ -333,12 +333,12 @@ namespace NaviModel
 				return null;
 
 			var normals = Alvetro.Common.MGeometry.Geometry.CalculateNormalList(points_m);
-			var etp = new ETouchTree(points_m);
+			var etp = new ETouchTree(points_m, 0.01);
 			int inearest = etp.FindNearestPoint(GlobalSingleton.glp.Camera.TargetENZ_cm);
 
 			int ifirst;
 			double a;
-			etp.FindNearestAlong (target, out ifirst, out a);
+			etp.FindNearestAlong (target, null, out ifirst, out a);
 			if (ifirst < 0)
 				return null;
 			// Point on the segment ifirst to ifirst+1 at fraction a; requires ifirst+1 to be a

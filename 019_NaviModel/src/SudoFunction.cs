@@ -188,7 +188,7 @@ namespace NaviModel
 						undoCommands.WriteLine("move /y \"" + entryFilename + ".updated" + "\" \"" + entryFilename + "\"");
 					}
 				}
-				var verfile = AboutBox.ProductVersionInfo.GetVersionInfoFilePath();
+				var verfile = Alvetro.Utils.AboutBox.ProductVersionInfo.GetVersionInfoFilePath();
 				if (File.Exists(verfile))
 				{
 					File.Copy(verfile, verfile + ".updated");
@@ -216,7 +216,7 @@ namespace NaviModel
 			ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 			var program = EUtil.GetApplicationName();
 			var version = EUtil.GetApplicationVersionSVNRevCompensated();
-			var releaseType = AboutBox.ProductVersionInfo.Global.ReleaseType;
+			var releaseType = Alvetro.Utils.AboutBox.ProductVersionInfo.Global.ReleaseType;
 			using (var content = new MultipartFormDataContent())
 			{
 				content.Headers.Add("program", program);

@@ -98,7 +98,7 @@ namespace NaviModel
                     {
                         if (CurrentVessel != null)
                         {
-                            p = ExclusionZone.GetReRoutedLine(p, CurrentVessel, TurnRadius_cm, OffsetFromExclusionZone_cm, Boundary_cm.Distinct().Select(o => new EVector2D(o)).ToList(), GlobalSingleton.DataModel.getDbSurvey());
+                            p = ExclusionZone.GetReRoutedLine(p, CurrentVessel, TurnRadius_cm, OffsetFromExclusionZone_cm, Boundary_cm.Distinct().Select(o => new EVector2D(o)).ToList(), GlobalSingleton.DataModel.getDbSurvey(null));
                         }
                     }
                     catch (Exception)

@@ -1,6 +1,3 @@
-using Alvetro.Common.DTM.AccessResults;
-using Alvetro.Common.DTM.DTMEntities;
-using Alvetro.Common.DTM.DTMFiles.DatabaseSpace;
 using Alvetro.Common.DTM.Maps;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
@@ -103,12 +100,12 @@ namespace NaviModel
 		{
 			public override string getDescription()
 			{
-				var v = GlobalSingleton.DataModel.getSurvey();
+				var v = GlobalSingleton.DataModel.getSurvey(null);
 				return "Active survey (" + (v == null ? "NONE" : v.GetLabel()) + ")";
 			}
 			public override int getDirtyCode()
 			{
-				var v = GlobalSingleton.DataModel.getSurvey();
+				var v = GlobalSingleton.DataModel.getSurvey(null);
 				if (v == null)
 					return 0;
 				return v.GUID.GetHashCode();
@@ -128,7 +125,7 @@ namespace NaviModel
 
 			public override ISurfaceQ getSurface()
 			{
-				return surfaceFromBaseSurvey(GlobalSingleton.DataModel.getSurvey());
+				return surfaceFromBaseSurvey(GlobalSingleton.DataModel.getSurvey(null));
 			}
 		}
 		public static ISurfaceQ surfaceFromBaseSurvey(BaseSurvey s)

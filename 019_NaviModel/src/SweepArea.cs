@@ -65,7 +65,7 @@ namespace NaviModel
 
 					List<EVector3D> p2 = new List<EVector3D>(points);
 					p2.Add(p2[0]);
-					polyline = new CaltaTec.EPolyline3D(p2);
+					polyline = new CaltaTec.EPolyline3D(p2, 0.01);
 				}
 			}
 		}
@@ -144,7 +144,7 @@ namespace NaviModel
 
 		public override bool getPolylineCollection(PolylineCollectionParameters pcp)
 		{
-			if (pcp.t == PolylineCollectionParameters.polylineTask.getParameters)
+			if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
 			{
 				pcp.isBoundary = true;
 				pcp.canApplyChanges = true;

@@ -88,7 +88,7 @@ namespace NaviModel
 
 		public override bool getPolylineCollection(PolylineCollectionParameters pcp)
 		{
-			if (pcp.t == PolylineCollectionParameters.polylineTask.getParameters)
+			if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
 			{
 				pcp.canApplyChanges = true;
 				pcp.canChangeNumberOfPoints = true;

@@ -2,7 +2,6 @@
 
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using ArmadaClient.NaviSuite.dto;
 using Alvetro.Common.Model;
 using Alvetro.Utils;
 using JaldaZa;
@@ -15,12 +14,8 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using DataIO;
-using Alvetro.Net.Grpc;
 using NaviModel;
-using NaviModelPackagesManager;
-using NaviPac.Binary;
 using IxbeLia.Dto;
-using ArmadaClient.NaviSuite.dto;
 
 namespace NaviModel
 {

@@ -555,7 +555,7 @@ namespace NaviModel
                 };
 
                 Log("Sending NaviPac HL_SLAVE packet: RequestDetailsFromMaster");
-                GlobalSingleton.MF_BeginInvoke(() => GlobalSingleton.DataModel.SendMessage(ref data, HK_CMD.HL_SLAVE, packet.GetType(), true));
+                GlobalSingleton.MF_BeginInvoke(() => GlobalSingleton.DataModel.SendMessage(ref data, HK_CMD.CMD_KH_RAW_DATA, packet.GetType(), true));
             }
             catch (Exception exception)
             {

@@ -502,7 +502,7 @@ namespace NaviModel {
             var list = GlobalSingleton.DataModel.getSelectables<NaviModel.NaviScan.Instruments.PointCloudInstrument>();
 
             if (!list.Any()) {
-                GlobalSingleton.DataModel.TransmitAcknowledge(NaviSuiteCommunication.SupervisedMasterAcknowledgeTypes.CMD_ONSHORE_NAVI_SCAN_ONLINE_DTM_STARTED);
+                GlobalSingleton.DataModel.TransmitAcknowledge(NaviSuiteCommunication.SupervisedMasterAcknowledgeTypes.BuildOnlineDTMFailure, false, guid);
                 return;
             }
 
@@ -511,7 +511,7 @@ namespace NaviModel {
 
             BuildOnlineDTMForAllNaviScanItems(cellSize_cm, ns_dtmSource, valueOnlyWhileLogging);
 
-            GlobalSingleton.DataModel.TransmitAcknowledge(NaviSuiteCommunication.SupervisedMasterAcknowledgeTypes.CMD_ONSHORE_NAVI_SCAN_ONLINE_DTM_STARTED_AND_BUILDING);
+            GlobalSingleton.DataModel.TransmitAcknowledge(NaviSuiteCommunication.SupervisedMasterAcknowledgeTypes.BuildOnlineDTMSuccess, true, guid);
         }
 
         public static void BuildOnlineDTMForAllNaviScanItems(int cellSize_cm, NaviModel.NaviScan.Instruments.PointCloudInstrument ns_dtmSource, bool buildingOptionsOnlyWhileLogging) {

@@ -1,12 +1,10 @@
 using Alvetro;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.Utils;
-using Alvetro.DBIO.MongoDB;
 using Alvetro.GeneralObject;
 using Alvetro.Utils;
 using JaldaZa;
 using static JaldaZa.Extensions;
-using JaldaZa.InstrumentManager;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Bson;
 using NaviSuiteCommunication;

@@ -51,6 +51,17 @@ namespace NaviModel
             AddChild(bird);
         }
 
+        /// <summary>
+        /// Draws the towed line from bird to bird in their order; the birds draw themselves as
+        /// children.
+        /// </summary>
+        public void DrawBirds(CaltaTec.GLParameters glp)
+        {
+            var birds = getSelectables<Bird>();
+            for (int i = 1; i < birds.Count; i++)
+                glp.DrawLine(birds[i - 1].GetCenterPositionENZ_cm(), birds[i].GetCenterPositionENZ_cm(), Color.Yellow, 1);
+        }
+
         public void UpdateTailBuoy(List<EVector3D> polyPoints_cm)
         {
             Vessel vessel = getParent<Vessel>();

@@ -412,7 +412,7 @@ namespace NaviModel
                 return;
 
             double scale = -1;
-			if (!EUtil.GetUserValue("Enter scaling for z coordinates, -1 flips model.", "Scale Z", ref scale))
+			if (!EUtil.GetUserValue("Enter scaling for z coordinates, -1 flips model.", "Scale Z", ref scale, ""))
                 return;
 
 			t.scalez(scale);
@@ -1229,7 +1229,7 @@ namespace NaviModel
             }
         }
 
-		internal void getVolume(EBoundingBox tmpBB, int z, ref double vh, ref double vl, ref double ah, ref double al)
+		internal void getVolume(EBoundingBox tmpBB, int z, out double vh, out double vl, out double ah, out double al)
 		{
             Triangulator.tinPoint t1 = new Triangulator.tinPoint(new EVector3D(tmpBB.xmin, tmpBB.ymin, z));
             Triangulator.tinPoint t2 = new Triangulator.tinPoint(new EVector3D(tmpBB.xmin, tmpBB.ymax, z));

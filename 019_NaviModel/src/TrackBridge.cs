@@ -44,7 +44,7 @@ namespace NaviModel
             public NMReference<ETrack> track = new NMReference<ETrack>();
             public override void GetDynamicGrid(dynamicGridContent dgc)
             {
-                dgc.addReference("Instance", track);
+                dgc.addReference("Instance", track, "");
             }
 
             public override void Serialize(ESerializer ser)
@@ -79,6 +79,11 @@ namespace NaviModel
 
         public void SerializeList(string sListName, List<ESerializable> v, bool bSaving)
         {
+        }
+
+        public string GetTypeName()
+        {
+            return "TrackBridge";
         }
 
         public void GetDynamicGrid(dynamicGridContent dgc)

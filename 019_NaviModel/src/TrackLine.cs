@@ -140,7 +140,7 @@ namespace NaviModel{
             return false;
         }
         public override bool getPolylineCollection(PolylineCollectionParameters pcp){
-            if(pcp.t==PolylineCollectionParameters.polylineTask.size){
+            if(pcp.t==PolylineCollectionParameters.polylineTask.collectCapabilities){
                 pcp.isSingleLine=true;
                 pcp.canApplyChanges=true;
                 return true;
@@ -284,7 +284,7 @@ namespace NaviModel{
         }
         public override void DrawGL(GLParameters Glp) {
 
-            eGl.PushAttributes(eGl.AttributeMask.Color);
+            eGl.PushAttributes(eGl.AttributeMask.CurrentBit);
             m_Polyline3D.m_bDrawAttributeDirection = IsSelected(this) || IsSelected(m_Parent);
             var ptrack = (ETrack)m_Parent;
             eGl.LineWidth(getCurrentLineWidth(this, 1));

@@ -190,7 +190,7 @@ namespace NaviModel
             p0.x += cellsize * 0.5;
             p0.y += cellsize * 0.5;
             transform = new Transform(new EVector2D(p0), cellsize, 0);
-            sur.GetDTMZ(heightMap, transform, bb.getPolygon());
+            sur.GetDTMZ(heightMap, transform, bb.getPolygon(), null);
             heightMap = heightMap.fillSecondary(false);
 
             // Depth is in metres and the map is in cm.

@@ -74,7 +74,7 @@ namespace NaviModel
                 if (moveInfo == null) return;
 
                 var isDdragableMovingToGroup = isDragableMovingToGroup(drag, target);
-                var isDragableMovingWithinSameParentType = isDragableMovingWithinSameParentType(drag, target);
+                var isDragableMovingWithinSameParentType = TreeDragHandler.isDragableMovingWithinSameParentType(drag, target);
 
                 // Within-parent moves onto an item of the drag's parent type also go to
                 // MoveToGroup, so the target receives the item as a child rather than a sibling

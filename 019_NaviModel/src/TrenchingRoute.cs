@@ -7,7 +7,6 @@ using static Alvetro.AlvetroLock;
 using Alvetro.Utils;
 using Alvetro.Utils.LiveData;
 using CaltaTec;
-using MapControl;
 using OpenTK.Graphics.OpenGL;
 using System;
 using System.Collections.Generic;

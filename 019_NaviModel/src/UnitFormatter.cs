@@ -80,7 +80,7 @@ namespace NaviModel
         private static void RefreshSelected()
         {
             Temp.setBool("ForceRefresh", true);
-            DataModel.Refresh(DataModel.GetSelectedItem());
+            GlobalSingleton.DataModel.Refresh(GlobalSingleton.DataModel.GetSelectedItem());
         }
 
         private List<Format> buildFormatsList()

@@ -81,7 +81,7 @@ namespace NaviModel
 
             // Every push here is matched by a pop at the end, so the early return above must stay
             // before the pushes.
-            eGl.PushAttributes(eGl.AttributeMask.EGL_LINE_BIT);
+            eGl.PushAttributes(eGl.AttributeMask.LineBit);
             eGl.PushMatrix();
             eGl.LineWidth(3.0f);
 

@@ -61,7 +61,7 @@ namespace NaviModel
 		{
 			get
 			{
-				var obn = GlobalSingleton.DataModel.getSelectables<OceanBottomNode>().FirstOrDefault();
+				var obn = GlobalSingleton.DataModel.getSelectables<MissionPlan.OceanBottomNode>().FirstOrDefault();
 				return obn != null && obn.ManualMode;
 			}
 		}
@@ -126,61 +126,61 @@ namespace NaviModel
 
 			toolStripButtonOpenMissionPlan.Visible = false;
 			// A missing theme icon leaves the button image null, because ?. skips the resize.
-			toolStripButtonOpenMissionPlan.Image = ((Bitmap)Functions.GetThemeIcon2("Open_MissionPlan"))?.Icon(32);
+			toolStripButtonOpenMissionPlan.Image = Functions.GetThemeIcon2("Open_MissionPlan")?.Icon(32);
 			toolStripButtonOpenMissionPlan.ToolTipText = "Open Mission Plan";
 			toolStripButtonOpenMissionPlan.Click += ToolStripButtonOpenMissionsPlanOnClick;
 			toolStrip1.Items.Add(toolStripButtonOpenMissionPlan);
 
 			toolStripButtonDeploy.Visible = false;
-			toolStripButtonDeploy.Image = ((Bitmap)Functions.GetThemeIcon2("DeployNodes"))?.Icon(32);
+			toolStripButtonDeploy.Image = Functions.GetThemeIcon2("DeployNodes")?.Icon(32);
 			toolStripButtonDeploy.ToolTipText = "Deploy Vehicle";
 			toolStripButtonDeploy.Click += ToolStripButtonDeployOnClick;
 			toolStrip1.Items.Add(toolStripButtonDeploy);
 
 			toolStripButtonRecover.Visible = false;
-			toolStripButtonRecover.Image = ((Bitmap)Functions.GetThemeIcon2("RecoverNodes"))?.Icon(32);
+			toolStripButtonRecover.Image = Functions.GetThemeIcon2("RecoverNodes")?.Icon(32);
 			toolStripButtonRecover.ToolTipText = "Recover Vehicle";
 			toolStripButtonRecover.Click += ToolStripButtonRecoverOnClick;
 			toolStrip1.Items.Add(toolStripButtonRecover);
 
 			toolStripButtonGoTo.Visible = false;
-			toolStripButtonGoTo.Image = ((Bitmap)Functions.GetThemeIcon2("Go_32"))?.Icon(32);
+			toolStripButtonGoTo.Image = Functions.GetThemeIcon2("Go_32")?.Icon(32);
 			toolStripButtonGoTo.ToolTipText = "Send Vehicle to...";
 			toolStripButtonGoTo.Click += ToolStripButtonGoToOnClick;
 			toolStrip1.Items.Add(toolStripButtonGoTo);
 
 			toolStripButtonHalt.Visible = false;
-			toolStripButtonHalt.Image = ((Bitmap)Functions.GetThemeIcon2("Halt"))?.Icon(32);
+			toolStripButtonHalt.Image = Functions.GetThemeIcon2("Halt")?.Icon(32);
 			toolStripButtonHalt.ToolTipText = "Halt Vehicle";
 			toolStripButtonHalt.Click += ToolStripButtonHaltOnClick;
 			toolStrip1.Items.Add(toolStripButtonHalt);
 
 			toolStripButtonNudge.Visible = false;
-			toolStripButtonNudge.Image = ((Bitmap)Functions.GetThemeIcon2("Nudge"))?.Icon(32);
+			toolStripButtonNudge.Image = Functions.GetThemeIcon2("Nudge")?.Icon(32);
 			toolStripButtonNudge.ToolTipText = "Nudge Vehicle";
 			toolStripButtonNudge.Click += ToolStripButtonNudgeOnClick;
 			toolStrip1.Items.Add(toolStripButtonNudge);
 
 			toolStripButtonSettings.Visible = false;
-			toolStripButtonSettings.Image = ((Bitmap)Functions.GetThemeIcon2("Nodes_Settings"))?.Icon(32);
+			toolStripButtonSettings.Image = Functions.GetThemeIcon2("Nodes_Settings")?.Icon(32);
 			toolStripButtonSettings.ToolTipText = "Settings";
 			toolStripButtonSettings.Click += ToolStripButtonSettingsOnClick;
 			toolStrip1.Items.Add(toolStripButtonSettings);
 
 			toolStripButtonUpload.Visible = false;
-			toolStripButtonUpload.Image = ((Bitmap)Functions.GetThemeIcon2("Upload_Mission"))?.Icon(32);
+			toolStripButtonUpload.Image = Functions.GetThemeIcon2("Upload_Mission")?.Icon(32);
 			toolStripButtonUpload.ToolTipText = "Upload";
 			toolStripButtonUpload.Click += ToolStripButtonUploadOnClick;
 			toolStrip1.Items.Add(toolStripButtonUpload);
 
 			toolStripButtonRequestData.Visible = false;
-			toolStripButtonRequestData.Image = ((Bitmap)Functions.GetThemeIcon2("request_data"))?.Icon(32);
+			toolStripButtonRequestData.Image = Functions.GetThemeIcon2("request_data")?.Icon(32);
 			toolStripButtonRequestData.ToolTipText = "Request data";
 			toolStripButtonRequestData.Click += ToolStripButtonRequestDataOnClick;
 			toolStrip1.Items.Add(toolStripButtonRequestData);
 
 			toolStripButtonNextRunlineHelper.Visible = true;
-			toolStripButtonNextRunlineHelper.Image = ((Bitmap)Functions.GetThemeIcon2("RunlineControl"))?.Icon(32);
+			toolStripButtonNextRunlineHelper.Image = Functions.GetThemeIcon2("RunlineControl")?.Icon(32);
 			toolStripButtonNextRunlineHelper.ToolTipText = "Next Runline Helper";
 			toolStripButtonNextRunlineHelper.Click += OnToolStripButtonNextRunlineHelper;
 			toolStrip1.Items.Add(toolStripButtonNextRunlineHelper);
@@ -212,7 +212,7 @@ namespace NaviModel
 			toolStripButtonBatteryIndicators.ToolTipText = "Autopilot States";
 
 			toolStripButtonJoystick.Visible= true;
-			toolStripButtonJoystick.Image = ((Bitmap)Functions.GetThemeIcon2("Joystick_oldtoolbar_off"))?.Icon(32);
+			toolStripButtonJoystick.Image = Functions.GetThemeIcon2("Joystick_oldtoolbar_off")?.Icon(32);
 			toolStripButtonJoystick.ToolTipText = "Joystick";
 			toolStripButtonJoystick.Click += ToolStripButtonJoystickOnClick;
 			toolStrip1.Items.Add(toolStripButtonJoystick);
@@ -224,7 +224,7 @@ namespace NaviModel
 			toolStripButtonBatteryIndicators.Visible = true;
 
 			toolStripButtonBuildOnlineDTM.Visible = false;
-			toolStripButtonBuildOnlineDTM.Image = ((Bitmap)Functions.GetThemeIcon2("toggle_build_online_dtm"))?.Icon(32);
+			toolStripButtonBuildOnlineDTM.Image = Functions.GetThemeIcon2("toggle_build_online_dtm")?.Icon(32);
 			toolStripButtonBuildOnlineDTM.ToolTipText = "Build Online DTM";
 			toolStripButtonBuildOnlineDTM.Click += ToolStripButtonBuildOnlineDTM;
 			toolStrip1.Items.Add(toolStripButtonBuildOnlineDTM);
@@ -288,14 +288,14 @@ namespace NaviModel
             if (a.JoystickViewNode != null)
             {
                 GlobalSingleton.DataModel.GetViews().RemoveChild(a.JoystickViewNode, ESelectable.RemoveEvents.mDelete);
-                toolStripButtonJoystick.Image = ((Bitmap)Functions.GetThemeIcon2("Joystick_oldtoolbar_off"))?.Icon(32);
+                toolStripButtonJoystick.Image = Functions.GetThemeIcon2("Joystick_oldtoolbar_off")?.Icon(32);
                 a.JoystickViewNode = null;
                 a.SendAutoToAutoPilot();
             }
             else
             {
                 a.StartJoystickViewManualMode();
-                toolStripButtonJoystick.Image = ((Bitmap)Functions.GetThemeIcon2("Joystick_oldtoolbar_on"))?.Icon(32);
+                toolStripButtonJoystick.Image = Functions.GetThemeIcon2("Joystick_oldtoolbar_on")?.Icon(32);
             }
         }
 
@@ -306,7 +306,7 @@ namespace NaviModel
 			// control when there is no ocean bottom node. The owner is set on a later click.
 			if (node == null)
 			{
-				var OBN = GlobalSingleton.DataModel.getSelectable<OceanBottomNode>();
+				var OBN = GlobalSingleton.DataModel.getSelectable<MissionPlan.OceanBottomNode>();
 				if (OBN == null)
 				{
 					MissionControlViewNode.StartOBNMissionControl();
@@ -319,7 +319,7 @@ namespace NaviModel
 			}
 
 			node.m_bVisible = true;
-			var mm = GlobalSingleton.DataModel.getSelectable<OceanBottomNode>().
+			var mm = GlobalSingleton.DataModel.getSelectable<MissionPlan.OceanBottomNode>().
 				getSelectables<OceanBottomNodeMissionManager>()?.
 				FirstOrDefault(o => o.OceanBottomNodeRov.OceanBottomNodeVessel == selectedObjectFromVehicleControlWindow);
 			// mm is null when no manager belongs to the selected vessel.
@@ -408,7 +408,7 @@ namespace NaviModel
 		{
 			var m = GlobalSingleton.DataModel.getSelectables<OceanBottomNodeMissionManager>()?.
 				FirstOrDefault(ob => ob.OceanBottomNodeRov.OceanBottomNodeVessel == selectedObjectFromVehicleControlWindow);
-			var node = m.getParent<OceanBottomNode>();
+			var node = m.getParent<MissionPlan.OceanBottomNode>();
 			var shortname = m.OceanBottomNodeRov.OceanBottomNodeVessel.ObjectNo.ToString();
 			node.Nudge(selectedObjectFromVehicleControlWindow,shortname);
 		}
@@ -417,7 +417,7 @@ namespace NaviModel
 		{
 			var m = GlobalSingleton.DataModel.getSelectables<OceanBottomNodeMissionManager>()?.
 				FirstOrDefault(ob => ob.OceanBottomNodeRov.OceanBottomNodeVessel == selectedObjectFromVehicleControlWindow);
-			var node = m.getParent<OceanBottomNode>();
+			var node = m.getParent<MissionPlan.OceanBottomNode>();
 			var shortname = m.OceanBottomNodeRov.OceanBottomNodeVessel.ObjectNo.ToString();
 			node.Halt(selectedObjectFromVehicleControlWindow, shortname);
 		}
@@ -504,7 +504,7 @@ namespace NaviModel
 		{
 			var m = GlobalSingleton.DataModel.getSelectables<OceanBottomNodeMissionManager>()?.
 							FirstOrDefault(ob => ob.OceanBottomNodeRov.OceanBottomNodeVessel == obj);
-			var node = m.getParent<OceanBottomNode>();
+			var node = m.getParent<MissionPlan.OceanBottomNode>();
 			var shortname = m.OceanBottomNodeRov.OceanBottomNodeVessel.ObjectNo.ToString();
 			node.SendRalnotraGotToPointCommand(obj, p, shortname);
 		}
@@ -630,7 +630,7 @@ namespace NaviModel
 						DirtyCheck.begin(this, "AA").add(v1.val).isDirty())
 					{
 						OceanBottomNodeTreeViewViewNode node = GlobalSingleton.DataModel.GetViews()?.getSelectable<OceanBottomNodeTreeViewViewNode>();
-						var mm = GlobalSingleton.DataModel.getSelectable<EProject>().getSelectable<OceanBottomNode>()?.
+						var mm = GlobalSingleton.DataModel.getSelectable<EProject>().getSelectable<MissionPlan.OceanBottomNode>()?.
 							getSelectables<OceanBottomNodeMissionManager>()?.FirstOrDefault(o =>o?.GetName().Equals(selectedObjectFromVehicleControlWindow.GetName())??false);
 						node?.SetOwner(mm);
 						mm?.SelectStartNode(selectedObjectFromVehicleControlWindow);
@@ -713,9 +713,9 @@ namespace NaviModel
 			// The icon is refreshed every tick so it follows joystick state changed outside this
 			// window.
 			if (vessel.JoystickViewNode != null)
-				toolStripButtonJoystick.Image = ((Bitmap)Functions.GetThemeIcon2("Joystick_oldtoolbar_on"))?.Icon(32);
+				toolStripButtonJoystick.Image = Functions.GetThemeIcon2("Joystick_oldtoolbar_on")?.Icon(32);
 			else
-				toolStripButtonJoystick.Image = ((Bitmap)Functions.GetThemeIcon2("Joystick_oldtoolbar_off"))?.Icon(32);
+				toolStripButtonJoystick.Image = Functions.GetThemeIcon2("Joystick_oldtoolbar_off")?.Icon(32);
 
         }
 
@@ -771,10 +771,10 @@ namespace NaviModel
 				var remote = GlobalSingleton.DataModel.getSelectable<SyncRoot>();
 				if (remote==null) f = false;
 				if (remote!=null)
-					f = (SyncRoot.HasMasterCapabilities() && enable) && !(GlobalSingleton.DataModel.MyNaviSuitConnectionNode is {CurrentNaviPacNaviPacMode: NaviPacMode.Mode_Simulation_Remote});
+					f = (SyncRoot.HasMasterCapabilities() && enable) && !(GlobalSingleton.DataModel.MyNaviSuitConnectionNode is {CurrentNaviPacNaviPacMode: NaviSuiteCommunication.HK_NAVIPAC_MODE.Mode_Simulation_Remote});
 			}
-			var canChangeMode = !(GlobalSingleton.DataModel.MyNaviSuitConnectionNode is { CurrentNaviPacNaviPacMode: NaviPacMode.Mode_Survey_Remote });
-			var connectedToFMC = GlobalSingleton.DataModel.getSelectable<EProject>().getChild<OceanBottomNode>() != null;
+			var canChangeMode = !(GlobalSingleton.DataModel.MyNaviSuitConnectionNode is { CurrentNaviPacNaviPacMode: NaviSuiteCommunication.HK_NAVIPAC_MODE.Mode_Survey_Remote });
+			var connectedToFMC = GlobalSingleton.DataModel.getSelectable<EProject>().getChild<MissionPlan.OceanBottomNode>() != null;
 			// This is true only for vessel numbers 20 to 29 inclusive; 19 and 30 are outside. With
 			// an ocean bottom node in the project and such a vessel selected, the survey-line
 			// buttons are hidden and the node mission buttons are shown instead.
@@ -842,7 +842,7 @@ namespace NaviModel
 		/// </summary>
 		private OceanBottomNodeRov findOceanBottomNodeRov()
 		{
-			var m = GlobalSingleton.DataModel.getSelectable<OceanBottomNode>()?.
+			var m = GlobalSingleton.DataModel.getSelectable<MissionPlan.OceanBottomNode>()?.
 				  getSelectables<OceanBottomNodeMissionManager>()?.
 				  FirstOrDefault(o => o?.OceanBottomNodeRov?.OceanBottomNodeVessel == selectedObjectFromVehicleControlWindow);
 			return m?.OceanBottomNodeRov;

@@ -256,7 +256,7 @@ namespace NaviModel
         {
             base.GetDynamicGrid(dgc);
             dgc.addCategory("Object");
-            var objRef = dgc.addReference("Object", _vehicleRef) as dynamicEntry;
+            var objRef = dgc.addReference("Object", _vehicleRef, "") as dynamicEntry;
             objRef.onChanged += () =>
             {
                 int index = -1;

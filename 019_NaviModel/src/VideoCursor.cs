@@ -368,7 +368,7 @@ namespace NaviModel
 			EVector3D cameraPoint = Glp.Camera.TargetENZ_cm;
 
 			// Saves the current color, since this method sets its own color.
-			eGl.PushAttributes(eGl.AttributeMask.GL_CURRENT_BIT);
+			eGl.PushAttributes(eGl.AttributeMask.CurrentBit);
 
 			eGl.BeginLineStrip();
 			eGl.glVertex(0, 0, 0);

@@ -69,7 +69,7 @@ namespace NaviModel
             // later cue shares that style.
             if(addSubtitleHeader)
             {
-                AddFileHeader(data.di.f1.Name, data.di.f1.Height);
+                AddFileHeader(data.di.f1.Name, (float)data.di.f1.Height);
                 addSubtitleHeader = false;
             }
             WriteToFile(data);
@@ -327,7 +327,7 @@ Wrap Style: 0
             this.vlcValue = vlcValue;
             this.di = di;
             // A new Font is built from the draw info's font name and height for every cue.
-            font = new Font(di.f1.Name, di.f1.Height);
+            font = new Font(di.f1.Name, (float)di.f1.Height);
             widgetValues = "";
             if (widgetInfo != null || widgetInfo.Count != 0)
                 foreach (string str in widgetInfo)

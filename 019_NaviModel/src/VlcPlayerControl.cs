@@ -141,7 +141,7 @@ namespace NaviModel
             {
                 // Outside Playing the estimate is zero, so a paused or stopped player reports only
                 // its raw fraction.
-                if (p.getState() != VLC.Player.state.Playing)
+                if (p.getState() != VLC.Player.state.PLAYING)
                     return 0;
 
                 if (d != lastpos)
@@ -236,7 +236,7 @@ namespace NaviModel
         }
         public override bool Ended()
         {
-            return vlcControl1.getState() == VLC.Player.state.Ended;
+            return vlcControl1.getState() == VLC.Player.state.ENDED;
         }
         public override void AddOption(string option)
         {
@@ -255,16 +255,16 @@ namespace NaviModel
         {
             switch (vlcControl1.getState())
             {
-                case VLC.Player.state.Paused:
+                case VLC.Player.state.PAUSED:
                     return VideoWindow.VideoState.Paused;
                 // Stopped is reported as Paused to the window.
-                case VLC.Player.state.Stopped:
+                case VLC.Player.state.STOPPING:
                     return VideoWindow.VideoState.Paused;
-                case VLC.Player.state.Ended:
+                case VLC.Player.state.ENDED:
                     return VideoWindow.VideoState.Ended;
-                case VLC.Player.state.Error:
+                case VLC.Player.state.ERROR:
                     return VideoWindow.VideoState.Unknown;
-                case VLC.Player.state.Buffering:
+                case VLC.Player.state.BUFFERING:
                     // Buffering is reported as Mixed; Opening, Playing and any other state fall to
                     // Playing.
                     return VideoWindow.VideoState.Mixed;

@@ -156,7 +156,7 @@ namespace NaviModel
             if (cellSize_cm < 1)
                 cellSize_cm = 1;
 
-            var msInfo = new Alvetro.Utils.ShadedRelief.MapSettings { cellSizeMode = Alvetro.Utils.ShadedRelief.cellSizeModeEnum.USER, cellSize_cm = cellSize_cm };
+            var msInfo = new Alvetro.Utils.ShadedRelief.MapSettings { cellSizeMode = 2 /* the given cell size, never squeezed */, cellSize_cm = cellSize_cm };
 
             //get pixel depth for shaded relief
             List<EVector3D> vxyz = new List<EVector3D>();
@@ -186,7 +186,7 @@ namespace NaviModel
                 }
             int tmpWidth;
             int tmpHeight;
-            byte[] imageData = sr.getPixels_depth(null, null, Alvetro.Utils.ShadedRelief.pixelformat.pRGB24, out tmpWidth, out tmpHeight);
+            byte[] imageData = sr.getPixels_depth(null, null, Alvetro.Utils.ShadedRelief.pixelformat.rgb, out tmpWidth, out tmpHeight);
 
             int _w;
             int _h;
@@ -933,22 +933,22 @@ namespace NaviModel
 
             double ypos;
             ypos = page.writeString(left, "Min. Easting:", false);
-            page.writeStringRightAlign(right, ypos, GlobalUnitScheme.GetXYValueText(rawData.dMinE_m, decim : 2));
+            page.writeStringRightAlign(right, ypos, GlobalUnitScheme.GetXYValueText(rawData.dMinE_m, nDecimals : 2));
 
             ypos = page.writeString(left, "Max. Easting:", false);
-            page.writeStringRightAlign(right, ypos, GlobalUnitScheme.GetXYValueText(rawData.dMaxE_m, decim : 2));
+            page.writeStringRightAlign(right, ypos, GlobalUnitScheme.GetXYValueText(rawData.dMaxE_m, nDecimals : 2));
 
             ypos = page.writeString(left, "Min. Northing:", false);
-            page.writeStringRightAlign(right, ypos, GlobalUnitScheme.GetXYValueText(rawData.dMinN_m, decim : 2));
+            page.writeStringRightAlign(right, ypos, GlobalUnitScheme.GetXYValueText(rawData.dMinN_m, nDecimals : 2));
 
             ypos = page.writeString(left, "Max. Northing:", false);
-            page.writeStringRightAlign(right, ypos, GlobalUnitScheme.GetXYValueText(rawData.dMaxN_m, decim : 2));
+            page.writeStringRightAlign(right, ypos, GlobalUnitScheme.GetXYValueText(rawData.dMaxN_m, nDecimals : 2));
 
             ypos = page.writeString(left, "Min. Depth:", false);
-            page.writeStringRightAlign(right, ypos, GlobalUnitScheme.GetZValueText(rawData.dMinZ_m, decim : 2));
+            page.writeStringRightAlign(right, ypos, GlobalUnitScheme.GetZValueText(rawData.dMinZ_m, nDecimals : 2));
 
             ypos = page.writeString(left, "Max. Depth:", false);
-            page.writeStringRightAlign(right, ypos, GlobalUnitScheme.GetZValueText(rawData.dMaxZ_m, decim : 2));
+            page.writeStringRightAlign(right, ypos, GlobalUnitScheme.GetZValueText(rawData.dMaxZ_m, nDecimals : 2));
         }
 
         #region SubClasses

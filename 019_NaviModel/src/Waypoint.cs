@@ -7,17 +7,14 @@ using Alvetro.Utils;
 using NaviModel.ActionItems;
 using NaviModel.Geofences;
 using NaviModel.GeoFences.ConfinementZones;
-using NaviModel.SurfaceReferencedChannel;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO.Ports;
 using System.Linq;
 using System.Windows.Forms;
-using GoogleApiIntergration;
 using CaltaTec;
 using Newtonsoft.Json.Linq;
-using NaviModel.Services;
 using Newtonsoft.Json;
 
 namespace NaviModel
@@ -221,9 +218,9 @@ namespace NaviModel
 
             ac.AddSeparator();
 
-            ac.Add("Go to waypoint", OnGoToWaypoint, feature: DataModel.programFeatures.Go2Waypoint);
-            ac.Add("Orbit waypoint", OnOrbitWaypoint, feature: DataModel.programFeatures.OrbitWaypoint);
-            ac.Add("Look at waypoint", OnLookAtWaypoint, feature: DataModel.programFeatures.LookAtWaypoint);
+            ac.Add("Go to waypoint", OnGoToWaypoint, DataModel.programFeatures.Go2Waypoint);
+            ac.Add("Orbit waypoint", OnOrbitWaypoint, DataModel.programFeatures.OrbitWaypoint);
+            ac.Add("Look at waypoint", OnLookAtWaypoint, DataModel.programFeatures.LookAtWaypoint);
 
             ac.AddSeparator();
 
@@ -345,7 +342,7 @@ namespace NaviModel
 
 
 
-        public DataTable GetPositionalAttributeTableForViewing()
+        public System.Data.DataTable GetPositionalAttributeTableForViewing()
         {
             var easting_list_attr = GetAttributesOfType<PositionalFixAttribute>().FirstOrDefault(o => o.Name == "Easting List");
             var northing_list_attr = GetAttributesOfType<PositionalFixAttribute>().FirstOrDefault(o => o.Name == "Northing List");
@@ -379,7 +376,7 @@ namespace NaviModel
             var sol_list = sol_list_attr.value.Split(',').Select(Convert.ToDouble).ToList();
 
 
-            DataTable positionalAttributeTable = new DataTable("Samples");
+            System.Data.DataTable positionalAttributeTable = new System.Data.DataTable("Samples");
             positionalAttributeTable.Columns.Add("Easting", typeof(double));
             positionalAttributeTable.Columns.Add("Northing", typeof(double));
             positionalAttributeTable.Columns.Add("Depth", typeof(double));

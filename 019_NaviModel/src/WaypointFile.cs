@@ -1,9 +1,6 @@
 using Alvetro.Common.ESerializer;
 using SelroNor;
 using static SelroNor.AutoForm;
-using SelroNor.AutoForm.Interfaces;
-using SelroNor.AutoForm.Types;
-using SelroNor.ESelection;
 using CaltaTec;
 using Alvetro.Utils;
 using System;
@@ -305,7 +302,7 @@ namespace NaviModel
 
         public override bool getPolylineCollection(PolylineCollectionParameters pcp)
         {
-            if (pcp.t == PolylineCollectionParameters.polylineTask.isLocked)
+            if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
             {
                 pcp.canApplyChanges = true;
                 pcp.isBoundary = false;
@@ -1225,7 +1222,7 @@ namespace NaviModel
 
             public void Serialize(ESerializer ser)
             {
-                ser.SerializeGuid(ref this.ContainerGuid, "ContainerGuid");
+                ser.SerializeGuid(ref this.ContainerGuid, "ContainerGuid", this.ContainerGuid);
                 ser.SerializeInt(ref ContainerRevisionNumber, "ContainerRev");
                 ser.SerializeList<Waypoint>(ref this.waypoints, "Waypoint");                
             }
@@ -1355,7 +1352,7 @@ namespace NaviModel
             {
                 foreach (Waypoint wp in m_Children.OfType<Waypoint>())
                 {
-                    DataTable dataTable = wp.GetPositionalAttributeTableForViewing();
+                    System.Data.DataTable dataTable = wp.GetPositionalAttributeTableForViewing();
                     if (dataTable != null)
                     {
                         outputFile.WriteLine($"{wp.Name ?? ""}");

@@ -220,7 +220,7 @@ namespace NaviModel
         public override bool getPolylineCollection(PolylineCollectionParameters pcp)
         {
 
-            if (pcp.t == PolylineCollectionParameters.polylineTask.estimateParameters)
+            if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
             {
                 pcp.isSingleLine = true;
                 return true;
@@ -379,7 +379,7 @@ namespace NaviModel
 
 
             // update polyline
-            eGl.PushAttributes(eGl.AttributeMask.LINE_BIT);
+            eGl.PushAttributes(eGl.AttributeMask.LineBit);
             eGl.LineWidth(lineWidth);
 
             {

@@ -108,7 +108,7 @@ namespace NaviModel
 						EVector3D dir = null;
 						// Each pixel is cast from the window centre along the camera ray, giving
 						// it a random depth so the image appears flat only from the current view.
-						GlobalSingleton.glp.Camera.getMouseRay(dx+windowW*0.5, dy+windowH*0.5, out org, out dir);
+						GlobalSingleton.glp.Camera.getMouseRay(dx+windowW*0.5, dy+windowH*0.5, ref org, ref dir);
 						double t = rnd.Next(1000);
 						// t ranges from 0 to 999, so z spans near up to just below far.
 						double z = near + t * (far-near)/1000;

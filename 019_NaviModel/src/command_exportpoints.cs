@@ -77,7 +77,7 @@ namespace NaviModel
                 {
                     StringBuilder sb = new StringBuilder();
 
-                    foreach (var list in db.pointDB.iteratePoints(new int[] { fileid }))
+                    foreach (var list in db.pointDB.iteratePoints(new int[] { fileid }, null))
                         writeblob(p, sw, sb, list);
 
                     sw.Close();
@@ -85,7 +85,7 @@ namespace NaviModel
                
                 // Progress counts source files, not points, so one large file holds the bar at the
                 // same fraction.
-                progress.onProgress((1.0 * (i+1)) / sfs.Count);
+                progress.onProgress((1.0 * (i+1)) / sfs.Count, "");
             }
            
         }

@@ -38,7 +38,7 @@ namespace NaviModel
         {
             foreach (var x in t.blocks)
             {
-                if (x.blockType == NEDBAccess.blockTypes.btype_runline)
+                if (x.blockType == NEDBAccess.blockTypes.NEDB_RUNLINE)
                 {
                     runlines.Add(x.ID);
                 }
@@ -101,7 +101,7 @@ namespace NaviModel
             {
                 throw new Exception("Couldn't open block " + externalPath);
             }
-            if (block.blockType != NEDBAccess.blockTypes.btype_runline)
+            if (block.blockType != NEDBAccess.blockTypes.NEDB_RUNLINE)
             {
                 throw new Exception("Block " + externalPath + " is not of type runline");
             }

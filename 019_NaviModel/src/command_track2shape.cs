@@ -43,7 +43,7 @@ namespace NaviModel
                 {
                     recs.Add(new trackrec(e, n, depth, kp));
                 };
-                wreader.readFile(file);
+                wreader.readFile(file, "");
 
                 ShapeFile.PolylineType polyline = new ShapeFile.PolylineType(ShapeFile.ShapeType.PolylineZ);
                 // One part per block. vm gets one kp per vertex, in the same order as the points.

@@ -13,8 +13,6 @@ using System.Linq;
 using Alvetro.Utils.AboutBox;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Utils.LiveData;
-using static Alvetro.Maritime.GPS.NMEAHandler;
-using Alvetro.VSLAM_Common.Sonar.CameraPoseDataProvider;
 
 namespace NaviModel
 {
@@ -902,7 +900,7 @@ namespace NaviModel
 
             string str;
 
-            str = ps.GetWindowsFilePath();
+            str = ps.GetWindowsFilePath(out _);
 
             ser.SerializeString(ref str, ps.GetWindowsProjectFileTag(), "");
 

@@ -6,7 +6,6 @@ using Alvetro.Common.Utils;
 using System;
 using System.Windows.Forms;
 using static NaviModel.VideoWindow;
-using static TimeWedge.TimeWedgeWindow;
 using NaviModel.ProjectTree;
 using System.IO;
 using static NaviModel.VideoForm;
@@ -102,7 +101,7 @@ namespace NaviModel
         {
             VideoWindow.Instance.ToggleReencodeWarning(false);
 
-            ProjectTree.VideoManager vm = GlobalSingleton.DataModel.getVideoManager();
+            ProjectTree.VideoManager vm = GlobalSingleton.DataModel.getVideoManager(true);
             vm.ClearChildren();
 
             for (int i = 0; i < vm.m_vVideoFolders.Count; i++)

@@ -115,6 +115,7 @@ namespace NaviModel
                 {
                     dockPanel1 = new WeifenLuo.WinFormsUI.Docking.DockPanel();
                     this.dockPanel1.DocumentStyle = DocumentStyle.SystemMdi;
+                    this.dockPanel1.Theme = new PlainTheme();
                 }
 
                 return this.dockPanel1;
@@ -1095,7 +1096,7 @@ namespace NaviModel
             dockPaneStripToolWindowGradient1.InactiveTabGradient = tabGradient7;
             dockPaneStripSkin1.ToolWindowGradient = dockPaneStripToolWindowGradient1;
             dockPanelSkin1.DockPaneStripSkin = dockPaneStripSkin1;
-            this.dockPanel1.Skin = dockPanelSkin1;
+            this.dockPanel1.Theme = new WeifenLuo.WinFormsUI.Docking.PlainTheme(dockPanelSkin1);
             this.dockPanel1.TabIndex = 1;
             // 
             // timer1

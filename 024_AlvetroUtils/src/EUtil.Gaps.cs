@@ -10,6 +10,7 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Windows.Forms;
+using Alvetro.Common.MGeometry;
 
 namespace Alvetro.Utils
 {
@@ -166,17 +167,27 @@ namespace Alvetro.Utils
         }
 
         /// <summary>Tells the user a file was written, offering to open it (and its folder).</summary>
-        public static void showFileReadyMessage(string fn, string task, bool offerOpen, bool offerFolder)
+        public static void showFileReadyMessage(string fn, string task, bool offerOpen, bool offerFolder) =>
+            showFileReadyMessage(fn, task, offerOpen, offerFolder, null, MessageIcon.information);
+
+        /// <summary>As above, with a note shown under the file name and the message's icon.</summary>
+        public static void showFileReadyMessage(string fn, string task, bool offerOpen, bool offerFolder, string note, MessageIcon icon)
         {
             if (TestRobotForm.playing) return;
             var buttons = new List<string>();
             if (offerOpen) buttons.Add("Open");
             if (offerFolder) buttons.Add("Open folder");
             buttons.Add("OK");
-            int r = EMessageBox.Show(fn + " is ready.", task, string.Join("|", buttons), MessageIcon.information);
+            int r = EMessageBox.Show(fn + " is ready." + (string.IsNullOrEmpty(note) ? "" : "\n" + note), task, string.Join("|", buttons), icon);
             if (r < 0 || r >= buttons.Count) return;
             if (buttons[r] == "Open") startProcess(fn);
             if (buttons[r] == "Open folder") OpenFolder(fn);
+        }
+
+        /// <summary>The palette image for colours given as (R, G, B) 0..255 vectors.</summary>
+        public static Bitmap createPaletteImage(List<EVector3D> colors, double min, double max)
+        {
+            return createPaletteImage(colors.Select(c => Color.FromArgb((int)c.x, (int)c.y, (int)c.z)).ToList(), min, max);
         }
 
         public static Bitmap resizeImage(Bitmap bm, int width, int height)

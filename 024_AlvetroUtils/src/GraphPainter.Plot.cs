@@ -87,6 +87,12 @@ namespace Alvetro.Utils
             public override string format_label(double v) => GlobalUnitScheme.GetZValueText(v, decimals, false);
         }
 
+        /// <summary>Ticks of KPs in kilometres labelled in the project's KP unit.</summary>
+        public class KPUnitFormatter : defaultNumberFormatter
+        {
+            public override string format_label(double v) => GlobalUnitScheme.GetKPValueText(v, decimals, false);
+        }
+
         public partial class dateTimeNumberFormatter
         {
             private readonly string fixedFormat;

@@ -43,7 +43,13 @@ namespace Alvetro.Utils
             STA,
 
             [Extensions.FriendlyName("Nautical Mile")]
-            NauticalMile
+            NauticalMile,
+
+            [Extensions.FriendlyName("Mile")]
+            Miles,
+
+            [Extensions.FriendlyName("Yard")]
+            Yard
         }
 
         public enum SpeedUnits
@@ -84,6 +90,8 @@ namespace Alvetro.Utils
                 new LengthUnitObject(LengthUnits.NauticalMile, "nmi", 0.0005399568034557236, 9030),
                 new LengthUnitObject(LengthUnits.KP, "KP", 0.001, 9036),
                 new LengthUnitObject(LengthUnits.STA, "STA", 0.03280833333333333, 0),
+                new LengthUnitObject(LengthUnits.Miles, "mi", 1 / 1609.344, 9093),
+                new LengthUnitObject(LengthUnits.Yard, "yd", 1 / 0.9144, 9096),
             };
 
         /// <summary>

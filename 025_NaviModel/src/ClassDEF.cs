@@ -12,9 +12,9 @@ namespace NaviModel
 			base.GetActions(ac);
 			// Actions are added after the base ones, so D, E and F follow whatever the base class
 			// provides.
-			ac.Add("D", programFeatures.NAVIMODEL, ()=> GlobalSingleton.LogMessage("D"));
-			ac.Add("E", programFeatures.NAVIMODEL, ()=> GlobalSingleton.LogMessage("E"));
-			ac.Add("F", programFeatures.NAVIMODEL, ()=> GlobalSingleton.LogMessage("F"));
+			ac.Add("D", programFeatures.General, ()=> GlobalSingleton.LogMessage("D"));
+			ac.Add("E", programFeatures.General, ()=> GlobalSingleton.LogMessage("E"));
+			ac.Add("F", programFeatures.General, ()=> GlobalSingleton.LogMessage("F"));
 		}
 
 

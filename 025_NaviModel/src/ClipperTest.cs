@@ -84,7 +84,7 @@ namespace NaviModel
 
 			// Corners are scaled by 100, so the sample units become centimetres as used elsewhere
 			// in the model.
-			return new EDigitizedLine(EDigitizedLine.Types.PLAIN, Geometry.scale(list, 100));
+			return new EDigitizedLine(EDigitizedLine.Types.None, Geometry.scale(list, 100));
 		}
 
 		////////////////////////////////////////
@@ -122,7 +122,7 @@ namespace NaviModel
 			////////////
 
 			EVector3D trans = glp.Camera.TargetENZ_cm;
-			eGl.PushAttributes(eGl.AttributeMask.Line);
+			eGl.PushAttributes(eGl.AttributeMask.LineBit);
 
 			eGl.LineWidth(10f);
 

@@ -117,7 +117,7 @@ namespace NaviModel
 			}
 
 			// The line is added even when no points were parsed.
-			EDigitizedLine l = new EDigitizedLine(points ) { m_type = EDigitizedLine.Types.PLAIN };
+			EDigitizedLine l = new EDigitizedLine(EDigitizedLine.Types.None, points);
 			l.EModel.Name = s_named;
 			l.addToProject();
 		}
@@ -180,7 +180,7 @@ namespace NaviModel
 				}
 			}
 
-			EDigitizedLine l = new EDigitizedLine(points ) { m_type = EDigitizedLine.Types.PLAIN };
+			EDigitizedLine l = new EDigitizedLine(EDigitizedLine.Types.None, points);
 			l.EModel.Name = s_named;
 			l.addToProject();
 		}

@@ -96,7 +96,7 @@ namespace NaviModel
 
             //  Clip test cmd on bounding box
             ECamera.ClipCode cc = Glp.Camera.CalculateClipCode(bbox_cm);
-            if (cc == ECamera.ClipCode.OutPositive) return; // Outside, none visible:
+            if (cc == ECamera.ClipCode.Outside) return; // Outside, none visible:
 
             // Objects smaller on screen than a distance-scaled threshold are skipped.
             double e = Glp.Camera.ScreenSize_px(bbox_cm.LongestEdge(), bbox_cm.Center);
@@ -114,7 +114,7 @@ namespace NaviModel
             eGl.glTranslate(offset - cp);
 
             // Store states
-            eGl.PushAttributes(new eGl.AttributeMask[]{eGl.AttributeMask.ENABLE_BIT,eGl.AttributeMask.CURRENT_BIT});
+            eGl.PushAttributes(new eGl.AttributeMask[]{eGl.AttributeMask.EnableBit,eGl.AttributeMask.CurrentBit});
 
             Glp.glColor(System.Drawing.Color.White, 255);
 

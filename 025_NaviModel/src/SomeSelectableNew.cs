@@ -16,9 +16,9 @@ namespace NaviModel
 			base.GetActions(ac);
 			// Each action is bound to a named method instead of a lambda; all are gated on the
 			// same program feature.
-			ac.Add("A", programFeatures.NAVIMODEL, onA);
-			ac.Add("B", programFeatures.NAVIMODEL, onB);
-			ac.Add("C", programFeatures.NAVIMODEL, onC);
+			ac.Add("A", programFeatures.General, onA);
+			ac.Add("B", programFeatures.General, onB);
+			ac.Add("C", programFeatures.General, onC);
 		}
 
 		private void onA() { GlobalSingleton.LogMessage("A"); }

@@ -24,7 +24,7 @@ namespace NaviModel
             CaltaTec.eGl.SetMouseSelectionObject(this);
             // Culling is switched on inside drawGL, so the enable bits are pushed here to hand the
             // caller's state back unchanged.
-            CaltaTec.eGl.PushAttributes(CaltaTec.eGl.AttributeMask.ENABLE_BIT);
+            CaltaTec.eGl.PushAttributes(CaltaTec.eGl.AttributeMask.EnableBit);
             drawGL(Glp);
             CaltaTec.eGl.PopAttributes();
             CaltaTec.eGl.SetMouseSelectionObject(null);

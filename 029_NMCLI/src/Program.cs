@@ -3,7 +3,7 @@ using System.Reflection;
 
 namespace NMCLI
 {
-    class Program : NaviModel.AlvetroCoreApplication
+    class Program : NaviModel.RenriNixApplication
     {
         static void Main(string[] args)
         {
@@ -18,7 +18,7 @@ namespace NMCLI
 
         public override NaviModel.ApplicationType GetApplicationType()
         {
-            return NaviModel.ApplicationType.COMMAND_LINE;
+            return NaviModel.ApplicationType.NMCli;
         }
 
         public override List<Assembly> PluginAssemblies()

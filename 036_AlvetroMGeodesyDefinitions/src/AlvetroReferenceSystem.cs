@@ -1354,6 +1354,22 @@ namespace Alvetro.MGeodesy.Definitions
                 HotineObliqueMercator_A = 16,
                 HotineObliqueMercator_B = 17,
                 MERCATOR_A = 18,
+                // Projections that the MOVE3 network configuration names (Move3Helper); no
+                // conversion here computes them.
+                AZIMUTHAL_EQUIDISTANT = 19,
+                LOCAL = 20,
+                ALBERS = 21,
+                EQUAL_AREA = 22,
+                EQUIDISTANT_CONIC = 23,
+                EQUIRECTANGULAR = 24,
+                // Geographic WGS84 (as given by a map server or locally) and spherical Web
+                // Mercator, which the shore line grid generator tells apart (ShoreLines).
+                WGS84_SERVER = 25,
+                WGS84 = 26,
+                WEBMERCATOR_SPHERICAL = 27,
+                // A projection described only by its parameters (UKOOA P5 headers, EUkooaP5Pipe)
+                // until its type is recognised.
+                Custom = 28,
             }
 
             /// <summary>

@@ -150,6 +150,12 @@ namespace Alvetro.Common.MGeometry
                 Add(p);
         }
 
+        public void Add(IEnumerable<EVector2D> v)
+        {
+            foreach (EVector2D p in v)
+                Add(p);
+        }
+
         /// <summary>
         /// Grows this box to hold bb; an empty bb changes nothing.
         /// </summary>
@@ -329,8 +335,33 @@ namespace Alvetro.Common.MGeometry
         }
 
         /// <summary>
+        /// The point of the box nearest p (p itself when it lies inside), each coordinate clamped to the box.
+        /// </summary>
+        public EVector3D ClosestPointFast(EVector3D p)
+        {
+            return new EVector3D(Math.Min(Math.Max(p.x, xmin), xmax), Math.Min(Math.Max(p.y, ymin), ymax), Math.Min(Math.Max(p.z, zmin), zmax));
+        }
+
+        /// <summary>
+        /// The axis-aligned box around the eight corners rotated by m about pivot.
+        /// </summary>
+        public EBoundingBox GetRotated(EMatrix3D m, EVector3D pivot)
+        {
+            var bb = new EBoundingBox();
+            foreach (var c in GetCorners())
+                bb.Add(m.RotateVector(c, pivot));
+            return bb;
+        }
+
+        /// <summary>
         /// The eight corners: the four at zmin, then the four at zmax.
         /// </summary>
+        /// <summary>The length of the box's diagonal, from its minimum to its maximum corner.</summary>
+        public double GetMinMaxDifference()
+        {
+            return (MaxVector - MinVector).Length;
+        }
+
         public EVector3D[] GetCorners()
         {
             EVector3D[] c = new EVector3D[8];

@@ -57,6 +57,11 @@ namespace Alvetro.Common.MGeometry
             this.z = z;
         }
 
+        /// <summary>A point in the plane: z is 0.</summary>
+        public EVector3D(double x, double y) : this(x, y, 0)
+        {
+        }
+
         /// <summary>
         /// A null argument leaves the vector at (0, 0, 0) rather than throwing.
         /// </summary>
@@ -432,6 +437,12 @@ namespace Alvetro.Common.MGeometry
         }
 
         // ---- products, directions and angles ----
+
+        /// <summary>The component-wise minimum of two vectors.</summary>
+        public static EVector3D Min(EVector3D a, EVector3D b) => new EVector3D(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z));
+
+        /// <summary>The component-wise maximum of two vectors.</summary>
+        public static EVector3D Max(EVector3D a, EVector3D b) => new EVector3D(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z));
 
         public double dot(EVector3D p)
         {

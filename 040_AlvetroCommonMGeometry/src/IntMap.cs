@@ -7,6 +7,8 @@ namespace Alvetro.Common.MGeometry
     public class IntMap
     {
         const int TILE = 64;
+        /// <summary>The side of a block (tile) in cells.</summary>
+        public const int blockSize = TILE;
         public readonly int w;
         public readonly int h;
         protected int[][][] maps;
@@ -36,6 +38,26 @@ namespace Alvetro.Common.MGeometry
         public void setPixel(int x, int y, int value)
         {
             maps[y / TILE][x / TILE][(y % TILE) * TILE + x % TILE] = value;
+        }
+
+        /// <summary>The number of blocks the map is kept in.</summary>
+        public int CountMaps()
+        {
+            int n = 0;
+            foreach (var row in maps) n += row.Length;
+            return n;
+        }
+
+        /// <summary>
+        /// Hands each block to f with the cell of its first value (x0, y0) and its blockSize x blockSize
+        /// values row by row (cells past the map's edge are empty); stops when f returns false.
+        /// </summary>
+        public void iterateBlocks(System.Func<int, int, int[], bool> f)
+        {
+            for (int ty = 0; ty < maps.Length; ty++)
+                for (int tx = 0; tx < maps[ty].Length; tx++)
+                    if (!f(tx * TILE, ty * TILE, maps[ty][tx]))
+                        return;
         }
     }
 }

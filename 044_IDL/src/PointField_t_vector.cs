@@ -1,6 +1,6 @@
 namespace IDL {
 
-public class PointField_t_vector : global::System.IDisposable {
+public partial class PointField_t_vector : global::System.IDisposable {
   private global::System.Runtime.InteropServices.HandleRef swigCPtr;
   protected bool swigCMemOwn;
 

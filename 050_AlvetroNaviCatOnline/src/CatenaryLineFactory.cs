@@ -51,6 +51,9 @@ namespace Alvetro.NaviCat.Online
         Join,
         TUG,
         None,
+        // A drawn 3D item, and the cable parameter item whose pennant line can be drawn.
+        Model,
+        CableParameters,
     }
     /// <summary>
     /// Items which are part of catenary line. Position and size are defined in meters.

@@ -177,7 +177,11 @@ namespace NaviSuiteCommunication
     public struct HK2_WAYPOINT_DATA { }
 
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
-    public struct HK2_LOG_DATA { }
+    public struct HK2_LOG_DATA
+    {
+        /// <summary>NaviPac's logging status: 1 while logging.</summary>
+        public int status;
+    }
 
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct HK2_SUB_PACKET { }
@@ -204,7 +208,16 @@ namespace NaviSuiteCommunication
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public unsafe struct HK2_RIGMOVE_DATA
     {
+        // sid tags the record ("$RMV"); dummyshort pads objectNo to four bytes. This layout is
+        // this program's own.
+        private fixed byte _sid[8];
+        public string sid
+        {
+            get { fixed (byte* p = _sid) return MarshalUtils.AnsiBufferToString(p, 8); }
+            set { fixed (byte* p = _sid) MarshalUtils.StringToAnsiBuffer((value ?? "").PadRight(8, '\0'), p, 8); }
+        }
         public short objectNo;
+        public short dummyshort;
         public int anchorId;
         public int state;
         public double heading;
@@ -251,7 +264,7 @@ namespace NaviSuiteCommunication
         public int no;
         public HK2_TIMEVAL tv;
         public HK_POS_VALID valid;
-        public double tComp;
+        public int tComp; // time compensation, whole milliseconds
         public double easting;
         public double northing;
         public double height;
@@ -451,9 +464,11 @@ namespace NaviSuiteCommunication
         public double ExtendRunline_m;
         public double TurnRadius_m;
         public int SamplingDetail;
-        public double K1_smooth;
-        public double K2_Smooth;
-        public double K3_OpeningAngle;
+        // The smoothing strengths and the opening angle are whole numbers, as the coverage
+        // assist settings hold them.
+        public int K1_smooth;
+        public int K2_Smooth;
+        public int K3_OpeningAngle;
         public double K4_Overlap;
         public double ZOffset_m;
         public double ExclusionZoneOffset;

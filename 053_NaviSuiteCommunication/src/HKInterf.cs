@@ -21,6 +21,15 @@ namespace NaviSuiteCommunication
         private static readonly int length_offset = (int)Marshal.OffsetOf(typeof(HK2_HEADER), "length");
         private static readonly int checksum_offset = (int)Marshal.OffsetOf(typeof(HK2_HEADER), "checksum");
 
+        /// <summary>
+        /// Whether a value read from a packet holds a measurement: NaN and magnitudes of 1e300 or
+        /// more mark a value as not given (1e300 is the program's own marker for that).
+        /// </summary>
+        public static bool isDefined(double value)
+        {
+            return !double.IsNaN(value) && Math.Abs(value) < 1e300;
+        }
+
         public static void Initialize_HK2_HEADER(ref HK2_HEADER head, HK_CMD cmd, IPAddress ip, uint length)
         {
             head.cmd = cmd;

@@ -101,7 +101,7 @@ namespace NaviSuiteCommunication
         // 1024-1099 is reserved for onshore used commands.
         CMD_RM_UPDATE_ANCHOR               = 1024,
         /// <summary>
-        /// CMD_RM codes 1039 to 1047 are not assigned; CMD_RM_MOVE_MLB stays inside the 1024 to
+        /// CMD_RM codes 1044 to 1047 are not assigned; CMD_RM_MOVE_MLB stays inside the 1024 to
         /// 1099 range.
         /// </summary>
         CMD_RM_UPDATE_BARGE                = 1025,
@@ -118,6 +118,13 @@ namespace NaviSuiteCommunication
         CMD_RM_PROPOSED                    = 1036,
         CMD_RM_REFRESH_TUG                 = 1037,
         CMD_RM_TUG_INFORMATION             = 1038,
+        // Anchor handling commands the program sends from its anchor control (no file shows their
+        // codes; 1039 to 1043 are this program's own choice inside the free RM block).
+        HK_CMD_RM_MOVE_ANCHOR              = 1039, // New anchor position placed by the user.
+        HK_CMD_RM_ANCHOR_RECALLED          = 1040,
+        HK_CMD_RM_RESET_ANCHOR             = 1041, // Anchor back at its fairlead, awaiting deploy.
+        HK_CMD_RM_UNDERWAY                 = 1042, // Anchor on its tug, going to the proposed position.
+        HK_CMD_RM_ANCHOR_ONBOARD           = 1043,
         CMD_RM_MOVE_MLB                    = 1048,
 		/// <summary>
 		/// Outside the 1000 to 1999 and 1024 to 1099 blocks described above.
@@ -176,7 +183,11 @@ namespace NaviSuiteCommunication
         NORMAL_BW,
         NORTH_SEA,
         BURSA_WOLF,
-        DS_NADCON
+        DS_NADCON,
+        // The two seven-parameter shifts the program takes over as Helmert shifts (codes after
+        // the ones above, this program's own).
+        molodenskyBadekas,
+        locatCorrect
     };
     #endregion
 
@@ -320,7 +331,33 @@ namespace NaviSuiteCommunication
         NPM_CABLELAYING = 0x1010,
 
         [FriendlyName("Side Boat")]     /// <summary> Side boat mode  ( heading and target speed relative to RM boat ) </summary>                
-        NPM_SIDEBOAT = 0x1020
+        NPM_SIDEBOAT = 0x1020,
+
+        // The operating modes the program tells apart (no file shows their codes; these values
+        // are this program's own, outside the 0x1000 heading settings).
+        [FriendlyName("Undefined")]
+        NL_UNDEFINED = 0,
+
+        [FriendlyName("View")]          /// <summary> Planning: objects are viewed, not controlled </summary>
+        View = 0x2000,
+
+        [FriendlyName("Online")]
+        NAVIPAC_MODE_ONLINE = 0x2001,
+
+        [FriendlyName("Educational")]   /// <summary> Training mode; object 0 is the training vessel </summary>
+        NAVIPAC_MODE_EDUCATIONAL = 0x2002,
+
+        [FriendlyName("Rig Move Actual")]
+        RIG_MOVE_ACTUAL_MODE = 0x2003,
+
+        [FriendlyName("Rig Move Proposed")]
+        RIG_MOVE_PROP_MODE = 0x2004,
+
+        [FriendlyName("Simulation (Remote)")]
+        Mode_Simulation_Remote = 0x2005,
+
+        [FriendlyName("Survey (Remote)")]
+        Mode_Survey_Remote = 0x2006
     }
     #endregion HK_NAVIPAC_MODE
 
@@ -510,7 +547,32 @@ namespace NaviSuiteCommunication
         [FriendlyName("Assigned")]
         WPS_ASSIGNED = 0x10000,
 
-        WPS_PROPOSED = 0x20000
+        WPS_PROPOSED = 0x20000,
+
+        // Anchor states with no WPS flag of their own (no file shows their codes; these values
+        // are this program's own, one state each, above the WPS bits).
+        ANCHOR_NOT_READY = 0x100001,
+        ANCHOR_LOST = 0x100002,
+        ANCHOR_RECALLED = 0x100003,
+        ANCHOR_BOUY_LOST = 0x100004,
+        ANCHOR_DEPRECIATED = 0x100005,
+        ANCHOR_NEW = 0x100006,
+        /// <summary> The anchor's new (proposed) position is the one presented. </summary>
+        HK_WAYPOINT_PRESENT_NEW = 0x100007,
+        HAS_STATE_RECOVERED = 0x100008,
+
+        // States of a state-change request.
+        hkWaypointState_unacknowledged = 0x200001,
+        hkWaypointState_granted = 0x200002,
+
+        // Vehicle (DCC) states, which share one line style.
+        OUT_OF_BOTTOM = 0x400001,
+        DRIVING = 0x400002,
+        PARK = 0x400003,
+        DRAGGING = 0x400004,
+        FLUSH = 0x400005,
+        DIVE_CHECK_DONE = 0x400006,
+        MANUAL = 0x400007
     }
     #endregion
 

@@ -16,6 +16,7 @@ namespace PhotogrammetryUtils
     {
         public List<View> views;
         public List<ViewPose> poses;
+        public List<Landmark> structure;
         public double[] H_0_n0;
 
         [JsonExtensionData]
@@ -78,11 +79,28 @@ namespace PhotogrammetryUtils
                     H.Add(v);
             return H;
         }
+
+        /// <summary>
+        /// A pose's camera-to-world transform: the rotation is read row by row as the
+        /// world-to-camera rotation R, so the result holds R transposed and the camera centre.
+        /// </summary>
+        public static EMatrix toSE3(Transform transform)
+        {
+            EMatrix H = new SE3.TF();
+            for (int i = 0; i < 3; i++)
+            {
+                for (int j = 0; j < 3; j++)
+                    H[i, j] = transform.rotation[j * 3 + i];
+                H[i, 3] = transform.center[i];
+            }
+            return H;
+        }
     }
 
     public class View
     {
         public string viewId;
+        public int poseId;
         public string path;
 
         [JsonExtensionData]
@@ -91,6 +109,46 @@ namespace PhotogrammetryUtils
 
     public class ViewPose
     {
+        public int poseId;
+        public Pose pose;
+
+        [JsonExtensionData]
+        IDictionary<string, JToken> otherEntries;
+    }
+
+    public class Pose
+    {
+        public Transform transform;
+
+        [JsonExtensionData]
+        IDictionary<string, JToken> otherEntries;
+    }
+
+    /// <summary>A camera's rotation (nine values) and centre (three values).</summary>
+    public class Transform
+    {
+        public double[] rotation;
+        public double[] center;
+    }
+
+    /// <summary>A reconstructed point: its position X and colour (r, g, b).</summary>
+    public class Landmark
+    {
+        public double[] X;
+        public int[] color;
+
+        [JsonExtensionData]
+        IDictionary<string, JToken> otherEntries;
+    }
+
+    /// <summary>A camera model of an sfm file: image size, focal length in pixels and the distortion parameters.</summary>
+    public class Intrinsics
+    {
+        public int width;
+        public int height;
+        public double pxFocalLength;
+        public double[] distortionParams;
+
         [JsonExtensionData]
         IDictionary<string, JToken> otherEntries;
     }

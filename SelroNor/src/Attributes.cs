@@ -113,6 +113,8 @@ namespace SelroNor
         public bool ShowInToolbar;
         public int Order;
         public string image;
+        /// <summary>The icon (resource name) shown for the command where a small image is used.</summary>
+        public string Icon;
         public string alignment;
         public int TargetPriority;
         public Shortcuts Shortcut;

@@ -21,13 +21,13 @@ namespace SelroNor
         }
 
         /// <summary>The look of the rows.</summary>
-        public readonly ACSkin skin;
+        public ACSkin skin;
 
         /// <summary>The look of controls made without a skin of their own; the user may change it.</summary>
         public static ACSkin defaultSkin = new ACSkin("Default");
 
         /// <summary>The look of an AutoControl: background, text box background, margin and border.</summary>
-        public class ACSkin : AutoForm.Host
+        public partial class ACSkin : AutoForm.Host
         {
             public string name;
             public Color bgColor = SystemColors.Control;
@@ -71,7 +71,7 @@ namespace SelroNor
                         r.Editor = null;
                     break;
                 case RowKind.Radio:
-                    var flow = new FlowLayoutPanel { AutoSize = true, WrapContents = false, FlowDirection = r.Editable ? FlowDirection.LeftToRight : FlowDirection.TopDown };
+                    var flow = new AutoControlRadio { AutoSize = true, WrapContents = false, FlowDirection = r.Editable ? FlowDirection.LeftToRight : FlowDirection.TopDown };
                     for (int i = 0; i < r.ButtonLabels.Length; i++)
                     {
                         int id = i;
@@ -97,6 +97,9 @@ namespace SelroNor
                     panel.Controls.Add(tb, 0, 0);
                     panel.Controls.Add(browse, 1, 0);
                     r.Editor = panel;
+                    break;
+                case RowKind.Draw:
+                    CreateLayout(r);
                     break;
                 case RowKind.Parts:
                     r.Label.Text = r.Shown;
@@ -126,6 +129,12 @@ namespace SelroNor
                 case RowKind.Parts:
                     SyncParts(r);
                     break;
+                case RowKind.Draw:
+                    SyncLayout(r);
+                    break;
+                case RowKind.Button:
+                    SyncButton(r);
+                    break;
             }
         }
 
@@ -154,7 +163,8 @@ namespace SelroNor
             private Line lastStored;
 
             /// <summary>The kind of the present run (see exposeaction).</summary>
-            public exposeaction action { get; private set; }
+            public exposeaction action { get { return constructing ? ConstructAction() : _action; } private set { _action = value; } }
+            private exposeaction _action;
 
             /// <summary>Set by a host that changed its values while storing an edit; the rows are then shown again.</summary>
             public bool dirty;

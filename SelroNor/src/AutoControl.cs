@@ -16,7 +16,7 @@ namespace SelroNor
     public partial class AutoControl : UserControl
     {
         private AutoForm.Host host;
-        private readonly Handler handler;
+        public readonly Handler handler;
         private readonly TableLayoutPanel table;
         internal List<Line> rows = new List<Line>();
         private readonly Dictionary<string, bool> sectionExpanded = new Dictionary<string, bool>();
@@ -54,7 +54,7 @@ namespace SelroNor
         }
 
         /// <summary>First error of a visible or hidden row (own validation or the host's), null if none.</summary>
-        public string FirstError => rows.Select(r => r.ErrorText).FirstOrDefault(e => e != null);
+        public string FirstError => rows.Select(r => r.ErrorText).FirstOrDefault(e => e != null) ?? (handler.validateError ? "Some values are not valid" : null);
 
         /// <summary>Height the rows need, for forms sizing themselves to their content.</summary>
         public int ContentHeight => table.GetPreferredSize(new Size(Width, 0)).Height;
@@ -82,6 +82,7 @@ namespace SelroNor
 
         private void RunOnce(Line source)
         {
+            instance.cnt++;
             List<Line> old = rows;
             handler.Begin(old, source != null);
             host.ExposeGui(handler);
@@ -94,6 +95,8 @@ namespace SelroNor
                 host.ExposeGui(handler);
                 now = handler.End();
             }
+            if (handler.constructPending)
+                now = handler.Construct(now, host);
             foreach (Line r in now)
                 r.Parts?.Trim();
             bool relayout = now.Count != old.Count || now.Any(r => r.NeedsCell);
@@ -137,7 +140,8 @@ namespace SelroNor
                     continue;
                 int at = table.RowCount++;
                 table.RowStyles.Add(new RowStyle(SizeType.AutoSize));
-                if (r.Kind == RowKind.Parts && r.Shown == "")
+                Indent(r);
+                if (r.Kind == RowKind.Parts && r.Shown == "" || r.Kind == RowKind.Custom || r.Kind == RowKind.Draw)
                 {
                     // A row without caption: its parts take the whole width.
                     table.Controls.Add(r.Editor, 0, at);
@@ -185,6 +189,7 @@ namespace SelroNor
                     break;
                 case RowKind.Combo:
                     var co = new ComboBox { Dock = DockStyle.Fill, DropDownStyle = r.Editable ? ComboBoxStyle.DropDown : ComboBoxStyle.DropDownList };
+                    co.FlatStyle = r.ComboStyle == (int)AutoControlCombo.defaultStyles.DROPDOWN ? FlatStyle.Flat : FlatStyle.Standard;
                     co.SelectedIndexChanged += (s, e) => { if (co.SelectedIndex >= 0) Edited(r, r.Items[co.SelectedIndex]); };
                     if (r.Editable)
                         co.TextChanged += (s, e) => { if (!syncing && co.SelectedIndex < 0) Edited(r, co.Text); };
@@ -248,7 +253,7 @@ namespace SelroNor
         private void Sync(Line r)
         {
             if (r.Editor != null)
-                r.Editor.Enabled = r.Enabled;
+                r.Editor.Enabled = r.Enabled && !r.TabDisabled;
             switch (r.Kind)
             {
                 case RowKind.Check:
@@ -295,7 +300,7 @@ namespace SelroNor
                 return;
             string e = r.ErrorText;
             r.Editor.BackColor = e == null ? (r.Kind == RowKind.Text ? skin.textBoxBackgroundColor : BackColor) : Color.MistyRose;
-            r.Label.ForeColor = e == null ? SystemColors.ControlText : Color.Red;
+            r.Label.ForeColor = e == null ? (r.Kind == RowKind.Section ? skin.sectionTextColor : skin.labelTextColor) : Color.Red;
         }
 
         internal bool IsExpanded(string section, bool expanded)
@@ -305,7 +310,7 @@ namespace SelroNor
             return sectionExpanded[section];
         }
 
-        internal enum RowKind { Section, Header, Separator, Check, Text, Combo, Button, Buttons, Slider, Info, Radio, Path, Parts }
+        internal enum RowKind { Section, Header, Separator, Check, Text, Combo, Button, Buttons, Slider, Info, Radio, Path, Parts, Custom, Draw }
 
         /// <summary>One row of the panel: what the host asked for in the last run and its controls.</summary>
         internal partial class Line
@@ -374,15 +379,22 @@ namespace SelroNor
                 action = storing ? exposeaction.store : exposeaction.configtoview;
                 changed = false;
                 dirty = false;
+                BeginLayout();
             }
 
-            internal List<Line> End() => now;
+            internal List<Line> End()
+            {
+                FinishCustom();
+                return now;
+            }
 
             private Line Next(RowKind kind, string caption)
             {
+                FinishCustom();
                 int i = now.Count;
                 Line r = i < old.Count && old[i].Kind == kind && old[i].Caption == caption ? old[i] : new Line { Kind = kind, Caption = caption };
                 now.Add(r);
+                Layout(r);
                 return r;
             }
 
@@ -483,6 +495,8 @@ namespace SelroNor
             {
                 Line r = Next(RowKind.Combo, caption);
                 r.Editable = editable && typeof(T) == typeof(string);
+                if (r.Label == null)
+                    r.ComboStyle = AutoControlCombo.defaultStyle;
                 if (r.Dirty)
                 {
                     value = (T)r.Pending;

@@ -52,6 +52,13 @@ namespace SelroNor
             EModel.Name = sName;
         }
 
+        /// <summary>The node's name (its model's).</summary>
+        public string Name
+        {
+            get { return EModel?.Name; }
+            set { EModel.Name = value; }
+        }
+
         public virtual string GetLabel() => EModel?.Name ?? GetTypeName();
 
         public virtual string GetTypeName() => GetType().Name;
@@ -260,6 +267,9 @@ namespace SelroNor
         public virtual void Refresh() => Refresh(this);
 
         public virtual void Update(ESelectable sel) => m_Parent?.Update(sel);
+
+        /// <summary>Tells the views that this node changed.</summary>
+        public void Update() => Update(this);
 
         /// <summary>Told by the tree when the node becomes (or stops being) the selected one.</summary>
         public virtual void SetSelected(bool bSelected) { }

@@ -30,6 +30,13 @@ namespace SelroNor
 
         public dynamicEntry addDouble(string name, object target, string property, string unit = "") => Member(name + Unit(unit), target, property, "");
 
+        public dynamicEntry addDouble(string name, object target, string property, string unit, double scale, string description) => Member(name + Unit(unit), target, property, description, scale);
+
+        public dynamicEntry addDouble(string name, object target, string property, string unit, double scale, int decimals, string description) => Member(name + Unit(unit), target, property, description, scale, decimals);
+
+        /// <summary>A whole number member of target; step is the spin step of the cell (typed values are taken as they are).</summary>
+        public dynamicEntry addInt(string name, object target, string property, string unit, double step, string description) => Member(name + Unit(unit), target, property, description);
+
         /// <summary>A number shown with the given decimals.</summary>
         public dynamicEntry addDouble(string name, string property, string unit, double step, int decimals, string description = "") => Member(name + Unit(unit), currentClientObject, property, description, 1, decimals);
 
@@ -49,6 +56,15 @@ namespace SelroNor
         /// <summary>A number of currentClientObject kept within min..max.</summary>
         public dynamicEntry addSlider(string name, string property, string unit, double step, double min, double max, string description = "", bool logarithmic = false) =>
             addSlider(name, currentClientObject, property, unit, step, min, max, description, logarithmic);
+
+        /// <summary>An enum member offered only the values in only (all of the enum's when null) that are not in except.</summary>
+        public dynamicEntry addEnum(string name, string property, string description, IEnumerable<object> only, IEnumerable<object> except = null)
+        {
+            dynamicEntry e = Member(name, currentClientObject, property, description);
+            e.choiceObjects = (only ?? Enum.GetValues(e.MemberType).Cast<object>()).Where(v => except == null || !except.Contains(v)).ToList();
+            e.choices = e.choiceObjects.Select(o => o.ToString()).ToList();
+            return e;
+        }
 
         /// <summary>A member chosen from a list of texts (a string member takes the text, a number the index).</summary>
         public dynamicEntry addList(string name, string property, IEnumerable<string> listitems, string description = "") => addList(name, currentClientObject, property, listitems, description);

@@ -7,10 +7,14 @@ namespace SelroNor
         /// <summary>Raised after the user changed a row, with the row's index.</summary>
         public event PropertyChangedDel onPropertyChanged;
 
+        /// <summary>Set by the program: refreshes all its views; called after every change a user makes in a grid.</summary>
+        public static System.Action RefreshAllViews;
+
         internal void RaisePropertyChanged(dynamicEntry e)
         {
             int index = entries.IndexOf(e);
             onPropertyChanged?.Invoke(ref index, e);
+            RefreshAllViews?.Invoke();
         }
 
         /// <summary>Number of rows.</summary>

@@ -53,6 +53,13 @@ public partial class MAVLink
             { typeof(float), "float" }, { typeof(double), "double" },
         };
 
+        /// <summary>The CRC extra of message id msgid (0 for an id this library does not know).</summary>
+        public static byte GetCrcExtra(uint msgid)
+        {
+            Type type;
+            return messageTypes.TryGetValue(msgid, out type) && type != null ? CrcExtra(msgid, type) : (byte)0;
+        }
+
         /// <summary>The CRC extra of the MAVLink format: the CRC of "NAME " and of "type name " of each base
         /// field in wire order (an array adds its length as one byte; byte arrays are char fields here),
         /// folded to one byte.</summary>

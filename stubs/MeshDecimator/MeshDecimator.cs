@@ -19,6 +19,7 @@ namespace MeshDecimator.Math
     {
         public static float Clamp01(float v) { return v < 0f ? 0f : (v > 1f ? 1f : v); }
         public static double Clamp01(double v) { return v < 0 ? 0 : (v > 1 ? 1 : v); }
+        public static double Clamp(double v, double min, double max) { return v < min ? min : (v > max ? max : v); }
     }
 }
 

@@ -14,6 +14,12 @@ namespace ReaderLib
     public unsafe delegate void onUniformDel(void* data);
     /// <summary>Progress in percent; returning false asks the reader to stop.</summary>
     public delegate bool onProgressDel(int progress);
+    /// <summary>A position of the track: easting, northing, depth, KP, heading, pitch, roll, tide; time in ms.</summary>
+    public delegate void onTrackDataDel(double E, double N, double depth, double kp, double heading, double pitch, double roll, double tide, int time);
+    /// <summary>A pipe position found by a pipe tracker: x, y, z, KP, quality; time in ms.</summary>
+    public delegate void onPipePositionDel(double x, double y, double z, double kp, int q, int time);
+    /// <summary>A pipe tracker record with its tracker's own integer and float values.</summary>
+    public unsafe delegate void onPipeDataDel(double x, double y, double z, double kp, int time, int seq, int version, int* intArray, float* floatArray);
 
     public class WReader
     {
@@ -24,6 +30,9 @@ namespace ReaderLib
         public event onSideScanDel2 onSideScan2;
         public event onUniformDel onUniform;
         public event onProgressDel onProgress;
+        public event onTrackDataDel onTrackData;
+        public event onPipePositionDel onPipePosition;
+        public event onPipeDataDel onPipeData;
 
         /// <summary>Reads the file with positions projected by the given map projection.</summary>
         public void readFileProj(string fileName, double latitude, double longitude, double scale, double easting, double northing,

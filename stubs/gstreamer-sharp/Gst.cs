@@ -11,6 +11,14 @@ namespace Gst
 
     public enum StateChangeReturn { Failure = 0, Success = 1, Async = 2, NoPreroll = 3 }
 
+    /// <summary>GstStateChange: the from-state shifted left by three, or'd with the to-state.</summary>
+    public enum StateChange
+    {
+        NullToReady = 10, ReadyToPaused = 19, PausedToPlaying = 28, PlayingToPaused = 35, PausedToReady = 26, ReadyToNull = 17
+    }
+
+    public enum Format { Undefined = 0, Default = 1, Bytes = 2, Time = 3, Buffers = 4, Percent = 5 }
+
     public enum FlowReturn { Ok = 0, NotLinked = -1, Flushing = -2, Eos = -3, NotNegotiated = -4, Error = -5, NotSupported = -6 }
 
     [Flags]
@@ -162,6 +170,20 @@ namespace Gst
             return (StateChangeReturn)ret;
         }
 
+        /// <summary>The clock the element runs on, or null before it has one.</summary>
+        public Clock Clock
+        {
+            get
+            {
+                IntPtr clock = Native.gst_element_get_clock(Handle);
+                return clock == IntPtr.Zero ? null : new Clock(clock);
+            }
+        }
+
+        public bool QueryPosition(Format format, out long cur) => Native.gst_element_query_position(Handle, (int)format, out cur);
+
+        public StateChangeReturn ChangeState(StateChange transition) => (StateChangeReturn)Native.gst_element_change_state(Handle, (int)transition);
+
         public bool Link(Element dest) => Native.gst_element_link(Handle, dest.Handle);
 
         public bool SendEvent(Event gstEvent) => Native.gst_element_send_event(Handle, gstEvent.Take());
@@ -179,6 +201,11 @@ namespace Gst
         internal Bin(IntPtr handle, Ownership ownership = Ownership.Sink) : base(handle, ownership) { }
 
         public bool Add(Element element) => Native.gst_bin_add(Handle, element.Handle);
+
+        public void Add(params Element[] elements)
+        {
+            foreach (var element in elements) Add(element);
+        }
 
         public IEnumerable<Element> IterateElements()
         {
@@ -201,6 +228,14 @@ namespace Gst
                 Marshal.FreeHGlobal(value);
             }
         }
+    }
+
+    public class Clock : Object
+    {
+        internal Clock(IntPtr handle) : base(handle, Ownership.Take) { }
+
+        /// <summary>The clock's current time in nanoseconds.</summary>
+        public ulong Time => Native.gst_clock_get_time(Handle);
     }
 
     public class Pipeline : Bin
@@ -309,6 +344,34 @@ namespace Gst
         }
 
         public override string ToString() => text;
+    }
+
+    /// <summary>A GstCaps (media type description); its text is the caps' own serialisation.</summary>
+    public class Caps : IDisposable
+    {
+        private IntPtr handle;
+
+        internal Caps(IntPtr handle)
+        {
+            this.handle = handle;
+        }
+
+        ~Caps()
+        {
+            Dispose();
+        }
+
+        public IntPtr Handle => handle;
+
+        public static Caps FromString(string caps) => new Caps(Native.gst_caps_from_string(caps));
+
+        public override string ToString() => Native.TakeString(Native.gst_caps_to_string(handle));
+
+        public void Dispose()
+        {
+            if (handle != IntPtr.Zero) Native.gst_mini_object_unref(handle);
+            handle = IntPtr.Zero;
+        }
     }
 
     public class Message : IDisposable

@@ -51,6 +51,12 @@ namespace Gst
         [DllImport(GstLib)] internal static extern int gst_element_set_state(IntPtr element, int state);
         [DllImport(GstLib)] internal static extern int gst_element_get_state(IntPtr element, out int state, out int pending, ulong timeout);
         [DllImport(GstLib)] internal static extern bool gst_element_link(IntPtr src, IntPtr dest);
+        [DllImport(GstLib)] internal static extern int gst_element_change_state(IntPtr element, int transition);
+        [DllImport(GstLib)] internal static extern IntPtr gst_element_get_clock(IntPtr element);
+        [DllImport(GstLib)] internal static extern ulong gst_clock_get_time(IntPtr clock);
+        [DllImport(GstLib)] internal static extern bool gst_element_query_position(IntPtr element, int format, out long cur);
+        [DllImport(GstLib)] internal static extern IntPtr gst_caps_from_string(string caps);
+        [DllImport(GstLib)] internal static extern IntPtr gst_caps_to_string(IntPtr caps);
         [DllImport(GstLib)] internal static extern bool gst_element_send_event(IntPtr element, IntPtr gstEvent);
         [DllImport(GstLib)] internal static extern IntPtr gst_element_get_bus(IntPtr element);
         [DllImport(GstLib)] internal static extern IntPtr gst_object_get_name(IntPtr obj);
@@ -69,6 +75,8 @@ namespace Gst
         [DllImport(GstLib)] internal static extern IntPtr gst_structure_to_string(IntPtr structure);
 
         [DllImport(GstAppLib)] internal static extern int gst_app_src_push_buffer(IntPtr appsrc, IntPtr buffer);
+        [DllImport(GstAppLib)] internal static extern void gst_app_src_set_caps(IntPtr appsrc, IntPtr caps);
+        [DllImport(GstAppLib)] internal static extern IntPtr gst_app_src_get_caps(IntPtr appsrc);
 
         [DllImport(GstVideoLib)] internal static extern bool gst_is_video_overlay_prepare_window_handle_message(IntPtr message);
         [DllImport(GstVideoLib)] internal static extern void gst_video_overlay_set_window_handle(IntPtr overlay, UIntPtr handle);

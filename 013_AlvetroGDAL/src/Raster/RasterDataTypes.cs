@@ -58,7 +58,10 @@ namespace Alvetro.GDAL.Raster
             [FriendlyName("ARGB")]
             ARGB = 2,
             [FriendlyName("Gray")]
-            Gray = 3
+            Gray = 3,
+            /// <summary>A bathymetric surface: depth and its uncertainty (BAG).</summary>
+            [FriendlyName("Depths")]
+            DEPTHS = 4
         }
 
         /// <summary>

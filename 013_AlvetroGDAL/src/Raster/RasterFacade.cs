@@ -27,6 +27,9 @@ namespace Alvetro.GDAL.Raster
         public double MaxValue;
         public bool HasNoDataValue;
         public double NoDataValue;
+        /// <summary>Mean and standard deviation of the valid samples; NaN when the band has none.</summary>
+        public double Mean = double.NaN;
+        public double Std = double.NaN;
     }
 
     /// <summary>
@@ -61,7 +64,7 @@ namespace Alvetro.GDAL.Raster
     /// Reads rasters (GeoTIFF, ESRI ASCII grid, BAG ...) through GDAL: bands, statistics, CRS, georeferencing,
     /// rows of samples, and re-gridding to another CRS with gdalwarp.
     /// </summary>
-    public class RasterFacade
+    public partial class RasterFacade
     {
         private Dataset dataset;
         private string fileName;
@@ -145,8 +148,18 @@ namespace Alvetro.GDAL.Raster
                 throw new RasterFacadeException(e.Message, e);
             }
             b.GetNoDataValue(out double noData, out int hasNoData);
+            double mean = double.NaN, std = double.NaN;
+            try
+            {
+                b.ComputeStatistics(false, out _, out _, out mean, out std, null, null);
+            }
+            catch (ApplicationException)
+            {
+            }
             return new RasterBandStatistics
             {
+                Mean = mean,
+                Std = std,
                 BandSizeX = Data.RasterXSize,
                 BandSizeY = Data.RasterYSize,
                 MinValue = minMax[0],

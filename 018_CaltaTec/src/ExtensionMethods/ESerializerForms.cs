@@ -9,10 +9,6 @@ namespace CaltaTec
     /// </summary>
     public static class ESerializerForms
     {
-        public static bool SerializeDouble(this ESerializer ser, ref double d, string name) { return ser.SerializeDouble(ref d, name, d); }
-
-        public static void SerializeFloat(this ESerializer ser, ref float f, string name) { ser.SerializeFloat(ref f, name, f); }
-
         public static void SerializeVector(this ESerializer ser, ref float x, ref float y, ref float z, string name)
         {
             ser.SerializeVector(ref x, ref y, ref z, name, x, y, z);

@@ -7,7 +7,7 @@ namespace CaltaTec.Model3DStructure
     /// The user's placement of a whole model: rotation (degrees, about x, y, z), scale per axis and translation
     /// (cm); stored in the model's meta file under "Positioning".
     /// </summary>
-    public class E3DModelTreeHandler : ESerializable
+    public class E3DModelTreeHandler : ESerializable, ITransformation
     {
         private float rotX_deg, rotY_deg, rotZ_deg;
         private float scaleX = 1, scaleY = 1, scaleZ = 1;
@@ -22,6 +22,19 @@ namespace CaltaTec.Model3DStructure
         public float TransX_cm { get { return transX_cm; } }
         public float TransY_cm { get { return transY_cm; } }
         public float TransZ_cm { get { return transZ_cm; } }
+
+        double ITransformation.RotX_deg => rotX_deg;
+        double ITransformation.RotY_deg => rotY_deg;
+        double ITransformation.RotZ_deg => rotZ_deg;
+        double ITransformation.ScaleX => scaleX;
+        double ITransformation.ScaleY => scaleY;
+        double ITransformation.ScaleZ => scaleZ;
+        double ITransformation.TransX_cm => transX_cm;
+        double ITransformation.TransY_cm => transY_cm;
+        double ITransformation.TransZ_cm => transZ_cm;
+        double ITransformation.TransX_m => transX_cm * 0.01;
+        double ITransformation.TransY_m => transY_cm * 0.01;
+        double ITransformation.TransZ_m => transZ_cm * 0.01;
 
         public void UpdateRotX(float deg) { rotX_deg = deg; }
         public void UpdateScaleX(float s) { scaleX = s; }

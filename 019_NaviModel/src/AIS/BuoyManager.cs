@@ -1,3 +1,4 @@
+using Alvetro.Common.ESerializer;
 using System.Collections.Generic;
 using NaviModel.AIS.NavSimCommunicationProtocol;
 using NaviModel.AIS.NavSimCommunicationProtocol.NavSimSentences.ResponseSentences;
@@ -207,7 +208,7 @@ namespace NaviModel.AIS
                 {
                     // Reports without a latitude are skipped before any GL state is pushed, so
                     // every push below is matched by a pop.
-                    if (!aisReport.MessageParameters.ContainsKey(AISReportOld.MessageParameter.Latitude_deg))
+                    if (!aisReport.MessageParameters.ContainsKey(AISReportOld.MessageParameter.Latitude))
                     {
                         continue;
                     }
@@ -235,13 +236,13 @@ namespace NaviModel.AIS
                         {
                             Glp.DrawSphereManip(drawingPosition, sphereScale);
                         }
-                        else if (!aisReport.MessageParameters.ContainsKey(AISReportOld.MessageParameter.AISType))
+                        else if (!aisReport.MessageParameters.ContainsKey(AISReportOld.MessageParameter.TypeOfAtoN))
                         {
                             Glp.DrawSphereManip(drawingPosition, sphereScale);
                         }
                         else
                         {
-                            int aisTypeIndex = (int)aisReport.MessageParameters[AISReportOld.MessageParameter.AISType];
+                            int aisTypeIndex = (int)aisReport.MessageParameters[AISReportOld.MessageParameter.TypeOfAtoN];
                             DrawTexture(Glp, aisTypeIndex, drawingPosition);
                         }
                     }
@@ -272,8 +273,8 @@ namespace NaviModel.AIS
         /// </summary>
         private EVector3D GetDrawingPosition(AISReportOld aisReport)
         {
-            double receivedLongitude_deg = (Double)aisReport.MessageParameters[AISReportOld.MessageParameter.Longitude_deg];
-            double receivedLatitude_deg = (Double)aisReport.MessageParameters[AISReportOld.MessageParameter.Latitude_deg];
+            double receivedLongitude_deg = (Double)aisReport.MessageParameters[AISReportOld.MessageParameter.Longitude];
+            double receivedLatitude_deg = (Double)aisReport.MessageParameters[AISReportOld.MessageParameter.Latitude];
 
             SimpleGeodesy geodesy = GlobalSingleton.DataModel.GetGeodesy();
             var coordinates = geodesy.WGS84LonLat2EN_m(new EVector3D(receivedLongitude_deg, receivedLatitude_deg, 0));
@@ -301,9 +302,9 @@ namespace NaviModel.AIS
             if (aisReport.MessageID == AISMessage21AtoN)
             {
                 // An AtoN label is its name, or its MMSI when the name is missing or empty.
-                aisMessage = (aisReport.MessageParameters.ContainsKey(AISReportOld.MessageParameter.Name_c) &&
-                                        (string)aisReport.MessageParameters[AISReportOld.MessageParameter.Name_c] != "") ?
-                                        (string)aisReport.MessageParameters[AISReportOld.MessageParameter.Name_c] :
+                aisMessage = (aisReport.MessageParameters.ContainsKey(AISReportOld.MessageParameter.NameOfAtoN) &&
+                                        (string)aisReport.MessageParameters[AISReportOld.MessageParameter.NameOfAtoN] != "") ?
+                                        (string)aisReport.MessageParameters[AISReportOld.MessageParameter.NameOfAtoN] :
                                         aisReport.MMSI.ToString();
                 GL.Color3(0.0, 1.0, 0.0);
             }

@@ -67,7 +67,7 @@ namespace NaviModel.ActionItems
             {
                 // Order matters: the pre-click hook runs before the action, and the tree refresh
                 // after it.
-                ENMSelectable.DataModel.OnPreContextMenuClick(null, newItem);
+                DataModel.OnPreContextMenuClick(null, newItem);
                 ai.OnClick();
                 GlobalSingleton.DataModel.OnTreeContextPerformed();
             };

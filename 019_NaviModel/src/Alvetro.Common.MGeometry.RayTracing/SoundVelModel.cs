@@ -56,6 +56,9 @@ namespace Alvetro.Common.MGeometry.RayTracing
 
         public SoundVelProfile GetSoundVelProfile() => _model;
 
+        /// <summary>The generated model as (depth m, velocity m/s) points; null when none was generated.</summary>
+        public List<EVector2D> GetSoundVelModel() => _model?.GetSoundVelocityModel();
+
         /// <summary>Velocity at a depth in the generated model; NaN when none was generated.</summary>
         public double GetVelocityAtDepth(double depth_m) => _model?.GetVelocityAtDepth(depth_m) ?? double.NaN;
     }

@@ -38,7 +38,7 @@ namespace NaviModel.Background
         public System.Drawing.Bitmap Bitmap { get; private set; }
 
 
-        public BGNode(int level, long tx, long ty, BGTreeSettings settings, BGNode parent)
+        public BGNode(int level, long tx, long ty, BGTreeSettings settings, BGNode parent = null)
         {
             this.settings = settings;
             this.level = level;
@@ -103,8 +103,8 @@ namespace NaviModel.Background
             EBoundingBox hbb = GetBoundingBox(dp.z); if (!hbb.IsValid) return;
             // Once a parent is fully inside the view its children are too, so the camera clip test
             // is skipped for the whole subtree.
-            ClipCode clipCode = parentClipCode == ClipCode.inside ? ClipCode.inside : dp.glp.Camera.CalculateClipCode(hbb);
-            if (clipCode == ClipCode.outside)
+            ClipCode clipCode = parentClipCode == ClipCode.Inside ? ClipCode.Inside : dp.glp.Camera.CalculateClipCode(hbb);
+            if (clipCode == ClipCode.Outside)
             {
                 this.clearChildren(dp);
                 return;

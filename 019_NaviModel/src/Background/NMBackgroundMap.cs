@@ -12,6 +12,7 @@ using CaltaTec;
 using Alvetro.Utils;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
+using Alvetro.Common.ESerializer;
 using Alvetro.MGeodesy;
 
 using Alvetro.GDAL;

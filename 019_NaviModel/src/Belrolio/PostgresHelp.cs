@@ -48,7 +48,7 @@ namespace NaviModel.Belrolio
 				string fn = dbname + "_postGres";
 				var db = new DBSurvey();
 				db.SetDB(new NaviModelDBPostgresZOrder(new Alvetro.Common.DTM.DTM.Points.Serialization.BlobPackerFactory(), server, login, password, dbname, fn));
-				UITreeNode manager = GlobalSingleton.DataModel.GetManager<SurveysManager>(true);
+				SurveysManager manager = GlobalSingleton.DataModel.GetManager<SurveysManager>(true);
 				manager.AddChild(db);
 			}
 		}

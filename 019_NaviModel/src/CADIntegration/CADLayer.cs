@@ -871,7 +871,7 @@ namespace NaviModel.CADIntegration
             CheckGPUState();
             if (!bbox.IsValid)
                 return;
-            if (Glp.Camera.CalculateClipCode(bbox) == ECamera.ClipCode.Disjoint || !(m_Parent is Drawing))
+            if (Glp.Camera.CalculateClipCode(bbox) == ECamera.ClipCode.Outside || !(m_Parent is Drawing))
             {
                 needToDraw = false;
                 return;
@@ -902,8 +902,8 @@ namespace NaviModel.CADIntegration
 
             eGl.PushAttributes(new eGl.AttributeMask[2]
                 {
-                    eGl.AttributeMask.GL_POINT_BIT,
-                    eGl.AttributeMask.GL_LINE_BIT
+                    eGl.AttributeMask.PointBit,
+                    eGl.AttributeMask.LineBit
                 }
             );
 
@@ -1062,12 +1062,12 @@ namespace NaviModel.CADIntegration
 
         private eGl.xAlign GetHorizontalAlign(CADManager.CADInfo.Text text)
         {
-            return eGl.xAlign.xLeft;
+            return eGl.xAlign.Left;
         }
 
         private eGl.yAlign GetVerticalAlign(CADManager.CADInfo.Text text)
         {
-            return eGl.yAlign.yBottom;
+            return eGl.yAlign.Bottom;
         }
 
         private void DrawMeshes(GLParameters glp, double pixelSizeOnScreen, ref int renderedEntities)

@@ -173,7 +173,7 @@ namespace NaviModel.CellClusters
             }
             // Only the longest welded chain is returned, taken as the outer edge; hole rings are
             // dropped.
-            return Alvetro.Common.SystemExtensions.LinqExtensions.MaxBy(ew.getEdges(), x => x.Count);
+            return Alvetro.Common.SystemExtensions.EnumerableExtensions.MaxBy(ew.getEdges(), x => x.Count);
         }
 
         // given a list of sorted touching strips, calculate the list of outline positions in meter

@@ -705,8 +705,8 @@ namespace NaviModel.CodeGraveyard
                 EVector3D pos = dp.glp.Camera.TargetENZ_cm;
                 if (pc.drawBoxes)
                 {
-                    eGl.PushAttributes(eGl.AttributeMask.GL_ENABLE_BIT,
-                        eGl.AttributeMask.GL_CURRENT_BIT);
+                    eGl.PushAttributes(eGl.AttributeMask.EnableBit,
+                        eGl.AttributeMask.CurrentBit);
                     if (children == null)
                     {
                         eGl.glColor((byte)255, (byte)0, (byte)0);

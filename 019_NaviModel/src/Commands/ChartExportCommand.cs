@@ -17,7 +17,6 @@ using NaviModel.ProjectTree;
 using Alvetro.Common.Utils;
 using Alvetro.MGeodesy;
 using System.Threading;
-using NaviModel.GIS;
 using NaviModel.DTM.Exporters;
 using Alvetro.GDAL.Raster;
 using System.Xml.Serialization;
@@ -27,21 +26,12 @@ using Alvetro.Common.BasicStructure;
 using System.Drawing;
 using Alvetro.Common.SystemExtensions;
 using NaviModel.AscExport;
-using Model.Raster;
-using NaviModel.ASCExport;
-using Alvetro.Common.Macro;
 using Alvetro.Common.Model;
-using NaviModel.LASexport;
 using System.Management.Instrumentation;
-using Alvetro.Common.SpatialObject;
 using CaltaTec;
 using Newtonsoft.Json;
-using Universe3D;
-using Alvetro.Common.Render.Maps;
-using Alvetro.Render.Maps;
 using Alvetro.GDAL;
 using Alvetro.Common.ESerializer;
-using Alvetro.Common.DataBase.Records;
 using CefSharp.WinForms;
 using CefSharp;
 
@@ -937,7 +927,7 @@ namespace NaviModel.Commands
             // any smoothing.
             if (co.nSmooth != 0)
             {
-                m_NMContours.smooth(7, co.nSmooth);
+                m_NMContours.smooth(7, co.nSmooth, null);
             }
             m_NMContours.removeSmall(co.dRemoveSmall_m);
 
@@ -1684,7 +1674,7 @@ namespace NaviModel.Commands
                 DBSurvey bSurvey = m_Survey as DBSurvey;
                 if (bSurvey != null && bSurvey.tree != null && bSurvey.tree.db != null)
                 {
-                    rawPointExporter rawPointExporter = new rawPointExporter(bSurvey.tree.db);
+                    rawPointExporter rawPointExporter = new rawPointExporter(bSurvey.tree.db, null);
                 }
             }
 
@@ -2958,7 +2948,7 @@ namespace NaviModel.Commands
             rawPointExporter rpe = null;
             if (sur != null && sur.tree != null && sur.tree.db != null)
             {
-                rpe = new rawPointExporter(sur.tree.db);
+                rpe = new rawPointExporter(sur.tree.db, null);
             }
 
             int nunblocks = map.CountMaps();

@@ -612,12 +612,12 @@ namespace NaviModel.CrossProfileAnalyzers
 
             // Each side gets its own best-fit plane, and its points are flattened onto that plane
             // before the high/low polynomial is fitted.
-            EPlane scanplaneLeft = new EPlane(pipeSideLeftPoints);
+            EPlane scanplaneLeft = new EPlane(pipeSideLeftPoints, EPlane.FitMethod.LeastSquareSVD);
             for (int i = 0; i < pipeSideLeftPoints.Count; i++)
             {
                 ProjectedLeftPoints.Add(scanplaneLeft.OrtogonalProjectionOntoPlane(pipeSideLeftPoints[i]));
             }
-            EPlane scanplaneRight = new EPlane(pipeSideRightPoints);
+            EPlane scanplaneRight = new EPlane(pipeSideRightPoints, EPlane.FitMethod.LeastSquareSVD);
             for (int i = 0; i < pipeSideRightPoints.Count; i++)
             {
                 ProjectedRightPoints.Add(scanplaneRight.OrtogonalProjectionOntoPlane(pipeSideRightPoints[i]));
@@ -1325,7 +1325,7 @@ namespace NaviModel.CrossProfileAnalyzers
             // MinValue is the starting value for a search that keeps the largest z.
             double tmpdepth = Double.MinValue;
             //Finds the closest point to the pipe surfaces, finds closest point from datmodel (this can suffer from confusion, that a point ON the pipe is sent)
-            if (crossBeamCalculationSetup.TrenchCenterType == CrossBeamCalculationSetup.TrenchFind.UsePipeline)
+            if (crossBeamCalculationSetup.TrenchCenterType == CrossBeamCalculationSetup.TrenchFind.UsePipe)
             {
                 closestPoint = FindClosestPipeIntersectionPoint(scanPlane, dataPoints, closestPoint, ref pipeDiameter);
             }
@@ -1413,7 +1413,7 @@ namespace NaviModel.CrossProfileAnalyzers
                 crossBeamCalculationSetup.PipeRightInnerMarkerDistance = 0;
             }
 
-            if (crossBeamCalculationSetup.TrenchCenterType == CrossBeamCalculationSetup.TrenchFind.UsePipeline)
+            if (crossBeamCalculationSetup.TrenchCenterType == CrossBeamCalculationSetup.TrenchFind.UsePipe)
             {
                 FindLeftRightCenterPoints(crossBeamCalculationSetup, dataPoints, closestPoint,
                 index, CrossBeamAnalysisSetup, pipeDiameter, pointTakenInLeftans_v3d_proj, pointTakenRightans_v3d_proj,

@@ -401,7 +401,7 @@ namespace NaviModel.CrossProfileAnalyzers
 
                 int middleCircleIndex = -1;
 
-                var planeFromAllPoints = new EPlane(points, EPlane.FitMethod.FIT_ORTOGONAL_SVD);
+                var planeFromAllPoints = new EPlane(points, EPlane.FitMethod.LeastSquareSVD);
 
                 List<double> circleFitCurvatureList = new List<double>();
                 List<double> circleFitRadiusList = new List<double>();
@@ -591,7 +591,7 @@ namespace NaviModel.CrossProfileAnalyzers
                 List<EVector3D> firstPartPlane = new List<EVector3D>();
                 List<EVector3D> secondPartPlane = new List<EVector3D>();
 
-                var plane = new EPlane(points, EPlane.FitMethod.FIT_ORTOGONAL_SVD);
+                var plane = new EPlane(points, EPlane.FitMethod.LeastSquareSVD);
 
                 for (int i = 0; i < crossBeamDataCircle.Count; i++)
                 {
@@ -748,7 +748,7 @@ namespace NaviModel.CrossProfileAnalyzers
 
                 int numberOfPoints = m_crossBeamCalculationSetup.numberOfPointsToFitCircle;
 
-                var planeFromAllPoints = new EPlane(points, EPlane.FitMethod.FIT_ORTOGONAL_SVD);
+                var planeFromAllPoints = new EPlane(points, EPlane.FitMethod.LeastSquareSVD);
 
                 List<double> potentialCircleCalculation = new List<double>();
 
@@ -763,7 +763,7 @@ namespace NaviModel.CrossProfileAnalyzers
                         listOfcirclePoints.Add(points[circleSample + selectedCircleSample]);
                     }
 
-                    var plane = new EPlane(listOfcirclePoints, EPlane.FitMethod.FIT_ORTOGONAL_SVD);
+                    var plane = new EPlane(listOfcirclePoints, EPlane.FitMethod.LeastSquareSVD);
                     var projectedPointCircle = new List<EVector3D>();
 
                     for (int i = 0; i < numberOfPoints; i++)

@@ -918,9 +918,9 @@ namespace NaviModel.CrossProfileAnalyzers
         private void drawPositionCursorsOnGraph(GraphicsWrapper g, Transform tr)
         {
             double kp = 0;
-            if (GlobalSingleton.DataModel.getCurrentKP(ref kp))
+            if (GlobalSingleton.DataModel.getCurrentKP(ref kp, null))
             {
-                Pen currentKPPen = g.CreatePen(Color.Green);
+                var currentKPPen = g.CreatePen(Color.Green);
                 EVector2D p1 = tr.transform(kp, -10000);
                 EVector2D p2 = tr.transform(kp, 10000);
                 g.DrawLine(currentKPPen, p1.x, p1.y, p2.x, p2.y);
@@ -929,7 +929,7 @@ namespace NaviModel.CrossProfileAnalyzers
             double hoverKp = GlobalSingleton.DataModel.m_dMouseMoveKp;
             if (hoverKp != 1e300)
             {
-                Pen mouseMovePen = g.CreatePen(Color.Red);
+                var mouseMovePen = g.CreatePen(Color.Red);
                 EVector2D p12 = tr.transform(hoverKp, -10000);
                 EVector2D p22 = tr.transform(hoverKp, 10000);
                 g.DrawLine(mouseMovePen, p12.x, p12.y, p22.x, p22.y);

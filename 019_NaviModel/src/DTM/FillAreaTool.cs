@@ -18,7 +18,7 @@ namespace NaviModel.DTM
             this.sur = sur;
         }
 
-        class surface : ISurface
+        class surface : SurfaceFiller.ISurface
         {
             private TileCache tc;
 
@@ -39,7 +39,7 @@ namespace NaviModel.DTM
             }
         }
 
-        class multisurface : ISurface
+        class multisurface : SurfaceFiller.ISurface
         {
             int cellsize;
             List<surface> surfaces = new List<surface>();
@@ -73,7 +73,7 @@ namespace NaviModel.DTM
             }
         }
 
-        private ISurface getSurface()
+        private SurfaceFiller.ISurface getSurface()
         {
             return new multisurface(sur);
         }

@@ -22,7 +22,7 @@ namespace NaviModel.Dashboard
             var size = dgc.addInt("Size", "_size", "", 1d, "Size of widget in dashboard");
             // Changing the size alters Columns and Rows, so the dashboard must lay itself out
             // again.
-            size.onChanged += () => ((m_Parent as NMDashboardView)?.ForceLayout());
+            size.onChanged += () => (m_Parent as NMDashboardView)?.ForceLayout();
         }
 
         public CompassWidget()

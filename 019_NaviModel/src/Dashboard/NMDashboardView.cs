@@ -880,7 +880,7 @@ namespace NaviModel.Dashboard
             // on every paint.
             if (ascending)
             {
-                colors = colors.Reverse().ToArray();
+                colors = Enumerable.Reverse(colors).ToArray();
                 labels.Reverse();
             }
 

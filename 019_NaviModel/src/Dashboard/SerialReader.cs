@@ -8,6 +8,7 @@ using System.Globalization;
 using System.Drawing;
 using Alvetro.Utils;
 using Alvetro.Common.AlertCenter;
+using Alvetro.Common.Utils;
 using NaviModel;
 
 namespace NaviModel.Dashboard

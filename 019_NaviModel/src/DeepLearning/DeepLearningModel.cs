@@ -686,7 +686,7 @@ namespace NaviModel.DeepLearning
 		public static List<DeepLearningModel> GetAvailableModels()
 		{
 			List<DeepLearningModel> availableConnections = new List<DeepLearningModel>();
-			var models = DataModel.getSelectables<DeepLearningModel>();
+			var models = GlobalSingleton.DataModel.getSelectables<DeepLearningModel>();
 			foreach (var model in models)
 			{
 				// A model with no DeepLearningConnection parent throws here.
@@ -728,7 +728,7 @@ namespace NaviModel.DeepLearning
 			{
 				// Without a signature every model is offered, including those whose connection is
 				// not ready.
-				availableModels = DataModel.getSelectables<DeepLearningModel>();
+				availableModels = GlobalSingleton.DataModel.getSelectables<DeepLearningModel>();
 				if (availableModels.Count == 0) { EMessageBox.ShowWarning("No DeepLearning Models via any available DeepLearning Connections to choose from", StdUiCaption); return null; }
 			}
 			else
@@ -738,7 +738,7 @@ namespace NaviModel.DeepLearning
 			}
 			if (availableModels.Count != 1)
 			{
-				return DataModel.getSelectableFromUser<DeepLearningModel>("Select DeepLearning Model", MF, availableModels);
+				return GlobalSingleton.DataModel.getSelectableFromUser<DeepLearningModel>("Select DeepLearning Model", MF, availableModels);
 			}
 			else
 			{

@@ -532,8 +532,8 @@ namespace NaviModel.DeepLearning
                                     var intermediateInterpolatedT = Geometry.InterpolateDateTime(usedStartInterpolationTime, interpolatedT, centerRatio);
                                     CreateEvent(ec, tracks, intermediateInterpolatedT,
                                         startEvent
-                                            ? DlEdge.InFrameStopTrigger
-                                            : DlEdge.InFrameStartTrigger,
+                                            ? DlEdge.NegMid
+                                            : DlEdge.PosMid,
                                         labels[i],
                                         settingsDict, eventType, smoothedResults[0].Probabilities[i], material);
                                 }

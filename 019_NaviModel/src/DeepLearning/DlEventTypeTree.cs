@@ -202,7 +202,7 @@ namespace NaviModel.DeepLearning
                 #endregion Fill Tag
                 // Event items get no visible node but are still walked, so their children are
                 // processed with n as parent.
-                if (!(child is Event))
+                if (!(child is NaviModel.Event.Event))
                 {
                     if (parent != null)
                         parent.Nodes.Add(n);

@@ -32,6 +32,6 @@ namespace NaviModel.DeepLearning
     /// </summary>
     public enum DlContext
     {
-        MainForm, AddEvent, EditEvent
+        MainForm, AddEvent, EditEvent, Dialog
     }
 }

@@ -88,7 +88,7 @@ namespace NaviModel.DeepLearning
 				surface = GlobalSingleton.DataModel.getSelectableFromUser(stdUICaption + " | Choose surface ", GlobalSingleton.MF, l_survey);
 			// The tile cache is built before the command runs, so the surface chosen here is fixed
 			// for the whole job.
-			TileCache tilecache = new TileCache(surface.tree.db, MaxDepth:32, treeName: "depth.map");
+			TileCache tilecache = new TileCache(surface.tree.db, 32, "depth.map");
 
 			// Source material
 			List<ESelectable> l_sources = new List<ESelectable>();
@@ -174,8 +174,8 @@ namespace NaviModel.DeepLearning
 						// Keeps the final progress message on screen for two seconds before the
 						// command finishes.
 						System.Threading.Thread.Sleep(2000);
-					},
-					dlModel));
+					}),
+					dlModel);
 		}
 
 		private static bool InnerCommand(DeepLearningModel dlmodel, TileCache tilecache, ESelectable material, List<ETrack> tracks, string label, out List<EVector3D> points, EDigitizedLine live_line=null, progressCallback cb=null, bool live_update_follow=false)
@@ -221,7 +221,7 @@ namespace NaviModel.DeepLearning
 				// before any prediction arrives.
 				GlobalSingleton.MF_Invoke(new GlobalSingleton.voidDel(() => 
 						{
-							trackrecords = materialTimes.ToDictionary(t => t, t => ETrack.GetAnyPositionForTime(t, tracks, allowExtrapolateFeather: false));
+							trackrecords = materialTimes.ToDictionary(t => t, t => ETrack.GetAnyPositionForTime(t, tracks, extrapolate: false));
 						}));
 
 				// get images
@@ -327,7 +327,7 @@ namespace NaviModel.DeepLearning
 					// A zero direction vector cannot intersect the surface, so the intersection
 					// search is skipped.
 					if(viewpos != null && viewDir != null && !(viewDir).isZero())
-						position = tilecache?.getRayIntersections(viewpos, viewDir, 1500, searchNeighborTiles:true).FirstOrDefault();
+						position = tilecache?.getRayIntersections(viewpos, viewDir, 1500).FirstOrDefault();
 
 					if(position != null)
 					{

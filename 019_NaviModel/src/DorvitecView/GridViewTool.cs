@@ -70,9 +70,9 @@ namespace NaviModel.DorvitecView
     public override void Serialize(Alvetro.Common.ESerializer.ESerializer ser)
     {
       base.Serialize(ser);
-      ser.SerializeLinkedDouble(ref dx, "dx");
-      ser.SerializeLinkedDouble(ref dy, "dy");
-      ser.SerializeLinkedDouble(ref dz, "dz");
+      ser.LinkedDouble(dx, "dx");
+      ser.LinkedDouble(dy, "dy");
+      ser.LinkedDouble(dz, "dz");
       // Stored keys differ from field names ("ReceiveDY", "AuvWidth"); renaming them would break
       // files already saved.
       ser.SerializeDouble(ref funnel_location_y, "ReceiveDY");

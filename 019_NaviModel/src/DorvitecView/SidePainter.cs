@@ -30,7 +30,7 @@ namespace NaviModel.DorvitecView
             return new EVector2D(X_m, Y_m);
         }
 
-        public void paint(GraphicsWrapper gw, ERectangle r, PainterArgs pa, SelroNor.EVideoCtrl.Skin skin)
+        public void paint(GraphicsWrapper gw, ERectangle r, PainterArgs pa, Skin skin)
         {
             this.r = r;
             gw.DontDrawOutside(r.Left, r.Top, r.Width, r.Height);

@@ -150,7 +150,7 @@ namespace NaviModel.DrawingStructure
             // Screen size in pixels: 10 by default, plus 3 when selected and plus 2 when
             // mouse-touched, so 15 when both apply.
             double size_px = 10;
-            if (ENMSelectable.IsSelected(this)) size_px += 3;
+            if (IsSelected(this)) size_px += 3;
             if (this.isMouseTouched(this)) size_px += 2;
             Glp.CameraLightBeg();
             eGl.glColor(Color.White);
@@ -264,9 +264,9 @@ namespace NaviModel.DrawingStructure
         }
 
         //----------------------------------------------------------------------
-        private FolderSerializableInfo GetAllSerializableInfo()
+        private CADManager.CADInfo.FolderSerializableInfo GetAllSerializableInfo()
         {
-            List<SerializableInfo> serializableFoldersInfo = new List<SerializableInfo>();
+            List<CADManager.CADInfo.SerializableInfo> serializableFoldersInfo = new List<CADManager.CADInfo.SerializableInfo>();
             for (int i = 0; i < m_Children.Count; i++)
             {
                 DrawingPolylineCollection child = m_Children[i] as DrawingPolylineCollection;
@@ -274,7 +274,7 @@ namespace NaviModel.DrawingStructure
                 if (child != null)
                     serializableFoldersInfo.Add( child.GetSerializableInfo());
             }
-            return new FolderSerializableInfo(serializableFoldersInfo, selectedUnit);
+            return new CADManager.CADInfo.FolderSerializableInfo(serializableFoldersInfo, selectedUnit);
         }
 
         protected override void getPropertyFlags(ENMSelectable.PropertyFlags pf)
@@ -362,7 +362,7 @@ namespace NaviModel.DrawingStructure
             }
 
             //Unused stuff when isBoundary == false
-            if (pcp.t == PolylineCollectionParameters.polylineTask.query)
+            if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
             {
                 pcp.canApplyChanges = true;
                 pcp.canChangeNumberOfPoints = false;

@@ -147,7 +147,7 @@ namespace NaviModel.DrawingStructure
         {
             // Points go out in metres (cm × 0.01), and ApplyChanges multiplies by 100 on the way
             // back.
-            pcp.addLine(this, all3DPoints_cm.scale(0.01),name);
+            pcp.addLine(this, all3DPoints_cm.Select(p => new EVector3D(p[0] * 0.01, p[1] * 0.01, p[2] * 0.01)).ToList(),name);
         }
 
         public void ApplyChanges(ConcurrentDictionary<string,PolylineCollectionParameters.PCLine> modified, string name)
@@ -231,7 +231,7 @@ namespace NaviModel.DrawingStructure
             if (all3DPoints_cm.Count <= 0)
                 return false;
             //Unused stuff when isBoundary == false
-            if (pcp.t == PolylineCollectionParameters.polylineTask.query)
+            if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
             {
                 pcp.canApplyChanges = true;
                 pcp.isBoundary = true;
@@ -251,7 +251,7 @@ namespace NaviModel.DrawingStructure
                 List<DrawingPolyline> oldPolylines = new List<DrawingPolyline>();
                 oldPolylines.Add(this);
                 PolylinesChangedEvent ure = new PolylinesChangedEvent(this, oldPolylines);
-                GetDataModel().GetHistory().AddEvent(ure);
+                GetDataModel().GetHistory().AddEvent(ure, false);
 
 
                 var changedPoints = pcp.getLines();

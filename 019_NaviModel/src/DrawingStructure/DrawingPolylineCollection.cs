@@ -361,7 +361,7 @@ namespace NaviModel.DrawingStructure
             if (!bbox.IsValid)
                 return;
 
-            if (Glp.Camera.CalculateClipCode(bbox) == ECamera.ClipCode.CLIP_CODE_M || !(m_Parent is Drawing))
+            if (Glp.Camera.CalculateClipCode(bbox) == ECamera.ClipCode.Outside || !(m_Parent is Drawing))
             {
                 // needToDraw also gates GetMouseTouchPoint, so a clipped or culled collection
                 // reports no hits until it is drawn again.
@@ -393,7 +393,7 @@ namespace NaviModel.DrawingStructure
                 // the offsets sent to the card stay small.
                 eGl.glTranslate(drawCenter_cm - s);
 
-                eGl.PushAttributes(new eGl.AttributeMask[] { eGl.AttributeMask.Attribute_Per_Vertex_Data_Mask, eGl.AttributeMask.Color_Buffer_Mask });
+                eGl.PushAttributes(new eGl.AttributeMask[] { eGl.AttributeMask.CurrentBit, eGl.AttributeMask.ColorBufferBit });
 
                 GL.BindBuffer(BufferTarget.ArrayBuffer, linestripsVBO);
                 GL.VertexAttribPointer(0, 3, VertexAttribPointerType.Float, false, 12, IntPtr.Zero);
@@ -419,7 +419,7 @@ namespace NaviModel.DrawingStructure
 
         protected void CheckGPUState()
         {
-            if (gpuState == Drawing.GPUstate.initial)
+            if (gpuState == Drawing.GPUstate.init)
                 StoreInfoInGPU(true);
             else if (gpuState == Drawing.GPUstate.update)
                 StoreInfoInGPU(false);
@@ -489,7 +489,7 @@ namespace NaviModel.DrawingStructure
 
         public override bool getPolylineCollection(PolylineCollectionParameters pcp)
         {
-            if (pcp.t == PolylineCollectionParameters.polylineTask.none)
+            if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
             {
                 CollectCapabilities(pcp);
                 return true;

@@ -492,7 +492,7 @@ namespace NaviModel.DrawingStructure
 
         public static void _GetDropActions(DropInfo di, DropActions da)
         {
-            if (!DataModel.CheckProgramFeature(suppressErrors: false,DataModel.programFeatures.LoadCADFiles))
+            if (!DataModel.CheckProgramFeature(true,DataModel.programFeatures.LoadCADFiles))
             {
                 return;
             }

@@ -22,7 +22,6 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Dredging.Calibration;
 using NaviModel.Dredging.ExcavatorSetup;
 using NaviModel.Dredging.ReferenceSurvey;
-using NaviModel.Dredging.UserSetup;
 using NaviModel.ProjectTree;
 using NaviModel.AutoEDockForm;
 

@@ -140,7 +140,7 @@ namespace NaviModel.EC3D
 
                 // The progress share grows with each method tried, skipped ones included. For
                 // example, the second of 4 methods reports 0.5.
-                var r = _calcEngine.setupNoiseCalculation(Dto, m, ref mpt, applyChange, invalidatePointsInCl: false, progress: cb, taskPercentage: (++counter) / allCount);
+                var r = _calcEngine.setupNoiseCalculation(Dto, m, ref mpt, applyChange, CLI: false, cb: cb, progress: (++counter) / allCount);
                 if (r == null)
                     return;
 
@@ -186,7 +186,7 @@ namespace NaviModel.EC3D
             EVector3D mpt = new EVector3D();
             // The command-line path applies the change and invalidates the points in OpenCL,
             // unlike the preview path.
-            var r = _calcEngine.setupNoiseCalculation(nodeInformationArray, method, ref mpt, applyChange, invalidatePointsInCl: true);
+            var r = _calcEngine.setupNoiseCalculation(nodeInformationArray, method, ref mpt, applyChange, CLI: true);
             if (r != null)
                 ResultValues = r.Item1;
         }

@@ -57,7 +57,7 @@ namespace NaviModel.EC3D
             // Keep the cluster colouring from this run so the preview can draw it.
             this.GlColorBytes = r.GlColorBytes;
             // One score per node: its neighbour count, which the histogram shows in "pts".
-            return r.Nodes.Select(x => x.NumNeighbors).ToArray();
+            return r.Nodes.Select(x => (float)x.NumNeighbors).ToArray();
         }
 
         public override string GetMethodCleanInfo()

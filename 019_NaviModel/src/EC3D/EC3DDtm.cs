@@ -4,7 +4,6 @@ using System.Linq;
 using Alvetro.Common.MGeometry;
 using EOpenCL.OpenCL;
 using NaviModel.Pointcloud.Memory;
-using NaviModel.Utils;
 
 namespace NaviModel.EC3D
 {
@@ -42,7 +41,7 @@ namespace NaviModel.EC3D
             {
                 // The radius is passed by reference, so the cleaner may change the shared default
                 // that later instances start from.
-                _cleaner.generateSortedPoints(ref _defaultRadius_cm);
+                _cleaner.generateSortedPoints(ref _defaultRadius_cm, true);
             }
 
             // The surface is hidden while cleaning and its opacity is stored so CleanUp can
@@ -90,9 +89,9 @@ namespace NaviModel.EC3D
                 }
             }
 
-            int mx = x.getMedian();
-            int my = y.getMedian();
-            int mz = z.getMedian();
+            int mx = x.getMedian(0.5);
+            int my = y.getMedian(0.5);
+            int mz = z.getMedian(0.5);
 
             EVector3D result2 = new EVector3D(mx, my, mz);
             return result2;

@@ -90,7 +90,7 @@ namespace NaviModel.EC3D
             else
             {
                 var mpt = new EVector3D();
-                var r = _engine.setupNoiseCalculation(dto, m, ref mpt, applyChange: false, invalidatePointsInCl: _useCli, progress: null, taskPercentage: 0.0);
+                var r = _engine.setupNoiseCalculation(dto, m, ref mpt, applyChange: false, CLI: _useCli, cb: null, progress: 0.0);
                 // A failed calculation gives null here, and this line would then throw.
                 m.NeighborScores = r.Item1;
             }

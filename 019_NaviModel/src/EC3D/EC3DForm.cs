@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Forms;
 using SelroNor;
 using Alvetro.Common.MGeometry;
-using nmCollection;
 
 using NaviModel.GUI;
 using Alvetro.Utils;
@@ -268,6 +267,20 @@ namespace NaviModel.EC3D
             var selectedRow = dgv.CurrentRow.Index;
             var selectedMethod = this.Presenter.GetCleaningMethod(selectedRow, type);
             UpdateSelectedMethodGui(selectedMethod);
+        }
+
+        /// <summary>
+        /// Draws the preview points (relative to their centre) in their accepted and rejected
+        /// colours in the 3D view.
+        /// </summary>
+        public void DrawGL(CaltaTec.GLParameters glp)
+        {
+            if (_glPoints == null || _colorBytesGl == null || _glPointsCenter == null)
+                return;
+            CaltaTec.eGl.PushMatrix();
+            CaltaTec.eGl.glTranslate(_glPointsCenter.x, _glPointsCenter.y, _glPointsCenter.z);
+            CaltaTec.eGl.DrawVertexArray(_glPoints, _colorBytesGl, Math.Min(_glPoints.Length / 3, _colorBytesGl.Length / 4));
+            CaltaTec.eGl.PopMatrix();
         }
 
         private void DrawPieChart(int acceptedCount, int rejectedCount)

@@ -2,7 +2,6 @@ using System;
 using EOpenCL.OpenCL;
 using System.Linq;
 using System.Collections.Generic;
-using NaviModel.Utils;
 
 namespace NaviModel.EC3D
 {

@@ -18,7 +18,7 @@ namespace NaviModel.Equalization
         public void paint(PC pc, double palmin, double palmax, double pointsize_px, GLParameters glp)
         {
             prepare_arrays(pc, palmin, palmax);
-            eGl.PushAttributes(eGl.AttributeMask.GL_CURRENT_BIT);
+            eGl.PushAttributes(eGl.AttributeMask.CurrentBit);
             eGl.PointSize((float)pointsize_px);
             eGl.PushMatrix();
             // Points are stored relative to the cloud centre and translated by the centre minus

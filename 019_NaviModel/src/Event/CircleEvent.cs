@@ -187,7 +187,7 @@ namespace NaviModel.Event
 
             switch (pcp.t)
             {
-                case PolylineCollectionParameters.polylineTask.getBoundaryOption:
+                case PolylineCollectionParameters.polylineTask.collectCapabilities:
                     pcp.canApplyChanges = false;
                     pcp.isBoundary = true;
                     pcp.isSingleLine = false;

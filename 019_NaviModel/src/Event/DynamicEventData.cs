@@ -1240,7 +1240,7 @@ namespace NaviModel.Event
                     // Calculator results that are NaN or infinite fall through and the text is
                     // returned. Valid results use decimalCount fixed decimals with the invariant
                     // culture.
-                    if (m_Calc.calc(converted, out mathStrings) && !double.IsNaN(mathStrings) && !double.IsInfinity(mathStrings))
+                    if (m_Calc.calc(converted, out mathStrings, null) && !double.IsNaN(mathStrings) && !double.IsInfinity(mathStrings))
                     {
                         return String.Format(CultureInfo.InvariantCulture,
                             String.Format("{{0:F{0}}}", decimalCount), mathStrings);
@@ -1421,7 +1421,7 @@ namespace NaviModel.Event
                 {
                     double mathStrings;
                     if
-                    (m_Calc.calc(converted, out mathStrings) && !double.IsNaN(mathStrings) && !double.IsInfinity(mathStrings))
+                    (m_Calc.calc(converted, out mathStrings, null) && !double.IsNaN(mathStrings) && !double.IsInfinity(mathStrings))
                     {
                         return mathStrings;
                     }
@@ -2460,7 +2460,7 @@ namespace NaviModel.Event
                     String convertedValue = value.Replace("[KP]", kpString).Replace("[LinkedKP]", linkedKPString);
                     double res;
                     if (
-                        (new Calculator()).calc(convertedValue, out res) && !double.IsNaN(res) && !double.IsInfinity(res))
+                        (new Calculator()).calc(convertedValue, out res, null) && !double.IsNaN(res) && !double.IsInfinity(res))
                     {
                         return GetFormattedKP(res, decimalCount, forExport);
                     }

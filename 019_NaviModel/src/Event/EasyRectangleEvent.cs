@@ -225,7 +225,7 @@ namespace NaviModel.Event
 
         public override bool getPolylineCollection(PolylineCollectionParameters pcp)
         {
-            if (pcp.t == PolylineCollectionParameters.polylineTask.getCapabilities)
+            if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
             {
                 // The outline is a closed boundary of fixed point count and cannot be edited
                 // through this path.

@@ -26,6 +26,17 @@ namespace NaviModel.Event
         {
             return _name;
         }
+
+        /// <summary>The line from p0 to p1 (centimetres) in its colour, labelled at its middle.</summary>
+        public void DrawGL(CaltaTec.GLParameters glp)
+        {
+            CaltaTec.eGl.glColor(_color);
+            CaltaTec.eGl.BeginLines();
+            CaltaTec.eGl.glVertex(_p0);
+            CaltaTec.eGl.glVertex(_p1);
+            CaltaTec.eGl.End();
+            glp.DrawStringClustered((_p0 + _p1) * 0.5, () => _name, () => _color);
+        }
     }
 
     /// <summary>
@@ -57,6 +68,25 @@ namespace NaviModel.Event
         public string GetName()
         {
             return "Projected Height";
+        }
+
+        /// <summary>
+        /// The sight line from the track point to the far point, the near side, and the projected
+        /// height raised over the far point (all centimetres), labelled in metres.
+        /// </summary>
+        public void DrawGL(CaltaTec.GLParameters glp)
+        {
+            EVector3D top = _Farpoint + new EVector3D(0, 0, _ProjectedHeight);
+            CaltaTec.eGl.glColor(_Color);
+            CaltaTec.eGl.BeginLines();
+            CaltaTec.eGl.glVertex(_TrackPoint);
+            CaltaTec.eGl.glVertex(_Farpoint);
+            CaltaTec.eGl.glVertex(_CloseSide0);
+            CaltaTec.eGl.glVertex(_CloseSide1);
+            CaltaTec.eGl.glVertex(_Farpoint);
+            CaltaTec.eGl.glVertex(top);
+            CaltaTec.eGl.End();
+            glp.DrawStringClustered(top, () => Alvetro.Utils.EUtil.Format(_ProjectedHeight / 100) + " m", () => _Color);
         }
     }
 }

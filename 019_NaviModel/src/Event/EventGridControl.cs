@@ -1,4 +1,3 @@
-using SelroNor.Common;
 using SelroNor;
 using System.Drawing;
 using System.Collections.Generic;
@@ -9,8 +8,6 @@ using System;
 using System.Threading;
 using System.Text;
 using System.ComponentModel;
-using Alvetro.GUI;
-using SelroNor.Controls;
 using WeifenLuo.WinFormsUI.Docking;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.Model;
@@ -217,7 +214,7 @@ namespace NaviModel.Event
                         {
                             GlobalSingleton.glp?.Camera.FlyTo(
                                 dItem.m_Ev.Location_m * 100,
-                                EOpenGLCamera.FlyToFlag.ETV_ANIMATION_FOLLOW_TARGET2);
+                                50);
 
                             if (gen.m_bMoveVideo == true)
                             {

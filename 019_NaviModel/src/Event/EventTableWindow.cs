@@ -10,7 +10,6 @@ using System.IO;
 using Alvetro.Utils.WPF;
 using NaviModel;
 using NaviModel.ProjectTree;
-using NaviModel.Sequence;
 using NaviModel.Workspace;
 using SelroNor;
 using Alvetro.Utils;

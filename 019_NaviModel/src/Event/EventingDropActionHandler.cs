@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
-using static SelroNor.PROPERTY_SPECS;
 using static Alvetro.Utils.EUtil;
 
 namespace NaviModel.Event

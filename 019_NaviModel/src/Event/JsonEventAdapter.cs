@@ -1,4 +1,3 @@
-using SelroNor.GDI;
 using Alvetro.Common.Licence.EUtil;
 using Alvetro.Common.MGeometry;
 using NaviModel.Event;
@@ -135,7 +134,7 @@ namespace NaviModel.Event
 
             if (etEDtos.Any())
             {
-                EventType mainEventType = new EventType("Components", null);
+                EventType mainEventType = new EventType("Components");
                 ec.AddEventType(mainEventType, true);
                 GetEventTypeFromJson(etEDtos, mainEventType);
             }
@@ -551,7 +550,7 @@ namespace NaviModel.Event
                 exportListEventDtos.Add(newEvDto);
             }
 
-            string json = JsonSerializer.Serialize<ag<List<NewEventDTO>>>(new ag<List<NewEventDTO>>(exportListEventDtos), _jsonOptions);
+            string json = JsonSerializer.Serialize(new { rows = exportListEventDtos }, _jsonOptions);
 
             File.WriteAllText(exportPath, json);
 

@@ -217,7 +217,7 @@ namespace NaviModel.Event
 
         public override bool getPolylineCollection(PolylineCollectionParameters pcp)
         {
-            if (pcp.t == PolylineCollectionParameters.polylineTask.getSettings)
+            if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
             {
                 pcp.canApplyChanges = false;
                 pcp.isBoundary = true;

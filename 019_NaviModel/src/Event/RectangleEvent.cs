@@ -395,7 +395,7 @@ namespace NaviModel.Event
         
         public override bool getPolylineCollection(PolylineCollectionParameters pcp)
         {
-            if (pcp.t == PolylineCollectionParameters.polylineTask.getOptions)
+            if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
             {
                 pcp.canApplyChanges = false;
                 pcp.isBoundary = true;

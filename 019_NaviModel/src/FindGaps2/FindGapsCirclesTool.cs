@@ -86,7 +86,7 @@ namespace NaviModel.FindGaps2
                 return;
             var circlecenters = a.circlecenters;
             var tcam = glp.Camera.TargetENZ_cm;
-            eGl.PushAttributes(eGl.AttributeMask.GL_CURRENT_BIT);
+            eGl.PushAttributes(eGl.AttributeMask.CurrentBit);
             // Every layer is drawn just below the lowest circle centre, so the fill, outlines,
             // points and cursor circle stay under the terrain points and stack in a fixed order.
             double maxz = 100000;
@@ -127,7 +127,7 @@ namespace NaviModel.FindGaps2
                 eGl.End();
             }
 
-            eGl.glColor((byte)255, 255,255);
+            eGl.glColor((byte)255, (byte)255, (byte)255);
             eGl.LineWidth(2);
             for (int i = 0; i < a.unionpoly.Count; i++)
             {
@@ -147,7 +147,7 @@ namespace NaviModel.FindGaps2
                 }
             }
 
-            eGl.glColor((byte)0, 0, 255);
+            eGl.glColor((byte)0, (byte)0, (byte)255);
             eGl.PointSize(3);
             eGl.BeginPoints();
             for (int i = 0; i < circlecenters.Count; i++)
@@ -163,7 +163,7 @@ namespace NaviModel.FindGaps2
             double circle_drawz = maxz - 2;
             eGl.glTranslate(new EVector3D(tcam.x, tcam.y, circle_drawz) - tcam);
             eGl.LineWidth(2);
-            eGl.glColor((byte)255, 255, 255);
+            eGl.glColor((byte)255, (byte)255, (byte)255);
             glp.DrawCircle(circle_radius_m * 100);
             eGl.BeginLines();
             double q2 = circle_radius_m * 100 * 0.2;

@@ -2,7 +2,6 @@ using Alvetro.Common.BasicStructure;
 using Alvetro.Common.DTM;
 using Alvetro.Common.MGeometry;
 using SelroNor;
-using SelroNor.Controlpanels;
 using Alvetro.Utils;
 using NaviModel.CellClusters;
 using NaviModel.Event;

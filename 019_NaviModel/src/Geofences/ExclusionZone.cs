@@ -18,7 +18,6 @@ using NaviModel.DrawingStructure;
 using NaviModel.GeoFences;
 using NaviModel.GeoFences.NoGoZones;
 using NaviModel.Live_Data;
-using NaviModel.ProjectSettings.pcsProject;
 using NaviModel.Runline;
 using EPolyline3D = CaltaTec.EPolyline3D;
 
@@ -87,7 +86,7 @@ namespace NaviModel.Geofences
                 // A waypoint becomes a column zone from its ellipse outline in cm; with no
                 // ellipse, the host holds one empty loop.
                 host = new List<List<EVector3D>>
-                    {((Waypoint) sel).GetEllipseBoundary_cm()?.getPoints().ConvertTo3D().ToList() ??
+                    {((Waypoint) sel).GetEllipseBoundary_cm()?.getPoints().ConvertTo3D(0).ToList() ??
                      new List<EVector3D>()};
 
 
@@ -248,7 +247,7 @@ namespace NaviModel.Geofences
             }
             switch (pcp.t)
             {
-                case PolylineCollectionParameters.polylineTask.getCapabilities:
+                case PolylineCollectionParameters.polylineTask.collectCapabilities:
                     CollectCapabilities(pcp);
                     return true;
                 case PolylineCollectionParameters.polylineTask.getPolylines:
@@ -319,8 +318,8 @@ namespace NaviModel.Geofences
 
             var existingZone = GlobalSingleton
                 .DataModel?
-                .GetManager<GeofencesManager>()?
-                .GetChild<ExclusionZonesManager>()?
+                .GetManager<GeofencesManager>(false)?
+                .GetChild<ExclusionZonesManager>(false)?
                 .getSelectables<ExclusionZone>()?
                 .FirstOrDefault(o => o._hostRef.Equals(boundaryTarget.GUID));
 
@@ -333,7 +332,7 @@ namespace NaviModel.Geofences
             var parent =
                 GlobalSingleton
                 .DataModel?.GetManager<GeofencesManager>(true)?
-                .GetChild<ExclusionZonesManager>(createIfNeeded: true);
+                .GetChild<ExclusionZonesManager>(true);
 
             if (parent == null) 
                 return;
@@ -642,8 +641,8 @@ namespace NaviModel.Geofences
             {
                 zones = GlobalSingleton
                     .DataModel
-                    .GetManager<GeofencesManager>()?
-                    .GetChild<ExclusionZonesManager>()?
+                    .GetManager<GeofencesManager>(false)?
+                    .GetChild<ExclusionZonesManager>(false)?
                     .getSelectables<ExclusionZone>();
             });
 
@@ -1272,7 +1271,7 @@ namespace NaviModel.Geofences
 
         private void TestSphereCreatingForPipe(GLParameters glp)
         {
-            eGl.PushAttributes(eGl.AttributeMask.OpenGL2CurrentBit, eGl.AttributeMask.OpenGL2PointBit);
+            eGl.PushAttributes(eGl.AttributeMask.CurrentBit, eGl.AttributeMask.PointBit);
             eGl.PointSize(3f);
             eGl.glColor(255, 0, 0);
             eGl.BeginPoints();
@@ -1998,8 +1997,8 @@ namespace NaviModel.Geofences
                 .Select(o => new EPolygon2D(o))
                 .ToList();
 
-            return EPolygon2D.GetMergedPolygons(polygons)
-                .Select(o => o.GetEnlargedPolygon(offset_cm))
+            return EPolygon2D.GetMergedPolygons(polygons.Select(p => p.getPoints().ConvertTo3D(0).ToList()).ToList())
+                .Select(o => new EPolygon2D(o).GetEnlargedPolygon(offset_cm))
                 .Select(o => o.Select(p => new EVector3D(p)).ToList())
                 .ToList();
         }
@@ -2280,7 +2279,7 @@ namespace NaviModel.Geofences
             }
             else
             {
-                _whiteList = new List<int>(vesselX.Select(o => o.ObjectNo).ToList());
+                _whiteList = new List<int>(vesselX.Select(o => (int)o.ObjectNo).ToList());
 
                DialogResult result = EMessageBox.Show("Apply changes to all Exclusion Zones?", "Manage Exclusion Zones");
 
@@ -2288,7 +2287,7 @@ namespace NaviModel.Geofences
                 {
                     foreach (var zone in GetAllNoGoZonesInProject())
                     {
-                        zone._whiteList = new List<int>(vesselX.Select(o => o.ObjectNo).ToList());
+                        zone._whiteList = new List<int>(vesselX.Select(o => (int)o.ObjectNo).ToList());
                     }
                 }
             }

@@ -6,7 +6,6 @@ using NaviModel.Live_Data;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using IGroup = SelroNor.IGroup;
 
 namespace NaviModel.Geofences
 {

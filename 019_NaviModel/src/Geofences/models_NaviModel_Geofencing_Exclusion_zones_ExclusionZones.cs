@@ -80,12 +80,12 @@ namespace NaviModel.Geofences
                 // ExclusionZone.
                 if (Att.host is NaviModel.Live_Data.LiveDistanceProviderGen2)
                 {
-                    GlobalSingleton.DataModel.GetManager<GeofencesManager>().GetChild<ExclusionZonesManager>().AddChild(new LiveDistanceBetweenTwoObjectsExclusionZone(Att.host as NaviModel.Live_Data.LiveDistanceProviderGen2));
+                    GlobalSingleton.DataModel.GetManager<GeofencesManager>(true).GetChild<ExclusionZonesManager>(true).AddChild(new LiveDistanceBetweenTwoObjectsExclusionZone(Att.host as NaviModel.Live_Data.LiveDistanceProviderGen2));
                     // remove the attribute. Since we converted it to LiveDistanceBetweenTwoObjectsExclusionZone
                 }
                 else
                 {
-                    GlobalSingleton.DataModel.GetManager<GeofencesManager>().GetChild<ExclusionZonesManager>().AddChild(new ExclusionZone(Att.host));
+                    GlobalSingleton.DataModel.GetManager<GeofencesManager>(true).GetChild<ExclusionZonesManager>(true).AddChild(new ExclusionZone(Att.host));
                     // remove the attribute. Since we converted it to ExclusionZone.
                 }
                 // Removal comes after the zone is added, so an old marker never lingers once

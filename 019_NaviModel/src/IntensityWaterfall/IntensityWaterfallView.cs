@@ -278,7 +278,7 @@ namespace NaviModel.IntensityWaterfall
                     }
 
                     // For realtime images, the line marks currentImageLine in image rows.
-                    if (currentImageLine > 0 && _intensityImageList[selectedImageIndex].intensityimageType == IntensityImage.imageType.realtimeIntensity)
+                    if (currentImageLine > 0 && _intensityImageList[selectedImageIndex].intensityimageType == IntensityImage.imageType.stackedIntensity)
                     {
                         g.DrawLine(new Pen(Color.GreenYellow), 0, currentImageLine, pictureBox1.Image.Width, currentImageLine);
                     }
@@ -361,7 +361,7 @@ namespace NaviModel.IntensityWaterfall
                     var track = GlobalSingleton.DataModel.GetRovInfoProvider() as ETrack;
                     // Only realtime images need the track; gridded images are placed from their
                     // own corner and cell size.
-                    if (track == null && _intensityImageList[selectedImageIndex].intensityimageType == IntensityImage.imageType.realtimeIntensity)
+                    if (track == null && _intensityImageList[selectedImageIndex].intensityimageType == IntensityImage.imageType.stackedIntensity)
                     {
                         Alvetro.Utils.EMessageBox.ShowWarning("No valid track found, please add the track to the project", "Invalid track");
                         return;
@@ -377,7 +377,7 @@ namespace NaviModel.IntensityWaterfall
 
                     double ret_cog = 0.0;
 
-                    if (_intensityImageList[selectedImageIndex].intensityimageType == IntensityImage.imageType.realtimeIntensity)
+                    if (_intensityImageList[selectedImageIndex].intensityimageType == IntensityImage.imageType.stackedIntensity)
                         GetPositionForImage(track, out start, out end, out ret_cog);
 
                     int width = Math.Abs(SelectionEndPosition.X - SelectionStartPosition.X);

@@ -98,6 +98,11 @@ namespace NaviModel.Ixrario
             return distanceTo(p) > 1e-10;
         }
 
+        public double distanceTo(DataRecord p)
+        {
+            return distanceTo(p.ToEVector3D_m());
+        }
+
         public double distanceTo(EVector3D p)
         {
             return (plane * hpoint(p))[0, 0];

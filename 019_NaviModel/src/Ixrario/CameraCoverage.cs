@@ -46,7 +46,7 @@ namespace NaviModel.Ixrario
 
         private ConcurrentQueue<TrackRecord> selectedRec = new ConcurrentQueue<TrackRecord>();  //Here all the records will be placed
 
-        private PointSelectTool SelectTool = null;  // Will allow the user to select points
+        private NaviModel.Pointcloud.PointSelectTool SelectTool = null;  // Will allow the user to select points
 
         public ConvexSet<CameraCoveragePoint> convexset = null;
 
@@ -960,7 +960,7 @@ namespace NaviModel.Ixrario
                     TF offset = new TF();
                     // The view target is added as a translation, divided by 100 like the track
                     // positions, so the frustum is drawn relative to the displayed scene origin.
-                    offset.block(3, 1)[0, 3] = new EMatrix(Glp.Camera.TargetENZ_cm, transposed: false) / 100;
+                    offset.block(3, 1)[0, 3] = new EMatrix(Glp.Camera.TargetENZ_cm, row: false) / 100;
                     EMatrix H = H_waypoint_ned * offset;
 
                     Glp.drawInHFrame(H, () =>
@@ -973,7 +973,7 @@ namespace NaviModel.Ixrario
             if (this.trackRecord != null)
             {
                 TF H_rec_ned = getRecToH_rec_ned(trackRecord);
-                TF H_ned_rec = TF.invH(H_rec_ned);
+                TF H_ned_rec = SE3.invH(H_rec_ned);
                 modelHandler.DrawModelAtTrack(H_ned_rec, Glp);
             }
 
@@ -983,7 +983,7 @@ namespace NaviModel.Ixrario
                 TF H_rec_ned = getRecToH_rec_ned(trackRecord);
 
                 TF offset = new TF();
-                offset.block(3, 1)[0, 3] = new EMatrix(Glp.Camera.TargetENZ_cm, transposed: false) / 100;
+                offset.block(3, 1)[0, 3] = new EMatrix(Glp.Camera.TargetENZ_cm, row: false) / 100;
 
                 EMatrix H = H_rec_ned * offset;
 
@@ -1033,7 +1033,7 @@ namespace NaviModel.Ixrario
             }
 
             TF H_rec_ned = getRecToH_rec_ned(this.trackRecord);
-            TF H_ned_rec = TF.invH(H_rec_ned);
+            TF H_ned_rec = SE3.invH(H_rec_ned);
             // The fourth component is 100, so after the inverse transform the point comes out
             // multiplied by 100. That puts the follow centre at the record origin in scene units.
             EMatrix p_rec = new EMatrix(4, 1) { 0, 0, 0, 100 };
@@ -1050,7 +1050,7 @@ namespace NaviModel.Ixrario
 
             TF H_rec_ned = getRecToH_rec_ned(this.trackRecord);
             EMatrix x_rec = new EMatrix(4, 1) { 1, 0, 0, 0 };
-            EMatrix x_H = TF.invH(H_rec_ned) * x_rec;
+            EMatrix x_H = SE3.invH(H_rec_ned) * x_rec;
 
             // The heading is the angle between the record's x axis, mapped back into NED, and NED
             // x, in degrees. Acos gives 0 to 180 only, so the turn direction is not carried, and

@@ -92,19 +92,19 @@ namespace NaviModel.Ixrario
 
             // Each extreme is removed before the next is picked, so the six seed points are always
             // distinct list entries even when one point is extreme on several axes.
-            var maxX = allPoints.MaxBy(p => p.X);
+            var maxX = allPoints.MaxBy(p => p.ToEVector3D_m().x);
             allPoints.Remove(maxX);
-            var minX = allPoints.MinBy(p => p.X);
+            var minX = allPoints.MinBy(p => p.ToEVector3D_m().x);
             allPoints.Remove(minX);
 
-            var maxY = allPoints.MaxBy(p => p.Y);
+            var maxY = allPoints.MaxBy(p => p.ToEVector3D_m().y);
             allPoints.Remove(maxY);
-            var minY = allPoints.MinBy(p => p.Y);
+            var minY = allPoints.MinBy(p => p.ToEVector3D_m().y);
             allPoints.Remove(minY);
 
-            var maxZ = allPoints.MaxBy(p => p.Z);
+            var maxZ = allPoints.MaxBy(p => p.ToEVector3D_m().z);
             allPoints.Remove(maxZ);
-            var minZ = allPoints.MinBy(p => p.Z);
+            var minZ = allPoints.MinBy(p => p.ToEVector3D_m().z);
             allPoints.Remove(minZ);
 
             processPoints(maxX);

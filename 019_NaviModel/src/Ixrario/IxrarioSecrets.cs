@@ -121,7 +121,7 @@ namespace NaviModel.Ixrario
         }
         public void loadDetails()
         {
-            List<Alvetro.Common.Model.TrackRecord> trackRecords = new List<Alvetro.Common.Model.TrackRecord>();
+            List<NaviModel.TrackRecord> trackRecords = new List<NaviModel.TrackRecord>();
             foreach (var line in EFile.ReadAllLines(pathToFile))
             {
                 // Only rows whose photo id starts with "Left" match. The first 16 tab-separated
@@ -164,7 +164,7 @@ namespace NaviModel.Ixrario
 
 
                     // The track stores the inverse of the parsed pose.
-                    trackRecords.Add(new Alvetro.Common.Model.TrackRecord(M: (EMatrix)SE3.invH(mat), speed: 0, time: time));
+                    trackRecords.Add(new NaviModel.TrackRecord((EMatrix)SE3.invH(mat), time));
                 }
             }
 
@@ -311,7 +311,7 @@ namespace NaviModel.Ixrario
                 // This is only a placeholder. Each camera overwrites it with its label's time
                 // before use.
                 DateTime baseRunTime = DateTime.Now;
-                List<Alvetro.Common.Model.TrackRecord> trackRecords = new List<Alvetro.Common.Model.TrackRecord>();
+                List<NaviModel.TrackRecord> trackRecords = new List<NaviModel.TrackRecord>();
                 XmlNodeList cameras = group.SelectNodes("camera");
                 EMatrix refMat = new SE3.TF();
                 string groupLabel = group.Attributes["label"].Value;
@@ -338,7 +338,7 @@ namespace NaviModel.Ixrario
                         // The camera transform is applied on the left of the current reference
                         // matrix.
                         EMatrix mat2 = (EMatrix)mat * (EMatrix)refMat;
-                        trackRecords.Add(new Alvetro.Common.Model.TrackRecord(M: mat2, speed: 0, time: baseRunTime));
+                        trackRecords.Add(new NaviModel.TrackRecord(mat2, baseRunTime));
                     }
                     catch (Exception e)
                     {

@@ -59,7 +59,7 @@ namespace NaviModel.JellyPointCloud
 			// The point size in metres is converted to screen pixels at the camera target, halved
 			// and clamped to 1..10 px.
 			eGl.PointSize(Alvetro.Common.MGeometry.Geometry.limit((float)(glp.Camera.ScreenSize_px(pointsize_m * 100, target) * kk), 1f, 10f));
-			eGl.PushAttributes(eGl.AttributeMask.ENABLE_BIT);
+			eGl.PushAttributes(eGl.AttributeMask.EnableBit);
 			eGl.PushMatrix();
 			// Points are stored relative to p0, so the translation moves them back to world space
 			// relative to the camera target.

@@ -171,7 +171,7 @@ namespace NaviModel.KudaCore
         /// Returns false with 0 when the DOF has no mapped axis. An unhandled axis type returns
         /// true with 0.
         /// </summary>
-        protected bool TryGetAxisValue(State_Information.AnalogState state, DegreeOfFreedom DOF, out double axisValue)
+        protected bool TryGetAxisValue(EJoystick.Gamepad.State_Information.AnalogState state, DegreeOfFreedom DOF, out double axisValue)
         {
             axisValue = 0;
             bool success = currentAxisControls.TryGetValue(DOF, out GamepadAnalogStick.AxisType axisType);

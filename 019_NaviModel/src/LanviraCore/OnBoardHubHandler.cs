@@ -577,11 +577,11 @@ namespace NaviModel.LanviraCore
                                         thrustersEnabled = false;
                                     }
                                     addAutoPilotOutputToLiveData(ouput.ApStatus);
-                                    AlertAbout.Info("OBH_AP_STA", ouput.ApStatus.ToString(), DateTime.Now);
+                                    AlertAbout.Alert(AlertAbout.AlertType.Info, "OBH_AP_STA", ouput.ApStatus.ToString(), DateTime.Now);
                                     break;
                                 case AlvetroAutoPilotService.AutoPilotOutputMsg.MessageContentOneofCase.ApDebug:
                                     addAutoPilotDebugOutputToLiveData(ouput.ApDebug);
-                                    AlertAbout.Info("OBH_AP_DEB", ouput.ApDebug.ToString(), DateTime.Now);
+                                    AlertAbout.Alert(AlertAbout.AlertType.Info, "OBH_AP_DEB", ouput.ApDebug.ToString(), DateTime.Now);
                                     break;
 
                                 case AlvetroAutoPilotService.AutoPilotOutputMsg.MessageContentOneofCase.AUVBridgeStatus:
@@ -590,10 +590,10 @@ namespace NaviModel.LanviraCore
                                         case AlvetroAutoPilotService.eSeverity.SeverityInformation:
                                             // The alert id carries the bridge Source, so each
                                             // source raises and replaces its own alert.
-                                            AlertAbout.Info("OBH_4956723_" + ouput.AUVBridgeStatus.Source, ouput.AUVBridgeStatus.Title + ": " + ouput.AUVBridgeStatus.Description, DateTime.Now);
+                                            AlertAbout.Alert(AlertAbout.AlertType.Info, "OBH_4956723_" + ouput.AUVBridgeStatus.Source, ouput.AUVBridgeStatus.Title + ": " + ouput.AUVBridgeStatus.Description, DateTime.Now);
                                             break;
                                         case AlvetroAutoPilotService.eSeverity.SeverityWarning:
-                                            AlertAbout.Warning("OBH_4956723_" + ouput.AUVBridgeStatus.Source, ouput.AUVBridgeStatus.Title + ": " + ouput.AUVBridgeStatus.Description, DateTime.Now);
+                                            AlertAbout.Alert(AlertAbout.AlertType.Warning, "OBH_4956723_" + ouput.AUVBridgeStatus.Source, ouput.AUVBridgeStatus.Title + ": " + ouput.AUVBridgeStatus.Description, DateTime.Now);
                                             break;
                                         case AlvetroAutoPilotService.eSeverity.SeverityError:
                                             AlertAbout.Error("OBH_4956723_" + ouput.AUVBridgeStatus.Source, ouput.AUVBridgeStatus.Title + ": " + ouput.AUVBridgeStatus.Description, DateTime.Now);

@@ -597,7 +597,7 @@ namespace NaviModel.Lidar
 
         private void DrawCartesianGateFilterBox(GLParameters Glp)
         {
-            CaltaTec.eGl.PushAttributes(CaltaTec.eGl.AttributeMask.GL_CURRENT_BIT, CaltaTec.eGl.AttributeMask.GL_ENABLE_BIT);
+            CaltaTec.eGl.PushAttributes(CaltaTec.eGl.AttributeMask.CurrentBit, CaltaTec.eGl.AttributeMask.EnableBit);
 
             CaltaTec.eGl.LineWidth(2);
             CaltaTec.eGl.glColor(Color.White.R, Color.White.G, Color.White.B);
@@ -662,11 +662,35 @@ namespace NaviModel.Lidar
             CaltaTec.eGl.PopMatrix();
         }
 
+        /// <summary>
+        /// Draws the points PrepareDrawLidarPoints left (centimetres about the monitor, colours 0-255), points with
+        /// alpha 0 left out.
+        /// </summary>
+        private void DrawLidarPoints(float pointSize_px)
+        {
+            float[] coordinates, colors;
+            lock (drawBufferAllPointsCoordinates)
+            {
+                coordinates = drawBufferAllPointsCoordinates;
+                colors = drawBufferAllPointsColors;
+            }
+            CaltaTec.eGl.PointSize(pointSize_px);
+            OpenTK.Graphics.OpenGL.GL.Begin(OpenTK.Graphics.OpenGL.PrimitiveType.Points);
+            for (int i = 0; i < coordinates.Length / 3 && 4 * i + 3 < colors.Length; i++)
+            {
+                if (colors[4 * i + 3] == 0)
+                    continue;
+                OpenTK.Graphics.OpenGL.GL.Color3(colors[4 * i] / 255f, colors[4 * i + 1] / 255f, colors[4 * i + 2] / 255f);
+                OpenTK.Graphics.OpenGL.GL.Vertex3(coordinates[3 * i], coordinates[3 * i + 1], coordinates[3 * i + 2]);
+            }
+            OpenTK.Graphics.OpenGL.GL.End();
+        }
+
         private void DrawLine()
         {
             if (_cableDirection == null || _cableCentroid == null) return;
 
-            CaltaTec.eGl.PushAttributes(CaltaTec.eGl.AttributeMask.GL_ENABLE_BIT, CaltaTec.eGl.AttributeMask.GL_CURRENT_BIT);
+            CaltaTec.eGl.PushAttributes(CaltaTec.eGl.AttributeMask.EnableBit, CaltaTec.eGl.AttributeMask.CurrentBit);
 
             CaltaTec.eGl.glColor(_cableLineColor.R, _cableLineColor.G, _cableLineColor.B);
             CaltaTec.eGl.LineWidth(5);

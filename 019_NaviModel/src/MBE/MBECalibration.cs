@@ -90,14 +90,14 @@ namespace NaviModel.MBE
         {
             sError = String.Empty;
             if (blocks.Count < 2) return true;
-            SimpleGeodesy firstgeodesy = blocks.FirstOrDefault(x => x.blockType == NaviEditBlock.blockTypes.RAW_PROFILE)?.getGeodesy();
+            SimpleGeodesy firstgeodesy = blocks.FirstOrDefault(x => x.blockType == NEDBAccess.blockTypes.Survey)?.getGeodesy();
 
             if (firstgeodesy == null)
             {
                 sError += "Could not find geodesy in data!\r\n\r\n";
                 return false;
             }
-            foreach (NaviEditBlock neb in blocks.Where(x => x.blockType == NaviEditBlock.blockTypes.RAW_PROFILE))
+            foreach (NaviEditBlock neb in blocks.Where(x => x.blockType == NEDBAccess.blockTypes.Survey))
             {
                 SimpleGeodesy checkGeodesy = neb.getGeodesy();
                 if (firstgeodesy != null || checkGeodesy != null)
@@ -1606,7 +1606,7 @@ namespace NaviModel.MBE
             List<string> SVPs = new List<string>();
             foreach (NaviEditBlock block in this.blocks)
             {
-                List<NaviEditBlock> childBlocks = (block.getChildBlocks(null).Where(childBlocks => childBlocks.blockType == NaviEditBlock.blockTypes.SOUND_VEL).ToList());
+                List<NaviEditBlock> childBlocks = (block.getChildBlocks(null).Where(childBlocks => childBlocks.blockType == NEDBAccess.blockTypes.SOUND_VEL).ToList());
                 SVPs.AddRange(childBlocks.Select(x=>x.name));
             }
             return SVPs.Distinct().ToList();
@@ -1617,7 +1617,7 @@ namespace NaviModel.MBE
             List<string> TIDEs = new List<string>();
             foreach (NaviEditBlock block in this.blocks)
             {
-                List<NaviEditBlock> childBlocks = (block.getChildBlocks(null).Where(childBlocks => childBlocks.blockType == NaviEditBlock.blockTypes.TIDE).ToList());
+                List<NaviEditBlock> childBlocks = (block.getChildBlocks(null).Where(childBlocks => childBlocks.blockType == NEDBAccess.blockTypes.TIDE).ToList());
                 TIDEs.AddRange(childBlocks.Select(x=>x.name));
             }
             return TIDEs.Distinct().ToList();
@@ -1737,12 +1737,12 @@ namespace NaviModel.MBE
 
         public List<string> GetBlocksWithTide()
         {
-            return blocks.Where(x => x.getChildBlocks(null).Any(childBlocks => childBlocks.blockType == NaviEditBlock.blockTypes.TIDE)).Select(block => block.name).ToList();
+            return blocks.Where(x => x.getChildBlocks(null).Any(childBlocks => childBlocks.blockType == NEDBAccess.blockTypes.TIDE)).Select(block => block.name).ToList();
         }
 
         public List<string> GetBlocksWithSoundVelocity()
         {
-            return blocks.Where(x => x.getChildBlocks(null).Any(childBlocks => childBlocks.blockType == NaviEditBlock.blockTypes.SOUND_VEL)).Select(block => block.name).ToList();
+            return blocks.Where(x => x.getChildBlocks(null).Any(childBlocks => childBlocks.blockType == NEDBAccess.blockTypes.SOUND_VEL)).Select(block => block.name).ToList();
         }
 
         public List<KeyValuePair<string, List<string>>> GetBlocksTideFiles()
@@ -1750,7 +1750,7 @@ namespace NaviModel.MBE
             List<KeyValuePair<string, List<string>>> blocksTides = new List<KeyValuePair<string, List<string>>>();
             foreach (NaviEditBlock block in this.blocks)
             {
-                var childBlocks = block.getChildBlocks(null).Where(childBlocks => childBlocks.blockType == NaviEditBlock.blockTypes.TIDE);
+                var childBlocks = block.getChildBlocks(null).Where(childBlocks => childBlocks.blockType == NEDBAccess.blockTypes.TIDE);
                 if (childBlocks.Count() > 0)
                 {
                     blocksTides.Add( new KeyValuePair<string, List<string>>( block.name, childBlocks.Select(x=> x.name).ToList() ) );
@@ -1764,7 +1764,7 @@ namespace NaviModel.MBE
             List<KeyValuePair<string, List<string>>> blockSVPs = new List<KeyValuePair<string, List<string>>>();
             foreach (NaviEditBlock block in this.blocks)
             {
-                var childBlocks = block.getChildBlocks(null).Where(childBlocks => childBlocks.blockType == NaviEditBlock.blockTypes.SOUND_VEL);
+                var childBlocks = block.getChildBlocks(null).Where(childBlocks => childBlocks.blockType == NEDBAccess.blockTypes.SOUND_VEL);
                 if (childBlocks.Count() > 0)
                 {
                     blockSVPs.Add(new KeyValuePair<string, List<string>>(block.name, childBlocks.Select(x => x.name).ToList()));

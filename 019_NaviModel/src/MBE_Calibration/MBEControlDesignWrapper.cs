@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using UI.Widgets;
 
 
 namespace NaviModel.MBE_Calibration

@@ -159,7 +159,7 @@ namespace NaviModel.MBE_Calibration
                 {
                     v.Combo<Axis.sourceTypes>(akse+" data", ref selectedType, true, false, null, true);
                     if (selectedType == mbeLineOptions.Axis.sourceTypes.Beam)
-                        v.Int(akse+" Beam Number", ref beamNumber, "", 1d);
+                        v.Int(akse+" Beam Number", ref beamNumber, "", 1);
                     v.Check(akse+" Highpass Filter", ref highPass, false, true, true);
                 }
             }
@@ -268,7 +268,7 @@ namespace NaviModel.MBE_Calibration
         public PatchTestScatterPlot(NaviModel.MBE.MBECalibration MBEc)
         {
             m_mbecalib = new System.WeakReference(MBEc);
-            MBEc.onDataChanged += MBEc_onDataChanged;
+            MBEc.onDataChanged.add(MBEc_onDataChanged);
 
             // painter.lines is locked because the painter may read it from another thread while
             // drawing.

@@ -90,7 +90,7 @@ namespace NaviModel.MBE_Calibration
             {
                 // Each restored tab gets a fresh dock panel filling it, which the saved DockLayout
                 // is loaded into.
-                DockPanel dp = new DockPanel() { Dock = DockStyle.Fill, DocumentStyle = DocumentStyle.DockingWindow };
+                DockPanel dp = new DockPanel() { Dock = DockStyle.Fill, DocumentStyle = DocumentStyle.DockingWindow, Theme = new PlainTheme() };
                 TabPage t = new TabPage(EModel.Name) { Controls = { dp } };
 
 

@@ -200,6 +200,7 @@ namespace NaviModel.MOVE3
 
     public sealed partial class Move3Project : IDisposable
     {
+        private EMOVE3 _m3;
         private System.Guid _guid;
         private string _projectName;
         private SurveyMove3Factory _m3ObservationFactory;
@@ -402,7 +403,7 @@ namespace NaviModel.MOVE3
         {
 
             // A new COM progress bar is made for each run and passed to the engine.
-            var progressbar1 = GetEMOVE3().GetComFactory().CreateComObject<MOVE3COMLib.IMOVE3ProgressBar>(Alvetro.GeodeticNetworks.MOVE3.COMFactory.FactoryTypes.COM);
+            var progressbar1 = GetEMOVE3().GetComFactory().CreateComObject<MOVE3COMLib.IMOVE3ProgressBar>(Alvetro.GeodeticNetworks.MOVE3.COMFactory.FactoryTypes.MOVE3ProgressBar);
 
             try
             {
@@ -427,7 +428,7 @@ namespace NaviModel.MOVE3
         {
             // Same pattern as AdjustNetwork: every failure, including failure to create the
             // progress bar, is swallowed.
-            var progressbar1 = GetEMOVE3().GetComFactory().CreateComObject<MOVE3COMLib.IMOVE3ProgressBar>(Alvetro.GeodeticNetworks.MOVE3.COMFactory.FactoryTypes.COM);
+            var progressbar1 = GetEMOVE3().GetComFactory().CreateComObject<MOVE3COMLib.IMOVE3ProgressBar>(Alvetro.GeodeticNetworks.MOVE3.COMFactory.FactoryTypes.MOVE3ProgressBar);
 
             try
             {
@@ -450,7 +451,7 @@ namespace NaviModel.MOVE3
         {
             try
             {
-                var progressbar1 = GetEMOVE3().GetComFactory().CreateComObject<MOVE3COMLib.IMOVE3ProgressBar>(Alvetro.GeodeticNetworks.MOVE3.COMFactory.FactoryTypes.COM);
+                var progressbar1 = GetEMOVE3().GetComFactory().CreateComObject<MOVE3COMLib.IMOVE3ProgressBar>(Alvetro.GeodeticNetworks.MOVE3.COMFactory.FactoryTypes.MOVE3ProgressBar);
 
                 GetEMOVE3().GetMove3Engine().VerifyInput(progressbar1);
             }
@@ -463,7 +464,7 @@ namespace NaviModel.MOVE3
         {
             try
             {
-                var progressbar = GetEMOVE3().GetComFactory().CreateComObject<MOVE3COMLib.IMOVE3ProgressBar>(Alvetro.GeodeticNetworks.MOVE3.COMFactory.FactoryTypes.COM);
+                var progressbar = GetEMOVE3().GetComFactory().CreateComObject<MOVE3COMLib.IMOVE3ProgressBar>(Alvetro.GeodeticNetworks.MOVE3.COMFactory.FactoryTypes.MOVE3ProgressBar);
 
                 GetEMOVE3().GetMove3Engine().PreAnalyses(progressbar);
             }
@@ -476,7 +477,7 @@ namespace NaviModel.MOVE3
         {
             try
             {
-                var progressbar = GetEMOVE3().GetComFactory().CreateComObject<MOVE3COMLib.IMOVE3ProgressBar>(Alvetro.GeodeticNetworks.MOVE3.COMFactory.FactoryTypes.COM);
+                var progressbar = GetEMOVE3().GetComFactory().CreateComObject<MOVE3COMLib.IMOVE3ProgressBar>(Alvetro.GeodeticNetworks.MOVE3.COMFactory.FactoryTypes.MOVE3ProgressBar);
 
                 GetEMOVE3().GetMove3Engine().LoopDetection(progressbar);
 
@@ -490,7 +491,7 @@ namespace NaviModel.MOVE3
         {
             try
             {
-                var progressbar = GetEMOVE3().GetComFactory().CreateComObject<MOVE3COMLib.IMOVE3ProgressBar>(Alvetro.GeodeticNetworks.MOVE3.COMFactory.FactoryTypes.COM);
+                var progressbar = GetEMOVE3().GetComFactory().CreateComObject<MOVE3COMLib.IMOVE3ProgressBar>(Alvetro.GeodeticNetworks.MOVE3.COMFactory.FactoryTypes.MOVE3ProgressBar);
 
                 GetEMOVE3().GetMove3Engine().GeoidInterpolation(progressbar);
 
@@ -505,7 +506,7 @@ namespace NaviModel.MOVE3
         {
             try
             {
-                var progressbar = GetEMOVE3().GetComFactory().CreateComObject<MOVE3COMLib.IMOVE3ProgressBar>(Alvetro.GeodeticNetworks.MOVE3.COMFactory.FactoryTypes.COM);
+                var progressbar = GetEMOVE3().GetComFactory().CreateComObject<MOVE3COMLib.IMOVE3ProgressBar>(Alvetro.GeodeticNetworks.MOVE3.COMFactory.FactoryTypes.MOVE3ProgressBar);
 
                 GetEMOVE3().GetMove3Engine().ProvisionalCoordinates(progressbar);
 

@@ -1,5 +1,6 @@
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
+using Alvetro.Utils;
 using SelroNor;
 using Alvetro.GeodeticNetworks.Readers;
 using NaviModel.MOVE3.Helper;
@@ -131,7 +132,7 @@ namespace NaviModel.MOVE3
             // Select export folder
             FolderBrowserDialog pathDlg = new FolderBrowserDialog();
             pathDlg.ShowNewFolderButton = true;
-            pathDlg.Description = "Project " + Name + " - Select export folder for MOVE3 project files.";
+            pathDlg.Description = "Project " + EModel.Name + " - Select export folder for MOVE3 project files.";
             if (pathDlg.ShowDialog(GlobalSingleton.MF) != DialogResult.OK) { return; }
 
             string folderPath = pathDlg.SelectedPath;
@@ -547,7 +548,7 @@ namespace NaviModel.MOVE3
             K k = SelroNor.AutoForm.getFromUser<K>("New network");
             if (k == null) { return; }
 
-            NmMove3ProjectManager manager = GlobalSingleton.DataModel.GetManager<NmMove3ProjectManager>();
+            NmMove3ProjectManager manager = GlobalSingleton.DataModel.GetManager<NmMove3ProjectManager>(true);
 
             // Five stations are placed evenly around the current target, 72 degrees apart, at the
             // entered radius.

@@ -53,7 +53,7 @@ namespace NaviModel.MissionPlan
         public override void GetDynamicGrid(dynamicGridContent dgc)
         {
             base.GetDynamicGrid(dgc);
-            dgc.addReference("Armada Connection", _coordinatorRef);
+            dgc.addReference("Armada Connection", _coordinatorRef, "");
             // The value is stored in centimetres and shown with a 0.01 factor, so 250 cm appears
             // as 2.5.
             dgc.addDoubleWithXYUnit("Non-edit Radius", nameof(NonEditRangeCm), 0.01,"Mission waypoints that fall with in this range from current action waypoint in runline cannot be edited");

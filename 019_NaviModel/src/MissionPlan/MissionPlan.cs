@@ -25,7 +25,7 @@ namespace NaviModel.MissionPlan
         {
             if (!NaviModel.DataModel.CheckProgramFeature(true, NaviModel.DataModel.programFeatures.MissionPlanner, null))
                 return;
-            var missionPlan = GlobalSingleton.DataModel.GetManager<MissionPlan>();
+            var missionPlan = GlobalSingleton.DataModel.GetManager<MissionPlan>(false);
             // When a plan already exists, the first plan view found is made visible and the method
             // returns before any second SaberTooth manager is added.
             if (missionPlan != null)
@@ -136,7 +136,7 @@ namespace NaviModel.MissionPlan
 
         private void AddVehicleInView_Robot()
         {
-            var views = GlobalSingleton.DataModel.GetViews().GetChild<TreeViewViewNodeBase>();
+            var views = GlobalSingleton.DataModel.GetViews().GetChild<TreeViewViewNodeBase>(false);
             if (views == null) return;
             // First() throws when the view has no manager groups; only a RovGroupViewModel in
             // first place is used.
@@ -160,7 +160,7 @@ namespace NaviModel.MissionPlan
                     "Vehicle name in project tree: " + v.Label);
             }
 
-            var views = GlobalSingleton.DataModel.GetViews().GetChild<TreeViewViewNodeBase>();
+            var views = GlobalSingleton.DataModel.GetViews().GetChild<TreeViewViewNodeBase>(false);
             if (views == null) return;
             var viewManagerGroup = views.ManagerGroup.First();
 

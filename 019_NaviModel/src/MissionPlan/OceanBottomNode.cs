@@ -11,7 +11,6 @@ using NaviModel.MissionPlan.Datamodel.MissionPlanning;
 using NaviModel.MissionPlan.Datamodel.MissionPlanning.VesselConfigurations;
 using NaviModel.MissionPlan.MissionTypes;
 using NaviModel.MissionPlan.Testing;
-using NaviModel.Navigation.Fusion;
 using NaviModel.OceanBottomNode;
 using NaviModel.RovMission;
 using NaviModel.Vehicles;

@@ -422,7 +422,7 @@ namespace NaviModel.MissionPlan
             ENMSelectable s = GlobalSingleton.DataModel.GetSelectedItem();
             // The null check stops the walk at the tree root.
             while (!(s is OceanBottomNodeMission) && s != null)
-                s = s.m_Parent;
+                s = s.m_Parent as ENMSelectable;
             if (s is OceanBottomNodeMission)
                 return (OceanBottomNodeMission)s;
             return getChildren<OceanBottomNodeMission>().LastOrDefault();

@@ -131,7 +131,7 @@ namespace NaviModel.MissionPlan
 
         public void SetMissionSettings()
         {
-            var g = GlobalSingleton.DataModel.getSelectable<OceanBottomNode.OceanBottomNode>();
+            var g = GlobalSingleton.DataModel.getSelectable<OceanBottomNode>();
             // OceanBottomNodeVessel must be set, otherwise this throws.
             string id = OceanBottomNodeVessel.ObjectNo.ToString();
 
@@ -164,13 +164,13 @@ namespace NaviModel.MissionPlan
                 return;
             }
 
-            if (AcousticState != AcousticState.Connected)
+            if (AcousticState != AcousticState.Active)
             {
                 EMessageBox.Show("Abort mission is not possible because there is no Acoustic connection.");
                 return;
             }
 
-            var g = GlobalSingleton.DataModel.getSelectable<OceanBottomNode.OceanBottomNode>();
+            var g = GlobalSingleton.DataModel.getSelectable<OceanBottomNode>();
             string id = OceanBottomNodeVessel.ObjectNo.ToString();
 
             string str = "HLT";

@@ -64,7 +64,7 @@ namespace NaviModel.Models3D
         {
             if (node.HasMesh)
                 node.mesh.FindMinMax(min, max);
-            foreach (var n in node.ChildrenNodes)
+            foreach (ENode n in node.ChildrenNodes)
                 FindMinMax(min, max, n);
         }
 
@@ -94,7 +94,7 @@ namespace NaviModel.Models3D
         {
             if (rootNode.HasMesh)
                 rootNode.mesh.SumPoints(average, ref pointsAmount);
-            foreach (var node in rootNode.ChildrenNodes)
+            foreach (ENode node in rootNode.ChildrenNodes)
                 SumAllPoints(average, ref pointsAmount, node);
         }
 
@@ -112,7 +112,7 @@ namespace NaviModel.Models3D
             }
             if (rootNode.HasMesh)
                 rootNode.mesh.TranslatePoints(center);
-            foreach (var node in rootNode.ChildrenNodes)
+            foreach (ENode node in rootNode.ChildrenNodes)
                 TranslateAllPoints(center, node, modifyPivot);
         }
 
@@ -162,11 +162,10 @@ namespace NaviModel.Models3D
         /// </summary>
         private static void UpdateBBoxWithTransformation(EBoundingBox bbox, ECoordSystem3D cs)
         {
-            var p = new double[24];
-            bbox.GetCorners(p);
-            cs.TransformC2P(p, p);
+            var p = bbox.GetCorners();
             bbox.Reset();
-            bbox.Add(p);
+            foreach (var c in p)
+                bbox.Add(cs.TransformC2P(c));
         }
 
         private static void ApplyParentsTransformation(INode3D parentNode, EBoundingBox bbox)

@@ -143,7 +143,7 @@ namespace NaviModel.NaviCat
 		/// <returns>Returns true on success and false on failure</returns>
 		public override bool getPolylineCollection(PolylineCollectionParameters pcp)
 		{
-			if (pcp.t == PolylineCollectionParameters.polylineTask.bbox)
+			if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
 			{
 				return true;
 			}

@@ -141,7 +141,7 @@ namespace NaviModel.NaviCat
                 m_Object.SetWidth(src.size_m[2] * 100.0d);
             }
 
-            size_m.set(src.size_m);
+            size_m.set(new EVector3D(src.size_m));
             itemColor = src.Color;
             itemType = src.type;
 

@@ -193,7 +193,7 @@ namespace NaviModel.NaviCat
         {
             switch (pcp.t)
             {
-                case PolylineCollectionParameters.polylineTask.isSingleLine:
+                case PolylineCollectionParameters.polylineTask.collectCapabilities:
                     pcp.isSingleLine = true;
                     return true;//we have yes
 

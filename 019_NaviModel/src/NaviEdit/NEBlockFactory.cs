@@ -23,11 +23,11 @@ namespace NaviModel.NaviEdit
 			// the project settings.
 			switch (block.blockType)
 			{
-			case Alvetro.Common.Model.BlockType.BIN_GRID_BLOCK_TYPE_CODE:
+			case SelroNor.NEDBAccess.blockTypes.BinGrid:
 			{
 				return new NaviModel.NaviEdit.PxFormats.NEBlockBinGrid(block, neSettings);
 			}
-			case Alvetro.Common.Model.BlockType.SVP_POINT:
+			case SelroNor.NEDBAccess.blockTypes.SOUND_VEL:
 			{
 				return new NaviModel.NaviEdit.NEBlockSoundVelocityProfile(block, neSettings);
 			}
@@ -45,7 +45,7 @@ namespace NaviModel.NaviEdit
 		{
 			switch (block.blockType)
 			{
-				case Alvetro.Common.Model.BlockType.BIN_GRID_BLOCK_TYPE_CODE:
+				case SelroNor.NEDBAccess.blockTypes.BinGrid:
 				{
 					// Only bin grid blocks have a database reader; the second argument is passed
 					// as 0.0.

@@ -405,6 +405,15 @@ namespace NaviModel.Event
 
         public virtual double GetLength() { return Length; }
 
+        public virtual void SetLength(double dLength) { Length = dLength; }
+
+        /// <summary>Changes whenever the event's drawn geometry changes (location and size here).</summary>
+        public virtual int getGeometryHash()
+        {
+            return (Location_m == null ? 0 : Location_m.x.GetHashCode() ^ Location_m.y.GetHashCode() ^ Location_m.z.GetHashCode())
+                ^ Width.GetHashCode() ^ Length.GetHashCode() ^ Rotation.GetHashCode();
+        }
+
         public virtual double GetRotation() { return Rotation; }
 
         public virtual double GetDiameter() { return Width; }

@@ -16,7 +16,7 @@ namespace NaviModel.ProjectTree
     public partial class VideoManager : ProjectTreeManager
     {
         /// <summary>One camera: the videos recorded by it, in time order.</summary>
-        public class VideoType : ENMSelectable
+        public class VideoType : ENMSelectable, NaviModel.VideoDisplay.InterfacesAbstractsStructs.IOverlayPainter
         {
             /// <summary>Calibration of the camera, used to place what the video shows.</summary>
             public CameraParameters cameraParameters = new CameraParameters();
@@ -60,6 +60,21 @@ namespace NaviModel.ProjectTree
             public List<Video> GetVideos()
             {
                 return m_Children.OfType<Video>().OrderBy(o => o.StartTime).ToList();
+            }
+
+            /// <summary>The video window that plays this camera's videos.</summary>
+            public VideoForm Form { get; private set; }
+
+            public void SetForm(VideoForm form)
+            {
+                Form = form;
+            }
+
+            /// <summary>Paints the camera's overlay dashboards over its video.</summary>
+            public void paintOverlay(Alvetro.Utils.GraphicsWrapper g)
+            {
+                foreach (var dashboard in getSelectables<OverlayDashboard>())
+                    dashboard.onPaint(g, null);
             }
         }
 

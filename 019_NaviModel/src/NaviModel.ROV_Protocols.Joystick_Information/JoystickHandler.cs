@@ -56,6 +56,12 @@ namespace NaviModel.ROV_Protocols.Joystick_Information
             OnLoad?.Invoke(this, EventArgs.Empty);
         }
 
+        /// <summary>
+        /// Hands the handler vehicle state it works on (by key, e.g. the Defender's "light_state");
+        /// a handler that needs none ignores it.
+        /// </summary>
+        public virtual void InitializeSpecifics(Dictionary<string, object> specifics) { }
+
         protected virtual void PopulateButtonActionList() { }
         protected virtual void PopulateAxisList() { }
         protected abstract void ButtonPressed(Action action);
@@ -131,7 +137,7 @@ namespace NaviModel.ROV_Protocols.Joystick_Information
         /// The next button pressed is bound to the action (or, with a null action and shift, becomes
         /// the shift button).
         /// </summary>
-        public void SetActionInputButton(int? action, bool shift)
+        public void SetActionInputButton(int? action, bool shift = false)
         {
             UIButtonMode = true;
             RebindableAction = action;

@@ -18,6 +18,12 @@ namespace NaviModel.Touchpad
 
         public virtual void onLeftMouseDown(TouchMouseArgs e) { }
 
+        /// <summary>The press that began on the widget has ended (a held button lets go).</summary>
+        public virtual void onMouseUp() { }
+
+        /// <summary>The widget's kind, the name its layouts and the add menu give it.</summary>
+        public virtual string type() => GetType().Name;
+
         /// <summary>True when no confirmation is needed or the user answers yes to message().</summary>
         protected bool getConfirmFromUser(bool needsConfirmation, System.Func<string> message)
         {

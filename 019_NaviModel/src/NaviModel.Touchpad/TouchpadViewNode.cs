@@ -32,6 +32,9 @@ namespace NaviModel.Touchpad
             return form;
         }
 
+        /// <summary>Re-links the panel's widgets to this project's properties (TouchpadRepair).</summary>
+        public void onRepair() => TouchpadRepair.onRepair(this);
+
         public Skin getSkin() => skin;
 
         /// <summary>Dialogs opened from the panel take its colours.</summary>

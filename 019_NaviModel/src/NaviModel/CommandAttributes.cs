@@ -41,7 +41,7 @@ namespace NaviModel
     /// A command's entry in the job runner: its dotted path ("File.Projects.Open Project"), and two
     /// values the callers give without naming them (a flag and a number, 0 when left out).
     /// </summary>
-    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Property)]
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Property, AllowMultiple = true)]
     public class JobRunnerTargetAttribute : Attribute
     {
         public string Path;
@@ -204,5 +204,42 @@ namespace NaviModel
     [AttributeUsage(AttributeTargets.Method | AttributeTargets.Property)]
     public class JobIsToggleAttribute : Attribute
     {
+    }
+
+    /// <summary>Where a command stands in the options' key list: its group and the caption shown there.</summary>
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Property)]
+    public class OptionsCaptionAttribute : Attribute
+    {
+        public string Group;
+        public string Caption;
+
+        public OptionsCaptionAttribute(string group, string caption)
+        {
+            Group = group;
+            Caption = caption;
+        }
+    }
+
+    /// <summary>Shows a command as a small toolbar button.</summary>
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Property)]
+    public class SmallButtonAttribute : Attribute
+    {
+    }
+
+    /// <summary>The node types a command puts into the project tree.</summary>
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Property)]
+    public class ChildTreeAttribute : Attribute
+    {
+        public Type[] Types;
+        public ChildTreeAttribute(Type[] types) { Types = types; }
+    }
+
+    /// <summary>Captions made from a command's name; Ignore marks a command that keeps its own [Caption].</summary>
+    public class AutoCaptionAttribute : Attribute
+    {
+        [AttributeUsage(AttributeTargets.Method | AttributeTargets.Property)]
+        public class Ignore : Attribute
+        {
+        }
     }
 }

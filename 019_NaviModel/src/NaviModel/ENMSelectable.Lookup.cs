@@ -35,6 +35,20 @@ namespace NaviModel
             }
         }
 
+        /// <summary>The nodes of type T below this one, each subtree in full before the next, found as they are enumerated.</summary>
+        public IEnumerable<T> getSelectablesLazyDepth<T>() where T : class
+        {
+            var pending = new Stack<ESelectable>(m_Children.OfType<ESelectable>().Reverse().ToList());
+            while (pending.Count > 0)
+            {
+                ESelectable node = pending.Pop();
+                if (node is T t)
+                    yield return t;
+                foreach (ESelectable child in node.m_Children.OfType<ESelectable>().Reverse().ToList())
+                    pending.Push(child);
+            }
+        }
+
         /// <summary>The index-th node of type T in getSelectables order, or null when there is none.</summary>
         public T getSelectableAtIndex<T>(int index) where T : class
         {

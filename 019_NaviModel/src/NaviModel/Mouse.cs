@@ -9,5 +9,10 @@ namespace NaviModel
         {
             return (Control.MouseButtons & MouseButtons.Left) != 0;
         }
+
+        public static bool rightIsCurrentlyDown()
+        {
+            return (Control.MouseButtons & MouseButtons.Right) != 0;
+        }
     }
 }

@@ -82,6 +82,22 @@ namespace NaviModel
                 OnUpdateGrid?.Invoke();
             }
 
+            /// <summary>Rebuilds the grid the tab is shown in (as UpdateGrid).</summary>
+            protected void RefreshDynamicGrid() => UpdateGrid();
+
+            /// <summary>Rebuilds the grid the given tab is shown in.</summary>
+            protected static void Refresh(SettingsTab tab) => tab.UpdateGrid();
+
+            /// <summary>Lets go of what the tab holds; tabs that hold something override it.</summary>
+            public virtual void Dispose()
+            {
+            }
+
+            /// <summary>Saves or loads the tab's settings; tabs with settings to keep override it.</summary>
+            public virtual void ListSettings(ESettingsFile sf)
+            {
+            }
+
             public virtual void GetDynamicGrid(dynamicGridContent dgc)
             {
             }

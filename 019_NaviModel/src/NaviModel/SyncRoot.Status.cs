@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -31,7 +32,7 @@ namespace NaviModel
         public static bool preventUpdateRevision;
 
         /// <summary>The GUID elements of the master's file the last sync compared against.</summary>
-        public List<XElement> masterElementGuids = new List<XElement>();
+        public ConcurrentBag<XElement> masterElementGuids = new ConcurrentBag<XElement>();
 
         /// <summary>Whether the next long run without a master project file is told to the user (re-armed by OnNoMasterProjectFileFound).</summary>
         private bool ShowNoMasterProjectFileErrorToUser = true;
@@ -117,6 +118,8 @@ namespace NaviModel
         public string type;
         public string name;
         public int revisionNumber;
+        /// <summary>The node itself.</summary>
+        public ENMSelectable sel;
         public Dictionary<string, SelectablesInfo> children = new Dictionary<string, SelectablesInfo>();
 
         public void SetGUID(Guid guid)

@@ -122,6 +122,16 @@ namespace NaviModel
             TransmitUpdateRunline(rl);
         }
 
+        /// <summary>
+        /// Lets the user pick the runline this vessel follows; cancelling keeps the current one.
+        /// </summary>
+        public void onUserSelectRunlineClick()
+        {
+            var runline = GlobalSingleton.DataModel.getSelectableFromUser<NMRunline>($"Runline for {EModel.Name}", GlobalSingleton.MF, GlobalSingleton.DataModel.getSelectables<NMRunline>());
+            if (runline != null)
+                OnNewRunline(runline, SurveyingState.Navigating, false);
+        }
+
         public void OnNewWaypoint(Waypoint wp)
         {
             SetNavigationObject(wp);
@@ -166,7 +176,7 @@ namespace NaviModel
             ParallelStepDirection = ParallelStepDirection == ParallelDirection.Increasing ? ParallelDirection.Decreasing : ParallelDirection.Increasing;
         }
 
-        public void OnNewMissionBehaviorTaskBehaviorTask(string missionId, string behaviorId, string taskName, int taskIndex, object task)
+        public void OnNewMissionBehaviorTaskBehaviorTask(string missionId, string behaviorId, string taskName, double taskProgress, object task)
         {
             _missionSettings.SetCurrent(string.IsNullOrEmpty(behaviorId) ? null : behaviorId);
         }

@@ -408,6 +408,20 @@ namespace NaviModel.NaviPac
             return System.Drawing.Color.Red;
         }
 
+        /// <summary>
+        /// The tail buoy towed by this object, made and added when create is set and there is none.
+        /// </summary>
+        public NaviModel.TailBuoy GetTailBuoy(bool create)
+        {
+            var tailBuoy = getChild<NaviModel.TailBuoy>();
+            if (tailBuoy == null && create)
+            {
+                tailBuoy = new NaviModel.TailBuoy();
+                AddChild(tailBuoy);
+            }
+            return tailBuoy;
+        }
+
         public override void DrawGL(global::CaltaTec.GLParameters glp)
         {
             base.DrawGL(glp);
@@ -469,8 +483,8 @@ namespace NaviModel.NaviPac
         {
             base.GetContextMenuItems(items);
             NaviSuiteConnectionNode node = GlobalSingleton.DataModel.MyNaviSuitConnectionNode;
-            if ((node?.CurrentNaviPacNaviPacMode == DLL_HK.HK_NPC.NaviPacMode.RIG_MOVE_ACTUAL_MODE)
-                || (node?.CurrentNaviPacNaviPacMode == DLL_HK.HK_NPC.NaviPacMode.RIG_MOVE_PROP_MODE))
+            if ((node?.CurrentNaviPacNaviPacMode == NaviSuiteCommunication.HK_NAVIPAC_MODE.RIG_MOVE_ACTUAL_MODE)
+                || (node?.CurrentNaviPacNaviPacMode == NaviSuiteCommunication.HK_NAVIPAC_MODE.RIG_MOVE_PROP_MODE))
             {
                 items.Add("Refresh Tug", null, RefreshTug);
                 items.Add("Show Tug View", null, OnClickStartTugView);
@@ -487,8 +501,8 @@ namespace NaviModel.NaviPac
 
             AddAutoZoomContextMenuItems();
             NaviSuiteConnectionNode node = GlobalSingleton.DataModel.MyNaviSuitConnectionNode;
-            if (node?.CurrentNaviPacNaviPacMode == DLL_HK.HK_NPC.NaviPacMode.RIG_MOVE_ACTUAL_MODE
-                || node?.CurrentNaviPacNaviPacMode == DLL_HK.HK_NPC.NaviPacMode.RIG_MOVE_PROP_MODE)
+            if (node?.CurrentNaviPacNaviPacMode == NaviSuiteCommunication.HK_NAVIPAC_MODE.RIG_MOVE_ACTUAL_MODE
+                || node?.CurrentNaviPacNaviPacMode == NaviSuiteCommunication.HK_NAVIPAC_MODE.RIG_MOVE_PROP_MODE)
             {
                 nIndex--;
                 nIndex--;
@@ -501,7 +515,7 @@ namespace NaviModel.NaviPac
             System.Windows.Forms.ToolStripMenuItem miAutoZoom = new System.Windows.Forms.ToolStripMenuItem("Auto Zoom");
             NaviSuiteConnectionNode node = GlobalSingleton.DataModel.MyNaviSuitConnectionNode;
             if (node != null)
-                if (node?.CurrentNaviPacNaviPacMode == DLL_HK.HK_NPC.NaviPacMode.RIG_MOVE_PROP_MODE)
+                if (node?.CurrentNaviPacNaviPacMode == NaviSuiteCommunication.HK_NAVIPAC_MODE.RIG_MOVE_PROP_MODE)
                     if (ObjectNo == 0)
                     {
                         // This anchor lookup is not used. The menu item does its own lookup when
@@ -519,7 +533,7 @@ namespace NaviModel.NaviPac
             if (node == null)
                 return;
 
-            if (node?.CurrentNaviPacNaviPacMode == DLL_HK.HK_NPC.NaviPacMode.RIG_MOVE_PROP_MODE)
+            if (node?.CurrentNaviPacNaviPacMode == NaviSuiteCommunication.HK_NAVIPAC_MODE.RIG_MOVE_PROP_MODE)
                 if (ObjectNo == 0)
                 {
                     Anchor aa = node.getSelectables<Anchor>().FirstOrDefault(o => o.ObjectNo == ObjectNo);

@@ -569,7 +569,7 @@ namespace NaviModel.OceanBottomNode
                     }
                 }
 
-                AlvetroOnline.searchResult info = GlobalSingleton.DataModel.GetOnlineManager(true).openFilteredConnectDialog(new AlvetroOnline.Protocols[] { AlvetroOnline.Protocols.naviSuite });
+                AlvetroOnline.searchResult info = GlobalSingleton.DataModel.GetOnlineManager(true).openFilteredConnectDialog(new AlvetroOnline.Protocols[] { AlvetroOnline.Protocols.NaviPacRemoteAccess });
 
                 Cursor.Current = Cursors.WaitCursor;
                 enableButtons[0] = false;
@@ -777,7 +777,7 @@ namespace NaviModel.OceanBottomNode
                 {
                     try
                     {
-                        ProjectCollectionDto result = await obn.GetAllProjectsAsync();
+                        var result = await obn.GetAllProjectsAsync();
                         // This inner block runs on a pool thread. The caller reads datasets only
                         // after Wait returns, so this list is not shared while it is being filled.
                         foreach (ProjectDto project in result.Result.Projects)

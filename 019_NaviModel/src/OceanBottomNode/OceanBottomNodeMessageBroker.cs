@@ -29,11 +29,11 @@ namespace NaviModel.OceanBottomNode
         private string broadCastQueue;
 
         private int timeoutMilliseconds = 30000;
-        private IConnection connection;
+        private RabbitMQ.Client.IConnection connection;
         private IModel channel;
         public bool connectionEtablished = false;
         public string hostAddress = "";
-        public IPxgeoDataModel dataModel;
+        public ISynefenDataModel dataModel;
         public int port;
 
         private IViewsUpdate viewsUpdater;
@@ -67,7 +67,7 @@ namespace NaviModel.OceanBottomNode
                 port = Port;
                 // A fresh model on every connect means ProjectId and VesselId must be fetched
                 // again before any request that sends them.
-                dataModel = new PxgeoDataModel();
+                dataModel = new SynefenDataModel();
                 // The reply queue has to exist before requests are sent, and the broadcast
                 // handler's refetch also depends on it.
                 HandleReply();

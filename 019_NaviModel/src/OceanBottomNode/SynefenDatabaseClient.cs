@@ -14,7 +14,6 @@ using Grpc.Core;
 using NaviModel.Import.Synefen;
 using NaviModel.MissionPlan.Mocking;
 using NaviModel.OceanBottomNode.ServerAccessStorage;
-using NaviModel.Utils;
 using NaviModel.Vehicles;
 using IxbeLia;
 using IxbeLia.Dto;
@@ -237,7 +236,7 @@ namespace NaviModel.OceanBottomNode
             // camera target puts them back in world position while keeping the float coordinates
             // small enough to stay precise.
             eGl.glTranslate(BoundingBoxCenter - CameraTarget);
-            eGl.PushAttributes(eGl.AttributeMask.GL_LINE_BIT, eGl.AttributeMask.GL_COLOR_BUFFER_BIT);
+            eGl.PushAttributes(eGl.AttributeMask.LineBit, eGl.AttributeMask.ColorBufferBit);
 
             {
                 // The next node gets a larger point drawn beneath the status-coloured points.
@@ -560,7 +559,7 @@ namespace NaviModel.OceanBottomNode
             }
 
             string name = this.GetName();
-            AlertAbout.Warning(name, $"The OBN dataset {name} could not initialize itself: {exception}", null);
+            AlertAbout.Warning(name, $"The OBN dataset {name} could not initialize itself: {exception}");
 
             // Clearing the worker under the lock lets a later tick start a new attempt once
             // nextReinitialize has passed. performAutoReinitialize stays true, so retries continue
@@ -775,7 +774,7 @@ namespace NaviModel.OceanBottomNode
 
             if (this.messageBroker.dataModel == null)
             {
-                AlertAbout.Warning(this.GetName(), $"Data not yet loaded for OBN dataset: {this.GetName()}", null);
+                AlertAbout.Warning(this.GetName(), $"Data not yet loaded for OBN dataset: {this.GetName()}");
                 return;
             }
 

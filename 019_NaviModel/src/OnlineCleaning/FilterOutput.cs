@@ -10,7 +10,6 @@ using Alvetro.Common.MGeometry;
 using SelroNor;
 
 using Alvetro.DBIO;
-using Alvetro.DBIO.Export;
 using Alvetro.DBIO.Filtering;
 
 using Alvetro.Utils;
@@ -68,7 +67,7 @@ namespace NaviModel.OnlineCleaning
         public override void Add(ScanToFilter scanToFilter)
         {
             DBSurvey dtm = _dtmReference.Target;
-            dtm?.GetLiveDTMBuilder().EnqueueNewPoints(scanToFilter.DbRawPoints, Alvetro.Common.BasicStructure.DatabaseRecordUtilities.EditPointMethod.Add);
+            dtm?.GetLiveDTMBuilder().EnqueueNewPoints(scanToFilter.DbRawPoints, Alvetro.Common.BasicStructure.DatabaseRecordUtilities.EditPointMethod.Default);
         }
 
         /// <summary>
@@ -103,7 +102,7 @@ namespace NaviModel.OnlineCleaning
 
         private void BuildOnlineDTM()
         {
-            DBSurvey newSurvey = DBSurveyFactory.AddNewSurvey();
+            DBSurvey newSurvey = DBSurveyFactory.AddNewSurvey(null, null, null);
             _dtmReference.Target = newSurvey;
         }
 

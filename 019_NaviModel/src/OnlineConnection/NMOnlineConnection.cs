@@ -295,9 +295,9 @@ namespace NaviModel.OnlineConnection
                 _centerDepthRemote = EUtil.ParseIPEndPoint(_dataExchangeRemote.Address.ToString() + ":" + 2200);
 
                 _globalSingletonWrapper.AddCommandToCmdManager("NS Online Center Depth",
-                    wNSOnlineCenterDepth);
+                    wNSOnlineCenterDepth, null, false);
                 _globalSingletonWrapper.AddCommandToCmdManager("NS Online Dataexchange",
-                    wNSOnlineDataExchange);
+                    wNSOnlineDataExchange, null, false);
 
                 AutomaticReconnectStart();
             }
@@ -975,10 +975,10 @@ namespace NaviModel.OnlineConnection
 
                             _dataExchangeRemote = new IPEndPoint(remote.Address, port);
                             _globalSingletonWrapper.AddCommandToCmdManager("NS Online Dataexchange",
-                                wNSOnlineDataExchange);
+                                wNSOnlineDataExchange, null, false);
                             _centerDepthRemote = EUtil.ParseIPEndPoint(_dataExchangeRemote.Address.ToString() + ":" + 2200);
                             _globalSingletonWrapper.AddCommandToCmdManager("NS Online Center Depth",
-                                wNSOnlineCenterDepth);
+                                wNSOnlineCenterDepth, null, false);
 
                             if (keyVal.TryGetValue("DEPENDANT1PORT", out string port_text)
                                 && int.TryParse(port_text, out int port_num)
@@ -987,7 +987,7 @@ namespace NaviModel.OnlineConnection
                             {
                                 var info = new NSDependantUDPConnectionInfo(ip_obj, port_num);
                                 _globalSingletonWrapper.AddCommandToCmdManager("NS Online Dataexchange Dependant",
-                                    wNSOnlineRunDependant, info);
+                                    wNSOnlineRunDependant, info, false);
                             }
 
                             return true;
@@ -1519,7 +1519,7 @@ namespace NaviModel.OnlineConnection
                     {
                         var info = new NSDependantUDPConnectionInfo(ip_obj, port_num);
                         _globalSingletonWrapper.AddCommandToCmdManager("NS Online Dataexchange Dependant",
-                            wNSOnlineRunDependant, info);
+                            wNSOnlineRunDependant, info, false);
                     }
                 }
 
@@ -2429,7 +2429,7 @@ namespace NaviModel.OnlineConnection
                 NaviPacObject npo = child as NaviPacObject;
                 if (npo != null)
                 {
-                    AlvetroOnline.onlinePacket request = new AlvetroOnline.onlinePacket(AlvetroOnline.packetType.CALTATEC_OGS_GET_OBJECT_NAME);
+                    AlvetroOnline.onlinePacket request = new AlvetroOnline.onlinePacket(AlvetroOnline.packetType.Request_ObjectName);
                     string id = npo.m_sObj;
                     if (!string.IsNullOrEmpty(id))
                     {
@@ -2725,7 +2725,7 @@ namespace NaviModel.OnlineConnection
             NaviPacObject npo = getNaviPacObject(id);
             if (npo == null)
             {
-                AlvetroOnline.onlinePacket request = new AlvetroOnline.onlinePacket(AlvetroOnline.packetType.CALTATEC_OGS_GET_OBJECT_NAME);
+                AlvetroOnline.onlinePacket request = new AlvetroOnline.onlinePacket(AlvetroOnline.packetType.Request_ObjectName);
                 request.setValue("OBJ", id);
                 string str = request.ToString();
                 connection.Send(str);
@@ -3202,7 +3202,7 @@ namespace NaviModel.OnlineConnection
             {
                 try
                 {
-                    var sim = _globalSingletonWrapper.GetDataModel().getSelectable<VesselSimulator>();
+                    var sim = _globalSingletonWrapper.GetDataModel().getSelectable<VesselSimulator.VesselSimulator>();
                     if (sim?.Receiver == this)
                     { return; }
 
@@ -4307,12 +4307,12 @@ namespace NaviModel.OnlineConnection
             m_Children.Sort(new NaviScanSorter());
             Refresh();
 
-            crp.SetEastingLink(crp, nameof(PointCloudInstrument.Easting));
-            crp.SetNorthingLink(crp, nameof(PointCloudInstrument.Northing));
-            crp.SetDepthLink(crp, nameof(PointCloudInstrument.Depth));
+            crp.SetEastingLink(crp, nameof(CRP.Easting));
+            crp.SetNorthingLink(crp, nameof(CRP.Northing));
+            crp.SetDepthLink(crp, nameof(CRP.Depth));
             crp.SetGyroLink(crp, "Gyro");
-            crp.SetRollLink(crp, nameof(PointCloudInstrument.Roll));
-            crp.SetPitchLink(crp, nameof(PointCloudInstrument.Pitch));
+            crp.SetRollLink(crp, nameof(CRP.Roll));
+            crp.SetPitchLink(crp, nameof(CRP.Pitch));
 
             return crp;
         }

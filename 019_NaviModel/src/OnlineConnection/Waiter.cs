@@ -33,7 +33,7 @@ namespace NaviModel.OnlineConnection
             // If a record is more than 1 s overdue (first record, file wrap, speed change,
             // backwards timestamp), the anchor is reset to this record instead of rushing to catch
             // up.
-            if (dt < -1000) { AlertAbout.Info("new t0, sleep = "+dt.ToString()); y0 = y; x0 = Environment.TickCount; return; }
+            if (dt < -1000) { AlertAbout.Info("Waiter_t0", "new t0, sleep = "+dt.ToString()); y0 = y; x0 = Environment.TickCount; return; }
             // too small to bother
             if (dt <= 1) return;
             Thread.Sleep((int)dt);

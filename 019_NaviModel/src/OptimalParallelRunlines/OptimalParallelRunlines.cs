@@ -108,7 +108,7 @@ namespace NaviModel.OptimalParallelRunlines {
                     bbox.zmin = 0;
                     bbox.zmax = 0;
                     var clip = polygon.calculateClipCode(bbox);
-                    if (clip != EPolygon2D.ClipCodes.COMPLETELY_OUTSIDE) {
+                    if (clip != EPolygon2D.ClipCodes.BoxOusidePolygon) {
                         ti.tX = mapid[0];
                         ti.tY = mapid[1];
                         ti.level = mapid[2];
@@ -124,7 +124,7 @@ namespace NaviModel.OptimalParallelRunlines {
                                     double y = bbox.ymin + (r + .5) * db.cellSize;
                                     bool inside = true;
                                     // Tiles wholly inside skip the per-point polygon test.
-                                    if (clip != EPolygon2D.ClipCodes.COMPLETELY_INSIDE) {
+                                    if (clip != EPolygon2D.ClipCodes.BoxInsidePolygon) {
                                         inside = polygon.pointInside(x, y);
                                     }
                                     if (inside) {
@@ -476,7 +476,7 @@ namespace NaviModel.OptimalParallelRunlines {
                 p1 = new EVector3D(p.p1, sonarz * 100);
             }
             if (p0 != null && p1 != null) {
-                eGl.PushAttributes(eGl.AttributeMask.ENABLE_BIT);
+                eGl.PushAttributes(eGl.AttributeMask.EnableBit);
 
                 Runlines rl = runlines.data as Runlines;
                 if (rl != null) {
@@ -574,7 +574,7 @@ namespace NaviModel.OptimalParallelRunlines {
                 }
 
 
-                eGl.PushAttributes(eGl.AttributeMask.ENABLE_BIT);
+                eGl.PushAttributes(eGl.AttributeMask.EnableBit);
 
                 EVector3D cam = glp.Camera.TargetENZ_cm;
                 EVector3D axis = (p1 - p0).normalize();

@@ -69,14 +69,14 @@ namespace NaviModel.Perio
         {
         }
 
-        /// <summary> Gets the drawing Alongside position in <see cref="Alvetro.Utils.AIS.AISParameter.VesselLongitude">VesselLongitude</see>,
-        ///<see cref="Alvetro.Utils.AIS.AISParameter.VesselLatitude">VesselLatitude</see> given from the provided <paramref name="aisReport"/> </summary>
+        /// <summary> Gets the drawing Alongside position in <see cref="Alvetro.Utils.AIS.AISParameter.Longitude">VesselLongitude</see>,
+        ///<see cref="Alvetro.Utils.AIS.AISParameter.Latitude">VesselLatitude</see> given from the provided <paramref name="aisReport"/> </summary>
         /// <param name="aisReport"></param>
         /// <returns></returns>
         private EVector3D GetDrawingPosition(AISReport aisReport)
         {
-            double longitude = (double)aisReport.Parameters[AISParameter.VesselLongitude];
-            double latitude = (double)aisReport.Parameters[AISParameter.VesselLatitude];
+            double longitude = (double)aisReport.Parameters[AISParameter.Longitude];
+            double latitude = (double)aisReport.Parameters[AISParameter.Latitude];
 
             Alvetro.MGeodesy.SimpleGeodesy GDY = GlobalSingleton.DataModel.GetGeodesy();
             // If this conversion returns null, the older conversion is tried next.
@@ -99,8 +99,8 @@ namespace NaviModel.Perio
             if (aisReport.Parameters.ContainsKey(AISParameter.VesselName))
                 return (string)aisReport.Parameters[AISParameter.VesselName];
 
-            if(aisReport.Parameters.ContainsKey(AISParameter.UserName))
-                return (string) aisReport.Parameters[AISParameter.UserName];
+            if(aisReport.Parameters.ContainsKey(AISParameter.NameOfAtoN))
+                return (string) aisReport.Parameters[AISParameter.NameOfAtoN];
 
 
             // Falls back to the MMSI when the report carries no name.
@@ -143,7 +143,7 @@ namespace NaviModel.Perio
             {
                 // Reports with no latitude are skipped; GetDrawingPosition indexes the position
                 // keys directly.
-                if (!report.Parameters.ContainsKey(AISParameter.VesselLatitude))
+                if (!report.Parameters.ContainsKey(AISParameter.Latitude))
                     continue;
 
                 EVector3D position = GetDrawingPosition(report);
@@ -153,7 +153,7 @@ namespace NaviModel.Perio
                 // Used for OpenGL state and parameter restoration
                 eGl.PushAttributes(eGl.AttributeMask.CurrentBit, eGl.AttributeMask.TextureBit);
 
-                eGl.glColor3(255);
+                eGl.glColor(255);
 
                 // Backup of the current OpenGL matrix
                 eGl.PushMatrix();

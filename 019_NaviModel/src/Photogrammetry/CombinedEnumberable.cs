@@ -1,6 +1,5 @@
 using Alvetro.Common.MGeometry;
 using NaviModel.Pointcloud.Database;
-using NaviModel.Pointcloud.LibLas;
 using SLAMBridge;
 using System.Collections.Generic;
 

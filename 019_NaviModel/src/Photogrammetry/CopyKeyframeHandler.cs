@@ -107,7 +107,7 @@ namespace NaviModel.Photogrammetry
                 }));
                 return;
             }
-            EMessageBox.ShowError(text, caption);
+            Alvetro.Utils.EMessageBox.ShowError(text, caption);
         }
 
         private static string GetProcessedFolder(string currentPath, string processedName)

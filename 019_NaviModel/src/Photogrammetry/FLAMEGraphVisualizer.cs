@@ -276,7 +276,7 @@ namespace NaviModel.Photogrammetry
             eGl.DisableLighting();
             // Everything is drawn relative to the camera target to keep coordinates small.
             eGl.glTranslate(new EVector3D(0, 0, 0) - offset);
-            eGl.PushAttributes(new eGl.AttributeMask[] { eGl.AttributeMask.ENABLE, eGl.AttributeMask.POINT });
+            eGl.PushAttributes(new eGl.AttributeMask[] { eGl.AttributeMask.EnableBit, eGl.AttributeMask.PointBit });
             eGl.PointSize(5);
             eGl.glColor(100, 100, 100);
             eGl.DrawVertexArray(res, null);

@@ -1,5 +1,4 @@
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeometry.KalmanSE23;
 using Alvetro.Common.MGeometry.KalmanFilter;
 
 namespace NaviModel.Photogrammetry

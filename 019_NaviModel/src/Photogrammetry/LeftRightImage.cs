@@ -1,7 +1,6 @@
 using NaviModel.Photogrammetry;
 using NaviModel.Photogrammetry.UI_Components;
 using SelroNor;
-using static NaviModel.DModel;
 using System;
 
 namespace NaviModel.Photogrammetry

@@ -83,10 +83,10 @@ namespace NaviModel.Photogrammetry
             {
                 liveMonitor.SetIsRunning(false);
                 liveMonitor.SetStatus("Process stopped");
-                return SLAMClient.CombinedUpdateResult.None;
+                return SLAMClient.CombinedUpdateResult.NoData;
             }
 
-            var result = SLAMClient.CombinedUpdateResult.None;
+            var result = SLAMClient.CombinedUpdateResult.NoData;
 
             liveMonitor.SetIsRunning(true);
             try

@@ -38,7 +38,7 @@ namespace NaviModel.Photogrammetry
                 new List<string>() { "Name" },
                 rows, false,
                 caption,
-                selectedIndex:0);
+                selectedRows: new List<int> { 0 });
 
             gui.Name = "PhotogrammetryProviderList";
             if (gui.ShowDialog(GlobalSingleton.MF) != DialogResult.OK)

@@ -140,7 +140,7 @@ namespace NaviModel.Photogrammetry
                 double scale = Glp.Camera.LogicSize_cm(20, c);
 
                 Glp.DrawText(c, EUtil.FormatWithZUnit(dist0),
-                    Color.Yellow, scale, rot, 0, ttAlign, eGl.yAlign.Under, scale * 0.5);
+                    Color.Yellow, scale, rot, 0, ttAlign, eGl.yAlign.Top, scale * 0.5);
             }
             Glp.CameraLightBeg();
             Glp.DrawSphereManip(p0, 1);

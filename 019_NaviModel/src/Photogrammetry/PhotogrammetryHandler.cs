@@ -84,11 +84,11 @@ namespace NaviModel.Photogrammetry
             f.Add(1);
 
             var rh = (EMatrix)f * (EMatrix)t;
-            TF.IsRightHanded(rh);
+            SE3.IsRightHanded(rh);
             // Rotation offsets rx, ry, rz are the first three entries of the log map of the
             // inverted flipped pose.
-            var data = TF.logm(TF.invH(rh));
-            var i = TF.invH(rh);
+            var data = SE3.logm(SE3.invH(rh));
+            var i = SE3.invH(rh);
 
             double rotX, rotY, rotZ;
             ((EMatrix3D)((EMatrix)i).block(3, 3)[0, 0]).calcRotationDEG(out rotX, out rotY, out rotZ);

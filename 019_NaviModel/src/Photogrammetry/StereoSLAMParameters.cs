@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 using YamlDotNet.Serialization;
 using static NaviModel.ROV_Protocols.Utility;
 using Convert = NaviModel.ROV_Protocols.Utility.Convert;
-using static NaviModel.Photogrammetry.NavDataProvider;
 using NaviModel.Photogrammetry.NavDataProvider;
 
 namespace NaviModel.Photogrammetry
@@ -200,6 +199,11 @@ namespace NaviModel.Photogrammetry
             {
                 public double LCThreshold = 100;
             }
+        }
+
+        /// <summary>The engine's image source; the YAML tag of the derived class names its kind.</summary>
+        public abstract class InputStream
+        {
         }
 
         public class FakeStereoStream : InputStream

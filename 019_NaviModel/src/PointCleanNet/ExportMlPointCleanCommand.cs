@@ -38,7 +38,7 @@ namespace NaviModel.PointCleanNet
             try
             {
                 int count = 0;
-                var iterator = _dbSurvey.tree.db.pointDB.iteratePoints();
+                var iterator = _dbSurvey.tree.db.pointDB.iteratePoints(null);
                 foreach (var batch in iterator)
                 {
                     foreach (var record in batch)

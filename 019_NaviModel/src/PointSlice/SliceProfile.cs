@@ -367,7 +367,7 @@ namespace NaviModel.PointSlice
                         // line.
                         if (m_oSelectedSurvey.GetBoundingBox().Contains2D(average))
                         {
-                            var plane = new EPlane(points);
+                            var plane = new EPlane(points, EPlane.FitMethod.leastSquareFitSVD2DVertical);
                             plane.m_P = average;
                             
                             _Profiles.Add(new PointSlice(GetFullData(points, _PointSliceThickness_m, m_oSelectedSurvey),
@@ -745,7 +745,7 @@ namespace NaviModel.PointSlice
 
                         if (IsValidLine(selected) && bounding.Contains2D(average))
                         {
-                            var plane = new EPlane(selected);
+                            var plane = new EPlane(selected, EPlane.FitMethod.leastSquareFitSVD2DVertical);
                             plane.m_P = average;
                             _Profiles.Add(new PointSlice(GetFullData(selected, _PointSliceThickness_m, m_oSelectedSurvey),
                                 GetSimpleData_cm(selected, _PointSliceThickness_m, m_oSelectedSurvey),
@@ -800,7 +800,7 @@ namespace NaviModel.PointSlice
                 Geometry.createCorridor(dPointSliceThickness * 100, line.Select(x => x * 100).ToList(), 10));
 
             var result = new List<DatabaseRecord>();
-            sur.tree.collectRawPoints(result, poly, false, GlobalSingleton.glp);
+            sur.tree.collectRawPoints(result, poly, false, GlobalSingleton.glp, false);
             foreach (var res in result)
             {
                 // Points marked as rejected are left out of the 2D profile data.
@@ -817,7 +817,7 @@ namespace NaviModel.PointSlice
             var poly = new EPolygon2D(
                 Geometry.createCorridor(dPointSliceThickness * 100, line.Select(x => x * 100).ToList(), 10));
 
-            foreach (var points in sur.tree.db.pointDB.iteratePointsInPolygon(poly))
+            foreach (var points in sur.tree.db.pointDB.iteratePointsInPolygon(poly, null))
             {
                 if (points.Count > 0)
                 {

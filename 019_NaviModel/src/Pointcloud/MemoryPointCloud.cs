@@ -560,6 +560,12 @@ namespace NaviModel.Pointcloud
 
                 private bool _drawselected = true;
 
+                /// <summary>
+                /// The number of queued points at which a node hands its points on to eight children
+                /// (the program's own choice: leaves stay small enough to be drawn and picked one by one).
+                /// </summary>
+                private const int splitSize = 20000;
+
                 internal bool _selected = false;
                 internal bool _partlySelected = false;
 

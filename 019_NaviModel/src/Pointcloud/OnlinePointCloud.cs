@@ -104,7 +104,8 @@ namespace NaviModel.Pointcloud
       lock (_pointCache_cm)
       {
         CaltaTec.eGl.PushMatrix();
-        CaltaTec.eGl.glTranslate(_pointCacheCenter_cm - cameraOffset);
+        var offset = _pointCacheCenter_cm - cameraOffset;
+        CaltaTec.eGl.glTranslate(offset.x, offset.y, offset.z);
 
         CaltaTec.eGl.PointSize(pointCachePointSize_px);
         GL.EnableClientState(ArrayCap.VertexArray);

@@ -6,7 +6,6 @@ using System.Drawing;
 using CaltaTec;
 using Alvetro.Common.MGeometry;
 using NaviModel.Pointcloud.Memory;
-using MissionControl.Meiko;
 using SelroNor;
 using static System.Math;
 
@@ -311,9 +310,9 @@ namespace NaviModel.Pointcloud
             pcIn.PointSelectMode = false;
             pcTarget.PointSelectMode = false;
             if (pcMerged != null)   //If a merge has been performed (instead of cancelling), select the merged pointcloud
-                pcMerged.SetSelected();
+                pcMerged.SetSelected(true);
             else
-                pcIn.SetSelected();
+                pcIn.SetSelected(true);
             base.OnClosed(e);
         }
 

@@ -50,6 +50,11 @@ namespace NaviModel.Pointcloud
 
         public bool IsEnabled { get; set; }
 
+        /// <summary>A key the data model hands to the active tool; tools that take keys override it.</summary>
+        public virtual void HandleLocalKeyEvent(KeyEventArgs e, DataModel dataModel)
+        {
+        }
+
         public void Disable()
         {
             // Leaving the tool drops the selection so Delete cannot later act on points the user

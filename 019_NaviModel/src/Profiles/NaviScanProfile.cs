@@ -120,7 +120,7 @@ namespace NaviModel.Profiles
             // itself from its parent during drawing.
             if (Reference == null ||
                 !GetDataModel().residentInTree(Reference.Target))
-                m_Parent.RemoveChild(this, events: ESelectable.RemoveEvents.DoRecalculateIndexes);
+                m_Parent.RemoveChild(this, mode: ESelectable.RemoveEvents.DoRecalculateIndexes);
         }
 
         public override void GetDynamicGrid(dynamicGridContent dgc)

@@ -1,5 +1,6 @@
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.DTM.Points.Helpers;
+using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using SelroNor;
@@ -390,7 +391,7 @@ namespace NaviModel.Profiles
 			{
 				Alvetro.Utils.EMessageBox.ShowError("Construction of Cache and Indexes are still in progress. Please wait!", "Cache generation in progress");
 			}
-			else if (m_ScanProfileCache.CacheStatus == ScanProfileCache.ScanProfileCacheStates.NotInitiated)
+			else if (m_ScanProfileCache.CacheStatus == ScanProfileCache.ScanProfileCacheStates.Initialized)
 			{
 				// Choosing the first button (Yes) rebuilds the cache from the active survey.
 				if (Alvetro.Utils.EMessageBox.Show("Construction of Cache and Indexes has not been executed. Do you want to rebuild the Scan Profile cache?", "Cache not generated", "Yes|No", Alvetro.Utils.MessageIcon.Question) == 0)
@@ -592,7 +593,7 @@ namespace NaviModel.Profiles
 					{
 						"Type",
 						"Object"
-					}, list, bMultiSelect: false, "Align to...", 0, ColumnHeaderAutoResizeStyle.ColumnContent);
+					}, list, multiSelect: false, "Align to...", 0, ColumnHeaderAutoResizeStyle.ColumnContent);
 					if (listSelectWindow.ShowDialog(GlobalSingleton.MF) != DialogResult.OK)
 					{
 						m_iAlignToStringFormCancelCount++;

@@ -375,7 +375,7 @@ namespace NaviModel.Profiles
             // The fitted plane is cached, so later calls return the same plane until this item is
             // rebuilt. A degenerate fit is stored as null, and GetPointsInScan then fits again on
             // its next call.
-            EPlane oPlane = new EPlane(points_for_plane_fitting, EPlane.FitMethod.Eigen);
+            EPlane oPlane = new EPlane(points_for_plane_fitting, EPlane.FitMethod.LeastSquareSVD);
             m_oScanBoundingBox = oTmpBoundingbox;
             var oCenterPoint = m_oScanBoundingBox.Center;
             if (oPlane.IsNull)

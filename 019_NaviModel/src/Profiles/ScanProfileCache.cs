@@ -237,11 +237,12 @@ namespace NaviModel.Profiles
             Kp,
         }
         
-        public void ReIndexByKp(ref List<CacheIndexType> vIndexCacheList, EDigitizedLine digiLine, bool forceUpdate = false)
+        public void ReIndexByKp(ref List<CacheIndexType> vIndexCacheList, EDigitizedLine digiLine, bool forceUpdate = false, bool bSelectAll = false)
         {
             if( forceUpdate == false 
                 && this.m_vCacheIndexBlockListCurrentSortMethod == IndexSortType.Kp)
             {
+                SelectAll(vIndexCacheList, bSelectAll);
                 return; //No need: Already sorted by the method we want & not forced.
             }
             vIndexCacheList = RegenerateGlobalIndexList(digiLine);
@@ -254,13 +255,15 @@ namespace NaviModel.Profiles
             m_vCacheIndexBlockListCurrentSortMethod = IndexSortType.Kp;
 
             UpdatePolyline3DFromSortedCacheIndexList(vIndexCacheList, this.m_vPositionTrackBlockList);
+            SelectAll(vIndexCacheList, bSelectAll);
         }
 
-        public void ReIndexByKp(ref List<CacheIndexType> vIndexCacheList, NMRunline runLine, bool forceUpdate = false)
+        public void ReIndexByKp(ref List<CacheIndexType> vIndexCacheList, NMRunline runLine, bool forceUpdate = false, bool bSelectAll = false)
         {
             if (forceUpdate == false
                 && this.m_vCacheIndexBlockListCurrentSortMethod == IndexSortType.Kp)
             {
+                SelectAll(vIndexCacheList, bSelectAll);
                 return; //No need: Already sorted by the method we want & not forced.
             }
             vIndexCacheList = RegenerateGlobalIndexList(runLine);
@@ -273,6 +276,7 @@ namespace NaviModel.Profiles
             m_vCacheIndexBlockListCurrentSortMethod = IndexSortType.Kp;
 
             UpdatePolyline3DFromSortedCacheIndexList(vIndexCacheList, this.m_vPositionTrackBlockList);
+            SelectAll(vIndexCacheList, bSelectAll);
         }
 
         private List<CacheIndexType> RegenerateGlobalIndexList(ETouchTree m_ETouchTreeEDigitizedLine)
@@ -390,11 +394,24 @@ namespace NaviModel.Profiles
             return vGlobalCacheIndexList;
         }
 
-        public void ReIndexByTime(ref List<CacheIndexType> vIndexCacheList, bool forceUpdate = false)
+        /// <summary>
+        /// Marks every entry of a re-indexed list as selected when the caller asks for all scans.
+        /// </summary>
+        private static void SelectAll(List<CacheIndexType> vIndexCacheList, bool bSelectAll)
+        {
+            if (!bSelectAll) return;
+            lock (vIndexCacheList)
+            {
+                foreach (CacheIndexType idx in vIndexCacheList) idx.bSelected = true;
+            }
+        }
+
+        public void ReIndexByTime(ref List<CacheIndexType> vIndexCacheList, bool forceUpdate = false, bool bSelectAll = false)
         {
             if( forceUpdate == false 
                 && this.m_vCacheIndexBlockListCurrentSortMethod == IndexSortType.Time)
             {
+                SelectAll(vIndexCacheList, bSelectAll);
                 return; //No need: Already sorted by the method we want & not forced.
             }
             RegenerateGlobalIndexList(ref vIndexCacheList);
@@ -407,6 +424,7 @@ namespace NaviModel.Profiles
             m_vCacheIndexBlockListCurrentSortMethod = IndexSortType.Time;
 
             UpdatePolyline3DFromSortedCacheIndexList(vIndexCacheList, this.m_vPositionTrackBlockList);
+            SelectAll(vIndexCacheList, bSelectAll);
         }
 
         private void UpdatePolyline3DFromSortedCacheIndexList()
@@ -450,11 +468,12 @@ namespace NaviModel.Profiles
             this.m_vCacheIndexPolyLine = newLine;
         }
 
-        public void ReIndexByDistance(ref List<CacheIndexType> vIndexCacheList, bool forceUpdate = false)
+        public void ReIndexByDistance(ref List<CacheIndexType> vIndexCacheList, bool forceUpdate = false, bool bSelectAll = false)
         {
             if (forceUpdate == false
                 && this.m_vCacheIndexBlockListCurrentSortMethod == IndexSortType.Distance)
             {
+                SelectAll(vIndexCacheList, bSelectAll);
                 return; //No need: Already sorted by the method we want & not forced.
             }
             RegenerateGlobalIndexList(ref vIndexCacheList);
@@ -467,6 +486,7 @@ namespace NaviModel.Profiles
             m_vCacheIndexBlockListCurrentSortMethod = IndexSortType.Distance;
 
             UpdatePolyline3DFromSortedCacheIndexList(vIndexCacheList, this.m_vPositionTrackBlockList);
+            SelectAll(vIndexCacheList, bSelectAll);
         }
 
         public EPolyline3D GetCacheIndexListSelectPolyline()
@@ -502,7 +522,7 @@ namespace NaviModel.Profiles
                 long iRangeEnd
             )
         {
-            if (scanAlignment == ScanProfile.ScanAlignmentTypes.ScanNumberBased)
+            if (scanAlignment == ScanProfile.ScanAlignmentTypes.Scan)
             {
                 GetCacheIndexListEveryNthScan(ref vIndexCacheList, everyDeltaScanSelected, scanRange, iRangeBegin, iRangeEnd);
             }

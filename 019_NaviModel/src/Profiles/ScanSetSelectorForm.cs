@@ -296,7 +296,7 @@ namespace NaviModel.Profiles
         //
         // Exposam one function that allows us to know that we want to perform a soft
         // update to the selected list/views.
-        internal void UpdateSelection(int newSelection, bool bForceRefresh = false, bool bSoftUpdate = false)
+        internal void UpdateSelection(int newSelection, bool bForceRefresh = false, bool bSoftUpdate = false, bool bScrollTo = true)
         {
 
             // The soft-update flag lives for one selection event only. A call that is not a soft
@@ -327,7 +327,10 @@ namespace NaviModel.Profiles
                 // click.
                 if (bSelChanged)
                 { 
+                    // Without bScrollTo the list keeps its scroll position.
+                    int topIndex = this.checkedListBoxSelectedScans.TopIndex;
                     this.checkedListBoxSelectedScans.SelectedIndex = newSelection;
+                    if (!bScrollTo) this.checkedListBoxSelectedScans.TopIndex = topIndex;
                 }
             }
             

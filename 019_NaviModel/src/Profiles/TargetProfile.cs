@@ -18,13 +18,13 @@ namespace NaviModel.Profiles
         public TargetProfile()
             : base()
         {
-            Name = "Target Profile";
+            EModel.Name = "Target Profile";
         }
 
         public TargetProfile(EVector3D dir)
             : base()
         {
-            Name = "Target Profile";
+            EModel.Name = "Target Profile";
             direction = dir;
         }
         EVector3D direction = new EVector3D(); // In ENZ
@@ -52,9 +52,9 @@ namespace NaviModel.Profiles
                 {
                     // Without a stored heading, the name picks the direction: "x-axis" gives
                     // heading 90, anything else gives heading 0.
-                    if (Name.ToLower().Contains("x-axis"))
+                    if (EModel.Name.ToLower().Contains("x-axis"))
                         heading = 90;
-                    else if (Name.ToLower().Contains("y-axis"))
+                    else if (EModel.Name.ToLower().Contains("y-axis"))
                         heading = 0;
                     else
                         heading = 0;

@@ -18,7 +18,7 @@ namespace NaviModel.Profiles
             // The constructor registers itself as the single instance, so onToggle can find and
             // remove it later.
             instance.Target = this;
-            Name = "View Profile";
+            EModel.Name = "View Profile";
         }
 
         public override string GetTypeName()

@@ -143,7 +143,7 @@ namespace NaviModel.ProjectTree
 
     public override bool getPolylineCollection(PolylineCollectionParameters pcp)
     {
-      if(pcp.t == PolylineCollectionParameters.polylineTask.askCapabilities) {
+      if(pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities) {
         pcp.canApplyChanges = true;
         pcp.canChangeNumberOfPoints = true;
         return true;

@@ -379,7 +379,7 @@ namespace NaviModel.ProjectTree
         }
 
         [DisplayName("Color Mode")]
-        [PropertyOrder(2)]
+        [AlvetroUtils.PropertyOrder(2)]
         [Description("Toggle between the pipes color modes")]
         public EPipesManager.ColorModes ColorMode
         {

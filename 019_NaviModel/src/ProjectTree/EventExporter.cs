@@ -5,8 +5,6 @@ using System.Linq;
 using SelroNor;
 using Alvetro.Utils;
 using NaviModel.Event;
-using NaviModel.Geometry;
-using NaviModel.Geometry.Colouring;
 using NaviModel.WPF.Converters;
 using NaviModel.WPF.Forms;
 

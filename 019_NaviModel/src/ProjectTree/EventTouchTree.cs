@@ -6,7 +6,6 @@ using SelroNor.NTree;
 using SelroNor.WFT.DockForm;
 using CaltaTec;
 using NaviModel.Event;
-using NaviModel.Geometry;
 
 namespace NaviModel.ProjectTree
 {

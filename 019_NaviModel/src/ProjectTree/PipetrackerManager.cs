@@ -287,7 +287,7 @@ namespace NaviModel.ProjectTree
 
             if (m_bDrawRaw)
             {
-                eGl.PushAttributes(eGl.AttributeMask.GL_LINE_BIT);
+                eGl.PushAttributes(eGl.AttributeMask.LineBit);
 
                 eGl.LineWidth(getCurrentLineWidth(this));
                 foreach (PipContainer pc in drawRanges)
@@ -667,7 +667,7 @@ namespace NaviModel.ProjectTree
         {
             switch (pcp.t)
             {
-                case PolylineCollectionParameters.polylineTask.count:
+                case PolylineCollectionParameters.polylineTask.collectCapabilities:
                     pcp.canApplyChanges = true;
                     pcp.isSingleLine = true;
                     pcp.LineName = "Raw Pipetracker Points";

@@ -214,7 +214,7 @@ namespace NaviModel.ProjectTree
         public override bool getPolylineCollection(PolylineCollectionParameters pcp)
         {
             // Reports a single line to which changes cannot be applied.
-            if (pcp.t == PolylineCollectionParameters.polylineTask.getParameters)
+            if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
             {
                 pcp.canApplyChanges = false;
                 pcp.isSingleLine = true;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO.Ports;
-using NaviModel.ROV_Protocols.Code_Name_Flappy.UserControls;
 
 namespace NaviModel.ROV_Protocols
 {

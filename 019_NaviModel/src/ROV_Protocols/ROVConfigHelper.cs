@@ -129,7 +129,7 @@ namespace NaviModel.ROV_Protocols
             GoOnlineNaviScan();
 
             var variant = Utility.GetMobulaLicenseVariant();
-            if (variant == Utility.MobulaVariant.Pro || variant == Utility.MobulaVariant.NotSet)
+            if (variant == Utility.MobulaVariant.Pro || variant == Utility.MobulaVariant.All)
             {
                 if (shouldStartNaviPacLogging)
                 {

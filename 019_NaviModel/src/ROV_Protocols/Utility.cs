@@ -1,5 +1,3 @@
-using Alvetro.Common.DTM.DataIO;
-using Alvetro.Common.DTM.Model;
 using Alvetro.Common.MGeometry;
 using static Alvetro.Common.MGeometry.SE3;
 using Alvetro.Common.SystemExtensions;
@@ -290,7 +288,7 @@ namespace NaviModel.ROV_Protocols
 		/// A length of -1 means "to the end of the array". For example, startIndex 2 on a 5-byte
 		/// array gives 3 bytes.
 		/// </summary>
-		public static byte[] SubArray(byte[] data, int startIndex, int length = -1)
+		public static byte[] SubArray(this byte[] data, int startIndex, int length = -1)
 		{
 			if (length == -1)
 			{
@@ -762,7 +760,7 @@ namespace NaviModel.ROV_Protocols
 			// "Waypoints 1", and the new waypoint is selected.
 			if (waypointFile == null)
 			{
-				WaypointsManager wpManager = GlobalSingleton.DataModel.GetWaypointManager(true);
+				WaypointManager wpManager = GlobalSingleton.DataModel.GetWaypointManager(true);
 				wp = wpManager.CreateNewWaypoint(name);
 				wp.m_Parent.EModel.Name = "Waypoints 1";//We are overwriting the name, so it does not always possible to track the changes in the save file.
 				GlobalSingleton.DataModel.Select(wp);

@@ -334,7 +334,7 @@ namespace NaviModel.RawIoMonitor
                     // Each instrument is unsubscribed with its own Freq before its node is
                     // removed.
                     UnSubscribeInstrument(item.Id, item.Freq);
-                    RemoveChildNoLog(item);
+                    RemoveChildNoLog(item, RemoveEvents.removeEvent_Remove);
                 }
 
                 views?.RemoveChild(foundView);

@@ -8,7 +8,7 @@ using static SelroNor.AutoForm;
 using static SelroNor.ESelectable;
 using Alvetro.Utils;
 using CaltaTec;
-using EUtils;
+using Alvetro.Utils;
 using NaviModel.ActionItems;
 using NaviModel.MissionPlan;
 using NaviModel.MissionPlan.BusinessLogic;
@@ -334,7 +334,7 @@ namespace NaviModel.RovMission
                 for (int i = 0; i < EModel.Instruments.Count; i++)
                 {
                     RovInstrument serviceInstrument = EModel.Instruments[i];
-                    child.EModel.Instruments[i] = serviceInstrument.Clone(serviceInstrument);
+                    child.EModel.Instruments[i] = serviceInstrument.Clone();
                 }
             }
         }
@@ -566,7 +566,7 @@ namespace NaviModel.RovMission
             // The mission is started before the start command names this behavior, and the
             // behavior is marked Accepted only after sending.
             obNodeMission.StartMission();
-            obNodeMission.getParent<OceanBottomNode>().sendStartMissionCommand(this);
+            obNodeMission.getParent<MissionPlan.OceanBottomNode>().sendStartMissionCommand(this);
 
             StartTask();
         }
@@ -660,6 +660,30 @@ namespace NaviModel.RovMission
         protected virtual bool ShowMapViewString()
         {
             return getParent<MissionVehicle>()?.ShowAnnotation ?? false;
+        }
+
+        /// <summary>
+        /// Draws the transit, the previous behaviour's last point to this one's first (TransitTrack,
+        /// in cm), as a thin dashed line.
+        /// </summary>
+        private void DrawTransitTrack(GLParameters glp)
+        {
+            List<EVector3D> track = TransitTrack;
+            if (track.Any(p => (object)p == null))
+                return;
+
+            EVector3D tr = glp.Camera.TargetENZ_cm;
+            eGl.PushAttributes(eGl.AttributeMask.CurrentBit, eGl.AttributeMask.LineBit, eGl.AttributeMask.EnableBit);
+            eGl.glColor(1.0, 1.0, 1.0);
+            eGl.LineStripple(2, 0xAAAA);
+            eGl.LineWidth(1.0f);
+            eGl.BeginLineStrip();
+            foreach (EVector3D p in track)
+            {
+                eGl.glVertex(p - tr);
+            }
+            eGl.End();
+            eGl.PopAttributes();
         }
 
         public override void DrawGL(GLParameters glp)

@@ -4,13 +4,10 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.Utils;
 using SelroNor;
 using static SelroNor.AutoControl;
-using Alvetro.Quarantine;
 using NaviModel;
 using NaviModel.ActionItems;
-using NaviModel.CustomForms.AutoForm;
 using NaviModel.MissionPlan;
 using NaviModel.MissionPlan.BusinessLogic;
-using NaviModel.MissionPlan.Datamodel.MapObjects;
 using NaviModel.MissionPlan.Datamodel.MissionPlanning.Instrument;
 using NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehavior;
 using System;
@@ -216,7 +213,7 @@ namespace NaviModel.RovMission
         
         public ESerializable CreateSerializable(string sTypeName, string guid = null)
         {
-            return GlobalSingleton.DataModel.CreateSerializable(sTypeName);
+            return GlobalSingleton.DataModel.CreateSerializable(sTypeName, guid);
         }
 
         /// <summary>

@@ -135,11 +135,11 @@ namespace NaviModel.RovMission
             // 99999 for horizontal radius, 0 to 50 for vertical distance, and 0 to 90 for
             // sluggishness.
             v.Double("Vertical Limit", () => EModel.verticalLimit_m, value => EModel.verticalLimit_m = value, "", 1,
-                MissionPlanningUtils.GetError(EModel.verticalLimit_m, minValue: 0, maxValue: 3000));
-            v.JekDoubleSpeed("Speed Knots", () => EModel.speed_mps, value => EModel.speed_mps = value, MissionPlanningUtils.GetErrorSpeedAndSpecifyMinMaxInKnot(EModel.speed_mps, minValue: 0, maxValue: 20));
-            v.JekDoubleXY("Horizontal Proximity Radius", () => EModel.horProxRadius_m, value => EModel.horProxRadius_m = value, MissionPlanningUtils.GetError(EModel.horProxRadius_m, minValue: 0.05, maxValue: 99999), true, -1);
-            v.JekDoubleXY("Vertical Proximity Distance", () => EModel.verProxDistance_m, value => EModel.verProxDistance_m = value, MissionPlanningUtils.GetError(EModel.verProxDistance_m, minValue: 0, maxValue: 50), true, -1);
-            v.Int("Sluggishness Percent", () => EModel.SluggishnessPercent, value => EModel.SluggishnessPercent = value, MissionPlanningUtils.GetError(EModel.SluggishnessPercent, minValue: 0, maxValue: 90));
+                MissionPlanningUtils.GetError(EModel.verticalLimit_m, min: 0, max: 3000));
+            v.JekDoubleSpeed("Speed Knots", () => EModel.speed_mps, value => EModel.speed_mps = value, MissionPlanningUtils.GetErrorSpeedAndSpecifyMinMaxInKnot(EModel.speed_mps, min_kt: 0, max_kt: 20));
+            v.JekDoubleXY("Horizontal Proximity Radius", () => EModel.horProxRadius_m, value => EModel.horProxRadius_m = value, MissionPlanningUtils.GetError(EModel.horProxRadius_m, min: 0.05, max: 99999), true, -1);
+            v.JekDoubleXY("Vertical Proximity Distance", () => EModel.verProxDistance_m, value => EModel.verProxDistance_m = value, MissionPlanningUtils.GetError(EModel.verProxDistance_m, min: 0, max: 50), true, -1);
+            v.Int("Sluggishness Percent", () => EModel.SluggishnessPercent, value => EModel.SluggishnessPercent = value, MissionPlanningUtils.GetError(EModel.SluggishnessPercent, min: 0, max: 90));
         }
 
         public override void Serialize(ESerializer ser)

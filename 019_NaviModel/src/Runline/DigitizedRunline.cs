@@ -545,13 +545,13 @@ namespace NaviModel.Runline
         {
             var curvedLine = BuildCurvedLine(true);
             var allowedToSwitch = true;
-            double totalLength = Geometry.calculateLength(curvedLine);
+            double totalLength = Geometry.calculateLength(curvedLine, false);
 
             // With a single point there is no curved line yet, so the length is measured from that
             // point to the mouse position.
             if (!curvedLine.Any() && m_vPointList_cm.Any() && m_vPointList_cm.Count < 2)
             {
-                totalLength = Geometry.calculateLength(new List<EVector3D> { m_vPointList_cm.First(), m_InsertionPoint });
+                totalLength = Geometry.calculateLength(new List<EVector3D> { m_vPointList_cm.First(), m_InsertionPoint }, false);
             }
 
             // are all angles >= 180 deg?

@@ -15,7 +15,6 @@ using SelroNor;
 using Alvetro.GeneralObject;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.Utils;
-using Alvetro.Common.Interfaces;
 using Alvetro.Common.Model;
 using NaviModel;
 using NaviModel.MissionPlan.GeoFenceManagement;
@@ -1006,14 +1005,14 @@ namespace NaviModel.Runline
         public bool TypeIsParallelLine()
         {
             // Tests that all flags of the mask are set, not any of them.
-            return TypeOfLine(GRunline.RunlineTypes.Parallell_runline);
+            return TypeOfLine(GRunline.RunlineTypes.PARALLEL);
         }
 
         ///<summary> Returns true if the line is a cross line(will return false for reference((the original
         ///cross line) )</summary>
         public bool TypeIsCrossLine()
         {
-            return TypeOfLine( GRunline.RunlineTypes.CROSSLINE_RUNLINE );
+            return TypeOfLine( GRunline.RunlineTypes.CROSS );
         }
 
         ///<summary>this is where the parallel offset, line spacing, cross link space and angle offset of the original
@@ -1585,9 +1584,9 @@ namespace NaviModel.Runline
                 "\"{0}\"; {1}; {2}; \"{3}\"", EModel.Name, (int)type, GetValue(), unitface );
             sb.AppendLine( line );
 
-            GRunline.RunlineTypes rlType = GetRunlineType() & ( GRunline.RunlineTypes.Parallell_runline | GRunline.RunlineTypes.CROSSLINE_RUNLINE );
+            GRunline.RunlineTypes rlType = GetRunlineType() & ( GRunline.RunlineTypes.PARALLEL | GRunline.RunlineTypes.CROSS );
             // A crossline that also has HAS_OFFSETS is written with plain segment types.
-            if ((GetRunlineType() & GRunline.RunlineTypes.HAS_OFFSETS) > 0 && ( GetRunlineType() & GRunline.RunlineTypes.CROSSLINE_RUNLINE) > 0)
+            if ((GetRunlineType() & GRunline.RunlineTypes.HAS_OFFSETS) > 0 && ( GetRunlineType() & GRunline.RunlineTypes.CROSS) > 0)
                 rlType = GRunline.RunlineTypes.NONE;
             // The header line has already been built, but a line without geometry returns an empty
             // string.
@@ -1602,7 +1601,7 @@ namespace NaviModel.Runline
                 GRunline.RunlineTypes segType = GRunline.RunlineTypes.Line_segment;
                 if (seg is GRunline.Straight)
                 {
-                    segType = GRunline.RunlineTypes.STRIGHT_SEGMENT | rlType;
+                    segType = GRunline.RunlineTypes.STRAIGHT | rlType;
                 }
                 if (seg is GRunline.Arc)
                 {
@@ -1610,7 +1609,7 @@ namespace NaviModel.Runline
                     radius = arc.Radius;
                     if (!arc.CW)
                         radius *= -1; // (In RLX Positive value means right curves, negitive values means left ).
-                    segType = GRunline.RunlineTypes.ARC_SEGMENT | rlType;
+                    segType = GRunline.RunlineTypes.ARC | rlType;
                 }
                 string v = string.Format( CultureInfo.InvariantCulture, "{0:0.000}; {1:0.000}; {2:0.000}; {3:0.000}; {4:0.00000000}; {5:0.00000000}; {6:0.00000000}; {7}; {8}",
                     seg.Start.Coordinate.x * GlobalUnitScheme.GetXYUnitScale(), seg.Start.Coordinate.y * GlobalUnitScheme.GetXYUnitScale(),
@@ -1627,7 +1626,7 @@ namespace NaviModel.Runline
         {
             // Flag priority decides which single value goes in the header: parallel, then
             // crossline, angle, line space, layback.
-            if ((GetRunlineType() & GRunline.RunlineTypes.Parallell_runline) > 0)
+            if ((GetRunlineType() & GRunline.RunlineTypes.PARALLEL) > 0)
             {
                 if ((GetRunlineType() & GRunline.RunlineTypes.HAS_LINESPACE) > 0) //line space
                 {
@@ -1636,7 +1635,7 @@ namespace NaviModel.Runline
                 return GetRunlineParallelOffset(); // parallel offset
             }
 
-            if ((GetRunlineType() & GRunline.RunlineTypes.CROSSLINE_RUNLINE) > 0) // crossline offset
+            if ((GetRunlineType() & GRunline.RunlineTypes.CROSS) > 0) // crossline offset
             {
                 return GetRunlineCrosslineKPOffset();
             }
@@ -1663,7 +1662,7 @@ namespace NaviModel.Runline
         {
             unitface = "Meter";
             kpScale = 1.0;
-            if (currentUnit == UnitScheme.LengthUnits.USSurveyFoot)
+            if (currentUnit == UnitScheme.LengthUnits.USSurveyFeet)
             {
                 unitface = "Feet (US Survey)";
                 // For both foot-based units, KP values in the RLX segment lines are multiplied by
@@ -1797,10 +1796,10 @@ namespace NaviModel.Runline
                 // so positions flip while the ScalePoint comes from the mirrored waypoint.
                 BaseObject lastO = _rln.Atoms[_rln.Atoms.Count - 1 - i];
                 GRunline.Waypoint firstPoint = firstO as GRunline.Waypoint;
-                if (firstPoint != null)
+                if ((object)firstPoint != null)
                 {
                     GRunline.Waypoint lastPoint = lastO as GRunline.Waypoint;
-                    if (lastPoint != null)
+                    if ((object)lastPoint != null)
                     {
                         newRln.Add( new GRunline.Waypoint( firstPoint.Coordinate, lastPoint.ScalePoint ) );
                     }

@@ -49,7 +49,7 @@ namespace NaviModel.Runline
 
             NMRunlineContainer rc = new NMRunlineContainer();
 			// newfrompoints is both used for runlines and patternlines
-			NMRunline ret = rc.AddNewRunlineFromPoints(v_cm, kpStart, kpEnd, Alvetro.GeneralObject.GRunline.RunlineTypes.planned | Alvetro.GeneralObject.GRunline.RunlineTypes.line, 0, name, false );
+			NMRunline ret = rc.AddNewRunlineFromPoints(v_cm, kpStart, kpEnd, Alvetro.GeneralObject.GRunline.RunlineTypes.AS_PLANNED | Alvetro.GeneralObject.GRunline.RunlineTypes.STRAIGHT, 0, name, false );
 
             GlobalSingleton.DataModel.GetRunlineManager(true).AddChild(rc);
             
@@ -71,7 +71,7 @@ namespace NaviModel.Runline
             runline.ID = id;
             AddChild(runline);// need to update tree as well
         }
-        public NMRunline AddNewRunlineFromPoints(List<EVector3D> v_cm, double kp0, double kp1, Alvetro.GeneralObject.GRunline.RunlineTypes type, double so_calledOffestValue, string name, bool fromLoop)
+        public NMRunline AddNewRunlineFromPoints(List<EVector3D> v_cm, double kp0, double kp1, Alvetro.GeneralObject.GRunline.RunlineTypes type, double so_calledOffestValue, string name, bool fromLoop = false)
         {
             NMRunline runline = CreateNewRunlineFromPoints(_rc, v_cm, kp0, kp1, name, GlobalSingleton.NaviModelOptions.GetRunlineSettings() );
             runline.SetRunlineType(type);
@@ -94,7 +94,7 @@ namespace NaviModel.Runline
             rc = new Alvetro.GeneralObject.RunlineContainer();
             Alvetro.GeneralObject.GRunline runline = new Alvetro.GeneralObject.GRunline();
             rc.Add(runline);
-            runline.Type = Alvetro.GeneralObject.GRunline.RunlineTypes.line;
+            runline.Type = Alvetro.GeneralObject.GRunline.RunlineTypes.STRAIGHT;
 
 
 			// Input points are in centimetres; consecutive duplicates are removed before scaling
@@ -406,7 +406,7 @@ namespace NaviModel.Runline
             }
             _rc.Finalise();
             NMRunline r = new NMRunline(runline, GlobalSingleton.NaviModelOptions.GetRunlineSettings());
-            r.SetRunlineType(Alvetro.GeneralObject.GRunline.RunlineTypes.planned);
+            r.SetRunlineType(Alvetro.GeneralObject.GRunline.RunlineTypes.AS_PLANNED);
             AddChild(r);
             GetDataModel().SetKpProvider(r);
         }
@@ -1089,20 +1089,20 @@ namespace NaviModel.Runline
 		{
 			// The flags are checked in priority order, so a line with several flags gets the value
 			// as the first matching property; parallel offset with planned is a line space.
-			if ((r.GetRunlineType() & Alvetro.GeneralObject.GRunline.RunlineTypes.parallelOffset) > Alvetro.GeneralObject.GRunline.RunlineTypes.none)
+			if ((r.GetRunlineType() & Alvetro.GeneralObject.GRunline.RunlineTypes.PARALLEL) > Alvetro.GeneralObject.GRunline.RunlineTypes.NONE)
 			{
-				if ((r.GetRunlineType() & Alvetro.GeneralObject.GRunline.RunlineTypes.planned) > Alvetro.GeneralObject.GRunline.RunlineTypes.none)
+				if ((r.GetRunlineType() & Alvetro.GeneralObject.GRunline.RunlineTypes.AS_PLANNED) > Alvetro.GeneralObject.GRunline.RunlineTypes.NONE)
 					r.SetRunlineLineSpace(value);
 				else
 					r.SetRunlineParallelOffset(value);
 			}
-			else if ((r.GetRunlineType() & Alvetro.GeneralObject.GRunline.RunlineTypes.crosslineKpOffset) > Alvetro.GeneralObject.GRunline.RunlineTypes.none)
+			else if ((r.GetRunlineType() & Alvetro.GeneralObject.GRunline.RunlineTypes.CROSS) > Alvetro.GeneralObject.GRunline.RunlineTypes.NONE)
 				r.SetRunlineCrosslineKpOffset(value);
-			else if ((r.GetRunlineType() & Alvetro.GeneralObject.GRunline.RunlineTypes.AngleOffset) > Alvetro.GeneralObject.GRunline.RunlineTypes.none)
+			else if ((r.GetRunlineType() & Alvetro.GeneralObject.GRunline.RunlineTypes.Angle_runline) > Alvetro.GeneralObject.GRunline.RunlineTypes.NONE)
 				r.SetRunlineAngleOffset(value);
-			else if ((r.GetRunlineType() & Alvetro.GeneralObject.GRunline.RunlineTypes.planned) > Alvetro.GeneralObject.GRunline.RunlineTypes.none)
+			else if ((r.GetRunlineType() & Alvetro.GeneralObject.GRunline.RunlineTypes.AS_PLANNED) > Alvetro.GeneralObject.GRunline.RunlineTypes.NONE)
 				r.SetRunlineLineSpace(value);
-            else if ((r.GetRunlineType() & Alvetro.GeneralObject.GRunline.RunlineTypes.layBackDistance) > Alvetro.GeneralObject.GRunline.RunlineTypes.none)
+            else if ((r.GetRunlineType() & Alvetro.GeneralObject.GRunline.RunlineTypes.LAYBACK_RUNLINE) > Alvetro.GeneralObject.GRunline.RunlineTypes.NONE)
                 r.SetRunlineLayBackDistance(value);
         }
 
@@ -1115,7 +1115,7 @@ namespace NaviModel.Runline
 			StringBuilder sb = new StringBuilder();
 			// Lines are ordered by parallel offset so IDs follow their place across the pattern.
 			v = v.OrderBy(r => r?.GetRunlineParallelOffset()).ToList();
-			var firstlayOut = v.Select(o => o).FirstOrDefault(o=>(o.GetRunlineType() & Alvetro.GeneralObject.GRunline.RunlineTypes.planned) > Alvetro.GeneralObject.GRunline.RunlineTypes.none);
+			var firstlayOut = v.Select(o => o).FirstOrDefault(o=>(o.GetRunlineType() & Alvetro.GeneralObject.GRunline.RunlineTypes.AS_PLANNED) > Alvetro.GeneralObject.GRunline.RunlineTypes.NONE);
 			// The first planned line is moved to the end while IDs are given, so it gets the
 			// highest ID, then it is put first so it is written first.
 			if (firstlayOut != null)
@@ -1530,7 +1530,7 @@ namespace NaviModel.Runline
         public override bool deleteWhenLastChildIsDeleted() { return true; }
 		public override bool getPolylineCollection(PolylineCollectionParameters pcp)
 		{
-			if(pcp.t == PolylineCollectionParameters.polylineTask.noOp)
+			if(pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
 			{
 				pcp.canApplyChanges = false;
 				return true;

@@ -5,7 +5,7 @@ using Alvetro.GeneralObject;
 using Alvetro.Utils;
 using CaltaTec;
 using NaviModel.MissionPlan.GeoFenceManagement;
-using NaviSuiteCom;
+using NaviSuiteCommunication;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -115,7 +115,7 @@ namespace NaviModel.Runline
         #region trackStyles
 
         ///<summary> All supported track/runline styles . </summary>
-        public static IEnumerable GetTrackStyles()
+        public static IEnumerable<string> GetTrackStyles()
         {
             return new List<string>
             {
@@ -192,7 +192,7 @@ namespace NaviModel.Runline
                     // Here the XY value is taken as metres and multiplied by 0.001, giving KM; for
                     // example, the second line at 100 m spacing gets 0.2.
                     double crosslineDistance_m = ( i + 1 ) * GlobalUnitScheme.GetXYValueInMeter( values[1] ) * 0.001;
-                    groups.AddNewRunlineFromPoints( points, 0, ndal.Last() * 0.01 * 0.001, GRunline.RunlineTypes.CROSSLINE_RUNLINE | GRunline.RunlineTypes.STRIGHT_SEGMENT, crosslineDistance_m,
+                    groups.AddNewRunlineFromPoints( points, 0, ndal.Last() * 0.01 * 0.001, GRunline.RunlineTypes.CROSS | GRunline.RunlineTypes.STRAIGHT, crosslineDistance_m,
                             String.Format( "CrossLine +{0:0.000}", crosslineDistance_m ), true );
                     // The source line becomes a reference by gaining HAS_OFFSETS on every
                     // crossline created.
@@ -251,13 +251,13 @@ namespace NaviModel.Runline
                     name = String.Format( "CrossLine {0}{1:0.000}", p, ckpOffset );
                     // XOR clears the parallel flag that createParallel set, then the crossline
                     // flag is added in its place.
-                    newRln.Type ^= GRunline.RunlineTypes.Parallell_runline;
-                    newRln.Type |= GRunline.RunlineTypes.CROSSLINE_RUNLINE;
+                    newRln.Type ^= GRunline.RunlineTypes.PARALLEL;
+                    newRln.Type |= GRunline.RunlineTypes.CROSS;
 
                 }
                 NMRunline parallelLine = new NMRunline( newRln, GlobalSingleton.NaviModelOptions.GetRunlineSettings() );
                 parallelLine.EModel.Name = name;
-                parallelLine._rln.Type |= TypeIsCrossLine() ? GRunline.RunlineTypes.CROSSLINE_RUNLINE : GRunline.RunlineTypes.Parallell_runline;
+                parallelLine._rln.Type |= TypeIsCrossLine() ? GRunline.RunlineTypes.CROSS : GRunline.RunlineTypes.PARALLEL;
                 parallelLine.color = this.color;
                 parallelLine.m_Polyline3D.m_dPointSize_m = m_Polyline3D.m_dPointSize_m;
                 parallelLine.m_Polyline3D.m_bDrawAttributeWhenClose = m_Polyline3D.m_bDrawAttributeWhenClose;
@@ -266,7 +266,7 @@ namespace NaviModel.Runline
                 parallelLine.m_Polyline3D.m_bDrawAttributes = m_Polyline3D.m_bDrawAttributes;
                 groups?.AddRunline( parallelLine );
                 if (!TypeIsCrossLine())
-                    _rln.Type |= ( GRunline.RunlineTypes.HAS_OFFSETS | GRunline.RunlineTypes.Parallell_runline );
+                    _rln.Type |= ( GRunline.RunlineTypes.HAS_OFFSETS | GRunline.RunlineTypes.PARALLEL );
                 groups?.Refresh();
 
                 return parallelLine;
@@ -301,7 +301,7 @@ namespace NaviModel.Runline
                 if (turns != null && i < turns.Count)
                     container.AddChild( turns[i] );
             }
-            _rln.Type |= GRunline.RunlineTypes.HAS_OFFSETS | GRunline.RunlineTypes.Parallell_runline; // no longer original
+            _rln.Type |= GRunline.RunlineTypes.HAS_OFFSETS | GRunline.RunlineTypes.PARALLEL; // no longer original
             container?.Refresh();
         }
 
@@ -393,7 +393,7 @@ namespace NaviModel.Runline
         private NMRunline createParallelRunline( double d_m, double kpbeg, double kpend )
         {
             NMRunline line = new NMRunline( _rln.createParallel( d_m, kpbeg, kpend ) as GRunline, GlobalSingleton.NaviModelOptions.GetRunlineSettings() );
-            line._rln.Type |= GRunline.RunlineTypes.Parallell_runline;
+            line._rln.Type |= GRunline.RunlineTypes.PARALLEL;
             line.color = color;
             line.m_Polyline3D.m_dPointSize_m = m_Polyline3D.m_dPointSize_m;
             line.m_Polyline3D.m_bDrawAttributeWhenClose = m_Polyline3D.m_bDrawAttributeWhenClose;
@@ -652,7 +652,7 @@ namespace NaviModel.Runline
         ///and importing(as well as updating) the runline from the Dxf import </summary>
         public override bool getPolylineCollection( PolylineCollectionParameters pcp )
         {
-            if (pcp.t == PolylineCollectionParameters.polylineTask.none)
+            if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
             {
                 pcp.isBoundary = false;
                 pcp.isSingleLine = true;
@@ -763,7 +763,7 @@ namespace NaviModel.Runline
             if (segment is GRunline.Straight)
             {
                 GRunline.Straight straight = (GRunline.Straight)segment;
-                res = new EPolyline3D( new List<EVector3D> { straight.Start.Coordinate3D, straight.End.Coordinate3D } );
+                res = new EPolyline3D( new List<EVector3D> { straight.Start.Coordinate3D, straight.End.Coordinate3D }, 0.01 );
             }
 
             if (segment is GRunline.Arc)
@@ -772,14 +772,14 @@ namespace NaviModel.Runline
 
                 List<ParamPoint3D> allpoints = new List<ParamPoint3D>();
                 arc.Partition( allpoints, 0.0011 );
-                res = new EPolyline3D( allpoints.Select( x => (EVector3D)x ).ToList() );
+                res = new EPolyline3D( allpoints.Select( x => (EVector3D)x ).ToList(), 0.01 );
             }
             _drawSegmentCache.Add( segment, res );
             return res;
         }
         private double getKpValueAsUserWantsToSeeIt( double kpFromReader )
         {
-            if (GlobalUnitScheme.GetXYUnit() == UnitScheme.LengthUnits.USSurveyFoot)
+            if (GlobalUnitScheme.GetXYUnit() == UnitScheme.LengthUnits.USSurveyFeet)
                 return kpFromReader * 1000 * GlobalUnitScheme.GetXYUnitScale() / 100;
             return kpFromReader;
         }
@@ -794,7 +794,7 @@ namespace NaviModel.Runline
         public override UnitScheme.LengthUnits? GetExportPointUnit( out string specialName )
         {
             specialName = null;
-            if (GlobalUnitScheme.GetKPUnitShortName() == UnitScheme.LengthUnits.Station.ToString())
+            if (GlobalUnitScheme.GetKPUnitShortName() == UnitScheme.LengthUnits.STA.ToString())
                 return GlobalUnitScheme.GetXYUnit();
             return GlobalUnitScheme.GetKPUnit();
         }
@@ -924,7 +924,7 @@ namespace NaviModel.Runline
             {
                 // n must be at least 2 or this divides by zero.
                 double kp = startKP + i * ( endKP - startKP ) / ( n - 1 );
-                EVector3D l = _rln.KpToPosition( kp ).ProjectedPoint;
+                EVector3D l = _rln.KpToPosition( kp, new EVector2D( 0.0, 0.0 ) ).ProjectedPoint;
                 double dir1 = r.NextDouble() - 0.5;
                 double dir2 = r.NextDouble() - 0.5;
                 double xxx = l.x + cWidth * dir1;

@@ -33,7 +33,7 @@ namespace NaviModel.Runline
 
             NMRunline kpProvider = GetDataModel().GetKpProvider();
 
-            eGl.PushAttributes( eGl.AttributeMask.GL_POLYGON_BIT, eGl.AttributeMask.GL_LINE_BIT );
+            eGl.PushAttributes( eGl.AttributeMask.PolygonBit, eGl.AttributeMask.LineBit );
             eGl.LineWidth( getActualLineWidth() );
             bool drawAttributes = DrawAttributes();
             bool drawAttributesAtWaypoints = false;
@@ -97,6 +97,21 @@ namespace NaviModel.Runline
 
             drawRunInOut( glp, _rln.Start.Coordinate3D, this.RunIn, v );
             drawRunInOut( glp, _rln.End.Coordinate3D, this.RunOut, v );
+        }
+
+        ///<summary> Draws a run in/out leg from the runline end to its run in/out point (both in metres) in the line's
+        /// colour, with the run in/out style and width. Nothing is drawn while the point is unset (the origin before the
+        /// first tick) or equal to the end (no run in/out). The vessel running this line, if any, is drawn along the same
+        /// legs, so it changes nothing here. </summary>
+        private void drawRunInOut( GLParameters glp, EVector3D end_m, EVector3D runInOut_m, Vessel vehicle )
+        {
+            if ((object)end_m == null || (object)runInOut_m == null || runInOut_m.Equals( end_m ) || runInOut_m.Equals( new EVector3D() ))
+                return;
+            eGl.PushAttributes( eGl.AttributeMask.EnableBit, eGl.AttributeMask.LineBit );
+            OpenTK.Graphics.OpenGL.GL.Enable( OpenTK.Graphics.OpenGL.EnableCap.LineStipple );
+            OpenTK.Graphics.OpenGL.GL.LineStipple( 4, (ushort)m_DisplayLineStyle );
+            glp.DrawLine( end_m * 100, runInOut_m * 100, getActualLineColor(), m_DisplayLineWidth );
+            eGl.PopAttributes();
         }
 
         public void SetStartRange( EVector3D pos_cm )

@@ -48,7 +48,7 @@ namespace NaviModel.SVProfiles
             _profile = profile ?? throw new ArgumentNullException(nameof(profile));
             SetPosition(profile.Position);
             // Colours come from the Equitone model of the profile.
-            _svModel = profile.GetModel(SVModelType.Equitone);
+            _svModel = profile.GetModel(SVModelType.SoundVelocityNaviEdit);
             Name = profile.Name;
             ShowName = true;
         }
@@ -310,13 +310,13 @@ namespace NaviModel.SVProfiles
             dgc.addDoubleWithZUnitReadOnly("Maximum depth", MaxDepth_m, 1, "Profile maximum depth.");
 
             dgc.addDoubleWithSpeedUnit("Minimum sound speed", nameof(MinSoundVelocity_mps), "Profile minimum sound speed.")
-                .IsReadOnly();
+                .setReadOnly();
 
             dgc.addDoubleWithSpeedUnit("Maximum sound speed", nameof(MaxSoundVelocity_mps), "Profile maximum sound speed.")
-                .IsReadOnly();
+                .setReadOnly();
 
             dgc.addBool("Has CTD data", nameof(HasCtdData), "True if the sound velocity profile contains CTD information.")
-                .IsReadOnly();
+                .setReadOnly();
         }
 
         /// <summary>

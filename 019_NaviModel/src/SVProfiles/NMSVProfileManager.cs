@@ -65,7 +65,7 @@ namespace NaviModel.SVProfiles
         {
             // The only source at start is the MSSQL database of the current login.
             var dbLogin = NEDBAccess.GetNaviEditCurrentDbLogin();
-            var localMssqlDatasource = DataSourceFactory.CreateDataSource(DataSourceFactory.DataSourceTypes.Mssql, dbLogin.SQLServerName, dbLogin.SQLDataBase, string.Empty);
+            var localMssqlDatasource = DataSourceFactory.CreateDataSource(DataSourceFactory.DataSourceTypes.NaviEditSource, dbLogin.SQLServerName, dbLogin.SQLDataBase, string.Empty);
             _dataSourceList = new List<ISVPDataSource> { localMssqlDatasource };
             _filterFactory = new SVPSelectFilterFactory();
             _filterList.AddRange(new List<AbstractNMSelectionFilter>
@@ -145,10 +145,10 @@ namespace NaviModel.SVProfiles
             dgc.addInt("Symbol size", "_symbolSize", "px", 1.0, "Size of the profile symbols");
             dgc.addTextButton("Palette", GetPaletteName, onPaletteClick, "Select colour palette for profile display");
 
-            dgc.addDoubleWithZUnit("Minimum profile depth", "_minProfileDepth_m", 1.0, "Minimum depth for selected profiles").IsReadOnly();
-            dgc.addDoubleWithZUnit("Maximum profile depth", "_maxProfileDepth_m", 1.0, "Maximum depth for selected profiles").IsReadOnly();
-            dgc.addDoubleWithSpeedUnit("Minimum profile sound velocity", "_minProfileSoundVelocity_mps", "Minimum sound velocity for selected profiles").IsReadOnly();
-            dgc.addDoubleWithSpeedUnit("Maximum profile sound velocity", "_maxProfileSoundVelocity_mps", "Maximum sound velocity for selected profiles").IsReadOnly();
+            dgc.addDoubleWithZUnit("Minimum profile depth", "_minProfileDepth_m", 1.0, "Minimum depth for selected profiles").setReadOnly();
+            dgc.addDoubleWithZUnit("Maximum profile depth", "_maxProfileDepth_m", 1.0, "Maximum depth for selected profiles").setReadOnly();
+            dgc.addDoubleWithSpeedUnit("Minimum profile sound velocity", "_minProfileSoundVelocity_mps", "Minimum sound velocity for selected profiles").setReadOnly();
+            dgc.addDoubleWithSpeedUnit("Maximum profile sound velocity", "_maxProfileSoundVelocity_mps", "Maximum sound velocity for selected profiles").setReadOnly();
 
             dgc.addCategory("Data extraction");
             dgc.addDoubleWithXYUnit("Profile width", "_profileWidth_m", 1.0, "Profile width used for beam extraction");

@@ -80,7 +80,7 @@ namespace NaviModel.SVProfiles
             dgc.currentClientObject = this;
 
             dgc.addCategory("Filter settings");
-            dgc.addString("Filter", nameof(FilterName), FilterHelpText).IsReadOnly();
+            dgc.addString("Filter", nameof(FilterName), FilterHelpText).setReadOnly();
         }
 
         /// <summary>

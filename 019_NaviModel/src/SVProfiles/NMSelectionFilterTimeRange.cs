@@ -131,7 +131,7 @@ namespace NaviModel.SVProfiles
             dgc.currentClientObject = this;
 
             dgc.addCategory("Filter settings");
-            dgc.addString("Filter", nameof(FilterName), FilterHelpText).IsReadOnly();
+            dgc.addString("Filter", nameof(FilterName), FilterHelpText).setReadOnly();
             dgc.addStringReadOnly("Start time (UTC)", StartTime_utc.ToString(DateTimeFormatString));
             dgc.addStringReadOnly("End time (UTC)", EndTime_utc.ToString(DateTimeFormatString));
         }

@@ -334,7 +334,7 @@ namespace NaviModel.SVToolbox
                     {
                         // Only selected areas are written to the report, and an area with no
                         // computed statistics is passed on as null.
-                        writer.AppendReportItem(overlapArea.Statistics);
+                        writer.AppendReportItem(overlapArea.Statistics as Alvetro.SVToolbox.GST.ISvtReportItem);
                     }
                 }
 

@@ -26,7 +26,7 @@ namespace NaviModel.SafetyZones
             {
                 name = eDigiLine.Label;
 
-                EMultiPolyline PL = eDigiLine.getPolylines(null);
+                PolylineCollectionParameters PL = eDigiLine.getPolylines(null);
                 // The polyline is resampled before testing, so only these sampled points are
                 // checked and no segment between them.
                 List<EVector3D> positions = Geometry.interpolatePolyline(PL.getAllPoints(), 10);

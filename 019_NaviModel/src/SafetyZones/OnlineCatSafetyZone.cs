@@ -30,7 +30,7 @@ namespace NaviModel.SafetyZones
                     name = onlineCat.m_Parent.EModel.Name;
                 }
 
-                EMultiPolyline PL = onlineCat.getPolylines(null);
+                PolylineCollectionParameters PL = onlineCat.getPolylines(null);
                 // The catenary curve is resampled and only the sampled points are tested, then
                 // scaled by 100 to centimetres.
                 List<EVector3D> positions = Geometry.interpolatePolyline(PL.getAllPoints(), 10);

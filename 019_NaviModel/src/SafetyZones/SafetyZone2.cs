@@ -663,7 +663,7 @@ namespace NaviModel.SafetyZones
 
 						var text = EUtil.FormatWithXYUnit(distance_m, false);
 
-						eGl.DrawString(0, 0, -200, text, 0.0, 0.0, logicSize, 0.0, eGl.xAlign.eCenter, eGl.yAlign.eTop, Color.AliceBlue, false);
+						eGl.DrawString(0, 0, -200, text, 0.0, 0.0, logicSize, 0.0, eGl.xAlign.Middle, eGl.yAlign.Top, Color.AliceBlue, false);
 
 						eGl.PopAttributes();
 						GL.PopMatrix();

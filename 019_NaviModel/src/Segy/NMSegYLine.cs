@@ -254,7 +254,7 @@ namespace NaviModel.Segy
 
         public override bool getPolylineCollection(PolylineCollectionParameters pcp)
         {
-            if (pcp.t == PolylineCollectionParameters.polylineTask.getSingleLine)
+            if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
             {
                 pcp.isSingleLine = true;
                 return true;
@@ -285,12 +285,12 @@ namespace NaviModel.Segy
             {
                 case LineMode.InLine:
                     {
-                        th = traceHeaders.BinarySearchForNearestObject(LineIndex, t => t.cross_line_number);
+                        th = traceHeaders.BinarySearchForNearestObject(LineIndex, t => t.cross_line_number, false);
                         break;
                     }
                 case LineMode.CrossLine:
                     {
-                        th = traceHeaders.BinarySearchForNearestObject(LineIndex, t => t.in_line_number);
+                        th = traceHeaders.BinarySearchForNearestObject(LineIndex, t => t.in_line_number, false);
                         break;
                     }
             }

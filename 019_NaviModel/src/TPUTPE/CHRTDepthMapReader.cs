@@ -331,7 +331,7 @@ namespace NaviModel.TPUTPE
 			List<int[]> leafMaps = new List<int[]>();
 			if (v.Count > 0)
 			{
-				int fileID = v[0].tree.db.getFileID("depth.map", createIfNotExists: false);
+				int fileID = v[0].tree.db.getFileID("depth.map", create: false);
 				leafMaps = v[0].getLeafMaps(fileID);
 			}
 			bool insideMap = false;

@@ -1,6 +1,5 @@
 //EM5
 using static NaviModel.DataModel;
-using DataModel.Maps;
 using SelroNor;
 using static SelroNor.AutoControl;
 using Alvetro.Common.DTM.Maps;

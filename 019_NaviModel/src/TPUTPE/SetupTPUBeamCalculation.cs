@@ -44,7 +44,7 @@ namespace NaviModel.TPUTPE
                 {
                     writeValues = tpuDataWriter._writeAllValues;
                 }
-                int sensorIndex = block.getPrimarySeq(Sensors.Echosounder);
+                int sensorIndex = block.getPrimarySeq(Sensors.EchoSounder);
                 blockTPU = new TPUReader.BlockTPU(block.name, block.ID, block.name, "", sensorIndex, block.StartTime, block.EndTime, writeValues);
                 string rangeEq = echoSounderUncertaintyCalculator.m_sBeamRangeUncertaintyEq;
                 string phaseEq = echoSounderUncertaintyCalculator.m_sPhaseBeamAngleUncertaintyEq;

@@ -1,6 +1,4 @@
 using SelroNor;
-using Alvetro.NaviModel;
-using Alvetro.NaviModel.BasicDefinitions;
 using Alvetro.Utils;
 using System;
 using System.Collections.Generic;

@@ -401,7 +401,7 @@ namespace NaviModel.TPUTPE
             dockPaneStripToolWindowGradient2.InactiveTabGradient = tabGradient12;
             dockPaneStripSkin2.ToolWindowGradient = dockPaneStripToolWindowGradient2;
             dockPanelSkin2.DockPaneStripSkin = dockPaneStripSkin2;
-            this.dockPanel1.Skin = dockPanelSkin2;
+            this.dockPanel1.Theme = new WeifenLuo.WinFormsUI.Docking.PlainTheme(dockPanelSkin2);
             this.dockPanel1.TabIndex = 3;
             // 
             // TPUSettingForm

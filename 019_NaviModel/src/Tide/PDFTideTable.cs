@@ -12,7 +12,7 @@ namespace NaviModel.Tide
 	{
 		public static bool AddPage(PdfFile report,
 			DateTime offset,
-			eList<EVector2D> linePoints,
+			List<EVector2D> linePoints,
 			string name,
 			string tidalUnitString,
 			int utcTimeShift,
@@ -95,6 +95,48 @@ namespace NaviModel.Tide
 			page.CreateTideTable(90, Y, page.Width - 180, stringdata);
 
 			return true;
+		}
+
+		/// <summary>
+		/// The tide table of one page: a row per time of day and a column per day, each cell the
+		/// tide at that time (two decimals, in the graph's unit), empty where no sample falls.
+		/// Row 0 holds the day numbers and column 0 the times of day ("HH:mm"); the caller writes
+		/// the month into the top-left cell. Null when there are no points.
+		/// </summary>
+		private static string[,] GeTideTableContent(DateTime offset, List<EVector2D> linePoints)
+		{
+			if (linePoints.Count <= 0)
+				return null;
+
+			var samples = new List<Tuple<DateTime, double>>();
+			foreach (EVector2D p in linePoints)
+				samples.Add(Tuple.Create(offset.AddSeconds(p.x), p.y));
+
+			var days = new SortedSet<DateTime>();
+			var times = new SortedSet<TimeSpan>();
+			foreach (var s in samples)
+			{
+				days.Add(s.Item1.Date);
+				times.Add(s.Item1.TimeOfDay);
+			}
+			var dayList = new List<DateTime>(days);
+			var timeList = new List<TimeSpan>(times);
+
+			string[,] table = new string[timeList.Count + 1, dayList.Count + 1];
+			for (int r = 0; r <= timeList.Count; r++)
+				for (int c = 0; c <= dayList.Count; c++)
+					table[r, c] = string.Empty;
+			for (int c = 0; c < dayList.Count; c++)
+				table[0, c + 1] = dayList[c].Day.ToString("00", CultureInfo.InvariantCulture);
+			for (int r = 0; r < timeList.Count; r++)
+				table[r + 1, 0] = new DateTime(timeList[r].Ticks).ToString("HH:mm", CultureInfo.InvariantCulture);
+			foreach (var s in samples)
+			{
+				int r = timeList.IndexOf(s.Item1.TimeOfDay) + 1;
+				int c = dayList.IndexOf(s.Item1.Date) + 1;
+				table[r, c] = s.Item2.ToString("F2", CultureInfo.InvariantCulture);
+			}
+			return table;
 		}
 
 		private static string GenerateTimeShiftString(int utcTimeShift_hours)

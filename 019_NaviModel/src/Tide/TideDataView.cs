@@ -49,6 +49,15 @@ namespace NaviModel.Tide
             utcAndLocalTimeHelper = new UtcAndLocalTimeHelper();
         }
 
+        /// <summary>
+        /// Names the view (its window caption and the name it is docked under).
+        /// </summary>
+        public void SetName(string name)
+        {
+            Name = name;
+            Text = name;
+        }
+
         public TideDataView(List<PortList> tideMain) : this()
         {
             // First() throws on an empty list, so at least one port is required. Only the first
@@ -440,7 +449,7 @@ namespace NaviModel.Tide
             // and a window start 24 h ahead gives 26.
             double timeOffset = timeSpan.TotalHours + timeOffsetInHours;
 
-            List<EVector2D> l = calc.CalculateTidesAdm(_offsetTime, tidalGraphTimeSpan_days, tidalGraphTimeResolution_min, offsetHours: timeOffset, utcOffsetHours: (timeOffsetInHours * -1));
+            List<EVector2D> l = calc.CalculateTidesAdm(_offsetTime, tidalGraphTimeSpan_days, tidalGraphTimeResolution_min, shift: timeOffset, localTimeShiftHours: (timeOffsetInHours * -1));
 
             // Convert height data according to selected unit
             double heightScaleFactor = GlobalUnitScheme.GetZUnitScale();
@@ -612,10 +621,10 @@ namespace NaviModel.Tide
             {
                 //Create a new pdf
                 PdfFile pdf = new PdfFile(fs, DateTime.Now);
-                pdf.appName = AboutBox.ProductVersionInfo.Global.getHumanReadableApplicationNameAndVersion();
+                pdf.appName = Alvetro.Utils.AboutBox.ProductVersionInfo.Global.getHumanReadableApplicationNameAndVersion();
                 pdf.title = "Tide Table";
                 pdf.subject = "Tide table for port " + tideGraphPainterControl.painter.lines[0].Name;
-                pdf.author = AboutBox.ProductVersionInfo.Global.getHumanReadableApplicationNameAndVersion();
+                pdf.author = Alvetro.Utils.AboutBox.ProductVersionInfo.Global.getHumanReadableApplicationNameAndVersion();
 
                 // Add front page
                 string heading = "Tide Table Export";
@@ -812,7 +821,7 @@ namespace NaviModel.Tide
                         file.Dispose();
                     }
                 }
-                EUtil.showFileReadyMessage(finalString, "Tide Table CSV", SimpleSelection: true, showFileLocationLink: true);
+                EUtil.showFileReadyMessage(finalString, "Tide Table CSV", true, true);
 
                 // Update graph axis
                 foreach (var t in graph1DTidelines)

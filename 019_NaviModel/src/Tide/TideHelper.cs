@@ -130,7 +130,7 @@ namespace NaviModel.Tide
             UtcAndLocalTimeHelper timeInfo;
             bool tidalGraphUseUtcTime = true;
 
-            List<(DateTime, double)> tideMeasurementList = new List<(DateTime, double)>();
+            List<(DateTime time, double value)> tideMeasurementList = new List<(DateTime time, double value)>();
 
             public TideExportContainer(String name, EVector2D pos, UtcAndLocalTimeHelper timeInfo, bool tidalGraphUseUtcTime)
             {
@@ -182,7 +182,7 @@ namespace NaviModel.Tide
             /// Returns the internal list itself; changes made by the caller show up in the
             /// container.
             /// </summary>
-            public List<(DateTime, double)> GetTidalData()
+            public List<(DateTime time, double value)> GetTidalData()
             {
                 return tideMeasurementList;
             }

@@ -19,6 +19,11 @@ namespace NaviModel.Touchpad
         {
         }
 
+        /// <summary>
+        /// One of the container's widgets was picked; containers that arrange by selection react.
+        /// </summary>
+        public virtual void onChildSelected(TouchWidget w) { }
+
         public override void GetContextMenuItems(ToolStripItemCollection items)
         {
             base.GetContextMenuItems(items);

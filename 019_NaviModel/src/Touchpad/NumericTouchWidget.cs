@@ -113,7 +113,7 @@ namespace NaviModel.Touchpad
 
         void onSelectNumericProperty()
         {
-            var prop = PropertyManager.getProjectPropertyFromUser("Numeric");
+            var prop = PropertyManager.getProjectPropertyFromUser(new string[] { "Numeric" });
             if(prop == null)
             {
                 return;

@@ -9,8 +9,6 @@ using System.Drawing;
 using Alvetro.Common.Model;
 using Alvetro.Common.Utils;
 using System.Windows.Forms;
-using NaviModel.Templating.NaviModel.Model.Widget;
-using NaviModel.Widget;
 
 namespace NaviModel.Touchpad
 {

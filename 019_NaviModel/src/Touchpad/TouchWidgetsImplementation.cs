@@ -188,7 +188,7 @@ namespace NaviModel.Touchpad
 
         private void onSelectButtonProperty()
         {
-            var l = PropertyManager.getProjectPropertyFromUser("TextCommand");
+            var l = PropertyManager.getProjectPropertyFromUser(new string[] { "TextCommand" });
             if (l == null)
                 return;
             id = l.id;
@@ -294,7 +294,7 @@ namespace NaviModel.Touchpad
 
         void onSelectStringProperty()
         {
-            var l = PropertyManager.getProjectPropertyFromUser("String");
+            var l = PropertyManager.getProjectPropertyFromUser(new string[] { "String" });
             if (l == null)
                 return;
             id = l.id;
@@ -512,7 +512,7 @@ namespace NaviModel.Touchpad
 
         void onSelectStateProperty()
         {
-            var l = PropertyManager.getProjectPropertyFromUser("State");
+            var l = PropertyManager.getProjectPropertyFromUser(new string[] { "State" });
             if (l == null)
                 return;
             id = l.id;

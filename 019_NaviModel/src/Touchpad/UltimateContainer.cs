@@ -2,7 +2,6 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using Alvetro.Utils;
-using NaviModel.Widgets2D;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

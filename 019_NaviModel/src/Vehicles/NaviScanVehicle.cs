@@ -11,9 +11,7 @@ using NaviModel.Dashboard;
 using NaviModel.KudaCore;
 using NaviModel.NaviScan.Instruments;
 using Alvetro.Utils.AlvetroIO;
-using Nmea;
 using NaviModel.Joystick;
-using NaviModel.VesselManagement;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -25,15 +23,8 @@ using WeifenLuo.WinFormsUI.Docking;
 using static NaviScanCommunication.NaviScanPackages;
 using NaviModel.OnlineConnection;
 using NaviModel.LanviraCore;
-using Alvetro.Utils.EFileLock;
-using NaviModel.TreeNodeStatus;
 using NaviModel.AutoEDockForm;
-using NaviModel.UndoRedo;
 using NaviSuiteCommunication;
-using NaviModel.SyncronizeRC;
-using DataIO.Online;
-using NaviModel.GlobalSingelton;
-using Alvetro.Utils.AlvetroIOPorts;
 using NaviModel.NaviPac;
 using Alvetro.SVProfiles;
 using static SelroNor.AutoControl;
@@ -143,7 +134,7 @@ namespace NaviModel.Vehicles
             // The same 31-digit key is used in OnNaviScanVehicle, so both paths produce the same
             // GUID for a given number.
             var noStr = ObjectNo.ToString("D31");
-            var naviscanVessel = Vessel.CreateGuidFromKey(Selectable.LinkTypes.NaviscanVessel.ToString(), noStr);
+            var naviscanVessel = Vessel.CreateGuidFromKey("NaviscanVessel", noStr);
             SetGUID(naviscanVessel);
 
             SetGyroLink(this, "Gyro");
@@ -185,7 +176,7 @@ namespace NaviModel.Vehicles
         }
         private void UpdatePosition()
         {
-            var center = this.NaviScanConnection?.getCRP();
+            var center = this.NaviScanConnection?.getCRP(false);
             if (center == null) { return; }
             Motion motion = NaviScanConnection?.GetChildren<Motion>()?.FirstOrDefault();
             double heave = GlobalSingleton.DataModel.LiveDataHandler.Last<double>(motion, "Heave")?.Data ?? Double.NaN;
@@ -624,7 +615,7 @@ namespace NaviModel.Vehicles
             short realno = (short)id;
 
             var noStr = realno.ToString("D31");
-            var naviscanVessel = Vessel.CreateGuidFromKey(Selectable.LinkTypes.NaviscanVessel.ToString(), noStr);
+            var naviscanVessel = Vessel.CreateGuidFromKey("NaviscanVessel", noStr);
             var es = GlobalSingleton.DataModel.GetManager<VehicleManager>();
             ///Sets the Handler for all NaviScan Vehicles - should be a once off linkage for the current module.
             es.NaviScanConnection = naviscanConnection;

@@ -9,7 +9,6 @@ using SelroNor;
 using NaviModel.NaviScan.Instruments;
 using NaviModel.OnlineConnection;
 using NaviModel.Runline;
-using NaviModel.Survey;
 using NaviModel.Vehicles;
 using NaviScanCommunication;
 using NaviScanCommunication.Instruments;
@@ -88,7 +87,7 @@ public class VesselSimulator : ENMSelectable
         var vehicleManager = GlobalSingleton.DataModel.GetManager<VehicleManager>(true);
         // The vehicle with ObjectNo 0 is reused when present. Otherwise one is created from the
         // simulated connection.
-        vehicleRef.Target = vehicleManager.getSelectables<NaviScanVehicle>().FirstOrDefault(o=>o.ObjectNo == 0) ?? NaviScanVehicle.OnNaviScanVehicle(this.receiverRef.Target);
+        vehicleRef.Target = vehicleManager.getSelectables<NaviScanVehicle>().FirstOrDefault(o=>o.ObjectNo == 0) ?? NaviScanVehicle.OnNaviScanVehicle(this.receiverRef.Target, 0);
         
     }
 
@@ -97,7 +96,7 @@ public class VesselSimulator : ENMSelectable
         if (Vehicle == null)
         {
             var vehicleManager = GlobalSingleton.DataModel.GetManager<VehicleManager>(true);
-            vehicleRef.Target = vehicleManager.getSelectables<NaviScanVehicle>().FirstOrDefault(o=>o.ObjectNo == 0) ?? NaviScanVehicle.OnNaviScanVehicle(this.receiverRef.Target);
+            vehicleRef.Target = vehicleManager.getSelectables<NaviScanVehicle>().FirstOrDefault(o=>o.ObjectNo == 0) ?? NaviScanVehicle.OnNaviScanVehicle(this.receiverRef.Target, 0);
         }
         
         // The dirty check keys on the runline GUID, so choosing a different runline resets the KP

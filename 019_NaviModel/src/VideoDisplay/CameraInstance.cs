@@ -8,9 +8,7 @@ using static SelroNor.AutoForm;
 using Alvetro.Gstreamer;
 using Alvetro.Utils;
 using EGstreamer;
-using NaviModel.Assets.Implementation;
 using NaviModel.VideoDisplay.InterfacesAbstractsStructs;
-using NmCommands;
 using System;
 using System.Windows.Forms;
 using Gst;
@@ -181,7 +179,7 @@ namespace NaviModel.VideoDisplay
             var message = gstPipeline.busMessage;
             switch (message?.Type)
             {
-                case MessageType.Error: // Error message received
+                case Gst.MessageType.Error: // Error message received
                     {
                         DateTime currentTime = DateTime.Now;
                         TimeSpan timeDifference = currentTime.Subtract(prevErrorMsgTime);
@@ -199,12 +197,12 @@ namespace NaviModel.VideoDisplay
                     }
                 // At end of stream the pipeline is rebuilt, so recorded files loop and live
                 // sources reconnect.
-                case MessageType.Eos:
+                case Gst.MessageType.Eos:
                     HardRestartStream();
                     break;
                 // A state change on the pipeline itself means it recovered, so it is counted as
                 // connected again.
-                case MessageType.StateChanged when message.Src == gstPipeline.pipeline:
+                case Gst.MessageType.StateChanged when message.Src == gstPipeline.pipeline:
                     gstBusSendingErrors = false;
                     break;
             }

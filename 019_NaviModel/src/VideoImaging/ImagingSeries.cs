@@ -6,7 +6,6 @@ using System.IO;
 using System.Threading.Tasks;
 using static CaltaTec.eGl;
 using Alvetro.Common.ESerializer;
-using Alvetro.ESerializable;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
 using SelroNor;
@@ -239,9 +238,9 @@ namespace NaviModel.VideoImaging
         {
             base.GetDynamicGrid(dgc);
             dgc.addCategory("Files");
-            dgc.addIntReadOnly("Images", ImagePaths.Count, "", 1, "Number of images in series").IsReadOnly();
+            dgc.addIntReadOnly("Images", ImagePaths.Count, "", 1, "Number of images in series").setReadOnly(true);
             dgc.addStringReadOnly("Frequency", Math.Round(frequency_hz, 3) + " Hz (" + ms_between_images + " ms)");
-            dgc.addStringReadOnly("Camera name", CameraName).IsReadOnly();
+            dgc.addStringReadOnly("Camera name", CameraName).setReadOnly(true);
             dgc.addClass(cameraParameters);
 
             dgc.addCategory("Mosaicking");
@@ -682,6 +681,23 @@ namespace NaviModel.VideoImaging
         /// Returns the distance along the cached curved track at the current target, or NaN when
         /// there is no target or no track yet.
         /// </summary>
+        /// <summary>
+        /// Draws the loaded stills around the target as textured tiles beside the track, with the
+        /// imaging settings: skew and vertical centre (percent), x offset and pixel size.
+        /// </summary>
+        void Draw3D()
+        {
+            var c = _curvedTrackCached?.findNearestAlong(GlobalSingleton.getTargetENZ_cm(null))?.alongPoint;
+            if (c == null || Textures == null) return;
+            eGl.PushMatrix();
+            eGl.glTranslate(c.x, c.y, c.z);
+            eGl.EnableTexture2D();
+            foreach (var t in Textures.Where(x => x.state == 2))
+                t.Draw(this, c, _skew / 100.0, yCenter_pct / 100.0, _offset, pixelsize_mm, 0);
+            eGl.DisableTexture2D();
+            eGl.PopMatrix();
+        }
+
         public double calculateDal()
         {
             var near = GlobalSingleton.getTargetENZ_cm(null);
@@ -693,7 +709,7 @@ namespace NaviModel.VideoImaging
 
         public EVector3D getPositionAtDal(double dal, double dol)
         {
-            return _curvedTrackCached?.stz2xyz(dal, dol);
+            return _curvedTrackCached?.stz2xyz(dal, dol, 0);
         }
 
         public bool getDalDolAtPosition(EVector3D pos_cm, out double dal, out double dol)
@@ -1286,8 +1302,8 @@ namespace NaviModel.VideoImaging
                 {
                     _textureMap = eGl.glGenTextures();
                     eGl.BindTexture2D(_textureMap.ID);
-                    eGl.Texture2DWrap(eGl.eTextureWrapMode.GL_REPEAT);
-                    eGl.Texture2DMinMagFilter(eGl.eTextureMinFilter.GL_LINEAR);
+                    eGl.Texture2DWrap(eGl.eTextureWrapMode.Repeat);
+                    eGl.Texture2DMinMagFilter(eGl.eTextureMinFilter.Linear);
                     eGl.TexImage2DAlpha(resx, resy, GetPixels(rotation));
                     _textureMap_angle = rotation;
                 }
@@ -1348,11 +1364,11 @@ namespace NaviModel.VideoImaging
                 // GL_CLAMP_TO_EDGE is used only when the reported GL version is 120 or higher,
                 // with GL_CLAMP otherwise.
                 if (GlobalSingleton.glp.m_nGLVersion >= 120)
-                    eGl.Texture2DWrap(eGl.eTextureWrapMode.GL_CLAMP_TO_EDGE);
+                    eGl.Texture2DWrap(eGl.eTextureWrapMode.ClampToEdge);
                 else
-                    eGl.Texture2DWrap(eGl.eTextureWrapMode.GL_CLAMP);
+                    eGl.Texture2DWrap(eGl.eTextureWrapMode.Clamp);
 
-                eGl.Texture2DMinMagFilter(eGl.eTextureMinFilter.GL_NEAREST);
+                eGl.Texture2DMinMagFilter(eGl.eTextureMinFilter.Nearest);
                 eGl.PushMatrix();
                 eGl.glTranslate(kui.x - c.x, kui.y - c.y, kui.z - c.z);
                 // The tile is drawn in a frame turned to the still's heading about the vertical

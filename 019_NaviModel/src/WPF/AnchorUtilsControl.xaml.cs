@@ -30,7 +30,7 @@ namespace NaviModel.WPF
         }
 
         private void ButtonRacked_OnClick(object? sender, RoutedEventArgs e) {
-            _onStateChangeRequested(DataContext as StateChangeControlSettingsViewNode, HK_WAYPOINT_STATE.HAS_STATE_RACKED);
+            _onStateChangeRequested(DataContext as StateChangeControlSettingsViewNode, HK_WAYPOINT_STATE.WPS_RACKED);
         }
 
         /// <summary>
@@ -46,7 +46,7 @@ namespace NaviModel.WPF
         }
 
         private void ButtonDropped_OnClick(object? sender, RoutedEventArgs e) {
-            _onStateChangeRequested(DataContext as StateChangeControlSettingsViewNode, HK_WAYPOINT_STATE.HAS_STATE_DEPLOYED);
+            _onStateChangeRequested(DataContext as StateChangeControlSettingsViewNode, HK_WAYPOINT_STATE.WPS_LAID);
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace NaviModel.WPF
         /// </summary>
         private void AssignDeAssign(object? sender, RoutedEventArgs e)
         {
-            _onStateChangeRequested(DataContext as StateChangeControlSettingsViewNode, HK_WAYPOINT_STATE.HAS_STATE_ASSIGNED);
+            _onStateChangeRequested(DataContext as StateChangeControlSettingsViewNode, HK_WAYPOINT_STATE.WPS_ASSIGNED);
         }
     }
 }

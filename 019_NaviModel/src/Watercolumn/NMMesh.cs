@@ -25,7 +25,7 @@ namespace NaviModel.Watercolumn
         {
             base.DrawGL(Glp);
 
-            eGl.PushAttributes(eGl.AttributeMask.Current | eGl.AttributeMask.Lighting);
+            eGl.PushAttributes(eGl.AttributeMask.CurrentBit | eGl.AttributeMask.LightingBit);
             eGl.EnableCullFace();
             // Front faces are culled, which matches the winding of the sphere faces built in
             // MeshMaker.

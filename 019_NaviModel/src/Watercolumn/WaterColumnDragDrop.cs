@@ -28,7 +28,7 @@ namespace NaviModel.Watercolumn
 
 
 			da.Add(drop1, "Load water column data", onDropFiles);
-			da.Add<EFileInfo>(drop2, "Load truepix pc", onDropTruepixPc);
+			da.Add(drop2, "Load truepix pc", onDropTruepixPc);
 
 		}
 

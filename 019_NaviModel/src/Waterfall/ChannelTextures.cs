@@ -3,7 +3,6 @@ using Alvetro.Common;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.SystemExtensions;
 using SelroNor;
-using Alvetro.LineEquations;
 using Alvetro.Utils;
 using CaltaTec.Textures;
 using NaviModel.ProjectTree;
@@ -240,7 +239,7 @@ namespace NaviModel.Waterfall
                 else
                 {
                     var historyFileName = $"{_waterfallName}_{ChannelNumber}{extension}";
-                    if (DataModel.ProjectPathIsEmpty())
+                    if (GlobalSingleton.DataModel.ProjectPathIsEmpty())
                     {
                         FilePath = DataModel.GetTempFileName(extension);
                     }
@@ -333,7 +332,7 @@ namespace NaviModel.Waterfall
             // A path outside the project folder (for example a temp file) is copied chunk by chunk
             // into the project waterfall folder before the lookup is written. After that, FilePath
             // points to the copies.
-            if (DataModel.getRelativePath(FilePath).StartsWith(".."))
+            if (GlobalSingleton.DataModel.getRelativePath(FilePath).StartsWith(".."))
             {
                 string wfFilePath = WaterfallManager.GetFolderPath(true);
                 Directory.CreateDirectory(wfFilePath);

@@ -127,7 +127,7 @@ public class WaterfallSimulator : SelroNor.AutoForm.Host
 						array[k] = (float)_random.NextDouble() * 256f;
 					}
 				}
-				wf.GetChannelOrCreate(0u).AddScan(header, array);
+				wf.GetChannelOrCreate(0u, true).AddScan(header, array);
 				Thread.Sleep(threadSleep);
 			}
 		});

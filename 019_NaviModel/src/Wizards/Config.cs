@@ -1,4 +1,3 @@
-using SelroNor.WPF.JSonDialog;
 using Alvetro.Utils.WPF;
 using System;
 using System.Windows.Input;

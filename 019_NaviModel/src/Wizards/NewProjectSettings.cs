@@ -1,4 +1,3 @@
-using SelroNor.WPF.JSonDialog;
 using System;
 using System.ComponentModel;
 using System.IO;

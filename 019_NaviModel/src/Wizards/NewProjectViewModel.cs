@@ -1,4 +1,3 @@
-using SelroNor.WPF.JSonDialog;
 using Alvetro.MGeodesy.Definitions;
 using Microsoft.Win32;
 using System;
@@ -9,7 +8,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Windows.Input;
-using DataIO.XML;
 using Alvetro.Utils.WPF;
 using Alvetro.Utils;
 

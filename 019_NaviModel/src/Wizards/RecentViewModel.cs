@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.IO;
 using System.Collections.ObjectModel;
-using DataIO.XML;
 
 namespace NaviModel.Wizards
 {

@@ -89,7 +89,7 @@ namespace NaviModel.Workspace
             {
                 childItems = element.Elements().Select(GetItem).ToList();
 
-                var fun = Functions.Functions.GetFunction(name);
+                var fun = Functions.GetFunction(name);
 
                 if (fun != null)
                 {
@@ -119,7 +119,7 @@ namespace NaviModel.Workspace
                 return SpecialItems[name];
             }
 
-            var fun1 = Functions.Functions.GetFunction(name);
+            var fun1 = Functions.GetFunction(name);
             var item = GetItemFromFunction(fun1, attribute);
             if (item != null)
             {
@@ -208,7 +208,7 @@ namespace NaviModel.Workspace
                 action = fun.Icon;
                 if (action == null && fun.IconFunc != null)
                 {
-                    action = Functions.Functions.GetThemeIcon(fun.IconFunc.Invoke(GetParametersFromAttributes(attribute)));
+                    action = Functions.GetThemeIcon(fun.IconFunc.Invoke(GetParametersFromAttributes(attribute)));
                 }
             }
 
@@ -257,7 +257,7 @@ namespace NaviModel.Workspace
 
                         if (action == null)
                         {
-                            var b = Functions.Functions.GetThemeIcon(value);
+                            var b = Functions.GetThemeIcon(value);
                             if (b != null)
                             {
                                 action = b;

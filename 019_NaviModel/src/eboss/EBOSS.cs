@@ -238,7 +238,7 @@ namespace NaviModel.eboss
 
 		private void drawUxos(GLParameters glp)
 		{
-			CameraTransformation camera = glp.Camera;
+			ECamera camera = glp.Camera;
 			foreach (Uxo uxo in uxos)
 			{
 				// Only clusters of 30 to 1000 voxels are drawn, and only when they cover at least

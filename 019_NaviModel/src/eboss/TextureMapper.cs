@@ -35,6 +35,28 @@ namespace NaviModel.eboss {
 
 			}
 		}
+		/// <summary>
+		/// Loads the w x h ARGB pixels into the texture and switches 2D texturing on with it bound;
+		/// endTextureMapping switches it off again.
+		/// </summary>
+		public void startTextureMapping(int[] pixels, int w, int h) {
+			initTextureMemory(pixels, w, h);
+			beginMapping();
+			eGl.TexImage2DAlpha(w, h, pixels);
+		}
+		public void startTextureMapping(Bitmap bm) {
+			initTextureMemory(bm);
+			beginMapping();
+			var bmd = bm.LockBits(new Rectangle(0, 0, w, h), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+			eGl.TexImage2DAlpha(w, h, bmd.Scan0);
+			bm.UnlockBits(bmd);
+		}
+		void beginMapping() {
+			eGl.PushAttributes(eGl.AttributeMask.EnableBit, eGl.AttributeMask.TextureBit);
+			eGl.EnableTexture2D();
+			eGl.BindTexture2D(id.ID);
+			eGl.Texture2DMinMagFilter(eGl.eTextureMinFilter.Linear);
+		}
 		public void endTextureMapping() {
 			eGl.PopAttributes();
 		}

@@ -46,7 +46,7 @@ namespace NaviModel.eboss {
         /// and 12 with frac 0.25 give 10.5. Outside the table range it returns false with NaN.
         /// </summary>
         public bool time_2_scanindex(double time_s, out double scanIndex) {
-            if (time_vs_index.BinarySearchForIndexAndFrac(time_s, k => k.time, out int index1, out double t1)) {
+            if (time_vs_index.BinarySearchForIndexAndFrac(time_s, k => k.time, false, out int index1, out double t1)) {
                 var scanindex1 = time_vs_index[index1 + 0].scanindex;
                 var scanindex2 = time_vs_index[index1 + 1].scanindex;
                 scanIndex = (scanindex2 - scanindex1) * t1 + scanindex1;
@@ -63,7 +63,7 @@ namespace NaviModel.eboss {
         /// </summary>
         public bool scanIndex_2_alt(double scanIndex, out double alt) {
             if (scanIndex_2_time(scanIndex, out var time_s)) {
-                if (time_vs_dal.BinarySearchForIndexAndFrac(time_s, k => k.time, out int index1, out double t1)) {
+                if (time_vs_dal.BinarySearchForIndexAndFrac(time_s, k => k.time, false, out int index1, out double t1)) {
                     var scanindex1 = time_vs_dal[index1 + 0].alt;
                     var scanindex2 = time_vs_dal[index1 + 1].alt;
                     alt = (scanindex2 - scanindex1) * t1 + scanindex1;
@@ -76,7 +76,7 @@ namespace NaviModel.eboss {
         }
 
         private bool scanIndex_2_time(double scanIndex, out double time_s) {
-            if (time_vs_index.BinarySearchForIndexAndFrac(scanIndex, q => q.scanindex, out int index1, out double t1)) {
+            if (time_vs_index.BinarySearchForIndexAndFrac(scanIndex, q => q.scanindex, false, out int index1, out double t1)) {
                 var time1 = time_vs_index[index1 + 0].time;
                 var time2 = time_vs_index[index1 + 1].time;
                 time_s = (time2 - time1) * t1 + time1;

@@ -16,7 +16,8 @@ namespace Alvetro.Utils.AboutBox
         NaviPlot,
         WFM,
         NaviCat,
-        DiscoveryPoweredbyNaviSuite
+        DiscoveryPoweredbyNaviSuite,
+        Helmsman
     }
 
     /// <summary>

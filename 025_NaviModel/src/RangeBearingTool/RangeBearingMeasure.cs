@@ -219,9 +219,9 @@ namespace NaviModel.RangeBearingTool
 				if (dvert != 0)
 				{
 					double angle = -Glp.Camera.ZAngle_deg;
-					eGl.xAlign hhort = dih < 0 ? eGl.xAlign.xLeft : eGl.xAlign.xRight;
+					eGl.xAlign hhort = dih < 0 ? eGl.xAlign.Left : eGl.xAlign.Right;
 
-					Glp.DrawText(vertdown, dvert.FormatWithZUnit(), Color.Yellow, h, angle, 0, hhort, eGl.yAlign.yBottom, h * 0.5);
+					Glp.DrawText(vertdown, dvert.FormatWithZUnit(), Color.Yellow, h, angle, 0, hhort, eGl.yAlign.Bottom, h * 0.5);
 
 
 				}
@@ -232,17 +232,17 @@ namespace NaviModel.RangeBearingTool
 				// from north, hence 90 minus the bearing.
 				double actangle = 90 - p0.bearingTo(p1);
 				if (cp.DistanceToPoint(p1) < 0) actangle += 180;
-				eGl.xAlign hhor = eGl.xAlign.xCenter;
+				eGl.xAlign hhor = eGl.xAlign.Middle;
 
-				Glp.DrawText(horright, dsh.FormatWithZUnit(), Color.Yellow, h, actangle, 0, hhor, eGl.yAlign.yTop, h * 0.5);
+				Glp.DrawText(horright, dsh.FormatWithZUnit(), Color.Yellow, h, actangle, 0, hhor, eGl.yAlign.Top, h * 0.5);
 
 
 				if (dvert != 0)
 				{
-					eGl.xAlign hhort = dih > 0 ? eGl.xAlign.xLeft : eGl.xAlign.xRight;
+					eGl.xAlign hhort = dih > 0 ? eGl.xAlign.Left : eGl.xAlign.Right;
 					diagmid = m.movetofront(diagmid);
 					h = Glp.Camera.LogicSize_cm(20, diagmid);
-					Glp.DrawText(diagmid, dd.FormatWithZUnit(), Color.Yellow, h, actangle, 0, hhort, eGl.yAlign.yCenter, h * 0.5);
+					Glp.DrawText(diagmid, dd.FormatWithZUnit(), Color.Yellow, h, actangle, 0, hhort, eGl.yAlign.Middle, h * 0.5);
 				}
 
 				Glp.CameraLightBeg();
@@ -693,7 +693,7 @@ namespace NaviModel.RangeBearingTool
 
 				ERectangle r = new ERectangle(0, 0, width, height);
 				// For right-aligned text the box extends left from the anchor.
-				if (HH == eGl.xAlign.xRight)
+				if (HH == eGl.xAlign.Right)
 					r = r.offset(-width, 0);
 
 				r = r.inflate(spacing);

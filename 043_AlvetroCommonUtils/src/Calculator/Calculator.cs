@@ -112,6 +112,10 @@ namespace Alvetro.Common.Utils.Calculator {
             }
             return calc(out result, constants);
         }
+        /// <summary> Evaluates a formula that uses no constants. </summary>
+        public bool calc(string str, out double result) {
+            return calc(str, out result, null);
+        }
         /// <summary> Evaluates the parsed formula. </summary>
         /// <remarks> Assumes init from string was run successfully during construction or the
         /// 			most recent success 'init from string' event. </remarks>

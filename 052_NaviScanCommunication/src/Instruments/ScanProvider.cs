@@ -49,5 +49,9 @@ namespace NaviScanCommunication.Instruments
         public float range_m;
         public float rangebeg_m;
         public float rangeend_m;
+
+        /// <summary>The near and far bottom-detection gates (metres), drawn across the sector.</summary>
+        public float gate_near_m;
+        public float gate_far_m;
     }
 }

@@ -19,16 +19,23 @@ namespace SelroNor
         }
 
         /// <summary>What a block's report holds.</summary>
-        public class BlockReport
+        public partial class BlockReport
         {
             public int numLines;
         }
 
-        /// <summary>Block.BlockType codes.</summary>
+        /// <summary>Block.BlockType codes (those from Runline on are the program's own numbering).</summary>
         public enum blockTypes
         {
             Survey = 1,
+            NEDB_RUNLINE = 2,
+            NEDB_TRACKLINE = 3,
             SOUND_VEL = 4,
+            TIDE = 5,
+            Navipac = 6,
+            ImageCapture = 7,
+            Custom = 8,
+            BinGrid = 9,
         }
 
         public DbLogin dbLogin;
@@ -70,16 +77,16 @@ namespace SelroNor
         }
 
         /// <summary>Opens the block a "naviedit://server;database;blockID" URL names.</summary>
-        public static NaviEditBlock openBlock(string url, bool writable)
+        public static NaviEditBlock openBlock(string url, bool writable = false)
         {
             string[] parts = url.Substring("naviedit://".Length).Split(';');
             int id;
             if (parts.Length != 3 || !int.TryParse(parts[2], out id))
-                throw new ArgumentException("Not a NaviEdit block URL: " + url);
+                throw new NEDBAccessException("Not a NaviEdit block URL: " + url);
             var db = new NEDBAccess(parts[0], parts[1]);
             List<NaviEditBlock> blocks = db.Blocks("ID = @id", id);
             if (blocks.Count == 0)
-                throw new ArgumentException("No block " + id + " in " + parts[1] + " on " + parts[0]);
+                throw new NEDBAccessException("No block " + id + " in " + parts[1] + " on " + parts[0]);
             return blocks[0];
         }
 
@@ -102,7 +109,7 @@ namespace SelroNor
         internal List<NaviEditBlock> Blocks(string where, int id)
         {
             var list = new List<NaviEditBlock>();
-            string sql = "SELECT ID, Name, BlockType, StartTime, StartTimeMs, Duration, TideXreference, TideYreference, TideZoffset, FolderID FROM Block WHERE " + where + " ORDER BY StartTime";
+            string sql = "SELECT ID, Name, BlockType, StartTime, StartTimeMs, Duration, TideXreference, TideYreference, TideZoffset, FolderID, FileName, FlagsData, MinKP, MaxKP, EstimatedSize FROM Block WHERE " + where + " ORDER BY StartTime";
             using (SqlCommand cmd = Command(sql, id))
             using (SqlDataReader rd = cmd.ExecuteReader())
                 while (rd.Read())
@@ -120,6 +127,11 @@ namespace SelroNor
                         tideYReference = Convert.ToDouble(rd[7]),
                         tideZOffset = Convert.ToDouble(rd[8]),
                         folderID = Convert.ToInt32(rd[9]),
+                        orgFilename = rd.IsDBNull(10) ? "" : rd.GetString(10),
+                        flagsData = rd.IsDBNull(11) ? 0 : Convert.ToInt32(rd[11]),
+                        MinKP = rd.IsDBNull(12) ? double.NaN : Convert.ToDouble(rd[12]),
+                        MaxKP = rd.IsDBNull(13) ? double.NaN : Convert.ToDouble(rd[13]),
+                        EstimatedSize = rd.IsDBNull(14) ? 0 : Convert.ToInt64(rd[14]),
                     });
                 }
             return list;
@@ -149,9 +161,12 @@ namespace SelroNor
         public NEDBAccess db;
         public int ID;
         public string name;
+
+        /// <summary>The entry's URL, "naviedit://server;database;ID" (as NEDBAccess.openBlock reads it).</summary>
+        public string getExternalPath() => "naviedit://" + db.dbLogin.SQLServerName + ";" + db.dbLogin.SQLDataBase + ";" + ID;
     }
 
-    public class NaviEditFolder : NaviEditEntry
+    public partial class NaviEditFolder : NaviEditEntry
     {
         public List<NaviEditFolder> getSubFolders() => db.Folders("SELECT ID, Name FROM Folder WHERE ParentID = @id ORDER BY Name", ID);
 
@@ -167,7 +182,16 @@ namespace SelroNor
         public double tideYReference;
         public double tideZOffset;
 
-        public NEDBAccess.BlockReport getReport() => new NEDBAccess.BlockReport { numLines = db.Ints("SELECT COUNT(*) FROM Report WHERE BlockID = @id", ID)[0] };
+        public NEDBAccess.BlockReport getReport()
+        {
+            var report = new NEDBAccess.BlockReport();
+            using (SqlCommand cmd = db.Command("SELECT Text FROM Report WHERE BlockID = @id", ID))
+            using (SqlDataReader rd = cmd.ExecuteReader())
+                while (rd.Read())
+                    report.lines.Add(rd.IsDBNull(0) ? "" : rd.GetString(0));
+            report.numLines = report.lines.Count;
+            return report;
+        }
 
         /// <summary>Per depth, shallowest first: depth, sound velocity, pressure, density, salinity, conductivity, temperature.</summary>
         public (double, double, double, double, double, double, double)[] getSoundVelocityAndCTDProfileForBlock(NaviEditBlock block)

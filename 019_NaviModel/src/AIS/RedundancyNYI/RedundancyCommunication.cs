@@ -96,11 +96,11 @@ namespace NaviModel.AIS.RedundancyNYI
 
         private void TcpPort_PortStateChanged(TCPConState state)
         {
-            if (state == TCPConState.OPENED)
+            if (state == TCPConState.Connected)
             {
                 CommunicationIsOpen = true;
             }
-            else if (state == TCPConState.CLOSED)
+            else if (state == TCPConState.Disconnected)
             {
                 GlobalSingleton.LogMessage("Connection lost to\nIP: " + IpAddress + "\nPort: " + Port);
                 CommunicationIsOpen = false;

@@ -191,7 +191,7 @@ namespace NaviModel.AIS.SyntheticBuoyInformation
             deleter.BuoyDeleted -= Deleter_BuoyDeleted;
             deleter.BuoyDeleteFailed -= Deleter_BuoyDeleteFailed;
             BuoyManager.Transmitter.ResponseParsed -= deleter.Transmitter_ResponseParsed;
-            SyntheticBuoyManager manager = GlobalSingleton.DataModel.GetManager<SyntheticBuoyManager>();
+            SyntheticBuoyManager manager = GlobalSingleton.DataModel.GetManager<SyntheticBuoyManager>(false);
             if (manager == null)
             {
                 return;

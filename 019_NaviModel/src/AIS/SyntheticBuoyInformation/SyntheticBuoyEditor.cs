@@ -172,7 +172,7 @@ namespace NaviModel.AIS.SyntheticBuoyInformation
 
         private void HandleHelmsman()
         {
-            SyntheticBuoyManager manager = GlobalSingleton.DataModel.GetManager<SyntheticBuoyManager>();
+            SyntheticBuoyManager manager = GlobalSingleton.DataModel.GetManager<SyntheticBuoyManager>(true);
 
             // Replaces the old node with the new one and selects it.
             manager.RemoveChild(oldBuoy, ESelectable.RemoveEvents.REMOVE);

@@ -292,7 +292,7 @@ namespace NaviModel.AIS.TCP_Communication
                     this.CommunicationIsOpen = true;
                     break;
                 
-                case TCPConState.Error:
+                case TCPConState.Reconnecting:
                     if (this.IsConnected())
                     {
                         this.CloseConnection();
@@ -305,7 +305,7 @@ namespace NaviModel.AIS.TCP_Communication
                     BuoyManager.ReceiverGNNSFixReceived = false;
                     break;
 
-                case TCPConState.Closed:
+                case TCPConState.Disconnected:
                     if (this.IsConnected())
                     {
                         this.CloseConnection();

@@ -179,7 +179,7 @@ namespace NaviModel.AIS.VirtualBuoyInformation
             // Detaches the deleter from the transmitter as well, or it would keep handling
             // responses after it finished.
             BuoyManager.Transmitter.ResponseParsed -= this.deleter.Transmitter_ResponseParsed;
-            VirtualBuoyManager manager = GlobalSingleton.DataModel.GetManager<VirtualBuoyManager>();
+            VirtualBuoyManager manager = GlobalSingleton.DataModel.GetManager<VirtualBuoyManager>(false);
 
             if (null == manager)
                 return;

@@ -35,7 +35,7 @@ namespace NaviModel.AIS.VirtualBuoyInformation
 
         public VirtualBuoyManager() : base()
         {
-            this.Name = "Virtual Buoy Manager";
+            this.EModel.Name = "Virtual Buoy Manager";
         }
 
 

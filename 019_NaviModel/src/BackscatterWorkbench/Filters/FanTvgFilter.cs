@@ -55,7 +55,7 @@ internal class FanTvgFilter : Equalization.BsFilter
       foreach (Equalization.point point in scan.points)
       {
         if (point != null)
-          this.m.add(point.a, (double) point.r, (double) point.i);
+          this.m.add(point.a, (float) point.r, (float) point.i);
       }
     }
     this.avgi = this.m.getGlobalAvg();

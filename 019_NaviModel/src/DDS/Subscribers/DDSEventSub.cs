@@ -62,7 +62,7 @@ public class DDSEventSub : RenriNixDDSSubscriberNode<VehicleEvent>
         // Adding to the event tree is marshalled to the main form thread.
         GlobalSingleton.MF_BeginInvoke(() =>
         {
-            m_EventType.AddEventNoLog(pev, false);
+            m_EventType.AddEventNoLog(pev);
         });
 
         GlobalSingleton.updateAllViews();

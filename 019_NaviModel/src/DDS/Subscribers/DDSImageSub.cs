@@ -12,7 +12,6 @@ using Alvetro.Gstreamer.Native;
 
 using Gst;
 using IDL.ALVETRO.Sensor.Camera;
-using NaviModel.NaviScan.Architecture;
 using Debug = System.Diagnostics.Debug;
 
 namespace NaviModel.DDS.Subscribers

@@ -172,7 +172,7 @@ namespace NaviModel.DDS.Subscribers
             
             // Round-trips the topic through a local because a property cannot be passed by ref.
             string topicname = TopicName;
-            ser.SerializeString(ref topicname);
+            ser.SerializeString(ref topicname, "TopicName", "");
             TopicName = topicname;
             
             if (ser.IsSaving())

@@ -230,7 +230,7 @@ namespace NaviModel.DDS.Subscribers
             
             // The topic name is written on save and read on load, before Setup needs it.
             string topicname = TopicName;
-            ser.SerializeString(ref topicname);
+            ser.SerializeString(ref topicname, "TopicName", "");
             TopicName = topicname;
             
             if (ser.IsSaving())

@@ -78,11 +78,11 @@ namespace NaviModel.DDS.Subscribers
                     // Exceptions are logged and the loop continues, so one failing handler does
                     // not end processing.
                     AlertAbout.Error("E7832", ex.Message);
-                    ECrashLog.sLogMessage("E7832 " + ex.Message);
+                    Alvetro.Utils.ECrashLog.sLogMessage("E7832 " + ex.Message);
                 }
                 catch (Exception ex)
                 {
-                    ECrashLog.sLogMessage("E7833 " + ex.Message);
+                    Alvetro.Utils.ECrashLog.sLogMessage("E7833 " + ex.Message);
                 }
                 
                 Thread.Yield();

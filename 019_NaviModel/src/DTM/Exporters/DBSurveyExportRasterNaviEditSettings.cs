@@ -7,11 +7,9 @@ namespace NaviModel.DTM.Exporters
     using Alvetro.Common.Utils;
     using SelroNor;
     using static SelroNor.AutoControl;
-    using SelroNor.ControlExt;
     using Alvetro.GDAL.Raster;
     using static Alvetro.GDAL.Raster.RasterDataTypes;
     using Alvetro.Utils;
-    using Alvetro.Utils.ELogger;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
@@ -111,7 +109,7 @@ namespace NaviModel.DTM.Exporters
                 {
                     // Only surfaces that actually have tiles are listed, so empty maps never reach
                     // the selection dialog.
-                    string[] surfaceArray = surveyDB.getAllSurfacesThatActuallyHaveTiles();
+                    var surfaceArray = surveyDB.getAllSurfacesThatActuallyHaveTiles();
                     foreach (string curSurface in surfaceArray)
                     {
                         if (addNaviEditMaps == false || DBSurveyExportRasterNaviEditSettings.IsNaviEditMapType(curSurface, this._surfaceType) == true)

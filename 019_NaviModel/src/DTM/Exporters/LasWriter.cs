@@ -65,7 +65,7 @@ namespace NaviModel.DTM.Exporters
             // Uses EPSG 4326 when the reference system has no EPSG code.
             int epsgVal = _settings.GetGeodesy().GetAlvetroReferenceSystem().RefSystemEpsg.GetValueOrDefault(4326);
             double[] projExtentsGeoTransform = DBSurveyExporterHelper.CreateRasterGeoTransform(
-                skewFactor: 0,
+                rotation_deg: 0,
                 GetTopLeftX_m(),
                 GetTopLeftY_m(),
                 cellSize_m,
@@ -206,7 +206,7 @@ namespace NaviModel.DTM.Exporters
             _header.number_of_point_records = numPointsWritten;
             _lasWriter.laszip_update_header(_header);
             if (progress != null)
-                progress.OnProgress(fraction:1, message: "Writing Las/z");
+                progress.OnProgress(1, "Writing Las/z");
         }
 
         private uint WriteLasRows(IValueProvider depthProvider, IValueProvider intensityProvider, ref List<EVector3D> depthBuffer, ref List<EVector3D> intensityBuffer, IDbSurveyExporterProgress progress)

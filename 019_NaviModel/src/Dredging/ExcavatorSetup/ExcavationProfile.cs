@@ -11,9 +11,7 @@ using static SelroNor.AutoForm;
 using Alvetro.Utils;
 using CaltaTec;
 using Alvetro.MGeodesy;
-using NaviModel.Digtrek;
 using Newtonsoft.Json;
-using PhotogrammetryUtils.GraphicsEditor;
 
 namespace NaviModel.Dredging.ExcavatorSetup
 {
@@ -185,6 +183,8 @@ namespace NaviModel.Dredging.ExcavatorSetup
             public ProfileShape() : base()
             {
             }
+            public string Name { get { return EModel.Name; } set { EModel.Name = value; } }
+
             public ProfileShape(string shapePath) : base()
             {
                 selFileInfo.filepath = shapePath;

@@ -963,7 +963,7 @@ namespace NaviModel.Dredging.ReferenceSurvey
             if (ser.IsSaving())
             {
                 var referenceGuid = GetRefSurvey().GUID;
-                ser.SerializeGuid(ref referenceGuid, "ReferenceModelGuid");
+                ser.SerializeGuid(ref referenceGuid, "ReferenceModelGuid", referenceGuid);
 
                 var referenceName = GetRefSurvey().GetName();
                 ser.SerializeString(ref referenceName, "ReferenceModelName");
@@ -971,7 +971,7 @@ namespace NaviModel.Dredging.ReferenceSurvey
 
             if (ser.IsLoading())
             {
-                ser.SerializeGuid(ref _guidRef, "ReferenceModelGuid");
+                ser.SerializeGuid(ref _guidRef, "ReferenceModelGuid", _guidRef);
                 ser.SerializeString(ref _surveyRefName, "ReferenceModelName");
             }
         }

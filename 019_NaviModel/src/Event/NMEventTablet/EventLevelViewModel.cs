@@ -16,7 +16,6 @@ using Color = System.Drawing.Color;
 using Point = System.Drawing.Point;
 using WMouseButtons = System.Windows.Forms.MouseButtons;
 using WMouseEventArgs = System.Windows.Forms.MouseEventArgs;
-using Point3d = Alvetro.Common.BasicStructure.Vector3d;
 
 namespace NaviModel.Event.NMEventTablet
 {

@@ -119,7 +119,7 @@ namespace NaviModel.GUI.Menu
             }
         }
 
-        public static EMenuButton Create(WorkspaceFunction wFun, Bitmap icon, string text = null, Dictionary<string, string> vParameters = null)
+        public static EMenuButton Create(WorkspaceFunction wFun, Bitmap icon = null, string text = null, Dictionary<string, string> vParameters = null)
         {
             // Spaces in the function text become underscores, e.g. "Open File" gives the name
             // "Open_File".

@@ -19,7 +19,7 @@ namespace NaviModel.GUI.Menu
         public VisibilityChanged OnVisibilityChanged;
 
         public EMenuContainer(string name, string text,
-            IEnumerable<EMenuItem> vItems, Bitmap icon, 
+            IEnumerable<EMenuItem> vItems, Bitmap icon = null, 
             Func<Dictionary<string, string>, string> iconFunc = null, 
             Func<Dictionary<string, string>,bool> visibilityFunc = null, 
             Func<Dictionary<string, string>, bool> enableFunc = null) 

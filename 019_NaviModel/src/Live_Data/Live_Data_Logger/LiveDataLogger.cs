@@ -5,7 +5,6 @@ using Alvetro.Utils.AlvetroIO;
 using System.Windows.Forms;
 using Alvetro.Common.ESerializer;
 using Alvetro.Utils.LiveData;
-using Alvetro.Utils.AlvetroIO.Resource;
 
 namespace NaviModel.Live_Data.Live_Data_Logger {
     /// <summary>
@@ -146,7 +145,7 @@ namespace NaviModel.Live_Data.Live_Data_Logger {
 
         public override void GetDynamicGrid(dynamicGridContent dgc) {
             base.GetDynamicGrid(dgc);
-            var uriDynEntry = dgc.addIOPort("Logging Path", ref uri, "Choose where the data should be logged to", EIOPortSelect.Schemes.FILE | EIOPortSelect.Schemes.SAMBA1 | EIOPortSelect.Schemes.TCP);
+            var uriDynEntry = dgc.addIOPort("Logging Path", ref uri, "Choose where the data should be logged to", SelroNor.IOselector.EIOPortSelect.Schemes.File | SelroNor.IOselector.EIOPortSelect.Schemes.SAMBA1 | SelroNor.IOselector.EIOPortSelect.Schemes.TCP);
             uriDynEntry.onPreChanged += OnUriPreChanged;
             logger.GetDynamicGrid(dgc);
         }

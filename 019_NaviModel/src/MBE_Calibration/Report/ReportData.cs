@@ -101,45 +101,45 @@ namespace NaviModel.MBE_Calibration.Report
         public ProjectInfoPage.ProjectInfoPageSettings GetProjectInfoSettings()
         {
             return new Report.ProjectInfoPage.ProjectInfoPageSettings(
-                image: image,
-                sProjectName: sProjectName,
-                sProjectID: sProjectID,
-                sClient: sClient,
-                sCompany: sCompany,
-                sArea: sArea,
-                sComments: sComments
+                image,
+                sProjectName,
+                sProjectID,
+                sClient,
+                sCompany,
+                sArea,
+                sComments
                 );
         }
 
         public ResultPage.ResultPageSettings GetResultPageSettings()
         {
             return new ResultPage.ResultPageSettings(
-                vDefaultSlides: vDefaultSlides,
-                vUserSlides: vUserSlides,
-                GenerateCalibrationGraphs: GenerateCalibrationGraphs,
-                GotDataForSetup: GotDataForSetup,
-                bIncludeCalibrationGraphs: bIncludeCalibrationGraphs,
-                images: images);
+                vDefaultSlides,
+                vUserSlides,
+                GenerateCalibrationGraphs,
+                GotDataForSetup,
+                bIncludeCalibrationGraphs,
+                images);
         }
 
         public SensorPageSettings GetSensorPageSettings()
         {
             return new SensorPageSettings(
-                vSensors: vSensors,
-                m_vBlockSoundVelocity: m_vBlockSoundVelocity,
-                m_vBlockTide: m_vBlockTide,
-                sSoundVelocityPolicy: sSoundVelocityPolicy,
-                sTidePolicy: sTidePolicy
+                vSensors,
+                m_vBlockSoundVelocity,
+                m_vBlockTide,
+                sSoundVelocityPolicy,
+                sTidePolicy
                 );
         }
 
         public Report.ProfilePage.ProfilePageSettings GetProfilePageSettings()
         {
             return new Report.ProfilePage.ProfilePageSettings(
-                vCrossProfiles: vCrossProfiles,
-                vLongProfiles: vLongProfiles,
-                bIncludeCrossProfile: bIncludeCrossProfile,
-                bIncludeLongProfile: bIncludeLongProfile
+                vCrossProfiles,
+                vLongProfiles,
+                bIncludeCrossProfile,
+                bIncludeLongProfile
                 );
         }
 

@@ -80,9 +80,9 @@ namespace NaviModel.MOVE3.Config
         {
             switch (dirUnit)
             {
-                case DirectionUnits.Decimal:
+                case DirectionUnits.Degree:
                     return MOVE3COMLib.move3AngleUnit.cAngleDeg;
-                case DirectionUnits.Grad:
+                case DirectionUnits.Grade:
                     return MOVE3COMLib.move3AngleUnit.cAngleGon;
                 case DirectionUnits.Mils:
                 // Sexagesimal is not mapped to cAngleDMS here even though AngleUnitTypes has DMS;

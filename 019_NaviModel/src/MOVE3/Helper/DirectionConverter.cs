@@ -22,11 +22,11 @@ namespace NaviModel.MOVE3.Helper
         {
             switch (GlobalUnitScheme.GetDirectionUnit())
             {
-                case UnitScheme.DirectionUnits.deg:
+                case UnitScheme.DirectionUnits.Degree:
                     return val*Deg_to_rad;
-                case UnitScheme.DirectionUnits.gradian:
+                case UnitScheme.DirectionUnits.Grade:
                     return val*gon_to_rad;
-                case UnitScheme.DirectionUnits.rad:
+                case UnitScheme.DirectionUnits.Radians:
                     return val;
                 default:
                     return double.NaN;
@@ -37,11 +37,11 @@ namespace NaviModel.MOVE3.Helper
         {
             switch (GlobalUnitScheme.GetDirectionUnit())
             {
-                case UnitScheme.DirectionUnits.deg:
+                case UnitScheme.DirectionUnits.Degree:
                     return val*Rad_to_deg;
-                case UnitScheme.DirectionUnits.gradian:
+                case UnitScheme.DirectionUnits.Grade:
                     return val*rad_to_gon;
-                case UnitScheme.DirectionUnits.rad:
+                case UnitScheme.DirectionUnits.Radians:
                     return val;
                 default:
                     return double.NaN;
@@ -58,11 +58,11 @@ namespace NaviModel.MOVE3.Helper
 
             switch (GlobalUnitScheme.GetDirectionUnit())
             {
-                case UnitScheme.DirectionUnits.deg:
+                case UnitScheme.DirectionUnits.Degree:
                     return val * Deg_to_rad;
-                case UnitScheme.DirectionUnits.gradian:
+                case UnitScheme.DirectionUnits.Grade:
                     return val * gon_to_rad;
-                case UnitScheme.DirectionUnits.rad:
+                case UnitScheme.DirectionUnits.Radians:
                     return val;
                 default:
                     return double.NaN;
@@ -75,11 +75,11 @@ namespace NaviModel.MOVE3.Helper
 
             switch (GlobalUnitScheme.GetDirectionUnit())
             {
-                case UnitScheme.DirectionUnits.deg:
+                case UnitScheme.DirectionUnits.Degree:
                     return val * Rad_to_deg;
-                case UnitScheme.DirectionUnits.gradian:
+                case UnitScheme.DirectionUnits.Grade:
                     return val * rad_to_gon;
-                case UnitScheme.DirectionUnits.rad:
+                case UnitScheme.DirectionUnits.Radians:
                     return val;
                 default:
                     return double.NaN;

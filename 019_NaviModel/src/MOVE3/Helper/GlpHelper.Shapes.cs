@@ -10,6 +10,26 @@ namespace NaviModel.MOVE3.Helper
         private const int EllipseSegments = 64;
 
         /// <summary>
+        /// Arrow head on the line from posFrom_cm to posTo_cm (centimetres) at fraction of its
+        /// length (0.5: the middle), pointing towards posTo_cm: two strokes 10 pixels long, in the
+        /// horizontal plane (in a vertical plane for a vertical line).
+        /// </summary>
+        public static void DrawDirectionArrow(GLParameters glp, EVector3D posFrom_cm, EVector3D posTo_cm, double fraction, Color color)
+        {
+            EVector3D d = posTo_cm - posFrom_cm;
+            double length = d.Length;
+            if (length <= 0) return;
+            EVector3D u = d * (1.0 / length);
+            EVector3D tip = posFrom_cm + d * fraction;
+            double size_cm = glp.Camera.LogicSizeFast_cm(10, tip);
+            EVector3D side = new EVector3D(-u.y, u.x, 0);
+            if (side.Length < 1e-6) side = new EVector3D(1, 0, 0);
+            side = side * (0.5 * size_cm / side.Length);
+            glp.DrawLine(tip, tip - u * size_cm + side, color, 1.0);
+            glp.DrawLine(tip, tip - u * size_cm - side, color, 1.0);
+        }
+
+        /// <summary>
         /// Error ellipse at pos (metres): the horizontal ellipse of the two axes turned by the
         /// orientation (as DrawEllipse3DAxis turns them), and, with a vertical axis, the vertical
         /// ellipse through the major axis.

@@ -163,7 +163,7 @@ namespace NaviModel.MOVE3.Helper
         public static void DrawBoundingboxPlaneAtZ(GLParameters Glp, EBoundingBox boundingBox, double z_m, Color color, 
             double transparency_pct = 20.0)
         {
-            eGl.PushAttributes(eGl.AttributeMask.ColorBuffer);
+            eGl.PushAttributes(eGl.AttributeMask.ColorBufferBit);
             // Alpha is the percentage scaled to 0..255, e.g. 20 % gives 51; the attribute push
             // limits the colour change to this call.
             eGl.glColor(Color.FromArgb((byte)(transparency_pct * 255 / 100), color));

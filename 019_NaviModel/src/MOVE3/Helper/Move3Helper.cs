@@ -169,7 +169,7 @@ namespace NaviModel.MOVE3.Helper
                     if (IsUtmSouth(alvetroProjection.Name))
                         return move3ProjectionType.cProjectionUTM_SOUTH;
                     return move3ProjectionType.cProjectionTM;
-                case Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes.STEREOGRAPHIC:
+                case Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes.OBLIQUE_STEREOGRAPHIC:
                     return move3ProjectionType.cProjectionSTEREOGRAPHIC;
                 case Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes.AZIMUTHAL_EQUIDISTANT:
                     return move3ProjectionType.cProjectionSTEREOGRAPHIC;
@@ -179,13 +179,13 @@ namespace NaviModel.MOVE3.Helper
                     return move3ProjectionType.cProjectionUTM_NORTH;
                 case Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes.UTM_SOUTH:
                     return move3ProjectionType.cProjectionUTM_SOUTH;
-                case Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes.GAUSS_KRUGER:
+                case Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes.GAUSS_KRUEGER:
                     return move3ProjectionType.cProjectionGAUSS_KRUGER;
-                case Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes.RD:
+                case Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes.RD_STEREOGRAPHIC:
                     return move3ProjectionType.cProjectionRD;
-                case Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes.LAMBERT_2:
+                case Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes.LAMBERTS_CONICAL:
                     return move3ProjectionType.cProjectionLAMBERT2;
-                case Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes.LAMBERT_1:
+                case Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes.LAMBERTS_CONICAL_ONE:
                     return move3ProjectionType.cProjectionLAMBERT1;
                 // All of these types are passed on as the local projection type.
                 case Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes.LOCAL:
@@ -204,7 +204,7 @@ namespace NaviModel.MOVE3.Helper
         {
             AlvetroReferenceSystem alvetroReferenceSystem = dataModel.GetGeodesy().GetAlvetroReferenceSystem();
             AlvetroReferenceSystem.AlvetroProjection alvetroProj = alvetroReferenceSystem.Projection;
-            AlvetroReferenceSystem.AlvetroDatum alvetroDatum = alvetroReferenceSystem.DatumShift;
+            AlvetroReferenceSystem.AlvetroDatumShift alvetroDatum = alvetroReferenceSystem.DatumShift;
             AlvetroReferenceSystem.AlvetroEllipsoid alvetroEllipsoid = alvetroReferenceSystem.Ellipsoid;
             
             // The ellipsoid is always marked as user-defined, and its name, inverse flattening and

@@ -50,7 +50,7 @@ namespace NaviModel.MissionPlan.BusinessLogic
                         // when absent.
                         var id1 = xInstrumentElement.Elements().FirstOrDefault(o => o.Name == "Id")?.Value ?? "";
 
-                        var instrumentValueConfigs = new List<MissionPlan.Datamodel.MissionPlanning.Instrument.InstrumentValueConfig>();
+                        var instrumentValueConfigs = new List<Datamodel.MissionPlanning.Instrument.InstrumentValueConfig>();
 
                         foreach (var xPropertyElement in xInstrumentElement.Elements())
                         {

@@ -257,7 +257,7 @@ namespace NaviModel.MissionPlan.BusinessLogic
                                 newInstrument.SetEnabled(preInstruments[i].GetEnabled());
 
                                 var serializedAttributes = JsonConvert.SerializeObject(preInstruments[i].Model.Attributes);
-                                newInstrument.Attributes = JsonConvert.DeserializeObject<List<InstrumentValueConfig>>(serializedAttributes);
+                                newInstrument.Attributes = JsonConvert.DeserializeObject<List<Datamodel.MissionPlanning.Instrument.InstrumentValueConfig>>(serializedAttributes);
 
                                 // This overwrites the JSON copy made just above, so the
                                 // cloneAttributes result is what remains.

@@ -69,7 +69,7 @@ namespace NaviModel.MissionPlan.ExportBehaviors
         }
       }
 
-      if (drix.exportType == IDrix.iDrixExportTypes.geojson)
+      if (drix.exportType == IDrix.iDrixExportTypes.GeoJSON)
       {
         return result;
       }
@@ -132,7 +132,7 @@ namespace NaviModel.MissionPlan.ExportBehaviors
 
       // If the export type is neither geojson nor GPRTX, an empty string is sent.
       string s = "";
-      if (iDrix.exportType == IDrix.iDrixExportTypes.geojson)
+      if (iDrix.exportType == IDrix.iDrixExportTypes.GeoJSON)
       {
         s = ExportGeoJson(target, exportSettings, list);
       }

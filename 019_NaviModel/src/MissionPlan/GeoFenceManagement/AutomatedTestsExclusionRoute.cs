@@ -33,7 +33,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
             // The route manager is fetched through GetRunlineManager, so routes land in whatever
             // manager the data model returns for runlines, not the MissionPlan manager used by
             // CreateHackerGrid.
-            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager();
+            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager(true);
             // A fresh Guid on every call means running the same setup twice creates a second,
             // separate route with the same name.
             Guid routeId = Guid.NewGuid();
@@ -57,7 +57,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
                 new EVector3D(-1000,1000,00) + offset,
             }), 2);
 
-            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager();
+            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager(true);
             Guid routeId = Guid.NewGuid();
             routeManager.CreateNewRoute("TestSinglePointTouchingExclusionZone", new List<EVector3D>
             {
@@ -78,7 +78,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
                 new EVector3D(-1000,1000,00) + offset,
             }), 2);
 
-            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager();
+            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager(true);
             Guid routeId = Guid.NewGuid();
             routeManager.CreateNewRoute("TestEdgeSegmentTouchingExclusionZone", new List<EVector3D>
             {
@@ -101,7 +101,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
                 new EVector3D(1000,2000,0) + offset,
             }), 2);
 
-            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager();
+            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager(true);
             Guid routeId = Guid.NewGuid();
             routeManager.CreateNewRoute("TestMovedPoints2", new List<EVector3D>
             {
@@ -127,7 +127,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
                 new EVector3D(-1000,1000,00) + offset,
             }), 2);
 
-            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager();
+            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager(true);
             Guid routeId = Guid.NewGuid();
             routeManager.CreateNewRoute("TestRouteStartingOnEdgeStayingInside", new List<EVector3D>
             {
@@ -144,7 +144,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
                 new EVector3D(-1000,1000,00) + offset,
             }), 2);
 
-            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager();
+            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager(true);
             Guid routeId = Guid.NewGuid();
             routeManager.CreateNewRoute("TestRouteStartingOnEdgeLeavingOut", new List<EVector3D>
             {
@@ -172,7 +172,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
                 new EVector3D(-500,1000,00) + offset,
             }), 2);
 
-            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager();
+            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager(true);
             Guid routeId = Guid.NewGuid();
             routeManager.CreateNewRoute("TestRouteStartingOnEdgeLeavingIntersectionOtherEZ", new List<EVector3D>
             {
@@ -193,7 +193,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
                 new EVector3D(-1000,1000,00) + offset,
             }), 2);
 
-            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager();
+            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager(true);
             Guid routeId = Guid.NewGuid();
             routeManager.CreateNewRoute("TestRouteStartingOnEdgeStayingInsideOnEdge", new List<EVector3D>
             {
@@ -213,7 +213,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
                 new EVector3D(-1000,1000,00) + offset,
             }), 2);
 
-            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager();
+            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager(true);
             Guid routeId = Guid.NewGuid();
             routeManager.CreateNewRoute("TestRouteStartingOnEdgeExitingOnBase", new List<EVector3D>
             {
@@ -237,7 +237,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
                 new EVector3D(1000,2000,0) + offset,
             }), 2);
 
-            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager();
+            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager(true);
             Guid routeId = Guid.NewGuid();
             // Same shape as TestMovedPoints2 but at y = 2500 with a last point of (700,2700), so
             // the route passes through the zone's span rather than staying under it.
@@ -266,7 +266,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
                 new EVector3D(1000,2000,0) + offset,
             }), 2);
 
-            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager();
+            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager(true);
             Guid routeId = Guid.NewGuid();
             // The full double precision of these literals is part of the case. Rounding them would
             // turn it back into SetupTestMovedPointsCrossing.
@@ -298,7 +298,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
                 new EVector3D(-2821.78307219312,4170.15533461202,0) + offset
             }), 2);
 
-            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager();
+            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager(true);
             Guid routeId = Guid.NewGuid();
             routeManager.CreateNewRoute("TestWeirdCaseFromMfsTroublesomeLine", new List<EVector3D>
             {
@@ -321,7 +321,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
                 new EVector3D(-2821.78307219312,4170.15533461202,0) + offset
             }), 2);
 
-            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager();
+            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager(true);
             Guid routeId = Guid.NewGuid();
             // The first two points equal the route of SetupTestWeirdCaseFromMfsTroublesomeLine.
             // The remaining four extend it into several more crossings of the same zone.
@@ -366,7 +366,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
                 new EVector3D(-2821.78307219312,4170.15533461202,0) + offset
             }), 2);
 
-            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager();
+            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager(true);
             Guid routeId = Guid.NewGuid();
             // The blank lines split the points into three groups. The middle six are the route of
             // SetupTestWeirdCaseFromMfs, with one extra point added before and one after.
@@ -407,7 +407,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
                 new EVector3D(500,1000,00) + offset,
             }), 2);
 
-            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager();
+            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager(true);
             Guid routeId = Guid.NewGuid();
             routeManager.CreateNewRoute("TestDoubleIntersection", new List<EVector3D>
             {
@@ -432,7 +432,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
                 new EVector3D(1000,1000,00) + offset,
             }), 2);
 
-            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager();
+            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager(true);
 
             // Route 1
             Guid routeId = Guid.NewGuid();
@@ -483,7 +483,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
                 new EVector3D(798.442239361665, -204.891218459317,0),
                 new EVector3D(798.442239361665, -204.891218459317,-500),
             }), 2);
-            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager();
+            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager(true);
 
             Guid id = Guid.NewGuid();
             var points = new List<EVector3D>
@@ -574,7 +574,7 @@ new EVector3D(14.3500360476748, -2.55284387792792, 2),
                 new EVector3D(1000,2000,0),
             }), 2);
 
-            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager();
+            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager(true);
 
             Guid routeId1 = Guid.NewGuid();
             routeManager.CreateNewRoute("EdgeCase-moving-cross", new List<EVector3D>
@@ -619,7 +619,7 @@ new EVector3D(14.3500360476748, -2.55284387792792, 2),
                 new EVector3D(-1000,1000,00),
             }), 2);
 
-            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager();
+            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager(true);
 
             Guid routeId0 = Guid.NewGuid();
             routeManager.CreateNewRoute("EdgeCase0-reverse", new List<EVector3D>
@@ -677,7 +677,7 @@ new EVector3D(14.3500360476748, -2.55284387792792, 2),
                 new EVector3D(1000,1000,00),
             }), 2);
 
-            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager();
+            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager(true);
 
             Guid routeId = Guid.NewGuid();
             routeManager.CreateNewRoute("Beginning Polyline", new List<EVector3D>
@@ -734,7 +734,7 @@ new EVector3D(14.3500360476748, -2.55284387792792, 2),
                     }),
                 2);
 
-            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager();
+            IRouteManager routeManager = GlobalSingleton.DataModel.GetRunlineManager(true);
 
             Guid routeId = Guid.NewGuid();
             routeManager.CreateNewRoute("Edge Case 3", new List<EVector3D>
@@ -779,7 +779,7 @@ new EVector3D(14.3500360476748, -2.55284387792792, 2),
             CreateHackerExclusionZone(CreateHackerRunlineDigitizedLine());
             // The runline goes through RunlineManager obtained via GetManager, not through
             // GetRunlineManager.
-            var runlineManager = GlobalSingleton.DataModel.GetManager<RunlineManager>();
+            var runlineManager = GlobalSingleton.DataModel.GetManager<RunlineManager>(true);
             runlineManager.CreateNewRunline("Hacker Runline", new List<EVector3D> { new EVector3D(-200,300), new EVector3D(200,300) }, 0, false, false);
 
             // Removal runs after the new items are created, so it only ever deletes a grid named
@@ -924,7 +924,7 @@ new EVector3D(14.3500360476748, -2.55284387792792, 2),
             var digitizedLine = new EDigitizedLine(points, 1);
             digitizedLine.EModel.Name = name;
 
-            var linesManager = GlobalSingleton.DataModel.GetManager<LinesManager>();
+            var linesManager = GlobalSingleton.DataModel.GetManager<LinesManager>(true);
             linesManager.AddChild(digitizedLine, true);
             GlobalSingleton.DataModel.Select(digitizedLine);
             return digitizedLine;
@@ -941,7 +941,7 @@ new EVector3D(14.3500360476748, -2.55284387792792, 2),
                 1);
             digitizedLine.EModel.Name = "Hacker Line";
 
-            var linesManager = GlobalSingleton.DataModel.GetManager<LinesManager>();
+            var linesManager = GlobalSingleton.DataModel.GetManager<LinesManager>(true);
             linesManager.AddChild(digitizedLine, true);
             GlobalSingleton.DataModel.Select(digitizedLine);
             return digitizedLine;
@@ -952,7 +952,7 @@ new EVector3D(14.3500360476748, -2.55284387792792, 2),
             var digitizedLine = new EDigitizedLine(GetHackerDigitizedLinePoints(), 1);
             digitizedLine.EModel.Name = "Hacker Line";
 
-            var linesManager = GlobalSingleton.DataModel.GetManager<LinesManager>();
+            var linesManager = GlobalSingleton.DataModel.GetManager<LinesManager>(true);
             linesManager.AddChild(digitizedLine, true);
             GlobalSingleton.DataModel.Select(digitizedLine);
             return digitizedLine;

@@ -507,7 +507,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
         /// </summary>
         public override void DrawGL(GLParameters glp)
         {
-            eGl.PushAttributes(eGl.AttributeMask.COLOR, eGl.AttributeMask.LINE);
+            eGl.PushAttributes(eGl.AttributeMask.CurrentBit, eGl.AttributeMask.LineBit);
             
             // Max_XY and XMax are computed here but not used later in this method.
             double Max_XY = Math.Max(glp.Camera.screenWidth_m, glp.Camera.screenHeight_m) * 100 / GridStyler.max_ticks * 0.01;
@@ -532,7 +532,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
             base.DrawGL(glp);
             eGl.PopAttributes();
 
-            eGl.PushAttributes(eGl.AttributeMask.COLOR);
+            eGl.PushAttributes(eGl.AttributeMask.CurrentBit);
             eGl.LineWidth(getCurrentLineWidth(this));
             DrawShortcuts(glp);
             eGl.PopAttributes();
@@ -573,7 +573,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
             var target = camera.TargetENZ_cm;
 
             //Drawing the grid
-            eGl.PushAttributes(eGl.AttributeMask.COLOR);
+            eGl.PushAttributes(eGl.AttributeMask.CurrentBit);
             eGl.PushMatrix();
             eGl.glTranslate(-camera.TargetENZ_cm + zeroPoint);
             //Turning this by 90 degrees (counterclockwise)
@@ -664,7 +664,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
                         eGl.glVertex(XMax, 0, current_z - z0);
                         eGl.End();
 
-                        eGl.DrawString(XMax, 0, current_z - z0, current_number.ToString(), 0.0, drawAngle, size_shrink, size_shrink, eGl.xAlign.xAlignRight, eGl.yAlign.yAlignCenter, null, false);
+                        eGl.DrawString(XMax, 0, current_z - z0, current_number.ToString(), 0.0, drawAngle, size_shrink, size_shrink, eGl.xAlign.Right, eGl.yAlign.Middle, null, false);
                     }
                     else marking_mode++;
                     if (i == 0) break;
@@ -702,7 +702,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
                         eGl.glVertex(current_x, 0, ZMax2 - z0);
                         eGl.End();
 
-                        eGl.DrawString(current_x, 0, ZMin - z0, current_number.ToString(), 0.0, drawAngle, size_shrink, size_shrink, eGl.xAlign.xAlignCenter, eGl.yAlign.yAlignBottom, null, false);
+                        eGl.DrawString(current_x, 0, ZMin - z0, current_number.ToString(), 0.0, drawAngle, size_shrink, size_shrink, eGl.xAlign.Middle, eGl.yAlign.Bottom, null, false);
 
                     }
                     else marking_mode++;
@@ -743,7 +743,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
             var target = camera.TargetENZ_cm;
 
             //Drawing the grid
-            eGl.PushAttributes(eGl.AttributeMask.COLOR);
+            eGl.PushAttributes(eGl.AttributeMask.CurrentBit);
             eGl.PushMatrix();
             eGl.glTranslate(-camera.TargetENZ_cm + zeroPoint);
             eGl.Rotate(-cameraAngle, 0, 0, 1.0);
@@ -826,7 +826,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
                         eGl.glVertex(XMax, 0, current_z - z0);
                         eGl.End();
 
-                        eGl.DrawString(XMax, 0, current_z - z0, current_number.ToString(), 0.0, drawAngle, size_shrink, size_shrink, eGl.xAlign.xAlignRight, eGl.yAlign.yAlignCenter, null, false);
+                        eGl.DrawString(XMax, 0, current_z - z0, current_number.ToString(), 0.0, drawAngle, size_shrink, size_shrink, eGl.xAlign.Right, eGl.yAlign.Middle, null, false);
                     }
                     else marking_mode++;
                     if (i == 0) break;
@@ -864,7 +864,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
                         eGl.glVertex(current_x, 0, ZMax2 - z0);
                         eGl.End();
 
-                        eGl.DrawString(current_x, 0, ZMin - z0, current_number.ToString(), 0.0, drawAngle, size_shrink, size_shrink, eGl.xAlign.xAlignCenter, eGl.yAlign.yAlignBottom, null, false);
+                        eGl.DrawString(current_x, 0, ZMin - z0, current_number.ToString(), 0.0, drawAngle, size_shrink, size_shrink, eGl.xAlign.Middle, eGl.yAlign.Bottom, null, false);
 
                     }
                     else marking_mode++;

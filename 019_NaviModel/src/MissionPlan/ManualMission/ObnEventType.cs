@@ -1,6 +1,5 @@
 using Alvetro.Common.ESerializer;
 using SelroNor;
-using EMWCore.LogManager;
 using NaviModel.ActionItems;
 using NaviModel.Event;
 using NaviModel.OceanBottomNode;

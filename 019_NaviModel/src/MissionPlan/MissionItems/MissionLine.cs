@@ -144,12 +144,12 @@ namespace NaviModel.MissionPlan.MissionItems
             base.GetTreeNodeInfo(tni);
 
             if (IsCompleted())
-                tni.status_bulps.Add(Type.Green, "Completed");
+                tni.status_bulps.Add(StatusBulbs.Type.Green, "Completed");
             if (GetChildren<MissionWaypoint>()?.All(o => o.IsAccepted()) == true)
-                tni.status_bulps.Add(Type.Orange, "Accepted");
+                tni.status_bulps.Add(StatusBulbs.Type.Orange, "Accepted");
             if (IsCurrent())
             {
-                tni.status_bulps.Add(Type.Orange, "Started");
+                tni.status_bulps.Add(StatusBulbs.Type.Orange, "Started");
                 tni.sequenceMessage = "Current " + tni.sequenceMessage;
             }
 
@@ -380,7 +380,7 @@ namespace NaviModel.MissionPlan.MissionItems
             {
                 // Line width is pushed and popped so the width change does not leak into later
                 // drawing.
-                eGl.PushAttributes(eGl.AttributeMask.ColourBufferBit);
+                eGl.PushAttributes(eGl.AttributeMask.ColorBufferBit);
                 eGl.LineWidth(getCurrentLineWidth(this, 1));
                 pa.m_bDrawAttributeDirection = true;
                 pa.SetColor(Color.LightBlue);
@@ -452,7 +452,7 @@ namespace NaviModel.MissionPlan.MissionItems
 
         public override Boolean getPolylineCollection(PolylineCollectionParameters pcp)
         {
-            if (pcp.t == PolylineCollectionParameters.polylineTask.setDefaultValues)
+            if (pcp.t == PolylineCollectionParameters.polylineTask.collectCapabilities)
             {
                 pcp.canApplyChanges = false;
                 pcp.isBoundary = false;

@@ -149,7 +149,7 @@ namespace NaviModel.MissionPlan.MissionItems
 				if (pls.startKP == pls.endKP)
 					pls.endKP = pls.startKP + pls.TotalDistance_m * 0.001;
 				// Only the first line is marked as the main line; every line is a production line.
-				var runline = container?.AddNewRunlineFromPoints(line.m_vPointList_cm, pls.startKP, pls.endKP, Alvetro.GeneralObject.GRunline.RunlineTypes.ProductionLine | (i == 0 ? Alvetro.GeneralObject.GRunline.RunlineTypes.MainLine : Alvetro.GeneralObject.GRunline.RunlineTypes.None), pls.lineDistance, lineName, true);
+				var runline = container?.AddNewRunlineFromPoints(line.m_vPointList_cm, pls.startKP, pls.endKP, Alvetro.GeneralObject.GRunline.RunlineTypes.ProductionLine | (i == 0 ? Alvetro.GeneralObject.GRunline.RunlineTypes.MainLine : Alvetro.GeneralObject.GRunline.RunlineTypes.NONE), pls.lineDistance, lineName, true);
 
 
 
@@ -178,7 +178,7 @@ namespace NaviModel.MissionPlan.MissionItems
 		{
 			base.GetDynamicGrid(dgc);
 
-			var v = dgc.addReference("Runline Container", _runlineContainerRef);
+			var v = dgc.addReference("Runline Container", _runlineContainerRef, "");
 			v.onChanged += OnOwnerReferenceChanged;
 		}
 

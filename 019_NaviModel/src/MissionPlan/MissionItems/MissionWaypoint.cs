@@ -635,7 +635,7 @@ namespace NaviModel.MissionPlan.MissionItems
                 {
                     v.Check2("Use Speed", ref UseSpeed);
                     if (UseSpeed)
-                        v.JekDoubleSpeed("Speed", () => { return EModel.speed_mps; }, newValue => { EModel.speed_mps = newValue; }, MissionPlanningUtils.GetErrorSpeedAndSpecifyMinMaxInKnot(EModel.speed_mps));
+                        v.JekDoubleSpeed("Speed", () => { return EModel.speed_mps; }, newValue => { EModel.speed_mps = newValue; }, MissionPlanningUtils.GetErrorSpeedAndSpecifyMinMaxInKnot(EModel.speed_mps, 0, 20));
                     v.Check2("Use Vertical value", ref UseVerticalValue);
                     if (UseVerticalValue)
                         v.JekDoubleZ("Vertical value", ref verticalValue, MissionPlanningUtils.GetError(verticalValue, 0, 3000));
@@ -653,7 +653,7 @@ namespace NaviModel.MissionPlan.MissionItems
                         v.JekDoubleZ("Vertical value", ref verticalValue, MissionPlanningUtils.GetError(verticalValue, 0, 3000));
                     v.Check2("Use Speed", ref UseSpeed);
                     if (UseSpeed)
-                        v.JekDoubleSpeed("Speed", () => { return EModel.speed_mps; }, newValue => { EModel.speed_mps = newValue; }, MissionPlanningUtils.GetErrorSpeedAndSpecifyMinMaxInKnot(EModel.speed_mps));
+                        v.JekDoubleSpeed("Speed", () => { return EModel.speed_mps; }, newValue => { EModel.speed_mps = newValue; }, MissionPlanningUtils.GetErrorSpeedAndSpecifyMinMaxInKnot(EModel.speed_mps, 0, 20));
                     GetPitchRollHeadingSettings(v);
                     useHoverTimeHorProxRadiusAndVerProxRadius(v);
                 }
@@ -665,7 +665,7 @@ namespace NaviModel.MissionPlan.MissionItems
                     v.JekDoubleXY("Up to Object", ref up, MissionPlanningUtils.GetError(up, -10000, 10000));
                     v.Check2("Use Speed", ref UseSpeed);
                     if (UseSpeed)
-                        v.JekDoubleSpeed("Speed", () => { return EModel.speed_mps; }, newValue => { EModel.speed_mps = newValue; }, MissionPlanningUtils.GetErrorSpeedAndSpecifyMinMaxInKnot(EModel.speed_mps));
+                        v.JekDoubleSpeed("Speed", () => { return EModel.speed_mps; }, newValue => { EModel.speed_mps = newValue; }, MissionPlanningUtils.GetErrorSpeedAndSpecifyMinMaxInKnot(EModel.speed_mps, 0, 20));
                     v.Check2("Use Heading Roll Pitch Relative Object", ref useHeadingRollPitchRelativeObject);
                     if (useHeadingRollPitchRelativeObject)
                     {
@@ -692,7 +692,7 @@ namespace NaviModel.MissionPlan.MissionItems
                         v.JekDoubleZ("Vertical value", ref verticalValue, MissionPlanningUtils.GetError(verticalValue, 0, 3000));
                     v.Check2("Use Speed", ref UseSpeed);
                     if (UseSpeed)
-                        v.JekDoubleSpeed("Speed", () => { return EModel.speed_mps; }, newValue => { EModel.speed_mps = newValue; }, MissionPlanningUtils.GetErrorSpeedAndSpecifyMinMaxInKnot(EModel.speed_mps));
+                        v.JekDoubleSpeed("Speed", () => { return EModel.speed_mps; }, newValue => { EModel.speed_mps = newValue; }, MissionPlanningUtils.GetErrorSpeedAndSpecifyMinMaxInKnot(EModel.speed_mps, 0, 20));
                     v.Double("Opening Angle (deg)", ref OpeningAngle, "deg", 1, MissionPlanningUtils.GetError(OpeningAngle, 0, 180));
                     // The offset may be negative, from -100 to 100.
                     v.DoubleWithXYUnit("Max Track Offset", ref MaxTrackOffset, 1, MissionPlanningUtils.GetError(MaxTrackOffset, -100, 100));

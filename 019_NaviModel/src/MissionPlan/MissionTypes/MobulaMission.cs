@@ -194,7 +194,7 @@ namespace NaviModel.MissionPlan.MissionTypes
                 List<string> lastBehaviors = settings.GetWaypointIds();
                 if (currentActionId == lastBehaviors.LastOrDefault())
                 {
-                    MissionControlItem currentMissionBehavior = GetMissionWaypoint(currentActionId);
+                    RovMission.MissionBehavior currentMissionBehavior = GetMissionWaypoint(currentActionId);
                     currentMissionBehavior.SetCompleted();
                     settings.SetCurrent("-1");
                 }

@@ -74,7 +74,7 @@ namespace NaviModel.MissionPlan.SaberToothMissionPlan
             // link already in place.
             AddChild(m);
             m.InitializeMission();
-            ESelectable.Refresh(this);
+            Refresh(this);
         }
 
         public new static string s_GetTypeName()

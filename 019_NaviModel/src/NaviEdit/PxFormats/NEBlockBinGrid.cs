@@ -7,13 +7,9 @@ using System.Drawing.Drawing2D;
 using System.Linq;
 using System.Text;
 using SelroNor;
-using SelroNor.DynamicGrid;
 using static SelroNor.InfoWindow;
-using SelroNor.NodeMove;
 using static SelroNor.StatusBulbs;
-using SelroNor.TreeManip;
 using Alvetro.Common.MGeometry;
-using Alvetro.GDAL.Vector;
 using Alvetro.Utils;
 using CaltaTec;
 using NaviModel.ActionItems;
@@ -21,6 +17,7 @@ using NaviModel.Pointcloud.Database;
 using NaviModel.Workspace;
 using Alvetro.MGeodesy;
 using Alvetro.MGeodesy.Definitions;
+using Alvetro.GDAL.Vector;
 using IExportPolylineExtras = NaviModel.PolylineCollectionParameters.IExportPolylineExtras;
 
 
@@ -887,7 +884,7 @@ namespace NaviModel.NaviEdit.PxFormats
             // Attributes and the matrix are pushed before the colour and line width change, so
             // later drawing is not affected. The pops at the end must stay paired with these
             // pushes.
-            eGl.PushAttributes(eGl.AttributeMask.ENABLE_BIT, eGl.AttributeMask.HINT_BIT);
+            eGl.PushAttributes(eGl.AttributeMask.EnableBit, eGl.AttributeMask.HintBit);
 
             EVector3D eyeToTarget = glp.Camera.TargetENZ_cm;
 
@@ -940,10 +937,10 @@ namespace NaviModel.NaviEdit.PxFormats
             // size.
             double len_cm = Glp.Camera.LogicSize_cm(50, p_cm);
 
-            Point p1 = Glp.Camera.ProjectToScreen(p_cm);
+            var p1 = Glp.Camera.ProjectToScreen(p_cm);
 
             eGl.PushMatrix();
-            eGl.PushAttributes(eGl.AttributeMask.ENABLE_BIT, eGl.AttributeMask.HINT_BIT);
+            eGl.PushAttributes(eGl.AttributeMask.EnableBit, eGl.AttributeMask.HintBit);
             eGl.glColor(axisColor);
             eGl.LineWidth(axisWidth_px);
             // Vertices are drawn relative to the camera target (world cm minus TargetENZ_cm). The

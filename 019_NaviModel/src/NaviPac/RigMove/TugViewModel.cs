@@ -171,9 +171,9 @@ namespace NaviModel.NaviPac.RigMove
             }
 
 
-            GlobalSingleton.LiveDataHandler.AddData(this, TugName, "Name", groupName: "Tugs");
-            GlobalSingleton.LiveDataHandler.AddData(this, AnchorName, "Anchor Name", groupName: "Tugs");
-            GlobalSingleton.LiveDataHandler.AddData(this, State, "State", groupName: "Tugs");
+            GlobalSingleton.LiveDataHandler.AddData(this, TugName, "Name", category: "Tugs");
+            GlobalSingleton.LiveDataHandler.AddData(this, AnchorName, "Anchor Name", category: "Tugs");
+            GlobalSingleton.LiveDataHandler.AddData(this, State, "State", category: "Tugs");
 
             // Checked again because the tug reference can be cleared between the first check and
             // here.

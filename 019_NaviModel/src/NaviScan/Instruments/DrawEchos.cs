@@ -38,7 +38,7 @@ namespace NaviModel.NaviScan.Instruments
                 echos.Add (e);
             }
 
-            eGl.PushAttributes (eGl.AttributeMask.GL_CURRENT_BIT);
+            eGl.PushAttributes (eGl.AttributeMask.CurrentBit);
 
             foreach (echo e in echos) {
                 e.draw (glp, center_m * 100);

@@ -64,7 +64,7 @@ namespace NaviModel.NaviScan.Instruments
         /// </summary>
         public override void DrawGL(GLParameters glp)
         {
-            if (hacks.jeffs_scale_hack)
+            if (Alvetro.DBIO.hacks.jeffs_scale_hack)
             {
                 return;
             }

@@ -82,8 +82,8 @@ namespace NaviModel.NaviScan.Instruments
                            AttributeMask.EnableBit | AttributeMask.PolygonBit |
                            AttributeMask.LineBit | AttributeMask.CurrentBit);
 
-            int noBeams = p.Packet.number_of_beams;
-            int noLines = p.Packet.number_of_lines;
+            int noBeams = (int)p.Packet.number_of_beams;
+            int noLines = (int)p.Packet.number_of_lines;
 
             float bearingL_deg = p.BeamBearings_deg.Min();
             float bearingR_deg = p.BeamBearings_deg.Max();
@@ -624,12 +624,12 @@ namespace NaviModel.NaviScan.Instruments
                         a1 = hleft;
                         rb2xy(r, a1, out x1, out y1);
                         DrawString(x1, y1, 0, sr, -a1, 90, textHeight, textHeight,
-                        xAlign.Right, yAlign.Center, null, labels_down);
+                        xAlign.Right, yAlign.Middle, null, labels_down);
 
                         a1 = hright;
                         rb2xy(r, a1, out x1, out y1);
                         DrawString(x1, y1, 0, sr, -a1, 90, textHeight, textHeight,
-                        xAlign.Left, yAlign.Center, null, labels_down);
+                        xAlign.Left, yAlign.Middle, null, labels_down);
                     }
                     else
                     {
@@ -650,7 +650,7 @@ namespace NaviModel.NaviScan.Instruments
 
                         yAlign valign = labels_down ? yAlign.Bottom : yAlign.Top;
                         DrawString(x1, y1, 0, a.ToString("D"), -a, 90, textHeight, textHeight * 1.0,
-                        xAlign.Center, valign, null, labels_down);
+                        xAlign.Middle, valign, null, labels_down);
                     }
                 }
 

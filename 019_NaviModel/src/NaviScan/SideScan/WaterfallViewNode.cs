@@ -227,7 +227,7 @@ namespace NaviModel.NaviScan.SideScan
         {
             base.GetDynamicGrid(dgc);
 
-            dgc.addReference("Host", this._host).setReadOnly(true);
+            dgc.addReference("Host", this._host, "").setReadOnly(true);
 
             var channelStrings = _host.Target?.GetChannelNumbers().OrderBy(a => a).Select(x => Waterfall.Waterfall.ChannelCoder.DecodeAsString(x)).ToList() ?? new List<string>();
 
@@ -501,7 +501,7 @@ namespace NaviModel.NaviScan.SideScan
 
             if (!IsLive)
             { 
-                histUnordered = _historyHeaders.Reverse().ToArray();
+                histUnordered = _historyHeaders.AsEnumerable().Reverse().ToArray();
                 currentScanNumber = _historyScan;
             }
 

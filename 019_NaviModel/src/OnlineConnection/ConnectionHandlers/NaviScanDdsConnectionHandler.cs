@@ -301,7 +301,7 @@ namespace NaviModel.OnlineConnection.ConnectionHandlers
             // from these pairs.
             string subscribers = JsonConvert.SerializeObject(_subscribers.Select(subscriber => (subscriber.TopicName, subscriber.TopicType)).ToList());
 
-            return serializer.SerializeString(ref subscribers, "NaviScanSubscriberInfo");
+            return serializer.SerializeString(ref subscribers, "NaviScanSubscriberInfo", subscribers);
         }
 
         public List<INaviScanDdsSubscriberNode> LoadSubscribers(IESerializer serializer)
@@ -312,7 +312,7 @@ namespace NaviModel.OnlineConnection.ConnectionHandlers
                 return null;
 
             string subscribers = string.Empty;
-            serializer.SerializeString(ref subscribers, "NaviScanSubscriberInfo");
+            serializer.SerializeString(ref subscribers, "NaviScanSubscriberInfo", subscribers);
 
             List<INaviScanDdsSubscriberNode> subscribedPublishers = new List<INaviScanDdsSubscriberNode>();
             // Entries that fail to subscribe or to wrap are skipped. The result can hold fewer

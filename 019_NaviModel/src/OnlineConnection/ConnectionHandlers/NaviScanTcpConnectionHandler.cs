@@ -1,5 +1,4 @@
 
-using NaviModel.Online;
 using NaviModel.Vehicles;
 
 using NaviScanCommunication;
@@ -128,39 +127,39 @@ namespace NaviModel.OnlineConnection.ConnectionHandlers
             {
                 switch (pkt.type)
                 {
-                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.MSG_POS:
+                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.Continuous_Position:
                         return _naviScanConnectionNode.wOnMessagePos(pkt.keyVal);
-                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.MSG_VESSEL:
+                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.Continuous_Vessel:
                         return _naviScanConnectionNode.wOnMessageVessel(pkt.keyVal);
-                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.MSG_SCENELOC:
+                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.Answer_ProjectLocation:
                         return _naviScanConnectionNode.wOnMessageSceneLocation(pkt.keyVal);
-                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.MSG_OTNAME:
+                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.Answer_ObjectName:
                         return _naviScanConnectionNode.wOnMessageObjectName(pkt.keyVal);
-                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.MSG_CON_REFRESH_OT_NAMES:
+                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.Request_ObjectNameRefresh:
                         return _naviScanConnectionNode.wOnMessageRefreshObjectNames(pkt.keyVal);
-                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.MSG_ENV:
+                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.Answer_ENV:
                         return _naviScanConnectionNode.wOnMessageEnvironment(pkt.keyVal);
-                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.MSG_EVENT:
+                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.Continuous_Event:
                         return _naviScanConnectionNode.wOnMessageEvent(pkt.keyVal);
-                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.MSG_180DEGPLINE:
+                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.POLY_PLine:
                         return _naviScanConnectionNode.wOnMessagePLine(pkt.keyVal);
-                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.MSG_180DEGVERTEX:
+                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.POLY_Vertex:
                         return _naviScanConnectionNode.wOnMessageVertex(pkt.keyVal);
                     // The whole data source packet is stored before its key values are handled.
-                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.PACKET_DATASRC:
+                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.DataSource:
                         _naviScanConnectionNode.SetDataSourcePackage(pkt);
                         return _naviScanConnectionNode.wOnDataSource(pkt.keyVal, remote);
-                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.MSG_PLINE:
+                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.Poly_Polygon:
                         return _naviScanConnectionNode.onPoly_Polygon(pkt.keyVal);
-                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.PACKET_CONT_EXCAV:
+                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.Continuous_EXCAV:
                         return _naviScanConnectionNode.onContinuous_EXCAV(pkt.keyVal);
-                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.PACKET_CONT_ADCP:
+                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.Continuous_ADCP:
                         return _naviScanConnectionNode.onContinuous_ADCP(pkt.keyVal);
-                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.MSG_STREAMER_CONTAINER:
+                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.Continuous_StreamerContainer:
                         return _naviScanConnectionNode.wOnMessageStreamerContainer(pkt.keyVal);
-                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.MSG_STREAMER_VEHICLE:
+                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.Continuous_StreamerBird:
                         return _naviScanConnectionNode.wOnMessageStreamerBird(pkt.keyVal);
-                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.PACKT_CONT_NAMEDVAL:
+                    case Alvetro.Utils.AlvetroIO.AlvetroOnline.packetType.Continuous_NamedValue:
                         return _naviScanConnectionNode.wOnContinuousNamedVal(pkt.keyVal);
                     default:
                         break;
@@ -222,8 +221,7 @@ namespace NaviModel.OnlineConnection.ConnectionHandlers
                     // Every message raises an info alert keyed by its id, including ids that end
                     // up unhandled.
                     Alvetro.Common.AlertCenter.AlertAbout.Info("74870_" + msg.id.ToString(),
-                                                            "NaviScan Message",
-                                                            null);
+                                                            "NaviScan Message");
 
                     if (msg.id == PayloadType.NAVISCAN_REMOTE_INSTRUMENT_CONTROL_SETUP)
                     {
@@ -437,8 +435,7 @@ namespace NaviModel.OnlineConnection.ConnectionHandlers
                         // Unknown ids are shown in hex in the warning.
                         var iStr = String.Format("0x{0:X}", msg.id);
                         Alvetro.Common.AlertCenter.AlertAbout.Warning("GH67",
-                                                                   "Unknown message id=" + iStr,
-                                                                   null);
+                                                                   "Unknown message id=" + iStr);
                     }
 
                     // Runs after every non-null message, whether or not its id was handled.
@@ -457,8 +454,7 @@ namespace NaviModel.OnlineConnection.ConnectionHandlers
             if (type == PayloadType.NAVISCAN_WEDGE)
             {
                 Alvetro.Common.AlertCenter.AlertAbout.Warning("68345235",
-                                                           $"Wedge package (0x{type:X}) is no longer supported.",
-                                                           null);
+                                                           $"Wedge package (0x{type:X}) is no longer supported.");
             }
             else if (type == PayloadType.NAVISCAN_WEDGE_V2)
             {

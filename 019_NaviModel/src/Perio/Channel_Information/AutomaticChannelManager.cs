@@ -16,6 +16,18 @@ namespace NaviModel.Perio.Channel_Information
         private readonly ConcurrentDictionary<Guid, ChannelSettings> occupiedChannels = new ConcurrentDictionary<Guid, ChannelSettings>();
         private readonly ConcurrentStack<ChannelSettings> freeChannels = new ConcurrentStack<ChannelSettings>();
 
+        /// <summary>
+        /// The manager as XML (the program's own layout): its mode and broadcasting interval, and which channel
+        /// pair each buoy holds.
+        /// </summary>
+        public System.Xml.Linq.XElement Serialize()
+        {
+            return new System.Xml.Linq.XElement("ChannelManager",
+                new System.Xml.Linq.XAttribute("Mode", "Automatic"),
+                new System.Xml.Linq.XAttribute("BroadcastingInterval_s", BroadcastingInterval_s),
+                occupiedChannels.Select(kv => new System.Xml.Linq.XElement("Occupied", new System.Xml.Linq.XAttribute("Buoy", kv.Key), new System.Xml.Linq.XAttribute("Channels", kv.Value.Id))));
+        }
+
         public AutomaticChannelManager(SlotSettings slotSettings)
         {
             // Minimum spacing depends on the UI version: 10 slots in the new one, otherwise 200.

@@ -21,5 +21,11 @@ namespace NaviModel.Perio.Channel_Information
         {
             
         }
+
+        /// <summary>The manager as XML (the program's own layout): only its mode, manual holding no channels.</summary>
+        public System.Xml.Linq.XElement Serialize()
+        {
+            return new System.Xml.Linq.XElement("ChannelManager", new System.Xml.Linq.XAttribute("Mode", "Manual"));
+        }
     }
 }

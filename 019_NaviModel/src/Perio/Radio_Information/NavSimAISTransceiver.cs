@@ -231,7 +231,7 @@ namespace NaviModel.Perio.Radio_Information
                             {
                                 if (PerioManager.DebugLoggingState == PerioManager.LoggingState.LoggingAll)
                                 {
-                                    File.AppendAllText($@"{EUtil.GetProgramDataFolder()}\Logging\log.txt", $"[{DateTime.Now.ToLongTimeString()}] {Settings.Name} :: {report.Parameters[AISParameter.MMSI]} :: {data}");
+                                    File.AppendAllText($@"{EUtil.GetProgramDataFolder()}\Logging\log.txt", $"[{DateTime.Now.ToLongTimeString()}] {Settings.Name} :: {report.MMSI} :: {data}");
                                 }
                             }
                             catch (Exception)

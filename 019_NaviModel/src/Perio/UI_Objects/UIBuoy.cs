@@ -562,21 +562,21 @@ namespace NaviModel.Perio.UI_Objects
                 // leak into later drawing.
                 eGl.PushAttributes(new eGl.AttributeMask[]
                 {
-                    eGl.AttributeMask.GL_CURRENT_BIT,
-                    eGl.AttributeMask.GL_TEXTURE_BIT
+                    eGl.AttributeMask.CurrentBit,
+                    eGl.AttributeMask.TextureBit
                 });
 
                 switch (Buoy.GetConsistencyState())
                 {
                     case Buoy_Information.BuoyConsistencyState.Consistent:
-                        eGl.glColor3(0x00FF00);
+                        eGl.glColor(0x00FF00);
                         break;
                     case Buoy_Information.BuoyConsistencyState.Inconsistent:
-                        eGl.glColor3(0xFF0000);
+                        eGl.glColor(0xFF0000);
                         break;
                     case Buoy_Information.BuoyConsistencyState.NotChecked:
                     default:
-                        eGl.glColor3(0xFFFFFF);
+                        eGl.glColor(0xFFFFFF);
                         break;
                 }
 

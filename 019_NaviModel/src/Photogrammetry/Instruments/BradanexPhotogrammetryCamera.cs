@@ -274,7 +274,7 @@ namespace NaviModel.Photogrammetry.Instruments
         public override void Serialize(ESerializer ser)
         {
             base.Serialize(ser);
-            ser.SerializeString(ref serialNumber, "Serial_Number", string.Empty);
+            ser.SerializeString(ref SerialNumber, "Serial_Number", string.Empty);
             ser.SerializeReference(cameraFeedViewNode, "CameraFeedViewNode");
 
             // After loading, the API objects are rebuilt with the restored serial number. The

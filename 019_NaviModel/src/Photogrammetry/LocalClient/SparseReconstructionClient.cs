@@ -74,7 +74,7 @@ namespace NaviModel.Photogrammetry.LocalClient
 			Directory.Delete(process_cache_folder, true);
 			Directory.CreateDirectory(process_cache_folder);
 			// Every YAML file gets the same port so all pipeline stages talk over one endpoint.
-			int port = PhotogrammetryUtils.Utils.GetPort();
+			int port = PhotogrammetryUtils.Utils.GetFreePort();
 
 			List<string> yml_files_path = new List<string>();
 			foreach (var yml in sfm_params)

@@ -263,7 +263,7 @@ namespace NaviModel.Photogrammetry.LogDownloader
 		{
 			lock (stateLock)
 			{
-				if (State == LogDownloaderState.None)
+				if (State == LogDownloaderState.Idle)
 				{
 					return;
 				}

@@ -219,7 +219,7 @@ namespace NaviModel.Photogrammetry.Overlay
             }
         }
 
-        public void paintOverlay(GraphicsWrapper graphicsWrapper) => this.onPaint(graphicsWrapper);
+        public void paintOverlay(GraphicsWrapper graphicsWrapper) => this.onPaint(graphicsWrapper, null);
 
         private void InitializeNewInstance()
         {

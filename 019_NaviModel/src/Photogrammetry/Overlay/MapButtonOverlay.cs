@@ -42,11 +42,11 @@ namespace NaviModel.Photogrammetry.Overlay
         {
             // Entries separated by '|' group several buttons into one container; the two numbers
             // are passed to PPMenuContainer unchanged.
-            menuItemsList.Add(new PPMenuContainer("newGeoRef", 2, 0));
-            menuItemsList.Add(new PPMenuContainer("measureButton", 2, 0));
-            menuItemsList.Add(new PPMenuContainer("newwaypointbutton|addwaypoints|digitizebutton", 2, 0));
-            menuItemsList.Add(new PPMenuContainer("OnNorthUp", 2, 2));
-            menuItemsList.Add(new PPMenuContainer("toggle2DButton|toggle3DButton|toggleSideViewButton", 2, 2));
+            menuItemsList.Add(new PPMenuContainer("newGeoRef", 2, 0, true));
+            menuItemsList.Add(new PPMenuContainer("measureButton", 2, 0, true));
+            menuItemsList.Add(new PPMenuContainer("newwaypointbutton|addwaypoints|digitizebutton", 2, 0, true));
+            menuItemsList.Add(new PPMenuContainer("OnNorthUp", 2, 2, true));
+            menuItemsList.Add(new PPMenuContainer("toggle2DButton|toggle3DButton|toggleSideViewButton", 2, 2, true));
         }
     }
 }

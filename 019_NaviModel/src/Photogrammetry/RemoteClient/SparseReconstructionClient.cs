@@ -136,7 +136,7 @@ namespace NaviModel.Photogrammetry.RemoteClient
                 para.makePathsRelative();
                 var rel_deps = para.getDependedFiles();
 
-                foreach (var x in deps.Zip(rel_deps, (a, r) => new ao<string, string>(a, r)))
+                foreach (var x in deps.Zip(rel_deps, (a, r) => new { abs = a, rel = r }))
                 {
                     // The asset map goes from local absolute path to server-relative path. The
                     // existence check comes after the insert, so the exception ends the whole

@@ -3,7 +3,6 @@ using static Alvetro.Common.MGeometry.SE3;
 using CaltaTec;
 using IDL;
 using IDL.ALVETRO.VSLAM;
-using NaviModel.ExtensionMethods;
 using NaviModel.Pointcloud.Database;
 using System.Management;
 using System.Threading.Tasks;

@@ -17,7 +17,6 @@ using System.Reflection;
 using NaviModel.ProjectTree;
 using Alvetro.Common.PointCloud;
 using System.Linq;
-using Common.GroupedWHF;
 using NaviModel.Pointcloud.Database.Loaders;
 using Alvetro.Common.Utils;
 using System.Collections;
@@ -26,7 +25,6 @@ using Alvetro.Common.BasicStructure;
 using Alvetro.Utils;
 using Alvetro.Common.ESerializer;
 
-using ENMClient;
 using System.ComponentModel;
 
 namespace NaviModel.Pointcloud.Database

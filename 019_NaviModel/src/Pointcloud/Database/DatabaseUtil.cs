@@ -3,29 +3,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using NaviModel.Common;
-using NaviModel.Manager.Structural;
 using Alvetro.Common;
 using Alvetro.Common.MGeometry;
 using EOpenCL;
-using NaviCore.Manager;
 using System.Threading.Tasks;
-using DatabasePointcloudTools;
-using Alvetro.Common.BasicStructure.Attributes;
-using Alvetro.Common.Basic.ColorMap;
-using Alvetro.EUtils;
+using Alvetro.Utils;
 using Alvetro.Common.PointCloud;
-using NaviModel.Manager.Project;
 using System.Threading;
 using NaviModel.ProjectTree;
-using MapsInvoker.HMD_Map;
-using NaviModel.Viewer3D;
 using NaviModel.Pointcloud.Database;
 using Alvetro.Common.BasicStructure;
 using System.Collections.Concurrent;
 using Alvetro.Common.Model;
-using Alvetro.Common.MGeometry.StreetGraph;
-using NaviModel.ProjectTree.EClasses.Attributes;
 using System.IO;
 
 namespace NaviModel.Pointcloud.Database
@@ -285,7 +274,7 @@ namespace NaviModel.Pointcloud.Database
             foreach (DatabasePointcloud pc in pointclouds)
             {
                 string path = pc?.DatabaseDirAbs;
-                pcManager.RemoveChild(pc, removeEvents: ENMSelectable.RemoveEvents.DisconnectParent);
+                pcManager.RemoveChild(pc, ENMSelectable.RemoveEvents.DisconnectParent);
                 try
                 {
                     Directory.Delete(path, true);

@@ -391,7 +391,7 @@ namespace NaviModel.Pointcloud.Database
 			{
 				var frustPlanesClipCode =
 					GlobalSingleton.glp.Camera.getFrustumPlanesClipCode(transformedCubicBBox_cm.GetCorners(), rotatedPlanes);
-				if (frustPlanesClipCode == ClipCode.inside)
+				if (frustPlanesClipCode == ClipCode.Inside)
 				{
 					// Subtract on a fully inside node clears the selection of the entire subtree.
 					if (action == SelectionModes.Subtract)
@@ -403,7 +403,7 @@ namespace NaviModel.Pointcloud.Database
 					SelectAllPoints(octreeLoader, pcDatabase);
 					return;
 				}
-				else if (frustPlanesClipCode == ClipCode.outside)
+				else if (frustPlanesClipCode == ClipCode.Outside)
 				{
 					return;
 				}
@@ -411,7 +411,7 @@ namespace NaviModel.Pointcloud.Database
 			else
 			{
 				var polygonClipCode = GetPolygonClipCode(projector, polygon);
-				if (polygonClipCode == EPolygon2D.ClipCodes.CS_INSIDE)
+				if (polygonClipCode == EPolygon2D.ClipCodes.BoxInsidePolygon)
 				{
 					if (action == SelectionModes.Subtract)
 					{
@@ -422,7 +422,7 @@ namespace NaviModel.Pointcloud.Database
 					SelectAllPoints(octreeLoader, pcDatabase);
 					return;
 				}
-				else if (polygonClipCode == EPolygon2D.ClipCodes.CS_OUTSIDE)
+				else if (polygonClipCode == EPolygon2D.ClipCodes.BoxOusidePolygon)
 				{
 					return;
 				}
@@ -541,9 +541,9 @@ namespace NaviModel.Pointcloud.Database
 				pjBBox.Add(pt_2D);
 			}
 
-			// If any of the 8 corners fails to project, the screen box is unreliable. CS_IGNORE
+			// If any of the 8 corners fails to project, the screen box is unreliable. BoxIntersecting
 			// makes the caller fall back to per-point tests.
-			if (pass < 8) return EPolygon2D.ClipCodes.CS_IGNORE;
+			if (pass < 8) return EPolygon2D.ClipCodes.BoxIntersecting;
 			return polygon.calculateClipCode(pjBBox);
 		}
 
@@ -557,7 +557,7 @@ namespace NaviModel.Pointcloud.Database
 			// The local variable shadows the field. Flags are written from the precomputed map,
 			// not from the live selection.
 			var selectedIndices = allSelectedIndices[name];
-			database.UpdateFlagsInNode(name, selectedIndices, DatabasePipelineUtil.Flag.IGNORED, ref totalRejectedPoints);
+			database.UpdateFlagsInNode(name, selectedIndices, DatabasePipelineUtil.Flag.Rejected, ref totalRejectedPoints);
 			foreach (OctreeNodeRendering node in children)
 			{
 				if (node == null) continue;
@@ -570,7 +570,7 @@ namespace NaviModel.Pointcloud.Database
 			ref long totalAcceptedPoints)
 		{
 			var selectedIndices = allSelectedIndices[name];
-			database.UpdateFlagsInNode(name, selectedIndices, DatabasePipelineUtil.Flag.ACCEPTED, ref totalAcceptedPoints);
+			database.UpdateFlagsInNode(name, selectedIndices, DatabasePipelineUtil.Flag.Accepted, ref totalAcceptedPoints);
 
 			foreach (OctreeNodeRendering node in children)
 			{
@@ -751,8 +751,8 @@ namespace NaviModel.Pointcloud.Database
 				eGl.PushMatrix();
 				eGl.PushAttributes
 				(
-					eGl.AttributeMask.GL_CURRENT_BIT,
-					eGl.AttributeMask.GL_ENABLE_BIT
+					eGl.AttributeMask.CurrentBit,
+					eGl.AttributeMask.EnableBit
 				);
 
 				// Puts back the center that was subtracted at upload, adds the user translation,
@@ -835,7 +835,7 @@ namespace NaviModel.Pointcloud.Database
 		public void DrawOrNot(GLParameters Glp, DatabasePointcloud.DrawInfoNodes drawInfo)
 		{
 			// It is out of the frustum
-			if (Glp.Camera.CalculateClipCode(transformedCubicBBox_cm) == ClipCode.outside)
+			if (Glp.Camera.CalculateClipCode(transformedCubicBBox_cm) == ClipCode.Outside)
 			{
 				needToDraw = false;
 				return;
@@ -865,7 +865,7 @@ namespace NaviModel.Pointcloud.Database
 		{
 			var color = GetColorAccordingToLevel();
 
-			eGl.PushAttributes(eGl.AttributeMask.GL_CURRENT_BIT);
+			eGl.PushAttributes(eGl.AttributeMask.CurrentBit);
 			eGl.glColor(color);
 			Glp.DrawLineBoxAbs(cubicBBox);
 			eGl.PopAttributes();

@@ -274,7 +274,7 @@ namespace NaviModel.pointcloud.Exporters
 
       // The writer's file name is refreshed on every call, even when the attribute selections are
       // left unchanged.
-      string fileName = _exportFileName.getFn(this._exportLabel, pointWriter.WriterFileExtension);
+      string fileName = _exportFileName.getFn(this._exportLabel, pointWriter.WriterFileExtension, true);
       _exportFileName.getFolder();
 
       pointWriter.FileName = fileName;

@@ -4,10 +4,6 @@ using SelroNor;
 using static SelroNor.AutoControl;
 using Alvetro.Utils;
 using CaltaTec;
-using NaviScanCommunication.DataModels;
-using NaviScanCommunication.Models;
-using PhotogrammetryUtils.Models;
-using PointCloud.DTO.GLPointCloud;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -422,7 +418,7 @@ namespace NaviModel.Pointcloud.Memory
         /// Unlike the other leaf helpers, this calls m_rootNode without a null check, so a leaf
         /// must have an octree here.
         /// </summary>
-        private void InvertSelection()
+        private void InvertPointSelection()
         {
             if (m_Children.Count == 0)
             {
@@ -432,7 +428,7 @@ namespace NaviModel.Pointcloud.Memory
             {
 
                 foreach (MemoryPointCloud child in m_Children.OfType<MemoryPointCloud>())
-                    child.InvertSelection();
+                    child.InvertPointSelection();
             }
         }
 
@@ -461,7 +457,7 @@ namespace NaviModel.Pointcloud.Memory
             if (x.FittingMethod == 0)
                 plane = Geometry.calculateBestFitPlane(selected);
             else if (x.FittingMethod == 1)
-                plane = new EPlane(selected, EPlane.FitMethod.SVD);
+                plane = new EPlane(selected, EPlane.FitMethod.LeastSquareSVD);
             else if (x.FittingMethod == 2)
             {
                 List<EVector3D> noiseSelection = new List<EVector3D>(selected);
@@ -796,7 +792,7 @@ namespace NaviModel.Pointcloud.Memory
                 return;
             }
 
-            new PointCloudAligner(this, other).Show(GlobalSingleton.MF.DockPanel);
+            new PointCloudMerger(this, other).Show(GlobalSingleton.MF.DockPanel);
         }
 
         /// <summary>
@@ -804,7 +800,7 @@ namespace NaviModel.Pointcloud.Memory
         /// manipulator is disabled first so clicks pick points instead of moving the cloud. The
         /// selected-point buffer is cleared so picks start fresh.
         /// </summary>
-        public void SelectMergePoint(PointCloudAligner callBackTo)
+        public void SelectMergePoint(PointCloudMerger callBackTo)
         {
             if (manipulator != null)
             {
@@ -814,7 +810,7 @@ namespace NaviModel.Pointcloud.Memory
                 child.SelectMergePoint(callBackTo);
 
             PointSelectMode = true;
-            GlobalSingleton.DataModel.SetInputListener(this);
+            GlobalSingleton.DataModel.SetInputListener(this, this, null);
             _pointCloudAlignForm = callBackTo;
             _selectedPoints.Clear();
             Select(this);

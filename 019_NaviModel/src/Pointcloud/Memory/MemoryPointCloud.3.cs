@@ -1,13 +1,11 @@
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model;
-using Alvetro.Common.PointCloud.RANSAC;
 using Alvetro.Common.Utils;
 using SelroNor;
 using Alvetro.GDAL;
 using Alvetro.Utils;
+using CaltaTec;
 using Newtonsoft.Json;
-using PointCloudAlignApp;
-using Prosto;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -16,7 +14,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using static NaviModel.Leicacloud;
 
 namespace NaviModel.Pointcloud.Memory
 {
@@ -149,7 +146,7 @@ namespace NaviModel.Pointcloud.Memory
         /// </summary>
         void onAddTag()
         {
-            var tag = EUtil.GetUserString(null,"Tag",userValueName: "lasttag");
+            var tag = EUtil.GetUserString(null,"Tag", "", recentKey: "lasttag");
             if (tag == null) return;
 
             // The count is taken before and after tagging. The difference reports only newly
@@ -709,7 +706,7 @@ namespace NaviModel.Pointcloud.Memory
         private void LoadModifiedPointCloud(string fullpath)
         {
             EFileInfo fi = new EFileInfo(fullpath);
-            this.Loadnow(new List<EFileInfo>() { fi });
+            this.LoadNow(fi.fn);
         }
 
         /// <summary>
@@ -812,7 +809,7 @@ namespace NaviModel.Pointcloud.Memory
         }
         void onGenerateMeshAdvanced()
         {
-            var dlg = new PointCloudAlignApp.PointCloudMeshOptions(this);
+            var dlg = new PointCloudMeshOptions(this);
             dlg.Show(GlobalSingleton.MF);
             dlg.ShowInTaskbar = false;
         }

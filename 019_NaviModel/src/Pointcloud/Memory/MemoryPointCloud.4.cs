@@ -11,7 +11,6 @@ using Alvetro.Common.Model;
 using Alvetro.Common.MGeometry;
 using Alvetro.Utils;
 using SelroNor;
-using ErrorDialog = SelroNor.ErrorDialog;
 using progressCallback = Alvetro.Common.MGeometry.progressCallback;
 
 namespace NaviModel.Pointcloud.Memory
@@ -699,7 +698,7 @@ namespace NaviModel.Pointcloud.Memory
             var pcRotationEvent = new PointCloudRotaionEvent(this, name, mat, pivot);
             pcRotationEvent.matrix = mat;
             pcRotationEvent.pivot = pivot;
-            GetDataModel().GetHistory().AddEvent(pcRotationEvent);
+            GetDataModel().GetHistory().AddEvent(pcRotationEvent, true);
         }
 
         /// <summary>
@@ -732,7 +731,7 @@ namespace NaviModel.Pointcloud.Memory
         private void TranslateWithUndo(string name, EVector3D offset)
         {
             PointCloudTranslateEvent pointCloudTranslateEvent = new PointCloudTranslateEvent(this, name, offset);
-            GetDataModel().GetHistory().AddEvent(pointCloudTranslateEvent);
+            GetDataModel().GetHistory().AddEvent(pointCloudTranslateEvent, true);
         }
 
         #endregion
@@ -776,7 +775,7 @@ namespace NaviModel.Pointcloud.Memory
             var pivotMoveEvent = new PointCloudPivotMoveEvent(this);
             pivotMoveEvent.oldCenter = oldCenterInWorld;
             pivotMoveEvent.newCenter = target;
-            GetDataModel().GetHistory().AddEvent(pivotMoveEvent);
+            GetDataModel().GetHistory().AddEvent(pivotMoveEvent, true);
 
             // pivotTranslation grows by the rotated shift between the old and new centre.
             this.pivotTranslation += rotation.RotateVector(pivotMoveEvent.newCenter - pivotMoveEvent.oldCenter, pivotMoveEvent.newCenter);

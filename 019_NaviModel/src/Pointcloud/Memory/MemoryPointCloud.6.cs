@@ -11,14 +11,9 @@ using static CaltaTec.ECamera;
 using ZenbeDex;
 using Alvetro.DBIO;
 using Alvetro.Utils;
-using EUtils;
-using strPointCloud = NaviSuiteCom.TreeItems.PointCloud;
-using Alvetro.Utils.EventSender.Messages;
-using strFolder = NaviSuiteCom.TreeItems.Folder;
+using Alvetro.Utils;
 using Alvetro.Common.PointCloud;
 using OpenTK.Graphics.OpenGL;
-using Alvetro.Common.PointCloud.Attributes;
-using NaviModel.Pointcloud.Interfaces;
 
 
 namespace NaviModel.Pointcloud.Memory
@@ -431,8 +426,8 @@ namespace NaviModel.Pointcloud.Memory
                 {
                     // Once a parent is completely inside the frustum, its children skip the clip
                     // test.
-                    ClipCode clipCode = (checkClipCode) ? Glp.Camera.CalculateClipCode(RotatedBoundingBox.GetCorners()) : ClipCode.completelyInFrustum;
-                    if (clipCode == ClipCode.completelyOut) return;
+                    ClipCode clipCode = (checkClipCode) ? Glp.Camera.CalculateClipCode(RotatedBoundingBox.GetCorners()) : ClipCode.Inside;
+                    if (clipCode == ClipCode.Outside) return;
                     else
                     {
                         if (children == null && pointsReady)
@@ -487,7 +482,7 @@ namespace NaviModel.Pointcloud.Memory
                                 // each child's center.
                                 foreach (var child in children?.Where(x => x != null).OrderByDescending(x => x.center.SquaredDistance(cp)))
                                 {
-                                    child.drawgl(Glp, rootCloud, clipCode != ClipCode.completelyInFrustum);
+                                    child.drawgl(Glp, rootCloud, clipCode != ClipCode.Inside);
                                 }
                                 #endregion
                             }
@@ -1000,7 +995,7 @@ namespace NaviModel.Pointcloud.Memory
                         else
                         {
                             var clipCode = GlobalSingleton.glp.Camera.getFrustumPlanesClipCode(c.RotatedBoundingBox.GetCorners(), boundingPlanes);
-                            if (clipCode == ClipCode.completelyInFrustum)
+                            if (clipCode == ClipCode.Inside)
                             {
                                 // Containment in the planes cannot prove that all points fall
                                 // inside a polygon, so with a polygon each point is still tested.
@@ -1009,7 +1004,7 @@ namespace NaviModel.Pointcloud.Memory
                                 else
                                     c.SelectPoints(boundingPlanes, action, polygon);
                             }
-                            else if (clipCode == ClipCode.intersecting)
+                            else if (clipCode == ClipCode.Intersecting)
                             {
                                 c.SelectPoints(boundingPlanes, action, polygon);
                             }

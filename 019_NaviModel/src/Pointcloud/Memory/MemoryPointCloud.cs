@@ -8,37 +8,24 @@ namespace NaviModel.Pointcloud.Memory
     using System.Linq;
     using System.Windows.Forms;
     using System.Reflection;
-    using Alvetro.IO;
     using SelroNor;
     using CaltaTec;
-    using Models3DExtensions;
     using Alvetro.Common.MGeometry;
     using Alvetro.Common.BasicStructure;
-    using Alvetro.Common.MGeometry.CommonTypes;
     using Alvetro.Common.Utils;
-    using Alvetro.Color;
     using Alvetro.Utils;
-    using IntPoint = Alvetro.Common.MGeometry.EIntPoint;
     using VectorType = Alvetro.Common.MGeometry.EVector3D;
     using Color = System.Drawing.Color;
-    using hpcBO;
     using Alvetro.Common.ESerializer;
     using Alvetro.Common.PointCloud;
     using System.Collections.Immutable;
     using Alvetro.Common.DTM;
-    using GeoSample = MercuryDTM.GeoSample;
-    using Triangle = MercuryDTM.Triangle;
-    using SpatialIndex = MercuryDTM.SpatialIndex;
     using dbc = Alvetro.DBIO;
-    using Container = Alvetro.Common.ESerializer.ContainerV1;
-    using ContainerV2 = Alvetro.Common.ESerializer.ContainerV0;
     using Alvetro.Common.Model;
     using Alvetro.MGeodesy;
     using Alvetro.MGeodesy;
     using Alvetro.MGeodesy.Definitions;
     using Alvetro.SVProfiles;
-    using WReaderLib;
-    using Formats;
 
     /// <summary>
     /// Memory pointcloud
@@ -83,7 +70,7 @@ namespace NaviModel.Pointcloud.Memory
         public double IMin => minIntensity;
         public double IMax => maxIntensity;
 
-        public PointCloudAligner _pointCloudAlignForm;
+        public PointCloudMerger _pointCloudAlignForm;
 
         double intensityfrac0 = 0;
         double intensityfrac1 = 1;

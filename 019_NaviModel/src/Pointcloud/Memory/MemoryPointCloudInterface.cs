@@ -7,36 +7,22 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using DataIO;
-using DevIL;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.Model;
 using Alvetro.Utils;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.PointCloud;
-using Alvetro.SVProfiles.Controls.Svratios;
 using SelroNor;
 using static SelroNor.AutoControl;
-using SelroNor.Menu;
-using SelroNor.PopUp;
-using SelroNor.ThemeDialog;
-using Alvetro.Ctrls3D;
 using Google.Protobuf.WellKnownTypes;
 using JaldaZa;
 using laszip.net;
 using MetadataExtractor.Formats.Xmp;
 using Alvetro.MGeodesy;
 using NAudio.Midi;
-using NaviModel.Assembly;
-using NaviModel.ClassWrapper;
-using NaviModel.Creators;
-using NaviModel.ICP;
-using NGIS.Common;
 using OpenTK;
 using ProtoBuf;
 using Color = System.Drawing.Color;
-using ErrorDialog = SelroNor.ErrorDialog;
-using Shortcut = SelroNor.PopUp.Shortcut;
-using MathHelper = Alvetro.Common.MGeometry.MathHelper;
 
 namespace NaviModel.Pointcloud.Memory
 {

@@ -11,7 +11,6 @@ using System.Security.Cryptography;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using DataIO;
-using DevIL;
 using laszip.net;
 using OpenTK.Graphics.OpenGL;
 using OpenTK.Platform;
@@ -111,7 +110,7 @@ namespace NaviModel.Pointcloud.Memory
             }
             else
             {
-                GLUseProjectedHeightColor(EMatrix3D.eye(), new EVector3D(0, 0, 0));
+                GLUseProjectedHeightColor(EMatrix3D.EYE(), new EVector3D(0, 0, 0));
                 return;
             }
         }

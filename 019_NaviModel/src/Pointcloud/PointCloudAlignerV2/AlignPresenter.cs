@@ -137,7 +137,7 @@ namespace NaviModel.Pointcloud.PointCloudAlignerV2
             _view.OnExportClick += OnExport;
 
             var panelNames = GlobalSingleton.DataModel.GetViews();
-            var node = panelNames.GetChild("Source View");
+            var node = panelNames.m_Children.OfType<ENMSelectable>().FirstOrDefault(c => c.GetLabel() == "Source View");
 
             helpString = _view.HelpBox;
             areaSelectString = "Left click drag to select area. Hold shift to add a new select, hold alt to remove a selection\r\n" +
@@ -342,7 +342,7 @@ namespace NaviModel.Pointcloud.PointCloudAlignerV2
             EMatrix3D R1 = new EMatrix3D(_model.RotationMatrix);
             R1.calcRotationDEG(out double x, out double y, out double z);
 
-            R1.getTaitBryanRotation(out x, out y, out z, EMatrix3D.TaitBryanRotationOrder.XYZ);
+            R1.getTaitBryanRotation(out x, out y, out z, EMatrix3D.TaitBryanRotationOrder.RollPitchGyro);
             EMatrix3D TaitBryan = R1;
             eList<double> Rmat = TaitBryan.GetEulerAnglesXYZ();
 
@@ -355,7 +355,7 @@ namespace NaviModel.Pointcloud.PointCloudAlignerV2
             _srcDbPointcloud.GetDrawInfoNodes.RotationZ_deg = _prevRotZ + (float)Rmat[2];
  
 
-            EMatrix3D Rmat2 = new EMatrix3D(z, x, y);
+            EMatrix3D Rmat2 = new EMatrix3D(z, x, y, 0);
 
 
 

@@ -221,7 +221,7 @@ namespace NaviModel.ROV_Controllers.Settings
 
             // Trims are read, edited and written back on every GUI pass, so the controller always
             // holds what the sliders show, even when nothing moved.
-            controllerManager.UpdateTrimController("updatetrims", trims);
+            controllerManager.UpdateTrimController(new object[] { "updatetrims", trims });
             handler.Buttons("Functions", new[] { "Reset trims" }, OnResetTrims);
         }
 
@@ -395,7 +395,7 @@ namespace NaviModel.ROV_Controllers.Settings
                 controllerManager.ResetJoystickController();
                 // All six components go back to zero, trims on every axis.
                 Wrench trims = new Wrench {0,0,0,0,0,0};
-                controllerManager.UpdateTrimController("updatetrims", trims);
+                controllerManager.UpdateTrimController(new object[] { "updatetrims", trims });
             }
 		}
 

@@ -1,9 +1,7 @@
 using static SelroNor.AutoControl;
 using static SelroNor.AutoForm;
-using SelroNor.AutoForm.Attributes;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
-using Alvetro.DBIO.Settings;
 using Alvetro.Utils;
 using NaviModel.ROV_Controllers.Settings;
 using NaviModel.ROV_Protocols;
@@ -14,7 +12,6 @@ using NaviModel.ROV_Protocols.Controllers.Complex_Controllers;
 using NaviModel.ROV_Protocols.Controllers.Interfaces;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Instrument_Information;
 using NaviModel.ROV_Protocols.ROV_Simulator;
-using NaviModel.ROV_Protocols.ROV_Simulator.ROV_Tools.SingleRovTools.Manipulator;
 using System;
 
 namespace NaviModel.ROV_Controllers.Settings

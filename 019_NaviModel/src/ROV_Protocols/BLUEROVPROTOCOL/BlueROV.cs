@@ -10,16 +10,14 @@ using SelroNor;
 using static SelroNor.AutoForm;
 using Alvetro.Utils;
 using CaltaTec;
-using EUtils;
+using Alvetro.Utils;
 using NaviModel.ROV_Controllers.Settings;
 using NaviModel.ROV_Controllers.Settings.BlueROV_Settings;
-using NaviModel.ROV_Protocols.BLUEROVPROTOCOL.BlueROV_Enums;
 using NaviModel.ROV_Protocols.BLUEROVPROTOCOL.MAVLink_Components;
 using NaviModel.ROV_Protocols.Calibrators;
 using NaviModel.ROV_Protocols.Calibrators.Calibration_Parameters;
 using NaviModel.ROV_Protocols.Controllers;
 using NaviModel.ROV_Protocols.Control_Allocation;
-using NaviModel.ROV_Protocols.Controllers.Cascading_PIDs;
 using NaviModel.ROV_Protocols.Controllers.Complex_Controllers;
 using NaviModel.ROV_Protocols.Controllers.Interfaces;
 using NaviModel.ROV_Protocols.Joystick_Information;
@@ -833,7 +831,7 @@ namespace NaviModel.ROV_Protocols.BLUEROVPROTOCOL
                 case BlueROVSetting.ScanWall:
                     return new ScanWallSettings(controlState.ModeState, ResetLocalPosition, controllerManager);
                 case BlueROVSetting.LightControl:
-                    return new LightSettings(channelHandler, GetLightWithId(1), GetLightWithId(2));
+                    return new NaviModel.ROV_Controllers.Settings.LightSettings(channelHandler, GetLightWithId(1), GetLightWithId(2));
                 case BlueROVSetting.FrameSelection:
                     return new ThrusterFrameSelectionSettings((BlueROVFrame) rovFrame);
                 case BlueROVSetting.ThrusterRotation:

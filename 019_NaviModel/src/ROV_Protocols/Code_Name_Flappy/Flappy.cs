@@ -18,7 +18,6 @@ using NaviModel.ROV_Protocols.ROV_Frame_Information;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Sensor_Information.Sensors;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Sensor_Information.Navigator_Board_Sensors;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Sensor_Information;
-using NaviModel.ROV_Protocols.ROV_Frame_Information.Physical_Information;
 using NaviModel.ROV_Protocols.BLUEROVPROTOCOL;
 using NaviModel.ROV_Protocols.Calibrators;
 using NaviModel.ROV_Protocols.Calibrators.Calibration_Parameters;

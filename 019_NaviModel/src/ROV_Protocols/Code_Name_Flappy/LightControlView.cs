@@ -44,7 +44,7 @@ namespace NaviModel.ROV_Protocols.Code_Name_Flappy
                 return;
             }
 
-            lightForm = new AutoForm(this, "Light View", boxW: 300, groupBox: false, null, null, 600);
+            lightForm = new AutoForm(this, "Light View", 300, false, null, null, 600);
             lightForm.onClosing += OnClosing;
             lightForm.ShowDialogNoOkCancel(GlobalSingleton.MF);
             // Set only after ShowDialogNoOkCancel returns.

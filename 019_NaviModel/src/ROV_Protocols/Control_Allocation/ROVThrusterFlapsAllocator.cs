@@ -1,5 +1,4 @@
 using System.Linq;
-using NaviModel.ROV_Protocols.ROV_Frame_Information.Lifts;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Thruster_Frame_Information;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Thruster_Frame_Information.Flap_Information;
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Thruster_Frame_Information.Thruster_Information;

@@ -275,6 +275,13 @@ namespace NaviModel.ROV_Protocols.Joystick_Information
             this.shiftButton = null;
         }
 
+        /// <summary>
+        /// No list members to serialize.
+        /// </summary>
+        public void SerializeList(string sListName, System.Collections.Generic.List<ESerializable> v, bool bSaving)
+        {
+        }
+
         public void Serialize(ESerializer ser)
         {
             // Loading reads the same three calls in the same order, so this order and the key

@@ -44,6 +44,13 @@ namespace NaviModel.ROV_Protocols.Joystick_Information
             return "JoystickDirection";
         }
 
+        /// <summary>
+        /// No list members to serialize.
+        /// </summary>
+        public void SerializeList(string sListName, System.Collections.Generic.List<ESerializable> v, bool bSaving)
+        {
+        }
+
         public void Serialize(ESerializer ser)
         {
             SerializeJoystickDirections(ser);

@@ -108,7 +108,7 @@ namespace NaviModel.ROV_Protocols.ROS2CS
 
             // Unset rows stay at the matrix default, so missing position or depth is published as
             // zeros and cannot be told apart from real zeros.
-            EMatrix odometryValues = new EMatrix(rows: 3, cols: 1);
+            EMatrix odometryValues = new EMatrix(3, 1);
 
             if (PositionHandler.PositionAvailable)
             {
@@ -122,17 +122,17 @@ namespace NaviModel.ROV_Protocols.ROS2CS
 
             // Orientation in odometry is always sent as all zeros; real attitude goes out on the
             // separate orientation topic.
-            EMatrix orientationValues = new EMatrix(rows: 4, cols: 1)
+            EMatrix orientationValues = new EMatrix(4, 1)
             {
                 0, 0, 0, 0
             };
 
-            EMatrix linearVelocity = new EMatrix(rows: 3, cols: 1)
+            EMatrix linearVelocity = new EMatrix(3, 1)
             {
                 status.XVelocity, status.YVelocity, status.ZVelocity,
             };
 
-            EMatrix angularVelocity = new EMatrix(rows: 3, cols: 1)
+            EMatrix angularVelocity = new EMatrix(3, 1)
             {
                 status.RateOfTurnX,status.RateOfTurnY, status.RateOfTurnZ,
             };

@@ -134,6 +134,13 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information
         /// Serialize relies on ActuatorFrame and Payload having been assigned by the subclass; the
         /// order of entries here fixes the serialized layout.
         /// </summary>
+        /// <summary>
+        /// No list members to serialize.
+        /// </summary>
+        public void SerializeList(string sListName, System.Collections.Generic.List<ESerializable> v, bool bSaving)
+        {
+        }
+
         public virtual void Serialize(ESerializer ser)
         {
             ser.SerializeString(ref Name, "ROVFrameName", "ROV");

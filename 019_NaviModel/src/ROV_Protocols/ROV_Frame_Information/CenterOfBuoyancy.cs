@@ -73,6 +73,13 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information
         /// Writes the backing fields directly, so values loaded here do not raise OnChanged. The
         /// default for each coordinate is -1.
         /// </summary>
+        /// <summary>
+        /// No list members to serialize.
+        /// </summary>
+        public void SerializeList(string sListName, System.Collections.Generic.List<ESerializable> v, bool bSaving)
+        {
+        }
+
         public void Serialize(ESerializer ser)
         {
             ser.SerializeDouble(ref x, "CoBX", -1);

@@ -70,6 +70,13 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information
         /// Fields are serialized directly, so loading does not raise OnChanged; missing entries
         /// default to -1.
         /// </summary>
+        /// <summary>
+        /// No list members to serialize.
+        /// </summary>
+        public void SerializeList(string sListName, System.Collections.Generic.List<ESerializable> v, bool bSaving)
+        {
+        }
+
         public void Serialize(ESerializer ser)
         {
             ser.SerializeDouble(ref x, "CoMX", -1);

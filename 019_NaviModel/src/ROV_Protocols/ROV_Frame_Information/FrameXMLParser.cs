@@ -39,7 +39,7 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information
 
         protected static void AlarmAndThrow(string type, string input, string expected)
         {
-            AlertAbout.Alert(AlarmMessages.ParseFail, "CFR", "Failed to parse " + type + ": " + input + ". Expected: " + expected);
+            AlertAbout.Alert(AlertAbout.AlertType.Error, "CFR", "Failed to parse " + type + ": " + input + ". Expected: " + expected);
             throw new ArgumentException("Unable to parse " + type + ": " + input);
         }
         #endregion

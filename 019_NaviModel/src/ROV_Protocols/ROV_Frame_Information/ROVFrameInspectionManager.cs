@@ -316,9 +316,9 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information
             // this order changes the resulting orientation.
             Utility.Convert.SO3ToEuler(thruster.Geometry.H_co_instrument.rot, out yaw, out pitch, out roll);
 
-            thrusterWp.Rotate(roll, Manipulator.Axis.Z);
-            thrusterWp.Rotate(pitch, Manipulator.Axis.X);
-            thrusterWp.Rotate(yaw, Manipulator.Axis.Y);
+            thrusterWp.Rotate(roll, NaviModel.Manipulator.Axis.Z);
+            thrusterWp.Rotate(pitch, NaviModel.Manipulator.Axis.X);
+            thrusterWp.Rotate(yaw, NaviModel.Manipulator.Axis.Y);
         }
 
         #region Delete ROV Frame and Thrusters
@@ -474,6 +474,35 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information
                 }
             }
             return null;
+        }
+        #endregion
+
+        #region Draw flaps
+        /// <summary>
+        /// Draws each flap's outline (flapVerticesHomogeneus, in the flap's own frame) at its place
+        /// on the frame while the frame is shown. Frame coordinates are fore, starboard, down in
+        /// metres; the view is east, north, up in centimetres about the camera target.
+        /// </summary>
+        public void DrawGL(CaltaTec.GLParameters glp)
+        {
+            if (!isDrawn || rovFrame == null) return;
+
+            Alvetro.Common.MGeometry.EVector3D tr = glp.Camera.TargetENZ_cm;
+            CaltaTec.eGl.PushAttributes(CaltaTec.eGl.AttributeMask.CurrentBit, CaltaTec.eGl.AttributeMask.LineBit);
+            CaltaTec.eGl.glColor(0.0, 1.0, 1.0);
+            CaltaTec.eGl.LineWidth(2.0f);
+            foreach (var flap in rovFrame.ActuatorFrame.Actuators.Where(a => a.GetActuatorType() == ActuatorType.Flap))
+            {
+                EMatrix H_world_flap = (EMatrix)FrameDrawingOrigin_world_co * (EMatrix)flap.Geometry.H_co_instrument;
+                CaltaTec.eGl.BeginLineStrip();
+                foreach (EMatrix vertex in flapVerticesHomogeneus)
+                {
+                    EMatrix p = H_world_flap * vertex;
+                    CaltaTec.eGl.glVertex(new Alvetro.Common.MGeometry.EVector3D(p[1, 0] * 100, p[0, 0] * 100, -p[2, 0] * 100) - tr);
+                }
+                CaltaTec.eGl.End();
+            }
+            CaltaTec.eGl.PopAttributes();
         }
         #endregion
 

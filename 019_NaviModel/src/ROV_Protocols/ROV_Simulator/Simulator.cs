@@ -10,23 +10,18 @@ using NaviModel.ROV_Protocols.Joystick_Information;
 using NaviModel.ROV_Protocols.ROV_Frame_Information;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Attitude_Handling;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Position_Handling;
-using Parameters;
 using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
-using Cesium;
 using Alvetro.Common.ESerializer;
 using static SelroNor.AutoForm;
 using CaltaTec;
-using Alvetro.Common.BasicStructure.THS;
 using Alvetro.Utils;
-using Alvetro.Utils.Csv;
 using Alvetro.Utils.LiveData;
 using MissionDesigner;
 using NaviModel.ROV_Controllers.Forms;
-using Weaver;
 using WeifenLuo.WinFormsUI.Docking;
 
 namespace NaviModel.ROV_Protocols.ROV_Simulator

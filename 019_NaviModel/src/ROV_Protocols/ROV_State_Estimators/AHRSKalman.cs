@@ -9,7 +9,6 @@ using NaviModel.ROV_Protocols.ROV_Information;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Attitude_Handling;
 using System;
 using System.Collections.Generic;
-using Alvetro.Common.MGeometry.KalmanFilter;
 
 namespace NaviModel.ROV_Protocols.ROV_State_Estimators
 {

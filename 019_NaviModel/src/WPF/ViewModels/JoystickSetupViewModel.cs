@@ -586,9 +586,9 @@ namespace NaviModel.WPF.ViewModels
     /// </summary>
     public void OnPress()
     {
-      if (State == SliderButton.States.Off)
+      if (State == SliderButton.States.Initial)
       {
-        State = SliderButton.States.YellowNoChange;
+        State = SliderButton.States.Info;
         this.ButtonText = "Move Joystick to desired Orientation";
         NaviModel.ROV_Protocols.ROV.JoystickHandler.SetAxisbindingMode(Axis);
       }
@@ -609,15 +609,15 @@ namespace NaviModel.WPF.ViewModels
       {
         // A highest value of 0 means no movement has been seen yet, so the state stays yellow; any
         // movement turns it green.
-        if (NaviModel.ROV_Protocols.ROV.JoystickHandler.HighestValue == 0) State = SliderButton.States.YellowNoChange;
-        else State = SliderButton.States.Green;
+        if (NaviModel.ROV_Protocols.ROV.JoystickHandler.HighestValue == 0) State = SliderButton.States.Info;
+        else State = SliderButton.States.SetValue;
         this.MaxValue = NaviModel.ROV_Protocols.ROV.JoystickHandler.HighestValue;
         this.AxisValue = this.MaxValue;
         this.Reversed = NaviModel.ROV_Protocols.ROV.JoystickHandler.JoystickDirection.GetDirections[Axis];
       }
       else
       {
-        State = SliderButton.States.Off;
+        State = SliderButton.States.Initial;
         this.ButtonText = NaviModel.ROV_Protocols.ROV.JoystickHandler.JoystickAxisHandler.GetAxis(Axis);
         this.AxisValue = NaviModel.ROV_Protocols.ROV.JoystickHandler.JoystickValues[Axis];
         this.Reversed = NaviModel.ROV_Protocols.ROV.JoystickHandler.JoystickDirection.GetDirections[Axis];

@@ -70,7 +70,7 @@ namespace NaviModel.Watercolumn.Lormemex
         }
         public override void Serialize(ESerializer ser)
         {
-            ser.SerializeFile(ref fn);
+            ser.SerializeFile(ref fn, "File", "");
         }
         /// <summary>
         /// Rebuilds only when the file name differs from the one indexed, so SetFile alone does no
@@ -83,7 +83,7 @@ namespace NaviModel.Watercolumn.Lormemex
         }
         public override void GetDynamicGrid(dynamicGridContent dgc)
         {
-            dgc.addFile("File", "fn", ".all");
+            dgc.addFile("File", "fn", ".all", null);
         }
         private class Index
         {
@@ -106,7 +106,7 @@ namespace NaviModel.Watercolumn.Lormemex
                     Dictionary<string, int> packagecount = new Dictionary<string, int>();
                     using (var bs = new System.IO.BinaryReader(new System.IO.FileStream(kmwcd, System.IO.FileMode.Open, System.IO.FileAccess.Read)))
                     {
-                        KmwcdReader ri = new KmwcdReader(new Swapper(bs));
+                        KmwcdReader ri = new KmwcdReader(new Swapper(bs, false));
                         while (ri.nextPackage())
                         {
                             var type = KmwcdReader.stringFromType(ri.type);
@@ -155,7 +155,7 @@ namespace NaviModel.Watercolumn.Lormemex
             private void onWatercolumn(KmwcdReader ri)
             {
                 var bb = ri.readBytes(EMdgmMpartition_def.size() + EMdgmMbody_def.size());
-                BitGrabber bg = new BitGrabber(bb);
+                BitGrabber bg = new BitGrabber(bb, false);
                 bg.skip(EMdgmMpartition_def.size());
                 EMdgmMbody_def body = new EMdgmMbody_def(bg);
                 // The header read must consume exactly the two structure sizes, otherwise the
@@ -243,7 +243,7 @@ namespace NaviModel.Watercolumn.Lormemex
                     double t = tt.ToUnixTime();
                     // Binary search assumes pings are in ascending time order, which holds only if
                     // the file is written in time order.
-                    PingInfo a = pings.BinarySearchForNearestObject(t, k => k.unixtime);
+                    PingInfo a = pings.BinarySearchForNearestObject(t, k => k.unixtime, false);
                     if (a == null) return null;
                     return a.getImage(fn);
                 }
@@ -252,7 +252,7 @@ namespace NaviModel.Watercolumn.Lormemex
                     // Returns the nearest ping number rather than an exact match, so a missing
                     // number still gives an image; this also assumes pings are sorted by number,
                     // and ping counts that wrap past 65535 break that order.
-                    PingInfo a = pings.BinarySearchForNearestObject(pingno, k => k.pingno);
+                    PingInfo a = pings.BinarySearchForNearestObject(pingno, k => k.pingno, false);
                     if (a == null) return null;
                     return a.getImage(fn);
                 }
@@ -313,7 +313,7 @@ namespace NaviModel.Watercolumn.Lormemex
 
                             byte[] bytes = new byte[desiredCount];
                             reader.BaseStream.Read(bytes, 0, desiredCount);
-                            BitGrabber bg = new BitGrabber(bytes);
+                            BitGrabber bg = new BitGrabber(bytes, false);
                             // Skips the 20-byte datagram header before the partition, body, tx and
                             // rx structures, which must be parsed in this exact order because each
                             // advances the same grabber.

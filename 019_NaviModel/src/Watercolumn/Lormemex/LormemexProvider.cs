@@ -86,7 +86,7 @@ namespace NaviModel.Watercolumn.Lormemex
 
 		public override void GetDynamicGrid(dynamicGridContent dgc)
 		{
-			dgc.addFile("File", "fn", ".all");
+			dgc.addFile("File", "fn", ".all", null);
 		}
 
 		class Index

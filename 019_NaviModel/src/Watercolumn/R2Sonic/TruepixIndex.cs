@@ -320,7 +320,7 @@ namespace NaviModel.Watercolumn.R2Sonic
 
 			double t = tt.ToUnixTime();
 
-			PingInfo pi = pings.BinarySearchForNearestObject(t, k => k.unixtime);
+			PingInfo pi = pings.BinarySearchForNearestObject(t, k => k.unixtime, false);
 
 			if (pi == null) return null;
 

@@ -10,13 +10,11 @@ using Vellevan.Msgs.Geometry;
 using Vellevan.Msgs.Navigation;
 using Vellevan.Msgs.Sensors;
 using Vellevan.Perception.Msgs;
-using LCM.LCM;
-using MGeometry;
+using LCM;
 using Google.Protobuf.Reflection;
 using NaviModel;
 using NaviModel.NaviScan.Instruments;
-using NaviScanCommunication.NaviScanPackages;
-using AlvetroCore;
+using static NaviScanCommunication.NaviScanPackages;
 using Google.Protobuf;
 using Obstacle = NaviModel.ObstaclesPackage.Obstacle;
 

@@ -1,4 +1,4 @@
-using Alvetro.Utils.TestRobotForm;
+using static Alvetro.Utils.TestRobotForm;
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
 using Vellevan.Common.Msgs;

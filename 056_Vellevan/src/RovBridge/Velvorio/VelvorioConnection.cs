@@ -20,7 +20,6 @@ using Zeroconf;
 using NaviModel;
 using NaviModel.NaviScan.Instruments;
 using SelroNor;
-using NaviModel.NaviScan.MDFProcessing;
 using Alvetro.Utils;
 using System.Runtime.InteropServices;
 using Alvetro.Common;

@@ -24,6 +24,8 @@ namespace JalriNor.Api
         public int disk_usage_percent;
         public ProductType product_type;
         public DataStreamingMode data_streaming_mode;
+        /// <summary>State of the camera's navigation input parser (NavDataStatus numbering).</summary>
+        public int nav_parser_status;
     }
 
     /// <summary>
@@ -39,6 +41,45 @@ namespace JalriNor.Api
     {
         public byte[] left_img_data;
         public byte[] right_img_data;
+        public ImageMetaData meta_data;
+    }
+
+    /// <summary>What the camera tells about a stereo pair: its intrinsics.</summary>
+    public struct ImageMetaData
+    {
+        public ImageIntrinsics intrinsics;
+    }
+
+    /// <summary>Image size in pixels.</summary>
+    public struct ImageIntrinsics
+    {
+        public int width;
+        public int height;
+    }
+
+    /// <summary>A rotation as a unit quaternion.</summary>
+    public struct Quaternion
+    {
+        public double w;
+        public double x;
+        public double y;
+        public double z;
+    }
+
+    /// <summary>The camera's navigation: position (degrees, metres), depth (metres) and orientation.</summary>
+    public struct NavData
+    {
+        public double latitude;
+        public double longitude;
+        public double altitude;
+        public double depth;
+        public Quaternion orientation;
+    }
+
+    /// <summary>A piece of the camera's encoded (H.264) video stream.</summary>
+    public struct VideoPacket
+    {
+        public byte[] data;
     }
 
     public struct ImuData
@@ -51,8 +92,6 @@ namespace JalriNor.Api
     // Messages whose content nothing reads.
     public struct EncodedJpgImage { }
     public struct RGBD_Image { }
-    public struct VideoPacket { }
-    public struct NavData { }
     public struct LogMessage { }
     public struct CalibrationData { }
 }

@@ -86,5 +86,13 @@ namespace NaviModel.MissionPlan.GeoFenceManagement.IntersectionAlgorithm
         {
             return guid;
         }
+
+        /// <summary>
+        /// The other routes mark themselves as the original by their name; an illegal polyline
+        /// has no name, so there is nothing to mark.
+        /// </summary>
+        public void SetOG_DEBUG()
+        {
+        }
     }
 }

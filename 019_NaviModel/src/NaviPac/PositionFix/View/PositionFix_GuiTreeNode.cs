@@ -209,7 +209,7 @@ namespace NaviModel.NaviPac.PositionFix.View
             base.Serialize(ser);
             // Only the id is persisted; everything else is looked up again through the parent's
             // manager after loading.
-            ser.SerializeGuid(() => posFixId, (g) => posFixId = g, "id");
+            ser.SerializeGuid(() => posFixId, (g) => posFixId = g, "id", posFixId);
         }
 
         public static string s_GetTypeName()

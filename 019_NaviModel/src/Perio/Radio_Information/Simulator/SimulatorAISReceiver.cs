@@ -44,7 +44,7 @@ namespace NaviModel.Perio.Radio_Information.Simulator
                         // Built as a message type 21 report carrying only name and position.
                         AISReport report = new AISReport(21, 0, mmsi, new Dictionary<AISParameter, object>
                         {
-                            { AISParameter.Name, buoyName },
+                            { AISParameter.NameOfAtoN, buoyName },
                             { AISParameter.Latitude, lat },
                             { AISParameter.Longitude, lon }
                         });

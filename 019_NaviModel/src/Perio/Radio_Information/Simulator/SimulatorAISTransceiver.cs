@@ -88,7 +88,7 @@ namespace NaviModel.Perio.Radio_Information.Simulator
 
                         AISReport report = new AISReport(21, 0, mmsi, new Dictionary<AISParameter, object>
                         {
-                            { AISParameter.Name, buoyName },
+                            { AISParameter.NameOfAtoN, buoyName },
                             { AISParameter.Latitude, lat },
                             { AISParameter.Longitude, lon }
                         });

@@ -47,7 +47,7 @@ namespace NaviModel.Pointcloud.Database.ColorModes
         {
             base.Serialize(ser);
 
-            ser.SerializeColor(ref solidColor, "solidColor");
+            ser.SerializeColor(ref solidColor, "solidColor", Color.White);
         }
         public override float[] GetPointsRGBA(OcNodeInfo nodeInfo, SortedSet<int> selectedIndices)
         {

@@ -4,7 +4,6 @@ namespace NaviModel.ROV_Controllers.Settings.BlueROV_Settings {
 	using static SelroNor.AutoControl;
 	using Alvetro.Utils;
 	using NaviModel.ROV_Protocols.Control_Allocation;
-	using NaviModel.ROV_Protocols.Cross_Platform_Interconnections;
 	using NaviModel.ROV_Protocols.ROV_Frame_Information;
 	using NaviModel.ROV_Protocols.ROV_Frame_Information.Thruster_Frame_Information;
 	using NaviModel.ROV_Protocols.ROV_Frame_Information.Thruster_Frame_Information.Flap_Information;

@@ -207,7 +207,7 @@ namespace NaviModel.ROV_Protocols.BLUEROVPROTOCOL.MAVLink_Components
         /// </summary>
         public void SetParam(string paramName, float value, MAVLink.MAV_PARAM_TYPE type)
         {
-            if (Servers.ROV.DebugMode) {
+            if (ROV.DebugMode) {
                 GlobalSingleton.LogMessage("[Debug_SP]\t" + "Setting param: " + paramName + ":" + value);
             }
 

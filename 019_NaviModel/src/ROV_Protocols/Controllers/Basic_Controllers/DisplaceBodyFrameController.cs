@@ -1,12 +1,10 @@
 using System;
 using Alvetro.Common.MGeometry;
 using static Alvetro.Common.MGeometry.SE3;
-using PhotogrammetryUtils.Robotics_Mathematics;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Heave_Handling;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Attitude_Handling;
 using NaviModel.ROV_Protocols.ROV_Information;
 using NaviModel.ROV_Protocols.Controllers.Trajectory_Handling;
-using Utility = PhotogrammetryUtils.Robotics_Mathematics.Utilities;
 using NaviModel.ROV_Protocols.Controllers.Controller_Parameters;
 using NaviModel.ROV_Protocols.Controllers.Controller_Parameters.T200_parameters;
 using NaviModel.ROV_Protocols.Controllers.Interfaces;

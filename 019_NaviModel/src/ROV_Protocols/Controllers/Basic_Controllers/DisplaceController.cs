@@ -9,7 +9,6 @@ using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Attitude_Handling;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Heave_Handling;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Position_Handling;
 
-using Alvetro.GeoGraphics.Geometry;
 using NaviModel.ROV_Protocols.Controllers.Interfaces;
 
 namespace NaviModel.ROV_Protocols.Controllers.Basic_Controllers

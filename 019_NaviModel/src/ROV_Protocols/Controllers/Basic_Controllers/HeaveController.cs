@@ -3,7 +3,6 @@ using static Alvetro.Common.MGeometry.SE3;
 using NaviModel.ROV_Protocols.Controllers.Controller_Parameters;
 using NaviModel.ROV_Protocols.Joystick_Information;
 using NaviModel.ROV_Protocols.ROV_Information;
-using NaviModel.ROV_Protocols.ROV_Interface.SampleController;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Attitude_Handling;
 using NaviModel.ROV_Protocols.Sensor_Data_Handlers.Heave_Handling;
 using System;

@@ -1,6 +1,5 @@
 using Alvetro.Common.MGeometry;
 using static Alvetro.Common.MGeometry.SE3;
-using Miscellaneous;
 using NaviModel.ROV_Protocols.Controllers.Controller_Parameters;
 using NaviModel.ROV_Protocols.Controllers.Interfaces;
 using NaviModel.ROV_Protocols.Joystick_Information;

@@ -58,8 +58,8 @@ namespace NaviModel.ROV_Protocols.Controllers.Pattern_Handling {
             this.patternElementSwitched = false;
             // The trajectory is finished when Advance returns the same point Stay reported, so the
             // point must be read before advancing.
-            TrajectoryPoint previousTrajectoryPoint = trajectoryHandler.Stay();
-            TrajectoryPoint newTrajectoryPoint = trajectoryHandler.Advance();
+            TrajectoryPoint previousTrajectoryPoint = (TrajectoryPoint)trajectoryHandler.Stay();
+            TrajectoryPoint newTrajectoryPoint = (TrajectoryPoint)trajectoryHandler.Advance();
             // References track the current leg's end point, not the moving setpoint, so the
             // controllers aim at where the leg ends.
             swayReference = currentPatternElement.Y_final;
@@ -80,7 +80,7 @@ namespace NaviModel.ROV_Protocols.Controllers.Pattern_Handling {
                     // When the pattern has no more elements the counter and forced switch stay
                     // set, so every later call keeps trying and returns the last point.
                     if(CreateNewTrajectory()) {
-                        newTrajectoryPoint = trajectoryHandler.Advance();
+                        newTrajectoryPoint = (TrajectoryPoint)trajectoryHandler.Advance();
                         advanceCallCounter = 0;
                         forcePatternSwitch = false;
                     }
@@ -90,7 +90,7 @@ namespace NaviModel.ROV_Protocols.Controllers.Pattern_Handling {
             return newTrajectoryPoint;
         }
 
-        public TrajectoryPoint Stay() => trajectoryHandler.Stay();
+        public TrajectoryPoint Stay() => (TrajectoryPoint)trajectoryHandler.Stay();
 
 
         /// <summary>

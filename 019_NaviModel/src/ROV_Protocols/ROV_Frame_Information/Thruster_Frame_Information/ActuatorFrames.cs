@@ -122,7 +122,7 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information.Thruster_Frame_Informati
             return new Thruster_Information.T200(channel, spinDirection,
                 new InstrumentPosition(fore, starboard, heave_NED),
                 new InstrumentAttitude(roll_deg, pitch_deg, yaw_deg),
-                isMotorPolarityFlipped: false);
+                incorrectWiring: false);
         }
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information.Thruster_Frame_Informati
             return new BlueROVThruster(channel, spinDirection,
                 new InstrumentPosition(fore, starboard, heave_NED),
                 new InstrumentAttitude(roll_deg, pitch_deg, yaw_deg),
-                isMotorPolarityFlipped: false);
+                incorrectWiring: false);
         }
 
         /// <summary>

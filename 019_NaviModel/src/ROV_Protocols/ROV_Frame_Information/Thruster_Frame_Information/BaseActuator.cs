@@ -43,6 +43,14 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information.Thruster_Frame_Informati
 
         public abstract void ComputeActuation(double force, double velocity);
 
+        /// <summary>
+        /// Actuation with no flow speed known (the vehicle taken as still).
+        /// </summary>
+        public void ComputeActuation(double force)
+        {
+            ComputeActuation(force, 0);
+        }
+
         public abstract ActuatorType GetActuatorType();
         protected abstract Wrench UnitWrench_a { get; }
         protected virtual Wrench UnitWrench_deadactuator_deadactutor0_deadactutor0 { get => new Wrench { 0, 0, 0, 0, 0, 0 }; }

@@ -8,7 +8,6 @@ using NaviModel.ROV_Protocols.ROV_Frame_Information.Instrument_Information.Instr
 using NaviModel.ROV_Protocols.ROV_Frame_Information.Thruster_Frame_Information.Thruster_Information;
 
 using System.Globalization;
-using Utility;
 
 namespace NaviModel.ROV_Protocols.ROV_Frame_Information.Thruster_Frame_Information
 {

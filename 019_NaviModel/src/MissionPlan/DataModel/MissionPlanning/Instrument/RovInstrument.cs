@@ -22,14 +22,14 @@ namespace NaviModel.MissionPlan.DataModel.MissionPlanning.Instrument
         /// </summary>
         public bool HasPowerChannel { get; set; } = true;
 
-        public List<InstrumentValueConfig> Attributes { get; set; } = new List<InstrumentValueConfig>();
+        public List<Datamodel.MissionPlanning.Instrument.InstrumentValueConfig> Attributes { get; set; } = new List<Datamodel.MissionPlanning.Instrument.InstrumentValueConfig>();
 
         public RovInstrument()
         {
 
         }
 
-        public RovInstrument(string mSName, string type, string name, string id, List<InstrumentValueConfig> attributes, bool enabled, bool hasPowerChannel)
+        public RovInstrument(string mSName, string type, string name, string id, List<Datamodel.MissionPlanning.Instrument.InstrumentValueConfig> attributes, bool enabled, bool hasPowerChannel)
         {
             m_sName = mSName;
             Type = type;
@@ -52,11 +52,11 @@ namespace NaviModel.MissionPlan.DataModel.MissionPlanning.Instrument
             return clone;
         }
 
-        public List<InstrumentValueConfig> CloneAttributes()
+        public List<Datamodel.MissionPlanning.Instrument.InstrumentValueConfig> CloneAttributes()
         {
             // The JSON round trip copies each InstrumentValueConfig, not just the list. A null
             // list serializes to "null" and comes back as null.
-            return JsonConvert.DeserializeObject<List<InstrumentValueConfig>>(JsonConvert.SerializeObject(Attributes));
+            return JsonConvert.DeserializeObject<List<Datamodel.MissionPlanning.Instrument.InstrumentValueConfig>>(JsonConvert.SerializeObject(Attributes));
         }
     }
 }

@@ -47,7 +47,7 @@ public class GridViewModel : ESerializable
     /// </summary>
     public static void Serialize(ESerializer ser, GridModel model)
     {
-        ser.SerializeDouble(() => model.Heading_deg, o => model.Heading_deg = o, "Heading");
+        ser.SerializeDouble(() => model.Heading_deg, o => model.Heading_deg = o, "Heading", model.Heading_deg);
         ser.SerializeDouble(() => model.SurveyedLegLength, o => model.SurveyedLegLength = o,
             nameof(model.SurveyedLegLength), 15);
         ser.SerializeDouble(() => model.StepWidth, o => model.StepWidth = o, nameof(model.StepWidth), 5);

@@ -40,7 +40,7 @@ public class GridZViewModel : ESerializable
     {
         GridViewModel.Serialize(ser, gModel);
         // The height is stored after the shared grid fields and has no explicit default.
-        ser.SerializeDouble(() => model.Height, o => model.Height = o, nameof(model.Height));
+        ser.SerializeDouble(() => model.Height, o => model.Height = o, nameof(model.Height), model.Height);
     }
 
     public void Serialize(ESerializer ser)

@@ -78,6 +78,63 @@ namespace NaviModel.NaviPac.Configuration.DataModel.Geodesy
 	/// Same value, label and editable shape as Easting and Northing, with the zone number as an
 	/// int.
 	/// </summary>
+	/// <summary>
+	/// Origin longitude, origin latitude and scale of the projection, and the ellipsoid, in the
+	/// same shape as the other items (value, label, editable); the values are decimal. No file
+	/// shows NaviPac's own attributes for these; they are this program's.
+	/// </summary>
+	public class Longitude
+	{
+		[XmlAttribute("value")]
+		public double Value { get; set; }
+
+		[XmlAttribute("label")]
+		public string Label { get; set; }
+
+		[XmlAttribute("editable")]
+		public bool Editable { get; set; }
+
+	} // Longitude
+
+	public class Latitude
+	{
+		[XmlAttribute("value")]
+		public double Value { get; set; }
+
+		[XmlAttribute("label")]
+		public string Label { get; set; }
+
+		[XmlAttribute("editable")]
+		public bool Editable { get; set; }
+
+	} // Latitude
+
+	public class Scale
+	{
+		[XmlAttribute("value")]
+		public double Value { get; set; }
+
+		[XmlAttribute("label")]
+		public string Label { get; set; }
+
+		[XmlAttribute("editable")]
+		public bool Editable { get; set; }
+
+	} // Scale
+
+	public class Ellipsoid
+	{
+		[XmlAttribute("name")]
+		public string Name { get; set; }
+
+		[XmlAttribute("semiMajor")]
+		public double SemiMajor { get; set; }
+
+		[XmlAttribute("inverseFlattening")]
+		public double InverseFlattening { get; set; }
+
+	} // Ellipsoid
+
 	public class Zone
 	{
 		[XmlAttribute("value")]

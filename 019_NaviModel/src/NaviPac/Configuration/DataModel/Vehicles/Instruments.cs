@@ -24,7 +24,7 @@ namespace NaviModel.NaviPac.Configuration.DataModel.Vehicles
         [XmlAttribute("clients")]
         public string Clients { get; set; }
 
-        public List<Value> Values { get; set; }
+        public List<Shared.Value> Values { get; set; }
     }
 
     public class Instruments

@@ -198,7 +198,7 @@ namespace NaviModel.ROV_Protocols.PRO4PROTOCOL.Communication_Protocols.Serial_Co
                     {
                         if ((data == runningChecksum) && (AcceptId(header.Id, (header.Sync[0] == 0xFD))))
                         {
-                            byte[] payloadData = NaviModel.ROV_Protocols.PRO4PROTOCOL.Communication_Protocols.Serial_Communication_Information.Utility.SubArray(buffer, 7, -1);
+                            byte[] payloadData = NaviModel.ROV_Protocols.Utility.SubArray(buffer, 7, -1);
                             byte deviceType = ResponseDeviceType(payloadData);
                             // header.Length counts the device-type byte, so it is removed and
                             // length - 1 data bytes remain.

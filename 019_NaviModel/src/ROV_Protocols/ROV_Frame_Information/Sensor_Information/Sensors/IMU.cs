@@ -15,7 +15,7 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information.Sensor_Information.Senso
     /// routes accelerometer, magnetometer and gyroscope traffic to them. Its own SensorData holds
     /// the attitude.
     /// </summary>
-    internal class IMU : BaseSensor, IIMUIO
+    internal class IMU : BaseSensor, IIMUIO, IComplexSensor
     {
         public double MagneticDeclination { get => magneticDeclination; set => magneticDeclination = value; }
         /// <summary>
