@@ -10,7 +10,8 @@ namespace Tests.SelroNorUi
         [Fact]
         public void BlockUrlMustNameServerDatabaseAndBlock()
         {
-            Assert.Throws<ArgumentException>(() => NEDBAccess.openBlock("naviedit://127.0.0.1;Survey", false));
+            // The program's importers catch NEDBAccessException (an ArgumentException).
+            Assert.Throws<NEDBAccessException>(() => NEDBAccess.openBlock("naviedit://127.0.0.1;Survey", false));
         }
 
         [Fact]
