@@ -542,9 +542,13 @@ namespace CaltaTec
             eGl.LoadMatrix(mat);
         }
 
+        /// <summary>The GL control the camera last rendered for (null before the first frame).</summary>
+        public Controls.OpenGLWinFormsControl OpenTKControl { get; private set; }
+
         public void PrepareRender(GLParameters glp)
         {
             initMatrices();
+            OpenTKControl = glp.m_MapView3D;
             lockNorthUp = glp.StaticPar.LockNorthUpin2D;
             eGl.Viewport(0, 0, m_nWindowSizeX_px, m_nWindowSizeY_px);
             eGl.MatrixModeProjection();

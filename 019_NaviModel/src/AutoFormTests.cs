@@ -252,7 +252,7 @@ internal class AutoFormTests
         // Splits the main window's bounds into one horizontal slot per form, each sized by that
         // form's width and separated by 20 pixels. Slot i belongs to forms[i], so the order of the
         // arguments is the left-to-right order on screen.
-        var parts = x.SplitHorizontal(forms.Select(k => k.Width).ToArray(), 20);
+        var parts = x.SplitHorizontal(forms.Select(k => (double)k.Width).ToArray(), 20);
         for(int i=0;i<forms.Length;i++)
         {
             var ff = forms[i];

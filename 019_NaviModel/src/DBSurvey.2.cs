@@ -147,7 +147,7 @@ namespace NaviModel
         DBSurvey.ENMDBSurveyViewSettings settings = viewSettings.Value as DBSurvey.ENMDBSurveyViewSettings;
         // This logs the colour mode for every view key, so each frame's setting can be checked
         // separately in the report.
-        GlobalSingleton.LogMessage(num.ToString() + ":" + ((Alvetro.Common.Model.Survey.DBSurvey) settings.EModel).colormode);
+        GlobalSingleton.LogMessage(num.ToString() + ":" + settings.EModel.colormode);
       }
       this.ReportBoundingBox();
     }
@@ -497,7 +497,7 @@ namespace NaviModel
       if (this.tree == null)
         return rawPoints;
 
-      this.tree.collectRawPoints(rawPoints, box, false, GlobalSingleton.glp);
+      this.tree.collectRawPoints(rawPoints, box, false, GlobalSingleton.glp, false);
       return rawPoints;
     }
 

@@ -410,13 +410,13 @@ namespace NaviModel
                 {
                     System.Threading.Thread.Sleep(100);
                 }
-                tree.Reset(GlobalSingleton.glp, resetMaps: true);
+                tree.Reset(GlobalSingleton.glp, true);
             }
         }
 
         private void commit(object obj, progressCallback cb)
         {
-            tree.db.modifyPoints(cleanPoints, null, silent: false, null, doCommit: true);
+            tree.db.modifyPoints(cleanPoints, null);
             lock (this)
             {
                 runners--;

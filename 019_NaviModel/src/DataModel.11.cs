@@ -376,10 +376,10 @@ namespace NaviModel
 			if (!EnsureProperPipeDiameter())
 				return;
 
-			PipeAutoDetectorParameters parameters = new PipeAutoDetectorParameters();
+			PipeAutoDetectorParameters parameters = new PipeAutoDetectorParameters(null);
 			parameters.start_direction = GlobalSingleton.glp.Camera.ZAngle_deg;
 			parameters.start_point = GlobalSingleton.getTargetENZ_cm();
-			parameters.Show(GlobalSingleton.MF);
+			parameters.Show(GlobalSingleton.MF, true);
 		}
 
 		public void onFindPipeInRange()
@@ -636,22 +636,22 @@ namespace NaviModel
 
 		internal void onNorthUpFollowMode()
 		{
-			GlobalSingleton.currentMapView.m_Camera.setFollowMode(ECamera.FollowMode.NorthUp);
+			GlobalSingleton.currentMapView.m_Camera.setFollowMode(ECamera.FollowMode.northup);
 		}
 
 		internal void onRunlineUpFollowMode()
 		{
-			GlobalSingleton.currentMapView.m_Camera.setFollowMode(ECamera.FollowMode.FollowRunline);
+			GlobalSingleton.currentMapView.m_Camera.setFollowMode(ECamera.FollowMode.runlineup);
 		}
 
 		internal void onGyroUpFollowMode()
 		{
-			GlobalSingleton.currentMapView.m_Camera.setFollowMode(ECamera.FollowMode.FollowHeading);
+			GlobalSingleton.currentMapView.m_Camera.setFollowMode(ECamera.FollowMode.gyroup);
 		}
 
 		internal void onCmgUpFollowMode()
 		{
-			GlobalSingleton.currentMapView.m_Camera.setFollowMode(ECamera.FollowMode.FollowCmg);
+			GlobalSingleton.currentMapView.m_Camera.setFollowMode(ECamera.FollowMode.cmgup);
 		}
 
 		internal void onResetFollowAngle()

@@ -713,7 +713,7 @@ namespace NaviModel
             if (sr.fixBackgroundColor)
             {
                 GlobalSingleton.glp.StaticPar.m_BackgroundColor = System.Drawing.Color.Black;
-                GlobalSingleton.glp.StaticPar.EnvironmentType = EStaticParameters.efog.None;
+                GlobalSingleton.glp.StaticPar.EnvironmentType = EStaticParameters.efog.Solid;
             }
 
             var c = (Control)GlobalSingleton.MF;

@@ -681,7 +681,7 @@ namespace NaviModel
         private void updateBeamRangeForm(CaltaTec.GLParameters glp)
         {
             CaltaTec.EStaticParameters par = getStaticPar();
-            if (par != null && par.m_bDrawRawPoints && par.m_eRawPointsColorMode == CaltaTec.EStaticParameters.rawPointsColorMode.kZ)
+            if (par != null && par.m_bDrawRawPoints && par.m_eRawPointsColorMode == CaltaTec.EStaticParameters.rawPointsColorMode.Depth)
             {
                 if (beamRangesForm == null)
                 {

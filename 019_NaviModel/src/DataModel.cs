@@ -638,7 +638,7 @@ namespace NaviModel
                 ipAddress = ip.GetAddressBytes()
             };
 
-            GlobalSingleton.DataModel.SendNaviPacMessage(ref message, NaviSuiteCommunication.HK_CMD.HK_CMD_HK2_SUPERVISOR_REQUEST_IP_TO_ZOOM_AND_CENTER_0);
+            GlobalSingleton.DataModel.SendNaviPacMessage(ref message, NaviSuiteCommunication.HK_CMD.CMD_HK_SUPERVISOR_SEND_RUNLINE);
 
 
         }

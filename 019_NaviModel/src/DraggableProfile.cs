@@ -5,7 +5,6 @@ using Alvetro.Common.Utils;
 using SelroNor;
 using Alvetro.Utils;
 using CaltaTec;
-using CaltaTec.SSurface3;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using Alvetro.Common.DTM;
-using Alvetro.Common.DTM.paths;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model;
@@ -12,7 +11,6 @@ using Alvetro.Utils;
 using CaltaTec;
 using EOpenCL;
 using Models3D;
-using MBeamShift = Alvetro.Common.PointCloud2.MBeam<Alvetro.Common.PointCloud.MiniShift>;
 using Alvetro.MGeodesy;
 using NaviModel.Runline;
 using System;
@@ -24,13 +22,10 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Media.Media3D;
-using WReaderLib;
 using Alvetro.Common.Utils;
 using System.Collections.Concurrent;
 using static System.Math;
-using Alvetro.Common.DTM.vec2;
 using static System.FormattableString;
-using Alvetro.Common.SurfaceTexture;
 
 namespace NaviModel
 {

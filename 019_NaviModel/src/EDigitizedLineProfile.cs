@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using SelroNor;
-using EVector3DInBoxSelector = NaviModel.ModelBoxvSelector<Alvetro.Common.MGeometry.EVector3D, Alvetro.Common.MGeometry.EBox>;
 using NaviModel.Runline;
 
 namespace NaviModel

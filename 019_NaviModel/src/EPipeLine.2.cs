@@ -11,7 +11,6 @@ using Models3D;
 using NaviModel.CrossProfileAnalyzers;
 using NaviModel.ProjectTree;
 using NaviModel.Runline;
-using NaviSuite.UI.Common;
 using OpenTK;
 using System;
 using System.Collections.Generic;
@@ -21,24 +20,19 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using Newtonsoft.Json;
-using static NaviModel.CrossProfileAnalyzers.SubBottomProfileSet;
 using Google.Protobuf.Collections;
 using Alvetro.Common.ESerializer;
 using EVector3D = Alvetro.Common.MGeometry.EVector3D;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.Model;
-using MarkArea = Alvetro.Common.BasicStructure.MarkArea;
 using Alvetro.Common.Utils;
 using Colors = System.Windows.Media.Colors;
 using Color = System.Drawing.Color;
 using Key = System.Windows.Input.Key;
 using Path = System.IO.Path;
-using Alvetro.Common.Datum;
-using Alvetro.Common.Datum.DatumExtensions;
 using static NaviModel.EPipeLine.PipeInformation;
 using static NaviModel.EPipeLine;
-using static NaviModel.DragPointSelection.DragPointSelectionModified;
 using Alvetro.Common.DTM;
 
 
@@ -60,7 +54,7 @@ namespace NaviModel
                 var pipeIndex = m_polyline.m_nTouchedIndex;
                 HoverTextFormatter hf = new HoverTextFormatter();
                 getPipeInformationAsStringAt(pipeIndex, hf);
-                glp.DrawString(pt, hf.tostring(), DrawingAlignment_enum.TOPLEFT, 2, true);
+                glp.DrawString(pt, hf.tostring(), 0, 2, true);
                 // Colour and enable state are saved so that the lit highlight sphere does not leak
                 // state into later drawing.
                 CaltaTec.eGl.PushAttributes(new CaltaTec.eGl.AttributeMask[] { CaltaTec.eGl.AttributeMask.CurrentBit | CaltaTec.eGl.AttributeMask.EnableBit });

@@ -19,7 +19,6 @@ using Alvetro.Common.MGeometry.Filters;
 using System.IO;
 using NaviModel.CrossProfileAnalyzers;
 using static NaviModel.CrossProfileAnalyzers.CrossProfileStatistic;
-using Alvetro.Common.PointCloud.NaviModel;
 
 namespace NaviModel
 {

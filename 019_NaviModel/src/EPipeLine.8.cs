@@ -10,8 +10,6 @@ using System.Drawing.Imaging;
 using Alvetro.MGeodesy.Definitions;
 using Alvetro.Utils;
 using System.Threading;
-using GLPanel3D;
-using PolyEdit;
 using NaviModel.Event;
 using CaltaTec;
 using System.Diagnostics;

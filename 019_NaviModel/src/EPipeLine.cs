@@ -29,14 +29,12 @@ namespace NaviModel
 
         using static Alvetro.Common.MGeometry.Geometry;
         using ProjectTree;
-        using static EModel;
 
         using Newtonsoft.Json;
         using System.Xml.Serialization;
 
         using NaviModel.CrossProfileAnalyzers;
         using System.Collections.Concurrent;
-        using SelroNor.Charts;
         using Alvetro.GeneralObject;
 
     using System.Data.SqlTypes;

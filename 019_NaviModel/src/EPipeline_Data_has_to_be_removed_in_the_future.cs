@@ -1,21 +1,14 @@
 using Alvetro;
 using static Alvetro.AlvetroLock;
-using Alvetro.RecordingAPI;
-using Alvetro.RecordingAPI.Audio;
-using Alvetro.RecordingAPI.Video;
-using Alvetro.RecordingAPI.VideoProjections;
-using Alvetro.RecordingAPI.VideoStab;
 using Alvetro.Utils;
 using Alvetro.MGeodesy;
 using Models3D;
 using NaviModel.ProjectTree;
 using PhotogrammetryUtils;
-using PhotogrammetryUtils.GeoRefPhoto;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using static NaviModel.DiarySubChapter;
 
 namespace NaviModel
 {

@@ -12,7 +12,6 @@ using SelroNor;
 using static Alvetro.Utils.Extensions;
 using static Alvetro.Utils.GlobalUnitScheme;
 using static Alvetro.Utils.GraphicsWrapper;
-using CaltaTec.GraphicsExtensions;
 using NaviModel.Profiles;
 
 namespace NaviModel

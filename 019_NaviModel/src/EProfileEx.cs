@@ -11,7 +11,6 @@ using System.Windows.Forms;
 using static Alvetro.Utils.Extensions;
 using static Alvetro.Utils.GlobalUnitScheme;
 using static Alvetro.Utils.GraphicsWrapper;
-using CaltaTec.GraphicsExtensions;
 
 namespace NaviModel
 {

@@ -874,7 +874,7 @@ namespace NaviModel
                 m_vAllRecords = SmoothTrack(m_vAllRecords);
                 for (int i = 0; i < m_Children.Count; i++)
                 {
-                    ENMSelectable sel = m_Children[i];
+                    ENMSelectable sel = (ENMSelectable)m_Children[i];
                     if (sel is TrackLine)
                     {
                         TrackLine line = (TrackLine)sel;
@@ -2319,7 +2319,7 @@ namespace NaviModel
 
             IntMap m = new trackedIntMap(width, height, "ETrackMap");
 
-            Transform tr = new Transform(new EVector2D(X0, Y0), gridSize);
+            Transform tr = new Transform(new EVector2D(X0, Y0), gridSize, 0);
             b.GetDTMZ(m, tr, null, null);
 
 

@@ -25,7 +25,7 @@ namespace NaviModel {
             this.settings = settings;
             // Cell size is scaled once by the XY unit factor so cell indices, bounds and the
             // geotransform all use the same units as the incoming coordinates.
-            this.cellSizeUnitSchemeXyScaled = this.settings.cellSize * GetXYValue();
+            this.cellSizeUnitSchemeXyScaled = GetXYValue(this.settings.cellSize);
         }
 
         #region exportparameters
@@ -128,7 +128,8 @@ namespace NaviModel {
 
             // Nothing below reads this snapped box; the raster extent comes from the occupied
             // cells instead.
-            EBoundingBox sb = new EBoundingBox(destinationDataBb).SnapBounding(cellSizeUnitSchemeXyScaled);
+            EBoundingBox sb = new EBoundingBox(destinationDataBb);
+            sb.SnapBounding(cellSizeUnitSchemeXyScaled);
 
             // Compute output file dimensions
             int i, j, k, l;

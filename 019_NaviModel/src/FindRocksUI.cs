@@ -195,7 +195,7 @@ namespace NaviModel
         {
             // Runs off the UI thread; the events are created on the main form thread through
             // MF_Invoke.
-            var rocks = f.Execute( t => OnProgressChanged( t ) );
+            var rocks = f.Execute( ( t, s ) => OnProgressChanged( t, s ) );
             GlobalSingleton.MF_Invoke( () => done( rocks ) );
         }
 

@@ -12,7 +12,6 @@ using System.Globalization;
 using static NaviModel.EProfile;
 using System.ComponentModel;
 using Microsoft.SqlServer.Server;
-using SelroNor.TreeView;
 using System.Drawing.Design;
 using System.Security.Policy;
 using System.Linq;

@@ -306,6 +306,45 @@ namespace NaviModel {
 				if(tiffThumb != null) tiffThumb.Dispose();
 				data = d;
 			}
+			/// <summary>
+			/// Draws the image (the full pixels when loaded, else the preview) as a textured
+			/// parallelogram along its world-file axes at the drawing depth, relative to the camera
+			/// target, with its outline (framemode above 0) and its file name when asked.
+			/// </summary>
+			internal void DrawGL(GLParameters glp, DrawSettings ds) {
+				Data d = data;
+				int[] px = d.pixels ?? d.pixelsThumb;
+				if(px == null) return;
+				bool full = d.pixels != null;
+				GlTextureMap tex = full ? d.textureid : d.thumbid;
+				if(tex.ID == 0) {
+					tex.genTexture();
+					eGl.BindTexture2D(tex.ID);
+					eGl.Texture2DMinMagFilter(eGl.eTextureMinFilter.Linear);
+					eGl.TexImage2DAlpha(full ? w_px : d.thumbw_px, full ? h_px : d.thumbh_px, px);
+				}
+				EVector3D p0 = new EVector3D(e0 * 100, n0 * 100, -ds.drawDepth_m * 100 + getStupidSortingOffset(glp)) - glp.Camera.TargetENZ_cm;
+				EVector3D p1 = p0 + rx * 100 * w_px;
+				EVector3D p2 = p1 + ry * 100 * h_px;
+				EVector3D p3 = p0 + ry * 100 * h_px;
+				eGl.EnableTexture2D();
+				eGl.BindTexture2D(tex.ID);
+				eGl.glColor(Color.White);
+				eGl.BeginQuads();
+				eGl.TexCoord(0, 0); eGl.glVertex(p0);
+				eGl.TexCoord(1, 0); eGl.glVertex(p1);
+				eGl.TexCoord(1, 1); eGl.glVertex(p2);
+				eGl.TexCoord(0, 1); eGl.glVertex(p3);
+				eGl.End();
+				eGl.DisableTexture2D();
+				if(ds.framemode > 0) {
+					eGl.BeginLineLoop();
+					eGl.glVertex(p0); eGl.glVertex(p1); eGl.glVertex(p2); eGl.glVertex(p3);
+					eGl.End();
+				}
+				if(ds.drawFilename)
+					glp.DrawStringClustered((p0 + p2) * 0.5 + glp.Camera.TargetENZ_cm, () => System.IO.Path.GetFileName(fn));
+			}
 			static void makeBlackPixelsTransparent(int[] p) {
 				for(int i = 0; i < p.Length; i++) {
 					if((p[i] & 0x00ffffff) == 0)           // Black pixel

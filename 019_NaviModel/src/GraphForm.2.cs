@@ -421,7 +421,7 @@ namespace NaviModel
             // becomes "12.5". If nothing is left to parse, the result stays 0.
             string str =  Regex.Replace(input, @"[^0-9.,+-]", "");
             double result = 0;
-            global::Alvetro.Utils.EUtil.Parse(str, out result, 1.0);
+            global::Alvetro.Utils.EUtil.Parse(str, ref result, 1.0);
             return result;
         }
         public void Update()

@@ -2,6 +2,7 @@ namespace NaviModel
 {
     using global::Alvetro.Common.BasicStructure;
     using global::Alvetro.Common.DTM;
+    using global::Alvetro.Common.DTM.Maps.Helpers;
     using global::Alvetro.Common.MGeometry;
     using global::Alvetro.DBIO.Filtering;
     using global::Alvetro.Utils;
@@ -88,7 +89,7 @@ namespace NaviModel
         /// Enqueue points to be added
         /// Thread safe
         /// </summary>
-        public void EnqueueNewPoints(List<DatabaseRecord> points, DatabaseRecordUtilities.EditPointMethod editMethod = DatabaseRecordUtilities.EditPointMethod.upsert)
+        public void EnqueueNewPoints(List<DatabaseRecord> points, DatabaseRecordUtilities.EditPointMethod editMethod = DatabaseRecordUtilities.EditPointMethod.Default)
         {
             if (points == null || !points.Any())
             {

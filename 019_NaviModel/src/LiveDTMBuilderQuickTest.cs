@@ -32,10 +32,10 @@ namespace NaviModel
 			list.Add(new DatabaseRecord(0.0, 0.0, 17.0, new AttributesBuffer(1, attributesInfo), 0));
 			LiveDTMBuilder liveDTMBuilder = new LiveDTMBuilder(qq, db, "GG");
 			liveDTMBuilder.begin();
-			liveDTMBuilder.EnqueueNewPoints(list, DatabaseRecordUtilities.EditPointMethod.SOUNDING);
+			liveDTMBuilder.EnqueueNewPoints(list, DatabaseRecordUtilities.EditPointMethod.Default);
 			liveDTMBuilder.step();
-			int fileID = db.getFileID("depth.map", createIfNotExist: false);
-			int boundingBoxFileID = db.getFileID("GG", createIfNotExist: false);
+			int fileID = db.getFileID("depth.map", create: false);
+			int boundingBoxFileID = db.getFileID("GG", create: false);
 			DTMTileInfo dTMTileInfo = new DTMTileInfo
 			{
 				tX = 0,

@@ -698,6 +698,54 @@ namespace NaviModel
         }
 
         /// <summary>
+        /// A circle of the given on-screen size (pixels) around a world position (metres), drawn
+        /// relative to the camera target like the flags.
+        /// </summary>
+        private void drawCircle(GLParameters glp, EVector2D worldPos_m, double size_px, Color color)
+        {
+            if (worldPos_m == null)
+            {
+                return;
+            }
+
+            EVector3D pos_cm = new EVector3D(worldPos_m) * 100;
+            double size_cm = glp.Camera.LogicSize_cm(size_px, pos_cm);
+            eGl.PushMatrix();
+            eGl.glColor(color);
+            eGl.glTranslate(pos_cm - glp.Camera.TargetENZ_cm);
+            glp.DrawCircle(size_cm);
+            eGl.PopMatrix();
+        }
+
+        /// <summary>
+        /// Draws the image tiles through the pixel-to-world transform (in cm, relative to the
+        /// camera target) at the image's opacity. The tiles negate their own rows, so the matrix
+        /// takes the image Y axis back up.
+        /// </summary>
+        private void draw3d(GLParameters glp)
+        {
+            ECoordSystem3D cs = this.getImageCS_px2m();
+            EVector3D p_cm = cs.P * 100 - glp.Camera.TargetENZ_cm;
+            eGl.PushMatrix();
+            eGl.MultiplyMatrix(new double[]
+            {
+                cs.X.x * 100, cs.X.y * 100, cs.X.z * 100, 0,
+                -cs.Y.x * 100, -cs.Y.y * 100, -cs.Y.z * 100, 0,
+                cs.Z.x * 100, cs.Z.y * 100, cs.Z.z * 100, 0,
+                p_cm.x, p_cm.y, p_cm.z, 1
+            });
+            eGl.EnableTexture2D();
+            eGl.glColor(Color.White, this.getAlpha());
+            foreach (Tile t in this.tiles)
+            {
+                t.draw(glp, this.ds);
+            }
+
+            eGl.DisableTexture2D();
+            eGl.PopMatrix();
+        }
+
+        /// <summary>
         /// The size is given in screen pixels and converted to cm at the pin's distance, so the
         /// flag keeps a constant on-screen size. Drawing is relative to the camera target.
         /// </summary>

@@ -316,7 +316,7 @@ namespace NaviModel {
                     }
                     ENMSelectable eNM = GlobalSingleton.DataModel.getInputListener();
                     if (eNM == null) return runResults.Failed;
-                    glpWindow glpWnd = GlobalSingleton.glp;
+                    var glpWnd = GlobalSingleton.glp;
                     EVector3D v3d = EVector3D.FromString(extra[0]);
                     // The 3D point is scaled by 100 before projection; script coordinates are
                     // given in that unscaled unit.

@@ -53,8 +53,8 @@ namespace NaviModel
 			g.DrawLine(pen, left, cy, left, cy + offsetWidth);
 			g.DrawLine(pen, right, cy, right, cy + offsetWidth);
 			cy += offsetWidth;
-			g.DrawString("0", font, brush_transparent, left, cy, EGraphicsAlignmentX.LEFT, EGraphicsAlignmentY.TOP);
-			g.DrawString(text, font, brush_transparent, right, cy, EGraphicsAlignmentX.RIGHT, EGraphicsAlignmentY.TOP);
+			g.DrawString("0", font, brush_transparent, left, cy, (int)StringAlignment.Near, (int)StringAlignment.Near);
+			g.DrawString(text, font, brush_transparent, right, cy, (int)StringAlignment.Far, (int)StringAlignment.Near);
 		}
 	}
 }

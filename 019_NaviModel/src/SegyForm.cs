@@ -76,7 +76,9 @@ namespace NaviModel
 			Controls.Add(canvas);
 			timer.Interval = 500;
 			timer.Tick += (s, e) => onTimer();
-			timer.Start();
+			// A form made only to run a calculation (no view) shows nothing.
+			if (view != null)
+				timer.Start();
 		}
 
 		protected override void OnFormClosed(FormClosedEventArgs e)

@@ -646,7 +646,7 @@ namespace NaviModel
 				bool flag = settings.res == 0;
 				// Whole seconds since 1970-01-01 (10,000,000 ticks per second), taken from the
 				// track time nearest this position.
-				long num7 = (track.getTimeForPosition(position_m, out var _, forward: false).Ticks - new DateTime(1970, 1, 1).Ticks) / 10000000;
+				long num7 = (track.getTimeForPosition(position_m, out var _).Ticks - new DateTime(1970, 1, 1).Ticks) / 10000000;
 				string deltas = "";
 				EVector3D delta = new EVector3D();
 				BaseSurvey sur = GlobalSingleton.DataModel.GetSurvey();

@@ -183,7 +183,7 @@ namespace NaviModel
 						v.Add(new NMReference<BaseSurvey>());
 				}
 				for (int i = 0; i < num; i++)
-					v[i].SerializeReference(ser, "S" + i);
+					ser.SerializeReference(v[i], "S" + i);
 			}
 			public override void onTimer()
 			{

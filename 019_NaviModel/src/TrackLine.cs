@@ -224,7 +224,7 @@ namespace NaviModel{
             GL.Rotate(position.m_heading, 0, 0, -1);
             GL.Rotate(position.m_pitch, -1, 0, 0);
             GL.Rotate(position.m_roll, 0, -1, 0);
-            Glp.DrawCoordinateSystem();
+            Glp.DrawCoordinateSystem(true);
             eGl.PopMatrix();
         }
 
@@ -285,7 +285,7 @@ namespace NaviModel{
         public override void DrawGL(GLParameters Glp) {
 
             eGl.PushAttributes(eGl.AttributeMask.CurrentBit);
-            m_Polyline3D.m_bDrawAttributeDirection = IsSelected(this) || IsSelected(m_Parent);
+            m_Polyline3D.m_bDrawAttributeDirection = IsSelected(this) || IsSelected(m_Parent as ENMSelectable);
             var ptrack = (ETrack)m_Parent;
             eGl.LineWidth(getCurrentLineWidth(this, 1));
             m_Polyline3D.SetColor(ptrack.Color);

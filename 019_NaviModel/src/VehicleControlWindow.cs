@@ -749,7 +749,7 @@ namespace NaviModel
 			vessel?.OnNewRunline(aline, SurveyingState.Navigating, false);
 
 			if (vessel?.ParallelStepDirection == Vessel.ParallelDirection.Decreasing)
-				vessel?.OnReverseStep();
+				vessel?.OnReverseStepCommand();
 		}
 
 		public static void s_onParallelStep()

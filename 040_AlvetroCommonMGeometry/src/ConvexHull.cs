@@ -35,5 +35,41 @@ namespace Alvetro.Common.MGeometry
             }
             return h.Take(n - 1).ToList();
         }
+
+        static double cross(IVec3D o, IVec3D a, IVec3D b)
+        {
+            return (a.X - o.X) * (b.Y - o.Y) - (a.Y - o.Y) * (b.X - o.X);
+        }
+
+        /// <summary>The hull of points given as IVec3D, as the EVector3D form.</summary>
+        public static List<IVec3D> GetConvexHull(List<IVec3D> vPoints)
+        {
+            List<IVec3D> p = vPoints.OrderBy(k => k.X).ThenBy(k => k.Y).ToList();
+            if (p.Count < 3)
+                return p;
+            IVec3D[] h = new IVec3D[2 * p.Count];
+            int n = 0;
+            for (int i = 0; i < p.Count; i++)
+            {
+                while (n >= 2 && cross(h[n - 2], h[n - 1], p[i]) <= 0)
+                    n--;
+                h[n++] = p[i];
+            }
+            for (int i = p.Count - 2, lower = n + 1; i >= 0; i--)
+            {
+                while (n >= lower && cross(h[n - 2], h[n - 1], p[i]) <= 0)
+                    n--;
+                h[n++] = p[i];
+            }
+            return h.Take(n - 1).ToList();
+        }
+
+        /// <summary>The hulls of the batches one after another; the hull of these points is the hull of all the batches' points.</summary>
+        public static IEnumerable<IVec3D> GetConvexHull(IEnumerable<List<IVec3D>> batches)
+        {
+            foreach (List<IVec3D> batch in batches)
+                foreach (IVec3D p in GetConvexHull(batch))
+                    yield return p;
+        }
     }
 }

@@ -299,6 +299,9 @@ namespace Alvetro.Common.Utils
         {
             return getList(owner).begin(name);
         }
+
+        /// <summary>The owner's one unnamed check.</summary>
+        public static DirtyCheck begin(object owner) => begin(owner, "");
         /// <summary>
         /// Entries whose owner was collected are pruned during the search. The index is stepped
         /// back after a removal so no entry is skipped. Lookup is by reference identity.

@@ -14,7 +14,7 @@ namespace NaviSuiteCommunication
         public string EllipsoidName;
         public double SemiMajorAxis;
         public double InverseFlattening;
-        public int ProjectionType;
+        public byte ProjectionType;
         public string ProjectionName;
         public double OrgLambda;
         public double OrgPhi;
@@ -53,7 +53,7 @@ namespace NaviSuiteCommunication
         private fixed byte _ellipsoidName[64];
         public double SemiMajorAxis;
         public double InverseFlattening;
-        public int ProjectionType;
+        public byte ProjectionType;
         private fixed byte _projectionName[64];
         public double OrgLambda;
         public double OrgPhi;

@@ -142,6 +142,27 @@ namespace SelroNor
                 ControlRow(caption, control, 200);
             }
 
+            /// <summary>
+            /// A choice of a detector class, shown by name (classes maps class ids to names, headers[0] is the
+            /// caption); chosenId and chosenName take the class picked.
+            /// </summary>
+            public void DLAddEvent(List<string> headers, Dictionary<string, string> classes, bool multiSelect, int column, ref string chosenName, ref string chosenId, bool editing)
+            {
+                string id = chosenId;
+                Combo(headers.Count > 0 ? headers[0] : "", ref id, classes.Keys.ToList(), k => classes[k]);
+                if (id != null && classes.ContainsKey(id))
+                {
+                    chosenId = id;
+                    chosenName = classes[id];
+                }
+            }
+
+            /// <summary>A row showing the event type tree; visibility[i] says whether its i-th menu button shows.</summary>
+            public void DLSetupEvents(TreeView tree, bool[] visibility)
+            {
+                ControlRow("DLSetupEvents", tree, 200);
+            }
+
             /// <summary>A property grid showing o's properties.</summary>
             public void PropertyGrid(object o)
             {

@@ -17,3 +17,23 @@ namespace SelroNor
         public dynamicEntry addDoubleWithDirectionUnit(string name, object target, string property, double scale, int decimals, string description) => Member(name + Unit(DirectionUnit), target, property, description, scale, decimals);
     }
 }
+
+namespace SelroNor
+{
+    public partial class dynamicGridContent
+    {
+        /// <summary>A TimeSpan member of the current object.</summary>
+        public dynamicEntry addTimeSpan(string name, string property, string description = "") => Member(name, currentClientObject, property, description);
+
+        /// <summary>The text the grid shows for the whole content when it is folded up (its ToString); null: the default.</summary>
+        public string OverrideToString;
+
+        public override string ToString() => OverrideToString ?? base.ToString();
+    }
+
+    public partial class dynamicEntry
+    {
+        /// <summary>The type of the row's value (the member's type, or the fixed value's).</summary>
+        public System.Type getValueType() => MemberType;
+    }
+}

@@ -1,8 +1,8 @@
-// Stand-in for the LCM .NET binding (LCM.LCM, LCMSubscriber, LCMDataInputStream), which no registry serves.
-// Messages published on an LCM instance reach every subscriber, within this process, of every instance opened
-// on the same provider URL (options such as ?ttl= aside) whose channel pattern matches (LCM's rule: the pattern is a regular expression that
-// must match the whole channel name). Each instance delivers on its own receive thread, as LCM does; no
-// network traffic is made.
+// Stand-in for the LCM .NET binding (LCM.LCM, LCMSubscriber, LCMDataInputStream), which no registry serves:
+// the members 056 calls, and Publish for its peers. A message published on an LCM instance reaches, within this
+// process, every subscriber of every instance opened on the same provider URL (options such as ?ttl= aside)
+// whose channel pattern matches (LCM's rule: the pattern is a regular expression that must match the whole
+// channel name). Each instance delivers on its own receive thread, as LCM does; no network traffic is made.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -55,9 +55,9 @@ namespace LCM
         bool closed;
 
         /// <summary>Opens an instance on the given provider URLs (e.g. "udpm://239.255.76.67:7667?ttl=1").</summary>
-        public LCM(params string[] urls)
+        public LCM(string[] urls)
         {
-            this.urls = urls.Length > 0 ? urls : new[] { Environment.GetEnvironmentVariable("LCM_DEFAULT_URL") ?? "udpm://239.255.76.67:7667?ttl=0" };
+            this.urls = urls;
             lock (registryLock)
             {
                 foreach (string url in this.urls.Select(Provider))
@@ -78,12 +78,6 @@ namespace LCM
                 subscriptions.Add(new KeyValuePair<Regex, LCMSubscriber>(new Regex("^(?:" + channel + ")$"), sub));
         }
 
-        public void Unsubscribe(string channel, LCMSubscriber sub)
-        {
-            lock (subscriptions)
-                subscriptions.RemoveAll(s => s.Key.ToString() == "^(?:" + channel + ")$" && s.Value == sub);
-        }
-
         public int NumSubscriptions
         {
             get { lock (subscriptions) return subscriptions.Count; }
@@ -101,11 +95,6 @@ namespace LCM
                 targets = urls.Select(Provider).SelectMany(u => instancesByUrl.TryGetValue(u, out List<LCM> l) ? l : new List<LCM>()).Distinct().ToList();
             foreach (LCM lcm in targets)
                 lcm.received.Add(Tuple.Create(channel, copy));
-        }
-
-        public void Publish(string channel, byte[] data)
-        {
-            Publish(channel, data, 0, data.Length);
         }
 
         /// <summary>The provider part of a URL: its options (after '?', e.g. ttl) do not change who on this host receives.</summary>

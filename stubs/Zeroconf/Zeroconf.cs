@@ -1,9 +1,8 @@
-// Stand-in for the Zeroconf library (mDNS / DNS-SD service browsing), which no registry serves. There is no
-// network service to discover here: ResolveAsync waits out the scan as the library does (scanTime for each of
-// the retries, with retryDelayMilliseconds between them) and returns the hosts it heard from, which is none.
+// Stand-in for the Zeroconf library (mDNS / DNS-SD service browsing), which no registry serves: the members 056
+// calls. There is no network service to discover here: ResolveAsync waits out its scan time as the library does
+// and returns the hosts it heard from, which is none.
 using System;
 using System.Collections.Generic;
-using System.Threading;
 using System.Threading.Tasks;
 
 namespace Zeroconf
@@ -13,7 +12,6 @@ namespace Zeroconf
     {
         string Name { get; }
         int Port { get; }
-        int Ttl { get; }
         /// <summary>The TXT record sets of the service, each as key/value pairs.</summary>
         IReadOnlyList<IReadOnlyDictionary<string, string>> Properties { get; }
     }
@@ -21,25 +19,23 @@ namespace Zeroconf
     /// <summary>A host that answered, with its services keyed by service name.</summary>
     public interface IZeroconfHost
     {
-        string DisplayName { get; }
-        string Id { get; }
         string IPAddress { get; }
-        IReadOnlyList<string> IPAddresses { get; }
         IReadOnlyDictionary<string, IService> Services { get; }
     }
 
     public static class ZeroconfResolver
     {
-        /// <summary>Browses for the given service type (e.g. "_http._tcp.local.") and returns the hosts that answered.</summary>
-        public static async Task<IReadOnlyList<IZeroconfHost>> ResolveAsync(string protocol, TimeSpan scanTime = default(TimeSpan), int retries = 2, int retryDelayMilliseconds = 2000, Action<IZeroconfHost> callback = null, CancellationToken cancellationToken = default(CancellationToken))
+        /// <summary>
+        /// Browses for the given service type (e.g. "_http._tcp.local.") for scanTime and returns the hosts that
+        /// answered. No query goes out (no network service here), so retries and retryDelayMilliseconds have
+        /// nothing to repeat.
+        /// </summary>
+        public static async Task<IReadOnlyList<IZeroconfHost>> ResolveAsync(string protocol, TimeSpan scanTime, int retries, int retryDelayMilliseconds)
         {
             if (string.IsNullOrEmpty(protocol))
                 throw new ArgumentNullException(nameof(protocol));
-            if (scanTime == default(TimeSpan))
-                scanTime = TimeSpan.FromSeconds(2);
             var hosts = new List<IZeroconfHost>();
-            // One scan: nothing answers, so no retry is needed either (the library retries only failed sends).
-            await Task.Delay(scanTime, cancellationToken).ConfigureAwait(false);
+            await Task.Delay(scanTime).ConfigureAwait(false);
             return hosts;
         }
     }

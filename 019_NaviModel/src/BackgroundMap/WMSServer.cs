@@ -331,6 +331,24 @@ namespace NaviModel.BackgroundMap
             }
         }
 
+        /// <summary>
+        /// Fetches an extra server's image for the tile and adds it, with its opacity (percent made a fraction),
+        /// to the images to bake; the lists are shared by the fetching threads.
+        /// </summary>
+        private void GetImageFromExtraServer(List<Bitmap> imgs, List<float> opas, string url, float opacity_pct, ExtraTMSserver.ImageRequestInfo imgInfo)
+        {
+            Stream response = this.GetResponseFromURL(url);
+            if (response == null)
+                return;
+            var img = new Bitmap(response);
+            lock (imgs)
+            {
+                imgs.Add(img);
+                opas.Add(opacity_pct / 100f);
+            }
+            imgInfo.gotImage = true;
+        }
+
         private void LoadLayers()
         {
             try

@@ -621,7 +621,7 @@ namespace NaviModel.CodeGraveyard
 
             internal void drawgl(drawparms dp)
             {
-                if (dp.glp.Camera.CalculateClipCode(dataBox) == ECamera.ClipCode.OUTSIDE)
+                if (dp.glp.Camera.CalculateClipCode(dataBox) == ECamera.ClipCode.Outside)
                 {
                     return;
                 }

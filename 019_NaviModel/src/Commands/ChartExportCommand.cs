@@ -935,7 +935,7 @@ namespace NaviModel.Commands
             // is reversed.
             if (co.bFlipZ)
             {
-                EPolylinesGroup group = m_NMContours.getPolylines(null);
+                PolylineCollectionParameters group = m_NMContours.getPolylines(null);
                 if (group != null)
                 {
                     group.doScaleXYZ(1, 1, -1);
@@ -3418,7 +3418,7 @@ namespace NaviModel.Commands
             blobStats.sourcebox = destbox;
             blobStats.numpoints = n;
 
-            JekLasWriter jekLasWritter = new JekLasWriter();
+            BelrolioLasWriter jekLasWritter = new BelrolioLasWriter();
             jekLasWritter.open(getFileName(m_Settings.sLasName, ".las"), blobStats, GetGeodesyCalculator());
 
             RgbGetter rgbGetter = new DepthGetter(blobStats);

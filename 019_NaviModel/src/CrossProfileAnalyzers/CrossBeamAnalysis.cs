@@ -2577,7 +2577,7 @@ namespace NaviModel.CrossProfileAnalyzers
             // Setting the estimation method here changes the shared setup object. It replaces any
             // method chosen before, except that smallPipeInsideTrench can still change it in
             // estimatedPipeDataPoints.
-            if (crossBeamCalculationSetup.PipeInTrenchFilter && crossBeamCalculationSetup.PipeFindType != CrossBeamCalculationSetup.PipeFindMethod.LocalMax)
+            if (crossBeamCalculationSetup.PipeInTrenchFilter && crossBeamCalculationSetup.PipeFindType != CrossBeamCalculationSetup.PipeFindMethod.Point)
             {
                 crossBeamCalculationSetup.PipeEstimationMethod = CrossBeamCalculationSetup.EstimationMethod.SmallDiameterPipeInTrench;
             }

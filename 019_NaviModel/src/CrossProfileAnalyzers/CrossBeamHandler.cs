@@ -818,7 +818,7 @@ namespace NaviModel.CrossProfileAnalyzers
             }
 
             v.Add("Profile Analyser");
-            if (CalculationSetup.PipeFindType == CrossBeamCalculationSetup.PipeFindMethod.Jumping)
+            if (CalculationSetup.PipeFindType == CrossBeamCalculationSetup.PipeFindMethod.LowHighLow)
             {
                 v.Add(string.Format("Method: {0}", CalculationSetup.PipeFindType));
                 v.Add(string.Format("Pipe diameter: {0}", (((CalculationSetup.minPipeRadius_cm * 2) * 0.01).ToString() + " m")));

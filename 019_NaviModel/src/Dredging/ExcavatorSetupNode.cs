@@ -644,7 +644,7 @@ namespace NaviModel.Dredging
 			}
 			ser.LinkedPosition(bucketTip_m, nameof(bucketTip_m), new EVector3D());
 			ser.SerializeBool(ref _onlyExcavateUsingLatestPolygon, nameof(_onlyExcavateUsingLatestPolygon), false);
-			ser.SerializeList<ExcavatorSize>(ref _excavatorSizeValues, "SizeValues", x => x.ToSerializeString(), ExcavatorSize.FromSerializeString);
+			ser.SerializeList<ExcavatorSize>(ref _excavatorSizeValues, "SizeValues", x => x.ToSerializeString(), ExcavatorSize.FromSerializeString, '|');
 			// Rewrites the shared XML after both load and save so the external programs see the
 			// current values. Note that this replaces ucaCalibrationResult before the saved
 			// calibration is written below.

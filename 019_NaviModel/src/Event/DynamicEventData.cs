@@ -1641,7 +1641,7 @@ namespace NaviModel.Event
                 if (tin != null)
                 {
                     //find all the tiles in the survey that is touched by the polygon
-                    var tilePoints = Geometry.getTilesInBoundary(basePolygon, tree.mapSize_cm());
+                    var tilePoints = Geometry.getTilesInBoundary(basePolygon, tree.mapSize_cm(32));
                     var cellsize = survey.GetCellsize();
                     var surveyZ = new List<double>();
                     var convexHullZ = new List<double>();

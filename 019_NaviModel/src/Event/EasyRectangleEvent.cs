@@ -4,6 +4,7 @@ using Alvetro.Common.MGeometry;
 using Alvetro.Common.ESerializer;
 using System.Collections.Generic;
 using System.Linq;
+using Alvetro.Utils;
 
 namespace NaviModel.Event
 {

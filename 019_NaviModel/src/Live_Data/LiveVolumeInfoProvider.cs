@@ -73,7 +73,7 @@ namespace NaviModel.Live_Data {
                 Task.Factory.StartNew(() => {
                     EPolygon2D poLimit = GenerateVolumeReport.getBoundary(_boundary);
 
-                    return DBSurvey.wCalculateDifferenceVolume(_model1, _model2.sur, _model2.geo.ToString(), poLimit);
+                    return DBSurvey.wCalculateDifferenceVolume(_model1, _model2.sur, _model2.geo.ToString(), poLimit, 0, null, null);
 
                 })
                 .ContinueWith((result) => {

@@ -9,7 +9,6 @@ using Alvetro.Utils;
 using Alvetro.Common.MGeometry;
 using MOVE3COMLib;
 using NaviModel.MOVE3.SoundVelocity;
-using PhotogrammetryUtils.DataStructures;
 using System;
 using System.Collections.Generic;
 using NaviModel.MOVE3.Helper;

@@ -8,7 +8,6 @@ using Alvetro.Utils;
 using Alvetro.Common.ESerializer;
 using SelroNor;
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeodesy;
 using MOVE3COMLib;
 using NaviModel.MOVE3;
 using NaviScanCommunication;

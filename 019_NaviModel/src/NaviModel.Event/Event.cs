@@ -407,6 +407,18 @@ namespace NaviModel.Event
 
         public virtual void SetLength(double dLength) { Length = dLength; }
 
+        /// <summary>Raised when a property of the event changes (rows showing it re-read it).</summary>
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>Raised with PropertyChanged, for property windows to rebuild their content.</summary>
+        public event NaviModelOptions.SettingsTab.UpdateGridDelegate OnUpdateGrid;
+
+        public void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            OnUpdateGrid?.Invoke();
+        }
+
         /// <summary>Changes whenever the event's drawn geometry changes (location and size here).</summary>
         public virtual int getGeometryHash()
         {

@@ -96,6 +96,29 @@ namespace NaviModel.Event
             m_EventGui = new EventGui(this);
         }
 
+        /// <summary>
+        /// Adds a new event of this type, in the type's shape, at the view target, and selects it.
+        /// sender is the button or view that asked for it.
+        /// </summary>
+        public Event CreateEvent(object sender = null)
+        {
+            Event ev = EventHelp.GetEvent(ShapeMouseMode, this, GlobalSingleton.getTargetENZ_cm(new Alvetro.Common.MGeometry.EVector3D()) * 0.01);
+            if (ev == null)
+                return null;
+            AddEvent(ev);
+            Select(ev);
+            return ev;
+        }
+
+        /// <summary>Opens a properties window of the event; activate brings it to the front.</summary>
+        public void ActOnPopupProperties(Event ev, bool activate)
+        {
+            var win = new EventProperties { Ev = ev };
+            win.Show(GlobalSingleton.MF.DockPanel, WeifenLuo.WinFormsUI.Docking.DockState.Float);
+            if (activate)
+                win.Activate();
+        }
+
         public override string GetTypeName()
         {
             return s_GetTypeName();
@@ -182,6 +205,33 @@ namespace NaviModel.Event
         internal static readonly char[] PathSeparators = { '/', '\\' };
 
         /// <summary>The events of this type and of the types below it.</summary>
+        /// <summary>
+        /// The events logged with this type (its Event children); adding one puts it under this
+        /// type. Enumerating reads a copy, so events may be moved away while enumerating.
+        /// </summary>
+        public EventChildList EventChildren => new EventChildList(this);
+
+        public class EventChildList : IEnumerable<Event>
+        {
+            private readonly EventType _type;
+
+            public EventChildList(EventType type)
+            {
+                _type = type;
+            }
+
+            public int Count => _type.getSelectables<Event>().Count;
+
+            public void Add(Event ev)
+            {
+                _type.AddChild(ev);
+            }
+
+            public IEnumerator<Event> GetEnumerator() => _type.getSelectables<Event>().GetEnumerator();
+
+            System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+        }
+
         public override List<Event> GetEvents()
         {
             return getSelectables<Event>().ToList();

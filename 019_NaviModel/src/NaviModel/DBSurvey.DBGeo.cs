@@ -24,6 +24,9 @@ namespace NaviModel
                 string name = sur?.EModel.Name ?? "";
                 return geo == null ? name : name + " (" + geo.name() + ")";
             }
+
+            /// <summary>The name a report gives this surface: the survey's, with the geometry map's when there is one.</summary>
+            public string getSurfaceName() => ToString();
         }
     }
 }

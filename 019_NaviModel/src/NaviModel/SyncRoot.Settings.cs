@@ -81,6 +81,17 @@ namespace NaviModel
             }
         }
 
+        /// <summary>What the master's service reports of the remotes it serves (one entry per remote, by host name).</summary>
+        public class StatusReport
+        {
+            public List<Remote> remotes = new List<Remote>();
+
+            public class Remote
+            {
+                public string HostName;
+            }
+        }
+
         /// <summary>The names under which the master serves its objects.</summary>
         public enum XMLDataModelObjects
         {
@@ -249,6 +260,13 @@ namespace NaviModel
             SetServiceRunning(HMDREMOTEHTTPCLIENTSERVICE_NAME, true);
             refManagerForRemotes.StartTimer();
             Refresh(this);
+        }
+
+        /// <summary>Moves the map view of every remote heard from to this program's present view.</summary>
+        public void SendRemoteMapViewToCurrentLocation()
+        {
+            foreach (var ip in RemotesSeen.Keys.ToList())
+                GlobalSingleton.DataModel.TransmitSendLocationFromSupervisorToRemote(ip);
         }
 
         /// <summary>Takes every synced object out of the master's project and so out of the remotes'.</summary>

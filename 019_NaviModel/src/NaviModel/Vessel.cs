@@ -206,6 +206,21 @@ namespace NaviModel
             GlobalSingleton.LogMessage($"{EModel.Name} ({ObjectNo}): waypoint {(waypoint?.EModel.Name ?? "none")}");
         }
 
+        /// <summary>
+        /// Takes a position report from the vehicle's own link (NaviScan): pos_m is easting,
+        /// northing and z as E3DLink keeps them; heave goes to live data beside the position.
+        /// </summary>
+        public void UpdatePosition(EVector3D pos_m, double gyro, double roll, double pitch, double heave, DateTime timestamp)
+        {
+            _lastSeen = timestamp;
+            Position = pos_m;
+            Gyro = gyro;
+            m_dR_deg.val = roll;
+            m_dP_deg.val = pitch;
+            GlobalSingleton.LiveDataHandler.AddDoubleWithZUnit(this, heave, "Heave", "Position Data", timestamp);
+            CalculateAndTransmitLiveData(gyro, timestamp);
+        }
+
         /// <summary>Publishes the distance, bearing and ETA to the waypoint followed.</summary>
         protected void CalculateAndTransmitLiveData(double heading, DateTime timestamp)
         {

@@ -4,9 +4,6 @@ using Alvetro.Common.MGeometry;
 using SelroNor;
 using Alvetro.DBIO;
 using static Alvetro.AlvetroLock;
-using Alvetro.Lock.Interface;
-using Alvetro.Lock.Interface.Events;
-using Alvetro.Lock.Utils;
 using Alvetro.Utils;
 using CaltaTec;
 using Google.Protobuf.Collections;
@@ -29,8 +26,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement.TrackBar;
-using static Vessel;
-using static ViconObject;
+using static NaviModel.Vessel;
 
 namespace NaviModel.OceanBottomNode
 {

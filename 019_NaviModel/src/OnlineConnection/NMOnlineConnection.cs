@@ -4007,7 +4007,7 @@ namespace NaviModel.OnlineConnection
             EMenuItem m2 = new EMenuButton("NaviScanSettings", EMenuButton.DisplayStyle.Image, Workspace.Functions.GetThemeIcon("properties"), null, false, "Settings", null, null, null, null, x =>
             {
                 OpenInstrumentControl();
-            });
+            }, null);
             items.Add(m2);
 
 

@@ -5,7 +5,6 @@ using System.Text;
 using System.Windows.Forms;
 using System.Drawing;
 
-using ProjectTypes;
 using NaviModel.ProjectTree;
 using Alvetro.SVProfiles.DataSources;
 using Alvetro.SVProfiles;

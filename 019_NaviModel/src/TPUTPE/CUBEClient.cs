@@ -21,7 +21,6 @@ using System.Globalization;
 using System.Threading.Tasks;
 using VelodyneLidar;
 
-using GlobalSingleton = NaviModel.TPUTPE.TPUPlugIn;
 
 namespace NaviModel.TPUTPE {
     public class CUBEClient : AutoForm.Host, TimerTarget {

@@ -1060,7 +1060,7 @@ namespace NaviModel.Vehicles
                 hk.obNum = this?.ObjectNo ?? -1;
                 hk.vcMessage = 7;
                 hk.staticNPobjGuid = Guid.Empty;
-                GlobalSingleton.DataModel.SendNaviPacMessage(ref hk, HK_CMD.VehicleControl);
+                GlobalSingleton.DataModel.SendNaviPacMessage(ref hk, HK_CMD.CMD_HK_SUPERVISOR_VEHICLE_CONTROL_MESSAGE);
             }
         }
 
@@ -1600,6 +1600,48 @@ namespace NaviModel.Vehicles
         }
 
         /// <summary>
+        /// Takes the autopilot's status fields (from its "$EIVAAP,STA" sentence on the master, or
+        /// as the master forwards them): keeps them, ';'-joined, as ReceivedAutopilotData for the
+        /// remotes, and publishes each to live data under "AutoPilot Information". No file shows
+        /// what each field means, so they are published by position ("STA 1", "STA 2", ...): that
+        /// naming is the program's own. Fields are numbers where they read as one; the placeholder
+        /// fields (int.MinValue, NaN) go out as NaN, and only a status with a real field counts as
+        /// received for the Info Timeout.
+        /// </summary>
+        private static unsafe void SetFromString(NaviScanVehicle vehicle, string[] fields)
+        {
+            string text = string.Join(";", fields);
+            AutoPilotOutput output = new AutoPilotOutput();
+            byte[] bytes = System.Text.Encoding.ASCII.GetBytes(text);
+            for (int i = 0; i < bytes.Length && i < AutoPilotOutput.Size - 1; i++)
+                output.text[i] = bytes[i];
+            vehicle.ReceivedAutopilotData = output;
+
+            DateTime now = DateTime.Now;
+            bool valid = false;
+            for (int i = 0; i < fields.Length; i++)
+            {
+                string name = "STA " + (i + 1);
+                double d;
+                if (double.TryParse(fields[i].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out d))
+                {
+                    if (d == int.MinValue || double.IsNaN(d))
+                        d = double.NaN;
+                    else
+                        valid = true;
+                    GlobalSingleton.LiveDataHandler.AddData(vehicle, d, name, "AutoPilot Information", "", now);
+                }
+                else
+                {
+                    valid |= fields[i] != double.NaN.ToString();
+                    GlobalSingleton.LiveDataHandler.AddData(vehicle, fields[i].Trim(), name, "AutoPilot Information", now);
+                }
+            }
+            if (valid)
+                vehicle._receivedValidAutoPilotData = now;
+        }
+
+        /// <summary>
         /// A supervised master also tells the supervisor to build the DTM before building it
         /// locally.
         /// </summary>
@@ -1611,6 +1653,31 @@ namespace NaviModel.Vehicles
             }
 
             BuildOnlineDTM();
+        }
+
+        /// <summary>
+        /// Builds an online DTM from the vehicle's NaviScan point cloud instruments the user picks,
+        /// with the cell size and logging-only choice from the same dialog. A supervised master
+        /// has already built it on the supervisor's request, so it builds nothing more here.
+        /// </summary>
+        private void BuildOnlineDTM()
+        {
+            if (SyncRoot.IsSupervisedMaster())
+                return;
+
+            var instruments = NaviScanConnection?.getSelectables<PointCloudInstrument>() ?? new List<PointCloudInstrument>();
+            var buildDTM = new BuildDTMSettings(instruments);
+            if (!new AutoForm(buildDTM, "Create Online").ShowDialog())
+                return;
+
+            foreach (var item in buildDTM.checkItems)
+            {
+                if ((item?.Checked ?? false) && item.Data is PointCloudInstrument pc)
+                {
+                    pc._onlineDTMOnlyLogging = buildDTM.onlyWhileLogging;
+                    pc.BuildOnlineDTM("NS_DTM_" + DateTime.Now.ToStringCC(), (int)(buildDTM.CellSize * 100.0));
+                }
+            }
         }
 
         #region AutoPilot protocoll enumneration

@@ -54,7 +54,7 @@ namespace NaviModel.Watercolumn
 
         public override void GetDynamicGrid(dynamicGridContent dgc)
         {
-            dgc.addReference("Image series", imageSeries);
+            dgc.addReference("Image series", imageSeries, "");
         }
 
         public override void Serialize(ESerializer ser)

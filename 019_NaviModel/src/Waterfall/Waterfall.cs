@@ -31,7 +31,6 @@ using CaltaTec.Textures;
 using GL = OpenTK.Graphics.OpenGL.GL;
 using ImageProcessing.Utils;
 using NaviModel.Profiles;
-using DataIO.Native;
 using VelodyneLidar;
 using CaltaTec;
 using System.Drawing;

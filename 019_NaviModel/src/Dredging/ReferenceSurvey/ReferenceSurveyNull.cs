@@ -327,7 +327,7 @@ namespace NaviModel.Dredging.ReferenceSurvey
             return -1;
         }
 
-        public override Host GetSettings(int settings)
+        public override AutoForm.Host GetSettings(int settings)
         {
             return null;
         }

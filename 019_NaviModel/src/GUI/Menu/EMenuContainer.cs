@@ -1,6 +1,7 @@
 namespace NaviModel.GUI.Menu
 {
     using System;
+    using NaviModel.Workspace;
     using System.Collections.Generic;
     using System.Drawing;
     using System.Linq;

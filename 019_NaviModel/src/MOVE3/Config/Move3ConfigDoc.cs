@@ -1,6 +1,5 @@
 using SelroNor;
 using SelroNor.OptionsDialog;
-using SelroNor.ReturnCodes;
 using NaviModel.MOVE3.Helper;
 
 namespace NaviModel.MOVE3.Config

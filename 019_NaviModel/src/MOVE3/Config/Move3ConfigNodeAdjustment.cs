@@ -3,8 +3,6 @@ using System.Drawing.Design;
 using System.Threading.Tasks;
 
 using SelroNor;
-using SelroNor.IconCtrl;
-using SelroNor.ObjectOrganizer;
 using SelroNor.OptionsDialog;
 using Alvetro.Common.Model;
 using Alvetro.Common.ESerializer;

@@ -1,8 +1,6 @@
 using System.Drawing.Design;
 
 using SelroNor;
-using SelroNor.IconCtrl;
-using SelroNor.ObjectOrganizer;
 using SelroNor.OptionsDialog;
 using Alvetro.Common.Model;
 using Alvetro.Common.ESerializer;

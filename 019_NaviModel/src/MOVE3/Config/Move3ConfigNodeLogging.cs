@@ -5,8 +5,6 @@ using System;
 using System.Drawing.Design;
 using System.Windows.Forms;
 using SelroNor;
-using SelroNor.TreeView;
-using SelroNor.Utils;
 
 
 namespace NaviModel.MOVE3.Config

@@ -153,7 +153,7 @@ namespace NaviModel.MissionPlan.MissionTypes
 			if (parent != null)
 			{
 				dgc.addString("IP Address", vesselConfiguration, "IPAddress");
-				dgc.addInt("Port", vesselConfiguration, "Port");
+				dgc.addInt("Port", vesselConfiguration, "Port", "", 1, "");
 
 			}
 		}

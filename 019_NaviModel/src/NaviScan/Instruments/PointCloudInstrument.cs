@@ -191,7 +191,7 @@ namespace NaviModel.NaviScan.Instruments
             }
 
             LiveDTMBuilder dtmBuilder = onlineDTM.GetLiveDTMBuilder();
-            dtmBuilder.EnqueueNewPoints(pts.DbRawPoints, DatabaseRecordUtilities.EditPointMethod.Add);
+            dtmBuilder.EnqueueNewPoints(pts.DbRawPoints, DatabaseRecordUtilities.EditPointMethod.Default);
         }
 
         public override void DrawGL(GLParameters glp)

@@ -609,13 +609,13 @@ namespace NaviModel.NaviScan.SideScan
                 {
                     _glFont.DrawString(
                       b.Width, b.Height, new EVector2D(0, 0),
-                      s, MGLFont.size.Normal, 0, 0, false, Color.White, Color.FromArgb(20, 20, 20), false, 0);
+                      s, MGLFont.size.MEDIUM, 0, 0, false, Color.White, Color.FromArgb(20, 20, 20), false, 0);
 
                     if (System.Windows.Input.Keyboard.IsKeyToggled(System.Windows.Input.Key.Scroll) && DataModel.IsTestVersion())
                     {
                         _glFont.DrawString(
                         b.Width, b.Height, new EVector2D(b.Width, 0),
-                        speed, MGLFont.size.Normal, 2, 0, false, Color.White, Color.FromArgb(20, 20, 20), false, 0);
+                        speed, MGLFont.size.MEDIUM, 2, 0, false, Color.White, Color.FromArgb(20, 20, 20), false, 0);
                     }
                 }
                 GL.PopMatrix();

@@ -38,10 +38,10 @@ namespace NaviModel.Photogrammetry.NavDataProvider
 
         private void NavDataProvider_NavDataUpdated(object sender, EventArgs e)
         {
-            var altitude = DDSUtility.CreateLiveData(navDataProvider.GetAltitude(), "INS Altitude");
+            var altitude = DDSUtility.CreateLiveData(navDataProvider.GetAltitude(), "INS Altitude", "Data");
             // Depth is published positive downwards; a provider depth of -12.5 goes out as 12.5.
             var depth = DDSUtility.CreateLiveData(-navDataProvider.GetDepth(),
-                "INS Depth"); // Negated for it to be positive downwards
+                "INS Depth", "Data"); // Negated for it to be positive downwards
 
             altitudePublisher.Publish(ref altitude);
             depthPublisher.Publish(ref depth);

@@ -137,7 +137,7 @@ namespace NaviModel.NaviPac.PositionFix.Model
             ser.SerializeDouble(() => { return depth_maximum_m; }, (double n) => { depth_maximum_m = n; }, "depth_maximum_m", depth_maximum_m);
 
             // The statistics are stored as a nested object under the key "statistics".
-            statistics.EasySerialize(ser, "statistics");
+            ser.SerializeSerializable(statistics, "statistics");
 
             // After a load, statistics must not be null, because the report reads its members
             // directly.
