@@ -233,6 +233,17 @@ namespace Alvetro.Common.ESerializer
 			return m_Doc == null;
 		}
 
+		/// <summary>
+		/// Set on a serializer that stores the project's model only (its structure, not the data
+		/// objects); data objects such as image series then store nothing.
+		/// </summary>
+		public bool m_bModelOnly;
+
+		public bool isModel()
+		{
+			return m_bModelOnly;
+		}
+
 		public bool Load(ESerializable ser, string sProjectName, IObjectFactory of)
 		{
 			m_bSaving = false;

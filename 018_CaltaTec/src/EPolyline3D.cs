@@ -1531,6 +1531,19 @@ namespace CaltaTec
                             {
                                 glp.DrawSphere(m_Polyline3D.m_dPointSize_m);
                             }
+                            if (d == EPolyline3D.symbol.DIAMOND || d == EPolyline3D.symbol.DIAMOND_TILLED)
+                            {
+                                double r = m_Polyline3D.m_dPointSize_m;
+                                if (d == EPolyline3D.symbol.DIAMOND_TILLED)
+                                    eGl.BeginPolygon();
+                                else
+                                    eGl.BeginLineLoop();
+                                eGl.glVertex(r, 0, 0);
+                                eGl.glVertex(0, r, 0);
+                                eGl.glVertex(-r, 0, 0);
+                                eGl.glVertex(0, -r, 0);
+                                eGl.End();
+                            }
                         }
                         else
                         {
@@ -1781,11 +1794,14 @@ namespace CaltaTec
             Flag = 1
         }
 
+        /// <summary>The mark drawn at a point: DIAMOND is a diamond's outline, DIAMOND_TILLED a filled diamond (both level, point size wide).</summary>
         public enum symbol
         {
             none,
             sphere,
-            flag
+            flag,
+            DIAMOND,
+            DIAMOND_TILLED
         }
 
         /// <summary>

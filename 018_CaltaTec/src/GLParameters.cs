@@ -2731,6 +2731,9 @@ namespace CaltaTec
 
         public MapView3D m_MapView3D;
 
+        /// <summary>The GL control the parameters draw into.</summary>
+        public Controls.OpenGLWinFormsControl OpenTKControl => m_MapView3D;
+
         public void DrawLine(EVector3D p0_cm, EVector3D p1_cm, Color color, double width_px)
         {	      	
             var o = this.Camera.TargetENZ_cm;

@@ -14,6 +14,7 @@ using SelroNor;
 using Alvetro.Utils;
 using CaltaTec;
 using NaviModel.IntensityWaterfall;
+using NaviModel.GeoCoder;
 using NaviModel.TPUTPE;
 using WeifenLuo.WinFormsUI.Docking;
 using Alvetro.Common.DTM;

@@ -544,7 +544,7 @@ namespace NaviModel
 
             // Opacity is animated towards 0.3 so the plane and points show through the surface.
             // Raw point drawing is switched off while cleaning.
-            EAnimationManager.Instance().SetTarget(this, "Opacity", m_dOpacity, 0.3);
+            EAnimationManager.Instance().SetTarget(this, "Opacity", m_dOpacity, 0.3, 20);
             GlobalSingleton.glp.StaticPar.m_bDrawRawPoints = false;
         }
         void animateToPreviousTransparent()
@@ -552,7 +552,7 @@ namespace NaviModel
             if (preCleanSettings == null)
                 return;
             // This animates back to the opacity saved before cleaning began.
-            EAnimationManager.Instance()?.SetTarget(this, "Opacity", m_dOpacity, preCleanSettings.opacity);
+            EAnimationManager.Instance()?.SetTarget(this, "Opacity", m_dOpacity, preCleanSettings.opacity, 20);
 
             // The flag is written back to the same static-parameter object that was saved, even if
             // glp has changed since then.

@@ -72,7 +72,7 @@ namespace NaviModel
                 // int.MinValue and are skipped below.
                 sur.GetDTMZ(d, cs, null, "Average");
                 //create shaded relief
-                ShadedRelief sr = new ShadedRelief(new ShadedRelief.MapSettings() { cellSize_cm = cs, cellSizeMode = CaltaTec.Utils.CellSizeMode.Grid });
+                ShadedRelief sr = new ShadedRelief(new ShadedRelief.MapSettings() { cellSize_cm = cs, cellSizeMode = 2 });
                 int di = 0;
                 for (int y = 0; y < imgw; y++)
                 {
@@ -92,7 +92,7 @@ namespace NaviModel
                         }
                     }
                 }
-                Bitmap img = sr.getImage_depth();
+                Bitmap img = sr.getImage_depth(null, null);
                 if (img == null)
                     return;
                 //create Thumbnail

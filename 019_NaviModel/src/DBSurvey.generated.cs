@@ -493,7 +493,7 @@ namespace NaviModel
       try
       {
         int startTime = Environment.TickCount;
-        var action = pip.ReturnGUI == CaltaTec.CleanColor.GUI.SLIDER ? "Score" : "Components";
+        var action = pip.ReturnGUI == CaltaTec.CleanColor.GUI.Slider ? "Score" : "Components";
         long pointsPerSecond = 0;
         GlobalSingleton.LogMessage(DateTime.Now.ToStringHH() + " Collecting points for S-CAN " + action);
         int collectingStart = Environment.TickCount;
@@ -606,13 +606,13 @@ namespace NaviModel
       // The patch file name is built from the DB path, a time stamp and the kind of result.
       // patchCreated looks the region up again by this name.
       string dbfn = db.FileName + "." + System.DateTime.Now.ToStringCC();
-      if (pip.ReturnGUI == CaltaTec.CleanColor.GUI.SLIDER)
+      if (pip.ReturnGUI == CaltaTec.CleanColor.GUI.Slider)
       {
         dbfn += ".score.patch";
         res = CaltaTec.S_CAN.createSliderPatch(br, dbfn, pip.area, progress);
       }
       // For components, res stays null, so patchCreated shows no error for that path.
-      if (pip.ReturnGUI == CaltaTec.CleanColor.GUI.COMPONENTS)
+      if (pip.ReturnGUI == CaltaTec.CleanColor.GUI.Chunks)
       {
         dbfn += ".components.patch";
         CaltaTec.S_CAN.createComponentsPatch(br, dbfn, pip.area, pip.props, progress);

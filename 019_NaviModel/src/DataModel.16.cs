@@ -111,11 +111,11 @@ namespace NaviModel {
                     int after3 = Environment.TickCount;
                     var plane = Geometry.calculateBestFitPlane(pts);
                     int after = Environment.TickCount;
-                    var plane2 = new EPlane(pts, EPlane.FitMethod.BEST);
+                    var plane2 = new EPlane(pts, EPlane.FitMethod.WeightedLeastSquare);
                     int after2 = Environment.TickCount;
-                    var plane4 = new EPlane(pts, EPlane.FitMethod.OPENCL);
+                    var plane4 = new EPlane(pts, EPlane.FitMethod.LeastSquareSVD);
                     int after4 = Environment.TickCount;
-                    var plane5 = new EPlane(pts, EPlane.FitMethod.CPU);
+                    var plane5 = new EPlane(pts, EPlane.FitMethod.LeastSquare);
                     int after5 = Environment.TickCount;
 
 

@@ -725,7 +725,7 @@ namespace NaviModel
                 {
                     data =
                     {
-                        runline = rl
+                        rlnTug = rl
                     }
                 };
 

@@ -115,7 +115,7 @@ namespace NaviModel
                 }
                 // Only user defined lines whose depth is not taken from KP are listed, as
                 // Name(DepthFrom:Base1,Base2); the loader parses exactly this shape.
-                if (fl.m_type == EDigitizedLine.Types.UserDefined && fl.depthFrom != EFlagLine.DepthFrom.KP) {
+                if (fl.m_type == EDigitizedLine.Types.UserDefined && fl.depthFrom != EFlagLine.DepthFrom.Depth) {
                     UserZHeader += flName + "(" + fl.depthFrom.ToString() + ":";
                     foreach (EFlagLine fl2 in fl.m_vBaseDepthOn) {
                         string fl2Name = ShortName(fl2.lineType);

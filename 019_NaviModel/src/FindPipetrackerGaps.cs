@@ -48,7 +48,7 @@ namespace NaviModel
         {
             var cpe = new Settings();
 
-            if (new AutoForm(cpe, task, 300, skin: null, caption: "Gap detection", width: 600).ShowDialog(GlobalSingleton.MF))
+            if (new AutoForm(cpe, "Gap detection", 600, skin: null, hostName: task, tabHeight: 300).ShowDialog(GlobalSingleton.MF))
             {
                 try
                 {

@@ -245,10 +245,10 @@ namespace NaviModel
 
                 // Built-up points are added first, while dug points are set as a passive source.
                 if (getManipMode() == ManipMode.building)
-                    editMethod = DatabaseRecordUtilities.EditPointMethod.addFirst;
+                    editMethod = DatabaseRecordUtilities.EditPointMethod.RemoveAllDeeperInWater;
                 else
                 {                                                           //ManipMode.digging
-                    editMethod = DatabaseRecordUtilities.EditPointMethod.setPassiveSource;
+                    editMethod = DatabaseRecordUtilities.EditPointMethod.RemoveAllHigherInWater;
                 }
             }
 

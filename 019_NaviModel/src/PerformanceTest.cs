@@ -496,7 +496,7 @@ namespace NaviModel
             dgc.addInt("Histogram Bins", "HistogramBins", "", 1, "Number of bins in the Histograms");
             lastContent = dgc.addEnum("Limit Depth", "ConfVal", "desc");
             lastContent.onChanged += RecalculateAndUpdateDynamicGrid;
-            RefProperty rp = dgc.addDouble("Used Limit Depth", "userdefinedDepth", "", 1, " ");
+            var rp = (RefProperty)dgc.addDouble("Used Limit Depth", "userdefinedDepth", "", 1, " ");
             if (ConfVal != ConfBase.UserDefined)
                 rp.setReadOnly(true);
             rp.onChanged += RecalculateAndUpdateDynamicGrid;

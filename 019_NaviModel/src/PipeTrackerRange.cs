@@ -444,7 +444,7 @@ namespace NaviModel
                 var options = new List<Alvetro.Common.MGeometry.Filters.LineFilter.OptionsTypes>();
                 for (int i = 0; i < this.acceptedRecords.m_vPoints.Count; ++i)
                 {
-                    options.Add(Alvetro.Common.MGeometry.Filters.LineFilter.OptionsTypes.FollowXYZ);
+                    options.Add(Alvetro.Common.MGeometry.Filters.LineFilter.OptionsTypes.None);
                 }
 
                 lineFilter.addPoints(this.acceptedRecords.m_vPoints, filterArray, lineFilterPointDistances, options, this.acceptedRecords.m_vKp);

@@ -380,7 +380,7 @@ namespace NaviModel
         {
             // Slider works in millimetres from 10 to 2000, so the diameter ranges from 0.01 m to 2
             // m.
-            var window = new Alvetro.Utils.SliderWindowWithXYValue("Wrap tube diameter", 10, 2000, (int)(m_diameter_m * 1000), false, conversion:0.001);
+            var window = new Alvetro.Utils.SliderWindowWithXYValue("Wrap tube diameter", 10, 2000, (int)(m_diameter_m * 1000), false, 0.001);
             window.onSliderValueChanged += nyfunc;
             window.Show(GlobalSingleton.MF);
         }

@@ -255,9 +255,9 @@ namespace NaviModel
                 // only unlocks the rows.
                 len.onChanged += OnLengthSchemeChanged;
                 dgc.addEnum("Easting/Northing", "_xyUnit", "Unit used for Easting/Northing values", null,
-                    new List<object>() {LengthUnits.Centimeter, LengthUnits.Millimeter, LengthUnits.Miles, LengthUnits.KP}).setReadOnly(locked_scheme);
+                    new List<object>() {LengthUnits.Centimeter, LengthUnits.Millimeter, LengthUnits.Miles, LengthUnits.KP, LengthUnits.STA, LengthUnits.NauticalMile}).setReadOnly(locked_scheme);
                 dgc.addEnum("Depth", "_zUnit", "Unit used for Depth values", null,
-                    new List<object>() { LengthUnits.Centimeter, LengthUnits.Millimeter, LengthUnits.Miles, LengthUnits.KP }).setReadOnly(locked_scheme);
+                    new List<object>() { LengthUnits.Centimeter, LengthUnits.Millimeter, LengthUnits.Miles, LengthUnits.KP, LengthUnits.STA, LengthUnits.NauticalMile }).setReadOnly(locked_scheme);
                 dgc.addEnum("Runline measure", "_kpUnit", "Unit used for displaying distance along runline.", null).setReadOnly(locked_scheme);
 
                 dgc.addCategory("Geographical");

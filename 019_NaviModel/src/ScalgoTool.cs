@@ -100,7 +100,7 @@ namespace NaviModel
             if (scanmode == 1)
             {
                 parms.name = scoreName;
-                parms.ReturnGUI = CleanColor.GUI.NoLegend;
+                parms.ReturnGUI = CleanColor.GUI.Slider;
                 parms.arguments = "--method general-mod --perturb --filename ";
             }
             if (scanmode == 2)
@@ -114,7 +114,7 @@ namespace NaviModel
                 // The edge height is passed as whole centimetres; 0.5 m becomes "50".
                 string edge = Math.Round(settings.threshold_m * 100).ToString(CultureInfo.InvariantCulture);
                 parms.name = componentsName;
-                parms.ReturnGUI = CleanColor.GUI.NoRampNoColor;
+                parms.ReturnGUI = CleanColor.GUI.Chunks;
                 // The arguments end with "--filename ", so the file name is appended after them.
                 parms.arguments = "--method simple --edge-height " + edge + " --threshold-type number --threshold " + surfs + " --perturb --filename ";
                 StringBuilder props = new StringBuilder();

@@ -313,6 +313,11 @@ namespace NaviModel
             {
             }
 
+            // The group's name, set once its entries are known (the grid's rows keep theirs).
+            private string groupName;
+            public new string Name { get => groupName ?? base.Name; set => groupName = value; }
+            public override string DisplayName => Name;
+
             public override object GetEditor(Type editorBaseType)
             {
                 // The cached editor from the first grouped entry takes priority over type-based
@@ -381,7 +386,7 @@ namespace NaviModel
                 // makes it editable. An empty group stays read-only.
                 bool isro = true;
                 foreach (var x in v)
-                    isro &= x.IsReadOnly();
+                    isro &= x.IsReadOnly;
                 setReadOnly(isro);
             }
 

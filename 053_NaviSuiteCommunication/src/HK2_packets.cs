@@ -158,8 +158,35 @@ namespace NaviSuiteCommunication
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct HK2_FILE { }
 
+    /// <summary>
+    /// A runline segment: the guids of the runline and of its file (container) and the segment's id.
+    /// No file shows this layout; it is this program's own.
+    /// </summary>
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
-    public struct HK2_RUNLINE { }
+    public struct HK2_RUNLINE
+    {
+        public HK2_RUNLINE_UUID uuid;
+        public HK2_RUNLINE_SEGMENT segmentData;
+    }
+
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    public struct HK2_RUNLINE_UUID
+    {
+        public HK2_RUNLINE_GUIDS guid;
+    }
+
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    public struct HK2_RUNLINE_GUIDS
+    {
+        public System.Guid file;
+        public System.Guid rln;
+    }
+
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    public struct HK2_RUNLINE_SEGMENT
+    {
+        public int id;
+    }
 
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct HK2_MLB_DATA { }

@@ -16,6 +16,8 @@ namespace LanroTor
         SystemStatusCallback,
         CurrentSettingsCallback,
         MCUStatusCallback,
-        NavDataCallback
+        NavDataCallback,
+        RequestData,
+        Heartbeat
     }
 }

@@ -6,6 +6,13 @@ using System.Windows.Forms;
 
 namespace SelroNor
 {
+    /// <summary>Told where the sliders of a range row (AutoControl.Handler.addRangeSlider) are, in percent.</summary>
+    public interface IRangeChangeHandler
+    {
+        void LeftRangeUpdate(double percent);
+        void RightRangeUpdate(double percent);
+    }
+
     /// <summary>Button rows with a status bulb or a context menu, task rows, and rows holding a control of the host's.</summary>
     public partial class AutoControl
     {
@@ -15,6 +22,7 @@ namespace SelroNor
             public Action<List<object>> ContextItems;
             public Action<object> ContextClick;
             public int ButtonHeight;
+            public IRangeChangeHandler RangeTarget;
         }
 
         /// <summary>A button row's bulb (a dot before its text), height and right-click menu.</summary>
@@ -161,6 +169,43 @@ namespace SelroNor
             public void DLSetupEvents(TreeView tree, bool[] visibility)
             {
                 ControlRow("DLSetupEvents", tree, 200);
+            }
+
+            /// <summary>
+            /// A range chosen with two sliders (0 to 100 percent): moving the left one calls target.LeftRangeUpdate,
+            /// the right one target.RightRangeUpdate, with the slider's percent; the left never passes the right.
+            /// </summary>
+            public void addRangeSlider(string id, string caption, IRangeChangeHandler target)
+            {
+                Line r = ControlRow(id, null, 0);
+                r.RangeTarget = target;
+                if (r.Editor != null)
+                    return;
+                var panel = new TableLayoutPanel { ColumnCount = 3, Height = 36, Anchor = AnchorStyles.Left | AnchorStyles.Right, Margin = Padding.Empty };
+                panel.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
+                panel.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50));
+                panel.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50));
+                var left = new TrackBar { Minimum = 0, Maximum = 100, Value = 0, TickStyle = TickStyle.None, Dock = DockStyle.Fill };
+                var right = new TrackBar { Minimum = 0, Maximum = 100, Value = 100, TickStyle = TickStyle.None, Dock = DockStyle.Fill };
+                left.ValueChanged += (s, e) =>
+                {
+                    if (left.Value > right.Value)
+                        left.Value = right.Value;
+                    r.RangeTarget?.LeftRangeUpdate(left.Value);
+                    owner.Run(null);
+                };
+                right.ValueChanged += (s, e) =>
+                {
+                    if (right.Value < left.Value)
+                        right.Value = left.Value;
+                    r.RangeTarget?.RightRangeUpdate(right.Value);
+                    owner.Run(null);
+                };
+                panel.Controls.Add(new Label { Text = caption, AutoSize = true, Anchor = AnchorStyles.Left }, 0, 0);
+                panel.Controls.Add(left, 1, 0);
+                panel.Controls.Add(right, 2, 0);
+                r.Editor = panel;
+                r.VisibleChanged = true;
             }
 
             /// <summary>A property grid showing o's properties.</summary>

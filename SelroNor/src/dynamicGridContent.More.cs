@@ -80,7 +80,7 @@ namespace SelroNor
 
         public dynamicEntry addList(string name, object target, string property, IEnumerable<string> listitems, string description = "")
         {
-            dynamicEntry e = Member(name, target, property, description);
+            dynamicEntry e = Add(new refStringListProperty(name, category, description, target, property));
             e.choices = listitems.ToList();
             return e;
         }
@@ -111,7 +111,7 @@ namespace SelroNor
             addSlider(name, target, property, AutoControl.XYUnit, 1, min, max, description, logarithmic);
 
         /// <summary>A kilometre post (KP) value, shown as held.</summary>
-        public dynamicEntry addDoubleWithKPUnit(string name, string property, string description = "") => Member(name + Unit(KPUnit), currentClientObject, property, description);
+        public dynamicEntry addDoubleWithKPUnit(string name, string property, string description = "") => Add(new KpProperty(name + Unit(KPUnit), category, description, currentClientObject, property));
 
         /// <summary>A whole vertical distance: member * scale is metres.</summary>
         public dynamicEntry addIntWithZUnit(string name, string property, double scale = 1, string description = "") => Member(name + Unit(AutoControl.ZUnit), currentClientObject, property, description, scale);
@@ -204,7 +204,10 @@ namespace SelroNor
             }
         }
 
-        public override TypeConverter Converter => choices != null ? new ChoiceConverter(this) : base.Converter;
+        /// <summary>The converter the grid uses for this row when set (for example to expand a child grid).</summary>
+        public TypeConverter TypeConverter;
+
+        public override TypeConverter Converter => TypeConverter ?? (choices != null ? new ChoiceConverter(this) : base.Converter);
 
         public override object GetEditor(Type editorBaseType)
         {

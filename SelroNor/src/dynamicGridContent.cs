@@ -112,7 +112,7 @@ namespace SelroNor
 
         internal dynamicEntry Member(string name, object target, string property, string description, double scale = 1, int decimals = -1)
         {
-            return Add(new dynamicEntry(name, category, description, target, property, scale, decimals));
+            return Add(new RefProperty(name, category, description, target, property, scale, decimals));
         }
 
         internal dynamicEntry Add(dynamicEntry e)

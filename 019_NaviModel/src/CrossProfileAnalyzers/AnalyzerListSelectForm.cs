@@ -59,7 +59,7 @@ namespace NaviModel.CrossProfileAnalyzers
 
             list.init(columns, rows, multiSelect, initialSortColumn, resizeStyle, rowColors);
             list.onDoubleClick += i => GlobalSingleton.glp?.Camera.SetTarget(fitPositions[i]);
-            var split = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 550 };
+            var split = new SplitContainer { Dock = DockStyle.Fill };
             split.Panel1.Controls.Add(list);
             split.Panel2.Controls.Add(graph);
             graph.painter.xNumberFormat = new GraphPainter.KPUnitFormatter();

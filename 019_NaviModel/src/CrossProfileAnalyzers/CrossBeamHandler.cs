@@ -414,7 +414,7 @@ namespace NaviModel.CrossProfileAnalyzers
                     analyzerStatisticsStreamWriter.Save(lsw, "projectname");
                 }
                 var analyzerStatisticsStreamReader = new ESerializer(analyzerStatisticsCurrentRunDataPath);
-                analyzerStatisticsStreamReader.Load(lsw, "projectname");
+                analyzerStatisticsStreamReader.Load(lsw, "projectname", null);
 
                 lsw.setOverlayPaintMethod(drawPositionCursorsOnGraph);
                 lswForClass = lsw;

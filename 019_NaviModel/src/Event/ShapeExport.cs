@@ -230,8 +230,8 @@ namespace NaviModel.Event
             attributes["Name"] = ev.EModel.Name;
             foreach (var item in ev.GetStaticValues())
                 attributes[item.Key + "(S)"] = item.Value;
-            foreach (var item in ev.GetDynamicValues())
-                attributes[item.Key + "(D)"] = item.Value;
+            foreach (var item in ev.GetDynamicNameKeyPairs())
+                attributes[item.Key + "(D)"] = ev.GetDynamicValueStringForExport(item.Value);
 
             // Property values are written last and overwrite any static or dynamic key already
             // named Length, Width and so on.

@@ -419,6 +419,12 @@ namespace NaviModel.Ixrario
 
     public static class Utilities
     {
+        /// <summary>The point (metres) as a homogeneous column (x, y, z, 1).</summary>
+        public static EMatrix ToEPoint(this Alvetro.Common.BasicStructure.Helpers.CameraCoveragePoint p)
+        {
+            return new EMatrix(p.ToEVector3D_m(), false).homogeneous();
+        }
+
         public class BoxEqualityComparer : IEqualityComparer<EBoundingBox>
         {
             public bool Equals(EBoundingBox a, EBoundingBox b)

@@ -305,8 +305,8 @@ namespace NaviModel.Ixrario
             CameraCoveragePoint closestPointCandidate = null;
             foreach (var rec in records)
             {
-                var local_rec = H_ned_0 * rec;
-                double l2norm = local_rec.ToEPoint().hnormalized().l2norm();
+                var local_rec = H_ned_0 * rec.ToEPoint();
+                double l2norm = local_rec.hnormalized().l2norm();
                 if (farestPoint < l2norm) //<-Delimiting new frustum as the extent of the data
                 {
                     farestPoint = l2norm;
@@ -342,7 +342,7 @@ namespace NaviModel.Ixrario
             var set = new ConvexSet<HPRPoint>(new HDRPointIdCompare());
             foreach (var rec in records)
             {
-                EMatrix tr_rec = (H_ned_0 * rec).ToEPoint().hnormalized();
+                EMatrix tr_rec = (H_ned_0 * rec.ToEPoint()).hnormalized();
                 double cur_l2norm = tr_rec.l2norm();
                 // Spherical flip p + 2(R-|p|)p/|p|. It keeps the direction and sets the distance
                 // to 2R-|p|, so nearer points land farther out. With R 10, a point at distance 2
@@ -491,7 +491,7 @@ namespace NaviModel.Ixrario
 
             // Calculate how many boxes fits from that root-point to the camera center
             double l2Ray = opti_ray.l2norm();
-            var minMaxDiff = testBox.GetMinMaxDifference();
+            var minMaxDiff = new EVector3D(testBox.dx, testBox.dy, testBox.dz);
             double boxDepth = Math.Sqrt(minMaxDiff * minMaxDiff) / 2; //The average diference is weighted towards just dividing by the the diagonal, so ignoring every inaccuracy aside using just one
             // Number of box-sized steps from the box toward the camera position. With l2Ray 10 and
             // boxDepth 0.5 that is 20 moves, so 21 boxes including the original.

@@ -65,6 +65,8 @@ namespace NaviModel.Event
         public double LinkedLength;
         public double LinkedHeight;
         public double LinkedHeight_KP;
+        /// <summary>Width in metres of the span between the linked events; 0 when none was given.</summary>
+        public double LinkWidth_m;
 
         private readonly Dictionary<string, string> m_vStaticValues = new Dictionary<string, string>();
         private readonly Dictionary<string, string> m_vDynamicValues = new Dictionary<string, string>();

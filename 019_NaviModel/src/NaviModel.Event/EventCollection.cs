@@ -104,6 +104,7 @@ namespace NaviModel.Event
         public override void Serialize(ESerializer ser)
         {
             base.Serialize(ser);
+            SerializeOwnerAndFile(ser);
             int areaStyle = (int)m_AreaStyle;
             ser.SerializeInt(ref areaStyle, "AreaStyle", (int)AreaStyle.Nothing);
             ser.SerializeBool(ref bColorByName, "ColorByName", false);

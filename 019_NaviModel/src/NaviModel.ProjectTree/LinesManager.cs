@@ -146,6 +146,40 @@ namespace NaviModel.ProjectTree
         }
 
         /// <summary>
+        /// Splits an automatic line into its good parts: the runs of nodes whose KP lies outside the
+        /// bad ranges of the line's QC (bad cover for a cover line, bad pipe for a pipe line). Each run
+        /// of two or more nodes becomes a new automatic line of the same type and diameter in this
+        /// folder, based on <paramref name="line"/> (so "Remove lines based on this line" removes it).
+        /// </summary>
+        public void SplitMe(EDigitizedLine line)
+        {
+            line.UpdateSortedLists();
+            var bad = line.m_type == EDigitizedLine.Types.Cover ? line.m_vBadCover : line.m_vBadPipe;
+            if (line.m_vLineBasedOnMe == null)
+                line.m_vLineBasedOnMe = new List<EDigitizedLine>();
+            var run = new List<EVector3D>();
+            for (int i = 0; i <= line.m_vPointList_cm.Count; i++)
+            {
+                bool good = i < line.m_vPointList_cm.Count && !bad.Any(r => r.kp0 <= line.m_vKP[i] && line.m_vKP[i] <= r.kp1);
+                if (good)
+                {
+                    run.Add(line.m_vPointList_cm[i]);
+                    continue;
+                }
+                if (run.Count >= 2)
+                {
+                    var part = new EDigitizedLine(line.m_type, run) { m_bAutoLine = true };
+                    part.m_diameter = line.m_diameter;
+                    part.EModel.Name = line.EModel.Name + " (" + (line.m_vLineBasedOnMe.Count + 1) + ")";
+                    line.m_vLineBasedOnMe.Add(part);
+                    AddChild(part);
+                }
+                run = new List<EVector3D>();
+            }
+            Refresh();
+        }
+
+        /// <summary>
         /// Merges the lines into one: all nodes ordered by their chainage (KP) along the axis, then
         /// exponentially smoothed in that order with the span <paramref name="smoothing"/> (weight
         /// 2/(span+1) of each new node). Null when there are no nodes. The new line is not added

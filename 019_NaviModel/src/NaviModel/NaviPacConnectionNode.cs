@@ -112,6 +112,38 @@ namespace NaviModel
             }
         }
 
+        /// <summary>
+        /// Connects the project to the local NaviPac (127.0.0.1:4884, as the program's other start paths do) and
+        /// hands the node the NaviPac project file.
+        /// </summary>
+        public static void ReadNavipacProjectFile(string projectFile)
+        {
+            var node = new NaviPacConnectionNode("127.0.0.1", 4884);
+            GlobalSingleton.DataModel.getSelectable<EProject>().AddChild(node);
+            GlobalSingleton.DataModel.MyNaviSuitConnectionNode = node;
+            GlobalSingleton.DataModel.Refresh();
+            node.LoadConfigFile(projectFile);
+        }
+
+        /// <summary>
+        /// Raises an alert (type as AlertAbout.AlertType) in the local alarm window, unless the user has
+        /// acknowledged (snoozed) the alert with this id.
+        /// </summary>
+        public static void AlertAlarmWindow(System.Collections.Generic.Dictionary<string, ZoneSnoozedAlert> snoozed, int uniqueID, string message, int type)
+        {
+            string id = uniqueID.ToString();
+            if (snoozed.TryGetValue(id, out var alert) && alert.AcknowledgeTime != DateTime.MinValue)
+                return;
+            snoozed[id] = new ZoneSnoozedAlert { UniqueID = id, AlertVisible = true };
+            Alvetro.Common.AlertCenter.AlertAbout.Alert((Alvetro.Common.AlertCenter.AlertAbout.AlertType)type, id, message);
+        }
+
+        /// <summary>The guid a runline packet carries, as text.</summary>
+        public static string ExtractGUIDFromGuid(Guid guid)
+        {
+            return guid.ToString();
+        }
+
         public override void OnRemoved(SelroNor.ESelectable.RemoveEvents mode)
         {
             _connection?.Disconnect();

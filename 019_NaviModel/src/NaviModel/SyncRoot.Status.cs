@@ -57,6 +57,9 @@ namespace NaviModel
 
         public static bool IsUnSupervisedMaster() => IsMaster() && !isSupervised;
 
+        /// <summary>A master starts or stops being supervised (at its supervisor's request).</summary>
+        public static void SetSupervised(bool supervised) => isSupervised = supervised;
+
         /// <summary>Remotes and the supervisor get the project through the remote (client) service.</summary>
         public static bool UsesRemoteService() => IsRemote() || IsSupervisor();
 

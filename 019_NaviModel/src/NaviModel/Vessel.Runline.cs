@@ -19,6 +19,11 @@ namespace NaviModel
         /// <summary>Offset of the next parallel line from the current one, m (NMRunline.CreateParallelLine's default).</summary>
         public double ParallelStep_m { get; set; } = 10;
 
+        private NextRunlineHelper _nextRunlineHelper;
+
+        /// <summary>The next runline panel of this vessel, made on first use.</summary>
+        public NextRunlineHelper NextRunlineHelper => _nextRunlineHelper ?? (_nextRunlineHelper = new NextRunlineHelper(this));
+
         /// <summary>Signed along-track distance to the end of the current segment (negative: passed), runline units.</summary>
         public double DistanceToEndOfSegment { get; protected set; } = double.NaN;
 

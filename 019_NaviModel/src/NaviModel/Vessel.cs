@@ -84,6 +84,15 @@ namespace NaviModel
 
         public VehicleMissionSettings GetMissionSettings() => _missionSettings;
 
+        /// <summary>
+        /// The mission action the vessel works on next: its id becomes the current one (none gives
+        /// "-1").
+        /// </summary>
+        public void SetAction(MissionControlItem action)
+        {
+            _missionSettings.SetCurrent(action?.Id);
+        }
+
         public bool HasStaticObject() => Runline != null || Waypoint != null;
 
         public virtual bool isAISVehicle() => false;

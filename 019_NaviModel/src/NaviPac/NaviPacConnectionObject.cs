@@ -162,6 +162,37 @@ namespace NaviModel.NaviPac
             AddPositionalDataRecord(pos_m, nps);
         }
         /// <summary>
+        /// Samples of this object's positions for the position fixes being recorded on it.
+        /// </summary>
+        internal readonly NaviModel.NaviPac.PositionFix.BusinessLogic.PositionalFixRecorder PositionalFixRecorder = new NaviModel.NaviPac.PositionFix.BusinessLogic.PositionalFixRecorder();
+
+        /// <summary>
+        /// Hands one position (metres, z as depth) to the position fixes being sampled, with its
+        /// grid and true heading and, when the object follows a runline, its KP and DCC. With no
+        /// fix sampling the record is dropped.
+        /// </summary>
+        private void AddPositionalDataRecord(EVector3D pos_m, NaviPacUnits nps)
+        {
+            var value = _LastData.Value;
+            var record = new NaviModel.NaviPac.PositionFix.Model.PositionalFixData
+            {
+                position_m = pos_m,
+                npu = nps,
+                GridHeading = value.heading,
+                TrueHeading = GetGyro(value.heading, value.meridConv),
+                TimeStamp = System.DateTime.Now
+            };
+            if (Runline != null)
+            {
+                EVector3D direction = null;
+                double dcc = 0, dal = 0;
+                record.KP = Runline.positionToEverything(pos_m, ref direction, ref dcc, ref dal);
+                record.DCC = dcc;
+            }
+            PositionalFixRecorder.AddPositionalDataRecord(record);
+        }
+
+        /// <summary>
         /// Publishes one position record to live data. The group comes from number ranges: 0 and 10
         /// are Vessel, below 800 is autonomous, 800–849 Offset, 850–899 Fairlead, 900–1219 MLB, and
         /// 20000 and up is AIS. Other numbers keep "Position Data".

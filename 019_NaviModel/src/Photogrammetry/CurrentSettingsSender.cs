@@ -196,7 +196,7 @@ internal class CurrentSettingsSender {
 
     private SettingsRequest CreateDefaultSettings() {
         return new SettingsRequest {
-            led_settings = new LedSettings { mode = StrobeOutput.FollowCamera },
+            led_settings = new LedSettings { mode = StrobeOutput.ENABLED },
             camera_settings = new CameraSettings {
                 frame_rate_hz = 20,
                 exposure_time_ms = 2,

@@ -144,11 +144,11 @@ namespace NaviModel.Photogrammetry
 
             positionFilter.SetProcessNoise(Qcov_auv);
             this.camera = camera;
-            sensors["led1"] = new CameraPoint(H_camera_world, led1_auv, camera);
-            sensors["led2"] = new CameraPoint(H_camera_world, led2_auv, camera);
-            sensors["led3"] = new CameraPoint(H_camera_world, led3_auv, camera);
-            sensors["led4"] = new CameraPoint(H_camera_world, led4_auv, camera);
-            sensors["usbl"] = new USBLPoint(usbl_auv);
+            sensors["led1"] = new KalmanSE23.CameraPoint(H_camera_world, led1_auv, camera);
+            sensors["led2"] = new KalmanSE23.CameraPoint(H_camera_world, led2_auv, camera);
+            sensors["led3"] = new KalmanSE23.CameraPoint(H_camera_world, led3_auv, camera);
+            sensors["led4"] = new KalmanSE23.CameraPoint(H_camera_world, led4_auv, camera);
+            sensors["usbl"] = new KalmanSE23.USBLPoint(usbl_auv);
 
 
             positionFilter.Init(usb_measurement, sensors["usbl"]);
@@ -168,12 +168,12 @@ namespace NaviModel.Photogrammetry
         }
         public void Update(List<EMatrix> measurement, List<string> sensorNames)
         {
-            var sensors_this = new List<Sensor>();
+            var sensors_this = new List<KalmanSE23.Sensor>();
             foreach (var name in sensorNames)
             {
                 sensors_this.Add(sensors[name]);
             }
-            var c_sensor = new CompositeSensor(sensors_this);
+            var c_sensor = new KalmanSE23.CompositeSensor(sensors_this);
             positionFilter.Update(EMatrix.StackY(measurement), c_sensor);
 
         }

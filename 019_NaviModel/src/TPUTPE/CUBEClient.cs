@@ -1089,7 +1089,7 @@ namespace NaviModel.TPUTPE {
                                     
                 // The surface entry is created on the main thread. The tiles are queued as a
                 // command only when that succeeds.
-                GlobalSingleton.MF_Invoke(new GlobalSingleton.voidDel(delegate() { isFinnished = DataModel.SurfaceBuilding.addExtraSurface(mapfn, name, m_ListOfSurveys[m_surveyIndex].tree.db, false, false); }) );
+                GlobalSingleton.MF_Invoke(new GlobalSingleton.voidDel(delegate() { isFinnished = SurfaceBuilding.addExtraSurface(mapfn, name, m_ListOfSurveys[m_surveyIndex].tree.db, false, false); }) );
 
                 if (isFinnished) {
                     GlobalSingleton.CmdManager.Add("Creating Surface", new Alvetro.Utils.simpleCommand(m_ListOfSurveys[m_surveyIndex].wCreateSurfaceFromTiles), new object[] { values, mapName, coord });

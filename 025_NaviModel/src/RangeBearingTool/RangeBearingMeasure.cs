@@ -663,6 +663,20 @@ namespace NaviModel.RangeBearingTool
 			}
 
 
+			/// <summary>
+			/// Writes the label, the distance (metres) and the bearing (degrees) beside the middle of the line
+			/// p0-p1, one under the other, 14 pixels high, in front of the view.
+			/// </summary>
+			static void drawText(GLParameters Glp, Mover m, EVector3D p1, EVector3D p0, double distance_m, double bearing_deg, string label, Color color)
+			{
+				var lines = new List<string> { label, EUtil.Format(distance_m, "m"), bearing_deg.ToString("F2", System.Globalization.CultureInfo.InvariantCulture) + "°" };
+				EVector3D mid = m.movetofront((p0 + p1) * 0.5);
+				double h = Glp.Camera.LogicSize_cm(14, mid);
+				EVector3D at = mid - Glp.Camera.TargetENZ_cm;
+				for (int i = 0; i < lines.Count; i++)
+					eGl.DrawString(at.x, at.y, at.z, lines[i], 0, 0, h, h * 0.3 + i * h * 1.2, eGl.xAlign.Left, eGl.yAlign.Top, color, false);
+			}
+
 			static double lineh(string s, double textHeight_cm)
 			{
 				// Empty lines take no height, so they add only spacing.

@@ -16,7 +16,7 @@ namespace NaviModel.DTM.Exporters
             foreach (string NameSur in dtmInfo.sur.tree.db.getFileNames())
             {
                 int num = (int)dtmInfo.sur.tree.db.getFileID(surface, false);
-                LeafMap todo = dtmInfo.sur.getLeafMaps(num);
+                var todo = dtmInfo.sur.getLeafMaps(num);
             }
         }
 

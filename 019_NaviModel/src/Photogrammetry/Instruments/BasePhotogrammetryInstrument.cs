@@ -104,8 +104,8 @@ namespace NaviModel.Photogrammetry.Instruments
         public bool IsLightOn()
         {
             return CurrentSettings.Value.led_settings.HasValue
-                && (CurrentSettings.Value.led_settings.Value.mode == StrobeOutput.FULL
-                || CurrentSettings.Value.led_settings.Value.mode == StrobeOutput.LIGHT_PULSE);
+                && (CurrentSettings.Value.led_settings.Value.mode == StrobeOutput.CONTINUOUS
+                || CurrentSettings.Value.led_settings.Value.mode == StrobeOutput.ENABLED);
         }
 
         public bool IsConnected()

@@ -22,7 +22,7 @@ namespace NaviModel.Photogrammetry.Replay_Flow
 			{
 				led_settings = new LedSettings
 				{
-					mode = StrobeOutput.Capture
+					mode = StrobeOutput.ENABLED
 				},
 				camera_settings = new CameraSettings
 				{
@@ -30,7 +30,7 @@ namespace NaviModel.Photogrammetry.Replay_Flow
 					exposure_time_ms = 2f,
 					gain_db = 1,
 					undistort = true,
-					auto_white_balance = WhiteBalanceMode.Grayworld,
+					auto_white_balance = WhiteBalanceMode.WB_DYNAMIC,
 					auto_gain = new AutoGainSettings { on = true, max_gain_db = 10, min_gain_db = 1 },
 					enable_169_aspect_ratio = false,
 					auto_exposure = new AutoExposureSettings { on = true, max_exposure_ms = 30f, min_exposure_ms = 0.2f },

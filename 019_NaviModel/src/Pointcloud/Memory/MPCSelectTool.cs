@@ -168,7 +168,7 @@ namespace NaviModel.Pointcloud.Memory
             public eList<rgbiPoint> LookForPointsInCloud(MemoryPointCloud bPoint_cloud_editor)
             {
                 //RAM first check
-                EQuad[] testSelView = bPoint_cloud_editor.GetSelActionViewQuad(GlobalSingleton.MyDataModel.PtCloudLocRef);
+                EQuad[] testSelView = bPoint_cloud_editor.GetSelActionViewQuad(GlobalSingleton.DataModel.PtCloudLocRef);
                 eList<OcNode.CollisionRecord> _objectcollision = m_rootNode.constrainedCollisionFromVolume(testSelView);
 
                 return GetPointsFromVoumeObjectCollision(bPoint_cloud_editor, _objectcollision);
@@ -188,7 +188,7 @@ namespace NaviModel.Pointcloud.Memory
                     {
                         // The transformed position goes into pt3d and is overwritten on each
                         // point. The stored point is added unchanged.
-                        bPoint_cloud_editor.GetPointsTransform(_objectcollision[z].m_points[i].three.GetVector3(), pt3d.data);
+                        bPoint_cloud_editor.GetPointsTransform(_objectcollision[z].m_points[i].three, pt3d.data);
 
                         pointsInVolume.Add(_objectcollision[z].m_points[i]);
                     }
@@ -224,9 +224,9 @@ namespace NaviModel.Pointcloud.Memory
                 }
 
                 //Update octree
-                m_rootNode.RecalculateBounds();
+                m_rootNode.UpdateBoundingBox();
 
-                UpdateVertexBufferColors();
+                cloud.Refresh();
             }
 
         }

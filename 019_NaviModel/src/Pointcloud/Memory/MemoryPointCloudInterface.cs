@@ -82,7 +82,7 @@ namespace NaviModel.Pointcloud.Memory
         private void CreateSelectTool()
         {
             //creates MPCSelectTool
-            SelectTool = new MPCSelectTool(this, GlobalSingleton.DataModel.miSelectTool);
+            SelectTool = new MPCSelectTool(this);
             // The tool is added as a child so that it takes part in the model tree.
             AddChild(SelectTool);
 
@@ -182,7 +182,7 @@ namespace NaviModel.Pointcloud.Memory
 
             // onStop runs before the manipulator is taken out of the children, so it can still
             // reach its parent.
-            manipulator.onStop();
+            manipulator.Disable();
             m_Children.Remove(manipulator);
             manipulator = null;
         }
@@ -279,7 +279,7 @@ namespace NaviModel.Pointcloud.Memory
                 var timeOCNodeGeneration = System.Diagnostics.Stopwatch.StartNew();
                 // Without a loaded tree, a temporary one is built from all points around the
                 // origin.
-                rootNode = new OcNode(EncodingLogic.RootKey, new EVector3D(0, 0, 0));
+                rootNode = new OcNode(0x80000000, new EVector3D(0, 0, 0), this);
                 var points = GetAllrgbiPoints(); //this is IENumerable
                 rootNode.Populate(points);
                 var octreeGenerationTime = timeOCNodeGeneration.Elapsed.TotalSeconds;
@@ -308,11 +308,11 @@ namespace NaviModel.Pointcloud.Memory
             var md = mt.ConvertToOctMetadata(nr);
 
             {
-                md.boundingSpherecenterX = rootNode.Center.x;
-                md.boundingSpherecenterY = rootNode.Center.y;
-                md.boundingSpherecenterZ = rootNode.Center.z;
+                md.boundingSpherecenterX = rootNode.m_boundingBox.Center.x;
+                md.boundingSpherecenterY = rootNode.m_boundingBox.Center.y;
+                md.boundingSpherecenterZ = rootNode.m_boundingBox.Center.z;
                 //get the longest radius
-                var d = rootNode.min_tmp.Sub(rootNode.max_tmp);
+                var d = rootNode.m_boundingBox.MaxVector - rootNode.m_boundingBox.MinVector;
                 var radius = System.Math.Max(System.Math.Max(d.x, d.y), d.z);
                 md.boundingSphereradius = radius;
 
@@ -356,7 +356,7 @@ namespace NaviModel.Pointcloud.Memory
         public void onCreatePrivacyPointcloud()
         {
             const string task = "Privacy Filter - PointCloud";
-            List<SnapShot> snaps = GetDataModel().GetAllChildrenOfType<SnapShot>();
+            List<SnapShot> snaps = GetDataModel().getSelectables<SnapShot>();
 
             CreatPointcloudSettings settings = new CreatPointcloudSettings(GetScaleCentimeters());
 
@@ -415,7 +415,7 @@ namespace NaviModel.Pointcloud.Memory
         /// </summary>
         public void onCreateViewPointcloud()
         {
-            foreach (SnapShot ss in GetDataModel().GetAllChildrenOfType<SnapShot>())
+            foreach (SnapShot ss in GetDataModel().getSelectables<SnapShot>())
             {
                 PictureFileProperties pfp = ProjectTree.picturePropertyForComputerEdits.GetProperty(ss.fi.hash);
                 // Only snapshots whose mask is not yet complete are processed, so repeated runs
@@ -423,7 +423,7 @@ namespace NaviModel.Pointcloud.Memory
                 if (pfp.privacyMaskComplete == false) //Create undistorted image for privacy masking experiment
                 {
                     DataModel dataModel = GetDataModel();
-                    Image image = ss.LoadCorrectOrientation(dataModel.GetAbsoluteProjectFolder());
+                    Image image = ss.LoadCorrectOrientation(dataModel.getProjectFolder());
                     // The buffer holds four bytes per pixel.
                     pfp.privacyMaskImageData = new byte[4 * image.Width * image.Height];
                     image.SaveAsBytes(pfp.privacyMaskImageData);
@@ -442,7 +442,7 @@ namespace NaviModel.Pointcloud.Memory
         /// </summary>
         public void onAdjustPointcloudbyPicture()
         {
-            DataModel dataModel = GetParentOfType<DataModel>();
+            DataModel dataModel = GetDataModel();
 
             ListBoxDlg dlg = new ListBoxDlg("Select photo");
             //make joined list
@@ -458,7 +458,7 @@ namespace NaviModel.Pointcloud.Memory
                     {
                         SnapShot s = new SnapShot(ProjectTree.alignments, p, p.fi);
                         s.SaveFullAndCopy();
-                        s.LoadFast(dataModel.GetAbsoluteProjectFolder());
+                        s.LoadFast(dataModel.getProjectFolder());
                         dataModel.AddChild(s);
                     }
                 }
@@ -474,7 +474,7 @@ namespace NaviModel.Pointcloud.Memory
             ProjectTree prtree = GetDataModel().GetProjectTree();
             PictureFileProperties pfp = prtree.picturePropertyForComputerEdits.GetProperty(s.fi.hash);
 
-            Image image = s.LoadCorrectOrientationPrivacyFix(GetDataModel().GetAbsoluteProjectFolder());//load privacy fixed image
+            Image image = s.LoadCorrectOrientationPrivacyFix(GetDataModel().getProjectFolder());//load privacy fixed image
 
             {
                 // The greyscale PNG is stored on the properties. The raw buffer allocated here is
@@ -498,7 +498,7 @@ namespace NaviModel.Pointcloud.Memory
 
             {
                 // The image is reloaded because the first copy was used for the mask.
-                image = s.LoadCorrectOrientationPrivacyFix(GetDataModel().GetAbsoluteProjectFolder());//load privacy fixed image
+                image = s.LoadCorrectOrientationPrivacyFix(GetDataModel().getProjectFolder());//load privacy fixed image
 
                 // Handle resizing
                 ESize sz = new ESize(image.Width, image.Height);
@@ -509,12 +509,12 @@ namespace NaviModel.Pointcloud.Memory
                 //resize and write images here
                 if (sz.Width < image.Width || sz.Height < image.Height)
                 {
-                    image.Resize(sz.Width, sz.Height);
+                    image = new Bitmap(image, sz.Width, sz.Height);
                 }
 
                 // cpix is the number of bytes per pixel taken from the bit depth, for example 24
                 // bits gives 3.
-                int cpix = image.BitDepth / 8;
+                int cpix = Image.GetPixelFormatSize(image.PixelFormat) / 8;
 
                 int step = ProjectTree.project.stepify;
                 // Only every step-th row and column is sampled, so step 4 keeps one pixel in

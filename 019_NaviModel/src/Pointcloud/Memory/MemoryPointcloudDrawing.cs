@@ -50,7 +50,7 @@ namespace NaviModel.Pointcloud.Memory
             System.Diagnostics.Stopwatch stopwatch = new Stopwatch(); stopwatch.Start();
 
             // The box is read but not used further here.
-            float box = (m_rootNode == null) ? 0.0f : m_rootNode.box;
+            float box = (m_rootNode == null) ? 0.0f : m_rootNode.size;
 
             if (colorMode == CType.Intensity)
             {
@@ -193,7 +193,7 @@ namespace NaviModel.Pointcloud.Memory
                 bytes[2 + i * 4] = colors[i].B;
                 bytes[3 + i * 4] = colors[i].A;
             }
-            Palette.PaletteTexture = new PaletteTexture(GlobalSingleton.glp.OpenTKControl, bytes, colors.Length, 1, min, max);
+            Palette.PaletteTexture = new PaletteTexture(GlobalSingleton.glp.Camera.OpenTKControl, bytes, colors.Length, 1, min, max);
             Palette.HistogramData = null;
         }
 
