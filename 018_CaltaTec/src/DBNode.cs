@@ -376,6 +376,97 @@ namespace CaltaTec
                 c.CollectNodes(nodes);
         }
 
+        /// <summary>
+        /// Adds where the ray from source along direction (cm) meets the loaded meshes of this node and its
+        /// children, one point per tile hit (the nearest), with its tree level, normal and distance from source.
+        /// </summary>
+        public void CollectTerrainIntersections3D(EVector3D source, EVector3D direction, List<EMouseIntersectionPoint3D> hits)
+        {
+            if (!RayHitsBox(source, direction))
+                return;
+            if (m_Mesh?.priMap != null)
+            {
+                float[] v = m_Mesh.getVertexArray();
+                ushort[] idx = m_Mesh.getIndexArray(out int len);
+                double best = double.MaxValue;
+                EVector3D bestN = null;
+                for (int i = 0; i + 2 < len; i += 3)
+                {
+                    EVector3D a = Vertex(v, idx[i]), b = Vertex(v, idx[i + 1]), c = Vertex(v, idx[i + 2]);
+                    EVector3D e1 = b - a, e2 = c - a, p = direction.cross(e2);
+                    double det = e1.dot(p);
+                    if (Math.Abs(det) < 1e-12)
+                        continue;
+                    EVector3D s = source - a, q = s.cross(e1);
+                    double u = s.dot(p) / det, w = direction.dot(q) / det, t = e2.dot(q) / det;
+                    if (u < 0 || w < 0 || u + w > 1 || t < 0 || t >= best)
+                        continue;
+                    best = t;
+                    bestN = e1.cross(e2);
+                }
+                if (bestN != null)
+                {
+                    EVector3D hit = source + direction * best;
+                    bestN = bestN.normalize();
+                    if (bestN.z < 0)
+                        bestN = -bestN;
+                    hits.Add(new EMouseIntersectionPoint3D { x = hit.x, y = hit.y, z = hit.z, m_N = bestN, node = this, treeLevel = tz, m_dCameraDistance_cm = best * direction.Length });
+                }
+            }
+            foreach (var c in Children())
+                c.CollectTerrainIntersections3D(source, direction, hits);
+        }
+
+        private EVector3D Vertex(float[] v, int i)
+        {
+            return new EVector3D(m_nE0_cm + v[3 * i] * (double)m_nSize_cm, m_nN0_cm + v[3 * i + 1] * (double)m_nSize_cm, v[3 * i + 2]);
+        }
+
+        // Slab test against the data box (a column through all depths while the heights are not known).
+        private bool RayHitsBox(EVector3D o, EVector3D d)
+        {
+            double t0 = 0, t1 = double.MaxValue;
+            double[] lo = { m_DataBox.xmin, m_DataBox.ymin, m_bZRangeKnown ? m_DataBox.zmin : -1e9 };
+            double[] hi = { m_DataBox.xmax, m_DataBox.ymax, m_bZRangeKnown ? m_DataBox.zmax : 1e9 };
+            double[] os = { o.x, o.y, o.z }, ds = { d.x, d.y, d.z };
+            for (int k = 0; k < 3; k++)
+            {
+                if (Math.Abs(ds[k]) < 1e-12)
+                {
+                    if (os[k] < lo[k] || os[k] > hi[k])
+                        return false;
+                    continue;
+                }
+                double a = (lo[k] - os[k]) / ds[k], b = (hi[k] - os[k]) / ds[k];
+                t0 = Math.Max(t0, Math.Min(a, b));
+                t1 = Math.Min(t1, Math.Max(a, b));
+                if (t0 > t1)
+                    return false;
+            }
+            return true;
+        }
+
+        /// <summary>Widens min..max (cm) by the height ranges of the tiles drawn in frame currentFrame.</summary>
+        public void collectMinMaxZOnScreen(int currentFrame, ref int min, ref int max)
+        {
+            if (m_iLastDrawFrame == currentFrame && m_bZRangeKnown)
+            {
+                min = Math.Min(min, (int)Math.Floor(m_DataBox.zmin));
+                max = Math.Max(max, (int)Math.Ceiling(m_DataBox.zmax));
+            }
+            foreach (var c in Children())
+                c.collectMinMaxZOnScreen(currentFrame, ref min, ref max);
+        }
+
+        /// <summary>Logs a line per node of the tree under this one (indented by level): tile, state and last frame drawn.</summary>
+        public void DEBUG_ALL_NODES(Action<string> log, string indent)
+        {
+            log(indent + queueName() + (m_Mesh != null ? " mesh" : "") + (m_bIsPrepared ? " prepared" : "") + (m_bIsLoading ? " loading" : "")
+                + (m_bExists ? "" : " empty") + " frame " + m_iLastDrawFrame);
+            foreach (var c in Children())
+                c.DEBUG_ALL_NODES(log, indent + "  ");
+        }
+
         /// <summary>Nearer to the root loads first, then by position.</summary>
         public int loadPriorityCompareTo(DBNode other)
         {
@@ -447,6 +538,17 @@ namespace CaltaTec
         {
             lock (colors)
                 colors[ColorKey(fileID, dbHash)] = color;
+        }
+
+        /// <summary>Draws the records as red points, relative to the camera target like all geometry here.</summary>
+        public static void drawPoints(List<Alvetro.Common.BasicStructure.DatabaseRecord> points, GLParameters Glp)
+        {
+            var mcenter = Glp.Camera.TargetENZ_cm;
+            eGl.glColor(255, 0, 0);
+            eGl.BeginPoints();
+            foreach (var p in points)
+                eGl.glVertex(p.X - mcenter.x, p.Y - mcenter.y, p.Z - mcenter.z);
+            eGl.End();
         }
 
         private static int HueToRgb(double hue)

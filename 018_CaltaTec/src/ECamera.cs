@@ -1941,7 +1941,8 @@ namespace CaltaTec
             return cmat;
         }
         #region followable
-        public enum FollowMode { northup, runlineup, gyroup, cmgup };
+        /// <summary>Horisontal: the view turns with the followed object's gyro heading and looks level (X angle 90).</summary>
+        public enum FollowMode { northup, runlineup, gyroup, cmgup, Horisontal };
         public class FollowInfo
         {
             public EVector3D position = null;
@@ -2017,7 +2018,7 @@ namespace CaltaTec
         {
             if (followInfo == null) return 0;
             if (followMode == FollowMode.cmgup) return followInfo.cmg_deg;
-            if (followMode == FollowMode.gyroup) return followInfo.gyro_deg;
+            if (followMode == FollowMode.gyroup || followMode == FollowMode.Horisontal) return followInfo.gyro_deg;
             if (followMode == FollowMode.northup) return 0;
             if (followMode == FollowMode.runlineup) return followInfo.routeheading_deg;
             return 0;
@@ -2044,6 +2045,8 @@ namespace CaltaTec
         public void setFollowMode(FollowMode fm)
         {
             this.followMode = fm;
+            if (fm == FollowMode.Horisontal)
+                XAngle_deg = 90;
             angledif = 0;
             this.followOffset.set(0, 0, 0);
             this.SetAngleZ(getFollowHeading());

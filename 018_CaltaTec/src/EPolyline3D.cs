@@ -1579,6 +1579,15 @@ namespace CaltaTec
                                 glp.DrawSphere(pointSize, true);
                             }
 
+                            else if (m_Polyline3D.m_nListPoint == EPolyline3D.DrawMode.ELLIPSE)
+                            {
+                                double r = m_Polyline3D.m_dPointSize_m;
+                                eGl.BeginLineLoop();
+                                for (int i = 0; i < 36; i++)
+                                    eGl.glVertex(r * Math.Cos(i * Math.PI / 18), r * Math.Sin(i * Math.PI / 18), 0);
+                                eGl.End();
+                            }
+
                         }
 
                         if (m_Polyline3D.m_bDrawAttributeWhenClose)
@@ -1791,7 +1800,9 @@ namespace CaltaTec
         {
             Nothing = 0,
             Sphere = -1,
-            Flag = 1
+            Flag = 1,
+            /// <summary>A level circle, point size in radius, round each point.</summary>
+            ELLIPSE = 2
         }
 
         /// <summary>The mark drawn at a point: DIAMOND is a diamond's outline, DIAMOND_TILLED a filled diamond (both level, point size wide).</summary>

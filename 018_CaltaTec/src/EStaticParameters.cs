@@ -208,6 +208,8 @@ namespace CaltaTec
                     return null;
                 if (EnvironmentType == efog.Sky)
                     return null;
+                if (FogColorType == efogcolor.LightGray)
+                    return new float[] { 0.83f, 0.83f, 0.83f, 1f };
                 int n = (int)FogColorType;
                 if (0 <= n && n < FogColors.Length)
                     return FogColors[n];
@@ -343,7 +345,8 @@ namespace CaltaTec
             Blue,
             Green,
             Black,
-            Background
+            Background,
+            LightGray
         }
 
         public enum DepthMode

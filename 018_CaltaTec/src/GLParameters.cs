@@ -387,6 +387,8 @@ namespace CaltaTec
         }
         public EStaticParameters StaticPar { get { return m_StaticParameters; } }
         public EDynamicParaters DynamicPar { get { return m_DynamicParameters; } }
+        /// <summary>Where the lidar sensor sits in the view.</summary>
+        public LidarCoordinateRepresentation LidarCoordinateRepresentation { get; } = new LidarCoordinateRepresentation();
         public ECamera Camera
         {
             get

@@ -19,6 +19,32 @@ namespace CaltaTec
             this.colors = colors;
         }
 
+        /// <summary>What getScaleValue reads from a point.</summary>
+        public enum ScaleParameter { Height, Intensity, Red, Green, Blue }
+
+        float minimum, maximum;
+
+        /// <summary>
+        /// A palette of width x height colours given as RGBA bytes, row by row, spanning the values from minimum to
+        /// maximum; glControl is the GL window it is drawn in.
+        /// </summary>
+        public PaletteTexture(Controls.OpenGLWinFormsControl glControl, byte[] rgba, int width, int height, float minimum, float maximum)
+        {
+            colors = new int[width * height];
+            for (int i = 0; i < colors.Length; i++)
+                colors[i] = rgba[4 * i + 3] << 24 | rgba[4 * i] << 16 | rgba[4 * i + 1] << 8 | rgba[4 * i + 2];
+            this.minimum = minimum;
+            this.maximum = maximum;
+        }
+
+        /// <summary>Where a point falls on the palette, 0 at minimum and 1 at maximum, by the value parameter picks.</summary>
+        public double getScaleValue(ScaleParameter parameter, double z, double intensity, byte r, byte g, byte b)
+        {
+            double value = parameter == ScaleParameter.Intensity ? intensity : parameter == ScaleParameter.Red ? r :
+                           parameter == ScaleParameter.Green ? g : parameter == ScaleParameter.Blue ? b : z;
+            return (value - minimum) / (maximum - minimum);
+        }
+
         public int[] getPalette()
         {
             return colors;

@@ -503,6 +503,9 @@ namespace NaviModel {
 
         public virtual bool DoMapExist(string surface) { return true; }
 
+        /// <summary>Saves the survey's data as sFileName in folder sPath; false when this survey has nothing it can save.</summary>
+        public virtual bool SaveData(string sPath, string sFileName) { return false; }
+
         public void GetRawPoints(ERect box, RawPointEater eater, geometryProgress progress = null) {
             EPolygon2D polygon2D = new EPolygon2D(new List<EVector2D>(box.m_Corners));
             GetRawPoints(polygon2D, eater, progress);

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using Alvetro.Common.MGeometry;
-using Alvetro.Common.MGeodesy;
 using Alvetro.Common.ESerializer;
 using CaltaTec;
 
@@ -14,7 +13,6 @@ using System;
 using System.Reflection.Emit;
 using NaviModel.Commands;
 using System.Globalization;
-using NaviModel.Panels;
 using NaviModel.ProjectTree;
 using static SelroNor.AutoControl;
 

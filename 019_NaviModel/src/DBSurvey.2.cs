@@ -594,6 +594,43 @@ namespace NaviModel
 
     private void onChunkDoubleClick(EBoundingBox bb) => GlobalSingleton.glp.Camera.FlyTo(bb.Center, 50);
 
+    /// <summary>
+    /// Opens the cleaning window of a cleaning plugin's patch over area_cm (null: the whole patch):
+    /// the score slider or the component check list. OK commits through onCleanOk; closing ends the
+    /// session through onCleanClose.
+    /// </summary>
+    public void openCleaningGui(CleanColor.GUI gui, string patchfn, List<EVector3D> area_cm)
+    {
+      if (this.tree == null)
+        return;
+      ModelTmpData tmpdata;
+      try
+      {
+        tmpdata = new ModelTmpData(patchfn);
+      }
+      catch (Exception ex)
+      {
+        EMessageBox.Show("Failed to open patch file:\n" + patchfn + "\n(Error: " + ex.Message + ")");
+        return;
+      }
+      CleanColor cleanColor;
+      if (gui == CleanColor.GUI.Slider)
+      {
+        cleanColor = new CleanSlider(this.tree, GlobalSingleton.glp, tmpdata, patchfn, area_cm);
+      }
+      else
+      {
+        var chunks = new CleanChunks(this.tree, GlobalSingleton.glp, tmpdata, patchfn, area_cm);
+        chunks.chunkDoubleClick = this.onChunkDoubleClick;
+        cleanColor = chunks;
+      }
+      cleanColor.onCleanOk = this.onCleanOk;
+      cleanColor.onCleanClose = this.onCleanClose;
+      this.ShowRawPoint(true);
+      this.tree.m_Clean = cleanColor;
+      MainForm.showFormCentered(cleanColor.getGui());
+    }
+
     private void onCleanOk()
     {
       if (this.tree == null || this.tree.m_Clean == null)

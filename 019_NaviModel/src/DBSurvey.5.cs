@@ -563,6 +563,29 @@ namespace NaviModel
             cleaningPlane = null;
          }
 
+        /// <summary>The opacity kept while setTransparency(true) holds; -1 when it does not.</summary>
+        double opacityBeforeTransparency = -1;
+
+        /// <summary>
+        /// Lets tools see what lies under the surface: enabled animates the opacity to 0.3 (the
+        /// first call keeps the opacity it had), disabled animates back to the kept opacity. Raw
+        /// point drawing is left as it is.
+        /// </summary>
+        public void setTransparency(bool enabled)
+        {
+            if (enabled)
+            {
+                if (opacityBeforeTransparency < 0)
+                    opacityBeforeTransparency = m_dOpacity;
+                EAnimationManager.Instance().SetTarget(this, "Opacity", m_dOpacity, 0.3, 20);
+            }
+            else if (opacityBeforeTransparency >= 0)
+            {
+                EAnimationManager.Instance().SetTarget(this, "Opacity", m_dOpacity, opacityBeforeTransparency, 20);
+                opacityBeforeTransparency = -1;
+            }
+        }
+
         void planeCleanCommit(object args, MGeom.progressCallback cb)
         {
             object[] objs = (object[])args;

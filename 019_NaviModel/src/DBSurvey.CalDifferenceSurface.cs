@@ -64,5 +64,32 @@ namespace NaviModel
 
             public string GetFileName() => db.FileName;
         }
+
+        /// <summary>
+        /// A TIN survey as a side of a difference model: heights (cm) on its triangles, int.MinValue
+        /// off them; its one box is the TIN's extent.
+        /// </summary>
+        public class TinSurveyCalDifferenceSurface : iCalDifferenceSurface
+        {
+            private readonly TinSurvey tin;
+
+            public TinSurveyCalDifferenceSurface(TinSurvey tin, int cellSize)
+            {
+                this.tin = tin;
+            }
+
+            public void GetDTMZ(List<EVector3D> vEN, int iBeg, int iEnd, int nCellSize, geometryProgress progressCallback)
+            {
+                tin.GetDTMZ(vEN, null, iBeg, iEnd, nCellSize, progressCallback);
+            }
+
+            public List<EBoundingBox> GetBoxesToProcess()
+            {
+                EBoundingBox bb = tin.GetBoundingBox();
+                return bb == null ? new List<EBoundingBox>() : new List<EBoundingBox> { bb };
+            }
+
+            public string GetFileName() => tin.EModel.Name;
+        }
     }
 }

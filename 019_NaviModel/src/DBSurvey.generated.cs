@@ -403,7 +403,7 @@ namespace NaviModel
       {
         return null;
       }
-      CaltaTec.IPalette pal = mode.getPalette();
+      SelroNor.IPalette pal = mode.getPalette();
       if (pal == null)
       {
         return null;
@@ -479,6 +479,17 @@ namespace NaviModel
       if ((line == null) || (tree == null)) return;
       NMCleanedRegion m = new NMCleanedRegion(tree.db, line);
       regions?.addRegion(m);
+    }
+
+    /// <summary>
+    /// Ends a cleaning that deleted points inside area_cm (the deletions are already written): the
+    /// area is kept as a cleaned region under the cleaning's name, shown in the project tree.
+    /// </summary>
+    public void AcceptDeleteEnd(List<Alvetro.Common.MGeometry.EVector3D> area_cm, string name)
+    {
+      if (tree == null) return;
+      addCleanedRegionToProjectTree(tree.db.addCleanedRegion(name, area_cm));
+      GlobalSingleton.updateAllViews();
     }
     public void CustomEdit(pluginParameters pip)
     {

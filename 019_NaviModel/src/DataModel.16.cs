@@ -115,7 +115,7 @@ namespace NaviModel {
                     int after2 = Environment.TickCount;
                     var plane4 = new EPlane(pts, EPlane.FitMethod.LeastSquareSVD);
                     int after4 = Environment.TickCount;
-                    var plane5 = new EPlane(pts, EPlane.FitMethod.LeastSquare);
+                    var plane5 = new EPlane(pts, EPlane.FitMethod.LeastSquareSVD);
                     int after5 = Environment.TickCount;
 
 

@@ -430,7 +430,7 @@ namespace NaviModel
         private void onAutoFormAsPropertyGrid()
         {
             var form = new AutoForm(new PropertyFormSkinWrapper(), "Property View Skin", 300, false, new ACSkin("Settings skin"), null, 600);
-            form.Show(GlobalSingleton.MF, fill: true);
+            form.Show(GlobalSingleton.MF);
         }
 
         public static void s_onDongleDesigner(ENMSelectable.logWindowParams p)

@@ -699,21 +699,21 @@ namespace NaviModel
 				ShadedRelief.ColorSettings colorSettings = new ShadedRelief.ColorSettings();
 				colorSettings.fadeColors = true;
 				colorSettings.palette = "three";
-				colorSettings.paletteRangeMode = ShadedRelief.ColorSettings.PALETTE_RANGE_MODE.AUTO;
+				colorSettings.paletteRangeMode = 0; // min/max of the data
 				colorSettings.firstColorIsEverythingBelow = 0.0;
 				colorSettings.lastColorIsEverythingAbove = 0.0;
-				colorSettings.secondaryFill = ShadedRelief.ColorSettings.SECONDARY_FILL.SHADE;
+				colorSettings.secondaryFill = 1; // one fill pass, which shades
 				colorSettings.palette = "three";
 				colorSettings.fadeColors = true;
-				colorSettings.paletteRangeMode = ShadedRelief.ColorSettings.PALETTE_RANGE_MODE.MANUAL;
+				colorSettings.paletteRangeMode = 1; // the range below
 				colorSettings.firstColorIsEverythingBelow = 1.0;
 				colorSettings.lastColorIsEverythingAbove = 10.0;
-				shadedRelief.getImage_density(colorSettings).Save("c:\\temp\\density.png");
-				colorSettings.paletteRangeMode = ShadedRelief.ColorSettings.PALETTE_RANGE_MODE.MANUAL;
+				shadedRelief.getImage_density(colorSettings, null).Save("c:\\temp\\density.png");
+				colorSettings.paletteRangeMode = 1; // the range below
 				colorSettings.firstColorIsEverythingBelow = 1.0;
 				colorSettings.lastColorIsEverythingAbove = 3.0;
 				colorSettings.fadeColors = true;
-				shadedRelief.getImage_stddev(colorSettings).Save("c:\\temp\\stddev.png");
+				shadedRelief.getImage_stddev(colorSettings, null).Save("c:\\temp\\stddev.png");
 			}
 		}
 

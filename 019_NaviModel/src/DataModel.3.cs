@@ -738,7 +738,7 @@ namespace NaviModel
                 view[0].glp.StaticPar.m_bDrawSurfaceGrid = getBool(xdoc, "PROJECT/DrawSurfaceGrid", false, ref ok);
                 view[0].glp.StaticPar.m_dSurfaceGridDepth_cm = getDouble(xdoc, "PROJECT/SurfaceGridDepth", 0.0, ref ok);
                 view[0].glp.StaticPar.EnvironmentType = this.getEnum<EStaticParameters.efog>(xdoc, "PROJECT/Atmosphere", EStaticParameters.efog.Fog, ref ok);
-                view[0].glp.StaticPar.FogColorType = this.getEnum<EStaticParameters.efogcolor>(xdoc, "PROJECT/FogColor", EStaticParameters.efogcolor.EFOG_LIGHTGRAY, ref ok);
+                view[0].glp.StaticPar.FogColorType = this.getEnum<EStaticParameters.efogcolor>(xdoc, "PROJECT/FogColor", EStaticParameters.efogcolor.LightGray, ref ok);
                 view[0].glp.StaticPar.m_BackgroundColor = getColor(xdoc, "PROJECT/BackgroundColor", Color.Black, ref ok);
             }
             catch (Exception)

@@ -194,7 +194,7 @@ namespace NaviModel
             {
                 // In totalDepth mode the grid sits at a fixed configured depth; otherwise it
                 // follows the camera target height.
-                double dSurfaceZ_cm = Glp.StaticPar.surfaceGridMode == EStaticParameters.DepthMode.totalDepth ? Glp.StaticPar.m_dSurfaceGridDepth_cm : Glp.Camera.TargetENZ_cm.z;
+                double dSurfaceZ_cm = Glp.StaticPar.surfaceGridMode == EStaticParameters.DepthMode.FixedDepth ? Glp.StaticPar.m_dSurfaceGridDepth_cm : Glp.Camera.TargetENZ_cm.z;
                 eGl.PushMatrix();
                 // The larger screen extent in meters is divided by GridStyler.max_ticks, converted
                 // to display units, rounded to a nice step, then converted back to meters and

@@ -541,7 +541,7 @@ namespace NaviModel {
 			}
 
 			public void ExposeGui(Handler v) {
-				v.String("Equation", ref formula, onchange: true);
+				v.String("Equation", ref formula);
 				v.Section("Variables", false);
 				v.Label(desc);
 			}

@@ -4,7 +4,6 @@ using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Utils;
 using SelroNor;
-using Alvetro.Drilling;
 using static SelroNor.ESelectable;
 using static SelroNor.InfoWindow;
 using Alvetro.Utils;
@@ -12,20 +11,11 @@ using Alvetro.Utils.LiveData;
 using CaltaTec;
 using static NaviModel.EProfile;
 using Google.Protobuf.WellKnownTypes;
-using NaviModel.ChangeTracking;
-using NaviModel.CoordSystem;
-using NaviModel.DataHandling;
-using NaviModel.DataIO;
 using NaviModel.Models3D;
 using NaviModel.Pointcloud;
 using NaviModel.Pointcloud.Database;
-using NaviModel.Pointcloud.Processing;
 using NaviModel.ProjectTree;
 using NaviModel.SafetyZones;
-using NaviModel.Services.Logging;
-using NaviModel.Tests;
-using NaviModel.Waypointgroups;
-using NetworkComponents.Terrain;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Design.Serialization;
@@ -34,7 +24,6 @@ using System.Drawing.Drawing2D;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using RenriNix.Classes;
 
 namespace NaviModel
 {

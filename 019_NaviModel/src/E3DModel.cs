@@ -8,7 +8,6 @@ using SelroNor;
 using Alvetro.Common.MGeometry;
 using CaltaTec;
 using System.IO;
-using NaviModel.ComponentData;
 using NaviModel.ProjectTree;
 using Alvetro.Utils;
 using Alvetro.Common.Utils;

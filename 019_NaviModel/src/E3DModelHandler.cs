@@ -15,7 +15,6 @@ using System.Drawing;
 using System.Linq;
 using Alvetro.Common.BasicStructure.Models3D.Util;
 using Utils = Alvetro.Common.Utils.Utils;
-using Alvetro.Common.Model3D.DataModels;
 using Alvetro.Common.BasicStructure.Models3D;
 using NaviModel.Models3D;
 

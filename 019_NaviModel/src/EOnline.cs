@@ -251,7 +251,7 @@ namespace NaviModel
                 dbs.ensureRemoteAccess();
                 if (dbs.remoteAccess != null)
                 {
-                    AlvetroOnline.onlinePacket ep = new AlvetroOnline.onlinePacket(AlvetroOnline.packetType.INSTRUMENT_ANNOUNCE);
+                    AlvetroOnline.onlinePacket ep = new AlvetroOnline.onlinePacket(AlvetroOnline.packetType.DataSource);
                     ep.setValue("ID", "SURVEY_" + qi.ToString());
                     ep.setValue("TYPE", "DBSurvey");
                     ep.setValue("VER", "1");
@@ -871,7 +871,7 @@ namespace NaviModel
                 minStr = utc.ToString("yyyy.MM.dd_HH:mm.ss.fff");
             }
 
-            AlvetroOnline.onlinePacket packet = new AlvetroOnline.onlinePacket(AlvetroOnline.packetType.CAMERAPOS_ANNOUNCE);
+            AlvetroOnline.onlinePacket packet = new AlvetroOnline.onlinePacket(AlvetroOnline.packetType.Continuous_Position);
             // "O" carries this instance's random ID so receivers can tell senders apart. A new ID
             // is drawn on every construction and is not saved.
             packet.setValue("O", ID);

@@ -725,7 +725,7 @@ namespace NaviModel
         {
             base.GetContextMenuItems(items);
             var wrap = new ContextWrap(this, items);
-            wrap.add("New mission...", () => RovMission_Not_Used.s_onRovMission(null), add_separators: true);
+            wrap.add("New mission...", () => RovMission_Not_Used.s_onRovMission(null));
         }
     }
 }

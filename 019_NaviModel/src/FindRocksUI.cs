@@ -89,7 +89,7 @@ namespace NaviModel
                 v.StringButtonsReadOnly( "Boundary", new[] { "..." }, () => ObjectSelector.getLabel( boundary ), i => ObjectSelector.selectBoundary( ref boundary ), () => ObjectSelector.getSaveKey( boundary ), s => ObjectSelector.set( s, ref boundary ) );
                 v.Separator( "AA" );
 
-                v.JekRow( "Method" ).combo( ref slopeMethodIndex, slopeMethods ).button( "<", onPrevMethod, null, 0 ).button( ">", onNextMethod, null, 0 );
+                v.JekRow( "Method" ).combo( ref slopeMethodIndex, slopeMethods.ToArray() ).button( "<", onPrevMethod, null, 0 ).button( ">", onNextMethod, null, 0 );
                 v.Double( "Slope", ref slope, "", 1, null, true, -1, null, true ).button( "-", onminus, null, 0 ).button( "+", onplus, null, 0 );
                 v.Separator( "BB" );
                 v.JekRow( "Height" ).toggle( ref H.enabled ).DoubleXY( ref H.min, H.enabled ).DoubleXY( ref H.max, H.enabled );

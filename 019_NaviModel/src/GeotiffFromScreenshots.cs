@@ -80,7 +80,7 @@ namespace NaviModel {
 			}
 
 			Bitmap bm = mergeImages(tilesdir, iii);
-			if(bgmode == CaltaTec.GLParameters.BgMode.WALL) {
+			if(bgmode == CaltaTec.GLParameters.BgMode.Transparent) {
 				maketransparent(bm);
 			}
 			saveGeitiff(bm, iii, wfw);

@@ -112,6 +112,9 @@ public class GlobalSingleton : IDisposable, TreeViewStrategy.Listener, LogWindow
     /// </summary>
     public static GLParameters glp => MF == null ? null : currentMapView?.GlParam;
 
+    /// <summary>The distance from the lidar sensor to a point given relative to it.</summary>
+    public static double MeasureTo(NaviModel.Pictures.Vector3D relativeToSensor) => relativeToSensor.Length;
+
     public static MapView3D currentMapView
     {
         get => _mv.Target as MapView3D;
@@ -459,6 +462,12 @@ public class GlobalSingleton : IDisposable, TreeViewStrategy.Listener, LogWindow
     public static Command addCommand(string text, simpleCommand method, object args)
     {
         return CmdManager.Add(text, method, args);
+    }
+
+    /// <summary>Queues method as a background command, with no args.</summary>
+    public static Command addCommand(string text, simpleCommand method)
+    {
+        return addCommand(text, method, null);
     }
 
     public static void invoke(simpleDel method, object args)

@@ -1,7 +1,6 @@
 using Alvetro.Common.MGeometry;
 using static SelroNor.AutoForm;
 using static SelroNor.ESelectable;
-using SelroNor.ESelectable.IO;
 using Alvetro.Utils;
 using Alvetro.Common.Utils;
 using CaltaTec;

@@ -124,7 +124,7 @@ namespace NaviModel
         {
             DoDirtyCheck();
 
-            v.String("Name", ref name, trim: true);
+            v.String("Name", ref name); name = name?.Trim();
             BoundarySelectContextButtonHelper.addBoundary2(v, nameof(Boundary), boundaryRef);
             
             LawnMowerModelView.ExposeGui(v, this);

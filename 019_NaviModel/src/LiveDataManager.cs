@@ -68,7 +68,7 @@ namespace NaviModel
                 }
 
                 this.LiveDataSettings.Add(new LivePointCloudObject());
-            }, enabled: this.LiveDataSettings.All(o => o.Position != null));
+            }, fullWidth: false, enabled: this.LiveDataSettings.All(o => o.Position != null));
         }
     }
 

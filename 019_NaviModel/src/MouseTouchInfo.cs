@@ -7,12 +7,7 @@ using NaviModel.Runline;
 using System.Windows.Forms;
 using Alvetro.Common.Utils;
 using Alvetro.MGeodesy;
-using CaltaTec.Components;
-using NaviScanCommunication.MissionFetch.Models;
 using NaviScanCommunication;
-using static NaviScanCommunication.NSCApiInterface;
-using NaviModel.OnlineMission;
-using NaviScanCommunication.MissionFetch;
 
 namespace NaviModel
 {

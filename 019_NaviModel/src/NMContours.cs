@@ -1113,7 +1113,7 @@ namespace NaviModel
                     v.Int("Port", ref port);
                     break;
                 case 1:
-                    v.String("IP", ref ip, check:ipok());
+                    v.String("IP", ref ip, error:ipok());
                     v.Int("Port", ref port);
                     break;
                 default:

@@ -8,8 +8,6 @@ using CaltaTec;
 using Alvetro.Common.Model.ColorModes;
 using Alvetro.Common.Model;
 using Alvetro.Common.MGeometry;
-using NaviModel.PointClouds;
-using Alvetro.Common.PointClouds;
 using System.IO;
 using NaviModel.ProjectStyles;
 using Alvetro.Common.ESerializer;

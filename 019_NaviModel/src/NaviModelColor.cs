@@ -11,7 +11,6 @@ using Alvetro.Common.DTM.Maps.ColorModes;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.BasicStructure;
 using Alvetro.Common.PointCloud;
-using Alvetro.Common.DB;
 using SelroNor;
 using Alvetro.Utils;
 using Alvetro.DBIO;

@@ -1,4 +1,3 @@
-using ArmadaClient.v11;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model.ColorModes;

@@ -9,7 +9,7 @@ using static Alvetro.GeneralObject.GPipe;
 using Alvetro.MGeodesy;
 using NaviModel.Runline;
 
-using static Alvetro.Utils.Extensions_Strings;
+using static Alvetro.Utils.Extensions;
 
 
 namespace NaviModel

@@ -45,7 +45,7 @@ namespace NaviModel
 			types.AddRange(typeof(Geometry).Assembly.GetTypesSafe());
 			types.AddRange(typeof(GraphPainter).Assembly.GetTypesSafe());
 			types.AddRange(typeof(GPipe).Assembly.GetTypesSafe());
-			types.AddRange(typeof(DebugTool).Assembly.GetTypesSafe());
+			types.AddRange(typeof(DirtyCheck).Assembly.GetTypesSafe());
 			types.AddRange(typeof(TvgMap).Assembly.GetTypesSafe());
 			types.AddRange(this.GetType().Assembly.GetTypesSafe());
 

@@ -84,7 +84,7 @@ namespace NaviModel
             v.JekDoubleXY("X", () => EModel.x, newValue => EModel.x = newValue);
             v.JekDoubleXY("Y", () => EModel.y, newValue => EModel.y = newValue);
             v.DoubleWithZUnit(zUnit, () => EModel.z, newValue => EModel.z = newValue);
-            v.Check2("Attitude Control", () => EModel.useAttitudeControl, newValue => EModel.useAttitudeControl = newValue, setParam2: true);
+            v.Check2("Attitude Control", () => EModel.useAttitudeControl, newValue => EModel.useAttitudeControl = newValue);
             // Relative heading is only editable while attitude control is on, because the exports
             // only emit it in that case.
             if (EModel.useAttitudeControl)

@@ -105,7 +105,7 @@ namespace NaviModel
                 v.DoubleWithZUnit(zUnit, () => EModel._z, newValue => EModel._z = newValue);
             }
 
-            v.Check2("Attitude Control", () => EModel.useAttitudeControl, newValue => EModel.useAttitudeControl = newValue, setParam2: true);
+            v.Check2("Attitude Control", () => EModel.useAttitudeControl, newValue => EModel.useAttitudeControl = newValue);
             if (EModel.useAttitudeControl)
             {
                 v.Int("Relative Heading", () => EModel.heading, newValue => EModel.heading = newValue);

@@ -107,7 +107,7 @@ namespace NaviModel
                 // The heading field is shown only while Use Heading is ticked, and export follows
                 // the same flag.
                 if (EModel.UseHeading)
-                    v.Double("Heading (deg)", () => EModel.Heading_deg, (double newValue) => EModel.Heading_deg = newValue, "deg", step: 1, MissionPlanningUtils.GetError(EModel.Heading_deg, 0, 360));
+                    v.Double("Heading (deg)", () => EModel.Heading_deg, (double newValue) => EModel.Heading_deg = newValue, "deg", 1, MissionPlanningUtils.GetError(EModel.Heading_deg, 0, 360));
                 v.Check2("Use Hover Time",
                        () => EModel.useHoverTime,
                        (bool newValue) => EModel.useHoverTime = newValue, true, true);

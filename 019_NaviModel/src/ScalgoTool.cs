@@ -147,7 +147,7 @@ namespace NaviModel
             public void ExposeGui(AutoControl.Handler v)
             {
                 // Surfaces and threshold must be positive before the dialog accepts the input.
-                v.Int("Surfaces", ref surfaces,invalidate: surfaces > 0 ? null : "Number of surfaces must be a positive integer");
+                v.Int("Surfaces", ref surfaces,invalidReason: surfaces > 0 ? null : "Number of surfaces must be a positive integer");
                 v.DoubleWithZUnit("Threshold", ref threshold_m, 1.0, threshold_m > 0 ? null : "Threshold must be a positive number.", true);
             }
 

@@ -60,8 +60,8 @@ namespace NaviModel
 			v.StringButtonsReadOnly("Line", new string[] { "..." }, () => ObjectSelector.getLabel(_line), onSelectLine);
 			v.DoubleWithXYUnit("Stencil Diameter", ref _diameter_m, 1d, _diameter_m > 0 ? null : "Value must be greater than 0");
 			v.DoubleWithXYUnit("Stencil Noise", ref _thickness_m, 1d);
-			v.Check(messageRed, ref showPreviewStenciled, onParameterChange: false, actionOnFalse: true, actionOnTrue: true);
-			v.Check(messageBlue, ref showPreviewOutlayers, onParameterChange: false, actionOnFalse: true, actionOnTrue: true);
+			v.Check(messageRed, ref showPreviewStenciled);
+			v.Check(messageBlue, ref showPreviewOutlayers);
 		}
 
 		void close()

@@ -380,10 +380,13 @@ namespace Alvetro.Utils
             }
         }
 
-        /// <summary>The program's icon of that name (see GetIcon), scaled to size unless it is empty; null when there is none.</summary>
+        /// <summary>
+        /// The program's icon of that name (see GetIcon), scaled to size unless it is empty; null when there is none. A null
+        /// name (WorkspaceGuiBase.GetIcon asks with none for every leaf menu item) has none.
+        /// </summary>
         public static Bitmap getIconImage(string name, Size size = default(Size))
         {
-            Bitmap bm = GetIcon(name);
+            Bitmap bm = name == null ? null : GetIcon(name);
             if (bm == null || size.IsEmpty) return bm;
             return resizeImage(bm, size.Width, size.Height);
         }

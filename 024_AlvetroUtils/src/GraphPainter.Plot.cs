@@ -116,6 +116,25 @@ namespace Alvetro.Utils
         public IColorHost colorhost;
         private bool whitePaper;
 
+        /// <summary>How an axis is labelled: ShowLabel draws its title (XLabel).</summary>
+        public class AxisSettings
+        {
+            public bool ShowLabel = true;
+        }
+
+        public AxisSettings XAxisSettings = new AxisSettings();
+
+        /// <summary>
+        /// The info tool: a trace line across the plot at this x (graph units) with each visible line's value
+        /// there (the value of its point nearest in x); NaN: none. The graph control sets it from the mouse.
+        /// </summary>
+        public double infoToolX = double.NaN;
+        private bool infoToolHidden;
+
+        /// <summary>Stops drawing the info tool (e.g. while the graph is drawn for print) until ShowInfoTool.</summary>
+        public void HideInfoTool() => infoToolHidden = true;
+        public void ShowInfoTool() => infoToolHidden = false;
+
         public void addLine(GraphLine l) => lines.Add(l);
         public void removeLine(GraphLine l) => lines.Remove(l);
 
@@ -143,7 +162,7 @@ namespace Alvetro.Utils
             var plot = new ERectangle(60, Caption.Length > 0 ? 24 : 10, Math.Max(1, gw.Width - 70), 0);
             plot.Height = Math.Max(1, gw.Height - plot.Top - 34);
             if (Caption.Length > 0) gw.DrawString(Caption, font, text, gw.Width * 0.5, 4, 1, 0);
-            gw.DrawString(XLabel, font, text, plot.CenterX, gw.Height - 2, 1, 2);
+            if (XAxisSettings.ShowLabel) gw.DrawString(XLabel, font, text, plot.CenterX, gw.Height - 2, 1, 2);
             gw.DrawString(YLabel, font, text, 2, 2, 0, 0);
 
             var view = forcedViewSize ?? getFittedView();
@@ -220,6 +239,19 @@ namespace Alvetro.Utils
                         gw.DrawLine(pen, p.x - d, p.y - d, p.x + d, p.y + d);
                         gw.DrawLine(pen, p.x - d, p.y + d, p.x + d, p.y - d);
                     }
+            }
+            if (!infoToolHidden && !double.IsNaN(infoToolX))
+            {
+                double tx = px(infoToolX), ty = plot.Top + 2;
+                gw.DrawLine(gw.CreatePen(s.textcolor), tx, plot.Top, tx, plot.Bottom);
+                gw.DrawString(xNumberFormat.format_label(infoToolX), font, text, tx + 4, ty, 0, 0);
+                foreach (var l in lines.Where(l => l.visible))
+                {
+                    var p = l.pts.Where(q => q != null && !double.IsNaN(q.y)).OrderBy(q => Math.Abs(q.x - infoToolX)).FirstOrDefault();
+                    if (p == null) continue;
+                    ty += 16;
+                    gw.DrawString(yNumberFormat.format_label(p.y), font, gw.CreateBrush(l.color), tx + 4, ty, 0, 0);
+                }
             }
             gw.RestoreState();
 

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
@@ -21,6 +22,28 @@ namespace Alvetro.Utils
             var all = lines.Where(l => l.visible).SelectMany(l => l.pts).Where(p => p != null && !double.IsNaN(p.x) && !double.IsNaN(p.y)).ToList();
             if (all.Count == 0) return null;
             return new EBoundingBox(all.Min(p => p.x), all.Max(p => p.x), all.Min(p => p.y), all.Max(p => p.y));
+        }
+
+        /// <summary>The data range a view shows: its x and y limits, and the x centre and width.</summary>
+        public class graphCorners
+        {
+            public double xmin, xmax, ymin, ymax;
+            public double centerx => (xmin + xmax) * 0.5;
+            public double width => xmax - xmin;
+        }
+
+        /// <summary>
+        /// The range draw shows at zoom_percent (100: the whole view; more: its middle part magnified),
+        /// or null when there is nothing to show.
+        /// </summary>
+        public graphCorners GetView(double zoom_percent = 100)
+        {
+            var view = forcedViewSize ?? getFittedView();
+            if (view == null) return null;
+            double f = 100.0 / Math.Max(zoom_percent, 1e-9);
+            double cx = (view.xmin + view.xmax) * 0.5, hx = Math.Max((view.xmax - view.xmin) * 0.5, 1e-9) * f;
+            double cy = (view.ymin + view.ymax) * 0.5, hy = Math.Max((view.ymax - view.ymin) * 0.5, 1e-9) * f;
+            return new graphCorners { xmin = cx - hx, xmax = cx + hx, ymin = cy - hy, ymax = cy + hy };
         }
 
         public partial class GraphLine

@@ -49,21 +49,17 @@ namespace Alvetro.Utils
             public abstract void AddLine(double x1, double y1, double x2, double y2);
         }
 
-        /// <summary>
-        /// A polyline filled down to a base line (ybottom): the area under a curve.
-        /// </summary>
-        public class PathSolid
+        /// <summary>A curve given point by point and drawn as a whole; clear starts a new piece (after a gap).</summary>
+        public abstract class GraphPath
         {
-            private readonly GraphicsWrapper g;
-            private readonly Color c;
-            private readonly double ybottom;
-            private readonly List<EVector2D> points = new List<EVector2D>();
+            protected readonly GraphicsWrapper g;
+            protected readonly Color c;
+            protected readonly List<EVector2D> points = new List<EVector2D>();
 
-            public PathSolid(GraphicsWrapper g, Color c, double ybottom)
+            protected GraphPath(GraphicsWrapper g, Color c)
             {
                 this.g = g;
                 this.c = c;
-                this.ybottom = ybottom;
             }
 
             public void add(double x, double y)
@@ -71,7 +67,46 @@ namespace Alvetro.Utils
                 points.Add(new EVector2D(x, y));
             }
 
-            public void draw()
+            public void clear()
+            {
+                points.Clear();
+            }
+
+            public abstract void draw();
+        }
+
+        /// <summary>A polyline drawn with a pen width pixels wide.</summary>
+        public class PathLine : GraphPath
+        {
+            private readonly double width;
+
+            public PathLine(GraphicsWrapper g, Color c, double width) : base(g, c)
+            {
+                this.width = width;
+            }
+
+            public override void draw()
+            {
+                if (points.Count < 2) return;
+                GraphicsPen pen = g.CreatePen(c);
+                pen.Width = width;
+                g.DrawLines(pen, points);
+            }
+        }
+
+        /// <summary>
+        /// A polyline filled down to a base line (ybottom): the area under a curve.
+        /// </summary>
+        public class PathSolid : GraphPath
+        {
+            private readonly double ybottom;
+
+            public PathSolid(GraphicsWrapper g, Color c, double ybottom) : base(g, c)
+            {
+                this.ybottom = ybottom;
+            }
+
+            public override void draw()
             {
                 if (points.Count < 2) return;
                 var poly = new List<EVector2D>(points);

@@ -41,5 +41,11 @@ namespace Alvetro.Utils
         public bool MultiLineAcceptsReturn { get { return textBox.AcceptsReturn; } set { textBox.AcceptsReturn = value; } }
 
         public bool MultiLineAcceptsTab { get { return textBox.AcceptsTab; } set { textBox.AcceptsTab = value; } }
+
+        public bool MultiLineWordWrap { get { return textBox.WordWrap; } set { textBox.WordWrap = value; } }
+
+        public ScrollBars MultiLineScrollbar { get { return textBox.ScrollBars; } set { textBox.ScrollBars = value; } }
+
+        public System.Drawing.Font EditorFont { get { return textBox.Font; } set { textBox.Font = value; } }
     }
 }

@@ -15,6 +15,9 @@ namespace Alvetro.Common.Model
 
         public int RevisionNumber { get; set; }
 
+        /// <summary>The object this model was read from or belongs to (a file, for example); null when none.</summary>
+        public object Parent { get; set; }
+
 
         public Base()
         {

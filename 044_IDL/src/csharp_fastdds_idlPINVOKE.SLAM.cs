@@ -160,6 +160,18 @@ partial class csharp_fastdds_idlPINVOKE {
   [global::System.Runtime.InteropServices.DllImport("csharp_fastdds_idl", EntryPoint="CSharp_ALVETRO_VSLAM_Status_state__SWIG_1")]
   public static extern int ALVETRO_VSLAM_Status_state__SWIG_1(global::System.Runtime.InteropServices.HandleRef jarg1);
 
+  [global::System.Runtime.InteropServices.DllImport("csharp_fastdds_idl", EntryPoint="CSharp_new_ALVETRO_VSLAM_Landmark_t__SWIG_0")]
+  public static extern global::System.IntPtr new_ALVETRO_VSLAM_Landmark_t__SWIG_0();
+
+  [global::System.Runtime.InteropServices.DllImport("csharp_fastdds_idl", EntryPoint="CSharp_delete_ALVETRO_VSLAM_Landmark_t")]
+  public static extern void delete_ALVETRO_VSLAM_Landmark_t(global::System.Runtime.InteropServices.HandleRef jarg1);
+
+  [global::System.Runtime.InteropServices.DllImport("csharp_fastdds_idl", EntryPoint="CSharp_ALVETRO_VSLAM_Landmark_t_z__SWIG_0")]
+  public static extern void ALVETRO_VSLAM_Landmark_t_z__SWIG_0(global::System.Runtime.InteropServices.HandleRef jarg1, double jarg2);
+
+  [global::System.Runtime.InteropServices.DllImport("csharp_fastdds_idl", EntryPoint="CSharp_ALVETRO_VSLAM_Landmark_t_z__SWIG_1")]
+  public static extern double ALVETRO_VSLAM_Landmark_t_z__SWIG_1(global::System.Runtime.InteropServices.HandleRef jarg1);
+
   [global::System.Runtime.InteropServices.DllImport("csharp_fastdds_idl", EntryPoint="CSharp_ALVETRO_Sensor_Camera_EncodedImage_data__SWIG_0")]
   public static extern void ALVETRO_Sensor_Camera_EncodedImage_data__SWIG_0(global::System.Runtime.InteropServices.HandleRef jarg1, global::System.Runtime.InteropServices.HandleRef jarg2);
 
@@ -183,5 +195,8 @@ partial class csharp_fastdds_idlPINVOKE {
 
   [global::System.Runtime.InteropServices.DllImport("csharp_fastdds_idl", EntryPoint="CSharp_double_9_array_setitem")]
   public static extern void double_9_array_setitem(global::System.Runtime.InteropServices.HandleRef jarg1, int jarg2, double jarg3);
+
+  [global::System.Runtime.InteropServices.DllImport("csharp_fastdds_idl", EntryPoint="CSharp_double_9_array_getitem")]
+  public static extern double double_9_array_getitem(global::System.Runtime.InteropServices.HandleRef jarg1, int jarg2);
 
 }

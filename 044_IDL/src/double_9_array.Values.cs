@@ -8,6 +8,13 @@ public partial class double_9_array {
     for (int i = 0; i < values.Length && i < 9; i++)
       csharp_fastdds_idlPINVOKE.double_9_array_setitem(swigCPtr, i, values[i]);
   }
+
+  public double[] ToArray() {
+    var result = new double[9];
+    for (int i = 0; i < result.Length; i++)
+      result[i] = csharp_fastdds_idlPINVOKE.double_9_array_getitem(swigCPtr, i);
+    return result;
+  }
 }
 
 }

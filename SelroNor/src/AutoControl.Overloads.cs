@@ -21,13 +21,13 @@ namespace SelroNor
                     set(i);
             }
 
-            /// <summary>A text read through get and written through set.</summary>
-            public void String(string caption, Func<string> get, Action<string> set, string error = null, bool enabled = true)
+            /// <summary>A text read through getValue and written through setValue (wideLabel: the caption takes the row's width; not needed here).</summary>
+            public void String(string caption, Func<string> getValue, Action<string> setValue, string validationResult = null, bool enabled = true, bool wideLabel = false)
             {
-                string text = get(), shown = text;
-                String(caption, ref text, error, enabled);
+                string text = getValue(), shown = text;
+                String(caption, ref text, validationResult, enabled);
                 if (text != shown)
-                    set(text);
+                    setValue(text);
             }
 
             /// <summary>A number read through get and written through set.</summary>

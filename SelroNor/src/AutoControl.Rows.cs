@@ -195,6 +195,9 @@ namespace SelroNor
                 return string.IsNullOrEmpty(unit) ? this : label(unit);
             }
 
+            /// <summary>A number part; width (in the row's columns) is not needed here.</summary>
+            public Row Double(ref double value, bool enabled, int width) => Double(ref value, enabled);
+
             /// <summary>A horizontal distance held in metres.</summary>
             public Row DoubleXY(ref double value_m, bool enabled = true) => Double(ref value_m, enabled, XYUnit);
 

@@ -21,6 +21,13 @@ namespace SelroNor
             return pressed;
         }
 
+        /// <summary>Closes the form as the button of that index would (-1: as none did).</summary>
+        public void Close(int button)
+        {
+            pressed = button;
+            Close();
+        }
+
         /// <summary>Shows the form modal with the buttons "A|B|C", results saying what each one means.</summary>
         public DialogResult ShowDialog(IWin32Window owner, string buttons, System.Collections.Generic.List<DialogResult> results)
         {

@@ -30,6 +30,13 @@ namespace SelroNor
             doc?.Attach(this);
         }
 
+        /// <summary>Names the view (its window caption and the name it is docked under).</summary>
+        public void SetName(string name)
+        {
+            Name = name;
+            Text = name;
+        }
+
         public virtual void SetDocument(IDocument doc)
         {
             document = doc;

@@ -56,6 +56,15 @@ namespace SelroNor
                 addString(name, string.IsNullOrEmpty(unit) ? s : s + " " + unit);
             }
 
+            /// <summary>The box's extent as three rows: name E, N and Z, each "min .. max" with decimals decimals.</summary>
+            public void addBoundingBox(Alvetro.Common.MGeometry.EBoundingBox box, int decimals, string name)
+            {
+                string f = "F" + decimals;
+                addString(name + " E", box.xmin.ToString(f, CultureInfo.InvariantCulture) + " .. " + box.xmax.ToString(f, CultureInfo.InvariantCulture));
+                addString(name + " N", box.ymin.ToString(f, CultureInfo.InvariantCulture) + " .. " + box.ymax.ToString(f, CultureInfo.InvariantCulture));
+                addString(name + " Z", box.zmin.ToString(f, CultureInfo.InvariantCulture) + " .. " + box.zmax.ToString(f, CultureInfo.InvariantCulture));
+            }
+
             public void addInt(string name, long value, double scale = 1, string unit = "", int decimals = 0)
             {
                 if (scale == 1 && decimals == 0)

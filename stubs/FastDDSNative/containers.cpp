@@ -21,6 +21,7 @@ EXPORT double CSharp_double_vector_getitem(Obj* o, int i) { return getitem<doubl
 EXPORT uint32_t CSharp_float_vector_size(Obj* o) { return (uint32_t)o->items.size(); }
 EXPORT float CSharp_float_vector_getitem(Obj* o, int i) { return getitem<float>(o, i); }
 EXPORT double CSharp_double_16_array_getitem(Obj* o, int i) { return getitem<double>(o, i); }
+EXPORT double CSharp_double_9_array_getitem(Obj* o, int i) { return getitem<double>(o, i); }
 // A sequence of structures (a point cloud's fields) keeps its elements as the Obj's objs; an element
 // handed out stays owned by the sequence.
 EXPORT uint32_t CSharp_PointField_t_vector_size(Obj* o) { return (uint32_t)o->objs.size(); }

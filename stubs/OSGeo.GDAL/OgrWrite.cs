@@ -229,7 +229,7 @@ namespace OSGeo.OGR
         }
     }
 
-    public class Geometry : IDisposable
+    public partial class Geometry : IDisposable
     {
         internal IntPtr handle;
 
@@ -252,8 +252,9 @@ namespace OSGeo.OGR
         public void Dispose()
         {
             if (handle == IntPtr.Zero) return;
-            Native.OGR_G_DestroyGeometry(handle);
+            if (owned) Native.OGR_G_DestroyGeometry(handle);
             handle = IntPtr.Zero;
+            GC.SuppressFinalize(this);
         }
     }
 }

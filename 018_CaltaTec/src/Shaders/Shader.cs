@@ -33,7 +33,35 @@ namespace CaltaTec.Shaders
                 ECrashLog.sLogMessage("[Shader] Missing shader files for " + name + " in " + Folder);
                 return null;
             }
-            return FromSource(name, File.ReadAllText(vs), File.ReadAllText(fs));
+            Shader s = FromSource(name, File.ReadAllText(vs), File.ReadAllText(fs));
+            s?.Watch(name);
+            return s;
+        }
+
+        /// <summary>Run after Start has rebuilt the program because its files changed on disk (shaders made by Load only).</summary>
+        public Action onUpdated;
+
+        private string _name;
+        private FileSystemWatcher _watcher;
+        private volatile bool _changed;
+
+        private void Watch(string name)
+        {
+            _name = name;
+            _watcher = new FileSystemWatcher(Folder, name + ".*") { EnableRaisingEvents = true };
+            _watcher.Changed += (o, e) => _changed = true;
+        }
+
+        // On the GL thread: builds the program again from the changed files, keeping the old one when they do not build.
+        private void Rebuild()
+        {
+            _changed = false;
+            Shader s = FromSource(_name, File.ReadAllText(Path.Combine(Folder, _name + ".vert")), File.ReadAllText(Path.Combine(Folder, _name + ".frag")));
+            if (s == null)
+                return;
+            Reset();
+            _program = s._program;
+            onUpdated?.Invoke();
         }
 
         /// <summary>Compiles and links a program from its sources; null (the reason logged) when it does not build.</summary>
@@ -78,7 +106,12 @@ namespace CaltaTec.Shaders
             return 0;
         }
 
-        public void Start() { GL.UseProgram(_program); }
+        public void Start()
+        {
+            if (_changed)
+                Rebuild();
+            GL.UseProgram(_program);
+        }
         public void Stop() { GL.UseProgram(0); }
 
         public void Reset()
@@ -95,6 +128,19 @@ namespace CaltaTec.Shaders
 
         /// <summary>An array uniform of vectors with the given number of components (1..4).</summary>
         public void SetUniform(string name, float[] v, int components)
+        {
+            int loc = Location(name), n = v.Length / components;
+            switch (components)
+            {
+                case 1: GL.Uniform1(loc, n, v); break;
+                case 2: GL.Uniform2(loc, n, v); break;
+                case 3: GL.Uniform3(loc, n, v); break;
+                default: GL.Uniform4(loc, n, v); break;
+            }
+        }
+
+        /// <summary>An array uniform of integer vectors with the given number of components (1..4).</summary>
+        public void SetUniform(string name, int[] v, int components)
         {
             int loc = Location(name), n = v.Length / components;
             switch (components)

@@ -71,6 +71,14 @@ namespace CaltaTec.Textures
             }
         }
 
+        /// <summary>Sets all pixels as packed 32-bit colours (0xAARRGGBB, as Color.ToArgb; Bgra lays them out in memory order).</summary>
+        public void SetValuesByte(int[] values, PixelFormat format)
+        {
+            byte[] bytes = new byte[values.Length * 4];
+            Buffer.BlockCopy(values, 0, bytes, 0, bytes.Length);
+            SetValuesByte(bytes, format);
+        }
+
         /// <summary>Binds the texture to the active texture unit, uploading pixels set since the last bind.</summary>
         public void Bind()
         {

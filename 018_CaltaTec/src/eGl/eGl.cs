@@ -251,12 +251,16 @@ namespace CaltaTec
         public static void BeginQuadStrip() { GL.Begin(PrimitiveType.QuadStrip); }
         public static void BeginTriangles() { GL.Begin(PrimitiveType.Triangles); }
         public static void BeginTriangleFan() { GL.Begin(PrimitiveType.TriangleFan); }
+        public static void BeginTriangleStrip() { GL.Begin(PrimitiveType.TriangleStrip); }
         public static void BeginPoints() { GL.Begin(PrimitiveType.Points); }
         public static void End() { GL.End(); }
 
         public static void glVertex(double x, double y) { GL.Vertex2(x, y); }
         public static void glVertex(double x, double y, double z) { GL.Vertex3(x, y, z); }
         public static void glVertex(EVector3D v) { GL.Vertex3(v.x, v.y, v.z); }
+        /// <summary>The vertex v - origin (points kept in world terms drawn relative to the camera target).</summary>
+        public static void glVertex(EVector3D v, EVector3D origin) { GL.Vertex3(v.x - origin.x, v.y - origin.y, v.z - origin.z); }
+        public static void glVertex(OpenTK.Vector3d v) { GL.Vertex3(v.X, v.Y, v.Z); }
         public static void glVertex(EVector2D v) { GL.Vertex2(v.x, v.y); }
         public static void Normal(double x, double y, double z) { GL.Normal3(x, y, z); }
         public static void glNormal(EVector3D n) { GL.Normal3(n.x, n.y, n.z); }

@@ -1,7 +1,6 @@
 using System;
 using SelroNor;
 using static SelroNor.AutoForm;
-using SelroNor.AutoForm.Controls;
 using NaviModel.ProjectTree;
 
 namespace NaviModel.AutoEDockForm

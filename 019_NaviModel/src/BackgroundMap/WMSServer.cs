@@ -4,7 +4,6 @@ namespace NaviModel.BackgroundMap
     using Alvetro.Common.MGeometry;
     using SelroNor;
     using Alvetro.Utils;
-    using Alvetro.Utils.TileCache;
     using NaviModel;
     using NaviModel.Background;
     using NaviModel.BackgroundMap.WMS;

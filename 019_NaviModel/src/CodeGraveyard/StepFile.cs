@@ -23,7 +23,7 @@ namespace NaviModel.CodeGraveyard
 
         protected override bool Load()
         {
-            StreamReader sr = EUtil.openStreamReader(selFileInfo.filepath, true, AsciiEncoding.NORMAL);
+            StreamReader sr = EUtil.openStreamReader(selFileInfo.filepath, true, 0);
             if (sr == null)
             {
                 return false;

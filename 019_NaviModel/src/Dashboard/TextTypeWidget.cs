@@ -46,7 +46,7 @@ namespace NaviModel.Dashboard
 		public override void Serialize(ESerializer ser)
 		{
 			base.Serialize(ser);
-			ser.LinkedString(linkedstring, "Host");
+			ser.LinkedString(linkedstring, "Host", "");
 		}
 		public override string asString()
 		{

@@ -1,3 +1,4 @@
+using Alvetro.Common.ESerializer;
 using SelroNor;
 using Alvetro.Utils;
 using Alvetro.Utils.LiveData;

@@ -787,8 +787,7 @@ namespace NaviModel.Event
             public void ExposeGui(AutoControl.Handler v)
             {
                 v.StringButton("Filter Column name", ref searchColumn, searchColumn, 
-                    () => searchColumn = GlobalSingleton.MF._EventWindow.GetFilterColumn(),
-                    isReadOnly: true);                
+                    () => searchColumn = GlobalSingleton.MF._EventWindow.GetFilterColumn());                
                 v.String("Search Value", ref searchValue);
             }
         }

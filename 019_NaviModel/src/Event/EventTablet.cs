@@ -337,7 +337,7 @@ namespace NaviModel.Event
             if (e.Button == MouseButtons.Left)
             {
                 // Without this feature, left clicks neither create events nor start drags.
-                if (!CheckProgramFeature(flag: DataModel.programFeatures.EventingNewEvent))
+                if (!CheckProgramFeature(true, DataModel.programFeatures.EventingNewEvent))
                 {
                     return;
                 }

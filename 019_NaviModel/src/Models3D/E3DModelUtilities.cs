@@ -1,11 +1,9 @@
-using SelroNor.UnitScheme;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using Alvetro.Common.BasicStructure.Models3D;
 using Alvetro.Common.MGeometry;
 using CaltaTec.Model3DStructure;
-using Alvetro.Common.SQLite;
 
 
 namespace NaviModel.Models3D

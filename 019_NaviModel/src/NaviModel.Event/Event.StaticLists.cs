@@ -52,7 +52,7 @@ namespace NaviModel.Event
             if (dlg.ShowDialog(GlobalSingleton.MF) != System.Windows.Forms.DialogResult.OK || dlg.selectedIndex < 0)
                 return;
             AddStaticValue(key, list[dlg.selectedIndex]);
-            Notify(NotificationType.OnValuesChanged, null);
+            Refresh(this);
         }
 
         /// <summary>Lets the user move the event to another event type of its collection.</summary>
@@ -62,7 +62,7 @@ namespace NaviModel.Event
             if (ec == null)
                 return;
             var types = ec.getSelectables<EventType>(false).Where(t => !(t is EventCollection)).ToList();
-            var rows = types.Select(t => new List<string> { t.GetUserFriendlyPath() }).ToList();
+            var rows = types.Select(t => new List<string> { TypePath(t, ec) }).ToList();
             var dlg = new ListSelectWindow(new List<string> { "Event type" }, rows, false, "Change event type");
             if (dlg.ShowDialog(GlobalSingleton.MF) != System.Windows.Forms.DialogResult.OK || dlg.selectedIndex < 0)
                 return;
@@ -71,7 +71,16 @@ namespace NaviModel.Event
                 return;
             m_Parent.RemoveChild(this, RemoveEvents.WithoutPIR);
             newType.AddChild(this);
-            Notify(NotificationType.OnValuesChanged, null);
+            Refresh(this);
+        }
+
+        /// <summary>The names from below the collection down to the type ("Type/SubType").</summary>
+        private static string TypePath(EventType t, EventCollection ec)
+        {
+            var names = new List<string>();
+            for (ENMSelectable s = t; s != null && s != ec; s = s.m_Parent as ENMSelectable)
+                names.Insert(0, s.EModel.Name);
+            return string.Join("/", names);
         }
     }
 }

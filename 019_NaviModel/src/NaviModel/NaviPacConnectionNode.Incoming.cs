@@ -113,7 +113,7 @@ namespace NaviModel
             if (!SyncRoot.IsMaster())
                 return;
             SyncRoot syncRoot = GlobalSingleton.DataModel.GetSyncRoot();
-            if (syncRoot == null || m.password != syncRoot.password)
+            if (m.password != syncRoot.password)
             {
                 GlobalSingleton.LogError("Supervisor request with a wrong password from " + new IPAddress(m.ipAddress));
                 return;
@@ -165,7 +165,7 @@ namespace NaviModel
         /// <summary>
         /// The supervisor uploaded a project item (the XML of its top-level branch): the master reads
         /// it into its project, from the nearest node of the branch that it already has (new
-        /// children are added by that node's loading), and acknowledges.
+        /// children are added by that node's loading) or as a new top node, and acknowledges.
         /// </summary>
         public static void OnSupervisorSendStaticObjectMessage(TypedMessageEventArgs<HK2_SupervisorSendStaticObjectFileToMaster> e)
         {
@@ -189,6 +189,14 @@ namespace NaviModel
                             ok = true;
                             break;
                         }
+                    }
+                    if (!ok)
+                    {
+                        // None of the branch is here yet: its top node comes in under the project, as the remotes' sync adds a new manager.
+                        ENMSelectable sel = GlobalSingleton.DataModel.LoadSelectable(doc.Root, null, ENMSelectable.ch_max_byte_array_length, false);
+                        sel.SetGUID(new Guid(doc.Root.Element("GUID").Value));
+                        GlobalSingleton.DataModel.getSelectable<EProject>().AddChild(sel);
+                        ok = true;
                     }
                     GlobalSingleton.updateAllViews();
                 }

@@ -9,7 +9,7 @@ namespace NaviModel
     /// </summary>
     public class PtSource : IEquatable<PtSource>
     {
-        public readonly string path;
+        public string path;
         public readonly string name;
 
         public PtSource(string path, string name)

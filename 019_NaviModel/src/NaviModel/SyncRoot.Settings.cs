@@ -30,6 +30,8 @@ namespace NaviModel
             public static string ProjectPath = "";
             /// <summary>Whether the onshore supervisor takes over the master's project as a remote does.</summary>
             public static bool AllowSupervisorToSync;
+            /// <summary>Whether the supervisor asks the master's service to start or to stop NaviPac.</summary>
+            public static Constants.StartStopType StartStop = Constants.StartStopType.START;
 
             private static string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
                 "ALVETRO", DISPLAYSETTINGSFOLDER, HMD_DISPLAY_SETTINGS_FILE);
@@ -56,6 +58,7 @@ namespace NaviModel
                         case "Port": Port = value; break;
                         case "ProjectPath": ProjectPath = value; break;
                         case "AllowSupervisorToSync": bool.TryParse(value, out AllowSupervisorToSync); break;
+                        case "StartStop": Enum.TryParse(value, out StartStop); break;
                     }
                 }
             }
@@ -76,7 +79,8 @@ namespace NaviModel
                     "Port=" + Port,
                     "StandAlone=" + StandAlone,
                     "ProjectPath=" + ProjectPath,
-                    "AllowSupervisorToSync=" + AllowSupervisorToSync
+                    "AllowSupervisorToSync=" + AllowSupervisorToSync,
+                    "StartStop=" + StartStop
                 });
             }
         }

@@ -114,7 +114,7 @@ namespace NaviModel.OceanBottomNode
             /// picks a default folder for the configuration file. It returns whatever
             /// AutoForm.ShowDialog returns.
             /// </summary>
-            public int ShowDialog()
+            public bool ShowDialog()
             {
                 string errorMessageTmp;
                 // Load errors are ignored. When nothing is stored, the lookup below returns null

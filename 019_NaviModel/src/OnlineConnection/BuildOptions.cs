@@ -28,7 +28,7 @@ namespace NaviModel.OnlineConnection
 
         public void ExposeGui(SelroNor.AutoControl.Handler v)
 		{
-			v.CheckBoxes("Create", ref buildOptionsChosen, buildOptions, false, false, null);
+			v.CheckBoxes("Create", ref buildOptionsChosen, buildOptions);
 			v.CheckList("Select sources", ref checkItems, 30);
 			v.Check("Only while logging", ref onlyWhileLogging,false,true,true);
 		}

@@ -477,7 +477,7 @@ namespace NaviModel.Photogrammetry
 
                 Glp.DrawSphere(70, false);
                 Glp.DrawCoordinateSystem(true, 50);
-                Glp.DrawStringPost("Camera", 1, 2, renderLast: false);
+                Glp.DrawStringPost("Camera", 1, 2);
 
             });
 

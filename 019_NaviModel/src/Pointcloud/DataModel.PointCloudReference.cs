@@ -7,15 +7,21 @@ namespace NaviModel
     {
         /// <summary>
         /// The location that point positions held in floats (MemoryPointCloud.PointInfo.three) are taken relative
-        /// to, so that they keep centimetre precision: the origin of the project's projection in centimetres, the
-        /// same base a new memory point cloud's root is centred on.
+        /// to, so that they keep centimetre precision: the origin of the project's projection in centimetres (none
+        /// without a geodesy), the same base a new memory point cloud's root is centred on.
         /// </summary>
         public EVector3D PtCloudLocRef
         {
             get
             {
-                var projection = GetGeodesy().GetAlvetroReferenceSystem().Projection;
-                return new EVector3D(projection.Easting * 100, projection.Northing * 100, 0);
+                var reference = new EVector3D(0, 0, 0);
+                var g = GetGeodesy();
+                if (g != null)
+                {
+                    reference.x += g.GetAlvetroReferenceSystem().Projection.Easting * 100;
+                    reference.y += g.GetAlvetroReferenceSystem().Projection.Northing * 100;
+                }
+                return reference;
             }
         }
 

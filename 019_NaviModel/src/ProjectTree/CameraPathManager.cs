@@ -235,8 +235,8 @@ namespace NaviModel.ProjectTree
                     $"Only 3D Window"
                 });
 
-                v.Check("Add mouse cursor", ref addMouse, dString_default: false, useDefault: true);
-                v.Check("Force 30 fps", ref force30fps, dString_default: false, useDefault: true);
+                v.Check("Add mouse cursor", ref addMouse);
+                v.Check("Force 30 fps", ref force30fps);
 
                 v.Label("Status", isRecording ? "RECORDING (" + frames.ToString() + ") FRAMES" : "NOT RECORDING");
             }

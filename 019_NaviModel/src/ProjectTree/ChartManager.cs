@@ -25,7 +25,7 @@ namespace NaviModel.ProjectTree
             // The wrapper adds items with callbacks, so no index dispatch is needed here.
             var cw = new ContextWrap(this, items);
             cw.addSeparator();
-            cw.add("New chart series", onNewChartSeries, clearItems: true);
+            cw.add("New chart series", onNewChartSeries);
         }
 
         void onNewChartSeries()

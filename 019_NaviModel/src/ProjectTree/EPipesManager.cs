@@ -296,7 +296,7 @@ namespace NaviModel.ProjectTree
                 // Changing the distance makes every pipe collect its information again.
                 foreach (var o in this.m_Children)
                 {
-                    ((EPipeLine)o).CollectPipeInformation();
+                    ((EPipeLine)o).CollectPipeInformation(true, false);
                 }
             }
         }
@@ -373,7 +373,7 @@ namespace NaviModel.ProjectTree
 
                 foreach (var o in this.m_Children)
                 {
-                    ((EPipeLine)o).CollectPipeInformation(calculate: false);
+                    ((EPipeLine)o).CollectPipeInformation(false, false);
                 }
             }
         }

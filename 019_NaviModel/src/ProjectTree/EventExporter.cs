@@ -5,7 +5,6 @@ using System.Linq;
 using SelroNor;
 using Alvetro.Utils;
 using NaviModel.Event;
-using NaviModel.WPF.Converters;
 using NaviModel.WPF.Forms;
 
 namespace NaviModel.ProjectTree{

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Alvetro.Common.MGeometry;
-using SelroNor.NTree;
-using SelroNor.WFT.DockForm;
 using CaltaTec;
 using NaviModel.Event;
 

@@ -499,7 +499,7 @@ namespace NaviModel.ProjectTree
             // bt indexes the ranges, and only the ranges in its nearest nodes are searched.
             // rangeIndex receives the point index inside the winning range, not the index of that
             // range.
-            List<int> nodes = bt.FindNearestNodes(point);
+            List<int> nodes = bt.FindNearestNodes((EVector2D)point);
             double bestd2 = 1e300;
             foreach (int i in nodes)
             {
@@ -1482,7 +1482,7 @@ namespace NaviModel.ProjectTree
             
             IntMap im = new trackedIntMap(w, h,"PipeTracker");
             Transform t = new Transform(new EVector2D(xLocal, yLocal), stepsize_cm, 0);
-            dtm.GetDTMZ(im, t, null);
+            dtm.GetDTMZ(im, t, null, null);
             im.getBounds(ref x0, ref y0, ref x1, ref y1);
             // fillSecondary fills in cells inside the DTM area. Records whose cell still holds
             // int.MinValue count as outside and are dropped.

@@ -8,7 +8,6 @@ using ZenbeDex;
 using Alvetro.Utils;
 using static Alvetro.Utils.GraphPainter;
 using CaltaTec;
-using NaviModel.DPProcessing;
 using NaviModel.ProjectTree;
 using NaviModel.Properties;
 using System;

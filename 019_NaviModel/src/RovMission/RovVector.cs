@@ -125,7 +125,7 @@ namespace NaviModel.RovMission
             v.Button("Import Line", new Action(onImportLine));
             v.String("Sensor Id", () => EModel.SensorId, value => EModel.SensorId = value);
             v.String("Object Id", () => EModel.ObjectId, value => EModel.ObjectId = value);
-            v.Check2("Use Focus Point Lever Arm", () => EModel.UseFocusPointLeverArm, value => EModel.UseFocusPointLeverArm = value, bCustomEntry: true);
+            v.Check2("Use Focus Point Lever Arm", () => EModel.UseFocusPointLeverArm, value => EModel.UseFocusPointLeverArm = value);
             if (EModel.UseFocusPointLeverArm)
             {
                 v.String("Focus Point Lever Arm", () => EModel.FocusPointLeverArm,

@@ -1231,7 +1231,7 @@ namespace NaviModel.Runline
                 v.Section( "Waypoint", false );
                 v.Button( "Lay Waypoint", OnClickLayWaypoint );
                 v.Section( "Map View", false );
-                v.Button( showCalculatorViewPoint ? "Hide" : "Show", OnClickShowCalculatedViewpoint, modifyBeforeSend: true );
+                v.Button( showCalculatorViewPoint ? "Hide" : "Show", OnClickShowCalculatedViewpoint );
 
 
                 // Redraws the map when a field changes, so the shown calculated point follows the

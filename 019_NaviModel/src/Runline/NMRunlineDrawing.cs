@@ -416,7 +416,7 @@ namespace NaviModel.Runline
             {
                 var xyUnit = GlobalUnitScheme.GetXYUnitShortName();
                 v.DoubleWithXYUnit( String.Format( "Line Spacing [{0}]", GlobalUnitScheme.GetXYUnit() ), ref LineDistance_m,
-                    errorMsg: LineDistance_m > 0 ? null : "Value must positive" );
+                    error: LineDistance_m > 0 ? null : "Value must positive" );
                 if (AskLeftOrRight)
                     v.Radio( "Position", ref LeftOrRightChoice, _leftOrRight );
             }

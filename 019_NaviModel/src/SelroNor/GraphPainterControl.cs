@@ -80,22 +80,39 @@ namespace SelroNor
             base.OnMouseMove(e);
             var p = toGraph(e.Location);
             if (p != null) mouseHoverMethod?.Invoke(p);
+            if (p != null && allowTraceLine) { painter.infoToolX = p.x; Invalidate(); }
         }
 
         protected override void OnMouseLeave(EventArgs e)
         {
             base.OnMouseLeave(e);
             mouseLeaveMethod?.Invoke();
+            if (allowTraceLine) { painter.infoToolX = double.NaN; Invalidate(); }
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
         {
             base.OnMouseUp(e);
             if (e.Button != MouseButtons.Right) return;
-            var menu = new ContextMenuStrip();
+            menu = new ContextMenuStrip();
+            FillMenu();
+            if (menu.Items.Count > 0) menu.Show(this, e.Location);
+        }
+
+        private ContextMenuStrip menu;
+
+        private void FillMenu()
+        {
             if (allowZoomAll) menu.Items.Add("Zoom all").Click += (s, a) => zoomAll();
             customContextMenu?.Invoke(menu.Items);
-            if (menu.Items.Count > 0) menu.Show(this, e.Location);
+        }
+
+        /// <summary>Brings the right-click menu up to date while it is open (it is built anew each time it opens).</summary>
+        public void updateContextMenu()
+        {
+            if (menu == null || !menu.Visible) return;
+            menu.Items.Clear();
+            FillMenu();
         }
     }
 }

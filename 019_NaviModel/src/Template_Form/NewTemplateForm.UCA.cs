@@ -2,7 +2,6 @@ using Alvetro.Common.Utils;
 using SelroNor;
 using Alvetro.GDAL;
 using ZenbeDex;
-using Alvetro.DBIO.DBHandler;
 using Alvetro.Utils;
 using Alvetro.Common.Model;
 using NaviModel.Properties;

@@ -189,7 +189,7 @@ namespace NaviModel.Touchpad
 			public override void GetDynamicGrid(dynamicGridContent dgc)
 			{
 				base.GetDynamicGrid(dgc);
-				dgc.addDouble(name: "Tab width", property: "tabsw", unit: "caps", step: 1, help: "");
+				dgc.addDouble(name: "Tab width", property: "tabsw", unit: "caps", step: 1, description: "");
 			}
 			
 			public override void onChildSelected(UltimateContainer ultimateContainer, TouchWidget w)
@@ -877,11 +877,11 @@ namespace NaviModel.Touchpad
 			public override void GetDynamicGrid(dynamicGridContent dgc)
 			{
 				base.GetDynamicGrid(dgc);
-				dgc.addBool(name: "Margin", property: "margin", help: "");
-				dgc.addBool(name: "Title", property: "title", help: "");
-				dgc.addBool(name: "Panel", property: "panel", help: "");
+				dgc.addBool(name: "Margin", property: "margin", description: "");
+				dgc.addBool(name: "Title", property: "title", description: "");
+				dgc.addBool(name: "Panel", property: "panel", description: "");
 				// The key stays "NumColumns" while the value is a full width list.
-				dgc.addString(name: "Columns", property: "coldef", help: "Comma separated list of column widths, eg 20,20,-1. The -1 means flexible width. One value alone eg 5, gives you 5 flexible columns.");
+				dgc.addString(name: "Columns", property: "coldef", description: "Comma separated list of column widths, eg 20,20,-1. The -1 means flexible width. One value alone eg 5, gives you 5 flexible columns.");
 			}
 
 			public override void Serialize(ESerializer ser)
@@ -935,9 +935,9 @@ namespace NaviModel.Touchpad
 		public override void GetDynamicGrid(dynamicGridContent dgc)
 		{
 			base.GetDynamicGrid(dgc);
-			dgc.addString(name: "Subtitle", property: "title", help: "");
-			dgc.addTextButton(name: "State indicator", getvalue: ()=>{return stateid;}, function: onSelectStateProperty, help: "");
-			dgc.addList(name: "Layout", property: "currentlayout", listitems: layouts, help: "");
+			dgc.addString(name: "Subtitle", property: "title", description: "");
+			dgc.addTextButton(name: "State indicator", text: ()=>{return stateid;}, onClick: onSelectStateProperty, description: "");
+			dgc.addList(name: "Layout", property: "currentlayout", listitems: layouts, description: "");
 			dgc.addClass(currentlayout);
 		}
 		

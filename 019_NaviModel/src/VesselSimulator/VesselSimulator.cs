@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Alvetro.Common.ESerializer;
+using Alvetro.Utils;
 using Alvetro.Common.MGeometry;
 using SelroNor;
 using NaviModel.NaviScan.Instruments;

@@ -9,7 +9,6 @@ using GongSolutions.Wpf.DragDrop.Utilities;
 using NaviModel.ActionItems;
 using NaviModel.MissionPlan;
 using NaviModel.Perio.Forms;
-using NaviModel.Perio.WPF;
 using NaviModel.WPF;
 using NaviModel.WPF.ViewModels;
 using System;

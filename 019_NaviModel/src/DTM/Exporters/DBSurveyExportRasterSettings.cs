@@ -76,11 +76,18 @@ namespace NaviModel.DTM.Exporters
             _surfaceScaleFactor = surfaceScaleFactor;
             SetExporterFileName(exportFileName);
             _exportFileType = ExportFileTypeOf(exportFileName);
+            SelectSurface(surfaceNameID);
+        }
+
+        /// <summary>Selects the surfaces whose map name ends with surfaceNameID (and only those); false when none does.</summary>
+        public bool SelectSurface(string surfaceNameID)
+        {
             var keys = _surfaceMapDictionary.Values.ToList();
             for (int i = 0; i < keys.Count; i++)
                 _selectedSurfaces[i] = keys[i].EndsWith(surfaceNameID, StringComparison.InvariantCultureIgnoreCase);
             if (_selectedSurfaces.Contains(true))
                 _surfaceScaling = new SurfaceScaling(SelectedSurfaces().First());
+            return _selectedSurfaces.Contains(true);
         }
 
         private static ExportFileTypes ExportFileTypeOf(string fileName)

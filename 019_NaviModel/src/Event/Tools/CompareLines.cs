@@ -258,23 +258,23 @@ namespace NaviModel.Event.Tools
             public SettingsWrap(Settings settings) { this.settings = settings; }
             public void ExposeGui(SelroNor.AutoControl.Handler v)
             {
-                v.StringButtonsReadOnly("Reference", new string[] { "..." }, () => (ObjectSelector.getLabel(settings.lineref)), (i) => { ObjectSelector.selectLine(ref settings.lineref); }, () => (ObjectSelector.getSaveKey(settings.lineref)), (s) => (ObjectSelector.set(s, ref settings.lineref)), 
+                v.StringButtonsReadOnly("Reference", new string[] { "..." }, () => (ObjectSelector.getLabel(settings.lineref)), (i) => { ObjectSelector.selectLine(ref settings.lineref); }, () => (ObjectSelector.getSaveKey(settings.lineref)), (s) => ObjectSelector.set(s, ref settings.lineref), 
                     () => (settings.lineref != null ? null : "Please select a reference line"));
-                v.StringButtonsReadOnly("Comparison", new string[] { "..." }, () => (ObjectSelector.getLabel(settings.linecom)), (i) => { ObjectSelector.selectLine(ref settings.linecom); }, () => (ObjectSelector.getSaveKey(settings.linecom)), (s) => (ObjectSelector.set(s, ref settings.linecom)), 
+                v.StringButtonsReadOnly("Comparison", new string[] { "..." }, () => (ObjectSelector.getLabel(settings.linecom)), (i) => { ObjectSelector.selectLine(ref settings.linecom); }, () => (ObjectSelector.getSaveKey(settings.linecom)), (s) => ObjectSelector.set(s, ref settings.linecom), 
                     () => (settings.linecom != null ? null : "Please select a comparison line"));
                 v.Check("Horizontal", ref settings.createHorizontal);
                 if (settings.createHorizontal)
                 {
                     v.Double("Waterdepth|1", ref settings.percentageh, "%", 1);
-                    v.StringButtonsReadOnly("Start|1", new string[] { "..." }, () => (ObjectSelector.getLabel(settings.etbegh)), (i) => { ObjectSelector.select(ref settings.etbegh);}, () => (ObjectSelector.getSaveKey(settings.etbegh)), (s) => (ObjectSelector.set(s, ref settings.etbegh)));
-                    v.StringButtonsReadOnly("End|1", new string[] { "..." }, () => (ObjectSelector.getLabel(settings.etendh)), (i) => { ObjectSelector.select(ref settings.etendh); }, () => (ObjectSelector.getSaveKey(settings.etendh)), (s) => (ObjectSelector.set(s, ref settings.etendh)));
+                    v.StringButtonsReadOnly("Start|1", new string[] { "..." }, () => (ObjectSelector.getLabel(settings.etbegh)), (i) => { ObjectSelector.select(ref settings.etbegh);}, () => (ObjectSelector.getSaveKey(settings.etbegh)), (s) => ObjectSelector.set(s, ref settings.etbegh));
+                    v.StringButtonsReadOnly("End|1", new string[] { "..." }, () => (ObjectSelector.getLabel(settings.etendh)), (i) => { ObjectSelector.select(ref settings.etendh); }, () => (ObjectSelector.getSaveKey(settings.etendh)), (s) => ObjectSelector.set(s, ref settings.etendh));
                 }
                 v.Check("Vertical", ref settings.createVertical);
                 if (settings.createVertical)
                 {
                     v.Double("Waterdepth|2", ref settings.percentagev, "%", 1);
-                    v.StringButtonsReadOnly("Start|2", new string[] { "..." }, () => (ObjectSelector.getLabel(settings.etbegv)), (i) => { ObjectSelector.select(ref settings.etbegv); }, () => (ObjectSelector.getSaveKey(settings.etbegv)), (s) => (ObjectSelector.set(s, ref settings.etbegv)));
-                    v.StringButtonsReadOnly("End|2", new string[] { "..." }, () => (ObjectSelector.getLabel(settings.etendv)), (i) => { ObjectSelector.select(ref settings.etendv); }, () => (ObjectSelector.getSaveKey(settings.etendv)), (s) => (ObjectSelector.set(s, ref settings.etendv)));
+                    v.StringButtonsReadOnly("Start|2", new string[] { "..." }, () => (ObjectSelector.getLabel(settings.etbegv)), (i) => { ObjectSelector.select(ref settings.etbegv); }, () => (ObjectSelector.getSaveKey(settings.etbegv)), (s) => ObjectSelector.set(s, ref settings.etbegv));
+                    v.StringButtonsReadOnly("End|2", new string[] { "..." }, () => (ObjectSelector.getLabel(settings.etendv)), (i) => { ObjectSelector.select(ref settings.etendv); }, () => (ObjectSelector.getSaveKey(settings.etendv)), (s) => ObjectSelector.set(s, ref settings.etendv));
                 }
             }
         }

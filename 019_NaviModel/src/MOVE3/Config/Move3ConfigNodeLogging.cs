@@ -83,9 +83,6 @@ namespace NaviModel.MOVE3.Config
                 case DirectionUnits.Grade:
                     return MOVE3COMLib.move3AngleUnit.cAngleGon;
                 case DirectionUnits.Mils:
-                // Sexagesimal is not mapped to cAngleDMS here even though AngleUnitTypes has DMS;
-                // it falls through to the exception.
-                case DirectionUnits.Sexagesimal:
                 default:
                     throw new NotSupportedException("Unsupported direction unit " + dirUnit.ToString() + " Unable to convert to move3AngleUnit type. Move3 only support decimal degrees and grades.");
             }

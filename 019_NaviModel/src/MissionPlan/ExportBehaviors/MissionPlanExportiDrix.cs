@@ -36,7 +36,7 @@ namespace NaviModel.MissionPlan.ExportBehaviors
         v.String("iDrix IP Address", ref IpAddress, (string.IsNullOrEmpty(IpAddress) || !IPAddress.TryParse(IpAddress, out var _)) ? "It must be a valid IP Address" : null, true);
         v.Int("Port", ref Port);
         v.Section("Settings");
-        v.JekDoubleXY("Minimum Segment Length", ref MinSegmentLength_m, showUnits: true);
+        v.JekDoubleXY("Minimum Segment Length", ref MinSegmentLength_m);
         v.RadioEnum("ExportType", ref exportType);
       }
     }

@@ -280,7 +280,7 @@ namespace NaviModel.MissionPlan.Testing
         public void startTesting()
         {
             var form = new SelroNor.AutoForm(this, "MockRov", optionWidth: 300, storeWhenOk: false);
-            form.Show(GlobalSingleton.MF, onOk: OnOkClicked);
+            form.Show(GlobalSingleton.MF, onOK: OnOkClicked);
 
             Task.Run(() => { server.StartServer(7001); });
         }

@@ -296,8 +296,7 @@ namespace NaviModel.Photogrammetry.UI_Components
             handler.JekRow("Auto White Balance")
                 .radio(ref autoWhiteBalanceIndex,
                        autoWhiteBalanceOptions,
-                       enabled: (bradanexSettingsManager.IsConnected && bradanexSettingsManager.IsRecording == false),
-                       alignVertical: true);
+                       enabled: (bradanexSettingsManager.IsConnected && bradanexSettingsManager.IsRecording == false));
 
             // Written on every pass, not only on change. The white balance dirty check in
             // DirtyChecks compares this value, so a changed radio choice is sent in the same pass.
@@ -846,7 +845,7 @@ namespace NaviModel.Photogrammetry.UI_Components
         {
             // Section IDs keep the names of the empty label and the separator unique across the
             // separators.
-            handler.Label(sectionID + " Empty Row", "", expand: true);
+            handler.Label(sectionID + " Empty Row", "");
             handler.Separator(sectionID + " Separator");
         }
 

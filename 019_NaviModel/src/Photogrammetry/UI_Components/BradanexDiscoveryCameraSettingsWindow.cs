@@ -114,8 +114,10 @@ namespace NaviModel.Photogrammetry.UI_Components
             // Every input here is editable only while the camera is connected and not recording.
             handler.Combo("Protocol type", ref protocolTypeIndex, protocolOptions, true, null, bradanexSettingsManager.IsConnected && !bradanexSettingsManager.IsRecording);
             handler.String("IP Address", ref currentSettings.nav_parser_settings.input_protocol.ip_address, null, bradanexSettingsManager.IsConnected && !bradanexSettingsManager.IsRecording);
-            handler.Int("Port", ref currentSettings.nav_parser_settings.input_protocol.port_number, "", 1, "",
+            int port = currentSettings.nav_parser_settings.input_protocol.port_number;
+            handler.Int("Port", ref port, "", 1, "",
                 bradanexSettingsManager.IsConnected && !bradanexSettingsManager.IsRecording);
+            currentSettings.nav_parser_settings.input_protocol.port_number = (ushort)port;
             // The combo shows upper-case labels, but the index still points into navFormatOptions.
             // This way the unchanged name is what gets sent.
             var formattedNavFormatOptions = navFormatOptions.ConvertAll(formatOption => formatOption.ToUpper());

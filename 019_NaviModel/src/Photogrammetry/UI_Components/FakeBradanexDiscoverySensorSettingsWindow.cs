@@ -54,7 +54,7 @@ namespace NaviModel.Photogrammetry.UI_Components
             handler.Combo("Protocol type", ref protocolIndex, protocolOptions);
             // Port is bound as a plain int with step 1; nothing here limits it to 0 to 65535.
             handler.String("IP Address", ref ipAddress, null, true, null, true);
-            handler.Int("Port", ref port, "", 1d);
+            handler.Int("Port", ref port, "", 1);
             handler.Combo("Nav Format", ref navFormatIndex, navFormatOptions);
         }
     }

@@ -640,7 +640,7 @@ namespace NaviModel.Pointcloud.Memory
 				v.LabelHeader("Removed " + EUtil.Format(pointCount) + " points");
 				v.Label("Click OK to apply the optimization and cancel to discard it.");
 
-				Handler.Binding e = v.action;
+				SelroNor.AutoControl.exposeaction e = v.action;
 			}
 		}
 

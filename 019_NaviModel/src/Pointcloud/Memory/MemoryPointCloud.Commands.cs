@@ -135,7 +135,7 @@ namespace NaviModel.Pointcloud.Memory
         }
 
         /// <summary>How much of each node is drawn (1 = as the view distance asks).</summary>
-        void onDetailSlider()
+        internal void onDetailSlider()
         {
             var s = new DetailSettings { detail = DetailScale };
             if (!new AutoForm(s, "Detail Slider").ShowDialog(GlobalSingleton.MF))
@@ -373,7 +373,7 @@ namespace NaviModel.Pointcloud.Memory
         /// Opens the EC-3D noise removal on this cloud (its selected points when there is a selection), closing the one
         /// open before. topLevel tells a cloud of its own from one in a group; both are cleaned on their own points.
         /// </summary>
-        void onEC3DRemoveNoise(bool topLevel, Dictionary<string, List<int>> allSelectedIndices)
+        internal void onEC3DRemoveNoise(bool topLevel, Dictionary<string, List<int>> allSelectedIndices)
         {
             ec3DForm?.Close();
             ec3DForm = new EC3D.EC3DForm(new EC3D.EC3DPointCloud(this, allSelectedIndices));

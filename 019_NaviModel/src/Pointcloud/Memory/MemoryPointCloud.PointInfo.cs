@@ -23,8 +23,8 @@ namespace NaviModel.Pointcloud.Memory
         }
 
         /// <summary>
-        /// One point as the select tool's volume tests and the colour passes take it: its position relative to
-        /// DataModel.PtCloudLocRef (three, floats), its intensity and colour, how the last volume test matched it (matchType,
+        /// One point as the select tool's volume tests and the colour passes take it: its position in floats (three;
+        /// the octree's collision records hold it relative to DataModel.PtCloudLocRef), its intensity and colour, how the last volume test matched it (matchType,
         /// MPCSelectTool.MATCH_SELECTED inside a selection box, 0 outside), and its neighbours along a row (next) and
         /// along a column (right) when the points are laid out as a map.
         /// </summary>
@@ -36,7 +36,7 @@ namespace NaviModel.Pointcloud.Memory
             public int matchType;
             public PointInfo next, right;
 
-            /// <summary>The point with its world position.</summary>
+            /// <summary>The point with its world position (three taken relative to DataModel.PtCloudLocRef).</summary>
             public static implicit operator rgbiPoint(PointInfo p)
             {
                 var reference = GlobalSingleton.DataModel.PtCloudLocRef;

@@ -12,6 +12,8 @@ using progressCallback = Alvetro.Common.MGeometry.progressCallback;
 
 namespace NaviModel.Pointcloud.Memory
 {
+    using NaviModel.Pictures;
+
     public partial class MemoryPointCloud
     {
         #region Read / Write helper functions

@@ -26,6 +26,8 @@ using Color = System.Drawing.Color;
 
 namespace NaviModel.Pointcloud.Memory
 {
+    using NaviModel.Pictures;
+
     public partial class MemoryPointCloud
     {
         #region IManipulatable Implementation
@@ -187,9 +189,10 @@ namespace NaviModel.Pointcloud.Memory
             manipulator = null;
         }
 
-        public override void FindContextActions(HitResult hit, eList<AbstractMenuItem> items, int num, bool showWireframes)
+        public override void GetActions(ActionItems.ActionCollection ac)
         {
-            AddContextSeparator(items, num - 1);
+            base.GetActions(ac);
+            ac.AddSeparator();
             return;
         }
 
@@ -378,12 +381,12 @@ namespace NaviModel.Pointcloud.Memory
                     {
                         if (settings.png1310)
                         {
-                            PNGPointCloudSave pcs = new PNGPointCloudSave(ProjectTree.pictureTransform, pixelCoordinates);
+                            PNGPointCloudSave pcs = new PNGPointCloudSave(GetDataModel().GetProjectTree().pictureTransform, pixelCoordinates);
                             pcs.WriteOut(bw);
                         }
                         else
                         {
-                            OctreeBinaryPointCloudSave pcs = new OctreeBinaryPointCloudSave(ProjectTree.pictureTransform, pixelCoordinates, Path.GetFullPath(settings.aprivacyfn));
+                            OctreeBinaryPointCloudSave pcs = new OctreeBinaryPointCloudSave(GetDataModel().GetProjectTree().pictureTransform, pixelCoordinates, Path.GetFullPath(settings.aprivacyfn));
                             pcs.WriteOut(bw);
                         }
                     }
@@ -417,7 +420,7 @@ namespace NaviModel.Pointcloud.Memory
         {
             foreach (SnapShot ss in GetDataModel().getSelectables<SnapShot>())
             {
-                PictureFileProperties pfp = ProjectTree.picturePropertyForComputerEdits.GetProperty(ss.fi.hash);
+                PictureFileProperties pfp = GetDataModel().GetProjectTree().picturePropertyForComputerEdits.GetProperty(ss.fi.hash);
                 // Only snapshots whose mask is not yet complete are processed, so repeated runs
                 // skip finished ones.
                 if (pfp.privacyMaskComplete == false) //Create undistorted image for privacy masking experiment
@@ -432,9 +435,9 @@ namespace NaviModel.Pointcloud.Memory
             }
 
             // The property changes are written once, after all snapshots are done.
-            ProjectTree.picturePropertyForComputerEdits.AutoWrite();
+            GetDataModel().GetProjectTree().picturePropertyForComputerEdits.AutoWrite();
 
-            DataModel.OpenString(ProjectTree.picturePropertyForComputerEdits.GetOptimalViewspacePath(), this.GetSelectedItem().SimplePathShort);
+            DataModel.OpenString(GetDataModel().GetProjectTree().picturePropertyForComputerEdits.GetOptimalViewspacePath(), GetDataModel().GetSelectedItem().getNodePath());
         }
 
         /// <summary>
@@ -444,19 +447,19 @@ namespace NaviModel.Pointcloud.Memory
         {
             DataModel dataModel = GetDataModel();
 
-            ListBoxDlg dlg = new ListBoxDlg("Select photo");
             //make joined list
             PictureManager pic_locs = dataModel.GetPicturelocs();
-            foreach (PictureFile p in pic_locs.getItems()) dlg.AddItem(p.fi.SimpleName, p, true);
+            var pics = pic_locs.getItems().Cast<object>().ToList();
+            SubsetSelectForm dlg = new SubsetSelectForm(pics, pics, "Select photo", o => ((PictureFile)o).fi.SimpleName);
 
             if (dlg.ShowDialog() == DialogResult.OK)
             {
-                var flaglist = (List<object>)(dlg.CustomData);
+                var flaglist = dlg.getSelected();
                 foreach (var v in flaglist)
                 {
                     if (v is PictureFile p)
                     {
-                        SnapShot s = new SnapShot(ProjectTree.alignments, p, p.fi);
+                        SnapShot s = new SnapShot(dataModel.GetProjectTree().alignments, p, p.fi);
                         s.SaveFullAndCopy();
                         s.LoadFast(dataModel.getProjectFolder());
                         dataModel.AddChild(s);
@@ -504,7 +507,7 @@ namespace NaviModel.Pointcloud.Memory
                 ESize sz = new ESize(image.Width, image.Height);
 
                 //resize
-                if (Math.Max(sz.Width, sz.Height) > ProjectTree.project.maxPicRes) sz = ESize.GetSizeOfImageAfterResize(sz, ProjectTree.project.maxPicRes);
+                if (Math.Max(sz.Width, sz.Height) > prtree.project.maxPicRes) sz = ESize.GetSizeOfImageAfterResize(sz, prtree.project.maxPicRes);
 
                 //resize and write images here
                 if (sz.Width < image.Width || sz.Height < image.Height)
@@ -516,7 +519,7 @@ namespace NaviModel.Pointcloud.Memory
                 // bits gives 3.
                 int cpix = Image.GetPixelFormatSize(image.PixelFormat) / 8;
 
-                int step = ProjectTree.project.stepify;
+                int step = prtree.project.stepify;
                 // Only every step-th row and column is sampled, so step 4 keeps one pixel in
                 // sixteen.
                 for (int j = 0; j < image.Height; j += step) //new pixel density set

@@ -375,7 +375,7 @@ namespace NaviModel.ROV_Controllers.Settings
             handler.TKSButtons("Page Handle", new string[] { "Previous page", "Next Page", "Select Task" },
                                new Action<int, object>[] { OnPreviousPage, OnNextPage, OnGoToTask },
                                0, null, ExecutionNotActive());
-            handler.Button("Renew UI", Renew, preCondition: true);
+            handler.Button("Renew UI", Renew);
         }
 
         private string GetStartPauseContinueState()

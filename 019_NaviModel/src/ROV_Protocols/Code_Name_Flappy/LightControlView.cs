@@ -109,7 +109,7 @@ namespace NaviModel.ROV_Protocols.Code_Name_Flappy
             int lightAdjustValue = light.LightLevel;
             int lightCurrentValue = light.LightLevel;
             string spaces = ComputeSpaces(lightIndex);
-            handler.Slider("Intensity" + spaces, ref lightAdjustValue, 0, 100, selected: false, true);
+            handler.Slider("Intensity" + spaces, ref lightAdjustValue, 0, 100, false, true);
             if (lightCurrentValue != lightAdjustValue)
             {
                 light.AdjustLightLevel(lightAdjustValue);

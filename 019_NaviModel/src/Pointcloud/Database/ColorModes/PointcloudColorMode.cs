@@ -31,7 +31,7 @@ namespace NaviModel.Pointcloud.Database.ColorModes
             this.attributesInfo = attributesInfo;
         }
 
-        protected AttributesInfo AttributesInfo => attributesInfo;
+        public AttributesInfo AttributesInfo => attributesInfo;
 
         /// <summary>The display name of the mode (its DisplayName attribute, e.g. "Solid").</summary>
         public string Name => GetType().GetCustomAttribute<DisplayNameAttribute>()?.DisplayName ?? GetType().Name;
