@@ -30,6 +30,10 @@ namespace Alvetro.Common.ESerializer
 
         public static void SerializeFile(this ESerializer ser, ESerializer.GetStringValueDelegate getValue, ESerializer.SetStringValueDelegate setValue, string name) => ser.SerializeFile(getValue, setValue, name, getValue());
 
+        public static void SerializeInt(this ESerializer ser, ESerializer.GetIntValueDelegate getValue, ESerializer.SetIntValueDelegate setValue, string name) => ser.SerializeInt(getValue, setValue, name, getValue());
+
+        public static void SerializeVector(this ESerializer ser, string name, ESerializer.GetEVector3dDelegate getValue, ESerializer.SetEVector3dDelegate setValue) => ser.SerializeVector(name, getValue, setValue, getValue());
+
         public static bool SerializeEnum<T>(this ESerializer ser, ref T var, string name) where T : struct => ser.SerializeEnum(ref var, name, var);
     }
 }

@@ -883,7 +883,7 @@ namespace NaviModel
                     NMColorMode_density dnc = cm as NMColorMode_density;
                     dnc.setPalette("BadGood");
                     dnc.EModel.step = numPointsForGoodCell;
-                    dnc.EModel.mode = ColorModeDensityConstants.cmdReject_10_Yes_50_No_50;
+                    dnc.EModel.mode = ColorModeDensityConstants.PtsPerCell;
                     return;
                 }
             }

@@ -51,6 +51,8 @@ namespace NaviModel
 		public static bool testversion = Recent.getBool("IsTestVersion", false);
 		/// <summary>Slots of m_vTypes that the export checks name: the coordinates and the KP column.</summary>
 		public enum UserType { Easting = 0, Northing = 1, Depth = 2, SMOcKP = 5 }
+		/// <summary>Slots of m_vTypes for ROV export columns: the raw-point profiles with their point count.</summary>
+		public enum m_nroDataTypes { ScanProfiles = 58 }
 
 		/// <summary>
 		/// Index order matters: m_vDescription holds the description for the same index, so both

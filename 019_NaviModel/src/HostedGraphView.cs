@@ -234,7 +234,7 @@ namespace NaviModel
 			for (int i = 0; i < items.Count; i++)
 				preChecked.Add(i);
 
-			var choices = EUtil.listSelectMultiple(headers, items, "Select graph", 0, ColumnHeaderAutoResizeStyle.ColumnContent, colors: null, preChecked: preChecked, groups: null);
+			var choices = EUtil.listSelectMultiple(headers, items, "Select graph", 0, ColumnHeaderAutoResizeStyle.ColumnContent, rowColors: null, selectedIndecis: preChecked);
 			if (choices == null)
 				return null;
 			// The chosen values are row indices, which map straight back into the types list.

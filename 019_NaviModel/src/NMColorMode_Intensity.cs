@@ -174,8 +174,9 @@ namespace NaviModel
                     // off the fractions.
                     var newValue = args as Double[];
 
-                    EModel.minI = (int)newValue[0];
-                    EModel.maxI = (int)newValue[1];
+                    // The cursor not being dragged comes as NaN and keeps its value.
+                    if (!double.IsNaN(newValue[0])) EModel.minI = (int)newValue[0];
+                    if (!double.IsNaN(newValue[1])) EModel.maxI = (int)newValue[1];
                     break;
             }
         }
@@ -500,6 +501,20 @@ namespace NaviModel
                 updateGainPanel(gainmaps);
                 selectGainMap(gainmapmodel);
             }
+        }
+
+        /// <summary>
+        /// Fills the gain panel: the gain methods the displayer offers, the one in use selected, and
+        /// the head filters of a new statistics run when gainmaps is given.
+        /// </summary>
+        private void updateGainPanel(List<GainMapFilter> gainmaps)
+        {
+            gf.gainMethodCombo.Items.Clear();
+            gf.gainMethodCombo.Items.AddRange(displayer.colorFilters.ToArray());
+            gf.gainMethodCombo.SelectedItem = displayer.currentFilter;
+            if (gainmaps == null) return;
+            gf.headFilterList.Items.Clear();
+            gf.headFilterList.Items.AddRange(gainmaps.ToArray());
         }
 
         internal void onResetLiveHistogram()

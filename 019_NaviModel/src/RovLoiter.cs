@@ -72,7 +72,7 @@ namespace NaviModel
     public override void GetHeaderActions(ActionCollection ac)
     {
       base.GetHeaderActions(ac);
-      ac.Add(new ActionItem("Settings", DataModel.programFeatures.General, new Action(this.OnSettings),"","Armada_settings_icon"));
+      ac.Add(new ActionItem("Settings", DataModel.programFeatures.General, new Action(this.OnSettings),"Armada_settings_icon"));
       Mission.GetUploadAction(this, ac);
     }
 

@@ -101,6 +101,7 @@ namespace NaviModel
                 {
                     // A failing model is logged and counted, and the loop goes on to the next
                     // model.
+                    dtm.sur.initTreeForDataFetching();
                     GeoImageMaker.saveGeoImage_risky(dtm.sur.tree, dtm.bb, cellsize_m, fn, td.us, td.geo, (frac, s) =>
                     {
                         cb(i * w + w * frac, Path.GetFileName(fn) + " " + s);

@@ -76,5 +76,9 @@ namespace Alvetro.Utils
             SizeF size = g.MeasureString(s, f);
             g.DrawString(s, f, b, (float)(x - alignx * size.Width * 0.5), (float)(y - aligny * size.Height * 0.5));
         }
+
+        /// <summary>Text placed in r: alignx/aligny 0/1/2 put it at r's left (top), centre or right (bottom).</summary>
+        public static void DrawString(this Graphics g, string s, Font f, Brush b, ERectangle r, int alignx, int aligny)
+            => g.DrawString(s, f, b, r.Left + alignx * r.Width * 0.5, r.Top + aligny * r.Height * 0.5, alignx, aligny);
     }
 }

@@ -309,8 +309,8 @@ namespace NaviModel.Background
 
 					if (hasBeenLoaded == false)
 						currentServer.SerializeSettings(ser);
-                    if (GlobalSingleton.PMF != null && GlobalSingleton.PMF.treemgr != null)
-                        GlobalSingleton.PMF.treemgr.commit(3);
+                    // The project tree and views are told the node changed (queued for the timer).
+                    Refresh();
 				}
 
             }

@@ -1,5 +1,6 @@
 using Alvetro.Common.Licence.EUtil;
 using Alvetro.Common.MGeometry;
+using Alvetro.MGeodesy.Definitions;
 using NaviModel.Event;
 using NaviModel.Event.NMEventTablet;
 using NaviModel.ProjectTree;
@@ -508,7 +509,7 @@ namespace NaviModel.Event
 
             foreach (var item in tabletNode!.getSelectables<EventLevelViewModel>())
             {
-                item.CreateAtModeAfterCreation = ButtonTagData.CreateAtModes.Modes.EventAtCamera.FriendlyName();
+                item.CreateAtModeAfterCreation = ButtonTagData.CreateAtModes.Modes.EventAtCamera.itemDescription();
                 item.SnapToAfterCreation = ButtonTagData.SnapToEnum.Track;
             }
 

@@ -1488,10 +1488,10 @@ namespace NaviModel.Ixrario
                 writer.CreateCameraCoverageReport(coveredPoints,
                                                           target.GetAvailablePoints(),
                                                           new string[] { pic2d_top_name, pic2d_bottom_name, pic2d_front_name, pic2d_back_name, pic2d_left_name, pic2d_right_name });
-                EUtil.showFileReadyMessage(filePDF,
+                // Shown from the main thread, as the report may be made on a worker thread.
+                GlobalSingleton.MF_BeginInvoke(() => EUtil.showFileReadyMessage(filePDF,
                                              "PDF Report has been created",
-                                             bAskOpen: false,
-                                             bFromThread: true);
+                                             false, true));
             }
             catch (Exception ex)
             {

@@ -58,7 +58,7 @@ namespace NaviModel.Ixrario
                     double depth = double.Parse(match.Groups["depth"].Value, System.Globalization.CultureInfo.InvariantCulture);
 
                     
-                    var paket = new AlvetroIO.AlvetroOnline.onlinePacket(AlvetroIO.AlvetroOnline.packetType.PACKETTYPE_NAVIGATION_NAVIPAC);
+                    var paket = new AlvetroIO.AlvetroOnline.onlinePacket(AlvetroIO.AlvetroOnline.packetType.Continuous_Position);
                     paket.setDoubleValue("E", enPosition.x);
                     paket.setDoubleValue("N", enPosition.y);
                     // The file carries depth as a positive number, while the packet stores Z as

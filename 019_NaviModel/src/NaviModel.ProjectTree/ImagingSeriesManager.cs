@@ -30,6 +30,9 @@ namespace NaviModel.ProjectTree
 
         public ImagingSeriesManager() : base(savefolder) { }
 
+        /// <summary>The series of this folder, to be laid onto the terrain (see PhotoSeriesProjection.InitializeNMCM).</summary>
+        public PhotoSeriesProjection getPhotoSeriesObjForDraping => new PhotoSeriesProjection(m_Children.OfType<ImagingSeries>().ToList());
+
         /// <summary>The time in a still's file name, or DateTime.MinValue when the name holds none.</summary>
         public static DateTime GetDateTimeFromPath(string path)
         {

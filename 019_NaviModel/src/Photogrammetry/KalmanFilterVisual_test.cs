@@ -7,7 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using static NaviModel.DModel;
+using static NaviModel.DataModel;
 using static NaviModel.ENMSelectable;
 using NaviModel.Photogrammetry;
 using KalmanFilter = Alvetro.Common.MGeometry.KalmanFilter;
@@ -281,7 +281,7 @@ namespace NaviModel.Photogrammetry
         public static void s_ontestKalmanFilter(logWindowParams parameters)
         {
             ETrack track = GlobalSingleton.DataModel.getTrack();
-            EWaypointManager pathManager = GlobalSingleton.DataModel.GetWaypointManager(false);
+            NaviModel.ProjectTree.WaypointManager pathManager = GlobalSingleton.DataModel.GetWaypointManager(false);
 
             // I have to put the camera somewhere, arbitrarily
             // Following the convention, H_pose_cage, a good assumption is that it's in front
@@ -418,7 +418,7 @@ namespace NaviModel.Photogrammetry
             var target = Glp.Camera.TargetENZ_cm;
             eGl.PushMatrix();
             // Drawing is shifted by the camera target so coordinates stay near the origin.
-            eGl.glTranslate((new EVector3D() { 0, 0, 0 }) - target);
+            eGl.glTranslate((new EVector3D(0, 0, 0)) - target);
             eGl.glColor(100, 0, 0);
             // The true pose is drawn unscaled, because the track is already at drawing scale.
             geometry.DrawGL(Glp, H_cage_auv, false);
@@ -429,7 +429,7 @@ namespace NaviModel.Photogrammetry
 
             // The estimate is scaled back by 100 to match the track's drawing units.
             H_test.block(3, 1)[0, 3] = H_test.block(3, 1)[0, 3] * 100.0;
-            geometry.DrawGL(Glp, H_test);
+            geometry.DrawGL(Glp, H_test, true);
 
             // draw samples
             var H_mean = systemToTrack.H_auv_world();
@@ -446,7 +446,7 @@ namespace NaviModel.Photogrammetry
 
             var H_auv = H_mean;
             eGl.glColor(0, 0, 0);
-            geometry.DrawGL(Glp, H_auv);
+            geometry.DrawGL(Glp, H_auv, true);
 
 
             // Draws a small frustum glyph and axes at the fixed camera pose.

@@ -312,7 +312,7 @@ namespace NaviModel.ProjectTree
         {
             if (_newRunline != null && _newRunline.IsValid())
             {
-                var runline = NMRunlineContainer.GetRunline(_newRunline.GetSegments());
+                var runline = NMRunlineContainer.GetRunline(_newRunline.GetSegments(false));
 
                 if (runline != null)
                 {

@@ -786,7 +786,7 @@ namespace NaviModel.Runline
 
         private string formatAttribute( double tick, int numDecimals )
         {
-            return EUtil.FormatWithKPUnit( tick, numDecimals, keepLargeNumbers: false );
+            return EUtil.FormatWithKPUnit( tick, numDecimals, includePreFixAnnotation: false );
         }
 
         ///<summary> The runline exports the "positions" of the runline(i.e. you can export either as EN, KP-DCC,

@@ -958,7 +958,7 @@ namespace NaviModel.Touchpad
 		public override void Serialize(ESerializer ser)
 		{
 			base.Serialize(ser);
-			ser.SerializeOptions(name: "Layout", value_in_out: ref currentlayout, options: layouts);
+			ser.SerializeOptions("Layout", ref currentlayout, layouts);
 			ser.SerializeString(ref title, "Subtitle", "");
 			ser.SerializeString(ref stateid, "stateid", "");
 		}

@@ -16,7 +16,7 @@ namespace NaviModel.VideoImaging
     /// the images around that time stacked downwards, to the right or upwards (older first), for
     /// direction 3 the nearest image alone.
     /// </summary>
-    public class StackPaintViewNode : ENMSelectable, FreeDrawGraphicsForm.IOwner
+    public partial class StackPaintViewNode : ENMSelectable, FreeDrawGraphicsForm.IOwner
     {
         private readonly NMReference<ImagingSeries> series_wr = new NMReference<ImagingSeries>();
         public int direction;

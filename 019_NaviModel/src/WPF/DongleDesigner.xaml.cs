@@ -42,7 +42,7 @@ namespace NaviModel.WPF {
       // Create all programfeatures
       List<string> dongleOptions = Enum.GetNames(typeof(DataModel.programFeatures)).ToList();
       // The base program feature is always present, so it gets no row.
-      dongleOptions.Remove(DataModel.programFeatures.NaviModel.ToString());       // NM is not an option
+      dongleOptions.Remove(DataModel.programFeatures.General.ToString());       // NM is not an option
 
       // Programs
       Compiler.getPrograms();
@@ -67,7 +67,7 @@ namespace NaviModel.WPF {
 
         // Find dongle options
         foreach (var val in dataModel.Value) {
-          // A feature missing from the options list gives -1 and the indexer throws; the NaviModel
+          // A feature missing from the options list gives -1 and the indexer throws; the General
           // feature would do so since it was removed above.
           int dongleFeatureIndex = dongleOptions.FindIndex(x => x == val.ToString());
           Features[dongleFeatureIndex].Options[index1] = true;

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using System.Windows.Input;
 using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
+using Alvetro.MGeodesy.Definitions;
 using Alvetro.Common.Utils;
 using SelroNor;
 using Alvetro.Utils;
@@ -275,7 +276,7 @@ namespace NaviModel.Event.NMEventTablet
                 var modes = ButtonTagData.CreateAtModes.Modes.StartEventMode;
                 ser.SerializeEnum(ref modes, "Mode", ButtonTagData.CreateAtModes.Modes.StartEventMode);
 
-                CreateAtModeAfterCreation = modes.Description();
+                CreateAtModeAfterCreation = modes.itemDescription();
             }
 
             ser.SerializeString(ref CreateAtModeAfterCreation, "CreateMode", CreateAtModeAfterCreation);

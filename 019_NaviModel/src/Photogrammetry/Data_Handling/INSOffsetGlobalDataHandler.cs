@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Collections.Generic;
 using Alvetro.Common.Licence.EUtil;
+using Alvetro.Utils;
 using NaviModel.Photogrammetry.NavDataProvider;
 
 namespace NaviModel.Photogrammetry.Data_Handling

@@ -14,10 +14,12 @@ namespace NaviModel.Pointcloud.Memory
             if (cameraPosition == null)
                 cameraPosition = new EVector3D();
 
-            m_rootNode?.UpdateCacheNodes(cameraPosition, updateRotation, out var _);
+            if (updateRotation)
+                UpdateTreeRotations();
+            m_rootNode?.UpdateCacheNodes(null);
 
             // The manipulator is told about the change even when there is no tree.
-            manipulator?.NotifyChanged();
+            manipulator?.UpdateManipulatorPosition();
         }
     }
 }
