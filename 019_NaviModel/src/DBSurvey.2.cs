@@ -23,7 +23,6 @@ using NaviModel.DTM;
 using NaviModel.FindGapsNS;
 using NaviModel.FindGaps2;
 using IxbeLia.Dto;
-using Cylinder = System.ValueTuple<Alvetro.Common.MGeometry.EVector3D, System.Collections.Generic.List<Alvetro.Utils.DataSource>>;
 
 namespace NaviModel
 {

@@ -53,6 +53,9 @@ namespace NaviModel
 		public enum UserType { Easting = 0, Northing = 1, Depth = 2, SMOcKP = 5 }
 		/// <summary>Slots of m_vTypes for ROV export columns: the raw-point profiles with their point count.</summary>
 		public enum m_nroDataTypes { ScanProfiles = 58 }
+		/// <summary>Slots of m_vTypes for the pipe's scan-profile columns: the two blank slots before the scan-profile
+		/// block, which no export offers yet, so the pipe's geodesy info for them is not reached.</summary>
+		public enum m_ePipeTypes { ScanProfileGeometry = 115, ScanProfileQuality = 116 }
 
 		/// <summary>
 		/// Index order matters: m_vDescription holds the description for the same index, so both

@@ -343,7 +343,7 @@ namespace NaviModel
         /// </summary>
         public void openConnectDialog()
         {
-            using (BradanexMonitor vm = new BradanexMonitor())
+            using (var vm = new PhotogrammetrySecretCommands.BradanexMonitor())
             { 
                 // The monitor source is registered only while the dialog is open. Disposal by the
                 // using block happens after it is removed.

@@ -56,6 +56,9 @@ namespace Alvetro.Common.MGeometry
             val = val ^ v;
         }
 
+        /// <summary>The running value as eight hex digits, for keys.</summary>
+        public string toNiceString() => val.ToString("X8");
+
 
 
     }

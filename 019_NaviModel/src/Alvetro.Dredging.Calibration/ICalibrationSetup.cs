@@ -9,6 +9,8 @@ namespace Alvetro.Dredging.Calibration
     /// </summary>
     public interface ICalibrationSetup
     {
+        /// <summary>Reads the current link geometry into the lists the getters return.</summary>
+        void UpdateReadings();
         List<EVector3D> GetLinkAngles();
         List<EVector3D> GetLinkPositions();
         List<double> GetArmLengths();

@@ -198,6 +198,8 @@ namespace NaviModel.Photogrammetry
             private VideoRpcClient client;
             private Task loadImages;
             ConcurrentQueue<Task<Bitmap>> stream_shared = new ConcurrentQueue<Task<Bitmap>>();
+            /// <summary>The monitor on the default address of s_onBradanexGetVideo.</summary>
+            public BradanexMonitor() : this("Monitor", "localhost:4567") { }
             public BradanexMonitor(string name,string fullIP)
             {
                 EModel.Name = name;

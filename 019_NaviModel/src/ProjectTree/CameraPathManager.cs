@@ -213,7 +213,7 @@ namespace NaviModel.ProjectTree
         {
             GlobalSingleton.DataModel.stopRecording(false);
         }
-        private class RecordingPanel : SelroNor.AutoForm.Host
+        internal class RecordingPanel : SelroNor.AutoForm.Host
         {
 
             int f0;

@@ -27,11 +27,10 @@ namespace NaviModel.MBE_Calibration.Report
         public static PdfFile.PdfPage AddPage(PdfFile report, FrontPageSettings settings)
         {
             return report.AddAlvetroStyleFrontPage(
-                    logo: settings.Logo,
+                    image: settings.Logo,
                     title: "PATCH TEST CALIBRATION",
-                    subTitle1: settings.ProjectName,
-                    subTitle2: settings.sAuthors,
-                    bIncludeFooter: true);
+                    subtitle: settings.ProjectName,
+                    authors: settings.sAuthors);
         }
     }
 }

@@ -124,6 +124,15 @@ namespace NaviModel.Pointcloud.Memory
             TranslateWithUndo("Move point cloud here", GlobalSingleton.glp.Camera.TargetENZ_cm - GetManipulatorPosition());
         }
 
+        /// <summary>
+        /// The menu's entry for the wall snap the selection toolbar offers: rotates the cloud so the
+        /// wall through the selected points lines up with an axis (with its dialog).
+        /// </summary>
+        void onTransformWalls()
+        {
+            onSnapWall();
+        }
+
         class DetailSettings : Host
         {
             public double detail;
