@@ -656,6 +656,7 @@ namespace CaltaTec
 				if (!f.Init(w, h))
 				{
 					ECrashLog.sLogMessage("[MapView3D] Could not initialize GLfilters");
+					GlParam.StaticPar.EdlEnabled = false;
 					return false;
 				}
 			}

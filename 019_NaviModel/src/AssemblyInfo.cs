@@ -43,13 +43,7 @@ using System.Resources;
 [assembly: AssemblyFileVersion("4.13.0.0")]
 
 
-[assembly: ThemeInfo(
-    ResourceDictionaryLocation.None, //where theme specific resource dictionaries are located
-                                     //(used if a resource is not found in the page, 
-                                     // or application resource dictionaries)
-    ResourceDictionaryLocation.SourceAssembly //where the generic resource dictionary is located
-                                              //(used if a resource is not found in the page, 
-                                              // app, or any theme specific resource dictionaries)
-)]
+// No ThemeInfo: the assembly has no theme or generic resource dictionaries (no Themes/Generic.xaml), and
+// on Mono, which has no WPF, its PresentationFramework type fails every read of the assembly's attributes.
 
 #pragma warning restore CS0598

@@ -13,7 +13,7 @@ namespace NaviModel
 
         public void Show(string title)
         {
-            var af = new AutoForm(settings, title, 360, noBottom: false, skin: null, hostName: null, tabHeight: 600);
+            var af = new AutoForm(settings, title, 360, okDialog: false, skin: null, hostName: null, tabHeight: 600);
             af.Show(GlobalSingleton.MF, onOK, null);
         }
 

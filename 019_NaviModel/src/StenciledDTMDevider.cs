@@ -224,7 +224,7 @@ namespace NaviModel
 			GlobalSingleton.DataModel.applyTransparency(true);
 			GlobalSingleton.DataModel.addDrawObject(this);
 			GlobalSingleton.DataModel.addTimerTarget(this);
-			var af = new SelroNor.AutoForm(this, _task, 360, noBottom: false, skin: null, hostName: null, tabHeight: 600);
+			var af = new SelroNor.AutoForm(this, _task, 360, okDialog: false, skin: null, hostName: null, tabHeight: 600);
 			af.Show(GlobalSingleton.MF, onOK, onCancel);
 		}
 

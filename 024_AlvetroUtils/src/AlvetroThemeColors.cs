@@ -80,6 +80,12 @@ namespace Alvetro.Utils
 		/// Does nothing when no WPF Application exists, such as in a pure WinForms process.
 		/// </summary>
 		public static void SetWpfTheme(string theme) {
+			// Mono has no WPF, so no WPF Application: the WPF part is compiled only where WPF exists.
+			if (Type.GetType("Mono.Runtime") == null)
+				SetWpfThemeResources(theme);
+		}
+
+		private static void SetWpfThemeResources(string theme) {
 			var app = System.Windows.Application.Current;
 			if (app != null) {
 				const string wp1 = "pack://application:,,,/SelroNor.WPF;component/Theme/AlvetroTheme.xaml";

@@ -46,13 +46,13 @@ namespace Alvetro.Utils
         }
 
         /// <summary>A horizontal value in the project's XY unit (value in metres).</summary>
-        public static string FormatWithXYUnit(double value_m, bool includeUnit)
+        public static string FormatWithXYUnit(double value_m, bool includeUnit = true)
         {
             return Format(GlobalUnitScheme.GetXYValue(value_m), includeUnit ? GlobalUnitScheme.GetXYUnitShortName() : null, 1, 3);
         }
 
         /// <summary>A KP (kilometre post) in the project's KP unit, optionally prefixed "KP ".</summary>
-        public static string FormatWithKPUnit(double kp_km, int numDecimals, bool includePreFixAnnotation)
+        public static string FormatWithKPUnit(double kp_km, int numDecimals = 3, bool includePreFixAnnotation = true)
         {
             string s = (kp_km * GlobalUnitScheme.GetKPUnitScale()).ToString("F" + numDecimals, CultureInfo.InvariantCulture);
             return includePreFixAnnotation ? "KP " + s : s;
@@ -167,7 +167,7 @@ namespace Alvetro.Utils
         }
 
         /// <summary>Tells the user a file was written, offering to open it (and its folder).</summary>
-        public static void showFileReadyMessage(string fn, string task, bool offerOpen, bool offerFolder) =>
+        public static void showFileReadyMessage(string fn, string task = "File ready", bool offerOpen = true, bool offerFolder = true) =>
             showFileReadyMessage(fn, task, offerOpen, offerFolder, null, MessageIcon.information);
 
         /// <summary>As above, with a note shown under the file name and the message's icon.</summary>
@@ -213,7 +213,7 @@ namespace Alvetro.Utils
         /// Opens a text file for reading. Returns null when it cannot be opened (with a message
         /// when verbose). maxWaitMs: how long to retry a file another program holds open.
         /// </summary>
-        public static StreamReader openStreamReader(string path, bool verbose, int maxWaitMs)
+        public static StreamReader openStreamReader(string path, bool verbose = true, int maxWaitMs = 0)
         {
             int t0 = Environment.TickCount;
             while (true)

@@ -31,13 +31,7 @@ namespace Alvetro.Utils
         public static Func<string> getRenriNixTempFolderFunc { get { return getAlvetroCoreTempFolderFunc; } set { getAlvetroCoreTempFolderFunc = value; } }
 
         // ---- forms of existing members the callers use ----
-        public static void showFileReadyMessage(string fn) => showFileReadyMessage(fn, "File ready", true, true);
-        public static void showFileReadyMessage(string fn, string task) => showFileReadyMessage(fn, task, true, true);
-        public static void showFileReadyMessage(string fn, string task, bool offerOpen) => showFileReadyMessage(fn, task, offerOpen, true);
-        public static string FormatWithXYUnit(double value_m) => FormatWithXYUnit(value_m, true);
         public static string FormatWithXyUnit(double value_m, int nDecimals, bool includeUnit) => GlobalUnitScheme.GetXYValueText(value_m, nDecimals, includeUnit);
-        public static string FormatWithKPUnit(double kp_km) => FormatWithKPUnit(kp_km, 3, true);
-        public static string FormatWithKPUnit(double kp_km, int numDecimals) => FormatWithKPUnit(kp_km, numDecimals, true);
         public static string FormatWithZUnit(this double value_m, bool useShortUnit, bool includeUnit = true) => FormatWithZUnit(value_m, includeUnit);
         public static string FormatWithZUnit(double value_m, int nDecimals, bool includeUnit) => GlobalUnitScheme.GetZValueText(value_m, nDecimals, includeUnit);
         public static string GetUserString(string sMessage, string sCaption) => GetUserString(sMessage, sCaption, "");
@@ -49,7 +43,6 @@ namespace Alvetro.Utils
         public static int listSelectSimple(List<string> cols, List<List<string>> rows, string caption) => listSelectSimple(cols, rows, caption, 0);
         public static int listSelect(List<string> cols, List<List<string>> rows, string caption) => listSelect(cols, rows, caption, 0);
         public static List<int> listSelectMultiple(List<string> cols, List<List<string>> rows, string caption) => listSelectMultiple(cols, rows, caption, 0);
-        public static StreamReader openStreamReader(string path) => openStreamReader(path, true, 0);
         public static void StartTextEditor(string sFile) => StartTextEditor(sFile, false);
         public static void OpenFileInDefaultEditor(string fn) => OpenFileInDefaultEditor(fn, false);
         public static Color getRandomColor() => Color.FromArgb(getRandomColor(sharedRandom.Next()));

@@ -379,7 +379,7 @@ namespace SelroNor
             /// <summary>A horizontal distance in metres (the setAtt hook of the callers is not offered).</summary>
             public void JekDoubleXY(string caption, ref double value_m, string error = null, bool enabled = true, int precision = -1)
             {
-                Double(caption, ref value_m, XYUnit, 1, error, enabled, precision);
+                DoubleWithXYUnit(caption, ref value_m, 1, error, enabled, precision);
             }
 
             /// <summary>A horizontal distance in metres read through get and written through set.</summary>
@@ -391,7 +391,7 @@ namespace SelroNor
             /// <summary>A vertical distance in metres.</summary>
             public void JekDoubleZ(string caption, ref double value_m, string error = null, bool enabled = true, int precision = -1, string tooltip = null)
             {
-                Double(caption, ref value_m, ZUnit, 1, error, enabled, precision);
+                DoubleWithZUnit(caption, ref value_m, 1, error, enabled, precision);
             }
 
             public void JekDoubleZ(string caption, Func<double> get, Action<double> set, string error = null, bool enabled = true, int precision = -1, string tooltip = null)

@@ -465,16 +465,16 @@ namespace SelroNor
                 return Attach(r);
             }
 
-            /// <summary>A horizontal distance held in metres.</summary>
+            /// <summary>A horizontal distance held in metres, shown and typed in the project's XY unit (024's GlobalUnitScheme).</summary>
             public Row DoubleWithXYUnit(string caption, ref double value_m, double scale = 1, string error = null, bool enabled = true, int precision = -1, bool visible = true)
             {
-                return Double(caption, ref value_m, XYUnit, scale, error, enabled, precision, visible);
+                return Double(caption, ref value_m, Alvetro.Utils.GlobalUnitScheme.GetXYUnitShortName(), scale * Alvetro.Utils.GlobalUnitScheme.GetXYUnitScale(), error, enabled, precision, visible);
             }
 
-            /// <summary>A vertical distance held in metres.</summary>
+            /// <summary>A vertical distance held in metres, shown and typed in the project's Z unit.</summary>
             public Row DoubleWithZUnit(string caption, ref double value_m, double scale = 1, string error = null, bool enabled = true, int precision = -1, bool visible = true)
             {
-                return Double(caption, ref value_m, ZUnit, scale, error, enabled, precision, visible);
+                return Double(caption, ref value_m, Alvetro.Utils.GlobalUnitScheme.GetZUnitShortName(), scale * Alvetro.Utils.GlobalUnitScheme.GetZUnitScale(), error, enabled, precision, visible);
             }
 
             /// <summary>A travel time held in seconds.</summary>
@@ -575,6 +575,8 @@ namespace SelroNor
                 precision >= 0 ? d.ToString("F" + precision, CultureInfo.InvariantCulture) : d.ToString("R", CultureInfo.InvariantCulture);
         }
 
+        // Metres: the label of the rows that keep their values in metres (grid rows, sliders); the
+        // DoubleWithXYUnit/ZUnit rows show the project's unit instead.
         internal const string XYUnit = "m";
         internal const string ZUnit = "m";
         internal const string TravelTimeUnit = "s";

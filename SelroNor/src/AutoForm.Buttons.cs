@@ -32,6 +32,7 @@ namespace SelroNor
         public DialogResult ShowDialog(IWin32Window owner, string buttons, System.Collections.Generic.List<DialogResult> results)
         {
             SetButtons(buttons.Split('|'), results);
+            bottom.Visible = true;
             return base.ShowDialog(owner);
         }
 

@@ -40,18 +40,19 @@ namespace SelroNor
         private int pressed = -1;
 
         /// <summary>
-        /// noBottom leaves out the button row (the host has its own buttons); skin sets the rows'
-        /// look; hostName names the form; tabHeight is the most the form grows to fit its rows.
+        /// okDialog: callers pass true for dialogs whose result they wait for and false for the others
+        /// (which may wait for OK too); both show the button row, so it changes nothing. skin sets the
+        /// rows' look; hostName names the form; tabHeight is the most the form grows to fit its rows.
         /// </summary>
         /// <remarks>
         /// result_width (when given) is the form's width; height (when given) its height; resizeable lets the
         /// user size it, pixelMaxHeight (when given) replaces tabHeight; bOkCancel false or dialog false leave
-        /// out the button row; optionWidth is the least width of the captions. Edits always reach the host as
+        /// out the button row (as ShowDialogNoOkCancel does); optionWidth is the least width of the captions. Edits always reach the host as
         /// they are made, so asIChangeNotify and storeWhenOk have nothing more to do.
         /// </remarks>
-        public AutoForm(Host host, string caption, int width = 400, bool noBottom = false, AutoControl.ACSkin skin = null, string hostName = null, int tabHeight = 700,
+        public AutoForm(Host host, string caption, int width = 400, bool okDialog = false, AutoControl.ACSkin skin = null, string hostName = null, int tabHeight = 700,
             int result_width = 0, bool asIChangeNotify = false, bool resizeable = true, int pixelMaxHeight = 0, bool bOkCancel = true, int optionWidth = 0, bool storeWhenOk = true, int height = 0, bool dialog = true)
-            : this(host, caption, result_width > 0 ? result_width : width, noBottom || !bOkCancel || !dialog, skin, hostName, pixelMaxHeight > 0 ? pixelMaxHeight : tabHeight)
+            : this(host, caption, result_width > 0 ? result_width : width, !bOkCancel || !dialog, skin, hostName, pixelMaxHeight > 0 ? pixelMaxHeight : tabHeight)
         {
             content.captionWidth = optionWidth;
             if (height > 0)
@@ -228,6 +229,7 @@ namespace SelroNor
         {
             string[] labels = buttons.Split('|');
             SetButtons(labels, results ?? labels.Select(l => DialogResult.OK).ToList());
+            bottom.Visible = true;
             this.onButton = onButton;
             Show(owner);
         }

@@ -86,11 +86,12 @@ namespace OpenTK
                 Invalidate();
         }
 
-        /// <summary>The last finished frame, read from the front buffer.</summary>
+        /// <summary>The last finished frame: the copy taken from the back buffer before the swap (the front
+        /// buffer of the hidden, unmapped window holds no frame under X).</summary>
         public Bitmap GrabScreenshot()
         {
             MakeCurrent();
-            return ReadBuffer(ReadBufferMode.Front);
+            return _frame != null ? (Bitmap)_frame.Clone() : ReadBuffer(ReadBufferMode.Back);
         }
 
         private Bitmap ReadBuffer(ReadBufferMode buffer)

@@ -13,6 +13,9 @@ namespace WorkspaceEditorAbstractions.ViewModels
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
+        /// <summary>OnPropertyChanged under the name the Ixrario view models (002) call.</summary>
+        protected void RaisePropertyChanged(string propertyName) => OnPropertyChanged(propertyName);
+
         protected bool SetField<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
         {
             if (EqualityComparer<T>.Default.Equals(field, value))

@@ -89,7 +89,7 @@ namespace NaviModel.NaviPac.RigMove
 		{
 			ColumnSelector host = new ColumnSelector(ColumnSettings);
 			// On cancel, visibility is left unchanged.
-			if (!new AutoForm(host, "Select Columns", 300, noBottom: false, null, null, 600).ShowDialog(GlobalSingleton.MF))
+			if (!new AutoForm(host, "Select Columns", 300, okDialog: false, null, null, 600).ShowDialog(GlobalSingleton.MF))
 			{
 				return false;
 			}

@@ -1,3 +1,4 @@
+using ViewModelBase = WorkspaceEditorAbstractions.ViewModels.ViewModelBase;
 using System.Collections.Generic;
 using NaviModel.Ixrario.Interfaces;
 using NaviModel.Ixrario.Model;

@@ -1,3 +1,5 @@
+using ViewModelBase = WorkspaceEditorAbstractions.ViewModels.ViewModelBase;
+using RelayCommand = Alvetro.Utils.WPF.RelayCommand;
 using NaviModel.Ixrario.Interfaces;
 using NaviModel.Ixrario.Model;
 using System;
