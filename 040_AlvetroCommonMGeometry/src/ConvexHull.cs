@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -9,45 +10,19 @@ namespace Alvetro.Common.MGeometry
     /// </summary>
     public static class ConvexHull
     {
-        static double cross(EVector3D o, EVector3D a, EVector3D b)
-        {
-            return (a.x - o.x) * (b.y - o.y) - (a.y - o.y) * (b.x - o.x);
-        }
-
-        public static List<EVector3D> GetConvexHull(List<EVector3D> vPoints)
-        {
-            List<EVector3D> p = vPoints.OrderBy(k => k.x).ThenBy(k => k.y).ToList();
-            if (p.Count < 3)
-                return p;
-            EVector3D[] h = new EVector3D[2 * p.Count];
-            int n = 0;
-            for (int i = 0; i < p.Count; i++)
-            {
-                while (n >= 2 && cross(h[n - 2], h[n - 1], p[i]) <= 0)
-                    n--;
-                h[n++] = p[i];
-            }
-            for (int i = p.Count - 2, lower = n + 1; i >= 0; i--)
-            {
-                while (n >= lower && cross(h[n - 2], h[n - 1], p[i]) <= 0)
-                    n--;
-                h[n++] = p[i];
-            }
-            return h.Take(n - 1).ToList();
-        }
-
-        static double cross(IVec3D o, IVec3D a, IVec3D b)
-        {
-            return (a.X - o.X) * (b.Y - o.Y) - (a.Y - o.Y) * (b.X - o.X);
-        }
+        public static List<EVector3D> GetConvexHull(List<EVector3D> vPoints) => Hull(vPoints, k => k.x, k => k.y);
 
         /// <summary>The hull of points given as IVec3D, as the EVector3D form.</summary>
-        public static List<IVec3D> GetConvexHull(List<IVec3D> vPoints)
+        public static List<IVec3D> GetConvexHull(List<IVec3D> vPoints) => Hull(vPoints, k => k.X, k => k.Y);
+
+        static List<T> Hull<T>(List<T> vPoints, Func<T, double> x, Func<T, double> y)
         {
-            List<IVec3D> p = vPoints.OrderBy(k => k.X).ThenBy(k => k.Y).ToList();
+            double cross(T o, T a, T b) => (x(a) - x(o)) * (y(b) - y(o)) - (y(a) - y(o)) * (x(b) - x(o));
+
+            List<T> p = vPoints.OrderBy(x).ThenBy(y).ToList();
             if (p.Count < 3)
                 return p;
-            IVec3D[] h = new IVec3D[2 * p.Count];
+            T[] h = new T[2 * p.Count];
             int n = 0;
             for (int i = 0; i < p.Count; i++)
             {

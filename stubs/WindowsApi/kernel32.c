@@ -182,23 +182,21 @@ API int GetPrivateProfileString(const char *section, const char *key, const char
     ini_t ini; ini_read(path ? path : "", &ini);
     char name[1024];
     int result;
-    char **items = NULL; int count = 0;
+    ini_t list = { NULL, 0 };
     if (!section) {                               /* all section names */
         for (int i = 0; i < ini.count; i++)
-            if (section_of(ini.lines[i], name, sizeof name)) {
-                items = realloc(items, sizeof(char *) * (count + 1)); items[count++] = strdup(name);
-            }
-        result = copy_list(buffer, size, items, count);
+            if (section_of(ini.lines[i], name, sizeof name))
+                ini_insert(&list, list.count, strdup(name));
+        result = copy_list(buffer, size, list.lines, list.count);
     } else {
         int first = 0, end = 0;
         int header = find_section(&ini, section, &first, &end);
         if (!key) {                               /* all key names of the section */
             if (header >= 0)
                 for (int i = first; i < end; i++)
-                    if (entry_of(ini.lines[i], name, sizeof name)) {
-                        items = realloc(items, sizeof(char *) * (count + 1)); items[count++] = strdup(name);
-                    }
-            result = copy_list(buffer, size, items, count);
+                    if (entry_of(ini.lines[i], name, sizeof name))
+                        ini_insert(&list, list.count, strdup(name));
+            result = copy_list(buffer, size, list.lines, list.count);
         } else {
             const char *value = def ? def : "";
             if (header >= 0)
@@ -215,8 +213,7 @@ API int GetPrivateProfileString(const char *section, const char *key, const char
             }
         }
     }
-    for (int i = 0; i < count; i++) free(items[i]);
-    free(items);
+    ini_free(&list);
     ini_free(&ini);
     return result;
 }
@@ -225,17 +222,14 @@ API int GetPrivateProfileSection(const char *section, char *buffer, int size, co
 {
     ini_t ini; ini_read(path ? path : "", &ini);
     char name[1024];
-    char **items = NULL; int count = 0;
+    ini_t list = { NULL, 0 };
     int first = 0, end = 0;
     if (section && find_section(&ini, section, &first, &end) >= 0)
         for (int i = first; i < end; i++)
-            if (entry_of(ini.lines[i], name, sizeof name)) {
-                items = realloc(items, sizeof(char *) * (count + 1));
-                items[count++] = strdup(trim_start(ini.lines[i]));
-            }
-    int result = copy_list(buffer, size, items, count);
-    for (int i = 0; i < count; i++) free(items[i]);
-    free(items);
+            if (entry_of(ini.lines[i], name, sizeof name))
+                ini_insert(&list, list.count, strdup(trim_start(ini.lines[i])));
+    int result = copy_list(buffer, size, list.lines, list.count);
+    ini_free(&list);
     ini_free(&ini);
     return result;
 }
