@@ -14,7 +14,12 @@ passed=0; failed=0; broken=""
 for g in $groups; do
   # OpenTK's window creation needs the entry assembly, which xunit's test AppDomain lacks under Mono.
   case $g in Tests.CaltaTecPart) extra="xUnit.AppDomain=denied" ;; *) extra="" ;; esac
-  out=$(xvfb-run -a dotnet test tests/Tests.csproj --no-build --filter "FullyQualifiedName~$g." -- $extra 2>&1)
+  case $g in
+    # The program reads its version from its entry file: the groups that open its main window run in the
+    # small program that stands in its place (tests/ProgramRunner).
+    Tests.NaviModelProgram|Tests.Jobs*) out=$(xvfb-run -a mono --debug artifacts/bin/Tests/debug/NaviModelTestRunner.exe $g 2>&1) ;;
+    *) out=$(xvfb-run -a dotnet test tests/Tests.csproj --no-build --filter "FullyQualifiedName~$g." -- $extra 2>&1) ;;
+  esac
   rc=$?
   p=$(echo "$out" | sed -n 's/.*Passed: *\([0-9]*\),.*/\1/p' | tail -1)
   f=$(echo "$out" | sed -n 's/.*Failed: *\([0-9]*\),.*/\1/p' | tail -1)

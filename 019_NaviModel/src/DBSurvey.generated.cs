@@ -417,7 +417,7 @@ namespace NaviModel
 
       // An intensity mode falls back to Depth only when there is multibeam data to show. A survey
       // with intensity data but no multibeam data switches to Intensity on a flat surface.
-      if (m_colorMode.ToLower() == "intensity")
+      if (m_colorMode?.ToLower() == "intensity")
       {
         if ((hasI == false) && (hasMb == true))
         {

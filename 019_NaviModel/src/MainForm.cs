@@ -2463,6 +2463,16 @@ namespace NaviModel
                 dt.Start();
             }
 
+            InitializeViews();
+        }
+
+        /// <summary>
+        /// The part of the load that runs behind the licence check: the project tree, log and property
+        /// windows wired to the data model, the alert centre, the workspace (menus, toolbars) and the
+        /// start-up windows and parameters.
+        /// </summary>
+        private void InitializeViews()
+        {
             _TreeForm.Tree.itemIsMovable = a => TreeDragHandler.ItemIsMovable(a as ENMSelectable);
             _TreeForm.Tree.canMove = (a, b) => TreeDragHandler.CanMove(a as ENMSelectable, b as ENMSelectable);
             _TreeForm.Tree.move = (a, b) => TreeDragHandler.Move(a as ENMSelectable, b as ENMSelectable);

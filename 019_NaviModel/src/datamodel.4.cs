@@ -85,12 +85,13 @@ namespace NaviModel
         }
 
         /// <summary>
-        /// The table is built lazily on first use and then cached in LicenseTables. The indexer
-        /// throws if the running application type was not among the header products.
+        /// The table is built lazily, from the resource, for a product that the start-up table does not
+        /// name, and then cached in LicenseTables. The indexer throws if the running application type
+        /// was not among the header products.
         /// </summary>
         private static bool CanUseProgramFeature(programFeatures feature)
         {
-            if(LicenseTables == null)
+            if(LicenseTables == null || !LicenseTables.ContainsKey(GlobalSingleton.RenriNixApplication.GetApplicationType()))
             {
                 LicenseTables = BuildLicenseTable();
             }

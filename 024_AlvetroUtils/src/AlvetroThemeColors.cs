@@ -372,16 +372,23 @@ namespace Alvetro.Utils
 
 			pg.CategoryForeColor = categoryText;
 			// The category background colour is used for the splitter and the grid lines.
-			pg.CategorySplitterColor = categoryBg;
 			pg.LineColor = categoryBg;
 			pg.ViewBackColor = propertiesBg;
 			pg.ViewForeColor = propertiesText;
-			pg.DisabledItemForeColor = propertiesDisabled;
-			pg.ViewBorderColor = splitter;
 			// The splitter colour also fills the control's background and the help border.
 			pg.BackColor = splitter;
-			pg.HelpBorderColor = splitter;
 			pg.HelpBackColor = helpBg;
+			// Mono's PropertyGrid lacks the colours that .NET 4.5 added: they are set only where they exist.
+			if (Type.GetType("Mono.Runtime") == null)
+				FixPropertyGridColors45(pg, categoryBg, propertiesDisabled, splitter);
+		}
+
+		private static void FixPropertyGridColors45(PropertyGrid pg, Color categoryBg, Color propertiesDisabled, Color splitter)
+		{
+			pg.CategorySplitterColor = categoryBg;
+			pg.DisabledItemForeColor = propertiesDisabled;
+			pg.ViewBorderColor = splitter;
+			pg.HelpBorderColor = splitter;
 		}
 
 		public static Color getColor(string settingname, Color defaultval)

@@ -104,7 +104,7 @@ namespace SelroNor
             /// <summary>A horizontal distance in metres; setAtt adds parts after it.</summary>
             public Row JekDoubleXY(string caption, ref double value_m, bool enabled, Action<Row> setAtt)
             {
-                return Double(caption, ref value_m, XYUnit, 1, null, enabled, -1, setAtt);
+                return Double(caption, ref value_m, XYUnit, XYScale, null, enabled, -1, setAtt);
             }
 
             /// <summary>A horizontal distance in metres, shown without letting the user edit it when readOnly.</summary>

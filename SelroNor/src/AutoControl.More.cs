@@ -358,9 +358,10 @@ namespace SelroNor
                     set(b);
             }
 
-            /// <summary>A slider over a horizontal distance in metres (value * scale is metres).</summary>
+            /// <summary>A slider over a horizontal distance (value * scale is metres), shown in the project's XY unit.</summary>
             public void SliderWithXYUnit(string caption, ref double value, double min, double max, double scale = 1, bool logarithmic = false, int decimals = -1)
             {
+                scale *= XYScale;
                 double m = value * scale, shown = m;
                 Slider(caption, ref m, min * scale, max * scale, logarithmic, true, XYUnit, decimals);
                 if (m != shown)

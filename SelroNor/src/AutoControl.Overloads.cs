@@ -66,7 +66,7 @@ namespace SelroNor
             /// </summary>
             public void DoubleButtonXYUnit(string caption, ref double value_m, string button, Action<int> onClick, string error = null, bool enabled = true, bool modifyBeforeSend = false)
             {
-                DoubleButton(caption, ref value_m, XYUnit, 1, button, onClick, error, enabled);
+                DoubleButton(caption, ref value_m, XYUnit, XYScale, button, onClick, error, enabled);
             }
 
             /// <summary>A slider over whole numbers.</summary>

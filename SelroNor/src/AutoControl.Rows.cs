@@ -199,7 +199,7 @@ namespace SelroNor
             public Row Double(ref double value, bool enabled, int width) => Double(ref value, enabled);
 
             /// <summary>A horizontal distance held in metres.</summary>
-            public Row DoubleXY(ref double value_m, bool enabled = true) => Double(ref value_m, enabled, XYUnit);
+            public Row DoubleXY(ref double value_m, bool enabled = true) => Double(ref value_m, enabled, XYUnit, XYScale);
 
             /// <summary>A volume held in cubic metres.</summary>
             public Row DoubleVolume(ref double value_m3, bool enabled = true) => Double(ref value_m3, enabled, VolumeUnit);

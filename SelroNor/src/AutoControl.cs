@@ -575,10 +575,12 @@ namespace SelroNor
                 precision >= 0 ? d.ToString("F" + precision, CultureInfo.InvariantCulture) : d.ToString("R", CultureInfo.InvariantCulture);
         }
 
-        // Metres: the label of the rows that keep their values in metres (grid rows, sliders); the
-        // DoubleWithXYUnit/ZUnit rows show the project's unit instead.
-        internal const string XYUnit = "m";
-        internal const string ZUnit = "m";
+        // The project's XY and Z units (024's GlobalUnitScheme): the label of the rows that name them;
+        // their values are held in metres and shown times XYScale / ZScale.
+        internal static string XYUnit => Alvetro.Utils.GlobalUnitScheme.GetXYUnitShortName();
+        internal static string ZUnit => Alvetro.Utils.GlobalUnitScheme.GetZUnitShortName();
+        internal static double XYScale => Alvetro.Utils.GlobalUnitScheme.GetXYUnitScale();
+        internal static double ZScale => Alvetro.Utils.GlobalUnitScheme.GetZUnitScale();
         internal const string TravelTimeUnit = "s";
     }
 }

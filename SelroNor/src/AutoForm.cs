@@ -133,7 +133,7 @@ namespace SelroNor
         private static readonly Dictionary<string, List<double>> recentDoubles = new Dictionary<string, List<double>>();
 
         /// <summary>
-        /// Asks for numbers named in names, "Name{unit;default}|..." (unit XY or Z: metres; default 0),
+        /// Asks for numbers named in names, "Name{unit;default}|..." (unit XY or Z: metres, shown in the project's unit; default 0),
         /// under an optional message. Returns them in order, or null on cancel. With remember, the
         /// values entered last time for the same caption and names are offered.
         /// </summary>
@@ -159,6 +159,7 @@ namespace SelroNor
             private readonly string message;
             private readonly List<string> names = new List<string>();
             private readonly List<string> units = new List<string>();
+            private readonly List<double> scales = new List<double>();
             public List<double> values = new List<double>();
 
             public DoublesHost(string message, string spec)
@@ -171,6 +172,7 @@ namespace SelroNor
                     names.Add(b < 0 ? item : item.Substring(0, b));
                     string unit = inner.Length > 0 ? inner[0] : "";
                     units.Add(unit == "XY" ? AutoControl.XYUnit : unit == "Z" ? AutoControl.ZUnit : unit);
+                    scales.Add(unit == "XY" ? AutoControl.XYScale : unit == "Z" ? AutoControl.ZScale : 1);
                     double d = 0;
                     if (inner.Length > 1)
                         double.TryParse(inner[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d);
@@ -185,7 +187,7 @@ namespace SelroNor
                 for (int i = 0; i < names.Count; i++)
                 {
                     double d = values[i];
-                    v.Double(names[i], ref d, units[i]);
+                    v.Double(names[i], ref d, units[i], scales[i]);
                     values[i] = d;
                 }
             }

@@ -38,6 +38,8 @@ namespace SelroNor
         {
             Name = "PropertyForm";
             Text = TabText = "Properties";
+            // A static window of the main form: closing hides it, and the main form hands it the document.
+            HideOnClose = true;
             _PropGrid = new PropertyGrid { Dock = DockStyle.Fill, PropertySort = PropertySort.Categorized, ToolbarVisible = false };
             initColors(_PropGrid);
             Controls.Add(_PropGrid);

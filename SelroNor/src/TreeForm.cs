@@ -328,6 +328,8 @@ namespace SelroNor
         {
             Name = "TreeForm";
             Text = TabText = "Project";
+            // A static window of the main form: closing hides it, and the main form hands it the document.
+            HideOnClose = true;
             Tree = new TreeViewStrategy { Dock = DockStyle.Fill };
             Controls.Add(Tree);
             timer = new Timer { Interval = 200 };

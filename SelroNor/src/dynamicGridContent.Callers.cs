@@ -36,7 +36,7 @@ namespace SelroNor
         }
 
         /// <summary>A vertical distance member of target, shown as value * scale.</summary>
-        public dynamicEntry addDoubleWithZUnit(string name, object target, string property, double scale) => Member(name + Unit(AutoControl.ZUnit), target, property, "", scale);
+        public dynamicEntry addDoubleWithZUnit(string name, object target, string property, double scale) => Member(name + Unit(AutoControl.ZUnit), target, property, "", scale * AutoControl.ZScale);
 
         /// <summary>An editable text; an edit hands the new text and tag to onChanged.</summary>
         public dynamicEntry add(string name, string value, Action<string, object> onChanged, object tag)

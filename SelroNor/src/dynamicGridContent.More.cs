@@ -43,10 +43,10 @@ namespace SelroNor
         /// <summary>A fixed number, value * scale.</summary>
         public dynamicEntry addDoubleReadOnly(string name, double value, string unit = "", double scale = 1, string description = "") => Add(new dynamicEntry(name + Unit(unit), category, description, value * scale));
 
-        public dynamicEntry addDoubleWithXYUnitReadOnly(string name, double value, double scale = 1, string description = "") => addDoubleReadOnly(name, value, AutoControl.XYUnit, scale, description);
+        public dynamicEntry addDoubleWithXYUnitReadOnly(string name, double value, double scale = 1, string description = "") => addDoubleReadOnly(name, value, AutoControl.XYUnit, scale * AutoControl.XYScale, description);
 
         /// <summary>A vertical distance of target's member: member * scale is metres, shown with decimals.</summary>
-        public dynamicEntry addDoubleWithZUnit(string name, object target, string property, double scale, int decimals, string description = "") => Member(name + Unit(AutoControl.ZUnit), target, property, description, scale, decimals);
+        public dynamicEntry addDoubleWithZUnit(string name, object target, string property, double scale, int decimals, string description = "") => Member(name + Unit(AutoControl.ZUnit), target, property, description, scale * AutoControl.ZScale, decimals);
 
         /// <summary>An angle in degrees.</summary>
         public dynamicEntry addDoubleWithDirectionUnit(string name, string property, double scale = 1, string description = "") => Member(name + Unit(DirectionUnit), currentClientObject, property, description, scale);
@@ -103,20 +103,25 @@ namespace SelroNor
             return e;
         }
 
-        /// <summary>A slider over a horizontal distance in metres, kept within min..max.</summary>
+        /// <summary>A slider over a horizontal distance in metres, kept within min..max, shown in the project's XY unit.</summary>
         public dynamicEntry addSliderWithXYUnit(string name, string property, double min, double max, string description = "", bool logarithmic = false) =>
-            addSlider(name, currentClientObject, property, AutoControl.XYUnit, 1, min, max, description, logarithmic);
+            addSliderWithXYUnit(name, currentClientObject, property, min, max, description, logarithmic);
 
-        public dynamicEntry addSliderWithXYUnit(string name, object target, string property, double min, double max, string description = "", bool logarithmic = false) =>
-            addSlider(name, target, property, AutoControl.XYUnit, 1, min, max, description, logarithmic);
+        public dynamicEntry addSliderWithXYUnit(string name, object target, string property, double min, double max, string description = "", bool logarithmic = false)
+        {
+            dynamicEntry e = Member(name + Unit(AutoControl.XYUnit), target, property, description, AutoControl.XYScale);
+            e.min = min;
+            e.max = max;
+            return e;
+        }
 
         /// <summary>A kilometre post (KP) value, shown as held.</summary>
         public dynamicEntry addDoubleWithKPUnit(string name, string property, string description = "") => Add(new KpProperty(name + Unit(KPUnit), category, description, currentClientObject, property));
 
         /// <summary>A whole vertical distance: member * scale is metres.</summary>
-        public dynamicEntry addIntWithZUnit(string name, string property, double scale = 1, string description = "") => Member(name + Unit(AutoControl.ZUnit), currentClientObject, property, description, scale);
+        public dynamicEntry addIntWithZUnit(string name, string property, double scale = 1, string description = "") => Member(name + Unit(AutoControl.ZUnit), currentClientObject, property, description, scale * AutoControl.ZScale);
 
-        public dynamicEntry addDoubleWithZUnitReadOnly(string name, double value, double scale = 1, string description = "") => addDoubleReadOnly(name, value, AutoControl.ZUnit, scale, description);
+        public dynamicEntry addDoubleWithZUnitReadOnly(string name, double value, double scale = 1, string description = "") => addDoubleReadOnly(name, value, AutoControl.ZUnit, scale * AutoControl.ZScale, description);
 
         /// <summary>A speed in metres per second.</summary>
         public dynamicEntry addDoubleWithSpeedUnit(string name, string property, string description = "") => Member(name + Unit(SpeedUnit), currentClientObject, property, description);

@@ -91,13 +91,13 @@ namespace SelroNor
             return Add(new dynamicEntry(name + Unit(unit), category, description, value));
         }
 
-        /// <summary>A horizontal distance: member * scale is metres (0.01 for a member in cm).</summary>
-        public dynamicEntry addDoubleWithXYUnit(string name, string property, double scale = 1, string description = "") => Member(name + Unit(AutoControl.XYUnit), currentClientObject, property, description, scale);
+        /// <summary>A horizontal distance: member * scale is metres (0.01 for a member in cm), shown in the project's XY unit.</summary>
+        public dynamicEntry addDoubleWithXYUnit(string name, string property, double scale = 1, string description = "") => Member(name + Unit(AutoControl.XYUnit), currentClientObject, property, description, scale * AutoControl.XYScale);
 
-        public dynamicEntry addIntWithXYUnit(string name, string property, double scale, string description = "") => Member(name + Unit(AutoControl.XYUnit), currentClientObject, property, description, scale);
+        public dynamicEntry addIntWithXYUnit(string name, string property, double scale, string description = "") => Member(name + Unit(AutoControl.XYUnit), currentClientObject, property, description, scale * AutoControl.XYScale);
 
         /// <summary>A vertical distance: member * scale is metres.</summary>
-        public dynamicEntry addDoubleWithZUnit(string name, string property, double scale = 1, string description = "") => Member(name + Unit(AutoControl.ZUnit), currentClientObject, property, description, scale);
+        public dynamicEntry addDoubleWithZUnit(string name, string property, double scale = 1, string description = "") => Member(name + Unit(AutoControl.ZUnit), currentClientObject, property, description, scale * AutoControl.ZScale);
 
         /// <summary>A number kept within min..max.</summary>
         public dynamicEntry addSlider(string name, object target, string property, string unit, double step, double min, double max, string description = "", bool logarithmic = false)

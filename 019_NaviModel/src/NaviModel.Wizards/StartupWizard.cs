@@ -14,12 +14,13 @@ namespace NaviModel.Wizards
         /// <summary>A new, empty project in a fresh folder under the temp folder; the path of its project file.</summary>
         public static string CreateTempProject()
         {
-            string folder = Path.Combine(EUtil.getTempFolder("TempProjects"), "Temp " + DateTime.Now.ToString("yyyyMMdd_HHmmss_fff"));
+            string folder = Path.Combine(EUtil.getTempFolder("TempProjects"), "Temp " + DateTime.Now.ToString("yyyyMMdd_HHmmss_fff") + GlobalSingleton.RenriNixApplication.GetProjectExtension());
             return CreateNewDefaultProject(folder);
         }
 
         /// <summary>
-        /// A new, empty project (no geodesy, no configuration) at path, in the project layout the
+        /// A new, empty project (no geodesy, no configuration) at path (the project file's path: its
+        /// extension is the project file's), in the project layout the
         /// user chose last; the path of its project file, or null (error shown) when it cannot be made.
         /// </summary>
         public static string CreateNewDefaultProject(string path)

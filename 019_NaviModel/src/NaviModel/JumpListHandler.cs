@@ -18,7 +18,7 @@ namespace NaviModel
             {
                 apply(recentProjects);
             }
-            catch (Exception e) when (e is FileNotFoundException || e is TypeLoadException || e is PlatformNotSupportedException || e is NotImplementedException)
+            catch (Exception e) when (e is FileNotFoundException || e is TypeLoadException || e is MissingMemberException || e is PlatformNotSupportedException || e is NotImplementedException)
             {
             }
         }

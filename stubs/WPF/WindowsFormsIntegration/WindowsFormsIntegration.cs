@@ -1,0 +1,5 @@
+// Type shells of WindowsFormsIntegration for Mono, which has no WPF (see stubs/WPF/README.md).
+namespace System.Windows.Forms.Integration
+{
+    public class ElementHost : global::System.Windows.Forms.Control { }
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using NaviModel;
+using NaviModel.ProjectStyles;
+using Xunit;
+
+namespace Tests.NaviModelProgram
+{
+    // The main window behind the licence check, opened on a new project as the program opens it (MainWindow).
+    public class MainWindowTests
+    {
+        [Fact]
+        public void TheMainWindowOpensOnTheNewProjectWithItsMenusTreeAnd3DView()
+        {
+            var w = MainWindow.Instance;
+            Assert.Null(w.Failure);
+            var menus = w.Do(() => w.Form.m_MainFormMenu.Items.Cast<ToolStripItem>().Select(i => i.Text).ToList());
+            Assert.Equal(new[] { "File", "View", "Tools", "Help" }, menus);
+            var tree = w.Do(() => string.Join("|", w.Form._TreeForm.Tree.Nodes.Cast<TreeNode>().Select(n => n.Text)));
+            Assert.Equal(ProjectStyle.fromExistingPath(w.ProjectFile).GetProjectNameForProjectTree(), tree);
+
+            MapForm map = null;
+            for (int i = 0; i < 100 && map == null; i++, System.Threading.Thread.Sleep(100))
+                map = w.Do(() => w.Form.DockPanel.Contents.Select(c => c.DockHandler.Form).OfType<MapForm>().FirstOrDefault());
+            Assert.NotNull(map);
+        }
+    }
+}

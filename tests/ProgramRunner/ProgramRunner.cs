@@ -1,0 +1,40 @@
+using System;
+using System.Linq;
+using System.Reflection;
+
+[assembly: AssemblyVersion("4.13.0.0")]
+[assembly: AssemblyFileVersion("4.13.0.0")]
+[assembly: AssemblyProduct("NaviModel")]
+
+namespace Tests
+{
+    /// <summary>
+    /// Runs the [Fact] methods of the test classes whose namespace is the first argument, from Tests.dll beside it,
+    /// one after the other on this thread; prints each result and the xunit-like totals that tests/run.sh reads.
+    /// </summary>
+    static class ProgramRunner
+    {
+        static int Main(string[] args)
+        {
+            var tests = Assembly.LoadFrom(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Tests.dll"));
+            int passed = 0, failed = 0;
+            foreach (var type in tests.GetTypes().Where(t => t.Namespace == args[0] && !t.IsAbstract).OrderBy(t => t.Name))
+                foreach (var m in type.GetMethods().Where(m => m.GetCustomAttributes().Any(a => a.GetType().Name == "FactAttribute")))
+                {
+                    try
+                    {
+                        m.Invoke(Activator.CreateInstance(type), null);
+                        passed++;
+                        Console.WriteLine("  Passed " + type.FullName + "." + m.Name);
+                    }
+                    catch (TargetInvocationException e)
+                    {
+                        failed++;
+                        Console.WriteLine("  [FAIL] " + type.FullName + "." + m.Name + "\n  Error Message:\n" + e.InnerException);
+                    }
+                }
+            Console.WriteLine((failed == 0 ? "Passed!" : "Failed!") + "  - Failed: " + failed + ", Passed: " + passed + ",");
+            return failed == 0 ? 0 : 1;
+        }
+    }
+}
