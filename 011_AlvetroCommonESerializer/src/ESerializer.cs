@@ -152,7 +152,7 @@ namespace Alvetro.Common.ESerializer
 		{
 			// The document starts with a single root element of the given name, which becomes the
 			// current node.
-			m_Doc = new XDocument(new XAttribute("VERSION", null), new XElement(name));
+			m_Doc = new XDocument(new XElement(name, new XAttribute("VERSION", m_sVersion)));
 			Push(m_Doc.Root);
 		}
 

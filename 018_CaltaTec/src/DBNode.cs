@@ -196,6 +196,9 @@ namespace CaltaTec
             m_Mesh = mesh;
             m_bTextureDirty = true;
             m_bIsPrepared = true;
+            // Tells the survey node's timer (DBSurvey.ColorModeRefreshCheck) that a tile is ready, so the views redraw.
+            if (m_Tree != null)
+                m_Tree.newNodes = true;
             if (pd.glp != null)
                 pd.glp.DynamicPar.m_nNumNodesPrepared++;
         }

@@ -332,7 +332,7 @@ namespace NaviModel
                 }
                 else if (sa[i] == "-temp")
                 {
-                    startupProject = CreateTempProject();
+                    startupProject = StartupWizard.CreateTempProject();
                 }
                 else
                 {
@@ -355,7 +355,7 @@ namespace NaviModel
                         // the file handed over as the drop.
                         if (ext == ".testqueue" || ext == ".robotsuite")
                         {
-                            startupProject = CreateTempProject();
+                            startupProject = StartupWizard.CreateTempProject();
                             startupDrop = s;
                         }
                         else
@@ -446,7 +446,7 @@ namespace NaviModel
                     string startupFile = startupF + "\\" + stupdd + stupee;
                     if (!File.Exists(startupFile))
                     {
-                        startupProject = CreateNewDefaultProject(startupLoadOrSaveAs);
+                        startupProject = StartupWizard.CreateNewDefaultProject(startupLoadOrSaveAs);
                     }
                     else
                     {
@@ -506,9 +506,6 @@ namespace NaviModel
             RobotDiagnostics.log("F3418", "Exit program");
         }
 
-        // StartupWizard is a WPF Window: Main reaches it only through these, so Mono (no WPF) resolves it when a project is made, not when Main is compiled.
-        private static string CreateTempProject() => StartupWizard.CreateTempProject();
-        private static string CreateNewDefaultProject(string path) => StartupWizard.CreateNewDefaultProject(path);
 
         /// <summary>
         /// Picks the project to open. It returns true only when the wizard was shown and cancelled.

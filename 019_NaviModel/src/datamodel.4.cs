@@ -101,8 +101,6 @@ namespace NaviModel
             return LicenseTables[GlobalSingleton.RenriNixApplication.GetApplicationType()].Contains(feature);
         }
 
-        // LicenceCheckout is a WPF window: its flag is read here, so Mono (no WPF) resolves it only when it is read.
-        private static bool HasValidFreeServerLicence() => Alvetro.Common.Licence.WPF.Windows.LicenceCheckout.HasValidFreeServerLicence;
 
         /// <summary>
         /// The order of checks matters: the retired DongleServer key and the exhausted free-server
@@ -124,7 +122,7 @@ namespace NaviModel
             }
 
             // This path applies only when a free server licence is valid but no dongle is present.
-            if (msgBoxIfError && HasValidFreeServerLicence() && !HaveValidDongle(null,true))
+            if (msgBoxIfError && Alvetro.Common.Licence.WPF.Windows.LicenceCheckout.HasValidFreeServerLicence && !HaveValidDongle(null,true))
             {
                 GlobalSingleton.MF_Invoke(delegate ()
                 {

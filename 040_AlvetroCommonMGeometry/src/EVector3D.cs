@@ -554,13 +554,14 @@ namespace Alvetro.Common.MGeometry
         }
 
         /// <summary>
-        /// Rotates a copy by angle_deg about axis (right hand rule: counterclockwise seen from
-        /// the tip of the axis), by Rodrigues' formula.
+        /// Rotates a copy by angle_deg about axis, clockwise seen from the tip of the axis (about
+        /// +z a positive angle turns north to east, as a compass heading does; the camera's frame,
+        /// grids and follow offsets are turned so), by Rodrigues' formula.
         /// </summary>
         public EVector3D rotate(double angle_deg, EVector3D axis)
         {
             EVector3D k = axis.normalize();
-            double a = angle_deg * Math.PI / 180.0;
+            double a = -angle_deg * Math.PI / 180.0;
             double c = Math.Cos(a);
             double s = Math.Sin(a);
             return this * c + k.cross(this) * s + k * (k.dot(this) * (1 - c));

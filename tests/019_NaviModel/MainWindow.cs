@@ -56,8 +56,8 @@ namespace Tests.NaviModelProgram
                     Program.startupProject = ProjectFile;
 
                     Form = new MainForm();
-                    // The load's licence part reads 039's WPF licence window, which Mono can't load: the window's
-                    // load runs here from behind that check, as MainForm.OnFormLoad runs it.
+                    // The window's load checks the licence again (MainForm.MainFormInitialize), and no dongle is
+                    // found here: the load runs from behind that check, as OnFormLoad runs it after a valid licence.
                     Form.Load -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), Form, "OnFormLoad");
                     Form.Load += (s, e) =>
                     {

@@ -26,6 +26,22 @@ namespace Tests.NaviModelProgram
             for (int i = 0; i < 100 && map == null; i++, System.Threading.Thread.Sleep(100))
                 map = w.Do(() => w.Form.DockPanel.Contents.Select(c => c.DockHandler.Form).OfType<MapForm>().FirstOrDefault());
             Assert.NotNull(map);
+            string shot = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
+            w.Do(() => map.Map3D.createScreenShot(shot, null));
+            using (var bmp = new Bitmap(shot))
+                Assert.Equal(255, bmp.GetPixel(bmp.Width / 2, bmp.Height / 2).A);
+        }
+
+        // "-temp": the start makes a temporary project with the start wizard's code, and the window opens it.
+        [Fact]
+        public void TheStartsTemporaryProjectOpensInTheWindow()
+        {
+            var w = MainWindow.Instance;
+            string temp = NaviModel.Wizards.StartupWizard.CreateTempProject();
+            w.Do(() => GlobalSingleton.DataModel.OpenProject(temp));
+            var tree = w.Do(() => string.Join("|", w.Form._TreeForm.Tree.Nodes.Cast<TreeNode>().Select(n => n.Text)));
+            Assert.Equal(ProjectStyle.fromExistingPath(temp).GetProjectNameForProjectTree(), tree);
+            Assert.StartsWith(Path.GetDirectoryName(temp), GlobalSingleton.DataModel.getProjectFolder());
         }
     }
 }

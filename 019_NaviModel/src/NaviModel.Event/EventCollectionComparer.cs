@@ -144,7 +144,7 @@ namespace NaviModel.Event
                 foreach (var ev in OnlyInSecond)
                 {
                     var et = ec.CreateEventTypePath("Only in 2/" + EventTypeLite.TypePath(ev), false);
-                    ev.m_Parent?.RemoveChild(ev);
+                    ev.m_Parent?.m_Children.Remove(ev);
                     et.AddEvent(ev, false, true);
                 }
                 return ec;

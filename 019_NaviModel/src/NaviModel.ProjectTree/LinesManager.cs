@@ -204,7 +204,8 @@ namespace NaviModel.ProjectTree
                 smoothed.Add(s);
             }
             var first = lines.First(l => l != null);
-            var result = new EDigitizedLine(first.m_type, smoothed);
+            var result = new EDigitizedLine { m_type = first.m_type }; // no project needed (nmcli)
+            result.m_vPointList_cm.AddRange(smoothed);
             result.m_vKP = nodes.Select(n => n.Key).ToList();
             return result;
         }

@@ -1,4 +1,4 @@
-// Type shells of PresentationCore for Mono, which has no WPF (see stubs/WPF/README.md).
+// Type shells of PresentationCore for Mono, which has no WPF (see stubs/WPF/README.md; the program compiles against the real WPF).
 namespace System.Windows
 {
     public abstract class DragDrop { }

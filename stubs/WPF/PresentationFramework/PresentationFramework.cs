@@ -1,4 +1,4 @@
-// Type shells of PresentationFramework for Mono, which has no WPF (see stubs/WPF/README.md).
+// Type shells of PresentationFramework for Mono, which has no WPF (see stubs/WPF/README.md; the program compiles against the real WPF).
 namespace Microsoft.Win32
 {
     public abstract class CommonDialog { }
