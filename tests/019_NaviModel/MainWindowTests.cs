@@ -26,10 +26,16 @@ namespace Tests.NaviModelProgram
             for (int i = 0; i < 100 && map == null; i++, System.Threading.Thread.Sleep(100))
                 map = w.Do(() => w.Form.DockPanel.Contents.Select(c => c.DockHandler.Form).OfType<MapForm>().FirstOrDefault());
             Assert.NotNull(map);
-            string shot = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
-            w.Do(() => map.Map3D.createScreenShot(shot, null));
-            using (var bmp = new Bitmap(shot))
-                Assert.Equal(255, bmp.GetPixel(bmp.Width / 2, bmp.Height / 2).A);
+            // The view draws on the window's timer: its screenshot holds the last frame it drew.
+            int alpha = 0;
+            for (int i = 0; i < 100 && alpha != 255; i++, System.Threading.Thread.Sleep(200))
+            {
+                string shot = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
+                w.Do(() => map.Map3D.createScreenShot(shot, null));
+                using (var bmp = new Bitmap(shot))
+                    alpha = bmp.GetPixel(bmp.Width / 2, bmp.Height / 2).A;
+            }
+            Assert.Equal(255, alpha);
         }
 
         // "-temp": the start makes a temporary project with the start wizard's code, and the window opens it.
