@@ -16,8 +16,9 @@ for g in $groups; do
   case $g in Tests.CaltaTecPart) extra="xUnit.AppDomain=denied" ;; *) extra="" ;; esac
   case $g in
     # The program reads its version from its entry file: the groups that open its main window run in the
-    # small program that stands in its place (tests/ProgramRunner).
-    Tests.NaviModelProgram|Tests.Jobs*) out=$(xvfb-run -a mono --debug artifacts/bin/Tests/debug/NaviModelTestRunner.exe $g 2>&1) ;;
+    # small program that stands in its place (tests/ProgramRunner). Tests.Vellevan's debug command loads RovBridge.dll
+    # from the install folder, the entry file's.
+    Tests.NaviModelProgram|Tests.Jobs*|Tests.Vellevan) out=$(xvfb-run -a mono --debug artifacts/bin/Tests/debug/NaviModelTestRunner.exe $g 2>&1) ;;
     *) out=$(xvfb-run -a dotnet test tests/Tests.csproj --no-build --filter "FullyQualifiedName~$g." -- $extra 2>&1) ;;
   esac
   rc=$?

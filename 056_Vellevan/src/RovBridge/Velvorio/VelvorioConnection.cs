@@ -822,9 +822,11 @@ namespace RovBridge.Velvorio
             {
                 foreach (System.Type classType in Assembly.GetExecutingAssembly().GetTypesSafe())
                 {
-                    if (classType.FullName.ToLower() == type)
+                    // A message class is matched by its descriptor's full name: the C# namespaces here are not the proto packages.
+                    PropertyInfo descriptor = classType.GetProperty("Descriptor", BindingFlags.Public | BindingFlags.Static);
+                    if (descriptor?.PropertyType == typeof(MessageDescriptor) && ((MessageDescriptor)descriptor.GetValue(null, null)).FullName.ToLower() == type)
                     {
-                        descriptionType = (MessageDescriptor)classType.GetProperty("Descriptor", BindingFlags.Public | BindingFlags.Static).GetValue(null, null);
+                        descriptionType = (MessageDescriptor)descriptor.GetValue(null, null);
                     }
                 }
             }
