@@ -441,10 +441,27 @@ namespace Alvetro.Utils
             return sb.ToString();
         }
 
-        /// <summary>Copies the file into the folder (replacing a file of that name).</summary>
+        /// <summary>
+        /// Copies a file (replacing a file of that name), or a folder with all it holds, into targetdir (made if missing);
+        /// "folder\." copies only what the folder holds. A source that does not exist copies nothing.
+        /// </summary>
         public static void copy(string file, string targetdir)
         {
-            File.Copy(file, Path.Combine(targetdir, Path.GetFileName(file)), true);
+            file = file.Replace('\\', Path.DirectorySeparatorChar);
+            Directory.CreateDirectory(targetdir);
+            if (Directory.Exists(file))
+            {
+                string from = Path.GetFullPath(file).TrimEnd(Path.DirectorySeparatorChar);
+                string to = Path.GetFileName(file) == "." ? targetdir : Path.Combine(targetdir, Path.GetFileName(from));
+                foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+                {
+                    string t = Path.Combine(to, f.Substring(from.Length + 1));
+                    Directory.CreateDirectory(Path.GetDirectoryName(t));
+                    File.Copy(f, t, true);
+                }
+            }
+            else if (File.Exists(file))
+                File.Copy(file, Path.Combine(targetdir, Path.GetFileName(file)), true);
         }
 
         [DllImport("winmm.dll")]

@@ -273,6 +273,7 @@ namespace Alvetro.Utils
         {
             try
             {
+                appPath = appPath ?? System.Windows.Forms.Application.ExecutablePath;
                 string ext = "." + extension.TrimStart('.'), progId = Path.GetFileNameWithoutExtension(appPath) + ext;
                 using (var k = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\Classes\" + ext)) k.SetValue("", progId);
                 using (var k = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\Classes\" + progId)) k.SetValue("", description);

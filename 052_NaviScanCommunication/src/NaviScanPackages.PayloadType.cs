@@ -28,9 +28,10 @@ namespace NaviScanCommunication
             NAVISCAN_REMOTE_INSTRUMENT_CONTROL_SETUP,
             NAVISCAN_REMOTE_INSTRUMENT_CONTROL_STATE,
 
-            TYPE_INSTRUMENT_POSITION = 100,
-            TYPE_INSTRUMENT_SCAN,
-            NAVISCAN_POSPAC_REAL_TIME,
+            // The vessel simulator's position and scan: the simulated payloads that the receiver reads.
+            TYPE_INSTRUMENT_POSITION = 103,
+            TYPE_INSTRUMENT_SCAN = 109,
+            NAVISCAN_POSPAC_REAL_TIME = 102,
             NAVISCAN_SIMULATED_REAL_TIME,
             NAVISCAN_BATHYMETRY,
             NAVISCAN_MOTION,

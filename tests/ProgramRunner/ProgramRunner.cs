@@ -34,7 +34,14 @@ namespace Tests
                     }
                 }
             Console.WriteLine((failed == 0 ? "Passed!" : "Failed!") + "  - Failed: " + failed + ", Passed: " + passed + ",");
-            return failed == 0 ? 0 : 1;
+            Console.Out.Flush();
+            // The program's peers and devices leave threads running (as the program's own exit path would end
+            // them): the process ends here, at once.
+            _exit(failed == 0 ? 0 : 1);
+            return 0;
         }
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        static extern void _exit(int status);
     }
 }

@@ -40,7 +40,7 @@ namespace NaviModel.Event
         {
             List<string> ret = new List<string>();
 
-            if (sel is EventType)
+            if (sel is EventType && !(sel is EventCollection))
             {
                 return GetComments(StaticPropertyCommentsName,(sel as EventType));
             }
@@ -79,7 +79,7 @@ namespace NaviModel.Event
         {
             List<string> ret = new List<string>();
 
-            if (sel is EventType)
+            if (sel is EventType && !(sel is EventCollection))
             {
                 return GetComments(StaticPropertySourceName, (sel as EventType));
             }
@@ -105,7 +105,7 @@ namespace NaviModel.Event
         {
             List<string> ret = new List<string>();
 
-            if (sel is EventType)
+            if (sel is EventType && !(sel is EventCollection))
             {
                 return GetComments(StaticPropertyClassificationName, (sel as EventType));
             }
@@ -130,7 +130,7 @@ namespace NaviModel.Event
         {
             List<string> ret = new List<string>();
 
-            if (sel is EventType)
+            if (sel is EventType && !(sel is EventCollection))
             {
                 return GetComments(StaticPropertyStatusName, (sel as EventType));
             }

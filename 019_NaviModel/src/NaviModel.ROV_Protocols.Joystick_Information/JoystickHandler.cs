@@ -63,7 +63,14 @@ namespace NaviModel.ROV_Protocols.Joystick_Information
         public virtual void InitializeSpecifics(Dictionary<string, object> specifics) { }
 
         protected virtual void PopulateButtonActionList() { }
-        protected virtual void PopulateAxisList() { }
+        /// <summary>The gamepad layout the vehicles build on (they add pitch and roll): sticks for yaw, surge, sway, heave.</summary>
+        protected virtual void PopulateAxisList()
+        {
+            JoystickAxisHandler.Add(JoystickAxis.Yaw, GamepadAnalogStick.AxisType.X_ROTATION);
+            JoystickAxisHandler.Add(JoystickAxis.Surge, GamepadAnalogStick.AxisType.Y);
+            JoystickAxisHandler.Add(JoystickAxis.Sway, GamepadAnalogStick.AxisType.X);
+            JoystickAxisHandler.Add(JoystickAxis.Heave, GamepadAnalogStick.AxisType.Y_ROTATION);
+        }
         protected abstract void ButtonPressed(Action action);
         protected abstract void ButtonReleased(Action action);
         protected abstract void Joystick_OnSliderUpdated(object sender, SliderEventArgs args);

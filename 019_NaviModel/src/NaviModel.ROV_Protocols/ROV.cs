@@ -72,6 +72,8 @@ namespace NaviModel.ROV_Protocols
             allocatorManager = new ControlAllocationManager(rovFrame, thrusterAllocator);
             turnCounterComputator = new TurnCounterComputator(status);
             InitializeJoystickHandler();
+            // The stick at rest until the gamepad reports: the controllers read a state every pass.
+            gamepadState = new GamepadState(new System.Collections.Generic.Dictionary<JoystickAxis, double>(JoystickHandler.JoystickValues), JoystickHandler.JoystickGain, 1000);
         }
 
         #region Vehicle specific parts

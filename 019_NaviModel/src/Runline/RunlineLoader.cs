@@ -33,8 +33,12 @@ namespace NaviModel.Runline
                 if (cols[0].StartsWith("\""))
                 {
                     runline = new GRunline { Name = cols[0].Trim('"') };
-                    runline.Type = (GRunline.RunlineTypes)(uint)(int)ToDouble(cols[1]);
-                    SetValue(runline, ToDouble(cols[2]));
+                    // A .rln header (WriteRln, saveAsRunlineRln) holds the name only.
+                    if (cols.Length > 2)
+                    {
+                        runline.Type = (GRunline.RunlineTypes)(uint)(int)ToDouble(cols[1]);
+                        SetValue(runline, ToDouble(cols[2]));
+                    }
                     kpScale = cols.Length > 3 && cols[3].Trim('"') != "Meter" ? 0.1 : 1.0;
                     rc.Add(runline);
                     hasStart = false;
@@ -44,6 +48,17 @@ namespace NaviModel.Runline
                 // Segment lines before the first header have no runline to go to.
                 if (runline == null)
                     continue;
+
+                // A .rln row: x, y and KP of one point in metres, apart by ',' or ' '.
+                if (cols.Length == 1)
+                {
+                    string[] p = cols[0].Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                    if (hasStart)
+                        runline.Add(new GRunline.Straight());
+                    NMRunlineContainer.addWayPoint(ref runline, new EVector3D(ToDouble(p[0]), ToDouble(p[1]), 0), p.Length > 2 ? ToDouble(p[2]) : 0);
+                    hasStart = true;
+                    continue;
+                }
 
                 EVector3D start = new EVector3D(GlobalUnitScheme.GetXYValueInMeter(ToDouble(cols[0])), GlobalUnitScheme.GetXYValueInMeter(ToDouble(cols[1])), 0);
                 EVector3D end = new EVector3D(GlobalUnitScheme.GetXYValueInMeter(ToDouble(cols[2])), GlobalUnitScheme.GetXYValueInMeter(ToDouble(cols[3])), 0);

@@ -1,0 +1,126 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Alvetro.Utils;
+using NaviModel;
+using NaviModel.ProjectStyles;
+using Xunit;
+using static Tests.JobsA.Steps;
+
+namespace Tests.JobsA
+{
+    // A. Project and files, in the main window behind the licence check (the tests run in this order).
+    public class ProjectJobs
+    {
+        static ENMSelectable[] Children(ENMSelectable s) => s.m_Children.Cast<ENMSelectable>().ToArray();
+        static string Labels() => string.Join("|", Children(DM.GetProjectManager()).Select(c => c.GetLabel()));
+
+        [Fact] // A5: a dropped ASCII .xyz goes through DM.doDrop's chain to "Create DTM": a survey node in the tree.
+        public void DroppedXyzFileBecomesASurveyInTheTree()
+        {
+            string fn = Path.Combine(Dir(), "Seabed.xyz");
+            var s = new StringBuilder();
+            for (int i = 0; i < 6; i++)
+                for (int j = 0; j < 6; j++)
+                    s.AppendFormat(CultureInfo.InvariantCulture, "{0:F1} {1:F1} {2:F1}\n", 1000.5 + i, 2000.5 + j, -10.0 - i);
+            File.WriteAllText(fn, s.ToString());
+            Answer("Create DTM");
+            int before = W.Do(() => Children(DM.GetSurveyManager(true)).Length);
+
+            W.Form.BeginInvoke(new Action(() => DM.OnDragDrop(fn, false)));
+            Ok<Alvetro.DBIO.IndexDTMWindow>();
+
+            var survey = Until(() => Children(DM.GetSurveyManager(true)).Skip(before).FirstOrDefault());
+            Assert.IsType<DBSurvey>(survey);
+            Assert.Contains("Seabed", W.Do(() => survey.GetLabel()));
+            Assert.Contains(W.Messages, m => m.StartsWith("What to create?: Seabed.xyz"));
+        }
+
+        [Fact] // A5's own check: a dropped file whose path is longer than 255 characters is refused with a message.
+        public void DropOfAnOverlongPathIsRefused()
+        {
+            string fn = Path.Combine(Dir(), new string('x', 260) + ".xyz");
+            string tree = W.Do(() => Labels());
+            W.Do(() => DM.OnDragDrop(new[] { fn }, false));
+            Assert.Contains("File Import: A file path is too long. It should be less than 255 characters", W.Messages);
+            Assert.Equal(tree, W.Do(() => Labels()));
+        }
+
+        [Fact] // A3 + A2: Save As stops at the licence's feature check; behind it, the program's save writes the project file
+        // and Open reads back its tree and units.
+        public void SaveAsWritesTheProjectAndOpenReadsItBack()
+        {
+            Answer();
+            Command("setusfeet");
+            string tree = W.Do(() => Labels());
+            Menu("SaveProjectAs");
+            Assert.Contains("SaveProject", Message("Missing Program Feature"));
+
+            var style = ProjectStyle.createNewProject(Path.Combine(Dir(), "Copy.nmp"), null, null, out string error);
+            string nmp = style.GetNMPfullpath();
+            W.Do(() => typeof(DataModel).GetMethod("savenow", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(DM, new object[] { style }));
+            Assert.Contains("<XYUnit>USSurveyFeet</XYUnit>", File.ReadAllText(Path.Combine(Path.GetDirectoryName(nmp), "Settings", "Settings.xml")));
+
+            Command("setmetric");
+            Menu("openToolStripButton");
+            FileDialog(nmp);
+            Until(() => W.Do(() => DM.projectSettings.unitSettings._xyUnit) == UnitScheme.LengthUnits.USSurveyFeet ? nmp : null);
+            Assert.Equal(nmp, W.Do(() => DM._ProjectFilePath));
+            Assert.Equal(tree, W.Do(() => Labels()));
+            Command("setmetric");
+        }
+
+        [Fact] // A4: Zip Project stores <project>.nmp.zip beside the project with the project file (the upload declined).
+        public void ZipProjectStoresTheProjectBesideIt()
+        {
+            Answer("GO!", "Cancel");
+            string nmp = W.Do(() => DM._ProjectFilePath), zip = nmp + ".zip";
+            Menu("ZipProject");
+            Message("Zip Project: What do you want to do");
+            string names = Encoding.ASCII.GetString(File.ReadAllBytes(zip));
+            Assert.Contains(Path.GetFileName(nmp), names);
+        }
+
+        [Fact] // A4: Create Project Bundle packs the chosen settings files into a zip with the "Setup" trailer.
+        public void ProjectBundlePacksTheSettings()
+        {
+            Answer();
+            string zip = Path.Combine(Dir(), "Bundle.zip");
+            Menu("CreateProjectBundle");
+            Ok<CheckBoxWindow>();
+            FileDialog(zip);
+            string text = Until(() => File.Exists(zip) ? Encoding.ASCII.GetString(File.ReadAllBytes(zip)) : null);
+            Assert.Contains("ProjectSettings.xml", text);
+            Assert.Contains("Layout.Config", text);
+            Assert.Contains("EventLayout.xml", text);
+            Assert.EndsWith("\nSetup", text);
+        }
+
+        [Fact] // A7: the log commands setusfeet / setimperial / setmetric switch the project's length units.
+        public void UnitCommandsSwitchTheProjectUnits()
+        {
+            Command("setusfeet");
+            Assert.Equal(3.2808333333, W.Do(() => GlobalUnitScheme.GetXYUnitScale()), 6);
+            Assert.Equal("usft", W.Do(() => GlobalUnitScheme.GetXYUnitShortName()));
+            Command("setimperial");
+            Assert.Equal(3.2808399, W.Do(() => GlobalUnitScheme.GetXYUnitScale()), 6);
+            Command("setmetric");
+            Assert.Equal(1.0, W.Do(() => GlobalUnitScheme.GetXYUnitScale()));
+            Assert.Equal(UnitScheme.LengthUnits.Meter, W.Do(() => DM.projectSettings.unitSettings._zUnit));
+        }
+
+        [Fact] // A1: New Project empties the model: a new data model with no file and no surveys.
+        public void NewProjectStartsAnEmptyModel()
+        {
+            Answer("No");
+            var old = DM;
+            Menu("newproject");
+            Until(() => DM != old ? DM : null);
+            Assert.True(string.IsNullOrEmpty(W.Do(() => DM._ProjectFilePath)));
+            Assert.Empty(W.Do(() => Children(DM.GetSurveyManager(true))));
+        }
+    }
+}

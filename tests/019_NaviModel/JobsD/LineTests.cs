@@ -1,0 +1,31 @@
+using System.Linq;
+using System.Windows.Forms;
+using NaviModel;
+using NaviModel.Workspace;
+using Xunit;
+
+namespace Tests.JobsD
+{
+    // D27 from the main window: digitising a line.
+    public class LineTests
+    {
+        // "Digitize" (digitizebutton) asks for the name and puts the line into the tree; its points come from mouse
+        // clicks in the view once EditDigitizedLines is granted, which the licence table's stand-in does not.
+        [Fact]
+        public void DigitizeAsksTheNameAndAddsTheLineThenStopsAtItsFeatureCheck()
+        {
+            var w = Jobs.Window();
+            int seen = w.Messages.Count;
+            Jobs.OnNextForm(f =>
+            {
+                Tests.SelroNorUi.AutoFormTests.Rows(f).Select(r => r.editor).OfType<TextBox>().First().Text = "Route 7";
+                Jobs.Click(f, "OK");
+            });
+            w.Do(() => Functions.GetFunction("digitizebutton").Functionality(null));
+            var line = w.Do(() => GlobalSingleton.DataModel.GetDigitizedLineManager(false)?.GetChildren<EDigitizedLine>().FirstOrDefault(l => l.EModel.Name == "Route 7"));
+            Assert.NotNull(line);
+            Assert.Contains(Jobs.MessagesAfter(seen), m => m.StartsWith("Missing Program Feature:") && m.Contains("\nEditDigitizedLines\n"));
+            Assert.False(w.Do(() => GlobalSingleton.DataModel.IsInputListener(line)));
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using System.Linq;
+using System.Windows.Forms;
+using NaviModel;
+using NaviModel.Workspace;
+using Xunit;
+
+namespace Tests.JobsD
+{
+    // E31: the view's "North Up" function (workspace key onnorthup) turns the map view's camera back to north.
+    public class ViewTests
+    {
+        [Fact]
+        public void NorthUpTurnsTheRotatedMapViewToNorth()
+        {
+            var w = Jobs.Window();
+            var view = Jobs.Poll(() => GlobalSingleton.currentMapView);
+            Assert.NotNull(view);
+            w.Do(() => view.m_Camera.ZAngle_deg = 40);
+            Assert.Equal(40.0, w.Do(() => view.m_Camera.ZAngle_deg), 6);
+            w.Do(() => Functions.GetFunction("onnorthup").Functionality(null));
+            Assert.NotNull(Jobs.Poll(() => System.Math.Abs(view.m_Camera.ZAngle_deg) < 1e-6 ? "north" : null));
+        }
+
+        // "Go to KP" (gotokp) reads a KP, a time or a position: a KP without a runline is refused by the form's OK, a
+        // position moves the view's target there.
+        [Fact]
+        public void GoToRefusesAKpWithoutRunlineAndMovesTheViewToAPosition()
+        {
+            var w = Jobs.Window();
+            string refusal = null;
+            Jobs.OnNextForm(f =>
+            {
+                var box = Tests.SelroNorUi.AutoFormTests.Rows(f).Select(r => r.editor).OfType<TextBox>().First();
+                box.Text = "12.5";
+                Jobs.Click(f, "OK");
+                refusal = string.Join("|", Jobs.All(f).Select(c => c.Text));
+                box.Text = "1234.5 6789.25 -10";
+                Jobs.Click(f, "OK");
+            });
+            w.Do(() => Functions.GetFunction("gotokp").Functionality(null));
+            Assert.True(refusal.Contains("No runline!"), refusal);
+            var t = w.Do(() => GlobalSingleton.getTargetENZ_m());
+            Assert.Equal(1234.5, t.x, 6);
+            Assert.Equal(6789.25, t.y, 6);
+            Assert.Equal(-10.0, t.z, 6);
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using NaviModel;
+using NaviModel.Event;
+using NaviModel.ProjectTree;
+using Xunit;
+using static Tests.JobsJ.Steps;
+
+namespace Tests.JobsJ
+{
+    public class EventTests
+    {
+        const string Lines = "Debris/Can|0|Debris/Can||Start event|None||NoSnap|10|40|-65536|80|50|normal\n" +
+                             "Debris/Anchor|0|Debris/Anchor||Start event|None||NoSnap|95|40|-16711936|80|50|normal\n" +
+                             "Pipe/Free span|0|Pipe/Free span||Start event|None||NoSnap|10|95|-16776961|90|60|normal\n";
+
+        [Fact] // J59: a new event collection (no template folder: a blank one), then a dropped eventing-tablet file (.etf) gives the
+               // collection its event types and the tablet its buttons; the tablet's save writes them back (positions, colours, sizes).
+        public void NewCollectionTakesTabletFileAndSavesItBack()
+        {
+            Answer(null);
+            int before = W.Do(() => DM.GetEventManager(true).m_Children.OfType<EventCollection>().Count());
+            W.Do(() => onNewEventCollection.execute());
+            Assert.Contains(W.Messages, m => m.StartsWith("New Event Collection: 168452 Error getting templates."));
+            var ec = W.Do(() => EventManager.ActiveChild);
+            Assert.Equal(before + 1, W.Do(() => DM.GetEventManager(true).m_Children.OfType<EventCollection>().Count()));
+
+            string d = Dir(), setup = Path.Combine(d, "Setup.txt"), etf = Path.Combine(d, "Survey.etf");
+            File.WriteAllText(setup, "#Version 1.5\n" + Lines);
+            new ZipPacker().PackageFiles(new List<string> { setup }, etf, true);
+            W.Do(() => DM.OnDragDrop(new[] { etf }, false));
+            var leaves = Until(() => ec.getSelectables<EventType>().Where(t => t != ec && !t.m_Children.OfType<EventType>().Any()).Select(t => t.EModel.Name).OrderBy(n => n).ToArray() is var a && a.Length == 3 ? a : null);
+            Assert.Equal(new[] { "Anchor", "Can", "Free span" }, leaves);
+
+            string saved = Path.Combine(d, "Saved.etf"), back = Directory.CreateDirectory(Path.Combine(d, "back")).FullName;
+            W.Do(() => GlobalSingleton.MF._EventingTablet.SaveSetup(saved));
+            Assert.True(new ZipPacker().UncompressFile(back, saved, true).Success);
+            var rows = File.ReadAllLines(Path.Combine(back, "Setup.txt")).Where(l => l.Length > 0).ToList();
+            Assert.Equal("#Version 1.5", rows[0]);
+            Assert.Equal(Lines.Split('\n').Where(l => l.Length > 0).Select(Key), rows.Skip(1).Select(Key));
+        }
+
+        /// <summary>A tablet line's name, tree path, position, colour and size.</summary>
+        static string Key(string line)
+        {
+            var f = line.Split('|');
+            return string.Join("|", f[0], f[2], f[8], f[9], f[10], f[11], f[12]);
+        }
+    }
+}
