@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
+using Alvetro.Utils;
 using NaviModel;
 using NaviModel.GUI.Menu;
 using NaviModel.OnlineConnection;
@@ -81,6 +82,11 @@ namespace Tests.JobsMenus
             w.Do(() => tree.PerformClick());
             Assert.False(w.Do(() => w.Form._TreeForm.IsHidden));
 
+            var log = w.Do(() => w.Form.m_MainFormMenu.Items.OfType<ToolStripMenuItem>().Single(m => m.Text == "View")
+                .DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text == "Log Window"));
+            w.Do(() => log.PerformClick());
+            Assert.True(w.Do(() => w.Form._LogWindow.Visible && !w.Form._LogWindow.IsHidden));
+
             var bars = Toolbars(w);
             var grid = w.Do(() => bars.Single(t => t.Name == "View Toolbar").Items.OfType<ToolStripButton>().Single(b => b.Text == "Toggle Surface Grid"));
             Assert.NotNull(Poll(() => grid.Enabled ? grid : null)); // enabled by the window's timer once the 3D view exists
@@ -116,6 +122,28 @@ namespace Tests.JobsMenus
             Assert.NotNull(Poll(() => record.Checked ? record : null));
             Assert.Equal(new[] { false, false, true }, w.Do(() => mode.DropDownItems.OfType<ToolStripButton>().Select(b => b.Checked).ToList()));
             Assert.False(w.Do(() => record.Enabled));
+        }
+
+        // File > New Project (answering No to saving the open one) puts a new, empty data model in the window.
+        [Fact]
+        public void FileNewProjectStartsANewModel()
+        {
+            var w = Window();
+            var old = GlobalSingleton.DataModel;
+            var answer = EMessageBox.defaultAnswer2;
+            EMessageBox.defaultAnswer2 = (message, caption, buttons, icon) => Math.Max(0, (buttons ?? "").Split('|').ToList().FindIndex(b => b.StartsWith("No")));
+            try
+            {
+                var item = w.Do(() => w.Form.m_MainFormMenu.Items.OfType<ToolStripMenuItem>().Single(m => m.Text == "File")
+                    .DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text == "New Project"));
+                w.Do(() => item.PerformClick());
+                Assert.NotNull(Poll(() => GlobalSingleton.DataModel != old ? GlobalSingleton.DataModel : null));
+                Assert.True(string.IsNullOrEmpty(w.Do(() => GlobalSingleton.DataModel._ProjectFilePath)));
+            }
+            finally
+            {
+                EMessageBox.defaultAnswer2 = answer;
+            }
         }
     }
 }
