@@ -38,6 +38,19 @@ namespace Tests.NaviModelProgram
             Assert.Equal(255, alpha);
         }
 
+        // A new project where no folder can be written (its parent is missing) is refused by the new-project code
+        // with its reason, and nothing is made; the window stays on its project.
+        [Fact]
+        public void ANewProjectWhereNothingCanBeWrittenIsRefused()
+        {
+            var w = MainWindow.Instance;
+            string parent = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Assert.Null(ProjectStyle.createNewProject(Path.Combine(parent, "Other.nmp"), null, null, out string error));
+            Assert.Contains(parent, error);
+            Assert.False(Directory.Exists(parent));
+            Assert.Equal(1, w.Do(() => w.Form._TreeForm.Tree.Nodes.Count));
+        }
+
         // "-temp": the start makes a temporary project with the start wizard's code, and the window opens it.
         [Fact]
         public void TheStartsTemporaryProjectOpensInTheWindow()
