@@ -452,13 +452,7 @@ namespace Alvetro.Utils
             if (Directory.Exists(file))
             {
                 string from = Path.GetFullPath(file).TrimEnd(Path.DirectorySeparatorChar);
-                string to = Path.GetFileName(file) == "." ? targetdir : Path.Combine(targetdir, Path.GetFileName(from));
-                foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-                {
-                    string t = Path.Combine(to, f.Substring(from.Length + 1));
-                    Directory.CreateDirectory(Path.GetDirectoryName(t));
-                    File.Copy(f, t, true);
-                }
+                EFile.DirectoryCopy(from, Path.GetFileName(file) == "." ? targetdir : Path.Combine(targetdir, Path.GetFileName(from)), true);
             }
             else if (File.Exists(file))
                 File.Copy(file, Path.Combine(targetdir, Path.GetFileName(file)), true);
