@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Alvetro.Utils;
 using NaviModel;
 using NaviModel.ProjectStyles;
+using SelroNor;
 
 namespace Tests.NaviModelProgram
 {
@@ -19,6 +22,7 @@ namespace Tests.NaviModelProgram
     {
         static readonly Lazy<MainWindow> instance = new Lazy<MainWindow>(() => new MainWindow());
         public static MainWindow Instance => instance.Value;
+        public static MainWindow W => instance.Value;
 
         public MainForm Form { get; private set; }
         public string ProjectFile { get; private set; }
@@ -90,5 +94,86 @@ namespace Tests.NaviModelProgram
         public T Do<T>(Func<T> f) => (T)Form.Invoke(f);
 
         public void Do(Action a) => Form.Invoke(a);
+
+        // The steps that job tests share: a folder for their input, the program's entries as a user reaches them
+        // (a menu function, a log-window command, a drop, a tree node's context item), message boxes answered by a
+        // button's label, and polling for what the program's threads, timers and dialogs bring.
+
+        public static DataModel DM => GlobalSingleton.DataModel;
+
+        public static string Dir() =>
+            Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "job-" + Guid.NewGuid().ToString("N").Substring(0, 8))).FullName;
+
+        /// <summary>The menu/toolbar key's function, as its item runs it when clicked (not waiting: it may open dialogs).</summary>
+        public void Menu(string key) => Form.BeginInvoke(new Action(() => NaviModel.Workspace.Functions.GetFunction(key).Functionality(null)));
+
+        /// <summary>A line typed in the log window.</summary>
+        public void Command(string line) => Do(() => DM.OnLogWindowUserCommand(line));
+
+        /// <summary>Drops the files as the window's drop handler does (not waiting: the drop may open dialogs).</summary>
+        public void Drop(params string[] files) => Form.BeginInvoke(new Action(() => DM.OnDragDrop(files, false)));
+
+        /// <summary>Clicks a tree node's context-menu item (its path through sub-menus) in the menu the project tree makes for it, not waiting.</summary>
+        public void Context(ESelectable node, params string[] path) => Form.BeginInvoke(new Action(() =>
+        {
+            var menu = (ContextMenuStrip)typeof(TreeViewStrategy).GetMethod("ContextMenuFor", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form._TreeForm.Tree, new object[] { node });
+            var items = menu.Items;
+            ToolStripMenuItem m = null;
+            foreach (var p in path)
+            {
+                m = items.OfType<ToolStripMenuItem>().First(i => i.Text == p);
+                items = m.DropDownItems;
+            }
+            m.PerformClick();
+        }));
+
+        int mark;
+
+        /// <summary>From now on message boxes are answered with the button of the first of labels they hold (else the first button).</summary>
+        public void Answer(params string[] labels)
+        {
+            mark = Messages.Count;
+            EMessageBox.defaultAnswer2 = (message, caption, buttons, icon) =>
+            {
+                Messages.Enqueue(caption + ": " + message);
+                var b = (buttons ?? "").Split('|').Select(x => x.Split('{')[0]).ToList();
+                return Math.Max(0, labels.Select(l => b.FindIndex(x => x.StartsWith(l))).FirstOrDefault(i => i >= 0));
+            };
+        }
+
+        /// <summary>The message boxes shown since the last Answer.</summary>
+        public string[] Recent => Messages.Skip(mark).ToArray();
+
+        /// <summary>f's value on the window's thread once it is not null.</summary>
+        public T Until<T>(Func<T> f, int seconds = 60) where T : class
+        {
+            for (var end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(200))
+            {
+                var r = Do(f);
+                if (r != null) return r;
+            }
+            throw new TimeoutException("nothing came in " + seconds + " s; messages: " + string.Join(" / ", Recent), Failure);
+        }
+
+        /// <summary>Whether the condition held on the window's thread within the time.</summary>
+        public bool Wait(Func<bool> condition, int seconds = 20)
+        {
+            for (var end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(100))
+                if (Do(condition))
+                    return true;
+            return false;
+        }
+
+        /// <summary>The message box with this caption shown since the last Answer, once it shows.</summary>
+        public string Message(string caption) => Until(() => Recent.LastOrDefault(m => m.StartsWith(caption)));
+
+        /// <summary>The open dialog of type T, once it shows.</summary>
+        public T Dialog<T>() where T : System.Windows.Forms.Form => Until(() => Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible));
+
+        /// <summary>What the log window shows.</summary>
+        public string Log() => Do(() => Form._LogWindow.Controls.OfType<RichTextBox>().First().Text);
+
+        /// <summary>The control and all controls inside it.</summary>
+        public static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
     }
 }

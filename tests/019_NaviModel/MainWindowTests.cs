@@ -22,20 +22,15 @@ namespace Tests.NaviModelProgram
             var tree = w.Do(() => string.Join("|", w.Form._TreeForm.Tree.Nodes.Cast<TreeNode>().Select(n => n.Text)));
             Assert.Equal(ProjectStyle.fromExistingPath(w.ProjectFile).GetProjectNameForProjectTree(), tree);
 
-            MapForm map = null;
-            for (int i = 0; i < 100 && map == null; i++, System.Threading.Thread.Sleep(100))
-                map = w.Do(() => w.Form.DockPanel.Contents.Select(c => c.DockHandler.Form).OfType<MapForm>().FirstOrDefault());
-            Assert.NotNull(map);
+            var map = w.Until(() => w.Form.DockPanel.Contents.Select(c => c.DockHandler.Form).OfType<MapForm>().FirstOrDefault(), 10);
             // The view draws on the window's timer: its screenshot holds the last frame it drew.
-            int alpha = 0;
-            for (int i = 0; i < 100 && alpha != 255; i++, System.Threading.Thread.Sleep(200))
+            Assert.True(w.Wait(() =>
             {
                 string shot = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
-                w.Do(() => map.Map3D.createScreenShot(shot, null));
+                map.Map3D.createScreenShot(shot, null);
                 using (var bmp = new Bitmap(shot))
-                    alpha = bmp.GetPixel(bmp.Width / 2, bmp.Height / 2).A;
-            }
-            Assert.Equal(255, alpha);
+                    return bmp.GetPixel(bmp.Width / 2, bmp.Height / 2).A == 255;
+            }));
         }
 
         // A new project where no folder can be written (its parent is missing) is refused by the new-project code

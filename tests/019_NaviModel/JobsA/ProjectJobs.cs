@@ -9,6 +9,7 @@ using NaviModel;
 using NaviModel.ProjectStyles;
 using Xunit;
 using static Tests.JobsA.Steps;
+using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsA
 {
@@ -27,13 +28,13 @@ namespace Tests.JobsA
                 for (int j = 0; j < 6; j++)
                     s.AppendFormat(CultureInfo.InvariantCulture, "{0:F1} {1:F1} {2:F1}\n", 1000.5 + i, 2000.5 + j, -10.0 - i);
             File.WriteAllText(fn, s.ToString());
-            Answer("Create DTM");
+            W.Answer("Create DTM");
             int before = W.Do(() => Children(DM.GetSurveyManager(true)).Length);
 
             W.Form.BeginInvoke(new Action(() => DM.OnDragDrop(fn, false)));
             Ok<Alvetro.DBIO.IndexDTMWindow>();
 
-            var survey = Until(() => Children(DM.GetSurveyManager(true)).Skip(before).FirstOrDefault());
+            var survey = W.Until(() => Children(DM.GetSurveyManager(true)).Skip(before).FirstOrDefault());
             Assert.IsType<DBSurvey>(survey);
             Assert.Contains("Seabed", W.Do(() => survey.GetLabel()));
             Assert.Contains(W.Messages, m => m.StartsWith("What to create?: Seabed.xyz"));
@@ -53,33 +54,33 @@ namespace Tests.JobsA
         // and Open reads back its tree and units.
         public void SaveAsWritesTheProjectAndOpenReadsItBack()
         {
-            Answer();
-            Command("setusfeet");
+            W.Answer();
+            W.Command("setusfeet");
             string tree = W.Do(() => Labels());
-            Menu("SaveProjectAs");
-            Assert.Contains("SaveProject", Message("Missing Program Feature"));
+            W.Menu("SaveProjectAs");
+            Assert.Contains("SaveProject", W.Message("Missing Program Feature"));
 
             var style = ProjectStyle.createNewProject(Path.Combine(Dir(), "Copy.nmp"), null, null, out string error);
             string nmp = style.GetNMPfullpath();
             W.Do(() => typeof(DataModel).GetMethod("savenow", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(DM, new object[] { style }));
             Assert.Contains("<XYUnit>USSurveyFeet</XYUnit>", File.ReadAllText(Path.Combine(Path.GetDirectoryName(nmp), "Settings", "Settings.xml")));
 
-            Command("setmetric");
-            Menu("openToolStripButton");
+            W.Command("setmetric");
+            W.Menu("openToolStripButton");
             FileDialog(nmp);
-            Until(() => W.Do(() => DM.projectSettings.unitSettings._xyUnit) == UnitScheme.LengthUnits.USSurveyFeet ? nmp : null);
+            W.Until(() => W.Do(() => DM.projectSettings.unitSettings._xyUnit) == UnitScheme.LengthUnits.USSurveyFeet ? nmp : null);
             Assert.Equal(nmp, W.Do(() => DM._ProjectFilePath));
             Assert.Equal(tree, W.Do(() => Labels()));
-            Command("setmetric");
+            W.Command("setmetric");
         }
 
         [Fact] // A4: Zip Project stores <project>.nmp.zip beside the project with the project file (the upload declined).
         public void ZipProjectStoresTheProjectBesideIt()
         {
-            Answer("GO!", "Cancel");
+            W.Answer("GO!", "Cancel");
             string nmp = W.Do(() => DM._ProjectFilePath), zip = nmp + ".zip";
-            Menu("ZipProject");
-            Message("Zip Project: What do you want to do");
+            W.Menu("ZipProject");
+            W.Message("Zip Project: What do you want to do");
             string names = Encoding.ASCII.GetString(File.ReadAllBytes(zip));
             Assert.Contains(Path.GetFileName(nmp), names);
         }
@@ -87,12 +88,12 @@ namespace Tests.JobsA
         [Fact] // A4: Create Project Bundle packs the chosen settings files into a zip with the "Setup" trailer.
         public void ProjectBundlePacksTheSettings()
         {
-            Answer();
+            W.Answer();
             string zip = Path.Combine(Dir(), "Bundle.zip");
-            Menu("CreateProjectBundle");
+            W.Menu("CreateProjectBundle");
             Ok<CheckBoxWindow>();
             FileDialog(zip);
-            string text = Until(() => File.Exists(zip) ? Encoding.ASCII.GetString(File.ReadAllBytes(zip)) : null);
+            string text = W.Until(() => File.Exists(zip) ? Encoding.ASCII.GetString(File.ReadAllBytes(zip)) : null);
             Assert.Contains("ProjectSettings.xml", text);
             Assert.Contains("Layout.Config", text);
             Assert.Contains("EventLayout.xml", text);
@@ -102,12 +103,12 @@ namespace Tests.JobsA
         [Fact] // A7: the log commands setusfeet / setimperial / setmetric switch the project's length units.
         public void UnitCommandsSwitchTheProjectUnits()
         {
-            Command("setusfeet");
+            W.Command("setusfeet");
             Assert.Equal(3.2808333333, W.Do(() => GlobalUnitScheme.GetXYUnitScale()), 6);
             Assert.Equal("usft", W.Do(() => GlobalUnitScheme.GetXYUnitShortName()));
-            Command("setimperial");
+            W.Command("setimperial");
             Assert.Equal(3.2808399, W.Do(() => GlobalUnitScheme.GetXYUnitScale()), 6);
-            Command("setmetric");
+            W.Command("setmetric");
             Assert.Equal(1.0, W.Do(() => GlobalUnitScheme.GetXYUnitScale()));
             Assert.Equal(UnitScheme.LengthUnits.Meter, W.Do(() => DM.projectSettings.unitSettings._zUnit));
         }
@@ -115,10 +116,10 @@ namespace Tests.JobsA
         [Fact] // A1: New Project empties the model: a new data model with no file and no surveys.
         public void NewProjectStartsAnEmptyModel()
         {
-            Answer("No");
+            W.Answer("No");
             var old = DM;
-            Menu("newproject");
-            Until(() => DM != old ? DM : null);
+            W.Menu("newproject");
+            W.Until(() => DM != old ? DM : null);
             Assert.True(string.IsNullOrEmpty(W.Do(() => DM._ProjectFilePath)));
             Assert.Empty(W.Do(() => Children(DM.GetSurveyManager(true))));
         }

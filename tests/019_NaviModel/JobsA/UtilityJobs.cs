@@ -4,6 +4,7 @@ using System.Linq;
 using Alvetro.Utils;
 using Xunit;
 using static Tests.JobsA.Steps;
+using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsA
 {
@@ -13,38 +14,38 @@ namespace Tests.JobsA
         [Fact] // Q71: the text file comparer counts the lines only in file 1, only in file 2 and in both.
         public void TextFileComparerCountsTheLines()
         {
-            Answer();
+            W.Answer();
             string d = Dir(), f1 = Path.Combine(d, "a.xyz"), f2 = Path.Combine(d, "b.xyz");
             File.WriteAllText(f1, "1 2 3\n4 5 6\n7 8 9\n");
             File.WriteAllText(f2, "4 5 6\n7 8 9\n10 11 12\n13 14 15\n");
             W.Do(() => { Recent.setString("TextFileComparerFile1", f1); Recent.setString("TextFileComparerFile2", f2); });
-            Menu("TextFileComparer");
+            W.Menu("TextFileComparer");
             Ok<SelroNor.AutoForm>();
-            Assert.StartsWith("Text File Comparer: 1 lines only in file 1\n2 lines only in file 2\n2 lines in both files", Message("Text File Comparer"));
+            Assert.StartsWith("Text File Comparer: 1 lines only in file 1\n2 lines only in file 2\n2 lines in both files", W.Message("Text File Comparer"));
         }
 
         [Fact] // Q71's own check: the NED monitor is a program beside the install; when it is not there, the user is told.
         public void NedMonitorNotInstalledIsReported()
         {
-            Answer();
-            Menu("NedMonitor");
-            Assert.EndsWith("NedMonitor.exe does not exist", Message("NedMonitor was not found"));
+            W.Answer();
+            W.Menu("NedMonitor");
+            Assert.EndsWith("NedMonitor.exe does not exist", W.Message("NedMonitor was not found"));
         }
 
         [Fact] // Q71: the SBD splitter needs the project's track: with none it stops with its message.
         public void SbdSplitterWithoutATrackSaysSo()
         {
-            Answer();
-            Menu("SBDSplitter");
-            Assert.StartsWith("Split SBD: No track data.", Message("Split SBD"));
+            W.Answer();
+            W.Menu("SBDSplitter");
+            Assert.StartsWith("Split SBD: No track data.", W.Message("Split SBD"));
         }
 
         [Fact] // Q72: the help links run to opening their web address (no browser here: the attempt is logged).
         public void DownloadSiteOpensItsAddress()
         {
             long start = new FileInfo(ECrashLog.GetLogFile()).Length;
-            Menu("DownloadSite");
-            Until(() => File.ReadAllText(ECrashLog.GetLogFile()).Substring((int)start).Contains("startProcess http://download.product-vendor.example") ? "" : null);
+            W.Menu("DownloadSite");
+            W.Until(() => File.ReadAllText(ECrashLog.GetLogFile()).Substring((int)start).Contains("startProcess http://download.product-vendor.example") ? "" : null);
         }
 
         [Fact] // Q72: About builds its box up to the box's artwork, whose resources are not in the sources: it stops there.
@@ -58,10 +59,10 @@ namespace Tests.JobsA
         [Fact] // Q71: File Associations registers the checked file types for this program.
         public void FileAssociationsRegisterTheProgram()
         {
-            Answer();
-            Menu("FileAssociations");
+            W.Answer();
+            W.Menu("FileAssociations");
             Ok<CheckBoxWindow>();
-            string cmd = Until(() => Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Classes\NaviModelTestRunner.rlx\shell\open\command")?.GetValue("") as string);
+            string cmd = W.Until(() => Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Classes\NaviModelTestRunner.rlx\shell\open\command")?.GetValue("") as string);
             Assert.Equal("\"" + System.Windows.Forms.Application.ExecutablePath + "\" \"%1\"", cmd);
             Assert.Equal("NaviModelTestRunner.nmp", Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Classes\.nmp").GetValue(""));
         }
@@ -69,11 +70,11 @@ namespace Tests.JobsA
         [Fact] // Q72: Fix Program Resolution sizes the main window to the chosen resolution.
         public void ProgramResolutionSizesTheWindow()
         {
-            Answer();
+            W.Answer();
             W.Do(() => Recent.setString("ProgramResolutions", "600 x 400,620 x 420"));
-            Menu("FixProgramResolution");
+            W.Menu("FixProgramResolution");
             Ok<SelroNor.AutoForm>();
-            Assert.Equal("600x400", Until(() => W.Form.Width == 600 ? W.Form.Width + "x" + W.Form.Height : null));
+            Assert.Equal("600x400", W.Until(() => W.Form.Width == 600 ? W.Form.Width + "x" + W.Form.Height : null));
         }
     }
 }

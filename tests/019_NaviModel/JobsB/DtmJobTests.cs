@@ -5,6 +5,7 @@ using Alvetro.DBIO;
 using NaviModel;
 using Xunit;
 using static Tests.JobsB.Job;
+using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsB
 {
@@ -26,14 +27,14 @@ namespace Tests.JobsB
         public void B09_ANewModelWithCellSizeZeroIsRefusedByItsWindow()
         {
             var d = Dir();
-            Answer("Create DTM", "No, create a new model");
-            Drop(Xyz(Path.Combine(d, "c.xyz"), E0, N0, 3, (i, j) => 5));
-            var f = Dialog<IndexDTMWindow>();
+            W.Answer("Create DTM", "No, create a new model");
+            W.Drop(Xyz(Path.Combine(d, "c.xyz"), E0, N0, 3, (i, j) => 5));
+            var f = W.Dialog<IndexDTMWindow>();
             W.Do(() => { Type(f, "CellSize_TextBox", "0"); ((Button)f.AcceptButton).PerformClick(); });
-            Assert.StartsWith("Field Validation", Message("Field Validation"));
+            Assert.StartsWith("Field Validation", W.Message("Field Validation"));
             Assert.True(W.Do(() => f.Visible));
             W.Do(() => ((Button)f.CancelButton).PerformClick());
-            Until(() => Application.OpenForms.OfType<IndexDTMWindow>().Any() ? null : "closed");
+            W.Until(() => Application.OpenForms.OfType<IndexDTMWindow>().Any() ? null : "closed");
         }
 
         [Fact]
@@ -41,9 +42,9 @@ namespace Tests.JobsB
         {
             var s = Dtm.Value;
             string db = W.Do(() => s.tree.db.FileName);
-            Answer("Load DTM");
-            Drop(db);
-            var t = Until(() => DM.GetSurveyManager(true).getSelectables<DBSurvey>().FirstOrDefault(x => x != s && x.tree?.db?.FileName == db));
+            W.Answer("Load DTM");
+            W.Drop(db);
+            var t = W.Until(() => DM.GetSurveyManager(true).getSelectables<DBSurvey>().FirstOrDefault(x => x != s && x.tree?.db?.FileName == db));
             Assert.Equal(1300, W.Do(() => t.GetDTMZ((E0 + 3.5) * 100, (N0 + 2.5) * 100)), 0);
             Assert.Equal(3000, W.Do(() => t.GetDTMZ((E0 + 12.5) * 100, (N0 + 6.5) * 100)), 0);
         }

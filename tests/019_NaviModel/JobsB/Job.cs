@@ -9,25 +9,17 @@ using Alvetro.DBIO;
 using Alvetro.Utils;
 using SelroNor;
 using NaviModel;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsB
 {
     /// <summary>
-    /// Shared steps of the B/C job tests in the main window (behind the licence check): a folder, survey files the
-    /// test writes, a drop as the window's drop handler makes it, message boxes answered by a button's label, and
-    /// polling for what the program's job threads and dialogs bring.
+    /// Steps of the B/C job tests beside the main window's own: survey files the test writes, a DTM made from them
+    /// by a drop, a settings window answered.
     /// </summary>
     static class Job
     {
-        public static MainWindow W => MainWindow.Instance;
-        public static DataModel DM => GlobalSingleton.DataModel;
         static readonly CultureInfo C = CultureInfo.InvariantCulture;
-
-        public static string Dir()
-        {
-            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "jb-" + Guid.NewGuid().ToString("N").Substring(0, 8))).FullName;
-        }
 
         /// <summary>An "E N Z" file of n x n points, 1 m apart from (e0, n0) at cell centres, z = z(i, j).</summary>
         public static string Xyz(string path, double e0, double n0, int n, Func<int, int, double> z)
@@ -40,38 +32,6 @@ namespace Tests.JobsB
             return path;
         }
 
-        /// <summary>Message boxes with a button starting with one of labels are answered with it (others with the first).</summary>
-        public static void Answer(params string[] labels)
-        {
-            EMessageBox.defaultAnswer2 = (message, caption, buttons, icon) =>
-            {
-                W.Messages.Enqueue(caption + ": " + message);
-                var b = (buttons ?? "").Split('|').Select(x => x.Split('{')[0]).ToList();
-                return Math.Max(0, b.FindIndex(x => labels.Any(l => x.StartsWith(l))));
-            };
-        }
-
-        /// <summary>Drops the files as the main window's drop handler does (not waiting: the drop may open dialogs).</summary>
-        public static void Drop(params string[] files)
-        {
-            W.Form.BeginInvoke(new Action(() => DM.OnDragDrop(files, false)));
-        }
-
-        public static T Until<T>(Func<T> f, int seconds = 60) where T : class
-        {
-            for (var end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(200))
-            {
-                var r = W.Do(f);
-                if (r != null) return r;
-            }
-            throw new TimeoutException("nothing came in " + seconds + " s; messages: " + string.Join(" / ", W.Messages));
-        }
-
-        /// <summary>The open dialog of type T, once it shows.</summary>
-        public static T Dialog<T>() where T : Form => Until(() => Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible));
-
-        public static string Message(string caption) => Until(() => W.Messages.LastOrDefault(m => m.StartsWith(caption)));
-
         /// <summary>Fills a text box of a window by its name.</summary>
         public static void Type(Control f, string name, string text) => f.Controls.Find(name, true)[0].Text = text;
 
@@ -81,11 +41,11 @@ namespace Tests.JobsB
         /// </summary>
         public static DBSurvey CreateDtm(string name, string cell, params string[] files)
         {
-            Answer("Create DTM", "Just one model", "No, create a new model");
-            Drop(files);
-            var f = Dialog<IndexDTMWindow>();
+            W.Answer("Create DTM", "Just one model", "No, create a new model");
+            W.Drop(files);
+            var f = W.Dialog<IndexDTMWindow>();
             W.Do(() => { Type(f, "NameTextBox", name); Type(f, "CellSize_TextBox", cell); ((Button)f.AcceptButton).PerformClick(); });
-            return Until(() => DM.GetSurveyManager(true).getSelectables<DBSurvey>().FirstOrDefault(s =>
+            return W.Until(() => DM.GetSurveyManager(true).getSelectables<DBSurvey>().FirstOrDefault(s =>
                 Path.GetFileNameWithoutExtension(s.tree?.db?.FileName ?? "") == name && s.getSelectables<DBSurveyFile>().Count == files.Length), 180);
         }
 
@@ -97,31 +57,11 @@ namespace Tests.JobsB
         });
         public const double E0 = 500000, N0 = 6200000;
 
-        /// <summary>Clicks a project-tree node's context-menu item (path through its sub-menus) as the tree fetches them, not waiting.</summary>
-        public static void Menu(ESelectable node, params string[] path)
-        {
-            W.Form.BeginInvoke(new Action(() =>
-            {
-                var items = new ContextMenuStrip().Items;
-                node.GetContextMenuItems(items);
-                ToolStripMenuItem m = null;
-                foreach (var p in path)
-                {
-                    m = items.OfType<ToolStripMenuItem>().First(i => i.Text == p);
-                    items = m.DropDownItems;
-                }
-                m.PerformClick();
-            }));
-        }
-
         /// <summary>Presses OK in the program's settings window of that caption.</summary>
         public static void Ok(string caption)
         {
-            var f = Until(() => Application.OpenForms.OfType<AutoForm>().FirstOrDefault(x => x.Visible && x.Text == caption));
+            var f = W.Until(() => Application.OpenForms.OfType<AutoForm>().FirstOrDefault(x => x.Visible && x.Text == caption));
             W.Do(() => ((Button)f.AcceptButton).PerformClick());
         }
-
-        /// <summary>What the log window shows.</summary>
-        public static string Log() => W.Do(() => W.Form._LogWindow.Controls.OfType<RichTextBox>().First().Text);
     }
 }

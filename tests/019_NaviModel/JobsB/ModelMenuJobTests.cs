@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Xunit;
 using static Tests.JobsB.Job;
+using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsB
 {
@@ -12,18 +13,18 @@ namespace Tests.JobsB
         [Fact]
         public void C18_TheModelsBeamCountCountsTheSoundingsOfBothFiles()
         {
-            Menu(Dtm.Value, "Statistics", "Beam count entire model");
-            Assert.Equal("Beam count entire model: Beams: 128\nAccepted: 128\nDeleted: 0\nFiles: 2", Message("Beam count entire model"));
+            W.Context(Dtm.Value, "Statistics", "Beam count entire model");
+            Assert.Equal("Beam count entire model: Beams: 128\nAccepted: 128\nDeleted: 0\nFiles: 2", W.Message("Beam count entire model"));
         }
 
         [Fact]
         public void C23_TheModelsEsriGridHoldsItsDepthsAtTheirNodes()
         {
             var s = Dtm.Value;
-            Answer("OK");
-            Menu(s, "Export", "ESRI grid (*.asc)...");
+            W.Answer("OK");
+            W.Context(s, "Export", "ESRI grid (*.asc)...");
             Ok("ESRI Grid(s)");
-            string fn = Message("Export ESRI grid(s)").Substring("Export ESRI grid(s): ".Length);
+            string fn = W.Message("Export ESRI grid(s)").Substring("Export ESRI grid(s): ".Length);
             var lines = File.ReadAllLines(fn);
             double H(int i) => double.Parse(lines[i].Split(' ').Last(), CultureInfo.InvariantCulture);
             int rows = (int)H(1);

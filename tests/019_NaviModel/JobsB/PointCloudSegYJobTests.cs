@@ -5,6 +5,7 @@ using NaviModel;
 using NaviModel.Pointcloud.Database;
 using Xunit;
 using static Tests.JobsB.Job;
+using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsB
 {
@@ -19,10 +20,10 @@ namespace Tests.JobsB
         public void B12_ADroppedXyzFileGoesToThePointCloudDatabaseBuilder()
         {
             var f = Xyz(Path.Combine(Dir(), "cloud.xyz"), E0, N0, 20, (i, j) => 4 + 0.1 * i);
-            Answer("Point Cloud");
-            Drop(f);
+            W.Answer("Point Cloud");
+            W.Drop(f);
             string db = Path.Combine(DatabaseManager.GetDatabaseDirForCreation(), "cloud", "cloud.pcdb");
-            Until(() => Log().Contains("could not open " + db + " with this message: bad parameter or other API misuse") ? "" : null);
+            W.Until(() => W.Log().Contains("could not open " + db + " with this message: bad parameter or other API misuse") ? "" : null);
         }
 
         [Fact]
@@ -31,9 +32,9 @@ namespace Tests.JobsB
             var s = Dtm.Value;
             // The cloud goes into the project's point-cloud folder, which a new project gets with its first cloud.
             W.Do(() => DM.GetManager<NaviModel.ProjectTree.PointCloudManager>(true));
-            Answer("Entire Model");
-            Menu(s, "Create point cloud...");
-            var pc = Until(() => DM.GetProjectManager(false).getSelectables<NaviModel.Pointcloud.Memory.MemoryPointCloud>().FirstOrDefault(x => x.GetLabel() == s.GetLabel()));
+            W.Answer("Entire Model");
+            W.Context(s, "Create point cloud...");
+            var pc = W.Until(() => DM.GetProjectManager(false).getSelectables<NaviModel.Pointcloud.Memory.MemoryPointCloud>().FirstOrDefault(x => x.GetLabel() == s.GetLabel()));
             var pts = W.Do(() => pc.GetAllrgbiPoints().ToList());
             Assert.Equal(128, pts.Count);
             Assert.Equal((E0 + 0.5) * 100, pts.Min(p => p.x), 0);
@@ -73,9 +74,9 @@ namespace Tests.JobsB
         public void B17_ADroppedSegYFileShowsItsTrackFromTheTraceHeaders()
         {
             var f = SegY(Path.Combine(Dir(), "line.sgy"), 10, 5);
-            Answer("SEG-Y file");
-            Drop(f);
-            var s = Until(() => DM.GetProjectManager(false).getSelectables<NMSegYFile>().FirstOrDefault(x => x.selFileInfo.filepath == f && x.traceCount == 9));
+            W.Answer("SEG-Y file");
+            W.Drop(f);
+            var s = W.Until(() => DM.GetProjectManager(false).getSelectables<NMSegYFile>().FirstOrDefault(x => x.selFileInfo.filepath == f && x.traceCount == 9));
             var b = W.Do(() => s.GetBoundingBox()); // cm
             Assert.Equal(E0 * 100, b.xmin, 0);
             Assert.Equal(N0 * 100, b.ymin, 0);
@@ -87,9 +88,9 @@ namespace Tests.JobsB
         public void B17_ASegYFileOfAnUnknownSampleFormatLeavesAnEmptyTrackAndAnError()
         {
             var f = SegY(Path.Combine(Dir(), "bad.sgy"), 3, 99);
-            Answer("SEG-Y file");
-            Drop(f);
-            Until(() => Log().Contains("Unsupported SEG-Y sample format code: 99") ? "" : null);
+            W.Answer("SEG-Y file");
+            W.Drop(f);
+            W.Until(() => W.Log().Contains("Unsupported SEG-Y sample format code: 99") ? "" : null);
             Assert.Equal(0, W.Do(() => DM.GetProjectManager(false).getSelectables<NMSegYFile>().First(x => x.selFileInfo.filepath == f).traceCount));
         }
     }

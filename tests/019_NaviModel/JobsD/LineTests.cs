@@ -2,6 +2,7 @@ using System.Linq;
 using System.Windows.Forms;
 using NaviModel;
 using NaviModel.Workspace;
+using Tests.NaviModelProgram;
 using Xunit;
 
 namespace Tests.JobsD
@@ -14,8 +15,8 @@ namespace Tests.JobsD
         [Fact]
         public void DigitizeAsksTheNameAndAddsTheLineThenStopsAtItsFeatureCheck()
         {
-            var w = Jobs.Window();
-            int seen = w.Messages.Count;
+            var w = MainWindow.Instance;
+            w.Answer();
             Jobs.OnNextForm(f =>
             {
                 Tests.SelroNorUi.AutoFormTests.Rows(f).Select(r => r.editor).OfType<TextBox>().First().Text = "Route 7";
@@ -24,7 +25,7 @@ namespace Tests.JobsD
             w.Do(() => Functions.GetFunction("digitizebutton").Functionality(null));
             var line = w.Do(() => GlobalSingleton.DataModel.GetDigitizedLineManager(false)?.GetChildren<EDigitizedLine>().FirstOrDefault(l => l.EModel.Name == "Route 7"));
             Assert.NotNull(line);
-            Assert.Contains(Jobs.MessagesAfter(seen), m => m.StartsWith("Missing Program Feature:") && m.Contains("\nEditDigitizedLines\n"));
+            Assert.Contains(w.Recent, m => m.StartsWith("Missing Program Feature:") && m.Contains("\nEditDigitizedLines\n"));
             Assert.False(w.Do(() => GlobalSingleton.DataModel.IsInputListener(line)));
         }
     }

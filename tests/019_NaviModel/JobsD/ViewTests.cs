@@ -2,6 +2,7 @@ using System.Linq;
 using System.Windows.Forms;
 using NaviModel;
 using NaviModel.Workspace;
+using Tests.NaviModelProgram;
 using Xunit;
 
 namespace Tests.JobsD
@@ -12,13 +13,12 @@ namespace Tests.JobsD
         [Fact]
         public void NorthUpTurnsTheRotatedMapViewToNorth()
         {
-            var w = Jobs.Window();
-            var view = Jobs.Poll(() => GlobalSingleton.currentMapView);
-            Assert.NotNull(view);
+            var w = MainWindow.Instance;
+            var view = w.Until(() => GlobalSingleton.currentMapView);
             w.Do(() => view.m_Camera.ZAngle_deg = 40);
             Assert.Equal(40.0, w.Do(() => view.m_Camera.ZAngle_deg), 6);
             w.Do(() => Functions.GetFunction("onnorthup").Functionality(null));
-            Assert.NotNull(Jobs.Poll(() => System.Math.Abs(view.m_Camera.ZAngle_deg) < 1e-6 ? "north" : null));
+            Assert.True(w.Wait(() => System.Math.Abs(view.m_Camera.ZAngle_deg) < 1e-6));
         }
 
         // "Go to KP" (gotokp) reads a KP, a time or a position: a KP without a runline is refused by the form's OK, a
@@ -26,14 +26,14 @@ namespace Tests.JobsD
         [Fact]
         public void GoToRefusesAKpWithoutRunlineAndMovesTheViewToAPosition()
         {
-            var w = Jobs.Window();
+            var w = MainWindow.Instance;
             string refusal = null;
             Jobs.OnNextForm(f =>
             {
                 var box = Tests.SelroNorUi.AutoFormTests.Rows(f).Select(r => r.editor).OfType<TextBox>().First();
                 box.Text = "12.5";
                 Jobs.Click(f, "OK");
-                refusal = string.Join("|", Jobs.All(f).Select(c => c.Text));
+                refusal = string.Join("|", MainWindow.All(f).Select(c => c.Text));
                 box.Text = "1234.5 6789.25 -10";
                 Jobs.Click(f, "OK");
             });

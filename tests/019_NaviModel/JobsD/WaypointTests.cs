@@ -1,6 +1,7 @@
 using System.Linq;
 using NaviModel;
 using NaviModel.Workspace;
+using Tests.NaviModelProgram;
 using Xunit;
 
 namespace Tests.JobsD
@@ -11,7 +12,7 @@ namespace Tests.JobsD
         [Fact]
         public void NewWaypointsGoToTheViewsTargetUnderTheNamesGiven()
         {
-            var w = Jobs.Window();
+            var w = MainWindow.Instance;
             foreach (var (name, e, n) in new[] { ("WP A", 1000.5, 2000.25), ("WP B", 1010.0, 2030.0) })
             {
                 w.Do(() => GlobalSingleton.setCameraTarget(new Alvetro.Common.MGeometry.EVector3D(e * 100, n * 100, 0)));

@@ -8,6 +8,7 @@ using NaviModel;
 using NaviModel.AIS;
 using Alvetro.Utils.AIS;
 using SelroNor;
+using Tests.NaviModelProgram;
 using Xunit;
 
 namespace Tests.JobsH
@@ -36,7 +37,7 @@ namespace Tests.JobsH
         [Fact]
         public void TheReceiverConnectionTurnsTheSendersSentencesIntoReports()
         {
-            var w = Steps.W;
+            var w = MainWindow.Instance;
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             listener.BeginAcceptTcpClient(ar =>
@@ -51,12 +52,12 @@ namespace Tests.JobsH
             var manager = w.Do(() => GlobalSingleton.DataModel.getSelectable<BuoyManager>());
             Assert.NotNull(manager);
             BuoyManager.Receiver.Port = ((IPEndPoint)listener.LocalEndpoint).Port; // the dialog's port field
-            Steps.Context(manager, "Open Receiver Connection");
-            var dialog = Steps.Dialog<AutoForm>();
+            w.Context(manager, "Open Receiver Connection");
+            var dialog = w.Dialog<AutoForm>();
             Assert.NotNull(dialog);
-            w.Do(() => Steps.All(dialog).OfType<Button>().First(b => b.Text == "Connect").PerformClick());
+            w.Do(() => MainWindow.All(dialog).OfType<Button>().First(b => b.Text == "Connect").PerformClick());
 
-            Assert.True(Steps.Until(() => { lock (BuoyManager.ActiveReports) return BuoyManager.ActiveReports.Count >= 2; }), string.Join("; ", w.Messages));
+            Assert.True(w.Wait(() => { lock (BuoyManager.ActiveReports) return BuoyManager.ActiveReports.Count >= 2; }), string.Join("; ", w.Messages));
             lock (BuoyManager.ActiveReports)
             {
                 Assert.Equal(new[] { 257000001, 257000002 }, BuoyManager.ActiveReports.Keys.OrderBy(k => k));

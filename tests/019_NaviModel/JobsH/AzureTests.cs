@@ -11,6 +11,7 @@ using Alvetro.Utils;
 using Azure.Storage.Blobs;
 using SelroNor;
 using NaviModel;
+using Tests.NaviModelProgram;
 using Xunit;
 
 namespace Tests.JobsH
@@ -19,20 +20,22 @@ namespace Tests.JobsH
     // 127.0.0.1; the node's "Load blob..." picks a container and a blob, downloads it and drops it on the project.
     public class AzureTests
     {
+        static MainWindow w => MainWindow.Instance;
+
         static void Answer(string text)
         {
-            var ask = Steps.Dialog<AutoForm>(); // the program's string prompt (AutoFormUI)
-            Steps.W.Do(() =>
+            var ask = w.Dialog<AutoForm>(); // the program's string prompt (AutoFormUI)
+            w.Do(() =>
             {
-                Steps.All(ask).OfType<TextBox>().First().Text = text;
-                Steps.All(ask).OfType<Button>().First(b => b.Text == "OK").PerformClick();
+                MainWindow.All(ask).OfType<TextBox>().First().Text = text;
+                MainWindow.All(ask).OfType<Button>().First(b => b.Text == "OK").PerformClick();
             });
         }
 
         static void Pick(string row)
         {
-            var list = Steps.Dialog<ListSelectWindow>();
-            Steps.W.Do(() =>
+            var list = w.Dialog<ListSelectWindow>();
+            w.Do(() =>
             {
                 list.getListSelectControl().listView1.Items.Cast<ListViewItem>().First(i => i.Text == row).Selected = true;
                 list.DialogResult = DialogResult.OK;
@@ -42,7 +45,6 @@ namespace Tests.JobsH
         [Fact]
         public void ABlobPickedFromTheStorageIsLoadedIntoTheProject()
         {
-            var w = Steps.W;
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
             int port = ((IPEndPoint)l.LocalEndpoint).Port;
@@ -64,7 +66,7 @@ namespace Tests.JobsH
                 w.Form.BeginInvoke(new Action(GlobalSingleton.DataModel.onConnectToAzureStorage));
                 Answer(connection);
                 AzureConnection node = null;
-                Assert.True(Steps.Until(() => (node = GlobalSingleton.DataModel.getSelectable<AzureConnection>()) != null));
+                Assert.True(w.Wait(() => (node = GlobalSingleton.DataModel.getSelectable<AzureConnection>()) != null));
                 // Its action "Load blob..." needs the program feature General, which the licence table (not in the
                 // sources) grants no product, so the menu leaves it out; behind that check the action runs as follows.
                 var items = w.Do(() => { var m = new ContextMenuStrip(); node.GetContextMenuItems(m.Items); return m.Items.Cast<ToolStripItem>().Select(i => i.Text).ToList(); });
@@ -72,7 +74,7 @@ namespace Tests.JobsH
                 LoadBlob(node);
                 Pick("routes");
                 Pick("cable/route.gpx");
-                Assert.True(Steps.Until(() => GlobalSingleton.DataModel.getSelectables<EDigitizedLine>().Any(x => x.EModel.Name == "Export cable")), string.Join("; ", w.Messages));
+                Assert.True(w.Wait(() => GlobalSingleton.DataModel.getSelectables<EDigitizedLine>().Any(x => x.EModel.Name == "Export cable")), string.Join("; ", w.Messages));
                 Assert.Equal(2, w.Do(() => GlobalSingleton.DataModel.getSelectables<EDigitizedLine>().First(x => x.EModel.Name == "Export cable").m_vPointList_cm.Count));
             }
             finally
@@ -83,7 +85,7 @@ namespace Tests.JobsH
             }
         }
 
-        static void LoadBlob(AzureConnection node) => Steps.W.Form.BeginInvoke(new Action(() =>
+        static void LoadBlob(AzureConnection node) => w.Form.BeginInvoke(new Action(() =>
             typeof(AzureConnection).GetMethod("onLoadBlob", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(node, null)));
 
         static bool Try(Action a)

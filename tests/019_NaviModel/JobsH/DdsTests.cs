@@ -7,6 +7,7 @@ using IDL.ALVETRO.Geometry;
 using NaviModel;
 using NaviModel.DDS;
 using NaviModel.DDS.Subscribers;
+using Tests.NaviModelProgram;
 using Xunit;
 
 namespace Tests.JobsH
@@ -19,7 +20,7 @@ namespace Tests.JobsH
         [Fact]
         public void ConnectSubscribesToThePickedPublisherAndItsPosesArrive()
         {
-            var w = Steps.W;
+            var w = MainWindow.Instance;
             var qos = EMW.DDS.DataWriterQosDefault();
             qos.Durability.Kind = EDurabilityKind.TransientLocal;
             // The peer: a participant of its own on the program's domain (discovery reports other participants' writers).
@@ -29,8 +30,8 @@ namespace Tests.JobsH
                 w.Do(() => GlobalSingleton.DataModel.OnLogWindowUserCommand("fastddsnode"));
                 var dds = w.Do(() => GlobalSingleton.DataModel.getSelectable<DDSConnection>());
                 Assert.NotNull(dds);
-                Steps.Context(dds, "Connect");
-                var list = Steps.Dialog<ListSelectWindow>();
+                w.Context(dds, "Connect");
+                var list = w.Dialog<ListSelectWindow>();
                 Assert.NotNull(list);
                 var rows = w.Do(() => string.Join("; ", list.getListSelectControl().listView1.Items.Cast<ListViewItem>().Select(i => string.Join(",", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(x => x.Text)))));
                 Assert.True(rows.Contains("rov7/pose"), rows);
@@ -40,7 +41,7 @@ namespace Tests.JobsH
                     list.DialogResult = DialogResult.OK;
                 });
                 DDSCrpSub crp = null;
-                Assert.True(Steps.Until(() => (crp = dds.getSelectables<DDSCrpSub>().FirstOrDefault()) != null), string.Join("; ", w.Messages));
+                Assert.True(w.Wait(() => (crp = dds.getSelectables<DDSCrpSub>().FirstOrDefault()) != null), string.Join("; ", w.Messages));
                 Assert.Equal("rov7", w.Do(() => ((DDSEntity)crp.m_Parent).Name));
 
                 long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
@@ -55,7 +56,7 @@ namespace Tests.JobsH
                     pose.position(pos);
                     publisher.Publish(pose);
                 }
-                Assert.True(Steps.Until(() => GlobalSingleton.LiveDataHandler.GetHistory<double>(crp, "Northing").Count == 2));
+                Assert.True(w.Wait(() => GlobalSingleton.LiveDataHandler.GetHistory<double>(crp, "Northing").Count == 2));
                 Assert.Equal(new[] { 431000.0, 431010.0 }, GlobalSingleton.LiveDataHandler.GetHistory<double>(crp, "Easting").Select(r => r.Data));
                 Assert.Equal(new[] { 6530000.0, 6530020.0 }, GlobalSingleton.LiveDataHandler.GetHistory<double>(crp, "Northing").Select(r => r.Data));
 

@@ -9,6 +9,7 @@ using Alvetro.Utils;
 using NaviModel;
 using NaviModel.NaviPac;
 using NaviSuiteCommunication;
+using Tests.NaviModelProgram;
 using Xunit;
 
 namespace Tests.JobsH
@@ -33,7 +34,7 @@ namespace Tests.JobsH
         [Fact]
         public void TheNaviPacSettingConnectsToThePeerAndItsObjectsTakeThePositionsSent()
         {
-            var w = Steps.W;
+            var w = MainWindow.Instance;
             var listener = new TcpListener(IPAddress.Loopback, 4884);
             listener.Start();
             var peer = Task.Run(() =>
@@ -55,7 +56,7 @@ namespace Tests.JobsH
             {
                 GlobalSingleton.LoadWorkspace(new NaviModel.Workspace.Workspace(new DirectoryInfo(folder)));
                 NaviPacConnectionNode node = null;
-                Assert.True(Steps.Until(() => (node = GlobalSingleton.DataModel.getSelectable<NaviPacConnectionNode>()) != null
+                Assert.True(w.Wait(() => (node = GlobalSingleton.DataModel.getSelectable<NaviPacConnectionNode>()) != null
                     && node.getSelectables<NaviPacConnectionObject>().Count() == 2), string.Join("; ", w.Messages));
                 Assert.Equal("127.0.0.1", node.GetConnectionHost());
                 Assert.True(node.isConnected());

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using NaviModel;
+using Tests.NaviModelProgram;
 using Xunit;
 
 namespace Tests.JobsH
@@ -14,7 +15,7 @@ namespace Tests.JobsH
         [Fact]
         public void AStarfixFolderGivesAProjectPerFolderOfPosFilesAndASessionPerFile()
         {
-            var w = Steps.W;
+            var w = MainWindow.Instance;
             string root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sfx-" + Guid.NewGuid().ToString("N").Substring(0, 8))).FullName;
             foreach (var f in new[] { "North/Line1.pos", "North/Line2.pos", "South/Day2/Line7.pos", "Notes/readme.txt" })
             {

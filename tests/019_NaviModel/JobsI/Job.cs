@@ -5,29 +5,17 @@ using System.Threading;
 using System.Windows.Forms;
 using NaviModel;
 using SelroNor;
-using Tests.NaviModelProgram;
-using Xunit;
+using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsI
 {
     /// <summary>
-    /// Shared steps of the I/K/L/M job tests in the main window (behind the licence check): a log-window command as
-    /// the user types it, the project's nodes by type name (most ROV classes are internal), their members by name,
-    /// the log window's text, and polling for what the program's own threads bring.
+    /// Steps of the I/K/L/M job tests beside the main window's own: the project's nodes by type name (most ROV classes
+    /// are internal), their members by name, and polling for a value until it is as wanted.
     /// </summary>
     static class Job
     {
         const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-
-        public static MainWindow W
-        {
-            get { var w = MainWindow.Instance; Assert.Null(w.Failure); return w; }
-        }
-
-        public static DataModel DM => GlobalSingleton.DataModel;
-
-        /// <summary>Types a command into the log window's command line.</summary>
-        public static void Command(string line) => W.Do(() => DM.OnLogWindowUserCommand(line));
 
         /// <summary>The project's nodes whose class is named type.</summary>
         public static ENMSelectable[] Nodes(string type) =>
@@ -54,9 +42,6 @@ namespace Tests.JobsI
             var m = o.GetType().GetMethods(All).First(x => x.Name == name && x.GetParameters().Length == args.Length && !x.IsGenericMethod);
             return m.Invoke(o, args);
         }
-
-        public static string Log() =>
-            W.Do(() => W.Form._LogWindow.Controls.OfType<RichTextBox>().First().Text);
 
         public static T Until<T>(Func<T> f, Func<T, bool> ok, int seconds = 30)
         {

@@ -1,5 +1,6 @@
 using Xunit;
 using static Tests.JobsI.Job;
+using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsI
 {
@@ -9,14 +10,14 @@ namespace Tests.JobsI
         [Fact]
         public void ThePerioCommandMakesOnePerioNodeAndPsimSwitchesItsSimulation()
         {
-            Command("perio");
+            W.Command("perio");
             var perio = Assert.Single(Nodes("UIPerio"));
             Assert.Equal("Perio", perio.EModel.Name);
-            Command("perio");
+            W.Command("perio");
             Assert.Same(perio, Assert.Single(Nodes("UIPerio")));
-            Command("psim");
-            Command("psim");
-            var log = Log();
+            W.Command("psim");
+            W.Command("psim");
+            var log = W.Log();
             int on = log.IndexOf("Simulation mode set to: True");
             Assert.True(on >= 0 && on < log.IndexOf("Simulation mode set to: False", on));
         }

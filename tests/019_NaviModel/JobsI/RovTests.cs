@@ -5,6 +5,7 @@ using NaviModel.ROV_Protocols.Joystick_Information;
 using SharpDX.DirectInput;
 using Xunit;
 using static Tests.JobsI.Job;
+using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsI
 {
@@ -15,7 +16,7 @@ namespace Tests.JobsI
     {
         static object Simulator()
         {
-            Command("rovsim");
+            W.Command("rovsim");
             return Nodes("Simulator").Single();
         }
 
@@ -34,7 +35,7 @@ namespace Tests.JobsI
             var pose = Until(() => Pose(sim), p => !double.IsNaN(p[2]), 10);
             Assert.False(double.IsNaN(pose[2]));
             // A second vehicle is refused: the command returns on the one that exists.
-            Command("rovsim");
+            W.Command("rovsim");
             Assert.Same(sim, Nodes("Simulator").Single());
         }
 

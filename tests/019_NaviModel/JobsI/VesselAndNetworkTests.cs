@@ -6,6 +6,7 @@ using Alvetro.Common.MGeometry;
 using NaviModel;
 using Xunit;
 using static Tests.JobsI.Job;
+using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsI
 {
@@ -16,7 +17,7 @@ namespace Tests.JobsI
         [Fact]
         public void TheVesselSimulatorSendsTheVehicleToEachTargetThroughItsSimulatedNaviScan()
         {
-            Command("vesselsimulator");
+            W.Command("vesselsimulator");
             var sim = Nodes("VesselSimulator").Single();
             Assert.Equal("simulatedNaviScan", W.Do(() => ((ENMSelectable)Get(sim, "Receiver")).EModel.Name));
             // The grid's "Use Position" = Target and "Speed" = 1: each timer tick sends the 3D view's target.
@@ -31,7 +32,7 @@ namespace Tests.JobsI
             }
             // Preparing a run without a boundary line is refused.
             W.Do(() => sim.OnContextMenuCommand(1));
-            Assert.Contains("Set a boundary on the simulator", Log());
+            Assert.Contains("Set a boundary on the simulator", W.Log());
         }
 
         [Fact]
@@ -50,7 +51,7 @@ namespace Tests.JobsI
                 done.Set();
             }));
             var form = Until(() => Application.OpenForms.OfType<SelroNor.AutoForm>().FirstOrDefault(f => f.Text == "New network"), f => f != null, 20);
-            W.Do(() => Descendants(form).OfType<Button>().First(b => b.Text == "OK").PerformClick());
+            W.Do(() => All(form).OfType<Button>().First(b => b.Text == "OK").PerformClick());
             Assert.True(done.WaitOne(20000));
             while (caught is System.Reflection.TargetInvocationException) caught = caught.InnerException;
             Assert.IsType<Alvetro.GeodeticNetworks.MOVE3.EMOVE3Exception>(caught);
@@ -73,8 +74,5 @@ namespace Tests.JobsI
             W.Do(() => DM.onDumpMaterial());
             Assert.Equal(2, W.Messages.Count(m => m == "No DTM Model specified: Please select a DTM Model from the Excavator setup node to use this feature"));
         }
-
-        static System.Collections.Generic.IEnumerable<Control> Descendants(Control c) =>
-            c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Descendants(x)));
     }
 }

@@ -7,7 +7,7 @@ using NaviModel;
 using NaviModel.Event;
 using NaviModel.ProjectTree;
 using Xunit;
-using static Tests.JobsJ.Steps;
+using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsJ
 {
@@ -21,7 +21,7 @@ namespace Tests.JobsJ
                // collection its event types and the tablet its buttons; the tablet's save writes them back (positions, colours, sizes).
         public void NewCollectionTakesTabletFileAndSavesItBack()
         {
-            Answer(null);
+            W.Answer();
             int before = W.Do(() => DM.GetEventManager(true).m_Children.OfType<EventCollection>().Count());
             W.Do(() => onNewEventCollection.execute());
             Assert.Contains(W.Messages, m => m.StartsWith("New Event Collection: 168452 Error getting templates."));
@@ -32,7 +32,7 @@ namespace Tests.JobsJ
             File.WriteAllText(setup, "#Version 1.5\n" + Lines);
             new ZipPacker().PackageFiles(new List<string> { setup }, etf, true);
             W.Do(() => DM.OnDragDrop(new[] { etf }, false));
-            var leaves = Until(() => ec.getSelectables<EventType>().Where(t => t != ec && !t.m_Children.OfType<EventType>().Any()).Select(t => t.EModel.Name).OrderBy(n => n).ToArray() is var a && a.Length == 3 ? a : null);
+            var leaves = W.Until(() => ec.getSelectables<EventType>().Where(t => t != ec && !t.m_Children.OfType<EventType>().Any()).Select(t => t.EModel.Name).OrderBy(n => n).ToArray() is var a && a.Length == 3 ? a : null);
             Assert.Equal(new[] { "Anchor", "Can", "Free span" }, leaves);
 
             string saved = Path.Combine(d, "Saved.etf"), back = Directory.CreateDirectory(Path.Combine(d, "back")).FullName;

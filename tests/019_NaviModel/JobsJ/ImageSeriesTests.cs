@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using NaviModel;
 using Xunit;
-using static Tests.JobsJ.Steps;
+using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsJ
 {
@@ -24,9 +24,9 @@ namespace Tests.JobsJ
                 }
                 File.WriteAllText(Path.Combine(d, "img" + i + ".jgw"), "0.5\n0\n0\n-0.5\n" + (1000 + 16 * i) + "\n2000\n");
             }
-            Answer("Image Series");
-            Drop(d);
-            Assert.Contains("LoadGeoImage", Message("Missing Program Feature"));
+            W.Answer("Image Series");
+            W.Drop(d);
+            Assert.Contains("LoadGeoImage", W.Message("Missing Program Feature"));
             Assert.Empty(W.Do(() => DM.getSelectables<GeoImageLibrary>()));
         }
     }

@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using NaviModel.ProjectTree;
 using Xunit;
-using static Tests.JobsJ.Steps;
+using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsJ
 {
@@ -27,7 +27,7 @@ namespace Tests.JobsJ
             string b = Path.Combine(d, "20240102103002000@Starboard.avi"), c = Path.Combine(d, "20240102103001000@Port.avi");
             File.Copy(a, b);
             File.Copy(a, c);
-            Answer("Load Videos");
+            W.Answer("Load Videos");
             // Under Mono the project tree's drawing of a video node asks VideoWindow (VLC in a WPF ElementHost), whose
             // constructor throws MissingMethodException on the window's thread: the drop and the reading happen in one
             // call on that thread, and the videos leave the tree before it draws them.
@@ -52,8 +52,8 @@ namespace Tests.JobsJ
         {
             string fn = Clip(Path.Combine(Dir(), "holiday.avi"));
             int before = W.Do(() => VideoManager.VideoCount());
-            Answer("Load Videos");
-            Drop(fn);
+            W.Answer("Load Videos");
+            W.Drop(fn);
             Assert.Equal(before, W.Do(() => VideoManager.VideoCount()));
             Assert.DoesNotContain(W.Do(() => VideoManager.GetVideoFiles()), x => x.m_sFile == fn);
         }

@@ -19,26 +19,10 @@ namespace Tests.JobsMenus
     // (issue 28), in the window behind the licence check.
     public class MenuTests
     {
-        static MainWindow Window()
-        {
-            var w = MainWindow.Instance;
-            Assert.Null(w.Failure);
-            return w;
-        }
-
-        static T Poll<T>(Func<T> f) where T : class
-        {
-            for (var end = DateTime.Now.AddSeconds(30); DateTime.Now < end; Thread.Sleep(200))
-                if (Window().Do(f) is T r) return r;
-            return null;
-        }
-
         static string Caption(ToolStripItem i) => i is ToolStripSeparator ? "-" : i.Text;
 
-        static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
-
         // The window's toolbars by their name, with their items' captions.
-        static List<ToolStrip> Toolbars(MainWindow w) => w.Do(() => All(w.Form).OfType<ToolStrip>().Where(t => t.Tag is EMenuContainer).ToList());
+        static List<ToolStrip> Toolbars(MainWindow w) => w.Do(() => MainWindow.All(w.Form).OfType<ToolStrip>().Where(t => t.Tag is EMenuContainer).ToList());
 
         // What the default (menu or toolbar) file lists, item by item, as the registry names it ("-" a separator).
         static Dictionary<string, List<string>> Expected(WorkspaceGuiBase defaults) =>
@@ -49,7 +33,7 @@ namespace Tests.JobsMenus
         [Fact]
         public void TheDefaultMenusAndToolbarsHoldTheRegistrysEntries()
         {
-            var w = Window();
+            var w = MainWindow.Instance;
             var keys = new[] { new Menus().GetDefault(), new Toolbars().GetDefault() }
                 .SelectMany(d => XElement.Parse(d).Elements().SelectMany(m => m.Elements())).Select(e => e.Name.LocalName).ToList();
             Assert.Equal(new[] { "Toolbars", "ReleaseNotes", "newGeoRef", "fadeButton", "PointCloudEdgeDetection", "PCRegionToolButton" },
@@ -74,7 +58,7 @@ namespace Tests.JobsMenus
         [Fact]
         public void AMenuItemAndAToolbarButtonRunTheirMethods()
         {
-            var w = Window();
+            var w = MainWindow.Instance;
             var tree = w.Do(() => w.Form.m_MainFormMenu.Items.OfType<ToolStripMenuItem>().Single(m => m.Text == "View")
                 .DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text == "Project Tree"));
             w.Do(() => tree.PerformClick());
@@ -89,7 +73,7 @@ namespace Tests.JobsMenus
 
             var bars = Toolbars(w);
             var grid = w.Do(() => bars.Single(t => t.Name == "View Toolbar").Items.OfType<ToolStripButton>().Single(b => b.Text == "Toggle Surface Grid"));
-            Assert.NotNull(Poll(() => grid.Enabled ? grid : null)); // enabled by the window's timer once the 3D view exists
+            Assert.True(w.Wait(() => grid.Enabled)); // enabled by the window's timer once the 3D view exists
             bool before = w.Do(() => GlobalSingleton.glp.StaticPar.m_bDrawSurfaceGrid);
             w.Do(() => grid.PerformClick());
             Assert.Equal(!before, w.Do(() => GlobalSingleton.glp.StaticPar.m_bDrawSurfaceGrid));
@@ -103,14 +87,14 @@ namespace Tests.JobsMenus
         [Fact]
         public void TheNaviScanToolbarHoldsTheNaviScanCommandButtons()
         {
-            var w = Window();
+            var w = MainWindow.Instance;
             var con = new NMOnlineConnection();
             w.Do(() => GlobalSingleton.DataModel.GetOnlineManager().AddChild(con));
             string setup = "SECTION255|Logging|3\n0|BOL|1|Record\n1|ENU|2|Mode|Off,Lines,All\n2|BOL|0|Other\n";
             typeof(NMOnlineConnection).GetMethod("OnInstrumentControlSetupFromWorkerThread", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(con, new object[] { System.Text.Encoding.ASCII.GetBytes(setup) });
 
-            var bar = Poll(() => Toolbars(w).FirstOrDefault(t => t.Name == "NaviScan"));
+            var bar = w.Until(() => Toolbars(w).FirstOrDefault(t => t.Name == "NaviScan"));
             Assert.NotNull(bar);
             // The mode's drop-down carries the property's name as its name and no text (NMOnlineConnection.buildMenu).
             Assert.Equal(new[] { "Logging\\Record", "", "Settings" }, w.Do(() => bar.Items.Cast<ToolStripItem>().Select(Caption).ToList()));
@@ -119,7 +103,7 @@ namespace Tests.JobsMenus
             // The registry's NaviScan command states: checked as the NaviScan reports its values (Record on, mode "All"),
             // disabled while it is not connected.
             var record = w.Do(() => bar.Items.OfType<ToolStripButton>().First());
-            Assert.NotNull(Poll(() => record.Checked ? record : null));
+            Assert.True(w.Wait(() => record.Checked));
             Assert.Equal(new[] { false, false, true }, w.Do(() => mode.DropDownItems.OfType<ToolStripButton>().Select(b => b.Checked).ToList()));
             Assert.False(w.Do(() => record.Enabled));
         }
@@ -128,7 +112,7 @@ namespace Tests.JobsMenus
         [Fact]
         public void FileNewProjectStartsANewModel()
         {
-            var w = Window();
+            var w = MainWindow.Instance;
             var old = GlobalSingleton.DataModel;
             var answer = EMessageBox.defaultAnswer2;
             EMessageBox.defaultAnswer2 = (message, caption, buttons, icon) => Math.Max(0, (buttons ?? "").Split('|').ToList().FindIndex(b => b.StartsWith("No")));
@@ -137,7 +121,7 @@ namespace Tests.JobsMenus
                 var item = w.Do(() => w.Form.m_MainFormMenu.Items.OfType<ToolStripMenuItem>().Single(m => m.Text == "File")
                     .DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text == "New Project"));
                 w.Do(() => item.PerformClick());
-                Assert.NotNull(Poll(() => GlobalSingleton.DataModel != old ? GlobalSingleton.DataModel : null));
+                Assert.True(w.Wait(() => GlobalSingleton.DataModel != old));
                 Assert.True(string.IsNullOrEmpty(w.Do(() => GlobalSingleton.DataModel._ProjectFilePath)));
             }
             finally
