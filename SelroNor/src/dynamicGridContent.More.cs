@@ -107,13 +107,8 @@ namespace SelroNor
         public dynamicEntry addSliderWithXYUnit(string name, string property, double min, double max, string description = "", bool logarithmic = false) =>
             addSliderWithXYUnit(name, currentClientObject, property, min, max, description, logarithmic);
 
-        public dynamicEntry addSliderWithXYUnit(string name, object target, string property, double min, double max, string description = "", bool logarithmic = false)
-        {
-            dynamicEntry e = Member(name + Unit(AutoControl.XYUnit), target, property, description, AutoControl.XYScale);
-            e.min = min;
-            e.max = max;
-            return e;
-        }
+        public dynamicEntry addSliderWithXYUnit(string name, object target, string property, double min, double max, string description = "", bool logarithmic = false) =>
+            Slider(name + Unit(AutoControl.XYUnit), target, property, AutoControl.XYScale, min, max, description);
 
         /// <summary>A kilometre post (KP) value, shown as held.</summary>
         public dynamicEntry addDoubleWithKPUnit(string name, string property, string description = "") => Add(new KpProperty(name + Unit(KPUnit), category, description, currentClientObject, property));

@@ -100,9 +100,12 @@ namespace SelroNor
         public dynamicEntry addDoubleWithZUnit(string name, string property, double scale = 1, string description = "") => Member(name + Unit(AutoControl.ZUnit), currentClientObject, property, description, scale * AutoControl.ZScale);
 
         /// <summary>A number kept within min..max.</summary>
-        public dynamicEntry addSlider(string name, object target, string property, string unit, double step, double min, double max, string description = "", bool logarithmic = false)
+        public dynamicEntry addSlider(string name, object target, string property, string unit, double step, double min, double max, string description = "", bool logarithmic = false) =>
+            Slider(name + Unit(unit), target, property, 1, min, max, description);
+
+        internal dynamicEntry Slider(string name, object target, string property, double scale, double min, double max, string description)
         {
-            dynamicEntry e = Member(name + Unit(unit), target, property, description);
+            dynamicEntry e = Member(name, target, property, description, scale);
             e.min = min;
             e.max = max;
             return e;
