@@ -12,18 +12,26 @@ namespace Tests.JobsB
     // Jobs B12 (an .xyz file dropped as "Point Cloud (Database)") and B17 (a SEG-Y file dropped as "SEG-Y file").
     public class PointCloudSegYJobTests
     {
-        // Runs to a point: the point-cloud database (System.Data.SQLite's SQLite.Interop.dll) can't open under Mono once
-        // the terrain model's SQLite (Debian's libsqlite3, which Mono loads with global symbols) is in the process:
-        // SQLite.Interop's calls bind to libsqlite3 and its open reports SQLITE_MISUSE. The drop reaches
-        // DatabaseManager.Load's converter, which reports that for the cloud's database file.
+        // The drop builds the cloud's database (.pcdb, System.Data.SQLite) beside a cloud node in the project; read back
+        // with the program's own reader, its bounds are those of the file's points.
         [Fact]
-        public void B12_ADroppedXyzFileGoesToThePointCloudDatabaseBuilder()
+        public void B12_ADroppedXyzFileBecomesAPointCloudDatabaseWithItsBounds()
         {
             var f = Xyz(Path.Combine(Dir(), "cloud.xyz"), E0, N0, 20, (i, j) => 4 + 0.1 * i);
             W.Answer("Point Cloud");
             W.Drop(f);
-            string db = Path.Combine(DatabaseManager.GetDatabaseDirForCreation(), "cloud", "cloud.pcdb");
-            W.Until(() => W.Log().Contains("could not open " + db + " with this message: bad parameter or other API misuse") ? "" : null);
+            W.Until(() => DM.getSelectables<DatabasePointcloud>().FirstOrDefault(x => x.GetLabel() == "cloud"));
+            // The octree's nodes, read from the database as the cloud's viewer reads them, once they hold the last row's points.
+            var nodes = W.Until(() =>
+            {
+                var db = DatabaseManager.GetConverter(Path.Combine(DatabaseManager.GetDatabaseDirForCreation(), "cloud"), "cloud", Alvetro.Common.PointCloud.DatabasePipeline.DatabaseState.viewer, out bool ok);
+                int deepest = 0;
+                return ok && db.LoadNodesHierarchy(new Alvetro.Common.PointCloud.OctreeNodeBasic("1") { level = 1 }, 0, ref deepest, out System.Collections.Generic.List<Alvetro.Common.PointCloud.OctreeNodeBasic> n)
+                    && n.Any(x => x.tightBBox.xmax == E0 + 19.5 && x.tightBBox.zmax == 5.9) ? n : null;
+            }, 120);
+            Assert.Equal(E0 + 0.5, nodes.Min(n => n.tightBBox.xmin), 6);
+            Assert.Equal(N0 + 19.5, nodes.Max(n => n.tightBBox.ymax), 6);
+            Assert.Equal(4, nodes.Min(n => n.tightBBox.zmin), 6);
         }
 
         [Fact]

@@ -115,7 +115,7 @@ namespace NaviModel.Pointcloud.Database
             if (viewer != null) return true;
             if (!DatabaseFinished()) return false;
             var db = DatabaseManager.GetConverter(databaseDir, pcName, DatabasePipeline.DatabaseState.viewer, out bool ok);
-            if (!ok || db == null) return false;
+            if (!ok || db == null || !db.LoadMetadataInfo()) return false;
             var newRoot = new OctreeNodeRendering(OctreeNodeBasic.RootNodeName);
             int deepestLevel = 0;
             if (!db.LoadNodesHierarchy(newRoot, 0, ref deepestLevel, out List<OctreeNodeRendering> nodes))
