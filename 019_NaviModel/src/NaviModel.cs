@@ -2189,8 +2189,8 @@ namespace NaviModel
          {
               ActionItems.ActionCollection ac = new ActionItems.ActionCollection(EModel.Name);
               GetActions(ac);
-              // Deduct for the items already handled by ActionItems
-              nIndex = nIndex - ac.Items.Count(x => !(x is ActionItems.ActionSeparator) && x.IsVisible);
+              // Deduct for the items already handled by ActionItems (as the menu shows them: a submenu with no visible item is left out)
+              nIndex = nIndex - ac.Items.Count(x => !(x is ActionItems.ActionSeparator) && x.IsVisible && !(x is ActionItems.ActionCollection c && !c.Items.Any(i => i.IsVisible)));
 
               nIndex = OnAttributeContextMenuCommand( nIndex );
 

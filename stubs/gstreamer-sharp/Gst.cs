@@ -190,7 +190,8 @@ namespace Gst
 
         public override void Dispose()
         {
-            bus?.Dispose();
+            // The bus wrapper holds its own reference, as gstreamer-sharp's do: a thread still popping from it (a bus
+            // loop) keeps it alive, and it is released when that wrapper is collected.
             bus = null;
             base.Dispose();
         }

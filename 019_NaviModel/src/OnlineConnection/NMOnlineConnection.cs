@@ -293,6 +293,7 @@ namespace NaviModel.OnlineConnection
                 string ip = "127.0.0.1" + ":" + 2305;
                 _dataExchangeRemote = EUtil.ParseIPEndPoint(ip);
                 _centerDepthRemote = EUtil.ParseIPEndPoint(_dataExchangeRemote.Address.ToString() + ":" + 2200);
+                _tcpConnectionHandler = _naviScanConnectionHandlerFactory.CreateTcpConnectionHandler(this);
 
                 _globalSingletonWrapper.AddCommandToCmdManager("NS Online Center Depth",
                     wNSOnlineCenterDepth, null, false);

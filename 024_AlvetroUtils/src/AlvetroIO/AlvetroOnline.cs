@@ -469,7 +469,7 @@ namespace Alvetro.Utils.AlvetroIO{
         public event packetDelegate onPacketReceived;
 
         //Maps a packetType to a String 'HMR'
-        public static Dictionary<packetType, string> packageType2HMR;
+        public static Dictionary<packetType, string> packageType2HMR = populatePackageTypeDictionary();
 
         /// <summary>
         /// The code's first letter becomes the request letter and the rest a decimal subtype of one

@@ -1,0 +1,91 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using Alvetro.Utils;
+using NaviModel;
+using Tests.NaviModelProgram;
+using Xunit;
+using static Alvetro.Utils.AlvetroIO.AlvetroOnline;
+
+namespace Tests.JobsA2
+{
+    // F. Geodesy, in the main window behind the licence check.
+    public class GeodesyJobs
+    {
+        // F35: the log command gpggaconvert asks for a log of GPGGA sentences and writes "<file>alvetro" beside it: one
+        // position packet a sentence that its pattern reads, sorted by time, E/N in the project's projection, Z = -depth.
+        // The first commit reads the fields as decimal degrees and puts the latitude field in the longitude slot of
+        // LonLat2EN (its comment says so): a sentence "lat 9, lon 60" lands at lon 9, lat 60.
+        [Fact]
+        public void F35_GpggaConvertWritesThePositionsSortedByTime()
+        {
+            var w = MainWindow.Instance;
+            w.Command("utm 32 n");
+            string fn = Path.Combine(MainWindow.Dir(), "nav.log");
+            File.WriteAllText(fn, "$GPGGA,120002.000,9.0,N,60.0,E,1,08,0.9,25.5,M,46.9,M,,0007*47\n" +
+                "$GPGGA,120001.000,9.0,N,0.0,E,1,08,0.9,12.0,M,46.9,M,,0003*41\n" +
+                "$GPGGA,120003.000,9.0,S,60.0,E,1,08,0.9,30.0,M,46.9,M,,0009*40\n");
+            w.Form.BeginInvoke(new Action(() => MainWindow.DM.OnLogWindowUserCommand("gpggaconvert")));
+            Tests.JobsA.Steps.FileDialog(fn);
+            string text = w.Until(() => File.Exists(fn + "alvetro") && new FileInfo(fn + "alvetro").Length > 0 ? File.ReadAllText(fn + "alvetro") : null);
+            var p = text.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(l => new onlinePacket(l.Trim())).ToList();
+            double V(int i, string k) => double.Parse(p[i].getValue(k), CultureInfo.InvariantCulture);
+            Assert.Equal(2, p.Count);
+            Assert.Equal(new[] { 500000, 0, -12.0 }, new[] { V(0, "E"), V(0, "N"), V(0, "Z") }.Select(v => Math.Round(v, 1)));
+            Assert.Equal(new[] { 500000, 6651411.2, -25.5 }, new[] { V(1, "E"), V(1, "N"), V(1, "Z") }.Select(v => Math.Round(v, 1)));
+            Assert.Equal(new[] { "3", "7" }, p.Select(x => x.getValue("O")));
+        }
+
+        // F34: a user's drop asks, per import, for the source's units and Z convention (Options' "Ask user"): the model
+        // made from the dropped survey file takes them. Here the project is in US survey feet, which the question
+        // offers, and heights: the file's feet become metres and its heights depths.
+        [Fact]
+        public void F34_AUserDropAsksForTheSourceUnitsAndTheModelTakesThem()
+        {
+            var w = MainWindow.Instance;
+            var options = GlobalSingleton.NaviModelOptions.GetGeneralSettings();
+            var before = options.srcImportOptions;
+            options.srcImportOptions = NaviModelOptions.GeneralSettings.sourceImportOptions.AskUser;
+            try
+            {
+                w.Command("setusfeet");
+                string fn = Path.Combine(MainWindow.Dir(), "Feet.xyz");
+                var s = new StringBuilder();
+                for (int i = 0; i < 4; i++)
+                    for (int j = 0; j < 4; j++)
+                        s.AppendFormat(CultureInfo.InvariantCulture, "{0:F1} {1:F1} {2:F1}\n", 1000.0 + 10 * i, 2000.0 + 10 * j, 10.0 + i);
+                File.WriteAllText(fn, s.ToString());
+                w.Answer("Create DTM", "No, create a new model");
+                w.Form.BeginInvoke(new Action(() => MainWindow.DM.OnDragDrop(new[] { fn }, true)));
+                var ask = w.Until(() => Application.OpenForms.OfType<SelroNor.AutoForm>().FirstOrDefault(f => f.Visible && f.Text == "Specify Source Info"));
+                w.Do(() => ((Button)ask.AcceptButton).PerformClick());
+                var idx = w.Dialog<Alvetro.DBIO.IndexDTMWindow>();
+                w.Do(() =>
+                {
+                    idx.Controls.Find("NameTextBox", true)[0].Text = "Feet";
+                    idx.Controls.Find("CellSize_TextBox", true)[0].Text = "10";
+                    ((Button)idx.AcceptButton).PerformClick();
+                });
+                var dtm = w.Until(() => MainWindow.DM.GetSurveyManager(true).getSelectables<DBSurvey>().FirstOrDefault(x =>
+                    Path.GetFileNameWithoutExtension(x.tree?.db?.FileName ?? "") == "Feet" && x.getSelectables<DBSurveyFile>().Count == 1), 180);
+                var box = w.Until(() => { var b = dtm.GetBoundingBox(); return b != null && b.IsValid ? b : null; }, 120);
+                const double ft = 1200.0 / 3937;
+                // The model's cells (10 ft) cover the points, in metres; Z turns sign (the question's "Height" convention).
+                Assert.InRange(1000 * ft - box.xmin / 100, 0, 10 * ft);
+                Assert.InRange(box.xmax / 100 - 1030 * ft, 0, 10 * ft);
+                Assert.InRange(2000 * ft - box.ymin / 100, 0, 10 * ft);
+                Assert.InRange(box.ymax / 100 - 2030 * ft, 0, 10 * ft);
+                Assert.Equal(-13 * ft, box.zmin / 100, 6);
+                Assert.Equal(-10 * ft, box.zmax / 100, 6);
+            }
+            finally
+            {
+                options.srcImportOptions = before;
+                w.Command("setmetric");
+            }
+        }
+    }
+}

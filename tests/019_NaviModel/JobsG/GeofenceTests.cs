@@ -1,0 +1,57 @@
+using System.Linq;
+using Alvetro.Common.MGeometry;
+using NaviModel;
+using NaviModel.Geofences;
+using Newtonsoft.Json.Linq;
+using Tests.NaviModelProgram;
+using Xunit;
+using static Tests.JobsG.Steps;
+
+namespace Tests.JobsG
+{
+    // G38: an exclusion zone around a boundary line ("Add Exclusion Zone" on the selected line), exported as GeoJSON.
+    public class GeofenceTests
+    {
+        [Fact]
+        public void ExclusionZoneAroundALineExportsItsPolygonAsGeoJson()
+        {
+            var lonlat = new[] { (10.70, 59.90), (10.71, 59.90), (10.71, 59.91), (10.70, 59.91) };
+            W.Drop(File("Harbour.gpx", "<gpx>\n<trk>\n<name>Harbour</name>\n<trkseg>\n" +
+                string.Concat(lonlat.Select(p => $"<trkpt lat=\"{p.Item2:F2}\" lon=\"{p.Item1:F2}\"/>\n")) + "</trkseg>\n</trk>\n</gpx>\n"));
+            var line = W.Until(() => MainWindow.DM.getSelectables<EDigitizedLine>().FirstOrDefault(l => l.EModel.Name == "Harbour"));
+            ExclusionZone[] Zones() => W.Do(() => MainWindow.DM.GetManager<GeofencesManager>(false)?.GetChild<ExclusionZonesManager>(false)?
+                .getSelectables<ExclusionZone>().Where(z => z._hostRef == line.GUID).ToArray() ?? new ExclusionZone[0]);
+
+            // Twice: the second zone for the same line is refused (one zone a host), without a word.
+            for (int i = 0; i < 2; i++)
+            {
+                W.Do(() => MainWindow.DM.Select(line));
+                Assert.True(W.Wait(() => MainWindow.DM.GetSelectedItem() == line));
+                W.Form.BeginInvoke(new System.Action(ExclusionZone.AddExclusionZone));
+                var f = Form("Add Exclusion Zone");
+                Assert.Equal("Harbour", W.Do(() => Row(f, "Boundary").Text));
+                W.Do(() => Click(f, "OK"));
+                Assert.True(W.Wait(() => Zones().Length == 1));
+            }
+            var zone = Zones().Single();
+            Assert.Equal(new[] { "Harbour" }, zone.HostNames);
+
+            // The export stops at its feature check; behind it, the program writes the zone's polygon as below.
+            W.Answer();
+            W.Do(() => new GeoJson(line).SaveExclusionZoneAsGeoJSON(DataModel.programFeatures.LineExportGeoJson));
+            Assert.Contains("LineExportGeoJson", W.Message("Missing Program Feature"));
+            var json = JObject.Parse(W.Do(() => GeoJson.GetGeoJsonGeoFenceZoneCoordinatesAsFeatureCollection(zone, GeoJson.geoJsonPolygonType.exclusion)));
+            var feature = json["features"].Single();
+            Assert.Equal("Harbour", (string)feature["properties"]["Name"]);
+            Assert.Equal("Polygon", (string)feature["geometry"]["type"]);
+            var ring = feature["geometry"]["coordinates"][0].Select(c => (x: (double)c[0], y: (double)c[1])).ToList();
+            Assert.Equal(5, ring.Count);
+            Assert.Equal(ring[0], ring[4]);
+            for (int i = 0; i < 4; i++)
+            {
+                Assert.Equal(lonlat[i].Item1, ring[i].x, 6);
+                Assert.Equal(lonlat[i].Item2, ring[i].y, 6);
+            }
+        }
+    }
+}

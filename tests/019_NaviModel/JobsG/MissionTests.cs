@@ -1,0 +1,88 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Alvetro.Utils;
+using NaviModel;
+using NaviModel.MissionPlan;
+using Newtonsoft.Json.Linq;
+using Tests.NaviModelProgram;
+using Xunit;
+using static Tests.JobsG.Steps;
+
+namespace Tests.JobsG
+{
+    // G39: missions.
+    public class MissionTests
+    {
+        // "alvetromissioncontrol" asks the vessel's name and type and adds the vehicle to the mission plan, then a view of
+        // the plan whose window is WPF (it cannot show under Mono: the test takes it out before the window's timer
+        // draws it). The view's header adds a mission; its actions save it as a template (.EM) that loads back as a
+        // new mission, clone it, and export it as GeoJSON with the project's exclusion zones; abort needs the vessel.
+        [Fact]
+        public void MissionControlPlansAVesselsMissionsAndSavesExportsAndClonesThem()
+        {
+            W.Answer("OK");
+            string[] views = null;
+            W.Form.BeginInvoke(new System.Action(() =>
+            {
+                MainWindow.DM.OnLogWindowUserCommand("alvetromissioncontrol");
+                var nodes = MainWindow.DM.GetViews().GetChildren<TreeViewViewNodeBase>().ToList();
+                views = nodes.Select(n => n.EModel.Name).ToArray();
+                nodes.ForEach(n => MainWindow.DM.GetViews().RemoveChild(n, ENMSelectable.RemoveEvents.Silent));
+            }));
+            var f = Form("New Vessel Configuration");
+            W.Do(() => { Row(f, "Vessel Name").Text = "USV 1"; Click(f, "OK"); });
+            var v = W.Until(() => MainWindow.DM.GetManager<MissionPlan>(false)?.GetChildren<MissionVehicle>().FirstOrDefault(x => x.EModel.Name == "USV 1"));
+            Assert.Equal(new[] { "Mission Plan 1" }, W.Until(() => views));
+
+            Act(v, "Add Mission");
+            var m = W.Until(() => v.GetChildren<Mission>().FirstOrDefault(x => x.EModel.Name == "Mission 1"));
+            Act(m, "Clone mission");
+            Assert.Equal(new[] { "Mission 1", "Mission 1 - Clone" }, W.Do(() => v.GetChildren<Mission>().Select(x => x.EModel.Name).ToArray()));
+            Assert.Equal(m.GetType(), W.Do(() => v.GetChildren<Mission>().Last().GetType()));
+
+            string em = Path.Combine(MainWindow.Dir(), "Survey.EM");
+            W.Form.BeginInvoke(new System.Action(() => Act(m, "Save Template")));
+            FileDialog(em);
+            Assert.True(W.Wait(() => System.IO.File.Exists(em) && new FileInfo(em).Length > 0));
+            W.Do(() => v.LoadTemplate(em));
+            Assert.Equal(3, W.Do(() => v.GetChildren<Mission>().Count(x => x.GetType() == m.GetType())));
+
+            string json = Path.Combine(MainWindow.Dir(), "mission.geojson");
+            W.Form.BeginInvoke(new System.Action(() => Act(m, "Export Geojson")));
+            var box = W.Dialog<EditBoxDialog>();
+            W.Do(() => ((Button)box.AcceptButton).PerformClick());
+            FileDialog(json);
+            Assert.True(W.Wait(() => System.IO.File.Exists(json) && new FileInfo(json).Length > 0));
+            var doc = JObject.Parse(System.IO.File.ReadAllText(json));
+            Assert.Equal("Mission 1", (string)doc["properties"]["name"]);
+            int zones = W.Do(() => NaviModel.Geofences.ExclusionZone.GetAllNoGoZonesInProject().Sum(z => z.getPolylineCollectionBoundaryLoops(1).Count));
+            Assert.Equal(zones, doc["features"].Count(x => (string)x["geometry"]["type"] == "Polygon"));
+
+            // Without a vessel link the mission is not ready: abort sends nothing and changes nothing.
+            Act(m, "Abort Mission");
+            Assert.False(W.Do(() => m.ConnectionReady()));
+        }
+
+        [Fact] // SaberTooth mission control needs the MissionPlanner feature (whose dongle check never grants it): refused.
+        public void SaberToothMissionControlStaysRefusedByItsLicenceCheck()
+        {
+            W.Answer();
+            W.Command("sabertoothmissioncontrol");
+            Assert.Contains("\nMissionPlanner\n", W.Message("Missing Program Feature"));
+            Assert.Null(W.Do(() => MainWindow.DM.GetManager<MissionPlan>(false)?.GetChildren<NaviModel.MissionPlan.SaberToothMissionPlan.SaberToothMissionManager>().FirstOrDefault()));
+        }
+
+        /// <summary>Runs a node's action as its view or tree does (its own, header and foot actions, and their sub-menus).</summary>
+        static void Act(ENMSelectable node, string label)
+        {
+            var ac = new NaviModel.ActionItems.ActionCollection("");
+            node.GetActions(ac);
+            if (node is IHeaderActions h) { h.GetHeaderActions(ac); h.GetFootActions(ac); }
+            System.Collections.Generic.IEnumerable<NaviModel.ActionItems.IActionItem> All(NaviModel.ActionItems.ActionCollection c) =>
+                c.Items.SelectMany(i => i is NaviModel.ActionItems.ActionCollection s ? All(s) : new[] { i });
+            var item = All(ac).OfType<NaviModel.ActionItems.ActionItem>().First(i => i.Name == label);
+            W.Do(item.OnClick);
+        }
+    }
+}

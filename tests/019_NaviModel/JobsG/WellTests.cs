@@ -1,0 +1,35 @@
+using System;
+using System.Linq;
+using NaviModel;
+using Tests.NaviModelProgram;
+using Xunit;
+using static Tests.JobsG.Steps;
+
+namespace Tests.JobsG
+{
+    // G42: a dropped .wellpath (head easting, northing and depth, then measured depth, inclination and azimuth records)
+    // becomes a well path whose stations lie along the records' direction (depth growing down); "Create casing section"
+    // spans the whole well.
+    public class WellTests
+    {
+        [Fact]
+        public void DroppedWellPathFollowsItsRecordsAndACasingSpansIt()
+        {
+            W.Drop(File("W1.wellpath", "Position\n1000,2000,50\nMD,I,A\n0,30,90\n100,30,90\n250,30,90\n"));
+            var well = W.Until(() => MainWindow.DM.getSelectables<WellPath>().FirstOrDefault(x => x.EModel.Name == "W1"));
+            var line = W.Do(() => well.absoluteLine.ToList());
+            Assert.Equal(3, line.Count);
+            Assert.Equal((1000.0, 2000.0, 50.0), (line[0].x, line[0].y, line[0].z));
+            double s = Math.Sin(Math.PI / 6), c = Math.Cos(Math.PI / 6);
+            Assert.Equal(1000 + 250 * s, line[2].x, 6);
+            Assert.Equal(2000, line[2].y, 6);
+            Assert.Equal(50 + 250 * c, line[2].z, 6);
+
+            Item(well, "Create casing section");
+            // The window's timer fits the section to the path (the section's class is internal to the program).
+            var casing = W.Until(() => well.m_Children.Cast<object>().FirstOrDefault(x => Field(x, "polyline") != null));
+            Assert.Equal((0.0, 250.0), ((double)Field(casing, "md0"), (double)Field(casing, "md1")));
+            Assert.Equal((50.0, Math.Round(50 + 250 * c, 6)), ((double)Field(casing, "tvd0"), Math.Round((double)Field(casing, "tvd1"), 6)));
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Net.Sockets;
+using Alvetro.Utils.AlvetroIO;
+using NaviModel;
+using SelroNor;
+using Xunit;
+using static Tests.NaviModelProgram.MainWindow;
+
+namespace Tests.JobsO
+{
+    /// <summary>
+    /// Steps of the J58/J61/N67/O68 job tests beside the main window's own: a free port on 127.0.0.1 for a peer the
+    /// test serves, and a peer of that port picked in the program's connect dialog.
+    /// </summary>
+    static class Steps
+    {
+        public static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        /// <summary>
+        /// Clicks a tree node's context item as MainWindow.Context does, but waiting on the window's thread, so that what the
+        /// item raises comes back here (Mono keeps what a BeginInvoke'd call raises to itself).
+        /// </summary>
+        public static Exception ContextNow(ESelectable node, string item) => Record.Exception(() => W.Do(() =>
+        {
+            var menu = (ContextMenuStrip)typeof(TreeViewStrategy).GetMethod("ContextMenuFor", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(W.Form._TreeForm.Tree, new object[] { node });
+            menu.Items.OfType<ToolStripMenuItem>().First(i => i.Text == item).PerformClick();
+        }));
+
+        /// <summary>What the connect dialog's OK does with the server picked: EOnline.ConnectToServer of its announcement.</summary>
+        public static void Connect(int port, string protocol, string name)
+        {
+            var pkt = new AlvetroOnline.onlinePacket('A', 1);
+            pkt.keyVal["PROTOCOL"] = protocol;
+            pkt.keyVal["NAME"] = name;
+            W.Do(() => DM.GetManager<EOnline>(true).ConnectToServer(new AlvetroOnline.searchResult(new IPEndPoint(IPAddress.Loopback, port), pkt)));
+        }
+    }
+}
