@@ -547,8 +547,8 @@ namespace NaviModel
 					intensityHistory = GetHistory(livePointCloudObject.GetColorLink(), _lastTimestamp);
 				}
 				float? intensity = GetIntensity(livePointCloudObject);
-				AddPoint(posData_cm, livePointCloudObject, intensity);
 				_initialPosition ??= posData_cm;
+				AddPoint(posData_cm, livePointCloudObject, intensity);
 				ProcessNewQueue(livePointCloudObject, timeStamp, intensityHistory);
 			}
 			// _lastTimestamp marks the start of the history window for the next event.

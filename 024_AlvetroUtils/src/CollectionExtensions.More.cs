@@ -20,8 +20,8 @@ namespace Alvetro.Utils
         public static bool ContainsIgnoreCase(this string s, string t) => s.IndexOf(t, StringComparison.OrdinalIgnoreCase) >= 0;
         public static bool EndsWithIgnoreCase(this string s, string t) => s.EndsWith(t, StringComparison.OrdinalIgnoreCase);
         public static string RemoveEnding(this string s, string ending) => s.EndsWith(ending) ? s.Substring(0, s.Length - ending.Length) : s;
-        /// <summary>The file name with the extension (".nmc") added unless it already ends with it.</summary>
-        public static string ensureExtension(this string fn, string ext) => fn.EndsWith(ext, StringComparison.OrdinalIgnoreCase) ? fn : fn + ext;
+        /// <summary>The file name with the extension (".nmc", "nmc" or "*.nmc") added unless it already ends with it.</summary>
+        public static string ensureExtension(this string fn, string ext) => EUtil.ensureExtension(fn, ext);
         public static string leftAlign(this string s, int width) => EUtil.leftAlign(s, width);
         public static StreamWriter writeFile(this string fn) => EFile.writeFile(fn);
         public static void showFileReadyMessage(this string fn, string task) => EUtil.showFileReadyMessage(fn, task);

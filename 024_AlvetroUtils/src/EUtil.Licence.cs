@@ -17,6 +17,8 @@ namespace Alvetro.Utils
         /// </summary>
         public static string showOpenFileDialog(string initialFolder, string settingName, string filter)
         {
+            // Some callers give the extension alone (".csv"), which a dialog filter can't be.
+            if (filter != null && !filter.Contains("|")) filter = "(*" + filter + ")|*" + filter;
             using (var dialog = new OpenFileDialog { Filter = filter })
             {
                 string last = Recent.getString("EFile." + settingName, null);

@@ -86,9 +86,11 @@ namespace Alvetro.Common.MGeometry
             return bb;
         }
 
+        /// <summary>The box's diagonal; a box of 2D points only (z empty) gives its XY diagonal.</summary>
         public double Diagonal()
         {
-            return Math.Sqrt(dx * dx + dy * dy + dz * dz);
+            double z = IsValidZ ? dz : 0;
+            return Math.Sqrt(dx * dx + dy * dy + z * z);
         }
 
         public double LongestEdge()
@@ -157,10 +159,13 @@ namespace Alvetro.Common.MGeometry
         }
 
         /// <summary>
-        /// Grows this box to hold bb; an empty bb changes nothing.
+        /// Grows this box to hold bb; an empty or missing bb changes nothing (the 3D model's node boxes
+        /// come as null for nodes without a valid box, E3DModelUtilities.GetHierachyBBoxOfNode).
         /// </summary>
         public void Add(EBoundingBox bb)
         {
+            if (bb == null)
+                return;
             if (bb.IsValidXY)
             {
                 AddXY(bb.xmin, bb.ymin);

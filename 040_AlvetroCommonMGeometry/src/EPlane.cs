@@ -103,9 +103,9 @@ namespace Alvetro.Common.MGeometry
                 A[1, 2] += a * b;
                 A[2, 2] += b * b;
 
-                B.x += fIW * w / w;
-                B.y += a * w / w;
-                B.z += b * w / w;
+                B.x += fIW * p.z / w;
+                B.y += a * p.z / w;
+                B.z += b * p.z / w;
             }
 
             A[1, 0] = A[0, 1];

@@ -344,7 +344,7 @@ namespace Alvetro.Common.MGeometry
         /// <summary>
         /// Angle to the horizontal plane in degrees, 0..90 whether the vector points up or down.
         /// </summary>
-        public double HorizontalAnglePotitive { get { return Math.Abs(pitch()) * 180.0 / Math.PI; } }
+        public double HorizontalAnglePotitive { get { return Math.Abs(pitch()); } }
 
         public double Distance(EVector3D p)
         {
@@ -546,11 +546,12 @@ namespace Alvetro.Common.MGeometry
         }
 
         /// <summary>
-        /// Elevation above the horizontal plane in radians, positive upwards.
+        /// Elevation above the horizontal plane in degrees, positive upwards (as heading() is in degrees; the trencher's
+        /// roll and pitch, its "deg" export columns and ECoordSystem3D take it so).
         /// </summary>
         public double pitch()
         {
-            return Math.Atan2(z, lenXY());
+            return Math.Atan2(z, lenXY()) * 180.0 / Math.PI;
         }
 
         /// <summary>

@@ -64,7 +64,7 @@ namespace SelroNor
             p.cat = category;
             p.name = name;
             p.received = value;
-            p.connected = isConnected();
+            p.connected = isConnected?.Invoke() ?? false; // null: the owner sets each property's connection itself
             properties.Add(p);
         }
 
@@ -74,11 +74,11 @@ namespace SelroNor
         /// <summary>Follows the connection and drops sent values the remote has not answered within timeout_sec.</summary>
         public void onTimer()
         {
-            bool c = isConnected();
+            bool? c = isConnected?.Invoke();
             DateTime now = DateTime.UtcNow;
             foreach (RemoteProperty p in properties)
             {
-                p.connected = c;
+                p.connected = c ?? p.connected;
                 if (p.pending != null && (now - p.sentAt).TotalSeconds > timeout_sec)
                     p.pending = null;
             }

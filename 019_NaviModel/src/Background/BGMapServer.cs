@@ -117,7 +117,10 @@ namespace NaviModel.Background
             if (response == null) return null;
             try
             {
-                return new Bitmap(response);
+                // A web response can't seek, which an image read needs: the tile is read into memory first.
+                var data = new MemoryStream();
+                response.CopyTo(data);
+                return new Bitmap(data);
             }
             catch (ArgumentException)
             {

@@ -22,7 +22,7 @@ namespace NaviModel
             public override string ToString()
             {
                 string name = sur?.EModel.Name ?? "";
-                return geo == null ? name : name + " (" + geo.name() + ")";
+                return geo == null ? name : name + " - " + geo.name();
             }
 
             /// <summary>The name a report gives this surface: the survey's, with the geometry map's when there is one.</summary>

@@ -368,7 +368,9 @@ namespace NaviModel.Pointcloud.Memory
             foreach (var cloud in clouds)
             {
                 var points = (selected ? cloud.getPointsSelected() : cloud.getPointsAll()).Select(p => new EVector3D(p.x, p.y, p.z)).ToList();
-                var tin = TinSurvey.CreateTin(new List<List<EVector3D>>(), points, cloud.GetLabel());
+                // Triangulated from the points alone, as a dropped point file is (a TIN of outlines needs an outline).
+                var tin = new TinSurvey(cloud.GetLabel());
+                tin.LoadPoints(points);
                 if (tin == null)
                 {
                     GlobalSingleton.LogError(task + ": " + cloud.GetLabel() + " could not be triangulated");

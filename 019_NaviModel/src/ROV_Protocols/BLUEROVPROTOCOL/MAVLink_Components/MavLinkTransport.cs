@@ -110,7 +110,9 @@ namespace NaviModel.ROV_Protocols.BLUEROVPROTOCOL.MAVLink_Components
 			udpClient.Client.ReceiveTimeout = 3000;
 			udpClient.Client.SendTimeout = 3000;
 			// The control code and its four-byte zero argument are applied to the socket as they
-			// stand; keep them unless the socket setup is reworked as a whole.
+			// stand; keep them unless the socket setup is reworked as a whole. The code is Windows'
+			// SIO_UDP_CONNRESET, which other systems' sockets do not have.
+			if (Environment.OSVersion.Platform == PlatformID.Win32NT)
 			udpClient.Client.IOControl(
 				(IOControlCode)(-1744830452),
 				new byte[4],
@@ -446,6 +448,9 @@ namespace NaviModel.ROV_Protocols.BLUEROVPROTOCOL.MAVLink_Components
 			isInitialized = false;
 			try
 			{
+				// What was queued before (the vehicle's clean-up: disarm, servo functions) goes out
+				// before the sender stops.
+				for (int i = 0; i < 50 && Connected && outgoingMessageQueue.Any(); i++) Thread.Sleep(10);
 				// The signals are set after Cancel, so every blocked loop wakes, sees cancellation
 				// and exits. Close also ends a blocking Receive.
 				cancelSource?.Cancel();

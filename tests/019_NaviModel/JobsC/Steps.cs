@@ -1,0 +1,101 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using Alvetro.Common.MGeometry;
+using Alvetro.DBIO;
+using NaviModel;
+using Tests.NaviModelProgram;
+
+namespace Tests.JobsC
+{
+    /// <summary>
+    /// Steps of the C job tests beside the main window's own: survey files on a 1 m grid, a terrain model made from them
+    /// by a drop ("Create DTM"), a boundary line dropped as a GPX track, a save dialog answered, and a call into a method
+    /// the program runs after a check or a click (by reflection where it is not public).
+    /// </summary>
+    static class Steps
+    {
+        public static MainWindow W => MainWindow.Instance;
+        public const double E0 = 500000, N0 = 6200000;
+        static readonly CultureInfo C = CultureInfo.InvariantCulture;
+
+        /// <summary>
+        /// An "E N Z" file of w x h soundings at the centres of 1 m cells from (E0 + e, N0), z = z(i, j) (none where NaN);
+        /// with intensities an "E N Z I" file (.xyzi).
+        /// </summary>
+        public static string Xyz(string name, double e, int w, int h, Func<int, int, double> z, Func<int, int, double> intensity = null)
+        {
+            var s = new StringBuilder();
+            for (int i = 0; i < w; i++)
+                for (int j = 0; j < h; j++)
+                    if (!double.IsNaN(z(i, j)))
+                        s.AppendFormat(C, "{0:F2} {1:F2} {2:F3}{3}\n", E0 + e + i + 0.5, N0 + j + 0.5, z(i, j), intensity == null ? "" : " " + intensity(i, j).ToString(C));
+            string fn = Path.Combine(MainWindow.Dir(), name + (intensity == null ? ".xyz" : ".xyzi"));
+            File.WriteAllText(fn, s.ToString());
+            return fn;
+        }
+
+        /// <summary>Drops the files, takes "Create DTM" (one new model of 1 m cells, named name), waits until it holds them.</summary>
+        public static DBSurvey Dtm(string name, params string[] files)
+        {
+            W.Answer("Create DTM", "Just one model", "No, create a new model");
+            W.Drop(files);
+            var f = W.Dialog<IndexDTMWindow>();
+            W.Do(() =>
+            {
+                f.Controls.Find("NameTextBox", true)[0].Text = name;
+                f.Controls.Find("CellSize_TextBox", true)[0].Text = "1";
+                ((Button)f.AcceptButton).PerformClick();
+            });
+            return W.Until(() => MainWindow.DM.GetSurveyManager(true).getSelectables<DBSurvey>().FirstOrDefault(s =>
+                Path.GetFileNameWithoutExtension(s.tree?.db?.FileName ?? "") == name && s.getSelectables<DBSurveyFile>().Count == files.Length), 180);
+        }
+
+        /// <summary>A GPX track through the (E0 + e, N0 + n) points, dropped; the line the program makes of it.</summary>
+        public static EDigitizedLine Line(string name, params (double e, double n)[] points)
+        {
+            var s = new StringBuilder("<gpx>\n<trk>\n<name>" + name + "</name>\n<trkseg>\n");
+            foreach (var (e, n) in points)
+            {
+                var ll = W.Do(() => MainWindow.DM.GetGeodesy().EN2LonLat_deg(new EVector2D(E0 + e, N0 + n)));
+                s.AppendFormat(C, "<trkpt lat=\"{0:R}\" lon=\"{1:R}\"/>\n", ll.y, ll.x);
+            }
+            string fn = Path.Combine(MainWindow.Dir(), name + ".gpx");
+            File.WriteAllText(fn, s + "</trkseg>\n</trk>\n</gpx>\n");
+            W.Drop(fn);
+            return W.Until(() => MainWindow.DM.getSelectables<EDigitizedLine>().FirstOrDefault(l => l.EModel.Name == name));
+        }
+
+        /// <summary>The save/open file dialog, once it shows, answered with the path typed into its name box and its button.</summary>
+        public static void FileDialog(string path)
+        {
+            var form = W.Until(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "DialogForm"));
+            W.Do(() =>
+            {
+                var controls = MainWindow.All(form).ToList();
+                controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                controls.OfType<Button>().First(b => b.Text.Replace("&", "") == "Open" || b.Text.Replace("&", "") == "Save").PerformClick();
+            });
+        }
+
+        /// <summary>Calls the (non-public) method of the object (a Type for a static one) on the window's thread.</summary>
+        public static object Call(object o, string method, params object[] args)
+        {
+            var t = o as Type ?? o.GetType();
+            var m = t.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
+                .First(x => x.Name == method && x.GetParameters().Length == args.Length);
+            return W.Do(() => m.Invoke(o is Type ? null : o, args));
+        }
+
+        /// <summary>Starts the (non-public) method of the object on the window's thread, not waiting (it may open dialogs).</summary>
+        public static void Start(object o, string method, params object[] args) =>
+            W.Form.BeginInvoke(new Action(() => o.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args)));
+
+        /// <summary>A type of the program's assembly by its full name (for its internal classes).</summary>
+        public static Type Type(string name) => typeof(DataModel).Assembly.GetType(name, true);
+    }
+}

@@ -1,0 +1,79 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Alvetro.Common.DTM.Maps;
+using NaviModel;
+using NaviModel.ProjectTree;
+using Tests.NaviModelProgram;
+using Xunit;
+using static Tests.JobsC.Steps;
+
+namespace Tests.JobsC
+{
+    // Job C19: difference models and volumes of two overlapping terrain models, a (8 x 8 cells at 10 m) and b (8 x 8
+    // cells at 13 m, from a's fifth column): they overlap in 4 x 8 cells, where b lies 3 m below a.
+    public class VolumeTests
+    {
+        static readonly Lazy<(DBSurvey a, DBSurvey b)> Models = new Lazy<(DBSurvey, DBSurvey)>(() =>
+            (Dtm("a", Xyz("a", 0, 8, 8, (i, j) => 10)), Dtm("b", Xyz("b", 4, 8, 8, (i, j) => 13))));
+
+        // The models' "DTM calculation..." (DM.onCreateDifferenceModel, which the DTM folder's item runs; building that
+        // folder's menu blocks the window's thread under Mono): its window offers two Average surfaces, a's and b's are picked; the
+        // new model, saved where the dialog says and loaded, holds a - b where both have soundings, nothing elsewhere.
+        [Fact]
+        public void C19_TheDifferenceModelHoldsTheDepthDifferenceWhereTheModelsOverlap()
+        {
+            var (a, b) = Models.Value;
+            W.Answer("Load DTM");
+            W.Form.BeginInvoke(new Action(() => MainWindow.DM.onCreateDifferenceModel()));
+            var f = W.Dialog<DifferenceModelForm>();
+            Assert.True(W.Do(() => new[] { "Survey 1", "Survey 2" }.All(n => ((ComboBox)f.Controls.Find(n, true)[0]).SelectedItem != null)));
+            W.Do(() =>
+            {
+                foreach (var (box, s) in new[] { ("Survey 1", a), ("Survey 2", b) })
+                {
+                    var c = (ComboBox)f.Controls.Find(box, true)[0];
+                    c.SelectedItem = c.Items.Cast<DBSurvey.DBGeo>().First(g => g.sur == s && g.geo.name() == "Average");
+                }
+                ((Button)f.AcceptButton).PerformClick();
+            });
+            Assert.Equal(new[] { a, b }, W.Do(() => new[] { f.db1.sur, f.db2.sur }));
+            string fn = Path.Combine(MainWindow.Dir(), "ab.db");
+            FileDialog(fn);
+            var d = W.Until(() => MainWindow.DM.getSelectables<DBSurvey>().FirstOrDefault(s => s.tree?.db?.FileName == fn), 120);
+            Assert.Equal(-300, W.Do(() => d.GetDTMZ((E0 + 5.5) * 100, (N0 + 2.5) * 100)), 0);
+            Assert.Equal(-300, W.Do(() => d.GetDTMZ((E0 + 7.5) * 100, (N0 + 7.5) * 100)), 0);
+            Assert.Equal(int.MinValue, W.Do(() => d.GetDTMZ((E0 + 1.5) * 100, (N0 + 2.5) * 100)));
+        }
+
+        // (The boundary comes from latitudes and longitudes, to about a millimetre.) The volume report's calculation (GenerateVolumeReport.Report, after its VolumeCalculation check): between a's
+        // Average and b's inside a 2 x 4 m boundary in the overlap, b lies 3 m below a over 8 m²: 24 m³, nothing above.
+        [Fact]
+        public void C19_TheVolumeBetweenTheModelsInABoundaryIsTheBoxBetweenThem()
+        {
+            var (a, b) = Models.Value;
+            var line = Line("Box", (5, 2), (7, 2), (7, 6), (5, 6), (5, 2));
+            var report = Type("NaviModel.GenerateVolumeReport");
+            var boundary = Call(report, "getBoundary", line);
+            DBSurvey.DBGeo Average(DBSurvey s) => W.Do(() => new DBSurvey.DBGeo(s, GeometryMapDisplayer.getDisplayers(s.tree.db).First(g => g.name() == "Average")));
+            var r = (VolumeReportResult)Call(report, "GetVolDifInfo", W.Do(() => new VolumeReportOptions()), Average(a), Average(b), boundary, null, new VolumeReportResult());
+            Assert.Equal(24, r.vAbove, 1);
+            Assert.Equal(8, r.aAbove, 1);
+            Assert.Equal(0, r.vBelow + r.aBelow);
+        }
+
+        // The boundary's "Calculate Volume..." needs VolumeCalculation, which the licence table does not grant: the
+        // action says so and calculates nothing.
+        [Fact]
+        public void C19_VolumeInABoundaryStopsAtItsFeatureCheck()
+        {
+            var line = Line("Fence", (1, 1), (3, 1), (3, 3), (1, 1));
+            W.Answer();
+            var pcp = W.Do(() => new PolylineCollectionParameters(PolylineCollectionParameters.polylineTask.collectCapabilities, line));
+            W.Do(() => { line.getPolylineCollection(pcp); pcp.onCalculateVolumeInBoundary(); });
+            Assert.Contains("\nVolumeCalculation\n", W.Message("Missing Program Feature"));
+            Assert.DoesNotContain(W.Recent, m => m.StartsWith("Calculate Volume") || m.StartsWith("Volume"));
+        }
+    }
+}

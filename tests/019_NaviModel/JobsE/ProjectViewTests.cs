@@ -1,0 +1,75 @@
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Alvetro.Common.MGeometry;
+using NaviModel;
+using NaviModel.ProjectTree;
+using Tests.NaviModelProgram;
+using Xunit;
+
+namespace Tests.JobsE
+{
+    // E32 camera paths and fly-through recording; E33 extra views.
+    public class ProjectViewTests
+    {
+        // The project's "New Bulls eye View" adds the view; its range and bearing rows (45 m at 90°, of 90 m full
+        // scale) put the target dot halfway out on the starboard axis, right of the centre.
+        [Fact]
+        public void BullsEyeViewDrawsTheTargetAtTheRangeAndBearingGiven()
+        {
+            var w = Steps.W;
+            // What the project's "New Bulls eye View" item runs (its menu index shifts here with the licence-hidden items).
+            w.Form.BeginInvoke(new System.Action(() => typeof(EProject).GetMethod("onNewBullsEyeView", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(MainWindow.DM.GetProjectManager(), null)));
+            var node = w.Until(() => MainWindow.DM.GetViews().getSelectables<BullsEyeWindowNode>().LastOrDefault());
+            Steps.Property(node, "Range", "45");
+            Steps.Property(node, "Bearing", "90");
+            var (bmp, c) = w.Do(() =>
+            {
+                var f = node.getForm();
+                var b = new Bitmap(f.ClientSize.Width, f.ClientSize.Height);
+                using (var g = Graphics.FromImage(b))
+                    typeof(Control).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { new PaintEventArgs(g, f.ClientRectangle) });
+                return (b, f.ClientSize);
+            });
+            double r = (System.Math.Min(c.Width, c.Height) / 2.0 - 20) / 2;
+            Assert.Equal(Color.Yellow.ToArgb(), bmp.GetPixel((int)(c.Width / 2.0 + r), c.Height / 2).ToArgb());
+            Assert.NotEqual(Color.Yellow.ToArgb(), bmp.GetPixel((int)(c.Width / 2.0 - r), c.Height / 2).ToArgb());
+        }
+
+        // "Add Camera Key" keeps the view's camera as a key frame with its thumbnail; "Record fly-through..." refuses
+        // one key frame, and with two sets the camera to the first and stops at the FFmpeg check (no ffmpeg.exe in
+        // the install folder: the recorder is an outside program).
+        [Fact]
+        public void CameraKeysKeepTheViewsAndTheFlyThroughRunsToTheFfmpegCheck()
+        {
+            var w = Steps.W;
+            var targets = new[] { new EVector3D(100000, 200000, 0), new EVector3D(150000, 260000, -500) };
+            w.Answer("Only 3D Window", "Continue anyway", "GO", "OK");
+            for (int i = 0; i < 2; i++)
+            {
+                w.Do(() => GlobalSingleton.glp.Camera.SetupCamera(targets[i], targets[i] + new EVector3D(0, -3000, 4000)));
+                w.Menu("AddCameraKey");
+                var manager = w.Until(() => MainWindow.DM.GetCameraPathManager(false)?.getSelectables<ECameraKeyFrame>().Count == i + 1 ? MainWindow.DM.GetCameraPathManager(false) : null);
+                if (i == 0)
+                {
+                    Steps.Command(manager, "Record fly-through...");
+                    Assert.Contains("No key frames", w.Message("Record fly-through"));
+                }
+            }
+            var cpm = w.Do(() => MainWindow.DM.GetCameraPathManager(false));
+            var keys = w.Do(() => cpm.getSelectables<ECameraKeyFrame>());
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.Equal(targets[i].x, keys[i].target.x, 3);
+                Assert.Equal(targets[i].y, keys[i].target.y, 3);
+                Assert.Equal(targets[i].y - 3000, keys[i].position.y, 3);
+                Assert.StartsWith("POI_00" + (i + 1) + "_", w.Do(() => keys[i].EModel.Name));
+            }
+            w.Do(() => GlobalSingleton.glp.Camera.SetupCamera(new EVector3D(0, 0, 0), new EVector3D(0, -1000, 1000)));
+            Steps.Command(cpm, "Record fly-through...");
+            Assert.Contains("FFmpeg not found", w.Message("Start Recording"));
+            Assert.Equal(targets[0].x, w.Do(() => GlobalSingleton.glp.Camera.TargetENZ_cm.x), 3);
+        }
+    }
+}

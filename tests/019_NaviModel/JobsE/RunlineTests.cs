@@ -1,0 +1,91 @@
+using System.Linq;
+using NaviModel;
+using Alvetro.Common.MGeometry;
+using NaviModel.Runline;
+using Tests.NaviModelProgram;
+using Xunit;
+
+namespace Tests.JobsE
+{
+    // G36: runline files loaded as a drop loads them behind its LoadRunline check (the refusal itself is JobsD's), and
+    // the runline tools of a line's context (hidden by the General feature check, run as their click runs them).
+    public class RunlineTests
+    {
+        [Fact]
+        public void RlnAndRlxFilesBecomeRunlinesWithTheirPointsAndAnEmptyFileAddsNothing()
+        {
+            string dir = Tests.NaviModelProgram.MainWindow.Dir();
+            string rln = Steps.File(dir, "Survey.rln", "\"L1\"\n1000.0,2000.0,0.0\n1100.0,2000.0,0.1\n1100.0,2100.0,0.2\n\"L2\"\n1000.0,2050.0,0.0\n1200.0,2050.0,0.2\n");
+            string rlx = Steps.File(dir, "Route.rlx", "\"R1\"; 65; 0; \"Meter\"\n2000; 3000; 2200; 3000; 0; 0.2; 0; 1; 64\n2200; 3000; 2200; 3100; 0.2; 0.3; 0; 1; 64\n");
+            string empty = Steps.File(dir, "Empty.rln", "");
+            var loaded = Steps.LoadRunlines(rln, rlx, empty);
+            Assert.Equal(2, loaded.Count);
+            var lines = Steps.W.Do(() => loaded.SelectMany(c => c.getSelectables<NMRunline>()).ToList());
+            Assert.Equal(new[] { "L1", "L2", "R1" }, Steps.W.Do(() => lines.Select(l => l.EModel.Name).ToArray()));
+            Assert.Equal(new[] { (1000.0, 2000.0, 0.0), (1100.0, 2000.0, 0.1), (1100.0, 2100.0, 0.2) }, Steps.Points(lines[0]));
+            Assert.Equal(new[] { (1000.0, 2050.0, 0.0), (1200.0, 2050.0, 0.2) }, Steps.Points(lines[1]));
+            Assert.Equal(new[] { (2000.0, 3000.0, 0.0), (2200.0, 3000.0, 0.2), (2200.0, 3100.0, 0.3) }, Steps.Points(lines[2]));
+        }
+
+        // "Create Parallel Lines..." (1 left, 1 right, 25 m apart) puts a line 25 m to each side; "Create Perpendicular
+        // Lines..." (40 m wide, every 100 m) puts 40 m cross lines across it every 100 m from its start (0, 100, 200 m
+        // of 300 m: Geometry.CreatePerpendicularLines stops before the end).
+        [Fact]
+        public void ParallelAndCrossLinesLieAtTheOffsetsGiven()
+        {
+            string rlx = Steps.File(Tests.NaviModelProgram.MainWindow.Dir(), "Ref.rlx", "\"P1\"; 65; 0; \"Meter\"\n5000; 6000; 5300; 6000; 0; 0.3; 0; 1; 64\n");
+            var container = Steps.LoadRunlines(rlx).Single();
+            var line = Steps.W.Do(() => container.getSelectables<NMRunline>().Single());
+
+            var parallel = Steps.Action(line, "Line", "Create Parallel Lines...");
+            Assert.False(parallel.IsVisible);
+            Steps.Click(parallel);
+            Steps.Fill("Create parallel lines", ("Lines to the left", "1"), ("Lines to the right", "1"), ("Line Space", "25"));
+            Assert.True(Steps.W.Wait(() => container.getSelectables<NMRunline>().Count == 3));
+            var lines = Steps.W.Do(() => container.getSelectables<NMRunline>().ToList());
+            Assert.Same(line, lines[1]);
+            foreach (var (l, y) in new[] { (lines[0], 6025.0), (lines[2], 5975.0) })
+                Assert.Equal(new[] { (5000.0, y), (5300.0, y) }, Steps.Points(l).Select(p => (System.Math.Round(p.x, 6), System.Math.Round(p.y, 6))));
+
+            Steps.Click(Steps.Action(line, "Line", "Create Perpendicular Lines..."));
+            Steps.Fill("Create Cross Lines", ("Width of cross lines", "40"), ("Distance between cross lines", "100"));
+            Assert.True(Steps.W.Wait(() => container.getSelectables<NMRunline>().Count(l => l.TypeIsCrossLine()) == 3));
+            var cross = Steps.W.Do(() => container.getSelectables<NMRunline>().Where(l => l.TypeIsCrossLine()).ToList());
+            for (int i = 0; i < 3; i++)
+            {
+                var p = Steps.Points(cross[i]);
+                Assert.All(p, q => Assert.Equal(5000.0 + 100 * i, q.x, 6));
+                Assert.Equal(40.0, System.Math.Abs(p[1].y - p[0].y), 6);
+                Assert.Equal(6000.0, (p[0].y + p[1].y) / 2, 6);
+            }
+        }
+
+        // A boundary's "Clip Lines to Boundary..." cuts a runline that crosses it at its edges; "Extend Lines to
+        // Boundary..." carries a runline inside it out to its edges. The form lists (and ticks) every line, the runline
+        // folders too; the test ticks only the one line (the clip pairs its results with the ticked lines by index).
+        [Fact]
+        public void ClipAndExtendBringRunlinesToTheBoundarysEdges()
+        {
+            var w = Steps.W;
+            string dir = Tests.NaviModelProgram.MainWindow.Dir();
+            var c1 = Steps.LoadRunlines(Steps.File(dir, "Clip.rlx", "\"C1\"; 65; 0; \"Meter\"\n9000; 9000; 9400; 9000; 0; 0.4; 0; 1; 64\n")).Single();
+            var e1 = Steps.LoadRunlines(Steps.File(dir, "Extend.rlx", "\"E1\"; 65; 0; \"Meter\"\n9150; 9050; 9250; 9050; 0; 0.1; 0; 1; 64\n")).Single();
+            var box = new[] { (9100, 8900), (9300, 8900), (9300, 9100), (9100, 9100), (9100, 8900) }.Select(p => new EVector3D(p.Item1, p.Item2, 0)).ToList();
+            w.Do(() => MainWindow.DM.addDigitizedLine(box, "Box"));
+            var boundary = w.Do(() => MainWindow.DM.getSelectables<EDigitizedLine>().Last(l => l.EModel.Name == "Box"));
+            NMRunline Line(NMRunlineContainer c) => w.Do(() => c.getSelectables<NMRunline>().Single());
+
+            Steps.Click(Steps.Action(boundary, "Boundary", "Clip Lines to Boundary..."));
+            Steps.Pick("Clip To Boundary", "Clip.rlx : C1");
+            Assert.True(w.Wait(() => Line(c1).getPoints().First().x > 9050));
+            Assert.Equal(new[] { (9100.0, 9000.0), (9300.0, 9000.0) }, Steps.Points(Line(c1)).Select(p => (System.Math.Round(p.x, 6), System.Math.Round(p.y, 6))));
+
+            Steps.Click(Steps.Action(boundary, "Boundary", "Extend Lines to Boundary..."));
+            Steps.Pick("Extend To Boundary", "Extend.rlx : E1");
+            Assert.True(w.Wait(() => Line(e1).getPoints().First().x < 9140));
+            var e = Steps.Points(Line(e1));
+            Assert.Equal((9100.0, 9050.0), (System.Math.Round(e.First().x, 6), System.Math.Round(e.First().y, 6)));
+            Assert.Equal((9300.0, 9050.0), (System.Math.Round(e.Last().x, 6), System.Math.Round(e.Last().y, 6)));
+        }
+    }
+}

@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using NaviModel;
+using NaviModel.ActionItems;
+using NaviModel.ProjectTree;
+using NaviModel.Runline;
+using SelroNor;
+using Tests.NaviModelProgram;
+using Xunit;
+
+namespace Tests.JobsE
+{
+    // Shared steps of the D29/D30/E32/E33/G36 job tests (beyond MainWindow's): runline files loaded as the drop's
+    // "Load Runline" option loads them once its feature check passes, a node's context action as GetActions builds it
+    // (its item hidden by the General feature check), and an AutoForm filled by its row labels and closed with OK.
+    static class Steps
+    {
+        public static MainWindow W
+        {
+            get { var w = MainWindow.Instance; Assert.Null(w.Failure); return w; }
+        }
+
+        public static string File(string dir, string name, string text)
+        {
+            string fn = Path.Combine(dir, name);
+            System.IO.File.WriteAllText(fn, text);
+            return fn;
+        }
+
+        /// <summary>What a drop of the files runs behind RunlineManager's LoadRunline check: its RunlineOption.</summary>
+        public static List<NMRunlineContainer> LoadRunlines(params string[] files) => W.Do(() =>
+        {
+            var before = MainWindow.DM.getSelectables<NMRunlineContainer>();
+            var option = typeof(RunlineManager).GetNestedType("RunlineOption", BindingFlags.NonPublic);
+            ((DropGeneration2_jek.DropOption)Activator.CreateInstance(option, new List<string>(files))).executeOption();
+            return MainWindow.DM.getSelectables<NMRunlineContainer>().Except(before).ToList();
+        });
+
+        /// <summary>The node's context action by its path of collection names, as the tree's menu gets it.</summary>
+        public static ActionItem Action(ENMSelectable node, params string[] path) => W.Do(() =>
+        {
+            var ac = new ActionCollection("");
+            node.GetActions(ac);
+            foreach (var name in path.Take(path.Length - 1))
+                ac = ac.Items.OfType<ActionCollection>().First(c => c.Name == name);
+            return ac.Items.OfType<ActionItem>().First(a => a.Name == path.Last());
+        });
+
+        /// <summary>Runs the item's click as its menu item does, not waiting (it opens dialogs).</summary>
+        public static void Click(ActionItem a) => W.Form.BeginInvoke(a.OnClick);
+
+        /// <summary>The AutoForm with this caption, once it shows: rows set by label, then its OK pressed.</summary>
+        public static void Fill(string caption, params (string label, string text)[] rows)
+        {
+            var f = W.Until(() => Application.OpenForms.OfType<AutoForm>().FirstOrDefault(x => x.Visible && x.Text == caption));
+            W.Do(() =>
+            {
+                foreach (var (label, text) in rows)
+                {
+                    var editor = SelroNorUi.AutoFormTests.Rows(f).First(r => r.label != null && r.label.StartsWith(label)).editor;
+                    if (editor is CheckBox c) c.Checked = text == "true";
+                    else editor.Text = text;
+                }
+                MainWindow.All(f).OfType<Button>().First(b => b.Text == "OK").PerformClick();
+            });
+        }
+
+        /// <summary>
+        /// Clicks the node's top-level context item with this text as the project tree does (TreeViewStrategy's menu:
+        /// OnContextMenuCommand with its index among the entries that are not separators), not waiting. The licence
+        /// stand-in hides every item of the "External references" sub-menu, which then does not show but is still
+        /// counted by ENMSelectable.OnContextMenuCommand; the index is given as it is with a licence (shown in full).
+        /// </summary>
+        public static void Command(ENMSelectable node, string text) => W.Form.BeginInvoke(new Action(() =>
+        {
+            var menu = new ContextMenuStrip();
+            TreeViewStrategy.FetchContextMenuItems(node, menu);
+            var items = menu.Items.Cast<ToolStripItem>().Where(i => !(i is ToolStripSeparator)).ToList();
+            var ac = new ActionCollection("");
+            node.GetActions(ac);
+            var shown = new ContextMenuStrip();
+            ActionItemToFormsContextMenu.AppendMenuItems(shown.Items, ac);
+            int hidden = ac.Items.Count(x => !(x is ActionSeparator) && x.IsVisible) - shown.Items.OfType<ToolStripMenuItem>().Count();
+            node.OnContextMenuCommand(items.FindIndex(i => i.Text == text) + hidden);
+        }));
+
+        /// <summary>Sets the node's property row (by the start of its label) as the property grid sets it.</summary>
+        public static void Property(ENMSelectable node, string label, string text) => W.Do(() =>
+        {
+            var dgc = new dynamicGridContent();
+            node.GetDynamicGrid(dgc);
+            var row = ((System.ComponentModel.ICustomTypeDescriptor)dgc).GetProperties().Cast<System.ComponentModel.PropertyDescriptor>()
+                .First(p => p.DisplayName.StartsWith(label));
+            row.SetValue(dgc, text);
+        });
+
+        /// <summary>The AutoForm with this caption, once it shows: of its check-list rows only the one named ticked, then OK.</summary>
+        public static void Pick(string caption, string item)
+        {
+            var f = W.Until(() => Application.OpenForms.OfType<AutoForm>().FirstOrDefault(x => x.Visible && x.Text == caption));
+            W.Do(() =>
+            {
+                foreach (var (label, editor) in SelroNorUi.AutoFormTests.Rows(f))
+                    if (editor is CheckBox c && label != null && label.Contains(" : "))
+                        c.Checked = label == item;
+                MainWindow.All(f).OfType<Button>().First(b => b.Text == "OK").PerformClick();
+            });
+        }
+
+        public static (double x, double y, double kp)[] Points(NMRunline r) =>
+            W.Do(() => r.getPoints().Select(p => (p.x, p.y, p.KP)).ToArray());
+    }
+}
