@@ -170,6 +170,18 @@ namespace Tests.NaviModelProgram
         /// <summary>The open dialog of type T, once it shows.</summary>
         public T Dialog<T>() where T : System.Windows.Forms.Form => Until(() => Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible));
 
+        /// <summary>The open/save file dialog, once it shows, answered with the path typed into its name box and its button.</summary>
+        public void FileDialog(string path)
+        {
+            var form = Until(() => Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "DialogForm"));
+            Do(() =>
+            {
+                var controls = All(form).ToList();
+                controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                controls.OfType<Button>().First(b => b.Text.Replace("&", "") == "Open" || b.Text.Replace("&", "") == "Save").PerformClick();
+            });
+        }
+
         /// <summary>What the log window shows.</summary>
         public string Log() => Do(() => Form._LogWindow.Controls.OfType<RichTextBox>().First().Text);
 

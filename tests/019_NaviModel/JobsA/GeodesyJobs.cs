@@ -44,7 +44,7 @@ namespace Tests.JobsA
             string fn = Path.Combine(Dir(), "points.llz");
             File.WriteAllText(fn, "lon lat h\n9 60 -12.5\n9 0 -3\n");
             W.Menu("LLZXYZConverter");
-            FileDialog(fn);
+            W.FileDialog(fn);
             Assert.StartsWith("LLZ => XYZ: Files converted", W.Message("LLZ => XYZ"));
             var rows = File.ReadAllLines(fn + ".xyz").Select(l => l.Split(',').Select(double.Parse).ToArray()).ToList();
             Assert.Equal(2, rows.Count);

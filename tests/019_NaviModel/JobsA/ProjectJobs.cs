@@ -67,7 +67,7 @@ namespace Tests.JobsA
 
             W.Command("setmetric");
             W.Menu("openToolStripButton");
-            FileDialog(nmp);
+            W.FileDialog(nmp);
             W.Until(() => W.Do(() => DM.projectSettings.unitSettings._xyUnit) == UnitScheme.LengthUnits.USSurveyFeet ? nmp : null);
             Assert.Equal(nmp, W.Do(() => DM._ProjectFilePath));
             Assert.Equal(tree, W.Do(() => Labels()));
@@ -92,7 +92,7 @@ namespace Tests.JobsA
             string zip = Path.Combine(Dir(), "Bundle.zip");
             W.Menu("CreateProjectBundle");
             Ok<CheckBoxWindow>();
-            FileDialog(zip);
+            W.FileDialog(zip);
             string text = W.Until(() => File.Exists(zip) ? Encoding.ASCII.GetString(File.ReadAllBytes(zip)) : null);
             Assert.Contains("ProjectSettings.xml", text);
             Assert.Contains("Layout.Config", text);

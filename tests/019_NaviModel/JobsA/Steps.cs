@@ -23,18 +23,6 @@ namespace Tests.JobsA
             return f;
         }
 
-        /// <summary>The open/save file dialog, once it shows, answered with the path typed into its name box and its button.</summary>
-        public static void FileDialog(string path)
-        {
-            var form = W.Until(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "DialogForm"));
-            W.Do(() =>
-            {
-                var controls = All(form).ToList();
-                controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
-                controls.OfType<Button>().First(b => b.Text.Replace("&", "") == "Open" || b.Text.Replace("&", "") == "Save").PerformClick();
-            });
-        }
-
         /// <summary>The texts of the labels of the open form of type T, once it shows; then closed.</summary>
         public static string[] Texts<T>() where T : Form
         {

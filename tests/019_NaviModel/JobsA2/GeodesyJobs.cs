@@ -29,7 +29,7 @@ namespace Tests.JobsA2
                 "$GPGGA,120001.000,9.0,N,0.0,E,1,08,0.9,12.0,M,46.9,M,,0003*41\n" +
                 "$GPGGA,120003.000,9.0,S,60.0,E,1,08,0.9,30.0,M,46.9,M,,0009*40\n");
             w.Form.BeginInvoke(new Action(() => MainWindow.DM.OnLogWindowUserCommand("gpggaconvert")));
-            Tests.JobsA.Steps.FileDialog(fn);
+            w.FileDialog(fn);
             string text = w.Until(() => File.Exists(fn + "alvetro") && new FileInfo(fn + "alvetro").Length > 0 ? File.ReadAllText(fn + "alvetro") : null);
             var p = text.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(l => new onlinePacket(l.Trim())).ToList();
             double V(int i, string k) => double.Parse(p[i].getValue(k), CultureInfo.InvariantCulture);

@@ -20,7 +20,7 @@ namespace Tests.JobsB2
     {
         static MemoryPointCloud Cloud(string name)
         {
-            var s = CreateDtm(name, "1", Xyz(Path.Combine(Dir(), name + ".xyz"), E0, N0, 6, (i, j) => 10 + 0.1 * i));
+            var s = JobsB.Job.CreateDtm(name, "1", JobsB.Job.Xyz(Path.Combine(Dir(), name + ".xyz"), E0, N0, 6, (i, j) => 10 + 0.1 * i));
             W.Do(() => DM.GetManager<NaviModel.ProjectTree.PointCloudManager>(true));
             W.Answer("Entire Model");
             W.Context(s, "Create point cloud...");

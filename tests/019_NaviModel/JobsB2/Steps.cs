@@ -19,33 +19,6 @@ namespace Tests.JobsB2
     {
         public const double E0 = 1000, N0 = 2000;
 
-        /// <summary>An "E N Z" file of n x n points, 1 m apart from (e0, n0) at cell centres, z = z(i, j).</summary>
-        public static string Xyz(string path, double e0, double n0, int n, Func<int, int, double> z)
-        {
-            var s = new StringBuilder();
-            for (int i = 0; i < n; i++)
-                for (int j = 0; j < n; j++)
-                    s.AppendFormat(CultureInfo.InvariantCulture, "{0:F2} {1:F2} {2:F2}\n", e0 + i + 0.5, n0 + j + 0.5, z(i, j));
-            File.WriteAllText(path, s.ToString());
-            return path;
-        }
-
-        /// <summary>Drops the files, takes "Create DTM" as one new model of that name and cell size (m), waits for the import.</summary>
-        public static DBSurvey CreateDtm(string name, string cell, params string[] files)
-        {
-            W.Answer("Create DTM", "Just one model", "No, create a new model");
-            W.Drop(files);
-            var f = W.Dialog<IndexDTMWindow>();
-            W.Do(() =>
-            {
-                f.Controls.Find("NameTextBox", true)[0].Text = name;
-                f.Controls.Find("CellSize_TextBox", true)[0].Text = cell;
-                ((Button)f.AcceptButton).PerformClick();
-            });
-            return W.Until(() => DM.GetSurveyManager(true).getSelectables<DBSurvey>().FirstOrDefault(s =>
-                Path.GetFileNameWithoutExtension(s.tree?.db?.FileName ?? "") == name && s.getSelectables<DBSurveyFile>().Count == files.Length), 180);
-        }
-
         /// <summary>The settings form of that caption, once it shows: its text boxes get the texts in order, then OK.</summary>
         public static void Fill(string caption, params string[] texts)
         {

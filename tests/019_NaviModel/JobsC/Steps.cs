@@ -70,18 +70,6 @@ namespace Tests.JobsC
             return W.Until(() => MainWindow.DM.getSelectables<EDigitizedLine>().FirstOrDefault(l => l.EModel.Name == name));
         }
 
-        /// <summary>The save/open file dialog, once it shows, answered with the path typed into its name box and its button.</summary>
-        public static void FileDialog(string path)
-        {
-            var form = W.Until(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "DialogForm"));
-            W.Do(() =>
-            {
-                var controls = MainWindow.All(form).ToList();
-                controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
-                controls.OfType<Button>().First(b => b.Text.Replace("&", "") == "Open" || b.Text.Replace("&", "") == "Save").PerformClick();
-            });
-        }
-
         /// <summary>Calls the (non-public) method of the object (a Type for a static one) on the window's thread.</summary>
         public static object Call(object o, string method, params object[] args)
         {

@@ -40,7 +40,7 @@ namespace Tests.JobsC
             });
             Assert.Equal(new[] { a, b }, W.Do(() => new[] { f.db1.sur, f.db2.sur }));
             string fn = Path.Combine(MainWindow.Dir(), "ab.db");
-            FileDialog(fn);
+            W.FileDialog(fn);
             var d = W.Until(() => MainWindow.DM.getSelectables<DBSurvey>().FirstOrDefault(s => s.tree?.db?.FileName == fn), 120);
             Assert.Equal(-300, W.Do(() => d.GetDTMZ((E0 + 5.5) * 100, (N0 + 2.5) * 100)), 0);
             Assert.Equal(-300, W.Do(() => d.GetDTMZ((E0 + 7.5) * 100, (N0 + 7.5) * 100)), 0);

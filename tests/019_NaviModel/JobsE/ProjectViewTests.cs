@@ -53,7 +53,7 @@ namespace Tests.JobsE
                 var manager = w.Until(() => MainWindow.DM.GetCameraPathManager(false)?.getSelectables<ECameraKeyFrame>().Count == i + 1 ? MainWindow.DM.GetCameraPathManager(false) : null);
                 if (i == 0)
                 {
-                    Steps.Command(manager, "Record fly-through...");
+                    w.Context(manager, "Record fly-through...");
                     Assert.Contains("No key frames", w.Message("Record fly-through"));
                 }
             }
@@ -67,7 +67,7 @@ namespace Tests.JobsE
                 Assert.StartsWith("POI_00" + (i + 1) + "_", w.Do(() => keys[i].EModel.Name));
             }
             w.Do(() => GlobalSingleton.glp.Camera.SetupCamera(new EVector3D(0, 0, 0), new EVector3D(0, -1000, 1000)));
-            Steps.Command(cpm, "Record fly-through...");
+            w.Context(cpm, "Record fly-through...");
             Assert.Contains("FFmpeg not found", w.Message("Start Recording"));
             Assert.Equal(targets[0].x, w.Do(() => GlobalSingleton.glp.Camera.TargetENZ_cm.x), 3);
         }

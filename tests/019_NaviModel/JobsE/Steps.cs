@@ -69,25 +69,6 @@ namespace Tests.JobsE
             });
         }
 
-        /// <summary>
-        /// Clicks the node's top-level context item with this text as the project tree does (TreeViewStrategy's menu:
-        /// OnContextMenuCommand with its index among the entries that are not separators), not waiting. The licence
-        /// stand-in hides every item of the "External references" sub-menu, which then does not show but is still
-        /// counted by ENMSelectable.OnContextMenuCommand; the index is given as it is with a licence (shown in full).
-        /// </summary>
-        public static void Command(ENMSelectable node, string text) => W.Form.BeginInvoke(new Action(() =>
-        {
-            var menu = new ContextMenuStrip();
-            TreeViewStrategy.FetchContextMenuItems(node, menu);
-            var items = menu.Items.Cast<ToolStripItem>().Where(i => !(i is ToolStripSeparator)).ToList();
-            var ac = new ActionCollection("");
-            node.GetActions(ac);
-            var shown = new ContextMenuStrip();
-            ActionItemToFormsContextMenu.AppendMenuItems(shown.Items, ac);
-            int hidden = ac.Items.Count(x => !(x is ActionSeparator) && x.IsVisible) - shown.Items.OfType<ToolStripMenuItem>().Count();
-            node.OnContextMenuCommand(items.FindIndex(i => i.Text == text) + hidden);
-        }));
-
         /// <summary>Sets the node's property row (by the start of its label) as the property grid sets it.</summary>
         public static void Property(ENMSelectable node, string label, string text) => W.Do(() =>
         {

@@ -27,7 +27,7 @@ namespace Tests.JobsG
             string shp = System.IO.Path.Combine(MainWindow.Dir(), "unions.shp");
             W.Answer("OK");
             W.Context(project, "Save Unions (.shp)...");
-            FileDialog(shp);
+            W.FileDialog(shp);
             W.Message("Save Unions (*.shp)");
             // Read back with the program's own shape reader.
             var sf = new ShapeFile();

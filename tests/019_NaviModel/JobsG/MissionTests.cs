@@ -43,7 +43,7 @@ namespace Tests.JobsG
 
             string em = Path.Combine(MainWindow.Dir(), "Survey.EM");
             W.Form.BeginInvoke(new System.Action(() => Act(m, "Save Template")));
-            FileDialog(em);
+            W.FileDialog(em);
             Assert.True(W.Wait(() => System.IO.File.Exists(em) && new FileInfo(em).Length > 0));
             W.Do(() => v.LoadTemplate(em));
             Assert.Equal(3, W.Do(() => v.GetChildren<Mission>().Count(x => x.GetType() == m.GetType())));
@@ -52,7 +52,7 @@ namespace Tests.JobsG
             W.Form.BeginInvoke(new System.Action(() => Act(m, "Export Geojson")));
             var box = W.Dialog<EditBoxDialog>();
             W.Do(() => ((Button)box.AcceptButton).PerformClick());
-            FileDialog(json);
+            W.FileDialog(json);
             Assert.True(W.Wait(() => System.IO.File.Exists(json) && new FileInfo(json).Length > 0));
             var doc = JObject.Parse(System.IO.File.ReadAllText(json));
             Assert.Equal("Mission 1", (string)doc["properties"]["name"]);

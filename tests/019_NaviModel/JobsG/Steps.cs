@@ -36,26 +36,6 @@ namespace Tests.JobsG
         public static void Click(Control form, string text) =>
             MainWindow.All(form).OfType<Button>().First(b => b.Text == text).PerformClick();
 
-        /// <summary>The open/save file dialog, once it shows, answered with the path typed into its name box and its button.</summary>
-        public static void FileDialog(string path)
-        {
-            var form = W.Until(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "DialogForm"));
-            W.Do(() =>
-            {
-                var controls = MainWindow.All(form).ToList();
-                controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
-                controls.OfType<Button>().First(b => b.Text.Replace("&", "") == "Open" || b.Text.Replace("&", "") == "Save").PerformClick();
-            });
-        }
-
-        /// <summary>A tree node's context item as the tree dispatches a click: its index among the items, separators not counted.</summary>
-        public static void Item(NaviModel.ENMSelectable node, string label) => W.Form.BeginInvoke(new System.Action(() =>
-        {
-            var items = new ContextMenuStrip().Items;
-            node.GetContextMenuItems(items);
-            node.OnContextMenuCommand(items.Cast<ToolStripItem>().Where(i => !(i is ToolStripSeparator)).ToList().FindIndex(i => i.Text == label));
-        }));
-
         /// <summary>A field of an object whose class the program keeps internal.</summary>
         public static object Field(object o, string name) => o.GetType().GetField(name).GetValue(o);
 

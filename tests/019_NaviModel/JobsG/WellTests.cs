@@ -25,7 +25,7 @@ namespace Tests.JobsG
             Assert.Equal(2000, line[2].y, 6);
             Assert.Equal(50 + 250 * c, line[2].z, 6);
 
-            Item(well, "Create casing section");
+            W.Context(well, "Create casing section");
             // The window's timer fits the section to the path (the section's class is internal to the program).
             var casing = W.Until(() => well.m_Children.Cast<object>().FirstOrDefault(x => Field(x, "polyline") != null));
             Assert.Equal((0.0, 250.0), ((double)Field(casing, "md0"), (double)Field(casing, "md1")));

@@ -29,7 +29,7 @@ namespace Tests.JobsG2
             string txt = Path.Combine(MainWindow.Dir(), "trench.txt");
             W.Answer("OK");
             W.Context(tr, "Export route...");
-            Tests.JobsG.Steps.FileDialog(txt);
+            W.FileDialog(txt);
             W.Message("Save Route");
             var rows = Table(txt).Skip(1).Select(r => r.Select(D).ToArray()).ToArray();
             Assert.Equal(22, rows.Length);

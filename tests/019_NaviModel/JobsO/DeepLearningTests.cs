@@ -101,7 +101,7 @@ namespace Tests.JobsO
                     b.Save(image, ImageFormat.Jpeg);
                 }
                 W.Context(fish, "Infer classification on image file...");
-                Tests.JobsA.Steps.FileDialog(image);
+                W.FileDialog(image);
                 Assert.Equal("Fish:classification: Results:\n{\"classification\": {\"cod\": 0.75, \"haddock\": 0.25}}", W.Message("Fish:classification"));
                 var posts = server.Posts.Where(p => p.Path == "/models/fish:classification").ToList();
                 Assert.Equal(2, posts.Count);
@@ -121,7 +121,7 @@ namespace Tests.JobsO
                 string zip = Path.Combine(Dir(), "2.zip");
                 File.WriteAllBytes(zip, Encoding.ASCII.GetBytes("PK\u0005\u0006 saved_model.pb variables/"));
                 W.Context(fish, "Upload new version of model (SavedModel) to server...");
-                Tests.JobsA.Steps.FileDialog(zip);
+                W.FileDialog(zip);
                 W.Until(() => fish.VersionsAvailable.Contains(3) ? fish : null, 30);
                 Assert.Equal(new[] { 1, 2, 3 }, fish.VersionsAvailable);
                 var upload = server.Posts.Single(p => p.Path.StartsWith("/models/fish/"));

@@ -144,7 +144,7 @@ namespace Tests.JobsP
             w.Drop(raw);
             var scour = w.Until(() => MainWindow.DM.getSelectables<ScourMonitoring>().FirstOrDefault(s => s.EModel.Name == "Pier4.raw"));
             w.Context(scour, "Export ...");
-            Steps.FileDialog(xyz);
+            w.FileDialog(xyz);
             Assert.True(w.Wait(() => File.Exists(xyz) && File.ReadAllText(xyz).Contains("Name")));
             var lines = File.ReadAllLines(xyz);
             Assert.Equal("Name  : Pier4.xyz", lines[5]);

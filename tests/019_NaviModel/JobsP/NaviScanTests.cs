@@ -140,7 +140,7 @@ namespace Tests.JobsP
                 }
 
             w.Form.BeginInvoke(new Action(() => MainWindow.DM.OnLogWindowUserCommand("playback")));
-            Steps.FileDialog(mlog);
+            w.FileDialog(mlog);
             var motion = w.Until(() => MainWindow.DM.getSelectables<Motion>().FirstOrDefault(m => m.EModel.Name == "Motion C"));
             var live = GlobalSingleton.LiveDataHandler;
             Assert.True(w.Wait(() => live.GetHistory<double>(motion, "Roll").Count == 2));

@@ -53,16 +53,5 @@ namespace Tests.JobsP
             return b;
         }
 
-        /// <summary>The open/save file dialog (Mono's), once it shows, answered with the path typed into its name box and its button.</summary>
-        public static void FileDialog(string path)
-        {
-            var form = W.Until(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "DialogForm"));
-            W.Do(() =>
-            {
-                var controls = MainWindow.All(form).ToList();
-                controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
-                controls.OfType<Button>().First(b => b.Text.Replace("&", "") == "Open" || b.Text.Replace("&", "") == "Save").PerformClick();
-            });
-        }
     }
 }
