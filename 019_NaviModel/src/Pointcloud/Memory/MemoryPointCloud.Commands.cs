@@ -370,8 +370,11 @@ namespace NaviModel.Pointcloud.Memory
                 var points = (selected ? cloud.getPointsSelected() : cloud.getPointsAll()).Select(p => new EVector3D(p.x, p.y, p.z)).ToList();
                 // Triangulated from the points alone, as a dropped point file is (a TIN of outlines needs an outline).
                 var tin = new TinSurvey(cloud.GetLabel());
-                tin.LoadPoints(points);
-                if (tin == null)
+                try
+                {
+                    tin.LoadPoints(points);
+                }
+                catch (Exception)
                 {
                     GlobalSingleton.LogError(task + ": " + cloud.GetLabel() + " could not be triangulated");
                     continue;

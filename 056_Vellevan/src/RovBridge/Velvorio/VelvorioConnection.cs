@@ -824,9 +824,9 @@ namespace RovBridge.Velvorio
                 {
                     // A message class is matched by its descriptor's full name: the C# namespaces here are not the proto packages.
                     PropertyInfo descriptor = classType.GetProperty("Descriptor", BindingFlags.Public | BindingFlags.Static);
-                    if (descriptor?.PropertyType == typeof(MessageDescriptor) && ((MessageDescriptor)descriptor.GetValue(null, null)).FullName.ToLower() == type)
+                    if (descriptor?.PropertyType == typeof(MessageDescriptor) && descriptor.GetValue(null, null) is MessageDescriptor d && d.FullName.ToLower() == type)
                     {
-                        descriptionType = (MessageDescriptor)descriptor.GetValue(null, null);
+                        descriptionType = d;
                     }
                 }
             }
