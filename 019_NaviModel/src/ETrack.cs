@@ -2631,6 +2631,7 @@ namespace NaviModel
             else if (Path.GetExtension(fn) == ".ukooa")
             {
                 fd = setupUkooa();
+                fd.m_sFile = fn;
             }
             else
             {
@@ -2668,6 +2669,7 @@ namespace NaviModel
             fd.idate = 12;
             fd.itime = 13;
             fd.separator = '|';
+            fd.sdateformat = "dmy";
             DateTime startdato = DateTime.MinValue;
             int year = 0;
 

@@ -182,6 +182,29 @@ namespace Tests.NaviModelProgram
             });
         }
 
+        /// <summary>The open settings form (AutoForm) with this caption, once it shows.</summary>
+        public AutoForm Settings(string caption) => Until(() => Application.OpenForms.OfType<AutoForm>().LastOrDefault(f => f.Visible && f.Text == caption));
+
+        /// <summary>The settings form with this caption, once it shows: its rows set by label (a check box by "true"), then OK.</summary>
+        public AutoForm Fill(string caption, params (string label, string text)[] rows)
+        {
+            var f = Settings(caption);
+            Do(() =>
+            {
+                foreach (var (label, text) in rows)
+                    if (Row(f, label) is CheckBox c) c.Checked = text == "true"; else Row(f, label).Text = text;
+                Click(f, "OK");
+            });
+            return f;
+        }
+
+        /// <summary>The editor of the form's row whose label starts with label: the first control after it holding none (a "..." row's box).</summary>
+        public static Control Row(Control form, string label) =>
+            All(form).SkipWhile(c => !(c is Label && c.Text.StartsWith(label))).Skip(1).First(c => c.Controls.Count == 0);
+
+        /// <summary>Presses the form's button with this text.</summary>
+        public static void Click(Control form, string text) => All(form).OfType<Button>().First(b => b.Text == text).PerformClick();
+
         /// <summary>What the log window shows.</summary>
         public string Log() => Do(() => Form._LogWindow.Controls.OfType<RichTextBox>().First().Text);
 

@@ -60,8 +60,7 @@ namespace Tests.JobsA2
                 File.WriteAllText(fn, s.ToString());
                 w.Answer("Create DTM", "No, create a new model");
                 w.Form.BeginInvoke(new Action(() => MainWindow.DM.OnDragDrop(new[] { fn }, true)));
-                var ask = w.Until(() => Application.OpenForms.OfType<SelroNor.AutoForm>().FirstOrDefault(f => f.Visible && f.Text == "Specify Source Info"));
-                w.Do(() => ((Button)ask.AcceptButton).PerformClick());
+                w.Fill("Specify Source Info");
                 var idx = w.Dialog<Alvetro.DBIO.IndexDTMWindow>();
                 w.Do(() =>
                 {

@@ -59,8 +59,7 @@ namespace Tests.JobsA2
             var manager = w.Do(() => (ENMSelectable)lines.Value[0].m_Parent);
             w.Answer();
             w.Context(manager, "Export custom...");
-            var form = w.Until(() => Application.OpenForms.OfType<SelroNor.AutoForm>().FirstOrDefault(f => f.Visible && f.Text == "Export custom"));
-            w.Do(() => ((Button)form.AcceptButton).PerformClick());
+            w.Fill("Export custom");
             Assert.StartsWith("Export: 2 file(s) successfully exported.", w.Message("Export"));
             string folder = Path.Combine(Path.GetDirectoryName(w.Do(() => MainWindow.DM._ProjectFilePath)), "Export");
             foreach (var (name, count) in new[] { ("Cable A", 2), ("Cable B", 3) })

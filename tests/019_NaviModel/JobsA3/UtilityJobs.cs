@@ -19,7 +19,7 @@ namespace Tests.JobsA3
             File.WriteAllText(fn, "-10;-2.5;0;-4;10;-2.5\n-5;-1;0,5;-3,25\n");
             W.Menu("VisualWorksXPChecker");
             var f = W.Dialog<XPForm>();
-            W.Form.BeginInvoke(new Action(() => All(f).OfType<Button>().First(b => b.Text == "Open...").PerformClick()));
+            W.Form.BeginInvoke(new Action(() => Click(f, "Open...")));
             W.FileDialog(fn);
             var items = W.Until(() => f.Controls.OfType<ListBox>().First().Items.Count == 2 ? f.Controls.OfType<ListBox>().First().Items.Cast<string>().ToArray() : null);
             Assert.Equal(new[] { "1: 3 points", "2: 2 points" }, items);

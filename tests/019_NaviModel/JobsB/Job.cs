@@ -7,7 +7,6 @@ using System.Threading;
 using System.Windows.Forms;
 using Alvetro.DBIO;
 using Alvetro.Utils;
-using SelroNor;
 using NaviModel;
 using static Tests.NaviModelProgram.MainWindow;
 
@@ -15,7 +14,7 @@ namespace Tests.JobsB
 {
     /// <summary>
     /// Steps of the B/C job tests beside the main window's own: survey files the test writes, a DTM made from them
-    /// by a drop, a settings window answered.
+    /// by a drop.
     /// </summary>
     static class Job
     {
@@ -56,12 +55,5 @@ namespace Tests.JobsB
             return CreateDtm("two", "1", Xyz(Path.Combine(d, "a.xyz"), E0, N0, 8, (i, j) => 10 + i), Xyz(Path.Combine(d, "b.xyz"), E0 + 8, N0, 8, (i, j) => 30));
         });
         public const double E0 = 500000, N0 = 6200000;
-
-        /// <summary>Presses OK in the program's settings window of that caption.</summary>
-        public static void Ok(string caption)
-        {
-            var f = W.Until(() => Application.OpenForms.OfType<AutoForm>().FirstOrDefault(x => x.Visible && x.Text == caption));
-            W.Do(() => ((Button)f.AcceptButton).PerformClick());
-        }
     }
 }

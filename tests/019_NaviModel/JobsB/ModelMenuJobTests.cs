@@ -23,7 +23,7 @@ namespace Tests.JobsB
             var s = Dtm.Value;
             W.Answer("OK");
             W.Context(s, "Export", "ESRI grid (*.asc)...");
-            Ok("ESRI Grid(s)");
+            W.Fill("ESRI Grid(s)");
             string fn = W.Message("Export ESRI grid(s)").Substring("Export ESRI grid(s): ".Length);
             var lines = File.ReadAllLines(fn);
             double H(int i) => double.Parse(lines[i].Split(' ').Last(), CultureInfo.InvariantCulture);

@@ -94,7 +94,7 @@ namespace Tests.JobsB2
             var f = W.Until(() => Application.OpenForms.OfType<PlaneCleaningForm>().FirstOrDefault());
             // The histogram view posts the range kept (cm from the plane), then OK applies it.
             W.Do(() => f.OnEvent("RangeChanged", new double[] { -500, 500 }));
-            W.Do(() => All(f).OfType<Button>().First(b => b.Text == "Apply").PerformClick());
+            W.Do(() => Click(f, "Apply"));
             Assert.EndsWith("Accepted: 34\nDeleted: 2\nFiles: 1", BeamCount(s, "Deleted: 2\nFiles: 1"));
         }
     

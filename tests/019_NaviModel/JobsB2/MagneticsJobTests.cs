@@ -34,7 +34,7 @@ namespace Tests.JobsB2
             int p1 = FreePort(), p2 = FreePort();
             Type("magcloud");
             // Three entries; the last has no port, which the sensor checks: it opens nothing and stays offline.
-            Fill("Add Magnetometers", $"127.0.0.1:{p1}, 127.0.0.1:{p2},127.0.0.1");
+            W.Fill("Add Magnetometers", ("Comma separated", $"127.0.0.1:{p1}, 127.0.0.1:{p2},127.0.0.1"));
             var a = W.Until(() => Sensor("127.0.0.1:" + p1));
             var b = W.Until(() => Sensor("127.0.0.1:" + p2));
             var bad = W.Until(() => Sensor("127.0.0.1"));

@@ -54,7 +54,7 @@ namespace Tests.JobsB2
             });
             Assert.Equal(36, Selected(pc));
             W.Context(pc, "Select radius");
-            Fill("Select radius", "1.7");
+            W.Fill("Select radius", ("Radius", "1.7"));
             Assert.True(W.Wait(() => pc.getSelectedPoints(null).Count() == 12));
         }
 
@@ -120,7 +120,7 @@ namespace Tests.JobsB2
             });
             var before = mean();
             W.Context(pc, "Offset xyz...");
-            Fill("Offset xyz", "2", "-1", "0.5");
+            W.Fill("Offset xyz", ("X offset", "2"), ("Y offset", "-1"), ("Z offset", "0.5"));
             Assert.True(W.Wait(() => Math.Abs(pc.GetAllxyzPoints().Average(p => p.x) - before.x - 200) < 0.5));
             var after = mean();
             Assert.Equal(new[] { 200.0, -100, 50 }, new[] { after.x - before.x, after.y - before.y, after.z - before.z }.Select(d => Math.Round(d)));

@@ -73,9 +73,8 @@ namespace Tests.JobsB2
             var s = JobsB.Job.CreateDtm("sss", "1", f);
             W.Answer();
             W.Context(s, "Intensity waterfall");
-            var form = W.Until(() => Application.OpenForms.OfType<AutoForm>().FirstOrDefault(x => x.Visible && x.Text == "Setup waterfall window"));
-            W.Do(() => All(form).OfType<ComboBox>().First().SelectedIndex = 1); // gridded, at the model's cell size (1 m)
-            W.Do(() => All(form).OfType<Button>().First(b => b.Text == "OK").PerformClick());
+            var form = W.Settings("Setup waterfall window");
+            W.Do(() => { All(form).OfType<ComboBox>().First().SelectedIndex = 1; Click(form, "OK"); }); // gridded, at the model's cell size (1 m)
             var wf = W.Until(() => DM.getSelectables<IW>().FirstOrDefault(x => x.EModel.Name == "Intensity waterfall"));
             var image = ((System.Collections.Generic.List<IW.IntensityImage>)typeof(IW).GetField("images", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wf)).Single();
             Assert.Equal(new[] { 4, 4, 100 }, new[] { image.image.Width, image.image.Height, image.cellsize_cm });

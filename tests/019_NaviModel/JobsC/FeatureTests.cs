@@ -8,7 +8,7 @@ using Alvetro.Common.MGeometry;
 using NaviModel;
 using NaviModel.Event;
 using NaviModel.FindGapsNS;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 using static Tests.JobsC.Steps;
 
@@ -25,7 +25,7 @@ namespace Tests.JobsC
             : 20 + 0.01 * i + 0.001 * j)));
 
         static List<T> Events<T>(string collection) where T : Event =>
-            W.Do(() => MainWindow.DM.getSelectables<T>().Where(e => e.getParent<EventCollection>()?.EModel.Name == collection).ToList());
+            W.Do(() => DM.getSelectables<T>().Where(e => e.getParent<EventCollection>()?.EModel.Name == collection).ToList());
 
         // "Identify DTM gap events..." after its EventFindGaps check (FindGaps.onFindGapsOkClick, what its settings
         // window's OK runs): the hole is one gap event of 4 cells, and the summary counts 140 good cells of 144.
@@ -55,7 +55,7 @@ namespace Tests.JobsC
             var line = Line("Inside", (2.2, 2.2), (11.8, 2.2), (11.8, 11.8), (2.2, 11.8), (2.2, 2.2));
             W.Answer();
             W.Context(s, "Identify DTM rock events...");
-            var f = W.Until(() => Application.OpenForms.OfType<SelroNor.AutoForm>().FirstOrDefault(x => x.Visible && x.Text == "Rocks"));
+            var f = W.Settings("Rocks");
             W.Do(() =>
             {
                 ((FindRocksUI.SettingsUI)typeof(SelroNor.AutoForm).GetField("host", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f)).boundary = line;
@@ -74,11 +74,11 @@ namespace Tests.JobsC
         {
             var s = Rocky.Value;
             W.Context(s, "Identify min/max z...");
-            var tool = W.Until(() => MainWindow.DM.getInputListener() as AreaTool);
+            var tool = W.Until(() => DM.getInputListener() as AreaTool);
             var area = new List<List<EVector3D>> { new List<EVector3D> { new EVector3D(E0, N0, 0), new EVector3D(E0 + 12, N0, 0), new EVector3D(E0 + 12, N0 + 12, 0), new EVector3D(E0, N0 + 12, 0) } };
             Call(tool, "buttonClick", area);
-            var min = W.Until(() => MainWindow.DM.getSelectables<Waypoint>().FirstOrDefault(p => p.EModel.Name == "Shallowest"));
-            var max = W.Until(() => MainWindow.DM.getSelectables<Waypoint>().FirstOrDefault(p => p.EModel.Name == "Deepest"));
+            var min = W.Until(() => DM.getSelectables<Waypoint>().FirstOrDefault(p => p.EModel.Name == "Shallowest"));
+            var max = W.Until(() => DM.getSelectables<Waypoint>().FirstOrDefault(p => p.EModel.Name == "Deepest"));
             Assert.Equal(new[] { E0 + 9.5, N0 + 9.5, 18.5 }, W.Do(() => new[] { min.Position.x, min.Position.y, min.Position.z }));
             Assert.Equal(new[] { E0 + 11.5, N0 + 11.5, 20.121 }, W.Do(() => new[] { max.Position.x, max.Position.y, max.Position.z }));
         }
@@ -89,12 +89,12 @@ namespace Tests.JobsC
         {
             var s = Rocky.Value;
             W.Context(s, "Identify min/max z...");
-            var tool = W.Until(() => MainWindow.DM.getInputListener() as AreaTool);
+            var tool = W.Until(() => DM.getInputListener() as AreaTool);
             W.Answer();
-            int n = W.Do(() => MainWindow.DM.getSelectables<Waypoint>().Count);
+            int n = W.Do(() => DM.getSelectables<Waypoint>().Count);
             Call(tool, "buttonClick", new List<List<EVector3D>> { new List<EVector3D> { new EVector3D(E0, N0, 0), new EVector3D(E0 + 5, N0, 0) } });
             Assert.StartsWith("Select Boundary: Boundary had less than 3 points", W.Message("Select Boundary"));
-            Assert.Equal(n, W.Do(() => MainWindow.DM.getSelectables<Waypoint>().Count));
+            Assert.Equal(n, W.Do(() => DM.getSelectables<Waypoint>().Count));
             W.Do(() => tool.CloseTool());
         }
 
@@ -103,11 +103,11 @@ namespace Tests.JobsC
         [Fact]
         public void C20_ScanScoreStopsAtItsFeatureCheck()
         {
-            W.Do(() => MainWindow.DM.SetSurvey(Rocky.Value));
+            W.Do(() => DM.SetSurvey(Rocky.Value));
             W.Answer();
-            W.Do(() => MainWindow.DM.onScanScore());
+            W.Do(() => DM.onScanScore());
             Assert.Contains("\nSCAN\n", W.Message("Missing Program Feature"));
-            Assert.Null(W.Do(() => MainWindow.DM.getInputListener()));
+            Assert.Null(W.Do(() => DM.getInputListener()));
         }
     }
 }

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Alvetro.Utils;
 using NaviModel;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 using static Tests.JobsC.Steps;
 
@@ -31,7 +31,7 @@ namespace Tests.JobsC
             var s = Slope.Value;
             W.Answer("Charts for each file");
             W.Context(s, "Create charts...");
-            var series = W.Until(() => MainWindow.DM.getSelectables<ChartSeries>().FirstOrDefault(c => c.getSelectables<Chart>().Count == 2));
+            var series = W.Until(() => DM.getSelectables<ChartSeries>().FirstOrDefault(c => c.getSelectables<Chart>().Count == 2));
             var boxes = W.Do(() => series.getSelectables<Chart>().Select(c => c.GetBoundingBox()).OrderBy(b => b.xmin).ToList());
             Assert.Equal(new[] { E0, E0 + 6, N0, N0 + 4 }, new[] { boxes[0].xmin, boxes[0].xmax, boxes[0].ymin, boxes[0].ymax }.Select(v => v / 100));
             Assert.Equal(new[] { E0 + 6, E0 + 10, N0, N0 + 4 }, new[] { boxes[1].xmin, boxes[1].xmax, boxes[1].ymin, boxes[1].ymax }.Select(v => v / 100));
@@ -46,9 +46,9 @@ namespace Tests.JobsC
         {
             var s = Slope.Value;
             var line = Line("Frame", (0.2, 0.2), (9.8, 0.2), (9.8, 3.8), (0.2, 3.8), (0.2, 0.2));
-            W.Do(() => MainWindow.DM.SetSurvey(s));
+            W.Do(() => DM.SetSurvey(s));
             W.Answer();
-            Assert.Null(W.Do(() => MainWindow.DM.GetContourSettingsFromUser()));
+            Assert.Null(W.Do(() => DM.GetContourSettingsFromUser()));
             Assert.Contains("\nExportContour\n", W.Message("Missing Program Feature"));
             W.Answer();
             var settings = new NaviModel.Commands.ChartExportCommand.Settings
@@ -56,7 +56,7 @@ namespace Tests.JobsC
                 contourOptions = W.Do(() => new ContourOptions()),
                 bExportGrid = false, bExportImage = false, bExportPoints = false, bExportBathyPlot = false, bExportObj = false,
                 bExportContours = true,
-                Geodesy = W.Do(() => MainWindow.DM.GetGeodesy()),
+                Geodesy = W.Do(() => DM.GetGeodesy()),
                 us = GlobalUnitScheme.instance,
             };
             Start(Polylines(line), "startCreate", settings, "Contours");
@@ -64,7 +64,7 @@ namespace Tests.JobsC
             Assert.Equal(1, W.Do(() => double.Parse(cell.UserInputText.Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture)));
             W.Do(() => ((Button)cell.AcceptButton).PerformClick());
             Assert.Contains("\nExportContour\n", W.Message("Missing Program Feature"));
-            Assert.Empty(W.Do(() => MainWindow.DM.getSelectables<NMContours>()));
+            Assert.Empty(W.Do(() => DM.getSelectables<NMContours>()));
         }
 
         // A line's "Create PDF Cross Profiles..." offers the line from 0 to its whole length (9 m), then its export

@@ -8,7 +8,7 @@ using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
 using Alvetro.DBIO;
 using NaviModel;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsC
 {
@@ -19,7 +19,6 @@ namespace Tests.JobsC
     /// </summary>
     static class Steps
     {
-        public static MainWindow W => MainWindow.Instance;
         public const double E0 = 500000, N0 = 6200000;
         static readonly CultureInfo C = CultureInfo.InvariantCulture;
 
@@ -34,7 +33,7 @@ namespace Tests.JobsC
                 for (int j = 0; j < h; j++)
                     if (!double.IsNaN(z(i, j)))
                         s.AppendFormat(C, "{0:F2} {1:F2} {2:F3}{3}\n", E0 + e + i + 0.5, N0 + j + 0.5, z(i, j), intensity == null ? "" : " " + intensity(i, j).ToString(C));
-            string fn = Path.Combine(MainWindow.Dir(), name + (intensity == null ? ".xyz" : ".xyzi"));
+            string fn = Path.Combine(Dir(), name + (intensity == null ? ".xyz" : ".xyzi"));
             File.WriteAllText(fn, s.ToString());
             return fn;
         }
@@ -51,7 +50,7 @@ namespace Tests.JobsC
                 f.Controls.Find("CellSize_TextBox", true)[0].Text = "1";
                 ((Button)f.AcceptButton).PerformClick();
             });
-            return W.Until(() => MainWindow.DM.GetSurveyManager(true).getSelectables<DBSurvey>().FirstOrDefault(s =>
+            return W.Until(() => DM.GetSurveyManager(true).getSelectables<DBSurvey>().FirstOrDefault(s =>
                 Path.GetFileNameWithoutExtension(s.tree?.db?.FileName ?? "") == name && s.getSelectables<DBSurveyFile>().Count == files.Length), 180);
         }
 
@@ -61,13 +60,13 @@ namespace Tests.JobsC
             var s = new StringBuilder("<gpx>\n<trk>\n<name>" + name + "</name>\n<trkseg>\n");
             foreach (var (e, n) in points)
             {
-                var ll = W.Do(() => MainWindow.DM.GetGeodesy().EN2LonLat_deg(new EVector2D(E0 + e, N0 + n)));
+                var ll = W.Do(() => DM.GetGeodesy().EN2LonLat_deg(new EVector2D(E0 + e, N0 + n)));
                 s.AppendFormat(C, "<trkpt lat=\"{0:R}\" lon=\"{1:R}\"/>\n", ll.y, ll.x);
             }
-            string fn = Path.Combine(MainWindow.Dir(), name + ".gpx");
+            string fn = Path.Combine(Dir(), name + ".gpx");
             File.WriteAllText(fn, s + "</trkseg>\n</trk>\n</gpx>\n");
             W.Drop(fn);
-            return W.Until(() => MainWindow.DM.getSelectables<EDigitizedLine>().FirstOrDefault(l => l.EModel.Name == name));
+            return W.Until(() => DM.getSelectables<EDigitizedLine>().FirstOrDefault(l => l.EModel.Name == name));
         }
 
         /// <summary>Calls the (non-public) method of the object (a Type for a static one) on the window's thread.</summary>

@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using NaviModel;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 using static Tests.JobsC.Steps;
 

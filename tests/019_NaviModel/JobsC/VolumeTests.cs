@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using Alvetro.Common.DTM.Maps;
 using NaviModel;
 using NaviModel.ProjectTree;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 using static Tests.JobsC.Steps;
 
@@ -26,7 +26,7 @@ namespace Tests.JobsC
         {
             var (a, b) = Models.Value;
             W.Answer("Load DTM");
-            W.Form.BeginInvoke(new Action(() => MainWindow.DM.onCreateDifferenceModel()));
+            W.Form.BeginInvoke(new Action(() => DM.onCreateDifferenceModel()));
             var f = W.Dialog<DifferenceModelForm>();
             Assert.True(W.Do(() => new[] { "Survey 1", "Survey 2" }.All(n => ((ComboBox)f.Controls.Find(n, true)[0]).SelectedItem != null)));
             W.Do(() =>
@@ -39,9 +39,9 @@ namespace Tests.JobsC
                 ((Button)f.AcceptButton).PerformClick();
             });
             Assert.Equal(new[] { a, b }, W.Do(() => new[] { f.db1.sur, f.db2.sur }));
-            string fn = Path.Combine(MainWindow.Dir(), "ab.db");
+            string fn = Path.Combine(Dir(), "ab.db");
             W.FileDialog(fn);
-            var d = W.Until(() => MainWindow.DM.getSelectables<DBSurvey>().FirstOrDefault(s => s.tree?.db?.FileName == fn), 120);
+            var d = W.Until(() => DM.getSelectables<DBSurvey>().FirstOrDefault(s => s.tree?.db?.FileName == fn), 120);
             Assert.Equal(-300, W.Do(() => d.GetDTMZ((E0 + 5.5) * 100, (N0 + 2.5) * 100)), 0);
             Assert.Equal(-300, W.Do(() => d.GetDTMZ((E0 + 7.5) * 100, (N0 + 7.5) * 100)), 0);
             Assert.Equal(int.MinValue, W.Do(() => d.GetDTMZ((E0 + 1.5) * 100, (N0 + 2.5) * 100)));

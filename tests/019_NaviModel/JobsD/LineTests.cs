@@ -1,7 +1,5 @@
 using System.Linq;
-using System.Windows.Forms;
 using NaviModel;
-using NaviModel.Workspace;
 using Tests.NaviModelProgram;
 using Xunit;
 
@@ -17,14 +15,9 @@ namespace Tests.JobsD
         {
             var w = MainWindow.Instance;
             w.Answer();
-            Jobs.OnNextForm(f =>
-            {
-                Tests.SelroNorUi.AutoFormTests.Rows(f).Select(r => r.editor).OfType<TextBox>().First().Text = "Route 7";
-                Jobs.Click(f, "OK");
-            });
-            w.Do(() => Functions.GetFunction("digitizebutton").Functionality(null));
-            var line = w.Do(() => GlobalSingleton.DataModel.GetDigitizedLineManager(false)?.GetChildren<EDigitizedLine>().FirstOrDefault(l => l.EModel.Name == "Route 7"));
-            Assert.NotNull(line);
+            w.Menu("digitizebutton");
+            w.Fill("New Line", ("Name", "Route 7"));
+            var line = w.Until(() => GlobalSingleton.DataModel.GetDigitizedLineManager(false)?.GetChildren<EDigitizedLine>().FirstOrDefault(l => l.EModel.Name == "Route 7"));
             Assert.Contains(w.Recent, m => m.StartsWith("Missing Program Feature:") && m.Contains("\nEditDigitizedLines\n"));
             Assert.False(w.Do(() => GlobalSingleton.DataModel.IsInputListener(line)));
         }

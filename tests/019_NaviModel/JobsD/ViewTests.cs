@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Windows.Forms;
 using NaviModel;
 using NaviModel.Workspace;
 using Tests.NaviModelProgram;
@@ -27,18 +26,12 @@ namespace Tests.JobsD
         public void GoToRefusesAKpWithoutRunlineAndMovesTheViewToAPosition()
         {
             var w = MainWindow.Instance;
-            string refusal = null;
-            Jobs.OnNextForm(f =>
-            {
-                var box = Tests.SelroNorUi.AutoFormTests.Rows(f).Select(r => r.editor).OfType<TextBox>().First();
-                box.Text = "12.5";
-                Jobs.Click(f, "OK");
-                refusal = string.Join("|", MainWindow.All(f).Select(c => c.Text));
-                box.Text = "1234.5 6789.25 -10";
-                Jobs.Click(f, "OK");
-            });
-            w.Do(() => Functions.GetFunction("gotokp").Functionality(null));
+            w.Menu("gotokp");
+            var f = w.Fill("Go to", ("Where to go?", "12.5"));
+            string refusal = w.Do(() => string.Join("|", MainWindow.All(f).Select(c => c.Text)));
+            w.Fill("Go to", ("Where to go?", "1234.5 6789.25 -10"));
             Assert.True(refusal.Contains("No runline!"), refusal);
+            Assert.True(w.Wait(() => System.Math.Abs(GlobalSingleton.getTargetENZ_m().x - 1234.5) < 1e-6));
             var t = w.Do(() => GlobalSingleton.getTargetENZ_m());
             Assert.Equal(1234.5, t.x, 6);
             Assert.Equal(6789.25, t.y, 6);

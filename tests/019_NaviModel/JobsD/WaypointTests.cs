@@ -1,6 +1,5 @@
 using System.Linq;
 using NaviModel;
-using NaviModel.Workspace;
 using Tests.NaviModelProgram;
 using Xunit;
 
@@ -16,12 +15,9 @@ namespace Tests.JobsD
             foreach (var (name, e, n) in new[] { ("WP A", 1000.5, 2000.25), ("WP B", 1010.0, 2030.0) })
             {
                 w.Do(() => GlobalSingleton.setCameraTarget(new Alvetro.Common.MGeometry.EVector3D(e * 100, n * 100, 0)));
-                Jobs.OnNextForm(f =>
-                {
-                    Tests.SelroNorUi.AutoFormTests.Rows(f).First(r => r.label == "Name").editor.Text = name;
-                    Jobs.Click(f, "OK");
-                });
-                w.Do(() => Functions.GetFunction("newwaypointbutton").Functionality(null));
+                w.Menu("newwaypointbutton");
+                w.Fill("New Waypoint", ("Name", name));
+                w.Until(() => GlobalSingleton.DataModel.getSelectables<Waypoint>().FirstOrDefault(x => x.EModel.Name == name));
             }
             var wp = w.Do(() => GlobalSingleton.DataModel.getSelectables<Waypoint>().Where(x => x.EModel.Name.StartsWith("WP ")).ToList());
             Assert.Equal(new[] { "WP A", "WP B" }, wp.Select(x => x.EModel.Name));

@@ -24,11 +24,12 @@ namespace Tests.JobsD2
             var w = MainWindow.Instance;
             var line = Steps.Line();
             string dir = MainWindow.Dir();
-            foreach (var (item, feature) in new[] { ("Displayline (*.dis)", "LineExportDis"), ("XYZ (*.xyz)", "LineExportXyz"), ("Google Earth (*.kml)", "LineExportKml"), ("ESRI Shape (*.shp)", "LineExportShp") })
+            foreach (var (item, caption, feature) in new[] { ("Displayline (*.dis)", "Displayline (*.dis)", "LineExportDis"), ("XYZ (*.xyz)", "Ascii XYZ (*.xyz)", "LineExportXyz"),
+                ("Google Earth (*.kml)", "Google Earth (*.kml)", "LineExportKml"), ("ESRI Shape (*.shp)", "ESRI Shape (*.shp)", "LineExportShp") })
             {
                 w.Answer();
                 Steps.Export(line, item);
-                Steps.ExportFile(dir, feature);
+                w.Fill("Export " + caption, ("Name", feature), ("Folder", dir));
                 Assert.True(w.Wait(() => w.Recent.Any(m => m.StartsWith("Missing Program Feature:") && m.Contains("\n" + feature + "\n"))), item + ": " + string.Join(" / ", w.Recent));
                 Assert.Empty(Directory.GetFiles(dir));
             }

@@ -27,20 +27,6 @@ namespace Tests.JobsD2
         /// <summary>The input vertex i in grid metres, as the program's geodesy puts it.</summary>
         public static EVector2D EN(int i) => MainWindow.Instance.Do(() => GlobalSingleton.DataModel.GetGeodesy().LonLat2EN_m(new EVector2D(LonLat[i][0], LonLat[i][1])));
 
-        /// <summary>Answers the program's export-file form (ExportFileName: name, folder) once it shows.</summary>
-        public static void ExportFile(string folder, string name)
-        {
-            var w = MainWindow.Instance;
-            var f = w.Dialog<SelroNor.AutoForm>();
-            w.Do(() =>
-            {
-                var boxes = MainWindow.All(f).OfType<System.Windows.Forms.TextBox>().ToList();
-                boxes[0].Text = name;
-                boxes[1].Text = folder;
-                MainWindow.All(f).OfType<System.Windows.Forms.Button>().First(b => b.Text == "OK").PerformClick();
-            });
-        }
-
         /// <summary>The line's export action (hidden when its feature is missing) as its menu item runs it.</summary>
         public static void Export(EDigitizedLine l, string item) => MainWindow.Instance.Form.BeginInvoke(new System.Action(() =>
             l.getPolylines().GetActionItems().OfType<NaviModel.ActionItems.ActionCollection>().First(c => c.Name == "Export")

@@ -1,7 +1,7 @@
 using System.IO;
 using System.Linq;
 using NaviModel;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 
 namespace Tests.JobsE
@@ -14,24 +14,23 @@ namespace Tests.JobsE
         [Fact]
         public void ObjModelsAttachToAWaypointWithTheirPointsAndFaces()
         {
-            var w = Steps.W;
             string dir = Directory.CreateDirectory(DataModel.get3DModelsDir()).FullName;
             File.WriteAllText(Path.Combine(dir, "cube.obj"), "o Cube\nv 0 0 0\nv 2 0 0\nv 2 3 0\nv 0 3 0\nv 0 0 4\nv 2 0 4\nv 2 3 4\nv 0 3 4\n" +
                 "f 1 2 3\nf 1 3 4\nf 5 6 7\nf 5 7 8\nf 1 2 6\nf 1 6 5\nf 2 3 7\nf 2 7 6\nf 3 4 8\nf 3 8 7\nf 4 1 5\nf 4 5 8\n");
             File.WriteAllText(Path.Combine(dir, "pyramid.obj"), "v 0 0 0\nv 6 0 0\nv 6 6 0\nv 0 6 0\nv 3 3 5\nf 1 2 3\nf 1 3 4\nf 1 2 5\nf 2 3 5\nf 3 4 5\nf 4 1 5\n");
-            w.Answer();
-            w.Menu("newwaypointbutton");
-            Steps.Fill("New Waypoint", ("Name", "Mast"));
-            var wp = w.Until(() => MainWindow.DM.getSelectables<Waypoint>().LastOrDefault(x => x.EModel.Name == "Mast"));
+            W.Answer();
+            W.Menu("newwaypointbutton");
+            W.Fill("New Waypoint", ("Name", "Mast"));
+            var wp = W.Until(() => DM.getSelectables<Waypoint>().LastOrDefault(x => x.EModel.Name == "Mast"));
             foreach (var (file, points, faces) in new[] { ("cube.obj", 8, 36), ("pyramid.obj", 5, 18) })
             {
-                w.Context(wp, "Attach 3D Model", file);
-                var model = w.Until(() => wp.m_Object?.GetLabel() == Path.GetFileNameWithoutExtension(file) ? wp.m_Object : null);
-                Assert.True(w.Do(() => model.DatabasesAndInfoReady()), string.Join(" / ", w.Recent));
-                var nodes = w.Do(() => model.modelHandler.Structure.allNodes.ToList());
+                W.Context(wp, "Attach 3D Model", file);
+                var model = W.Until(() => wp.m_Object?.GetLabel() == Path.GetFileNameWithoutExtension(file) ? wp.m_Object : null);
+                Assert.True(W.Do(() => model.DatabasesAndInfoReady()), string.Join(" / ", W.Recent));
+                var nodes = W.Do(() => model.modelHandler.Structure.allNodes.ToList());
                 Assert.Equal(points, nodes.Sum(n => n.Points));
                 Assert.Equal(faces, nodes.Sum(n => n.FaceIndices));
-                Assert.Contains(model, w.Do(() => MainWindow.DM.get3DModelManager(false).getSelectables<NM3DObject>()));
+                Assert.Contains(model, W.Do(() => DM.get3DModelManager(false).getSelectables<NM3DObject>()));
             }
         }
     }

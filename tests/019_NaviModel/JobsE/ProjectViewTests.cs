@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
 using NaviModel;
 using NaviModel.ProjectTree;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 
 namespace Tests.JobsE
@@ -18,13 +18,12 @@ namespace Tests.JobsE
         [Fact]
         public void BullsEyeViewDrawsTheTargetAtTheRangeAndBearingGiven()
         {
-            var w = Steps.W;
             // What the project's "New Bulls eye View" item runs (its menu index shifts here with the licence-hidden items).
-            w.Form.BeginInvoke(new System.Action(() => typeof(EProject).GetMethod("onNewBullsEyeView", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(MainWindow.DM.GetProjectManager(), null)));
-            var node = w.Until(() => MainWindow.DM.GetViews().getSelectables<BullsEyeWindowNode>().LastOrDefault());
+            W.Form.BeginInvoke(new System.Action(() => typeof(EProject).GetMethod("onNewBullsEyeView", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(DM.GetProjectManager(), null)));
+            var node = W.Until(() => DM.GetViews().getSelectables<BullsEyeWindowNode>().LastOrDefault());
             Steps.Property(node, "Range", "45");
             Steps.Property(node, "Bearing", "90");
-            var (bmp, c) = w.Do(() =>
+            var (bmp, c) = W.Do(() =>
             {
                 var f = node.getForm();
                 var b = new Bitmap(f.ClientSize.Width, f.ClientSize.Height);
@@ -43,33 +42,32 @@ namespace Tests.JobsE
         [Fact]
         public void CameraKeysKeepTheViewsAndTheFlyThroughRunsToTheFfmpegCheck()
         {
-            var w = Steps.W;
             var targets = new[] { new EVector3D(100000, 200000, 0), new EVector3D(150000, 260000, -500) };
-            w.Answer("Only 3D Window", "Continue anyway", "GO", "OK");
+            W.Answer("Only 3D Window", "Continue anyway", "GO", "OK");
             for (int i = 0; i < 2; i++)
             {
-                w.Do(() => GlobalSingleton.glp.Camera.SetupCamera(targets[i], targets[i] + new EVector3D(0, -3000, 4000)));
-                w.Menu("AddCameraKey");
-                var manager = w.Until(() => MainWindow.DM.GetCameraPathManager(false)?.getSelectables<ECameraKeyFrame>().Count == i + 1 ? MainWindow.DM.GetCameraPathManager(false) : null);
+                W.Do(() => GlobalSingleton.glp.Camera.SetupCamera(targets[i], targets[i] + new EVector3D(0, -3000, 4000)));
+                W.Menu("AddCameraKey");
+                var manager = W.Until(() => DM.GetCameraPathManager(false)?.getSelectables<ECameraKeyFrame>().Count == i + 1 ? DM.GetCameraPathManager(false) : null);
                 if (i == 0)
                 {
-                    w.Context(manager, "Record fly-through...");
-                    Assert.Contains("No key frames", w.Message("Record fly-through"));
+                    W.Context(manager, "Record fly-through...");
+                    Assert.Contains("No key frames", W.Message("Record fly-through"));
                 }
             }
-            var cpm = w.Do(() => MainWindow.DM.GetCameraPathManager(false));
-            var keys = w.Do(() => cpm.getSelectables<ECameraKeyFrame>());
+            var cpm = W.Do(() => DM.GetCameraPathManager(false));
+            var keys = W.Do(() => cpm.getSelectables<ECameraKeyFrame>());
             for (int i = 0; i < 2; i++)
             {
                 Assert.Equal(targets[i].x, keys[i].target.x, 3);
                 Assert.Equal(targets[i].y, keys[i].target.y, 3);
                 Assert.Equal(targets[i].y - 3000, keys[i].position.y, 3);
-                Assert.StartsWith("POI_00" + (i + 1) + "_", w.Do(() => keys[i].EModel.Name));
+                Assert.StartsWith("POI_00" + (i + 1) + "_", W.Do(() => keys[i].EModel.Name));
             }
-            w.Do(() => GlobalSingleton.glp.Camera.SetupCamera(new EVector3D(0, 0, 0), new EVector3D(0, -1000, 1000)));
-            w.Context(cpm, "Record fly-through...");
-            Assert.Contains("FFmpeg not found", w.Message("Start Recording"));
-            Assert.Equal(targets[0].x, w.Do(() => GlobalSingleton.glp.Camera.TargetENZ_cm.x), 3);
+            W.Do(() => GlobalSingleton.glp.Camera.SetupCamera(new EVector3D(0, 0, 0), new EVector3D(0, -1000, 1000)));
+            W.Context(cpm, "Record fly-through...");
+            Assert.Contains("FFmpeg not found", W.Message("Start Recording"));
+            Assert.Equal(targets[0].x, W.Do(() => GlobalSingleton.glp.Camera.TargetENZ_cm.x), 3);
         }
     }
 }

@@ -2,7 +2,7 @@ using System.Linq;
 using NaviModel;
 using Alvetro.Common.MGeometry;
 using NaviModel.Runline;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 
 namespace Tests.JobsE
@@ -14,14 +14,14 @@ namespace Tests.JobsE
         [Fact]
         public void RlnAndRlxFilesBecomeRunlinesWithTheirPointsAndAnEmptyFileAddsNothing()
         {
-            string dir = Tests.NaviModelProgram.MainWindow.Dir();
+            string dir = Dir();
             string rln = Steps.File(dir, "Survey.rln", "\"L1\"\n1000.0,2000.0,0.0\n1100.0,2000.0,0.1\n1100.0,2100.0,0.2\n\"L2\"\n1000.0,2050.0,0.0\n1200.0,2050.0,0.2\n");
             string rlx = Steps.File(dir, "Route.rlx", "\"R1\"; 65; 0; \"Meter\"\n2000; 3000; 2200; 3000; 0; 0.2; 0; 1; 64\n2200; 3000; 2200; 3100; 0.2; 0.3; 0; 1; 64\n");
             string empty = Steps.File(dir, "Empty.rln", "");
             var loaded = Steps.LoadRunlines(rln, rlx, empty);
             Assert.Equal(2, loaded.Count);
-            var lines = Steps.W.Do(() => loaded.SelectMany(c => c.getSelectables<NMRunline>()).ToList());
-            Assert.Equal(new[] { "L1", "L2", "R1" }, Steps.W.Do(() => lines.Select(l => l.EModel.Name).ToArray()));
+            var lines = W.Do(() => loaded.SelectMany(c => c.getSelectables<NMRunline>()).ToList());
+            Assert.Equal(new[] { "L1", "L2", "R1" }, W.Do(() => lines.Select(l => l.EModel.Name).ToArray()));
             Assert.Equal(new[] { (1000.0, 2000.0, 0.0), (1100.0, 2000.0, 0.1), (1100.0, 2100.0, 0.2) }, Steps.Points(lines[0]));
             Assert.Equal(new[] { (1000.0, 2050.0, 0.0), (1200.0, 2050.0, 0.2) }, Steps.Points(lines[1]));
             Assert.Equal(new[] { (2000.0, 3000.0, 0.0), (2200.0, 3000.0, 0.2), (2200.0, 3100.0, 0.3) }, Steps.Points(lines[2]));
@@ -33,24 +33,24 @@ namespace Tests.JobsE
         [Fact]
         public void ParallelAndCrossLinesLieAtTheOffsetsGiven()
         {
-            string rlx = Steps.File(Tests.NaviModelProgram.MainWindow.Dir(), "Ref.rlx", "\"P1\"; 65; 0; \"Meter\"\n5000; 6000; 5300; 6000; 0; 0.3; 0; 1; 64\n");
+            string rlx = Steps.File(Dir(), "Ref.rlx", "\"P1\"; 65; 0; \"Meter\"\n5000; 6000; 5300; 6000; 0; 0.3; 0; 1; 64\n");
             var container = Steps.LoadRunlines(rlx).Single();
-            var line = Steps.W.Do(() => container.getSelectables<NMRunline>().Single());
+            var line = W.Do(() => container.getSelectables<NMRunline>().Single());
 
             var parallel = Steps.Action(line, "Line", "Create Parallel Lines...");
             Assert.False(parallel.IsVisible);
             Steps.Click(parallel);
-            Steps.Fill("Create parallel lines", ("Lines to the left", "1"), ("Lines to the right", "1"), ("Line Space", "25"));
-            Assert.True(Steps.W.Wait(() => container.getSelectables<NMRunline>().Count == 3));
-            var lines = Steps.W.Do(() => container.getSelectables<NMRunline>().ToList());
+            W.Fill("Create parallel lines", ("Lines to the left", "1"), ("Lines to the right", "1"), ("Line Space", "25"));
+            Assert.True(W.Wait(() => container.getSelectables<NMRunline>().Count == 3));
+            var lines = W.Do(() => container.getSelectables<NMRunline>().ToList());
             Assert.Same(line, lines[1]);
             foreach (var (l, y) in new[] { (lines[0], 6025.0), (lines[2], 5975.0) })
                 Assert.Equal(new[] { (5000.0, y), (5300.0, y) }, Steps.Points(l).Select(p => (System.Math.Round(p.x, 6), System.Math.Round(p.y, 6))));
 
             Steps.Click(Steps.Action(line, "Line", "Create Perpendicular Lines..."));
-            Steps.Fill("Create Cross Lines", ("Width of cross lines", "40"), ("Distance between cross lines", "100"));
-            Assert.True(Steps.W.Wait(() => container.getSelectables<NMRunline>().Count(l => l.TypeIsCrossLine()) == 3));
-            var cross = Steps.W.Do(() => container.getSelectables<NMRunline>().Where(l => l.TypeIsCrossLine()).ToList());
+            W.Fill("Create Cross Lines", ("Width of cross lines", "40"), ("Distance between cross lines", "100"));
+            Assert.True(W.Wait(() => container.getSelectables<NMRunline>().Count(l => l.TypeIsCrossLine()) == 3));
+            var cross = W.Do(() => container.getSelectables<NMRunline>().Where(l => l.TypeIsCrossLine()).ToList());
             for (int i = 0; i < 3; i++)
             {
                 var p = Steps.Points(cross[i]);
@@ -66,23 +66,22 @@ namespace Tests.JobsE
         [Fact]
         public void ClipAndExtendBringRunlinesToTheBoundarysEdges()
         {
-            var w = Steps.W;
-            string dir = Tests.NaviModelProgram.MainWindow.Dir();
+            string dir = Dir();
             var c1 = Steps.LoadRunlines(Steps.File(dir, "Clip.rlx", "\"C1\"; 65; 0; \"Meter\"\n9000; 9000; 9400; 9000; 0; 0.4; 0; 1; 64\n")).Single();
             var e1 = Steps.LoadRunlines(Steps.File(dir, "Extend.rlx", "\"E1\"; 65; 0; \"Meter\"\n9150; 9050; 9250; 9050; 0; 0.1; 0; 1; 64\n")).Single();
             var box = new[] { (9100, 8900), (9300, 8900), (9300, 9100), (9100, 9100), (9100, 8900) }.Select(p => new EVector3D(p.Item1, p.Item2, 0)).ToList();
-            w.Do(() => MainWindow.DM.addDigitizedLine(box, "Box"));
-            var boundary = w.Do(() => MainWindow.DM.getSelectables<EDigitizedLine>().Last(l => l.EModel.Name == "Box"));
-            NMRunline Line(NMRunlineContainer c) => w.Do(() => c.getSelectables<NMRunline>().Single());
+            W.Do(() => DM.addDigitizedLine(box, "Box"));
+            var boundary = W.Do(() => DM.getSelectables<EDigitizedLine>().Last(l => l.EModel.Name == "Box"));
+            NMRunline Line(NMRunlineContainer c) => W.Do(() => c.getSelectables<NMRunline>().Single());
 
             Steps.Click(Steps.Action(boundary, "Boundary", "Clip Lines to Boundary..."));
             Steps.Pick("Clip To Boundary", "Clip.rlx : C1");
-            Assert.True(w.Wait(() => Line(c1).getPoints().First().x > 9050));
+            Assert.True(W.Wait(() => Line(c1).getPoints().First().x > 9050));
             Assert.Equal(new[] { (9100.0, 9000.0), (9300.0, 9000.0) }, Steps.Points(Line(c1)).Select(p => (System.Math.Round(p.x, 6), System.Math.Round(p.y, 6))));
 
             Steps.Click(Steps.Action(boundary, "Boundary", "Extend Lines to Boundary..."));
             Steps.Pick("Extend To Boundary", "Extend.rlx : E1");
-            Assert.True(w.Wait(() => Line(e1).getPoints().First().x < 9140));
+            Assert.True(W.Wait(() => Line(e1).getPoints().First().x < 9140));
             var e = Steps.Points(Line(e1));
             Assert.Equal((9100.0, 9050.0), (System.Math.Round(e.First().x, 6), System.Math.Round(e.First().y, 6)));
             Assert.Equal((9300.0, 9050.0), (System.Math.Round(e.Last().x, 6), System.Math.Round(e.Last().y, 6)));

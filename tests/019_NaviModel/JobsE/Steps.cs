@@ -16,7 +16,7 @@ namespace Tests.JobsE
 {
     // Shared steps of the D29/D30/E32/E33/G36 job tests (beyond MainWindow's): runline files loaded as the drop's
     // "Load Runline" option loads them once its feature check passes, a node's context action as GetActions builds it
-    // (its item hidden by the General feature check), and an AutoForm filled by its row labels and closed with OK.
+    // (its item hidden by the General feature check), and an AutoForm's check-list rows picked.
     static class Steps
     {
         public static MainWindow W
@@ -53,22 +53,6 @@ namespace Tests.JobsE
         /// <summary>Runs the item's click as its menu item does, not waiting (it opens dialogs).</summary>
         public static void Click(ActionItem a) => W.Form.BeginInvoke(a.OnClick);
 
-        /// <summary>The AutoForm with this caption, once it shows: rows set by label, then its OK pressed.</summary>
-        public static void Fill(string caption, params (string label, string text)[] rows)
-        {
-            var f = W.Until(() => Application.OpenForms.OfType<AutoForm>().FirstOrDefault(x => x.Visible && x.Text == caption));
-            W.Do(() =>
-            {
-                foreach (var (label, text) in rows)
-                {
-                    var editor = SelroNorUi.AutoFormTests.Rows(f).First(r => r.label != null && r.label.StartsWith(label)).editor;
-                    if (editor is CheckBox c) c.Checked = text == "true";
-                    else editor.Text = text;
-                }
-                MainWindow.All(f).OfType<Button>().First(b => b.Text == "OK").PerformClick();
-            });
-        }
-
         /// <summary>Sets the node's property row (by the start of its label) as the property grid sets it.</summary>
         public static void Property(ENMSelectable node, string label, string text) => W.Do(() =>
         {
@@ -82,13 +66,13 @@ namespace Tests.JobsE
         /// <summary>The AutoForm with this caption, once it shows: of its check-list rows only the one named ticked, then OK.</summary>
         public static void Pick(string caption, string item)
         {
-            var f = W.Until(() => Application.OpenForms.OfType<AutoForm>().FirstOrDefault(x => x.Visible && x.Text == caption));
+            var f = W.Settings(caption);
             W.Do(() =>
             {
                 foreach (var (label, editor) in SelroNorUi.AutoFormTests.Rows(f))
                     if (editor is CheckBox c && label != null && label.Contains(" : "))
                         c.Checked = label == item;
-                MainWindow.All(f).OfType<Button>().First(b => b.Text == "OK").PerformClick();
+                MainWindow.Click(f, "OK");
             });
         }
 

@@ -8,7 +8,7 @@ using System.Net;
 using System.Threading;
 using System.Windows.Forms;
 using NaviModel.Background;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 
 namespace Tests.JobsE
@@ -23,7 +23,6 @@ namespace Tests.JobsE
         [Fact]
         public void TilesComeFromTheLocalServerForTheirZoomAndPosition()
         {
-            var w = Steps.W;
             var asked = new ConcurrentQueue<string>();
             var http = new HttpListener();
             int port = 0;
@@ -55,21 +54,21 @@ namespace Tests.JobsE
             string name = "Local TMS " + port;
             new BGMapServer { name = name, urlcode = $"http://127.0.0.1:{port}/tiles/[z]/[y]/[x]" }
                 .saveAs(Path.Combine(NMBackgroundMap.getBackgroundMapsServerFolder(), name + ".ms.txt"));
-            w.Form.BeginInvoke(new Action(() => MainWindow.DM.GetMaps(true).onNewBackgroundMap()));
-            var form = w.Until(() => MainWindow.DM.GetMaps(true).BackgroundSelectorForm);
-            w.Do(() =>
+            W.Form.BeginInvoke(new Action(() => DM.GetMaps(true).onNewBackgroundMap()));
+            var form = W.Until(() => DM.GetMaps(true).BackgroundSelectorForm);
+            W.Do(() =>
             {
-                var list = MainWindow.All(form).OfType<ListBox>().Single();
+                var list = All(form).OfType<ListBox>().Single();
                 list.SelectedIndex = list.Items.IndexOf(name);
-                MainWindow.All(form).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+                Click(form, "OK");
             });
-            var map = w.Until(() => MainWindow.DM.getSelectables<NMBackgroundMap>().FirstOrDefault(m => m.getSelectedServer() == name));
+            var map = W.Until(() => DM.getSelectables<NMBackgroundMap>().FirstOrDefault(m => m.getSelectedServer() == name));
 
             foreach (var (z, x, y) in new[] { (2, 1, 3), (3, 5, 2) })
             {
-                var tile = w.Do(() => map.GetBGNode(z, x, y));
+                var tile = W.Do(() => map.GetBGNode(z, x, y));
                 Assert.Equal(BGNode.NodeStatus.ready, tile.myStatus);
-                Assert.Equal(Color.FromArgb(40 * z, y * 10, x * 10).ToArgb(), w.Do(() => tile.Bitmap.GetPixel(100, 100).ToArgb()));
+                Assert.Equal(Color.FromArgb(40 * z, y * 10, x * 10).ToArgb(), W.Do(() => tile.Bitmap.GetPixel(100, 100).ToArgb()));
             }
             Assert.Contains("2/3/1", asked);
             Assert.Contains("3/2/5", asked);

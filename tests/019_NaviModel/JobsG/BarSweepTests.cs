@@ -4,7 +4,7 @@ using NaviModel.ProjectTree;
 using System;
 using System.Globalization;
 using Alvetro.Utils;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 using static Tests.JobsG.Steps;
 
@@ -20,11 +20,11 @@ namespace Tests.JobsG
             string Strip(double x1, double x2, double y1, double z) =>
                 string.Concat(new[] { 0, 50, 100 }.Select(d => $"{x1} {y1 + d} {x2} {y1 + d} {z}\n"));
             W.Drop(File("A.bsl", Strip(0, 20, 0, 5)), File("B.bsl", Strip(10, 30, 0, 5)), File("C.bsl", Strip(100, 110, 0, 7)));
-            var project = W.Until(() => MainWindow.DM.getSelectables<BarSweepManager>().FirstOrDefault(x => x.getSelectables<SweepDepthFolder>().Sum(f => f.m_Children.Count) == 3));
+            var project = W.Until(() => DM.getSelectables<BarSweepManager>().FirstOrDefault(x => x.getSelectables<SweepDepthFolder>().Sum(f => f.m_Children.Count) == 3));
             var folders = W.Do(() => project.getSelectables<SweepDepthFolder>().Select(f => (f.depth_cm, f.m_Children.Count)).ToList());
             Assert.Equal(new[] { (500, 2), (700, 1) }, folders);
 
-            string shp = System.IO.Path.Combine(MainWindow.Dir(), "unions.shp");
+            string shp = System.IO.Path.Combine(Dir(), "unions.shp");
             W.Answer("OK");
             W.Context(project, "Save Unions (.shp)...");
             W.FileDialog(shp);

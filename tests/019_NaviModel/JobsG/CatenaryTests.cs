@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using Xunit;
 using static Tests.JobsG.Steps;
+using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsG
 {
@@ -14,7 +15,7 @@ namespace Tests.JobsG
         public void CatenaryLengthFollowsTheSlidersInputs()
         {
             W.Command("catenarytool");
-            var f = Form("Catenary");
+            var f = W.Settings("Catenary");
             W.Do(() => { Open(f, "Cable properties"); Open(f, "Environment"); Open(f, "Result"); });
             // Slider positions are 0..1000 over each row's range.
             double At(string row, int pos, double min, double max)

@@ -3,7 +3,7 @@ using Alvetro.Common.MGeometry;
 using NaviModel;
 using NaviModel.Geofences;
 using Newtonsoft.Json.Linq;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 using static Tests.JobsG.Steps;
 
@@ -18,17 +18,17 @@ namespace Tests.JobsG
             var lonlat = new[] { (10.70, 59.90), (10.71, 59.90), (10.71, 59.91), (10.70, 59.91) };
             W.Drop(File("Harbour.gpx", "<gpx>\n<trk>\n<name>Harbour</name>\n<trkseg>\n" +
                 string.Concat(lonlat.Select(p => $"<trkpt lat=\"{p.Item2:F2}\" lon=\"{p.Item1:F2}\"/>\n")) + "</trkseg>\n</trk>\n</gpx>\n"));
-            var line = W.Until(() => MainWindow.DM.getSelectables<EDigitizedLine>().FirstOrDefault(l => l.EModel.Name == "Harbour"));
-            ExclusionZone[] Zones() => W.Do(() => MainWindow.DM.GetManager<GeofencesManager>(false)?.GetChild<ExclusionZonesManager>(false)?
+            var line = W.Until(() => DM.getSelectables<EDigitizedLine>().FirstOrDefault(l => l.EModel.Name == "Harbour"));
+            ExclusionZone[] Zones() => W.Do(() => DM.GetManager<GeofencesManager>(false)?.GetChild<ExclusionZonesManager>(false)?
                 .getSelectables<ExclusionZone>().Where(z => z._hostRef == line.GUID).ToArray() ?? new ExclusionZone[0]);
 
             // Twice: the second zone for the same line is refused (one zone a host), without a word.
             for (int i = 0; i < 2; i++)
             {
-                W.Do(() => MainWindow.DM.Select(line));
-                Assert.True(W.Wait(() => MainWindow.DM.GetSelectedItem() == line));
+                W.Do(() => DM.Select(line));
+                Assert.True(W.Wait(() => DM.GetSelectedItem() == line));
                 W.Form.BeginInvoke(new System.Action(ExclusionZone.AddExclusionZone));
-                var f = Form("Add Exclusion Zone");
+                var f = W.Settings("Add Exclusion Zone");
                 Assert.Equal("Harbour", W.Do(() => Row(f, "Boundary").Text));
                 W.Do(() => Click(f, "OK"));
                 Assert.True(W.Wait(() => Zones().Length == 1));

@@ -5,7 +5,7 @@ using Alvetro.Utils;
 using NaviModel;
 using NaviModel.MissionPlan;
 using Newtonsoft.Json.Linq;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 using static Tests.JobsG.Steps;
 
@@ -25,14 +25,13 @@ namespace Tests.JobsG
             string[] views = null;
             W.Form.BeginInvoke(new System.Action(() =>
             {
-                MainWindow.DM.OnLogWindowUserCommand("alvetromissioncontrol");
-                var nodes = MainWindow.DM.GetViews().GetChildren<TreeViewViewNodeBase>().ToList();
+                DM.OnLogWindowUserCommand("alvetromissioncontrol");
+                var nodes = DM.GetViews().GetChildren<TreeViewViewNodeBase>().ToList();
                 views = nodes.Select(n => n.EModel.Name).ToArray();
-                nodes.ForEach(n => MainWindow.DM.GetViews().RemoveChild(n, ENMSelectable.RemoveEvents.Silent));
+                nodes.ForEach(n => DM.GetViews().RemoveChild(n, ENMSelectable.RemoveEvents.Silent));
             }));
-            var f = Form("New Vessel Configuration");
-            W.Do(() => { Row(f, "Vessel Name").Text = "USV 1"; Click(f, "OK"); });
-            var v = W.Until(() => MainWindow.DM.GetManager<MissionPlan>(false)?.GetChildren<MissionVehicle>().FirstOrDefault(x => x.EModel.Name == "USV 1"));
+            W.Fill("New Vessel Configuration", ("Vessel Name", "USV 1"));
+            var v = W.Until(() => DM.GetManager<MissionPlan>(false)?.GetChildren<MissionVehicle>().FirstOrDefault(x => x.EModel.Name == "USV 1"));
             Assert.Equal(new[] { "Mission Plan 1" }, W.Until(() => views));
 
             Act(v, "Add Mission");
@@ -41,14 +40,14 @@ namespace Tests.JobsG
             Assert.Equal(new[] { "Mission 1", "Mission 1 - Clone" }, W.Do(() => v.GetChildren<Mission>().Select(x => x.EModel.Name).ToArray()));
             Assert.Equal(m.GetType(), W.Do(() => v.GetChildren<Mission>().Last().GetType()));
 
-            string em = Path.Combine(MainWindow.Dir(), "Survey.EM");
+            string em = Path.Combine(Dir(), "Survey.EM");
             W.Form.BeginInvoke(new System.Action(() => Act(m, "Save Template")));
             W.FileDialog(em);
             Assert.True(W.Wait(() => System.IO.File.Exists(em) && new FileInfo(em).Length > 0));
             W.Do(() => v.LoadTemplate(em));
             Assert.Equal(3, W.Do(() => v.GetChildren<Mission>().Count(x => x.GetType() == m.GetType())));
 
-            string json = Path.Combine(MainWindow.Dir(), "mission.geojson");
+            string json = Path.Combine(Dir(), "mission.geojson");
             W.Form.BeginInvoke(new System.Action(() => Act(m, "Export Geojson")));
             var box = W.Dialog<EditBoxDialog>();
             W.Do(() => ((Button)box.AcceptButton).PerformClick());
@@ -70,7 +69,7 @@ namespace Tests.JobsG
             W.Answer();
             W.Command("sabertoothmissioncontrol");
             Assert.Contains("\nMissionPlanner\n", W.Message("Missing Program Feature"));
-            Assert.Null(W.Do(() => MainWindow.DM.GetManager<MissionPlan>(false)?.GetChildren<NaviModel.MissionPlan.SaberToothMissionPlan.SaberToothMissionManager>().FirstOrDefault()));
+            Assert.Null(W.Do(() => DM.GetManager<MissionPlan>(false)?.GetChildren<NaviModel.MissionPlan.SaberToothMissionPlan.SaberToothMissionManager>().FirstOrDefault()));
         }
 
         /// <summary>Runs a node's action as its view or tree does (its own, header and foot actions, and their sub-menus).</summary>

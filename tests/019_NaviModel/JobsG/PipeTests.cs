@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Alvetro.Utils;
 using NaviModel;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 using static Tests.JobsG.Steps;
 
@@ -25,7 +25,7 @@ namespace Tests.JobsG
             W.Answer("UKooa", "Use Project Geodesy");
             W.Drop(File("export.p594", "H31 PIPELINE NAME".PadRight(32) + "Export line A\n" + "H32 PIPE DIAMETER".PadRight(32) + "12 inch\n" +
                 string.Concat(Route.Select(p => P(p.e, p.n, p.z)))));
-            var pipe = W.Until(() => MainWindow.DM.getSelectables<EUkooaP5Pipe>().FirstOrDefault(x => x.Source == "export.p594"));
+            var pipe = W.Until(() => DM.getSelectables<EUkooaP5Pipe>().FirstOrDefault(x => x.Source == "export.p594"));
             Assert.Equal("Export line A", pipe.Name);
             Assert.Equal(0.3048, pipe.Diameter, 6);
             var points = W.Do(() => pipe.Coordinates.m_vPoints.ToList());
@@ -37,11 +37,11 @@ namespace Tests.JobsG
         [Fact] // The reader's own check: records with no header ask whether to use the project's geodesy; Cancel adds nothing.
         public void UkooaFileWithoutHeaderIsDroppedOnCancel()
         {
-            int pipes = W.Do(() => MainWindow.DM.getSelectables<EUkooaP5Pipe>().Count);
+            int pipes = W.Do(() => DM.getSelectables<EUkooaP5Pipe>().Count);
             W.Answer("UKooa", "Cancel");
             W.Drop(File("bare.p594", P(500100, 6640000, -120) + P(500200, 6640000, -121)));
             Assert.Contains("no Header records", W.Message("Missing Geodesy Definition"));
-            Assert.Equal(pipes, W.Do(() => MainWindow.DM.getSelectables<EUkooaP5Pipe>().Count));
+            Assert.Equal(pipes, W.Do(() => DM.getSelectables<EUkooaP5Pipe>().Count));
         }
 
         [Fact] // New Digitized Pipe asks the project's pipe diameter (inches, kept in cm), adds a pipe line and stops at the
@@ -54,10 +54,10 @@ namespace Tests.JobsG
             var box = W.Dialog<EditBoxDialog>();
             W.Do(() => { box.UserInputText = "16"; ((Button)box.AcceptButton).PerformClick(); });
             Assert.Contains("\nEditDigitizedLines\n", W.Message("Missing Program Feature"));
-            Assert.Equal(40.64, W.Do(() => MainWindow.DM.projectSettings.pipeSettings.m_dDiameter_cm), 3);
+            Assert.Equal(40.64, W.Do(() => DM.projectSettings.pipeSettings.m_dDiameter_cm), 3);
             W.Menu("newdigitizedcover");
-            Assert.True(W.Wait(() => MainWindow.DM.getSelectables<EDigitizedLine>().Count(l => l.m_type == EDigitizedLine.Types.Cover) == 1));
-            Assert.Equal(1, W.Do(() => MainWindow.DM.getSelectables<EDigitizedLine>().Count(l => l.m_type == EDigitizedLine.Types.Pipe)));
+            Assert.True(W.Wait(() => DM.getSelectables<EDigitizedLine>().Count(l => l.m_type == EDigitizedLine.Types.Cover) == 1));
+            Assert.Equal(1, W.Do(() => DM.getSelectables<EDigitizedLine>().Count(l => l.m_type == EDigitizedLine.Types.Pipe)));
             Assert.Equal(0, W.Do(() => Application.OpenForms.OfType<EditBoxDialog>().Count()));
 
             W.Menu("newpipe");

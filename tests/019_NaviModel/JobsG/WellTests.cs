@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using NaviModel;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 using static Tests.JobsG.Steps;
 
@@ -16,7 +16,7 @@ namespace Tests.JobsG
         public void DroppedWellPathFollowsItsRecordsAndACasingSpansIt()
         {
             W.Drop(File("W1.wellpath", "Position\n1000,2000,50\nMD,I,A\n0,30,90\n100,30,90\n250,30,90\n"));
-            var well = W.Until(() => MainWindow.DM.getSelectables<WellPath>().FirstOrDefault(x => x.EModel.Name == "W1"));
+            var well = W.Until(() => DM.getSelectables<WellPath>().FirstOrDefault(x => x.EModel.Name == "W1"));
             var line = W.Do(() => well.absoluteLine.ToList());
             Assert.Equal(3, line.Count);
             Assert.Equal((1000.0, 2000.0, 50.0), (line[0].x, line[0].y, line[0].z));

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 using static Tests.JobsG2.Steps;
 using C = Tests.JobsC.Steps;
@@ -18,17 +18,17 @@ namespace Tests.JobsG2
         {
             // 40 m of 1 m cells, 6 m wide; from x 10 to 20 the northern half (3 m) has no soundings.
             C.Dtm("corridor", C.Xyz("swath", 200, 40, 6, (i, j) => i >= 10 && i < 20 && j >= 3 ? double.NaN : -20));
-            var dir = MainWindow.Dir();
+            var dir = Dir();
             Tests.JobsE.Steps.LoadRunlines(Tests.JobsE.Steps.File(dir, "Corridor.rln",
                 $"\"C1\"\n{C.E0 + 200:F1},{C.N0 + 3:F1},0.0\n{C.E0 + 220:F1},{C.N0 + 3:F1},0.0\n{C.E0 + 240:F1},{C.N0 + 3:F1},0.0\n"));
 
             W.Command("clear");
-            W.Form.BeginInvoke(new Action(() => MainWindow.DM.OnLogWindowUserCommand("corridorcoverage")));
+            W.Form.BeginInvoke(new Action(() => DM.OnLogWindowUserCommand("corridorcoverage")));
             // The form's own check: a width of 0 is refused ("Value must be > 0") and the form stays.
-            Fill("Corridor Coverage", ("Corridor width", "0"));
+            W.Fill("Corridor Coverage", ("Corridor width", "0"));
             Thread.Sleep(500);
             Assert.True(W.Do(() => Application.OpenForms.OfType<SelroNor.AutoForm>().Any(f => f.Visible && f.Text == "Corridor Coverage")));
-            Fill("Corridor Coverage", ("Corridor width", "6"));
+            W.Fill("Corridor Coverage", ("Corridor width", "6"));
             Assert.True(W.Wait(() => W.Log().Contains("[CorridorCoverage] added"), 60));
             // Logged twice: over the whole runline (41 samples, the last beyond the DTM), then trimmed to the data (40):
             // 30 of them fully covered; the 10 from x 10 to 19 (9 m around KP 0.0145) at 50 %.

@@ -4,10 +4,9 @@ using System.Windows.Forms;
 using NaviModel;
 using NaviModel.MissionPlan;
 using NaviModel.MissionPlan.MissionTypes;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 using static Tests.JobsG2.Steps;
-using G = Tests.JobsG.Steps;
 
 namespace Tests.JobsG2
 {
@@ -24,17 +23,13 @@ namespace Tests.JobsG2
             W.Form.BeginInvoke(new Action(() =>
             {
                 // The plan's view is WPF (it cannot show under Mono): it is taken out before the window's timer draws it.
-                MainWindow.DM.OnLogWindowUserCommand("alvetromissioncontrol");
-                MainWindow.DM.GetViews().GetChildren<TreeViewViewNodeBase>().ToList().ForEach(n => MainWindow.DM.GetViews().RemoveChild(n, ENMSelectable.RemoveEvents.Silent));
+                DM.OnLogWindowUserCommand("alvetromissioncontrol");
+                DM.GetViews().GetChildren<TreeViewViewNodeBase>().ToList().ForEach(n => DM.GetViews().RemoveChild(n, ENMSelectable.RemoveEvents.Silent));
             }));
-            var f = G.Form("New Vessel Configuration");
-            W.Do(() =>
-            {
-                G.Row(f, "Vessel Name").Text = "ROV 1";
-                MainWindow.All(f).OfType<RadioButton>().First(r => r.Text == "MobulaMission").Checked = true;
-            });
-            W.Do(() => G.Click(f, "OK"));
-            var v = W.Until(() => MainWindow.DM.GetManager<MissionPlan>(false)?.GetChildren<MissionVehicle>().FirstOrDefault(x => x.EModel.Name == "ROV 1"));
+            var f = W.Settings("New Vessel Configuration");
+            W.Do(() => All(f).OfType<RadioButton>().First(r => r.Text == "MobulaMission").Checked = true);
+            W.Fill("New Vessel Configuration", ("Vessel Name", "ROV 1"));
+            var v = W.Until(() => DM.GetManager<MissionPlan>(false)?.GetChildren<MissionVehicle>().FirstOrDefault(x => x.EModel.Name == "ROV 1"));
             Act(v, "Add Mission");
             var m = W.Until(() => v.GetChildren<MobulaMission>().FirstOrDefault());
             Act(m, "Go To Waypoint");
@@ -42,14 +37,14 @@ namespace Tests.JobsG2
             var wps = W.Until(() => { var w = m.GetChildren<NaviModel.RovMission.MissionBehavior>(); return w.Count == 2 ? w : null; });
 
             Act(m, "Start Mission");
-            var controller = G.Form("Mobula Mission Controller");
+            var controller = W.Settings("Mobula Mission Controller");
             VehicleMissionSettings s = null;
             Assert.True(W.Wait(() => (s = m.GetMissionSettings()).GetMissionState() == MissionPlanStates.Started));
             Assert.Equal(m.Id, s.GetCurrentMissionID());
             Assert.Equal(wps.Select(w => w.Id), s.GetWaypointIds());
             Assert.Equal(wps[0].Id, s.GetCurrentWaypointID());
 
-            W.Do(() => G.Click(controller, "Complete Action"));
+            W.Do(() => Click(controller, "Complete Action"));
             Assert.Equal(wps[1].Id, W.Do(() => s.GetCurrentWaypointID()));
             Assert.Equal(new[] { wps[1].Id }, W.Do(() => s.GetWaypointIds().ToArray()));
 

@@ -2,7 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using NaviModel;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 using static Tests.JobsG2.Steps;
 
@@ -17,10 +17,10 @@ namespace Tests.JobsG2
         [Fact]
         public void P5PipeFileLoadsSavesWithTheProjectInMetresAndReadsBack()
         {
-            var input = Path.Combine(MainWindow.Dir(), "Flowline.p5pipe");
+            var input = Path.Combine(Dir(), "Flowline.p5pipe");
             File.WriteAllText(input, "#P594SOURCE=flow.p594\n#pipe=Flowline 7\n#pipeDiameter=0.4064\n#pipeDiameterInHeader=16 inch\n#unit=cm\n" +
                 "50010000 664000000 -12050\n50015000 664005000 -12100\n50023000 664008000 -11980\n");
-            EUkooaP5Pipe[] Pipes() => W.Do(() => MainWindow.DM.getSelectables<EUkooaP5Pipe>().Where(p => p.Name == "Flowline 7").ToArray());
+            EUkooaP5Pipe[] Pipes() => W.Do(() => DM.getSelectables<EUkooaP5Pipe>().Where(p => p.Name == "Flowline 7").ToArray());
             W.Answer("UKooa");
             W.Drop(input);
             var pipe = W.Until(() => Pipes().FirstOrDefault());
@@ -31,7 +31,7 @@ namespace Tests.JobsG2
             W.Answer();
             W.Menu("savetoolstripbutton");
             Assert.Contains("\nSaveProject\n", W.Message("Missing Program Feature"));
-            W.Do(() => typeof(DataModel).GetMethod("savenow", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(MainWindow.DM, new object[] { MainWindow.DM.ProjectStyle }));
+            W.Do(() => typeof(DataModel).GetMethod("savenow", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(DM, new object[] { DM.ProjectStyle }));
             string saved = W.Do(() => pipe.selFileInfo.filepath);
             Assert.Equal(Path.Combine(Path.GetDirectoryName(W.ProjectFile), "Data", "P5Pipes"), Path.GetDirectoryName(saved));
             Assert.Equal(".p5pipe", Path.GetExtension(saved));

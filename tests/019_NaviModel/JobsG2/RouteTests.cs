@@ -1,7 +1,7 @@
 using System.IO;
 using System.Linq;
 using NaviModel;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 using static Tests.JobsG2.Steps;
 using C = Tests.JobsC.Steps;
@@ -20,7 +20,7 @@ namespace Tests.JobsG2
             // A flat seabed at -10 m, 40 m long, with a trench 6 m deep across it from x 15 to 25; the host line along it.
             C.Dtm("route", C.Xyz("seabed", 0, 40, 6, (i, j) => i >= 15 && i < 25 ? -16 : -10));
             C.Line("Host", (2.5, 3.5), (20.5, 3.5), (38.5, 3.5));
-            int Routes() => W.Do(() => MainWindow.DM.getSelectables<NMRoute>().Count);
+            int Routes() => W.Do(() => DM.getSelectables<NMRoute>().Count);
 
             // The planner's own check: Cancel at its host-line question adds no route.
             W.Answer("Cancel");
@@ -30,14 +30,14 @@ namespace Tests.JobsG2
 
             W.Answer("Yes");
             W.Command("routeplanner");
-            var route = W.Until(() => MainWindow.DM.getSelectables<NMRoute>().FirstOrDefault(r => r._route != null));
+            var route = W.Until(() => DM.getSelectables<NMRoute>().FirstOrDefault(r => r._route != null));
             Assert.Equal(36, route._route.dal2d.Last(), 6);
             Assert.Equal(3, route._route.numOriginalPoints);
 
-            string dir = MainWindow.Dir();
+            string dir = Dir();
             W.Answer("OK");
             W.Context(route, "Export free spans...");
-            Fill("Export free spans", ("Name", "spans"), ("Folder", dir));
+            W.Fill("Export free spans", ("Name", "spans"), ("Folder", dir));
             W.Message("Export free spans");
             // Two spans, mirror images: from the seabed at -10 m down to the trench floor at -16 m, and back up.
             var spans = Table(Path.Combine(dir, "spans.fs")).Skip(1).Select(r => r.Skip(5).Select(D).ToArray()).ToArray();
@@ -53,7 +53,7 @@ namespace Tests.JobsG2
             // The route export: one row a node (evenly spaced, 39 over 36 m), the cable on the host line, the DTM under it
             // and the free span there (DTM minus cable).
             W.Context(route, "Export route...");
-            Fill("Export Route", ("Name", "cable"), ("Folder", dir));
+            W.Fill("Export Route", ("Name", "cable"), ("Folder", dir));
             W.Message("Export route");
             var rows = Table(Path.Combine(dir, "cable.cab")).Skip(1).Select(r => r.Take(13).Select(D).ToArray()).ToArray();
             Assert.Equal(39, rows.Length);

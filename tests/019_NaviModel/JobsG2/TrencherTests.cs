@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using NaviModel;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 using static Tests.JobsG2.Steps;
 using C = Tests.JobsC.Steps;
@@ -22,11 +22,11 @@ namespace Tests.JobsG2
             C.Dtm("trench", C.Xyz("slope", 100, 30, 12, (i, j) => -10 + 0.1 * j));
             var line = C.Line("Trench", (105, 6), (115, 6), (125, 6));
             W.Command("trencher");
-            var tr = W.Until(() => MainWindow.DM.GetManager<TrenchingRoute>(false));
+            var tr = W.Until(() => DM.GetManager<TrenchingRoute>(false));
             W.Do(() => ((NMReference<ENMSelectable>)typeof(TrenchingRoute).GetField("refline", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tr)).Target = line);
             Assert.True(W.Wait(() => tr.route.routePoints.Count > 0, 60));
 
-            string txt = Path.Combine(MainWindow.Dir(), "trench.txt");
+            string txt = Path.Combine(Dir(), "trench.txt");
             W.Answer("OK");
             W.Context(tr, "Export route...");
             W.FileDialog(txt);

@@ -55,7 +55,7 @@ namespace Tests.JobsH
             w.Context(manager, "Open Receiver Connection");
             var dialog = w.Dialog<AutoForm>();
             Assert.NotNull(dialog);
-            w.Do(() => MainWindow.All(dialog).OfType<Button>().First(b => b.Text == "Connect").PerformClick());
+            w.Do(() => MainWindow.Click(dialog, "Connect"));
 
             Assert.True(w.Wait(() => { lock (BuoyManager.ActiveReports) return BuoyManager.ActiveReports.Count >= 2; }), string.Join("; ", w.Messages));
             lock (BuoyManager.ActiveReports)

@@ -9,9 +9,8 @@ using System.Threading;
 using System.Windows.Forms;
 using Alvetro.Utils;
 using Azure.Storage.Blobs;
-using SelroNor;
 using NaviModel;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 
 namespace Tests.JobsH
@@ -20,22 +19,10 @@ namespace Tests.JobsH
     // 127.0.0.1; the node's "Load blob..." picks a container and a blob, downloads it and drops it on the project.
     public class AzureTests
     {
-        static MainWindow w => MainWindow.Instance;
-
-        static void Answer(string text)
-        {
-            var ask = w.Dialog<AutoForm>(); // the program's string prompt (AutoFormUI)
-            w.Do(() =>
-            {
-                MainWindow.All(ask).OfType<TextBox>().First().Text = text;
-                MainWindow.All(ask).OfType<Button>().First(b => b.Text == "OK").PerformClick();
-            });
-        }
-
         static void Pick(string row)
         {
-            var list = w.Dialog<ListSelectWindow>();
-            w.Do(() =>
+            var list = W.Dialog<ListSelectWindow>();
+            W.Do(() =>
             {
                 list.getListSelectControl().listView1.Items.Cast<ListViewItem>().First(i => i.Text == row).Selected = true;
                 list.DialogResult = DialogResult.OK;
@@ -63,19 +50,19 @@ namespace Tests.JobsH
                     "<trkpt lat=\"59.900\" lon=\"10.700\"/>\n<trkpt lat=\"59.902\" lon=\"10.703\"/>\n</trkseg>\n</trk>\n</gpx>\n"));
                 new BlobContainerClient(connection, "empty").Create();
 
-                w.Form.BeginInvoke(new Action(GlobalSingleton.DataModel.onConnectToAzureStorage));
-                Answer(connection);
+                W.Form.BeginInvoke(new Action(GlobalSingleton.DataModel.onConnectToAzureStorage));
+                W.Fill("Azure storage access", ("Connection string", connection));
                 AzureConnection node = null;
-                Assert.True(w.Wait(() => (node = GlobalSingleton.DataModel.getSelectable<AzureConnection>()) != null));
+                Assert.True(W.Wait(() => (node = GlobalSingleton.DataModel.getSelectable<AzureConnection>()) != null));
                 // Its action "Load blob..." needs the program feature General, which the licence table (not in the
                 // sources) grants no product, so the menu leaves it out; behind that check the action runs as follows.
-                var items = w.Do(() => { var m = new ContextMenuStrip(); node.GetContextMenuItems(m.Items); return m.Items.Cast<ToolStripItem>().Select(i => i.Text).ToList(); });
+                var items = W.Do(() => { var m = new ContextMenuStrip(); node.GetContextMenuItems(m.Items); return m.Items.Cast<ToolStripItem>().Select(i => i.Text).ToList(); });
                 Assert.DoesNotContain("Load blob...", items);
                 LoadBlob(node);
                 Pick("routes");
                 Pick("cable/route.gpx");
-                Assert.True(w.Wait(() => GlobalSingleton.DataModel.getSelectables<EDigitizedLine>().Any(x => x.EModel.Name == "Export cable")), string.Join("; ", w.Messages));
-                Assert.Equal(2, w.Do(() => GlobalSingleton.DataModel.getSelectables<EDigitizedLine>().First(x => x.EModel.Name == "Export cable").m_vPointList_cm.Count));
+                Assert.True(W.Wait(() => GlobalSingleton.DataModel.getSelectables<EDigitizedLine>().Any(x => x.EModel.Name == "Export cable")), string.Join("; ", W.Messages));
+                Assert.Equal(2, W.Do(() => GlobalSingleton.DataModel.getSelectables<EDigitizedLine>().First(x => x.EModel.Name == "Export cable").m_vPointList_cm.Count));
             }
             finally
             {
@@ -85,7 +72,7 @@ namespace Tests.JobsH
             }
         }
 
-        static void LoadBlob(AzureConnection node) => w.Form.BeginInvoke(new Action(() =>
+        static void LoadBlob(AzureConnection node) => W.Form.BeginInvoke(new Action(() =>
             typeof(AzureConnection).GetMethod("onLoadBlob", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(node, null)));
 
         static bool Try(Action a)

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Threading;
-using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
 using NaviModel;
 using Xunit;
@@ -50,8 +49,7 @@ namespace Tests.JobsI
                 try { DM.OnLogWindowUserCommand("newnetwork"); } catch (Exception e) { caught = e; }
                 done.Set();
             }));
-            var form = Until(() => Application.OpenForms.OfType<SelroNor.AutoForm>().FirstOrDefault(f => f.Text == "New network"), f => f != null, 20);
-            W.Do(() => All(form).OfType<Button>().First(b => b.Text == "OK").PerformClick());
+            W.Fill("New network");
             Assert.True(done.WaitOne(20000));
             while (caught is System.Reflection.TargetInvocationException) caught = caught.InnerException;
             Assert.IsType<Alvetro.GeodeticNetworks.MOVE3.EMOVE3Exception>(caught);

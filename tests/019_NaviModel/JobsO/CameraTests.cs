@@ -30,7 +30,7 @@ namespace Tests.JobsO
             Assert.Equal(EUtil.getTempFolder(), manager.GetRecordPath());
             W.Context(manager, "Settings...");
             var settings = W.Dialog<CameraSettingsWindow>();
-            var e = Record.Exception(() => W.Do(() => All(settings).OfType<Button>().First(b => b.Text == "Add Camera").PerformClick()));
+            var e = Record.Exception(() => W.Do(() => Click(settings, "Add Camera")));
             W.Do(() => settings.Close());
             while (e is System.Reflection.TargetInvocationException) e = e.InnerException;
             Assert.IsType<MissingMethodException>(e);

@@ -6,7 +6,6 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Windows.Forms;
 using Alvetro.Utils;
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
@@ -66,8 +65,7 @@ namespace Tests.JobsO
             File.WriteAllText(yml, p.serializeYML());
             W.Answer("Run advnaced structure from motion");
             W.Drop(yml);
-            var name = W.Until(() => Application.OpenForms.OfType<SelroNor.AutoForm>().FirstOrDefault(f => f.Visible && f.Text == "Camera pose estimation procedure"));
-            W.Do(() => ((Button)name.AcceptButton).PerformClick());
+            W.Fill("Camera pose estimation procedure");
             return yml;
         }
 

@@ -10,7 +10,7 @@ using NaviModel.ProjectTree;
 using NaviModel.Runline;
 using Alvetro.Utils;
 using SelroNor;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 
 namespace Tests.JobsP
@@ -19,11 +19,11 @@ namespace Tests.JobsP
     // data logger sends the values picked from the live data overview to a TCP receiver (a peer on 127.0.0.1).
     public class MonitorTests
     {
-        static Waypoint Host(string name, double e, double n) => Steps.W.Do(() =>
+        static Waypoint Host(string name, double e, double n) => W.Do(() =>
         {
             var wp = new Waypoint(new EVector3D(e, n, 0)) { };
             wp.EModel.Name = name;
-            MainWindow.DM.GetWaypointManager(true).AddContainer(name + "s").AddWayPoint(wp);
+            DM.GetWaypointManager(true).AddContainer(name + "s").AddWayPoint(wp);
             return wp;
         });
 
@@ -32,7 +32,7 @@ namespace Tests.JobsP
         /// GetLiveDataManager makes it (under the project), the new monitor added to it. The check (the program feature
         /// RealtimeData, which the licence table grants no product) stops the entry here, see the KP monitor test.
         /// </summary>
-        static ENMSelectable Monitor(string type) => Steps.W.Do(() =>
+        static ENMSelectable Monitor(string type) => W.Do(() =>
         {
             var monitor = (ENMSelectable)Activator.CreateInstance(typeof(DataModel).Assembly.GetType(type), true);
             Manager().AddChild(monitor, true);
@@ -41,9 +41,9 @@ namespace Tests.JobsP
 
         static LiveDataManager Manager()
         {
-            var manager = MainWindow.DM.getSelectable<LiveDataManager>();
+            var manager = DM.getSelectable<LiveDataManager>();
             if (manager == null)
-                MainWindow.DM.getSelectable<EProject>().AddChild(manager = new LiveDataManager());
+                DM.getSelectable<EProject>().AddChild(manager = new LiveDataManager());
             return manager;
         }
 
@@ -51,42 +51,40 @@ namespace Tests.JobsP
         static void Pick(ENMSelectable monitor, string field, ENMSelectable target)
         {
             var reference = monitor.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(monitor);
-            Steps.W.Do(() => reference.GetType().GetProperty("Target").SetValue(reference, target));
+            W.Do(() => reference.GetType().GetProperty("Target").SetValue(reference, target));
         }
 
         [Fact]
         public void TheKpMonitorPublishesItsHostsKpAlongTheRunline()
         {
-            var w = Steps.W;
-            string rlx = Path.Combine(MainWindow.Dir(), "Route.rlx");
+            string rlx = Path.Combine(Dir(), "Route.rlx");
             File.WriteAllText(rlx, "\"Pipe\"; 65; 0; \"Meter\"\n5000; 6000; 5300; 6000; 0; 0.3; 0; 1; 64\n");
-            var runline = w.Do(() =>
+            var runline = W.Do(() =>
             {
                 var option = typeof(RunlineManager).GetNestedType("RunlineOption", BindingFlags.NonPublic);
                 ((DropGeneration2_jek.DropOption)Activator.CreateInstance(option, new List<string> { rlx })).executeOption();
-                return MainWindow.DM.getSelectables<NMRunline>().Single(r => r.EModel.Name == "Pipe");
+                return DM.getSelectables<NMRunline>().Single(r => r.EModel.Name == "Pipe");
             });
             var host = Host("ROV", 5100, 6010);
 
             // The entry stops at its feature check: the message, then the null manager it goes on with.
-            w.Answer();
-            w.Form.BeginInvoke(new Action(MainWindow.DM.onNewKpMonitor));
-            Assert.Contains("RealtimeData", w.Message("Missing Program Feature"));
+            W.Answer();
+            W.Form.BeginInvoke(new Action(DM.onNewKpMonitor));
+            Assert.Contains("RealtimeData", W.Message("Missing Program Feature"));
 
             var kp = Monitor("NaviModel.KpMonitor");
             Pick(kp, "host", host);
             Pick(kp, "runline", runline);
             var live = GlobalSingleton.LiveDataHandler;
-            Assert.True(w.Wait(() => live.GetHistory<double>((Alvetro.Utils.LiveData.ILiveDataProvider)kp, "KP").Count == 1));
-            w.Do(() => host.SetPositionEND_cm(525000, 599000, 0));
-            Assert.True(w.Wait(() => live.GetHistory<double>((Alvetro.Utils.LiveData.ILiveDataProvider)kp, "KP").Count == 2));
+            Assert.True(W.Wait(() => live.GetHistory<double>((Alvetro.Utils.LiveData.ILiveDataProvider)kp, "KP").Count == 1));
+            W.Do(() => host.SetPositionEND_cm(525000, 599000, 0));
+            Assert.True(W.Wait(() => live.GetHistory<double>((Alvetro.Utils.LiveData.ILiveDataProvider)kp, "KP").Count == 2));
             Assert.Equal(new[] { 0.1, 0.25 }, live.GetHistory<double>((Alvetro.Utils.LiveData.ILiveDataProvider)kp, "KP").Select(r => Math.Round(r.Data, 6)));
         }
 
         [Fact]
         public void TheLiveDataLoggerSendsThePickedValuesToItsTcpReceiver()
         {
-            var w = Steps.W;
             var host = Host("Buoy", 431000.25, 6530000.5);
             // The buoy's position as its sensor publishes it.
             GlobalSingleton.LiveDataHandler.AddDoubleWithXYUnit(host, 431000.25, "Easting", "Position");
@@ -103,25 +101,25 @@ namespace Tests.JobsP
                 var logger = Monitor("NaviModel.Live_Data.Live_Data_Logger.LiveDataLogger");
 
                 // "Select data to log...": the live data overview, with the buoy's easting and northing picked.
-                w.Context(logger, "Select data to log...");
-                var list = w.Dialog<ListSelectWindow>();
-                string rows = w.Do(() => string.Join("; ", list.getListSelectControl().listView1.Items.Cast<ListViewItem>().Select(i => i.SubItems[0].Text + "/" + i.SubItems[1].Text)));
-                w.Do(() =>
+                W.Context(logger, "Select data to log...");
+                var list = W.Dialog<ListSelectWindow>();
+                string rows = W.Do(() => string.Join("; ", list.getListSelectControl().listView1.Items.Cast<ListViewItem>().Select(i => i.SubItems[0].Text + "/" + i.SubItems[1].Text)));
+                W.Do(() =>
                 {
                     foreach (ListViewItem i in list.getListSelectControl().listView1.Items)
                         i.Checked = i.SubItems[0].Text == host.GetLabel() && (i.SubItems[1].Text == "Easting" || i.SubItems[1].Text == "Northing");
                     list.DialogResult = DialogResult.OK;
                 });
                 // The "Logging Path" row set to the receiver; logging runs once resumed.
-                w.Do(() =>
+                W.Do(() =>
                 {
                     var dgc = new dynamicGridContent();
                     dgc.addClass(logger); // as the property window builds it
                     var row = ((System.ComponentModel.ICustomTypeDescriptor)dgc).GetProperties().Cast<System.ComponentModel.PropertyDescriptor>().First(p => p.DisplayName.StartsWith("Logging Path"));
                     row.SetValue(dgc, new Alvetro.Utils.AlvetroIO.EUri("tcp://127.0.0.1:" + receiver.Port));
                 });
-                w.Context(logger, "Resume logging");
-                Assert.True(w.Wait(() => receiver.Received.Count >= 2), rows + "; " + string.Join("; ", w.Messages));
+                W.Context(logger, "Resume logging");
+                Assert.True(W.Wait(() => receiver.Received.Count >= 2), rows + "; " + string.Join("; ", W.Messages));
                 foreach (var line in receiver.Received.Take(2))
                 {
                     var f = line.Split(',');
@@ -136,16 +134,15 @@ namespace Tests.JobsP
         [Fact]
         public void AScourFileDroppedBecomesPointsExportedAsXyz()
         {
-            var w = Steps.W;
-            string dir = MainWindow.Dir(), raw = Path.Combine(dir, "Pier4.raw"), xyz = Path.Combine(dir, "Pier4.xyz");
+            string dir = Dir(), raw = Path.Combine(dir, "Pier4.raw"), xyz = Path.Combine(dir, "Pier4.xyz");
             File.WriteAllText(raw, "$SensorSet=1\n$MountNorthing=6000\n$MountEasting=500\n$MountDepth=10\n$SoundVel=1500\n" +
                 "0 0 0.002\n90 0 0.001\n12 0.5\n"); // the last sample lacks a value: the reader drops it
-            w.Answer("Load Scour Files");
-            w.Drop(raw);
-            var scour = w.Until(() => MainWindow.DM.getSelectables<ScourMonitoring>().FirstOrDefault(s => s.EModel.Name == "Pier4.raw"));
-            w.Context(scour, "Export ...");
-            w.FileDialog(xyz);
-            Assert.True(w.Wait(() => File.Exists(xyz) && File.ReadAllText(xyz).Contains("Name")));
+            W.Answer("Load Scour Files");
+            W.Drop(raw);
+            var scour = W.Until(() => DM.getSelectables<ScourMonitoring>().FirstOrDefault(s => s.EModel.Name == "Pier4.raw"));
+            W.Context(scour, "Export ...");
+            W.FileDialog(xyz);
+            Assert.True(W.Wait(() => File.Exists(xyz) && File.ReadAllText(xyz).Contains("Name")));
             var lines = File.ReadAllLines(xyz);
             Assert.Equal("Name  : Pier4.xyz", lines[5]);
             Assert.Equal(new[] { "500.000 6000.000 13.000", "500.000 6001.500 10.000" }, lines.Skip(6));
@@ -176,7 +173,6 @@ namespace Tests.JobsP
         [Fact]
         public void TheVelodyneLidarIsFoundByItsPacketsAndItsReturnsBecomePoints()
         {
-            var w = Steps.W;
             int port;
             using (var probe = new System.Net.Sockets.UdpClient(0)) port = ((System.Net.IPEndPoint)probe.Client.LocalEndPoint).Port;
             bool sending = true;
@@ -188,23 +184,23 @@ namespace Tests.JobsP
             }) { IsBackground = true };
             try
             {
-                w.Form.BeginInvoke(new Action(MainWindow.DM.onAddVelodyneLidar));
-                var form = w.Until(() => Application.OpenForms.OfType<AutoForm>().FirstOrDefault(f => f.Visible && f.Text == "Velodyne Lidar Connect"));
-                w.Do(() => Tests.SelroNorUi.AutoFormTests.Rows(form).First(r => r.label == "Port :").editor.Text = port.ToString());
+                W.Form.BeginInvoke(new Action(DM.onAddVelodyneLidar));
+                var form = W.Settings("Velodyne Lidar Connect");
+                W.Do(() => Row(form, "Port :").Text = port.ToString());
                 sender.Start();
                 int shown = 0;
-                Assert.True(w.Wait(() =>
+                Assert.True(W.Wait(() =>
                 {
-                    Tests.SelroNorUi.AutoFormTests.Rows(form).First(r => r.label == "Port :").editor.Text = (shown++ % 2 == 0 ? " " : "") + port; // shown again
-                    return MainWindow.All(form).Any(c => c.Text == "Found device: Velodyne VLP-16");
-                }), string.Join("; ", MainWindow.All(form).Select(c => c.Text)));
-                var target = w.Do(() => GlobalSingleton.glp.Camera.TargetENZ_cm * 0.01);
-                w.Do(() => MainWindow.All(form).OfType<Button>().First(b => b.Text == "OK").PerformClick());
-                var lidar = w.Until(() => MainWindow.DM.getSelectables<NMLidarPointCloud>().FirstOrDefault());
+                    Row(form, "Port :").Text = (shown++ % 2 == 0 ? " " : "") + port; // shown again
+                    return All(form).Any(c => c.Text == "Found device: Velodyne VLP-16");
+                }), string.Join("; ", All(form).Select(c => c.Text)));
+                var target = W.Do(() => GlobalSingleton.glp.Camera.TargetENZ_cm * 0.01);
+                W.Do(() => Click(form, "OK"));
+                var lidar = W.Until(() => DM.getSelectables<NMLidarPointCloud>().FirstOrDefault());
                 Assert.Equal("Velodyne VLP-16", lidar.EModel.Name);
                 var points = typeof(NMLidarPointCloud).GetField("coordinator", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lidar);
                 T Field<T>(string name) => (T)points.GetType().GetField(name).GetValue(points);
-                Assert.True(w.Wait(() => Field<int[]>("intensity_histogram")[77] >= 2 * 384)); // two packets' returns at least
+                Assert.True(W.Wait(() => Field<int[]>("intensity_histogram")[77] >= 2 * 384)); // two packets' returns at least
                 int i = Array.IndexOf(Field<byte[]>("intensities"), (byte)77);
                 var zyx = Field<double[]>("points_zyx");
                 Assert.Equal(12.5, (new EVector3D(zyx[i * 3 + 2], zyx[i * 3 + 1], zyx[i * 3]) - target).Length, 3);
@@ -217,33 +213,32 @@ namespace Tests.JobsP
         [Fact]
         public void TheDifferenceMonitorPublishesTheDifferenceOfThePickedValues()
         {
-            var w = Steps.W;
             var live = GlobalSingleton.LiveDataHandler;
             var a = Host("Tow A", 100, 100);
             var b = Host("Tow B", 120, 100);
             live.AddDoubleWithZUnit(a, 11.0, "Cable depth", "Tow");
             live.AddDoubleWithZUnit(b, 9.0, "Cable depth", "Tow");
             // What onNewDifferenceMonitor does after its feature check.
-            w.Form.BeginInvoke(new Action(() =>
+            W.Form.BeginInvoke(new Action(() =>
             {
                 var monitor = LiveDifferenceProvider.GetLiveDataNode();
                 if (monitor.Validate())
                     Manager().AddChild(monitor, true);
             }));
-            var list = w.Dialog<ListSelectWindow>();
-            w.Do(() =>
+            var list = W.Dialog<ListSelectWindow>();
+            W.Do(() =>
             {
                 foreach (ListViewItem i in list.getListSelectControl().listView1.Items)
                     i.Checked = i.SubItems[1].Text == "Cable depth" && (i.SubItems[0].Text == "Tow A" || i.SubItems[0].Text == "Tow B");
                 list.DialogResult = DialogResult.OK;
             });
-            var difference = w.Until(() => MainWindow.DM.getSelectables<LiveDifferenceProvider>().LastOrDefault());
+            var difference = W.Until(() => DM.getSelectables<LiveDifferenceProvider>().LastOrDefault());
             foreach (var (host, depth) in new[] { (a, 12.0), (b, 10.5), (a, 13.0) })
             {
                 live.AddDoubleWithZUnit(host, depth, "Cable depth", "Tow");
                 System.Threading.Thread.Sleep(300);
             }
-            Assert.True(w.Wait(() => live.GetHistory<double>(difference, "Direct Difference").Count >= 2), string.Join(", ", live.GetHistory<double>(difference, "Direct Difference").Select(r => r.Data)));
+            Assert.True(W.Wait(() => live.GetHistory<double>(difference, "Direct Difference").Count >= 2), string.Join(", ", live.GetHistory<double>(difference, "Direct Difference").Select(r => r.Data)));
             Assert.Equal(new[] { 1.5, 2.5 }, live.GetHistory<double>(difference, "Direct Difference").Skip(live.GetHistory<double>(difference, "Direct Difference").Count - 2).Select(r => r.Data));
         }
     }

@@ -10,7 +10,7 @@ using NaviModel.AutoEDockForm;
 using NaviModel.NaviScan.Instruments;
 using NaviModel.OnlineConnection;
 using NaviSuiteCommunication;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 using static NaviScanCommunication.NaviScanPackages;
 
@@ -67,7 +67,6 @@ namespace Tests.JobsP
         [Fact]
         public void LocalNaviScanGivesItsInstrumentsDataControlWindowAndLoggingButtons()
         {
-            var w = Steps.W;
             var depth = new[] { new Tag_DepthPac { depth = 23.5f }, new Tag_DepthPac { depth = 24.25f } };
             using (var exchange = new Steps.Peer(2305, DataExchange))
             using (new Steps.Peer(2200, (s, p) =>
@@ -82,14 +81,14 @@ namespace Tests.JobsP
                 Steps.Read(s, 1); // until the program closes
             }))
             {
-                w.Command("localnaviscan");
-                var con = w.Until(() => MainWindow.DM.getSelectable<NMOnlineConnection>());
-                Assert.True(w.Wait(() => con.getSelectables<InstrumentNode>().Count() == 2, 30), string.Join("; ", exchange.Received));
-                var gyro = w.Do(() => con.getSelectables<Gyro>().Single());
-                var bathy = w.Do(() => con.getSelectables<Bathy>().Single());
+                W.Command("localnaviscan");
+                var con = W.Until(() => DM.getSelectable<NMOnlineConnection>());
+                Assert.True(W.Wait(() => con.getSelectables<InstrumentNode>().Count() == 2, 30), string.Join("; ", exchange.Received));
+                var gyro = W.Do(() => con.getSelectables<Gyro>().Single());
+                var bathy = W.Do(() => con.getSelectables<Bathy>().Single());
                 Assert.Equal(new[] { "Gyro A", "Bathy B" }, new[] { gyro.EModel.Name, bathy.EModel.Name });
                 var live = GlobalSingleton.LiveDataHandler;
-                Assert.True(w.Wait(() => live.GetHistory<double>(gyro, "Gyro").Count >= 2 && live.GetHistory<double>(con, "Center Depth").Count >= 2),
+                Assert.True(W.Wait(() => live.GetHistory<double>(gyro, "Gyro").Count >= 2 && live.GetHistory<double>(con, "Center Depth").Count >= 2),
                     live.GetHistory<double>(gyro, "Gyro").Count + " gyro, " + live.GetHistory<double>(con, "Center Depth").Count + " centre depth; " + string.Join("; ", exchange.Received));
                 Assert.Equal(new[] { 12.5, 14.25 }, live.GetHistory<double>(gyro, "Gyro").Take(2).Select(r => r.Data));
                 Assert.Equal(31.5, live.GetHistory<double>(bathy, "Depth").First().Data, 3);
@@ -97,33 +96,32 @@ namespace Tests.JobsP
                 Assert.Equal(new[] { 23.5, 24.25 }, live.GetHistory<double>(con, "Center Depth").Take(2).Select(r => r.Data));
 
                 // The node's "Control Window" asks NaviScan for its setup and shows it in a view of its own.
-                w.Context(con, "Control Window");
-                var view = w.Until(() => MainWindow.DM.getSelectable<AutoFormViewNode>());
-                Assert.Same(w.Do(() => con.dialog), view.GetDialog());
-                Assert.Equal(@"Logging\New line", w.Do(() => con.dialog.getProperty("SECTION255|1").getName()));
+                W.Context(con, "Control Window");
+                var view = W.Until(() => DM.getSelectable<AutoFormViewNode>());
+                Assert.Same(W.Do(() => con.dialog), view.GetDialog());
+                Assert.Equal(@"Logging\New line", W.Do(() => con.dialog.getProperty("SECTION255|1").getName()));
 
                 // The logging buttons of the NaviScan toolbar (key naviscancommand): the switch sends its new value,
                 // checked once NaviScan reports it; the button sends a press.
                 var command = NaviModel.Workspace.Functions.GetFunction("naviscancommand");
                 var logging = new Dictionary<string, string> { { "group", "SECTION255|0" } };
-                Assert.True(w.Do(() => command.IsEnabled(logging)));
-                Assert.False(w.Do(() => command.IsChecked(logging)));
-                w.Do(() => command.Functionality(logging));
-                w.Do(() => command.Functionality(new Dictionary<string, string> { { "group", "SECTION255|1" } }));
-                Assert.True(w.Wait(() => exchange.Received.Count(m => m.StartsWith("InstrumentControlChangeValue")) == 2));
+                Assert.True(W.Do(() => command.IsEnabled(logging)));
+                Assert.False(W.Do(() => command.IsChecked(logging)));
+                W.Do(() => command.Functionality(logging));
+                W.Do(() => command.Functionality(new Dictionary<string, string> { { "group", "SECTION255|1" } }));
+                Assert.True(W.Wait(() => exchange.Received.Count(m => m.StartsWith("InstrumentControlChangeValue")) == 2));
                 Assert.Equal(new[] { "InstrumentControlChangeValue:SECTION255|0|1", "InstrumentControlChangeValue:SECTION255|1|1" },
                     exchange.Received.Where(m => m.StartsWith("InstrumentControlChangeValue")));
-                Assert.True(w.Wait(() => command.IsChecked(logging)));
+                Assert.True(W.Wait(() => command.IsChecked(logging)));
             }
         }
 
         [Fact]
         public void PlaybackReplaysARecordingIntoANewConnection()
         {
-            var w = Steps.W;
             // A recording as the connection's logger writes it: tick (ms), payload type, length, payload. The last record
             // is due a minute later, so the replay does not wrap round while the test reads.
-            string mlog = Path.Combine(MainWindow.Dir(), "Survey.mlog");
+            string mlog = Path.Combine(Dir(), "Survey.mlog");
             using (var bw = new BinaryWriter(File.Create(mlog)))
                 foreach (var (tick, type, data) in new[]
                 {
@@ -139,19 +137,19 @@ namespace Tests.JobsP
                     bw.Write(data);
                 }
 
-            w.Form.BeginInvoke(new Action(() => MainWindow.DM.OnLogWindowUserCommand("playback")));
-            w.FileDialog(mlog);
-            var motion = w.Until(() => MainWindow.DM.getSelectables<Motion>().FirstOrDefault(m => m.EModel.Name == "Motion C"));
+            W.Form.BeginInvoke(new Action(() => DM.OnLogWindowUserCommand("playback")));
+            W.FileDialog(mlog);
+            var motion = W.Until(() => DM.getSelectables<Motion>().FirstOrDefault(m => m.EModel.Name == "Motion C"));
             var live = GlobalSingleton.LiveDataHandler;
-            Assert.True(w.Wait(() => live.GetHistory<double>(motion, "Roll").Count == 2));
+            Assert.True(W.Wait(() => live.GetHistory<double>(motion, "Roll").Count == 2));
             Assert.Equal(new[] { 2.5, 3.75 }, live.GetHistory<double>(motion, "Roll").Select(r => r.Data));
             Assert.Equal(new[] { -1.25, -0.5 }, live.GetHistory<double>(motion, "Pitch").Select(r => r.Data));
             Assert.Equal(new[] { 0.5, 0.25 }, live.GetHistory<double>(motion, "Heave").Select(r => r.Data));
 
             // Its window "Replayer Survey.mlog" stops the replay when closed; the replayed connection is then removed.
-            var player = w.Until(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Replayer Survey.mlog"));
-            w.Do(() => player.Close());
-            w.Do(() => MainWindow.DM.GetOnlineManager(false).RemoveChild((SelroNor.ESelectable)motion.m_Parent));
+            var player = W.Until(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Replayer Survey.mlog"));
+            W.Do(() => player.Close());
+            W.Do(() => DM.GetOnlineManager(false).RemoveChild((SelroNor.ESelectable)motion.m_Parent));
         }
     }
 }

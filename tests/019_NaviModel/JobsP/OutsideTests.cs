@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using NaviModel;
 using SelroNor;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 
 namespace Tests.JobsP
@@ -18,10 +18,9 @@ namespace Tests.JobsP
         [Fact]
         public void NaviEditRunsToItsSqlServerConnection()
         {
-            var w = Steps.W;
-            w.Answer();
-            w.Form.BeginInvoke(new Action(MainWindow.DM.onConnectToNaviEdit));
-            Assert.Contains("ConnectToNaviEdit", w.Message("Missing Program Feature"));
+            W.Answer();
+            W.Form.BeginInvoke(new Action(DM.onConnectToNaviEdit));
+            Assert.Contains("ConnectToNaviEdit", W.Message("Missing Program Feature"));
 
             using (var sql = new Steps.Peer(0, (s, p) =>
             {
@@ -30,13 +29,13 @@ namespace Tests.JobsP
                 p.Received.Enqueue(head[0] + ":" + (Steps.Read(s, length - 8) != null));
             }))
             {
-                var login = w.Do(() => new NaviEditDatabaseSelect());
+                var login = W.Do(() => new NaviEditDatabaseSelect());
                 login.server = "127.0.0.1," + sql.Port;
                 login.database = "NaviEdit_Survey";
                 login.auth = DatabaseAuthentication.SQLServerUserPassword;
                 var error = Assert.ThrowsAny<Exception>(() => new NEFolder(new NEDBAccess.DbLogin
                     { auth = login.auth, SQLServerName = login.server, SQLDataBase = login.database, userName = "surveyor", passWord = "pw" }));
-                Assert.True(w.Wait(() => sql.Received.Count == 1));
+                Assert.True(W.Wait(() => sql.Received.Count == 1));
                 Assert.Contains(sql.Received.Single(), new[] { "18:True", "16:True" }); // pre-login or login packet, whole
                 Assert.IsAssignableFrom<System.Data.Common.DbException>(error is System.Reflection.TargetInvocationException ? error.InnerException : error);
             }
@@ -47,23 +46,22 @@ namespace Tests.JobsP
         [Fact]
         public void CarisStopsWithoutItsInstallationAndItsScanFindsTheProjectsAndLines()
         {
-            var w = Steps.W;
-            string root = MainWindow.Dir();
+            string root = Dir();
             foreach (var f in new[] { "Harbour/Boat1/2026-120/Line1/ProcessedDepths", "Harbour/Boat1/2026-121/Line2/ProcessedDepths",
                 "Canal/Boat2/2026-130/L7/ProcessedDepths", "Canal/Boat2/2026-130/L7/Navigation", "Notes/readme.txt" })
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(root, f)));
                 File.WriteAllText(Path.Combine(root, f), "");
             }
-            w.Answer();
-            Assert.False(w.Do(() => MainWindow.DM.connectToCaris(root)));
-            Assert.Equal("CARIS: Unable to find installation", w.Message("CARIS"));
-            Assert.Null(w.Do(() => MainWindow.DM.getSelectable<CarisRoot>()));
+            W.Answer();
+            Assert.False(W.Do(() => DM.connectToCaris(root)));
+            Assert.Equal("CARIS: Unable to find installation", W.Message("CARIS"));
+            Assert.Null(W.Do(() => DM.getSelectable<CarisRoot>()));
 
             // What connectToCaris does next with an installation: the scan, one project per HIPS project folder.
             var caris = new CarisRoot();
-            Assert.Equal(2, w.Do(() => caris.addProjects(root)));
-            var tree = w.Do(() => caris.getSelectables<CarisProject>().Select(p => p.EModel.Name + ":" +
+            Assert.Equal(2, W.Do(() => caris.addProjects(root)));
+            var tree = W.Do(() => caris.getSelectables<CarisProject>().Select(p => p.EModel.Name + ":" +
                 string.Join(",", p.getSelectables<CarisLine>().Select(l => l.EModel.Name.Replace('\\', '/')).OrderBy(x => x))).OrderBy(x => x).ToArray());
             Assert.Equal(new[] { "Canal:Boat2/2026-130/L7", "Harbour:Boat1/2026-120/Line1,Boat1/2026-121/Line2" }, tree);
         }

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
 using NaviModel;
 using SelroNor;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -21,8 +21,7 @@ namespace Tests.JobsP
         [Fact]
         public void TheTcpServerSendsTheTimeAndLogsWhatAClientSends()
         {
-            var w = Steps.W;
-            w.Command("startserver");
+            W.Command("startserver");
             var client = new TcpClient();
             for (int i = 0; !client.Connected; i++)
                 try { client.Connect("127.0.0.1", 8370); }
@@ -39,11 +38,11 @@ namespace Tests.JobsP
                 {
                     var b = Encoding.UTF8.GetBytes(line);
                     s.Write(b, 0, b.Length);
-                    Assert.True(w.Wait(() => w.Log().Contains("SERVER: received " + line)), w.Log());
+                    Assert.True(W.Wait(() => W.Log().Contains("SERVER: received " + line)), W.Log());
                 }
             }
-            w.Command("stopserver");
-            Assert.DoesNotContain("Unknown command.", w.Log());
+            W.Command("stopserver");
+            Assert.DoesNotContain("Unknown command.", W.Log());
         }
 
         static string Moecs(params (double lat, double lon, int height_cm, string name)[] points) =>
@@ -55,7 +54,6 @@ namespace Tests.JobsP
         [Fact]
         public void MakaiCableTakesItsShapeFromTheTelegramsSent()
         {
-            var w = Steps.W;
             string first = Moecs((59.90, 10.70, 150, "TD"), (59.91, 10.71, 0, "VSL"));
             string bad = Moecs((1, 1, 1, "X"), (2, 2, 2, "Y")) + "*00"; // a checksum that does not match: refused
             string last = Moecs((59.90, 10.70, 210, "TD"), (59.905, 10.705, 120, "MID"), (59.91, 10.71, 0, "VSL"));
@@ -71,20 +69,15 @@ namespace Tests.JobsP
                 Steps.Read(s, 1);
             }))
             {
-                w.Form.BeginInvoke(new Action(() => MainWindow.DM.OnLogWindowUserCommand("connecttomakai")));
-                var form = w.Until(() => Application.OpenForms.OfType<AutoForm>().FirstOrDefault(f => f.Visible && f.Text == "Connect to Makai"));
-                w.Do(() => MainWindow.All(Tests.SelroNorUi.AutoFormTests.Rows(form).First(r => r.label == "Protocol").editor).OfType<RadioButton>().First(b => b.Text == "TCP").Checked = true);
-                w.Do(() =>
-                {
-                    Tests.SelroNorUi.AutoFormTests.Rows(form).First(r => r.label == "IP").editor.Text = "127.0.0.1";
-                    Tests.SelroNorUi.AutoFormTests.Rows(form).First(r => r.label == "Port").editor.Text = makai.Port.ToString();
-                    MainWindow.All(form).OfType<Button>().First(b => b.Text == "OK").PerformClick();
-                });
-                var cable = w.Until(() => MainWindow.DM.getSelectable<NMMakaiCable>());
-                Assert.True(w.Wait(() => cable.pts?.Count == 3, 30), string.Join("; ", w.Messages));
-                Assert.True(w.Wait(() => makai.Received.Contains("sent")));
+                W.Form.BeginInvoke(new Action(() => DM.OnLogWindowUserCommand("connecttomakai")));
+                var form = W.Settings("Connect to Makai");
+                W.Do(() => All(form).OfType<RadioButton>().First(b => b.Text == "TCP").Checked = true);
+                W.Fill("Connect to Makai", ("IP", "127.0.0.1"), ("Port", makai.Port.ToString()));
+                var cable = W.Until(() => DM.getSelectable<NMMakaiCable>());
+                Assert.True(W.Wait(() => cable.pts?.Count == 3, 30), string.Join("; ", W.Messages));
+                Assert.True(W.Wait(() => makai.Received.Contains("sent")));
                 Thread.Sleep(1000); // the node's timer has read the last telegram, the refused one: the shape stays
-                var geodesy = w.Do(() => MainWindow.DM.GetGeodesy());
+                var geodesy = W.Do(() => DM.GetGeodesy());
                 var mid = geodesy.WGS84LonLat2EN_m(new EVector3D(10.705, 59.905, 0));
                 Assert.Equal(new[] { 210.0, 120.0, 0.0 }, cable.pts.Select(p => -p.z));
                 Assert.Equal(mid.x, cable.pts[1].x, 3);
@@ -109,14 +102,13 @@ namespace Tests.JobsP
         [Fact]
         public void TheSerialReaderOpensTheLastUsedPortAndReportsWhyItCannot()
         {
-            var w = Steps.W;
             int master = posix_openpt(2 | 0x100); // O_RDWR | O_NOCTTY
             Assert.True(master >= 0 && grantpt(master) == 0 && unlockpt(master) == 0);
             Alvetro.Utils.Recent.setString("serialport", System.Runtime.InteropServices.Marshal.PtrToStringAnsi(ptsname(master)));
-            w.Command("serialreader");
-            var reader = w.Until(() => MainWindow.DM.getSelectables<ENMSelectable>().LastOrDefault(x => x.GetType().Name == "SerialReader"));
-            Assert.True(w.Wait(() => Status(reader) == "Inappropriate ioctl for device"), Status(reader));
-            w.Do(() => MainWindow.DM.GetManager<LiveDataManager>(false).RemoveChild(reader)); // closes the port and ends its thread
+            W.Command("serialreader");
+            var reader = W.Until(() => DM.getSelectables<ENMSelectable>().LastOrDefault(x => x.GetType().Name == "SerialReader"));
+            Assert.True(W.Wait(() => Status(reader) == "Inappropriate ioctl for device"), Status(reader));
+            W.Do(() => DM.GetManager<LiveDataManager>(false).RemoveChild(reader)); // closes the port and ends its thread
         }
 
         // H52 SceneServer: "connect 127.0.0.1" finds the server by its discovery answer (UDP 9800; the peer answers the
@@ -125,7 +117,6 @@ namespace Tests.JobsP
         [Fact]
         public void ConnectFindsTheSceneServerAndShowsItsObjects()
         {
-            var w = Steps.W;
             var names = new System.Collections.Generic.Dictionary<string, string> { { "1", "Barge" }, { "2", "Tug" } };
             using (var scene = new Steps.Peer(0, (s, p) =>
             {
@@ -160,14 +151,14 @@ namespace Tests.JobsP
                     catch (Exception) { } // closed
                 }) { IsBackground = true }.Start();
 
-                w.Do(() => MainWindow.DM.GetOnlineManager(true));
+                W.Do(() => DM.GetOnlineManager(true));
                 // The command wants an endpoint (its port is not used): a bare address is not taken.
-                int unknown = System.Text.RegularExpressions.Regex.Matches(w.Log(), "Unknown command").Count;
-                w.Command("connect 127.0.0.1");
-                Assert.Equal(unknown + 1, System.Text.RegularExpressions.Regex.Matches(w.Log(), "Unknown command").Count);
-                w.Command("connect 127.0.0.1:9800");
+                int unknown = System.Text.RegularExpressions.Regex.Matches(W.Log(), "Unknown command").Count;
+                W.Command("connect 127.0.0.1");
+                Assert.Equal(unknown + 1, System.Text.RegularExpressions.Regex.Matches(W.Log(), "Unknown command").Count);
+                W.Command("connect 127.0.0.1:9800");
                 System.Collections.Generic.List<NaviPacObject> objects = null;
-                Assert.True(w.Wait(() => (objects = MainWindow.DM.getSelectables<NaviModel.OnlineConnection.NMOnlineConnection>().Select(c => c.getSelectables<NaviPacObject>())
+                Assert.True(W.Wait(() => (objects = DM.getSelectables<NaviModel.OnlineConnection.NMOnlineConnection>().Select(c => c.getSelectables<NaviPacObject>())
                     .FirstOrDefault(o => o.Count == 2 && o.All(x => names.ContainsValue(x.EModel.Name)))) != null), string.Join("|", scene.Received));
                 var barge = objects.Single(o => o.EModel.Name == "Barge");
                 Assert.Equal(431000.5, barge.Easting, 3);

@@ -4,16 +4,12 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
-using System.Windows.Forms;
-using Tests.NaviModelProgram;
 
 namespace Tests.JobsP
 {
     /// <summary>The steps the H/P peer and monitor tests share: a local peer on 127.0.0.1 and the open-file dialog.</summary>
     static class Steps
     {
-        public static MainWindow W => MainWindow.Instance;
-
         /// <summary>A TCP listener on 127.0.0.1 (port 0: any free one) whose peer side runs on its own thread for each client.</summary>
         public sealed class Peer : IDisposable
         {

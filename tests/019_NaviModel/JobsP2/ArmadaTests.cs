@@ -6,7 +6,7 @@ using Grpc.Core;
 using ArmadaProtocol;
 using NaviModel;
 using SelroNor;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 
 namespace Tests.JobsP2
@@ -48,47 +48,35 @@ namespace Tests.JobsP2
             return server;
         }
 
-        static void Type(MainWindow w, string caption, string text)
-        {
-            var form = w.Until(() => System.Windows.Forms.Application.OpenForms.OfType<AutoForm>().FirstOrDefault(f => f.Visible && f.Text == caption));
-            w.Do(() =>
-            {
-                var host = Steps.Host(form);
-                host.GetType().GetField("s").SetValue(host, text);
-                MainWindow.All(form).OfType<System.Windows.Forms.Button>().First(b => b.Text == "OK").PerformClick();
-            });
-        }
-
         [Fact]
         public void ArmadaConnectsToItsBackendTakesTheInstrumentsAndRunsSql()
         {
-            var w = Steps.W;
             var backend = Backend();
             ArmadaOnlineConnection usv = null;
             try
             {
-                w.Form.BeginInvoke(new Action(() => MainWindow.DM.OnLogWindowUserCommand("armada")));
-                Type(w, "Armada Connection", "127.0.0.1:" + backend.Ports.Single().BoundPort);
-                usv = w.Until(() => MainWindow.DM.getSelectable<ArmadaOnlineConnection>());
-                Assert.True(w.Wait(() => usv.EModel.Name == "USV Drix", 30), usv.EModel.Name);
+                W.Form.BeginInvoke(new Action(() => DM.OnLogWindowUserCommand("armada")));
+                W.Fill("Armada Connection", ("Enter IP", "127.0.0.1:" + backend.Ports.Single().BoundPort));
+                usv = W.Until(() => DM.getSelectable<ArmadaOnlineConnection>());
+                Assert.True(W.Wait(() => usv.EModel.Name == "USV Drix", 30), usv.EModel.Name);
                 var live = GlobalSingleton.LiveDataHandler;
-                Assert.True(w.Wait(() => live.GetHistory<double>(usv, "Backend ping").Count >= 2));
+                Assert.True(W.Wait(() => live.GetHistory<double>(usv, "Backend ping").Count >= 2));
 
-                w.Context(usv, "Execute SQL Statement");
-                Type(w, "Execute SQL Statement", "SELECT Name, State FROM Subsystem");
-                Assert.True(w.Wait(() => w.Log().Contains("GNSS        FIXED")), w.Log());
-                Assert.Contains("Echosounder RUNNING", w.Log());
+                W.Context(usv, "Execute SQL Statement");
+                W.Fill("Execute SQL Statement", ("Enter SQL", "SELECT Name, State FROM Subsystem"));
+                Assert.True(W.Wait(() => W.Log().Contains("GNSS        FIXED")), W.Log());
+                Assert.Contains("Echosounder RUNNING", W.Log());
                 // A statement the backend refuses: no rows.
-                int lines = w.Log().Split('\n').Length;
-                w.Context(usv, "Execute SQL Statement");
-                Type(w, "Execute SQL Statement", "SELECT Name FROM Nowhere");
+                int lines = W.Log().Split('\n').Length;
+                W.Context(usv, "Execute SQL Statement");
+                W.Fill("Execute SQL Statement", ("Enter SQL", "SELECT Name FROM Nowhere"));
                 System.Threading.Thread.Sleep(1000);
-                Assert.DoesNotContain("Echosounder", string.Join("\n", w.Log().Split('\n').Skip(lines)));
+                Assert.DoesNotContain("Echosounder", string.Join("\n", W.Log().Split('\n').Skip(lines)));
             }
             finally
             {
                 if (usv != null)
-                    w.Do(() => MainWindow.DM.GetOnlineManager(false).RemoveChild(usv)); // shuts its channel, ends its heartbeat
+                    W.Do(() => DM.GetOnlineManager(false).RemoveChild(usv)); // shuts its channel, ends its heartbeat
                 backend.KillAsync().Wait(5000);
             }
         }

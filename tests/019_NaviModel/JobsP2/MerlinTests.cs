@@ -11,7 +11,7 @@ using Alvetro.Common.MGeometry;
 using NaviModel;
 using Newtonsoft.Json.Linq;
 using SelroNor;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 
 namespace Tests.JobsP2
@@ -45,7 +45,6 @@ namespace Tests.JobsP2
         [Fact]
         public void TheGhostIsSentToMerlinAndTheVehiclesPackagesComeBackOnTheWebSocket()
         {
-            var w = Steps.W;
             NetworkStream socket = null;
             using (var merlin = new Tests.JobsP.Steps.Peer(0, (s, p) =>
             {
@@ -79,13 +78,13 @@ namespace Tests.JobsP2
                 }.ToString());
             }))
             {
-                var vehicle = w.Do(() =>
+                var vehicle = W.Do(() =>
                 {
                     var rov = new RovControl { url = "http://127.0.0.1:" + merlin.Port + "/v0" };
-                    MainWindow.DM.getSelectable<EProject>().AddChild(rov);
+                    DM.getSelectable<EProject>().AddChild(rov);
                     return rov;
                 });
-                var ghostPoint = w.Do(() =>
+                var ghostPoint = W.Do(() =>
                 {
                     var g = (E3DLink)Activator.CreateInstance(typeof(RovControl).Assembly.GetType("NaviModel.GhostPoint"), true);
                     vehicle.AddChild(g);
@@ -93,9 +92,9 @@ namespace Tests.JobsP2
                     return g;
                 });
                 // The ghost's control window (not shown here: its button clicked as a click raises it): "Send to vehicle".
-                w.Do(() => typeof(Button).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                    .Invoke(MainWindow.All(ghostPoint.getForm()).OfType<Button>().First(b => b.Text == "Send to vehicle"), new object[] { EventArgs.Empty }));
-                Assert.True(w.Wait(() => vehicle.requests.Count == 1 && vehicle.requests[0].request_id == 17), string.Join(" | ", merlin.Received) + " / " + w.Log());
+                W.Do(() => typeof(Button).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(All(ghostPoint.getForm()).OfType<Button>().First(b => b.Text == "Send to vehicle"), new object[] { EventArgs.Empty }));
+                Assert.True(W.Wait(() => vehicle.requests.Count == 1 && vehicle.requests[0].request_id == 17), string.Join(" | ", merlin.Received) + " / " + W.Log());
                 var request = vehicle.requests.Single();
                 Assert.Equal("GHOST", request.name);
                 Assert.Equal("GOING TO 431020.5 6530040.25", request.status);
@@ -106,7 +105,7 @@ namespace Tests.JobsP2
                 // What the WebSocket took, in order: the refused message left out.
                 var connection = typeof(RovControl).GetField("connection", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(vehicle);
                 object message = null;
-                Assert.True(w.Wait(() => (message = connection.GetType().GetMethod("getMessage").Invoke(connection, null)) != null));
+                Assert.True(W.Wait(() => (message = connection.GetType().GetMethod("getMessage").Invoke(connection, null)) != null));
                 var list = Assert.IsType<KeyValueList>(message);
                 Assert.Equal("Navigation", list.category);
                 Assert.Equal(new[] { "Easting 431020.5 m", "Depth 35.5 m" }, list.items.Select(i => i.name + " " + i.val.ToString(CultureInfo.InvariantCulture) + " " + i.unit));

@@ -8,7 +8,7 @@ using NaviModel;
 using NaviModel.Live_Data;
 using SelroNor;
 using Alvetro.Utils;
-using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 
 namespace Tests.JobsP2
@@ -18,11 +18,11 @@ namespace Tests.JobsP2
     // check RealtimeData (granted to no product); the tests go on behind it with the manager made as it makes it.
     public class MonitorTests
     {
-        static Waypoint Host(string name, double e, double n) => Steps.W.Do(() =>
+        static Waypoint Host(string name, double e, double n) => W.Do(() =>
         {
             var wp = new Waypoint(new EVector3D(e, n, 0));
             wp.EModel.Name = name;
-            MainWindow.DM.GetWaypointManager(true).AddContainer(name + "s").AddWayPoint(wp);
+            DM.GetWaypointManager(true).AddContainer(name + "s").AddWayPoint(wp);
             return wp;
         });
 
@@ -31,22 +31,21 @@ namespace Tests.JobsP2
         [Fact]
         public void TheLivePointCloudGathersThePositionsItsSourcePublishes()
         {
-            var w = Steps.W;
             var crawler = Host("Crawler", 431000, 6530000);
-            w.Form.BeginInvoke(new Action(MainWindow.DM.onNewLivePointCloud));
-            var form = w.Until(() => Application.OpenForms.OfType<AutoForm>().FirstOrDefault(f => f.Visible && f.Text == "Live Data Visualiser"));
+            W.Form.BeginInvoke(new Action(DM.onNewLivePointCloud));
+            var form = W.Settings("Live Data Visualiser");
             var cloud = (LivePointCloud)form.onOkClick.Target;
             // "Live Data 0": its Position row linked to the crawler's track, as the row's pick links it.
-            w.Do(() => ((LivePointCloudObject)Steps.Field<IList>(Steps.Host(form), "LiveDataSettings")[0]).SetPositionProvider(crawler, "Track"));
-            w.Answer();
-            w.Form.BeginInvoke(new Action(() => MainWindow.All(form).OfType<Button>().First(b => b.Text == "OK").PerformClick()));
-            Assert.Contains("RealtimeData", w.Message("Missing Program Feature"));
-            w.Do(() => Steps.Manager().AddChild(cloud, true));
+            W.Do(() => ((LivePointCloudObject)Steps.Field<IList>(Steps.Host(form), "LiveDataSettings")[0]).SetPositionProvider(crawler, "Track"));
+            W.Answer();
+            W.Form.BeginInvoke(new Action(() => Click(form, "OK")));
+            Assert.Contains("RealtimeData", W.Message("Missing Program Feature"));
+            W.Do(() => Steps.Manager().AddChild(cloud, true));
 
             var live = GlobalSingleton.LiveDataHandler;
             foreach (var p in new[] { new EVector3D(431000, 6530000, -20), new EVector3D(431002.5, 6530001, -21.5), new EVector3D(430999, 6529999, -20.25) })
-                w.Do(() => live.AddPosition(crawler, p, "Track", "Crawler"));
-            Assert.True(w.Wait(() => Steps.Field<int>(cloud, "_pCount") == 3), Steps.Field<int>(cloud, "_pCount") + " points");
+                W.Do(() => live.AddPosition(crawler, p, "Track", "Crawler"));
+            Assert.True(W.Wait(() => Steps.Field<int>(cloud, "_pCount") == 3), Steps.Field<int>(cloud, "_pCount") + " points");
             Assert.Equal(new float[] { 0, 0, 0, 250, 100, -150, -100, -100, -25 }, Steps.Field<float[]>(cloud, "_points").Take(9).Select(v => (float)Math.Round(v, 2)));
         }
 
@@ -55,25 +54,24 @@ namespace Tests.JobsP2
         [Fact]
         public void TheDtmDifferenceMonitorPublishesTheDifferenceUnderItsObject()
         {
-            var w = Steps.W;
             const double E0 = 520000, N0 = 6210000;
             var tins = new[] { ("slope", (Func<int, int, double>)((i, j) => 10 + i)), ("flat", (i, j) => 12) }.Select(t =>
             {
-                w.Answer("TIN model", "Create a new TIN"); // the second beside the active TIN: a new one
-                w.Drop(Tests.JobsB.Job.Xyz(Path.Combine(MainWindow.Dir(), t.Item1 + ".xyz"), E0, N0, 6, t.Item2));
-                return w.Until(() => MainWindow.DM.getSelectables<TinSurvey>().FirstOrDefault(x => x.EModel.Name == t.Item1 && x.GetFastZ((E0 + 1) * 100, (N0 + 1) * 100) != int.MinValue));
+                W.Answer("TIN model", "Create a new TIN"); // the second beside the active TIN: a new one
+                W.Drop(Tests.JobsB.Job.Xyz(Path.Combine(Dir(), t.Item1 + ".xyz"), E0, N0, 6, t.Item2));
+                return W.Until(() => DM.getSelectables<TinSurvey>().FirstOrDefault(x => x.EModel.Name == t.Item1 && x.GetFastZ((E0 + 1) * 100, (N0 + 1) * 100) != int.MinValue));
             }).ToArray();
             var rov = Host("ROV", E0 + 2.25, N0 + 3.1);
 
             // What onNewDTMDifferenceMonitor does, the manager got behind its check.
-            w.Form.BeginInvoke(new Action(() =>
+            W.Form.BeginInvoke(new Action(() =>
             {
                 var monitor = LiveDTMDifferenceProvider.GetLiveDataNode();
                 if (monitor.Validate())
                     Steps.Manager().AddChild(monitor, true);
             }));
-            var form = w.Until(() => Application.OpenForms.OfType<AutoForm>().FirstOrDefault(f => f.Visible && f.Text == "Select DTMs"));
-            w.Do(() =>
+            var form = W.Settings("Select DTMs");
+            W.Do(() =>
             {
                 var host = Steps.Host(form);
                 foreach (var (row, target) in new (string, ENMSelectable)[] { ("From", rov), ("dtm1", tins[0]), ("dtm2", tins[1]) })
@@ -81,17 +79,17 @@ namespace Tests.JobsP2
                     var reference = Steps.Field<object>(host, row);
                     reference.GetType().GetProperty("Target").SetValue(reference, target);
                 }
-                MainWindow.All(form).OfType<Button>().First(b => b.Text == "OK").PerformClick();
+                Click(form, "OK");
             });
-            var monitor2 = w.Until(() => MainWindow.DM.getSelectables<LiveDTMDifferenceProvider>().FirstOrDefault());
+            var monitor2 = W.Until(() => DM.getSelectables<LiveDTMDifferenceProvider>().FirstOrDefault());
             Assert.Equal("slope minus flat under ROV", monitor2.EModel.Name);
             var live = GlobalSingleton.LiveDataHandler;
-            Assert.True(w.Wait(() => live.GetHistory<double>(monitor2, "DTM Difference").Count == 1));
-            w.Do(() => rov.SetPositionEND_cm((E0 + 4.5) * 100, (N0 + 0.9) * 100, 0));
-            Assert.True(w.Wait(() => live.GetHistory<double>(monitor2, "DTM Difference").Count == 2));
+            Assert.True(W.Wait(() => live.GetHistory<double>(monitor2, "DTM Difference").Count == 1));
+            W.Do(() => rov.SetPositionEND_cm((E0 + 4.5) * 100, (N0 + 0.9) * 100, 0));
+            Assert.True(W.Wait(() => live.GetHistory<double>(monitor2, "DTM Difference").Count == 2));
             Assert.Equal(new[] { -0.25, 2.0 }, live.GetHistory<double>(monitor2, "DTM Difference").Select(r => Math.Round(r.Data, 3)));
-            w.Do(() => rov.SetPositionEND_cm((E0 + 7) * 100, (N0 + 1) * 100, 0)); // off the surfaces
-            Assert.True(w.Wait(() => !monitor2.IsValidData()));
+            W.Do(() => rov.SetPositionEND_cm((E0 + 7) * 100, (N0 + 1) * 100, 0)); // off the surfaces
+            Assert.True(W.Wait(() => !monitor2.IsValidData()));
             Assert.Equal(2, live.GetHistory<double>(monitor2, "DTM Difference").Count);
         }
 
@@ -100,31 +98,30 @@ namespace Tests.JobsP2
         [Fact]
         public void CustomLiveDataPublishesThePickedValueThroughItsFormula()
         {
-            var w = Steps.W;
             var winch = Host("Winch", 100, 200);
             var live = GlobalSingleton.LiveDataHandler;
             live.AddDoubleWithZUnit(winch, 40.5, "Payout", "Winch");
-            w.Form.BeginInvoke(new Action(() =>
+            W.Form.BeginInvoke(new Action(() =>
             {
                 var producer = CustomLiveDataProducer.GetCustomLiveDataProducer();
                 if (producer != null)
                     Steps.Manager().AddChild(producer, true);
             }));
-            var list = w.Dialog<ListSelectWindow>();
-            w.Do(() =>
+            var list = W.Dialog<ListSelectWindow>();
+            W.Do(() =>
             {
                 list.getListSelectControl().listView1.Items.Cast<ListViewItem>().Single(i => i.SubItems[0].Text == "Winch" && i.SubItems[1].Text == "Payout").Selected = true;
                 list.DialogResult = DialogResult.OK;
             });
-            var custom = w.Until(() => MainWindow.DM.getSelectables<CustomLiveDataProducer>().FirstOrDefault());
+            var custom = W.Until(() => DM.getSelectables<CustomLiveDataProducer>().FirstOrDefault());
             Assert.Equal("Custom Payout", custom.EModel.Name);
-            Assert.True(w.Wait(() => live.GetHistory<double>(custom, "Custom Payout").Count >= 1));
+            Assert.True(W.Wait(() => live.GetHistory<double>(custom, "Custom Payout").Count >= 1));
             Assert.Equal(40.5, live.GetHistory<double>(custom, "Custom Payout").Last().Data, 6);
 
             // Its "Formula" row: the source value doubled, then a new payout.
-            w.Do(() => Steps.Field<object>(custom, "_source").GetType().GetField("Formula").SetValue(Steps.Field<object>(custom, "_source"), "[me]*2"));
+            W.Do(() => Steps.Field<object>(custom, "_source").GetType().GetField("Formula").SetValue(Steps.Field<object>(custom, "_source"), "[me]*2"));
             live.AddDoubleWithZUnit(winch, 41.25, "Payout", "Winch");
-            Assert.True(w.Wait(() => live.GetHistory<double>(custom, "Custom Payout").Last().Data == 82.5), string.Join(", ", live.GetHistory<double>(custom, "Custom Payout").Select(r => r.Data)));
+            Assert.True(W.Wait(() => live.GetHistory<double>(custom, "Custom Payout").Last().Data == 82.5), string.Join(", ", live.GetHistory<double>(custom, "Custom Payout").Select(r => r.Data)));
         }
 
         // "Volume Difference": the volumes between two models (a at 10 m; b at 13 m from a's fifth column) inside a
@@ -132,19 +129,18 @@ namespace Tests.JobsP2
         [Fact]
         public void TheVolumeDifferenceMonitorPublishesTheVolumesInsideItsBoundary()
         {
-            var w = Steps.W;
             var a = Tests.JobsC.Steps.Dtm("va", Tests.JobsC.Steps.Xyz("va", 0, 8, 8, (i, j) => 10));
             var b = Tests.JobsC.Steps.Dtm("vb", Tests.JobsC.Steps.Xyz("vb", 4, 8, 8, (i, j) => 13));
             var box = Tests.JobsC.Steps.Line("VolBox", (5, 2), (7, 2), (7, 6), (5, 6), (5, 2));
             // What onNewVolumeDifferenceLiveData does, the manager got behind its check.
-            w.Form.BeginInvoke(new Action(() =>
+            W.Form.BeginInvoke(new Action(() =>
             {
                 var producer = LiveVolumeInfoProvider.GetLiveDataProducer();
                 if (producer != null)
                     Steps.Manager().AddChild(producer, true);
             }));
-            var form = w.Until(() => Application.OpenForms.OfType<SelectSurfacesWindow>().FirstOrDefault(f => f.Visible));
-            w.Do(() =>
+            var form = W.Until(() => Application.OpenForms.OfType<SelectSurfacesWindow>().FirstOrDefault(f => f.Visible));
+            W.Do(() =>
             {
                 foreach (var (row, pick) in new (string, Func<object, bool>)[] { ("comboModel1", x => ((DBSurvey.DBGeo)x).sur == a && ((DBSurvey.DBGeo)x).geo.name() == "Average"),
                     ("comboModel0", x => ((DBSurvey.DBGeo)x).sur == b && ((DBSurvey.DBGeo)x).geo.name() == "Average"), ("comboBoundary", x => x == box) })
@@ -154,9 +150,9 @@ namespace Tests.JobsP2
                 }
                 ((Button)form.AcceptButton).PerformClick();
             });
-            var volume = w.Until(() => MainWindow.DM.getSelectables<LiveVolumeInfoProvider>().FirstOrDefault());
+            var volume = W.Until(() => DM.getSelectables<LiveVolumeInfoProvider>().FirstOrDefault());
             var live = GlobalSingleton.LiveDataHandler;
-            Assert.True(w.Wait(() => live.GetHistory<double>(volume, "Cut area").Count == 1, 60));
+            Assert.True(W.Wait(() => live.GetHistory<double>(volume, "Cut area").Count == 1, 60));
             Assert.Equal(new[] { 24.0, 0, 24, 8, 0 }, new[] { "Cut volume", "Fill volume", "Cut-Fill volume", "Cut area", "Fill area" }.Select(n => Math.Round(live.GetHistory<double>(volume, n).Single().Data, 1)));
         }
     }

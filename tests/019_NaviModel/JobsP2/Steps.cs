@@ -9,8 +9,6 @@ namespace Tests.JobsP2
     /// <summary>Steps the P69 monitor tests share.</summary>
     static class Steps
     {
-        public static MainWindow W => MainWindow.Instance;
-
         /// <summary>The live data manager as DataModel.GetLiveDataManager makes it behind its RealtimeData check (under the project).</summary>
         public static LiveDataManager Manager()
         {

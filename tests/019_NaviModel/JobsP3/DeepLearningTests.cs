@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Concurrent;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading.Tasks;
+using NaviModel.DeepLearning;
+using Newtonsoft.Json;
+using Xunit;
+using static Tests.NaviModelProgram.MainWindow;
+
+namespace Tests.JobsP3
+{
+    // O68: a segmentation and tracking model of the NaviSuite Deep Learning server (here on 127.0.0.1, over HTTP as the
+    // program's client speaks to it), each inferring on an image file through the model's context item.
+    public class DeepLearningTests
+    {
+        [Fact] // Tracking shows the server's reply; segmentation takes the server's PNG and writes it to C:\temp\Segmentation.png
+               // for the system viewer: that Windows folder is not here, so the job ends at the code's own write error. The
+               // pipeline tracking refuses a project without a track (its own check).
+        public void SegmentationAndTrackingInferOnThePickedImage()
+        {
+            var http = new HttpListener();
+            int port = Tests.JobsO.Steps.FreePort();
+            var posts = new ConcurrentQueue<(string Path, byte[] Body)>();
+            byte[] png = Encoding.ASCII.GetBytes("\u0089PNG\r\n\u001a\n mask");
+            const string tracking = "{\"tracking\": {\"pipeline\": [[0.25, 0.5], [0.75, 0.5]]}}";
+            http.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            http.Start();
+            Task.Run(async () =>
+            {
+                while (http.IsListening)
+                {
+                    var c = await http.GetContextAsync();
+                    var body = new MemoryStream();
+                    c.Request.InputStream.CopyTo(body);
+                    string path = Uri.UnescapeDataString(c.Request.Url.AbsolutePath);
+                    if (c.Request.HttpMethod == "POST") posts.Enqueue((path, body.ToArray()));
+                    byte[] reply = path == "/models" ? Encoding.UTF8.GetBytes("[\"models/pipe\"]")
+                        : path == "/models/pipe" ? Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { Name = "Pipe", Signatures = new[] { "segmentation", "tracking" }, ClassTree = "{}" }))
+                        : path == "/models/pipe:tracking" ? Encoding.UTF8.GetBytes(tracking)
+                        : path == "/models/pipe:segmentation" ? png : null;
+                    c.Response.StatusCode = reply == null ? 404 : 200;
+                    c.Response.OutputStream.Write(reply ?? new byte[0], 0, reply?.Length ?? 0);
+                    c.Response.Close();
+                }
+            });
+            using (http)
+            {
+                W.Answer();
+                Tests.JobsO.Steps.Connect(port, "NaviSuiteDeepLearning", "Pipe server");
+                var pipe = W.Until(() => DM.getSelectables<DeepLearningConnection>().FirstOrDefault(c => c.Ready && c.Address.Port == port)?.GetChild("Pipe"));
+                string image = Path.Combine(Dir(), "pipe.png");
+                using (var b = new Bitmap(20, 12))
+                {
+                    using (var g = Graphics.FromImage(b)) g.Clear(Color.Olive);
+                    b.Save(image, ImageFormat.Png);
+                }
+
+                W.Context(pipe, "Infer Tracking on image file...");
+                W.FileDialog(image);
+                Assert.Equal("Pipe:tracking: Results:\n" + tracking, W.Message("Pipe:tracking"));
+
+                W.Context(pipe, "Infer segmentation on image file...");
+                W.FileDialog(image);
+                Assert.Contains(@"Could not save temporary image in C:\temp\Segmentation.png", W.Until(() => W.Recent.LastOrDefault(m => m.Contains("Segmentation.png"))));
+                Assert.Equal(new[] { "/models/pipe:tracking", "/models/pipe:segmentation" }, posts.Select(p => p.Path));
+                var latin1 = Encoding.GetEncoding(28591); // byte for byte
+                foreach (var p in posts)
+                    Assert.Contains(latin1.GetString(File.ReadAllBytes(image)), latin1.GetString(p.Body));
+
+                // "Track Pipeline in Imagery..." ("Start in background") checks what it needs first: here no track.
+                W.Context(pipe, "Track Pipeline in Imagery...");
+                Assert.StartsWith("Track Object in Imagery: No Track objects in project.", W.Until(() => W.Recent.LastOrDefault(m => m.Contains("No Track"))));
+            }
+        }
+    }
+}
