@@ -560,8 +560,9 @@ public class GlobalSingleton : IDisposable, TreeViewStrategy.Listener, LogWindow
     {
         if (glp == null) return null;
         // KpToPosition gives meters; multiplied by 100 to get cm, e.g. 12.5 m becomes 1250 cm.
-        var track = DataModel.KpToPosition(kp) * 100; //cm
+        var track = DataModel.KpToPosition(kp);
         if (track == null) return null;
+        track = track * 100; //cm
         var sv = DataModel.GetSurvey();
         if (sv == null)
             return track;

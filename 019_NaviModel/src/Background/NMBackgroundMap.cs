@@ -221,6 +221,7 @@ namespace NaviModel.Background
 			// A server without a URL clears the tree, so draw code and GetBGNode must handle a
 			// null settings and root.
 			if (currentServer.urlcode == null) { settings = null; root = null; return; /*nothing to show*/}
+			(currentServer as BackgroundMap.WMSserver)?.Init();
 
 			settings = new BGTreeSettings();
 			settings.geo = GlobalSingleton.DataModel.GetGeodesy();			

@@ -11,7 +11,7 @@ namespace NaviModel.Live_Data
 {
     /// <summary>
     /// Live range and bearing between two objects (the "Distance Monitor"): publishes Range 3D/2D,
-    /// Bearing and dX/dY/dZ as live data and draws the distance line. Its statics do the same for
+    /// Grid Bearing and dX/dY/dZ as live data and draws the distance line. Its statics do the same for
     /// the other distance nodes and the range/bearing view.
     /// </summary>
     public class LiveDistanceProviderGen2 : LiveDistanceProviderBase
@@ -119,7 +119,7 @@ namespace NaviModel.Live_Data
             var h = GlobalSingleton.LiveDataHandler;
             h.AddData(liveDataProvider, result.Range3D_m, "Range 3D", "Distance", "m");
             h.AddData(liveDataProvider, result.Range2D_m, "Range 2D", "Distance", "m");
-            h.AddDataWithDegreeUnit(liveDataProvider, result.GridBearing_deg, "Bearing", "Bearing");
+            h.AddDataWithDegreeUnit(liveDataProvider, result.GridBearing_deg, "Grid Bearing", "Bearing");
             h.AddData(liveDataProvider, to_m.x - from_m.x, "dX", "Distance", "m");
             h.AddData(liveDataProvider, to_m.y - from_m.y, "dY", "Distance", "m");
             h.AddData(liveDataProvider, to_m.z - from_m.z, "dZ", "Distance", "m");

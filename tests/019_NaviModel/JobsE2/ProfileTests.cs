@@ -1,0 +1,132 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Alvetro.Common.MGeometry;
+using NaviModel;
+using Tests.NaviModelProgram;
+using Xunit;
+using C = Tests.JobsC.Steps;
+
+namespace Tests.JobsE2
+{
+    // E33 waypoint and cross profiles: "New Waypoint Profile" (DM.onNewWaypointProfile, the DEBUG menu's item) asks for
+    // a name, a reference and a direction waypoint and adds a profile view along the line between them; a cross profile
+    // runs across the line it is aligned to. The map view sets a profile's path, and its window draws the terrain
+    // model's heights sampled along that path, on the colours of the skin chosen. The long profile window opens and paints.
+    public class ProfileTests
+    {
+        [Fact]
+        public void WaypointAndCrossProfilesDrawTheTerrainHeightsAlongTheirPaths()
+        {
+            var w = Steps.W;
+            // Heights rise 0.25 m a metre eastwards (10 m in the first 1 m column); the profile runs east across them.
+            var dtm = C.Dtm("E2 profile", C.Xyz("E2 profile", 300, 20, 6, (i, j) => 10 + 0.25 * i));
+            w.Answer();
+            foreach (var (name, e) in new[] { ("PF West", 302.0), ("PF East", 318.0) })
+            {
+                w.Do(() => GlobalSingleton.setCameraTarget(new EVector3D((C.E0 + e) * 100, (C.N0 + 3) * 100, 1250)));
+                w.Menu("newwaypointbutton");
+                w.Fill("New Waypoint", ("Name", name));
+                w.Until(() => MainWindow.DM.getSelectables<Waypoint>().FirstOrDefault(x => x.EModel.Name == name));
+            }
+            w.Form.BeginInvoke(new Action(MainWindow.DM.onNewWaypointProfile));
+            var form = w.Settings("New waypoint profile");
+            w.Do(() =>
+            {
+                MainWindow.Row(form, "Name").Text = "E2 Profile";
+                foreach (var (row, name) in new[] { ("Reference", "PF West"), ("Direction", "PF East") })
+                {
+                    var combo = (ComboBox)MainWindow.Row(form, row);
+                    combo.SelectedIndex = combo.Items.Cast<object>().Select(o => o.ToString()).ToList().IndexOf(name);
+                }
+                MainWindow.Click(form, "OK");
+            });
+            var view = w.Until(() => MainWindow.DM.GetViews().getSelectables<WaypointProfile>().FirstOrDefault(p => p.EModel.Name == "E2 Profile"));
+            Assert.Equal(("PF West", "PF East"), w.Do(() => (view.reference.Target.EModel.Name, view.direction.Target.EModel.Name)));
+            Path(view);
+            Assert.Equal(16.0, (view.profile.smax - view.profile.smin) / w.Do(() => view.m_profileWidth_pct), 6);
+            DrawsTheTerrain(view, dtm);
+
+            // The log command "skin +" steps the views' skin (from the theme's to Dark, then Light): the profile's
+            // background takes the skin's colour.
+            foreach (var background in new[] { Color.FromArgb(38, 45, 47), Color.FromArgb(102, 107, 108) })
+            {
+                w.Command("skin +");
+                var b = Draw(view);
+                var common = Enumerable.Range(0, b.Width / 4).SelectMany(i => Enumerable.Range(0, b.Height / 4).Select(j => b.GetPixel(i * 4, j * 4).ToArgb()))
+                    .GroupBy(c => c).OrderByDescending(g => g.Count()).First().Key;
+                Assert.Equal(background.ToArgb(), common);
+            }
+            w.Command("skin -");
+            w.Command("skin -");
+
+            // "Long Profile" (workspace key longprofile) opens its window, which paints with no KP line in the project.
+            w.Menu("longprofile");
+            var panel = w.Until(() => MainWindow.All(GlobalSingleton.MF._LongProfileWindow).OfType<LongProfilePanel>().FirstOrDefault(c => c.Visible));
+            Paint(panel);
+
+            // "New Cross Profile" (the DEBUG menu's item) aligns to no pipeline here; its "Align To" row picks a line
+            // (north-south at 310 m east), and the profile runs 5 m to each side across it at its node nearest the view's target.
+            w.Do(() => MainWindow.DM.addDigitizedLine(new[] { 0.0, 3, 6 }.Select(n => new EVector3D(C.E0 + 310, C.N0 + n, 12.5)).ToList(), "PF Axis"));
+            w.Do(() => GlobalSingleton.setCameraTarget(new EVector3D((C.E0 + 310) * 100, (C.N0 + 3) * 100, 1250)));
+            w.Form.BeginInvoke(new Action(MainWindow.DM.onNewCrossProfile));
+            var cross = w.Until(() => MainWindow.DM.GetViews().getSelectables<ECrossProfile>().LastOrDefault());
+            w.Form.BeginInvoke(new Action(() => Steps.Property(cross, "Align To", "Select...")));
+            var list = w.Dialog<Alvetro.Utils.ListSelectWindow>();
+            w.Do(() =>
+            {
+                list.getListSelectControl().listView1.Items.Cast<ListViewItem>().First(i => i.SubItems[1].Text == "PF Axis").Selected = true;
+                list.DialogResult = DialogResult.OK;
+            });
+            Assert.True(w.Wait(() => cross.m_alignToSelectable?.GetLabel() == "PF Axis"));
+            Path(cross);
+            Assert.Equal(10.0, (cross.profile.smax - cross.profile.smin) / w.Do(() => cross.m_profileWidth_pct), 6);
+            DrawsTheTerrain(cross, dtm);
+        }
+
+        /// <summary>
+        /// What the map view's frame (EProfile.DrawGL) does first: it sets the profile's path. The map view draws no
+        /// frames under Xvfb here, so the test runs that step.
+        /// </summary>
+        static void Path(EProfile view) => Steps.W.Do(() =>
+        {
+            double min = double.MinValue, max = double.MinValue;
+            view.createSegments(view.getProfilePath(ref min, ref max), min, max);
+        });
+
+        /// <summary>The profile's window, drawn: its line of the terrain model lies at the heights along the path (0.25 m a metre east of 300.5 m, 10 m there).</summary>
+        static void DrawsTheTerrain(EProfile view, DBSurvey dtm)
+        {
+            var w = Steps.W;
+            var bmp = Draw(view);
+            var p = view.profile;
+            var colour = w.Do(() => dtm.EModel.m_ProfileDTMColor);
+            double tolerance = 0.25 * 100 / Math.Abs(p.z_cm_pr_pixel) + 2;
+            foreach (double along in new[] { 0.25, 0.5, 0.75 })
+            {
+                // The terrain is sampled evenly along the drawn path, one sample a pixel.
+                int x = (int)(bmp.Width * along);
+                double east = (p.points.First().x + (p.points.Last().x - p.points.First().x) * x / bmp.Width) / 100 - C.E0;
+                double expected = p.globalZtoLocalY((10 + 0.25 * (east - 300.5)) * 100);
+                // The line is drawn smoothed: the row of the column whose colour is nearest the model's.
+                int y = Enumerable.Range(0, bmp.Height).OrderBy(r => Distance(bmp.GetPixel(x, r), colour)).First();
+                Assert.True(Math.Abs(y - expected) <= tolerance, $"{view.GetLabel()} at {east:F1} m: the terrain line at row {y}, {expected:F0} expected (±{tolerance:F0})");
+            }
+        }
+
+        /// <summary>The profile's window painted into a bitmap.</summary>
+        static Bitmap Draw(EProfile view) => Paint(Steps.W.Do(() => (Control)view.getForm()));
+
+        static Bitmap Paint(Control c) => Steps.W.Do(() =>
+        {
+            var b = new Bitmap(c.ClientSize.Width, c.ClientSize.Height);
+            using (var g = Graphics.FromImage(b))
+                typeof(Control).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { new PaintEventArgs(g, c.ClientRectangle) });
+            return b;
+        });
+
+        static int Distance(Color a, Color b) => Math.Abs(a.R - b.R) + Math.Abs(a.G - b.G) + Math.Abs(a.B - b.B);
+    }
+}
