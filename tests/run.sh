@@ -18,7 +18,8 @@ for g in $groups; do
     # The program reads its version from its entry file: the groups that open its main window run in the
     # small program that stands in its place (tests/ProgramRunner). Tests.Vellevan's debug command loads RovBridge.dll
     # from the install folder, the entry file's.
-    Tests.NaviModelProgram|Tests.Jobs*|Tests.Vellevan) out=$(xvfb-run -a mono --debug artifacts/bin/Tests/debug/NaviModelTestRunner.exe $g 2>&1) ;;
+    # A group whose process hangs after a native crash (seen once in libgdiplus) fails after 20 minutes.
+    Tests.NaviModelProgram|Tests.Jobs*|Tests.Vellevan) out=$(timeout 1200 xvfb-run -a mono --debug artifacts/bin/Tests/debug/NaviModelTestRunner.exe $g 2>&1) ;;
     *) out=$(xvfb-run -a dotnet test tests/Tests.csproj --no-build --filter "FullyQualifiedName~$g." -- $extra 2>&1) ;;
   esac
   rc=$?

@@ -393,7 +393,7 @@ namespace NaviModel
             {
                 if (IsLocalSelectable() || SyncRoot.IsSupervisor())
                 {
-                    items.Add("Set As Active File").Click += OnActivateThisFile;
+                    items.Add("Set As Active File");
                 }
             }
 
@@ -472,6 +472,14 @@ namespace NaviModel
             if (nIndex-- == 0)
             {
                 ExportPositionalDataAttributesToFile();
+            }
+
+            if (!isActive() && (IsLocalSelectable() || SyncRoot.IsSupervisor()))
+            {
+                if (nIndex-- == 0)
+                {
+                    OnActivateThisFile(this, EventArgs.Empty);
+                }
             }
 
             if (nIndex-- == 0)

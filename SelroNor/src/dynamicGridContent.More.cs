@@ -150,8 +150,9 @@ namespace SelroNor
 
     public partial class dynamicEntry
     {
-        /// <summary>A row with no member of its own (a derived row supplies val); category null for none.</summary>
-        public dynamicEntry(string name, string category, string description) : this(name, category ?? "", description, (object)null)
+        /// <summary>A row with no member of its own (a derived row supplies val); category null for none, name null
+        /// for one named later (a grouped row, "?" until then: a descriptor needs a name).</summary>
+        public dynamicEntry(string name, string category, string description) : this(name ?? "?", category ?? "", description, (object)null)
         {
             readOnly = false;
         }

@@ -617,10 +617,10 @@ namespace NaviModel.Runline
                             switch (Int32.Parse(cols[typeIndex]))
                             {
                                 case (int)Alvetro.GeneralObject.GRunline.ArcType.LeftTurn:
-                                    GetAndAddArc(ref runline, ref valueIndex, center, true, arcBeginWayPoint, arcEndWaypoint, endKP);
+                                    GetAndAddArc(ref runline, ref valueIndex, center, false, arcBeginWayPoint, arcEndWaypoint, endKP);
                                     break;
                                 case (int)Alvetro.GeneralObject.GRunline.ArcType.RightTurn:
-                                    GetAndAddArc(ref runline, ref valueIndex, center, false, arcBeginWayPoint, arcEndWaypoint, endKP);
+                                    GetAndAddArc(ref runline, ref valueIndex, center, true, arcBeginWayPoint, arcEndWaypoint, endKP);
                                     break;
                                 default:
                                     break;
@@ -1169,6 +1169,8 @@ namespace NaviModel.Runline
 				{
 					return LoadFromFLF(this.selFileInfo.filepath);
                 }
+				if (this.selFileInfo.filepath.ToLower().EndsWith(".poi"))
+					return LoadFromPoi(this.selFileInfo.filepath);
 				if (this.selFileInfo.filepath.ToLower().EndsWith(".rlxp"))
 				{
 					// On first load the path is set again before reading the properties file; a

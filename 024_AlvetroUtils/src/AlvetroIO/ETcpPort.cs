@@ -334,6 +334,13 @@ namespace Alvetro.Utils.AlvetroIO
                             PortDataReceived(Timestamp, data,_RemoteEndPoint);
                         }
                     }
+                    else if (!_activeConnectionCheck)
+                    {
+                        // A zero-byte read: the remote closed the link (under Mono also a reset). Re-arming the
+                        // receive would complete at once again; it goes the way of a failed receive instead.
+                        m_socClient.Close();
+                        throw new SocketException((int)SocketError.ConnectionReset);
+                    }
                     else if(_activeConnectionCheck)
                     {
                         // Active disconnection test

@@ -156,6 +156,8 @@ namespace NaviModel.Perio.Radio_Information
         public override void Flush()
         {
             radioHandler.Flush(this);
+            // The radio holds none of the buoys now: they are added (and mapped) again.
+            buoyIdToMMSIMapping.Clear();
         }
 
         public override void GetDynamicGrid(dynamicGridContent dgc)
