@@ -43,9 +43,9 @@ namespace Tests.JobsA
         [Fact] // Q72: the help links run to opening their web address (no browser here: the attempt is logged).
         public void DownloadSiteOpensItsAddress()
         {
-            long start = new FileInfo(ECrashLog.GetLogFile()).Length;
+            int start = File.ReadAllText(ECrashLog.GetLogFile()).Length;
             W.Menu("DownloadSite");
-            W.Until(() => File.ReadAllText(ECrashLog.GetLogFile()).Substring((int)start).Contains("startProcess http://download.product-vendor.example") ? "" : null);
+            W.Until(() => File.ReadAllText(ECrashLog.GetLogFile()).Substring(start).Contains("startProcess http://download.product-vendor.example") ? "" : null);
         }
 
         [Fact] // Q72: About builds its box up to the box's artwork, whose resources are not in the sources: it stops there.
@@ -59,6 +59,7 @@ namespace Tests.JobsA
         [Fact] // Q71: File Associations registers the checked file types for this program.
         public void FileAssociationsRegisterTheProgram()
         {
+            Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\Classes\NaviModelTestRunner.rlx", false);
             W.Answer();
             W.Menu("FileAssociations");
             Ok<CheckBoxWindow>();

@@ -114,13 +114,17 @@ namespace Tests.JobsE2
         {
             var w = Steps.W;
             var list = w.Dialog<ListSelectWindow>();
+            Func<ListViewItem[]> rows = () => w.Do(() => list.getListSelectControl().listView1.Items.Cast<ListViewItem>()
+                .Where(i => i.SubItems[0].Text == provider.GetLabel() && names.Contains(i.SubItems[1].Text)).ToArray());
+            Assert.True(w.Wait(() => rows().Length == names.Length));
             w.Do(() =>
             {
-                foreach (ListViewItem i in list.getListSelectControl().listView1.Items)
-                    if (i.SubItems[0].Text == provider.GetLabel() && names.Contains(i.SubItems[1].Text))
-                        i.Checked = i.Selected = true;
+                foreach (var i in rows())
+                    i.Checked = i.Selected = true;
                 list.DialogResult = DialogResult.OK;
             });
+            // The next pick must not find this list again while it closes.
+            Assert.True(w.Wait(() => w.Do(() => !list.Visible)));
         }
 
         static void Run(string command) => Steps.W.Form.BeginInvoke(new Action(() => MainWindow.DM.OnLogWindowUserCommand(command)));
