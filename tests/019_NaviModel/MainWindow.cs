@@ -205,6 +205,16 @@ namespace Tests.NaviModelProgram
         /// <summary>Presses the form's button with this text.</summary>
         public static void Click(Control form, string text) => All(form).OfType<Button>().First(b => b.Text == text).PerformClick();
 
+        /// <summary>Sets the node's property-grid row (its label, or its label before its unit "[...]") as the grid sets it:
+        /// a text through the row's converter.</summary>
+        public static void Property(ENMSelectable node, string label, object value) => W.Do(() =>
+        {
+            var dgc = new dynamicGridContent(node);
+            var row = ((System.ComponentModel.ICustomTypeDescriptor)dgc).GetProperties().Cast<System.ComponentModel.PropertyDescriptor>()
+                .First(p => p.DisplayName == label || p.DisplayName.StartsWith(label + " ["));
+            row.SetValue(dgc, value is string text && row.PropertyType != typeof(string) ? row.Converter.ConvertFromInvariantString(text) : value);
+        });
+
         /// <summary>What the log window shows.</summary>
         public string Log() => Do(() => Form._LogWindow.Controls.OfType<RichTextBox>().First().Text);
 

@@ -34,7 +34,7 @@ namespace Tests.JobsD4
             var w = MainWindow.Instance;
             var line = Steps.Line("Rotated", (0, 0, -5), (100, 0, -6), (100, 50, -7));
             Steps.Click(line, "Modify", "Rotate...");
-            Steps.Fill("Rotate", ("Rotate [deg]", "90"));
+            MainWindow.Instance.Fill("Rotate", ("Rotate [deg]", "90"));
             Assert.True(w.Wait(() => Steps.Points(line)[1].n < -1), string.Join(" / ", w.Recent));
             AssertPoints(new[] { (0.0, 0.0, -5.0), (0.0, -100.0, -6.0), (50.0, -100.0, -7.0) }, line);
         }
@@ -70,7 +70,7 @@ namespace Tests.JobsD4
             Assert.True(Refused(w, "LineSmooth"), string.Join(" / ", w.Recent));
 
             w.Do(() => SmoothForm.OpenInstance(line));
-            Steps.Fill("Smooth", ("Smooth X", "true"), ("Smooth Y", "true"), ("Smooth Z", "true"), ("Number of passes", "1"));
+            MainWindow.Instance.Fill("Smooth", ("Smooth X", "true"), ("Smooth Y", "true"), ("Smooth Z", "true"), ("Number of passes", "1"));
             Assert.True(w.Wait(() => Steps.Points(line)[1].n < 20), string.Join(" / ", w.Recent));
             AssertPoints(new[] { (0.0, 0.0, 0.0), (100.0, 10.0, -4.0), (200.0, 20.0, -6.0), (300.0, 30.0, -6.0) }, line);
         }
@@ -111,7 +111,7 @@ namespace Tests.JobsD4
             void Apply(Func<List<EVector3D>, List<EVector3D>> f)
             {
                 var pcp = w.Do(() => line.getPolylines());
-                Steps.Call(pcp, "setPointLists", w.Do(() => pcp.vv_m.Select(f).ToList()));
+                Tests.JobsC.Steps.Call(pcp, "setPointLists", w.Do(() => pcp.vv_m.Select(f).ToList()));
                 w.Do(() => pcp.applyChanges(line));
             }
             Apply(v => Geometry.SimplifyPolyline(v, 1));

@@ -1,8 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
 using NaviModel;
 using NaviModel.ActionItems;
@@ -35,31 +32,5 @@ namespace Tests.JobsD4
             l.GetActions(ac);
             ac.Items.OfType<ActionCollection>().First(c => c.Name == collection).Items.OfType<ActionItem>().First(a => a.Name == item).OnClick();
         }));
-
-        /// <summary>The AutoForm with this caption, once it shows: rows set by their label, then OK.</summary>
-        public static void Fill(string caption, params (string label, string text)[] rows)
-        {
-            var w = MainWindow.Instance;
-            var f = w.Until(() => Application.OpenForms.OfType<AutoForm>().FirstOrDefault(x => x.Visible && x.Text == caption));
-            w.Do(() =>
-            {
-                foreach (var (label, text) in rows)
-                {
-                    var editor = Tests.SelroNorUi.AutoFormTests.Rows(f).Where(r => r.label != null && r.label.StartsWith(label)).OrderBy(r => r.label == label ? 0 : 1).First().editor;
-                    if (editor is CheckBox c) c.Checked = text == "true";
-                    else editor.Text = text;
-                }
-                MainWindow.All(f).OfType<Button>().First(b => b.Text == "OK").PerformClick();
-            });
-        }
-
-        /// <summary>Calls the (non-public) method of the object (a Type for a static one) on the window's thread.</summary>
-        public static object Call(object o, string method, params object[] args)
-        {
-            var t = o as Type ?? o.GetType();
-            var m = t.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
-                .First(x => x.Name == method && x.GetParameters().Length == args.Length);
-            return MainWindow.Instance.Do(() => m.Invoke(o is Type ? null : o, args));
-        }
     }
 }

@@ -21,8 +21,8 @@ namespace Tests.JobsE
             // What the project's "New Bulls eye View" item runs (its menu index shifts here with the licence-hidden items).
             W.Form.BeginInvoke(new System.Action(() => typeof(EProject).GetMethod("onNewBullsEyeView", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(DM.GetProjectManager(), null)));
             var node = W.Until(() => DM.GetViews().getSelectables<BullsEyeWindowNode>().LastOrDefault());
-            Steps.Property(node, "Range", "45");
-            Steps.Property(node, "Bearing", "90");
+            Property(node, "Range", "45");
+            Property(node, "Bearing", "90");
             var (bmp, c) = W.Do(() =>
             {
                 var f = node.getForm();

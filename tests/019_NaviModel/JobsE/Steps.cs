@@ -53,15 +53,6 @@ namespace Tests.JobsE
         /// <summary>Runs the item's click as its menu item does, not waiting (it opens dialogs).</summary>
         public static void Click(ActionItem a) => W.Form.BeginInvoke(a.OnClick);
 
-        /// <summary>Sets the node's property row (by the start of its label) as the property grid sets it.</summary>
-        public static void Property(ENMSelectable node, string label, string text) => W.Do(() =>
-        {
-            var dgc = new dynamicGridContent();
-            node.GetDynamicGrid(dgc);
-            var row = ((System.ComponentModel.ICustomTypeDescriptor)dgc).GetProperties().Cast<System.ComponentModel.PropertyDescriptor>()
-                .First(p => p.DisplayName.StartsWith(label));
-            row.SetValue(dgc, text);
-        });
 
         /// <summary>The AutoForm with this caption, once it shows: of its check-list rows only the one named ticked, then OK.</summary>
         public static void Pick(string caption, string item)

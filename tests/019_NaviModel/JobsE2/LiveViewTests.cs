@@ -95,8 +95,8 @@ namespace Tests.JobsE2
             w.Form.BeginInvoke(new Action(MainWindow.DM.onNewLeftRightIndicator));
             Pick(view, "dX");
             var lr = w.Until(() => MainWindow.DM.GetViews().getSelectables<LeftRightIndicatorNode>().LastOrDefault());
-            Steps.Property(lr, "Dynamic Axis", false);
-            Steps.Property(lr, "Max Axis Value", 600.0);
+            MainWindow.Property(lr, "Dynamic Axis", false);
+            MainWindow.Property(lr, "Max Axis Value", 600.0);
             var (bmp, size) = w.Do(() =>
             {
                 var c = MainWindow.All(lr.getForm()).OfType<SelroNor.LeftRightIndicatorControl>().Single();

@@ -73,7 +73,7 @@ namespace Tests.JobsE2
             w.Do(() => GlobalSingleton.setCameraTarget(new EVector3D((C.E0 + 310) * 100, (C.N0 + 3) * 100, 1250)));
             w.Form.BeginInvoke(new Action(MainWindow.DM.onNewCrossProfile));
             var cross = w.Until(() => MainWindow.DM.GetViews().getSelectables<ECrossProfile>().LastOrDefault());
-            w.Form.BeginInvoke(new Action(() => Steps.Property(cross, "Align To", "Select...")));
+            w.Form.BeginInvoke(new Action(() => MainWindow.Property(cross, "Align To", "Select...")));
             var list = w.Dialog<Alvetro.Utils.ListSelectWindow>();
             w.Do(() =>
             {

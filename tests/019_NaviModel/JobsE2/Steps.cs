@@ -14,8 +14,7 @@ using Xunit;
 
 namespace Tests.JobsE2
 {
-    // Shared steps of the D30/E33 tests beside MainWindow's: a small web server on 127.0.0.1 answering from the
-    // request's query, and a property-grid row set as the grid sets it.
+    // Shared steps of the D30/E33 tests beside MainWindow's: a small web server on 127.0.0.1 answering from the request's query.
     static class Steps
     {
         public static MainWindow W
@@ -60,13 +59,5 @@ namespace Tests.JobsE2
                 return m.ToArray();
             }
         }
-
-        /// <summary>Sets the node's property-grid row (by its label) to the value, as the grid sets it.</summary>
-        public static void Property(ENMSelectable node, string label, object value) => W.Do(() =>
-        {
-            var dgc = new dynamicGridContent(node);
-            ((System.ComponentModel.ICustomTypeDescriptor)dgc).GetProperties().Cast<System.ComponentModel.PropertyDescriptor>()
-                .First(p => p.DisplayName == label).SetValue(dgc, value);
-        });
     }
 }

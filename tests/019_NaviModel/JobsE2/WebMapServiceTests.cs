@@ -46,7 +46,7 @@ namespace Tests.JobsE2
                 foreach (var (z, x, y, layers) in new[] { (2, 1, 3, "depth"), (4, 9, 5, "depth,sea:wrecks") })
                 {
                     if (layers.Contains(","))
-                        Steps.Property(map, "Wrecks", true);
+                        MainWindow.Property(map, "Wrecks", true);
                     var tile = w.Do(() => map.GetBGNode(z, x, y));
                     if (z == 2)
                     {

@@ -35,7 +35,7 @@ namespace Tests.JobsG3
             Assert.Equal((3200.0, 4100.0, R(0.1 + Math.PI / 20)), (R(turn.Last().x), R(turn.Last().y), R(turn.Last().kp)));
 
             // The project's save of a runline file (behind its feature check) writes .rlxp: the lines and their properties.
-            Steps.Property(lines[0], "Run in", "30");
+            MainWindow.Property(lines[0], "Run in", "30");
             string rlxp = System.IO.Path.Combine(dir, "Saved.rlxp");
             Assert.True(w.Do(() => loaded[0].SaveRLX4(rlxp)));
             var back = w.Do(() => E.LoadRunlines(rlxp).Single().getSelectables<NMRunline>().Single());

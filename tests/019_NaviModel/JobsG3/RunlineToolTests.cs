@@ -23,8 +23,8 @@ namespace Tests.JobsG3
             string dir = MainWindow.Dir(), rldp = Path.Combine(dir, "Dp.rldp");
             var c = E.LoadRunlines(E.File(dir, "Dp.rlx", "\"D1\"; 65; 0; \"Meter\"\n7000; 8000; 7100; 8000; 0; 0.1; 0; 1; 64\n7100; 8000; 7100; 8100; 0.1; 0.2; 0; 1; 64\n")).Single();
             var line = w.Do(() => c.getSelectables<NMRunline>().Single());
-            Steps.Property(line, "Run in", "50");
-            Steps.Property(line, "Run out", "20");
+            MainWindow.Property(line, "Run in", "50");
+            MainWindow.Property(line, "Run out", "20");
             Assert.True(w.Wait(() => line.RunOut.y > 8100));
             w.Answer();
             w.Context(c, "Export to DP");
