@@ -19,7 +19,7 @@ namespace Tests
             var tests = Assembly.LoadFrom(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Tests.dll"));
             int passed = 0, failed = 0;
             foreach (var type in tests.GetTypes().Where(t => t.Namespace == args[0] && !t.IsAbstract).OrderBy(t => t.Name))
-                foreach (var m in type.GetMethods().Where(m => m.GetCustomAttributes().Any(a => a.GetType().Name == "FactAttribute")))
+                foreach (var m in type.GetMethods().Where(m => m.GetCustomAttributes().Any(a => a.GetType().Name == "FactAttribute") && (args.Length < 2 || m.Name == args[1] || type.Name == args[1])))
                 {
                     try
                     {

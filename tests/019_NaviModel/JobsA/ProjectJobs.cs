@@ -32,7 +32,8 @@ namespace Tests.JobsA
             int before = W.Do(() => Children(DM.GetSurveyManager(true)).Length);
 
             W.Form.BeginInvoke(new Action(() => DM.OnDragDrop(fn, false)));
-            Ok<Alvetro.DBIO.IndexDTMWindow>();
+            var f = W.Dialog<Alvetro.DBIO.IndexDTMWindow>();
+            W.Do(() => { f.Controls.Find("CellSize_TextBox", true)[0].Text = "1"; ((System.Windows.Forms.Button)f.AcceptButton).PerformClick(); });
 
             var survey = W.Until(() => Children(DM.GetSurveyManager(true)).Skip(before).FirstOrDefault());
             Assert.IsType<DBSurvey>(survey);

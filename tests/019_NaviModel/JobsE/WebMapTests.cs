@@ -52,8 +52,9 @@ namespace Tests.JobsE
             }) { IsBackground = true }.Start();
 
             string name = "Local TMS " + port;
-            new BGMapServer { name = name, urlcode = $"http://127.0.0.1:{port}/tiles/[z]/[y]/[x]" }
-                .saveAs(Path.Combine(NMBackgroundMap.getBackgroundMapsServerFolder(), name + ".ms.txt"));
+            // A user's server file goes into the program's MapServers folder, which a machine that never made a map lacks.
+            Assert.True(new BGMapServer { name = name, urlcode = $"http://127.0.0.1:{port}/tiles/[z]/[y]/[x]" }
+                .saveAs(Path.Combine(Directory.CreateDirectory(NMBackgroundMap.getBackgroundMapsServerFolder()).FullName, name + ".ms.txt")));
             W.Form.BeginInvoke(new Action(() => DM.GetMaps(true).onNewBackgroundMap()));
             var form = W.Until(() => DM.GetMaps(true).BackgroundSelectorForm);
             W.Do(() =>

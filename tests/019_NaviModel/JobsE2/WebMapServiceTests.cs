@@ -36,7 +36,7 @@ namespace Tests.JobsE2
             var (http, url) = Steps.Serve("wms", q => q["REQUEST"] == "GetCapabilities"
                 ? ("text/xml", Encoding.UTF8.GetBytes(Capabilities)) : ("image/png", Steps.Png(Colour(q["LAYERS"] ?? ""))), asked);
             string name = "Local WMS " + new Uri(url).Port;
-            string folder = NMBackgroundMap.getBackgroundMapsServerFolder();
+            string folder = Directory.CreateDirectory(NMBackgroundMap.getBackgroundMapsServerFolder()).FullName;
             new BGMapServer { name = name, urlcode = url }.saveAs(Path.Combine(folder, name + ".wms.txt"));
             try
             {
@@ -92,7 +92,7 @@ namespace Tests.JobsE2
             var asked = new ConcurrentQueue<NameValueCollection>();
             var (http, url) = Steps.Serve("tms", q => ("image/png", Steps.Png(Color.FromArgb(0, 10 * int.Parse(q["x"]), 10 * int.Parse(q["y"])))), asked);
             string name = "Cached TMS " + new Uri(url).Port;
-            string file = Path.Combine(NMBackgroundMap.getBackgroundMapsServerFolder(), name + ".ms.txt");
+            string file = Path.Combine(Directory.CreateDirectory(NMBackgroundMap.getBackgroundMapsServerFolder()).FullName, name + ".ms.txt");
             new BGMapServer { name = name, urlcode = url + "?z=[z]&x=[x]&y=[y]" }.saveAs(file);
             string remote = Directory.CreateDirectory(Path.Combine(MainWindow.Dir(), "TileCache", name)).Parent.FullName;
             File.WriteAllBytes(Path.Combine(remote, name, "3,4,2.png"), Steps.Png(Color.Red));
