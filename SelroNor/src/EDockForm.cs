@@ -10,10 +10,17 @@ namespace SelroNor
     /// </summary>
     public class EDockForm : DockContent, IView
     {
+        /// <summary>
+        /// The data model sends TIMER_UPDATE every tick, CameraParameters on a camera change, NotifyProperty when the
+        /// current map view changes and Activate over a KP line; the names that the views read stand for those.
+        /// </summary>
         public enum NotifyCode
         {
-            Activate, CameraParameters, CameraPositionChanged, NmLoadChanged, NotifyProperty, OnDataLoaded,
-            OnTimer, Paint, Refresh, Run, Timer, TIMER_UPDATE, ViewUpdate, mycode_RunlineCameraChanged, mycode_Tick
+            Activate, CameraParameters, NotifyProperty, TIMER_UPDATE,
+            OnDataLoaded = TIMER_UPDATE, OnTimer = TIMER_UPDATE, Timer = TIMER_UPDATE, Run = TIMER_UPDATE, mycode_Tick = TIMER_UPDATE,
+            ViewUpdate = TIMER_UPDATE, Paint = TIMER_UPDATE, NmLoadChanged = TIMER_UPDATE,
+            CameraPositionChanged = CameraParameters, mycode_RunlineCameraChanged = CameraParameters,
+            Refresh = NotifyProperty
         }
 
         protected IDocument document;

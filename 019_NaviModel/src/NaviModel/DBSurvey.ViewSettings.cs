@@ -32,7 +32,8 @@ namespace NaviModel
                 {
                     visible = base.EModel.visible,
                     syncVisibility = base.EModel.syncVisibility,
-                    viewIndex = base.EModel.viewIndex
+                    viewIndex = base.EModel.viewIndex,
+                    colormode = "Depth"
                 };
             }
 

@@ -59,7 +59,8 @@ namespace NaviModel.Pointcloud.Database
             public int memoryReleaseInFrames = 100;
             /// <summary>Screen size (px) a node's box must exceed to be drawn.</summary>
             public double requiredPixelSizeInOrderToDraw = 100;
-            public List<string> ShaderAttributes = new List<string>();
+            /// <summary>The point shader's attributes that a node binds (OctreeNodeRendering.BindBuffers) and frees after drawing.</summary>
+            public List<string> ShaderAttributes = new List<string> { "positionAtt", "colorAtt" };
         }
 
         private readonly string databaseDir;
@@ -116,10 +117,19 @@ namespace NaviModel.Pointcloud.Database
             if (!DatabaseFinished()) return false;
             var db = DatabaseManager.GetConverter(databaseDir, pcName, DatabasePipeline.DatabaseState.viewer, out bool ok);
             if (!ok || db == null || !db.LoadMetadataInfo()) return false;
+            // The view draws in centimetres (its nodes translate by their boxes' centres, Pivot_cm); the database's boxes are metres.
             var newRoot = new OctreeNodeRendering(OctreeNodeBasic.RootNodeName);
+            newRoot.ScaleCubicBBoxToCM();
             int deepestLevel = 0;
-            if (!db.LoadNodesHierarchy(newRoot, 0, ref deepestLevel, out List<OctreeNodeRendering> nodes))
+            if (!db.LoadNodesHierarchy(newRoot, 0, ref deepestLevel, out List<OctreeNodeRendering> nodes, 100))
                 return false;
+            // The cloud joins the project before its builder starts (and a builder not yet started counts as finished):
+            // a database without nodes is not built yet, and is opened again later.
+            if (newRoot.amountOfPoints == 0 && nodes.Count == 0)
+            {
+                db.CloseDatabase();
+                return false;
+            }
             root = newRoot;
             octreeLoader = new OctreeLoader(db);
             drawInfo.Pivot_cm = root.tightBBox.Center;
@@ -166,6 +176,8 @@ namespace NaviModel.Pointcloud.Database
             if (!OpenViewer()) return;
             root.UpdateBBoxes(drawInfo);
             root.RefreshNodes(octreeLoader, ColorMode);
+            if (ShadersManager.pointCloudShader == null)
+                ShadersManager.LoadPointcloudShader();
             ShadersManager.pointCloudShader.Start();
             root.DrawGL(Glp, drawInfo);
             ShadersManager.pointCloudShader.Stop();
