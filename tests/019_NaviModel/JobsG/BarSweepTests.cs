@@ -7,6 +7,7 @@ using Alvetro.Utils;
 using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 using static Tests.JobsG.Steps;
+using static Tests.JobsD.Jobs;
 
 namespace Tests.JobsG
 {

@@ -6,6 +6,7 @@ using Newtonsoft.Json.Linq;
 using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 using static Tests.JobsG.Steps;
+using static Tests.JobsD.Jobs;
 
 namespace Tests.JobsG
 {

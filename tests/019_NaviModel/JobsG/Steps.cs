@@ -1,5 +1,4 @@
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
@@ -7,16 +6,9 @@ using Tests.NaviModelProgram;
 
 namespace Tests.JobsG
 {
-    /// <summary>Steps the G job tests share besides the window's own: an input file, a settings form's section unfolded.</summary>
+    /// <summary>Steps the G job tests share besides the window's own and JobsD's (an input file): a settings form's section unfolded.</summary>
     static class Steps
     {
-        public static string File(string name, string text)
-        {
-            string fn = Path.Combine(MainWindow.Dir(), name);
-            System.IO.File.WriteAllText(fn, text);
-            return fn;
-        }
-
         /// <summary>Unfolds the form's section as a click on its title does.</summary>
         public static void Open(Control form, string section) =>
             typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)

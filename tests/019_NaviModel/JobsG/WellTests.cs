@@ -4,6 +4,7 @@ using NaviModel;
 using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 using static Tests.JobsG.Steps;
+using static Tests.JobsD.Jobs;
 
 namespace Tests.JobsG
 {

@@ -50,7 +50,8 @@ namespace Tests.Nmcli
             var path = Path.Combine(dir, name + ".xml");
             File.WriteAllText(path, xml);
             if (!(Alvetro.Utils.Log.logger is Catcher)) Alvetro.Utils.Log.logger = new Catcher(Alvetro.Utils.Log.logger);
-            var cmd = typeof(NaviModel.CLIRun).Assembly.GetType("NaviModel.command_" + name) ?? typeof(NaviModel.CLIRun).Assembly.GetType("nmcli.command_" + name);
+            var asm = typeof(NaviModel.CLIRun).Assembly;
+            var cmd = asm.GetType("NaviModel.command_" + name) ?? asm.GetType("NaviModel.nmcli.command_" + name);
             lines = new List<string>();
             try { cmd.GetMethod("execute").Invoke(null, new object[] { path }); }
             catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }

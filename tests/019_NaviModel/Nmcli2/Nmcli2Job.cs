@@ -3,16 +3,14 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.ExceptionServices;
 using System.Text;
 using Xunit;
 
 namespace Tests.Nmcli
 {
     /// <summary>
-    /// What nmcli does before its dispatch, behind the dongle check (Program.Main: SetStartupProgram; CLIRun.execute:
-    /// ECrashLog.Init), and one run of a command as the dispatch calls it: command_name.execute(xmlFile).
+    /// One run of a command as nmcli's dispatch calls it (command_name.execute(xmlFile), DtmJob's run behind the dongle
+    /// check) with its message boxes kept, and the inputs the Nmcli2 tests write.
     /// </summary>
     [CollectionDefinition("Nmcli2")]
     public class Nmcli2Collection { }
@@ -21,35 +19,18 @@ namespace Tests.Nmcli
     {
         public static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 
-        static Nmcli2Job()
-        {
-            if (Environment.GetEnvironmentVariable("NUMBER_OF_PROCESSORS") == null)
-                Environment.SetEnvironmentVariable("NUMBER_OF_PROCESSORS", Environment.ProcessorCount.ToString());
-            NaviModel.GlobalSingleton.SetStartupProgram(new NaviModel.NaviModelApplication());
-            Alvetro.Utils.ECrashLog.Init();
-        }
-
-        public static string NewDir()
-        {
-            var d = Path.Combine(Path.GetTempPath(), "nmcli2_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(d);
-            return d;
-        }
+        /// <summary>A new folder (DtmJob's, whose first use does what nmcli does before its dispatch).</summary>
+        public static string NewDir() => DtmJob.NewDir();
 
         /// <summary>The message boxes of the last run, answered with their first button (as createdtm's answerer does).</summary>
         public static List<string> Messages = new List<string>();
 
-        /// <summary>Writes the job file and calls command_name.execute(path), as CLIRun's dispatch does.</summary>
+        /// <summary>Writes the job file and calls command_name.execute(path), as CLIRun's dispatch does (DtmJob.Run), its messages kept.</summary>
         public static void Run(string name, string dir, string xml)
         {
             Messages = new List<string>();
             Alvetro.Utils.EMessageBox.defaultAnswer2 = (m, c, b, i) => { Messages.Add(m); return 0; };
-            var path = Path.Combine(dir, name + ".xml");
-            File.WriteAllText(path, xml);
-            var asm = typeof(NaviModel.CLIRun).Assembly;
-            var cmd = asm.GetType("NaviModel.command_" + name) ?? asm.GetType("NaviModel.nmcli.command_" + name);
-            try { cmd.GetMethod("execute").Invoke(null, new object[] { path }); }
-            catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+            DtmJob.Run(name, dir, xml);
         }
 
         /// <summary>The message of the command's own error.</summary>
