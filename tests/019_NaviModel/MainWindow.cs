@@ -7,6 +7,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Alvetro.Utils;
 using NaviModel;
+using NaviModel.ActionItems;
 using NaviModel.ProjectStyles;
 using SelroNor;
 
@@ -66,8 +67,8 @@ namespace Tests.NaviModelProgram
                     Form.Load += (s, e) =>
                     {
                         WindowPosition.load(Form);
-                        if ((bool)Call("CreateDataModel", Program.startupProject))
-                            Call("InitializeViews");
+                        if ((bool)Run("CreateDataModel", Program.startupProject))
+                            Run("InitializeViews");
                     };
                     Form.Shown += (s, e) => shown.Set();
                     Application.Run(Form);
@@ -87,7 +88,7 @@ namespace Tests.NaviModelProgram
                 throw new Exception("the main window failed to open: " + string.Join("; ", Messages), Failure);
         }
 
-        object Call(string method, params object[] args) =>
+        object Run(string method, params object[] args) =>
             typeof(MainForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form, args);
 
         /// <summary>Runs f on the window's thread.</summary>
@@ -95,9 +96,16 @@ namespace Tests.NaviModelProgram
 
         public void Do(Action a) => Form.Invoke(a);
 
+        /// <summary>The window, checked to have raised nothing unhandled on its thread so far.</summary>
+        public static MainWindow Checked
+        {
+            get { Xunit.Assert.Null(W.Failure); return W; }
+        }
+
         // The steps that job tests share: a folder for their input, the program's entries as a user reaches them
-        // (a menu function, a log-window command, a drop, a tree node's context item), message boxes answered by a
-        // button's label, and polling for what the program's threads, timers and dialogs bring.
+        // (a menu function, a log-window command, a drop, a tree node's context item or its hidden action), a method
+        // called by reflection, message boxes answered by a button's label, and polling for what the program's threads,
+        // timers and dialogs bring.
 
         public static DataModel DM => GlobalSingleton.DataModel;
 
@@ -114,7 +122,10 @@ namespace Tests.NaviModelProgram
         public void Drop(params string[] files) => Form.BeginInvoke(new Action(() => DM.OnDragDrop(files, false)));
 
         /// <summary>Clicks a tree node's context-menu item (its path through sub-menus) in the menu the project tree makes for it, not waiting.</summary>
-        public void Context(ESelectable node, params string[] path) => Form.BeginInvoke(new Action(() =>
+        public void Context(ESelectable node, params string[] path) => Form.BeginInvoke(new Action(() => ContextItem(node, path).PerformClick()));
+
+        /// <summary>A tree node's context-menu item (its path through sub-menus) in the menu the project tree makes for it (on the window's thread).</summary>
+        public ToolStripMenuItem ContextItem(ESelectable node, params string[] path)
         {
             var menu = (ContextMenuStrip)typeof(TreeViewStrategy).GetMethod("ContextMenuFor", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form._TreeForm.Tree, new object[] { node });
             var items = menu.Items;
@@ -124,8 +135,32 @@ namespace Tests.NaviModelProgram
                 m = items.OfType<ToolStripMenuItem>().First(i => i.Text == p);
                 items = m.DropDownItems;
             }
-            m.PerformClick();
-        }));
+            return m;
+        }
+
+        /// <summary>A node's action item as the tree's menu or its view builds it (its own, header and foot actions), also where a
+        /// feature check hides it: by the names of its collections, then its own (found anywhere below them).</summary>
+        public ActionItem Action(ENMSelectable node, params string[] path) => Do(() =>
+        {
+            var ac = new ActionCollection("");
+            node.GetActions(ac);
+            if (node is NaviModel.MissionPlan.IHeaderActions h) { h.GetHeaderActions(ac); h.GetFootActions(ac); }
+            foreach (var name in path.Take(path.Length - 1))
+                ac = ac.Items.OfType<ActionCollection>().First(c => c.Name == name);
+            IEnumerable<IActionItem> Items(ActionCollection c) => c.Items.SelectMany(i => i is ActionCollection s ? Items(s) : new[] { i });
+            return Items(ac).OfType<ActionItem>().First(i => i.Name == path.Last());
+        });
+
+        /// <summary>Runs the action item as its menu item does, not waiting (it may open dialogs).</summary>
+        public void Click(ActionItem a) => Form.BeginInvoke(a.OnClick);
+
+        /// <summary>Calls the object's method (a Type's static one), public or not, by its name and argument count, on the window's thread.</summary>
+        public static object Call(object o, string method, params object[] args)
+        {
+            var m = (o as Type ?? o.GetType()).GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
+                .First(x => x.Name == method && x.GetParameters().Length == args.Length && !x.IsGenericMethod);
+            return W.Do(() => m.Invoke(o is Type ? null : o, args));
+        }
 
         int mark;
 

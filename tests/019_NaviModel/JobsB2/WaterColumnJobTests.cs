@@ -41,7 +41,6 @@ namespace Tests.JobsB2
             return path;
         }
 
-        static object Call(object o, string method, params object[] args) => o.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
         static object Get(object o, string field) => o.GetType().GetField(field).GetValue(o);
 
         static ENMSelectable Dropped(string f)

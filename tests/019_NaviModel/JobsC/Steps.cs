@@ -14,8 +14,8 @@ namespace Tests.JobsC
 {
     /// <summary>
     /// Steps of the C job tests beside the main window's own: survey files on a 1 m grid, a terrain model made from them
-    /// by a drop ("Create DTM"), a boundary line dropped as a GPX track, a save dialog answered, and a call into a method
-    /// the program runs after a check or a click (by reflection where it is not public).
+    /// by a drop ("Create DTM"), a boundary line dropped as a GPX track, and a method the program runs after a check or a
+    /// click started (by reflection where it is not public).
     /// </summary>
     static class Steps
     {
@@ -67,15 +67,6 @@ namespace Tests.JobsC
             File.WriteAllText(fn, s + "</trkseg>\n</trk>\n</gpx>\n");
             W.Drop(fn);
             return W.Until(() => DM.getSelectables<EDigitizedLine>().FirstOrDefault(l => l.EModel.Name == name));
-        }
-
-        /// <summary>Calls the (non-public) method of the object (a Type for a static one) on the window's thread.</summary>
-        public static object Call(object o, string method, params object[] args)
-        {
-            var t = o as Type ?? o.GetType();
-            var m = t.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
-                .First(x => x.Name == method && x.GetParameters().Length == args.Length);
-            return W.Do(() => m.Invoke(o is Type ? null : o, args));
         }
 
         /// <summary>Starts the (non-public) method of the object on the window's thread, not waiting (it may open dialogs).</summary>

@@ -33,7 +33,7 @@ namespace Tests.JobsD4
         {
             var w = MainWindow.Instance;
             var line = Steps.Line("Rotated", (0, 0, -5), (100, 0, -6), (100, 50, -7));
-            Steps.Click(line, "Modify", "Rotate...");
+            w.Click(w.Action(line, "Modify", "Rotate..."));
             MainWindow.Instance.Fill("Rotate", ("Rotate [deg]", "90"));
             Assert.True(w.Wait(() => Steps.Points(line)[1].n < -1), string.Join(" / ", w.Recent));
             AssertPoints(new[] { (0.0, 0.0, -5.0), (0.0, -100.0, -6.0), (50.0, -100.0, -7.0) }, line);
@@ -66,7 +66,7 @@ namespace Tests.JobsD4
             var w = MainWindow.Instance;
             var line = Steps.Line("Wavy", (0, 0, 0), (100, 30, -3), (200, 0, -9), (300, 30, -6));
             w.Answer();
-            Steps.Click(line, "Modify", "Smooth...");
+            w.Click(w.Action(line, "Modify", "Smooth..."));
             Assert.True(Refused(w, "LineSmooth"), string.Join(" / ", w.Recent));
 
             w.Do(() => SmoothForm.OpenInstance(line));
@@ -83,9 +83,9 @@ namespace Tests.JobsD4
             var w = MainWindow.Instance;
             var line = Steps.Line("Scaled", (0, 0, -10), (100, 50, -20));
             w.Answer();
-            Steps.Click(line, "Modify", "Offset XYZ...");
+            w.Click(w.Action(line, "Modify", "Offset XYZ..."));
             Assert.True(Refused(w, "LineOffsetXyz"), string.Join(" / ", w.Recent));
-            Steps.Click(line, "Modify", "Scale XYZ...");
+            w.Click(w.Action(line, "Modify", "Scale XYZ..."));
             Assert.True(Refused(w, "LineScaleXyz"), string.Join(" / ", w.Recent));
 
             w.Do(() => line.getPolylines().doScaleXYZ(1, 2, -0.5));
@@ -111,7 +111,7 @@ namespace Tests.JobsD4
             void Apply(Func<List<EVector3D>, List<EVector3D>> f)
             {
                 var pcp = w.Do(() => line.getPolylines());
-                Tests.JobsC.Steps.Call(pcp, "setPointLists", w.Do(() => pcp.vv_m.Select(f).ToList()));
+                MainWindow.Call(pcp, "setPointLists", w.Do(() => pcp.vv_m.Select(f).ToList()));
                 w.Do(() => pcp.applyChanges(line));
             }
             Apply(v => Geometry.SimplifyPolyline(v, 1));
@@ -132,11 +132,11 @@ namespace Tests.JobsD4
             var w = MainWindow.Instance;
             var line = Steps.Line("Draped", (5.5, 5.5, 0), (15.5, 15.5, 0), (25.5, 5.5, 0));
             w.Answer();
-            Steps.Click(line, "Modify", "Drape to surface...");
+            w.Click(w.Action(line, "Modify", "Drape to surface..."));
             Assert.Equal("Drape to surface: No surveys in project!", w.Message("Drape to surface"));
 
             Tests.JobsC.Steps.Dtm("drape", Tests.JobsC.Steps.Xyz("slope", 0, 30, 20, (i, j) => -10 + 0.1 * j));
-            Steps.Click(line, "Modify", "Drape to surface...");
+            w.Click(w.Action(line, "Modify", "Drape to surface..."));
             var d = w.Dialog<Alvetro.Utils.EditBoxDialog>();
             w.Do(() => { d.userInputText.Text = "2"; d.AcceptButton.PerformClick(); });
             Assert.True(w.Wait(() => Steps.Points(line)[0].z != 0, 60), string.Join(" / ", w.Recent));

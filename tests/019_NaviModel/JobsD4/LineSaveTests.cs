@@ -45,7 +45,7 @@ namespace Tests.JobsD4
             var pcp = w.Do(() => line.getPolylines());
             string dir = MainWindow.Dir(), dxf = Path.Combine(dir, "Line.dxf"), shp = Path.Combine(dir, "Line.shp");
 
-            var drawing = (NaviModel.AutoCad.AutoCadDrawing)Tests.JobsC.Steps.Call(typeof(PolylineCollectionParameters), "createAutoCadDrawing", pcp);
+            var drawing = (NaviModel.AutoCad.AutoCadDrawing)MainWindow.Call(typeof(PolylineCollectionParameters), "createAutoCadDrawing", pcp);
             w.Do(() => drawing.save(dxf, null, false));
             var t = File.ReadAllLines(dxf).Select(s => s.Trim()).ToList();
             var v = new List<(double, double, double)>();
@@ -60,7 +60,7 @@ namespace Tests.JobsD4
             Assert.Contains("Cad line", t);
 
             var sf = new Alvetro.Utils.ShapeFile();
-            Tests.JobsC.Steps.Call(typeof(PolylineCollectionParameters), "addPolyline", pcp.vv_m[0], sf, pcp.GetLineWithoutRemovingIt(0));
+            MainWindow.Call(typeof(PolylineCollectionParameters), "addPolyline", pcp.vv_m[0], sf, pcp.GetLineWithoutRemovingIt(0));
             w.Do(() => sf.save(shp, MainWindow.DM.GetGeodesy()));
             w.Answer("ESRI Shape");
             w.Drop(shp);

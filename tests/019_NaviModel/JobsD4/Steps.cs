@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Alvetro.Common.MGeometry;
 using NaviModel;
-using NaviModel.ActionItems;
 using SelroNor;
 using Tests.NaviModelProgram;
 
@@ -24,13 +23,5 @@ namespace Tests.JobsD4
         /// <summary>The line's vertices in metres relative to (E0, N0).</summary>
         public static (double e, double n, double z)[] Points(EDigitizedLine l) =>
             MainWindow.Instance.Do(() => l.m_vPointList_cm.Select(p => (p.x / 100 - E0, p.y / 100 - N0, p.z / 100)).ToArray());
-
-        /// <summary>Clicks the line's context action (its item hidden when its feature is missing) as the tree's menu item runs it, not waiting.</summary>
-        public static void Click(EDigitizedLine l, string collection, string item) => MainWindow.Instance.Form.BeginInvoke(new Action(() =>
-        {
-            var ac = new ActionCollection("");
-            l.GetActions(ac);
-            ac.Items.OfType<ActionCollection>().First(c => c.Name == collection).Items.OfType<ActionItem>().First(a => a.Name == item).OnClick();
-        }));
     }
 }

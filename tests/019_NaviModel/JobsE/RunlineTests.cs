@@ -37,9 +37,9 @@ namespace Tests.JobsE
             var container = Steps.LoadRunlines(rlx).Single();
             var line = W.Do(() => container.getSelectables<NMRunline>().Single());
 
-            var parallel = Steps.Action(line, "Line", "Create Parallel Lines...");
+            var parallel = W.Action(line, "Line", "Create Parallel Lines...");
             Assert.False(parallel.IsVisible);
-            Steps.Click(parallel);
+            W.Click(parallel);
             W.Fill("Create parallel lines", ("Lines to the left", "1"), ("Lines to the right", "1"), ("Line Space", "25"));
             Assert.True(W.Wait(() => container.getSelectables<NMRunline>().Count == 3));
             var lines = W.Do(() => container.getSelectables<NMRunline>().ToList());
@@ -47,7 +47,7 @@ namespace Tests.JobsE
             foreach (var (l, y) in new[] { (lines[0], 6025.0), (lines[2], 5975.0) })
                 Assert.Equal(new[] { (5000.0, y), (5300.0, y) }, Steps.Points(l).Select(p => (System.Math.Round(p.x, 6), System.Math.Round(p.y, 6))));
 
-            Steps.Click(Steps.Action(line, "Line", "Create Perpendicular Lines..."));
+            W.Click(W.Action(line, "Line", "Create Perpendicular Lines..."));
             W.Fill("Create Cross Lines", ("Width of cross lines", "40"), ("Distance between cross lines", "100"));
             Assert.True(W.Wait(() => container.getSelectables<NMRunline>().Count(l => l.TypeIsCrossLine()) == 3));
             var cross = W.Do(() => container.getSelectables<NMRunline>().Where(l => l.TypeIsCrossLine()).ToList());
@@ -74,12 +74,12 @@ namespace Tests.JobsE
             var boundary = W.Do(() => DM.getSelectables<EDigitizedLine>().Last(l => l.EModel.Name == "Box"));
             NMRunline Line(NMRunlineContainer c) => W.Do(() => c.getSelectables<NMRunline>().Single());
 
-            Steps.Click(Steps.Action(boundary, "Boundary", "Clip Lines to Boundary..."));
+            W.Click(W.Action(boundary, "Boundary", "Clip Lines to Boundary..."));
             Steps.Pick("Clip To Boundary", "Clip.rlx : C1");
             Assert.True(W.Wait(() => Line(c1).getPoints().First().x > 9050));
             Assert.Equal(new[] { (9100.0, 9000.0), (9300.0, 9000.0) }, Steps.Points(Line(c1)).Select(p => (System.Math.Round(p.x, 6), System.Math.Round(p.y, 6))));
 
-            Steps.Click(Steps.Action(boundary, "Boundary", "Extend Lines to Boundary..."));
+            W.Click(W.Action(boundary, "Boundary", "Extend Lines to Boundary..."));
             Steps.Pick("Extend To Boundary", "Extend.rlx : E1");
             Assert.True(W.Wait(() => Line(e1).getPoints().First().x < 9140));
             var e = Steps.Points(Line(e1));

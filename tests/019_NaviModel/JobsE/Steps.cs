@@ -5,25 +5,17 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using NaviModel;
-using NaviModel.ActionItems;
 using NaviModel.ProjectTree;
 using NaviModel.Runline;
 using SelroNor;
 using Tests.NaviModelProgram;
-using Xunit;
 
 namespace Tests.JobsE
 {
     // Shared steps of the D29/D30/E32/E33/G36 job tests (beyond MainWindow's): runline files loaded as the drop's
-    // "Load Runline" option loads them once its feature check passes, a node's context action as GetActions builds it
-    // (its item hidden by the General feature check), and an AutoForm's check-list rows picked.
+    // "Load Runline" option loads them once its feature check passes, and an AutoForm's check-list rows picked.
     static class Steps
     {
-        public static MainWindow W
-        {
-            get { var w = MainWindow.Instance; Assert.Null(w.Failure); return w; }
-        }
-
         public static string File(string dir, string name, string text)
         {
             string fn = Path.Combine(dir, name);
@@ -32,7 +24,7 @@ namespace Tests.JobsE
         }
 
         /// <summary>What a drop of the files runs behind RunlineManager's LoadRunline check: its RunlineOption.</summary>
-        public static List<NMRunlineContainer> LoadRunlines(params string[] files) => W.Do(() =>
+        public static List<NMRunlineContainer> LoadRunlines(params string[] files) => MainWindow.Checked.Do(() =>
         {
             var before = MainWindow.DM.getSelectables<NMRunlineContainer>();
             var option = typeof(RunlineManager).GetNestedType("RunlineOption", BindingFlags.NonPublic);
@@ -40,25 +32,12 @@ namespace Tests.JobsE
             return MainWindow.DM.getSelectables<NMRunlineContainer>().Except(before).ToList();
         });
 
-        /// <summary>The node's context action by its path of collection names, as the tree's menu gets it.</summary>
-        public static ActionItem Action(ENMSelectable node, params string[] path) => W.Do(() =>
-        {
-            var ac = new ActionCollection("");
-            node.GetActions(ac);
-            foreach (var name in path.Take(path.Length - 1))
-                ac = ac.Items.OfType<ActionCollection>().First(c => c.Name == name);
-            return ac.Items.OfType<ActionItem>().First(a => a.Name == path.Last());
-        });
-
-        /// <summary>Runs the item's click as its menu item does, not waiting (it opens dialogs).</summary>
-        public static void Click(ActionItem a) => W.Form.BeginInvoke(a.OnClick);
-
-
         /// <summary>The AutoForm with this caption, once it shows: of its check-list rows only the one named ticked, then OK.</summary>
         public static void Pick(string caption, string item)
         {
-            var f = W.Settings(caption);
-            W.Do(() =>
+            var w = MainWindow.Checked;
+            var f = w.Settings(caption);
+            w.Do(() =>
             {
                 foreach (var (label, editor) in SelroNorUi.AutoFormTests.Rows(f))
                     if (editor is CheckBox c && label != null && label.Contains(" : "))
@@ -68,6 +47,6 @@ namespace Tests.JobsE
         }
 
         public static (double x, double y, double kp)[] Points(NMRunline r) =>
-            W.Do(() => r.getPoints().Select(p => (p.x, p.y, p.KP)).ToArray());
+            MainWindow.Checked.Do(() => r.getPoints().Select(p => (p.x, p.y, p.KP)).ToArray());
     }
 }

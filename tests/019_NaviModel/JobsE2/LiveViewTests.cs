@@ -19,7 +19,7 @@ namespace Tests.JobsE2
         /// <summary>Two waypoints 300 m east and 400 m north of each other and the range/bearing view between them, made once.</summary>
         static readonly Lazy<ENMSelectable> View = new Lazy<ENMSelectable>(() =>
         {
-            var w = Steps.W;
+            var w = MainWindow.Checked;
             w.Answer();
             foreach (var (name, e, n) in new[] { ("RB From", 600000.0, 6500000.0), ("RB To", 600300.0, 6500400.0) })
             {
@@ -50,7 +50,7 @@ namespace Tests.JobsE2
         [Fact]
         public void RangeBearingViewAndDashboardShowTheRangeAndBearingBetweenTwoWaypoints()
         {
-            var w = Steps.W;
+            var w = MainWindow.Checked;
             var view = View.Value;
             Assert.Equal("Range/Bearing: RB From \u2192 RB To", w.Do(() => view.EModel.Name));
 
@@ -76,7 +76,7 @@ namespace Tests.JobsE2
         [Fact]
         public void GraphDataAndLeftRightViewsFollowThePickedLiveValues()
         {
-            var w = Steps.W;
+            var w = MainWindow.Checked;
             var view = View.Value;
             foreach (var (item, add, type) in new[] { ("onNewGraphView", "Add Live Data", typeof(GraphWindowNode)), ("onNewDataView", "Add/Remove Live Data", typeof(DataViewWindowNode)) })
             {
@@ -112,7 +112,7 @@ namespace Tests.JobsE2
         /// <summary>The live data list, once it shows, with the view's rows of these names ticked (or the one selected), then OK.</summary>
         static void Pick(ENMSelectable provider, params string[] names)
         {
-            var w = Steps.W;
+            var w = MainWindow.Checked;
             var list = w.Dialog<ListSelectWindow>();
             Func<ListViewItem[]> rows = () => w.Do(() => list.getListSelectControl().listView1.Items.Cast<ListViewItem>()
                 .Where(i => i.SubItems[0].Text == provider.GetLabel() && names.Contains(i.SubItems[1].Text)).ToArray());
@@ -127,7 +127,7 @@ namespace Tests.JobsE2
             Assert.True(w.Wait(() => w.Do(() => !list.Visible)));
         }
 
-        static void Run(string command) => Steps.W.Form.BeginInvoke(new Action(() => MainWindow.DM.OnLogWindowUserCommand(command)));
+        static void Run(string command) => MainWindow.Checked.Form.BeginInvoke(new Action(() => MainWindow.DM.OnLogWindowUserCommand(command)));
 
         static ENMSelectable Tile(ENMSelectable view, string name) => view.getSelectables<ENMSelectable>().FirstOrDefault(t => t.EModel.Name == name);
 

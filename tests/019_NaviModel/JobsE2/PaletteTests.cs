@@ -14,7 +14,7 @@ namespace Tests.JobsE2
         [Fact]
         public void DroppedPalettesAreOfferedAndThePickedOneColoursTheTerrainModel()
         {
-            var w = Steps.W;
+            var w = MainWindow.Checked;
             string dir = MainWindow.Dir();
             var palettes = new[] { ("E2 Shallows", new[] { (10, 20, 30), (40, 50, 60), (70, 80, 90) }), ("E2 Deeps", new[] { (255, 0, 0), (0, 255, 0), (0, 0, 255), (255, 255, 255) }) };
             var files = palettes.Select(p => Path.Combine(dir, p.Item1 + ".pal")).ToArray();

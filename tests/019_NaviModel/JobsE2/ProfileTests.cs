@@ -20,7 +20,7 @@ namespace Tests.JobsE2
         [Fact]
         public void WaypointAndCrossProfilesDrawTheTerrainHeightsAlongTheirPaths()
         {
-            var w = Steps.W;
+            var w = MainWindow.Checked;
             // Heights rise 0.25 m a metre eastwards (10 m in the first 1 m column); the profile runs east across them.
             var dtm = C.Dtm("E2 profile", C.Xyz("E2 profile", 300, 20, 6, (i, j) => 10 + 0.25 * i));
             w.Answer();
@@ -90,7 +90,7 @@ namespace Tests.JobsE2
         /// What the map view's frame (EProfile.DrawGL) does first: it sets the profile's path. The map view draws no
         /// frames under Xvfb here, so the test runs that step.
         /// </summary>
-        static void Path(EProfile view) => Steps.W.Do(() =>
+        static void Path(EProfile view) => MainWindow.Checked.Do(() =>
         {
             double min = double.MinValue, max = double.MinValue;
             view.createSegments(view.getProfilePath(ref min, ref max), min, max);
@@ -99,7 +99,7 @@ namespace Tests.JobsE2
         /// <summary>The profile's window, drawn: its line of the terrain model lies at the heights along the path (0.25 m a metre east of 300.5 m, 10 m there).</summary>
         static void DrawsTheTerrain(EProfile view, DBSurvey dtm)
         {
-            var w = Steps.W;
+            var w = MainWindow.Checked;
             var bmp = Draw(view);
             var p = view.profile;
             var colour = w.Do(() => dtm.EModel.m_ProfileDTMColor);
@@ -117,9 +117,9 @@ namespace Tests.JobsE2
         }
 
         /// <summary>The profile's window painted into a bitmap.</summary>
-        static Bitmap Draw(EProfile view) => Paint(Steps.W.Do(() => (Control)view.getForm()));
+        static Bitmap Draw(EProfile view) => Paint(MainWindow.Checked.Do(() => (Control)view.getForm()));
 
-        static Bitmap Paint(Control c) => Steps.W.Do(() =>
+        static Bitmap Paint(Control c) => MainWindow.Checked.Do(() =>
         {
             var b = new Bitmap(c.ClientSize.Width, c.ClientSize.Height);
             using (var g = Graphics.FromImage(b))

@@ -10,18 +10,12 @@ using System.Threading;
 using NaviModel;
 using SelroNor;
 using Tests.NaviModelProgram;
-using Xunit;
 
 namespace Tests.JobsE2
 {
     // Shared steps of the D30/E33 tests beside MainWindow's: a small web server on 127.0.0.1 answering from the request's query.
     static class Steps
     {
-        public static MainWindow W
-        {
-            get { var w = MainWindow.Instance; Assert.Null(w.Failure); return w; }
-        }
-
         /// <summary>Serves http://127.0.0.1:port/path/ on a free port: answer(query) gives (content type, body); every query is kept in asked.</summary>
         public static (HttpListener http, string url) Serve(string path, Func<NameValueCollection, (string type, byte[] body)> answer, ConcurrentQueue<NameValueCollection> asked)
         {

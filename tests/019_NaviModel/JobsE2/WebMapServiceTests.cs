@@ -31,7 +31,7 @@ namespace Tests.JobsE2
         [Fact]
         public void WmsLayersComeFromTheCapabilitiesAndTilesFromGetMapForTheTilesBoxAndLayers()
         {
-            var w = Steps.W;
+            var w = MainWindow.Checked;
             var asked = new ConcurrentQueue<NameValueCollection>();
             var (http, url) = Steps.Serve("wms", q => q["REQUEST"] == "GetCapabilities"
                 ? ("text/xml", Encoding.UTF8.GetBytes(Capabilities)) : ("image/png", Steps.Png(Colour(q["LAYERS"] ?? ""))), asked);
@@ -88,7 +88,7 @@ namespace Tests.JobsE2
         [Fact]
         public void SynchronizedTilesComeFromTheCacheUntilItIsCleared()
         {
-            var w = Steps.W;
+            var w = MainWindow.Checked;
             var asked = new ConcurrentQueue<NameValueCollection>();
             var (http, url) = Steps.Serve("tms", q => ("image/png", Steps.Png(Color.FromArgb(0, 10 * int.Parse(q["x"]), 10 * int.Parse(q["y"])))), asked);
             string name = "Cached TMS " + new Uri(url).Port;
@@ -125,7 +125,7 @@ namespace Tests.JobsE2
         /// <summary>A new background map of the server chosen from the list that MapsManager's new map shows.</summary>
         static NMBackgroundMap NewMap(string name)
         {
-            var w = Steps.W;
+            var w = MainWindow.Checked;
             w.Form.BeginInvoke(new Action(() => MainWindow.DM.GetMaps(true).onNewBackgroundMap()));
             var form = w.Until(() => MainWindow.DM.GetMaps(true).BackgroundSelectorForm);
             w.Do(() =>
@@ -138,7 +138,7 @@ namespace Tests.JobsE2
         }
 
         /// <summary>The values of the map's property rows of these layers.</summary>
-        static object[] Layers(NMBackgroundMap map, params string[] titles) => Steps.W.Do(() =>
+        static object[] Layers(NMBackgroundMap map, params string[] titles) => MainWindow.Checked.Do(() =>
         {
             var dgc = new SelroNor.dynamicGridContent(map);
             var rows = ((System.ComponentModel.ICustomTypeDescriptor)dgc).GetProperties().Cast<System.ComponentModel.PropertyDescriptor>().ToList();

@@ -34,21 +34,21 @@ namespace Tests.JobsG
             var v = W.Until(() => DM.GetManager<MissionPlan>(false)?.GetChildren<MissionVehicle>().FirstOrDefault(x => x.EModel.Name == "USV 1"));
             Assert.Equal(new[] { "Mission Plan 1" }, W.Until(() => views));
 
-            Act(v, "Add Mission");
+            W.Do(W.Action(v, "Add Mission").OnClick);
             var m = W.Until(() => v.GetChildren<Mission>().FirstOrDefault(x => x.EModel.Name == "Mission 1"));
-            Act(m, "Clone mission");
+            W.Do(W.Action(m, "Clone mission").OnClick);
             Assert.Equal(new[] { "Mission 1", "Mission 1 - Clone" }, W.Do(() => v.GetChildren<Mission>().Select(x => x.EModel.Name).ToArray()));
             Assert.Equal(m.GetType(), W.Do(() => v.GetChildren<Mission>().Last().GetType()));
 
             string em = Path.Combine(Dir(), "Survey.EM");
-            W.Form.BeginInvoke(new System.Action(() => Act(m, "Save Template")));
+            W.Click(W.Action(m, "Save Template"));
             W.FileDialog(em);
             Assert.True(W.Wait(() => System.IO.File.Exists(em) && new FileInfo(em).Length > 0));
             W.Do(() => v.LoadTemplate(em));
             Assert.Equal(3, W.Do(() => v.GetChildren<Mission>().Count(x => x.GetType() == m.GetType())));
 
             string json = Path.Combine(Dir(), "mission.geojson");
-            W.Form.BeginInvoke(new System.Action(() => Act(m, "Export Geojson")));
+            W.Click(W.Action(m, "Export Geojson"));
             var box = W.Dialog<EditBoxDialog>();
             W.Do(() => ((Button)box.AcceptButton).PerformClick());
             W.FileDialog(json);
@@ -59,7 +59,7 @@ namespace Tests.JobsG
             Assert.Equal(zones, doc["features"].Count(x => (string)x["geometry"]["type"] == "Polygon"));
 
             // Without a vessel link the mission is not ready: abort sends nothing and changes nothing.
-            Act(m, "Abort Mission");
+            W.Do(W.Action(m, "Abort Mission").OnClick);
             Assert.False(W.Do(() => m.ConnectionReady()));
         }
 
@@ -70,18 +70,6 @@ namespace Tests.JobsG
             W.Command("sabertoothmissioncontrol");
             Assert.Contains("\nMissionPlanner\n", W.Message("Missing Program Feature"));
             Assert.Null(W.Do(() => DM.GetManager<MissionPlan>(false)?.GetChildren<NaviModel.MissionPlan.SaberToothMissionPlan.SaberToothMissionManager>().FirstOrDefault()));
-        }
-
-        /// <summary>Runs a node's action as its view or tree does (its own, header and foot actions, and their sub-menus).</summary>
-        static void Act(ENMSelectable node, string label)
-        {
-            var ac = new NaviModel.ActionItems.ActionCollection("");
-            node.GetActions(ac);
-            if (node is IHeaderActions h) { h.GetHeaderActions(ac); h.GetFootActions(ac); }
-            System.Collections.Generic.IEnumerable<NaviModel.ActionItems.IActionItem> All(NaviModel.ActionItems.ActionCollection c) =>
-                c.Items.SelectMany(i => i is NaviModel.ActionItems.ActionCollection s ? All(s) : new[] { i });
-            var item = All(ac).OfType<NaviModel.ActionItems.ActionItem>().First(i => i.Name == label);
-            W.Do(item.OnClick);
         }
     }
 }

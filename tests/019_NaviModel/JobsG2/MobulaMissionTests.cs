@@ -30,13 +30,13 @@ namespace Tests.JobsG2
             W.Do(() => All(f).OfType<RadioButton>().First(r => r.Text == "MobulaMission").Checked = true);
             W.Fill("New Vessel Configuration", ("Vessel Name", "ROV 1"));
             var v = W.Until(() => DM.GetManager<MissionPlan>(false)?.GetChildren<MissionVehicle>().FirstOrDefault(x => x.EModel.Name == "ROV 1"));
-            Act(v, "Add Mission");
+            W.Click(W.Action(v, "Add Mission"));
             var m = W.Until(() => v.GetChildren<MobulaMission>().FirstOrDefault());
-            Act(m, "Go To Waypoint");
-            Act(m, "Go To Waypoint");
+            W.Click(W.Action(m, "Go To Waypoint"));
+            W.Click(W.Action(m, "Go To Waypoint"));
             var wps = W.Until(() => { var w = m.GetChildren<NaviModel.RovMission.MissionBehavior>(); return w.Count == 2 ? w : null; });
 
-            Act(m, "Start Mission");
+            W.Click(W.Action(m, "Start Mission"));
             var controller = W.Settings("Mobula Mission Controller");
             VehicleMissionSettings s = null;
             Assert.True(W.Wait(() => (s = m.GetMissionSettings()).GetMissionState() == MissionPlanStates.Started));
@@ -48,7 +48,7 @@ namespace Tests.JobsG2
             Assert.Equal(wps[1].Id, W.Do(() => s.GetCurrentWaypointID()));
             Assert.Equal(new[] { wps[1].Id }, W.Do(() => s.GetWaypointIds().ToArray()));
 
-            Act(m, "Abort Mission");
+            W.Click(W.Action(m, "Abort Mission"));
             Assert.True(W.Wait(() => s.GetMissionState() == MissionPlanStates.Aborted));
             Assert.Equal(("0", "-1", 0), (s.GetCurrentMissionID(), s.GetCurrentWaypointID(), s.GetWaypointIds().Count));
             // The controller and the waypoints' settings windows (opened as each was added) are closed.

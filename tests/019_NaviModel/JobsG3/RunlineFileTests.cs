@@ -19,7 +19,7 @@ namespace Tests.JobsG3
         [Fact]
         public void FlfPoiRlxpAndSailLineCsvFilesBecomeRunlines()
         {
-            var w = E.W;
+            var w = MainWindow.Checked;
             string dir = MainWindow.Dir(), head = string.Concat(Enumerable.Repeat(new string('#', 80) + "\n", 6));
             // FLF: the data after six heading rules; KPs in metres (iKPUnits 0) become km.
             string flf = E.File(dir, "Route.flf", head + "Line.szName F1\nLine.iKPUnits 0\n1000.0 2000.0 -10.0 0 0\n1100.0 2000.0 -11.0 100 0\n1100.0 2100.0 -12.0 200 0\n");

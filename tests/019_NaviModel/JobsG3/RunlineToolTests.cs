@@ -19,7 +19,7 @@ namespace Tests.JobsG3
         [Fact]
         public void DpExportWritesTheLineBetweenItsRunInAndRunOut()
         {
-            var w = E.W;
+            var w = MainWindow.Checked;
             string dir = MainWindow.Dir(), rldp = Path.Combine(dir, "Dp.rldp");
             var c = E.LoadRunlines(E.File(dir, "Dp.rlx", "\"D1\"; 65; 0; \"Meter\"\n7000; 8000; 7100; 8000; 0; 0.1; 0; 1; 64\n7100; 8000; 7100; 8100; 0.1; 0.2; 0; 1; 64\n")).Single();
             var line = w.Do(() => c.getSelectables<NMRunline>().Single());
@@ -39,12 +39,12 @@ namespace Tests.JobsG3
         [Fact]
         public void LawnMowerPatternBecomesRunlinesAcrossTheBoundary()
         {
-            var w = E.W;
+            var w = MainWindow.Checked;
             var box = new[] { (9000, 9000), (9040, 9000), (9040, 9060), (9000, 9060), (9000, 9000) }.Select(p => new EVector3D(p.Item1, p.Item2, 0)).ToList();
             w.Do(() => MainWindow.DM.addDigitizedLine(box, "Mow"));
             var boundary = w.Do(() => MainWindow.DM.getSelectables<EDigitizedLine>().Last(l => l.EModel.Name == "Mow"));
             int before = w.Do(() => MainWindow.DM.getSelectables<NMRunlineContainer>().Count);
-            E.Click(E.Action(boundary, "Boundary", "Create Lawn Mower Pattern..."));
+            w.Click(w.Action(boundary, "Boundary", "Create Lawn Mower Pattern..."));
             var f = w.Settings("Create lawn mower pattern");
             // The pattern is worked out in the background after each change, as the form shows it; the test waits for it.
             var pattern = typeof(NaviModel.LawnMowerLineSettings).GetField("LawnMowerPatterns", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
@@ -75,7 +75,7 @@ namespace Tests.JobsG3
         [Fact]
         public void MakeRunlinesSpacesLinesSoTheirSwathsMeet()
         {
-            var w = E.W;
+            var w = MainWindow.Checked;
             const double E0 = 600000, N0 = 6300000;
             Tests.JobsB.Job.CreateDtm("flat", "1", Tests.JobsB.Job.Xyz(Path.Combine(MainWindow.Dir(), "flat.xyz"), E0, N0, 100, (i, j) => 10));
             var box = new[] { (0, 0), (100, 0), (100, 80), (0, 80), (0, 0) }.Select(p => new EVector3D(E0 + p.Item1, N0 + p.Item2, 0)).ToList();

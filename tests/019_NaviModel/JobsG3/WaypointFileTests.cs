@@ -32,19 +32,16 @@ namespace Tests.JobsG3
             return f;
         });
 
-        static object Call(object o, string method, params object[] args) =>
-            o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
-
         [Fact]
         public void WptAndWp3SavesHoldTheWaypointsAndTheWp3ReadsBack()
         {
             var w = MainWindow.W;
             var f = File("Marks");
             string dir = MainWindow.Dir(), wpt = Path.Combine(dir, "Marks.wpt"), wp3 = Path.Combine(dir, "Saved.wp3");
-            w.Do(() => Call(f, "OnSaveWpt", wpt));
+            MainWindow.Call(f, "OnSaveWpt", wpt);
             Assert.Equal(Marks.Select(m => $"\"{m.name}\",{m.e:F3},{m.n:F3},{m.d:F3}"), System.IO.File.ReadAllLines(wpt));
 
-            Assert.True(w.Do(() => (bool)Call(f, "SearializeWaypointToFile", f.getSelectables<Waypoint>(), wp3)));
+            Assert.True(w.Do(() => (bool)MainWindow.Call(f, "SearializeWaypointToFile", f.getSelectables<Waypoint>(), wp3)));
             var option = typeof(WaypointManager).GetNestedType("WaypointOption", BindingFlags.NonPublic);
             w.Do(() => ((DropGeneration2_jek.DropOption)Activator.CreateInstance(option, new List<string> { wp3 })).executeOption());
             var back = w.Until(() => MainWindow.DM.getSelectables<WaypointFile>().FirstOrDefault(x => x.FilePath == wp3));

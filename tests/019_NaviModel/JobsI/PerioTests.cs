@@ -1,5 +1,6 @@
 using Xunit;
 using static Tests.JobsI.Job;
+using static Tests.JobsK.Steps;
 using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsI

@@ -5,6 +5,7 @@ using NaviModel.ROV_Protocols.Joystick_Information;
 using SharpDX.DirectInput;
 using Xunit;
 using static Tests.JobsI.Job;
+using static Tests.JobsK.Steps;
 using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsI

@@ -5,6 +5,7 @@ using Alvetro.Common.MGeometry;
 using NaviModel;
 using Xunit;
 using static Tests.JobsI.Job;
+using static Tests.JobsK.Steps;
 using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsI

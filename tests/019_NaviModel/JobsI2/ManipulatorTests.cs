@@ -4,6 +4,7 @@ using SelroNor;
 using SharpDX.DirectInput;
 using Xunit;
 using static Tests.JobsK.Steps;
+using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsI2
 {

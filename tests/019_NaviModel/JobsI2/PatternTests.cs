@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using Xunit;
 using static Tests.JobsK.Steps;
+using static Tests.NaviModelProgram.MainWindow;
 using static Tests.JobsI2.Steps;
 
 namespace Tests.JobsI2

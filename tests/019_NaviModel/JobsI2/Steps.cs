@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using static Tests.JobsK.Steps;
+using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsI2
 {

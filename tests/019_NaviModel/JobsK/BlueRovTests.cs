@@ -4,6 +4,7 @@ using System.Net;
 using SelroNor;
 using Xunit;
 using static Tests.JobsK.Steps;
+using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsK
 {

@@ -6,6 +6,7 @@ using System.Text;
 using SelroNor;
 using Xunit;
 using static Tests.JobsK.Steps;
+using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsK
 {

@@ -9,18 +9,17 @@ using System.Threading;
 using NaviModel;
 using SelroNor;
 using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsK
 {
-    /// <summary>Shared steps of the K job tests: the window, nodes by class name, members by name.</summary>
+    /// <summary>Shared steps of the I/K job tests beside the window's own: nodes by class name, members by name, vehicles.</summary>
     static class Steps
     {
         const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 
-        public static MainWindow W => MainWindow.Instance;
-
         public static ENMSelectable[] Nodes(string type) =>
-            W.Do(() => MainWindow.DM.getSelectables<ENMSelectable>().Where(s => s.GetType().Name == type).ToArray());
+            W.Do(() => DM.getSelectables<ENMSelectable>().Where(s => s.GetType().Name == type).ToArray());
 
         /// <summary>A field or property by name, of o or of its base classes (of the type, when o is a Type).</summary>
         public static object Get(object o, string name)
@@ -43,13 +42,6 @@ namespace Tests.JobsK
                 if (f != null) { f.SetValue(o, value); return; }
             }
             throw new MissingMemberException(o.GetType().Name, name);
-        }
-
-        public static object Call(object o, string name, params object[] args)
-        {
-            var t = o as Type ?? o.GetType();
-            var m = t.GetMethods(All).First(x => x.Name == name && x.GetParameters().Length == args.Length && !x.IsGenericMethod);
-            return m.Invoke(o is Type ? null : o, args);
         }
 
         /// <summary>

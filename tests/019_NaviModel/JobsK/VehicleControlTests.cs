@@ -8,6 +8,7 @@ using System.Threading;
 using Alvetro.Common.MGeometry;
 using Xunit;
 using static Tests.JobsK.Steps;
+using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsK
 {

@@ -5,6 +5,7 @@ using System.Linq;
 using Alvetro.Utils.AIS;
 using Xunit;
 using static Tests.JobsK.Steps;
+using static Tests.NaviModelProgram.MainWindow;
 using static Tests.JobsK2.Steps;
 
 namespace Tests.JobsK2

@@ -9,6 +9,7 @@ using System.Threading;
 using System.Windows.Forms;
 using SelroNor;
 using static Tests.JobsK.Steps;
+using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsK2
 {

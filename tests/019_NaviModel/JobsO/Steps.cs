@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Net;
-using System.Reflection;
 using System.Windows.Forms;
 using System.Net.Sockets;
 using Alvetro.Utils.AlvetroIO;
@@ -31,11 +30,7 @@ namespace Tests.JobsO
         /// Clicks a tree node's context item as MainWindow.Context does, but waiting on the window's thread, so that what the
         /// item raises comes back here (Mono keeps what a BeginInvoke'd call raises to itself).
         /// </summary>
-        public static Exception ContextNow(ESelectable node, string item) => Record.Exception(() => W.Do(() =>
-        {
-            var menu = (ContextMenuStrip)typeof(TreeViewStrategy).GetMethod("ContextMenuFor", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(W.Form._TreeForm.Tree, new object[] { node });
-            menu.Items.OfType<ToolStripMenuItem>().First(i => i.Text == item).PerformClick();
-        }));
+        public static Exception ContextNow(ESelectable node, string item) => Record.Exception(() => W.Do(() => W.ContextItem(node, item).PerformClick()));
 
         /// <summary>What the connect dialog's OK does with the server picked: EOnline.ConnectToServer of its announcement.</summary>
         public static void Connect(int port, string protocol, string name)
