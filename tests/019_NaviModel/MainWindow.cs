@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Alvetro.DBIO;
 using Alvetro.Utils;
 using NaviModel;
 using NaviModel.ActionItems;
@@ -104,8 +105,8 @@ namespace Tests.NaviModelProgram
 
         // The steps that job tests share: a folder for their input, the program's entries as a user reaches them
         // (a menu function, a log-window command, a drop, a tree node's context item or its hidden action), a method
-        // called by reflection, message boxes answered by a button's label, and polling for what the program's threads,
-        // timers and dialogs bring.
+        // called by reflection, message boxes answered by a button's label, forms filled, a terrain model made by a
+        // drop, and polling for what the program's threads, timers and dialogs bring.
 
         public static DataModel DM => GlobalSingleton.DataModel;
 
@@ -249,6 +250,32 @@ namespace Tests.NaviModelProgram
                 .First(p => p.DisplayName == label || p.DisplayName.StartsWith(label + " ["));
             row.SetValue(dgc, value is string text && row.PropertyType != typeof(string) ? row.Converter.ConvertFromInvariantString(text) : value);
         });
+
+        /// <summary>The new terrain model window (IndexDTMWindow), once it shows: its name (null: the one offered) and cell size typed, then OK.</summary>
+        public IndexDTMWindow NewModel(string name, string cell)
+        {
+            var f = Dialog<IndexDTMWindow>();
+            Do(() =>
+            {
+                if (name != null) f.Controls.Find("NameTextBox", true)[0].Text = name;
+                f.Controls.Find("CellSize_TextBox", true)[0].Text = cell;
+                ((Button)f.AcceptButton).PerformClick();
+            });
+            return f;
+        }
+
+        /// <summary>The terrain model whose database is named name, once it holds this many files.</summary>
+        public DBSurvey Model(string name, int files) => Until(() => DM.GetSurveyManager(true).getSelectables<DBSurvey>().FirstOrDefault(s =>
+            Path.GetFileNameWithoutExtension(s.tree?.db?.FileName ?? "") == name && s.getSelectables<DBSurveyFile>().Count == files), 180);
+
+        /// <summary>Drops the files and takes "Create DTM": one new model of 1 m cells named name, once it holds them.</summary>
+        public DBSurvey Dtm(string name, params string[] files)
+        {
+            Answer("Create DTM", "Just one model", "No, create a new model");
+            Drop(files);
+            NewModel(name, "1");
+            return Model(name, files.Length);
+        }
 
         /// <summary>What the log window shows.</summary>
         public string Log() => Do(() => Form._LogWindow.Controls.OfType<RichTextBox>().First().Text);

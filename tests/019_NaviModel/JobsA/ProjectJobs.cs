@@ -32,8 +32,7 @@ namespace Tests.JobsA
             int before = W.Do(() => Children(DM.GetSurveyManager(true)).Length);
 
             W.Form.BeginInvoke(new Action(() => DM.OnDragDrop(fn, false)));
-            var f = W.Dialog<Alvetro.DBIO.IndexDTMWindow>();
-            W.Do(() => { f.Controls.Find("CellSize_TextBox", true)[0].Text = "1"; ((System.Windows.Forms.Button)f.AcceptButton).PerformClick(); });
+            W.NewModel(null, "1");
 
             var survey = W.Until(() => Children(DM.GetSurveyManager(true)).Skip(before).FirstOrDefault());
             Assert.IsType<DBSurvey>(survey);

@@ -61,15 +61,8 @@ namespace Tests.JobsA2
                 w.Answer("Create DTM", "No, create a new model");
                 w.Form.BeginInvoke(new Action(() => MainWindow.DM.OnDragDrop(new[] { fn }, true)));
                 w.Fill("Specify Source Info");
-                var idx = w.Dialog<Alvetro.DBIO.IndexDTMWindow>();
-                w.Do(() =>
-                {
-                    idx.Controls.Find("NameTextBox", true)[0].Text = "Feet";
-                    idx.Controls.Find("CellSize_TextBox", true)[0].Text = "10";
-                    ((Button)idx.AcceptButton).PerformClick();
-                });
-                var dtm = w.Until(() => MainWindow.DM.GetSurveyManager(true).getSelectables<DBSurvey>().FirstOrDefault(x =>
-                    Path.GetFileNameWithoutExtension(x.tree?.db?.FileName ?? "") == "Feet" && x.getSelectables<DBSurveyFile>().Count == 1), 180);
+                w.NewModel("Feet", "10");
+                var dtm = w.Model("Feet", 1);
                 var box = w.Until(() => { var b = dtm.GetBoundingBox(); return b != null && b.IsValid ? b : null; }, 120);
                 const double ft = 1200.0 / 3937;
                 // The model's cells (10 ft) cover the points, in metres; Z turns sign (the question's "Height" convention).

@@ -29,8 +29,7 @@ namespace Tests.JobsB
             var d = Dir();
             W.Answer("Create DTM", "No, create a new model");
             W.Drop(Xyz(Path.Combine(d, "c.xyz"), E0, N0, 3, (i, j) => 5));
-            var f = W.Dialog<IndexDTMWindow>();
-            W.Do(() => { Type(f, "CellSize_TextBox", "0"); ((Button)f.AcceptButton).PerformClick(); });
+            var f = W.NewModel(null, "0");
             Assert.StartsWith("Field Validation", W.Message("Field Validation"));
             Assert.True(W.Do(() => f.Visible));
             W.Do(() => ((Button)f.CancelButton).PerformClick());

@@ -14,7 +14,7 @@ namespace Tests.JobsB
 {
     /// <summary>
     /// Steps of the B/C job tests beside the main window's own: survey files the test writes, a DTM made from them
-    /// by a drop.
+    /// once.
     /// </summary>
     static class Job
     {
@@ -31,28 +31,11 @@ namespace Tests.JobsB
             return path;
         }
 
-        /// <summary>Fills a text box of a window by its name.</summary>
-        public static void Type(Control f, string name, string text) => f.Controls.Find(name, true)[0].Text = text;
-
-        /// <summary>
-        /// Drops the files, takes "Create DTM" (one model, a new one), fills the new-model window with the name and
-        /// cell size and presses OK, then waits until the import added the files to the model.
-        /// </summary>
-        public static DBSurvey CreateDtm(string name, string cell, params string[] files)
-        {
-            W.Answer("Create DTM", "Just one model", "No, create a new model");
-            W.Drop(files);
-            var f = W.Dialog<IndexDTMWindow>();
-            W.Do(() => { Type(f, "NameTextBox", name); Type(f, "CellSize_TextBox", cell); ((Button)f.AcceptButton).PerformClick(); });
-            return W.Until(() => DM.GetSurveyManager(true).getSelectables<DBSurvey>().FirstOrDefault(s =>
-                Path.GetFileNameWithoutExtension(s.tree?.db?.FileName ?? "") == name && s.getSelectables<DBSurveyFile>().Count == files.Length), 180);
-        }
-
         /// <summary>A model of two files (a: 8 x 8 cells at 10 m plus the column number, b: the next 8 columns at 30 m), made once.</summary>
         public static readonly Lazy<DBSurvey> Dtm = new Lazy<DBSurvey>(() =>
         {
             var d = Dir();
-            return CreateDtm("two", "1", Xyz(Path.Combine(d, "a.xyz"), E0, N0, 8, (i, j) => 10 + i), Xyz(Path.Combine(d, "b.xyz"), E0 + 8, N0, 8, (i, j) => 30));
+            return W.Dtm("two", Xyz(Path.Combine(d, "a.xyz"), E0, N0, 8, (i, j) => 10 + i), Xyz(Path.Combine(d, "b.xyz"), E0 + 8, N0, 8, (i, j) => 30));
         });
         public const double E0 = 500000, N0 = 6200000;
     }

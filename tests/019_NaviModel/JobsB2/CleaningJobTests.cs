@@ -18,7 +18,7 @@ namespace Tests.JobsB2
         /// <summary>A model of 6 x 6 soundings at 10 m, with spikes at 40 m in cells (2, 3) and (4, 1).</summary>
         static DBSurvey Spiky(string name)
         {
-            var s = JobsB.Job.CreateDtm(name, "1", JobsB.Job.Xyz(Path.Combine(Dir(), name + ".xyz"), E0, N0, 6, (i, j) => (i, j) == (2, 3) || (i, j) == (4, 1) ? 40 : 10));
+            var s = W.Dtm(name, JobsB.Job.Xyz(Path.Combine(Dir(), name + ".xyz"), E0, N0, 6, (i, j) => (i, j) == (2, 3) || (i, j) == (4, 1) ? 40 : 10));
             W.Do(() => DM.SetSurvey(s));
             return s;
         }

@@ -20,7 +20,7 @@ namespace Tests.JobsB2
     {
         static MemoryPointCloud Cloud(string name)
         {
-            var s = JobsB.Job.CreateDtm(name, "1", JobsB.Job.Xyz(Path.Combine(Dir(), name + ".xyz"), E0, N0, 6, (i, j) => 10 + 0.1 * i));
+            var s = W.Dtm(name, JobsB.Job.Xyz(Path.Combine(Dir(), name + ".xyz"), E0, N0, 6, (i, j) => 10 + 0.1 * i));
             W.Do(() => DM.GetManager<NaviModel.ProjectTree.PointCloudManager>(true));
             W.Answer("Entire Model");
             W.Context(s, "Create point cloud...");
@@ -73,14 +73,8 @@ namespace Tests.JobsB2
             // The cut-out cloud's "Create DTM...": a model of its 12 soundings.
             W.Answer("No, create a new model");
             W.Context(cut, "Create DTM...");
-            var f = W.Dialog<IndexDTMWindow>();
-            W.Do(() =>
-            {
-                f.Controls.Find("NameTextBox", true)[0].Text = "fromcloud";
-                f.Controls.Find("CellSize_TextBox", true)[0].Text = "1";
-                ((Button)f.AcceptButton).PerformClick();
-            });
-            var s = W.Until(() => DM.GetSurveyManager(true).getSelectables<DBSurvey>().FirstOrDefault(x => Path.GetFileNameWithoutExtension(x.tree?.db?.FileName ?? "") == "fromcloud" && x.getSelectables<DBSurveyFile>().Any()), 180);
+            W.NewModel("fromcloud", "1");
+            var s = W.Model("fromcloud", 1);
             Assert.Equal(1020, W.Do(() => s.GetDTMZ((E0 + 2.5) * 100, (N0 + 1.5) * 100)), 0);
             Assert.Equal(1040, W.Do(() => s.GetDTMZ((E0 + 4.5) * 100, (N0 + 3.5) * 100)), 0);
         }

@@ -70,7 +70,7 @@ namespace Tests.JobsB2
                 for (int j = 0; j < 4; j++)
                     t.AppendFormat(CultureInfo.InvariantCulture, "{0} {1} 12 {2}\n", Steps.E0 + i + 0.5, Steps.N0 + j + 0.5, 10 * i + j);
             File.WriteAllText(f, t.ToString());
-            var s = JobsB.Job.CreateDtm("sss", "1", f);
+            var s = W.Dtm("sss", f);
             W.Answer();
             W.Context(s, "Intensity waterfall");
             var form = W.Settings("Setup waterfall window");

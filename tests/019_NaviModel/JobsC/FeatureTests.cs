@@ -19,7 +19,7 @@ namespace Tests.JobsC
     // (3, 3) and a 2 x 2 bump from (8, 8) up to 19 m and 18.5 m at (9, 9).
     public class FeatureTests
     {
-        static readonly Lazy<DBSurvey> Rocky = new Lazy<DBSurvey>(() => Dtm("rocky", Xyz("rocky", 0, 12, 12, (i, j) =>
+        static readonly Lazy<DBSurvey> Rocky = new Lazy<DBSurvey>(() => W.Dtm("rocky", Xyz("rocky", 0, 12, 12, (i, j) =>
             i >= 3 && i <= 4 && j >= 3 && j <= 4 ? double.NaN
             : i >= 8 && i <= 9 && j >= 8 && j <= 9 ? (i == 9 && j == 9 ? 18.5 : 19)
             : 20 + 0.01 * i + 0.001 * j)));
@@ -51,7 +51,7 @@ namespace Tests.JobsC
         [Fact]
         public void C20_TheBumpIsFoundAsARockOfItsVolume()
         {
-            var s = Dtm("bump", Xyz("bump", 0, 14, 14, (i, j) => i == 6 && j == 6 ? 16.5 : i >= 5 && i <= 8 && j >= 5 && j <= 8 ? 17 : 20));
+            var s = W.Dtm("bump", Xyz("bump", 0, 14, 14, (i, j) => i == 6 && j == 6 ? 16.5 : i >= 5 && i <= 8 && j >= 5 && j <= 8 ? 17 : 20));
             var line = Line("Inside", (2.2, 2.2), (11.8, 2.2), (11.8, 11.8), (2.2, 11.8), (2.2, 2.2));
             W.Answer();
             W.Context(s, "Identify DTM rock events...");

@@ -14,7 +14,7 @@ namespace Tests.JobsC
     public class PlotTests
     {
         static readonly Lazy<DBSurvey> Slope = new Lazy<DBSurvey>(() =>
-            Dtm("slope", Xyz("p1", 0, 6, 4, (i, j) => 10 + i), Xyz("p2", 6, 4, 4, (i, j) => 16 + i)));
+            W.Dtm("slope", Xyz("p1", 0, 6, 4, (i, j) => 10 + i), Xyz("p2", 6, 4, 4, (i, j) => 16 + i)));
 
         static PolylineCollectionParameters Polylines(ENMSelectable line) => W.Do(() =>
         {

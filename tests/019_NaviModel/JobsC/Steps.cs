@@ -13,9 +13,8 @@ using static Tests.NaviModelProgram.MainWindow;
 namespace Tests.JobsC
 {
     /// <summary>
-    /// Steps of the C job tests beside the main window's own: survey files on a 1 m grid, a terrain model made from them
-    /// by a drop ("Create DTM"), a boundary line dropped as a GPX track, and a method the program runs after a check or a
-    /// click started (by reflection where it is not public).
+    /// Steps of the C job tests beside the main window's own: survey files on a 1 m grid, a boundary line dropped as a
+    /// GPX track, and a method the program runs after a check or a click started (by reflection where it is not public).
     /// </summary>
     static class Steps
     {
@@ -36,22 +35,6 @@ namespace Tests.JobsC
             string fn = Path.Combine(Dir(), name + (intensity == null ? ".xyz" : ".xyzi"));
             File.WriteAllText(fn, s.ToString());
             return fn;
-        }
-
-        /// <summary>Drops the files, takes "Create DTM" (one new model of 1 m cells, named name), waits until it holds them.</summary>
-        public static DBSurvey Dtm(string name, params string[] files)
-        {
-            W.Answer("Create DTM", "Just one model", "No, create a new model");
-            W.Drop(files);
-            var f = W.Dialog<IndexDTMWindow>();
-            W.Do(() =>
-            {
-                f.Controls.Find("NameTextBox", true)[0].Text = name;
-                f.Controls.Find("CellSize_TextBox", true)[0].Text = "1";
-                ((Button)f.AcceptButton).PerformClick();
-            });
-            return W.Until(() => DM.GetSurveyManager(true).getSelectables<DBSurvey>().FirstOrDefault(s =>
-                Path.GetFileNameWithoutExtension(s.tree?.db?.FileName ?? "") == name && s.getSelectables<DBSurveyFile>().Count == files.Length), 180);
         }
 
         /// <summary>A GPX track through the (E0 + e, N0 + n) points, dropped; the line the program makes of it.</summary>

@@ -14,7 +14,7 @@ namespace Tests.JobsC
     // outside parts, NaviEdit's blocks and the GeoCoder program.
     public class SurveyToolTests
     {
-        static readonly Lazy<DBSurvey> Sonar = new Lazy<DBSurvey>(() => Dtm("sonar",
+        static readonly Lazy<DBSurvey> Sonar = new Lazy<DBSurvey>(() => W.Dtm("sonar",
             Xyz("g1", 0, 3, 2, (i, j) => 30, (i, j) => 100 + 10 * i + j), Xyz("g2", 3, 2, 2, (i, j) => 31, (i, j) => 7)));
 
         // "GeoCoder" > "Mosaic" writes each source file's soundings with their intensities to an .edf file of the

@@ -16,7 +16,7 @@ namespace Tests.JobsC
     public class VolumeTests
     {
         static readonly Lazy<(DBSurvey a, DBSurvey b)> Models = new Lazy<(DBSurvey, DBSurvey)>(() =>
-            (Dtm("a", Xyz("a", 0, 8, 8, (i, j) => 10)), Dtm("b", Xyz("b", 4, 8, 8, (i, j) => 13))));
+            (W.Dtm("a", Xyz("a", 0, 8, 8, (i, j) => 10)), W.Dtm("b", Xyz("b", 4, 8, 8, (i, j) => 13))));
 
         // The models' "DTM calculation..." (DM.onCreateDifferenceModel, which the DTM folder's item runs; building that
         // folder's menu blocks the window's thread under Mono): its window offers two Average surfaces, a's and b's are picked; the

@@ -135,7 +135,7 @@ namespace Tests.JobsD4
             w.Click(w.Action(line, "Modify", "Drape to surface..."));
             Assert.Equal("Drape to surface: No surveys in project!", w.Message("Drape to surface"));
 
-            Tests.JobsC.Steps.Dtm("drape", Tests.JobsC.Steps.Xyz("slope", 0, 30, 20, (i, j) => -10 + 0.1 * j));
+            w.Dtm("drape", Tests.JobsC.Steps.Xyz("slope", 0, 30, 20, (i, j) => -10 + 0.1 * j));
             w.Click(w.Action(line, "Modify", "Drape to surface..."));
             var d = w.Dialog<Alvetro.Utils.EditBoxDialog>();
             w.Do(() => { d.userInputText.Text = "2"; d.AcceptButton.PerformClick(); });

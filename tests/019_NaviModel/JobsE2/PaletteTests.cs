@@ -25,7 +25,7 @@ namespace Tests.JobsE2
             string projectPalettes = w.Do(() => MainWindow.DM.ProjectStyle.getPalettesDir());
             Assert.True(w.Wait(() => files.All(f => File.Exists(Path.Combine(projectPalettes, Path.GetFileName(f))))), string.Join(" / ", w.Recent));
 
-            var dtm = Tests.JobsC.Steps.Dtm("E2 palette", Tests.JobsC.Steps.Xyz("E2 palette", 200, 4, 4, (i, j) => 5 + i));
+            var dtm = w.Dtm("E2 palette", Tests.JobsC.Steps.Xyz("E2 palette", 200, 4, 4, (i, j) => 5 + i));
             foreach (var (name, colours) in palettes)
             {
                 w.Do(() => MainWindow.DM.Select(dtm));

@@ -22,7 +22,7 @@ namespace Tests.JobsE2
         {
             var w = MainWindow.Checked;
             // Heights rise 0.25 m a metre eastwards (10 m in the first 1 m column); the profile runs east across them.
-            var dtm = C.Dtm("E2 profile", C.Xyz("E2 profile", 300, 20, 6, (i, j) => 10 + 0.25 * i));
+            var dtm = w.Dtm("E2 profile", C.Xyz("E2 profile", 300, 20, 6, (i, j) => 10 + 0.25 * i));
             w.Answer();
             foreach (var (name, e) in new[] { ("PF West", 302.0), ("PF East", 318.0) })
             {

@@ -17,7 +17,7 @@ namespace Tests.JobsG2
         public void CorridorCoverageLogsTheShareOfTheRunlineCoveredByTheDtm()
         {
             // 40 m of 1 m cells, 6 m wide; from x 10 to 20 the northern half (3 m) has no soundings.
-            C.Dtm("corridor", C.Xyz("swath", 200, 40, 6, (i, j) => i >= 10 && i < 20 && j >= 3 ? double.NaN : -20));
+            W.Dtm("corridor", C.Xyz("swath", 200, 40, 6, (i, j) => i >= 10 && i < 20 && j >= 3 ? double.NaN : -20));
             var dir = Dir();
             Tests.JobsE.Steps.LoadRunlines(Tests.JobsE.Steps.File(dir, "Corridor.rln",
                 $"\"C1\"\n{C.E0 + 200:F1},{C.N0 + 3:F1},0.0\n{C.E0 + 220:F1},{C.N0 + 3:F1},0.0\n{C.E0 + 240:F1},{C.N0 + 3:F1},0.0\n"));

@@ -18,7 +18,7 @@ namespace Tests.JobsG2
         public void RoutePlannerLaysTheCableAlongItsHostLineAndExportsItsFreeSpansAndRoute()
         {
             // A flat seabed at -10 m, 40 m long, with a trench 6 m deep across it from x 15 to 25; the host line along it.
-            C.Dtm("route", C.Xyz("seabed", 0, 40, 6, (i, j) => i >= 15 && i < 25 ? -16 : -10));
+            W.Dtm("route", C.Xyz("seabed", 0, 40, 6, (i, j) => i >= 15 && i < 25 ? -16 : -10));
             C.Line("Host", (2.5, 3.5), (20.5, 3.5), (38.5, 3.5));
             int Routes() => W.Do(() => DM.getSelectables<NMRoute>().Count);
 

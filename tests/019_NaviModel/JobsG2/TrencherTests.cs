@@ -19,7 +19,7 @@ namespace Tests.JobsG2
         [Fact]
         public void TrencherDrapesAlongItsReferenceLineAndExportsTheRoute()
         {
-            C.Dtm("trench", C.Xyz("slope", 100, 30, 12, (i, j) => -10 + 0.1 * j));
+            W.Dtm("trench", C.Xyz("slope", 100, 30, 12, (i, j) => -10 + 0.1 * j));
             var line = C.Line("Trench", (105, 6), (115, 6), (125, 6));
             W.Command("trencher");
             var tr = W.Until(() => DM.GetManager<TrenchingRoute>(false));

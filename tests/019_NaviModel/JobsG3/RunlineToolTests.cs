@@ -77,7 +77,7 @@ namespace Tests.JobsG3
         {
             var w = MainWindow.Checked;
             const double E0 = 600000, N0 = 6300000;
-            Tests.JobsB.Job.CreateDtm("flat", "1", Tests.JobsB.Job.Xyz(Path.Combine(MainWindow.Dir(), "flat.xyz"), E0, N0, 100, (i, j) => 10));
+            w.Dtm("flat", Tests.JobsB.Job.Xyz(Path.Combine(MainWindow.Dir(), "flat.xyz"), E0, N0, 100, (i, j) => 10));
             var box = new[] { (0, 0), (100, 0), (100, 80), (0, 80), (0, 0) }.Select(p => new EVector3D(E0 + p.Item1, N0 + p.Item2, 0)).ToList();
             w.Do(() => MainWindow.DM.addDigitizedLine(box, "boundary"));
             w.Answer();

@@ -38,7 +38,7 @@ namespace Tests.JobsO
         {
             string d = Dir();
             double e0 = Tests.JobsB.Job.E0, n0 = Tests.JobsB.Job.N0;
-            Tests.JobsB.Job.CreateDtm("svt", "1", Tests.JobsB.Job.Xyz(Path.Combine(d, "a.xyz"), e0, n0, 8, (i, j) => 10),
+            W.Dtm("svt", Tests.JobsB.Job.Xyz(Path.Combine(d, "a.xyz"), e0, n0, 8, (i, j) => 10),
                 Tests.JobsB.Job.Xyz(Path.Combine(d, "b.xyz"), e0 + 4, n0, 8, (i, j) => 12));
             W.Answer();
             W.Form.BeginInvoke(new Action(() => DM.OnLogWindowUserCommand("svtoolbox")));

@@ -129,8 +129,8 @@ namespace Tests.JobsP2
         [Fact]
         public void TheVolumeDifferenceMonitorPublishesTheVolumesInsideItsBoundary()
         {
-            var a = Tests.JobsC.Steps.Dtm("va", Tests.JobsC.Steps.Xyz("va", 0, 8, 8, (i, j) => 10));
-            var b = Tests.JobsC.Steps.Dtm("vb", Tests.JobsC.Steps.Xyz("vb", 4, 8, 8, (i, j) => 13));
+            var a = W.Dtm("va", Tests.JobsC.Steps.Xyz("va", 0, 8, 8, (i, j) => 10));
+            var b = W.Dtm("vb", Tests.JobsC.Steps.Xyz("vb", 4, 8, 8, (i, j) => 13));
             var box = Tests.JobsC.Steps.Line("VolBox", (5, 2), (7, 2), (7, 6), (5, 6), (5, 2));
             // What onNewVolumeDifferenceLiveData does, the manager got behind its check.
             W.Form.BeginInvoke(new Action(() =>

@@ -75,13 +75,7 @@ namespace Tests.JobsP3
                     (cell as CheckBox ?? MainWindow.All(cell).OfType<CheckBox>().First()).Checked = true;
                     MainWindow.All(form).OfType<Button>().First(b => b.Text == "OK").PerformClick();
                 });
-                var index = w.Dialog<IndexDTMWindow>();
-                w.Do(() =>
-                {
-                    index.Controls.Find("NameTextBox", true)[0].Text = "online";
-                    index.Controls.Find("CellSize_TextBox", true)[0].Text = "1";
-                    ((Button)index.AcceptButton).PerformClick();
-                });
+                w.NewModel("online", "1");
                 var dtm = w.Until(() => echo.getOnlineDTM());
                 Assert.Contains(dtm, w.Do(() => MainWindow.DM.GetSurveyManager(true).getSelectables<DBSurvey>()));
 

@@ -20,7 +20,7 @@ namespace Tests.JobsP3
         [Fact]
         public void FindOverlapsGivesTheAreaWhereTwoCrossingLinesOverlap()
         {
-            Tests.JobsC.Steps.Dtm("ovl", Tests.JobsC.Steps.Xyz("p", 0, 8, 2, (i, j) => 20), Tests.JobsC.Steps.Xyz("q", 4, 2, 8, (i, j) => 21));
+            W.Dtm("ovl", Tests.JobsC.Steps.Xyz("p", 0, 8, 2, (i, j) => 20), Tests.JobsC.Steps.Xyz("q", 4, 2, 8, (i, j) => 21));
             W.Answer();
             W.Form.BeginInvoke(new Action(() => DM.OnLogWindowUserCommand("svtoolbox")));
             for (int k = 0; k < 2; k++) // the survey, then its blocks
