@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using NaviModel;
+using NaviModel.Background;
 using NaviModel.ProjectTree;
 using NaviModel.Runline;
 using SelroNor;
@@ -13,7 +14,8 @@ using Tests.NaviModelProgram;
 namespace Tests.JobsE
 {
     // Shared steps of the D29/D30/E32/E33/G36 job tests (beyond MainWindow's): runline files loaded as the drop's
-    // "Load Runline" option loads them once its feature check passes, and an AutoForm's check-list rows picked.
+    // "Load Runline" option loads them once its feature check passes, an AutoForm's check-list rows picked, and a new
+    // background map of a server.
     static class Steps
     {
         public static string File(string dir, string name, string text)
@@ -48,5 +50,20 @@ namespace Tests.JobsE
 
         public static (double x, double y, double kp)[] Points(NMRunline r) =>
             MainWindow.Checked.Do(() => r.getPoints().Select(p => (p.x, p.y, p.KP)).ToArray());
+
+        /// <summary>A new background map of the server chosen from the list that MapsManager's new map shows.</summary>
+        public static NMBackgroundMap NewMap(string name)
+        {
+            var w = MainWindow.W;
+            w.Form.BeginInvoke(new System.Action(() => MainWindow.DM.GetMaps(true).onNewBackgroundMap()));
+            var form = w.Until(() => MainWindow.DM.GetMaps(true).BackgroundSelectorForm);
+            w.Do(() =>
+            {
+                var list = MainWindow.All(form).OfType<ListBox>().Single();
+                list.SelectedIndex = list.Items.IndexOf(name);
+                MainWindow.Click(form, "OK");
+            });
+            return w.Until(() => MainWindow.DM.getSelectables<NMBackgroundMap>().FirstOrDefault(m => m.getSelectedServer() == name));
+        }
     }
 }

@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
@@ -32,15 +30,15 @@ namespace Tests.JobsE2
         public void WmsLayersComeFromTheCapabilitiesAndTilesFromGetMapForTheTilesBoxAndLayers()
         {
             var w = MainWindow.Checked;
-            var asked = new ConcurrentQueue<NameValueCollection>();
-            var (http, url) = Steps.Serve("wms", q => q["REQUEST"] == "GetCapabilities"
-                ? ("text/xml", Encoding.UTF8.GetBytes(Capabilities)) : ("image/png", Steps.Png(Colour(q["LAYERS"] ?? ""))), asked);
-            string name = "Local WMS " + new Uri(url).Port;
+            var http = new WebServer((path, q) => q["REQUEST"] == "GetCapabilities"
+                ? ("text/xml", Encoding.UTF8.GetBytes(Capabilities)) : ("image/png", WebServer.Png(Colour(q["LAYERS"] ?? ""))));
+            var asked = http.Asked;
+            string url = http.Url + "wms/", name = "Local WMS " + http.Port;
             string folder = Directory.CreateDirectory(NMBackgroundMap.getBackgroundMapsServerFolder()).FullName;
             new BGMapServer { name = name, urlcode = url }.saveAs(Path.Combine(folder, name + ".wms.txt"));
             try
             {
-                var map = NewMap(name);
+                var map = Tests.JobsE.Steps.NewMap(name);
 
                 const double R = 20037508.342789244;
                 foreach (var (z, x, y, layers) in new[] { (2, 1, 3, "depth"), (4, 9, 5, "depth,sea:wrecks") })
@@ -50,12 +48,12 @@ namespace Tests.JobsE2
                     var tile = w.Do(() => map.GetBGNode(z, x, y));
                     if (z == 2)
                     {
-                        Assert.Contains(asked, q => q["REQUEST"] == "GetCapabilities" && q["SERVICE"] == "WMS" && q["VERSION"] == "1.3.0");
+                        Assert.Contains(asked, a => a.Query["REQUEST"] == "GetCapabilities" && a.Query["SERVICE"] == "WMS" && a.Query["VERSION"] == "1.3.0");
                         Assert.Equal(new object[] { true, false }, Layers(map, "Depth", "Wrecks"));
                     }
                     Assert.Equal(BGNode.NodeStatus.ready, tile.myStatus);
                     Assert.Equal(Colour(layers).ToArgb(), w.Do(() => tile.Bitmap.GetPixel(128, 128).ToArgb()));
-                    var q = asked.Last();
+                    var q = asked.Last().Query;
                     Assert.Equal(("GetMap", layers, "EPSG:3857", "256", "image/png"), (q["REQUEST"], q["LAYERS"], q["CRS"], q["WIDTH"], q["FORMAT"]));
                     double size = 2 * R / (1 << z);
                     var box = q["BBOX"].Split(',').Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray();
@@ -77,7 +75,7 @@ namespace Tests.JobsE2
             }
             finally
             {
-                http.Stop();
+                http.Dispose();
                 File.Delete(Path.Combine(folder, name + ".wms.txt"));
                 File.Delete(Path.Combine(folder, name + " b.ms.txt"));
             }
@@ -89,16 +87,16 @@ namespace Tests.JobsE2
         public void SynchronizedTilesComeFromTheCacheUntilItIsCleared()
         {
             var w = MainWindow.Checked;
-            var asked = new ConcurrentQueue<NameValueCollection>();
-            var (http, url) = Steps.Serve("tms", q => ("image/png", Steps.Png(Color.FromArgb(0, 10 * int.Parse(q["x"]), 10 * int.Parse(q["y"])))), asked);
-            string name = "Cached TMS " + new Uri(url).Port;
+            var http = new WebServer((path, q) => ("image/png", WebServer.Png(Color.FromArgb(0, 10 * int.Parse(q["x"]), 10 * int.Parse(q["y"])))));
+            var asked = http.Asked;
+            string url = http.Url + "tms/", name = "Cached TMS " + http.Port;
             string file = Path.Combine(Directory.CreateDirectory(NMBackgroundMap.getBackgroundMapsServerFolder()).FullName, name + ".ms.txt");
             new BGMapServer { name = name, urlcode = url + "?z=[z]&x=[x]&y=[y]" }.saveAs(file);
             string remote = Directory.CreateDirectory(Path.Combine(MainWindow.Dir(), "TileCache", name)).Parent.FullName;
-            File.WriteAllBytes(Path.Combine(remote, name, "3,4,2.png"), Steps.Png(Color.Red));
+            File.WriteAllBytes(Path.Combine(remote, name, "3,4,2.png"), WebServer.Png(Color.Red));
             try
             {
-                var map = NewMap(name);
+                var map = Tests.JobsE.Steps.NewMap(name);
                 w.Answer("OK");
                 w.Context(map, "Synchronize Cache...");
                 var folder = w.Dialog<Alvetro.Utils.SelectFolderDialog>();
@@ -112,29 +110,14 @@ namespace Tests.JobsE2
                 string cache = Path.Combine(NMBackgroundMap.getBackgroundMapsCacheRootFolder(), name);
                 Assert.True(w.Wait(() => Directory.Exists(cache) && !Directory.GetFiles(cache).Any()), string.Join(" / ", w.Recent));
                 Assert.Equal(Color.FromArgb(0, 40, 20).ToArgb(), Tile().ToArgb());
-                Assert.Equal("3 4 2", string.Join(" ", asked.Select(q => q["z"] + " " + q["x"] + " " + q["y"])));
+                Assert.Equal("3 4 2", string.Join(" ", asked.Select(a => a.Query["z"] + " " + a.Query["x"] + " " + a.Query["y"])));
             }
             finally
             {
-                http.Stop();
+                http.Dispose();
                 File.Delete(file);
                 Directory.Delete(Path.Combine(NMBackgroundMap.getBackgroundMapsCacheRootFolder(), name), true);
             }
-        }
-
-        /// <summary>A new background map of the server chosen from the list that MapsManager's new map shows.</summary>
-        static NMBackgroundMap NewMap(string name)
-        {
-            var w = MainWindow.Checked;
-            w.Form.BeginInvoke(new Action(() => MainWindow.DM.GetMaps(true).onNewBackgroundMap()));
-            var form = w.Until(() => MainWindow.DM.GetMaps(true).BackgroundSelectorForm);
-            w.Do(() =>
-            {
-                var list = MainWindow.All(form).OfType<ListBox>().Single();
-                list.SelectedIndex = list.Items.IndexOf(name);
-                MainWindow.Click(form, "OK");
-            });
-            return w.Until(() => MainWindow.DM.getSelectables<NMBackgroundMap>().FirstOrDefault(m => m.getSelectedServer() == name));
         }
 
         /// <summary>The values of the map's property rows of these layers.</summary>

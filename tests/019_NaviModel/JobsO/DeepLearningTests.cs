@@ -1,14 +1,12 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Text;
-using System.Threading.Tasks;
 using NaviModel.DeepLearning;
+using Tests.NaviModelProgram;
 using Newtonsoft.Json;
 using Xunit;
 using static Tests.JobsO.Steps;
@@ -24,34 +22,9 @@ namespace Tests.JobsO
         /// paths, a model's path gives its details as JSON, "&lt;model&gt;:classification" infers on the posted image,
         /// "&lt;model&gt;/&lt;version&gt;" takes a posted SavedModel zip as that version.
         /// </summary>
-        sealed class Server : IDisposable
+        static WebServer Server()
         {
-            readonly HttpListener http = new HttpListener();
-            public readonly int Port = FreePort();
-            public readonly ConcurrentQueue<(string Path, byte[] Body)> Posts = new ConcurrentQueue<(string, byte[])>();
-            readonly List<int> versions = new List<int> { 1, 2 };
-
-            public Server()
-            {
-                http.Prefixes.Add("http://127.0.0.1:" + Port + "/");
-                http.Start();
-                Task.Run(async () =>
-                {
-                    while (http.IsListening)
-                    {
-                        var c = await http.GetContextAsync();
-                        var body = new MemoryStream();
-                        c.Request.InputStream.CopyTo(body);
-                        string path = Uri.UnescapeDataString(c.Request.Url.AbsolutePath);
-                        if (c.Request.HttpMethod == "POST") Posts.Enqueue((path, body.ToArray()));
-                        string reply = Reply(path);
-                        c.Response.StatusCode = reply == null ? 404 : 200;
-                        c.Response.OutputStream.Write(Encoding.UTF8.GetBytes(reply ?? ""), 0, Encoding.UTF8.GetByteCount(reply ?? ""));
-                        c.Response.Close();
-                    }
-                });
-            }
-
+            var versions = new List<int> { 1, 2 };
             string Reply(string path)
             {
                 switch (path)
@@ -66,12 +39,14 @@ namespace Tests.JobsO
                     default: return null;
                 }
             }
-
-            public void Dispose() => http.Close();
+            return new WebServer((path, q) => (null, Reply(path) is string r ? Encoding.UTF8.GetBytes(r) : null));
         }
 
+        /// <summary>What was posted to the server: path and body.</summary>
+        static (string Path, byte[] Body)[] Posts(WebServer server) => server.Asked.Where(a => a.Method == "POST").Select(a => (a.Path, a.Body)).ToArray();
+
         /// <summary>The server picked in the connect dialog (protocol NaviSuiteDeepLearning); its model Fish once listed.</summary>
-        static DeepLearningModel ConnectFish(Server server)
+        static DeepLearningModel ConnectFish(WebServer server)
         {
             Connect(server.Port, "NaviSuiteDeepLearning", "Fish server");
             return W.Until(() => DM.getSelectables<DeepLearningConnection>().FirstOrDefault(c => c.Ready && c.Address.Port == server.Port)?.GetChild("Fish"));
@@ -84,7 +59,7 @@ namespace Tests.JobsO
                // tree gets one from an inference on a pixel; its context item infers on the image file picked and shows the labels.
         public void TheServersModelsAreListedAndInferOnAnImageFile()
         {
-            using (var server = new Server())
+            using (var server = Server())
             {
                 W.Answer();
                 var fish = ConnectFish(server);
@@ -103,7 +78,7 @@ namespace Tests.JobsO
                 W.Context(fish, "Infer classification on image file...");
                 W.FileDialog(image);
                 Assert.Equal("Fish:classification: Results:\n{\"classification\": {\"cod\": 0.75, \"haddock\": 0.25}}", W.Message("Fish:classification"));
-                var posts = server.Posts.Where(p => p.Path == "/models/fish:classification").ToList();
+                var posts = Posts(server).Where(p => p.Path == "/models/fish:classification").ToList();
                 Assert.Equal(2, posts.Count);
                 Assert.True(Holds(posts[1].Body, File.ReadAllBytes(image)));
                 Assert.Matches("name=\"?image\"?; filename=\"?image.jpg", Encoding.ASCII.GetString(posts[1].Body));
@@ -114,7 +89,7 @@ namespace Tests.JobsO
                // already has, so the code's own check makes it the next one (3), which the model shows once the server lists it.
         public void AnUploadedModelZipBecomesTheNextVersion()
         {
-            using (var server = new Server())
+            using (var server = Server())
             {
                 W.Answer();
                 var fish = ConnectFish(server);
@@ -124,7 +99,7 @@ namespace Tests.JobsO
                 W.FileDialog(zip);
                 W.Until(() => fish.VersionsAvailable.Contains(3) ? fish : null, 30);
                 Assert.Equal(new[] { 1, 2, 3 }, fish.VersionsAvailable);
-                var upload = server.Posts.Single(p => p.Path.StartsWith("/models/fish/"));
+                var upload = Posts(server).Single(p => p.Path.StartsWith("/models/fish/"));
                 Assert.Equal("/models/fish/3", upload.Path);
                 Assert.True(Holds(upload.Body, File.ReadAllBytes(zip)));
                 Assert.Matches("name=\"?model\"?; filename=\"?" + System.Text.RegularExpressions.Regex.Escape(zip), Encoding.ASCII.GetString(upload.Body));

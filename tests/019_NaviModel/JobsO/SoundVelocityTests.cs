@@ -40,20 +40,7 @@ namespace Tests.JobsO
             double e0 = Tests.JobsB.Job.E0, n0 = Tests.JobsB.Job.N0;
             W.Dtm("svt", Tests.JobsB.Job.Xyz(Path.Combine(d, "a.xyz"), e0, n0, 8, (i, j) => 10),
                 Tests.JobsB.Job.Xyz(Path.Combine(d, "b.xyz"), e0 + 4, n0, 8, (i, j) => 12));
-            W.Answer();
-            W.Form.BeginInvoke(new Action(() => DM.OnLogWindowUserCommand("svtoolbox")));
-            for (int k = 0; k < 2; k++) // the survey, then its blocks
-            {
-                var list = W.Until(() => Application.OpenForms.OfType<ListSelectWindow>().FirstOrDefault(f => f.Visible));
-                W.Do(() =>
-                {
-                    foreach (ListViewItem i in list.getListSelectControl().listView1.Items)
-                        i.Checked = i.Text == "svt" || i.Text.EndsWith(".xyz");
-                    ((Button)list.AcceptButton).PerformClick();
-                });
-                W.Wait(() => !list.Visible);
-            }
-            var toolbox = W.Until(() => DM.getSelectable<SVToolboxManagerUI>());
+            var toolbox = Toolbox("svt");
             var finder = (OverlapFinder)typeof(SVToolboxManagerUI).GetField("_overlapFinder", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(toolbox);
             W.Until(() => finder.OverlapItemsCount == 2 ? finder : null, 120);
             Assert.Equal(new[] { "a.xyz", "b.xyz" }, finder.OverlapItemList.Select(o => o.Label).OrderBy(l => l));

@@ -3,8 +3,10 @@ using System.Linq;
 using System.Net;
 using System.Windows.Forms;
 using System.Net.Sockets;
+using Alvetro.Utils;
 using Alvetro.Utils.AlvetroIO;
 using NaviModel;
+using NaviModel.SVToolbox;
 using SelroNor;
 using Xunit;
 using static Tests.NaviModelProgram.MainWindow;
@@ -13,7 +15,7 @@ namespace Tests.JobsO
 {
     /// <summary>
     /// Steps of the J58/J61/N67/O68 job tests beside the main window's own: a free port on 127.0.0.1 for a peer the
-    /// test serves, and a peer of that port picked in the program's connect dialog.
+    /// test serves, a peer of that port picked in the program's connect dialog, and the SV toolbox on a survey.
     /// </summary>
     static class Steps
     {
@@ -39,6 +41,25 @@ namespace Tests.JobsO
             pkt.keyVal["PROTOCOL"] = protocol;
             pkt.keyVal["NAME"] = name;
             W.Do(() => DM.GetManager<EOnline>(true).ConnectToServer(new AlvetroOnline.searchResult(new IPEndPoint(IPAddress.Loopback, port), pkt)));
+        }
+
+        /// <summary>"svtoolbox", its two lists (the survey, then its blocks) answered with the named survey and its .xyz blocks; the toolbox.</summary>
+        public static SVToolboxManagerUI Toolbox(string survey)
+        {
+            W.Answer();
+            W.Form.BeginInvoke(new Action(() => DM.OnLogWindowUserCommand("svtoolbox")));
+            for (int k = 0; k < 2; k++)
+            {
+                var list = W.Until(() => Application.OpenForms.OfType<ListSelectWindow>().FirstOrDefault(f => f.Visible));
+                W.Do(() =>
+                {
+                    foreach (ListViewItem i in list.getListSelectControl().listView1.Items)
+                        i.Checked = i.Text == survey || i.Text.EndsWith(".xyz");
+                    ((Button)list.AcceptButton).PerformClick();
+                });
+                W.Wait(() => !list.Visible);
+            }
+            return W.Until(() => DM.getSelectable<SVToolboxManagerUI>());
         }
     }
 }

@@ -1,13 +1,11 @@
 using System;
-using System.Collections.Concurrent;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Text;
-using System.Threading.Tasks;
 using NaviModel.DeepLearning;
+using Tests.NaviModelProgram;
 using Newtonsoft.Json;
 using Xunit;
 using static Tests.NaviModelProgram.MainWindow;
@@ -23,33 +21,15 @@ namespace Tests.JobsP3
                // pipeline tracking refuses a project without a track (its own check).
         public void SegmentationAndTrackingInferOnThePickedImage()
         {
-            var http = new HttpListener();
-            int port = Tests.JobsO.Steps.FreePort();
-            var posts = new ConcurrentQueue<(string Path, byte[] Body)>();
             byte[] png = Encoding.ASCII.GetBytes("\u0089PNG\r\n\u001a\n mask");
             const string tracking = "{\"tracking\": {\"pipeline\": [[0.25, 0.5], [0.75, 0.5]]}}";
-            http.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            http.Start();
-            Task.Run(async () =>
+            using (var http = new WebServer((path, q) => (null, path == "/models" ? Encoding.UTF8.GetBytes("[\"models/pipe\"]")
+                : path == "/models/pipe" ? Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { Name = "Pipe", Signatures = new[] { "segmentation", "tracking" }, ClassTree = "{}" }))
+                : path == "/models/pipe:tracking" ? Encoding.UTF8.GetBytes(tracking)
+                : path == "/models/pipe:segmentation" ? png : null)))
             {
-                while (http.IsListening)
-                {
-                    var c = await http.GetContextAsync();
-                    var body = new MemoryStream();
-                    c.Request.InputStream.CopyTo(body);
-                    string path = Uri.UnescapeDataString(c.Request.Url.AbsolutePath);
-                    if (c.Request.HttpMethod == "POST") posts.Enqueue((path, body.ToArray()));
-                    byte[] reply = path == "/models" ? Encoding.UTF8.GetBytes("[\"models/pipe\"]")
-                        : path == "/models/pipe" ? Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { Name = "Pipe", Signatures = new[] { "segmentation", "tracking" }, ClassTree = "{}" }))
-                        : path == "/models/pipe:tracking" ? Encoding.UTF8.GetBytes(tracking)
-                        : path == "/models/pipe:segmentation" ? png : null;
-                    c.Response.StatusCode = reply == null ? 404 : 200;
-                    c.Response.OutputStream.Write(reply ?? new byte[0], 0, reply?.Length ?? 0);
-                    c.Response.Close();
-                }
-            });
-            using (http)
-            {
+                int port = http.Port;
+                var posts = http.Asked.Where(a => a.Method == "POST");
                 W.Answer();
                 Tests.JobsO.Steps.Connect(port, "NaviSuiteDeepLearning", "Pipe server");
                 var pipe = W.Until(() => DM.getSelectables<DeepLearningConnection>().FirstOrDefault(c => c.Ready && c.Address.Port == port)?.GetChild("Pipe"));

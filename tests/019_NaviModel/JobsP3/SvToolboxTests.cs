@@ -21,20 +21,7 @@ namespace Tests.JobsP3
         public void FindOverlapsGivesTheAreaWhereTwoCrossingLinesOverlap()
         {
             W.Dtm("ovl", Tests.JobsC.Steps.Xyz("p", 0, 8, 2, (i, j) => 20), Tests.JobsC.Steps.Xyz("q", 4, 2, 8, (i, j) => 21));
-            W.Answer();
-            W.Form.BeginInvoke(new Action(() => DM.OnLogWindowUserCommand("svtoolbox")));
-            for (int k = 0; k < 2; k++) // the survey, then its blocks
-            {
-                var list = W.Until(() => Application.OpenForms.OfType<ListSelectWindow>().FirstOrDefault(f => f.Visible));
-                W.Do(() =>
-                {
-                    foreach (ListViewItem i in list.getListSelectControl().listView1.Items)
-                        i.Checked = i.Text == "ovl" || i.Text.EndsWith(".xyz");
-                    ((Button)list.AcceptButton).PerformClick();
-                });
-                W.Wait(() => !list.Visible);
-            }
-            var toolbox = W.Until(() => DM.getSelectable<SVToolboxManagerUI>());
+            var toolbox = Tests.JobsO.Steps.Toolbox("ovl");
             Func<bool> computing = () => P2.Field<bool>(toolbox, "IsComputing");
             var finder = W.Until(() => computing() ? null : P2.Field<OverlapFinder>(toolbox, "_overlapFinder"), 120);
             Assert.Equal(2, finder.OverlapItemsCount);
