@@ -15,12 +15,6 @@ namespace Tests.JobsI
     // `simulator` runs to the live-data loggers, which the licence's feature table (RealtimeData) refuses.
     public class RovTests
     {
-        static object Simulator()
-        {
-            W.Command("rovsim");
-            return Nodes("Simulator").Single();
-        }
-
         static double[] Pose(object sim)
         {
             var st = Get(sim, "status");

@@ -59,6 +59,21 @@ namespace Tests.JobsK
             return (rov, refused);
         }
 
+        /// <summary>
+        /// The ROV Simulator as the log command `rovsim` makes it, once its loop has run (its depth a number). The simulator
+        /// first ends its visualiser processes, reading every process's name: one that ends meanwhile (this machine runs
+        /// many) throws there, and the command is typed again.
+        /// </summary>
+        public static object Simulator()
+        {
+            for (int i = 0; Nodes("Simulator").Length == 0; i++)
+                try { W.Command("rovsim"); } catch (Exception e) when (i < 3 && e.GetBaseException() is InvalidOperationException) { }
+            var sim = Nodes("Simulator").Single();
+            var status = Get(sim, "status");
+            W.Wait(() => !double.IsNaN(Convert.ToDouble(Get(status, "PressureDepth"))), 10);
+            return sim;
+        }
+
         /// <summary>Deletes the vehicles of this class left in the project (a failed test's), as the tree's delete does.</summary>
         public static void Remove(string type)
         {

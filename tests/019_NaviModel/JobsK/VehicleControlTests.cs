@@ -15,15 +15,6 @@ namespace Tests.JobsK
     // I 54: vehicle control against the ROV Simulator (log command `rovsim`): the trims of the assisted-steering panel.
     public class VehicleControlTests
     {
-        static object Simulator()
-        {
-            // The simulator first ends its visualiser processes, reading every process's name: one that ends meanwhile
-            // (this machine runs many) throws there, and the command is typed again.
-            for (int i = 0; Nodes("Simulator").Length == 0; i++)
-                try { W.Command("rovsim"); } catch (Exception e) when (i < 3 && e.GetBaseException() is InvalidOperationException) { }
-            return Nodes("Simulator").Single();
-        }
-
         static double[] Pose(object status) => W.Do(() => new[] { Convert.ToDouble(Get(status, "SimulatorNorthing")), Convert.ToDouble(Get(status, "SimulatorEasting")), Convert.ToDouble(Get(status, "ROVHeading")) });
 
         [Fact]
