@@ -113,6 +113,16 @@ namespace Tests.NaviModelProgram
         public static string Dir() =>
             Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "job-" + Guid.NewGuid().ToString("N").Substring(0, 8))).FullName;
 
+        /// <summary>A free port on 127.0.0.1, for a peer the test serves or a port the program opens.</summary>
+        public static int FreePort()
+        {
+            var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
         /// <summary>The menu/toolbar key's function, as its item runs it when clicked (not waiting: it may open dialogs).</summary>
         public void Menu(string key) => Form.BeginInvoke(new Action(() => NaviModel.Workspace.Functions.GetFunction(key).Functionality(null)));
 

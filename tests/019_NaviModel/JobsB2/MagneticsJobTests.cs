@@ -14,15 +14,6 @@ namespace Tests.JobsB2
     // sensor listens on its UDP port and publishes the numeric columns of what a local sender sends as live signals.
     public class MagneticsJobTests
     {
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int p = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return p;
-        }
-
         static ENMSelectable Sensor(string ipport) => DM.getSelectables<ENMSelectable>().FirstOrDefault(s =>
             s.GetType().Name == "MagSensor" && (string)s.GetType().GetField("ipport", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(s) == ipport);
 

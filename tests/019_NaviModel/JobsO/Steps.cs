@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Windows.Forms;
-using System.Net.Sockets;
 using Alvetro.Utils;
 using Alvetro.Utils.AlvetroIO;
 using NaviModel;
@@ -14,20 +13,11 @@ using static Tests.NaviModelProgram.MainWindow;
 namespace Tests.JobsO
 {
     /// <summary>
-    /// Steps of the J58/J61/N67/O68 job tests beside the main window's own: a free port on 127.0.0.1 for a peer the
-    /// test serves, a peer of that port picked in the program's connect dialog, and the SV toolbox on a survey.
+    /// Steps of the J58/J61/N67/O68 job tests beside the main window's own: a peer on a port of 127.0.0.1 picked in the
+    /// program's connect dialog, and the SV toolbox on a survey.
     /// </summary>
     static class Steps
     {
-        public static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
         /// <summary>
         /// Clicks a tree node's context item as MainWindow.Context does, but waiting on the window's thread, so that what the
         /// item raises comes back here (Mono keeps what a BeginInvoke'd call raises to itself).
