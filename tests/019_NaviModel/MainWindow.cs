@@ -5,8 +5,10 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Alvetro.DBIO;
 using Alvetro.Utils;
 using NaviModel;
+using NaviModel.ActionItems;
 using NaviModel.ProjectStyles;
 using SelroNor;
 
@@ -66,8 +68,8 @@ namespace Tests.NaviModelProgram
                     Form.Load += (s, e) =>
                     {
                         WindowPosition.load(Form);
-                        if ((bool)Call("CreateDataModel", Program.startupProject))
-                            Call("InitializeViews");
+                        if ((bool)Run("CreateDataModel", Program.startupProject))
+                            Run("InitializeViews");
                     };
                     Form.Shown += (s, e) => shown.Set();
                     Application.Run(Form);
@@ -87,7 +89,7 @@ namespace Tests.NaviModelProgram
                 throw new Exception("the main window failed to open: " + string.Join("; ", Messages), Failure);
         }
 
-        object Call(string method, params object[] args) =>
+        object Run(string method, params object[] args) =>
             typeof(MainForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form, args);
 
         /// <summary>Runs f on the window's thread.</summary>
@@ -95,14 +97,31 @@ namespace Tests.NaviModelProgram
 
         public void Do(Action a) => Form.Invoke(a);
 
+        /// <summary>The window, checked to have raised nothing unhandled on its thread so far.</summary>
+        public static MainWindow Checked
+        {
+            get { Xunit.Assert.Null(W.Failure); return W; }
+        }
+
         // The steps that job tests share: a folder for their input, the program's entries as a user reaches them
-        // (a menu function, a log-window command, a drop, a tree node's context item), message boxes answered by a
-        // button's label, and polling for what the program's threads, timers and dialogs bring.
+        // (a menu function, a log-window command, a drop, a tree node's context item or its hidden action), a method
+        // called by reflection, message boxes answered by a button's label, forms filled, a terrain model made by a
+        // drop, and polling for what the program's threads, timers and dialogs bring.
 
         public static DataModel DM => GlobalSingleton.DataModel;
 
         public static string Dir() =>
             Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "job-" + Guid.NewGuid().ToString("N").Substring(0, 8))).FullName;
+
+        /// <summary>A free port on 127.0.0.1, for a peer the test serves or a port the program opens.</summary>
+        public static int FreePort()
+        {
+            var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
 
         /// <summary>The menu/toolbar key's function, as its item runs it when clicked (not waiting: it may open dialogs).</summary>
         public void Menu(string key) => Form.BeginInvoke(new Action(() => NaviModel.Workspace.Functions.GetFunction(key).Functionality(null)));
@@ -114,7 +133,10 @@ namespace Tests.NaviModelProgram
         public void Drop(params string[] files) => Form.BeginInvoke(new Action(() => DM.OnDragDrop(files, false)));
 
         /// <summary>Clicks a tree node's context-menu item (its path through sub-menus) in the menu the project tree makes for it, not waiting.</summary>
-        public void Context(ESelectable node, params string[] path) => Form.BeginInvoke(new Action(() =>
+        public void Context(ESelectable node, params string[] path) => Form.BeginInvoke(new Action(() => ContextItem(node, path).PerformClick()));
+
+        /// <summary>A tree node's context-menu item (its path through sub-menus) in the menu the project tree makes for it (on the window's thread).</summary>
+        public ToolStripMenuItem ContextItem(ESelectable node, params string[] path)
         {
             var menu = (ContextMenuStrip)typeof(TreeViewStrategy).GetMethod("ContextMenuFor", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form._TreeForm.Tree, new object[] { node });
             var items = menu.Items;
@@ -124,8 +146,32 @@ namespace Tests.NaviModelProgram
                 m = items.OfType<ToolStripMenuItem>().First(i => i.Text == p);
                 items = m.DropDownItems;
             }
-            m.PerformClick();
-        }));
+            return m;
+        }
+
+        /// <summary>A node's action item as the tree's menu or its view builds it (its own, header and foot actions), also where a
+        /// feature check hides it: by the names of its collections, then its own (found anywhere below them).</summary>
+        public ActionItem Action(ENMSelectable node, params string[] path) => Do(() =>
+        {
+            var ac = new ActionCollection("");
+            node.GetActions(ac);
+            if (node is NaviModel.MissionPlan.IHeaderActions h) { h.GetHeaderActions(ac); h.GetFootActions(ac); }
+            foreach (var name in path.Take(path.Length - 1))
+                ac = ac.Items.OfType<ActionCollection>().First(c => c.Name == name);
+            IEnumerable<IActionItem> Items(ActionCollection c) => c.Items.SelectMany(i => i is ActionCollection s ? Items(s) : new[] { i });
+            return Items(ac).OfType<ActionItem>().First(i => i.Name == path.Last());
+        });
+
+        /// <summary>Runs the action item as its menu item does, not waiting (it may open dialogs).</summary>
+        public void Click(ActionItem a) => Form.BeginInvoke(a.OnClick);
+
+        /// <summary>Calls the object's method (a Type's static one), public or not, by its name and argument count, on the window's thread.</summary>
+        public static object Call(object o, string method, params object[] args)
+        {
+            var m = (o as Type ?? o.GetType()).GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
+                .First(x => x.Name == method && x.GetParameters().Length == args.Length && !x.IsGenericMethod);
+            return W.Do(() => m.Invoke(o is Type ? null : o, args));
+        }
 
         int mark;
 
@@ -214,6 +260,32 @@ namespace Tests.NaviModelProgram
                 .First(p => p.DisplayName == label || p.DisplayName.StartsWith(label + " ["));
             row.SetValue(dgc, value is string text && row.PropertyType != typeof(string) ? row.Converter.ConvertFromInvariantString(text) : value);
         });
+
+        /// <summary>The new terrain model window (IndexDTMWindow), once it shows: its name (null: the one offered) and cell size typed, then OK.</summary>
+        public IndexDTMWindow NewModel(string name, string cell)
+        {
+            var f = Dialog<IndexDTMWindow>();
+            Do(() =>
+            {
+                if (name != null) f.Controls.Find("NameTextBox", true)[0].Text = name;
+                f.Controls.Find("CellSize_TextBox", true)[0].Text = cell;
+                ((Button)f.AcceptButton).PerformClick();
+            });
+            return f;
+        }
+
+        /// <summary>The terrain model whose database is named name, once it holds this many files.</summary>
+        public DBSurvey Model(string name, int files) => Until(() => DM.GetSurveyManager(true).getSelectables<DBSurvey>().FirstOrDefault(s =>
+            Path.GetFileNameWithoutExtension(s.tree?.db?.FileName ?? "") == name && s.getSelectables<DBSurveyFile>().Count == files), 180);
+
+        /// <summary>Drops the files and takes "Create DTM": one new model of 1 m cells named name, once it holds them.</summary>
+        public DBSurvey Dtm(string name, params string[] files)
+        {
+            Answer("Create DTM", "Just one model", "No, create a new model");
+            Drop(files);
+            NewModel(name, "1");
+            return Model(name, files.Length);
+        }
 
         /// <summary>What the log window shows.</summary>
         public string Log() => Do(() => Form._LogWindow.Controls.OfType<RichTextBox>().First().Text);

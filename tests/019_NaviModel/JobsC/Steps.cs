@@ -13,9 +13,8 @@ using static Tests.NaviModelProgram.MainWindow;
 namespace Tests.JobsC
 {
     /// <summary>
-    /// Steps of the C job tests beside the main window's own: survey files on a 1 m grid, a terrain model made from them
-    /// by a drop ("Create DTM"), a boundary line dropped as a GPX track, a save dialog answered, and a call into a method
-    /// the program runs after a check or a click (by reflection where it is not public).
+    /// Steps of the C job tests beside the main window's own: survey files on a 1 m grid, a boundary line dropped as a
+    /// GPX track, and a method the program runs after a check or a click started (by reflection where it is not public).
     /// </summary>
     static class Steps
     {
@@ -38,22 +37,6 @@ namespace Tests.JobsC
             return fn;
         }
 
-        /// <summary>Drops the files, takes "Create DTM" (one new model of 1 m cells, named name), waits until it holds them.</summary>
-        public static DBSurvey Dtm(string name, params string[] files)
-        {
-            W.Answer("Create DTM", "Just one model", "No, create a new model");
-            W.Drop(files);
-            var f = W.Dialog<IndexDTMWindow>();
-            W.Do(() =>
-            {
-                f.Controls.Find("NameTextBox", true)[0].Text = name;
-                f.Controls.Find("CellSize_TextBox", true)[0].Text = "1";
-                ((Button)f.AcceptButton).PerformClick();
-            });
-            return W.Until(() => DM.GetSurveyManager(true).getSelectables<DBSurvey>().FirstOrDefault(s =>
-                Path.GetFileNameWithoutExtension(s.tree?.db?.FileName ?? "") == name && s.getSelectables<DBSurveyFile>().Count == files.Length), 180);
-        }
-
         /// <summary>A GPX track through the (E0 + e, N0 + n) points, dropped; the line the program makes of it.</summary>
         public static EDigitizedLine Line(string name, params (double e, double n)[] points)
         {
@@ -67,15 +50,6 @@ namespace Tests.JobsC
             File.WriteAllText(fn, s + "</trkseg>\n</trk>\n</gpx>\n");
             W.Drop(fn);
             return W.Until(() => DM.getSelectables<EDigitizedLine>().FirstOrDefault(l => l.EModel.Name == name));
-        }
-
-        /// <summary>Calls the (non-public) method of the object (a Type for a static one) on the window's thread.</summary>
-        public static object Call(object o, string method, params object[] args)
-        {
-            var t = o as Type ?? o.GetType();
-            var m = t.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
-                .First(x => x.Name == method && x.GetParameters().Length == args.Length);
-            return W.Do(() => m.Invoke(o is Type ? null : o, args));
         }
 
         /// <summary>Starts the (non-public) method of the object on the window's thread, not waiting (it may open dialogs).</summary>

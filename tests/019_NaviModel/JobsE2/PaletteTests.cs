@@ -14,7 +14,7 @@ namespace Tests.JobsE2
         [Fact]
         public void DroppedPalettesAreOfferedAndThePickedOneColoursTheTerrainModel()
         {
-            var w = Steps.W;
+            var w = MainWindow.Checked;
             string dir = MainWindow.Dir();
             var palettes = new[] { ("E2 Shallows", new[] { (10, 20, 30), (40, 50, 60), (70, 80, 90) }), ("E2 Deeps", new[] { (255, 0, 0), (0, 255, 0), (0, 0, 255), (255, 255, 255) }) };
             var files = palettes.Select(p => Path.Combine(dir, p.Item1 + ".pal")).ToArray();
@@ -25,7 +25,7 @@ namespace Tests.JobsE2
             string projectPalettes = w.Do(() => MainWindow.DM.ProjectStyle.getPalettesDir());
             Assert.True(w.Wait(() => files.All(f => File.Exists(Path.Combine(projectPalettes, Path.GetFileName(f))))), string.Join(" / ", w.Recent));
 
-            var dtm = Tests.JobsC.Steps.Dtm("E2 palette", Tests.JobsC.Steps.Xyz("E2 palette", 200, 4, 4, (i, j) => 5 + i));
+            var dtm = w.Dtm("E2 palette", Tests.JobsC.Steps.Xyz("E2 palette", 200, 4, 4, (i, j) => 5 + i));
             foreach (var (name, colours) in palettes)
             {
                 w.Do(() => MainWindow.DM.Select(dtm));

@@ -5,6 +5,7 @@ using NaviModel.ROV_Protocols.Joystick_Information;
 using SharpDX.DirectInput;
 using Xunit;
 using static Tests.JobsI.Job;
+using static Tests.JobsK.Steps;
 using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsI
@@ -14,12 +15,6 @@ namespace Tests.JobsI
     // `simulator` runs to the live-data loggers, which the licence's feature table (RealtimeData) refuses.
     public class RovTests
     {
-        static object Simulator()
-        {
-            W.Command("rovsim");
-            return Nodes("Simulator").Single();
-        }
-
         static double[] Pose(object sim)
         {
             var st = Get(sim, "status");

@@ -9,18 +9,17 @@ using System.Threading;
 using NaviModel;
 using SelroNor;
 using Tests.NaviModelProgram;
+using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsK
 {
-    /// <summary>Shared steps of the K job tests: the window, nodes by class name, members by name.</summary>
+    /// <summary>Shared steps of the I/K job tests beside the window's own: nodes by class name, members by name, vehicles.</summary>
     static class Steps
     {
         const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 
-        public static MainWindow W => MainWindow.Instance;
-
         public static ENMSelectable[] Nodes(string type) =>
-            W.Do(() => MainWindow.DM.getSelectables<ENMSelectable>().Where(s => s.GetType().Name == type).ToArray());
+            W.Do(() => DM.getSelectables<ENMSelectable>().Where(s => s.GetType().Name == type).ToArray());
 
         /// <summary>A field or property by name, of o or of its base classes (of the type, when o is a Type).</summary>
         public static object Get(object o, string name)
@@ -45,13 +44,6 @@ namespace Tests.JobsK
             throw new MissingMemberException(o.GetType().Name, name);
         }
 
-        public static object Call(object o, string name, params object[] args)
-        {
-            var t = o as Type ?? o.GetType();
-            var m = t.GetMethods(All).First(x => x.Name == name && x.GetParameters().Length == args.Length && !x.IsGenericMethod);
-            return m.Invoke(o is Type ? null : o, args);
-        }
-
         /// <summary>
         /// A vehicle made as its wizard makes it (ROVController: the project's manager of that class, its setup, then its
         /// components), but without the wizard's docked tool panels: under Mono/Xvfb the auto-hide panels now and then
@@ -65,6 +57,21 @@ namespace Tests.JobsK
             Exception refused = null;
             try { W.Do(() => Call(rov, "InitializeSetup")); } catch (Exception e) { refused = e.GetBaseException(); }
             return (rov, refused);
+        }
+
+        /// <summary>
+        /// The ROV Simulator as the log command `rovsim` makes it, once its loop has run (its depth a number). The simulator
+        /// first ends its visualiser processes, reading every process's name: one that ends meanwhile (this machine runs
+        /// many) throws there, and the command is typed again.
+        /// </summary>
+        public static object Simulator()
+        {
+            for (int i = 0; Nodes("Simulator").Length == 0; i++)
+                try { W.Command("rovsim"); } catch (Exception e) when (i < 3 && e.GetBaseException() is InvalidOperationException) { }
+            var sim = Nodes("Simulator").Single();
+            var status = Get(sim, "status");
+            W.Wait(() => !double.IsNaN(Convert.ToDouble(Get(status, "PressureDepth"))), 10);
+            return sim;
         }
 
         /// <summary>Deletes the vehicles of this class left in the project (a failed test's), as the tree's delete does.</summary>
