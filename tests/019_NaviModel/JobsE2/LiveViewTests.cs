@@ -114,7 +114,12 @@ namespace Tests.JobsE2
         {
             var w = MainWindow.Checked;
             var list = w.Dialog<ListSelectWindow>();
-            Func<ListViewItem[]> rows = () => w.Do(() => list.getListSelectControl().listView1.Items.Cast<ListViewItem>()
+            // A list may open with a search filter (the left/right indicator's is "DOL"), which it applies on its next tick:
+            // the window's Clear button clears it, and the rows are taken once the list is filled (fillIndex -1) for that.
+            w.Do(() => MainWindow.Click(list, "Clear"));
+            var control = list.getListSelectControl();
+            Func<ListViewItem[]> rows = () => w.Do(() => (int)typeof(ListSelectControl).GetField("fillIndex", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(control) != -1
+                ? new ListViewItem[0] : control.listView1.Items.Cast<ListViewItem>()
                 .Where(i => i.SubItems[0].Text == provider.GetLabel() && names.Contains(i.SubItems[1].Text)).ToArray());
             Assert.True(w.Wait(() => rows().Length == names.Length));
             w.Do(() =>
