@@ -14,7 +14,7 @@ namespace NaviModel
         /// </summary>
         private void drawCutLineOnTerrain( GLParameters glp )
         {
-            if( !m_bDrawCutLine || profile == null )
+            if( !m_bDrawCutLine || profile?.segments == null )
                 return;
 
             var target = glp.Camera.TargetENZ_cm;
@@ -51,7 +51,7 @@ namespace NaviModel
         /// </summary>
         private void draw3DProfile( GLParameters glp )
         {
-            if( !m_bDrawProfilePlane || profile == null || profile.segments.Count == 0 )
+            if( !m_bDrawProfilePlane || profile?.segments == null || profile.segments.Count == 0 )
                 return;
 
             var target = glp.Camera.TargetENZ_cm;

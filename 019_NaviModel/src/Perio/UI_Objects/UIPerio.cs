@@ -28,6 +28,8 @@ namespace NaviModel.Perio.UI_Objects
 
         private readonly ClusterManager clusterManager;
         private PerioManager perioManager;
+        // Set once the constructor has stored the cluster manager, which may call BecomeActive from its worker first.
+        private readonly System.Threading.ManualResetEventSlim constructed = new System.Threading.ManualResetEventSlim();
 
         public UIPerio()
         {
@@ -39,6 +41,7 @@ namespace NaviModel.Perio.UI_Objects
             // The flag is set by the presence of a marker file in the program data Config folder,
             // not by its contents.
             NewVersion = File.Exists(Path.Combine(EUtil.GetProgramDataFolder(), "Config\\", "NewVersion.txt"));
+            constructed.Set();
         }
 
         /// <summary>
@@ -164,6 +167,7 @@ namespace NaviModel.Perio.UI_Objects
         {
             // A new manager is built on every activation, replacing any earlier one without
             // disposing it.
+            constructed.Wait();
             perioManager = new PerioManager(this, clusterManager);
 
             if (config == null)
