@@ -2114,7 +2114,6 @@ namespace NaviModel
                EVector3D start, end;
                if (pl != null && pl.Count >= 2)
                {
-                    visible = true;
                     start = pl.First();
                     end = pl.Last();
                     var diff = end - start;

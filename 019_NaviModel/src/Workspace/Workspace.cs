@@ -342,9 +342,8 @@ namespace NaviModel.Workspace
         {
             get
             {
-                // The last segment of the folder path is the workspace name. Backslash is assumed
-                // as the separator.
-                return Folder.FullName.Split('\\').Last();
+                // The folder's name is the workspace name.
+                return Folder.Name;
             }
         }
 
