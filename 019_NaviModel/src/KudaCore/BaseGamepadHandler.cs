@@ -154,6 +154,7 @@ namespace NaviModel.KudaCore
             gamepad.OnButtonPressed += Gamepad_OnButtonPressed;
             gamepad.OnButtonReleased += Gamepad_OnButtonReleased;
             gamepad.OnGamepadError += Gamepad_OnGamepadError;
+            gamepad.OnConnectionChanged += Gamepad_OnConnectionChanged;
         }
 
         private void UnsubscribeGamepadEvents()
@@ -166,7 +167,10 @@ namespace NaviModel.KudaCore
             gamepad.OnButtonPressed -= Gamepad_OnButtonPressed;
             gamepad.OnButtonReleased -= Gamepad_OnButtonReleased;
             gamepad.OnGamepadError -= Gamepad_OnGamepadError;
+            gamepad.OnConnectionChanged -= Gamepad_OnConnectionChanged;
         }
+
+        private void Gamepad_OnConnectionChanged(object sender, ConnectionChangedEventArgs args) => Connected = args.Connected;
         /// <summary>
         /// Returns false with 0 when the DOF has no mapped axis. An unhandled axis type returns
         /// true with 0.
