@@ -7,7 +7,7 @@ namespace Alvetro.Common.MGeometry
 {
     /// <summary>
     /// Mutable 3D vector of doubles, a reference type like EVector2D: arithmetic operators return
-    /// new instances, while set, Add, Sub, Scale and Multiply change this one. Also used as an RGB
+    /// new instances, while set, Add, Sub, Scale, Multiply and normalize change this one. Also used as an RGB
     /// colour with components in 0..255.
     /// </summary>
     [Serializable]
@@ -495,12 +495,13 @@ namespace Alvetro.Common.MGeometry
         }
 
         /// <summary>
-        /// A zero-length vector gives infinite or NaN components.
+        /// Scales this vector in place to unit length and returns it, so callers may go on with the
+        /// vector or use the result. A zero-length vector gives infinite or NaN components.
         /// </summary>
         public EVector3D normalize()
         {
-            double f = 1.0 / len();
-            return new EVector3D(x * f, y * f, z * f);
+            Scale(1.0 / len());
+            return this;
         }
 
         /// <summary>
@@ -561,7 +562,7 @@ namespace Alvetro.Common.MGeometry
         /// </summary>
         public EVector3D rotate(double angle_deg, EVector3D axis)
         {
-            EVector3D k = axis.normalize();
+            EVector3D k = axis / axis.len();
             double a = -angle_deg * Math.PI / 180.0;
             double c = Math.Cos(a);
             double s = Math.Sin(a);

@@ -312,7 +312,7 @@ namespace NaviModel.Lidar
                 return maxAngle_deg;
             }
 
-            var centerDir = center_m.normalize();
+            var centerDir = new EVector3D(center_m).normalize();
             var normal = (direction - centerDir * (direction * centerDir)) / direction.z;
             var xAxis = new EVector3D(0, 0, 1);
             var normal2 = xAxis - centerDir * (xAxis * centerDir);

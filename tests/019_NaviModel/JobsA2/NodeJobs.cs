@@ -50,6 +50,23 @@ namespace Tests.JobsA2
             Assert.Equal("Info - " + w.Do(() => a.GetLabel()), w.Do(() => info.Text));
         }
 
+        // Info window on the 3D view's node: its CamZ rows are the view direction, the unit vector from the eye to the
+        // target that its rows list (metres).
+        [Fact]
+        public void A8_The3DViewsInfoWindowShowsItsViewDirectionAsAUnitVector()
+        {
+            var w = MainWindow.Instance;
+            var node = w.Do(() => MainWindow.DM.getSelectables<NM3DViewNode>().First());
+            w.Context(node, "Info window");
+            var info = w.Until(() => w.Form.DockPanel.Contents.OfType<NMInfoWindow>().FirstOrDefault(x => x.getOwner() == node));
+            Alvetro.Common.MGeometry.EVector3D Rows(string group) => w.Do(() => new Alvetro.Common.MGeometry.EVector3D(MainWindow.All(info).OfType<ListView>().Single().Items
+                .Cast<ListViewItem>().Where(i => i.Group.Header == group).Select(i => double.Parse(i.SubItems[1].Text.Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture)).ToArray()));
+            var view = Rows("Target Position") - Rows("Eye Position");
+            var camZ = Rows("CamZ");
+            Assert.Equal(1, camZ.Length, 4);
+            Assert.True(camZ.Distance(view / view.Length) < 1e-3, camZ + " / " + view);
+        }
+
         // Export custom on the lines' manager: both lines' nodes, one file each, as LAS (the form's first format), in
         // the project's Export folder; each header counts the line's points and spans its eastings.
         [Fact]
