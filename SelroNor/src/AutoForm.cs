@@ -46,14 +46,16 @@ namespace SelroNor
         /// </summary>
         /// <remarks>
         /// result_width (when given) is the form's width; height (when given) its height; resizeable lets the
-        /// user size it, pixelMaxHeight (when given) replaces tabHeight; bOkCancel false or dialog false leave
-        /// out the button row (as ShowDialogNoOkCancel does); optionWidth is the least width of the captions. Edits always reach the host as
+        /// user size it, pixelMaxHeight (when given) replaces tabHeight; bOkCancel false leaves OK alone in the
+        /// button row; dialog false leaves out the button row (as ShowDialogNoOkCancel does); optionWidth is the least width of the captions. Edits always reach the host as
         /// they are made, so asIChangeNotify and storeWhenOk have nothing more to do.
         /// </remarks>
         public AutoForm(Host host, string caption, int width = 400, bool okDialog = false, AutoControl.ACSkin skin = null, string hostName = null, int tabHeight = 700,
             int result_width = 0, bool asIChangeNotify = false, bool resizeable = true, int pixelMaxHeight = 0, bool bOkCancel = true, int optionWidth = 0, bool storeWhenOk = true, int height = 0, bool dialog = true)
-            : this(host, caption, result_width > 0 ? result_width : width, !bOkCancel || !dialog, skin, hostName, pixelMaxHeight > 0 ? pixelMaxHeight : tabHeight)
+            : this(host, caption, result_width > 0 ? result_width : width, !dialog, skin, hostName, pixelMaxHeight > 0 ? pixelMaxHeight : tabHeight)
         {
+            if (!bOkCancel)
+                SetButtons(new[] { "OK" }, new[] { DialogResult.OK });
             content.captionWidth = optionWidth;
             if (height > 0)
                 ClientSize = new Size(ClientSize.Width, height);

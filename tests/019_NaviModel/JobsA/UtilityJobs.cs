@@ -20,7 +20,8 @@ namespace Tests.JobsA
             File.WriteAllText(f2, "4 5 6\n7 8 9\n10 11 12\n13 14 15\n");
             W.Do(() => { Recent.setString("TextFileComparerFile1", f1); Recent.setString("TextFileComparerFile2", f2); });
             W.Menu("TextFileComparer");
-            Ok<SelroNor.AutoForm>();
+            var f = W.Settings("Text File Comparer");
+            W.Do(() => Click(f, "OK"));
             Assert.StartsWith("Text File Comparer: 1 lines only in file 1\n2 lines only in file 2\n2 lines in both files", W.Message("Text File Comparer"));
         }
 

@@ -68,6 +68,21 @@ namespace Tests.JobsD3
             return gavia = Steps.Track("Gavia");
         }
 
+        // The SBD splitter (Tools) with a track: its form's OK starts the split with the file typed there; with no line in
+        // the project as its boundary, it stops there and says so.
+        [Fact]
+        public void TheSbdSplittersOkStartsTheSplitWithItsFile()
+        {
+            GaviaTrack();
+            var w = MainWindow.Instance;
+            w.Answer();
+            string sbd = Steps.File("Dive.sbd", "");
+            w.Menu("SBDSplitter");
+            w.Fill("SBD Splitter", ("SBD File or Folder", sbd));
+            Assert.Equal("No Boundary: You must select a boundary to split sbd", w.Message("No Boundary"));
+            Assert.Equal(sbd, Alvetro.Utils.Recent.getString("RecentSplitSBDFile", ""));
+        }
+
         [Fact]
         public void AMobulaTrackLoadsAsATrackOfItsRecords()
         {
