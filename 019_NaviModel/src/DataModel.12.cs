@@ -317,14 +317,15 @@ namespace NaviModel
             if (res.onlyin1 == 0 && res.onlyin2 == 0)
                 msg += "\n\nThe files contained same set of lines";
 
-            // The message points the user to c:\temp, which is also the folder opened below.
-            msg += "\n\nResult in c:\\temp";
+            // The three files are written beside file 1, the folder named here and opened below.
+            string folder = Path.GetDirectoryName(Path.GetFullPath(tfc_set.f1));
+            msg += "\n\nResult in " + folder;
 
             // Answer 0 is OK. Any other answer opens the folder.
             if (EMessageBox.Show(msg, "Text File Comparer", "OK|Open Folder{folder}") == 0)
                 return;
 
-            EUtil.OpenFolder(@"c:\temp");
+            EUtil.OpenFolder(folder);
         }
 
         internal void onSbdSplitter()

@@ -195,13 +195,23 @@ namespace Alvetro.Utils
             return Directory.GetFiles(dir, pattern, SearchOption.AllDirectories).ToList();
         }
 
-        /// <summary>Lines only in the first file, only in the second, and in both (as sets of lines); null if one can't be read.</summary>
+        /// <summary>
+        /// Lines only in the first file, only in the second, and in both (as sets of lines, in their files' order), written
+        /// beside the first file as name.onlyin1.ext, name.onlyin2.ext and name.inboth.ext; null if one can't be read.
+        /// </summary>
         public static FileCompareResult compareAndSeperateXyzFiles(string f1, string f2)
         {
             if (!File.Exists(f1) || !File.Exists(f2)) return null;
-            var a = new HashSet<string>(File.ReadAllLines(f1).Select(l => l.Trim()).Where(l => l.Length > 0));
-            var b = new HashSet<string>(File.ReadAllLines(f2).Select(l => l.Trim()).Where(l => l.Length > 0));
-            return new FileCompareResult { onlyin1 = a.Count(l => !b.Contains(l)), onlyin2 = b.Count(l => !a.Contains(l)), inbothfiles = a.Count(b.Contains) };
+            var a = File.ReadAllLines(f1).Select(l => l.Trim()).Where(l => l.Length > 0).Distinct().ToList();
+            var b = File.ReadAllLines(f2).Select(l => l.Trim()).Where(l => l.Length > 0).Distinct().ToList();
+            var only1 = a.Except(b).ToList();
+            var only2 = b.Except(a).ToList();
+            var both = a.Intersect(b).ToList();
+            string stem = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(f1)), Path.GetFileNameWithoutExtension(f1)), ext = Path.GetExtension(f1);
+            File.WriteAllLines(stem + ".onlyin1" + ext, only1);
+            File.WriteAllLines(stem + ".onlyin2" + ext, only2);
+            File.WriteAllLines(stem + ".inboth" + ext, both);
+            return new FileCompareResult { onlyin1 = only1.Count, onlyin2 = only2.Count, inbothfiles = both.Count };
         }
 
         /// <summary>Every number in the text file (separated by white space, commas or semicolons).</summary>

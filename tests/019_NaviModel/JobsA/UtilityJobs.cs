@@ -11,8 +11,8 @@ namespace Tests.JobsA
     // Q. Utilities (Tools and Help), in the main window behind the licence check.
     public class UtilityJobs
     {
-        [Fact] // Q71: the text file comparer counts the lines only in file 1, only in file 2 and in both.
-        public void TextFileComparerCountsTheLines()
+        [Fact] // Q71: the text file comparer writes the lines only in file 1, only in file 2 and in both beside file 1, and counts them.
+        public void TextFileComparerWritesTheLinesOfEachFileAndOfBoth()
         {
             W.Answer();
             string d = Dir(), f1 = Path.Combine(d, "a.xyz"), f2 = Path.Combine(d, "b.xyz");
@@ -22,7 +22,10 @@ namespace Tests.JobsA
             W.Menu("TextFileComparer");
             var f = W.Settings("Text File Comparer");
             W.Do(() => Click(f, "OK"));
-            Assert.StartsWith("Text File Comparer: 1 lines only in file 1\n2 lines only in file 2\n2 lines in both files", W.Message("Text File Comparer"));
+            Assert.Equal("Text File Comparer: 1 lines only in file 1\n2 lines only in file 2\n2 lines in both files\n\nResult in " + d, W.Message("Text File Comparer"));
+            Assert.Equal(new[] { "1 2 3" }, File.ReadAllLines(Path.Combine(d, "a.onlyin1.xyz")));
+            Assert.Equal(new[] { "10 11 12", "13 14 15" }, File.ReadAllLines(Path.Combine(d, "a.onlyin2.xyz")));
+            Assert.Equal(new[] { "4 5 6", "7 8 9" }, File.ReadAllLines(Path.Combine(d, "a.inboth.xyz")));
         }
 
         [Fact] // Q71's own check: the NED monitor is a program beside the install; when it is not there, the user is told.
