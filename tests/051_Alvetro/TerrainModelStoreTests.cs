@@ -49,6 +49,18 @@ namespace Tests.AlvetroStores
             db.addPolyline(pl);
         }
 
+        /// <summary>The name, with no database of it or of its "_rawpoints" left from an earlier run.</summary>
+        static string Fresh(string name)
+        {
+            using (var conn = new Npgsql.NpgsqlConnection("Host=" + Host + ";Username=" + Login + ";Password=" + Password + ";Database=postgres"))
+            {
+                conn.Open();
+                foreach (string db in new[] { name, name + "_rawpoints" })
+                    new Npgsql.NpgsqlCommand("DROP DATABASE IF EXISTS \"" + db + "\"", conn).ExecuteNonQuery();
+            }
+            return name;
+        }
+
         static double DepthAt(NaviModelBaseDB db, double e, double n)
         {
             var v = new List<EVector3D> { new EVector3D(e, n, 0) };
@@ -98,7 +110,7 @@ namespace Tests.AlvetroStores
         [Fact]
         public void PostgresZOrderModelIsWrittenAndReadBack()
         {
-            var db = new NaviModelDBPostgresZOrder(new BlobPackerFactory(), Host, Login, Password, "nm051_zorder", true, "zorder", 100);
+            var db = new NaviModelDBPostgresZOrder(new BlobPackerFactory(), Host, Login, Password, Fresh("nm051_zorder"), true, "zorder", 100);
             Fill(db);
 
             var back = NaviModelDBPostgresZOrder.open(Host, Login, Password, "nm051_zorder", "zorder");
@@ -108,14 +120,13 @@ namespace Tests.AlvetroStores
         [Fact]
         public void PostgresV2ModelIsWrittenAndReadBack()
         {
-            var db = new NaviModelDBPostgresV2(new BlobPackerFactory(), Host, Login, Password, "nm051_v2", true, "v2", 100);
+            var db = new NaviModelDBPostgresV2(new BlobPackerFactory(), Host, Login, Password, Fresh("nm051_v2"), true, "v2", 100);
             Fill(db);
             AssertModel(db, true);
 
-            // Reopening recreates the "_rawpoints" database (PostgresPointDBV2 passes overwrite),
-            // so only the maps, settings and polylines of the main database come back.
+            // Reopened, the model's soundings come back from its "_rawpoints" database with its maps.
             var back = NaviModelDBPostgresV2.open(Host, Login, Password, "nm051_v2", "v2");
-            AssertModel(back, false);
+            AssertModel(back, true);
         }
 
         [Fact]

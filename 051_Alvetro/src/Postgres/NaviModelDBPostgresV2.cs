@@ -53,7 +53,7 @@ namespace Alvetro.Postgres
         }
 
         /// <summary>
-        /// Creates the database (replacing it if overwrite is set), builds the schema and writes
+        /// Creates the database when it is missing (PostgresUtils.CreateDatabase), builds the schema and writes
         /// the base settings before commonConstruct reads them back.
         /// </summary>
         public NaviModelDBPostgresV2(IBlobPackerFactory blobPackerFactory, string host, string login, string password, string dbName, 

@@ -90,7 +90,7 @@ namespace Alvetro.Postgres
         }
 
         /// <summary>
-        /// Creates the database, dropping an existing one when overwrite is set, then builds the
+        /// Creates the database when it is missing (PostgresUtils.CreateDatabase), then builds the
         /// tables and writes the global settings row by row. intensityCellSize of -1 means the
         /// intensity grid uses cellSize.
         /// </summary>

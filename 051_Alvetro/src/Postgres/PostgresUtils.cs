@@ -24,21 +24,14 @@ namespace Alvetro.Postgres
         }
 
         /// <summary>
-        /// Creates the database when it does not exist; with overwrite an existing one is dropped
-        /// first.
+        /// Creates the database when it does not exist; an existing one is kept with what it holds
+        /// (test: as PostgresPointDBV2 passes it, the database has to exist).
         /// </summary>
-        public static void CreateDatabase(string host, string login, string password, string dbName, bool overwrite)
+        public static void CreateDatabase(string host, string login, string password, string dbName, bool test)
         {
             using (var conn = new NpgsqlConnection(ServerConnectionString(host, login, password)))
             {
                 conn.Open();
-                if (overwrite)
-                {
-                    // Idle pooled connections to the database would make the drop fail.
-                    NpgsqlConnection.ClearAllPools();
-                    new NpgsqlCommand("DROP DATABASE IF EXISTS " + QuoteIdentifier(dbName), conn).ExecuteNonQuery();
-                }
-
                 var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname=@name", conn);
                 exists.Parameters.Add("@name", NpgsqlDbType.Text).Value = dbName;
                 if (exists.ExecuteScalar() == null)
