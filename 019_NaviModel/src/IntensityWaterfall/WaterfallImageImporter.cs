@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -22,7 +23,9 @@ namespace NaviModel.IntensityWaterfall
     /// first ping at the bottom, or the beams gridded north up) added to the project as an
     /// IntensityWaterfall, or the gridded image of a polygon saved with its world file as a polygon
     /// event. Grey levels span the lowest to the highest intensity of the image; empty cells are
-    /// black. Reader scan times carry no date, so the images are placed by their bounding box (cm).
+    /// black. An image spans the times of its first and last ping: the readers give milliseconds
+    /// from the start of the file's NaviEdit block, which the model holds (DateTime.MinValue when it
+    /// holds none); the images are placed by their bounding box (cm).
     /// </summary>
     public class WaterfallImageImporter
     {
@@ -40,7 +43,8 @@ namespace NaviModel.IntensityWaterfall
                         var pings = head.ToList();
                         EBoundingBox bb = bounds(pings);
                         Bitmap image = method == IntensityImage.imageType.stackedIntensity ? stacked(pings) : gridded(pings, bb, cellsize_cm);
-                        images.Add(new IntensityImage(image, DateTime.MinValue, DateTime.MinValue, head.Key, cellsize_cm, bb, method, "0", Path.GetFileName(files[i])));
+                        DateTime start = blockStart(db, files[i]);
+                        images.Add(new IntensityImage(image, start.AddMilliseconds(pings[0].time), start.AddMilliseconds(pings[pings.Count - 1].time), head.Key, cellsize_cm, bb, method, "0", Path.GetFileName(files[i])));
                     }
                     cb?.Invoke((i + 1.0) / files.Count, "Reading intensities");
                 }
@@ -98,7 +102,7 @@ namespace NaviModel.IntensityWaterfall
         /// <summary>The beams of one ping (not deleted, with an intensity): positions in cm.</summary>
         private class Ping
         {
-            public uint head;
+            public uint head, time;
             public double[] x_cm, y_cm;
             public float[] intensity;
         }
@@ -120,7 +124,7 @@ namespace NaviModel.IntensityWaterfall
                     return;
                 var use = Enumerable.Range(0, nbeams).Where(i => !(deleted != null && deleted[i]) && (poly == null || poly.pointInside(x_cm[i] * 0.01, y_cm[i] * 0.01))).ToArray();
                 if (use.Length > 0)
-                    pings.Add(new Ping { head = headid, x_cm = use.Select(i => x_cm[i]).ToArray(), y_cm = use.Select(i => y_cm[i]).ToArray(), intensity = use.Select(i => backscatter[i]).ToArray() });
+                    pings.Add(new Ping { head = headid, time = time, x_cm = use.Select(i => x_cm[i]).ToArray(), y_cm = use.Select(i => y_cm[i]).ToArray(), intensity = use.Select(i => backscatter[i]).ToArray() });
             }
 
             public override void addLaser(int nbeams, uint time, uint headid, double[] x_cm, double[] y_cm, double[] z_cm, bool[] deleted, bool[] filtered, float[] backscatter, float[] quality, float[] range_sec, float[] angle_deg)
@@ -130,6 +134,15 @@ namespace NaviModel.IntensityWaterfall
             public override void addSideScan(int time, int nPoints, double[] x_cm, double[] y_cm, float[] intensity, float[] range_sec, float[] angle_deg)
             {
             }
+        }
+
+        /// <summary>The start of the file's NaviEdit block as the model holds it, else DateTime.MinValue.</summary>
+        private static DateTime blockStart(NaviModelBaseDB db, string file)
+        {
+            for (int id = 0; id <= db.getMaxFileID(); id++)
+                if (db.getExternalPath(id) == file)
+                    return DateTime.TryParse(db.getNEBlockStartTime(id), CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime t) ? t : DateTime.MinValue;
+            return DateTime.MinValue;
         }
 
         private static EBoundingBox bounds(List<Ping> pings)

@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -82,6 +83,43 @@ namespace Tests.JobsB2
             for (int i = 0; i < 4; i++)
                 for (int j = 0; j < 4; j++)
                     Assert.Equal((int)(255f * (10 * i + j) / 33f), W.Do(() => image.image.GetPixel(i, 3 - j).R));
+        }
+
+        // The model's stacked "Intensity waterfall" of a file whose ping (time 0, as the .xyzi reader gives it) lies at the start
+        // of its NaviEdit block (which the model holds as an import from NaviEdit records it; no NaviEdit here), beside a
+        // track: an event made from the image's rows in its view lies where the track was at that time.
+        [Fact]
+        public void B16_AnEventFromAStackedWaterfallsRowsLiesWhereTheTrackWasAtThosePings()
+        {
+            var f = Path.Combine(Dir(), "pings.xyzi");
+            File.WriteAllText(f, string.Concat(Enumerable.Range(0, 8).Select(i => FormattableString.Invariant($"{Steps.E0 + i} {Steps.N0} 12 {i}\n"))));
+            var s = JobsB.Job.CreateDtm("pings", "1", f);
+            W.Do(() => s.tree.db.setNEBlockStartTime(s.getSelectables<NaviModel.DBSurveyFile>()[0].fileID, "2026-12-13 10:00:01.000"));
+            var etr = Path.Combine(Dir(), "Pass.etr");
+            File.WriteAllLines(etr, new[] { "13.12.2026 10:00:00 500.0 700.0 -5.0 0 0 90 0", "13.12.2026 10:00:02 504.0 702.0 -5.0 0 0 90 0" });
+            W.Answer("Create a new track");
+            W.Do(() => DM.addTrackData(NaviModel.ETrack.LoadTrack(etr, out bool _), "Pass"));
+            W.Answer();
+            W.Context(s, "Intensity waterfall");
+            W.Do(() => Click(W.Settings("Setup waterfall window"), "OK")); // stacked pings
+            var wf = W.Until(() => DM.getSelectables<IW>().FirstOrDefault(x => ((System.Collections.Generic.List<IW.IntensityImage>)typeof(IW)
+                .GetField("images", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(x)).Any(i => i.BlockID == "pings.xyzi")));
+            W.Context(wf, "Open waterfall");
+            var view = W.Until(() => W.Form.DockPanel.Contents.OfType<NaviModel.IntensityWaterfall.IntensityWaterfallView>().FirstOrDefault(v => v.Text == "Intensity waterfall" && v.Visible));
+            // "Create Event (E)", then the rows picked as the mouse picks them: the image's one row, all its beams.
+            W.Do(() =>
+            {
+                ((ContextMenuStrip)typeof(NaviModel.IntensityWaterfall.IntensityWaterfallView).GetField("contextMenuStrip1", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .GetValue(view)).Items.OfType<ToolStripMenuItem>().First(i => i.Text == "Create Event (E)").PerformClick();
+                view.SelectionStartPosition = new System.Drawing.Point(0, 0);
+                view.SelectionEndPosition = new System.Drawing.Point(8, 1);
+            });
+            W.Form.BeginInvoke(new System.Action(() => typeof(Control).GetMethod("OnMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(All(view).OfType<PictureBox>().Single(), new object[] { new MouseEventArgs(MouseButtons.Left, 2, 4, 0, 0) })));
+            W.Do(() => Click(W.Settings("Event name"), "OK"));
+            var e = W.Until(() => DM.getSelectables<NaviModel.Event.PolygonEvent>().FirstOrDefault(x => x.EModel.Name == "intensity"));
+            // The track at 10:00:01, halfway between its two records.
+            Assert.Equal(new[] { 502.0, 701.0 }, W.Do(() => new[] { e.Location_m.x, e.Location_m.y }).Select(v => Math.Round(v, 3)));
         }
     }
 }
