@@ -60,11 +60,20 @@ namespace NaviModel.Properties
 
         /// <summary>
         /// The casing table written on first use (a header, then one casing per line: id, outer and
-        /// inner diameter in inches). The table is not in the sources, so only the header is written.
+        /// inner diameter in inches): a few standard API casing sizes (size and weight per foot).
         /// </summary>
         public static string DefaultCasingSpecifications
         {
-            get { return "ID\tOuterDiameter_inch\tInnerDiameter_inch\n"; }
+            get
+            {
+                return "ID\tOuterDiameter_inch\tInnerDiameter_inch\n"
+                    + "4-1/2in_11.6lb/ft\t4.500\t4.000\n"
+                    + "5-1/2in_17lb/ft\t5.500\t4.892\n"
+                    + "7in_26lb/ft\t7.000\t6.276\n"
+                    + "9-5/8in_47lb/ft\t9.625\t8.681\n"
+                    + "13-3/8in_68lb/ft\t13.375\t12.415\n"
+                    + "20in_94lb/ft\t20.000\t19.124\n";
+            }
         }
     }
 

@@ -1,6 +1,12 @@
 using System;
+using System.ComponentModel;
+using System.Drawing.Design;
 using System.Linq;
+using System.Windows.Forms;
+using Alvetro.Utils;
 using NaviModel;
+using NaviModel.ProjectTree;
+using SelroNor;
 using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
 using static Tests.JobsG.Steps;
@@ -30,6 +36,24 @@ namespace Tests.JobsG
             var casing = W.Until(() => well.m_Children.Cast<object>().FirstOrDefault(x => Field(x, "polyline") != null));
             Assert.Equal((0.0, 250.0), ((double)Field(casing, "md0"), (double)Field(casing, "md1")));
             Assert.Equal((50.0, Math.Round(50 + 250 * c, 6)), ((double)Field(casing, "tvd0"), Math.Round((double)Field(casing, "tvd1"), 6)));
+
+            // The section's "Casing ID" button lists the casing table, written with its standard sizes on first use (an
+            // earlier run's table removed first); the 9-5/8 in casing picked gives its diameters (inches, kept in metres).
+            W.Do(() => System.IO.File.Delete(WellManager.getCasingSpecificationsFile()));
+            W.Form.BeginInvoke(new Action(() =>
+            {
+                var row = ((ICustomTypeDescriptor)new dynamicGridContent((ENMSelectable)casing)).GetProperties().Cast<PropertyDescriptor>().First(p => p.DisplayName == "Casing ID");
+                ((UITypeEditor)row.GetEditor(typeof(UITypeEditor))).EditValue(null, null, null);
+            }));
+            var list = W.Dialog<ListSelectWindow>();
+            W.Do(() =>
+            {
+                list.getListSelectControl().listView1.Items.Cast<ListViewItem>().First(i => i.Text == "9-5/8in_47lb/ft").Selected = true;
+                list.DialogResult = DialogResult.OK;
+            });
+            Assert.True(W.Wait(() => (double)Field(casing, "outer_diameter_m") > 0));
+            Assert.Equal(9.625 * 0.0254, (double)Field(casing, "outer_diameter_m"), 6);
+            Assert.Equal(8.681 * 0.0254, (double)Field(casing, "inner_diameter_m"), 6);
         }
     }
 }
