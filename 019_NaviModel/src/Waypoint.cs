@@ -474,7 +474,8 @@ namespace NaviModel
         {
             base.addAttributeMenu(m);
 
-            m_Attributes.addNewMenuEntry(m, ConfinementZone.s_GetMenuName(), typeof(ConfinementZoneWaypoint));
+            // The zone is a node under the confinement zones (as ConfinementZoneAttribute files it), not an attribute.
+            m.Add("Add " + ConfinementZone.s_GetMenuName(), null, (s, e) => GlobalSingleton.DataModel.GetManager<GeofencesManager>(true).GetChild<ConfinementZonesManager>(true).AddChild(new ConfinementZoneWaypoint(this)));
         }
 
         public string GetGeoJsonCoordinates(double minSegmentLength_m)

@@ -2,6 +2,7 @@ using System.Linq;
 using Alvetro.Common.MGeometry;
 using NaviModel;
 using NaviModel.Geofences;
+using NaviModel.GeoFences.ConfinementZones;
 using Newtonsoft.Json.Linq;
 using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
@@ -9,9 +10,24 @@ using static Tests.JobsG.Steps;
 
 namespace Tests.JobsG
 {
-    // G38: an exclusion zone around a boundary line ("Add Exclusion Zone" on the selected line), exported as GeoJSON.
+    // G38: an exclusion zone around a boundary line ("Add Exclusion Zone" on the selected line), exported as GeoJSON; a
+    // waypoint's confinement zone.
     public class GeofenceTests
     {
+        // The waypoint's "Add Confinement Zone" (its Attributes menu) files a zone inside the waypoint's ellipse under the
+        // geofences' confinement zones.
+        [Fact]
+        public void AWaypointsConfinementZoneShowsUnderTheConfinementZones()
+        {
+            W.Menu("newwaypointbutton");
+            W.Fill("New Waypoint", ("Name", "Berth"));
+            var wp = W.Until(() => DM.getSelectables<Waypoint>().FirstOrDefault(x => x.EModel.Name == "Berth"));
+            W.Context(wp, "Attributes", "Add " + ConfinementZone.s_GetMenuName());
+            var zone = W.Until(() => DM.GetManager<GeofencesManager>(false)?.GetChild<ConfinementZonesManager>(false)?.getSelectables<ConfinementZoneWaypoint>().FirstOrDefault());
+            Assert.Same(wp, zone.Host);
+            Assert.Equal("Berth Confinement Zone", zone.GetLabel());
+        }
+
         [Fact]
         public void ExclusionZoneAroundALineExportsItsPolygonAsGeoJson()
         {
