@@ -2040,11 +2040,10 @@ namespace NaviModel
 						bool bOutOfCheck = false;
 						if (line.m_type == Types.Cover)
 						{
-							// Positive means the surface lies above the cover point; both values
-							// are compared as given, without scaling.
+							// Surface and point are in cm (GetFastZ gives cm), the offsets in m.
 							double dullInCoverCheck = (dSampledDepth_m - v[i].z);
 
-							if (dullInCoverCheck > dCoverOffset_m)
+							if (dullInCoverCheck > dCoverOffset_m * 100)
 							{
 								bOutOfCheck = true;
 							}
@@ -2053,7 +2052,7 @@ namespace NaviModel
 						{
 							double dullInPipeCheck = (v[i].z - dSampledDepth_m);
 
-							if (dullInPipeCheck > dPipeOffset_m)
+							if (dullInPipeCheck > dPipeOffset_m * 100)
 							{
 								bOutOfCheck = true;
 							}

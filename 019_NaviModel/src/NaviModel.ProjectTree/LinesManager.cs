@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Alvetro.Common.ESerializer;
 using Alvetro.Common.MGeometry;
 using SelroNor;
 
@@ -18,13 +19,27 @@ namespace NaviModel.ProjectTree
         public static string fileExtension = ".dig";
 
         /// <summary>
-        /// Metres a digitized cover line may lie below the surface, and a pipe line above it, before
-        /// EDigitizedLine's burial check marks the stretch (0: any difference counts).
+        /// The tolerances (m) of EDigitizedLine's burial check: how far the surface's z may exceed a
+        /// cover line's, and a pipe line's z the surface's, before the check marks the stretch.
         /// </summary>
         public double CoverLineWarning = 0;
         public double PipeLineWarning = 0;
 
         public LinesManager() : base(saveFolder) { }
+
+        public override void GetDynamicGrid(dynamicGridContent dgc)
+        {
+            base.GetDynamicGrid(dgc);
+            dgc.addDoubleWithZUnit("Cover line warning", nameof(CoverLineWarning), 1, "How far the surface's z may exceed a cover line's before the burial check marks the stretch");
+            dgc.addDoubleWithZUnit("Pipe line warning", nameof(PipeLineWarning), 1, "How far a pipe line's z may exceed the surface's before the burial check marks the stretch");
+        }
+
+        public override void Serialize(ESerializer ser)
+        {
+            base.Serialize(ser);
+            ser.SerializeDouble(ref CoverLineWarning, "CoverLineWarning", 0);
+            ser.SerializeDouble(ref PipeLineWarning, "PipeLineWarning", 0);
+        }
 
         public static string s_GetTypeName()
         {

@@ -143,5 +143,30 @@ namespace Tests.JobsD4
             double up = 2 * w.Do(() => GlobalSingleton.glp.Camera.GetUpDirection());
             AssertPoints(new[] { (5.5, 5.5, -9.5 + up), (15.5, 15.5, -8.5 + up), (25.5, 5.5, -9.5 + up) }, line);
         }
+
+        // A dropped cover line's burial check (run as the line loads) against the active model, a flat TIN at z 10 m (a
+        // DTM's fast depths come from the tiles its view drew, and the map view draws none here): with the lines folder's
+        // "Cover line warning" at 0.5 m, a line 0.3 m short of the surface's z is not marked, one 0.8 m short is.
+        [Fact]
+        public void ACoverLineIsMarkedOnlyBeyondTheFoldersTolerance()
+        {
+            var w = MainWindow.Instance;
+            w.Answer("TIN model");
+            w.Drop(Tests.JobsC.Steps.Xyz("flat", 40, 10, 10, (i, j) => 10));
+            w.Until(() => MainWindow.DM.GetSurvey() is TinSurvey t && t.GetFastZ((Steps.E0 + 45) * 100, (Steps.N0 + 5) * 100) != int.MinValue ? t : null);
+            var folder = w.Do(() => MainWindow.DM.GetDigitizedLineManager(true));
+            MainWindow.Property(folder, "Cover line warning", "0.5");
+            EDigitizedLine Cover(string name, double z)
+            {
+                string fn = System.IO.Path.Combine(MainWindow.Dir(), name + ".dig");
+                System.IO.File.WriteAllText(fn, FormattableString.Invariant($"#Unit=m\n#Type=Cover\n{Steps.E0 + 42} {Steps.N0 + 5} {z}\n{Steps.E0 + 48} {Steps.N0 + 5} {z}\n"));
+                w.Answer("Load Digitized Lines");
+                w.Drop(fn);
+                return w.Until(() => MainWindow.DM.getSelectables<EDigitizedLine>().FirstOrDefault(l => l.EModel.Name == name));
+            }
+            var (near, far) = (Cover("Near", 9.7), Cover("Far", 9.2));
+            Assert.Empty(w.Do(() => near.m_vBadCover.ToList()));
+            Assert.NotEmpty(w.Do(() => far.m_vBadCover.ToList()));
+        }
     }
 }
