@@ -267,56 +267,7 @@ namespace NaviModel
     private void onExportPointsMkb()
     {
       var dtms = DtmInfo.List(new List<DBSurvey> { this });
-      var factory = new Pointcloud.Exporters.PointExportFactory(dtms.ConvertAll(x => (object)x), Pointcloud.Exporters.PointExportFactory.FactoryTypes.Dtm);
-      var pointProvider = factory.CreatePointProvider();
-      var pointWriter = factory.CreatePointWriter(Pointcloud.Exporters.PointExportFactory.WriterTypes.Ascii, pointProvider);
-      var pointExportGui =
-        factory.CreateExportPointGui(Pointcloud.Exporters.PointExportFactory.ExporterUITypes.AutoForm, GetLabel(), pointProvider,
-          new System.Collections.Generic.List<Pointcloud.Exporters.IPointWriter> { pointWriter });
-
-
-      AutoForm af = new AutoForm(pointExportGui as AutoForm.Host, "Export points", 300, false) { Width = 500 };
-
-      var res = af.ShowDialog(GlobalSingleton.MF);
-
-      if (res)
-      {
-        var pointWriterSettings = pointExportGui.GetSelectedExportWriter(true);
-        if (System.IO.File.Exists(pointWriterSettings.FileName))
-        {
-          var overwrite = Alvetro.Utils.EMessageBox.ShowWarning("Export file " + pointWriterSettings.FileName + " already exists. " +
-            "Do you want to overwrite?", "File Exists", "Yes|No");
-          // Index 1 is "No": the export is cancelled and the existing file is kept.
-          if (overwrite == 1)
-          {
-            return;
-          }
-        }
-        pointExportGui.PersistSettings();
-        var command = new Pointcloud.Exporters.PointWriterCommand(pointWriterSettings, (s, exception) =>
-        {
-          if (exception != null)
-          {
-            GlobalSingleton.MF_BeginInvoke(() => Alvetro.Utils.EMessageBox.ShowError(s, "Point Export Error"));
-            return;
-          }
-
-          GlobalSingleton.MF_BeginInvoke(() =>
-          {
-            var answer = Alvetro.Utils.EMessageBox.Show("Point export file saved successfully.", "Point Export", "OK|Open containing folder{folder}");
-            if (answer == 0)
-            {
-              return;
-            }
-
-            if (answer == 1)
-            {
-              Alvetro.Utils.EUtil.OpenFolder(s);
-            }
-          });
-        });
-        GlobalSingleton.CmdManager.AddCommand(command);
-      }
+      Pointcloud.Exporters.PointExportFactory.ExportPoints(dtms.ConvertAll(x => (object)x), Pointcloud.Exporters.PointExportFactory.FactoryTypes.Dtm, GetLabel());
     }
 
     void Alvetro.Common.MGeometry.IAnimatable.AnimationDone(string sName)

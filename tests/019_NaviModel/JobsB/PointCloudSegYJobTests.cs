@@ -34,6 +34,54 @@ namespace Tests.JobsB
             Assert.Equal(4, nodes.Min(n => n.tightBBox.zmin), 6);
         }
 
+        /// <summary>An .xyz file of n x n points dropped as "Point Cloud (Database)"; the cloud once its database holds them all.</summary>
+        static DatabasePointcloud Cloud(string name, double e0, int n)
+        {
+            var f = Xyz(Path.Combine(Dir(), name + ".xyz"), e0, N0, n, (i, j) => 4 + 0.1 * i);
+            W.Answer("Point Cloud");
+            W.Drop(f);
+            return W.Until(() => DM.getSelectables<DatabasePointcloud>().FirstOrDefault(x => x.GetLabel() == name && x.DatabaseFinished() && x.TotalPointCount == n * n), 120);
+        }
+
+        // The cloud's "Export points..." (PointExporter, a format of the cloud's attributes): its count and box (cm) are
+        // the dropped points', and so are the file's lines. "Merge Pointclouds" (the clouds' folder) of it and a second
+        // cloud, sources kept, makes a cloud holding both clouds' points.
+        [Fact]
+        public void B12_ADroppedCloudExportsItsPointsAndTwoCloudsMergeIntoOne()
+        {
+            var a = Cloud("pcA", E0 + 100, 5);
+            var box = W.Do(() => a.GetBoundingBox());
+            Assert.Equal(((E0 + 100.5) * 100, (N0 + 0.5) * 100, 400.0), (box.xmin, box.ymin, box.zmin));
+            Assert.Equal(((E0 + 104.5) * 100, (N0 + 4.5) * 100, 440.0), (box.xmax, box.ymax, Math.Round(box.zmax, 6)));
+
+            string dir = Dir();
+            W.Answer("OK");
+            W.Context(a, "Export points...");
+            W.Fill("Export points", ("Format", "{x,2}<Comma>{y,2}<Comma>{z,2}"), ("Name", "pcA"), ("Folder", dir));
+            W.Message("Point Export");
+            var lines = File.ReadAllLines(Path.Combine(dir, "pcA.xyz")).OrderBy(l => l).ToArray();
+            Assert.Equal(25, lines.Length);
+            Assert.Equal("500100.50,6200000.50,4.00", lines[0]);
+            Assert.Equal("500104.50,6200004.50,4.40", lines[24]);
+
+            var b = Cloud("pcB", E0 + 110, 4);
+            var folder = W.Do(() => DM.GetManager<NaviModel.ProjectTree.PointCloudManager>(false));
+            W.Answer("Keep Sources");
+            W.Context(folder, "Merge Pointclouds");
+            var list = W.Dialog<Alvetro.Utils.ListSelectWindow>();
+            W.Do(() =>
+            {
+                foreach (System.Windows.Forms.ListViewItem i in list.getListSelectControl().listView1.Items)
+                    i.Checked = i.Text == "pcA" || i.Text == "pcB";
+                list.DialogResult = System.Windows.Forms.DialogResult.OK;
+            });
+            var merged = W.Until(() => DM.getSelectables<DatabasePointcloud>().FirstOrDefault(x => x.GetLabel() == "pcA_pcB" && x.DatabaseFinished() && x.TotalPointCount > 0), 120);
+            Assert.Equal(41, W.Do(() => merged.TotalPointCount));
+            var m = W.Do(() => merged.GetBoundingBox());
+            Assert.Equal(((E0 + 100.5) * 100, (E0 + 113.5) * 100), (m.xmin, m.xmax));
+            Assert.Equal(new[] { a, b }, W.Do(() => DM.getSelectables<DatabasePointcloud>().Where(x => x.GetLabel() == "pcA" || x.GetLabel() == "pcB").ToArray()));
+        }
+
         [Fact]
         public void B12_TheModelsCreatePointCloudMakesACloudOfItsSoundings()
         {

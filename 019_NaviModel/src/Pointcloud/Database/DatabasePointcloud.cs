@@ -71,6 +71,8 @@ namespace NaviModel.Pointcloud.Database
         private OctreeLoader octreeLoader;
         /// <summary>Octree root (null until the finished database has been opened).</summary>
         public OctreeNodeRendering root;
+        /// <summary>The tight box of all the octree's nodes (cm, untransformed).</summary>
+        private EBoundingBox cloudBox_cm;
         private PointSelectTool selectTool;
         private PointCloudTools currentTool = PointCloudTools.None;
         private EVector3D clickedPoint;
@@ -108,7 +110,9 @@ namespace NaviModel.Pointcloud.Database
         }
 
         /// <summary>
-        /// Opens the finished database as a viewer and loads its octree, once.
+        /// Opens the finished database as a viewer and loads its octree, once, its boxes in cm (as
+        /// OctreeNodeRendering draws them). A database that holds no octree yet (its build not
+        /// started: the pipeline counts as finished before it runs) is closed and tried again later.
         /// </summary>
         private bool OpenViewer()
         {
@@ -118,11 +122,20 @@ namespace NaviModel.Pointcloud.Database
             if (!ok || db == null || !db.LoadMetadataInfo()) return false;
             var newRoot = new OctreeNodeRendering(OctreeNodeBasic.RootNodeName);
             int deepestLevel = 0;
-            if (!db.LoadNodesHierarchy(newRoot, 0, ref deepestLevel, out List<OctreeNodeRendering> nodes))
+            bool loaded = db.LoadNodesHierarchy(newRoot, 0, ref deepestLevel, out List<OctreeNodeRendering> nodes, 100);
+            var box = new EBoundingBox(newRoot.tightBBox);
+            nodes.ForEach(n => box.Add(n.tightBBox));
+            if (!loaded || !box.IsValid)
+            {
+                db.CloseDatabase();
                 return false;
+            }
+            newRoot.ScaleCubicBBoxToCM();
+            nodes.ForEach(n => n.ScaleCubicBBoxToCM());
             root = newRoot;
+            cloudBox_cm = box;
             octreeLoader = new OctreeLoader(db);
-            drawInfo.Pivot_cm = root.tightBBox.Center;
+            drawInfo.Pivot_cm = box.Center;
             ColorMode = new SolidColorMode(() => root.NeedColorRefresh(), db.attributesInfo);
             viewer = db;
             return true;
@@ -156,9 +169,15 @@ namespace NaviModel.Pointcloud.Database
         public override EBoundingBox GetBoundingBox()
         {
             if (!OpenViewer()) return new EBoundingBox();
-            var bbox = new EBoundingBox(root.tightBBox);
+            var bbox = new EBoundingBox(cloudBox_cm);
             DatabaseUtil.TransformBBox(ref bbox, drawInfo);
             return bbox;
+        }
+
+        public override void GetContextMenuItems(ToolStripItemCollection items)
+        {
+            base.GetContextMenuItems(items);
+            new ContextWrap(this, items).add("Export points...", () => Exporters.PointExportFactory.ExportPoints(new List<object> { this }, Exporters.PointExportFactory.FactoryTypes.PointCloud, GetLabel()));
         }
 
         public override void DrawGL(GLParameters Glp)

@@ -9,6 +9,7 @@ using Alvetro.Common.BasicStructure;
 using System.IO;
 using System.Text;
 using System.Linq;
+using SelroNor;
 
 namespace NaviModel.Pointcloud.Exporters
 {
@@ -82,6 +83,64 @@ namespace NaviModel.Pointcloud.Exporters
 
             throw new NotSupportedException("Unsupported ExportUITypes Type: " + exporterGuiType.ToString());
 
+        }
+
+        /// <summary>
+        /// Asks the export settings of the sources' points (type, format, file) and writes them in a
+        /// command, reporting the saved file.
+        /// </summary>
+        public static void ExportPoints(List<object> dataSourceList, FactoryTypes factoryType, string label)
+        {
+            var factory = new PointExportFactory(dataSourceList, factoryType);
+            var pointProvider = factory.CreatePointProvider();
+            var pointWriter = factory.CreatePointWriter(PointExportFactory.WriterTypes.Ascii, pointProvider);
+            var pointExportGui =
+                factory.CreateExportPointGui(PointExportFactory.ExporterUITypes.AutoForm, label, pointProvider,
+                    new System.Collections.Generic.List<IPointWriter> { pointWriter });
+
+
+            AutoForm af = new AutoForm(pointExportGui as AutoForm.Host, "Export points", 300, false) { Width = 500 };
+
+            var res = af.ShowDialog(GlobalSingleton.MF);
+
+            if (res)
+            {
+                var pointWriterSettings = pointExportGui.GetSelectedExportWriter(true);
+                if (System.IO.File.Exists(pointWriterSettings.FileName))
+                {
+                    var overwrite = Alvetro.Utils.EMessageBox.ShowWarning("Export file " + pointWriterSettings.FileName + " already exists. " +
+                        "Do you want to overwrite?", "File Exists", "Yes|No");
+                    // Index 1 is "No": the export is cancelled and the existing file is kept.
+                    if (overwrite == 1)
+                    {
+                        return;
+                    }
+                }
+                pointExportGui.PersistSettings();
+                var command = new PointWriterCommand(pointWriterSettings, (s, exception) =>
+                {
+                    if (exception != null)
+                    {
+                        GlobalSingleton.MF_BeginInvoke(() => Alvetro.Utils.EMessageBox.ShowError(s, "Point Export Error"));
+                        return;
+                    }
+
+                    GlobalSingleton.MF_BeginInvoke(() =>
+                    {
+                        var answer = Alvetro.Utils.EMessageBox.Show("Point export file saved successfully.", "Point Export", "OK|Open containing folder{folder}");
+                        if (answer == 0)
+                        {
+                            return;
+                        }
+
+                        if (answer == 1)
+                        {
+                            Alvetro.Utils.EUtil.OpenFolder(s);
+                        }
+                    });
+                });
+                GlobalSingleton.CmdManager.AddCommand(command);
+            }
         }
 
         #endregion
