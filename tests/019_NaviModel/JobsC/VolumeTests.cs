@@ -18,15 +18,15 @@ namespace Tests.JobsC
         static readonly Lazy<(DBSurvey a, DBSurvey b)> Models = new Lazy<(DBSurvey, DBSurvey)>(() =>
             (Dtm("a", Xyz("a", 0, 8, 8, (i, j) => 10)), Dtm("b", Xyz("b", 4, 8, 8, (i, j) => 13))));
 
-        // The models' "DTM calculation..." (DM.onCreateDifferenceModel, which the DTM folder's item runs; building that
-        // folder's menu blocks the window's thread under Mono): its window offers two Average surfaces, a's and b's are picked; the
-        // new model, saved where the dialog says and loaded, holds a - b where both have soundings, nothing elsewhere.
+        // The DTM folder's "DTM calculation..." (DM.onCreateDifferenceModel): its window offers two Average surfaces,
+        // a's and b's are picked; the new model, saved where the dialog says and loaded, holds a - b where both have
+        // soundings, nothing elsewhere.
         [Fact]
         public void C19_TheDifferenceModelHoldsTheDepthDifferenceWhereTheModelsOverlap()
         {
             var (a, b) = Models.Value;
             W.Answer("Load DTM");
-            W.Form.BeginInvoke(new Action(() => DM.onCreateDifferenceModel()));
+            W.Context(W.Do(() => DM.GetSurveyManager(true)), "DTM calculation...");
             var f = W.Dialog<DifferenceModelForm>();
             Assert.True(W.Do(() => new[] { "Survey 1", "Survey 2" }.All(n => ((ComboBox)f.Controls.Find(n, true)[0]).SelectedItem != null)));
             W.Do(() =>
@@ -45,6 +45,52 @@ namespace Tests.JobsC
             Assert.Equal(-300, W.Do(() => d.GetDTMZ((E0 + 5.5) * 100, (N0 + 2.5) * 100)), 0);
             Assert.Equal(-300, W.Do(() => d.GetDTMZ((E0 + 7.5) * 100, (N0 + 7.5) * 100)), 0);
             Assert.Equal(int.MinValue, W.Do(() => d.GetDTMZ((E0 + 1.5) * 100, (N0 + 2.5) * 100)));
+        }
+
+        // The DTM folder's bulk exports of its models: "Export ESRI grids..." writes a grid of each (a's nodes at 10 m,
+        // b's at 13 m), "Export georeferenced images..." an image of each (a pixel a cell, and its world file), "Export
+        // Mega fau..." merged over a and b one .fau holding a point for each 1 m cell of the two (12 x 8 cells, 24
+        // bytes a point).
+        [Fact]
+        public void C19_TheDtmFoldersExportsWriteEachModel()
+        {
+            var (a, b) = Models.Value;
+            var folder = W.Do(() => DM.GetSurveyManager(false));
+            string dir = Dir();
+            W.Answer("OK");
+            W.Context(folder, "Export ESRI grids...");
+            W.Fill("ESRI Grid(s)", ("Folder", dir));
+            W.Message("Export ESRI grid(s)");
+            foreach (var (name, e, z) in new[] { ("a", E0, "10"), ("b", E0 + 4, "13") })
+            {
+                var lines = File.ReadAllLines(Path.Combine(dir, name + ".asc"));
+                Assert.Equal(new[] { "ncols 9", "nrows 9", FormattableString.Invariant($"xllcenter {e}") }, lines.Take(3));
+                Assert.All(lines.Skip(6), l => Assert.Equal(Enumerable.Repeat(z, 9), l.Split(' ')));
+            }
+
+            W.Answer("OK");
+            W.Context(folder, "Export georeferenced images...");
+            W.Fill("Georeferenced Image(s)", ("Folder", dir));
+            W.Message("Save georeferenced image(s)");
+            foreach (var name in new[] { "a", "b" })
+            {
+                using (var image = System.Drawing.Image.FromFile(Path.Combine(dir, name + ".png")))
+                    Assert.Equal((8, 8), (image.Width, image.Height));
+                Assert.True(File.Exists(Path.Combine(dir, name + ".pgw")));
+            }
+
+            W.Answer("Merge to one");
+            W.Context(folder, "Export Mega fau...");
+            var list = W.Dialog<Alvetro.Utils.ListSelectWindow>();
+            W.Do(() =>
+            {
+                foreach (ListViewItem i in list.getListSelectControl().listView1.Items)
+                    i.Checked = i.Text == "a" || i.Text == "b";
+                list.DialogResult = DialogResult.OK;
+            });
+            W.Fill("Export mega fau", ("Cell size", "1"), ("Folder", dir));
+            Assert.Contains("96 points exported", W.Message("Mega fau export"));
+            Assert.Equal(96 * 24, new FileInfo(Path.Combine(dir, "DTMs.fau")).Length);
         }
 
         // (The boundary comes from latitudes and longitudes, to about a millimetre.) The volume report's calculation (GenerateVolumeReport.Report, after its VolumeCalculation check): between a's
