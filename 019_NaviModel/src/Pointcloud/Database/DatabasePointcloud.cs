@@ -72,6 +72,8 @@ namespace NaviModel.Pointcloud.Database
         private OctreeLoader octreeLoader;
         /// <summary>Octree root (null until the finished database has been opened).</summary>
         public OctreeNodeRendering root;
+        /// <summary>The tight box of all the octree's nodes (cm, untransformed).</summary>
+        private EBoundingBox cloudBox_cm;
         private PointSelectTool selectTool;
         private PointCloudTools currentTool = PointCloudTools.None;
         private EVector3D clickedPoint;
@@ -109,7 +111,9 @@ namespace NaviModel.Pointcloud.Database
         }
 
         /// <summary>
-        /// Opens the finished database as a viewer and loads its octree, once.
+        /// Opens the finished database as a viewer and loads its octree, once, its boxes in cm (as
+        /// OctreeNodeRendering draws them). A database that holds no octree yet (its build not
+        /// started: the pipeline counts as finished before it runs) is closed and tried again later.
         /// </summary>
         private bool OpenViewer()
         {
@@ -117,22 +121,21 @@ namespace NaviModel.Pointcloud.Database
             if (!DatabaseFinished()) return false;
             var db = DatabaseManager.GetConverter(databaseDir, pcName, DatabasePipeline.DatabaseState.viewer, out bool ok);
             if (!ok || db == null || !db.LoadMetadataInfo()) return false;
-            // The view draws in centimetres (its nodes translate by their boxes' centres, Pivot_cm); the database's boxes are metres.
             var newRoot = new OctreeNodeRendering(OctreeNodeBasic.RootNodeName);
             newRoot.ScaleCubicBBoxToCM();
             int deepestLevel = 0;
-            if (!db.LoadNodesHierarchy(newRoot, 0, ref deepestLevel, out List<OctreeNodeRendering> nodes, 100))
-                return false;
-            // The cloud joins the project before its builder starts (and a builder not yet started counts as finished):
-            // a database without nodes is not built yet, and is opened again later.
-            if (newRoot.amountOfPoints == 0 && nodes.Count == 0)
+            bool loaded = db.LoadNodesHierarchy(newRoot, 0, ref deepestLevel, out List<OctreeNodeRendering> nodes, 100);
+            var box = new EBoundingBox(newRoot.tightBBox);
+            nodes.ForEach(n => box.Add(n.tightBBox));
+            if (!loaded || !box.IsValid)
             {
                 db.CloseDatabase();
                 return false;
             }
             root = newRoot;
+            cloudBox_cm = box;
             octreeLoader = new OctreeLoader(db);
-            drawInfo.Pivot_cm = root.tightBBox.Center;
+            drawInfo.Pivot_cm = box.Center;
             ColorMode = new SolidColorMode(() => root.NeedColorRefresh(), db.attributesInfo);
             viewer = db;
             return true;
@@ -166,9 +169,15 @@ namespace NaviModel.Pointcloud.Database
         public override EBoundingBox GetBoundingBox()
         {
             if (!OpenViewer()) return new EBoundingBox();
-            var bbox = new EBoundingBox(root.tightBBox);
+            var bbox = new EBoundingBox(cloudBox_cm);
             DatabaseUtil.TransformBBox(ref bbox, drawInfo);
             return bbox;
+        }
+
+        public override void GetContextMenuItems(ToolStripItemCollection items)
+        {
+            base.GetContextMenuItems(items);
+            new ContextWrap(this, items).add("Export points...", () => Exporters.PointExportFactory.ExportPoints(new List<object> { this }, Exporters.PointExportFactory.FactoryTypes.PointCloud, GetLabel()));
         }
 
         public override void DrawGL(GLParameters Glp)
