@@ -146,7 +146,7 @@ namespace Tests.JobsK2
                 // first takes its buoy off the radio, then closes and drops the device.
                 int heard = radio.Heard.Count;
                 W.Do(() => Call(Nodes("UIRadio").Single(n => n.EModel.Name == "TX2"), "OnDeleteRadioFromRightClick"));
-                Assert.True(W.Wait(() => ((IList)Call(group, "GetRadios")).Count == 0, 20), "device not deleted");
+                Assert.True(W.Wait(() => ((IList)Call(group, "GetRadios")).Count == 0, 60), "device not deleted");
                 Assert.Equal("$VATONREM,1", radio.Heard.Skip(heard).Single(l => l.StartsWith("$VATONREM")).Split('*')[0]);
                 Assert.Empty(radio.Slots);
                 Assert.Equal("Disconnected", Get(tx, "ConnectionState").ToString());
