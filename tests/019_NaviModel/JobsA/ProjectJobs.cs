@@ -7,6 +7,7 @@ using System.Text;
 using Alvetro.Utils;
 using NaviModel;
 using NaviModel.ProjectStyles;
+using NaviModel.Runline;
 using Xunit;
 using static Tests.JobsA.Steps;
 using static Tests.NaviModelProgram.MainWindow;
@@ -123,6 +124,48 @@ namespace Tests.JobsA
             W.Until(() => DM != old ? DM : null);
             Assert.True(string.IsNullOrEmpty(W.Do(() => DM._ProjectFilePath)));
             Assert.Empty(W.Do(() => Children(DM.GetSurveyManager(true))));
+        }
+
+        // nmcli's newnavimodelproject (the call its dispatch makes) on a runline and a terrain model fills the install
+        // folder's NewProject template: Open reads the project with one entry per file. The project export (its item
+        // shows in a workspace with remotes) writes ProjectExport.nmp from the same template, with the project's folder.
+        [Fact]
+        public void NewNaviModelProjectOpensWithItsFilesAndExports()
+        {
+            string dir = Dir(), target = Directory.CreateDirectory(Path.Combine(dir, "out")).FullName;
+            void Nmcli(string name, string xml)
+            {
+                File.WriteAllText(Path.Combine(dir, name + ".xml"), xml);
+                typeof(CLIRun).Assembly.GetType("NaviModel.command_" + name).GetMethod("execute").Invoke(null, new object[] { Path.Combine(dir, name + ".xml") });
+            }
+            string xyz = Path.Combine(dir, "survey.xyz"), db = Path.Combine(dir, "Seabed.db"), rlx = Path.Combine(dir, "Route.rlx");
+            File.WriteAllText(xyz, string.Concat(Enumerable.Range(0, 16).Select(i =>
+                string.Format(CultureInfo.InvariantCulture, "{0} {1} 10\n", 500000.5 + i % 4, 6200000.5 + i / 4))));
+            Nmcli("createdtm", "<CreateDTM><Files>" + xyz + "</Files><Model Path=\"" + db + "\" CellSize=\"1 m\"/></CreateDTM>");
+            File.WriteAllText(rlx, "\"Route\";0;0;\"Meter\"\n500000;6200000;500010;6200000;0;10;0;1;0\n");
+            Nmcli("newnavimodelproject", "<NewNaviModelProject><input projectname=\"P1\"><files>" + rlx + "\n" + db + "</files></input><output targetdir=\"" +
+                target + "\"/><Geodesy><Destination crs=\"32632\"/></Geodesy><Events><Folder>" + Directory.CreateDirectory(Path.Combine(dir, "events")).FullName +
+                "</Folder></Events><ExistingProject><ProjectDirectory>" + Path.Combine(dir, "none") + "</ProjectDirectory></ExistingProject></NewNaviModelProject>");
+
+            string nmp = Path.Combine(target, "P1.nmp");
+            W.Answer("No", "OK");
+            W.Menu("openToolStripButton");
+            W.FileDialog(nmp);
+            var survey = W.Until(() => DM._ProjectFilePath == nmp ? DM.getSelectables<DBSurvey>().FirstOrDefault(s => s.tree != null) : null);
+            Assert.Equal(Path.Combine(target, "P1", "DTMs", "Seabed.db"), W.Do(() => survey.tree.db.FileName));
+            Assert.Equal(new[] { Path.Combine(target, "P1", "Runlines", "Route.rlx") }, W.Do(() => DM.getSelectables<NMRunlineContainer>().Select(r => r.FilePath)));
+            Assert.Single(W.Do(() => DM.getSelectables<DBSurvey>()));
+            Assert.Empty(W.Recent);
+
+            string export = Dir();
+            Tests.JobsC.Steps.Start(W.Do(() => DM.GetProjectManager()), "onExportProjectToNavimodelFormat");
+            var folder = W.Dialog<SelectFolderDialog>();
+            W.Do(() => { All(folder).OfType<System.Windows.Forms.TextBox>().First().Text = export; Click(folder, "OK"); });
+            W.Message("Project Exported");
+            var x = System.Xml.Linq.XDocument.Load(Path.Combine(export, "ProjectExport.nmp"));
+            Assert.Equal("ProjectExport.nmp", x.Root.Element("NAME").Value);
+            Assert.Empty(x.Root.Descendants("Runlines").Concat(x.Root.Descendants("SURVEYS")));
+            Assert.True(File.Exists(Path.Combine(export, "ProjectExport", "DTMs", "Seabed.db")));
         }
     }
 }

@@ -6,8 +6,8 @@ namespace Tests.Nmcli
 {
     /// <summary>
     /// The commands that need what is not here: a NaviEdit SQL Server (track2shape, runline2shape), a NaviSuite
-    /// DeepLearning server (cameraeventing), video decoding (extracteventframes) and the install folder's NewProject
-    /// template (newnavimodelproject). Each runs to that point on local input and the test checks what it reports.
+    /// DeepLearning server (cameraeventing) and video decoding (extracteventframes). Each runs to that point on local
+    /// input and the test checks what it reports.
     /// </summary>
     [Collection("Nmcli2")]
     public class Nmcli2OutsideTests
@@ -50,19 +50,6 @@ namespace Tests.Nmcli
             var e = Assert.Throws<ArgumentException>(() => Nmcli2Job.Run("cameraeventing", dir, "<CameraEventing><Event collection=\"\"/><Export path=\"" + dir +
                 "\"/><Server IP=\"127.0.0.1\" Port=\"1\"/><Model Name=\"m\"/><Camera directory=\"" + cam + "\" name=\"\"/><Track path=\"" + track + "\" template=\"\"/></CameraEventing>"));
             Assert.Equal("server", e.ParamName);
-        }
-
-        // The project folder is made, then the install folder's NewProject template (not in the sources) is copied.
-        [Fact]
-        public void Newnavimodelproject_MakesTheProjectFolderAndStopsAtTheMissingTemplate()
-        {
-            var dir = Nmcli2Job.NewDir();
-            var rl = Nmcli2Job.Runline(dir, 0, 0, 10, 0);
-            var e = Assert.ThrowsAny<IOException>(() => Nmcli2Job.Run("newnavimodelproject", dir, "<NewNaviModelProject><input projectname=\"P1\"><files>" + rl +
-                "</files></input><output targetdir=\"" + dir + "\"/>" + Geodesy + "<Events><Folder>" + dir + "</Folder></Events><ExistingProject><ProjectDirectory>" +
-                Path.Combine(dir, "old") + "</ProjectDirectory><AcceptDuplicatedName>false</AcceptDuplicatedName></ExistingProject></NewNaviModelProject>"));
-            Assert.Contains("windows.xml", e.Message);
-            Assert.True(Directory.Exists(Path.Combine(dir, "P1", "Toppings")));
         }
 
         // The templates are read from the fixed folder C:\ProgramData\ALVETRO\NaviModel Producer\ImportTemplates (not here), so
