@@ -69,5 +69,32 @@ namespace Tests.JobsE
             Assert.Contains("FFmpeg not found", W.Message("Start Recording"));
             Assert.Equal(targets[0].x, W.Do(() => GlobalSingleton.glp.Camera.TargetENZ_cm.x), 3);
         }
+
+        // The project's Theme menu (in the test version: the log command "testversion", which also stores the flag in
+        // the machine's Recent file, so the test sets the flag alone) lists the themes embedded in 024; choosing Dark
+        // sets the settings forms' skin from its settings.txt.
+        [Fact]
+        public void ChoosingTheDarkThemeSetsTheFormsSkinFromItsSettings()
+        {
+            var file = new MapFile(typeof(Alvetro.Utils.EUtil).Assembly.GetManifestResourceStream("Alvetro.Utils.Themes.Dark.settings.txt"), "Dark");
+            var project = W.Do(() => DM.GetProjectManager());
+            var (before, testversion) = (ThemeManager.current, DataModel.testversion);
+            DataModel.testversion = true;
+            try
+            {
+                W.Context(project, "Theme", "Dark");
+                Assert.Equal("Dark", W.Until(() => ThemeManager.current != before ? ThemeManager.current : null).name);
+            }
+            finally
+            {
+                DataModel.testversion = testversion;
+            }
+            var skin = SelroNor.AutoControl.defaultSkin;
+            Assert.Equal(file.getColor("AutoForm.Background.Color", Color.Red), skin.bgColor);
+            Assert.Equal(file.getColor("AutoForm.Label.Font.Color", Color.Red), skin.labelTextColor);
+            Assert.Equal(file.getInt("AutoForm.Layout.Margin", -1), skin.margin);
+            Assert.Equal(file.getDouble("AutoForm.Section.Font.SizeFrac", -1), skin.sectionFontSizeFrac);
+            Assert.Equal(file.getBool("AutoForm.Check.Left", true), skin.checkLeft);
+        }
     }
 }
