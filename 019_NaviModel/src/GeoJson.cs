@@ -492,5 +492,15 @@ namespace NaviModel
             // Same GUID match as the zone lookup in SaveExclusionZoneAsGeoJSON.
             return o._hostRef.Equals(_host.GUID);
         }
+
+        /// <summary>
+        /// Whether an exclusion zone has this host, by the lookup SaveExclusionZoneAsGeoJSON makes (without creating
+        /// the managers): the export items show only then.
+        /// </summary>
+        public bool HasExclusionZone()
+        {
+            return GlobalSingleton.DataModel?.GetManager<GeofencesManager>(false)?.GetChild<ExclusionZonesManager>(false)?
+                .getSelectables<ExclusionZone>().Any(MatchesHost) == true;
+        }
     }
 }

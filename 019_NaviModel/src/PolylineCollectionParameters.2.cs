@@ -589,7 +589,7 @@ namespace NaviModel
         {
             ActionCollection ac = new ActionCollection("Export");
             var thisPolylines = getPolylines();
-            var exclusionZone = _host.GetAttributesOfType<ExclusionZone>();
+            var exclusionZone = new GeoJson(_host).HasExclusionZone();
             ac.Add("Displayline (*.dis)", programFeatures.LineExportDis, () => ModifyActionItemAction(() => onSaveAsDis()));
             ac.Add("ESRI Shape (*.shp)", programFeatures.LineExportShp, () => ModifyActionItemAction(() => onSaveAsShp()));
             ac.Add("AutoCAD (*.dxf)", programFeatures.LineExportDxf, () => ModifyActionItemAction(() => onSaveAsDxf()));
@@ -605,7 +605,7 @@ namespace NaviModel
             // Shown only when the host yields at least one line. The ?. chain turns a null into a
             // false comparison, which hides the item.
             ac.Add("GeoJSON (*.geojson)", programFeatures.LineExportGeoJson, () => ModifyActionItemAction(() => onSaveAsGeoJSON())).SetVisible(thisPolylines?.getLines()?.Count > 0);
-            ac.Add("GeoJSON Exclusion Zone (*.geojson)", programFeatures.LineExportGeoJson, () => ModifyActionItemAction(() => onSaveExclusionZoneAsGeoJSON())).SetVisible(exclusionZone != null && exclusionZone.Any());
+            ac.Add("GeoJSON Exclusion Zone (*.geojson)", programFeatures.LineExportGeoJson, () => ModifyActionItemAction(() => onSaveExclusionZoneAsGeoJSON())).SetVisible(exclusionZone);
             ac.Add("GeoJSON polygon (*.geojson)", programFeatures.LineExportGeoJson, () => ModifyActionItemAction(() => onSavePolygonGeoJsonAs())).SetVisible(this.isBoundary && thisPolylines?.getLines()?.Count > 0);
             if (_host is IExportPolylineExtras extras) extras.AddExportActionItems(ac);
             // Only offered in test builds.

@@ -225,7 +225,7 @@ namespace NaviModel
             ac.AddSeparator();
 
             ac.Add("Export GeoJSON", onExportGeojson);
-            ac.Add("Export Exclusion Zone .geojson", onExportExclusionZoneGeojson).SetVisible(GetAttributesOfType<ExclusionZone>().Any());
+            ac.Add("Export Exclusion Zone .geojson", onExportExclusionZoneGeojson).SetVisible(new GeoJson(this).HasExclusionZone());
         }
 
         public enum ClickedWaypointAction

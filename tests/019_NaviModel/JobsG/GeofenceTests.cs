@@ -36,9 +36,10 @@ namespace Tests.JobsG
             var zone = Zones().Single();
             Assert.Equal(new[] { "Harbour" }, zone.HostNames);
 
-            // The export stops at its feature check; behind it, the program writes the zone's polygon as below.
+            // The line's Export menu offers the zone's export, which stops at its feature check; behind it, the program
+            // writes the zone's polygon as below.
             W.Answer();
-            W.Do(() => new GeoJson(line).SaveExclusionZoneAsGeoJSON(DataModel.programFeatures.LineExportGeoJson));
+            W.Context(line, "Export", "GeoJSON Exclusion Zone (*.geojson)");
             Assert.Contains("LineExportGeoJson", W.Message("Missing Program Feature"));
             var json = JObject.Parse(W.Do(() => GeoJson.GetGeoJsonGeoFenceZoneCoordinatesAsFeatureCollection(zone, GeoJson.geoJsonPolygonType.exclusion)));
             var feature = json["features"].Single();
@@ -52,6 +53,46 @@ namespace Tests.JobsG
                 Assert.Equal(lonlat[i].Item1, ring[i].x, 6);
                 Assert.Equal(lonlat[i].Item2, ring[i].y, 6);
             }
+        }
+
+        // A waypoint with an exclusion zone (radius 25 m) offers "Export Exclusion Zone .geojson", found by the zone's
+        // host as the export finds it; the export stops at its feature check, and behind it writes the zone's ring: the
+        // waypoint's circle. A waypoint without a zone does not offer the item.
+        [Fact]
+        public void AWaypointsExclusionZoneIsOfferedForExportAndExportsItsCircle()
+        {
+            var geo = W.Do(() => DM.GetGeodesy());
+            var centre = geo.LonLat2EN_m(new EVector3D(10.72, 59.92, 0));
+            Waypoint New(string name)
+            {
+                W.Do(() => GlobalSingleton.setCameraTarget(centre * 100));
+                W.Menu("newwaypointbutton");
+                W.Fill("New Waypoint", ("Name", name));
+                return W.Until(() => DM.getSelectables<Waypoint>().FirstOrDefault(x => x.EModel.Name == name));
+            }
+            var (zoned, plain) = (New("Zoned"), New("Plain"));
+            string[] Items(Waypoint wp) => W.Do(() =>
+            {
+                var menu = new System.Windows.Forms.ContextMenuStrip();
+                wp.GetContextMenuItems(menu.Items);
+                return menu.Items.Cast<System.Windows.Forms.ToolStripItem>().Select(i => i.Text).ToArray();
+            });
+            W.Do(() => DM.Select(zoned));
+            Assert.True(W.Wait(() => DM.GetSelectedItem() == zoned));
+            W.Form.BeginInvoke(new System.Action(ExclusionZone.AddExclusionZone));
+            W.Fill("Add Exclusion Zone", ("Radius", "25"));
+            var zone = W.Until(() => DM.GetManager<GeofencesManager>(false)?.GetChild<ExclusionZonesManager>(false)?
+                .getSelectables<ExclusionZone>().FirstOrDefault(z => z._hostRef == zoned.GUID));
+
+            Assert.Contains("Export Exclusion Zone .geojson", Items(zoned));
+            Assert.DoesNotContain("Export Exclusion Zone .geojson", Items(plain));
+            W.Answer();
+            W.Context(zoned, "Export Exclusion Zone .geojson");
+            Assert.Contains("LineExportGeoJson", W.Message("Missing Program Feature"));
+            var json = JObject.Parse(W.Do(() => GeoJson.GetGeoJsonGeoFenceZoneCoordinatesAsFeatureCollection(zone, GeoJson.geoJsonPolygonType.exclusion)));
+            var ring = json["features"].Single()["geometry"]["coordinates"][0].Select(c => geo.LonLat2EN_m(new EVector3D((double)c[0], (double)c[1], 0))).ToList();
+            Assert.True(ring.Count > 8);
+            Assert.All(ring, p => Assert.Equal(25, System.Math.Sqrt((p.x - centre.x) * (p.x - centre.x) + (p.y - centre.y) * (p.y - centre.y)), 2));
         }
     }
 }
