@@ -11,7 +11,9 @@ namespace NaviModel
     /// <summary>
     /// The project node of the link to a NaviPac navigation computer (host:port): owns the
     /// NaviSuiteComConnection, keeps its state, and turns position packets into NaviPacConnectionObjects
-    /// under this node (one per object number).
+    /// under this node (one per object number; AIS objects under its AisConnectionType), object-info packets
+    /// into their names, AIS packets into their objects' AIS details, and rig-move packets
+    /// into the anchors and intended barge position under its RigMove.
     /// </summary>
     public partial class NaviPacConnectionNode : NaviSuiteConnectionNode
     {
@@ -61,7 +63,9 @@ namespace NaviModel
             _connection.ConnectionStateChange += OnConnectionStateChange;
             _connection.PositionTypedIncomingMessage += OnPositionMessage;
             _connection.LogDataTypedIncomingMessage += (s, e) => lastLogData = e;
-            _connection.RigmoveTypedIncomingMessage += (s, e) => RigMoveMessageCounter++;
+            _connection.RigmoveTypedIncomingMessage += OnRigMoveMessage;
+            _connection.ObjInfoTypedIncomingMessage += (s, e) => OnObject(e.value.objectNo, obj => obj.EModel.Name = e.value.objName, e.value.objName);
+            _connection.AisTypedIncomingMessage += (s, e) => OnObject(e.value.AISId, obj => OnAisData(obj as AisNavipacConnectionObject, e.value));
             _connection.Connect(host, port, ex => GlobalSingleton.LogMessage($"NaviPac {host}:{port}: {ex.Message}"));
         }
 
@@ -77,15 +81,71 @@ namespace NaviModel
         private void OnPositionMessage(object sender, TypedMessageEventArgs<HK2_POS_DATA> e)
         {
             var value = e.value;
+            OnObject(value.no, obj => obj.PositionMessage(value, npUnits), "Object " + value.no);
+        }
+
+        /// <summary>
+        /// Runs act on the main thread on the object with the number (an AIS packet's AIS id taken as its
+        /// object's number). With a name the object is created on first sight: in the AIS
+        /// number range (from 20000) an AisNavipacConnectionObject under the node's AisConnectionType.
+        /// </summary>
+        private void OnObject(int no, Action<NaviPacConnectionObject> act, string name = null)
+        {
             GlobalSingleton.MF_BeginInvoke(() =>
             {
-                var obj = getSelectables<NaviPacConnectionObject>().FirstOrDefault(o => o.ObjectNo == value.no);
-                if (obj == null)
+                var obj = getSelectables<NaviPacConnectionObject>().FirstOrDefault(o => o.ObjectNo == no);
+                if (obj == null && name != null)
                 {
-                    obj = new NaviPacConnectionObject("Object " + value.no, (short)value.no);
-                    AddChild(obj);
+                    obj = no >= 20000 ? new AisNavipacConnectionObject(name, (short)no) : new NaviPacConnectionObject(name, (short)no);
+                    var parent = no >= 20000 ? (ENMSelectable)getChild<AisConnectionType>() ?? AddNew(new AisConnectionType("AIS")) : this;
+                    parent.AddChild(obj);
                 }
-                obj.PositionMessage(value, npUnits);
+                if (obj != null)
+                    act(obj);
+            });
+        }
+
+        private T AddNew<T>(T child) where T : ENMSelectable
+        {
+            AddChild(child);
+            return child;
+        }
+
+        /// <summary>An AIS object's details: its AIS attribute (the previous one replaced) and the GUID of its AIS id.</summary>
+        private static void OnAisData(AisNavipacConnectionObject obj, HK2_AIS_DATA value)
+        {
+            if (obj == null)
+                return;
+            foreach (var old in obj.GetAttributesOfType<AISAttribute>().ToList())
+                obj.RemoveAttribute(old.UniqueAttributeId);
+            obj.AddAttribute(new AISAttribute(value));
+            obj.SetAISGuid(value.AISId);
+        }
+
+        /// <summary>
+        /// A rig-move packet goes to the RigMove under this node (created on first sight): an anchor update
+        /// to the anchor with its id (created where the packet puts it), a barge update to the intended
+        /// barge position.
+        /// </summary>
+        private void OnRigMoveMessage(object sender, TypedMessageEventArgs<HK2_RIGMOVE_DATA> e)
+        {
+            RigMoveMessageCounter++;
+            GlobalSingleton.MF_BeginInvoke(() =>
+            {
+                var rigMove = getChild<RigMove>() ?? AddNew(new RigMove());
+                if (e.header.cmd == HK_CMD.CMD_RM_UPDATE_BARGE)
+                {
+                    var barge = rigMove.getChild<IntendedBargePosition>();
+                    if (barge == null)
+                        rigMove.AddChild(new IntendedBargePosition(e));
+                    else
+                        barge.UpdatePositionAndGyro(e);
+                    return;
+                }
+                var anchor = rigMove.getSelectables<Anchor>().FirstOrDefault(a => a.Id == e.value.anchorId);
+                if (anchor == null && e.header.cmd == HK_CMD.CMD_RM_UPDATE_ANCHOR)
+                    rigMove.AddChild(anchor = new Anchor(e.value, Anchor.ScaleRigMovePositions(e.value, npUnits).anchor));
+                Anchor.ActOnAnchorRigMoveMessageCmd(e, anchor);
             });
         }
 
