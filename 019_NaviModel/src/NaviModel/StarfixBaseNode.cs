@@ -1,11 +1,15 @@
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
+using Alvetro.Common.Utils;
 
 namespace NaviModel
 {
     /// <summary>
     /// A node of the Starfix project tree (root, project = session group, session), bound to a
-    /// folder on disk. Subclasses decide what their children are.
+    /// folder on disk. Subclasses decide what their children are. Each node imports the multibeam
+    /// .pos files of its sessions (itself, or those under it) into a DTM, as the survey sources
+    /// "starfix://" + file.
     /// </summary>
     public abstract class StarfixBaseNode : ENMSelectable
     {
@@ -32,11 +36,30 @@ namespace NaviModel
                 AddChild(child);
             return child;
         }
+
+        public override void GetContextMenuItems(ToolStripItemCollection items)
+        {
+            base.GetContextMenuItems(items);
+            new ContextWrap(this, items).add("Import MBE points to DTM...", importSessions);
+        }
+
+        /// <summary>
+        /// The .pos files of the sessions (this one, or those under this node) as the survey sources
+        /// "starfix://" + file, which the importer files under their session's name, into a DTM with
+        /// the project's positive-up scale (as NaviEdit blocks are imported).
+        /// </summary>
+        private void importSessions()
+        {
+            var sessions = this is StarfixSession ? new[] { this } : getSelectables<StarfixSession>().ToArray<StarfixBaseNode>();
+            var paths = sessions.SelectMany(s => Directory.GetFiles(s.directoryName, "*.pos")).Select(f => "starfix://" + f).ToList();
+            var st = new SourceTransform(1.0, 1.0, GlobalSingleton.getPositiveUpScale());
+            DBSurveyFactory.CreateDTM_Q(paths.Select(x => new EFileInfo() { fn = x }), paths.Select(k => st).ToList(), GetLabel());
+        }
     }
 
     /// <summary>
     /// The Starfix projects found under one or more folders: every folder (searched recursively)
-    /// holding .pos files is a project (session group) and each .pos file in it a session.
+    /// holding .pos files is a session, and the folder that holds it its project (session group).
     /// </summary>
     public class StarfixRoot : StarfixBaseNode
     {
@@ -54,7 +77,7 @@ namespace NaviModel
             return s_GetTypeName();
         }
 
-        /// <summary>Adds the projects under folder; returns how many project folders were found.</summary>
+        /// <summary>Adds the projects and sessions under folder; returns how many session folders were found.</summary>
         public int addProjects(string folder)
         {
             directoryName = folder;
@@ -62,13 +85,11 @@ namespace NaviModel
             var folders = new[] { folder }.Concat(Directory.GetDirectories(folder, "*", SearchOption.AllDirectories));
             foreach (var dir in folders)
             {
-                var posFiles = Directory.GetFiles(dir, "*.pos");
-                if (posFiles.Length == 0)
+                if (Directory.GetFiles(dir, "*.pos").Length == 0)
                     continue;
                 count++;
-                var project = addChildNode(Path.GetFileName(dir), dir);
-                foreach (var pos in posFiles)
-                    project?.addChildNode(Path.GetFileNameWithoutExtension(pos), dir);
+                string projectDir = Path.GetDirectoryName(dir);
+                addChildNode(Path.GetFileName(projectDir), projectDir)?.addChildNode(Path.GetFileName(dir), dir);
             }
             return count;
         }
