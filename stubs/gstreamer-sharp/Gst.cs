@@ -182,6 +182,8 @@ namespace Gst
 
         public bool QueryPosition(Format format, out long cur) => Native.gst_element_query_position(Handle, (int)format, out cur);
 
+        public bool QueryDuration(Format format, out long duration) => Native.gst_element_query_duration(Handle, (int)format, out duration);
+
         public StateChangeReturn ChangeState(StateChange transition) => (StateChangeReturn)Native.gst_element_change_state(Handle, (int)transition);
 
         public bool Link(Element dest) => Native.gst_element_link(Handle, dest.Handle);

@@ -55,6 +55,7 @@ namespace Gst
         [DllImport(GstLib)] internal static extern IntPtr gst_element_get_clock(IntPtr element);
         [DllImport(GstLib)] internal static extern ulong gst_clock_get_time(IntPtr clock);
         [DllImport(GstLib)] internal static extern bool gst_element_query_position(IntPtr element, int format, out long cur);
+        [DllImport(GstLib)] internal static extern bool gst_element_query_duration(IntPtr element, int format, out long duration);
         [DllImport(GstLib)] internal static extern IntPtr gst_caps_from_string(string caps);
         [DllImport(GstLib)] internal static extern IntPtr gst_caps_to_string(IntPtr caps);
         [DllImport(GstLib)] internal static extern bool gst_element_send_event(IntPtr element, IntPtr gstEvent);

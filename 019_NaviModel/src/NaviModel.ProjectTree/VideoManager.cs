@@ -199,15 +199,41 @@ namespace NaviModel.ProjectTree
         }
 
         /// <summary>
-        /// Gives each video of the camera without an end the start of the next one, so the series is
-        /// continuous; the last video's end stays as it is.
+        /// Gives each video of the camera without an end the duration of its file; a file whose
+        /// duration can't be read ends where the next video starts (the last one's end stays).
         /// </summary>
         public static void FindVideoDuration(VideoType videoType)
         {
             var videos = videoType.GetVideos();
-            for (int i = 0; i + 1 < videos.Count; i++)
+            for (int i = 0; i < videos.Count; i++)
                 if (videos[i].EndTime <= videos[i].StartTime)
-                    videos[i].SetEndTime(videos[i + 1].StartTimeNoOffset);
+                {
+                    var duration = FileDuration(videos[i].m_sFile);
+                    if (duration > TimeSpan.Zero)
+                        videos[i].Duration = duration;
+                    else if (i + 1 < videos.Count)
+                        videos[i].SetEndTime(videos[i + 1].StartTimeNoOffset);
+                }
+        }
+
+        /// <summary>The duration of a media file as GStreamer reads it (decoded up to its first frame), or zero.</summary>
+        private static TimeSpan FileDuration(string file)
+        {
+            Alvetro.Gstreamer.Native.Configuration.Initialize();
+            Gst.Application.Init();
+            using (var pipeline = Gst.Parse.Launch("playbin video-sink=fakesink audio-sink=fakesink uri=\"" + new Uri(Path.GetFullPath(file)).AbsoluteUri + "\""))
+            {
+                try
+                {
+                    pipeline.SetState(Gst.State.Paused);
+                    return pipeline.GetState(out _, out _, 10UL * 1000000000) == Gst.StateChangeReturn.Success && pipeline.QueryDuration(Gst.Format.Time, out long ns)
+                        ? TimeSpan.FromTicks(ns / 100) : TimeSpan.Zero;
+                }
+                finally
+                {
+                    pipeline.SetState(Gst.State.Null);
+                }
+            }
         }
 
         public static ThumbnailSettings getFpsFromUser()

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using NaviModel;
 using NaviModel.ProjectTree;
 using Xunit;
 using static Tests.NaviModelProgram.MainWindow;
@@ -45,6 +47,41 @@ namespace Tests.JobsJ
             Assert.Equal(new DateTime(2024, 1, 2, 10, 30, 2), videos[0].EndTime);
             Assert.Equal(new DateTime(2024, 1, 2, 10, 30, 1), port);
             Assert.Equal(new[] { a }, at);
+        }
+
+        [Fact] // J57: a camera's last (here only) clip ends where its file does, 2 s after its start (its duration as GStreamer
+               // reads it), and a frame of it is extracted where the track passes a target 1 s in (what a video cursor's
+               // "Export Video Image" does). The program extracts frames with the FFmpeg beside its executable, which it
+               // asks the user to place there: the test places Debian's.
+        public void AClipEndsWithItsFileAndAFrameIsExtractedFromIt()
+        {
+            string d = Dir(), a = Clip(Path.Combine(d, "20240102110000000@Bow.avi")), etr = Path.Combine(d, "Bow.etr");
+            File.WriteAllLines(etr, new[] { "02.01.2024 11:00:00 1000.0 2000.0 -5.0 0 0 90 0", "02.01.2024 11:00:02 1004.0 2000.0 -5.0 0 0 90 0" });
+            string ffmpeg = Path.Combine(Alvetro.Utils.EUtil.GetInstallFolder(), "ffmpeg.exe");
+            Process.Start(new ProcessStartInfo("ln", "-sf /usr/bin/ffmpeg " + ffmpeg) { UseShellExecute = false }).WaitForExit();
+            try
+            {
+                W.Answer("Create a new track", "Load Videos");
+                W.Do(() => DM.addTrackData(ETrack.LoadTrack(etr, out _), "Bow"));
+                W.Until(() => DM.getTrack(null));
+                // In one call on the window's thread, as above: the videos leave the tree before it draws them.
+                var (start, end, frames) = W.Do(() =>
+                {
+                    DM.OnDragDrop(new[] { a }, false);
+                    var m = DM.getVideoManager(false);
+                    var v = VideoManager.GetVideosForType("Bow").Single();
+                    var f = NaviModel.Event.Event.ExportVideoImageAtTarget(new Alvetro.Common.MGeometry.EVector3D(100200, 200000, -500), null, new HashSet<string>(), null, true);
+                    m.m_Parent.RemoveChild(m);
+                    return (v.StartTime, v.EndTime, f);
+                });
+                Assert.Equal(2.0, (end - start).TotalSeconds, 2);
+                using (var frame = new System.Drawing.Bitmap(Assert.Single(frames)))
+                    Assert.Equal((160, 120), (frame.Width, frame.Height));
+            }
+            finally
+            {
+                File.Delete(ffmpeg);
+            }
         }
 
         [Fact] // J57's own check: a video whose name holds no start time is not offered, so nothing is added.
