@@ -557,10 +557,13 @@ namespace Alvetro.Common.MGeometry
         /// <summary>
         /// Rotates a copy by angle_deg about axis, clockwise seen from the tip of the axis (about
         /// +z a positive angle turns north to east, as a compass heading does; the camera's frame,
-        /// grids and follow offsets are turned so), by Rodrigues' formula.
+        /// grids and follow offsets are turned so), by Rodrigues' formula. No axis (a zero one, as a 3D
+        /// model's unrotated node has) leaves the copy unturned.
         /// </summary>
         public EVector3D rotate(double angle_deg, EVector3D axis)
         {
+            if (axis.isZero())
+                return new EVector3D(this);
             EVector3D k = axis.normalize();
             double a = -angle_deg * Math.PI / 180.0;
             double c = Math.Cos(a);

@@ -287,6 +287,16 @@ namespace Tests.NaviModelProgram
             return Model(name, files.Length);
         }
 
+        /// <summary>"New Waypoint" (workspace key newwaypointbutton) named name, at the view's target moved to at (in metres) first; once it is there.</summary>
+        public Waypoint NewWaypoint(string name, Alvetro.Common.MGeometry.EVector3D at = null)
+        {
+            if (at != null)
+                Do(() => GlobalSingleton.setCameraTarget(at * 100));
+            Menu("newwaypointbutton");
+            Fill("New Waypoint", ("Name", name));
+            return Until(() => DM.getSelectables<Waypoint>().LastOrDefault(x => x.EModel.Name == name));
+        }
+
         /// <summary>What the log window shows.</summary>
         public string Log() => Do(() => Form._LogWindow.Controls.OfType<RichTextBox>().First().Text);
 

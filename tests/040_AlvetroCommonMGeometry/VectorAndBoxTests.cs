@@ -15,6 +15,7 @@ namespace Tests.MGeometry
             Assert.True(x.cross(y).equalTo(0, 0, 1));
             // Clockwise seen from the axis tip, as a compass heading turns: east about +z goes to south.
             Assert.True(x.rotate(90, new EVector3D(0, 0, 1)).TestItemAreEqual(new EVector3D(0, -1, 0), 1e-12));
+            Assert.True(x.rotate(0, new EVector3D(0, 0, 0)).equalTo(x));
             Assert.Equal(90.0, x.heading(), 9);
             Assert.Equal(90.0, x.Angle(y), 9);
         }

@@ -13,12 +13,7 @@ namespace Tests.JobsD
         {
             var w = MainWindow.Instance;
             foreach (var (name, e, n) in new[] { ("WP A", 1000.5, 2000.25), ("WP B", 1010.0, 2030.0) })
-            {
-                w.Do(() => GlobalSingleton.setCameraTarget(new Alvetro.Common.MGeometry.EVector3D(e * 100, n * 100, 0)));
-                w.Menu("newwaypointbutton");
-                w.Fill("New Waypoint", ("Name", name));
-                w.Until(() => GlobalSingleton.DataModel.getSelectables<Waypoint>().FirstOrDefault(x => x.EModel.Name == name));
-            }
+                w.NewWaypoint(name, new Alvetro.Common.MGeometry.EVector3D(e, n, 0));
             var wp = w.Do(() => GlobalSingleton.DataModel.getSelectables<Waypoint>().Where(x => x.EModel.Name.StartsWith("WP ")).ToList());
             Assert.Equal(new[] { "WP A", "WP B" }, wp.Select(x => x.EModel.Name));
             Assert.Equal(1000.5, wp[0].Easting, 3);

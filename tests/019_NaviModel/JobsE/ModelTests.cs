@@ -19,9 +19,7 @@ namespace Tests.JobsE
                 "f 1 2 3\nf 1 3 4\nf 5 6 7\nf 5 7 8\nf 1 2 6\nf 1 6 5\nf 2 3 7\nf 2 7 6\nf 3 4 8\nf 3 8 7\nf 4 1 5\nf 4 5 8\n");
             File.WriteAllText(Path.Combine(dir, "pyramid.obj"), "v 0 0 0\nv 6 0 0\nv 6 6 0\nv 0 6 0\nv 3 3 5\nf 1 2 3\nf 1 3 4\nf 1 2 5\nf 2 3 5\nf 3 4 5\nf 4 1 5\n");
             W.Answer();
-            W.Menu("newwaypointbutton");
-            W.Fill("New Waypoint", ("Name", "Mast"));
-            var wp = W.Until(() => DM.getSelectables<Waypoint>().LastOrDefault(x => x.EModel.Name == "Mast"));
+            var wp = W.NewWaypoint("Mast");
             foreach (var (file, points, faces) in new[] { ("cube.obj", 8, 36), ("pyramid.obj", 5, 18) })
             {
                 W.Context(wp, "Attach 3D Model", file);

@@ -22,12 +22,7 @@ namespace Tests.JobsE2
             var w = MainWindow.Checked;
             w.Answer();
             foreach (var (name, e, n) in new[] { ("RB From", 600000.0, 6500000.0), ("RB To", 600300.0, 6500400.0) })
-            {
-                w.Do(() => GlobalSingleton.setCameraTarget(new EVector3D(e * 100, n * 100, 0)));
-                w.Menu("newwaypointbutton");
-                w.Fill("New Waypoint", ("Name", name));
-                w.Until(() => MainWindow.DM.getSelectables<Waypoint>().FirstOrDefault(x => x.EModel.Name == name));
-            }
+                w.NewWaypoint(name, new EVector3D(e, n, 0));
 
             Run("rangebearingview");
             var form = w.Settings("New Range Bearing View");

@@ -25,12 +25,7 @@ namespace Tests.JobsE2
             var dtm = w.Dtm("E2 profile", C.Xyz("E2 profile", 300, 20, 6, (i, j) => 10 + 0.25 * i));
             w.Answer();
             foreach (var (name, e) in new[] { ("PF West", 302.0), ("PF East", 318.0) })
-            {
-                w.Do(() => GlobalSingleton.setCameraTarget(new EVector3D((C.E0 + e) * 100, (C.N0 + 3) * 100, 1250)));
-                w.Menu("newwaypointbutton");
-                w.Fill("New Waypoint", ("Name", name));
-                w.Until(() => MainWindow.DM.getSelectables<Waypoint>().FirstOrDefault(x => x.EModel.Name == name));
-            }
+                w.NewWaypoint(name, new EVector3D(C.E0 + e, C.N0 + 3, 12.5));
             w.Form.BeginInvoke(new Action(MainWindow.DM.onNewWaypointProfile));
             var form = w.Settings("New waypoint profile");
             w.Do(() =>

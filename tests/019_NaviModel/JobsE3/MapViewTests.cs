@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using Alvetro.Common.MGeometry;
 using NaviModel;
@@ -7,6 +8,8 @@ using NaviModel.Pointcloud.Database;
 using Tests.NaviModelProgram;
 using Xunit;
 using C = Tests.JobsC.Steps;
+using D4 = Tests.JobsD4.Steps;
+using E = Tests.JobsE.Steps;
 
 namespace Tests.JobsE3
 {
@@ -17,25 +20,25 @@ namespace Tests.JobsE3
     {
         static MainWindow W => MainWindow.Checked;
 
-        static MapForm Map => W.Until(() => W.Form.DockPanel.Contents.Select(c => c.DockHandler.Form).OfType<MapForm>().FirstOrDefault(), 10);
+        internal static MapForm Map => W.Until(() => W.Form.DockPanel.Contents.Select(c => c.DockHandler.Form).OfType<MapForm>().FirstOrDefault(), 10);
 
         /// <summary>
-        /// Whether the view's last frame, once it is drawn from the data model, differs around the point inside from
-        /// the point outside (both in metres): the camera looks at target from 60 m, 45 degrees down.
+        /// Whether the view's last frame, once it is drawn from the data model with the camera looking at target from 60 m,
+        /// 45 degrees down, differs around the point inside from the point outside (all in metres).
         /// </summary>
-        static bool Shows(MapForm map, EVector3D target, EVector3D inside, EVector3D outside)
+        internal static bool Shows(MapForm map, EVector3D target, EVector3D inside, EVector3D outside)
         {
             var view = map.Map3D;
             var cam = view.GlParam.Camera;
-            W.Do(() => { cam.SetupCamera(target * 100, 6000, 30, 45); view.GlParam.updateView(); });
+            int set = W.Do(() => { cam.SetupCamera(target * 100, 6000, 30, 45); view.GlParam.updateView(); return view.GlParam.DynamicPar.m_nFrameCount; });
             return W.Wait(() =>
             {
-                if (view.GlParam.DynamicPar.m_nFrameCount == 0 || !ReferenceEquals(typeof(CaltaTec.MapView3D).GetField("m_DrawRoot", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(view), MainWindow.DM))
+                // A frame drawn with the camera set.
+                if (view.GlParam.DynamicPar.m_nFrameCount == set || !ReferenceEquals(typeof(CaltaTec.MapView3D).GetField("m_DrawRoot", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(view), MainWindow.DM))
                     return false;
                 EVector2D i = cam.ProjectToScreen(inside * 100), o = cam.ProjectToScreen(outside * 100);
                 using (var shot = view.GrabScreenshot())
                 {
-                    // The projection follows the camera once the view has drawn with it.
                     if (!(o.x >= 0 && o.y >= 0 && o.x < shot.Width && o.y < shot.Height))
                         return false;
                     Color background = shot.GetPixel((int)o.x, (int)o.y);
@@ -62,6 +65,39 @@ namespace Tests.JobsE3
             W.Drop(f);
             W.Until(() => MainWindow.DM.getSelectables<DatabasePointcloud>().FirstOrDefault(x => x.GetLabel() == "E3 cloud"));
             Assert.True(Shows(map, new EVector3D(C.E0 + 115, C.N0 + 15, -8), new EVector3D(C.E0 + 110.5, C.N0 + 10.5, -7), new EVector3D(C.E0 + 115, C.N0 + 40, -8)));
+        }
+    
+        // A digitized line ("Create line..."'s DM.addDigitizedLine) 40 m long at 15 m depth.
+        [Fact]
+        public void ALineShowsWhereItLies()
+        {
+            var map = Map;
+            D4.Line("E3 line", (2000, 0, -15), (2040, 0, -15));
+            Assert.True(Shows(map, new EVector3D(C.E0 + 2020, C.N0, -15), new EVector3D(C.E0 + 2030, C.N0, -15), new EVector3D(C.E0 + 2030, C.N0 + 25, -15)));
+        }
+
+        // A runline loaded from an .rlx file, 40 m long east-west.
+        [Fact]
+        public void ARunlineShowsWhereItLies()
+        {
+            var map = Map;
+            E.LoadRunlines(E.File(MainWindow.Dir(), "E3.rlx", $"\"E3 run\"; 65; 0; \"Meter\"\n{C.E0 + 3000}; {C.N0}; {C.E0 + 3040}; {C.N0}; 0; 0.04; 0; 1; 64\n"));
+            Assert.True(Shows(map, new EVector3D(C.E0 + 3020, C.N0, 0), new EVector3D(C.E0 + 3030, C.N0, 0), new EVector3D(C.E0 + 3030, C.N0 + 25, 0)));
+        }
+
+        // A 3D model (an .obj box of 20 m, centred on its owner) attached to a waypoint made at the view's target ("Attach 3D Model").
+        [Fact]
+        public void AnAttachedModelShowsWhereItLies()
+        {
+            var map = Map;
+            string box = string.Concat(new[] { 0, 1, 2, 3, 4, 5, 6, 7 }.Select(i => $"v {(i + 1) / 2 % 2 * 20} {i / 2 % 2 * 20} {i / 4 * 20}\n"));
+            File.WriteAllText(Path.Combine(Directory.CreateDirectory(DataModel.get3DModelsDir()).FullName, "E3 box.obj"), box +
+                "f 1 2 3\nf 1 3 4\nf 5 6 7\nf 5 7 8\nf 1 2 6\nf 1 6 5\nf 2 3 7\nf 2 7 6\nf 3 4 8\nf 3 8 7\nf 4 1 5\nf 4 5 8\n");
+            var at = new EVector3D(C.E0 + 4000, C.N0, -20);
+            var wp = W.NewWaypoint("E3 mast", at);
+            W.Context(wp, "Attach 3D Model", "E3 box.obj");
+            W.Until(() => wp.m_Object?.GetLabel() == "E3 box" ? wp.m_Object : null);
+            Assert.True(Shows(map, at, at + new EVector3D(7, -7, 0), at + new EVector3D(7, 25, 0)));
         }
     }
 }

@@ -138,6 +138,18 @@ namespace NaviModel.Pointcloud.Database
             return true;
         }
 
+        private bool wasFinished;
+
+        /// <summary>
+        /// The tick on which the database's build ends asks for a frame, which opens and draws it.
+        /// </summary>
+        public override bool OnTimer(int ticks)
+        {
+            bool finished = DatabaseFinished(), changed = finished && !wasFinished;
+            wasFinished = finished;
+            return base.OnTimer(ticks) | changed;
+        }
+
         public void CancelTokens()
         {
             cancelPipelineToken?.Cancel();
@@ -175,12 +187,13 @@ namespace NaviModel.Pointcloud.Database
         {
             if (!OpenViewer()) return;
             root.UpdateBBoxes(drawInfo);
-            root.RefreshNodes(octreeLoader, ColorMode);
             if (ShadersManager.pointCloudShader == null)
                 ShadersManager.LoadPointcloudShader();
             ShadersManager.pointCloudShader.Start();
             root.DrawGL(Glp, drawInfo);
             ShadersManager.pointCloudShader.Stop();
+            // The nodes this frame found in view load their points; their upload asks for the frame that draws them.
+            root.RefreshNodes(octreeLoader, ColorMode);
         }
 
         #region Points
