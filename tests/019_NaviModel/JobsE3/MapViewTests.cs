@@ -20,11 +20,13 @@ namespace Tests.JobsE3
     {
         static MainWindow W => MainWindow.Checked;
 
-        internal static MapForm Map => W.Until(() => W.Form.DockPanel.Contents.Select(c => c.DockHandler.Form).OfType<MapForm>().FirstOrDefault(), 10);
+        /// <summary>The main map view, once it has drawn a frame from the data model (its draw root).</summary>
+        internal static MapForm Map => W.Until(() => W.Form.DockPanel.Contents.Select(c => c.DockHandler.Form).OfType<MapForm>().FirstOrDefault(m => m.Map3D.GlParam.DynamicPar.m_nFrameCount > 0 &&
+            ReferenceEquals(typeof(CaltaTec.MapView3D).GetField("m_DrawRoot", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(m.Map3D), MainWindow.DM)));
 
         /// <summary>
-        /// Whether the view's last frame, once it is drawn from the data model with the camera looking at target from 60 m,
-        /// 45 degrees down, differs around the point inside from the point outside (all in metres).
+        /// Whether the view's last frame, drawn with the camera looking at target from 60 m, 45 degrees down, differs
+        /// around the point inside from the point outside (all in metres).
         /// </summary>
         internal static bool Shows(MapForm map, EVector3D target, EVector3D inside, EVector3D outside)
         {
@@ -34,7 +36,7 @@ namespace Tests.JobsE3
             return W.Wait(() =>
             {
                 // A frame drawn with the camera set.
-                if (view.GlParam.DynamicPar.m_nFrameCount == set || !ReferenceEquals(typeof(CaltaTec.MapView3D).GetField("m_DrawRoot", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(view), MainWindow.DM))
+                if (view.GlParam.DynamicPar.m_nFrameCount == set)
                     return false;
                 EVector2D i = cam.ProjectToScreen(inside * 100), o = cam.ProjectToScreen(outside * 100);
                 using (var shot = view.GrabScreenshot())
