@@ -601,7 +601,7 @@ namespace NaviModel
         void updateLine()
         {
             line = sel.getPolylineCollectionLine();
-            tt = new Alvetro.Common.MGeometry.ETouchTree(line, 0.01);
+            tt = new Alvetro.Common.MGeometry.ETouchTree(line, 1);
         }
     }   
 

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
 using NaviModel;
 using NaviModel.Pointcloud.Database;
@@ -32,7 +33,7 @@ namespace Tests.JobsE3
         {
             var view = map.Map3D;
             var cam = view.GlParam.Camera;
-            int set = W.Do(() => { cam.SetupCamera(target * 100, 6000, 30, 45); view.GlParam.updateView(); return view.GlParam.DynamicPar.m_nFrameCount; });
+            int set = Look(map, target);
             return W.Wait(() =>
             {
                 // A frame drawn with the camera set.
@@ -48,6 +49,28 @@ namespace Tests.JobsE3
                 }
             }, 60);
         }
+
+        /// <summary>The camera set to look at target (in metres) from 60 m, 45 degrees down; the view's frame count then.</summary>
+        internal static int Look(MapForm map, EVector3D target) => W.Do(() =>
+        {
+            map.Map3D.GlParam.Camera.SetupCamera(target * 100, 6000, 30, 45);
+            map.Map3D.GlParam.updateView();
+            return map.Map3D.GlParam.DynamicPar.m_nFrameCount;
+        });
+
+        /// <summary>
+        /// The mouse moved onto the point (in metres) in the view as its last frame shows it, then, with click, its left
+        /// button pressed and let go there; the view's frame count before.
+        /// </summary>
+        internal static int Mouse(MapForm map, EVector3D p, bool click) => W.Do(() =>
+        {
+            var view = map.Map3D;
+            int frame = view.GlParam.DynamicPar.m_nFrameCount;
+            EVector2D s = view.GlParam.Camera.ProjectToScreen(p * 100);
+            foreach (var (e, b) in new[] { ("OnMouseMove", MouseButtons.None) }.Concat(click ? new[] { ("OnMouseDown", MouseButtons.Left), ("OnMouseUp", MouseButtons.Left) } : new (string, MouseButtons)[0]))
+                MainWindow.Call(view, e, new MouseEventArgs(b, b == MouseButtons.None ? 0 : 1, (int)s.x, (int)s.y, 0));
+            return frame;
+        });
 
         [Fact]
         public void ATerrainModelShowsWhereItLies()
