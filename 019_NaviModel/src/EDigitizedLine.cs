@@ -304,6 +304,16 @@ namespace NaviModel
 			set { lawnMowerSettingsRef.SetTarget(value); }
 		}
 
+		/// <summary>
+		/// Draws the lawn mower pattern set up on this line (its settings attach themselves while their form is open, and
+		/// Cancel takes them off), which also measures the pattern's length and, split, its end KP.
+		/// </summary>
+		public override void DrawGL(GLParameters Glp)
+		{
+			base.DrawGL(Glp);
+			LawnMowerLineSettings?.DrawLawnMowerPattern(Glp);
+		}
+
 		public override void onRobotReport()
 		{
 			base.onRobotReport();

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
 using NaviModel;
 using NaviModel.Pointcloud.Database;
+using NaviModel.Runline;
 using Tests.NaviModelProgram;
 using Xunit;
 using C = Tests.JobsC.Steps;
@@ -123,6 +124,24 @@ namespace Tests.JobsE3
             W.Context(wp, "Attach 3D Model", "E3 box.obj");
             W.Until(() => wp.m_Object?.GetLabel() == "E3 box" ? wp.m_Object : null);
             Assert.True(Shows(map, at, at + new EVector3D(7, -7, 0), at + new EVector3D(7, 25, 0)));
+        }
+    
+        // JobsG3's lawn mower pattern (four runlines across a 40 m x 60 m boundary) made in view: while its form is open
+        // the view draws the pattern from the boundary, which sets its end KP (with start KP 0, the shortest line's
+        // length in metres a hundredth: 0.6), and the runlines made on OK run from KP 0 to it.
+        [Fact]
+        public void LawnMowerRunlinesEndAtTheKpTheViewDrawsForThem()
+        {
+            var map = Map;
+            double e = C.E0 + 8000, n = C.N0;
+            Look(map, new EVector3D(e + 20, n + 30, 0));
+            int before = W.Do(() => MainWindow.DM.getSelectables<NMRunlineContainer>().Count);
+            var (pattern, form) = Tests.JobsG3.RunlineToolTests.LawnMower("E3 mow", (e, n), (e + 40, n), (e + 40, n + 60), (e, n + 60), (e, n));
+            Assert.True(W.Wait(() => pattern.endKP > 0));
+            W.Do(() => MainWindow.Click(form, "OK"));
+            var c = W.Until(() => MainWindow.DM.getSelectables<NMRunlineContainer>().Skip(before).FirstOrDefault(x => x.getSelectables<NMRunline>().Count == 4));
+            foreach (var line in W.Do(() => c.getSelectables<NMRunline>()))
+                Assert.Equal((0.0, 0.6), (E.Points(line).Min(p => p.kp), Math.Round(E.Points(line).Max(p => p.kp), 9)));
         }
     }
 }

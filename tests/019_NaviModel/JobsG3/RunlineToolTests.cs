@@ -34,16 +34,16 @@ namespace Tests.JobsG3
                 "7100.000,8100.000,0.20000000", "7100.000,8120.000,0.22000000" }, File.ReadAllLines(rldp));
         }
 
-        // "Create Lawn Mower Pattern..." on a 40 m x 60 m boundary, split, output as runlines (default 10 m apart, heading
-        // north): four lines across the full 60 m, 10 m apart, each the other way, named by their offset.
-        [Fact]
-        public void LawnMowerPatternBecomesRunlinesAcrossTheBoundary()
+        /// <summary>
+        /// A boundary line named name through the corners, and its "Create Lawn Mower Pattern..." form with the pattern
+        /// split and output as runlines (default 10 m apart, heading north), once the pattern is worked out (four lines
+        /// for a 40 m wide boundary): the settings and their form, to take with OK.
+        /// </summary>
+        internal static (NaviModel.LawnMowerLineSettings settings, SelroNor.AutoForm form) LawnMower(string name, params (double e, double n)[] corners)
         {
             var w = MainWindow.Checked;
-            var box = new[] { (9000, 9000), (9040, 9000), (9040, 9060), (9000, 9060), (9000, 9000) }.Select(p => new EVector3D(p.Item1, p.Item2, 0)).ToList();
-            w.Do(() => MainWindow.DM.addDigitizedLine(box, "Mow"));
-            var boundary = w.Do(() => MainWindow.DM.getSelectables<EDigitizedLine>().Last(l => l.EModel.Name == "Mow"));
-            int before = w.Do(() => MainWindow.DM.getSelectables<NMRunlineContainer>().Count);
+            w.Do(() => MainWindow.DM.addDigitizedLine(corners.Select(p => new EVector3D(p.e, p.n, 0)).ToList(), name));
+            var boundary = w.Do(() => MainWindow.DM.getSelectables<EDigitizedLine>().Last(l => l.EModel.Name == name));
             w.Click(w.Action(boundary, "Boundary", "Create Lawn Mower Pattern..."));
             var f = w.Settings("Create lawn mower pattern");
             // The pattern is worked out in the background after each change, as the form shows it; the test waits for it.
@@ -53,6 +53,17 @@ namespace Tests.JobsG3
             w.Do(() => ((CheckBox)MainWindow.Row(f, "Split")).Checked = true);
             Assert.True(w.Wait(() => Count() == 4));
             w.Do(() => MainWindow.All(f).OfType<RadioButton>().First(r => r.Text == "Runline").Checked = true);
+            return (w.Do(() => boundary.LawnMowerLineSettings), f);
+        }
+
+        // "Create Lawn Mower Pattern..." on a 40 m x 60 m boundary, split, output as runlines: four lines across the full
+        // 60 m, 10 m apart, each the other way, named by their offset.
+        [Fact]
+        public void LawnMowerPatternBecomesRunlinesAcrossTheBoundary()
+        {
+            var w = MainWindow.Checked;
+            int before = w.Do(() => MainWindow.DM.getSelectables<NMRunlineContainer>().Count);
+            var (_, f) = LawnMower("Mow", (9000, 9000), (9040, 9000), (9040, 9060), (9000, 9060), (9000, 9000));
             w.Do(() => MainWindow.Click(f, "OK"));
 
             var c = w.Until(() => MainWindow.DM.getSelectables<NMRunlineContainer>().Skip(before).FirstOrDefault(x => x.getSelectables<NMRunline>().Count == 4));
