@@ -40,8 +40,7 @@ namespace Tests.JobsE2
             });
             var view = w.Until(() => MainWindow.DM.GetViews().getSelectables<WaypointProfile>().FirstOrDefault(p => p.EModel.Name == "E2 Profile"));
             Assert.Equal(("PF West", "PF East"), w.Do(() => (view.reference.Target.EModel.Name, view.direction.Target.EModel.Name)));
-            Path(view);
-            Assert.Equal(16.0, (view.profile.smax - view.profile.smin) / w.Do(() => view.m_profileWidth_pct), 6);
+            Path(view, 16);
             DrawsTheTerrain(view, dtm);
 
             // The log command "skin +" steps the views' skin (from the theme's to Dark, then Light): the profile's
@@ -76,20 +75,14 @@ namespace Tests.JobsE2
                 list.DialogResult = DialogResult.OK;
             });
             Assert.True(w.Wait(() => cross.m_alignToSelectable?.GetLabel() == "PF Axis"));
-            Path(cross);
-            Assert.Equal(10.0, (cross.profile.smax - cross.profile.smin) / w.Do(() => cross.m_profileWidth_pct), 6);
+            Path(cross, 10);
             DrawsTheTerrain(cross, dtm);
         }
 
-        /// <summary>
-        /// What the map view's frame (EProfile.DrawGL) does first: it sets the profile's path. The map view draws no
-        /// frames under Xvfb here, so the test runs that step.
-        /// </summary>
-        static void Path(EProfile view) => MainWindow.Checked.Do(() =>
-        {
-            double min = double.MinValue, max = double.MinValue;
-            view.createSegments(view.getProfilePath(ref min, ref max), min, max);
-        });
+        /// <summary>The path that the map view's frames (EProfile.DrawGL) set for the profile, once its length (in m, at the
+        /// profile's width) is that.</summary>
+        static void Path(EProfile view, double length) => Assert.True(MainWindow.Checked.Wait(() =>
+            view.profile?.segments != null && Math.Abs((view.profile.smax - view.profile.smin) / view.m_profileWidth_pct - length) < 1e-6));
 
         /// <summary>The profile's window, drawn: its line of the terrain model lies at the heights along the path (0.25 m a metre east of 300.5 m, 10 m there).</summary>
         static void DrawsTheTerrain(EProfile view, DBSurvey dtm)
