@@ -1,7 +1,5 @@
 using System.Linq;
-using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
-using Alvetro.Utils;
 using NaviModel;
 using Tests.NaviModelProgram;
 using Xunit;
@@ -26,9 +24,7 @@ namespace Tests.JobsE3
         {
             var map = Map;
             W.Answer();
-            W.Menu("newdigitizedpipe");
-            var box = W.Dialog<EditBoxDialog>();
-            W.Do(() => { box.UserInputText = "16"; ((Button)box.AcceptButton).PerformClick(); });
+            Tests.JobsG.Steps.NewDigitizedPipe("16");
             Assert.Contains("\nEditDigitizedLines\n", W.Message("Missing Program Feature"));
             var pipe = W.Until(() => MainWindow.DM.getSelectables<EDigitizedLine>().LastOrDefault(l => l.m_type == EDigitizedLine.Types.Pipe));
             W.Do(() => { pipe.m_eMouseMode = EDigitizer.mousemode.adding; MainWindow.DM.SetInputListener(pipe, null, "SquareCross.cur"); });

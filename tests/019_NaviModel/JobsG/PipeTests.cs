@@ -51,9 +51,7 @@ namespace Tests.JobsG
         public void PipeToolsAddPipeAndCoverLinesAndStopAtTheirChecks()
         {
             W.Answer();
-            W.Menu("newdigitizedpipe");
-            var box = W.Dialog<EditBoxDialog>();
-            W.Do(() => { box.UserInputText = "16"; ((Button)box.AcceptButton).PerformClick(); });
+            NewDigitizedPipe("16");
             Assert.Contains("\nEditDigitizedLines\n", W.Message("Missing Program Feature"));
             Assert.Equal(40.64, W.Do(() => DM.projectSettings.pipeSettings.m_dDiameter_cm), 3);
             W.Menu("newdigitizedcover");
