@@ -40,7 +40,8 @@ namespace Tests.JobsE3
                 Mouse(map, p, true);
                 var node = W.Until(() => pipe.m_vPointList_cm.FirstOrDefault(q => q.Distance(p * 100) < 20));
                 // A flight runs as the camera's animation on the window's timer.
-                Assert.True(W.Wait(() => !EAnimationManager.Instance().IsAnimating() && cam.TargetENZ_cm.Distance(fly ? node : target * 100) < 1, 10), W.Do(() => cam.TargetENZ_cm * 0.01).ToString());
+                Assert.True(W.Wait(() => !EAnimationManager.Instance().IsAnimating() && cam.TargetENZ_cm.Distance(fly ? node : target * 100) < 1, 10),
+                    W.Do(() => cam.TargetENZ_cm * 0.01).ToString());
             }
             Assert.Equal(2, W.Do(() => pipe.m_vPointList_cm.Count));
         }

@@ -16,15 +16,19 @@ using E = Tests.JobsE.Steps;
 namespace Tests.JobsE3
 {
     // The main map view, driven by nothing but the window's own timer: the data model's ticks hand it its draw root
-    // (MapForm.Notify) and redraw it; what it shows is the last frame it drew. A terrain model made by "Create DTM" and
-    // a point cloud dropped as "Point Cloud (Database)" show where they lie; beside them the view shows its background.
+    // (MapForm.Notify) and redraw it; what it shows is the last frame it drew. A terrain model made by "Create DTM", a
+    // point cloud dropped as "Point Cloud (Database)", a line, a runline and a waypoint's 3D model show where they lie;
+    // beside them the view shows its background. A boundary draws the lawn mower pattern set up on it.
     public class MapViewTests
     {
         static MainWindow W => MainWindow.Checked;
 
         /// <summary>The main map view, once it has drawn a frame from the data model (its draw root).</summary>
-        internal static MapForm Map => W.Until(() => W.Form.DockPanel.Contents.Select(c => c.DockHandler.Form).OfType<MapForm>().FirstOrDefault(m => m.Map3D.GlParam.DynamicPar.m_nFrameCount > 0 &&
-            ReferenceEquals(typeof(CaltaTec.MapView3D).GetField("m_DrawRoot", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(m.Map3D), MainWindow.DM)));
+        internal static MapForm Map => W.Until(() => W.Form.DockPanel.Contents.Select(c => c.DockHandler.Form).OfType<MapForm>().FirstOrDefault(m =>
+            m.Map3D.GlParam.DynamicPar.m_nFrameCount > 0 && ReferenceEquals(DrawRoot.GetValue(m.Map3D), MainWindow.DM)));
+
+        static readonly System.Reflection.FieldInfo DrawRoot =
+            typeof(CaltaTec.MapView3D).GetField("m_DrawRoot", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 
         /// <summary>
         /// Whether the view's last frame, drawn with the camera looking at target from 60 m, 45 degrees down, differs
@@ -68,8 +72,9 @@ namespace Tests.JobsE3
             var view = map.Map3D;
             int frame = view.GlParam.DynamicPar.m_nFrameCount;
             EVector2D s = view.GlParam.Camera.ProjectToScreen(p * 100);
-            foreach (var (e, b) in new[] { ("OnMouseMove", MouseButtons.None) }.Concat(click ? new[] { ("OnMouseDown", MouseButtons.Left), ("OnMouseUp", MouseButtons.Left) } : new (string, MouseButtons)[0]))
-                MainWindow.Call(view, e, new MouseEventArgs(b, b == MouseButtons.None ? 0 : 1, (int)s.x, (int)s.y, 0));
+            MainWindow.Call(view, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, (int)s.x, (int)s.y, 0));
+            foreach (var e in click ? new[] { "OnMouseDown", "OnMouseUp" } : new string[0])
+                MainWindow.Call(view, e, new MouseEventArgs(MouseButtons.Left, 1, (int)s.x, (int)s.y, 0));
             return frame;
         });
 
@@ -92,7 +97,7 @@ namespace Tests.JobsE3
             W.Until(() => MainWindow.DM.getSelectables<DatabasePointcloud>().FirstOrDefault(x => x.GetLabel() == "E3 cloud"));
             Assert.True(Shows(map, new EVector3D(C.E0 + 115, C.N0 + 15, -8), new EVector3D(C.E0 + 110.5, C.N0 + 10.5, -7), new EVector3D(C.E0 + 115, C.N0 + 40, -8)));
         }
-    
+
         // A digitized line ("Create line..."'s DM.addDigitizedLine) 40 m long at 15 m depth.
         [Fact]
         public void ALineShowsWhereItLies()
@@ -111,7 +116,8 @@ namespace Tests.JobsE3
             Assert.True(Shows(map, new EVector3D(C.E0 + 3020, C.N0, 0), new EVector3D(C.E0 + 3030, C.N0, 0), new EVector3D(C.E0 + 3030, C.N0 + 25, 0)));
         }
 
-        // A 3D model (an .obj box of 20 m, centred on its owner) attached to a waypoint made at the view's target ("Attach 3D Model").
+        // A 3D model (an .obj box of 20 m, centred on its owner) attached to a waypoint made at the view's target
+        // ("Attach 3D Model").
         [Fact]
         public void AnAttachedModelShowsWhereItLies()
         {
@@ -125,7 +131,7 @@ namespace Tests.JobsE3
             W.Until(() => wp.m_Object?.GetLabel() == "E3 box" ? wp.m_Object : null);
             Assert.True(Shows(map, at, at + new EVector3D(7, -7, 0), at + new EVector3D(7, 25, 0)));
         }
-    
+
         // JobsG3's lawn mower pattern (four runlines across a 40 m x 60 m boundary) made in view: while its form is open
         // the view draws the pattern from the boundary, which sets its end KP (with start KP 0, the shortest line's
         // length in metres a hundredth: 0.6), and the runlines made on OK run from KP 0 to it.
