@@ -1010,16 +1010,14 @@ namespace NaviModel
             bool missing = false;
             // This builds the grid by pairing each header value (j) with each row value (i). v3 is
             // read in order through count, so v3 must hold one value per non-missing cell, in the
-            // same order, row by row. Missing cells are matched here as col[0] == j and col[1] ==
-            // i, while they were stored as (row, column). The two indices only line up when the
-            // grid is square.
-            for (int j = 0; j < v2.Count; j++)
+            // same order, row by row; missing cells are stored as (row, column).
+            for (int i = 0; i < v1.Count; i++)
             {
-                for (int i = 0; i < v1.Count; i++)
+                for (int j = 0; j < v2.Count; j++)
                 {
                     foreach (var col in missingValues)
                     {
-                        if (col[0] == j && col[1] == i)
+                        if (col[0] == i && col[1] == j)
                         {
                             missing = true;
                         }
