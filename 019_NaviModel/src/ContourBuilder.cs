@@ -60,6 +60,8 @@ namespace NaviModel
         /// <summary>
         /// The outline of where the grid has data, after flooding the gaps: empty cells within
         /// <paramref name="numCells"/> cells of data count as data, so gaps up to twice that wide close.
+        /// The grid's transform is in cm (a DTM's cells); the outline comes in metres, as its callers'
+        /// boundaries do.
         /// </summary>
         public void calculateContoursFlooding(Transform t, IntMap map, int cellSize, progressCallback progress, int numCells)
         {
@@ -105,7 +107,7 @@ namespace NaviModel
             progress?.Invoke(0.5, "Outline");
             // The mask, framed by a border of empty cells, is contoured at the half: its loops close.
             Func<int, int, int> mask = (x, y) => x > 0 && y > 0 && x <= w && y <= h && flooded[x - 1, y - 1] ? 2 : 0;
-            var framed = new Transform(t.swcorner - t.u - t.v, t.u, t.v);
+            var framed = new Transform((t.swcorner - t.u - t.v) * 0.01, t.u * 0.01, t.v * 0.01);
             contourLevel(framed, mask, w + 2, h + 2, 1, true, edgeBuilder);
             progress?.Invoke(1, "Outline");
         }
