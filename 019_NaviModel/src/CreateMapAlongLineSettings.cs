@@ -30,7 +30,8 @@ namespace NaviModel
 
         public int getSource() => _source;
 
-        public string getTarget() => _target;
+        /// <summary>The new surface's map file name (surfaces are the database's ".map" files).</summary>
+        public string getTarget() => _target + ".map";
 
         public void ExposeGui(Handler v)
         {

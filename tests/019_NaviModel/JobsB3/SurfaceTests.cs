@@ -85,6 +85,25 @@ namespace Tests.JobsB3
             Assert.InRange(Z(s, "Smoothed", 1.5, 5.5), 1009, 1010); // truncated to whole cm
         }
 
+        // A model of 16 x 6 soundings whose columns alternate between 10 m and 11 m, and a line along its rows:
+        // "Add Interpolated Along Line..." (the line given in its window, as its "..." button picks it) smooths along
+        // the line, so the alternation evens out near 10.5 m, while the source surface keeps it.
+        [Fact]
+        public void C18_InterpolatedAlongLineSmoothsAlongTheLine()
+        {
+            var s = CreateDtm("ripple", "1", JobsC.Steps.Xyz("ripple", 0, 16, 6, (i, j) => 10 + i % 2));
+            var line = JobsC.Steps.Line("Axis", (0.5, 3.5), (15.5, 3.5));
+            W.Answer();
+            W.Context(s, "Surfaces", "Add Interpolated Along Line...");
+            var f = W.Settings("Create Interpolated Along Line...");
+            W.Do(() => ((CreateMapAlongLineSettings)JobsP2.Steps.Host(f)).line = line);
+            W.Fill("Create Interpolated Along Line...", ("Source surface", "Average"), ("New surface", "Along"));
+            Assert.True(W.Wait(() => s.getSurfaces().Contains("Along"), 60));
+            Assert.Equal(new[] { 1000.0, 1100 }, new[] { Z(s, "Average", 6.5, 3.5), Z(s, "Average", 7.5, 3.5) });
+            Assert.InRange(Z(s, "Along", 6.5, 3.5), 1030, 1070);
+            Assert.InRange(Z(s, "Along", 7.5, 3.5), 1030, 1070);
+        }
+
         // "Change Cell Size..." from 1 m to 2 m (after its warning) writes a new model beside the old one, drops it into
         // the project in its place, and each of its cells averages the four soundings under it.
         [Fact]
