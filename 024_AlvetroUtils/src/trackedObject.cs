@@ -180,10 +180,11 @@ namespace Alvetro.Utils
             int size = maps.Length * 4;
             foreach (var item in maps)
             {
-                size += item.Length * 4;
-                foreach (var item2 in item)
+                // Rows and blocks never set are not made (IntMap).
+                size += item?.Length * 4 ?? 0;
+                foreach (var item2 in item ?? new int[0][])
                 {
-                    size += item2.Length;
+                    size += item2?.Length ?? 0;
                 }
             }
             return size;

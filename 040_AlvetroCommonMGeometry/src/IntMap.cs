@@ -13,50 +13,59 @@ namespace Alvetro.Common.MGeometry
         public readonly int h;
         protected int[][][] maps;
 
+        /// <summary>Rows of blocks and blocks are made when a cell in them is first set (callers size maps to
+        /// any tile index, 2^30 cells a side, and set few cells).</summary>
         public IntMap(int w, int h)
         {
             this.w = w;
             this.h = h;
-            int ty = (h + TILE - 1) / TILE, tx = (w + TILE - 1) / TILE;
-            maps = new int[ty][][];
-            for (int y = 0; y < ty; y++)
-            {
-                maps[y] = new int[tx][];
-                for (int x = 0; x < tx; x++)
-                {
-                    maps[y][x] = new int[TILE * TILE];
-                    for (int i = 0; i < TILE * TILE; i++) maps[y][x][i] = int.MinValue;
-                }
-            }
+            maps = new int[(h + TILE - 1) / TILE][][];
         }
 
         public int getPixel(int x, int y)
         {
-            return maps[y / TILE][x / TILE][(y % TILE) * TILE + x % TILE];
+            var block = maps[y / TILE]?[x / TILE];
+            return block == null ? int.MinValue : block[(y % TILE) * TILE + x % TILE];
         }
 
         public void setPixel(int x, int y, int value)
         {
-            maps[y / TILE][x / TILE][(y % TILE) * TILE + x % TILE] = value;
+            var block = maps[y / TILE]?[x / TILE];
+            if (block == null)
+                lock (maps)
+                {
+                    var row = maps[y / TILE] ?? (maps[y / TILE] = new int[(w + TILE - 1) / TILE][]);
+                    block = row[x / TILE];
+                    if (block == null)
+                    {
+                        block = new int[TILE * TILE];
+                        for (int i = 0; i < TILE * TILE; i++) block[i] = int.MinValue;
+                        row[x / TILE] = block;
+                    }
+                }
+            block[(y % TILE) * TILE + x % TILE] = value;
         }
 
         /// <summary>The number of blocks the map is kept in.</summary>
         public int CountMaps()
         {
             int n = 0;
-            foreach (var row in maps) n += row.Length;
+            foreach (var row in maps)
+                if (row != null)
+                    foreach (var block in row) if (block != null) n++;
             return n;
         }
 
         /// <summary>
-        /// Hands each block to f with the cell of its first value (x0, y0) and its blockSize x blockSize
-        /// values row by row (cells past the map's edge are empty); stops when f returns false.
+        /// Hands each block that holds a set cell to f with the cell of its first value (x0, y0) and its
+        /// blockSize x blockSize values row by row (cells past the map's edge are empty); stops when f
+        /// returns false.
         /// </summary>
         public void iterateBlocks(System.Func<int, int, int[], bool> f)
         {
             for (int ty = 0; ty < maps.Length; ty++)
-                for (int tx = 0; tx < maps[ty].Length; tx++)
-                    if (!f(tx * TILE, ty * TILE, maps[ty][tx]))
+                for (int tx = 0; maps[ty] != null && tx < maps[ty].Length; tx++)
+                    if (maps[ty][tx] != null && !f(tx * TILE, ty * TILE, maps[ty][tx]))
                         return;
         }
     }
