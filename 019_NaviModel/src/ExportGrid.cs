@@ -521,9 +521,9 @@ namespace NaviModel
 			// Lookup order is stock surface, then a file with the exact name, then name + ".map",
 			// then Slope, then a computed field.
 			if (id == -1)
-				id = db.getFileID(pts[0]);
+				id = db.getFileID(pts[0], false);
 			if (id == -1)
-				id = db.getFileID(pts[0] + ".map");
+				id = db.getFileID(pts[0] + ".map", false);
 			if (id != -1)
 			{
 				string s2 = "";
