@@ -771,8 +771,8 @@ namespace Alvetro.GeneralObject
 
         /// <summary>
         /// Takes the first three numeric tokens of each line as E, N, Z in metres and stores them
-        /// in cm. Lines with fewer than three are ignored. KP, quality and time lists are left
-        /// untouched.
+        /// in cm. Lines with fewer than three are ignored. The records get no KP or time, and the
+        /// quality a pip line without one gets (15).
         /// </summary>
         protected bool Loadnep(string sFile)
         {
@@ -788,6 +788,7 @@ namespace Alvetro.GeneralObject
                 NumberStyles style = NumberStyles.Float;
                 CultureInfo culture = CultureInfo.InvariantCulture;
                 string q;
+                var temp = new List<PipeRecord>();
                 while (null != (q = reader.ReadLine()))
                 {
                     int nParsed = 0;
@@ -801,8 +802,9 @@ namespace Alvetro.GeneralObject
                         }
                     }
                     if (nParsed == 3)
-                        m_vPointsENZ_cm.Add(new EVector3D(v[0] * 100, v[1] * 100, v[2] * 100));
+                        temp.Add(new PipeRecord { p = new EVector3D(v[0] * 100, v[1] * 100, v[2] * 100), quality = 15, rejectionflag = 0x8000 });
                 }
+                UpdateArrays(temp);
                 b = true;
             }
             catch (Exception e)

@@ -38,7 +38,7 @@ namespace NaviModel
             {
                 if (isJsonClass(t))
                 {
-                    string old = "\"$type\": \"JsonRovMissionClasses.JQQQ, RenriNix\",";
+                    string old = "\"$type\": \"JsonRovMissionClasses.JQQQ, " + typeof(JActionList).Assembly.GetName().Name + "\",";
                     string newer = "\"type\": \"QQQ\",";
 
 
@@ -64,7 +64,7 @@ namespace NaviModel
                 if (isJsonClass(t))
                 {
                     string newer = "\"type\": \"QQQ\"";
-                    string old = "\"$type\": \"JsonRovMissionClasses.JQQQ, RenriNix\"";
+                    string old = "\"$type\": \"JsonRovMissionClasses.JQQQ, " + typeof(JActionList).Assembly.GetName().Name + "\"";
 
                     string token = t.Name.Substring(1);
                     old = old.Replace("QQQ", token);
@@ -219,7 +219,8 @@ namespace NaviModel
         {
             var settings = new JsonSerializerSettings();
             settings.TypeNameHandling = TypeNameHandling.All;
-            settings.MetadataPropertyHandling = MetadataPropertyHandling.Ignore;
+            // The "$type" entries unpacked from "type" above are read wherever they stand in an object.
+            settings.MetadataPropertyHandling = MetadataPropertyHandling.ReadAhead;
             s = unpack_to_uggly_class_names(s);
             var jActionList = JsonConvert.DeserializeObject<JActionList>(s, settings);
 

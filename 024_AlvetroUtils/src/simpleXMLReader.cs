@@ -83,7 +83,8 @@ namespace Alvetro.Utils
                     {
                         ct = ct.addTag(m.Groups[2].Value);
                     }
-                    var prms = p.Match(m.Groups[3].Value);
+                    // A self-closing tag's "/" is left out, so its last attribute ends the text.
+                    var prms = p.Match(m.Groups[3].Value.TrimEnd('/'));
                     if (prms.Success)
                     {
                         var pNames = prms.Groups[2].Captures;

@@ -83,8 +83,9 @@ namespace NaviModel.RovMission
         {
             base.OnTimer(ticks);
             // Instruments are compared with the mission's predefined list only on every 100th
-            // tick. The method always returns false.
-            if (ticks % 100 == 0)
+            // tick, for a behaviour in a mission (one loaded from an .m3 file sits in the older
+            // RovMission_Not_Used). The method always returns false.
+            if (ticks % 100 == 0 && getParent<Mission>() != null)
             {
                 List<RovInstrument> predefinedInstruments = getParent<Mission>().PredefinedInstruments;
                 bool instrumentsNeedUpdate = RovInstrumentService.InstrumentsNeedUpdate(EModel.Instruments, predefinedInstruments);
