@@ -329,7 +329,8 @@ namespace NaviModel.ProjectTree
             {
                 folder = DataModel.getTempFolder();
             }
-            string fn = EUtil.getUniqueFilename(folder + @"\Landscape.db");
+            // Path.Combine, as the database is opened by the native SQLite, which takes a backslash literally off Windows.
+            string fn = EUtil.getUniqueFilename(Path.Combine(folder, "Landscape.db"));
             return fn;
         }
 
