@@ -56,6 +56,16 @@ namespace Tests.JobsD53
             Assert.Equal(N0 + 2, W.Do(() => cover.m_vPointList_cm[1].y / 100), 6);
         }
 
+        // A Kalman line file (.kal) has no reader: the drop hands it to the ASCII import, which stops at its feature.
+        [Fact]
+        public void D26_AKalmanLineFileGoesToTheAsciiImportsFeatureStop()
+        {
+            W.Answer();
+            W.Drop(File("Filtered.kal", $"{E0} {N0} -10\n{E0 + 10} {N0} -10\n"));
+            W.Until(() => W.Recent.FirstOrDefault(m => m.StartsWith("Missing Program Feature") && m.Contains("\nAsciiImporter\n")));
+            CloseAsciiImport();
+        }
+
         // Two line files (.dig: "#key=value" headers, then "x y z" lines in the #unit given) dropped as "Load Digitized
         // Lines" become two lines of their type, named after their files.
         [Fact]
