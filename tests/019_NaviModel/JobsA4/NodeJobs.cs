@@ -63,7 +63,7 @@ namespace Tests.JobsA4
             Assert.Contains("Info window", menu.Items.Cast<ToolStripItem>().Select(i => i.Text));
             Assert.DoesNotContain("New group...", menu.Items.Cast<ToolStripItem>().Select(i => i.Text));
 
-            Act(manager, "New group...");
+            W.Click(W.Action(manager, "New group..."));
             var list = W.Dialog<ListSelectWindow>();
             W.Do(() =>
             {
@@ -77,7 +77,7 @@ namespace Tests.JobsA4
             Assert.Equal(new[] { images[0], images[1] }, W.Do(() => group.m_Children.Cast<ENMSelectable>().ToArray()));
             Assert.Equal(new ENMSelectable[] { group, images[2] }, W.Do(() => manager.m_Children.Cast<ENMSelectable>().ToArray()));
 
-            Act(group, "Flatten");
+            W.Click(W.Action(group, "Flatten"));
             Assert.True(W.Wait(() => group.m_Parent == null));
             Assert.Equal(images, W.Do(() => manager.m_Children.Cast<ENMSelectable>().ToArray()));
             Assert.All(images, i => Assert.Same(manager, i.m_Parent));

@@ -93,7 +93,7 @@ namespace Tests.JobsB2
         {
             var f = Path.Combine(Dir(), "pings.xyzi");
             File.WriteAllText(f, string.Concat(Enumerable.Range(0, 8).Select(i => FormattableString.Invariant($"{Steps.E0 + i} {Steps.N0} 12 {i}\n"))));
-            var s = JobsB.Job.CreateDtm("pings", "1", f);
+            var s = W.Dtm("pings", f);
             W.Do(() => s.tree.db.setNEBlockStartTime(s.getSelectables<NaviModel.DBSurveyFile>()[0].fileID, "2026-12-13 10:00:01.000"));
             var etr = Path.Combine(Dir(), "Pass.etr");
             File.WriteAllLines(etr, new[] { "13.12.2026 10:00:00 500.0 700.0 -5.0 0 0 90 0", "13.12.2026 10:00:02 504.0 702.0 -5.0 0 0 90 0" });

@@ -26,7 +26,7 @@ namespace Tests.JobsH2
         public void SideScanTargetsAndActivationMapAreInferredOnThePickedImages()
         {
             var http = new HttpListener();
-            int port = Tests.JobsO.Steps.FreePort();
+            int port = FreePort();
             var posts = new ConcurrentQueue<(string Path, byte[] Body)>();
             const string targets = "{\"targets\": [{\"row\": 12, \"column\": 40, \"score\": 7.5}]}";
             http.Prefixes.Add("http://127.0.0.1:" + port + "/");

@@ -26,7 +26,7 @@ namespace Tests.JobsH2
         public void AutomaticEventingMakesAnEventOfEachConfidentTarget()
         {
             var http = new HttpListener();
-            int port = Tests.JobsO.Steps.FreePort();
+            int port = FreePort();
             var posts = new ConcurrentQueue<(string Path, byte[] Body)>();
             const string targets = "{\"targets\": [[{\"row\": 20000}, {\"column\": 2048}, {\"respons\": 9}], [{\"row\": 20000}, {\"column\": 1024}, {\"respons\": 3}]]}";
             http.Prefixes.Add("http://127.0.0.1:" + port + "/");
