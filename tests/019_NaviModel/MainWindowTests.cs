@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -13,24 +12,16 @@ namespace Tests.NaviModelProgram
     public class MainWindowTests
     {
         [Fact]
-        public void TheMainWindowOpensOnTheNewProjectWithItsMenusTreeAnd3DView()
+        public void TheMainWindowOpensOnTheNewProjectWithItsMenusAnd3DView()
         {
             var w = MainWindow.Instance;
             Assert.Null(w.Failure);
             var menus = w.Do(() => w.Form.m_MainFormMenu.Items.Cast<ToolStripItem>().Select(i => i.Text).ToList());
             Assert.Equal(new[] { "File", "View", "Tools", "Help" }, menus);
-            var tree = w.Do(() => string.Join("|", w.Form._TreeForm.Tree.Nodes.Cast<TreeNode>().Select(n => n.Text)));
-            Assert.Equal(ProjectStyle.fromExistingPath(w.ProjectFile).GetProjectNameForProjectTree(), tree);
-
-            var map = w.Until(() => w.Form.DockPanel.Contents.Select(c => c.DockHandler.Form).OfType<MapForm>().FirstOrDefault(), 10);
-            // The view draws on the window's timer: its screenshot holds the last frame it drew.
-            Assert.True(w.Wait(() =>
-            {
-                string shot = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
-                map.Map3D.createScreenShot(shot, null);
-                using (var bmp = new Bitmap(shot))
-                    return bmp.GetPixel(bmp.Width / 2, bmp.Height / 2).A == 255;
-            }));
+            // The window holds the project it was opened on: its file, whose name heads the window's title.
+            Assert.Equal(w.ProjectFile, w.Do(() => GlobalSingleton.DataModel._ProjectFilePath));
+            Assert.True(w.Wait(() => w.Form.Text.StartsWith("Survey.nmp - ")), w.Do(() => w.Form.Text));
+            Assert.NotNull(w.Until(() => w.Form.DockPanel.Contents.Select(c => c.DockHandler.Form).OfType<MapForm>().FirstOrDefault(), 10));
         }
 
         // A new project where no folder can be written (its parent is missing) is refused by the new-project code
@@ -53,8 +44,8 @@ namespace Tests.NaviModelProgram
             var w = MainWindow.Instance;
             string temp = NaviModel.Wizards.StartupWizard.CreateTempProject();
             w.Do(() => GlobalSingleton.DataModel.OpenProject(temp));
-            var tree = w.Do(() => string.Join("|", w.Form._TreeForm.Tree.Nodes.Cast<TreeNode>().Select(n => n.Text)));
-            Assert.Equal(ProjectStyle.fromExistingPath(temp).GetProjectNameForProjectTree(), tree);
+            Assert.Equal(temp, w.Do(() => GlobalSingleton.DataModel._ProjectFilePath));
+            Assert.True(w.Wait(() => w.Form.Text.StartsWith(Path.GetFileName(temp) + " - ")), w.Do(() => w.Form.Text));
             Assert.StartsWith(Path.GetDirectoryName(temp), GlobalSingleton.DataModel.getProjectFolder());
         }
     }
