@@ -90,8 +90,8 @@ namespace NaviModel.Workspace
         {
             // One entry per element name of the default menus (Menus.GetDefault) and toolbars (Toolbars.GetDefault), keyed in
             // lower case. Text, description and icon are the method's own [Caption]/[WindowsTarget]/[Icon]/[BigButton] where it
-            // has them, else made from the key. Keys with no method in the program (ReleaseNotes, Toolbars, newGeoRef,
-            // fadeButton, PointCloudEdgeDetection, PCRegionToolButton) have no entry, so the menus leave them out.
+            // has them, else made from the key. Keys with no method in the program (ReleaseNotes, newGeoRef, fadeButton,
+            // PointCloudEdgeDetection, PCRegionToolButton) have no entry, so the menus leave them out.
             { "separator", new WorkSpaceSeparator() },
 
             // File menu
@@ -125,6 +125,9 @@ namespace NaviModel.Workspace
             { "videowindow", new WorkspaceFunction("Video Window", "View", p => GlobalSingleton.MF.toggleForm(VideoWindow.Instance), null, getIconImage("videowindow")) },
             { "eventwindow", new WorkspaceFunction("Event Window", "View", p => GlobalSingleton.MF.toggleForm(GlobalSingleton.MF._EventWindow), null, getIconImage("eventwindow")) },
             { "pointcleaningtoolbox", new WorkspaceFunction("Point Cleaning Toolbox", "View", p => GlobalSingleton.MF.toggleForm(GlobalSingleton.MF._PointCleaningToolbox), null, getIconImage("pointcleaningtoolbox")) },
+            // One item per toolbar of the window, switching it on and off as the toolbar panel's context menu does (ToolbarTools)
+            { "toolbars", new WorkSpaceContainer("Toolbars", () => GlobalSingleton.MF.GetToolbars().Select(t => new WorkspaceFunction(WorkspaceXML.GetStringFromXml(t.Text), "View",
+                p => { t.Visible = !t.Visible; GlobalSingleton.updateAllViews(); }, isChecked: p => t.Visible)).ToList()) },
             { "lightsettings", new WorkspaceFunction("Light Settings", "View", p => GlobalSingleton.DataModel.onLightSettings(), null, getIconImage("lightsettings")) },
             { "resetwindowpositions", new WorkspaceFunction("Reset Window Positions", "View", p => GlobalSingleton.MF.onResetWindowLayout(), null, getIconImage("resetwindowpositions")) },
 

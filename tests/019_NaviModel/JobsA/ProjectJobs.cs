@@ -113,15 +113,21 @@ namespace Tests.JobsA
             Assert.Equal(UnitScheme.LengthUnits.Meter, W.Do(() => DM.projectSettings.unitSettings._zUnit));
         }
 
-        [Fact] // A1: New Project empties the model: a new data model with no file and no surveys.
+        [Fact] // A1: New Project empties the model: a new data model with no file, its tree without the earlier survey,
+               // and one map view.
         public void NewProjectStartsAnEmptyModel()
         {
+            var survey = W.Dtm("A1 survey", JobsC.Steps.Xyz("A1 survey", 0, 3, 3, (i, j) => -10));
+            Assert.NotNull(W.Do(() => W.Form._TreeForm.Tree.Find(survey)));
             W.Answer("No");
             var old = DM;
             W.Menu("newproject");
             W.Until(() => DM != old ? DM : null);
             Assert.True(string.IsNullOrEmpty(W.Do(() => DM._ProjectFilePath)));
             Assert.Empty(W.Do(() => Children(DM.GetSurveyManager(true))));
+            Assert.True(W.Wait(() => W.Form._TreeForm.Tree.Find(DM.GetSurveyManager(true)) != null));
+            Assert.Null(W.Do(() => W.Form._TreeForm.Tree.Find(survey)));
+            Assert.Single(W.Do(() => W.Form.DockPanel.Contents.Select(c => c.DockHandler.Form).OfType<MapForm>().ToList()));
         }
     }
 }

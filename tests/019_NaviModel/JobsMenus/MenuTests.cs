@@ -24,32 +24,93 @@ namespace Tests.JobsMenus
         // The window's toolbars by their name, with their items' captions.
         static List<ToolStrip> Toolbars(MainWindow w) => w.Do(() => MainWindow.All(w.Form).OfType<ToolStrip>().Where(t => t.Tag is EMenuContainer).ToList());
 
-        // What the default (menu or toolbar) file lists, item by item, as the registry names it ("-" a separator).
-        static Dictionary<string, List<string>> Expected(WorkspaceGuiBase defaults) =>
-            XElement.Parse(defaults.GetDefault()).Elements().ToDictionary(m => WorkspaceXML.GetStringFromXml(m.Name.LocalName),
-                m => m.Elements().Select(e => Functions.GetFunction(e.Name.LocalName)).Where(f => f != null)
-                      .Select(f => f is Functions.WorkSpaceSeparator ? "-" : f.Text).ToList());
+        // What the defaults (Menus.GetDefault, Toolbars.GetDefault) list, menu by menu and toolbar by toolbar: each key's
+        // caption ("-" a separator), without the keys that no method of the program stands for.
+        static readonly Dictionary<string, string[]> Defaults = new Dictionary<string, string[]>
+        {
+            { "File", new[] { "New Project", "Open Project", "-", "Add File to Project", "Import", "Drop Merge", "-", "Connect to NaviEdit", "Connect to CARIS HIPS",
+                "Connect to Starfix", "Connect to WMTS", "-", "Save Project", "Save Project As", "Auto Save Project", "Zip Project", "-", "Recent Projects",
+                "Recent Terrains", "Recent Folders", "Recent Files", "-", "Exit" } },
+            { "View", new[] { "Project Tree", "Object Properties", "Job List", "Log Window", "Undo Redo History", "KP Axis", "Long Profile", "Video Window",
+                "Event Window", "-", "Point Cleaning Toolbox", "-", "Toolbars", "-", "Light Settings", "-", "Reset Window Positions" } },
+            { "Tools", new[] { "Setup Geodesy", "-", "Measure", "-", "Recording Panel", "VisualWorks XP Checker", "Ned Monitor", "SBD Splitter", "Text File Comparer",
+                "LLZ XYZ Converter", "-", "File Associations", "-", "Workspace", "Project Settings", "Create Project Bundle", "General Settings..." } },
+            { "Help", new[] { "Graphics Properties", "Manual", "Show us a Problem", "Fix Program Resolution", "-", "Search for Help", "-", "Download Site",
+                "Compatibility Matrix", "-", "License Activator", "About NaviModel..." } },
+            { "File Toolbar", new[] { "New Project", "Open Project", "Save Project", "-", "Connect" } },
+            { "View Toolbar", new[] { "2D", "Toggle Bounding Box", "Toggle Surface Grid", "North Up", "Toggle Profile", "Measure", "Add Camera Key" } },
+            { "DTM Toolbar", new[] { "Light Settings", "Select Palette", "Fill secondary map", "Adjust Opacity", "-", "Toggle Points", "Show Accepted", "Show Rejected", "Bigger", "Smaller" } },
+            { "Tools Toolbar", new[] { "Digitize", "New Waypoint", "New Chart" } },
+            { "Video Toolbar", new[] { "Bring Video", "Small Jump Backward", "Small Jump Forward", "Video Play", "Decrease Play Speed", "Increase Play Speed" } },
+            { "KP Toolbar", new[] { "Step KP Back", "Step KP Forward", "Go to KP" } },
+            { "Pipe Toolbar", new[] { "New Pipe", "New Digitized Pipe", "New Digitized Cover", "Snap Pipe", "Auto Forward" } },
+            { "FlyMode Toolbar", new[] { "Toggle Fly Mode" } },
+            { "Point Cloud Toolbar", new[] { "Export XYZ", "Optimize", "X+Y Profiles", "-", "Larger Points", "Smaller Points", "Point Cloud Align", "-", "Point Cloud Detail",
+                "-", "Select Tool", "Transform tool", "-", "Region Delete", "Region Remove Noise", "Region Cutout", "Region Copy", "Region Invert", "Region Radius", "Region Register" } },
+        };
 
         [Fact]
-        public void TheDefaultMenusAndToolbarsHoldTheRegistrysEntries()
+        public void TheMenusAndToolbarsHoldTheDefaultsEntries()
         {
             var w = MainWindow.Instance;
             var keys = new[] { new Menus().GetDefault(), new Toolbars().GetDefault() }
                 .SelectMany(d => XElement.Parse(d).Elements().SelectMany(m => m.Elements())).Select(e => e.Name.LocalName).ToList();
-            Assert.Equal(new[] { "Toolbars", "ReleaseNotes", "newGeoRef", "fadeButton", "PointCloudEdgeDetection", "PCRegionToolButton" },
+            Assert.Equal(new[] { "ReleaseNotes", "newGeoRef", "fadeButton", "PointCloudEdgeDetection", "PCRegionToolButton" },
                 keys.Where(k => Functions.GetFunction(k) == null));
 
             var menus = w.Do(() => w.Form.m_MainFormMenu.Items.OfType<ToolStripMenuItem>()
                 .ToDictionary(m => m.Text, m => m.DropDownItems.Cast<ToolStripItem>().Select(Caption).ToList()));
-            foreach (var menu in Expected(new Menus()))
-                Assert.Equal(menu.Value, menus[menu.Key]);
-            Assert.Equal(new[] { "New Project", "Open Project", "-", "Add File to Project" }, menus["File"].Take(4));
-
+            Assert.Equal(new[] { "File", "View", "Tools", "Help" }, menus.Keys);
             var bars = Toolbars(w);
-            foreach (var bar in Expected(new Toolbars()))
-                Assert.Equal(bar.Value, w.Do(() => bars.Single(t => t.Name == bar.Key).Items.Cast<ToolStripItem>().Select(Caption).ToList()));
-            Assert.Equal(new[] { "2D", "Toggle Bounding Box", "Toggle Surface Grid", "North Up", "Toggle Profile", "Measure", "Add Camera Key" },
-                w.Do(() => bars.Single(t => t.Name == "View Toolbar").Items.Cast<ToolStripItem>().Select(Caption).ToList()));
+            foreach (var d in Defaults)
+                Assert.Equal(d.Value, menus.TryGetValue(d.Key, out var items) ? items
+                    : w.Do(() => bars.Single(t => t.Name == d.Key).Items.Cast<ToolStripItem>().Select(Caption).ToList()));
+        }
+
+        static ToolStripMenuItem Item(MainWindow w, params string[] path) => w.Do(() =>
+        {
+            var items = w.Form.m_MainFormMenu.Items;
+            ToolStripMenuItem m = null;
+            foreach (var p in path)
+                items = (m = items.OfType<ToolStripMenuItem>().First(i => i.Text == p)).DropDownItems;
+            return m;
+        });
+
+        // File > Add File to Project lists the file types the program reads; its "ASCII XYZ data" asks for a file and drops it
+        // (a terrain model made of it). Opening the menu bar brings the recent lists up to date: File > Recent Files then holds
+        // that file, and its item drops it again. View > Toolbars lists the window's toolbars; an item hides its toolbar and
+        // shows it again.
+        [Fact]
+        public void AddFileToProjectRecentFilesAndToolbarsRunFromTheMenus()
+        {
+            var w = MainWindow.Instance;
+            string xyz = JobsC.Steps.Xyz("Menu added", 0, 3, 3, (i, j) => -7);
+            var add = w.Do(() => Item(w, "File", "Add File to Project").DropDownItems.Cast<ToolStripItem>().Select(Caption).ToList());
+            Assert.Equal("DTM Model (*.db;*.nmdb)", add[0]);
+            Assert.Contains("NaviScan data (*.sbd)", add);
+            w.Answer("Create DTM", "Just one model", "No, create a new model");
+            var ascii = Item(w, "File", "Add File to Project", "ASCII XYZ data (*.xyz)");
+            w.Form.BeginInvoke(new Action(() => ascii.PerformClick()));
+            w.FileDialog(xyz);
+            w.NewModel("Menu added", "1");
+            w.Model("Menu added", 1);
+
+            w.Do(() => typeof(MenuStrip).GetMethod("OnMenuActivate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(w.Form.m_MainFormMenu, new object[] { EventArgs.Empty }));
+            var recent = Item(w, "File", "Recent Files");
+            var again = w.Do(() => recent.DropDownItems.Cast<ToolStripItem>().FirstOrDefault(i => i.Text == xyz));
+            Assert.NotNull(again);
+            w.Form.BeginInvoke(new Action(() => again.PerformClick()));
+            w.NewModel("Menu added again", "1");
+            w.Model("Menu added again", 1);
+
+            var toolbars = w.Do(() => Item(w, "View", "Toolbars").DropDownItems.Cast<ToolStripItem>().Select(Caption).ToList());
+            Assert.Equal(Defaults.Keys.Skip(4).OrderBy(n => n), toolbars.OrderBy(n => n));
+            var dtm = Toolbars(w).Single(t => t.Name == "DTM Toolbar");
+            Assert.True(w.Do(() => dtm.Visible));
+            w.Do(() => Item(w, "View", "Toolbars", "DTM Toolbar").PerformClick());
+            Assert.False(w.Do(() => dtm.Visible));
+            w.Do(() => Item(w, "View", "Toolbars", "DTM Toolbar").PerformClick());
+            Assert.True(w.Do(() => dtm.Visible));
         }
 
         // View > Project Tree hides the project tree and shows it again (MainForm.toggleForm); the View toolbar's
@@ -108,12 +169,14 @@ namespace Tests.JobsMenus
             Assert.False(w.Do(() => record.Enabled));
         }
 
-        // File > New Project (answering No to saving the open one) puts a new, empty data model in the window.
+        // File > New Project (answering No to saving the open one) puts a new, empty data model in the window and its tree.
         [Fact]
         public void FileNewProjectStartsANewModel()
         {
             var w = MainWindow.Instance;
             var old = GlobalSingleton.DataModel;
+            var surveys = w.Do(() => old.GetSurveyManager(true));
+            Assert.NotNull(w.Do(() => w.Form._TreeForm.Tree.Find(surveys)));
             var answer = EMessageBox.defaultAnswer2;
             EMessageBox.defaultAnswer2 = (message, caption, buttons, icon) => Math.Max(0, (buttons ?? "").Split('|').ToList().FindIndex(b => b.StartsWith("No")));
             try
@@ -123,6 +186,10 @@ namespace Tests.JobsMenus
                 w.Do(() => item.PerformClick());
                 Assert.True(w.Wait(() => GlobalSingleton.DataModel != old));
                 Assert.True(string.IsNullOrEmpty(w.Do(() => GlobalSingleton.DataModel._ProjectFilePath)));
+                // The tree shows the new model's nodes, not the earlier one's; one map view stays.
+                Assert.True(w.Wait(() => w.Form._TreeForm.Tree.Find(GlobalSingleton.DataModel.GetSurveyManager(true)) != null));
+                Assert.Null(w.Do(() => w.Form._TreeForm.Tree.Find(surveys)));
+                Assert.Single(w.Do(() => w.Form.DockPanel.Contents.Select(c => c.DockHandler.Form).OfType<MapForm>().ToList()));
             }
             finally
             {
