@@ -7,6 +7,8 @@ using System.Text;
 using Alvetro.Utils;
 using NaviModel;
 using NaviModel.ProjectStyles;
+using NaviModel.ProjectTree;
+using System.Windows.Forms;
 using Xunit;
 using static Tests.JobsA.Steps;
 using static Tests.NaviModelProgram.MainWindow;
@@ -50,27 +52,66 @@ namespace Tests.JobsA
             Assert.Equal(tree, W.Do(() => Labels()));
         }
 
-        [Fact] // A3 + A2: Save As stops at the licence's feature check; behind it, the program's save writes the project file
-        // and Open reads back its tree and units.
+        [Fact] // A3 + A2: Save As stops at the licence's feature check. Behind it, what OnSaveAs does (the file asked for, a new project
+               // there, the empty managers dropped, the others given their own names, the save) writes the project; Open, a drop of the
+               // project file and the Recent Projects list each open it into a fresh model with its survey, projection and units.
         public void SaveAsWritesTheProjectAndOpenReadsItBack()
         {
-            W.Answer();
+            W.Answer("No");
             W.Command("setusfeet");
-            string tree = W.Do(() => Labels());
+            W.Command("utm 31 s");
+            var survey = W.Dtm("A2 survey", JobsC.Steps.Xyz("A2 survey", 0, 3, 3, (i, j) => -10));
+            W.Do(() => { DM.GetManager<ChartManager>(true); DM.GetSurveyManager(true).EModel.Name = "Old name"; });
             W.Menu("SaveProjectAs");
             Assert.Contains("SaveProject", W.Message("Missing Program Feature"));
 
-            var style = ProjectStyle.createNewProject(Path.Combine(Dir(), "Copy.nmp"), null, null, out string error);
-            string nmp = style.GetNMPfullpath();
-            W.Do(() => typeof(DataModel).GetMethod("savenow", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(DM, new object[] { style }));
-            Assert.Contains("<XYUnit>USSurveyFeet</XYUnit>", File.ReadAllText(Path.Combine(Path.GetDirectoryName(nmp), "Settings", "Settings.xml")));
-
-            W.Command("setmetric");
-            W.Menu("openToolStripButton");
+            string nmp = Path.Combine(Dir(), "Copy.nmp");
+            W.Form.BeginInvoke(new Action(() =>
+            {
+                var style = ProjectStyle.createNewProject((string)Call(DM, "getSaveLocationFromUser"), null, null, out string error);
+                Call(DM, "ClearEmptyManagers");
+                Call(DM, "RenameExistingManagersToTheLatestNaming");
+                Call(DM, "savenow", style);
+            }));
             W.FileDialog(nmp);
-            W.Until(() => W.Do(() => DM.projectSettings.unitSettings._xyUnit) == UnitScheme.LengthUnits.USSurveyFeet ? nmp : null);
-            Assert.Equal(nmp, W.Do(() => DM._ProjectFilePath));
-            Assert.Equal(tree, W.Do(() => Labels()));
+            string saved = W.Until(() => DM._ProjectFilePath.EndsWith("Copy.nmp") && !DM.ProjectDirty ? DM._ProjectFilePath : null);
+            Assert.True(File.Exists(saved));
+            Assert.Null(W.Do(() => DM.GetManager<ChartManager>(false)));
+
+            void Fresh()
+            {
+                var old = DM;
+                W.Menu("newproject");
+                W.Until(() => DM != old ? DM : null);
+                W.Command("setmetric");
+                W.Command("utm 32 n");
+            }
+            void OpensSaved()
+            {
+                W.Until(() => DM._ProjectFilePath == saved && !DataModel.loadingProject ? DM : null);
+                var s = W.Until(() => DM.GetSurveyManager(false)?.getSelectables<DBSurvey>().FirstOrDefault(x => Path.GetFileNameWithoutExtension(x.tree?.db?.FileName ?? "") == "A2 survey"));
+                Assert.Contains("A2 survey", W.Do(() => s.getSelectables<DBSurveyFile>().Single().GetLabel()));
+                Assert.Equal(W.Do(() => DM.GetSurveyManager(false).managerName), W.Do(() => DM.GetSurveyManager(false).EModel.Name));
+                Assert.Null(W.Do(() => DM.GetManager<ChartManager>(false)));
+                Assert.Contains("UTM zone 31S", W.Do(() => DM.GetGeodesy().ToString()));
+                Assert.Equal(UnitScheme.LengthUnits.USSurveyFeet, W.Do(() => DM.projectSettings.unitSettings._xyUnit));
+            }
+
+            Fresh();
+            W.Menu("openToolStripButton");
+            W.FileDialog(saved);
+            OpensSaved();
+
+            Fresh();
+            W.Drop(saved);
+            OpensSaved();
+
+            Fresh();
+            W.Do(() => typeof(MenuStrip).GetMethod("OnMenuActivate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(W.Form.m_MainFormMenu, new object[] { EventArgs.Empty }));
+            var recent = W.Do(() => W.Form.m_MainFormMenu.Items.OfType<ToolStripMenuItem>().First(m => m.Text == "File").DropDownItems.OfType<ToolStripMenuItem>()
+                .First(m => m.Text == "Recent Projects").DropDownItems.Cast<ToolStripItem>().First(i => i.Text == EUtil.GetProjectPath(saved)));
+            W.Form.BeginInvoke(new Action(() => recent.PerformClick()));
+            OpensSaved();
             W.Command("setmetric");
         }
 
