@@ -36,12 +36,57 @@ namespace Tests.JobsA
             Assert.EndsWith("NedMonitor.exe does not exist", W.Message("NedMonitor was not found"));
         }
 
-        [Fact] // Q71: the SBD splitter needs the project's track: with none it stops with its message.
-        public void SbdSplitterWithoutATrackSaysSo()
+        // An SBD packet as SBDFile reads it: spec, body size, milliseconds after the start packet, no sub packets, body.
+        static byte[] Packet(char spec, uint ms, params short[] body)
         {
-            W.Answer();
+            var m = new MemoryStream();
+            using (var b = new BinaryWriter(m))
+            {
+                b.Write(new[] { (byte)spec, (byte)0, (byte)0, (byte)0 });
+                b.Write(body.Length * 2);
+                b.Write(ms);
+                b.Write(0L);
+                b.Write((ushort)0);
+                foreach (var v in body) b.Write(v);
+            }
+            return m.ToArray();
+        }
+
+        [Fact] // Q71: the SBD splitter keeps the packets logged while the track was inside the boundary (the file's start, events and
+               // the like always; nothing before the start) in a new file beside the file, and says how many files it made.
+        public void SbdSplitterKeepsThePacketsLoggedInsideTheBoundary()
+        {
+            // The vehicle runs east at 1 m/s from 10:00:00; the boundary spans 4 to 8 m east.
+            JobsD3.Steps.Drop(new[] { "Create a new track" }, JobsD3.Steps.File("Sbd run.mgtr", Enumerable.Range(0, 11).Select(i =>
+                FormattableString.Invariant($"2026-12-13,10.00.{i:00}.000,{JobsC.Steps.E0 + i},{JobsC.Steps.N0 + 5},-5,0,0,0,0,0,1.5707963,0,0,0")).ToArray()));
+            JobsD3.Steps.Track("Sbd run");
+            var line = JobsC.Steps.Line("Sbd box", (4, 0), (8, 0), (8, 10), (4, 10), (4, 0));
+            string dir = Dir(), sbd = Path.Combine(dir, "Dive.sbd");
+            var file = new MemoryStream();
+            file.Write(BitConverter.GetBytes(8), 0, 4);
+            file.Write(new byte[4], 0, 4);
+            foreach (var p in new[] { Packet('X', 0), Packet('S', 0, 2026, 12, 0, 13, 10, 0, 0, 0), Packet('X', 1000), Packet('X', 3000), Packet('X', 5000),
+                Packet('E', 6000), Packet('X', 7000), Packet('X', 9000), Packet('D', 9500) })
+                file.Write(p, 0, p.Length);
+            File.WriteAllBytes(sbd, file.ToArray());
+
+            W.Answer("OK");
             W.Menu("SBDSplitter");
-            Assert.StartsWith("Split SBD: No track data.", W.Message("Split SBD"));
+            var f = W.Settings("SBD Splitter");
+            Assert.Equal(W.Do(() => line.GetLabel()), W.Do(() => Row(f, "Boundary").Text));
+            W.Fill("SBD Splitter", ("SBD File or Folder", sbd));
+            Assert.Equal("1 SBD files ready: What do you want to do with the fileS?", W.Message("1 SBD files ready"));
+
+            var kept = new System.Collections.Generic.List<string>();
+            var r = new SBDFile();
+            Assert.True(r.open(Path.Combine(dir, "Dive_1.sbd")));
+            while (r.readNextPacket(out var head, out _))
+            {
+                kept.Add((char)head.spec[0] + "" + head.rel_time);
+                r.skipPacket();
+            }
+            r.close();
+            Assert.Equal(new[] { "S0", "X5000", "E6000", "X7000", "D9500" }, kept);
         }
 
         [Fact] // Q72: the help links run to opening their web address (no browser here: the attempt is logged).
