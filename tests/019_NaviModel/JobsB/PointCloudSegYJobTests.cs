@@ -9,29 +9,49 @@ using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsB
 {
-    // Jobs B12 (an .xyz file dropped as "Point Cloud (Database)") and B17 (a SEG-Y file dropped as "SEG-Y file").
+    // Jobs B12 (an .xyz and a .las file dropped as "Point Cloud (Database)") and B17 (a SEG-Y file dropped as "SEG-Y file").
     public class PointCloudSegYJobTests
     {
-        // The drop builds the cloud's database (.pcdb, System.Data.SQLite) beside a cloud node in the project; read back
-        // with the program's own reader, its bounds are those of the file's points.
+        // The cloud node, once its database (.pcdb, built beside the project by the drop) is read: its point count and box (cm).
+        static void HoldsItsPoints(string name, long count, double xmin, double xmax, double ymin, double ymax, double zmin, double zmax)
+        {
+            var pc = W.Until(() => DM.getSelectables<DatabasePointcloud>().FirstOrDefault(x => x.GetLabel() == name && x.TotalPointCount == count), 120);
+            var b = W.Do(() => pc.GetBoundingBox());
+            Assert.Equal(new[] { xmin, xmax, ymin, ymax, zmin, zmax }.Select(v => v * 100), new[] { b.xmin, b.xmax, b.ymin, b.ymax, b.zmin, b.zmax }.Select(v => Math.Round(v, 3)));
+        }
+
         [Fact]
-        public void B12_ADroppedXyzFileBecomesAPointCloudDatabaseWithItsBounds()
+        public void B12_ADroppedXyzFileBecomesAPointCloudOfItsPoints()
         {
             var f = Xyz(Path.Combine(Dir(), "cloud.xyz"), E0, N0, 20, (i, j) => 4 + 0.1 * i);
             W.Answer("Point Cloud");
             W.Drop(f);
-            W.Until(() => DM.getSelectables<DatabasePointcloud>().FirstOrDefault(x => x.GetLabel() == "cloud"));
-            // The octree's nodes, read from the database as the cloud's viewer reads them, once they hold the last row's points.
-            var nodes = W.Until(() =>
+            HoldsItsPoints("cloud", 400, E0 + 0.5, E0 + 19.5, N0 + 0.5, N0 + 19.5, 4, 5.9);
+        }
+
+        // A LAS 1.2 file of point format 0 (coordinates in cm steps from its offsets): 6 x 5 points 2 m apart.
+        [Fact]
+        public void B12_ADroppedLasFileBecomesAPointCloudOfItsPoints()
+        {
+            string f = Path.Combine(Dir(), "lidar.las");
+            using (var w = new BinaryWriter(File.Create(f)))
             {
-                var db = DatabaseManager.GetConverter(Path.Combine(DatabaseManager.GetDatabaseDirForCreation(), "cloud"), "cloud", Alvetro.Common.PointCloud.DatabasePipeline.DatabaseState.viewer, out bool ok);
-                int deepest = 0;
-                return ok && db.LoadNodesHierarchy(new Alvetro.Common.PointCloud.OctreeNodeBasic("1") { level = 1 }, 0, ref deepest, out System.Collections.Generic.List<Alvetro.Common.PointCloud.OctreeNodeBasic> n)
-                    && n.Any(x => x.tightBBox.xmax == E0 + 19.5 && x.tightBBox.zmax == 5.9) ? n : null;
-            }, 120);
-            Assert.Equal(E0 + 0.5, nodes.Min(n => n.tightBBox.xmin), 6);
-            Assert.Equal(N0 + 19.5, nodes.Max(n => n.tightBBox.ymax), 6);
-            Assert.Equal(4, nodes.Min(n => n.tightBBox.zmin), 6);
+                w.Write(System.Text.Encoding.ASCII.GetBytes("LASF"));
+                w.Write(new byte[20]);
+                w.Write(new byte[] { 1, 2 });
+                w.Write(new byte[68]);
+                w.Write((ushort)227); w.Write(227u); w.Write(0u); w.Write((byte)0); w.Write((ushort)20); w.Write(30u); w.Write(new byte[20]);
+                foreach (var v in new[] { 0.01, 0.01, 0.01, E0, N0, 0, E0 + 10, E0, N0 + 8, N0, -2, -12 }) w.Write(v);
+                for (int i = 0; i < 6; i++)
+                    for (int j = 0; j < 5; j++)
+                    {
+                        w.Write(200 * i); w.Write(200 * j); w.Write(-200 - 200 * i);
+                        w.Write((ushort)100); w.Write((byte)9); w.Write((byte)2); w.Write((byte)0); w.Write((byte)0); w.Write((ushort)1);
+                    }
+            }
+            W.Answer("Point Cloud");
+            W.Drop(f);
+            HoldsItsPoints("lidar", 30, E0, E0 + 10, N0, N0 + 8, -12, -2);
         }
 
         [Fact]

@@ -166,7 +166,10 @@ namespace NaviModel.Pointcloud.Database
         public override EBoundingBox GetBoundingBox()
         {
             if (!OpenViewer()) return new EBoundingBox();
-            var bbox = new EBoundingBox(root.tightBBox);
+            // A node's tight box holds its own points only: the cloud's box is that of all its nodes.
+            var bbox = new EBoundingBox();
+            foreach (var node in root.MapOctreeStructure().Values)
+                bbox.Add(node.tightBBox);
             DatabaseUtil.TransformBBox(ref bbox, drawInfo);
             return bbox;
         }
