@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using Alvetro.Common.MGeometry;
 using System.Windows.Forms;
 using Alvetro.Utils;
 using NaviModel;
@@ -40,9 +42,9 @@ namespace Tests.JobsC
         // A boundary's "Create Contours..." stops at ExportContour, which the licence table does not grant, twice: when
         // it asks for the contour settings (GetContourSettingsFromUser) and in the chart command that draws them. Past
         // the first (startCreate with the settings window's defaults), it offers the model's cell size, 1 m, and runs
-        // the command to the second: no contours come.
+        // the command to the second: no contours come. Past the second, ContourBuilder traces the 12 m line.
         [Fact]
-        public void C22_ContoursRunToTheFeatureCheckOfTheirChartCommand()
+        public void C22_BehindTheContourChecksThe12mLineLiesWhereTheModelIs12mDeep()
         {
             var s = Slope.Value;
             var line = Line("Frame", (0.2, 0.2), (9.8, 0.2), (9.8, 3.8), (0.2, 3.8), (0.2, 0.2));
@@ -65,6 +67,20 @@ namespace Tests.JobsC
             W.Do(() => ((Button)cell.AcceptButton).PerformClick());
             Assert.Contains("\nExportContour\n", W.Message("Missing Program Feature"));
             Assert.Empty(W.Do(() => DM.getSelectables<NMContours>()));
+
+            // Behind the check, what ExportContours does on the model's 1 m cells: their height map (cm) over the frame's
+            // rectangle, times 100, cells lying on a level moved off it, traced by ContourBuilder at the 12 m level. The line
+            // runs north through the frame where the depth is 12 m, at the centre of column 2.
+            var rect = new ERect(new EVector2D((E0 + 5) * 100, (N0 + 2) * 100), 1000, 400);
+            var cmd = W.Do(() => new NaviModel.Commands.ChartExportCommand(rect, "Frame", 100, s, settings, DM));
+            var map = W.Do(() => NaviModel.Commands.ChartExportCommand.buildHeightMap(rect, new List<BaseSurvey> { s }, 100, rect.GetPolygon(), new ProgressScope("Contours", 1, null, null)));
+            W.Do(() => map.scale(100));
+            Call(cmd, "applyCheat", map, 10000);
+            var lines = (List<List<EVector3D>>)Call(cmd, "calculateContourLines", new Transform(rect, 100), map, 120000L, 120000L, 10000L, 100, null);
+            var line12 = Assert.Single(lines);
+            Assert.All(line12, v => Assert.Equal((E0 + 2.5) * 100, v.x, 0));
+            Assert.All(line12, v => Assert.Equal(120000, v.z, 0));
+            Assert.Equal(new[] { N0 + 0.5, N0 + 3.5 }, new[] { line12.Min(v => v.y), line12.Max(v => v.y) }.Select(v => v / 100));
         }
 
         // A line's "Create PDF Cross Profiles..." offers the line from 0 to its whole length (9 m), then its export
