@@ -98,8 +98,11 @@ namespace Tests.Nmcli
                 // Flat cells at either level get the same shade; the rock's slopes facing and turned from the light differ.
                 Assert.Equal(px(1, 1, 1), px(1, 13, 1));
                 Assert.NotEqual(px(1, 1, 12), px(1, 4, 12));
+                // The world file places the image as its GeoTIFF does (its first pixel's centre); the .prj names its system.
+                var tfw = File.ReadAllLines(Path.Combine(dir, "relief.tfw")).Select(l => double.Parse(l, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                Assert.Equal(new[] { gt[1], gt[2], gt[4], gt[5], gt[0] + gt[1] / 2, gt[3] + gt[5] / 2 }, tfw.Select(v => Math.Round(v, 6)));
             }
-            Assert.True(File.Exists(Path.Combine(dir, "relief.tfw")) && File.Exists(Path.Combine(dir, "relief.prj")));
+            Assert.Contains("UTM zone 32N", File.ReadAllText(Path.Combine(dir, "relief.prj")));
         }
 
         [Fact]

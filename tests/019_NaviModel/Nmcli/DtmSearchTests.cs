@@ -26,7 +26,11 @@ namespace Tests.Nmcli
             Assert.Equal(new[] { 12.0, 3, 4 }, new[] { "Area", "Width", "Length" }.Select(n => Num(gap, n)));
             Assert.InRange(Num(gap, "Easting"), DtmJob.E0 + 11, DtmJob.E0 + 15);
             Assert.InRange(Num(gap, "Northing"), DtmJob.N0 + 10, DtmJob.N0 + 13);
-            Assert.True(File.Exists(Path.Combine(outdir, "dtm.shp")));
+            // The shapefile holds the gap as one polygon with depths (shape type 15) over its cells' edges: its header's box, its index's one record.
+            var shp = File.ReadAllBytes(Path.Combine(outdir, "dtm.shp"));
+            Assert.Equal(15, BitConverter.ToInt32(shp, 32));
+            Assert.Equal(new[] { DtmJob.E0 + 11, DtmJob.N0 + 10, DtmJob.E0 + 15, DtmJob.N0 + 13 }, Enumerable.Range(0, 4).Select(i => Math.Round(BitConverter.ToDouble(shp, 36 + 8 * i), 3)));
+            Assert.Equal(108, new FileInfo(Path.Combine(outdir, "dtm.shx")).Length);
         }
 
         [Fact]

@@ -26,7 +26,7 @@ namespace Tests.Nmcli
         // The track is read through the template; ETrack.saveAs then asks for the SaveProject feature, which the program's
         // feature table (not in the sources; its stand-in grants no feature) refuses: the job reports it and writes nothing.
         [Fact]
-        public void Exporttrack_ReadsTheTrackAndIsRefusedTheSaveFeature()
+        public void Exporttrack_ReadsTheTrackThroughItsTemplateAndIsRefusedTheSaveFeature()
         {
             var dir = Nmcli2Job.NewDir();
             var ascii = Events(dir, "nav.txt", "2021-08-17T10:00:02 500002.5 6200001.0 12.5\n2021-08-17T10:00:00 500000.0 6200000.0 12.0\n" +
@@ -37,6 +37,17 @@ namespace Tests.Nmcli
                 "</trackTemplatefile>\n<outfile>" + outfn + "</outfile>\n</ExportTrack>\n");
             Assert.Contains(Nmcli2Job.Messages, m => m.Contains("not supported in this program.\nSaveProject"));
             Assert.False(File.Exists(outfn));
+
+            // Behind the check: the track that ExportToFile loads with the command's template holds the file's records in time order.
+            var template = (Alvetro.Utils.EImportTemplate)Nmcli2Job.Call("exporttrack", "LoadTemplate", Nmcli2Job.Parameters("exporttrack", "exporttrack_parameters", ("trackTemplatefile", tpl)));
+            template.result = new Alvetro.Utils.ImportResult();
+            var track = new NaviModel.ETrack();
+            track.LoadFromTemplate(template, ascii);
+            var r = track.getRecords().OrderBy(x => x.time).ToList();
+            Assert.Equal(new[] { 0, 1, 2 }.Select(s => new DateTime(2021, 8, 17, 10, 0, s)), r.Select(x => x.time));
+            Assert.Equal(new[] { 500000.0, 500001.0, 500002.5 }, r.Select(x => Math.Round(x.x / 100, 3)));
+            Assert.Equal(new[] { 6200000.0, 6200000.5, 6200001.0 }, r.Select(x => Math.Round(x.y / 100, 3)));
+            Assert.Equal(new[] { 12.0, 12.25, 12.5 }, r.Select(x => Math.Round(x.z / 100, 3)));
         }
 
         [Fact]

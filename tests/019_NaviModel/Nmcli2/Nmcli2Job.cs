@@ -39,6 +39,21 @@ namespace Tests.Nmcli
             return Assert.ThrowsAny<Exception>(() => Run(name, dir, xml)).Message;
         }
 
+        static Type Command(string name) => typeof(NaviModel.CLIRun).Assembly.GetType("NaviModel.command_" + name);
+
+        /// <summary>The command's own (private) parameter class, its fields set as the job file sets them.</summary>
+        public static object Parameters(string name, string cls, params (string field, object value)[] fields)
+        {
+            var p = Activator.CreateInstance(Command(name).GetNestedType(cls, System.Reflection.BindingFlags.NonPublic), true);
+            foreach (var (field, value) in fields)
+                p.GetType().GetField(field).SetValue(p, value);
+            return p;
+        }
+
+        /// <summary>Calls the command's (private) static method, for the work it does behind a feature check.</summary>
+        public static object Call(string name, string method, params object[] args) =>
+            Command(name).GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, args);
+
         /// <summary>An ESerializer file holding one ImportTemplate with the given string items.</summary>
         public static string Template(string dir, string name, params string[] items)
         {
