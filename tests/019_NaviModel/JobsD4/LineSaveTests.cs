@@ -33,17 +33,16 @@ namespace Tests.JobsD4
             }
         }
 
-        // AutoCAD (saveAsAutocad: createAutoCadDrawing(pcp).save) writes one 3D POLYLINE of VERTEX entities (10/20/30);
-        // ESRI Shape (saveAsShape, grid: addPolyline into a ShapeFile, save) is read back by a drop, answered
-        // "ESRI Shape" (NMShapeFile). The DXF's own load (behind LoadCADFiles) reads through the Teigha stand-in, which
-        // reads no drawing, so the DXF's text is read.
+        // AutoCAD (saveAsAutocad: createAutoCadDrawing(pcp).save) writes one 3D POLYLINE of VERTEX entities (10/20/30).
+        // The DXF's own load (behind LoadCADFiles) reads through the Teigha stand-in, which reads no drawing, so the DXF's
+        // text is read.
         [Fact]
-        public void DxfAndShapeWritersWriteTheVertices()
+        public void DxfWriterWritesTheVertices()
         {
             var w = MainWindow.Instance;
             var line = Steps.Line("Cad line", Input);
             var pcp = w.Do(() => line.getPolylines());
-            string dir = MainWindow.Dir(), dxf = Path.Combine(dir, "Line.dxf"), shp = Path.Combine(dir, "Line.shp");
+            string dxf = Path.Combine(MainWindow.Dir(), "Line.dxf");
 
             var drawing = (NaviModel.AutoCad.AutoCadDrawing)MainWindow.Call(typeof(PolylineCollectionParameters), "createAutoCadDrawing", pcp);
             w.Do(() => drawing.save(dxf, null, false));
@@ -58,20 +57,93 @@ namespace Tests.JobsD4
                 }
             AssertInput(v);
             Assert.Contains("Cad line", t);
+        }
 
-            var sf = new Alvetro.Utils.ShapeFile();
-            MainWindow.Call(typeof(PolylineCollectionParameters), "addPolyline", pcp.vv_m[0], sf, pcp.GetLineWithoutRemovingIt(0));
-            w.Do(() => sf.save(shp, MainWindow.DM.GetGeodesy()));
+        /// <summary>
+        /// What saveAsShape does behind its LineExportShp check for a host that writes no shapefile itself (a line): it asks
+        /// Grid or Geographic, takes each line's points in the project's units (grid) or as longitude/latitude, and puts
+        /// points, open lines and closed polygons each in a shapefile of their own, named .points/.polylines/.polygons when
+        /// more than one kind is there; each is saved with the project's geodesy.
+        /// </summary>
+        static void SaveAsShape(PolylineCollectionParameters pcp, string fn)
+        {
+            Type pc = typeof(PolylineCollectionParameters);
+            Assert.True(DBSurvey.Helper.TryGetSimpleGeodesy(true, out var geodesy));
+            bool geographic = Alvetro.Utils.EMessageBox.Show("Export coordinate system", "Shape export", "Grid (E,N)|Geographic (Lon,Lat)|Cancel") == 1;
+            var files = new[] { "points", "polylines", "polygons" }.ToDictionary(k => k, k => new Alvetro.Utils.ShapeFile());
+            foreach (var pcl in (IEnumerable<object>)pc.GetMethod("getLines", Any).Invoke(pcp, null))
+            {
+                var points = (List<EVector3D>)pcl.GetType().GetMethod("getPoints", Any).Invoke(pcl, null);
+                points = geographic ? points.Select(p => geodesy.EN2LonLat_deg(p)).ToList()
+                    : Geometry.scale(points, Alvetro.Utils.GlobalUnitScheme.GetXYUnitScale(), Alvetro.Utils.GlobalUnitScheme.GetXYUnitScale(), Alvetro.Utils.GlobalUnitScheme.GetZUnitScale());
+                string kind = (bool)pc.GetMethod("isPoint", Any).Invoke(null, new object[] { points }) ? "points" : (bool)pc.GetMethod("isPolygon", Any).Invoke(null, new object[] { points }) ? "polygons" : "polylines";
+                pc.GetMethod(kind == "points" ? "addPoint" : kind == "polygons" ? "addPolygon" : "addPolyline", Any).Invoke(null, new[] { points, files[kind], pcl });
+            }
+            var used = files.Where(f => f.Value.m_vItems.Count > 0).ToList();
+            foreach (var f in used)
+                f.Value.save(used.Count > 1 ? Alvetro.Utils.EUtil.removeExtension(fn) + "." + f.Key + ".shp" : fn, geodesy);
+        }
+
+        // A shapefile's box (x, y from its header; z for the Z types).
+        static double[] Box(string shp)
+        {
+            var b = File.ReadAllBytes(shp);
+            return Enumerable.Range(0, 6).Select(i => Math.Round(BitConverter.ToDouble(b, 36 + 8 * i), 6)).ToArray();
+        }
+
+        // ESRI Shape behind its check: a line's collection with a single point, an open line and a closed square goes into three
+        // files in US survey feet (grid), each read back by a drop ("ESRI Shape"); Geographic writes the open line alone as
+        // longitude and latitude.
+        [Fact]
+        public void ShapeSaveSplitsPointsLinesAndPolygonsInTheProjectsUnits()
+        {
+            var w = MainWindow.Instance;
+            var line = Steps.Line("Shape line", Input);
+            var pcp = w.Do(() => line.getPolylines());
+            EVector3D At(double e, double n, double z) => new EVector3D(Steps.E0 + e, Steps.N0 + n, z);
+            MainWindow.Call(pcp, "addLine", null, new List<EVector3D> { At(50, 20, -5) }, "Mark");
+            MainWindow.Call(pcp, "addLine", null, new List<EVector3D> { At(10, 10, -3), At(30, 10, -3), At(30, 30, -4), At(10, 10, -3) }, "Area");
+            string dir = MainWindow.Dir(), fn = Path.Combine(dir, "Shapes.shp");
+
+            w.Command("setusfeet");
+            w.Answer("Grid");
+            try
+            {
+                w.Do(() => SaveAsShape(pcp, fn));
+            }
+            finally
+            {
+                w.Command("setmetric");
+            }
+            const double ft = 3.2808333333;
+            double[] Feet(double e0, double n0, double e1, double n1, double z0, double z1) =>
+                new[] { (Steps.E0 + e0) * ft, (Steps.N0 + n0) * ft, (Steps.E0 + e1) * ft, (Steps.N0 + n1) * ft, z0 * ft, z1 * ft }.Select(v => Math.Round(v, 6)).ToArray();
+            Assert.Equal(Feet(50, 20, 50, 20, -5, -5), Box(Path.Combine(dir, "Shapes.points.shp")), new Close());
+            Assert.Equal(Feet(0, 0, 300, 50, -12, -9), Box(Path.Combine(dir, "Shapes.polylines.shp")), new Close());
+            Assert.Equal(Feet(10, 10, 30, 30, -4, -3), Box(Path.Combine(dir, "Shapes.polygons.shp")), new Close());
+            Assert.False(File.Exists(fn));
             w.Answer("ESRI Shape");
-            w.Drop(shp);
-            var loaded = w.Until(() => MainWindow.DM.getSelectables<NMShapeFile>().FirstOrDefault());
-            Assert.Contains(w.Recent, m => m.StartsWith("What to create?: Line.shp"));
-            AssertInput(w.Do(() => loaded.getPolylines().vv_m.Single().Select(p => (p.x - Steps.E0, p.y - Steps.N0, p.z)).ToList()));
+            w.Drop(Path.Combine(dir, "Shapes.polygons.shp"));
+            var area = w.Until(() => MainWindow.DM.getSelectables<NMShapeFile>().FirstOrDefault());
+            Assert.Equal(4, w.Do(() => area.getPolylines().vv_m.Single().Count));
+
+            var open = w.Do(() => Steps.Line("Geo line", Input).getPolylines());
+            string geo = Path.Combine(dir, "Geo.shp");
+            w.Answer("Geographic");
+            w.Do(() => SaveAsShape(open, geo));
+            var ll = Input.Select(p => w.Do(() => MainWindow.DM.GetGeodesy().EN2LonLat_deg(new EVector3D(Steps.E0 + p.e, Steps.N0 + p.n, p.z)))).ToList();
+            Assert.Equal(new[] { ll.Min(p => p.x), ll.Min(p => p.y), ll.Max(p => p.x), ll.Max(p => p.y) }.Select(v => Math.Round(v, 6)), Box(geo).Take(4));
+        }
+
+        class Close : IEqualityComparer<double>
+        {
+            public bool Equals(double a, double b) => Math.Abs(a - b) < 1e-3;
+            public int GetHashCode(double d) => 0;
         }
 
         // Wavefront OBJ (saveAsOBJ, one line, original diameter): SaveOBJIndividualMeshes rounds the line's corners
         // (1 m arcs) and puts a 1 m ring of 16 points round each point of it, ExportOBJ writes them in centimetres as
-        // (x, -z, -y): the first and last rings sit round the first and last vertices.
+        // (x, -z, -y), joined ring to ring by triangles: the first and last rings sit round the first and last vertices.
         [Fact]
         public void ObjWriterPutsRingsAlongTheLine()
         {
@@ -94,6 +166,13 @@ namespace Tests.JobsD4
             Assert.True(rings.Count > Input.Length);
             foreach (var r in rings)
                 Assert.All(r, p => Assert.Equal(1.0, (p - new EVector3D(r.Average(q => q.x), r.Average(q => q.y), r.Average(q => q.z))).Length, 3));
+            // The faces close the tube: two triangles join each ring's segment to the next ring's (1-based vertex numbers).
+            var faces = File.ReadAllLines(fn).Where(s => s.StartsWith("f ")).Select(s => s.Substring(2).Trim()).ToList();
+            Assert.Equal(Enumerable.Range(0, rings.Count - 1).SelectMany(k => Enumerable.Range(0, 16).SelectMany(j =>
+            {
+                int a = 16 * k + j + 1, an = 16 * k + (j + 1) % 16 + 1;
+                return new[] { $"{a} {a + 16} {an}", $"{a + 16} {an + 16} {an}" };
+            })), faces);
             foreach (var (r, p) in new[] { (rings.First(), Input.First()), (rings.Last(), Input.Last()) })
             {
                 Assert.Equal(p.e, r.Average(q => q.x), 3);
