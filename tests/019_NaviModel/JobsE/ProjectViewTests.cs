@@ -18,8 +18,7 @@ namespace Tests.JobsE
         [Fact]
         public void BullsEyeViewDrawsTheTargetAtTheRangeAndBearingGiven()
         {
-            // What the project's "New Bulls eye View" item runs (its menu index shifts here with the licence-hidden items).
-            W.Form.BeginInvoke(new System.Action(() => typeof(EProject).GetMethod("onNewBullsEyeView", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(DM.GetProjectManager(), null)));
+            W.Context(DM.GetProjectManager(), "New Bulls eye View");
             var node = W.Until(() => DM.GetViews().getSelectables<BullsEyeWindowNode>().LastOrDefault());
             Property(node, "Range", "45");
             Property(node, "Bearing", "90");

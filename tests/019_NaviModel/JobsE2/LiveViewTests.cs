@@ -78,10 +78,9 @@ namespace Tests.JobsE2
         {
             var w = MainWindow.Checked;
             var view = View.Value;
-            foreach (var (item, add, type) in new[] { ("onNewGraphView", "Add Live Data", typeof(GraphWindowNode)), ("onNewDataView", "Add/Remove Live Data", typeof(DataViewWindowNode)) })
+            foreach (var (item, add, type) in new[] { ("New Graph View", "Add Live Data", typeof(GraphWindowNode)), ("New Data View", "Add/Remove Live Data", typeof(DataViewWindowNode)) })
             {
-                // What the project's "New Graph View"/"New Data View" items run (their menu index shifts here with the licence-hidden items).
-                w.Do(() => typeof(EProject).GetMethod(item, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(MainWindow.DM.GetProjectManager(), null));
+                w.Context(MainWindow.DM.GetProjectManager(), item);
                 var node = w.Until(() => MainWindow.DM.GetViews().getSelectables<ENMSelectable>().LastOrDefault(type.IsInstanceOfType), 10);
                 w.Context(node, add);
                 Pick(view, "Range 2D");

@@ -14,7 +14,7 @@ namespace Tests.JobsE2
     // E33 waypoint and cross profiles: "New Waypoint Profile" (DM.onNewWaypointProfile, the DEBUG menu's item) asks for
     // a name, a reference and a direction waypoint and adds a profile view along the line between them; a cross profile
     // runs across the line it is aligned to. The map view sets a profile's path, and its window draws the terrain
-    // model's heights sampled along that path, on the colours of the skin chosen. The long profile window opens and paints.
+    // model's heights sampled along that path, on the colours of the skin chosen.
     public class ProfileTests
     {
         [Fact]
@@ -62,10 +62,6 @@ namespace Tests.JobsE2
             w.Command("skin -");
             w.Command("skin -");
 
-            // "Long Profile" (workspace key longprofile) opens its window, which paints with no KP line in the project.
-            w.Menu("longprofile");
-            var panel = w.Until(() => MainWindow.All(GlobalSingleton.MF._LongProfileWindow).OfType<LongProfilePanel>().FirstOrDefault(c => c.Visible));
-            Paint(panel);
 
             // "New Cross Profile" (the DEBUG menu's item) aligns to no pipeline here; its "Align To" row picks a line
             // (north-south at 310 m east), and the profile runs 5 m to each side across it at its node nearest the view's target.
@@ -84,6 +80,38 @@ namespace Tests.JobsE2
             Path(cross);
             Assert.Equal(10.0, (cross.profile.smax - cross.profile.smin) / w.Do(() => cross.m_profileWidth_pct), 6);
             DrawsTheTerrain(cross, dtm);
+        }
+
+        // "Long Profile" (workspace key longprofile) opens its window. With a runline as the KP axis (a dropped .rlx, KP 0 at
+        // its west end, 100 m east) and a track along it 5 m down, the window, zoomed to the runline, draws the track's line
+        // in the track's colour at 5 m down over the track's KPs.
+        [Fact]
+        public void TheLongProfileDrawsTheTrackAtItsHeightAlongTheRunline()
+        {
+            var w = MainWindow.Checked;
+            string dir = MainWindow.Dir();
+            string rlx = System.IO.Path.Combine(dir, "LP axis.rlx");
+            System.IO.File.WriteAllText(rlx, FormattableString.Invariant($"\"LP axis\"; 65; 0; \"Meter\"\n{C.E0 + 400}; {C.N0}; {C.E0 + 500}; {C.N0}; 0; 0.1; 0; 1; 64\n"));
+            var runline = w.Do(() => Tests.JobsE.Steps.LoadRunlines(rlx).Single().getSelectables<NaviModel.Runline.NMRunline>().Single());
+            w.Do(() => MainWindow.DM.SetKpProvider(runline));
+            Tests.JobsD3.Steps.Drop(new[] { "Create a new track" }, Tests.JobsD3.Steps.File("LP run.mgtr", Enumerable.Range(0, 41).Select(i =>
+                FormattableString.Invariant($"2026-12-13,10.{i / 30:00}.{2 * i % 60:00}.000,{C.E0 + 410 + 2 * i},{C.N0},-5,0,0,0,0,0,1.5707963,0,0,0")).ToArray()));
+            var track = Tests.JobsD3.Steps.Track("LP run");
+            Assert.Same(track, w.Do(() => MainWindow.DM.getTrack()));
+
+            w.Menu("longprofile");
+            var panel = w.Until(() => MainWindow.All(GlobalSingleton.MF._LongProfileWindow).OfType<LongProfilePanel>().FirstOrDefault(c => c.Visible));
+            w.Do(() => panel.ZoomRunline());
+            var bmp = Paint(panel);
+            var lpd = panel.m_Lpd;
+            var colour = w.Do(() => track.Color);
+            // The line is drawn smoothed, 2 px wide: near the track's colour (the background and grid are far from it).
+            int row = (int)Math.Round(w.Do(() => lpd.Meter2Px(-5)));
+            bool Line(double kp) => Enumerable.Range(row - 2, 5).Any(y => Distance(bmp.GetPixel((int)Math.Round(w.Do(() => lpd.Kp2Px(kp))), y), colour) < 200);
+            foreach (double kp in new[] { 0.025, 0.055, 0.085 })
+                Assert.True(Line(kp), $"KP {kp}: no track line at row {row}");
+            // Before the track's first KP (0.01) nothing of it is drawn.
+            Assert.False(Line(0.005));
         }
 
         /// <summary>
