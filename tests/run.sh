@@ -27,7 +27,8 @@ for g in $groups; do
   f=$(echo "$out" | sed -n 's/.*Failed: *\([0-9]*\),.*/\1/p' | tail -1)
   passed=$((passed + ${p:-0})); failed=$((failed + ${f:-0}))
   echo "$g: ${p:-0} passed, ${f:-0} failed"
-  if [ $rc -ne 0 ]; then
+  # A group whose process ended before its totals (an unhandled exception on another thread) failed too.
+  if [ $rc -ne 0 ] || [ -z "$p" ]; then
     broken="$broken $g"
     echo "$out" | grep -E '\[FAIL\]|Error Message|Aborted|crashed' -A3 | head -40
   fi

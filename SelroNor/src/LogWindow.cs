@@ -63,12 +63,16 @@ namespace SelroNor
                 BeginInvoke((Action)(() => Append(s, color)));
                 return;
             }
-            log.SelectionStart = log.TextLength;
-            log.SelectionLength = 0;
-            log.SelectionColor = color;
-            log.AppendText(s + Environment.NewLine);
-            log.SelectionColor = log.ForeColor;
-            log.ScrollToCaret();
+            // Before the window is shown there is no handle to invoke on: the command threads append one at a time.
+            lock (log)
+            {
+                log.SelectionStart = log.TextLength;
+                log.SelectionLength = 0;
+                log.SelectionColor = color;
+                log.AppendText(s + Environment.NewLine);
+                log.SelectionColor = log.ForeColor;
+                log.ScrollToCaret();
+            }
         }
     }
 }
