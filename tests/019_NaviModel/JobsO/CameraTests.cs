@@ -1,8 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Text;
-using System.Threading;
 using System.Windows.Forms;
 using Alvetro.Gstreamer;
 using Alvetro.Utils;
@@ -38,44 +38,68 @@ namespace Tests.JobsO
             Assert.Empty(W.Do(() => manager.GetCameras()));
         }
 
-        [Fact] // J58: a camera's settings for the URL of a live stream (MPEG-TS over UDP) build its pipeline: the stream decoded, shown,
-               // and sent on the camera's own channel; its recorder takes that channel (here fed by a live 320x240 test source, as
-               // the camera's pipeline feeds it) and writes an AVI of H.264 frames of the stream's size. The pipeline itself is not
-               // played: its display branch (autovideoconvert into ximagesink) does not negotiate with Debian's GStreamer 1.22.
-        public void ACamerasChannelIsRecorded()
+        [Fact] // J58: a camera's settings for a stream's URL (here a local MPEG-TS file of a 176x144 solid colour) build its pipeline: the
+               // stream decoded, shown, and sent on the camera's own channel. The pipeline is played as the camera's display window plays
+               // it (GStreamerInstanceForWindowHost), and the camera's recorder writes that channel to an AVI of H.264 frames, read back
+               // here: the stream's size and colour. The display window is WPF (no window here): its sink, autovideosink, is given
+               // GStreamer's fakevideosink, since on Debian's GStreamer 1.22 autovideoconvert does not negotiate into ximagesink.
+        public void ACamerasStreamIsRecorded()
         {
-            // The protocol a new camera is given in its settings for a URL that is not RTSP.
-            var config = new CameraInstance.CameraConfig(null) { Url = "udp://127.0.0.1:5600", GstProtocol = GstreamerProtocol.uridecodebin };
+            string d = Dir(), ts = Path.Combine(d, "in.ts");
+            Launch("-e videotestsrc num-buffers=120 pattern=solid-color foreground-color=0xff3060c0 ! video/x-raw,format=I420,width=176,height=144,framerate=15/1 ! x264enc ! mpegtsmux ! filesink location=" + ts);
+            var config = new CameraInstance.CameraConfig(null) { Url = ts, GstProtocol = GstreamerProtocol.uridecodebin };
             config.UpdatePipelineArgWithUrl();
-            string channel = config.GetChannelName();
-            Assert.StartsWith("uridecodebin async-handling=true uri=\"udp://127.0.0.1:5600\" name=u u. ! tee name=v1 ! ", config.pipelineArgument);
-            Assert.EndsWith("v1. ! queue flush-on-eos=true ! intervideosink channel=\"" + channel + "\"", config.pipelineArgument);
-            Assert.Equal(200000000, config.latency);
+            Assert.StartsWith("uridecodebin async-handling=true uri=\"file:///" + ts.Replace('\\', '/'), config.pipelineArgument);
 
-            var source = new GStreamerInstance("videotestsrc is-live=true pattern=ball ! video/x-raw,width=320,height=240,framerate=15/1 ! intervideosink channel=\"" + channel + "\"");
-            string file = Path.Combine(Dir(), "20240102103000000-CH0 Camera");
-            var recorder = new GStreamerRecord(channel);
+            gst_plugin_feature_set_rank(gst_element_factory_find("fakevideosink"), 512);
+            var camera = new GStreamerInstanceForWindowHost(IntPtr.Zero, GStreamerManager.CreateDynamicPipeline(config.pipelineArgument, config.latency));
+            string file = Path.Combine(d, "20240102103000000-CH0 Camera");
+            var recorder = new GStreamerRecord(config.GetChannelName());
             try
             {
-                source.Start();
+                camera.Start();
+                Assert.True(W.Wait(() => camera.pipeline.CurrentState == Gst.State.Playing));
                 recorder.StartRecording(file);
-                Thread.Sleep(4000);
+                Assert.True(W.Wait(() => File.Exists(file + ".avi") && Chunks(file + ".avi") >= 20));
             }
             finally
             {
                 recorder.StopRecording();
-                source.Dispose();
+                camera.Dispose();
             }
             var avi = File.ReadAllBytes(file + ".avi");
             string text = Encoding.ASCII.GetString(avi);
-            Assert.StartsWith("RIFF", text);
             int strf = text.IndexOf("strf", text.IndexOf("vids"));
-            Assert.Equal(320, BitConverter.ToInt32(avi, strf + 12));
-            Assert.Equal(240, BitConverter.ToInt32(avi, strf + 16));
+            Assert.Equal(new[] { 176, 144 }, new[] { BitConverter.ToInt32(avi, strf + 12), BitConverter.ToInt32(avi, strf + 16) });
             Assert.Equal("H264", text.Substring(strf + 24, 4));
-            // The video's chunks (stream 0, "00db"/"00dc") and the channel's silent audio (stream 1).
-            Assert.InRange(System.Text.RegularExpressions.Regex.Matches(text, "00d[bc]").Count, 20, 400);
             Assert.Contains("01wb", text);
+            Launch("filesrc location=\"" + file + ".avi\" ! avidemux ! decodebin ! videoconvert ! pngenc snapshot=true ! filesink location=" + Path.Combine(d, "frame.png"));
+            using (var frame = new System.Drawing.Bitmap(Path.Combine(d, "frame.png")))
+            {
+                var c = frame.GetPixel(88, 72);
+                Assert.Equal(new[] { 176, 144 }, new[] { frame.Width, frame.Height });
+                Assert.All(new[] { c.R - 0x30, c.G - 0x60, c.B - 0xc0 }, v => Assert.InRange(v, -12, 12));
+            }
         }
+
+        static int Chunks(string avi)
+        {
+            using (var f = new FileStream(avi, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            using (var r = new StreamReader(f, Encoding.ASCII))
+                return System.Text.RegularExpressions.Regex.Matches(r.ReadToEnd(), "00d[bc]").Count;
+        }
+
+        static void Launch(string args)
+        {
+            using (var p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("gst-launch-1.0", args) { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                Assert.Equal(0, p.ExitCode);
+            }
+        }
+
+        [DllImport("libgstreamer-1.0.so.0")] static extern IntPtr gst_element_factory_find(string name);
+        [DllImport("libgstreamer-1.0.so.0")] static extern void gst_plugin_feature_set_rank(IntPtr feature, uint rank);
     }
 }
