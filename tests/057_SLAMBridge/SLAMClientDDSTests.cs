@@ -26,14 +26,21 @@ namespace Tests.SLAMBridgePart
         {
             using (var client = new SLAMClientDDS())
             {
-                var received = new BlockingCollection<LiveData>();
-                client.LiveDataProvider.OnLiveDataReceived += received.Add;
+                var received = new BlockingCollection<object[]>();
+                client.LiveDataProvider.OnLiveDataReceived += d => received.Add(new object[] { d.name().to_string(), d.category().to_string(), d.data().number() });
                 var qos = EMW.DDS.DataWriterQosDefault();
                 qos.DataRepresentation.Kind = EDataRepresentationKind.XCDR;
                 using (var publisher = DDSParticipantSingleton.Instance.CreatePublisher<LiveData>(Topic("LiveData"), qos))
                 {
-                    publisher.Publish(new LiveData());
-                    Assert.True(received.TryTake(out _, 5000));
+                    var sample = new LiveData();
+                    sample.name("Depth");
+                    sample.category("ROV");
+                    var data = new LiveDataUnion();
+                    data.number(12.5);
+                    sample.data(data);
+                    publisher.Publish(sample);
+                    Assert.True(received.TryTake(out var values, 5000));
+                    Assert.Equal(new object[] { "Depth", "ROV", 12.5 }, values);
                 }
             }
         }
