@@ -29,7 +29,25 @@ namespace Tests.JobsO
 
             public override Task<BoolValue> IsSlamInstalled(Empty request, ServerCallContext context) => Task.FromResult(new BoolValue { Value = true });
 
-            public override Task<BoolValue> HasProcess(ProcessID request, ServerCallContext context) => Task.FromResult(new BoolValue { Value = false });
+            /// <summary>Finished runs by id: each asset's description, file name and its pieces.</summary>
+            public readonly ConcurrentDictionary<string, (string Description, string Name, byte[][] Pieces)[]> Finished =
+                new ConcurrentDictionary<string, (string, string, byte[][])[]>();
+
+            public override Task<BoolValue> HasProcess(ProcessID request, ServerCallContext context) => Task.FromResult(new BoolValue { Value = Finished.ContainsKey(request.ID) });
+
+            public override Task<BoolValue> IsFinished(ProcessID request, ServerCallContext context) => Task.FromResult(new BoolValue { Value = Finished.ContainsKey(request.ID) });
+
+            public override Task<StringValue> GetStatus(ProcessID request, ServerCallContext context) => Task.FromResult(new StringValue { Value = "Done" });
+
+            public override async Task DownloadAssets(ProcessID request, IServerStreamWriter<FileData> responseStream, ServerCallContext context)
+            {
+                foreach (var a in Finished[request.ID])
+                {
+                    await responseStream.WriteAsync(new FileData { Details = new FileDetails { FileDescription = a.Description, FileNameWithExt = a.Name, TotalPieces = a.Pieces.Length } });
+                    foreach (var piece in a.Pieces)
+                        await responseStream.WriteAsync(new FileData { Data = Google.Protobuf.ByteString.CopyFrom(piece) });
+                }
+            }
 
             public override async Task<Empty> RunProcess(IAsyncStreamReader<ProcessProperties> requestStream, ServerCallContext context)
             {
@@ -107,6 +125,43 @@ namespace Tests.JobsO
             var sent = SFMParameters.fromFile(WriteTemp(files["configimg0.yml"].ToArray()));
             Assert.Equal(images, ((SFMParameters.InputDataImages)sent.input_data).path);
             Assert.Equal(500, sent.feature_extractor.n_keypoints);
+        }
+
+        [Fact] // J61: a run the server has finished is taken up again by its id (GetProcessSFM) and polled as the program polls it:
+               // finished, so its assets are downloaded, piece by piece, into the provider's cache under the run's id, and handed on
+               // with their full paths. (No class of the sources takes the assets on into the project: the one status monitor, the
+               // loop closure's, leaves them.)
+        public void AFinishedRunsAssetsComeBackIntoTheCache()
+        {
+            var (service, provider) = Peer.Value;
+            string id = Guid.NewGuid().ToString(), cache = Dir();
+            byte[] a = { 1, 2, 3 }, b = { 4, 5 }, c = { 6, 7, 8, 9 };
+            service.Finished[id] = new[] { ("PointCloud", "sparse/points.ply", new[] { a, b }), ("Cameras", "cameras.sfm", new[] { c }) };
+            var server = PhotogrammetryProviderManager.Instance.GetProvider(provider);
+            server.SetLocalCache(cache);
+            var monitor = new Monitor();
+            server.GetProcessSFM(id).GetProcessStatus(monitor);
+
+            Assert.Equal(new[] { "running False", "Done", "Finished: Downloading files" }, monitor.Log);
+            Assert.Equal(new Dictionary<string, string> { ["PointCloud"] = Path.Combine(cache, id, "sparse", "points.ply"), ["Cameras"] = Path.Combine(cache, id, "cameras.sfm") }, monitor.Assets);
+            Assert.Equal(a.Concat(b), File.ReadAllBytes(monitor.Assets["PointCloud"]));
+            Assert.Equal(c, File.ReadAllBytes(monitor.Assets["Cameras"]));
+            Assert.Null(server.GetProcessSFM(Guid.NewGuid().ToString()));
+        }
+
+        /// <summary>What a status monitor is told.</summary>
+        class Monitor : PhotogrammetryStatusMonitor
+        {
+            public readonly List<string> Log = new List<string>();
+            public Dictionary<string, string> Assets;
+            public void SetIsRunning(bool isRunning) => Log.Add("running " + isRunning);
+            public void SetImage(Bitmap image) => Log.Add("image");
+            public void Finished(Dictionary<string, string> assets) => Assets = assets;
+            public void SetStatus(string message) => Log.Add(message);
+            public void set(NaviModelSLAMrpc.LandmarkType item) => Log.Add("landmark");
+            public void set(NaviModelSLAMrpc.KeyframeType item) => Log.Add("keyframe");
+            public void set(NaviModelSLAMrpc.LiveDataType item) => Log.Add("live data");
+            public void setStatusMessage(string text) => Log.Add(text);
         }
 
         [Fact] // J61's own check: settings naming an image that is not beside them stop the run before anything is sent.
