@@ -29,8 +29,8 @@ namespace NaviModel.SVToolbox
         private readonly List<object> _jobResultList;
         private readonly string _jobName;
         /// <summary>
-        /// Counts jobs that have started but not yet completed; it goes up when a worker begins and
-        /// down when its completion handler runs.
+        /// Counts jobs that are queued and not yet completed; it is set when the jobs are queued and goes
+        /// down when a completion handler runs.
         /// </summary>
         private int resultCounter;
         private Action<bool, List<object>> _jobsProcessedAction;
@@ -68,6 +68,7 @@ namespace NaviModel.SVToolbox
 
             // Results from an earlier run are cleared before the jobs are queued again.
             _jobResultList.Clear();
+            resultCounter = _jobList.Count;
 
             foreach (SVTAbstractCommand svtCommand in _jobList)
             {
@@ -90,15 +91,13 @@ namespace NaviModel.SVToolbox
                 // are jobs.
                 if (result != null)
                 {
-                    _jobResultList.Add(result);
+                    lock (_jobResultList)
+                        _jobResultList.Add(result);
                 }
 
                 // Completion handlers may run on different threads, so the count is decremented
-                // atomically; the list add above is not synchronized.
-                Interlocked.Decrement(ref resultCounter);
-                // The counter goes up only when a job begins, so a job that finishes before the
-                // next one starts can bring it to zero early and fire the callback more than once.
-                if (resultCounter <= 0)
+                // atomically; the last job to complete fires the callback.
+                if (Interlocked.Decrement(ref resultCounter) == 0)
                 {
                     OnCommandsCompleted(_jobResultList.Count >= 0, _jobResultList);
                 }
@@ -114,8 +113,6 @@ namespace NaviModel.SVToolbox
 
         private void wRunCommand(object obj, progressCallback cb)
         {
-            // Counted when the worker starts, not when the job is queued.
-            Interlocked.Increment(ref resultCounter);
             ((SVTAbstractCommand)obj).Execute(cb);
         }
     }
