@@ -479,7 +479,7 @@ namespace NaviModel.MissionPlan.MissionItems
                     }
                     else
                     {
-                        _position_cm = Waypoint?.GetCenterPositionENZ_cm();
+                        _position_cm = Waypoint?.GetCenterPositionENZ_cm() ?? _position_cm;
                     } //this is needed because currently we do not trigger OnAfterChange function of the waypoints and have the OnTimer to check instead
                 }
             }
