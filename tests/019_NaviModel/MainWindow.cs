@@ -256,10 +256,22 @@ namespace Tests.NaviModelProgram
         public static void Property(ENMSelectable node, string label, object value) => W.Do(() =>
         {
             var dgc = new dynamicGridContent(node);
-            var row = ((System.ComponentModel.ICustomTypeDescriptor)dgc).GetProperties().Cast<System.ComponentModel.PropertyDescriptor>()
-                .First(p => p.DisplayName == label || p.DisplayName.StartsWith(label + " ["));
+            var row = GridRow(dgc, label);
             row.SetValue(dgc, value is string text && row.PropertyType != typeof(string) ? row.Converter.ConvertFromInvariantString(text) : value);
         });
+
+        /// <summary>Presses the "..." button of the node's property-grid row (its label) as the grid's editor does, not waiting
+        /// (it may open dialogs).</summary>
+        public void RowButton(ENMSelectable node, string label) => Form.BeginInvoke(new Action(() =>
+        {
+            var dgc = new dynamicGridContent(node);
+            var row = GridRow(dgc, label);
+            ((System.Drawing.Design.UITypeEditor)row.GetEditor(typeof(System.Drawing.Design.UITypeEditor))).EditValue(null, null, row.GetValue(dgc));
+        }));
+
+        static System.ComponentModel.PropertyDescriptor GridRow(dynamicGridContent dgc, string label) =>
+            ((System.ComponentModel.ICustomTypeDescriptor)dgc).GetProperties().Cast<System.ComponentModel.PropertyDescriptor>()
+                .First(p => p.DisplayName == label || p.DisplayName.StartsWith(label + " ["));
 
         /// <summary>The new terrain model window (IndexDTMWindow), once it shows: its name (null: the one offered) and cell size typed, then OK.</summary>
         public IndexDTMWindow NewModel(string name, string cell)

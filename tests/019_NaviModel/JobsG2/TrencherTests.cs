@@ -1,7 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
+using System.Windows.Forms;
+using Alvetro.Utils;
 using NaviModel;
 using static Tests.NaviModelProgram.MainWindow;
 using Xunit;
@@ -10,8 +11,8 @@ using C = Tests.JobsC.Steps;
 
 namespace Tests.JobsG2
 {
-    // G40: "trencher" adds the trenching route; with a reference line (set as its property grid's "Reference line" row
-    // sets it) it drapes the trencher's footprint along the line about every metre on the active DTM: on a seabed sloping
+    // G40: "trencher" adds the trenching route; with a reference line (picked through its property grid's "Reference line"
+    // row) it drapes the trencher's footprint along the line about every metre on the active DTM: on a seabed sloping
     // up to the north by 1 in 10, heading east, the vehicle rolls atan(0.1) and does not pitch; "Export route..."
     // writes distance, position, depth, heading, roll and pitch a point.
     public class TrencherTests
@@ -23,7 +24,14 @@ namespace Tests.JobsG2
             var line = C.Line("Trench", (105, 6), (115, 6), (125, 6));
             W.Command("trencher");
             var tr = W.Until(() => DM.GetManager<TrenchingRoute>(false));
-            W.Do(() => ((NMReference<ENMSelectable>)typeof(TrenchingRoute).GetField("refline", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tr)).Target = line);
+            // The "Reference line" row's button lists the project's lines: "Trench" picked.
+            W.RowButton(tr, "Reference line");
+            var list = W.Dialog<ListSelectWindow>();
+            W.Do(() =>
+            {
+                list.getListSelectControl().listView1.Items.Cast<ListViewItem>().First(i => i.Text == line.GetLabel()).Selected = true;
+                list.DialogResult = DialogResult.OK;
+            });
             Assert.True(W.Wait(() => tr.route.routePoints.Count > 0, 60));
 
             string txt = Path.Combine(Dir(), "trench.txt");
