@@ -41,11 +41,7 @@ namespace Tests.JobsG
             // The section's "Casing ID" button lists the casing table, written with its standard sizes on first use (an
             // earlier run's table removed first); the 9-5/8 in casing picked gives its diameters (inches, kept in metres).
             W.Do(() => System.IO.File.Delete(WellManager.getCasingSpecificationsFile()));
-            W.Form.BeginInvoke(new Action(() =>
-            {
-                var row = ((ICustomTypeDescriptor)new dynamicGridContent((ENMSelectable)casing)).GetProperties().Cast<PropertyDescriptor>().First(p => p.DisplayName == "Casing ID");
-                ((UITypeEditor)row.GetEditor(typeof(UITypeEditor))).EditValue(null, null, null);
-            }));
+            W.RowButton((ENMSelectable)casing, "Casing ID");
             var list = W.Dialog<ListSelectWindow>();
             W.Do(() =>
             {
