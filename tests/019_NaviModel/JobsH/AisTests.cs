@@ -38,7 +38,7 @@ namespace Tests.JobsH
         public void TheReceiverConnectionTurnsTheSendersSentencesIntoReports()
         {
             var w = MainWindow.Instance;
-            var listener = new TcpListener(IPAddress.Loopback, 0);
+            var listener = new TcpListener(IPAddress.Loopback, MainWindow.FreePort());
             listener.Start();
             listener.BeginAcceptTcpClient(ar =>
             {
@@ -51,11 +51,14 @@ namespace Tests.JobsH
             w.Do(() => GlobalSingleton.DataModel.OnLogWindowUserCommand("ais"));
             var manager = w.Do(() => GlobalSingleton.DataModel.getSelectable<BuoyManager>());
             Assert.NotNull(manager);
-            BuoyManager.Receiver.Port = ((IPEndPoint)listener.LocalEndpoint).Port; // the dialog's port field
             w.Context(manager, "Open Receiver Connection");
-            var dialog = w.Dialog<AutoForm>();
-            Assert.NotNull(dialog);
-            w.Do(() => MainWindow.Click(dialog, "Connect"));
+            var dialog = w.Settings("Open TCP connection to receiver");
+            w.Do(() =>
+            {
+                MainWindow.Row(dialog, "IP Address").Text = "127.0.0.1";
+                MainWindow.Row(dialog, "Port").Text = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
+                MainWindow.Click(dialog, "Connect");
+            });
 
             Assert.True(w.Wait(() => { lock (BuoyManager.ActiveReports) return BuoyManager.ActiveReports.Count >= 2; }), string.Join("; ", w.Messages));
             lock (BuoyManager.ActiveReports)
