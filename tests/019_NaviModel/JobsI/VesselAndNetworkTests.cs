@@ -7,6 +7,8 @@ using Xunit;
 using static Tests.JobsI.Job;
 using static Tests.JobsK.Steps;
 using static Tests.NaviModelProgram.MainWindow;
+using E = Tests.JobsE.Steps;
+using static Tests.JobsC.Steps;
 
 namespace Tests.JobsI
 {
@@ -15,24 +17,51 @@ namespace Tests.JobsI
     public class VesselAndNetworkTests
     {
         [Fact]
-        public void TheVesselSimulatorSendsTheVehicleToEachTargetThroughItsSimulatedNaviScan()
+        public void TheVesselSimulatorSendsTheVehicleToTheTargetAndAlongItsRunline()
         {
             W.Command("vesselsimulator");
             var sim = Nodes("VesselSimulator").Single();
             Assert.Equal("simulatedNaviScan", W.Do(() => ((ENMSelectable)Get(sim, "Receiver")).EModel.Name));
-            // The grid's "Use Position" = Target and "Speed" = 1: each timer tick sends the 3D view's target.
-            var type = sim.GetType().GetField("_positionType", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            W.Do(() => { type.SetValue(sim, Enum.Parse(type.FieldType, "Target")); sim.GetType().GetField("speed").SetValue(sim, 1.0); });
-            foreach (var t in new[] { new EVector3D(501234, 6543210, 0), new EVector3D(501300, 6543150, 0) })
-            {
-                W.Do(() => GlobalSingleton.glp.Camera.SetTarget(t * 100));
-                var at = Until(() => ((EVector3D)Call(Get(sim, "Vehicle"), "GetCenterPositionENZ_cm")) * 0.01, p => p != null && Math.Abs(p.x - t.x) < 0.01 && Math.Abs(p.y - t.y) < 0.01, 20);
-                Assert.Equal(t.x, at.x, 2);
-                Assert.Equal(t.y, at.y, 2);
-            }
+            Func<EVector3D> at = () => ((EVector3D)Call(Get(sim, "Vehicle"), "GetCenterPositionENZ_cm")) * 0.01;
+            // "Use Position" = Target at "Speed" 1: each timer tick sends the 3D view's target.
+            Property(sim, "Use Position", "Target");
+            Property(sim, "Speed", "1");
+            var t = new EVector3D(501234, 6543210, 0);
+            W.Do(() => GlobalSingleton.glp.Camera.SetTarget(t * 100));
+            Assert.True(W.Wait(() => at().horizontalDistance(t) < 0.01), "the vessel at " + at());
             // Preparing a run without a boundary line is refused.
-            W.Do(() => sim.OnContextMenuCommand(1));
-            Assert.Contains("Set a boundary on the simulator", W.Log());
+            W.Context(sim, "Prepare Simulation");
+            Assert.True(W.Wait(() => W.Log().Contains("Set a boundary on the simulator")));
+
+            // Along a 500 m runline north-east (0.6, 0.8) at 1 m a tick ("Step" 10 x 10 cm), inside a boundary line.
+            E.LoadRunlines(E.File(Dir(), "Sim.rlx", "\"Sim line\"; 65; 0; \"Meter\"\n5000; 6000; 5300; 6400; 0; 0.5; 0; 1; 64\n")).Single();
+            var start = new EVector3D(5000, 6000, 0);
+            W.Do(() => DM.addDigitizedLine(new[] { (4900, 5900), (5400, 5900), (5400, 6500), (4900, 6500) }.Select(p => new EVector3D(p.Item1, p.Item2, 0)).ToList(), "Sim boundary"));
+            Choose(sim, "Boundary", "Sim boundary");
+            Property(sim, "Speed", "0");
+            Property(sim, "Use Position", "Runline");
+            Property(sim, "Step", "10");
+            // Prepare asks for the coverage settings, the sensor's model and the vehicle's runline, then sends the vessel to the line's start.
+            W.Context(sim, "Prepare Simulation");
+            W.Fill("Coverage Assist [Supervisor]");
+            W.Fill("Dtm Sensor Settings");
+            Pick("Sim line");
+            Assert.True(W.Wait(() => at().horizontalDistance(start) < 0.01), "the vessel at " + at());
+            // The scans it sends make the receiver's echo sounder, and its Start runs at speed 1: away from the start along the line.
+            W.Until(() => ((ENMSelectable)Get(sim, "Receiver")).getSelectable<NaviModel.NaviScan.Instruments.PointCloudInstrument>());
+            W.Context(sim, "Start Simulation");
+            Assert.True(W.Wait(() => at().horizontalDistance(start) > 5), "the vessel at " + at());
+            var d = at() - start;
+            Assert.Equal(0.6, d.x / d.LengthXY, 3);
+            Assert.Equal(0.8, d.y / d.LengthXY, 3);
+            // Speed -1 runs it back towards the start.
+            Property(sim, "Speed", "-1");
+            double along = at().horizontalDistance(start);
+            Assert.True(W.Wait(() => at().horizontalDistance(start) < along - 3), "the vessel at " + at());
+            // Send To Start Of Line at speed 0 puts it back at the start.
+            Property(sim, "Speed", "0");
+            W.Context(sim, "Send To Start Of Line");
+            Assert.True(W.Wait(() => at().horizontalDistance(start) < 0.01), "the vessel at " + at());
         }
 
         [Fact]
@@ -61,7 +90,7 @@ namespace Tests.JobsI
         }
 
         [Fact]
-        public void ANewExcavatorSetupJoinsTheProjectAndItsDtmToolsAskForADtmFirst()
+        public void ANewExcavatorSetupBuildsAConeAtItsBucketTipAndDumpsMaterialIntoItsDtm()
         {
             // Before a setup exists, the dredging tools say so; the new S-DIG setup then joins the project.
             W.Do(() => DM.onDumpMaterial());
@@ -69,9 +98,32 @@ namespace Tests.JobsI
             W.Do(() => DataModel.onNewExcavatorRoot());
             var setup = Nodes("ExcavatorSetupNode").Single();
             Assert.Same(W.Do(() => DM.getSelectable<EProject>()), W.Do(() => setup.m_Parent));
+            // Its tools ask for a DTM while its "DTM Model" row is empty.
+            Property(setup, "Use newest loaded DTM Model", false);
             W.Do(() => DM.onBuildConeAtTip());
+            Assert.Contains("No DTM Model specified: Please select a DTM Model from the Excavator setup node to use this feature", W.Messages);
+
+            // A flat bottom 10 m deep on 20 x 20 m; the bucket 2 m above it at (10, 10), its row linked to a waypoint's position.
+            var dtm = W.Dtm("M65", Tests.JobsC.Steps.Xyz("M65", 0, 20, 20, (i, j) => 10));
+            Func<double, double, double> z = (e, n) => W.Do(() => dtm.GetDTMZ((E0 + e) * 100, (N0 + n) * 100));
+            var bottom = z(10.5, 10.5);
+            Choose(setup, "DTM Model", W.Do(() => dtm.GetLabel()));
+            var tip = W.NewWaypoint("M65 tip", new EVector3D(E0 + 10.5, N0 + 10.5, 8));
+            Choose(setup, "Bucket", W.Do(() => tip.GetLabel()), "Position");
+            W.Do(() => DM.onBuildConeAtTip());
+            Assert.True(W.Wait(() => z(10.5, 10.5) != bottom), "the bottom at the tip " + z(10.5, 10.5) + ", was " + bottom);
+            Assert.Equal(bottom - 200, z(10.5, 10.5), 0);
+            Assert.Equal(bottom, z(17.5, 10.5));
+            Assert.Equal(bottom, z(10.5, 3.5));
+            var cone = z(10.5, 10.5);
+            // The bucket's 5 m3 dumped at another waypoint: a mound there, the cone and the rest as they were.
+            var dump = W.NewWaypoint("M65 dump", new EVector3D(E0 + 4.5, N0 + 15.5, 8));
+            Choose(setup, "Bucket", W.Do(() => dump.GetLabel()), "Position");
             W.Do(() => DM.onDumpMaterial());
-            Assert.Equal(2, W.Messages.Count(m => m == "No DTM Model specified: Please select a DTM Model from the Excavator setup node to use this feature"));
+            Assert.True(W.Wait(() => z(4.5, 15.5) != bottom), "the bottom at the dump " + z(4.5, 15.5) + ", was " + bottom);
+            Assert.Equal(bottom - 168, z(4.5, 15.5), 0);
+            Assert.Equal(cone, z(10.5, 10.5));
+            Assert.Equal(bottom, z(17.5, 10.5));
         }
     }
 }
