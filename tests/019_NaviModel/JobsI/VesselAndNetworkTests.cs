@@ -23,24 +23,25 @@ namespace Tests.JobsI
             var sim = Nodes("VesselSimulator").Single();
             Assert.Equal("simulatedNaviScan", W.Do(() => ((ENMSelectable)Get(sim, "Receiver")).EModel.Name));
             Func<EVector3D> at = () => ((EVector3D)Call(Get(sim, "Vehicle"), "GetCenterPositionENZ_cm")) * 0.01;
-            // "Use Position" = Target at "Speed" 1: each timer tick sends the 3D view's target.
+            // "Use Position" = Target at "Speed" 1: each timer tick sends the 3D view's target (inside the boundary below, which
+            // the coverage assist that Prepare starts sails the vessel out of when it is outside).
             Property(sim, "Use Position", "Target");
             Property(sim, "Speed", "1");
-            var t = new EVector3D(501234, 6543210, 0);
+            var t = new EVector3D(5100, 6250, 0);
             W.Do(() => GlobalSingleton.glp.Camera.SetTarget(t * 100));
             Assert.True(W.Wait(() => at().horizontalDistance(t) < 0.01), "the vessel at " + at());
             // Preparing a run without a boundary line is refused.
             W.Context(sim, "Prepare Simulation");
             Assert.True(W.Wait(() => W.Log().Contains("Set a boundary on the simulator")));
 
-            // Along a 500 m runline north-east (0.6, 0.8) at 1 m a tick ("Step" 10 x 10 cm), inside a boundary line.
+            // Along a 500 m runline north-east (0.6, 0.8) at 20 cm a tick ("Step" 2 x 10 cm), inside a boundary line.
             E.LoadRunlines(E.File(Dir(), "Sim.rlx", "\"Sim line\"; 65; 0; \"Meter\"\n5000; 6000; 5300; 6400; 0; 0.5; 0; 1; 64\n")).Single();
             var start = new EVector3D(5000, 6000, 0);
             W.Do(() => DM.addDigitizedLine(new[] { (4900, 5900), (5400, 5900), (5400, 6500), (4900, 6500) }.Select(p => new EVector3D(p.Item1, p.Item2, 0)).ToList(), "Sim boundary"));
             Choose(sim, "Boundary", "Sim boundary");
             Property(sim, "Speed", "0");
             Property(sim, "Use Position", "Runline");
-            Property(sim, "Step", "10");
+            Property(sim, "Step", "2");
             // Prepare asks for the coverage settings, the sensor's model and the vehicle's runline, then sends the vessel to the line's start.
             W.Context(sim, "Prepare Simulation");
             W.Fill("Coverage Assist [Supervisor]");
@@ -50,14 +51,14 @@ namespace Tests.JobsI
             // The scans it sends make the receiver's echo sounder, and its Start runs at speed 1: away from the start along the line.
             W.Until(() => ((ENMSelectable)Get(sim, "Receiver")).getSelectable<NaviModel.NaviScan.Instruments.PointCloudInstrument>());
             W.Context(sim, "Start Simulation");
-            Assert.True(W.Wait(() => at().horizontalDistance(start) > 5), "the vessel at " + at());
+            Assert.True(W.Wait(() => at().horizontalDistance(start) > 2), "the vessel at " + at());
             var d = at() - start;
             Assert.Equal(0.6, d.x / d.LengthXY, 3);
             Assert.Equal(0.8, d.y / d.LengthXY, 3);
             // Speed -1 runs it back towards the start.
             Property(sim, "Speed", "-1");
             double along = at().horizontalDistance(start);
-            Assert.True(W.Wait(() => at().horizontalDistance(start) < along - 3), "the vessel at " + at());
+            Assert.True(W.Wait(() => at().horizontalDistance(start) < along - 1), "the vessel at " + at());
             // Send To Start Of Line at speed 0 puts it back at the start.
             Property(sim, "Speed", "0");
             W.Context(sim, "Send To Start Of Line");
@@ -98,8 +99,9 @@ namespace Tests.JobsI
             W.Do(() => DataModel.onNewExcavatorRoot());
             var setup = Nodes("ExcavatorSetupNode").Single();
             Assert.Same(W.Do(() => DM.getSelectable<EProject>()), W.Do(() => setup.m_Parent));
-            // Its tools ask for a DTM while its "DTM Model" row is empty.
+            // Its tools ask for a DTM while its "DTM Model" row is empty (not following the newest model loaded).
             Property(setup, "Use newest loaded DTM Model", false);
+            Property(setup, "DTM Model", "");
             W.Do(() => DM.onBuildConeAtTip());
             Assert.Contains("No DTM Model specified: Please select a DTM Model from the Excavator setup node to use this feature", W.Messages);
 
