@@ -105,7 +105,8 @@ namespace Tests.JobsI
             W.Do(() => DM.onBuildConeAtTip());
             Assert.Contains("No DTM Model specified: Please select a DTM Model from the Excavator setup node to use this feature", W.Messages);
 
-            // A flat bottom 10 m deep on 20 x 20 m; the bucket 2 m above it at (10, 10), its row linked to a waypoint's position.
+            // A flat bottom 10 m deep on 20 x 20 m; the bucket 2 m above it at (10.5, 10.5), its row linked to a waypoint's position:
+            // a 45° cone with its tip there (the bottom 2 m shallower at the tip, as it was 7 m away).
             var dtm = W.Dtm("M65", Tests.JobsC.Steps.Xyz("M65", 0, 20, 20, (i, j) => 10));
             Func<double, double, double> z = (e, n) => W.Do(() => dtm.GetDTMZ((E0 + e) * 100, (N0 + n) * 100));
             var bottom = z(10.5, 10.5);
@@ -118,7 +119,7 @@ namespace Tests.JobsI
             Assert.Equal(bottom, z(17.5, 10.5));
             Assert.Equal(bottom, z(10.5, 3.5));
             var cone = z(10.5, 10.5);
-            // The bucket's 5 m3 dumped at another waypoint: a mound there, the cone and the rest as they were.
+            // The bucket's 5 m3 dumped at another waypoint: a 45° mound there, (3 x 5 / pi)^(1/3) = 1.68 m high; the cone and the rest as they were.
             var dump = W.NewWaypoint("M65 dump", new EVector3D(E0 + 4.5, N0 + 15.5, 8));
             Choose(setup, "Bucket", W.Do(() => dump.GetLabel()), "Position");
             W.Do(() => DM.onDumpMaterial());
