@@ -69,9 +69,28 @@ namespace System.Windows.Media.Animation
 }
 namespace System.Windows.Media.Imaging
 {
-    public abstract class BitmapDecoder : global::System.Windows.Threading.DispatcherObject { }
+    // The decoder works (GeoImageLibrary measures JPG photos with it): System.Drawing decodes the stream, one frame of its size.
+    public abstract class BitmapDecoder : global::System.Windows.Threading.DispatcherObject
+    {
+        public static global::System.Windows.Media.Imaging.BitmapDecoder Create(global::System.IO.Stream bitmapStream, global::System.Windows.Media.Imaging.BitmapCreateOptions createOptions, global::System.Windows.Media.Imaging.BitmapCacheOption cacheOption)
+        {
+            using (var image = global::System.Drawing.Image.FromStream(bitmapStream, false, false))
+                return new Decoded { frames = new global::System.Collections.ObjectModel.ReadOnlyCollection<global::System.Windows.Media.Imaging.BitmapFrame>(new global::System.Windows.Media.Imaging.BitmapFrame[] { new Decoded.Frame { width = image.Width, height = image.Height } }) };
+        }
+        global::System.Collections.ObjectModel.ReadOnlyCollection<global::System.Windows.Media.Imaging.BitmapFrame> frames;
+        public virtual global::System.Collections.ObjectModel.ReadOnlyCollection<global::System.Windows.Media.Imaging.BitmapFrame> Frames => frames;
+        sealed class Decoded : global::System.Windows.Media.Imaging.BitmapDecoder
+        {
+            internal sealed class Frame : global::System.Windows.Media.Imaging.BitmapFrame { protected override global::System.Windows.Freezable CreateInstanceCore() => new Frame(); }
+        }
+    }
     public abstract class BitmapFrame : global::System.Windows.Media.Imaging.BitmapSource { }
-    public abstract class BitmapSource : global::System.Windows.Media.ImageSource { }
+    public abstract class BitmapSource : global::System.Windows.Media.ImageSource
+    {
+        internal int width, height;
+        public virtual int PixelWidth => width;
+        public virtual int PixelHeight => height;
+    }
     public class BitmapImage : global::System.Windows.Media.Imaging.BitmapSource { protected override global::System.Windows.Freezable CreateInstanceCore() => (global::System.Windows.Freezable)global::System.Activator.CreateInstance(GetType()); }
     public class BitmapPalette : global::System.Windows.Threading.DispatcherObject { }
     public class BitmapSizeOptions { }

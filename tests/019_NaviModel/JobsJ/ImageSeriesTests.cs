@@ -1,7 +1,9 @@
+using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using Alvetro.Common.MGeometry;
 using NaviModel;
 using Xunit;
 using static Tests.NaviModelProgram.MainWindow;
@@ -10,24 +12,86 @@ namespace Tests.JobsJ
 {
     public class ImageSeriesTests
     {
-        [Fact] // J60: a dropped folder of georeferenced JPGs (world files beside them) is offered as an image series, whose load
-               // asks for the LoadGeoImage program feature: the feature table (not in the sources; its stand-in grants none) refuses it.
-        public void DroppedImageFolderRunsToTheGeoImageFeatureCheck()
+        static readonly Color[] Colours = { Color.FromArgb(200, 40, 40), Color.FromArgb(40, 200, 40), Color.FromArgb(40, 40, 200) };
+
+        /// <summary>Three JPG photos of 32 x 24 px in one colour each (red, green, blue), with world files: 0.5 m pixels, upper
+        /// left corners at (1000 + 100 i, 2000) m, so each covers 16 x 12 m.</summary>
+        static string Photos()
         {
             string d = Dir();
             for (int i = 0; i < 3; i++)
             {
                 using (var b = new Bitmap(32, 24))
                 {
-                    using (var g = Graphics.FromImage(b)) g.Clear(Color.FromArgb(40 * i, 100, 200));
+                    using (var g = Graphics.FromImage(b)) g.Clear(Colours[i]);
                     b.Save(Path.Combine(d, "img" + i + ".jpg"), ImageFormat.Jpeg);
                 }
-                File.WriteAllText(Path.Combine(d, "img" + i + ".jgw"), "0.5\n0\n0\n-0.5\n" + (1000 + 16 * i) + "\n2000\n");
+                File.WriteAllText(Path.Combine(d, "img" + i + ".jgw"), "0.5\n0\n0\n-0.5\n" + (1000 + 100 * i) + "\n2000\n");
             }
+            return d;
+        }
+
+        [Fact] // J60: a dropped folder of georeferenced JPGs is offered as an image series, whose load asks for the LoadGeoImage
+               // program feature: the feature table (not in the sources; its stand-in grants none) refuses it. Behind the check (the
+               // test loads the series as the drop does after it) the series indexes the folder: each photo where its world file puts
+               // it, at its size; "Explore nearest image" shows the photo nearest the view's target (explorer.exe is not here).
+        public void ImageSeriesPlacesItsPhotosAndExploresTheNearest()
+        {
+            string d = Photos();
             W.Answer("Image Series");
             W.Drop(d);
             Assert.Contains("LoadGeoImage", W.Message("Missing Program Feature"));
             Assert.Empty(W.Do(() => DM.getSelectables<GeoImageLibrary>()));
+
+            var lib = W.Do(() =>
+            {
+                var g = new GeoImageLibrary { folder = d };
+                g.EModel.Name = Path.GetFileName(d);
+                g.addToProject();
+                return g;
+            });
+            Assert.True(W.Wait(() => lib.GetBoundingBox().xmax > 0 && lib.GetBoundingBox().xmax - lib.GetBoundingBox().xmin > 20000, 60));
+            var bb = W.Do(() => lib.GetBoundingBox());
+            Assert.Equal(new[] { 100000.0, 121600, 198800, 200000 }, new[] { bb.xmin, bb.xmax, bb.ymin, bb.ymax });
+
+            W.Do(() => GlobalSingleton.setCameraTarget(new EVector3D(120800, 199400, 0)));
+            W.Answer();
+            Assert.True(W.Wait(() =>
+            {
+                W.ContextItem(lib, "Explore nearest image").PerformClick();
+                return W.Recent.LastOrDefault()?.EndsWith("img2.jpg") == true;
+            }), string.Join(" / ", W.Recent));
+        }
+
+        [Fact] // J60: "indeximagefolder" (log window) indexes a folder of georeferenced photos into the active terrain model's
+               // layer of the name given: each photo's colour in the layer's finest tiles where its world file puts it, nothing
+               // between them, and the layer offered as the model's colour mode.
+        public void IndexImageFolderPaintsThePhotosIntoTheModelsLayer()
+        {
+            string d = Photos();
+            string xyz = Path.Combine(Dir(), "seabed.xyz");
+            File.WriteAllText(xyz, string.Join("\n", Enumerable.Range(0, 16).Select(i => (1000 + i % 4) + ".5 " + (1990 + i / 4) + ".5 10.0")) + "\n");
+            var s = W.Dtm("seabed", xyz);
+            W.Form.BeginInvoke(new Action(() => W.Command("indeximagefolder"))); // its settings form is modal
+            W.Fill("Index image folder", ("Image folder", d), ("Layer name", "photos"));
+            var mode = W.Until(() => s.getColorMode("photos"), 120);
+            var tiles = new TileDB(s.tree.db, (int)mode.GetType().GetField("surfaceid").GetValue(mode), 5);
+
+            Color At(double e, double n) => W.Do(() =>
+            {
+                double size = tiles.tilesize_m;
+                int tx = (int)Math.Floor(e / size), ty = (int)Math.Floor(n / size);
+                int[] rgb = tiles.loadMap(tx, ty, 32);
+                if (rgb == null) return Color.Empty;
+                int res = (int)Math.Sqrt(rgb.Length);
+                return Color.FromArgb(rgb[(int)((e - tx * size) / size * res) + (int)((n - ty * size) / size * res) * res]);
+            });
+            for (int i = 0; i < 3; i++)
+            {
+                var c = At(1000 + 100 * i + 8, 1994);
+                Assert.True(c.A == 255 && Math.Abs(c.R - Colours[i].R) + Math.Abs(c.G - Colours[i].G) + Math.Abs(c.B - Colours[i].B) < 24, "photo " + i + ": " + c);
+            }
+            Assert.Equal(0, At(1050, 1994).A);
         }
     }
 }
