@@ -269,6 +269,20 @@ namespace Tests.NaviModelProgram
             ((System.Drawing.Design.UITypeEditor)row.GetEditor(typeof(System.Drawing.Design.UITypeEditor))).EditValue(null, null, row.GetValue(dgc));
         }));
 
+        /// <summary>The object list (ListSelectWindow), once it shows, answered with the row holding these texts once it is listed.</summary>
+        public void Pick(params string[] texts)
+        {
+            var list = Dialog<Alvetro.Utils.ListSelectWindow>();
+            var row = Until(() => list.getListSelectControl().listView1.Items.Cast<ListViewItem>()
+                .FirstOrDefault(i => texts.All(t => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Any(x => x.Text == t))));
+            Do(() =>
+            {
+                row.Selected = true;
+                list.DialogResult = DialogResult.OK;
+            });
+            Wait(() => !list.Visible);
+        }
+
         static System.ComponentModel.PropertyDescriptor GridRow(dynamicGridContent dgc, string label) =>
             ((System.ComponentModel.ICustomTypeDescriptor)dgc).GetProperties().Cast<System.ComponentModel.PropertyDescriptor>()
                 .First(p => p.DisplayName == label || p.DisplayName.StartsWith(label + " ["));

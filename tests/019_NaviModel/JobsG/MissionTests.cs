@@ -51,13 +51,7 @@ namespace Tests.JobsG
                 W.Click(W.Action(m, "Add", "Waypoint"));
                 var f = W.Until(() => Application.OpenForms.OfType<AutoForm>().LastOrDefault(x => x.Visible && x.Text.StartsWith("Settings : ")));
                 W.Form.BeginInvoke(new System.Action(() => All(f).SkipWhile(c => c.Text != "Position").OfType<Button>().First(b => b.Text == "...").PerformClick()));
-                var list = W.Dialog<ListSelectWindow>();
-                W.Do(() =>
-                {
-                    list.getListSelectControl().listView1.Items.Cast<ListViewItem>().First(x => x.Text == "Mission WP " + i).Selected = true;
-                    list.DialogResult = DialogResult.OK;
-                });
-                Assert.True(W.Wait(() => !list.Visible));
+                W.Pick("Mission WP " + i);
                 W.Do(() => Click(f, "OK"));
                 Assert.True(W.Wait(() => m.GetChildren<MissionWaypoint>().Count == i + 1));
             }

@@ -10,7 +10,7 @@ using C = Tests.JobsC.Steps;
 namespace Tests.JobsG2
 {
     // G40: "corridorcoverage" samples the DTM across a corridor along a runline, one cross profile a cell, and logs how
-    // much of the runline has full coverage and where it falls below.
+    // much of the runline has full coverage and where it falls below, then graphs it.
     public class CorridorTests
     {
         [Fact]
@@ -39,6 +39,9 @@ namespace Tests.JobsG2
             Assert.Contains("75.0% of the range has 100% coverage", trimmed);
             Assert.Contains("Ranges below 80% coverage (1): KP 0.015 (9.000 m)", trimmed);
             Assert.Contains("Ranges below 50% coverage (0)", trimmed);
+            // Then its graph: the graphs offered ("Coverage") taken, the views get the corridor's "Coverage" graph.
+            W.Pick("Coverage");
+            W.Until(() => DM.GetViews().getSelectables<NaviModel.HostedGraphViewNode>().FirstOrDefault(v => v.EModel.Name == "Coverage"));
         }
     }
 }

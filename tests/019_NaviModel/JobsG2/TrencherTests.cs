@@ -26,12 +26,7 @@ namespace Tests.JobsG2
             var tr = W.Until(() => DM.GetManager<TrenchingRoute>(false));
             // The "Reference line" row's button lists the project's lines: "Trench" picked.
             W.RowButton(tr, "Reference line");
-            var list = W.Dialog<ListSelectWindow>();
-            W.Do(() =>
-            {
-                list.getListSelectControl().listView1.Items.Cast<ListViewItem>().First(i => i.Text == line.GetLabel()).Selected = true;
-                list.DialogResult = DialogResult.OK;
-            });
+            W.Pick(line.GetLabel());
             Assert.True(W.Wait(() => tr.route.routePoints.Count > 0, 60));
 
             string txt = Path.Combine(Dir(), "trench.txt");

@@ -1,6 +1,4 @@
 using System;
-using System.ComponentModel;
-using System.Drawing.Design;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -29,29 +27,11 @@ namespace Tests.JobsI
             return r;
         }
 
-        /// <summary>The object list (ListSelectWindow), once it shows, answered with the row holding these texts once it is listed.</summary>
-        public static void Pick(params string[] texts)
-        {
-            var list = W.Dialog<Alvetro.Utils.ListSelectWindow>();
-            var row = W.Until(() => list.getListSelectControl().listView1.Items.Cast<ListViewItem>()
-                .FirstOrDefault(i => texts.All(t => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Any(x => x.Text == t))));
-            W.Do(() =>
-            {
-                row.Selected = true;
-                list.DialogResult = DialogResult.OK;
-            });
-            W.Wait(() => !list.Visible);
-        }
-
         /// <summary>The node's reference row set as the grid sets it: its button pressed, the object (its row holding these texts) picked from the list.</summary>
         public static void Choose(ENMSelectable node, string row, params string[] texts)
         {
-            W.Form.BeginInvoke(new Action(() =>
-            {
-                var r = ((ICustomTypeDescriptor)new dynamicGridContent(node)).GetProperties().Cast<PropertyDescriptor>().First(p => p.DisplayName == row);
-                ((UITypeEditor)r.GetEditor(typeof(UITypeEditor))).EditValue(null, null, null);
-            }));
-            Pick(texts);
+            W.RowButton(node, row);
+            W.Pick(texts);
         }
     }
 }

@@ -46,7 +46,7 @@ namespace Tests.JobsI
             W.Context(sim, "Prepare Simulation");
             W.Fill("Coverage Assist [Supervisor]");
             W.Fill("Dtm Sensor Settings");
-            Pick("Sim line");
+            W.Pick("Sim line");
             Assert.True(W.Wait(() => at().horizontalDistance(start) < 0.01), "the vessel at " + at());
             // The scans it sends make the receiver's echo sounder, and its Start runs at speed 1: away from the start along the line.
             W.Until(() => ((ENMSelectable)Get(sim, "Receiver")).getSelectable<NaviModel.NaviScan.Instruments.PointCloudInstrument>());
