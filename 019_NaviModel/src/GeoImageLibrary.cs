@@ -101,7 +101,7 @@ namespace NaviModel {
 		/// </summary>
 		static void exportCharts_nocatch(ProgressForm.ThreadInfo ti, string targetFolder, List<Chart> charts, List<GeoImage> images, WorldFileWriter wfw) {
 			for(int i = 0; i < charts.Count; i++) {
-				string cfn = targetFolder + "\\" + charts[i].GetLabel() + ".png";
+				string cfn = Path.Combine(targetFolder, charts[i].GetLabel() + ".png");
 				if(File.Exists(cfn)) File.Delete(cfn);
 			}
 			for(int i = 0; i < images.Count; i++) {
@@ -117,7 +117,7 @@ namespace NaviModel {
 						if(imageBitmap == null) imageBitmap = EUtil.ImageFromFile(gi.fn);
 						//Image png
 						Bitmap chartBitmap = null;
-						string chartFilename = targetFolder + "\\" + c.GetLabel() + ".png";
+						string chartFilename = Path.Combine(targetFolder, c.GetLabel() + ".png");
 						// A chart that is already on disk gets the next image drawn on top, so
 						// images that overlap build up in list order and later ones cover earlier
 						// ones.

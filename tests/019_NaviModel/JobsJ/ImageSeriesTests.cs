@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Alvetro.Common.MGeometry;
@@ -31,11 +32,14 @@ namespace Tests.JobsJ
             return d;
         }
 
-        [Fact] // J60: a dropped folder of georeferenced JPGs is offered as an image series, whose load asks for the LoadGeoImage
-               // program feature: the feature table (not in the sources; its stand-in grants none) refuses it. Behind the check (the
-               // test loads the series as the drop does after it) the series indexes the folder: each photo where its world file puts
-               // it, at its size; "Explore nearest image" shows the photo nearest the view's target (explorer.exe is not here).
-        public void ImageSeriesPlacesItsPhotosAndExploresTheNearest()
+        /// <summary>Whether c is photo i's colour, opaque, within JPEG's error.</summary>
+        static bool Near(Color c, int i) =>
+            c.A == 255 && Math.Abs(c.R - Colours[i].R) + Math.Abs(c.G - Colours[i].G) + Math.Abs(c.B - Colours[i].B) < 24;
+
+        /// <summary>The photos' folder dropped as an image series: its load asks for the LoadGeoImage program feature, which the
+        /// feature table (not in the sources; its stand-in grants none) refuses; behind the check the test loads the series as
+        /// the drop does after it, once its photos are indexed.</summary>
+        static readonly Lazy<GeoImageLibrary> Series = new Lazy<GeoImageLibrary>(() =>
         {
             string d = Photos();
             W.Answer("Image Series");
@@ -51,6 +55,15 @@ namespace Tests.JobsJ
                 return g;
             });
             Assert.True(W.Wait(() => lib.GetBoundingBox().xmax > 0 && lib.GetBoundingBox().xmax - lib.GetBoundingBox().xmin > 20000, 60));
+            return lib;
+        });
+
+        [Fact] // J60: a dropped folder of georeferenced JPGs is offered as an image series (behind LoadGeoImage, see Series), which
+               // indexes the folder: each photo where its world file puts it, at its size; "Explore nearest image" shows the photo
+               // nearest the view's target (explorer.exe is not here).
+        public void ImageSeriesPlacesItsPhotosAndExploresTheNearest()
+        {
+            var lib = Series.Value;
             var bb = W.Do(() => lib.GetBoundingBox());
             Assert.Equal(new[] { 100000.0, 121600, 198800, 200000 }, new[] { bb.xmin, bb.xmax, bb.ymin, bb.ymax });
 
@@ -61,6 +74,37 @@ namespace Tests.JobsJ
                 W.ContextItem(lib, "Explore nearest image").PerformClick();
                 return W.Recent.LastOrDefault()?.EndsWith("img2.jpg") == true;
             }), string.Join(" / ", W.Recent));
+        }
+
+        [Fact] // J60: the series' "Save charts" draws its photos onto the project's one chart series, a PNG a chart in the folder
+               // asked for: here the one chart that a terrain model's "Create charts..." makes on its file (1 m cells, over photos 0
+               // and 1 but not 2). Each photo's colour lies where its world file puts it on the chart (by the chart's world file),
+               // nothing between them.
+        public void SaveChartsDrawsThePhotosOntoTheCharts()
+        {
+            var lib = Series.Value;
+            string xyz = Path.Combine(Dir(), "chart.xyz");
+            File.WriteAllText(xyz, "1000.5 1986.5 10\n1119.5 1986.5 10\n1000.5 2001.5 10\n1119.5 2001.5 10\n");
+            var s = W.Dtm("charted", xyz);
+            W.Answer("Charts for each file");
+            W.Context(s, "Create charts...");
+            W.Until(() => DM.getSelectables<ChartSeries>().FirstOrDefault(c => c.getSelectables<Chart>().Count == 1));
+
+            string target = Dir();
+            W.Answer("OK");
+            W.Context(lib, "Save charts");
+            var folder = W.Dialog<Alvetro.Utils.SelectFolderDialog>();
+            W.Do(() => { All(folder).OfType<System.Windows.Forms.TextBox>().First().Text = target; Click(folder, "OK"); });
+            W.Message("Charts saved");
+            string png = Assert.Single(Directory.GetFiles(target, "*.png"));
+            var wf = File.ReadAllLines(Path.ChangeExtension(png, ".pgw")).Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+            using (var b = new Bitmap(png))
+            {
+                Color At(double e, double n) => b.GetPixel((int)Math.Floor((e - wf[4]) / wf[0] + 0.5), (int)Math.Floor((n - wf[5]) / wf[3] + 0.5));
+                for (int i = 0; i < 2; i++)
+                    Assert.True(Near(At(1000 + 100 * i + 8, 1994), i), "photo " + i + ": " + At(1000 + 100 * i + 8, 1994));
+                Assert.Equal(0, At(1050, 1994).A);
+            }
         }
 
         [Fact] // J60: "indeximagefolder" (log window) indexes a folder of georeferenced photos into the active terrain model's
@@ -88,8 +132,7 @@ namespace Tests.JobsJ
             });
             for (int i = 0; i < 3; i++)
             {
-                var c = At(1000 + 100 * i + 8, 1994);
-                Assert.True(c.A == 255 && Math.Abs(c.R - Colours[i].R) + Math.Abs(c.G - Colours[i].G) + Math.Abs(c.B - Colours[i].B) < 24, "photo " + i + ": " + c);
+                Assert.True(Near(At(1000 + 100 * i + 8, 1994), i), "photo " + i + ": " + At(1000 + 100 * i + 8, 1994));
             }
             Assert.Equal(0, At(1050, 1994).A);
         }
