@@ -1,15 +1,13 @@
 using System;
-using System.Collections.Concurrent;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Text;
-using System.Threading.Tasks;
 using NaviModel.DeepLearning;
 using Newtonsoft.Json;
 using Xunit;
+using Tests.NaviModelProgram;
 using static Tests.NaviModelProgram.MainWindow;
 
 namespace Tests.JobsH2
@@ -25,32 +23,11 @@ namespace Tests.JobsH2
         [Fact]
         public void SideScanTargetsAndActivationMapAreInferredOnThePickedImages()
         {
-            var http = new HttpListener();
-            int port = Tests.NaviModelProgram.MainWindow.FreePort();
-            var posts = new ConcurrentQueue<(string Path, byte[] Body)>();
             const string targets = "{\"targets\": [{\"row\": 12, \"column\": 40, \"score\": 7.5}]}";
-            http.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            http.Start();
-            Task.Run(async () =>
+            using (var http = Sonar(targets, Encoding.ASCII.GetBytes("\u0089PNG\r\n\u001a\n map")))
             {
-                while (http.IsListening)
-                {
-                    var c = await http.GetContextAsync();
-                    var body = new MemoryStream();
-                    c.Request.InputStream.CopyTo(body);
-                    string path = Uri.UnescapeDataString(c.Request.Url.AbsolutePath);
-                    if (c.Request.HttpMethod == "POST") posts.Enqueue((path, body.ToArray()));
-                    byte[] reply = path == "/models" ? Encoding.UTF8.GetBytes("[\"models/sonar\"]")
-                        : path == "/models/sonar" ? Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { Name = "Sonar", Signatures = new[] { "sss_targets" }, ClassTree = "{}" }))
-                        : path == "/models/sonar:sss_targets:json" ? Encoding.UTF8.GetBytes(targets)
-                        : path == "/models/sonar:sss_targets:activationmap" ? Encoding.ASCII.GetBytes("\u0089PNG\r\n\u001a\n map") : null;
-                    c.Response.StatusCode = reply == null ? 404 : 200;
-                    c.Response.OutputStream.Write(reply ?? new byte[0], 0, reply?.Length ?? 0);
-                    c.Response.Close();
-                }
-            });
-            using (http)
-            {
+                int port = http.Port;
+                var posts = http.Asked.Where(a => a.Method == "POST");
                 W.Answer();
                 Tests.JobsO.Steps.Connect(port, "NaviSuiteDeepLearning", "Sonar server");
                 var sonar = W.Until(() => DM.getSelectables<DeepLearningConnection>().FirstOrDefault(c => c.Ready && c.Address.Port == port)?.GetChild("Sonar"));
@@ -78,5 +55,11 @@ namespace Tests.JobsH2
                     Assert.Contains(latin1.GetString(File.ReadAllBytes(images[i])), latin1.GetString(posts.ElementAt(i).Body));
             }
         }
+
+        /// <summary>The server on 127.0.0.1 with one model, Sonar (signature sss_targets), that finds these targets and gives this activation map.</summary>
+        internal static WebServer Sonar(string targets, byte[] activationmap = null) => new WebServer((path, q) => (null, path == "/models" ? Encoding.UTF8.GetBytes("[\"models/sonar\"]")
+            : path == "/models/sonar" ? Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { Name = "Sonar", Signatures = new[] { "sss_targets" }, ClassTree = "{}" }))
+            : path == "/models/sonar:sss_targets:json" ? Encoding.UTF8.GetBytes(targets)
+            : path == "/models/sonar:sss_targets:activationmap" ? activationmap : null));
     }
 }

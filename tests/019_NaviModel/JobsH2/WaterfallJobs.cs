@@ -1,11 +1,8 @@
 using System;
-using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Reflection;
 using System.Text;
-using System.Threading.Tasks;
 using NaviModel.DeepLearning;
 using NaviModel.Event;
 using Newtonsoft.Json;
@@ -25,31 +22,11 @@ namespace Tests.JobsH2
         [Fact]
         public void AutomaticEventingMakesAnEventOfEachConfidentTarget()
         {
-            var http = new HttpListener();
-            int port = Tests.NaviModelProgram.MainWindow.FreePort();
-            var posts = new ConcurrentQueue<(string Path, byte[] Body)>();
             const string targets = "{\"targets\": [[{\"row\": 20000}, {\"column\": 2048}, {\"respons\": 9}], [{\"row\": 20000}, {\"column\": 1024}, {\"respons\": 3}]]}";
-            http.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            http.Start();
-            Task.Run(async () =>
+            using (var http = DeepLearningJobs.Sonar(targets))
             {
-                while (http.IsListening)
-                {
-                    var c = await http.GetContextAsync();
-                    var body = new MemoryStream();
-                    c.Request.InputStream.CopyTo(body);
-                    string path = Uri.UnescapeDataString(c.Request.Url.AbsolutePath);
-                    if (c.Request.HttpMethod == "POST") posts.Enqueue((path, body.ToArray()));
-                    byte[] reply = path == "/models" ? Encoding.UTF8.GetBytes("[\"models/sonar\"]")
-                        : path == "/models/sonar" ? Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { Name = "Sonar", Signatures = new[] { "sss_targets" }, ClassTree = "{}" }))
-                        : path == "/models/sonar:sss_targets:json" ? Encoding.UTF8.GetBytes(targets) : null;
-                    c.Response.StatusCode = reply == null ? 404 : 200;
-                    c.Response.OutputStream.Write(reply ?? new byte[0], 0, reply?.Length ?? 0);
-                    c.Response.Close();
-                }
-            });
-            using (http)
-            {
+                int port = http.Port;
+                var posts = http.Asked.Where(a => a.Method == "POST");
                 W.Answer();
                 // Automatic eventing takes the first model with the signature: earlier servers' connections leave first.
                 Tests.JobsK.Steps.Remove("DeepLearningConnection");
