@@ -102,7 +102,8 @@ namespace Tests.JobsK2
                 int heard = radio.Heard.Count;
                 radio.Restart();
                 Assert.True(W.Wait(() => Get(tx, "ConnectionState").ToString() == "Disconnected", 10));
-                Assert.False((bool)Get(tx, "CanTakeBuoys"));
+                // The port's state changes first; its Disconnected event then takes the buoys off the device.
+                Assert.True(W.Wait(() => !(bool)Get(tx, "CanTakeBuoys"), 10));
                 Assert.True(W.Wait(() => radio.Slots.Count == 1, 60), "buoy not back: " + string.Join(" / ", radio.Heard.Skip(heard).Take(3)));
                 Assert.Equal(new[] { "$VATONREM,1", "$VATONREM,250" }, new[] { radio.Heard.ElementAt(heard), radio.Heard.ElementAt(heard + 249) }.Select(l => l.Split('*')[0]));
                 Assert.Equal("992570101", radio.Slots[1][2]);
