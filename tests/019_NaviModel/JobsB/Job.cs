@@ -38,5 +38,8 @@ namespace Tests.JobsB
             return W.Dtm("two", Xyz(Path.Combine(d, "a.xyz"), E0, N0, 8, (i, j) => 10 + i), Xyz(Path.Combine(d, "b.xyz"), E0 + 8, N0, 8, (i, j) => 30));
         });
         public const double E0 = 500000, N0 = 6200000;
+
+        /// <summary>The model's depth (cm) in the named surface at the cell centre (e, n) m from the origin.</summary>
+        public static double Z(DBSurvey s, string surface, double e, double n) => W.Do(() => s.GetDTMZ((E0 + e) * 100, (N0 + n) * 100, surface));
     }
 }

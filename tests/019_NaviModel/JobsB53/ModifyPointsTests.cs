@@ -17,8 +17,6 @@ namespace Tests.JobsB53
     // level out along a line and prioritize blocks, which have no feature check.
     public class ModifyPointsTests
     {
-        static double Z(DBSurvey s, string surface, double e, double n) => W.Do(() => s.GetDTMZ((E0 + e) * 100, (N0 + n) * 100, surface));
-
         /// <summary>Queues the model's (private) job as its entry does after its questions.</summary>
         static void Queue(DBSurvey s, string name, string method, object arg)
         {

@@ -14,9 +14,6 @@ namespace Tests.JobsB53
     // interpolated and smoothed surfaces, and a copy of the model at another cell size.
     public class SurfaceTests
     {
-        /// <summary>The model's depth (cm) in the named surface at the cell centre (e, n) m from the origin.</summary>
-        static double Z(DBSurvey s, string surface, double e, double n) => W.Do(() => s.GetDTMZ((E0 + e) * 100, (N0 + n) * 100, surface));
-
         /// <summary>Picks the rows of the list window with this caption (ticked) and presses OK.</summary>
         static void Tick(string caption, params string[] rows)
         {
