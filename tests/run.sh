@@ -31,6 +31,7 @@ for g in $groups; do
   if [ $rc -ne 0 ] || [ -z "$p" ]; then
     broken="$broken $g"
     echo "$out" | grep -E '\[FAIL\]|Error Message|Aborted|crashed' -A3 | head -40
+    [ -z "$p" ] && echo "$out" | tail -n 40
   fi
 done
 [ -n "$broken" ] && echo "failing groups:$broken"
