@@ -50,20 +50,26 @@ namespace SelroNor
 
         public void Clear()
         {
-            if (InvokeRequired)
-                BeginInvoke((Action)Clear);
+            if (InvokeTarget.InvokeRequired)
+                InvokeTarget.BeginInvoke((Action)Clear);
             else
                 log.Clear();
         }
 
+        /// <summary>
+        /// The control on whose thread the text box is touched (it measures its text with the windowing's shared
+        /// graphics, which only that thread uses): the window once it has a handle, before that the program's first form.
+        /// </summary>
+        private Control InvokeTarget => IsHandleCreated || Application.OpenForms.Count == 0 ? this : Application.OpenForms[0];
+
         private void Append(string s, Color color)
         {
-            if (InvokeRequired)
+            if (InvokeTarget.InvokeRequired)
             {
-                BeginInvoke((Action)(() => Append(s, color)));
+                InvokeTarget.BeginInvoke((Action)(() => Append(s, color)));
                 return;
             }
-            // Before the window is shown there is no handle to invoke on: the command threads append one at a time.
+            // Before the program has a form, the threads that log append one at a time.
             lock (log)
             {
                 log.SelectionStart = log.TextLength;
