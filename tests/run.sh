@@ -30,7 +30,7 @@ for g in $groups; do
   # A group whose process ended before its totals (an unhandled exception on another thread) failed too.
   if [ $rc -ne 0 ] || [ -z "$p" ]; then
     broken="$broken $g"
-    echo "$out" | grep -E '\[FAIL\]|Error Message|Aborted|crashed' -A3 | head -40
+    echo "$out" | grep -E '\[FAIL\]|Error Message|Aborted|crashed|^  at Tests\.' -A3 | head -60
     [ -z "$p" ] && echo "$out" | tail -n 40
   fi
 done
