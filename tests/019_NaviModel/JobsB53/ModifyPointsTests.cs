@@ -28,7 +28,10 @@ namespace Tests.JobsB53
         static DBSurvey Pair(string name)
         {
             var d = Dir();
-            return W.Dtm(name, Xyz(Path.Combine(d, name + "a.xyz"), E0, N0, 6, (i, j) => 10), Xyz(Path.Combine(d, name + "b.xyz"), E0, N0, 6, (i, j) => 10.4));
+            var s = W.Dtm(name, Xyz(Path.Combine(d, name + "a.xyz"), E0, N0, 6, (i, j) => 10), Xyz(Path.Combine(d, name + "b.xyz"), E0, N0, 6, (i, j) => 10.4));
+            // The model's build goes on after its files show; level out changes the maps it finds built.
+            Assert.True(W.Wait(() => GlobalSingleton.CmdManager.queueSize() == 0, 120));
+            return s;
         }
 
         [Fact]
