@@ -173,7 +173,7 @@ namespace Tests.JobsA
         }
 
         // nmcli's newnavimodelproject (the call its dispatch makes) on a runline and a terrain model fills the install
-        // folder's NewProject template: Open reads the project with one entry per file. The project export (its item
+        // folder's NewProject template: Open reads the project with one entry per file and its map view. The project export (its item
         // shows in a workspace with remotes) writes ProjectExport.nmp from the same template, with the project's folder.
         [Fact]
         public void NewNaviModelProjectOpensWithItsFilesAndExports()
@@ -202,6 +202,12 @@ namespace Tests.JobsA
             Assert.Equal(new[] { Path.Combine(target, "P1", "Runlines", "Route.rlx") }, W.Do(() => DM.getSelectables<NMRunlineContainer>().Select(r => r.FilePath)));
             Assert.Single(W.Do(() => DM.getSelectables<DBSurvey>()));
             Assert.Empty(W.Recent);
+            // The template's map view opens, looking at the models' centre, and draws: the data model ticks the title.
+            var map = Tests.JobsE3.MapViewTests.Map;
+            Assert.Single(W.Do(() => W.Form.DockPanel.Contents.Select(c => c.DockHandler.Form).OfType<MapForm>().ToList()));
+            var look = W.Do(() => map.Map3D.GlParam.Camera.TargetENZ_cm * 0.01);
+            Assert.True(Math.Abs(look.x - 500002) < 1 && Math.Abs(look.y - 6200002) < 1, look.ToString());
+            Assert.True(W.Wait(() => W.Form.Text.StartsWith("P1.nmp - ")), W.Do(() => W.Form.Text));
 
             string export = Dir();
             Tests.JobsC.Steps.Start(W.Do(() => DM.GetProjectManager()), "onExportProjectToNavimodelFormat");
@@ -210,6 +216,7 @@ namespace Tests.JobsA
             W.Message("Project Exported");
             var x = System.Xml.Linq.XDocument.Load(Path.Combine(export, "ProjectExport.nmp"));
             Assert.Equal("ProjectExport.nmp", x.Root.Element("NAME").Value);
+            Assert.Single(x.Root.Element("CHILDREN").Element("Views").Element("CHILDREN").Elements("MapView"));
             Assert.Empty(x.Root.Descendants("Runlines").Concat(x.Root.Descendants("SURVEYS")));
             Assert.True(File.Exists(Path.Combine(export, "ProjectExport", "DTMs", "Seabed.db")));
         }
