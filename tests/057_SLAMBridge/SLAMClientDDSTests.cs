@@ -13,13 +13,10 @@ namespace Tests.SLAMBridgePart
     {
         static string Topic(string name) => Environment.MachineName + "/VSLAM/" + name;
 
-        // The client's providers each block a thread-pool thread while they wait; the pool gets those threads
-        // up front, so the subscriber's listener starts at once however loaded the machine is.
-        static SLAMClientDDSTests()
-        {
-            ThreadPool.GetMinThreads(out var workers, out var io);
-            ThreadPool.SetMinThreads(Math.Max(workers, 64), io);
-        }
+        // The client's providers and listeners each block a thread-pool thread while they wait, and Mono's pool adds
+        // threads beyond the CPU count at two a second whatever its minimum is set to: a listener queued behind them may
+        // start seconds later, so the samples are waited for as long as the geo transform is.
+        const int Wait = 30000;
 
         [Fact]
         public void LiveDataOnTheMachinesTopic_ReachesTheLiveDataProvider()
@@ -39,7 +36,7 @@ namespace Tests.SLAMBridgePart
                     data.number(12.5);
                     sample.data(data);
                     publisher.Publish(sample);
-                    Assert.True(received.TryTake(out var values, 5000));
+                    Assert.True(received.TryTake(out var values, Wait));
                     Assert.Equal(new object[] { "Depth", "ROV", 12.5 }, values);
                 }
             }
@@ -55,7 +52,7 @@ namespace Tests.SLAMBridgePart
 
                 GeoSetter.SetGeo();
 
-                Assert.True(received.TryTake(out var values, 30000));
+                Assert.True(received.TryTake(out var values, Wait));
                 Assert.Equal(new double[] { 9, 56, 1 }, values);
             }
         }
@@ -78,8 +75,8 @@ namespace Tests.SLAMBridgePart
                     client.Pause(true);
                     client.Stop();
 
-                    Assert.True(states.TryTake(out var first, 5000));
-                    Assert.True(states.TryTake(out var second, 5000));
+                    Assert.True(states.TryTake(out var first, Wait));
+                    Assert.True(states.TryTake(out var second, Wait));
                     Assert.Equal(new[] { State_e.PAUSE, State_e.STOP }, new[] { first, second });
                     subscriber.StopListening();
                 }
