@@ -27,6 +27,8 @@ namespace Tests.NaviModelProgram
         public static MainWindow W => instance.Value;
 
         public MainForm Form { get; private set; }
+        /// <summary>The map views docked in the window (read on the window's thread).</summary>
+        public IEnumerable<MapForm> MapForms => Form.DockPanel.Contents.Select(c => c.DockHandler.Form).OfType<MapForm>();
         public string ProjectFile { get; private set; }
         /// <summary>The message boxes that the program showed ("caption: message"), answered with their first button.</summary>
         public readonly System.Collections.Concurrent.ConcurrentQueue<string> Messages = new System.Collections.Concurrent.ConcurrentQueue<string>();

@@ -21,7 +21,7 @@ namespace Tests.NaviModelProgram
             // The window holds the project it was opened on: its file, whose name heads the window's title.
             Assert.Equal(w.ProjectFile, w.Do(() => GlobalSingleton.DataModel._ProjectFilePath));
             Assert.True(w.Wait(() => w.Form.Text.StartsWith("Survey.nmp - ")), w.Do(() => w.Form.Text));
-            Assert.NotNull(w.Until(() => w.Form.DockPanel.Contents.Select(c => c.DockHandler.Form).OfType<MapForm>().FirstOrDefault(), 10));
+            Assert.NotNull(w.Until(() => w.MapForms.FirstOrDefault(), 10));
         }
 
         // A new project where no folder can be written (its parent is missing) is refused by the new-project code

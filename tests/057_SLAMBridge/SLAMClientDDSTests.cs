@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Concurrent;
-using System.Threading;
 using EDDS;
 using EMWCore.Enums;
 using IDL.ALVETRO.VSLAM;

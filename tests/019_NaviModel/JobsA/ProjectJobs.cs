@@ -169,7 +169,7 @@ namespace Tests.JobsA
             Assert.Empty(W.Do(() => Children(DM.GetSurveyManager(true))));
             Assert.True(W.Wait(() => W.Form._TreeForm.Tree.Find(DM.GetSurveyManager(true)) != null));
             Assert.Null(W.Do(() => W.Form._TreeForm.Tree.Find(survey)));
-            Assert.Single(W.Do(() => W.Form.DockPanel.Contents.Select(c => c.DockHandler.Form).OfType<MapForm>().ToList()));
+            Assert.Single(W.Do(() => W.MapForms.ToList()));
         }
 
         // nmcli's newnavimodelproject (the call its dispatch makes) on a runline and a terrain model fills the install
@@ -204,7 +204,7 @@ namespace Tests.JobsA
             Assert.Empty(W.Recent);
             // The template's map view opens, looking at the models' centre, and draws: the data model ticks the title.
             var map = Tests.JobsE3.MapViewTests.Map;
-            Assert.Single(W.Do(() => W.Form.DockPanel.Contents.Select(c => c.DockHandler.Form).OfType<MapForm>().ToList()));
+            Assert.Single(W.Do(() => W.MapForms.ToList()));
             var look = W.Do(() => map.Map3D.GlParam.Camera.TargetENZ_cm * 0.01);
             Assert.True(Math.Abs(look.x - 500002) < 1 && Math.Abs(look.y - 6200002) < 1, look.ToString());
             Assert.True(W.Wait(() => W.Form.Text.StartsWith("P1.nmp - ")), W.Do(() => W.Form.Text));

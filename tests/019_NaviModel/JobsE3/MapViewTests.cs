@@ -24,7 +24,7 @@ namespace Tests.JobsE3
         static MainWindow W => MainWindow.Checked;
 
         /// <summary>The main map view, once it has drawn a frame from the data model (its draw root).</summary>
-        internal static MapForm Map => W.Until(() => W.Form.DockPanel.Contents.Select(c => c.DockHandler.Form).OfType<MapForm>().FirstOrDefault(m =>
+        internal static MapForm Map => W.Until(() => W.MapForms.FirstOrDefault(m =>
             m.Map3D.GlParam.DynamicPar.m_nFrameCount > 0 && ReferenceEquals(DrawRoot.GetValue(m.Map3D), MainWindow.DM)));
 
         static readonly System.Reflection.FieldInfo DrawRoot =

@@ -189,7 +189,7 @@ namespace Tests.JobsMenus
                 // The tree shows the new model's nodes, not the earlier one's; one map view stays.
                 Assert.True(w.Wait(() => w.Form._TreeForm.Tree.Find(GlobalSingleton.DataModel.GetSurveyManager(true)) != null));
                 Assert.Null(w.Do(() => w.Form._TreeForm.Tree.Find(surveys)));
-                Assert.Single(w.Do(() => w.Form.DockPanel.Contents.Select(c => c.DockHandler.Form).OfType<MapForm>().ToList()));
+                Assert.Single(w.Do(() => w.MapForms.ToList()));
             }
             finally
             {
