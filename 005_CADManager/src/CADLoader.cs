@@ -34,7 +34,7 @@ namespace CADManager
             SystemServices systemServices = new SystemServices();
             ExHostAppServices hostAppServices = new ExHostAppServices();
             // Initialization happens on every call and is undone in UninitializeODA. Returning
-            // false after this point skips the uninitialize step.
+            // false when an initialization below fails skips the uninitialize step.
             try { TD_Db.odInitialize(systemServices); }
             catch (OdError oal)
             {
@@ -65,19 +65,22 @@ namespace CADManager
                 else
                 { TDDatabase = hostAppServices?.readFile(fn); }
                 // A null database ends the load with no error message added.
-                if (TDDatabase == null) return false;
+                if (TDDatabase == null) { UninitializeODA(ref mTr, TDDatabase, systemServices, hostAppServices); return false; }
             }
             catch (Exception e)
             {
                 cadInfo.errors.Add(e.Message);
+                UninitializeODA(ref mTr, TDDatabase, systemServices, hostAppServices);
                 return false;
             }
 
             // GET THE INFO OF THE LOADED FILE
-            LoadInfo(TDDatabase, cadInfo, loadNotVisibleLayers, importScale);
-
-            // CLOSE PREVIOUS OPENED ODA
-            UninitializeODA(ref mTr, TDDatabase, systemServices, hostAppServices);
+            try { LoadInfo(TDDatabase, cadInfo, loadNotVisibleLayers, importScale); }
+            finally
+            {
+                // CLOSE PREVIOUS OPENED ODA
+                UninitializeODA(ref mTr, TDDatabase, systemServices, hostAppServices);
+            }
             return true;
         }
 
@@ -93,7 +96,7 @@ namespace CADManager
             // The database and services are disposed before the ODA runtime is uninitialized. The
             // GC passes run the pending finalizers of wrapper objects while the runtime is still
             // alive.
-            TDDatabase.Dispose();
+            TDDatabase?.Dispose();
             Serv.Dispose();
             HostApp.Dispose();
             GC.Collect();
@@ -114,8 +117,8 @@ namespace CADManager
 
         private static MemoryTransaction ImportDgnFile(string filePath, out OdDbDatabase TDDatabase, ExHostAppServices HostApp)
         {
-            // The transaction stays open past this method and is owned by the caller, which stops
-            // it in UninitializeODA.
+            // On success the transaction stays open past this method and is owned by the caller,
+            // which stops it in UninitializeODA.
             MemoryTransaction mTr = MemoryManager.GetMemoryManager().StartTransaction();
             using (OdRxModule odrModule = LoadDgnImportModulePtr())
             {
@@ -135,6 +138,7 @@ namespace CADManager
                                 properties.putAt("Services", HostApp);
                                 properties.putAt("DgnPath", odrVariantValue);
                                 if (odDgnImport.import() != OdDgnImport.ImportResult.success) {
+                                    MemoryManager.GetMemoryManager().StopTransaction(mTr);
                                     throw new Exception("Unable to import DGN file.");
                                 }
                             }
@@ -422,9 +426,9 @@ namespace CADManager
                                 // setPropertiesFrom.
                                 OdResult res = TD_Db.oddbGetObjectMesh(pEnt, comparingParams, vertexArray, faceArray, out faceData);
                                 if (res != OdResult.eOk)
-                                    using (OdError ex = new OdError(res)) { throw ex; }
+                                    throw new OdError(res);
                                 if (vertexArray.Count == 0 || faceArray.Count == 0)
-                                    using (OdError ex = new OdError(string.Format("Empty data returned!"))) { throw ex; }
+                                    throw new OdError(string.Format("Empty data returned!"));
 
                                 using (OdDbSubDMesh pMesh = OdDbSubDMesh.createObject())
                                 {
@@ -459,7 +463,7 @@ namespace CADManager
                                                                 color.setColor(faceDataTrueColor.color());
                                                                 res = pMesh.setSubentColor(subId, color);
                                                                 if(res != OdResult.eOk)
-                                                                    using (OdError ex = new OdError(res)) { throw ex; }
+                                                                    throw new OdError(res);
                                                             }
                                                         }
                                                     }
@@ -475,7 +479,7 @@ namespace CADManager
                                                             if (odDbStub != null)
                                                                 using (OdDbObjectId matId = new OdDbObjectId(odDbStub))
                                                                 { res = pMesh.setSubentMaterial(subId, matId); }
-                                                            if (res != OdResult.eOk) { using (OdError ex = new OdError(res)) { throw ex; }}
+                                                            if (res != OdResult.eOk) { throw new OdError(res); }
                                                         }
                                                     }
 
@@ -483,7 +487,7 @@ namespace CADManager
                                                     {
                                                         // Take care of mapping info
                                                         res = pMesh.setSubentMaterialMapper(subId, faceData.Mapper(i));
-                                                        if (res != OdResult.eOk) { using (OdError ex = new OdError(res)) { throw ex; } }
+                                                        if (res != OdResult.eOk) { throw new OdError(res); }
                                                     }
                                                 }
                                             }
@@ -1008,7 +1012,7 @@ namespace CADManager
                 // The swapped range is walked downward from the end angle, wrapping below zero
                 // back to 2π via mod. Points are collected in reverse and flipped afterwards, so
                 // the strip runs from the start angle towards the end angle.
-                while (Math.Abs(u) < endAngle)
+                while (u >= endAngle - 2 * Math.PI)
                 {
                     using (OdGePoint3d p = new OdGePoint3d())
                     {
