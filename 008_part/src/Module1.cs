@@ -271,7 +271,7 @@ partial class Module1
         try {
             // Sets the calling thread to single-threaded apartment before geodesy init. This only
             // takes effect if the apartment state has not been fixed already.
-            System.Threading.Thread.CurrentThread.SetApartmentState(System.Threading.ApartmentState.STA);
+            System.Threading.Thread.CurrentThread.TrySetApartmentState(System.Threading.ApartmentState.STA);
             Alvetro.MGeodesy.Definitions.Geodesy.init();
         } catch (global::System.Exception) {
             System.Windows.Forms.MessageBox.Show("Exception");
