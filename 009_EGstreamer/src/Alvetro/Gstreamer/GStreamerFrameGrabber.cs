@@ -58,10 +58,9 @@ namespace Alvetro.Gstreamer
             InitGstreamer(costumePipeline);
             this.channelName = channelName;
 
-            // GetAttributes throws if the path does not exist, so a socket path has to exist
-            // already or the constructor fails.
-            if ((System.IO.File.GetAttributes(path) & FileAttributes.Directory) ==
-                FileAttributes.Directory)
+            // An existing directory is used as the save folder; any other path is taken as the
+            // socket path, which does not have to exist yet.
+            if (System.IO.Directory.Exists(path))
             {
                 filePath = path;
                 return;
@@ -237,13 +236,8 @@ namespace Alvetro.Gstreamer
             State curr = State.Null;
             do
             {
-                // Reads whatever message the bus thread stored last; EOS or AsyncDone both end the
-                // grab.
+                // Reads whatever message the bus thread stored last; EOS ends the grab.
                 if (GsInstance.pipeline_data.busMessage?.Type == MessageType.Eos)
-                {
-                    StopGrab();
-                }
-                else if (GsInstance.pipeline_data.busMessage?.Type == MessageType.AsyncDone)
                 {
                     StopGrab();
                 }
