@@ -35,8 +35,9 @@ namespace EGstreamer
 
     public virtual void Dispose()
     {
-      pipeline.SetState(State.Null);
-      mainLoopTask.Dispose();
+      pipeline?.SetState(State.Null);
+      mainLoop?.Quit();
+      if (mainLoopTask != null && mainLoopTask.IsCompleted) { mainLoopTask.Dispose(); }
     }
 
     public void StartPipeline()
