@@ -65,9 +65,8 @@ namespace EGstreamer
       filepath = filepath.Replace("\\\\", "/");
       filepath = filepath.Replace("\\", "/");
 
-      // The location is fixed here; the normalised filepath argument is not placed into the
-      // description.
-      var pipelineDescription = $"multifilesrc location=C:/Data/Vobster_5-10-2023/plane_mid/processed/right2/%02d.jpg index=01 " +
+      // The location is built from the normalised filepath argument.
+      var pipelineDescription = $"multifilesrc location=\"{filepath}/%02d.jpg\" index=01 " +
         $"! jpegparse " +
         $"! jpegdec " +
         $"! videoconvert " +
