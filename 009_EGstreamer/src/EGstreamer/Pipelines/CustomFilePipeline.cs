@@ -26,11 +26,13 @@ namespace EGstreamer.Pipelines
     {
       elements.Clear();
 
-      Element interVideoSink = ElementFactory.Make("intervideosink");
+      Element interVideoSink = ElementFactory.Make("intervideosrc");
       interVideoSink["channel"] = serialNumber + "encoded";
 
-      // h264parse is created but never added to the element list, so the chain is intervideosink,
-      // mp4mux, filesink.
+      // The channel carries raw video, so the chain is intervideosrc, videoconvert, x264enc,
+      // h264parse, mp4mux, filesink.
+      Element videoConvert = ElementFactory.Make("videoconvert");
+      Element x264enc = ElementFactory.Make("x264enc");
       Element h264parse =ElementFactory.Make("h264parse");
 
       Element mp4mux = ElementFactory.Make("mp4mux");
@@ -39,6 +41,9 @@ namespace EGstreamer.Pipelines
 
 
       elements.Add(interVideoSink);
+      elements.Add(videoConvert);
+      elements.Add(x264enc);
+      elements.Add(h264parse);
       elements.Add(mp4mux);
       elements.Add(fileSink);
     }
@@ -85,12 +90,16 @@ namespace EGstreamer.Pipelines
     {
       // EOS lets the muxer finish the file; stopping straight away can leave an MP4 without its
       // index.
-      pipeline.SendEvent(Event.NewEos());
+      Pipeline current = pipeline;
+      current.SendEvent(Event.NewEos());
 
       // The two-second wait gives EOS time to reach the sink; a longer flush is cut off when the
       // state drops to Null.
       System.Threading.Thread.Sleep(2000);
-      pipeline?.SetState(State.Null);
+      if (ReferenceEquals(pipeline, current))
+      {
+        current?.SetState(State.Null);
+      }
     }
   }
 }
