@@ -56,6 +56,7 @@ namespace Alvetro.Common.DTM.Maps.ColorModes
         /// </summary>
         List<long> liveStatMaps = new List<long>();
         private int fileNamesDirtyCheckCount;
+        private ConcurrentDictionary<int, int> fileNamesDirtyCheckCounts = new ConcurrentDictionary<int, int>();
         private DirtyCheck dc = new DirtyCheck();
 
         /// <summary>
@@ -163,11 +164,11 @@ namespace Alvetro.Common.DTM.Maps.ColorModes
 
             lock (HeadNumber)
             {
-                // Layer names are registered only the first time a database is seen, so later
-                // layer changes do not update them.
-                if (!HeadNumber.ContainsKey(db.GetHashCode()))
+                // Head numbers are stored when a database is first seen or its files change, and
+                // layer names already registered are kept.
+                if (!HeadNumber.ContainsKey(db.GetHashCode()) || isDirty)
                 {
-                    HeadNumber.Add(db.GetHashCode(), ports.ToList());
+                    HeadNumber[db.GetHashCode()] = ports.ToList();
                     for (var i = 0; i < ports.Count; ++i)
                     {
                         if (!LayerNumbers.Contains("Layer " + i))
@@ -182,10 +183,13 @@ namespace Alvetro.Common.DTM.Maps.ColorModes
         private bool IsFileNamesDirty(NaviModelBaseDB db)
         {
             var count = db.getFileNames().Count;
+            int lastCount;
+            fileNamesDirtyCheckCounts.TryGetValue(db.GetHashCode(), out lastCount);
             // Only the number of files is compared, so renaming a file without changing the count
             // is not detected.
-            if (count != fileNamesDirtyCheckCount)
+            if (count != lastCount)
             {
+                fileNamesDirtyCheckCounts[db.GetHashCode()] = count;
                 fileNamesDirtyCheckCount = count;
                 return true;
             }
@@ -197,8 +201,10 @@ namespace Alvetro.Common.DTM.Maps.ColorModes
             if (!FileIds.ContainsKey(db.GetHashCode()) | isDirty)
             {
                 // If the entry already exists and nothing changed, a racing caller returns here;
-                // when dirty, the existing list is appended to.
-                if (!FileIds.TryAdd(db.GetHashCode(), new List<Tuple<int, int?, int?, int?>>()) && !isDirty)
+                // when dirty, the existing list is replaced by a new one.
+                if (isDirty)
+                    FileIds[db.GetHashCode()] = new List<Tuple<int, int?, int?, int?>>();
+                else if (!FileIds.TryAdd(db.GetHashCode(), new List<Tuple<int, int?, int?, int?>>()))
                     return;
 
                 // Files are scanned in parallel, so list order is not fixed and each add must lock
@@ -598,7 +604,7 @@ namespace Alvetro.Common.DTM.Maps.ColorModes
         var numberof = 300;
         // Example: a range of 0 to 600 gives 2 units per bin; a range below 300 is clamped to bin
         // width 1.
-        cellSize = (max - min)/numberof;
+        cellSize = (max - min + numberof - 1)/numberof;
         if (cellSize < 1)
             cellSize = 1;
         asum = new int[numberof];
@@ -682,16 +688,16 @@ namespace Alvetro.Common.DTM.Maps.ColorModes
 
         public override int getWeightedvalue(List<EVector3D> vals)
         {
-            // The start value also means that an empty list, or all y at or above int.MaxValue,
+            // The start value also means that an empty list, or all z at or above int.MaxValue,
             // returns 0.
             double min = int.MaxValue;
             var ret = 0;
 
             for (var i = 0; i < vals.Count; i++)
             {
-                if (vals[i].y < min)
+                if (vals[i].z < min)
                 {
-                    min = vals[i].y;
+                    min = vals[i].z;
                     ret = (int) vals[i].x;
                 }
             }
@@ -717,9 +723,9 @@ namespace Alvetro.Common.DTM.Maps.ColorModes
 
             for (var i = 0; i < vals.Count; i++)
             {
-                if (Math.Abs(vals[i].z) < min)
+                if (Math.Abs(vals[i].y) < min)
                 {
-                    min = Math.Abs(vals[i].z);
+                    min = Math.Abs(vals[i].y);
                     ret = (int) vals[i].x;
                 }
             }
