@@ -77,6 +77,7 @@ namespace Alvetro.Common.DTM.Maps.ColorModes
 					{
 						slopeMap[x, y] = int.MinValue;
 					}
+					idx++;
 
 
 				}
@@ -87,6 +88,7 @@ namespace Alvetro.Common.DTM.Maps.ColorModes
 
 
 
+			idx = 0;
 			for (int y = 0; y < m.mapsize; y++)
 			{
 				for (int x = 0; x < m.mapsize; x++)
