@@ -38,7 +38,10 @@ namespace Alvetro.Common.DTM.Maps.DAL
             try
             {
                 // Queued items run before cached maps are written, under the database lock.
-                foreach (var i in this.flushItems) i.flush(db);
+                List<flushItem> items;
+                lock (this.flushItems) items = this.flushItems.ToList();
+                foreach (var i in items) i.flush(db);
+                lock (this.flushItems) this.flushItems.RemoveRange(0, items.Count);
                 
                 foreach (var k in this.cache.Keys.ToList())
                 {
@@ -76,7 +79,6 @@ namespace Alvetro.Common.DTM.Maps.DAL
 
                       
 
-            this.flushItems.Clear();
         }
 
         
@@ -113,10 +115,8 @@ namespace Alvetro.Common.DTM.Maps.DAL
             map.dtmTile.tY = dtmTile.tY;
             map.dtmTile.level = dtmTile.level;
             map.dtmTile.mapID = dtmTile.mapID;
-            // If another thread added the tile first, this map is not stored, and its data is lost
-            // from the cache.
-            this.cache.TryAdd(dtmTile, map);
-            return map;
+            // If another thread added the tile first, its stored map is returned instead.
+            return this.cache.GetOrAdd(dtmTile, map);
         }
 
         public int[]? loadMap(int tx, int ty, int tz, int id)
@@ -130,8 +130,8 @@ namespace Alvetro.Common.DTM.Maps.DAL
             // A null map loaded once stays cached, so the database is not read again for a missing
             // tile.
             if (map.dataValid) return map.map;
-            map.dataValid = true;
             map.map = db.loadMap(dtmTile);
+            map.dataValid = true;
             return map.map;
         }
 
@@ -196,7 +196,7 @@ namespace Alvetro.Common.DTM.Maps.DAL
             f.z = z;
             f.fileID = fileID;
 
-            this.flushItems.Add(f);
+            lock (this.flushItems) this.flushItems.Add(f);
         }
 
         public DatabaseRecord[] GetPointsInTileAsArray(int tx, int ty)
@@ -211,7 +211,7 @@ namespace Alvetro.Common.DTM.Maps.DAL
             f.zmin = zmin;
             f.zmax = zmax;
 
-            this.flushItems.Add(f);
+            lock (this.flushItems) this.flushItems.Add(f);
         }
 
         private abstract class flushItem
