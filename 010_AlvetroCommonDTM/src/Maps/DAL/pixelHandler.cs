@@ -29,6 +29,7 @@ namespace Alvetro.Common.DTM.Maps.DAL
             public int X;
             public int Y;
             public bool dirty;
+            public volatile bool evicted;
             public container(int mapX, int mapY)
             {
                 this.X = mapX;
@@ -105,10 +106,13 @@ namespace Alvetro.Common.DTM.Maps.DAL
             {
                 writeLock();
                 var lastmap = (container)list.DequeueLast();
-                writeUnLock();
                 if (lastmap != null)
                     lock (lastmap)
+                    {
+                        lastmap.evicted = true;
                         saveMap(lastmap);
+                    }
+                writeUnLock();
             }
         }
 
@@ -140,7 +144,7 @@ namespace Alvetro.Common.DTM.Maps.DAL
             {
                 d = (ThreadData)td;
                 map = d.lastMap;
-                if (map != null && map.X == mapX && map.Y == mapY)
+                if (map != null && !map.evicted && map.X == mapX && map.Y == mapY)
                     return map;
             }
             var iterations = 0;
@@ -335,15 +339,19 @@ namespace Alvetro.Common.DTM.Maps.DAL
 
             var key = (mx<<32) | (my & 0xffffffffL);
 
-            if (!indexTiles.TryGetValue(key, out var map))
+            int[]? map;
+            lock (indexTiles)
             {
-				var ti = new DTMTileInfo();
-				ti.tX = mapX;
-				ti.tY = mapY;
-				ti.level = this.treeLevel - mapSizeShift;
-				ti.mapID = fileid;
-                map = db.loadMap(ti);
-                this.indexTiles[key] = map;
+                if (!indexTiles.TryGetValue(key, out map))
+                {
+				    var ti = new DTMTileInfo();
+				    ti.tX = mapX;
+				    ti.tY = mapY;
+				    ti.level = this.treeLevel - mapSizeShift;
+				    ti.mapID = fileid;
+                    map = db.loadMap(ti);
+                    this.indexTiles[key] = map;
+                }
             }
 
             if (map == null) return false;
