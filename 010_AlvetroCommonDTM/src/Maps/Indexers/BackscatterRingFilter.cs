@@ -155,6 +155,7 @@ namespace Alvetro.Common.DTM.Maps.Indexers
         public float getCorrectedValue(DatabaseRecord p)
         {
             rawPointInfo pi = db.getRawPointInfo(p);
+            if (pi == null) return p.backscatter;
             // Linear search for the entry matching both the point's source file and its head; the
             // first match wins.
             foreach (FilterEntry f in filters)
