@@ -584,10 +584,9 @@ namespace Alvetro.Common.DTM.Maps.Indexers
             {
                 var cellIdx = mapIndexerData.indexes[i];
                 var d = mapIndexerData.depths[i];
-                // summap is a long and countmap is an int, so this is integer division and the
-                // mean is truncated before it becomes a double. Sum 7 over 2 points gives an
-                // average of 3, not 3.5.
-                double avg = summap[cellIdx] / countmap[cellIdx];
+                // The sum is cast to double before dividing, so the mean keeps its fraction. Sum
+                // 7 over 2 points gives an average of 3.5.
+                double avg = (double)summap[cellIdx] / countmap[cellIdx];
                 stdmap[cellIdx] += Math.Pow(d - avg, 2);
             }
 
@@ -1095,9 +1094,9 @@ namespace Alvetro.Common.DTM.Maps.Indexers
 
             for (int i = 0; i < mapIndexerData.count; i++)
             {
-                // The same truncated integer mean is used here as in StdIndexer. The result is the
+                // The same fractional mean is used here as in StdIndexer. The result is the
                 // population variance, truncated to an int by the cast below.
-                stdmap[mapIndexerData.indexes[i]] += Math.Pow((summap[mapIndexerData.indexes[i]] / countmap[mapIndexerData.indexes[i]] - mapIndexerData.depths[i]), 2);
+                stdmap[mapIndexerData.indexes[i]] += Math.Pow(((double)summap[mapIndexerData.indexes[i]] / countmap[mapIndexerData.indexes[i]] - mapIndexerData.depths[i]), 2);
             }
 
             for (int i = 0; i < map.Length; i++)
