@@ -434,30 +434,30 @@ namespace Alvetro.Common.DTM.Maps.Tiles
 
             _nPriW = meshW;
 
-            ushort pv = 0;
-            ushort j = 0;
+            int pv = 0;
+            int j = 0;
 
-            // The ushort index space must hold meshW^2 + (meshW+1)^2 entries, so widths above 180
-            // wrap these indices.
-            ushort doff = (ushort)(meshW * meshW);
+            // The index space must hold meshW^2 + (meshW+1)^2 entries, so these indices are kept
+            // as int.
+            int doff = meshW * meshW;
 
             for (int k = 0; k < meshW; k++)
             {
                 for (int p = 0; p < meshW; p++)
                 {
-                    ushort p0 = pv;
-                    ushort p1 = (ushort)(doff + j);
-                    ushort p2 = (ushort)(doff + j + 1);
-                    ushort p3 = (ushort)(doff + j + x1 + 1);
-                    ushort p4 = (ushort)(doff + j + x1);
+                    int p0 = pv;
+                    int p1 = doff + j;
+                    int p2 = doff + j + 1;
+                    int p3 = doff + j + x1 + 1;
+                    int p4 = doff + j + x1;
 
                     // Corners with no value take the value of the first data cell next to them, in
                     // scan order. Corners with no neighbouring data stay empty.
                     if (priMap[pv] == int.MinValue)
                     {
-                        p0 = ushort.MaxValue;
+                        p0 = -1;
                     }
-                    if (p0 != ushort.MaxValue)
+                    if (p0 != -1)
                     {
                         if (getBufferVal(p1) == int.MinValue)
                         {
