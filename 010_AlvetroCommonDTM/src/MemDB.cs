@@ -174,9 +174,9 @@ namespace Alvetro.Common.DTM
 				return f.id;
 			if (!create)
 				return -1;
-			// The new id equals the current count, so on an unbroken list the ids run 0, 1, 2 and
-			// so on.
-			f = new filename(filenames.Count, fileName);
+			// The new id is one more than the largest id in use, so on an unbroken list the ids run
+			// 0, 1, 2 and so on.
+			f = new filename(filenames.Count == 0 ? 0 : filenames.Max(k => k.id) + 1, fileName);
 			filenames.Add(f);
 			return f.id;
 		}
@@ -792,8 +792,8 @@ namespace Alvetro.Common.DTM
 
 			public uint insert(int fileID, List<DatabaseRecord> points)
 			{
-				// Blob ids start at 1 and are one more than the number of blobs currently held.
-				int blobid = blobs.Count + 1;
+				// Blob ids start at 1 and are one more than the largest blob id currently held.
+				int blobid = blobs.Count == 0 ? 1 : blobs.Max(k => k.blobid) + 1;
 
 				long zl, zh;
 				// The blob's z-order range is taken from its points at this cell size, and range
@@ -840,7 +840,7 @@ namespace Alvetro.Common.DTM
 					return f.id;
 				if (!create)
 					return -1;
-				f = new filename(filenames.Count, fileName);
+				f = new filename(filenames.Count == 0 ? 0 : filenames.Max(k => k.id) + 1, fileName);
 				filenames.Add(f);
 				return f.id;
 			}
