@@ -1203,10 +1203,9 @@ namespace Alvetro.Common.DTM
             else
             {
                 EVector2D np = new EVector2D();
-                // Unlike the list version, these coordinates are passed without dividing by the
-                // cell size.
-                np.x = PointPosition.x;
-                np.y = PointPosition.y;
+                // As in the list version, these coordinates are divided by the cell size.
+                np.x = PointPosition.x / (double)nCellSize_cm;
+                np.y = PointPosition.y / (double)nCellSize_cm;
 
                 dtmz = (int)Math.Round(pxlHandler.getInterpolatedPixel(np, data));
             }
