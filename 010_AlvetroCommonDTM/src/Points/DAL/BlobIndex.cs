@@ -130,7 +130,7 @@ namespace Alvetro.Common.DTM.Points.DAL
 
                 int middle = (first + last) / 2;
 
-                if (zlow[middle] >= zh)
+                if (zlow[middle] > zh)
                 {
                     last = middle;
                 }
