@@ -8,6 +8,8 @@ namespace Alvetro.Common.DTM.Points.Helpers
     {
         private DateTime lastload = DateTime.MinValue;
 
+        private readonly object syncRoot = new object();
+
         List<int> modifiedFiles;
 
         void init(NaviModelBaseDB db)
@@ -34,19 +36,19 @@ namespace Alvetro.Common.DTM.Points.Helpers
 
         public bool fileModified(int nmid, NaviModelBaseDB db)
         {
-            init(db);
-            // Locking needs the list to be non-null, which only holds after a load has succeeded.
-            lock (modifiedFiles)
+            // Reading the list needs it to be non-null, which only holds after a load has succeeded.
+            lock (syncRoot)
             {
+                init(db);
                 return modifiedFiles.BinarySearch(nmid) >= 0;
             }
         }
 
         public void setModified(int nmid, bool modified, NaviModelBaseDB db)
         {
-            init(db);
-            lock (modifiedFiles)
+            lock (syncRoot)
             {
+                init(db);
                 if (modified)
                 {
                     // The list is kept sorted so BinarySearch works; it is written back to the
@@ -71,9 +73,9 @@ namespace Alvetro.Common.DTM.Points.Helpers
 
         public List<int> getModifiedFiles(NaviModelBaseDB db)
         {
-            init(db);
-            lock (modifiedFiles)
+            lock (syncRoot)
             {
+                init(db);
                 // A copy is returned so callers never enumerate the shared list outside the lock.
                 return modifiedFiles.Select(x => x).ToList(); // Clone to avoid others def LINQ evaluation.
                                                               // Clone before release lock to ensure concurrency
