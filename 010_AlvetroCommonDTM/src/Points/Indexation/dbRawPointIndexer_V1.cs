@@ -19,7 +19,7 @@ namespace Alvetro.Common.DTM.Points.Indexation
         public dbRawPointIndexer_V1(NaviModelBaseDB db, int fileID) : base(db, fileID)
         {
             // The 300000 capacity covers the 200000 limit checked in addPoints plus one incoming
-            // list. A single list larger than about 100000 points could overrun it.
+            // list. addPoints grows it when a single larger list needs more room.
             points = new ZOrderRawPoint[300000];
             nPoints = 0;
         }
@@ -97,6 +97,9 @@ namespace Alvetro.Common.DTM.Points.Indexation
             // stays in the buffer.
             if (pts.Count + nPoints > 200000)
                 flush(false);
+
+            if (nPoints + pts.Count > points.Length)
+                Array.Resize(ref points, nPoints + pts.Count);
 
 
             for (int i = 0; i < pts.Count; ++i)
