@@ -266,7 +266,7 @@ namespace Alvetro.DBIO
                     byte flags = 0;
 
                     var beamsArray = scan.Xyz;
-                    for (int beamNum = 0; beamNum < maxBeamCount; beamNum++)
+                    for (int beamNum = 0; beamNum < beamsArray.Count; beamNum++)
                     {
                         StarfixBeamXyz beam = beamsArray[beamNum];
                         easting = beam.Easting;
@@ -597,8 +597,8 @@ namespace Alvetro.DBIO
                 for (int j = 0; j < size; j++)
                 {
                     short b = swap.ReadInt16();
-                    Double jdx = lon_deg + j / 1200.0;
-                    Double idx = lat_deg + 1 - i / 1200.0;
+                    Double jdx = lon_deg + j / (double)(size - 1);
+                    Double idx = lat_deg + 1 - i / (double)(size - 1);
 
                     var ep = m_geo.WGS84LonLat2EN_m(new EVector3D(jdx, idx, 0));
                     x[j] = ep.x * 100;
