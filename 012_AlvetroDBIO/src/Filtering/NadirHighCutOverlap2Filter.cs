@@ -18,8 +18,8 @@ namespace Alvetro.DBIO.Filtering
                 amplitude = intensity[nadir_index + 1];
                 // Keeps 5 samples before the nadir. Example: with 100 points and nadir 40, the
                 // slice starts at 35 and takes 60 samples, indices 35 to 94.
-                int SHIFTSAVE = nadir_index - 5;
-                // This needs nadir_index >= 5 so the start index is not negative.
+                int SHIFTSAVE = System.Math.Max(0, nadir_index - 5);
+                // The start index is held at 0 when nadir_index is below 5.
                 nPoints = nPoints - nadir_index; ;
 
                 x_cm = NadirFilterHelper.SubArray(x_cm, SHIFTSAVE, nPoints);
@@ -33,8 +33,8 @@ namespace Alvetro.DBIO.Filtering
             {
                 amplitude = intensity[nadir_index - 1];
                 int SHIFTSAVE = 0;
-                // Works out to nadir_index + 5. Example: nadir 40 keeps samples 0 to 44.
-                nPoints = nPoints - (nPoints - nadir_index - 5);
+                // Works out to nadir_index + 5, capped at nPoints. Example: nadir 40 keeps samples 0 to 44.
+                nPoints = System.Math.Min(nPoints, nPoints - (nPoints - nadir_index - 5));
 
                 x_cm = NadirFilterHelper.SubArray(x_cm, SHIFTSAVE, nPoints);
                 y_cm = NadirFilterHelper.SubArray(y_cm, SHIFTSAVE, nPoints);
