@@ -8,7 +8,7 @@ namespace Alvetro.DBIO.Filtering
    {
       /// <summary>
       /// Compacts the arrays in place by sliding the points after the cut range down over it;
-      /// nPoints itself is not reduced, so the tail still holds the old values.
+      /// nPoints is reduced by the cut length, and the tail beyond it still holds the old values.
       /// </summary>
       public void NadirCutoffFilter(ref int nPoints, ref int[] x_cm, ref int[] y_cm, ref int[] intensity, ref int[] range_usec, ref int[] angle_udeg)
       {
@@ -39,6 +39,7 @@ namespace Alvetro.DBIO.Filtering
             range_usec[j] = range_usec[i];
             angle_udeg[j] = angle_udeg[i];
          }
+         nPoints -= length;
 
          //-------------------------------
       }
@@ -155,7 +156,7 @@ namespace Alvetro.DBIO.Filtering
       }
 
       /// <summary>
-      /// The mirror of SearchIncIndex: it can return -1 when every point down to 0 is within the
+      /// The mirror of SearchIncIndex: it returns 0 when every point down to 0 is within the
       /// limit.
       /// </summary>
       private static int SearchDecIndex(int nPoints, int angleMyDeg, int nadirIdx, int[] angleUdeg)
@@ -170,7 +171,7 @@ namespace Alvetro.DBIO.Filtering
             }
             resultIndx--;
          }
-         return resultIndx;
+         return Math.Max(resultIndx, 0);
       }
    }
 }
