@@ -50,23 +50,22 @@ namespace Alvetro.DBIO.Filtering
          {
             resultArray[i] = Convert.ToInt32(intensity[i] * factor);
          }
-         // The first gate's target is used for both the first and second gates, since the switch
-         // happens only after endOfGateIdx.
-         var targetI = _targetGateI[idxGate++];
+         // Each gate uses its own target; points after the last complete gate keep the last
+         // target.
+         var targetI = _targetGateI[idxGate];
 
-         int endOfGateIdx = _samplesPerGate + _samplesPerGate;
+         int endOfGateIdx = _samplesPerGate;
          for (int i = _samplesPerGate; i < nPoints; i++)
          {
+            // The target changes at the start of every gate after the first.
+            if (i >= endOfGateIdx && idxGate + 1 < _targetGateI.Length)
+            {
+               endOfGateIdx += _samplesPerGate;
+               targetI = _targetGateI[++idxGate];
+            }
             movingFilter.Add(intensity[i]);
             factor = targetI / movingFilter.Average;
             resultArray[i] = Convert.ToInt32(intensity[i] * factor);
-            // The target changes after index 2 × samplesPerGate, then every gate; idxGate can pass
-            // the last target when the remainder points are reached.
-            if (i >= endOfGateIdx)
-            {
-               endOfGateIdx += _samplesPerGate;
-               targetI = _targetGateI[idxGate++];
-            }
          }
          return resultArray;
       }
