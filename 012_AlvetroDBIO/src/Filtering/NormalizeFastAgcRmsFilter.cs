@@ -56,8 +56,8 @@ namespace Alvetro.DBIO.Filtering
       }
 
       /// <summary>
-      /// Returns sqrt(sum of squares / sum); for 2, 4 that is sqrt(20 / 6), about 1.83. A zero sum
-      /// gives NaN or infinity.
+      /// Returns sqrt(sum of squares / count); for 2, 4 that is sqrt(20 / 2), about 3.16. An empty
+      /// array gives NaN.
       /// </summary>
       private double CalcIRms(int[] intensity)
       {
@@ -69,7 +69,7 @@ namespace Alvetro.DBIO.Filtering
             sum += val;
             rms += (double)val * val;
          }
-         return Math.Sqrt(rms / sum);
+         return Math.Sqrt(rms / intensity.Length);
       }
 
       private void AdjustNormArray(int nPoints)
