@@ -143,18 +143,22 @@ namespace Alvetro.DBIO {
         if (db == null) return;
         // The database stays locked for the whole import, including the extent update.
         db.MonitorLockDB();
-        int N = 0;
-        int cnt = 0;
-        cb(0, "Creating DB file");
-        root.doCountChildren(ref N);
-        root.doImport(cb, N, ref cnt);
-        var bdr = imageImporter.getBoundingBox_m();
-        // The bounding box is in metres and the stored extent in centimetres.
-        db.pointDB.setEMin(fileID, bdr.xmin*100);
-        db.pointDB.setEMax(fileID, bdr.xmax*100);
-        db.pointDB.setNMin(fileID, bdr.ymin*100);
-        db.pointDB.setNMax(fileID, bdr.ymax*100);
-        db.MonitorUnLockDB();
+        try {
+          int N = 0;
+          int cnt = 0;
+          cb(0, "Creating DB file");
+          root.doCountChildren(ref N);
+          root.doImport(cb, N, ref cnt);
+          var bdr = imageImporter.getBoundingBox_m();
+          // The bounding box is in metres and the stored extent in centimetres.
+          db.pointDB.setEMin(fileID, bdr.xmin*100);
+          db.pointDB.setEMax(fileID, bdr.xmax*100);
+          db.pointDB.setNMin(fileID, bdr.ymin*100);
+          db.pointDB.setNMax(fileID, bdr.ymax*100);
+        }
+        finally {
+          db.MonitorUnLockDB();
+        }
       }
       public bool Touch2D(EBoundingBox bb) {
         return imageImporter.Touch2D(bb);
