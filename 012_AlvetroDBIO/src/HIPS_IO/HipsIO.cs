@@ -121,10 +121,13 @@ namespace HIPS_IO
 
 			public FastHipsReader(string dir) : base(dir, "query")
 			{
-				// A nonzero summary result closes the handle, but summary stays set, so scan
-				// counts are still reported.
+				// A nonzero summary result closes the handle and clears summary, so no scans are
+				// reported.
 				if (summary != null && summary.res != 0)
+				{
 					close();
+					summary = null;
+				}
 			}
 
 			~FastHipsReader()
@@ -223,19 +226,22 @@ namespace HIPS_IO
 
 				// Sorts the caller's list in place by beam.
 				pts.Sort(new beamSorter());
+				bool ok = true;
 				try
 				{
 					foreach (var point in pts)
 					{
-						pd.updatePoint(point);
-						od.updatePoint(point);
+						if (!pd.updatePoint(point))
+							ok = false;
+						if (!od.updatePoint(point))
+							ok = false;
 					}
 				}
 				catch (SEHException)
 				{
 					return false;
 				}
-				return true;
+				return ok;
 			}
 
 			private class beamSorter : IComparer<UpdatePoint>
