@@ -38,7 +38,23 @@ namespace Alvetro.DBIO.Kmall
             beams = new List<Rx>((int)rxinfo.numBeams);
             for (int a = 0; a < rxinfo.numBeams; a++)
             {
-                beams.Add(new Rx(bg));
+                Rx rx = new Rx(bg);
+                beams.Add(rx);
+                // Phase entries follow the amplitudes of each beam when phaseFlag is set.
+                if (rxinfo.phaseFlag == 1)
+                {
+                    for (int p = 0; p < rx.numSampleData; p++)
+                    {
+                        new EMdgmMWCrxBeamPhase1_def(bg);
+                    }
+                }
+                else if (rxinfo.phaseFlag == 2)
+                {
+                    for (int p = 0; p < rx.numSampleData; p++)
+                    {
+                        new EMdgmMWCrxBeamPhase2_def(bg);
+                    }
+                }
             }
         }        
     }
