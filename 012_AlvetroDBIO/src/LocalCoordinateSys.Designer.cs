@@ -14,14 +14,14 @@ namespace Alvetro.DBIO
 
         public static void TileXy2En(int tileX, int tileY, int level, out double e, out double n)
         {
-            e = tileX * MPrTile(level)+ mapCenter_m;
-            n = mapSize_m - tileY * MPrTile(level);
+            e = tileX * MPrTile(level) - mapCenter_m;
+            n = mapCenter_m - tileY * MPrTile(level);
         }
 
         public static void En2TileXy(double e, double n, int level, out int tileX, out int tileY)
         {
             tileX = (int)((e + mapCenter_m) / MPrTile(level));
-            tileY = (int)((n + mapCenter_m) / MPrTile(level));
+            tileY = (int)((mapCenter_m - n) / MPrTile(level));
         }
 
         public static void Pixel2En(int pxlX, int pxlY, int level, out double e, out double n)
