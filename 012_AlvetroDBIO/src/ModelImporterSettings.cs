@@ -153,9 +153,9 @@ namespace Alvetro.DBIO
                 {
                     // This branch is taken when the signs of the raster values and the scale
                     // differ. Take zscale = -1 and a raster range of -10..5: the scaled values are
-                    // 10 and -5, so minZ becomes 10 and maxZ -5.
-                    this.minZ = Math.Max(rasterMaxZ * combinedRasterImporTransform.zscale, rasterMinZ * combinedRasterImporTransform.zscale);
-                    this.maxZ = Math.Min(rasterMinZ * combinedRasterImporTransform.zscale, rasterMaxZ * combinedRasterImporTransform.zscale);
+                    // 10 and -5, so minZ becomes -5 and maxZ 10.
+                    this.minZ = Math.Min(rasterMaxZ * combinedRasterImporTransform.zscale, rasterMinZ * combinedRasterImporTransform.zscale);
+                    this.maxZ = Math.Max(rasterMinZ * combinedRasterImporTransform.zscale, rasterMaxZ * combinedRasterImporTransform.zscale);
                 }
                 else
                 {
@@ -376,10 +376,9 @@ namespace Alvetro.DBIO
 
                 int crsEpsg;
 
-                // Always drops the first five characters. This expects the "EPSG:" form that
-                // GetCRSRasterUserdefined writes back into the row, and it throws when the text is
-                // shorter than five characters.
-                if (Int32.TryParse(crs.Remove(0,5), out crsEpsg))
+                // Drops the first five characters when the text has the "EPSG:" form that
+                // GetCRSRasterUserdefined writes back into the row; bare numbers are parsed as is.
+                if (Int32.TryParse(crs.StartsWith("EPSG:") ? crs.Remove(0,5) : crs, out crsEpsg))
                 {
                     try
                     {
@@ -406,6 +405,11 @@ namespace Alvetro.DBIO
             private void OnViewActiveCRSAsWKT()
             {
                 SimpleGeodesy crs = this.nmCRS;
+                if (crs == null)
+                {
+                    this.SimpleCRSViewer(null, "Active CRS");
+                    return;
+                }
                 // Converts the model CRS through RasterCRS so that the pretty-printed WKT can be
                 // shown. This needs nmCRS to be set.
                 RasterCRS rasterCRS = new RasterCRS(crs.ToWKT());
