@@ -71,7 +71,7 @@ namespace Alvetro.DBIO
         {
             EVector2D[] corners = new EVector2D[4];
             corners[0] = new EVector2D(tileX * tileSize, tileY * tileSize);
-            corners[1] = new EVector2D(tileX * tileSize - 1, tileY * tileSize);
+            corners[1] = new EVector2D(tileX * tileSize + tileSize - 1, tileY * tileSize);
             corners[2] = new EVector2D(tileX * tileSize, tileY * tileSize + tileSize - 1);
             corners[3] = new EVector2D(tileX * tileSize + tileSize - 1, tileX * tileSize + tileSize - 1);
 
@@ -84,9 +84,9 @@ namespace Alvetro.DBIO
                     return true;
                 }
 
-                if (i > 3)
+                if (i < corners.Length - 1)
                 {
-                    lastZone = getUtmZone((long)corners[i+1].x, (long)corners[i+1].y, level);
+                    lastZone = getUtmZone((long)corners[i].x, (long)corners[i].y, level);
                 } 
                 else 
                 {
@@ -139,9 +139,9 @@ namespace Alvetro.DBIO
                     return true;
                 }
 
-                if (i > 3)
+                if (i < corners.Length - 1)
                 {
-                    lastZone = getUtmZone((long)corners[i + 1].x, (long)corners[i + 1].y, maxLevel);
+                    lastZone = getUtmZone((long)corners[i].x, (long)corners[i].y, maxLevel);
                 }
                 else
                 {
