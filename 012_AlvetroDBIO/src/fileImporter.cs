@@ -234,7 +234,7 @@ namespace Alvetro.DBIO
     {
       // Converts amplitude to decibels: 10 becomes 20 dB and 1 becomes 0 dB. A value of 0 gives
       // negative infinity.
-      if (hacks.convert_backscatter_to_db)
+      if (hacks.convert_backscatter_to_db && backscatter != null)
       {
         for (int i = 0; i < backscatter.Length; i++)
         {
