@@ -871,6 +871,7 @@ namespace Alvetro.GeneralObject
                     pr.p = p;
                     pr.quality = m_vQuality[i];
                     pr.date = time[i];
+                    pr.rejectionflag = m_vMeta[i].nRejectionFlag;
                     
                     temp.Add(pr);
 
