@@ -260,7 +260,7 @@ namespace Alvetro.GeneralObject
                 // default : positive radius
                 bool positiveArc = radius > 0.0;
                 bool largeArc = false;
-                if(arc != 0.0)
+                if(arc != 0.0 && arc != double.MaxValue)
                 {
                     positiveArc = arc > 0.0;
                     if( Math.Abs(arc) > Math.PI )
