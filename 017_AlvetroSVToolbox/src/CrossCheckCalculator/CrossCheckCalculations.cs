@@ -27,8 +27,7 @@ namespace Alvetro.SVToolbox.CrossCheckCalculator
         private OverLap _overLap = new OverLap();
 
         /// <summary>
-        /// Indexed by block ID in AddPointToDTM, so only block IDs 0 and 1 can be added to the grid
-        /// without an IndexOutOfRangeException.
+        /// Indexed by block ID in AddPointToDTM; only block IDs 0 and 1 are recorded here.
         /// </summary>
         private int[] testE = new int[2];
 
@@ -75,6 +74,8 @@ namespace Alvetro.SVToolbox.CrossCheckCalculator
             // second ConfigureOverlapDTM needs the narrowed limits.
             _overLap.SurveyLine.Clear();
 
+            dataParser originalLoadingData = loadingData;
+
             for (int i = 0; i < 2; i++)
             {
                 ConfigureOverlapDTM();
@@ -84,8 +85,15 @@ namespace Alvetro.SVToolbox.CrossCheckCalculator
                 if (i == 0)
                 {
                     ReConfigDTMwithOverlappingData(baseLine, checkLine);
+                    if (loadingData.count == 0 && !_useTestParameters)
+                    {
+                        loadingData = originalLoadingData;
+                        return new CrossCheckResults();
+                    }
                 }
             }
+
+            loadingData = originalLoadingData;
             
             // Cell depth and curvature are only averaged here, after the last pass; before this
             // they hold running sums only.
@@ -585,7 +593,7 @@ namespace Alvetro.SVToolbox.CrossCheckCalculator
                 _overLap.SurveyLine[BlockID].Data.Add(index, new CellData());
             }
 
-            if (Easting > testE[BlockID]) testE[BlockID] = Easting;
+            if (BlockID >= 0 && BlockID < testE.Length && Easting > testE[BlockID]) testE[BlockID] = Easting;
 
             _overLap.SurveyLine[BlockID].Data[index].Count++;
             _overLap.SurveyLine[BlockID].Data[index].Sum_of_Depths += Depth;
@@ -745,8 +753,7 @@ namespace Alvetro.SVToolbox.CrossCheckCalculator
                 return;
             }
 
-            // Throws DivideByZeroException if no points were counted; after narrowing, this
-            // happens when the two lines share no cells.
+            // Throws DivideByZeroException if no points were counted.
             long Dmean = loadingData.accumulativeDepth / loadingData.count;
 
             // The cell size is 1/20 of the mean depth, with a floor of 10. For example, a mean of
