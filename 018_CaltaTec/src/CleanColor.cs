@@ -189,8 +189,8 @@ namespace CaltaTec {
 				}
 
 				internal bool protectPoint(DatabaseRecord pt, NaviModelBaseDB mdb) {
-				    // Protection applies if either distance is set. An unset side still takes part
-				    // in the band with its -999900 value.
+				    // Protection applies if either distance is set. An unset side adds no distance
+				    // to the band on its side of the surface.
 				    if (minDistanceAboveSurface_cm != -999900 || minDistanceBelowSurface_cm != -999900) {
 						if (mapCache == null)
 							mapCache = new MapCache(mdb);
@@ -203,8 +203,8 @@ namespace CaltaTec {
 						// The band runs from surface minus the "above" distance to surface plus
 						// the "below" distance. Example: surface 1000 cm, above 50 cm and below 30
 						// cm keep depths 950..1030 cm.
-						double d_min_cm = surfz_cm - minDistanceAboveSurface_cm;
-						double d_max_cm = surfz_cm + minDistanceBelowSurface_cm;
+						double d_min_cm = surfz_cm - (minDistanceAboveSurface_cm != -999900 ? minDistanceAboveSurface_cm : 0);
+						double d_max_cm = surfz_cm + (minDistanceBelowSurface_cm != -999900 ? minDistanceBelowSurface_cm : 0);
 
 						if (d_min_cm <= pt.depth_cm && pt.depth_cm <= d_max_cm)
 							return true;
