@@ -139,6 +139,8 @@ namespace CaltaTec
 
                     List<double> writeValues = new List<double>();
                     double averageValueAroundCorridor = 0;
+                    double sumAroundCorridor = 0;
+                    int countAroundCorridor = 0;
 
                     for (int j = 0; j < iterations; j++)
                     {
@@ -166,14 +168,14 @@ namespace CaltaTec
                         for (int i = 0; i < points.Count; i++)
                         {
                             // Sums z in centimetres before the points are scaled to metres. The
-                            // average is divided only for this iteration's points, which are added
-                            // onto the sum carried over from earlier iterations.
-                            averageValueAroundCorridor += points[i].z;
+                            // average is taken over the points of all iterations so far.
+                            sumAroundCorridor += points[i].z;
+                            countAroundCorridor++;
                             points[i] = points[i] * 0.01;
                         }
 
-                        if(points.Count > 0)
-                        averageValueAroundCorridor /= points.Count;
+                        if(countAroundCorridor > 0)
+                        averageValueAroundCorridor = sumAroundCorridor / countAroundCorridor;
 
                         // The fit is done in metres. The value at o is turned back into
                         // centimetres.
@@ -328,6 +330,11 @@ namespace CaltaTec
                 NoDataCheck = this.reader.getPixel(tempSX, tempSY, pd.readerThreadData);
 
                 breakCount++;
+            }
+
+            if (NoDataCheck == int.MinValue)
+            {
+                return null;
             }
 
             breakCount = 0;
