@@ -222,7 +222,7 @@ namespace CaltaTec
                 m_rawPoints.DrawTransparentGL(Glp);
 
             int i = 0;
-            if (m_bDrawSurface)
+            if (m_bDrawSurface && lastDraw != null)
             {
                 // If the first frame is frozen, lastDraw is still null.
                 foreach (DBNode.ScreenNode n in lastDraw)
