@@ -166,11 +166,6 @@ namespace CaltaTec.DBUpdate
 
                 s.reset();
 
-                // The loop exits when the bound passes max(id). The final block is still executed
-                // first, but its result is not checked.
-                if (nextStart > lastBlock)
-                    break;
-
                 if (ok != SQLite.SqlResult.DONE || stop == true)
                 {
                     sql.exec("ROLLBACK TRANSACTION;");
@@ -179,6 +174,11 @@ namespace CaltaTec.DBUpdate
                     failed = true;
                     return;
                 }
+
+                // The loop exits when the bound passes max(id). The final block is executed
+                // and its result checked first.
+                if (nextStart > lastBlock)
+                    break;
 
                 // The progress value is written by the worker thread and read by the UI loop
                 // without locking; it is only an estimate.
@@ -239,7 +239,14 @@ namespace CaltaTec.DBUpdate
 
         private void worker()
         {
-            doUpdate(sql);
+            try
+            {
+                doUpdate(sql);
+            }
+            catch (Exception)
+            {
+                failed = true;
+            }
         }
 
         public DB_to_0007()
@@ -257,6 +264,8 @@ namespace CaltaTec.DBUpdate
             int nBeams = s.getColumn_int(0);
             s.Dispose();
 
+            sql.exec("BEGIN TRANSACTION;");
+
             Thread t = new Thread(worker);
             t.Start();
 
@@ -268,9 +277,13 @@ namespace CaltaTec.DBUpdate
             }
 
             if (failed == true)
+            {
+                sql.exec("ROLLBACK TRANSACTION;");
                 return false;
+            }
 
             sql.exec("UPDATE Settings SET value=7 WHERE x=0 AND y=0 AND z=-1 AND key='filerev';");
+            sql.exec("END TRANSACTION;");
 
             return true;
         }
@@ -292,8 +305,13 @@ namespace CaltaTec.DBUpdate
                 blob = _blobPackerFactory.CreateBlobPacker(NaviModelDB.LatestVersion(), new AttributesInfo()).points2blob(dr, dr.Count);
                 setBeams.bind_bytearray(0, blob);
                 setBeams.bind_int(1, ikey);
-                setBeams.step();
+                SQLite.SqlResult res = setBeams.step();
                 setBeams.reset();
+                if (res != SQLite.SqlResult.DONE)
+                {
+                    failed = true;
+                    break;
+                }
             }
             getBeams.Dispose();
             setBeams.Dispose();
