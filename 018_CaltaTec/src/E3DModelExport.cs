@@ -115,9 +115,9 @@ namespace CaltaTec
                             {
                                 double[] color = colors[i][j];
 
-                                // The digits are joined without a separator, so mesh 1 colour 12
-                                // and mesh 11 colour 2 both give "112".
-                                string materialID = i.ToString() + j.ToString();
+                                // The mesh and colour indices are joined with an underscore, so
+                                // every mesh/colour pair gets its own name.
+                                string materialID = i.ToString() + "_" + j.ToString();
 
                                 ew2.WriteOneLineWithTheseElements(new object[] { "newmtl", "Material", materialID });
                                 // Ambient is a quarter and diffuse half of the given colour, and
@@ -160,7 +160,7 @@ namespace CaltaTec
                         {
                             if (item.Length == 1)
                             {
-                                string materialID = i.ToString() + item[0].ToString();
+                                string materialID = i.ToString() + "_" + item[0].ToString();
                                 ew.WriteOneLineWithTheseElements(new object[] { "usemtl", "Material", materialID });
                             }
                             else
@@ -212,10 +212,9 @@ namespace CaltaTec
                 ew.WriteEmptyLine();
 
                 ew.WriteOneLineWithTheseElements(new object[] { "usemtl Photo" });
-                // Vertex and texture indices match one to one, but the faces have no vt
-                // references.
-                ew.WriteOneLineWithTheseElements(new object[] { "f", 1, 2, 4 });
-                ew.WriteOneLineWithTheseElements(new object[] { "f", 4, 3, 1 });
+                // Vertex and texture indices match one to one.
+                ew.WriteOneLineWithTheseElements(new object[] { "f", "1/1", "2/2", "4/4" });
+                ew.WriteOneLineWithTheseElements(new object[] { "f", "4/4", "3/3", "1/1" });
 
                 ew.Dispose();
             }
