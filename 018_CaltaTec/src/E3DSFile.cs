@@ -826,7 +826,8 @@ namespace CaltaTec
                     int index = 0;
                     foreach (var matGroup in meshDet.m_vMaterialGroups)
                     {
-                        matDet = allMaterials.SingleOrDefault(x => x.Name == matGroup.m_sMaterialName);
+                        matDet = allMaterials.FirstOrDefault(x => x.Name == matGroup.m_sMaterialName)
+                            ?? allMaterials.FirstOrDefault(x => x.Name == Utilities.defaultMaterial);
 
                         // Face lists are stored on the material, keyed by mesh name, and are added
                         // only once per mesh name. A mesh that reuses a name keeps the first list.
