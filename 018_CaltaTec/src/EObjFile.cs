@@ -730,18 +730,19 @@ namespace CaltaTec
                             else if (words[i] == "\\")
                             {
                                 MoveForward(sr, ref line);
+                                if (line == null) break;
                                 string[] newWords = line.Split(' ').Where(x => x != "").ToArray(); 
                                 // Same loop again in case we have the \ character in the next line
                                 int j = 0;
-                                for (int k = 0; k < 3 - idx; k++)
+                                while (idx < 3 && j < newWords.Length)
                                 {
-                                    if (string.IsNullOrWhiteSpace(words[j])) // ignore empty words
+                                    if (string.IsNullOrWhiteSpace(newWords[j])) // ignore empty words
                                         j++;
                                     else
                                     {
                                         if (idx > 2) break;
                                         double val1;
-                                        if (double.TryParse(words[j], NumberStyles.Float, CultureInfo.InvariantCulture, out val1))
+                                        if (double.TryParse(newWords[j], NumberStyles.Float, CultureInfo.InvariantCulture, out val1))
                                         {
                                             if (!parenting)
                                                 parsedVals[idx] = val1;
@@ -796,18 +797,19 @@ namespace CaltaTec
                                 else if (words[i] == "\\")
                                 {
                                     MoveForward(sr, ref line);
+                                    if (line == null) break;
                                     string[] newWords = line.Split(' ').Where(x => x != "").ToArray();
                                     // Same loop again in case we have the \ character in the next line
                                     int j = 0;
-                                    for (int k = 0; k < 3 - idx; k++)
+                                    while (idx < 2 && j < newWords.Length)
                                     {
-                                        if (string.IsNullOrWhiteSpace(words[j])) // ignore empty words
+                                        if (string.IsNullOrWhiteSpace(newWords[j])) // ignore empty words
                                             j++;
                                         else
                                         {
                                             if (idx > 1) break;
                                             float val1;
-                                            if (float.TryParse(words[j], NumberStyles.Float, CultureInfo.InvariantCulture, out val1))
+                                            if (float.TryParse(newWords[j], NumberStyles.Float, CultureInfo.InvariantCulture, out val1))
                                             {
                                                 parsedVals[idx] = val1;
                                                 idx++;
@@ -856,18 +858,19 @@ namespace CaltaTec
                             else if (words[i] == "\\")
                             {
                                 MoveForward(sr, ref line);
+                                if (line == null) break;
                                 string[] newWords = line.Split(' ').Where(x => x != "").ToArray(); 
                                 // Same loop again in case we have the \ character in the next line
                                 int j = 0;
-                                for (int k = 0; k < 3 - idx; k++)
+                                while (idx < 3 && j < newWords.Length)
                                 {
-                                    if (string.IsNullOrWhiteSpace(words[j])) // ignore empty words
+                                    if (string.IsNullOrWhiteSpace(newWords[j])) // ignore empty words
                                         j++;
                                     else
                                     {
                                         if (idx > 2) break;
                                         float val1;
-                                        if (float.TryParse(words[j], NumberStyles.Float, CultureInfo.InvariantCulture, out val1))
+                                        if (float.TryParse(newWords[j], NumberStyles.Float, CultureInfo.InvariantCulture, out val1))
                                         {
                                             parsedVals[idx] = val1;
                                             idx++;
@@ -1014,12 +1017,12 @@ namespace CaltaTec
 
                 if (material != null)
                 {
-                    // countTriangles increases only for faces that have a material, and the count
+                    // countTriangles follows the position in faces, and the count
                     // restarts for each StoreFaces call.
                     material.facesAppliedTo[meshName].Add(countTriangles);
-                    countTriangles++;
 
                 }
+                countTriangles++;
             }
         }
         
