@@ -220,7 +220,7 @@ namespace CaltaTec
                         var spec = new float[] { 1, 1, 1, 1 };//4th unknown value is used for Specular highlight. By default it is 1.0f
                         var shininess = 0;
 
-                        for (int i = 1; i < arr.Length; i++)
+                        for (int i = 0; i < arr.Length; i++)
                         {
                             var val = arr[i];
                             if (i == drIdx)
