@@ -357,6 +357,9 @@ namespace CaltaTec
             /// </summary>
             internal void PlaneIntersections(EPlane plane, List<int> vi0, List<int> vi1, List<double> vFractions)
             {
+                // The sphere center is set only by UpdateRange. A node that UpdateRange has not
+                // reached yet is skipped.
+                if (this.m_Spherecenter_cm == null) return;
                 double d = Math.Abs(plane.DistanceToPoint(m_Spherecenter_cm));
                 double R_cm = m_dSphereDiameter_m * 100 * 0.5;
                 if (d < R_cm * (1.0 + 1e-6))
@@ -687,7 +690,8 @@ namespace CaltaTec
             { //works with simple node cache
                 eGl.PushAttributes(new[] { eGl.AttributeMask.TextureBit, eGl.AttributeMask.EnableBit, eGl.AttributeMask.LineBit, eGl.AttributeMask.CurrentBit });
                 eGl.PushMatrix();
-                eGl.Scale(dResolution_m, dResolution_m, dResolution_m);
+                // Segment geometry is built in cm.
+                eGl.Scale(0.01, 0.01, 0.01);
 
                 drawTexturedPipe(glp);
 
@@ -705,16 +709,19 @@ namespace CaltaTec
                 {
                     List<double> diameters = new List<double>(m_Polyline3D.m_vPoints.Count);
                     List<double> attributes = new List<double>(m_Polyline3D.m_vPoints.Count);
+                    List<EVector3D> points_cm = new List<EVector3D>(m_Polyline3D.m_vPoints.Count);
+                    double resolution_cm = 100.0 * m_Polyline3D.m_dPointsResolution_m;
                     for (int i = 0; i < m_Polyline3D.m_vPoints.Count; i++)
                     {
                         diameters.Add(m_Polyline3D.getDiameterAt_cm(i));
                         attributes.Add(m_Polyline3D.getAttributeAt(i));
+                        points_cm.Add(m_Polyline3D.m_vPoints[i] * resolution_cm);
                     }
 
                     // Each texture segment is one circumference long, so the texture keeps its
                     // proportions around and along the pipe.
                     double segmentLength_cm = Math.PI * m_Polyline3D.m_dLineDiameter_cm;
-                    segments = calculateSegments(m_Polyline3D.m_vPoints, attributes, diameters, m_vSimple, segmentLength_cm, m_Polyline3D.pixelGetter);
+                    segments = calculateSegments(points_cm, attributes, diameters, m_vSimple, segmentLength_cm, m_Polyline3D.pixelGetter);
                 }
 
                 byte alpha = 255;
@@ -1666,9 +1673,9 @@ namespace CaltaTec
                 int id = 0;
                 foreach (var p in m_Polyline3D.m_vPoints)
                 {
-                    // Scales by 100 without applying m_dPointsResolution_m, unlike the other
-                    // drawing paths.
-                    EVector3D v = p * 100.0;
+                    // Scales to cm by applying m_dPointsResolution_m, like the other drawing
+                    // paths.
+                    EVector3D v = p * (100.0 * m_Polyline3D.m_dPointsResolution_m);
                     eGl.PushMatrix();
 
                     eGl.glTranslate(v.x - cam.x, v.y - cam.y, v.z - cam.z);
