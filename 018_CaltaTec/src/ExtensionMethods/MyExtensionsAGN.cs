@@ -495,8 +495,8 @@ namespace CaltaTec.ExtensionMethods
         }
 
         /// <summary>
-        /// Merges vertices whose positions are exactly equal, without tolerance. Note that the loop
-        /// indexes tris by vertex position, so tris must be at least as long as verts.
+        /// Merges vertices whose positions are exactly equal, without tolerance. Every index in
+        /// tris is remapped to the merged vertex array, so each must be a valid index into verts.
         /// </summary>
         public static Vector3[] CombineVerticesIfTheyUseSamePosition(Vector3[] verts, ref int[] tris)
         {
@@ -507,24 +507,29 @@ namespace CaltaTec.ExtensionMethods
             if (removed.Length < verts.Length)
                 removed = new bool[verts.Length];
 
+            int[] remap = new int[verts.Length];
             for (var i = 0; i < verts.Length; ++i)
             {
                 var vert = verts[i];
-                tris[i] -= shiftCount;
 
                 int index;
                 if (dictionary.TryGetValue(vert, out index))
                 {
                     removed[i] = true;
-                    tris[i] = index;
+                    remap[i] = index;
                     ++shiftCount;
                     continue;
                 }
+
+                remap[i] = i - shiftCount;
 
                 // This stores the index the vertex will have after the earlier duplicates are
                 // removed.
                 dictionary.Add(vert, i - shiftCount);
             }
+
+            for (var j = 0; j < tris.Length; ++j)
+                tris[j] = remap[tris[j]];
 
             int dstIdx = 0;
             Vector3[] newVertices = new Vector3[verts.Length - shiftCount];
