@@ -1789,7 +1789,7 @@ namespace CaltaTec
         public void DrawPointList(List<EVector3D> points_cm, List<EVector3D> otherPoints_cm, GLPlayList playlist, Color col1, Color col2)
         {
             if (points_cm == null && otherPoints_cm == null) return;
-            if (points_cm.Count == 0 && otherPoints_cm.Count == 0) return;
+            if ((points_cm == null || points_cm.Count == 0) && (otherPoints_cm == null || otherPoints_cm.Count == 0)) return;
 
             eGl.PushAttributes(eGl.AttributeMask.EnableBit, eGl.AttributeMask.LightingBit,
                 eGl.AttributeMask.CurrentBit, eGl.AttributeMask.PointBit);
@@ -1840,7 +1840,7 @@ namespace CaltaTec
 
                 eGl.glColor(col2);
 
-                if (otherPoints_cm != null && points_cm.Count != 0)
+                if (otherPoints_cm != null && points_cm != null && points_cm.Count != 0)
                 {
                     foreach (EVector3D p in otherPoints_cm)
                         eGl.glVertex(p - points_cm[0]);
