@@ -146,13 +146,13 @@ namespace CaltaTec {
         }
 
         /// <summary>
-        /// Clusters are never cleared, so labels from each DrawGL call add to those from earlier
-        /// calls.
+        /// Clusters are cleared and rebuilt from the labels on each DrawGL call.
         /// </summary>
         List<LabelCluster> clusters = new List<LabelCluster>();
 
 
         public void DrawGL(GLParameters glp) {
+            clusters.Clear();
             ECamera.ScreenProjector p2 = glp.Camera.getScreenProjecter();
             foreach (Label l in v) {
                 addLabel(glp, l, p2);
