@@ -20,9 +20,9 @@ namespace CaltaTec.Model3DStructure
 		public string Name { get; set; }
 
 		/// <summary>
-		/// The setter assigns to itself and recurses without end.
+		/// The value is derived from the mesh, so the setter ignores the assigned value.
 		/// </summary>
-		public int Points { get => HasMesh ? mesh.vertices.Length / 3 : 0; set => Points = value; }
+		public int Points { get => HasMesh ? mesh.vertices.Length / 3 : 0; set { } }
 
 		public int FaceIndices { get; set; }
 
