@@ -192,7 +192,7 @@ namespace CaltaTec.Model3DStructure.OldDeprecated3DStructure
                         {
                             if (mtl.m_TextureMap.m_nTextureID != null)
                             {
-                                if (m_aUV != null)
+                                if (m_aUV != null && m_aUV.Length > 0)
                                 {
                                     bUseTexture = true;
                                 }
