@@ -378,14 +378,14 @@ namespace CaltaTec.Model3DStructure.OldDeprecated3DStructure
         }
         /// <summary>
         /// Builds the node-to-parent frame: pivot, position, animation offset, rotation, animation
-        /// rotation, then combined scale. The pivot term comes from this instance and its mesh, not
-        /// from the node argument.
+        /// rotation, then combined scale. The pivot shifts only this instance's own mesh (as in
+        /// drawing), so an ancestor passed as the node argument adds no pivot term.
         /// </summary>
         private ECoordSystem3D GetGNodeLocalCoordinateSystem(GNode node)
         {
             ECoordSystem3D lcs = new ECoordSystem3D();
 
-            if (this.m_Mesh != null && m_Mesh.Points != null)
+            if (node == this && m_Mesh != null && m_Mesh.Points != null)
             {
                 lcs.Move(-m_fPivotX, -m_fPivotY, -m_fPivotZ);
             }
