@@ -375,7 +375,7 @@ namespace CaltaTec.Model3DStructure
                 // Creates the target folder first so saving to a folder that does not exist yet
                 // can succeed.
                 string dir = Path.GetDirectoryName(fn);
-                if (dir != null && !Directory.Exists(dir))
+                if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir))
                     Directory.CreateDirectory(dir);
 
                 ESerializer ser = new ESerializer(fn);
