@@ -14,6 +14,7 @@ namespace CaltaTec
         SQLite.Statement setExtraStmt;
         SQLite.Statement getExtraStmt;
         private bool disposed;
+        private bool locked;
         Dictionary<uint, dataContainer> cache = new Dictionary<uint, dataContainer>();
 
         public ModelTmpData(string dbfn)
@@ -47,8 +48,8 @@ END;
 
             selectStmt = SQLite.Statement.create(db, "SELECT block FROM data WHERE id=?;");
             insertStmt = SQLite.Statement.create(db, "INSERT INTO data (id,block) VALUES (?,?);");
-            // setExtra inserts a new row rather than updating, so getExtra returns whichever
-            // matching row the select yields first.
+            // setExtra removes any existing rows for the key before inserting, so getExtra sees
+            // only the latest value.
             setExtraStmt = SQLite.Statement.create(db, "INSERT INTO extra (key,val) VALUES (?,?);");
             getExtraStmt = SQLite.Statement.create(db, "SELECT val FROM extra WHERE key=?;");
 
@@ -72,6 +73,11 @@ END;
 
         public void setExtra(string key, string val)
         {
+            using (SQLite.Statement del = SQLite.Statement.create(db, "DELETE FROM extra WHERE key=?;"))
+            {
+                del.bind_string(0, key);
+                del.step();
+            }
             setExtraStmt.bind_string(0, key);
             setExtraStmt.bind_string(1, val);
             setExtraStmt.step();
@@ -179,7 +185,7 @@ END;
             {
                 return;
             }
-            db.exec("BEGIN;");
+            if (!locked) db.exec("BEGIN;");
             foreach (var kv in cache)
             {
                 if (kv.Value.dirty == false) continue;
@@ -199,7 +205,7 @@ END;
                 insertStmt.step();
                 insertStmt.reset();
             }
-            db.exec("END;");
+            if (!locked) db.exec("END;");
             // Clean blocks are dropped too; the next read of them goes back to the database.
             cache.Clear();
         }
@@ -231,15 +237,17 @@ END;
             return cer;
         }
         /// <summary>
-        /// Opens a transaction spanning later writes until unlockdb; flush issues its own BEGIN, so
-        /// calls inside this span are not nested.
+        /// Opens a transaction spanning later writes until unlockdb; flush skips its own BEGIN and
+        /// END inside this span, so calls are not nested.
         /// </summary>
         internal void lockdb()
         {
             db.exec("BEGIN;");
+            locked = true;
         }
         internal void unlockdb()
         {
+            locked = false;
             db.exec("END;");
         }
 
