@@ -225,6 +225,7 @@ namespace CaltaTec
                 selFilenamesNameByNameStmtPool.Dispose();
                 selBeamDataFileidStmtPool.Dispose();
                 selDataXYZByFileidStmtPool.Dispose();
+                selDataXYZByFileidLevelStmtPool.Dispose();
 
                 selSettingsValueByExternalPathStmtPool.Dispose();
                 selSettingsXYZKeyValueByKeyStmtPool.Dispose();
