@@ -42,10 +42,10 @@ namespace CaltaTec
 				}
 			} else {
 				// Odd child x adds 1 and odd child y adds 2, giving a quadrant index from 0 to 3.
-				if (parentmap [0] * 2 + 1 == childmap [0]) {
+				if (childmap [0] % 2 != 0) {
 					ret++;
 				}
-				if (parentmap [1] * 2 + 1 == childmap [1]) {
+				if (childmap [1] % 2 != 0) {
 					ret += 2;
 				}
 			}
