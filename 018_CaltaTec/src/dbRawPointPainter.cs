@@ -419,9 +419,12 @@ var db = tree.db;
 
             // Removal happens after the loop because a Dictionary cannot be changed while it is
             // being enumerated.
-            foreach (var k in flushedKeys)
+            lock (cache)
             {
-                cache.Remove(k);
+                foreach (var k in flushedKeys)
+                {
+                    cache.Remove(k);
+                }
             }
         }
 
@@ -768,7 +771,7 @@ var db = tree.db;
                                             targetCol = head1Col;
                                         }
                                     }
-                                    if (q == 1)
+                                    if (targetCol == noHeadCol)
                                     {
                                         if (Glp.beamRanges.head2min <= beam && beam <= Glp.beamRanges.head2max)
                                         {
@@ -1116,7 +1119,7 @@ var db = tree.db;
                     if (p.scanIndex == nscanIndex)
                     {
                         var info = db.getRawPointInfo(p);
-                        if (info.headIndex == headIndex)
+                        if (info != null && info.headIndex == headIndex)
                         {
                             scanPoints.Add(p);
                         }
@@ -1142,7 +1145,7 @@ var db = tree.db;
                     if (p.beamIndex == beamIndex)
                     {
                         var info = db.getRawPointInfo(p);
-                        if (info.headIndex == headIndex)
+                        if (info != null && info.headIndex == headIndex)
                         {
                             beamPoints.Add(p);
                         }
