@@ -36,6 +36,7 @@ namespace CaltaTec
             mousey = p.Y;
             Rectangle r = Glp.m_MapView3D.ClientRectangle;
             w = r.Width; h = r.Height;
+            if (w <= 0 || h <= 0) return;
             // The bitmap and texture are only remade when the client size changes; otherwise the
             // existing texture is updated in place.
             if (newBitmap())
