@@ -61,8 +61,7 @@ namespace CaltaTec
             texturepixels = new int[tmp * 2];
             for (int i = tmp; i < texturepixels.Length; i++)
             {
-                // The second row starts opaque black; updateTexture then copies only the alpha of
-                // each colour into it.
+                // The second row starts opaque black; updateTexture then copies each colour into it.
                 texturepixels[i] = unchecked((int)(0xFF000000));
             }
             updateTexture();
@@ -77,14 +76,20 @@ namespace CaltaTec
         private void updateTexture()
         {
             Array.Copy(colors, texturepixels, colors.Length);
+            Array.Copy(colors, 0, texturepixels, texturepixels.Length / 2, colors.Length);
             if (colors.Length < texturepixels.Length)
             {
                 // Unused entries beyond the colour count repeat the last colour so edge filtering
                 // does not fade to black.
-                for (int i = colors.Length; i < texturepixels.Length - 1; i++)
+                for (int i = colors.Length; i < texturepixels.Length / 2; i++)
                 {
                     texturepixels[i] = colors[colors.Length - 1];
+                    texturepixels[i + texturepixels.Length / 2] = colors[colors.Length - 1];
                 }
+            }
+            for (int i = 0; i < texturepixels.Length / 2; i++)
+            {
+                texturepixels[i] |= unchecked((int)0xFF000000);
             }
 
             // pos starts at the second row; only its alpha bits change, keeping the rgb from the
