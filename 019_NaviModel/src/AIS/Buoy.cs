@@ -170,7 +170,7 @@ namespace NaviModel.AIS
       // The pick threshold is half of the camera's logical size for 10 units at the buoy position,
       // so the hit area follows the zoom level.
       double size_cm = glp.Camera.LogicSizeFast_cm(10, centerENZ_cm) * 0.5;
-      if (centerENZ_cm.SquaredDistanceToLine(glp.Camera.MouseRaySource, glp.Camera.MouseRayDirection) > size_cm)
+      if (centerENZ_cm.SquaredDistanceToLine(glp.Camera.MouseRaySource, glp.Camera.MouseRayDirection) > size_cm * size_cm)
         return null;
 
       return new TouchedObject(centerENZ_cm, this, null);
