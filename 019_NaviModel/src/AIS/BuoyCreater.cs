@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows.Forms;
 using Alvetro;
 using SelroNor;
@@ -54,7 +55,8 @@ namespace NaviModel.AIS
             // each instance receives every parsed response, not only the one for its own command.
             // Only the form-closed handler unsubscribes, and only this constructor path and the
             // showForm one ever create a form.
-            BuoyManager.Transmitter.ResponseParsed      += this.Transmitter_ResponseParsed;
+            if (BuoyManager.Transmitter != null)
+                BuoyManager.Transmitter.ResponseParsed  += this.Transmitter_ResponseParsed;
             this.dimensionA                             = "1";
             this.dimensionB                             = "1";
             this.dimensionC                             = "1";
@@ -87,7 +89,7 @@ namespace NaviModel.AIS
             EVector3D centerPoint                       = GetCenterPosition();
             double centerLon = centerPoint.X;
             this.longitude = "";
-            // Truncating the invariant-culture-free ToString text keeps roughly six decimal
+            // Truncating the current-culture ToString text keeps roughly six decimal
             // places: a one-digit integer part gives 8 characters (e.g. "5.1234567891" becomes
             // "5.123456"), and a longer integer part gives 9 (e.g. "12.34567891" becomes
             // "12.345678"). Strings shorter than 8 characters are kept whole.
@@ -95,7 +97,7 @@ namespace NaviModel.AIS
             {
                 this.longitude = centerLon.ToString();
             }
-            else if (centerLon.ToString().Split('.')[0].Length == 1)
+            else if (centerLon.ToString().Split(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0])[0].Length == 1)
             {
                 this.longitude = centerLon.ToString().Substring(0, 8);
             }
@@ -104,7 +106,7 @@ namespace NaviModel.AIS
                 // This branch also catches negative values such as "-5.123456789", whose integer
                 // part "-5" has two characters, so it keeps 9 characters and still six decimals. A
                 // three-digit longitude like "123.4567891" keeps only five decimals.
-                this.longitude = centerLon.ToString().Substring(0, 9);
+                this.longitude = centerLon.ToString().Substring(0, Math.Min(9, centerLon.ToString().Length));
             }
 
             double centerLat = centerPoint.Y;
@@ -115,13 +117,13 @@ namespace NaviModel.AIS
             {
                 this.latitude = centerLat.ToString();
             }
-            else if (centerLat.ToString().Split('.')[0].Length == 1)
+            else if (centerLat.ToString().Split(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0])[0].Length == 1)
             {
                 this.latitude = centerLat.ToString().Substring(0, 8);
             }
             else
             {
-                this.latitude = centerLat.ToString().Substring(0, 9);
+                this.latitude = centerLat.ToString().Substring(0, Math.Min(9, centerLat.ToString().Length));
             }
 
             // Type index 30, power index 3 and accuracy index 1 are the defaults shown in the
@@ -159,7 +161,8 @@ namespace NaviModel.AIS
         /// <param name="buoy">The Buoy object which is to be edited.</param>
         public BuoyCreater(Buoy buoy)
         {
-            BuoyManager.Transmitter.ResponseParsed      += this.Transmitter_ResponseParsed;
+            if (BuoyManager.Transmitter != null)
+                BuoyManager.Transmitter.ResponseParsed  += this.Transmitter_ResponseParsed;
 
             // Editing copies all attributes from the existing buoy but creates no form and leaves
             // virtualAtoNFlag unset, unlike SetBuoyInformation.
@@ -196,7 +199,8 @@ namespace NaviModel.AIS
         /// <param name="point"></param>
         public BuoyCreater(EVector3D point)
         {
-            BuoyManager.Transmitter.ResponseParsed      += this.Transmitter_ResponseParsed;
+            if (BuoyManager.Transmitter != null)
+                BuoyManager.Transmitter.ResponseParsed  += this.Transmitter_ResponseParsed;
 
             this.slotInformation                        = BuoySlotHandler.GetSlot();
             this.slotUsed                               = false;
@@ -228,13 +232,13 @@ namespace NaviModel.AIS
             {
                 this.longitude = centerLon.ToString();
             }
-            else if (centerLon.ToString().Split('.')[0].Length == 1)
+            else if (centerLon.ToString().Split(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0])[0].Length == 1)
             {
                 this.longitude = centerLon.ToString().Substring(0, 8);
             }
             else
             {
-                this.longitude = centerLon.ToString().Substring(0, 9);
+                this.longitude = centerLon.ToString().Substring(0, Math.Min(9, centerLon.ToString().Length));
             }
 
 
@@ -244,13 +248,13 @@ namespace NaviModel.AIS
             {
                 this.latitude = centerLat.ToString();
             }
-            else if (centerLat.ToString().Split('.')[0].Length == 1)
+            else if (centerLat.ToString().Split(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0])[0].Length == 1)
             {
                 this.latitude = centerLat.ToString().Substring(0, 8);
             }
             else
             {
-                this.latitude = centerLat.ToString().Substring(0, 9);
+                this.latitude = centerLat.ToString().Substring(0, Math.Min(9, centerLat.ToString().Length));
             }
 
             this.typeIndex                              = 30;
