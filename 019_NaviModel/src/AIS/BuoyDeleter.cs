@@ -33,7 +33,8 @@ namespace NaviModel.AIS
 			// Subscribes in the constructor, so the transmitter holds this object until the form
 			// closes and the handler is removed. A deleter whose dialog is never shown stays
 			// subscribed.
-			BuoyManager.Transmitter.ResponseParsed += Transmitter_ResponseParsed;
+			if (BuoyManager.Transmitter != null)
+				BuoyManager.Transmitter.ResponseParsed += Transmitter_ResponseParsed;
 			buoyDeleterForm = new SelroNor.AutoForm(this, "Delete Virtual Buoy");
 		}
 
