@@ -63,8 +63,7 @@ namespace NaviModel.AIS
         private int numberOfActiveBuoysOnReceiver;
         private DateTime lastConsistencyCheck = DateTime.Now;
         /// <summary>
-        /// Shown in the property grid as the keep duration. ReportTooOld uses its own fixed limit
-        /// instead.
+        /// Shown in the property grid as the keep duration. ReportTooOld uses it as its limit.
         /// </summary>
         private int secondsWithNoUpdate = 500; // Aribtrarily chosen number. 
 
@@ -184,8 +183,8 @@ namespace NaviModel.AIS
 
         private bool ReportTooOld(AISReportOld aisReport)
         {
-            // A report is dropped once it is more than an hour old, e.g. received 3601 s ago.
-            return (DateTime.Now - aisReport.TimeOfReportReceived).TotalSeconds > 3600;
+            // A report is dropped once it is older than the configured keep duration.
+            return (DateTime.Now - aisReport.TimeOfReportReceived).TotalSeconds > secondsWithNoUpdate;
         }
 
         private bool TimeToCheckConsistency()
