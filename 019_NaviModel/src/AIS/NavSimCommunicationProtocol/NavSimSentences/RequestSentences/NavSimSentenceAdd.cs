@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 namespace NaviModel.AIS.NavSimCommunicationProtocol.NavSimSentences.RequestSentences
 {
     /// <summary>
@@ -25,9 +26,9 @@ namespace NaviModel.AIS.NavSimCommunicationProtocol.NavSimSentences.RequestSente
                 bool flag = num != -1.0;
                 if (flag)
                 {
-                    // ToString uses the current culture, so a comma decimal separator would add an
+                    // ToString uses the invariant culture, so a comma decimal separator cannot add an
                     // extra field to the comma-joined sentence.
-                    this.longitude = Utility.ConvertLatLong(num).ToString();
+                    this.longitude = Utility.ConvertLatLong(num).ToString(CultureInfo.InvariantCulture);
                 }
                 else
                 {
@@ -47,7 +48,7 @@ namespace NaviModel.AIS.NavSimCommunicationProtocol.NavSimSentences.RequestSente
                 bool flag = num != -1.0;
                 if (flag)
                 {
-                    this.latitude = Utility.ConvertLatLong(num).ToString();
+                    this.latitude = Utility.ConvertLatLong(num).ToString(CultureInfo.InvariantCulture);
                 }
                 else
                 {
