@@ -155,6 +155,10 @@ namespace NaviModel.AIS.RedundancyNYI
 
             if (!CommunicationIsOpen)
             {
+                // The link may have dropped while the port keeps reconnecting; stop it anyway.
+                tcpPort.Close();
+                tcpPort.PortStateChanged -= new TCPPortConnectionStateEventHandler(TcpPort_PortStateChanged);
+                tcpPort.PortDataReceived -= new TCPPortDataReceivedEventHandler(TcpPort_PortDataReceived);
                 return false;
             }
 
