@@ -165,6 +165,14 @@ namespace NaviModel.AIS.SyntheticBuoyInformation
                     GlobalSingleton.LogError("ERROR: Succeeded in removing synthetic buoy from AIS system. Failed to add new synthetic buoy with edited information. Failed to re-add original synthetic buoy to AIS system. Beware: Helmsman and AIS state might be inconsistent.");
                     return;
                 }
+                // The previous creater is unsubscribed before a new one is built.
+                if (creater != null)
+                {
+                    creater.BuoyCreated -= Creater_BuoyCreated;
+                    creater.BuoyCreateFailed -= Creater_BuoyCreateFailed;
+                    BuoyManager.Transmitter.ResponseParsed -= creater.Transmitter_ResponseParsed;
+                }
+                createState = CREATE_STATES.UNKNOWN;
                 AddToAIS(oldBuoy);
                 WaitForAddResponse();
             }
