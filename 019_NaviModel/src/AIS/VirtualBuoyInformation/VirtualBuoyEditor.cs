@@ -173,8 +173,15 @@ namespace NaviModel.AIS.VirtualBuoyInformation
                     GlobalSingleton.LogError("ERROR: Succeeded in removing virtual buoy from AIS system. Failed to add new virtual buoy with edited information. Failed to re-add original virtual buoy to AIS system. Beware: Helmsman and AIS state might be inconsistent.");
                     return;
                 }
-                // Each retry builds a new creater and subscribes the handlers again. Only the last
-                // creater is unsubscribed in HandleAIS.
+                // Each retry builds a new creater and subscribes the handlers again. The previous
+                // creater is unsubscribed first, and the last one is unsubscribed in HandleAIS.
+                if (creater != null)
+                {
+                    creater.BuoyCreated -= Creater_BuoyCreated;
+                    creater.BuoyCreateFailed -= Creater_BuoyCreateFailed;
+                    BuoyManager.Transmitter.ResponseParsed -= creater.Transmitter_ResponseParsed;
+                }
+                createState = CREATE_STATES.UNKNOWN;
                 AddToAIS(oldBuoy);
                 WaitForAddResponse();
             }
