@@ -79,10 +79,11 @@ namespace NaviModel.AIS.VirtualBuoyInformation
         {
             // The creater is kept in a field because its handlers must detach it later, after the
             // transmitter replies.
-            createrFromPickingTool = new VirtualBuoyCreater(point);
-            createrFromPickingTool.BuoyCreated += Creater_BuoyCreatedUsingPointTool;
-            createrFromPickingTool.BuoyCreateFailed += Creater_BuoyCreateFailedUsingPointTool;
-            createrFromPickingTool.OnCreateClick();
+            VirtualBuoyCreater creater = new VirtualBuoyCreater(point);
+            createrFromPickingTool = creater;
+            creater.BuoyCreated += buoy => { createrFromPickingTool = creater; Creater_BuoyCreatedUsingPointTool(buoy); };
+            creater.BuoyCreateFailed += errorMessage => { createrFromPickingTool = creater; Creater_BuoyCreateFailedUsingPointTool(errorMessage); };
+            creater.OnCreateClick();
         }
         #endregion From Pointing Tool
 
