@@ -9,8 +9,8 @@ namespace NaviModel.AbsoluteOcean
         private static AbsoluteOcean _absoluteOcean;
 
         /// <summary>
-        /// Asserts that the caller is on the main thread. Queued commands reach this through
-        /// ConnectToAbsoluteOcean, so the assertion also applies to background work.
+        /// Asserts that the caller is on the main thread. ConnectToAbsoluteOcean reads the field
+        /// directly, so queued commands do not pass through this assertion.
         /// </summary>
         public static AbsoluteOcean GetAbsoluteOcean()
         {
@@ -49,7 +49,7 @@ namespace NaviModel.AbsoluteOcean
         /// </summary>
         private static AbsoluteOcean ConnectToAbsoluteOcean()
         {
-            AbsoluteOcean aO = GetAbsoluteOcean();
+            AbsoluteOcean aO = _absoluteOcean;
             if (aO == null)
             {
                 return null;
@@ -200,12 +200,19 @@ namespace NaviModel.AbsoluteOcean
         /// </summary>
         static bool ProcessUpload(string file, string activeProjectName)
         {
-            _absoluteOcean = ConnectToAbsoluteOcean();
+            if (ConnectToAbsoluteOcean() == null)
+            {
+                return false;
+            }
             try
             {
                 var uploadTask = System.Threading.Tasks.Task.Run(async () =>
                 {
                     var survey = await _absoluteOcean.IsProjectAvailableAsync(activeProjectName);
+                    if (survey == null)
+                    {
+                        return false;
+                    }
                     return await _absoluteOcean.UploadFile(survey.Id, file, "");
                 });
                 return uploadTask.GetAwaiter().GetResult();
@@ -327,7 +334,10 @@ namespace NaviModel.AbsoluteOcean
 
         static bool ProcessDownload(ObvoRix.Models.Domain.FileDomain file, string destinationDirectory)
         {
-            _absoluteOcean = ConnectToAbsoluteOcean();
+            if (ConnectToAbsoluteOcean() == null)
+            {
+                return false;
+            }
             try
             {
                 var uploadTask = System.Threading.Tasks.Task.Run(async () =>
@@ -486,15 +496,31 @@ namespace NaviModel.AbsoluteOcean
                 Alvetro.Utils.EMessageBox.ShowError("No files selected for visualisation.", "Visualisation Error");
                 return;
             }
-            // A single instance is shared by every queued request. With several files, the name is
-            // overwritten on each pass, so the commands may all read the last file's name when
-            // they run.
+            // Each queued request gets its own copy of the parameters, so with several files every
+            // command keeps its own file name.
             foreach (var item in visualisationParameters.SelectedFileIndex)
             {
-                visualisationParameters.VisualisationName = visualisationParameters.SelectedFileIndex.Count == 1 ? visualisationParameters.VisualisationName : AO_File_list[item].Name;
+                var itemParameters = CopyVisualisationParameters(visualisationParameters);
+                itemParameters.VisualisationName = visualisationParameters.SelectedFileIndex.Count == 1 ? visualisationParameters.VisualisationName : AO_File_list[item].Name;
                 GlobalSingleton.CmdManager.Add($"Requesting Visualisation for {AO_File_list[item].FilePath + AO_File_list[item].Name}",
-                    (o, cb) => { wCollectProcessVisualisation(AO_File_list[item], visualisationParameters, projectName, cb); });
+                    (o, cb) => { wCollectProcessVisualisation(AO_File_list[item], itemParameters, projectName, cb); });
             }
+        }
+        private static VisualisationParameters CopyVisualisationParameters(VisualisationParameters source)
+        {
+            return new VisualisationParameters
+            {
+                OrganisationID = source.OrganisationID,
+                ProjectID = source.ProjectID,
+                FileType = source.FileType,
+                DataProductType = source.DataProductType,
+                DataProductSubType = source.DataProductSubType,
+                VisualisationName = source.VisualisationName,
+                VectorColour = source.VectorColour,
+                SelectedFileIndex = source.SelectedFileIndex,
+                FileVerticalCRS = source.FileVerticalCRS,
+                FileHorizontalCRS = source.FileHorizontalCRS
+            };
         }
         static void wCollectProcessVisualisation(ObvoRix.Models.Domain.FileDomain file, VisualisationParameters parameters, string activeProjectName, Alvetro.Common.MGeometry.progressCallback cb)
         {
@@ -513,7 +539,10 @@ namespace NaviModel.AbsoluteOcean
 
         static bool ProcessVisualisation(ObvoRix.Models.Domain.FileDomain file, VisualisationParameters parameters)
         {
-            _absoluteOcean = ConnectToAbsoluteOcean();
+            if (ConnectToAbsoluteOcean() == null)
+            {
+                return false;
+            }
             try
             {
                 var uploadTask = System.Threading.Tasks.Task.Run(async () =>
