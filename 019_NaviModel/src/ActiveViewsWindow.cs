@@ -55,7 +55,7 @@ namespace NaviModel
                         {
                             // A new view takes its own list position only when no entry already
                             // holds that order; otherwise it goes after all current views.
-                            int addOrder = sortedOpenDockForms.Count;
+                            int addOrder = _eDockFormsDictionary.Count;
                             if (!_eDockFormsDictionary.Any(x => x.Value?.order == i))
                             {
                                 addOrder = i;
@@ -86,6 +86,7 @@ namespace NaviModel
                                         _eDockFormsDictionary[nextItem.Key] = (nextItem.Value.Value.val, nextItem.Value.Value.order - 1, nextItem.Value.Value.listBoxName);
                                     }
                                 }
+                                i--;
                             }
                         }
                     }
@@ -104,9 +105,11 @@ namespace NaviModel
                         }
                     }
                     
-                    // Selecting index 0 throws when no view is visible, because the list is then
-                    // empty.
-                    _listBox.SelectedIndex = 0;
+                    // Index 0 is selected only when at least one view is listed.
+                    if (_listBox.Items.Count > 0)
+                    {
+                        _listBox.SelectedIndex = 0;
+                    }
                     _listBox.EndUpdate();
                 }
             }
