@@ -272,8 +272,8 @@ namespace NaviModel
 
 
 
-			double s0 = this.buckets.First().i * this.bs;
-			double s1 = (this.buckets.Last().i + 1) * this.bs;
+			double s0 = this.buckets.Count > 0 ? this.buckets.First().i * this.bs : 0;
+			double s1 = this.buckets.Count > 0 ? (this.buckets.Last().i + 1) * this.bs : 0;
 
 			// print view box
 			int dx0 = (int)this.s2x(s0);
