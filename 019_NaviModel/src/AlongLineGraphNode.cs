@@ -161,7 +161,7 @@ namespace NaviModel
             {
                 // A copy, so later edits to the source line do not change the cached points until
                 // the next rebuild.
-                refline_points = line.scale(1.0);
+                refline_points = line?.scale(1.0) ?? new List<EVector3D>();
                 refline_tt = new ETouchTree(refline_points, 1.0);
                 // Child DccGraphs compare this revision to decide when to recompute their
                 // distances.
@@ -240,8 +240,13 @@ namespace NaviModel
         public void onGraphMouseHover(EVector2D pos)
         {
             // Axis value to metres on the line, then scaled to centimetres for the touch position.
-            EVector3D p = Geometry.PointAlongLine(refline_points, refline_s, pos.x) * 100.0;
-            MouseTouchInfo.SetTouch(this, this, p);
+            EVector3D p = Geometry.PointAlongLine(refline_points, refline_s, pos.x);
+            if (p == null)
+            {
+                MouseTouchInfo.SetTouchNothing();
+                return;
+            }
+            MouseTouchInfo.SetTouch(this, this, p * 100.0);
         }
 
         public void onGraphMouseLeave()
@@ -276,7 +281,10 @@ namespace NaviModel
             if (GetDataModel().GetKpProvider() != null)
             {
                 cd.width_m = gc.width * 1000;
-                cd.pos_m.z = GlobalSingleton.getTargetENZ_m(new EVector3D(0, 0, 0)).z;
+                if (cd.pos_m != null)
+                {
+                    cd.pos_m.z = GlobalSingleton.getTargetENZ_m(new EVector3D(0, 0, 0)).z;
+                }
             }
             else
             {
