@@ -198,6 +198,8 @@ namespace NaviModel
             // ViewToggle switches range and bearings to the proposed position instead of the
             // current anchor position. Positions are in cm, and * 0.01 gives metres.
             var anchorpos = proposedToggle ? getChild<ProposedAnchorLocation>()?.GetCenterPositionENZ_cm() : GetCenterPositionENZ_cm();
+            if (GetFairleadPosition_cm() == null)
+                return double.NaN;
             // In the 2D view only the horizontal distance counts.
             if (GlobalSingleton.glp?.Camera?.Display2D == true && anchorpos != null)
                 return (anchorpos.horizontalDistance(GetFairleadPosition_cm()) * 0.01);
@@ -215,6 +217,8 @@ namespace NaviModel
                 return double.NaN;
             var centerPos = proposedToggle ? getChild<ProposedAnchorLocation>().GetCenterPositionENZ_cm() : GetCenterPositionENZ_cm();
             var fairLead = GetFairleadPosition_cm();
+            if (fairLead == null)
+                return double.NaN;
             // bearingTo runs from the anchor to the fairlead, so adding 180 reverses it. Example:
             // 30 becomes 210, and 270 becomes 90. A result of exactly 0 is treated as no bearing
             // and returns NaN.
