@@ -235,14 +235,13 @@ namespace NaviModel
 					if (getLog)
 					{
 						// The query returns at most 5 rows with LogId above lastLogID, newest
-						// first. The cursor is therefore set from the last row returned, which is
-						// the lowest ID in that batch.
+						// first. The cursor is therefore set from the highest ID in that batch.
 						newLogRows = GetNewLogEntries(lastLogID);
 
 						if (newLogRows.Count != 0) //There is new Log to write
 						{
-							// If the first field is not an integer, TryParse sets lastLogID to 0.
-							int.TryParse(newLogRows.Last().First(), out lastLogID);
+							// A row whose first field is not an integer counts as ID 0.
+							lastLogID = newLogRows.Max(r => int.TryParse(r.First(), out var id) ? id : 0);
 							foreach (List<string> row in newLogRows)
 							{
 								// logQ always holds logQMaxSize rows, because it is pre-filled
