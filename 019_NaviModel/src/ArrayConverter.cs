@@ -52,17 +52,18 @@ namespace NaviModel
 
             // find the correct converter:
             double lowScore = 1e30;
+            ArrayConverter best = a[0];
             for (int i = 0; i < a.Count; i++)
             {
                 double score = calcStdev(aa, a[i]);
                 if (score < lowScore)
                 {
-                    ArrayConverter q = a[i];
+                    best = a[i];
                     lowScore = score;
                 }
             }
 
-            return null;
+            return best;
         }
 
         /// <summary>
