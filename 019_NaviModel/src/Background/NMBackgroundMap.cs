@@ -861,9 +861,10 @@ namespace NaviModel.Background
 		//	for showing tile near mouse cursor
 		public BGNode GetBGNode(int level, long tx, long ty)
 		{
-			// reset can leave settings null when the server has no URL, and the next line would
-			// then fail.
+			// reset can leave settings null when the server has no URL, and then no node is
+			// returned.
 			if (settings == null) { reset(); }
+			if (settings == null) { return null; }
 			BGNode r = new BGNode(level, tx, ty, settings);
 			// Prepared synchronously on the calling thread.
 			r.wPrepare(settings.currentServer, true);
