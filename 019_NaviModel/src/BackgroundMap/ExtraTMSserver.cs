@@ -64,7 +64,14 @@ namespace NaviModel.BackgroundMap
             dynamicEntry item = (dynamicEntry) dgc.addDouble("Opacity", "opacity_pct", "%", 1.0, "Opacity of the map. If you want it transparent, select a value lower than 100. 0 is totally invisible, 100 is totally opaque.");
             // The repaint is added to the existing onChanged handlers rather than replacing them.
             item.onChanged = (dynamicEntry.onChangedDel) Delegate.Combine(item.onChanged, new dynamicEntry.onChangedDel(delegate {
-                this.baseMap.RepaintBGmapFromRoot();
+                if (this.baseMap == null)
+                {
+                    this.RefreshChanges();
+                }
+                if (this.baseMap != null)
+                {
+                    this.baseMap.RepaintBGmapFromRoot();
+                }
             }));
             dgc.addCategory("Extra Servers");
             dgc.addStringReadOnly("Url", this.BGserver.urlcode);
