@@ -98,7 +98,8 @@ namespace NaviModel.BackgroundMap.WMS
             return 0;
         }
         /// <summary>
-        /// Setting the slider fires ValueChanged, which moves dateTime by the same number of hours.
+        /// dateTime is moved here by the same number of hours, and the field is synced before the
+        /// slider is set, so ValueChanged adds no shift of its own.
         /// With UTC+02 the result is -2, so 10 UTC becomes 12 local, and unchecking takes it back
         /// to 10.
         /// </summary>
@@ -111,16 +112,18 @@ namespace NaviModel.BackgroundMap.WMS
                 // The result must be in 0..23, because TrackBar.Value throws outside
                 // Minimum..Maximum.
                 temp = Geometry.Mod(temp, 24);
-                ForecastTrackBar.Value = temp;
+                dateTime = dateTime.AddHours(-GetCorrectUTChour());
                 forecastTrackBarValue = temp;
+                ForecastTrackBar.Value = temp;
             }
             else
             {
                 var temp = ForecastTrackBar.Value;
                 temp = temp + GetCorrectUTChour();
                 temp = Geometry.Mod(temp, 24);
-                ForecastTrackBar.Value = temp;
+                dateTime = dateTime.AddHours(GetCorrectUTChour());
                 forecastTrackBarValue = temp;
+                ForecastTrackBar.Value = temp;
             }
 
         }
