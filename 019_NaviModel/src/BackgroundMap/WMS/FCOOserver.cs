@@ -129,8 +129,8 @@ namespace NaviModel.BackgroundMap.WMS
         public void SetSettings(Action refreshMethod, dynamicGridContent dgc, string wmsName)
         {
             // This check is on the name passed in, while AppendExtraInfo checks serverName. The
-            // slider is shown only when the name lacks "Extra server".
-            if (wmsName.Contains("Extra server"))
+            // slider is shown only when the name contains "Extra server".
+            if (!wmsName.Contains("Extra server"))
                 return;
 
             dgc.addCategory("Settings");
@@ -259,7 +259,8 @@ namespace NaviModel.BackgroundMap.WMS
             if (string.IsNullOrWhiteSpace(textToRefresh))
                 return "";
 
-            if (!DateTime.TryParse(textToRefresh, out DateTime date))
+            if (!DateTime.TryParseExact(textToRefresh, "dd-MM-yyyy HH:mm", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date)
+                && !DateTime.TryParse(textToRefresh, out date))
             {
                 GlobalSingleton.MF_BeginInvoke(new GlobalSingleton.voidDel(() => GlobalSingleton.LogError("Wrong DateTime format")));
                 return "";
@@ -283,11 +284,16 @@ namespace NaviModel.BackgroundMap.WMS
             string day = calendar[1];
             string year = calendar[2];
 
-            // Only the hour is shifted, so the date is not carried over at midnight and the hour
-            // can fall outside 0-23.
+            // The whole date and time are shifted, so the date carries over at midnight.
             int hour = int.Parse(timeParts.Split(':')[0]);
             if (!dateIsUTC)
-                hour += GetCorrectUTChour();
+            {
+                DateTime shifted = date.AddHours(GetCorrectUTChour());
+                year = shifted.ToString("yyyy", CultureInfo.InvariantCulture);
+                month = shifted.ToString("MM", CultureInfo.InvariantCulture);
+                day = shifted.ToString("dd", CultureInfo.InvariantCulture);
+                hour = shifted.Hour;
+            }
 
             string hourString = hour.ToString("D2");
 
@@ -305,7 +311,7 @@ namespace NaviModel.BackgroundMap.WMS
             if (DateTime.Now > DateTime.UtcNow)
                 return -utcOffset.Hours;
             else if (DateTime.Now < DateTime.UtcNow)
-                return utcOffset.Hours;
+                return -utcOffset.Hours;
 
             return 0;
         }
