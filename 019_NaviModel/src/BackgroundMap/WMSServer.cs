@@ -225,7 +225,9 @@ namespace NaviModel.BackgroundMap
                     num++;
                 }
             }
-            return path;
+            string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(path);
+            fileNameWithoutExtension = EUtil.GetLegalFileName(fileNameWithoutExtension);
+            return (Path.GetDirectoryName(path) + @"\" + fileNameWithoutExtension);
         }
 
         /// <summary>
