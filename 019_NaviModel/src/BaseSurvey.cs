@@ -365,7 +365,7 @@ namespace NaviModel {
             // Only a missing centre cell triggers the 3x3 neighbourhood average. A valid centre
             // value is returned without looking at neighbours.
             if (useNeighbors && z == (double)int.MinValue) {
-                return getAverageZofNeighbors(x, y, cellSize);
+                return getAverageZofNeighbors(x, y, cellSize, surface);
             } else {
                 return z;
             }
@@ -373,10 +373,13 @@ namespace NaviModel {
 
         /// <summary>
         /// Averages the valid cells of the 3x3 block around (x, y). It returns int.MinValue when
-        /// all nine are empty. The block always uses GetSurface(), not the surface passed to the
-        /// caller.
+        /// all nine are empty. This overload uses GetSurface().
         /// </summary>
         private double getAverageZofNeighbors(double x, double y, int cellSize) {
+            return getAverageZofNeighbors(x, y, cellSize, GetSurface());
+        }
+
+        private double getAverageZofNeighbors(double x, double y, int cellSize, string surface) {
             // A cell size of 0 would collapse all nine samples onto one point, so the survey's own
             // cell size is used instead.
             if (cellSize == 0) {
@@ -391,7 +394,7 @@ namespace NaviModel {
                 }
             }
 
-            GetDTMZ(l, GetSurface(), 0, l.Count - 1, cellSize, null);
+            GetDTMZ(l, surface, 0, l.Count - 1, cellSize, null);
 
             double sum = 0;
             int cntValid = 0;
