@@ -20,6 +20,11 @@ namespace NaviModel
         {
         }
 
+        private static double axisScale(double extent)
+        {
+            return extent > 0 ? 2e9 / extent : 1.0;
+        }
+
         public void open(string fn, BlobStats stats, SimpleGeodesy geo)
         {
             if (geo == null)
@@ -37,11 +42,11 @@ namespace NaviModel
             String generatingSoftwarekStr = TestRobotForm.playing ? EUtil.GetApplicationName() + " XXXXXX" : EUtil.GetApplicationName() + " " + EUtil.GetApplicationVersionSVNRevCompensated();
             // Scales map the bounding box onto about plus or minus 1e9 integer units around the
             // centre, which stays inside the Int32 range of LAS coordinates. A 100 m wide box
-            // gives a scale of 2e7 per metre, so the stored resolution is 5e-8 m. A zero extent on
-            // any axis divides by zero.
-            scalex = 2e9 / destinbox.dx;
-            scaley = 2e9 / destinbox.dy;
-            scalez = 2e9 / destinbox.dz;
+            // gives a scale of 2e7 per metre, so the stored resolution is 5e-8 m. An axis with zero
+            // extent gets a scale of 1, since all its values equal the centre.
+            scalex = axisScale(destinbox.dx);
+            scaley = axisScale(destinbox.dy);
+            scalez = axisScale(destinbox.dz);
             _lasWriter.laszip_clean();
             _lasWriter.header.point_data_format = 2;
             // Cast to uint; more than uint.MaxValue points would wrap the header count.
