@@ -430,13 +430,10 @@ namespace NaviModel.CADIntegration
                                 double[] txtPos = txtEvent.oldTxtPos[i];
                                 double[][] txtBorder = txtEvent.oldTextsBorders[i];
                                 allTexts[i].position = txtPos;
-                                // Text borders are always restored as four corners, which matches
-                                // the four points taken in GetPolylines.
-                                allTexts[i].boundingBox = new double[4][];
-                                allTexts[i].boundingBox[0] = new double[] { txtBorder[0][0], txtBorder[0][1], txtBorder[0][2] };
-                                allTexts[i].boundingBox[1] = new double[] { txtBorder[1][0], txtBorder[1][1], txtBorder[1][2] };
-                                allTexts[i].boundingBox[2] = new double[] { txtBorder[2][0], txtBorder[2][1], txtBorder[2][2] };
-                                allTexts[i].boundingBox[3] = new double[] { txtBorder[3][0], txtBorder[3][1], txtBorder[3][2] };
+                                // Text borders are restored with as many corners as were saved.
+                                allTexts[i].boundingBox = new double[txtBorder.Length][];
+                                for (int j = 0; j < txtBorder.Length; j++)
+                                    allTexts[i].boundingBox[j] = new double[] { txtBorder[j][0], txtBorder[j][1], txtBorder[j][2] };
 
                             }
                         }
@@ -487,11 +484,9 @@ namespace NaviModel.CADIntegration
                                 double[] txtPos = txtEvent.newTxtPos[i];
                                 double[][] txtBorder = txtEvent.newTextsBorders[i];
                                 allTexts[i].position = txtPos;
-                                allTexts[i].boundingBox = new double[4][];
-                                allTexts[i].boundingBox[0] = new double[] { txtBorder[0][0], txtBorder[0][1], txtBorder[0][2] };
-                                allTexts[i].boundingBox[1] = new double[] { txtBorder[1][0], txtBorder[1][1], txtBorder[1][2] };
-                                allTexts[i].boundingBox[2] = new double[] { txtBorder[2][0], txtBorder[2][1], txtBorder[2][2] };
-                                allTexts[i].boundingBox[3] = new double[] { txtBorder[3][0], txtBorder[3][1], txtBorder[3][2] };
+                                allTexts[i].boundingBox = new double[txtBorder.Length][];
+                                for (int j = 0; j < txtBorder.Length; j++)
+                                    allTexts[i].boundingBox[j] = new double[] { txtBorder[j][0], txtBorder[j][1], txtBorder[j][2] };
                             }
                         }
                     }
@@ -587,9 +582,8 @@ namespace NaviModel.CADIntegration
         private void ApplyChangesForTexts(CADManager.CADInfo.Text text, PolylineCollectionParameters.PCLine pcLine)
         {
             List<EVector3D> borders = pcLine.getPoints();
-            // The box always has four slots. An edited border with more than four points throws on
-            // the fifth, and one with fewer leaves null corners.
-            text.boundingBox = new double[4][];
+            // The box takes as many corners as the edited border has.
+            text.boundingBox = new double[borders.Count][];
             for (int i = 0; i < borders.Count; i++)
             {
                 EVector3D border = borders[i];
@@ -681,8 +675,8 @@ namespace NaviModel.CADIntegration
                         List<EVector3D> pointList = new List<EVector3D>();
                         // The runline takes the midpoint of each consecutive vertex pair. Vertices
                         // 0 and 1 give the first point, 2 and 3 the second, and so on. With an odd
-                        // vertex count, reading i + 1 throws, and the catch stops the whole loop.
-                        for (int i = 0; i < mesh.points.Count; i += 2)
+                        // vertex count, the last unpaired vertex is not used.
+                        for (int i = 0; i + 1 < mesh.points.Count; i += 2)
                         {
                             double newX = mesh.points[i][0] + mesh.points[i + 1][0];
                             double newY = mesh.points[i][1] + mesh.points[i + 1][1];
@@ -728,10 +722,11 @@ namespace NaviModel.CADIntegration
             List<int[]> idxs = new List<int[]>();
             foreach (CADManager.CADInfo.Mesh mesh in allMeshes)
             {
+                int offset = vertices.Count;
                 foreach (double[] vrtx in mesh.points)
                     vertices.Add(new EVector3D(vrtx));
                 foreach (int[] idx in mesh.facesIdxs)
-                    idxs.Add(idx);
+                    idxs.Add(new int[] { idx[0] + offset, idx[1] + offset, idx[2] + offset });
             }
             tin.loadTriangles(vertices, idxs);
             return tin;
@@ -806,6 +801,7 @@ namespace NaviModel.CADIntegration
 
         private void InsertMeshesToVBO(List<float> allPoints_cm, List<uint> allIndices, ref int index_indicator)
         {
+            meshesIndicesStart.Clear();
             if (allPoints_cm == null || allIndices == null || allMeshes == null)
                 return;
 
@@ -838,8 +834,8 @@ namespace NaviModel.CADIntegration
                 }
                 index_indicator += (int)indicesCnt;
 
-                // The list grows on every upload and is never cleared here. DrawMesh looks up
-                // starts by position, so they are read from the first upload.
+                // The list is cleared at the start of every upload. DrawMesh looks up
+                // starts by position, so they are read from the latest upload.
                 meshesIndicesStart.Add(allIndices.Count);
                 allIndices.AddRange(faces);
             }  
@@ -1008,7 +1004,7 @@ namespace NaviModel.CADIntegration
                 // A change in thickness starts a nested call that sets the new point size and
                 // continues from this index. The current call then returns, so each point is drawn
                 // only once.
-                if (point.thickness != pointWidth)
+                if ((float)point.thickness != pointWidth)
                 {
                     float ptW = (float)point.thickness;
                     DrawPoints(Glp, ref ptW, ref i, ref renderedEntities);

@@ -239,14 +239,11 @@ namespace NaviModel.DrawingStructure
                 foreach (var t in texts)
                 {
                     // The position array is stored by reference, unlike the bounding box corners,
-                    // which are copied value by value. Each text must have four corners of three
-                    // values each.
+                    // which are copied value by value. Each corner has three values.
                     newTxtPos.Add(t.position);
-                    double[][] tmpArr = new double[4][];
-                    tmpArr[0] = new double[] { t.boundingBox[0][0], t.boundingBox[0][1], t.boundingBox[0][2] };
-                    tmpArr[1] = new double[] { t.boundingBox[1][0], t.boundingBox[1][1], t.boundingBox[1][2] };
-                    tmpArr[2] = new double[] { t.boundingBox[2][0], t.boundingBox[2][1], t.boundingBox[2][2] };
-                    tmpArr[3] = new double[] { t.boundingBox[3][0], t.boundingBox[3][1], t.boundingBox[3][2] };
+                    double[][] tmpArr = new double[t.boundingBox.Length][];
+                    for (int j = 0; j < tmpArr.Length; j++)
+                        tmpArr[j] = new double[] { t.boundingBox[j][0], t.boundingBox[j][1], t.boundingBox[j][2] };
                     newCloneList.Add(tmpArr);
                 }
                 return newCloneList;
