@@ -111,13 +111,13 @@ namespace NaviModel {
 						double currentDelta = mixed[i - 1].y * delta;
 						currentDelta /= (mixed[i - 1].y - mixed[i].y);
 						if (mixed[i - 1].y < 0) {
-							// These terms are twice the triangle areas (no 0.5 factor), unlike the
+							// These terms are the triangle areas (with the 0.5 factor), like the
 							// trapezoid branches.
-							result.ResultBelow += -currentDelta * mixed[i - 1].y;
-							result.ResultAbove += (delta - currentDelta) * mixed[i].y;
+							result.ResultBelow += -currentDelta * mixed[i - 1].y * 0.5;
+							result.ResultAbove += (delta - currentDelta) * mixed[i].y * 0.5;
 						} else {
-							result.ResultBelow += -(delta - currentDelta) * mixed[i].y;
-							result.ResultAbove += currentDelta * mixed[i - 1].y;
+							result.ResultBelow += -(delta - currentDelta) * mixed[i].y * 0.5;
+							result.ResultAbove += currentDelta * mixed[i - 1].y * 0.5;
 						}
 					}
 				}
@@ -186,8 +186,8 @@ namespace NaviModel {
 		/// <summary>
 		/// Survey sv[0] is the reference; every other survey is compared against it. Cross-sections
 		/// sit at interval centres from kpStart+delta/2 while kp &lt;= kpEnd-delta/2. For example,
-		/// 0 to 1 km with delta 0.1 gives kp 0.05 to 0.95. Floating accumulation of kp can drop the
-		/// last section.
+		/// 0 to 1 km with delta 0.1 gives kp 0.05 to 0.95. The kp steps are accumulated in
+		/// decimal.
 		/// </summary>
 		public CalculateXPVolume(List<BaseSurvey> sv, double kpStart_km, double kpEnd_km, double deltaKP_km, double width_m, double tolerance_m, NMRunline runline, progressCallback cb) : base(s_GetTypeName()) {
 			this.deltaKP_km = deltaKP_km;
@@ -195,7 +195,8 @@ namespace NaviModel {
 			this.tolerance_m = tolerance_m;
 			kpStart_km += deltaKP_km / 2;
 			kpEnd_km -= deltaKP_km / 2;
-			for (double kp=kpStart_km;kp<=kpEnd_km;kp+=deltaKP_km) {
+			for (decimal kpd=(decimal)kpStart_km;kpd<=(decimal)kpEnd_km;kpd+=(decimal)deltaKP_km) {
+				double kp = (double)kpd;
 				// The fraction divides by zero when the range holds exactly one interval.
 				cb?.Invoke((kp - kpStart_km) / (kpEnd_km - kpStart_km), null);
 				crossSection cs = new crossSection(runline, kp, width_m);
