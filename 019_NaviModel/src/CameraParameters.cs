@@ -418,8 +418,8 @@ namespace NaviModel
         public double orientation_std_rad = 0.3;
         public bool orientation_known = true;
         /// <summary>
-        /// AliceVision gives one pixel focal length, so both axes get it and the angles are not
-        /// recomputed here. The distortion array is read as k1, k2, k3, p1, p2 and must hold at
+        /// AliceVision gives one pixel focal length, so both axes get it and the angles are
+        /// recomputed from it. The distortion array is read as k1, k2, k3, p1, p2 and must hold at
         /// least five entries, otherwise an index exception is thrown.
         /// </summary>
         public static CameraParameters fromAliceVision(Intrinsics input)
@@ -434,6 +434,7 @@ namespace NaviModel
             ret.dist_k3 = input.distortionParams[2];
             ret.dist_p1 = input.distortionParams[3];
             ret.dist_p2 = input.distortionParams[4];
+            ret.updateWithFocal();
             return ret;
         }
     }
