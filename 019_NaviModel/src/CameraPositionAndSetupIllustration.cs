@@ -63,13 +63,22 @@ namespace NaviModel
 
             f.onOkClick = x =>
             {
+                Kill();
             };
 
             f.onCancelClick = x =>
             {
+                Kill();
             };
 
             f.Show(GlobalSingleton.MF, true);
+        }
+
+        private void Kill()
+        {
+            GlobalSingleton.DataModel.removeDrawObject(this);
+            GlobalSingleton.DataModel.removeTimerTarget(this);
+            GlobalSingleton.updateAllViews();
         }
 
         ~CameraPositionAndSetupIllustration()
