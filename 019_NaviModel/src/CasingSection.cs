@@ -279,8 +279,9 @@ namespace NaviModel
           pcp.isSingleLine = true;
           return true;
         case PolylineCollectionParameters.polylineTask.getPolylines:
-          // This assumes polyline is set. A null polyline reaches this call.
-          pcp.addLine(this, polyline.m_vPoints, EModel.Name);
+          // A section without a polyline adds no line.
+          if (polyline != null)
+            pcp.addLine(this, polyline.m_vPoints, EModel.Name);
           return true;
       }
       return false;
