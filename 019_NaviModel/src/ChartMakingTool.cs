@@ -29,7 +29,7 @@ namespace NaviModel
         {
             this.db = db;
             // Only tiles of "depth.map" at lookup level 32 are used; every later Min over tiles
-            // assumes this list is not empty.
+            // is skipped when this list is empty.
             tiles = db.getMapsByLookup(db.getFileID("depth.map", true), 32);
             tilesize_cm = (int)db.mapSize_cm(32);
             this.name = name;
@@ -97,6 +97,7 @@ namespace NaviModel
         private List<chart> makecharts()
         {
             getRes(out int xx, out int yy);
+            if (tiles.Count == 0) return new List<chart>();
             var a = tiles.Min(k => k[0]);
             var b = tiles.Min(k => k[1]);
             // The offsets move the grid origin back by up to one chart less one tile, which shifts
@@ -133,6 +134,7 @@ namespace NaviModel
         private void onOptimal()
         {
             getRes(out int xx, out int yy);
+            if (tiles.Count == 0) return;
             var _x = tiles.Min(k => k[0]);
             var _y = tiles.Min(k => k[1]);
             int x = -1;

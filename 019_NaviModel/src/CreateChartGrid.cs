@@ -15,6 +15,7 @@ namespace NaviModel
             // chart with no offset.
             var tiles = db.getAllMaps(db.getFileID("count.map", true), 32);
             var csize = (int)db.mapSize_cm(32);
+            if (tiles.Count == 0) return;
             var txmin = tiles.Min(k => k[0]);
             var tymin = tiles.Min(k => k[1]);
 
