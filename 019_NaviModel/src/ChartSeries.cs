@@ -212,7 +212,8 @@ namespace NaviModel
 
 		private void onSave()
 		{
-			savecdf(selFileInfo.filepath);
+			if (!savecdf(selFileInfo.filepath))
+				EMessageBox.Show("Couldn't save file!", "What the..?", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 		}
 
 		private void onRenameCharts() {
@@ -436,12 +437,12 @@ namespace NaviModel
 			{
 				EVector2D ownpos = ((Chart)m_Children[i]).m_Rectangle.center_cm;
 				EVector2D nextpos;
-				// Each chart points toward the next chart. The last one uses the previous chart
-				// instead, so its angle points backward.
+				// Each chart points toward the next chart. The last one continues the direction
+				// from the previous chart.
 				if (i + 1 != m_Children.Count)
 					nextpos = ((Chart)m_Children[i + 1]).m_Rectangle.center_cm;
 				else
-					nextpos = ((Chart)m_Children[i - 1]).m_Rectangle.center_cm;
+					nextpos = ownpos * 2.0 - ((Chart)m_Children[i - 1]).m_Rectangle.center_cm;
 				EVector2D v = nextpos - ownpos;
 				((Chart)m_Children[i]).Angle = v.anglexDEG();
 			}
