@@ -26,8 +26,8 @@ namespace NaviModel
 		/// <param name="imagingSeries"></param>
 		public static XElement ConvertImagingSeriesToXml(ImagingSeries imagingSeries)
 		{
-			// Elements written here are NAME and imgFolders/S, while load reads Name and Path, so
-			// output from this method does not load back through SerializeImagingSeries.
+			// Elements written here are NAME and imgFolders/S, which SerializeImagingSeries reads
+			// back on load.
 			XElement root = new XElement("ImagingSeries");
 			XElement nameElem = new XElement("NAME");
 			nameElem.Value = imagingSeries.Name;
@@ -55,10 +55,10 @@ namespace NaviModel
 				
 				imagingSeries = new List<ImagingSeries>();
 				foreach (XElement element in imagingSeriesElement) {
-					// Each tagged element needs a Name child, or Value throws a
+					// Each tagged element needs a NAME (or Name) child, or Value throws a
 					// NullReferenceException.
-					XElement nameElement = element.Element("Name");
-					IEnumerable<XElement> path = element.Descendants("Path");
+					XElement nameElement = element.Element("NAME") ?? element.Element("Name");
+					IEnumerable<XElement> path = element.Descendants("S").Concat(element.Descendants("Path"));
 					imagingSeries.Add(new ImagingSeries() {
 						Name = nameElement.Value,
 						Paths = XmlNodeListToStringList(path.ToList())
