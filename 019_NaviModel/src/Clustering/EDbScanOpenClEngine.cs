@@ -83,6 +83,8 @@ namespace NaviModel.Clustering
                         if (outputScan2.Skip(1).Count(x => x < 1) == 0)
                             loop = false;
                     }
+                    // A further pass recomputes the same values, so the loop ends after one add.
+                    loop = false;
                 }
             }
 
@@ -141,7 +143,7 @@ namespace NaviModel.Clustering
                     N_m = inputPoints[i * 3 + 1],
                     Depth_m = inputPoints[i * 3 + 2],
                     EdgePointer = Va2[i],
-                    Type = Va2[i] >= (int) minPts ? NodeType.Core : NodeType.Noise
+                    Type = Va1[i] >= (int) minPts ? NodeType.Core : NodeType.Noise
                 };
                 nodes.Add(newNode);
             }
