@@ -864,9 +864,13 @@ namespace NaviModel.CodeGraveyard
                     // The leaf's raw points are read back, and the file is deleted before being
                     // rewritten with only the shaved points. numPointsDisk is reset so that the
                     // following save writes a new header.
-                    double[] arr = loadPointsFromDisk(true);
-                    File.Delete(ocfile);
-                    numPointsDisk = 0;
+                    double[] arr;
+                    lock (ocfile)
+                    {
+                        arr = loadPointsFromDisk(true);
+                        File.Delete(ocfile);
+                        numPointsDisk = 0;
+                    }
 
                     n = buildTree(arr);
                 }
@@ -885,7 +889,11 @@ namespace NaviModel.CodeGraveyard
                 }
                 if (shave.Count > 0)
                 {
-                    savePointsToDisk(shave, true, false);
+                    lock (ocfile)
+                    {
+                        savePointsToDisk(shave, true, false);
+                        renderPoints = null;
+                    }
                 }
 
                 ip.tick();
