@@ -156,10 +156,15 @@ namespace NaviModel.CodeGraveyard
                 }
             }
 
-            int[] intr = new int[50000];
+            int maxWatchers = 0;
             foreach (Entity e in entities)
             {
-                // The index is a reference count and has to stay below 50000.
+                maxWatchers = Math.Max(maxWatchers, e.watchers);
+            }
+            int[] intr = new int[maxWatchers + 1];
+            foreach (Entity e in entities)
+            {
+                // The index is a reference count and stays within the array sized from the largest count.
                 intr[e.watchers]++;
             }
 
