@@ -16,8 +16,8 @@ namespace NaviModel.CodeGraveyard
     public class XPAProfiles_import : ETopping
     {
         /// <summary>
-        /// Stays null until Load reads at least one data line, so DrawGL and onCreateTinModel need
-        /// a successful load first.
+        /// Stays null until Load reads at least one data line, so DrawGL and onCreateTinModel do
+        /// nothing while it is null.
         /// </summary>
         private List<EPolyline3D> m_PolyLines = null;
 
@@ -29,6 +29,8 @@ namespace NaviModel.CodeGraveyard
 
         public override void DrawGL(GLParameters Glp)
         {
+            if (m_PolyLines == null)
+                return;
             foreach (EPolyline3D i_Poly in m_PolyLines)
                 i_Poly.DrawGL(Glp);
         }
@@ -66,6 +68,8 @@ namespace NaviModel.CodeGraveyard
 
         protected void onCreateTinModel()
         {
+            if (m_PolyLines == null)
+                return;
             List<Alvetro.Common.MGeometry.EVector3D> i_Points = new List<Alvetro.Common.MGeometry.EVector3D>();
             // All polylines are flattened into one point set, so the TIN joins neighbouring
             // profiles across their gaps.
@@ -123,8 +127,8 @@ namespace NaviModel.CodeGraveyard
                 Alvetro.Common.MGeometry.EVector2D i_OrgPt = new Alvetro.Common.MGeometry.EVector2D(i_ProfileX, i_ProfileY);
 
                 // Fields after the fourth come in (offset, height) pairs; an odd trailing field
-                // makes i + 1 run past the array end.
-                for (int i = 4; i < i_Splits.Length; i+=2)
+                // is ignored.
+                for (int i = 4; i + 1 < i_Splits.Length; i+=2)
                 {
                     double i_X = Convert.ToDouble(i_Splits[i], CultureInfo.InvariantCulture);
                     double i_ProfileZ = Convert.ToDouble(i_Splits[i + 1], CultureInfo.InvariantCulture);
