@@ -30,7 +30,7 @@ namespace NaviModel
         {
             //create output directory if not existing
             string path = Path.GetDirectoryName(fn);
-            if (!Directory.Exists(path))
+            if (!string.IsNullOrEmpty(path) && !Directory.Exists(path))
             {
                 Directory.CreateDirectory(path);
             }

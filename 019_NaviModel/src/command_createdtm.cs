@@ -207,7 +207,7 @@ namespace NaviModel {
             } else {
                 // ensure path
                 string dir = Path.GetDirectoryName(p.dbfile);
-                if (!Directory.Exists(dir)) {
+                if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir)) {
                     Directory.CreateDirectory(dir);
                 }
                 // Cell sizes are stored as whole centimetres. For example, 1.0 m gives 100 and
