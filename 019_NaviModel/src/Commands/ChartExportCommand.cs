@@ -1249,6 +1249,8 @@ namespace NaviModel.Commands
                 m_Survey.GetDTMZ(vDtmPoints, 0, null, xmd.ToString());
                 // Spots with no DTM value come back as int.MinValue and are dropped.
                 vFinal.AddRange(vDtmPoints.Where(k => k.z != int.MinValue));
+                if (vSound != null)
+                    vSound.AddRange(vDtmPoints.Where(k => k.z != int.MinValue));
             }
 
             {
@@ -2862,8 +2864,8 @@ namespace NaviModel.Commands
                 }
 
 
-                double xx = us.GetXYValue(x);
-                double yy = us.GetXYValue(y);
+                double xx = geodesy != null ? x : us.GetXYValue(x);
+                double yy = geodesy != null ? y : us.GetXYValue(y);
                 double zz = us.GetZValue(z);
 
                 sPrintEasting = xx.ToString(deci, CultureInfo.InvariantCulture);
@@ -3041,8 +3043,8 @@ namespace NaviModel.Commands
                         {
                             EVector2D ne = new EVector2D(x, yVec);
                             EVector2D lonLat = geodesy.EN2LonLat_deg(ne);
-                            vv.x = lonLat.x;
-                            vv.y = lonLat.y;
+                            vv.x = lonLat.x * 100.0;
+                            vv.y = lonLat.y * 100.0;
                         }
 
                         //1. Get all extra, from the 1 and 2 beam matching
@@ -3056,7 +3058,7 @@ namespace NaviModel.Commands
                             {
                                 if(fd == null) 
                                 {
-                                    fd = GeDBData(sur?.tree?.db, geodesy, u, v, rpe, vv, m_Settings.bGeographicGrid);
+                                    fd = GeDBData(sur?.tree?.db, geodesy, u, v, rpe, new EVector3D(pos.x, pos.y, (double)m), m_Settings.bGeographicGrid);
                                 }
                                 // A template that needs record data skips cells with no nearby
                                 // record, instead of writing a line with missing values.
