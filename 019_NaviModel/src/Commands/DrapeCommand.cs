@@ -43,7 +43,10 @@ namespace NaviModel.Commands
          // Points are scaled in place, and they are the same objects as in vPolylines, so they
          // must be scaled back at the end.
          foreach (var eVector3D in allPoints)
+         {
             eVector3D.Scale(100.0 * resolution_m);
+            eVector3D.z = DTMHeight.nWaterDepth;
+         }
 
          var nLast = allPoints.Count;
          // Up to 10 passes. After the first pass only DB surveys are queried, each time with a
