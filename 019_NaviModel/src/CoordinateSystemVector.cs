@@ -323,10 +323,12 @@ namespace NaviModel
 
 			ser.SerializeBool(ref publishToLiveData,"PublishPositionToLiveData",false);
 
-			// Only the file name is saved, and on load it is resolved under the ExcavatorParts
+			// The path relative to the ExcavatorParts folder is saved (only the file name for a
+			// model from elsewhere), and on load it is resolved under the ExcavatorParts
 			// folder, so a model from elsewhere would not be found after reload.
 			string name=_3dModel?.m_sFile;
-			if (ser.IsSaving() && name!=null) name=Path.GetFileName(name);
+			string partsFolder=Path.Combine(EUtil.GetProgramDataFolder(),"ExcavatorParts")+"\\";
+			if (ser.IsSaving() && name!=null) name=name.StartsWith(partsFolder,StringComparison.OrdinalIgnoreCase)?name.Substring(partsFolder.Length):Path.GetFileName(name);
 			ser.SerializeString(ref name,"Model3D",null);
 			if (ser.IsLoading() && name!=null)
 			{
