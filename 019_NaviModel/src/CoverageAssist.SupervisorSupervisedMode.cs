@@ -33,7 +33,9 @@ namespace NaviModel
           TurnRadius_m = s.TurnRadius_m,
           smoothSettings = sls2,
           suggestedLinesSettings = sls,
-          SamplingDetail = (Edges.SamplingDetail)s.SamplingDetail
+          SamplingDetail = (Edges.SamplingDetail)s.SamplingDetail,
+          ExclusionZoneStrategy = (ExclusionZoneStrategy)s.ExclusionZoneStrategy,
+          ExclusionZoneOffset_m = s.ExclusionZoneOffset
         };
         AutoForm form = new AutoForm(cas, "Coverage Assist [Supervisor]", 400);
         if (form.ShowDialog(GlobalSingleton.MF))
@@ -48,8 +50,8 @@ namespace NaviModel
           s.ZOffset_m = sls.sonarz_cm;
           s.K1_smooth = sls2.strength;
 
-          // The dialog fields for strategy and offset are not filled from s, so OK writes their
-          // defaults back.
+          // The dialog fields for strategy and offset are filled from s, so OK writes back the
+          // edited values.
           s.ExclusionZoneStrategy = (int)cas.ExclusionZoneStrategy;
           s.ExclusionZoneOffset = cas.ExclusionZoneOffset_m;
         }
