@@ -101,7 +101,7 @@ namespace NaviModel
       {
         var noGoZones = ExclusionZone.GetAllNoGoZonesInProject();
         exclusionZonePolys = noGoZones?.Select(o => {
-          var coordsEnlargedWithSafetyBuffer = o.GetHostBoundaryPolygon_cm()?.GetEnlargedPolygon(_offsetFromExclusionZones_m);
+          var coordsEnlargedWithSafetyBuffer = o.GetHostBoundaryPolygon_cm()?.GetEnlargedPolygon(_offsetFromExclusionZones_m * 100);
           if (coordsEnlargedWithSafetyBuffer != null)
           {
             return new EPolygon2D(coordsEnlargedWithSafetyBuffer);
