@@ -52,6 +52,7 @@ namespace NaviModel
         public EVector3D m_cameraPosition = new EVector3D();
         public EVector3D m_cameraLastPosition = new EVector3D();
         private bool running = false;
+        private volatile bool m_rebuildPending = false;
 
         /// <summary>
         /// Nested list containing the points used for fitting the polynomial
@@ -206,8 +207,9 @@ namespace NaviModel
             dc.add(PolymonialDegree);
             // Any change of a parameter or the camera queues a rebuild. DrawGL refreshes
             // m_cameraPosition, so moving the camera moves the 100 m preview window.
-            if (dc.isDirty())
+            if (dc.isDirty() || (m_rebuildPending && (DateTime.Now - m_LastCalcTime).TotalSeconds >= 2))
             {
+                m_rebuildPending = false;
                 GlobalSingleton.CmdManager.Add("", prepareOverlay, null, true);
             }
         }
@@ -219,7 +221,10 @@ namespace NaviModel
             TimeSpan timeSinceLastUpdate = DateTime.Now - m_LastCalcTime;
 
             if (timeSinceLastUpdate.TotalSeconds < 2)
+            {
+                m_rebuildPending = true;
                 return;
+            }
 
             m_LastCalcTime = DateTime.Now;
 
