@@ -142,7 +142,7 @@ namespace NaviModel {
         }
 
         bool wait() {
-            if (prepare == null) return true;
+            if (prepare == null) return ready != null;
             // Waits up to about 10 seconds for a pending calculation. If no slider was ever moved,
             // the last ready result is used.
             for(int i=0;i<10;i++) {
@@ -165,7 +165,7 @@ namespace NaviModel {
                 EMessageBox.ShowError("Not ready", "Offset track");
                 return;
             }
-            // ready can be null if no calculation has completed yet.
+            // ready is set here, since wait() fails until a calculation has completed.
             EPolyline3D newline = ready.newlineq;
             List<TrackRecord> newRecords = new List<TrackRecord>();
 
