@@ -1405,10 +1405,12 @@ namespace NaviModel.CrossProfileAnalyzers
             List<EVector3D> pointTakenRightans_v3d_proj = new List<EVector3D>();
             List<EVector3D> pointTakenInLeftansInner_v3d_proj = new List<EVector3D>();
             List<EVector3D> pointTakenRightansInner_v3d_proj = new List<EVector3D>();
+            var savedLeftInnerMarkerDistance = crossBeamCalculationSetup.PipeLeftInnerMarkerDistance;
+            var savedRightInnerMarkerDistance = crossBeamCalculationSetup.PipeRightInnerMarkerDistance;
             if (crossBeamCalculationSetup.TrenchCenterType == CrossBeamCalculationSetup.TrenchFind.UsePolynomial)
             {
-                // In polynomial mode the inner marker distances are set to zero. This changes the
-                // shared setup object, so later profiles also see zero.
+                // In polynomial mode the inner marker distances are set to zero. The original
+                // values are restored once the bottom marker distances are computed.
                 crossBeamCalculationSetup.PipeLeftInnerMarkerDistance = 0;
                 crossBeamCalculationSetup.PipeRightInnerMarkerDistance = 0;
             }
@@ -1492,6 +1494,8 @@ namespace NaviModel.CrossProfileAnalyzers
                     * crossBeamCalculationSetup.PipeRadiusFromProject;
             double innerLeftPer = (crossBeamCalculationSetup.PipeRightInnerMarkerDistance)
                     * crossBeamCalculationSetup.PipeRadiusFromProject;
+            crossBeamCalculationSetup.PipeLeftInnerMarkerDistance = savedLeftInnerMarkerDistance;
+            crossBeamCalculationSetup.PipeRightInnerMarkerDistance = savedRightInnerMarkerDistance;
 
             EVector3D expectedInnerMarkerRightPos = closestPoint + ortogonalVector * innerRightPer * 100;
             EVector3D expectedInnerMarkerLeftPos = closestPoint + ortogonalVector * innerLeftPer * 100;
@@ -2029,9 +2033,8 @@ namespace NaviModel.CrossProfileAnalyzers
 
 
             #region CenterOfSelectedPipePoints
-            // This index is the window length, not its midpoint. It equals the centre only when
-            // startIndex is zero.
-            CrossBeamInfo.CenterOfSelectedPipePoints = CrossBeamData[endIndex - startIndex];
+            // This index is the midpoint of the selected window.
+            CrossBeamInfo.CenterOfSelectedPipePoints = CrossBeamData[(startIndex + endIndex) / 2];
             #endregion //CenterOfSelectedPipePoints
 
             #region FindOuterMarkers
