@@ -703,11 +703,13 @@ namespace NaviModel.CrossProfileAnalyzers
                                     dir2.normalize(1000);
                                     linePoints.Insert(0, linePoints[0] + dir2);
                                 }
-                                // Needs at least two points, or the index Count - 2 is out of
-                                // range.
-                                EVector3D dir = linePoints.Last() - linePoints[linePoints.Count - 2];
-                                dir.normalize(1000);
-                                linePoints.Add(linePoints.Last() + dir);
+                                // The end is extended only when there are at least two points.
+                                if (linePoints.Count >= 2)
+                                {
+                                    EVector3D dir = linePoints.Last() - linePoints[linePoints.Count - 2];
+                                    dir.normalize(1000);
+                                    linePoints.Add(linePoints.Last() + dir);
+                                }
 
                                 double dia = oPointsInList2[i].m_diameter;
                                 string oldName = oPointsInList2[i].EModel.Name;
@@ -715,10 +717,10 @@ namespace NaviModel.CrossProfileAnalyzers
                                 // The tree item is swapped for the extended line while the pipe
                                 // aligns, then swapped back to a fresh line with the original
                                 // points and name.
-                                oldParent.RemoveChild(oPointsInList2[i]);
+                                GlobalSingleton.MF_Invoke(() => oldParent.RemoveChild(oPointsInList2[i]));
 
                                 var e_line = new EDigitizedLine(linePoints, dia) { m_type = EDigitizedLine.Types.Pipe };
-                                oldParent.AddChild(e_line);
+                                GlobalSingleton.MF_Invoke(() => oldParent.AddChild(e_line));
                                 GlobalSingleton.MF_Invoke(() => oldParent.Refresh());
 
                                 CreatedPipe.AlignToObservations(CreatedPipe.minKP, CreatedPipe.maxKP, true);
@@ -733,11 +735,11 @@ namespace NaviModel.CrossProfileAnalyzers
                                     }
                                     GlobalSingleton.MF_Invoke(() => { addPipeToPipesManager(CreatedPipe); });
                                 });
-                                oldParent.RemoveChild(e_line);
+                                GlobalSingleton.MF_Invoke(() => oldParent.RemoveChild(e_line));
 
                                 var ResultingLine = new EDigitizedLine(originalpoints, dia) { m_type = EDigitizedLine.Types.Pipe };
                                 ResultingLine.EModel.Name = oldName;
-                                oldParent.AddChild(ResultingLine);
+                                GlobalSingleton.MF_Invoke(() => oldParent.AddChild(ResultingLine));
                                 GlobalSingleton.MF_Invoke(() => oldParent.Refresh());
                             }
                         }
@@ -1092,15 +1094,16 @@ namespace NaviModel.CrossProfileAnalyzers
                         int count = profileSet.Count();
                         foreach (var profile in profiles)
                         {
-                            // This reads the last element of a new, empty collection before
-                            // anything is added, so it throws unless the constructor fills the
-                            // collection.
-                            var tmp = CrossBeamAnalysis.CrossBeamDataCollection[CrossBeamAnalysis.CrossBeamDataCollection.Count - 1];
-                            tmp.ProfileCenterPointInCm = profile.GetProfileCenterPoint_cm();
-                            if (tmp.ProfileCenterPointInCm != null)
+                            // The centre point is read from the profile and stored on the row
+                            // that AddCrossBeam adds.
+                            var centerPoint = profile.GetProfileCenterPoint_cm();
+                            if (centerPoint != null)
                             {
                                 EPlane p = profile.GetProfileCenterPlane_cm();
                                 CrossBeamAnalysis.AddCrossBeam(profile.GetSimpleProfilePoints_cm().ToList(), p, CalculationSetup, null, null);
+                                var tmp = CrossBeamAnalysis.CrossBeamDataCollection[CrossBeamAnalysis.CrossBeamDataCollection.Count - 1];
+                                tmp.ProfileCenterPointInCm = centerPoint;
+                                CrossBeamAnalysis.CrossBeamDataCollection[CrossBeamAnalysis.CrossBeamDataCollection.Count - 1] = tmp;
                                 AddStatistic(profile.GetProfileCenterPoint_cm(), CrossBeamAnalysis.CrossBeamDataCollection[CrossBeamAnalysis.CrossBeamDataCollection.Count - 1].Rsq, ProfileAnalyzer.StatisticType.RSquare);
                             }
                             double prog = (counter * 1.0) / (count);
@@ -1118,17 +1121,23 @@ namespace NaviModel.CrossProfileAnalyzers
                         int counter = 0;
                         int count = profileCount;
                         // AddCrossBeam, AddStatistic, counter++ and the "last element" read all
-                        // run at the same time across threads with no lock. The result order is
+                        // run under one lock across threads. The result order is
                         // not the profile order, and PresentResults re-sorts by KP.
+                        object resultLock = new object();
                         Parallel.ForEach(profiles, profile =>
                         {
-                            CrossBeamResults.AddCrossBeam(profile.GetSimpleProfilePoints_cm().ToList(), profile.GetProfileCenterPlane_cm(),
-                                CalculationSetup, null, null);
-                            AddStatistic(profile.GetProfileCenterPoint_cm(), CrossBeamResults.CrossBeamDataCollection[CrossBeamResults.CrossBeamDataCollection.Count - 1].Rsq, ProfileAnalyzer.StatisticType.RSquare);
+                            var profilePoints = profile.GetSimpleProfilePoints_cm().ToList();
+                            var profilePlane = profile.GetProfileCenterPlane_cm();
+                            lock (resultLock)
+                            {
+                                CrossBeamResults.AddCrossBeam(profilePoints, profilePlane,
+                                    CalculationSetup, null, null);
+                                AddStatistic(profile.GetProfileCenterPoint_cm(), CrossBeamResults.CrossBeamDataCollection[CrossBeamResults.CrossBeamDataCollection.Count - 1].Rsq, ProfileAnalyzer.StatisticType.RSquare);
 
-                            double prog = (counter * 1.0) / (count);
-                            progress(prog, " Calculating Polynomials (" + counter + "/" + count + ")");
-                            counter++;
+                                double prog = (counter * 1.0) / (count);
+                                progress(prog, " Calculating Polynomials (" + counter + "/" + count + ")");
+                                counter++;
+                            }
                         });
 
                         CalculationResult.CrossBeamDataCollection = CrossBeamResults.CrossBeamDataCollection;
@@ -1342,13 +1351,15 @@ namespace NaviModel.CrossProfileAnalyzers
                                     if (Math.Abs(len1) > 1000 || Math.Abs(len2) > 1000 || Math.Abs(len3) > 10000)
                                         continue;
 
-                                    if (Math.Abs(pos - prevDist) > 1000 * 100)
+                                    if (prevDist != 0 && Math.Abs(pos - prevDist) > 1000 * 100)
                                         continue;
+                                    prevDist = pos;
                                 }
                                 else
                                 {
                                     // Reference length of the right bottom marker's position
-                                    // vector, taken from row 0 only when row 0 is valid.
+                                    // vector, taken from row 0 when row 0 is valid and updated
+                                    // by each later kept row.
                                     prevDist = CrossBeamAnalysis.CrossBeamDataCollection[i].TrenchRightBottomMarker
                                         .DataPosition.len();
                                 }
