@@ -51,8 +51,8 @@ namespace NaviModel.CrossProfileAnalyzers
                 v.Label("No linked events types found, event types should be linked for using this functionality");
             }
             v.Combo($"Only search for {_searchFor} in: ", ref index, new List<string> { _inEventRange, _outsideEventRange }, true);
-            // Only the event combo for the active mode is shown, although both fields are kept and
-            // both are passed to the filter.
+            // Only the event combo for the active mode is shown, although both fields are kept; only
+            // the active one is passed to the filter.
             if (index == 0)
             {
                 v.Combo(_inEventRange, ref _inRangeEvent, _eventTypes, null, false, null, true, true);
@@ -66,8 +66,8 @@ namespace NaviModel.CrossProfileAnalyzers
 
         public ProfileSet FilterPointsBasedOnEvents(ProfileSet set)
         {
-            // Both selections are passed, and the filter applies each one that is not null.
-            return new GetFilteredProfileSet(set, _inRangeEvent, _outSideRangeEvent);
+            // Only the selection for the active mode is passed, and the filter applies it if it is not null.
+            return new GetFilteredProfileSet(set, index == 0 ? _inRangeEvent : null, index == 1 ? _outSideRangeEvent : null);
         }
 
         /// <summary>
@@ -84,8 +84,8 @@ namespace NaviModel.CrossProfileAnalyzers
             {
                 _orginalSet = input;
 
-                // One list is shared by both branches, so when both types are given, the outside
-                // ranges also include the events added for the inside type.
+                // One list is shared by both branches, and it is cleared before the outside type's
+                // events are read.
                 List<Event.Event> events = new List<Event.Event>();
                 if(inEventArea != null)
                 {
@@ -105,6 +105,7 @@ namespace NaviModel.CrossProfileAnalyzers
                 }
                 if (outsideEventArea != null)
                 {
+                    events.Clear();
                     GlobalSingleton.MF_Invoke(delegate ()
                     {
                         events.AddRange(outsideEventArea.m_Children.OfType<Event.Event>());
