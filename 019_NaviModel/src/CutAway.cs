@@ -143,10 +143,10 @@ namespace NaviModel
             foreach (var t in cells)
             {
                 Geometry.unpack(t, out int cx, out int cy);
-                // Cell indices are scaled by 10 to get a corner position in cm, which assumes a
-                // cell size of 10 cm. Only the lower-left corner of each cell is mapped to a tile.
-                cx *= 10;
-                cy *= 10;
+                // Cell indices are scaled by the cell size to get a corner position in cm.
+                // Only the lower-left corner of each cell is mapped to a tile.
+                cx *= _cellsize;
+                cy *= _cellsize;
                 cornersCM.Add(new EVector3D(cx, cy, 0));
             }
 
