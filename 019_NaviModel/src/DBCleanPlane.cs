@@ -210,6 +210,8 @@ namespace NaviModel
 			{
 				// When memory runs out, points can be set while the other arrays are left null.
 				EMessageBox.Show("This cleaning operation is about to run out of memory.\nOperation Aborted...");
+				displayPlane = null;
+				ts = null;
 				return;
 			}
 			GlobalSingleton.LogMessage("Cleaning " + points.Count + " points..");
