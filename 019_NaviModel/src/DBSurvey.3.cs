@@ -696,8 +696,13 @@ namespace NaviModel
         {
             disps = GeometryMapDisplayer.getDisplayers(tree.db);
             ENMDBSurveyViewSettings dsvs = getViewSettings(GlobalSingleton.glp) as ENMDBSurveyViewSettings;
-            // This assumes mapfn is a stock surface. getInfo returning null here would throw.
-            if (StockSurface.getInfo(mapfn).isgeometry)
+            // A map that is not a stock surface is chosen as the displayed surface by its map name.
+            var info = StockSurface.getInfo(mapfn);
+            if (info == null)
+            {
+                dsvs.EModel.surface = GeometryModes.MapName_2_UserName(mapfn);
+            }
+            else if (info.isgeometry)
             {
                 dsvs.EModel.surface = StockSurface.getHumaReadableSurfaceName(mapfn);
             }
