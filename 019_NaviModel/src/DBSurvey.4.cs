@@ -88,6 +88,7 @@ namespace NaviModel
                         break;
                     case 1:
                         getEquation.surfaceName = EUtil.GetUserString("Please pick new surface name", "Stock Surface Name already exists", getEquation.surfaceName);
+                        if (string.IsNullOrWhiteSpace(getEquation.surfaceName) || ss.ContainsKey(getEquation.surfaceName)) return;
                         ss.Add(getEquation.surfaceName, getEquation.Equation);
                         SurfaceBuilding.WriteEquationSettings(equation, getEquation.surfaceName);
                         break;
