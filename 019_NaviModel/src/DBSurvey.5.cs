@@ -871,8 +871,7 @@ namespace NaviModel
                 }
                 else if (param[0] == "autoclean")
                 {
-                    // After printing help, execution continues, and the cleaner still runs with
-                    // its default settings.
+                    // After printing help, the command returns without running the cleaner.
                     if (param.Length == 2 && param[1] == "help")
                     {
                         GlobalSingleton.LogMessage("Auto Cleaner usage:");
@@ -886,6 +885,7 @@ namespace NaviModel
                         GlobalSingleton.LogMessage("If a group of points is large enough, then they are not removed,");
                         GlobalSingleton.LogMessage("nomatter how far from the surface they are");
                         GlobalSingleton.LogMessage("default:   dbsur autoclean 5 50 10 20");
+                        return true;
                     }
                     DBSurveyAutoCleaner cleaner = new DBSurveyAutoCleaner(tree);
                     // Fewer than four arguments leave the cleaner's own settings in place. A value
