@@ -430,9 +430,9 @@ namespace NaviModel
             mb += "Total number of points: " + Alvetro.Utils.EUtil.Format(totals.total) + "\n";
             mb += "\n";
             // The percentages are integer divisions, so they are truncated and need not add up to
-            // 100. For example, 3 accepted out of 7 shows 42 %. A total of zero would throw here.
-            mb += "Accepted: " + EUtil.Format((long)totals.accepted) + " (" + (100L * totals.accepted / totals.total) + " %)\n";
-            mb += "Rejected: " + EUtil.Format((long)totals.rejected) + " (" + (100L * totals.rejected / totals.total) + " %)\n";
+            // 100. For example, 3 accepted out of 7 shows 42 %. A total of zero shows 0 %.
+            mb += "Accepted: " + EUtil.Format((long)totals.accepted) + " (" + (totals.total == 0 ? 0 : 100L * totals.accepted / totals.total) + " %)\n";
+            mb += "Rejected: " + EUtil.Format((long)totals.rejected) + " (" + (totals.total == 0 ? 0 : 100L * totals.rejected / totals.total) + " %)\n";
             mb += "\n";
             mb += "Details in log window";
             // Index 0 is OK, which closes the box. Index 1 opens the table window.
