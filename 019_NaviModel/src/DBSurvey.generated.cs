@@ -107,14 +107,14 @@ namespace NaviModel
       return null;
     }
     /// <summary>
-    /// This always returns true, even when the DB failed to open. In that case tree is left null.
+    /// Returns false when the DB failed to open. In that case tree is left null.
     /// </summary>
     private bool Load(string sFile)
     {
       var db = opendb(ref sFile);
       SetDB(db);
 
-      return true;
+      return tree != null;
     }
     public void SetDB(Alvetro.Common.DTM.NaviModelBaseDB db)
     {
@@ -144,7 +144,7 @@ namespace NaviModel
       DBSurvey s = new DBSurvey();
       if (s.Load(sFile) == true)
       {
-        s.addToRecent(sFile);
+        s.addToRecent(s.m_sRepositoryPath);
         return s;
       }
       return null;
