@@ -72,9 +72,11 @@ namespace NaviModel
                 }
                 if (ok)
                 {
-                    // The depth parse result is not checked, so a row with a bad depth is still
-                    // imported.
-                    t.ParseDoubleWithZUnit(ss, t.m_sD, out depth);
+                    // A row whose depth does not parse is skipped.
+                    if (!t.ParseDoubleWithZUnit(ss, t.m_sD, out depth))
+                    {
+                        continue;
+                    }
                     // When backscatter does not parse, float.MaxValue is passed on as the
                     // intensity.
                     var backScatter = t.ParseDouble(ss, t.m_sI, out var v, 1E300);
