@@ -61,6 +61,16 @@ namespace NaviModel.DDS.Forms
             gsInstance.Start();
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                gsInstance?.Dispose();
+                gsInstance = null;
+            }
+            base.Dispose(disposing);
+        }
+
         private void InitializeComponent()
         {
             this.DoubleBuffered = true;
