@@ -19,6 +19,7 @@ namespace NaviModel.DDS.Subscribers
         private readonly ConcurrentQueue<T> _dataMessages;
         private Thread _dataProcessingThread;
         private bool _isProcessingDDSMessages;
+        private bool _isDisposed;
 
         public ThreadHandledSubscriber(IDDSNode node, EQosSettings qos, string topicName) : base(node, qos, topicName)
         {
@@ -42,7 +43,7 @@ namespace NaviModel.DDS.Subscribers
 
         private void InitializeThread()
         {
-            if (_isProcessingDDSMessages)
+            if (_isProcessingDDSMessages || _isDisposed)
                 return;
             
             _isProcessingDDSMessages = true;
@@ -93,6 +94,7 @@ namespace NaviModel.DDS.Subscribers
         {
             // Clearing the flag makes the loop exit after its current pass; the thread is not
             // joined.
+            _isDisposed = true;
             _dataProcessingThread = null;
             _isProcessingDDSMessages = false;
             base.Dispose();
