@@ -3,7 +3,7 @@ using System;
 namespace NaviModel.DTM.Exporters
 {
     /// <summary>
-    /// Generic arithmetic helpers; the casts throw InvalidCastException unless T is exactly int,
+    /// Generic arithmetic helpers; the no-data cast throws InvalidCastException unless T is exactly int,
     /// because a boxed int unboxes only to int.
     /// </summary>
     public class BlockMergerHelper
@@ -15,12 +15,12 @@ namespace NaviModel.DTM.Exporters
 
         public static T GetMinValue<T>()
         {
-            return (T)(object)Int32.MinValue;
+            return (T)typeof(T).GetField("MinValue").GetValue(null);
         }
 
         public static T GetMaxValue<T>()
         {
-            return (T)(object)Int32.MaxValue;
+            return (T)typeof(T).GetField("MaxValue").GetValue(null);
         }
 
         public static T Max<T>(T x, T y) where T : IComparable<T>
