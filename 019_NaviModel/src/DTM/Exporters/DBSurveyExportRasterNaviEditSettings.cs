@@ -59,10 +59,19 @@ namespace NaviModel.DTM.Exporters
 
         public DBSurveyExportRasterNaviEditSettings(List<DBSurvey> surveyList, SimpleGeodesy geodesy, bool gapfilling, double nodatavalue, string format, string compression, bool tiled, string surfaceNameID, double surfaceScaleFactor, int headSelection, string exportFileName) : base(surveyList, geodesy, gapfilling, nodatavalue, format, compression, tiled, surfaceNameID, surfaceScaleFactor, exportFileName)
         {
-            _surfaceMapDictionary = InitializeMapSurfaceDictionary(true, out _dataBoundingbox);
+            _surfaceMapDictionary = InitializeMapSurfaceDictionary(false, out _dataBoundingbox);
             // The identifier and head come from the caller. This throws if no map matches, so
             // construction fails instead of producing an empty export.
             SelectNaviEditMapsFromIdentifyer(surfaceNameID, headSelection);
+            // The surface type follows the first selected map, and the map list is then narrowed to that type.
+            foreach (NaviEditSurfaceTypes surfaceType in _neSurfaceTypeDictionary.Keys)
+            {
+                if (IsNaviEditMapType(_selectedSurfaceMapDictionary.First().Value, surfaceType) == true)
+                {
+                    _surfaceType = surfaceType;
+                }
+            }
+            _surfaceMapDictionary = InitializeMapSurfaceDictionary(true, out _dataBoundingbox);
         }
 
         /// <summary>
@@ -115,9 +124,9 @@ namespace NaviModel.DTM.Exporters
                         if (addNaviEditMaps == false || DBSurveyExportRasterNaviEditSettings.IsNaviEditMapType(curSurface, this._surfaceType) == true)
                         {
                             int iFileID = surveyDB.getFileID(curSurface, false);
-                            // Dictionary.Add throws on a duplicate file ID. This happens if two
-                            // surveys report the same ID, or the same surface appears twice.
-                            surfaceMapDictionary.Add(iFileID, curSurface);
+                            // Surveys sharing one database list the same surfaces, so a file ID
+                            // already present is simply kept once.
+                            surfaceMapDictionary[iFileID] = curSurface;
                         }
                     }
                     // The box grows for every survey that has a database, even when none of its
