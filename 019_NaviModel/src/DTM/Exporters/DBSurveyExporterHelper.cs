@@ -66,7 +66,7 @@ namespace NaviModel.DTM.Exporters
 			if (useGrid)
 			{
 				adfGeoTransform[0] -= cellSizeX * 0.5; 
-				adfGeoTransform[3] -= cellSizeY * 0.5;
+				adfGeoTransform[3] += cellSizeY * 0.5;
 			}
 
 			return adfGeoTransform;
