@@ -119,9 +119,9 @@ namespace NaviModel.DTM.Exporters
 						if (addNaviEditMaps || !mapFileName.StartsWith("naviedit://") || mapFileName.EndsWith(".map"))
 						{
 							int mapFileNameID = db.getFileID(mapFileName, false);
-							// Dictionary.Add throws if two surfaces resolve to the same file ID,
-							// so IDs must be unique across all surveys read here.
-							surfaceFileNameDictionary.Add(mapFileNameID, mapFileName);
+							// Surveys sharing one database list the same surfaces, so a file ID
+							// already present is simply kept once.
+							surfaceFileNameDictionary[mapFileNameID] = mapFileName;
 						}
 					}
 					// Only surveys with a reachable database widen the box, so bb can stay empty
