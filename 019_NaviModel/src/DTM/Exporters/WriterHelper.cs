@@ -175,14 +175,18 @@ namespace NaviModel.DTM.Exporters
                 topLeftY_m = topLeftY_m + 0.5 * cellSize_m;
             topLeftX_m = Math.Round(topLeftX_m, DECIMALS);
             topLeftY_m = Math.Round(topLeftY_m, DECIMALS);
-            // Size comes from the unsnapped union box, so snapping the origin can leave the far
-            // edge up to one cell short.
-            double width_m = commonBB.dx * DBSurveyExporterHelper.CM2M;
+            // Width and height run from the snapped origin to the far edges of the union box, so
+            // the raster reaches xmax and ymin.
+            double width_m = firstRun
+                ? commonBB.xmax * DBSurveyExporterHelper.CM2M - xMinStart_m
+                : commonBB.dx * DBSurveyExporterHelper.CM2M;
             double remainder = width_m % cellSize_m;
             if (remainder > 0)
                 width_m += (cellSize_m - remainder);
 
-            double height_m = commonBB.dy * DBSurveyExporterHelper.CM2M;
+            double height_m = firstRun
+                ? yMaxStart_m - commonBB.ymin * DBSurveyExporterHelper.CM2M
+                : commonBB.dy * DBSurveyExporterHelper.CM2M;
             remainder = height_m % cellSize_m;
             if (remainder > 0)
                 height_m += (cellSize_m - remainder);
