@@ -56,6 +56,7 @@ namespace NaviModel.DTM
                 }
             }
             List<EVector3D> fillInPoints = new List<EVector3D>();
+            if (seeds.Count == 0) return fillInPoints;
             // Fill points sit at cell centres, half a cell off the seed nodes.
             double xcell = minx_cm + cellsize_cm * 0.5;
             double ycell = miny_cm + cellsize_cm * 0.5;
