@@ -21,7 +21,9 @@ namespace NaviModel {
         {
             List<EVector3D> line = new List<EVector3D>();
             line.Add(new EVector3D(e, n, 0));
-            line = getPointsAlongLine(line, pixelSize_cm, sur, sur.GetSurface());
+            // A second vertex one pixel away makes the two stations carry the requested pixel size.
+            line.Add(new EVector3D(e + pixelSize_cm, n, 0));
+            line = getPointsAlongLine(line, 2, sur, sur.GetSurface());
             if (line.Count > 0)
                 return line[0].z;
             else
