@@ -15,11 +15,16 @@ namespace NaviModel.Dashboard
     /// </summary>
     class InfluxDBTest
     {
+        private static int s_started;
+
         public static void s_onTestInfluxDB(ENMSelectable.logWindowParams parameters)
         {
+            if (System.Threading.Interlocked.Exchange(ref s_started, 1) == 1)
+                return;
             // The loop never ends, so this runs on its own thread to keep the caller free.
             System.Threading.Thread th = new System.Threading.Thread(() => run());
             th.Name = "TQX_SerialReader";
+            th.IsBackground = true;
             th.Start();
         }
 
@@ -27,7 +32,14 @@ namespace NaviModel.Dashboard
         {
             while (true)
             {
-                send();
+                try
+                {
+                    send();
+                }
+                catch (Exception e)
+                {
+                    GlobalSingleton.LogMessage(e.Message);
+                }
                 System.Threading.Thread.Sleep(1000);
             }
         }
@@ -69,7 +81,7 @@ namespace NaviModel.Dashboard
 
             // Get the Response
             WebResponse myResp = myReq.GetResponse();
-            // Any error response throws here and ends the sending thread.
+            // Any error response throws here; the loop logs it and tries again next second.
             Console.WriteLine(((HttpWebResponse)myResp).StatusDescription);
 
 
