@@ -28,7 +28,7 @@ namespace NaviModel.Dashboard
             double infi = 99999999999e1;
             // An open bound ".." becomes a huge number; on a left (even index) position it is
             // negated so the range is open below.
-            s = s.Replace("..", infi.ToString());
+            s = s.Replace("..", " " + infi.ToString() + " ");
             var sb = new StringBuilder();
             foreach(var v in s)
             {
