@@ -161,6 +161,8 @@ namespace NaviModel.Dashboard
 					}
 					catch (Exception q)
 					{
+						// Closing a port whose device is gone can throw as well; the port is dropped either way.
+						try { sport?.Close(); } catch (Exception) { }
 						status = q.Message;
 						Thread.Sleep(2000);
 						waitToRetry();
