@@ -446,7 +446,7 @@ namespace NaviModel.DataExportFormats
         /// <summary>
         /// Writes one line per removed row, built by joining that row's removed entries from every
         /// column. Only the first column's count is checked, so every column is assumed to have the
-        /// same number of removed entries.
+        /// same number of removed entries. A column with fewer entries adds nothing to the later lines.
         /// </summary>
         private void WriteRemovedData(List<List<string>> allRemovedData)
         {
@@ -477,7 +477,10 @@ namespace NaviModel.DataExportFormats
                         {
                             List<string> certainList = allRemovedData[j];
                             // Plain concatenation with no separator between the column values.
-                            mergedData += certainList[i];
+                            if (i < certainList.Count)
+                            {
+                                mergedData += certainList[i];
+                            }
                         }
                         fileWriter.WriteOneLineWithTheseElements(mergedData);
                     }
@@ -487,7 +490,8 @@ namespace NaviModel.DataExportFormats
 
         /// <summary>
         /// A date must split on '.' into three parts, as in "31.12.2020". A time must be exactly 9
-        /// characters, HHMMSSfff, as in "123045500" for 12:30:45.500. A bad shape returns null, and
+        /// characters, HHMMSS.ss as in "123045.50" or HHMMSSfff as in "123045500", both for
+        /// 12:30:45.500. A bad shape returns null, and
         /// failed number parses become 0. A zero day, month or year makes the DateTime constructor
         /// throw. The times list must be at least as long as the dates list.
         /// </summary>
@@ -521,7 +525,15 @@ namespace NaviModel.DataExportFormats
                 int.TryParse((times[i][0].ToString() + times[i][1].ToString()), out hour);
                 int.TryParse((times[i][2].ToString() + times[i][3].ToString()), out min);
                 int.TryParse((times[i][4].ToString() + times[i][5].ToString()), out sec);
-                int.TryParse((times[i][6].ToString() + times[i][7].ToString() + times[i][8].ToString()), out milSec);
+                if (times[i][6] == '.')
+                {
+                    int.TryParse((times[i][7].ToString() + times[i][8].ToString()), out milSec);
+                    milSec *= 10;
+                }
+                else
+                {
+                    int.TryParse((times[i][6].ToString() + times[i][7].ToString() + times[i][8].ToString()), out milSec);
+                }
 
                 var dateTime = new DateTime(year, month, day, hour, min, sec, milSec);
 
@@ -793,7 +805,7 @@ namespace NaviModel.DataExportFormats
         {
             foreach (var series in imageSeries)
             {
-                totalAmountOfImages += series.Textures.Count;
+                totalAmountOfImages += series.Textures?.Count ?? 0;
             }
         }
 
