@@ -623,10 +623,10 @@ namespace NaviModel
                     var desc = names[i].Substring(0, a).Trim();
 
                     string an = null;
-                    // The last entry is tied to PointEdit3D.exe and is skipped when that program
-                    // is not installed. The other entries pass null as the program. This depends
-                    // on the order of getFileAssociationNames.
-                    if (i == names.Count - 1)
+                    // The "Point Editor" entry is tied to PointEdit3D.exe and is skipped when that
+                    // program is not installed. The other entries pass null as the program. This
+                    // depends on the description used in getFileAssociationNames.
+                    if (desc == "Point Editor")
                     {
                         an = EUtil.GetInstallFolder() + "\\PointEdit3D\\PointEdit3D.exe";
                         if (File.Exists(an) == false)
