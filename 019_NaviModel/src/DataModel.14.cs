@@ -596,7 +596,12 @@ namespace NaviModel
                 var client = new HttpClient();
                 // The address is forced to http even when the stored IP carries a tcp prefix. The
                 // 5 s timeout caps how long StartConfig or StopConfig can block.
-                client.BaseAddress = new Uri(("http://"+cs.RemoteIP + ":" + cs.Port ).Replace("tcp", "http"));
+                string address = cs.RemoteIP.Replace("tcp://", "http://");
+                if (!address.Contains("://"))
+                {
+                    address = "http://" + address;
+                }
+                client.BaseAddress = new Uri(address + ":" + cs.Port);
                 client.Timeout = TimeSpan.FromSeconds(5);
                 if (cs.StartStop == Constants.StartStopType.START)
                 {
