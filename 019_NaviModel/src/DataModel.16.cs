@@ -226,13 +226,13 @@ namespace NaviModel {
             Directory.CreateDirectory(outdir);
             // -r sets the output frame rate from the user value. %5d numbers the frames with five
             // zero-padded digits, so they sort in time order by name.
-            var cmd = $"-i \"{fn}\" -r {fps} -f image2 \"{outdir}\\thumb-%5d.jpg\"";
+            var cmd = $"-i \"{fn}\" -r {fps.ToString(System.Globalization.CultureInfo.InvariantCulture)} -f image2 \"{outdir}\\thumb-%5d.jpg\"";
 
             var ffmpegexe = "C:\\source\\NM\\bin_Debug\\ffmpeg.exe";
             EProcess p = new EProcess();
             p.StartInfo.UseShellExecute = false;
-            p.StartInfo.RedirectStandardOutput = true;
-            p.StartInfo.RedirectStandardError = true;
+            p.StartInfo.RedirectStandardOutput = false;
+            p.StartInfo.RedirectStandardError = false;
             p.StartInfo.CreateNoWindow = true;
             p.StartInfo.FileName = ffmpegexe;
             p.StartInfo.Arguments = cmd;
