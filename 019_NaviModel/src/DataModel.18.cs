@@ -173,18 +173,22 @@ namespace NaviModel
       List<List<string>> resultList = new List<List<string>>();
 
 
-      // The loop runs over all six section lists, including the sixth that is never filled, so its
-      // first scan fails on index 0. polyFitList has only five entries, so index 5 would also be
-      // out of range.
+      // The loop runs over all six section lists, including the sixth that is never filled, and
+      // skips empty scans. polyFitList has only five entries, so the sixth section never reaches
+      // it.
       for (int i = 0; i < noisyPoints.Count; i++)
       {
         StreamWriter polyfit = new StreamWriter(@"C:\testdata\SeaBedSurfacePolyFit" + i + ".xyz");
         int sec = 100;
         for (int j = 0; j < noisyPoints[i].Count; j++)
         {
+          if (noisyPoints[i][j].Count == 0)
+          {
+            continue;
+          }
           resultList.Add(new List<string>());
 
-          // Assumes each scan list is non-empty; an empty one throws on index 0. The fit spans
+          // Empty scan lists are skipped above, so index 0 exists here. The fit spans
           // first to last point of the scan, with no sorting, so the span follows insertion order.
           double intervDist = (noisyPoints[i][j][0] - noisyPoints[i][j][noisyPoints[i][j].Count - 1]).lenXY() / sec;
           double process = 0;
@@ -224,20 +228,19 @@ namespace NaviModel
 
           double rsquare = Polynom.CalculateRsquare(realValue, predValue);
 
-          // resultList gets one new row per scan in each section, but values are always written to
-          // resultList[j]. Rows for later sections stay empty, and row j collects values from
-          // every section.
-          resultList[j].Add(i.ToString());
-          resultList[j].Add(j.ToString());
-          resultList[j].Add(rsquare.ToString());
+          // resultList gets one new row per scan in each section, and values are written to that
+          // newest row.
+          resultList[resultList.Count - 1].Add(i.ToString());
+          resultList[resultList.Count - 1].Add(j.ToString());
+          resultList[resultList.Count - 1].Add(rsquare.ToString());
 
           double adjustedRsquare = Polynom.CalculateAdjustedRsquare(realValue, predValue, 4);
           double bic = Polynom.CalculateBIC(realValue, predValue, 4);
           double aic = Polynom.CalculateAIC(realValue, predValue, 4);
 
-          resultList[j].Add(adjustedRsquare.ToString());
-          resultList[j].Add(bic.ToString());
-          resultList[j].Add(aic.ToString());
+          resultList[resultList.Count - 1].Add(adjustedRsquare.ToString());
+          resultList[resultList.Count - 1].Add(bic.ToString());
+          resultList[resultList.Count - 1].Add(aic.ToString());
         }
 
         polyfit.Close();
