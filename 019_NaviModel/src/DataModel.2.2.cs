@@ -174,9 +174,9 @@ namespace NaviModel
 
                 // A background map sorts after everything not already decided by the line rules
                 // above.
-                if (x.m_Object is NMBackgroundMap)
+                if (x.m_Object is NMBackgroundMap && !(y.m_Object is NMBackgroundMap))
                     return 1;
-                if (y.m_Object is NMBackgroundMap)
+                if (y.m_Object is NMBackgroundMap && !(x.m_Object is NMBackgroundMap))
                     return -1;
 
                 bool xm = x.m_Object is Manipulator;
@@ -238,15 +238,14 @@ namespace NaviModel
                 }
 
                 // This is the mixed case where only one side has a 3D intersection. DB and TIN
-                // surveys are pushed back. The final return 1 means that two non-survey objects
-                // are not ordered symmetrically.
+                // surveys are pushed back. Otherwise the nearer hit wins.
                 bool xIsDB = x.m_Object is DBSurvey || x.m_Object is TinSurvey;
                 bool yIsDB = y.m_Object is DBSurvey || y.m_Object is TinSurvey;
-                if (xIsDB)
+                if (xIsDB && !yIsDB)
                     return 1;
-                if (yIsDB)
+                if (yIsDB && !xIsDB)
                     return -1;
-                return 1;
+                return x.m_dSquaredDistance_cm2.CompareTo(y.m_dSquaredDistance_cm2);
             }
 
             /// <summary>
@@ -300,12 +299,15 @@ namespace NaviModel
 
                 GlTextureMap textureId;
                 /// <summary>
-                /// The finalizer deletes the texture. It runs on the GC finalizer thread, not the
-                /// UI thread.
+                /// The texture is deleted by release() on the UI thread when the entry is removed.
+                /// The finalizer runs on the GC finalizer thread, not the UI thread.
                 /// </summary>
                 ~data()
                 {
                     test();
+                }
+                public void release()
+                {
                     textureId.delete();
                 }
                 public data()
@@ -325,16 +327,16 @@ namespace NaviModel
                     // The array is pinned only long enough to read its address. test() later
                     // re-pins it and records whether the GC has moved it.
                     GCHandle dh = GCHandle.Alloc(dat, GCHandleType.Pinned);
-                    gladdr = dh.AddrOfPinnedObject().ToInt32();
+                    gladdr = unchecked((int)dh.AddrOfPinnedObject().ToInt64());
                     dh.Free();
                 }
 
                 public void test()
                 {
                     GCHandle dh = GCHandle.Alloc(dat, GCHandleType.Pinned);
-                    if (dh.AddrOfPinnedObject().ToInt32() != gladdr)
+                    if (unchecked((int)dh.AddrOfPinnedObject().ToInt64()) != gladdr)
                     {
-                        gladdr = dh.AddrOfPinnedObject().ToInt32();
+                        gladdr = unchecked((int)dh.AddrOfPinnedObject().ToInt64());
                     }
                     dh.Free();
                 }
@@ -344,14 +346,17 @@ namespace NaviModel
             public MEM_TEST()
             {
                 t = new Thread(run);
+                t.IsBackground = true;
                 t.Start();
             }
             private void run()
             {
-                // Loops forever. The thread has no stop condition.
-                while (true)
+                // Loops until the main form is disposed.
+                while (!GlobalSingleton.MF.IsDisposed)
                 {
                     Thread.Sleep(100);
+                    if (GlobalSingleton.MF.IsDisposed)
+                        return;
                     GlobalSingleton.MF.Invoke(new ThreadStart(mfrun));
                 }
             }
@@ -362,7 +367,9 @@ namespace NaviModel
                 {
                     // r.Next(Count - 1) never chooses the last element. Once the count passes 400,
                     // one entry is removed before each add.
-                    lst.RemoveAt(r.Next(lst.Count - 1));
+                    int k = r.Next(lst.Count - 1);
+                    lst[k].release();
+                    lst.RemoveAt(k);
                 }
                 lst.Add(new data());
                 foreach (var d in lst)
