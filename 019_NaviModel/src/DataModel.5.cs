@@ -742,7 +742,7 @@ namespace NaviModel
             if (cur != null)
             {
                 // If we're connected to a remote, we'll never want to store new waypoints in a local WP container (e.g. the default WP folder).
-                if (SyncRoot.IsRemote() && !cur.IsLocalSelectable() && create)
+                if (SyncRoot.IsRemote() && cur.IsLocalSelectable() && create)
                 {
                     var wpManager = GlobalSingleton.DataModel.GetWaypointManager();
                     return wpManager.AddContainer(wpManager.getUniqueChildName("RemoteWaypoints"));
