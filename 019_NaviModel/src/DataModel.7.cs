@@ -230,8 +230,8 @@ namespace NaviModel
             var ac = this.getTrack(null);
             if (ac == null)
                 return null;
-            // The extrapolate argument is not forwarded; this call always passes true.
-            return ac.GetPositionForTime(time, true);
+            // The extrapolate argument is forwarded to the track lookup.
+            return ac.GetPositionForTime(time, extrapolate);
         }
 
 
