@@ -391,7 +391,7 @@ namespace NaviModel {
 					GlobalSingleton.LogMessage(t.ToString());
 				}
 				return true;
-			} else if (command == "run") {
+			} else if (command == "run" && param.Length > 0) {
 				// Scripts run on their own thread so the console is not blocked. A name that is
 				// not an existing file is tried as scripts\<name>.nmscr, e.g. "survey" becomes
 				// "scripts\survey.nmscr". If neither file exists, the name is passed on unchanged.
