@@ -47,13 +47,12 @@ namespace NaviModel
                     double distance_km = 0.0;
                     for (int idx = info.i0; idx <= info.i1; idx += info.ss)
                     {
-                        // Only the step from idx-1 to idx is added, even when ss skips points.
-                        // With ss greater than 1, the intermediate steps are never summed, so the
-                        // value is not the full path length. At idx 0 the distance stays 0.
-                        if (idx > 0)
+                        // Every step from the previous sampled index up to idx is added, so points
+                        // skipped by ss still count. At idx 0 the distance stays 0.
+                        for (int j = Math.Max(idx > info.i0 ? idx - info.ss + 1 : idx, 1); j <= idx; j++)
                         {
-                            EVector3D previous = info.vPoints[idx - 1];
-                            EVector3D current = info.vPoints[idx];
+                            EVector3D previous = info.vPoints[j - 1];
+                            EVector3D current = info.vPoints[j];
                             double dx = current.x - previous.x;
                             double dy = current.y - previous.y;
                             // Coordinates are in centimetres, so dividing by 100 and then 1000
@@ -80,10 +79,10 @@ namespace NaviModel
                     double distance_km = 0.0;
                     for (int idx = info.i0; idx <= info.i1; idx += info.ss)
                     {
-                        if (idx > 0)
+                        for (int j = Math.Max(idx > info.i0 ? idx - info.ss + 1 : idx, 1); j <= idx; j++)
                         {
-                            EVector3D previous = info.vPoints[idx - 1];
-                            EVector3D current = info.vPoints[idx];
+                            EVector3D previous = info.vPoints[j - 1];
+                            EVector3D current = info.vPoints[j];
                             // This is the same as the 2D distance-along-line but uses the full 3D
                             // distance, so vertical change adds to the length.
                             distance_km += previous.Distance(current) / 100.0 / 1000.0;
@@ -123,9 +122,9 @@ namespace NaviModel
                         if (info.sType == info.vType[19])
                         {
                             // This is a compact MMDDhhmmss form followed by one millisecond digit.
-                            // The digit is the first character of the millisecond text, so 250 ms
-                            // gives "2" but 7 ms gives "7", not "0".
-                            cd.AddData(time, time.Month.ToString("D2") + time.Day.ToString("D2") + time.Hour.ToString("D2") + time.Minute.ToString("D2") + time.Second.ToString("D2") + time.Millisecond.ToString("D1")[0].ToString());
+                            // The digit is the tenths of a second, so 250 ms gives "2" and 7 ms
+                            // gives "0".
+                            cd.AddData(time, time.Month.ToString("D2") + time.Day.ToString("D2") + time.Hour.ToString("D2") + time.Minute.ToString("D2") + time.Second.ToString("D2") + time.Millisecond.ToString("D3")[0].ToString());
                         }
                         if (info.sType == info.vType[20])
                         {
@@ -318,7 +317,9 @@ namespace NaviModel
                         {
                             int degrees, minutes, seconds, fraction;
                             Geometry.getDegreesMinutesSeconds(lonLat.y, out degrees, out minutes, out seconds, out fraction);
-                            string deg = string.Format(info.ci, "{0:00}", Math.Abs(degrees));
+                            // This form has no hemisphere letter, so a southern latitude carries
+                            // a minus sign.
+                            string deg = (lonLat.y < 0.0 ? "-" : "") + string.Format(info.ci, "{0:00}", Math.Abs(degrees));
                             string min = string.Format(info.ci, "{0:00}", minutes);
                             string sec = string.Format(info.ci, "{0:00}", seconds);
                             string frac = fraction.ToString(info.ci);
@@ -364,7 +365,7 @@ namespace NaviModel
                         {
                             int degrees, minutes, seconds, fraction;
                             Geometry.getDegreesMinutesSeconds(lonLat.x, out degrees, out minutes, out seconds, out fraction);
-                            string deg = string.Format(info.ci, "{0:00}", Math.Abs(degrees));
+                            string deg = (lonLat.x < 0.0 ? "-" : "") + string.Format(info.ci, "{0:00}", Math.Abs(degrees));
                             string min = string.Format(info.ci, "{0:00}", minutes);
                             string sec = string.Format(info.ci, "{0:00}", seconds);
                             string frac = fraction.ToString(info.ci);
@@ -499,7 +500,7 @@ namespace NaviModel
                         double slope = int.MinValue;
                         if (info.sur != null)
                         {
-                            EVector2D normal = Geometry.getNormal(info.vPoints, idx).hat();
+                            EVector2D normal = Geometry.getNormal(info.vPoints, idx)?.hat();
                             if (normal != null)
                             {
                                 double slopeAlong, slopeAcross;
@@ -593,9 +594,9 @@ namespace NaviModel
                         EVector2D normal = Geometry.getNormal(info.vPoints, idx);
                         if (normal != null)
                         {
-                            // Unlike the along-line version, the normal is not normalised here, so
-                            // the sample spacing scales with its length.
-                            EVector3D direction = new EVector3D(normal);
+                            // As in the along-line version, the normal is normalised here, so the
+                            // sample spacing matches the sample distance.
+                            EVector3D direction = new EVector3D(normal).hat();
                             first = info.vPoints[idx] - direction * sampleDistance_cm * 0.5;
                             second = info.vPoints[idx] + direction * sampleDistance_cm * 0.5;
                         }

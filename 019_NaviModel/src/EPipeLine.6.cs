@@ -474,10 +474,9 @@ namespace NaviModel
                 for (int i = iBeg; i <= iEnd; i += ss)
                 {
                     DateTime date = GetTrackTime(i);
-                    // Builds yyyyMMddHHmmss followed by one digit: the first character of the
-                    // milliseconds. For 345 ms that digit is '3'. For 45 ms it is '4', not tenths
-                    // of a second.
-                    cd.AddData(date, date.Year.ToString() + date.Month.ToString("D2") + date.Day.ToString("D2") + date.Hour.ToString("D2") + date.Minute.ToString("D2") + date.Second.ToString("D2") + date.Millisecond.ToString("D1")[0].ToString());
+                    // Builds yyyyMMddHHmmss followed by one digit: the tenths of a second. For
+                    // 345 ms that digit is '3'. For 45 ms it is '0'.
+                    cd.AddData(date, date.Year.ToString() + date.Month.ToString("D2") + date.Day.ToString("D2") + date.Hour.ToString("D2") + date.Minute.ToString("D2") + date.Second.ToString("D2") + date.Millisecond.ToString("D3")[0].ToString());
                 }
             }
             else if (DataType == "Pipe" + cd.sSep + vType[20])//Track Datepoint
@@ -694,7 +693,7 @@ namespace NaviModel
                     {
                         // For degrees the absolute value is used and the sign goes into the
                         // hemisphere letter. The colon-separated variant has no letter, so it
-                        // loses the sign. The seconds get 2 decimals, or 4 in that variant.
+                        // carries a minus sign instead. The seconds get 2 decimals, or 4 in that variant.
                         Geometry.getDegreesMinutesSeconds(Location_deg.y, out var gd, out var gm, out var gs);
 
                         var size = 2;
@@ -713,6 +712,8 @@ namespace NaviModel
                         {
                             separator = ":";
                             hemiFormat = string.Empty;
+                            if (Location_deg.y < 0)
+                                degreesFormat = "-" + degreesFormat;
                         }
 
                         var final = degreesFormat + separator + minutesFormat + separator + secondsFormat2 + hemiFormat;
@@ -752,6 +753,8 @@ namespace NaviModel
                         {
                             separator = ":";
                             hemiFormat = string.Empty;
+                            if (Location_deg.x < 0)
+                                degreesFormat = "-" + degreesFormat;
                         }
 
                         var final = degreesFormat + separator + minutesFormat + separator + secondsFormat2 + hemiFormat;

@@ -110,7 +110,7 @@ namespace NaviModel
                 else if (column == vType[19])
                 {
                     DateTime date = pc.m_vTime[j];
-                    cd.AddData(date, date.Year.ToString() + date.Month.ToString("D2") + date.Day.ToString("D2") + date.Hour.ToString("D2") + date.Minute.ToString("D2") + date.Second.ToString("D2") + date.Millisecond.ToString("D1")[0].ToString());
+                    cd.AddData(date, date.Year.ToString() + date.Month.ToString("D2") + date.Day.ToString("D2") + date.Hour.ToString("D2") + date.Minute.ToString("D2") + date.Second.ToString("D2") + date.Millisecond.ToString("D3")[0].ToString());
                 }
                 else if (column == vType[15])
                 {
@@ -173,7 +173,7 @@ namespace NaviModel
                 else if (DataType == "Scan profile" + cd.sSep + vType[2])
                     cd.AddData(us.GetZValue(center.z * 0.01));
                 else if (DataType == "Scan profile" + cd.sSep + vType[19])
-                    cd.AddData(date, date.Year.ToString() + date.Month.ToString("D2") + date.Day.ToString("D2") + date.Hour.ToString("D2") + date.Minute.ToString("D2") + date.Second.ToString("D2") + date.Millisecond.ToString("D1")[0].ToString());
+                    cd.AddData(date, date.Year.ToString() + date.Month.ToString("D2") + date.Day.ToString("D2") + date.Hour.ToString("D2") + date.Minute.ToString("D2") + date.Second.ToString("D2") + date.Millisecond.ToString("D3")[0].ToString());
                 else if (DataType == "Scan profile" + cd.sSep + vType[20])
                     cd.AddData(date, date.Day.ToString("D2") + "." + date.Month.ToString("D2") + "." + date.Year.ToString());
                 else if (DataType == "Scan profile" + cd.sSep + vType[12])
