@@ -937,7 +937,7 @@ namespace NaviModel
                     // For a 3D-only recording, the cursor offset is the map view's screen
                     // position. Otherwise it is the main window origin.
                     Control mapAss = GlobalSingleton.currentMapView;
-                    mouseLocation = mapAss.PointToScreen(mapAss.Location);
+                    mouseLocation = mapAss.PointToScreen(Point.Empty);
                 }
                 else
                 {
