@@ -81,6 +81,7 @@ namespace NaviModel {
 					}
 
 			line=0; // start from the start again. 
+			List<int> keptLines = new List<int>();
 			while(true) {
 				string s = sr.ReadLine();
 				if(s==null) break;
@@ -90,6 +91,7 @@ namespace NaviModel {
 					// Lines with any other field count are skipped, but 'line' still advances, so
 					// stored line numbers keep their gaps.
 					if(ss.Length==atIDX) {
+						keptLines.Add(line);
 						if(ss.Length>0) ss=new List<string>(ss).GetRange(1, ss.Length-1).ToArray(); // Skipping the index.
 						for(int i = 0; i<ss.Length; i++) {
 							// Columns are created lazily by the first kept line. Every kept line
@@ -107,13 +109,10 @@ namespace NaviModel {
 			// Inserting at index 0 shifts every data column by one. Formula letters and the
 			// selection indices used by the graph commands include this column.
 			columns.Insert(0, lineColumn);
-			int lineno = it.HeaderLines+1;
-			// This loops over the count of kept lines, numbering them consecutively from
-			// HeaderLines+1. It does not use the real line numbers the data columns store, so the
-			// two disagree once any line was skipped.
-			for(int i = 0; i<mostLinesNumberOfColumns; i++) {
+			// This loops over the kept lines, using the real line numbers the data columns store,
+			// so the two agree even when lines were skipped.
+			foreach(int lineno in keptLines) {
 				lineColumn.add(lineno, lineno.ToString());
-				lineno++;
 			}
 		}
 
@@ -144,7 +143,7 @@ namespace NaviModel {
 		}
 
 		public override void addToProject() {
-			GlobalSingleton.DataModel.GetAttLinesManager(true).AddChild(this);
+			GlobalSingleton.DataModel.GetGraphsManager(true).AddChild(this);
 			Select(this);
 		}
 
