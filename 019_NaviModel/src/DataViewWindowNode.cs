@@ -320,7 +320,7 @@ namespace NaviModel
             {
                 foreach (var child in m_Children.OfType<LiveDataSerie>())
                 {
-                    child.Item.NumOfBins = value;
+                    if (child.Item != null) child.Item.NumOfBins = value;
                 }
             }
         }
@@ -773,14 +773,11 @@ namespace NaviModel
 
             public void AddItem<T>(GenericItem item, TimeSeriesKey liveDataType, Color col)
             {
-                // With no sample yet, Item stays null. Such a series is skipped by the validity
-                // check in OnTimer and by its own OnTimer.
-                if (GlobalSingleton.LiveDataHandler.Last<T>(liveDataType.DataProvider, liveDataType.DataName) == null)
-                {
-                    return;
-                }
+                // With no sample yet, the item gets no initial value and is filled by the
+                // listener once the first sample arrives.
+                var last = GlobalSingleton.LiveDataHandler.Last<T>(liveDataType.DataProvider, liveDataType.DataName);
 
-                var d = GlobalSingleton.LiveDataHandler.Last<T>(liveDataType.DataProvider, liveDataType.DataName).Data;
+                var d = last != null ? last.Data : default(T);
                 Item = item;
 
                 // KP series get 6 decimals on the item.
@@ -791,7 +788,7 @@ namespace NaviModel
 
                 // Values that are neither numeric, string nor DateTime (for example EVector2D) get
                 // no initial value here, and the listener below never sets one either.
-                if (!IsNumericType(d))
+                if (last != null && !IsNumericType(d))
                 {
                     if (Type.GetTypeCode(d.GetType()) == TypeCode.String)
                     {
@@ -803,7 +800,7 @@ namespace NaviModel
                         item.StringValue = Convert.ToDateTime(d).ToString();
                     }
                 }
-                else
+                else if (last != null)
                 {
                     item.DoubleValue = Convert.ToDouble(d);
                 }
@@ -871,12 +868,12 @@ namespace NaviModel
                 item.unit = timeSeriesKey.Unit;
 
                 VectorAxis = axis;
+                var last = GlobalSingleton.LiveDataHandler.Last<EVector3D>(timeSeriesKey.DataProvider, timeSeriesKey.DataName);
 
                 if (axis == axis.x)
                 {
-                    // Unlike AddItem, this reads the last sample without checking whether one
-                    // exists.
-                    item.DoubleValue = GlobalSingleton.LiveDataHandler.Last<EVector3D>(timeSeriesKey.DataProvider, timeSeriesKey.DataName).Data.x;
+                    // The last sample, when one exists, gives the initial value.
+                    if (last != null) item.DoubleValue = last.Data.x;
 
                     GlobalSingleton.LiveDataHandler.StartListening(timeSeriesKey.DataProvider, timeSeriesKey.DataName, (EVector3D value, DateTime time) =>
                     {
@@ -886,7 +883,7 @@ namespace NaviModel
 
                 if (axis == axis.y)
                 {
-                    item.DoubleValue = GlobalSingleton.LiveDataHandler.Last<EVector3D>(timeSeriesKey.DataProvider, timeSeriesKey.DataName).Data.y;
+                    if (last != null) item.DoubleValue = last.Data.y;
 
                     GlobalSingleton.LiveDataHandler.StartListening(timeSeriesKey.DataProvider, timeSeriesKey.DataName, (EVector3D value, DateTime time) =>
                     {
@@ -896,7 +893,7 @@ namespace NaviModel
 
                 if (axis == axis.z)
                 {
-                    item.DoubleValue = GlobalSingleton.LiveDataHandler.Last<EVector3D>(timeSeriesKey.DataProvider, timeSeriesKey.DataName).Data.z;
+                    if (last != null) item.DoubleValue = last.Data.z;
 
                     GlobalSingleton.LiveDataHandler.StartListening(timeSeriesKey.DataProvider, timeSeriesKey.DataName, (EVector3D value, DateTime time) =>
                     {
