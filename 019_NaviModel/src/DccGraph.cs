@@ -36,7 +36,7 @@ namespace NaviModel
                                       "Smooth reference"
                                   };
         
-        static DistanceMethod[] dms = {
+        DistanceMethod[] dms = {
             new DistanceToReference(),
             new FromAllToAllMethod(),
             new SmoothReference()
@@ -74,7 +74,7 @@ namespace NaviModel
                 if (method == methods[1]) return dms[1];
                 if (method == methods[2]) return dms[2];
                 // A method string that matches no entry yields null, and the later calculation
-                // dereferences it.
+                // then produces an empty curve.
                 return null;
             }
         }
@@ -233,7 +233,7 @@ namespace NaviModel
                     .add(thisline_points)
                     .isDirty() || otherCacheDirty || methodCacheDirty)
                 {
-                    records = currentMethod.calc(refline_points, refline_s, thisline_points);
+                    records = currentMethod?.calc(refline_points, refline_s, thisline_points) ?? new List<DistanceRecord>();
                     // Sorted by axis position so the plotted line runs left to right along the
                     // reference.
                     IOrderedEnumerable<DistanceRecord> recs = records.OrderBy(aa => aa.xy.x);
