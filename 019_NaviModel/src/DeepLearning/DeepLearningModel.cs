@@ -151,8 +151,15 @@ namespace NaviModel.DeepLearning
 					break;
 
 				case "tracking":
-					var trackingResult = await _connection.PostStreamAsync<string>(GetApiUrl(signature, ':'), imgStream, "image", "image.jpg");
-					EMessageBox.Show("Results:\n" + trackingResult, EModel.Name+":"+ signature);
+					try
+					{
+						var trackingResult = await _connection.PostStreamAsync<string>(GetApiUrl(signature, ':'), imgStream, "image", "image.jpg");
+						EMessageBox.Show("Results:\n" + trackingResult, EModel.Name+":"+ signature);
+					}
+					catch (HttpRequestException ex)
+					{
+						EMessageBox.ShowError($"{ex.Message}\n while requesting inference from {_connection} with signature {signature}", StdUiCaption);
+					}
 					break;
 				default:
 					break;
