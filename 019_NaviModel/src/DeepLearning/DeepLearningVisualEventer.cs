@@ -240,6 +240,9 @@ namespace NaviModel.DeepLearning
                 return;
             }
 
+            if (selectedMaterials == null && ImagerySelector(materialSource, camera) == null)
+                return;
+
             foreach (var material in selectedMaterials)
             {
                 var cacheFile = GetPredictionLogPath(dir, dlm, material.EModel.Name);
@@ -832,11 +835,13 @@ namespace NaviModel.DeepLearning
 
             GlobalSingleton.MF_BeginInvoke(new GlobalSingleton.voidDel(() =>
             {
-                // The track position is scaled by 0.01 before the event is placed. The event is
+                // The track position (cm) is scaled by 0.01 to the metres the event takes, after
+                // the null check. The event is
                 // built and snapped on the UI thread because it adds children to the project tree.
-                EVector3D p = ETrack.GetAnyPositionForTime(dt, tracks, false) * 0.01;
+                EVector3D p = ETrack.GetAnyPositionForTime(dt, tracks, false);
                 if (p == null)
                     return;
+                p = p * 0.01;
 
                 foreach (EventType et in ec.getChildsOfType(typeof(EventType)).ToArray())
                 {
