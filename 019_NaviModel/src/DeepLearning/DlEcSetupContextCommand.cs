@@ -346,7 +346,7 @@ namespace NaviModel.DeepLearning
                     this.DlmStr = this.Dlm.ToString();
 
                     //Need user selection if no event types are defined in eventcollection
-                    if(this.EventCollection.GetChildElements().Count < 1)
+                    if(this.EventCollection != null && this.EventCollection.GetChildElements().Count < 1)
                     {
                         GlobalSingleton.MF_Invoke(delegate
                         {
