@@ -330,10 +330,14 @@ namespace NaviModel.DeepLearning
                     var eItem = GlobalSingleton.DataModel.GetEventManager(true)?.getSelectables<EventType>().FirstOrDefault(o => o.GUID == temp.GUID);
                     if (eItem != null)
                     {
-                        // Existing links are cleared first, so the tree fully replaces them. Every
-                        // saved class is stamped with the current model, whatever model it carried
-                        // before.
+                        // Existing links are cleared first, so the tree replaces the links it shows;
+                        // links the tree does not list are kept. Every saved class is stamped with
+                        // the current model, whatever model it carried before.
+                        var keptClasses = eItem.GetDlClasses()
+                            .Where(c => string.IsNullOrEmpty(_dlm) || c.DlModel != _dlm).ToList();
                         eItem.ResetDLClasses();
+                        foreach (var kept in keptClasses)
+                            eItem.AddDLClass(kept);
                         if (dict.ContainsKey(eItem.GUID))
                         {
                             foreach (var dlInfo in dict[eItem.GUID])
@@ -410,9 +414,9 @@ namespace NaviModel.DeepLearning
                     var dlInfo = (DlEventType)node.Tag;
                     if (dlInfo.TreeType != DlTreeType.eventType)
                     {
-                        // Stops at the first child that is not an event type, so children after it
-                        // are not visited.
-                        break;
+                        // Skips children that are not event types, so children after them are
+                        // still visited.
+                        continue;
                     }
                     var dlClassPath = dlInfo.DlClassName ?? "";
                     var newEt = et.CreateEventTypePath(dlClassPath, true);
