@@ -86,6 +86,8 @@ namespace NaviModel.DeepLearning
 				surface = l_survey.First();
 			else
 				surface = GlobalSingleton.DataModel.getSelectableFromUser(stdUICaption + " | Choose surface ", GlobalSingleton.MF, l_survey);
+			if(surface == null)
+				return;
 			// The tile cache is built before the command runs, so the surface chosen here is fixed
 			// for the whole job.
 			TileCache tilecache = new TileCache(surface.tree.db, 32, "depth.map");
@@ -249,7 +251,7 @@ namespace NaviModel.DeepLearning
 				float nom = materialTimes.Count;
 				int n = 0;
 
-				Queue<(TrackRecord trackrecord, EVector3D point)> live_add_queue = new Queue<(TrackRecord trackrecord, EVector3D point)>();
+				System.Collections.Concurrent.ConcurrentQueue<(TrackRecord trackrecord, EVector3D point)> live_add_queue = new System.Collections.Concurrent.ConcurrentQueue<(TrackRecord trackrecord, EVector3D point)>();
 				cb?.Invoke(-1.0, stdUICaption + " | Tracking Pipeline");
 				// The first pass through the loop refreshes immediately, after which refreshes
 				// happen at most once per 200 ms interval.
@@ -273,9 +275,9 @@ namespace NaviModel.DeepLearning
 							{
 								TrackRecord? live_trackrecord = null;
 								EVector3D? point = null;
-								while(live_add_queue.Count > 0)
+								while(live_add_queue.TryDequeue(out var queued))
 								{
-									(live_trackrecord, point) = live_add_queue.Dequeue();
+									(live_trackrecord, point) = queued;
 									// Frames with no surface hit are queued as null so the follow
 									// step still moves to their track time.
 									if(point != null)
@@ -400,7 +402,7 @@ namespace NaviModel.DeepLearning
 								{
 									semaphore.Release();  // Allow the next task to be added
 								}
-							}, ct)
+							})
 						);
 						count++;
 					}
