@@ -50,6 +50,7 @@ namespace NaviModel.DeepLearning.SideScanSonar
                 // Drops the bottom _imageOverlap rows, e.g. a 480-row image with overlap 40 keeps
                 // rows 0 to 439.
                 pictureBox.Image = CropImage(img, new Rectangle(0, 0, img.Width, img.Height - _imageOverlap));
+                img.Dispose();
 
                 if (pictureBox.Image != null)
                 {
@@ -95,7 +96,7 @@ namespace NaviModel.DeepLearning.SideScanSonar
             {
                 AutoSize = false,
                 TextAlign = ContentAlignment.MiddleCenter,
-                Dock = DockStyle.Fill,
+                Dock = DockStyle.Bottom,
             };
 
             ClientSize = new Size(318, 60);
@@ -103,7 +104,7 @@ namespace NaviModel.DeepLearning.SideScanSonar
             AutoScaleDimensions = new SizeF(6F, 13F);
             AutoScaleMode = AutoScaleMode.Font;
             Controls.Add(_panel);
-            _panel.Controls.Add(_statusLabel);
+            Controls.Add(_statusLabel);
         }
 
         /// <summary>
@@ -116,8 +117,8 @@ namespace NaviModel.DeepLearning.SideScanSonar
             {
                 // Copies into a Bitmap first so Clone can cut a region at the source's pixel
                 // format.
-                Bitmap b = new Bitmap(im);
-                return b.Clone(rec, b.PixelFormat);
+                using (Bitmap b = new Bitmap(im))
+                    return b.Clone(rec, b.PixelFormat);
             }
             return null;
         }
