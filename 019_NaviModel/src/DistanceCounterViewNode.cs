@@ -111,20 +111,20 @@ namespace NaviModel
 		}
 
 		/// <summary>
-		/// Reset is offered only after the first Start, Pause is disabled once paused, and Reverse
+		/// Reset is offered only after the first Start, Pause only while counting, and Reverse
 		/// can be set only before counting starts.
 		/// </summary>
 		public override void GetHeaderActions(ActionCollection ac)
 		{
 			ac.Add("Start", OnStart);
-			ac.Add("Pause", OnPause).SetEnabled(!pause);
+			ac.Add("Pause", OnPause).SetEnabled(start && !pause);
 			ac.Add("Reset", OnReset).SetEnabled(start);
 			ac.Add("Reverse", OnReverse).SetChecked(reverse).SetEnabled(!start);
 		}
 
 		private void OnReverse()
 		{
-			reverse = true;
+			reverse = !reverse;
 		}
 
 		/// <summary>
