@@ -4,6 +4,7 @@ using System.Text;
 using System.Threading;
 using Alvetro.Gstreamer;
 using EGstreamer;
+using EGstreamer.Pipelines;
 using Gst;
 using Xunit;
 
@@ -43,6 +44,33 @@ namespace Tests.EGstreamer
             {
                 recorder.Dispose();
                 File.Delete(path + ".avi");
+            }
+        }
+
+        [Fact]
+        public void CustomFilePipeline_RecordsTheChannelToAnMp4File()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "egst_" + Guid.NewGuid().ToString("N"));
+            var source = GStreamerManager.CreatePipeline(
+                "videotestsrc is-live=true ! video/x-raw,width=64,height=48,framerate=10/1 ! intervideosink channel=cfp1encoded");
+            var recorder = new CustomFilePipeline("cfp1");
+            try
+            {
+                source.SetState(State.Playing);
+                recorder.Record(path);
+                Thread.Sleep(1500);
+                recorder.Stop();
+                Thread.Sleep(3000);
+
+                var text = Encoding.ASCII.GetString(File.ReadAllBytes(path + ".mp4"));
+                Assert.Contains("moov", text);
+                Assert.Contains("avc1", text);
+            }
+            finally
+            {
+                source.SetState(State.Null);
+                source.Dispose();
+                File.Delete(path + ".mp4");
             }
         }
 

@@ -4,6 +4,7 @@ using Alvetro.Common.BasicStructure;
 using Alvetro.Common.DTM;
 using Alvetro.Common.DTM.Maps.ColorModes;
 using Alvetro.Common.DTM.Maps.Tiles;
+using Alvetro.Common.DTM.Points.DAL;
 using Alvetro.Common.DTM.Points.Indexation;
 using Alvetro.Common.MGeometry;
 using Alvetro.Common.Model.ColorModes;
@@ -102,6 +103,47 @@ namespace Tests.DTM
             // Both soundings of cell (0,0) lie on the north edge (50 cm) of a 50 cm box.
             Assert.Equal(2, db.getPointsInBox(0, 0, 50, 0, includePointsOnMaxEdge: true).Count);
             Assert.Empty(db.getPointsInBox(0, 0, 50, 0, includePointsOnMaxEdge: false));
+        }
+
+        [Fact]
+        public void BlobRangeQueryReturnsEveryBlobSharingTheHighKeyAsLowKey()
+        {
+            var index = new BlobIndex(new List<BlobList.ID> { new BlobList.ID(1, 0, 0, 10), new BlobList.ID(2, 0, 5, 6), new BlobList.ID(3, 0, 5, 7), new BlobList.ID(4, 0, 20, 30) });
+            Assert.Equal(new[] { 1, 2, 3 }, index.getBlobsInRange(5, 5).IDs.Select(i => i.blockID).OrderBy(i => i));
+        }
+
+        [Fact]
+        public void SurveyAddedAfterARemovedSurveyGetsItsOwnFileAndBlobIds()
+        {
+            var db = new MemDB("test", 100);
+            var ids = new List<int>();
+            for (int f = 0; f < 4; f++)
+            {
+                if (f == 3) db.pointDB.removeBeamFiles(null, new[] { ids[1] });
+                int fid = db.getFileID("survey" + f, true);
+                var indexer = NaviModelBaseDB.createIndexer(db, fid);
+                indexer.addPoints(new List<DatabaseRecord> { P(f + 0.5, 0.5, 10 + f) });
+                indexer.done();
+                ids.Add(fid);
+            }
+            db.createMapsFromPoints(null, null);
+
+            Assert.NotEqual(ids[2], ids[3]);
+            Assert.Equal("survey2", db.getFileName(ids[2]));
+            Assert.Equal(1200, DepthAt(db, 250, 50));
+            Assert.Equal(1300, DepthAt(db, 350, 50));
+        }
+
+        [Fact]
+        public void IndexerTakesOneListOfMoreThan300000Soundings()
+        {
+            var db = new MemDB("test", 100);
+            var indexer = NaviModelBaseDB.createIndexer(db, db.getFileID("survey1", true));
+            indexer.addPoints(Enumerable.Range(0, 300001).Select(i => P(i % 4 + 0.5, 0.5, 10 + i % 4)).ToList());
+            indexer.done();
+            db.createMapsFromPoints(null, null);
+            Assert.Equal(1000, DepthAt(db, 50, 50));
+            Assert.Equal(1300, DepthAt(db, 350, 50));
         }
 
         [Fact]

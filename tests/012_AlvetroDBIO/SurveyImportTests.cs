@@ -219,5 +219,82 @@ namespace Tests.DBIO
 
             Assert.Equal(new[] { 20.0, 21.0 }, pts.Select(p => Math.Round(p.Z, 2)).OrderBy(z => z));
         }
+
+        [Fact]
+        public void XyzFileIsImportedWithTheBackscatterToDbSwitchOn()
+        {
+            string fn = Path.Combine(dir, "line2.xyz");
+            File.WriteAllText(fn, "500000.50 6200000.25 12.50\n500001.50 6200000.25 13.00\n");
+            hacks.convert_backscatter_to_db = true;
+            try
+            {
+                // An ASCII file has no backscatter, so there is nothing to convert.
+                Assert.Equal(2, Import(new List<string>(), fn)["line2.xyz"].Count);
+            }
+            finally
+            {
+                hacks.convert_backscatter_to_db = false;
+            }
+        }
+
+        /// <summary>Keeps the first row a reader delivers and stops the read there.</summary>
+        private class FirstRowCatcher : BaseFileImporter
+        {
+            public double[] x, y;
+            public FirstRowCatcher(string fn, SimpleGeodesy geo) : base(fn, geo) { }
+            public override void addScan(int nbeams, uint time, uint headid, double[] x_cm, double[] y_cm, double[] z_cm, bool[] deleted, bool[] filtered, float[] backscatter, float[] quality, float[] range_sec, float[] angle_deg)
+            {
+                x = x_cm.Take(nbeams).ToArray();
+                y = y_cm.Take(nbeams).ToArray();
+                abort = true;
+            }
+            public override void addLaser(int nbeams, uint time, uint headid, double[] x_cm, double[] y_cm, double[] z_cm, bool[] deleted, bool[] filtered, float[] backscatter, float[] quality, float[] range_sec, float[] angle_deg) { }
+            public override void addSideScan(int time, int nPoints, double[] x_cm, double[] y_cm, float[] intensity, float[] range_sec, float[] angle_deg) { }
+        }
+
+        [Fact]
+        public void OneArcSecondHgtTileSpansOneDegree()
+        {
+            string fn = Path.Combine(dir, "N56E009.hgt");
+            using (var f = File.Create(fn))
+                f.SetLength(3601L * 3601 * 2);
+            var reader = new FirstRowCatcher(fn, geo);
+
+            reader.Execute();
+
+            // The first row is the tile's north edge, 57 degrees north, from 9 to 10 degrees east.
+            Assert.Equal(3601, reader.x.Length);
+            var west = geo.WGS84LonLat2EN_m(new EVector2D(9, 57));
+            var east = geo.WGS84LonLat2EN_m(new EVector2D(10, 57));
+            Assert.Equal(west.x, reader.x[0] / 100, 1);
+            Assert.Equal(west.y, reader.y[0] / 100, 1);
+            Assert.Equal(east.x, reader.x[3600] / 100, 1);
+            Assert.Equal(east.y, reader.y[3600] / 100, 1);
+        }
+
+        [Fact]
+        public void WaterColumnBeamsAfterPhaseEntriesAreReadInStep()
+        {
+            foreach (byte phaseFlag in new byte[] { 1, 2 })
+            {
+                var ms = new MemoryStream();
+                var w = new BinaryWriter(ms);
+                // rx info: 2 beams
+                w.Write((ushort)16); w.Write((ushort)2); w.Write((byte)16); w.Write(phaseFlag); w.Write((byte)0); w.Write((sbyte)0); w.Write(0f); w.Write(1500f);
+                for (int b = 0; b < 2; b++)
+                {
+                    w.Write(-30f + 60f * b); w.Write((ushort)0); w.Write((ushort)3); w.Write((ushort)0); w.Write((ushort)3); w.Write(3f);
+                    w.Write(new byte[] { 1, 2, 3 });              // 3 amplitudes
+                    w.Write(new byte[3 * phaseFlag]);             // 3 phase entries of 1 or 2 bytes
+                }
+                var bg = new BitGrabber(ms.ToArray(), false);
+
+                var rx = new Alvetro.DBIO.Kmall.RxData(bg, new Alvetro.DBIO.Kmall.EMdgmMWCrxInfo_def(bg));
+
+                Assert.Equal(new[] { -30f, 30f }, rx.beams.Select(b => b.beamPointAngReVertical_deg));
+                Assert.Equal(new sbyte[] { 1, 2, 3 }, rx.beams[1].sampleAmplitude05dB_p);
+                Assert.True(bg.atEnd());
+            }
+        }
     }
 }

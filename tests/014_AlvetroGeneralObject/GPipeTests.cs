@@ -92,5 +92,27 @@ namespace Tests.GeneralObject
             Assert.Equal(2.5, pipe.m_vKp[1], 9);
             Assert.Equal(2.5, result.dBiggestChange, 9);
         }
+
+        [Fact]
+        public void RecalcKp_KeepsEachRecordsRejection()
+        {
+            var builder = new RunlineBuilder();
+            builder.BuilderStartContainer(new BuilderRecord(new BuilderRecord.Name("route")));
+            foreach (var (x, kp) in new[] { (500000.0, 1.0), (502000.0, 3.0) })
+            {
+                var rec = new BuilderRecord();
+                rec.addStraightSegmentToList(new BuilderRecord.X(x), new BuilderRecord.Y(6000000), new BuilderRecord.Z(0), new BuilderRecord.KP(kp));
+                builder.BuilderNewItem(rec);
+            }
+            builder.BuilderEndContainer(null);
+
+            GPipe pipe = LoadPip(
+                "2020:12:31:23:59:11\t500500\t6000010\t0\t-33\t16",
+                "2020:12:31:23:59:12\t501500\t5999990\t0\t-33\t15");
+            pipe.RecalcKp(((RunlineContainer)builder.Container).ReferenceRunline);
+
+            Assert.True(pipe.m_vMeta[0].isAccepted());
+            Assert.False(pipe.m_vMeta[1].isAccepted());
+        }
     }
 }

@@ -53,7 +53,32 @@ namespace Tests.SVToolbox
             }
             calc.LoadOverlapData(1, 1000, 1000, 3000, 0f);
 
-            Assert.Throws<DivideByZeroException>(() => calc.ComputeCrossCheck(0, 1));
+            Assert.Equal(1, calc.ComputeCrossCheck(0, 1).Status);
+        }
+
+        /// <summary>
+        /// Blocks named by survey line numbers, overlapping on half their extent, computed twice.
+        /// </summary>
+        [Fact]
+        public void LineNumberBlocks_ComputedTwice_GiveTheSameResult()
+        {
+            var calc = new CrossCheckCalculations();
+            calc.AddBlock(12, 0);
+            calc.AddBlock(13, 0);
+            for (int e = 0; e <= 2000; e += 25)
+                for (int n = 0; n <= 1000; n += 25)
+                {
+                    calc.LoadOverlapData(12, e, n, 3000 + e % 100, 0f);
+                    calc.LoadOverlapData(13, e, n + 500, 3010.0 + n % 75, 0f);
+                }
+
+            CrossCheckResults first = calc.ComputeCrossCheck(12, 13);
+            CrossCheckResults second = calc.ComputeCrossCheck(12, 13);
+
+            Assert.Equal(0, first.Status);
+            Assert.Equal(first.CellSize_m, second.CellSize_m);
+            Assert.Equal(first.Observations, second.Observations);
+            Assert.Equal(first.DepthDifference_m, second.DepthDifference_m, 6);
         }
     }
 }

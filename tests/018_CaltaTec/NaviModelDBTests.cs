@@ -70,5 +70,28 @@ namespace Tests.CaltaTecPart
                 File.Delete(fn);
             }
         }
+
+        // A cleaning patch (ModelTmpData) whose extra value is set again, e.g. a rerun score writing "minf" anew,
+        // reads back the latest value after reopening.
+        [Fact]
+        public void PatchExtraValueSetTwiceReadsBackTheLatest()
+        {
+            string fn = Path.Combine(Path.GetTempPath(), "patch018_" + Guid.NewGuid().ToString("N") + ".db");
+            try
+            {
+                using (var patch = new ModelTmpData(fn))
+                {
+                    patch.setExtra("minf", "1");
+                    patch.setExtra("minf", "5");
+                    Assert.Equal("5", patch.getExtra("minf"));
+                }
+                using (var patch = new ModelTmpData(fn))
+                    Assert.Equal("5", patch.getExtra("minf"));
+            }
+            finally
+            {
+                File.Delete(fn);
+            }
+        }
     }
 }

@@ -48,5 +48,24 @@ namespace Tests.NaviModelProgram
             Assert.True(w.Wait(() => w.Form.Text.StartsWith(Path.GetFileName(temp) + " - ")), w.Do(() => w.Form.Text));
             Assert.StartsWith(Path.GetDirectoryName(temp), GlobalSingleton.DataModel.getProjectFolder());
         }
+
+        // Ctrl+Tab's list of open views (ActiveViewsWindow) with no view visible is an empty list.
+        [Fact]
+        public void TheOpenViewsListWithNoVisibleViewIsEmpty()
+        {
+            var w = MainWindow.Instance;
+            int count = w.Do(() =>
+            {
+                using (var views = new ActiveViewsWindow())
+                {
+                    views.EDockForms = new System.Collections.Generic.List<SelroNor.EDockForm>();
+                    return AllListBoxes(views).Single().Items.Count;
+                }
+            });
+            Assert.Equal(0, count);
+        }
+
+        static System.Collections.Generic.IEnumerable<ListBox> AllListBoxes(Control c) =>
+            c.Controls.Cast<Control>().SelectMany(x => (x is ListBox l ? new[] { l } : new ListBox[0]).Concat(AllListBoxes(x)));
     }
 }

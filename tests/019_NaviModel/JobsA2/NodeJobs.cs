@@ -87,6 +87,13 @@ namespace Tests.JobsA2
                 // The header's max X and min X: each line starts on lon 9 (E 500000).
                 Assert.Equal(500000, System.BitConverter.ToDouble(las, 187), 3);
                 Assert.True(System.BitConverter.ToDouble(las, 179) > 500100);
+                // The lines are flat (no heights in the .gpx): the z axis has no extent, yet its scale stays positive and
+                // finite, and each point's stored Z stays within the 1e9 units either side of the centre.
+                double zScale = System.BitConverter.ToDouble(las, 147);
+                Assert.True(zScale > 0 && !double.IsInfinity(zScale), zScale.ToString());
+                int offset = (int)System.BitConverter.ToUInt32(las, 96), length = System.BitConverter.ToUInt16(las, 105);
+                for (int i = 0; i < count; i++)
+                    Assert.InRange(System.BitConverter.ToInt32(las, offset + i * length + 8), -1000000000, 1000000000);
             }
         }
 

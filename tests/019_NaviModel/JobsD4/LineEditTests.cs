@@ -144,6 +144,24 @@ namespace Tests.JobsD4
             AssertPoints(new[] { (5.5, 5.5, -9.5 + up), (15.5, 15.5, -8.5 + up), (25.5, 5.5, -9.5 + up) }, line);
         }
 
+        // Drape where a vertex lies in a 10 m hole of a flat DTM at z -10 (1 km east of the other): the vertex is not
+        // found on the first pass, so it is retried on coarser cells or filled from its neighbours, and gets the
+        // seabed's depth like them instead of keeping its own z.
+        [Fact]
+        public void DrapeFillsAVertexOutsideTheSurfaceFromTheSeabed()
+        {
+            var w = MainWindow.Instance;
+            w.Dtm("holed", Tests.JobsC.Steps.Xyz("holed", 1000, 30, 20, (i, j) => i >= 10 && i < 20 ? double.NaN : -10));
+            var line = Steps.Line("DrapedOverHole", (1005.5, 5.5, 0), (1015.5, 5.5, 0), (1025.5, 5.5, 0));
+            w.Answer();
+            w.Click(w.Action(line, "Modify", "Drape to surface..."));
+            var d = w.Dialog<Alvetro.Utils.EditBoxDialog>();
+            w.Do(() => { d.userInputText.Text = "2"; d.AcceptButton.PerformClick(); });
+            Assert.True(w.Wait(() => Steps.Points(line)[0].z != 0, 60), string.Join(" / ", w.Recent));
+            double up = 2 * w.Do(() => GlobalSingleton.glp.Camera.GetUpDirection());
+            AssertPoints(new[] { (1005.5, 5.5, -10 + up), (1015.5, 5.5, -10 + up), (1025.5, 5.5, -10 + up) }, line);
+        }
+
         // A dropped cover line's burial check (run as the line loads) against the active model, a flat TIN at z 10 m (a
         // DTM's fast depths come from the tiles its view drew, and the map view draws none here): with the lines folder's
         // "Cover line warning" at 0.5 m, a line 0.3 m short of the surface's z is not marked, one 0.8 m short is.

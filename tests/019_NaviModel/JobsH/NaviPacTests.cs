@@ -103,6 +103,9 @@ namespace Tests.JobsH
                 // The first update lays the anchor where it says, and the update that reports it lost moves it.
                 var anchor = w.Do(() => node.getSelectable<NaviModel.RigMove>().getSelectables<Anchor>().Single());
                 Assert.Equal(("A3", 3, 500300.0, 6700350.0), (anchor.Name, anchor.Id, anchor.Easting, anchor.Northing));
+                // No object is the anchor's fairlead (852), so its range and bearing to it are blank, not a crash.
+                Assert.True(double.IsNaN(w.Do(() => anchor.RangeFairleadToAnchor_m())));
+                Assert.Equal("", w.Do(() => anchor.GridBearing_degrees));
                 // The intended barge position is where a barge update proposes it.
                 Assert.Equal(6700400.0, w.Do(() => node.getSelectable<IntendedBargePosition>().Northing));
             }

@@ -44,6 +44,27 @@ namespace Tests.Nmcli
             Assert.Equal(new[] { 1, 10.0, 10.5, 10.9, -9999, 10.3 }, Cells(tif, 0, 0, 3, 5, 19, 9, 10, 4, 15, 3));
         }
 
+        // The export covers the database's tile (7812, 96875: E0 - 32 .. E0 + 32, N0 .. N0 + 64). At 5 m cells its origin snaps
+        // 3 m west of the tile (E0 - 32 is no multiple of 5), so the raster has to be 67 m wide, not 64, to reach the tile's east edge.
+        [Fact]
+        public void Dtmsurface2singlebandraster_ACoarserCellSizeCoversTheWholeTile()
+        {
+            var dir = Nmcli2Job.NewDir();
+            var db = Nmcli2Job.Db(dir);
+            var tif = Path.Combine(dir, "depth5.tif");
+            Nmcli2Job.Run("dtmsurface2singlebandraster", dir, Job("dtmsurface2singlebandraster", db, " surface=\"depth.map\" scale=\"1\"", tif, " cellsize=\"5\""));
+
+            Alvetro.GDAL.Initialize.All();
+            using (var ds = Gdal.Open(tif, Access.GA_ReadOnly))
+            {
+                var gt = new double[6];
+                ds.GetGeoTransform(gt);
+                Assert.Equal(new[] { 5, Nmcli2Job.E0 - 35 }, new[] { gt[1], gt[0] });
+                Assert.True(gt[0] + ds.RasterXSize * gt[1] >= Nmcli2Job.E0 + 32, "east edge: " + (gt[0] + ds.RasterXSize * gt[1]));
+                Assert.True(gt[3] + ds.RasterYSize * gt[5] <= Nmcli2Job.N0, "south edge: " + (gt[3] + ds.RasterYSize * gt[5]));
+            }
+        }
+
         [Fact]
         public void Dtmsurface2singlebandraster_RefusesASurfaceTheDatabaseLacks()
         {
