@@ -499,7 +499,7 @@ namespace NaviModel
         }
 
         /// <summary>
-        /// The "-" entry counts as an index position in the click handler.
+        /// The "-" entry becomes a separator and takes no index in the click handler.
         /// </summary>
         private void getSaveWindowLayoutItems(List<string> v)
         {
@@ -511,9 +511,8 @@ namespace NaviModel
         }
 
         /// <summary>
-        /// Indices follow getSaveWindowLayoutItems, where the "-" separator at index 2 takes a
-        /// slot; this chain has no branch for it, so index 3 runs the startup-layout save and index
-        /// 4 the factory reset.
+        /// Indices follow getSaveWindowLayoutItems with the "-" separator skipped (addSubMenu gives
+        /// it no index), so index 2 runs the startup-layout save and index 3 the factory reset.
         /// </summary>
         private void handleSaveWindowLayoutClick(int i)
         {
