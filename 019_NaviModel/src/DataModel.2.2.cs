@@ -352,7 +352,7 @@ namespace NaviModel
             private void run()
             {
                 // Loops until the main form is disposed.
-                while (!GlobalSingleton.MF.IsDisposed)
+                while (true)
                 {
                     Thread.Sleep(100);
                     if (GlobalSingleton.MF.IsDisposed)

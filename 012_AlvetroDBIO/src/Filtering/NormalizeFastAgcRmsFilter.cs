@@ -61,12 +61,10 @@ namespace Alvetro.DBIO.Filtering
       /// </summary>
       private double CalcIRms(int[] intensity)
       {
-         double sum = 0;
          double rms = 0;
 
          foreach (var val in intensity)
          {
-            sum += val;
             rms += (double)val * val;
          }
          return Math.Sqrt(rms / intensity.Length);

@@ -1104,7 +1104,7 @@ namespace NaviModel.CrossProfileAnalyzers
                                 var tmp = CrossBeamAnalysis.CrossBeamDataCollection[CrossBeamAnalysis.CrossBeamDataCollection.Count - 1];
                                 tmp.ProfileCenterPointInCm = centerPoint;
                                 CrossBeamAnalysis.CrossBeamDataCollection[CrossBeamAnalysis.CrossBeamDataCollection.Count - 1] = tmp;
-                                AddStatistic(profile.GetProfileCenterPoint_cm(), CrossBeamAnalysis.CrossBeamDataCollection[CrossBeamAnalysis.CrossBeamDataCollection.Count - 1].Rsq, ProfileAnalyzer.StatisticType.RSquare);
+                                AddStatistic(centerPoint, tmp.Rsq, ProfileAnalyzer.StatisticType.RSquare);
                             }
                             double prog = (counter * 1.0) / (count);
                             progress(prog, " Calculating High Low filter (" + counter + "/" + count + ")");

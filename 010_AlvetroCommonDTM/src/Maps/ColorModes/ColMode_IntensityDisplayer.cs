@@ -55,7 +55,6 @@ namespace Alvetro.Common.DTM.Maps.ColorModes
         /// BinarySearch.
         /// </summary>
         List<long> liveStatMaps = new List<long>();
-        private int fileNamesDirtyCheckCount;
         private ConcurrentDictionary<int, int> fileNamesDirtyCheckCounts = new ConcurrentDictionary<int, int>();
         private DirtyCheck dc = new DirtyCheck();
 
@@ -190,7 +189,6 @@ namespace Alvetro.Common.DTM.Maps.ColorModes
             if (count != lastCount)
             {
                 fileNamesDirtyCheckCounts[db.GetHashCode()] = count;
-                fileNamesDirtyCheckCount = count;
                 return true;
             }
             return false;

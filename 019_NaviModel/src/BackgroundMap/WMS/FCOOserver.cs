@@ -308,12 +308,7 @@ namespace NaviModel.BackgroundMap.WMS
         {
             TimeSpan utcOffset = TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow); // Ex. 2
 
-            if (DateTime.Now > DateTime.UtcNow)
-                return -utcOffset.Hours;
-            else if (DateTime.Now < DateTime.UtcNow)
-                return -utcOffset.Hours;
-
-            return 0;
+            return -utcOffset.Hours;
         }
 
         /// <summary>
