@@ -59,7 +59,7 @@ namespace NaviModel.DorvitecView
             y0_px = r.Bottom - pa.funnel_location_y * px_per_m;
 
             double auvLength_px = pa.auv_Length_m  * auvImage.Width / auvImage.Height;
-            double fishLength_px =pa.fish_Length_m * fishImage.Width / fishImage.Height;
+            double fishLength_px =pa.fish_Length_m;
 
             // The AUV's length runs vertically in this view, so its height comes from length times
             // px_per_m and its width follows the bitmap's aspect ratio.
@@ -74,8 +74,8 @@ namespace NaviModel.DorvitecView
 
             ERectangle fish_rect = new ERectangle(0, 0, fish_width_px, fish_height_px);
 
-            fish_rect = fish_rect.offset(r.CenterX - fish_rect.Width * .5, r.Height - fish_rect.Height);//Nose is right, at the nipple as if a child would see the drawing
-            auv_rect  = auv_rect.offset(r.CenterX - auv_rect.Width * .5, r.Height - auv_rect.Height);//auv is centered
+            fish_rect = fish_rect.offset(r.CenterX - fish_rect.Width * .5, r.Bottom - fish_rect.Height);//Nose is right, at the nipple as if a child would see the drawing
+            auv_rect  = auv_rect.offset(r.CenterX - auv_rect.Width * .5, r.Bottom - auv_rect.Height);//auv is centered
 
             // Offsets are applied in order: first up to the funnel position, then by dy, so the
             // AUV ends up dy metres beyond the funnel.
