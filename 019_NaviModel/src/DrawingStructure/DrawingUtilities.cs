@@ -667,6 +667,8 @@ namespace NaviModel.DrawingStructure
                 // that value is always replaced; with allSerInfo left null the cast below fails
                 // and the call returns false.
                 result = LoadIntoExistingDrawing(allSerInfo, drawing, polylineCollections, GetDrawingVersion(Path.GetExtension(filePath)));
+                if (!result)
+                    drawing.drawingInfoReady = true;
             }
             catch (Exception e)
             {
