@@ -6,6 +6,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml;
 using System.Xml.Linq;
 
 using Alvetro.Common.Utils;
@@ -172,7 +173,7 @@ namespace NaviModel.Dredging
 			/// </summary>
 			public XElement ToXElement()
 			{
-				var xValue = new XElement(_name.Replace(' ', '_'), new XAttribute("value", _val));
+				var xValue = new XElement(XmlConvert.EncodeName(_name.Replace(' ', '_')), new XAttribute("value", _val));
 				xValue.Add(new XAttribute("elementType", _parameterType));
 				if (!string.IsNullOrEmpty(_description))
 				{
@@ -361,9 +362,8 @@ namespace NaviModel.Dredging
 
 		/// <summary>
 		/// Returns early when no custom parameters exist, so the calibration result is neither
-		/// reset nor written then. Otherwise the stored calibration result is replaced with a fresh
-		/// one carrying a zero vector. Any edit to a parameter value therefore discards a previous
-		/// calibration angle.
+		/// created nor written then. Otherwise a calibration result carrying a zero vector is created
+		/// only if none exists, so a previous calibration angle is kept.
 		/// </summary>
 		public void UpdateSharedData()
 		{
@@ -371,7 +371,10 @@ namespace NaviModel.Dredging
 			{
 				return;
 			}
-			ucaCalibrationResult = new UcaCalibrationResult(GUID, new EVector3D());
+			if (ucaCalibrationResult == null)
+			{
+				ucaCalibrationResult = new UcaCalibrationResult(GUID, new EVector3D());
+			}
 			var expFilePath = Alvetro.Utils.EUtil.GetProgramDataFolder() + "\\SharedUcaData.xml";
 			WriteXMLSharedBucketData(expFilePath, _excavatorSizeValues);
 		}
@@ -646,8 +649,8 @@ namespace NaviModel.Dredging
 			ser.SerializeBool(ref _onlyExcavateUsingLatestPolygon, nameof(_onlyExcavateUsingLatestPolygon), false);
 			ser.SerializeList<ExcavatorSize>(ref _excavatorSizeValues, "SizeValues", x => x.ToSerializeString(), ExcavatorSize.FromSerializeString, '|');
 			// Rewrites the shared XML after both load and save so the external programs see the
-			// current values. Note that this replaces ucaCalibrationResult before the saved
-			// calibration is written below.
+			// current values. An existing ucaCalibrationResult is kept, so the calibration
+			// written below is the current one.
 			UpdateSharedData();
 
 			// The flag is written only when a result exists. On load its default of false covers
