@@ -129,12 +129,12 @@ namespace NaviModel.Dredging.ReferenceSurvey
         }
 
         /// <summary>
-        /// Returns -1 for every argument, so this type always sorts before whatever it is compared
-        /// with, and the ordering is not symmetric.
+        /// Returns 0 for any ReferenceSurveyNull, itself included, and -1 for every other argument,
+        /// so this type sorts before whatever else it is compared with.
         /// </summary>
         public override int CompareTo(object obj)
         {
-            return -1;
+            return obj is ReferenceSurveyNull ? 0 : -1;
         }
 
         public override void Create()
