@@ -112,9 +112,9 @@ namespace NaviModel.Dredging
             foreach (var setup in _setups)
             {
                 var fileName = Path.GetFileNameWithoutExtension(setup.Path);
-                // Names are compared case-sensitively, so "A" and "a" are treated as different
-                // setups here.
-                if (fileName == name)
+                // Names are compared case-insensitively, so "A" and "a" are treated as the same
+                // setup here.
+                if (string.Equals(fileName, name, StringComparison.OrdinalIgnoreCase))
                 {
                     EMessageBox.ShowError("Setup with same name already exist.\nUse 'overwrite with current setup' instead.", "Error saving setup");
                     return;
