@@ -56,6 +56,10 @@ namespace NaviModel
         private string getRangeCellSizeMessage()
         {
             // Min and Max throw on an empty list, which allsamecellsize also reports as false.
+            if (dtms.Count == 0)
+            {
+                return null;
+            }
             int m = dtms.Min(k => k.cellsize_cm);
             int a = dtms.Max(k => k.cellsize_cm);
             // Sizes are held in centimetres; for example 250 becomes 2.5 before formatting.
