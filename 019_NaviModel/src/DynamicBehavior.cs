@@ -66,7 +66,7 @@ namespace NaviModel
 
         public override List<EVector3D> GetPoints_m()
         {
-            return new List<EVector3D>() { GetCenterPositionENZ_cm() };
+            return new List<EVector3D>() { GetCenterPositionENZ_cm() * 0.01 };
         }
 
         public override double GetTime()
