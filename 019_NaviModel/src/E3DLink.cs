@@ -403,7 +403,7 @@ namespace NaviModel
                 Models3D.E3DModelUtilities.WaypointManipulation wpManip = new Models3D.E3DModelUtilities.WaypointManipulation(Easting, Northing, Depth, Pitch, Roll, Gyro);
                 List<CameraCoveragePoint> pointsByBBox = o.modelHandler?.GetCameraCoveragePointsByBoundingBox(bbox, wpManip);
 
-                foreach (CameraCoveragePoint p in pointsByBBox)
+                foreach (CameraCoveragePoint p in pointsByBBox ?? new List<CameraCoveragePoint>())
                 {
                     yield return p;
                 }
@@ -2454,7 +2454,7 @@ namespace NaviModel
 
         public void ResetCameraCoverage()
         {
-            object_wr?.Target.ResetCameraCoverage();
+            object_wr?.Target?.ResetCameraCoverage();
         }
 
         public bool AnyPointWithinGivenBoundingBox(EBoundingBox boundingBox)
@@ -2466,6 +2466,7 @@ namespace NaviModel
             }
             Models3D.E3DModelUtilities.WaypointManipulation wpManip = new Models3D.E3DModelUtilities.WaypointManipulation(Easting, Northing, Depth, Pitch, Roll, Gyro);
             E3DModelHandler handler = o.modelHandler;
+            if (handler == null) return false;
             return o.AnyPointWithinGivenBoundingBox(boundingBox, wpManip, handler.treeHandler);
         }
 
@@ -2510,6 +2511,7 @@ namespace NaviModel
             }
             Models3D.E3DModelUtilities.WaypointManipulation wpManip = new Models3D.E3DModelUtilities.WaypointManipulation(Easting, Northing, Depth, Pitch, Roll, Gyro);
             E3DModelHandler handler = o.modelHandler;
+            if (handler == null) return;
             o.SelectPoints(boundingPlanes, action, polygon, wpManip, handler.treeHandler, GetBoundingBox());
         }
 
