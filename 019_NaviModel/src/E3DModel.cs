@@ -257,7 +257,7 @@ namespace NaviModel
                     succeeded &= EUtil.ParseWithXYUnit(args[0], ref newEasting_m);
                     succeeded &= EUtil.ParseWithXYUnit(args[1], ref newNorthing_m);
                     // Depth is optional; when omitted it is set to zero rather than kept.
-                    if (args.Length > 2) succeeded &= EUtil.ParseWithXYUnit(args[2], ref newDepth_m);
+                    if (args.Length > 2) succeeded &= EUtil.ParseWithZUnit(args[2], ref newDepth_m);
 
                     if (succeeded)
                     {
@@ -342,6 +342,20 @@ namespace NaviModel
 
             // Try to attach the object. Start by trying to load the object:
             string path = (string)tsItem.Tag;
+            // Entries from the model manager are stored by name and attached directly.
+            E3DModelManager manager = GetDataModel().get3DModelManager(false);
+            if (manager != null)
+            {
+                for (int i = 0; i < manager.m_Children.Count; ++i)
+                {
+                    var child = (NM3DObject)manager.m_Children[i];
+                    if (child.EModel.Name == path)
+                    {
+                        Assign3DObject(child);
+                        return;
+                    }
+                }
+            }
             // Shows an error and leaves the current model unchanged if the file cannot be read.
             if (!NM3DObject.CanReadFile(path))
             {
