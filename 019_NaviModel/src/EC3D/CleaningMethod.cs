@@ -266,7 +266,7 @@ namespace NaviModel.EC3D
                     {
                         // With no right cut-off set, the threshold lies just above the largest
                         // value, so nothing is cut on that side.
-                        return (sorted[0] + 0.01f);
+                        return (sorted[0] + 1.01f);
                     }
                     if (RightPercent.HasValue)
                     {
