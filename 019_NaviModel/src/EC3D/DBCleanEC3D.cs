@@ -128,7 +128,7 @@ namespace NaviModel.EC3D
                     }
                     // A distance-to-surface method with no surfaces is flagged for deletion and
                     // skipped, so it casts no votes. The error box is shown on the main thread.
-                    if (dts.Survey.getSurfaces().Count == 0)
+                    if (dts.Survey == null || dts.Survey.getSurfaces().Count == 0)
                     {
                         GlobalSingleton.MF_Invoke(() => {
                             EMessageBox.ShowError($"No surface(s) calculated. Aborting {dts}.", "Surface(s) required");
