@@ -45,9 +45,12 @@ namespace NaviModel.EC3D
             }
 
             // The surface is hidden while cleaning and its opacity is stored so CleanUp can
-            // restore it; dtm is read here even when it is null.
-            _originalDTMOpacity = dtm.m_dOpacity;
-            dtm.m_dOpacity = 0;
+            // restore it; dtm is only read when it is present.
+            if (dtm != null)
+            {
+                _originalDTMOpacity = dtm.m_dOpacity;
+                dtm.m_dOpacity = 0;
+            }
 
             _previewPts = _pc.GetAllxyzPoints();
             // Points are drawn relative to a median centre so the coordinates stay small before
@@ -212,7 +215,8 @@ namespace NaviModel.EC3D
         /// </summary>
         public void CleanUp()
         {
-            _dtm.m_dOpacity = _originalDTMOpacity;
+            if (_dtm != null)
+                _dtm.m_dOpacity = _originalDTMOpacity;
         }
 
         public bool CutOutImplemented()
