@@ -31,7 +31,7 @@ namespace NaviModel.EC3D
                     if (resetFiltered)
                     {
                         // With resetFiltered set, the first method starts with no points filtered.
-                        m.IsFilteredPrevMethod = new bool[m.NeighborScores.Length];
+                        m.IsFilteredPrevMethod = new bool[m.NeighborScores?.Length ?? 0];
                     }
                     UpdatePreview(dto, pc, m);
                     lastAbs = m;
@@ -69,6 +69,12 @@ namespace NaviModel.EC3D
 
         static void UpdatePreview(OpenClDto dto, MemoryPointCloud pc, CleaningMethod cleaningMethod)
         {
+            // A method left without scores has no preview, so it casts no votes.
+            if (cleaningMethod.NeighborScores == null)
+            {
+                cleaningMethod.PreviewValues = null;
+                return;
+            }
             cleaningMethod.PreviewValues = pc.GetPointsForDialogPreview(
                 dto,
                 cleaningMethod.NeighborScores,
@@ -91,8 +97,8 @@ namespace NaviModel.EC3D
             {
                 var mpt = new EVector3D();
                 var r = _engine.setupNoiseCalculation(dto, m, ref mpt, applyChange: false, CLI: _useCli, cb: null, progress: 0.0);
-                // A failed calculation gives null here, and this line would then throw.
-                m.NeighborScores = r.Item1;
+                // A failed calculation gives null here, which leaves the method without scores.
+                m.NeighborScores = r?.Item1;
             }
         }
     }
