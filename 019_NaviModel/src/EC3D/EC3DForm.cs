@@ -411,6 +411,7 @@ namespace NaviModel.EC3D
             if (dataModel == null) return;
 
             dataModel.removeDrawObject(this);
+            dataModel.removeTimerTarget(this);
             this.Presenter.CleanUp();
             GlobalSingleton.updateAllViews();
         }
@@ -1248,7 +1249,7 @@ namespace NaviModel.EC3D
                 this.tableLayoutMethods.Show();
                 this.okBtn.Enabled = false;
                 if (this.cutoutBtn.Visible) cutoutBtn.Enabled = false;
-                this.DgvOnSelectionChanged(this._dgvRelative, EventArgs.Empty);
+                this.DgvOnSelectionChanged(GetGridType() == EC3DPresenter.Type.Abs ? this._dgvAbs : this._dgvRelative, EventArgs.Empty);
             }
             else
             {
