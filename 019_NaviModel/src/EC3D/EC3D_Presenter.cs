@@ -143,19 +143,19 @@ namespace NaviModel.EC3D
             cleaningMethodsForGrid[first] = cleaningMethodsForGrid[second];
             cleaningMethodsForGrid[second] = tmp;
 
-            // These are read after the swap, so methodFirst is the method now at index first. The
+            // These are read after the swap, so methodFirst is the method now at the lower index. The
             // earlier method takes over the original input mask, and the later one is fed from its
             // result. The code does this only when both indices are in range.
-            CleaningMethod methodFirst = GetCleaningMethod(first, t);
-            CleaningMethod methodSecond = GetCleaningMethod(second, t);
+            CleaningMethod methodFirst = GetCleaningMethod(Math.Min(first, second), t);
+            CleaningMethod methodSecond = GetCleaningMethod(Math.Max(first, second), t);
             if (methodSecond == null || methodFirst == null)
                 return;
 
             //If the methods are not absolute (have filtered points) we have to recalculate
-            methodSecond.IsFilteredPrevMethod = methodFirst.IsFilteredPrevMethod;
-            // This must run after the line above has updated methodSecond's mask, or the later
+            methodFirst.IsFilteredPrevMethod = methodSecond.IsFilteredPrevMethod;
+            // This must run after the line above has updated methodFirst's mask, or the later
             // method would be fed from stale input.
-            methodFirst.IsFilteredPrevMethod = methodSecond.ComputeFiltered();
+            methodSecond.IsFilteredPrevMethod = methodFirst.ComputeFiltered();
         }
 
         public void ClearMethods(EC3DPresenter.Type t)
