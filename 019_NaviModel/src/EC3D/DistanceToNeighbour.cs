@@ -82,10 +82,10 @@ namespace NaviModel.EC3D
         public override void UpdateHistogram(UserControlHistogramView hw)
         {
             // Update scaling conditions
-            hw.labelScale = GlobalUnitScheme.GetZUnitScale() * 1.0 / _histogramMultiplier;
+            hw.labelScale = GlobalUnitScheme.GetXYUnitScale() * 1.0 / _histogramMultiplier;
             (double minValue, double maxValue) = GetThresholdsForHist();
             hw.SetHistogram(this.PreviewHistogram, minValue, maxValue); 
-            hw.xUnits = GlobalUnitScheme.GetZUnitShortName();
+            hw.xUnits = GlobalUnitScheme.GetXYUnitShortName();
         }
 
         /// <summary>

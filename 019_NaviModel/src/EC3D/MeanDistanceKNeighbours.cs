@@ -82,10 +82,10 @@ namespace NaviModel.EC3D
 
         public override void UpdateHistogram(UserControlHistogramView hw)
         {
-            hw.labelScale = GlobalUnitScheme.GetZUnitScale() * 1.0 / _histogramMultiplier;
+            hw.labelScale = GlobalUnitScheme.GetXYUnitScale() * 1.0 / _histogramMultiplier;
             var (minThres, maxThres) = GetThresholdsForHist();
             hw.SetHistogram(PreviewHistogram, minThres, maxThres);
-            hw.xUnits = GlobalUnitScheme.GetZUnitShortName();
+            hw.xUnits = GlobalUnitScheme.GetXYUnitShortName();
         }
 
         public override string GetDisplayString()
