@@ -99,7 +99,7 @@ namespace NaviModel.EC3D
 
         public override void GetDynamicGrid(dynamicGridContent dgc)
         {
-            dynamicEntry deMaxThres = ((dynamicEntry)dgc.addDoubleWithXYUnit(
+            dynamicEntry deMaxThres = ((dynamicEntry)dgc.addDoubleWithZUnit(
                     "Max. distance",
                     nameof(MaxThresshold) +"",
                     0.01,
