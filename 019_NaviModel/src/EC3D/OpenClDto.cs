@@ -59,6 +59,8 @@ namespace NaviModel.EC3D
             {
                 if (selectedOnly && i.SelectedIds == null)
                     continue;
+                if (i.GlobalCoordinates == null)
+                    continue;
                 for (var k = 0; k < i.GlobalCoordinates.Length / 3; k++)
                 {
                     // SelectedIds holds float offsets (k*3), not point indices, and must be sorted
