@@ -221,12 +221,13 @@ namespace NaviModel.EC3D
                     int xIndexOfNode = (int) (globalPointPositionEC_cm / tempResolution);
                     int yIndexOfNode = (int) (globalPointPositionNC_cm / tempResolution);
 
-                    // Points outside the box are left out and do not move pointPointer on, so
-                    // later indices are shifted by one for each point left out.
+                    // Points outside the box are left out but still move pointPointer on, so
+                    // later indices keep matching the index in points.
                     bool isPointOutsideBox = xIndexOfNode < 0 || yIndexOfNode < 0 || xIndexOfNode >= resx ||
                                              yIndexOfNode >= resy;
                     if (isPointOutsideBox)
                     {
+                        pointPointer++;
                         continue;
                     }
 
