@@ -523,7 +523,7 @@ namespace NaviModel
 
 		public override bool OnKeyDown(KeyEventArgs e)
 		{
-			base.OnKeyDown(e);
+			bool baseHandled = base.OnKeyDown(e);
 
 			try
 			{
@@ -547,7 +547,7 @@ namespace NaviModel
 			catch (Exception e1)
 			{
 			}
-			return base.OnKeyDown(e);
+			return baseHandled;
 		}
 
 		public override void Serialize(ESerializer ser)
