@@ -1877,19 +1877,26 @@ namespace NaviModel
 				m_vPointList_cm = new List<EVector3D>();
 				SimpleGeodesy gd = t.m_bGeographical ? GlobalSingleton.DataModel.GetGeodesy() : null;
 
-				while (true)
+				try
 				{
-					string sLine = sr.ReadLine();
-					if (sLine == null)
-						break;
-
-					string[] s = t.SplitLine(sLine);
-					if (t.ParseEN(s, t.m_sE, t.m_sN, out double E, out double N, gd))
+					while (true)
 					{
-						t.ParseDoubleWithZUnit(s, t.m_sD, out double d, 0);
+						string sLine = sr.ReadLine();
+						if (sLine == null)
+							break;
 
-						m_vPointList_cm.Add(new EVector3D(E * 100d, N * 100d, d * 100d));
+						string[] s = t.SplitLine(sLine);
+						if (t.ParseEN(s, t.m_sE, t.m_sN, out double E, out double N, gd))
+						{
+							t.ParseDoubleWithZUnit(s, t.m_sD, out double d, 0);
+
+							m_vPointList_cm.Add(new EVector3D(E * 100d, N * 100d, d * 100d));
+						}
 					}
+				}
+				finally
+				{
+					sr.Close();
 				}
 				GetDataModel().CalculateKP(m_vPointList_cm, 0.01, m_vKP, -1, -1);
 
@@ -2418,6 +2425,8 @@ namespace NaviModel
 			if (!DataModel.CheckProgramFeature(true, DataModel.programFeatures.EditDigitizedLines)) return;
 
 			GlobalSingleton.LogMessage("" + Geometry.FixSpikes(m_vPointList_cm, 3).Count + " Spikes have been removed");
+			UpdateSortedLists();
+			Refresh(this);
 		}
 		void onSortByKp()
 		{
