@@ -904,7 +904,8 @@ namespace NaviModel
 							EVector3D dy = new EVector3D(m_vPointList_cm[m_nHitIndex]);
 							EVector3D newhit = null;
 							EPlane dx = new EPlane(dy, new EVector3D(0, 0, 1));
-							dx.RayIntersection3D(glp.Camera.MouseRaySource, glp.Camera.MouseRayDirection, ref newhit);
+							if (!dx.RayIntersection3D(glp.Camera.MouseRaySource, glp.Camera.MouseRayDirection, ref newhit) || newhit == null)
+								return true;
 							// Coordinates are written into the existing vector rather than
 							// replacing it, because touchLines and m_FromPoint are built from it.
 							m_vPointList_cm[m_nHitIndex].x = newhit.x;
@@ -995,7 +996,8 @@ namespace NaviModel
 						if (snappedToPrev())
 						{
 							removeCurrentPoint();
-							m_nCurrentPoint--;
+							if (m_nCurrentPoint == m_nHitIndex)
+								m_nCurrentPoint--;
 							m_nHitIndex--;
 						}
 						else if (snappedToNext())
