@@ -473,7 +473,7 @@ namespace NaviModel
         {
             get
             {
-                return EUtil.FormatWithXYUnit(m_dPipeDiameter_cm, true);
+                return EUtil.FormatWithXYUnit(m_dPipeDiameter_cm / 100.0, true);
             }
             set
             {
