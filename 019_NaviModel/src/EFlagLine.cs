@@ -1296,6 +1296,7 @@ namespace NaviModel
 		}
 
 		int m_nMoveIndex;
+		bool m_bMoveDirty0;
 
 		EFlagLine.SideOfPipe m_SideOfPipe;
 
@@ -1317,6 +1318,7 @@ namespace NaviModel
 							if (m_polyline.m_nTouchedIndex != -1)
 							{
 								m_MoveP0 = new EVector3D(m_vPointList_cm[m_polyline.m_nTouchedIndex]);
+								m_bMoveDirty0 = m_vDirtyPointList[m_polyline.m_nTouchedIndex];
 								m_nMouseStatus = 1;
 								m_nMoveIndex = m_polyline.m_nTouchedIndex;
 								Glp.Camera.m_bLeftMouseRotation = false;
@@ -1473,6 +1475,7 @@ namespace NaviModel
 					// The stored old point is the list element itself, and it is then replaced
 					// rather than changed, so undo still holds the original.
 					m_MoveP0 = m_vPointList_cm[ei.index];
+					m_bMoveDirty0 = m_vDirtyPointList[ei.index];
 					m_vPointList_cm[ei.index] = intersection;
 					m_vDirtyPointList[ei.index] = true;
 					// Undo records dirty1 from the list, which is already true here. This sets it
@@ -1598,7 +1601,7 @@ namespace NaviModel
 				FlagMovedEvent ue = new FlagMovedEvent(this);
 				ue.m_nIndex = i;
 				ue.p0 = m_MoveP0;
-				ue.dirty0 = m_vDirtyPointList[i];
+				ue.dirty0 = m_bMoveDirty0;
 				ue.p1 = p1;
 				ue.dirty1 = m_vDirtyPointList[i];
 				// m_MoveP0 must be set before this call. It is set on mouse-down and on profile
