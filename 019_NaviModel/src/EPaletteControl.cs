@@ -107,8 +107,7 @@ namespace NaviModel
             int nHeight = pictureBox1.Height;
             int nWidth = pictureBox1.Width;
 
-            // Whole pixels per entry, kept at least 1 so the double-click division can never
-            // divide by zero.
+            // Whole pixels per entry, kept at least 1.
             m_nIndivudalHeight = nHeight / vColorArray.Length;
             if (m_nIndivudalHeight < 1) m_nIndivudalHeight = 1;
 
@@ -146,8 +145,10 @@ namespace NaviModel
             }
             bitmap.UnlockBits(Img);
 
+            Bitmap oldImage = m_PaletteImage;
             m_PaletteImage = bitmap;
             pictureBox1.Image = m_PaletteImage;
+            if (oldImage != null) oldImage.Dispose();
             pictureBox1.Update();
         }
 
@@ -214,15 +215,14 @@ namespace NaviModel
         {
             if (m_bEdit)
             {
-                // Rows below the last whole band give an index past the end, which the check after
-                // the dialog catches.
-                int nIndex = e.Y / m_nIndivudalHeight;
+                // Maps the row to an entry in the same proportion as DrawPalette does.
+                int nIndex = m_PaletteColors == null ? 0 : e.Y * m_PaletteColors.Length / pictureBox1.Height;
 
                 ColorDialog cd = new ColorDialog();
 
                 if (cd.ShowDialog() == DialogResult.OK)
                 {
-                    if (nIndex < m_PaletteColors.Length)
+                    if (m_PaletteColors != null && nIndex < m_PaletteColors.Length)
                         m_PaletteColors[nIndex] = cd.Color.ToArgb();
                 }
             }
