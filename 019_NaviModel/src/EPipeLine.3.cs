@@ -329,14 +329,14 @@ namespace NaviModel
         }
 
         /// <summary>
-        /// Returns false when there is no tracker manager, even if the point was already aligned.
-        /// Callers should not overwrite a true result with this without care.
+        /// Returns the incoming aligned state when there is no tracker manager.
+        /// Callers may overwrite their aligned state with the result.
         /// </summary>
         private bool alignToPipetracker(List<PipeTrackerRange> vRangeLines, PipetrackerManager ptm, EPlane plane, int i, bool bAligned, double kp)
         {
             if (ptm == null)
             {
-                return false;
+                return bAligned;
             }
             if (m_bUseFilter)
             {
@@ -370,7 +370,7 @@ namespace NaviModel
             EVector3D vPointAtPlane = ptm.getFilteredPointAtPlane(plane);
             if (vPointAtPlane == null)
             {
-                return false;
+                return bAligned;
             }
             // if not aligned then aligned
             if (bAligned == false)
