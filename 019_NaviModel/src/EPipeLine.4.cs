@@ -402,6 +402,8 @@ namespace NaviModel
             List<EDigitizedLine> etlist = vLines.Where(x => x.m_type == lineType).ToList();
 
             List<EVector3D> newPoints = new List<EVector3D>();
+            bool newLinePlaced = false;
+            int nBefore = 0;
 
             foreach (EDigitizedLine el in etlist)
             {
@@ -423,12 +425,11 @@ namespace NaviModel
                             pointsOutsideRange.Add(new Tuple<EVector3D, double>(el.m_vPointList_cm[i], el.m_vKP[i]));
                         }
                     }
-                    bool newLinePlaced = false;
                     foreach (Tuple<EVector3D, double> point in pointsOutsideRange.OrderBy(x => x.Item2))
                     {
                         if (point.Item2 < line.m_dMinKP)
                         {
-                            newPoints.Add(point.Item1);
+                            newPoints.Insert(nBefore++, point.Item1);
                         }
                         else
                         {
@@ -447,6 +448,7 @@ namespace NaviModel
                     // appended after them.
                     if (!newLinePlaced)
                     {
+                        newLinePlaced = true;
                         newPoints.AddRange(line.m_vPointList_cm);
                     }
 
@@ -502,6 +504,7 @@ namespace NaviModel
                 for (int i = m_MarkedArea.i0; i <= m_MarkedArea.i1; i++)
                     vImportantPoints.Add(m_vPoints_cm[i]);
                 m_Changes = Alvetro.Common.MGeometry.Geometry.FixSpikes(vImportantPoints, 3);
+                m_Changes = m_Changes.Select(x => x + m_MarkedArea.i0).ToList();
             }
             else
                 m_Changes = Alvetro.Common.MGeometry.Geometry.FixSpikes(m_polyline.m_vPoints, 3);
