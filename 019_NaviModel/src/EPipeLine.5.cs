@@ -682,6 +682,7 @@ namespace NaviModel
                     if (DataModel.NeedSurvey(et.GetType(i)))
                     {
                         et.Remove(i);
+                        i--;
                     }
                 }
             }
@@ -694,6 +695,7 @@ namespace NaviModel
                     if (DataModel.NeedChildren(et.GetType(i)))
                     {
                         et.Remove(i);
+                        i--;
                     }
                 }
             }
