@@ -430,11 +430,14 @@ namespace NaviModel
                     for (int idx = info.i0; idx <= info.i1; idx += info.ss)
                     {
                         // int.MinValue is the no-data marker, and it is exported when no surface
-                        // is set. Note that it is still passed through the Z unit conversion.
+                        // is set or the surface has no value there. Note that it is still passed
+                        // through the Z unit conversion.
                         double depth = int.MinValue;
                         if (info.sur != null)
                         {
-                            depth = info.sur.GetDTMZ(info.vPoints[idx].x, info.vPoints[idx].y) / 100.0;
+                            depth = info.sur.GetDTMZ(info.vPoints[idx].x, info.vPoints[idx].y);
+                            if (depth != int.MinValue)
+                                depth /= 100.0;
                         }
                         cd.AddData(GlobalUnitScheme.GetZValue(depth));
                     }

@@ -209,11 +209,14 @@ namespace NaviModel
                 BaseSurvey sur = GetSurvey();
                 for (int i = iBeg; i <= iEnd; i += ss)
                 {
-                    // When there is no survey, int.MinValue * 1 passes through GetZValue as the
-                    // no-data marker, not as 0. Note that no 0.01 scaling is applied to it.
+                    // When there is no survey or no DTM value, int.MinValue * 1 passes through
+                    // GetZValue as the no-data marker, not as 0. Note that no 0.01 scaling is
+                    // applied to it.
                     double depth = int.MinValue;
                     if (sur != null)
-                        depth = (sur.GetDTMZ(m_vPoints_cm[i].x, m_vPoints_cm[i].y)) * 0.01;
+                        depth = sur.GetDTMZ(m_vPoints_cm[i].x, m_vPoints_cm[i].y);
+                    if (depth != int.MinValue)
+                        depth *= 0.01;
 
                     cd.AddData(us.GetZValue(depth));
                 }

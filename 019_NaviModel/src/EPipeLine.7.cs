@@ -196,8 +196,8 @@ namespace NaviModel
                     {
                         double d = -2147483648.0;
                         if (srvy != null)
-                            d = srvy.GetDTMZ(rec.x, rec.y) * 0.01;
-                        cd.AddData(us.GetZValue(d));
+                            d = srvy.GetDTMZ(rec.x, rec.y);
+                        cd.AddData(us.GetZValue(d == -2147483648.0 ? d : d * 0.01));
                     }
                 }
             }
@@ -470,6 +470,18 @@ namespace NaviModel
                         this.m_vRawPointFound[i] = false;
                 }
 
+                // A range that mixes cached and uncached profiles is built again as a whole, so the
+                // cache file always holds the lines of one export in order.
+                bool anyFound = false, anyNew = false;
+                for (int i = iBeg; i <= iEnd; i += ss)
+                {
+                    if (GetTrackRecord(i) == null)
+                        continue;
+                    if (this.m_vRawPointFound[i]) anyFound = true; else anyNew = true;
+                }
+                if (anyFound && anyNew)
+                    Array.Clear(this.m_vRawPointFound, 0, this.m_vRawPointFound.Length);
+
                 for (int i = iBeg; i <= iEnd; i += ss)
                 {
                     rov = GetTrackRecord(i);
@@ -489,6 +501,7 @@ namespace NaviModel
                                 this.m_RawPointsFile = $"{DataModel.getTempFolder()}\\RawPoints{System.Environment.TickCount}.txt";
                                 rawPointsFile = new FileStream(this.m_RawPointsFile, FileMode.Create, FileAccess.Write);
                                 rawPointsWriter = new StreamWriter(rawPointsFile);
+                                Array.Clear(this.m_vRawPointFound, 0, this.m_vRawPointFound.Length);
                             }
                             // Raw points are taken from a rectangle centred on the track record,
                             // profile-width long and thickness deep, turned to lie across the
@@ -625,10 +638,10 @@ namespace NaviModel
             else if (DataType == $"Rov{cd.sSep}{vType[119]}")
             {
                 // Point count of the selected scan profile whose centre KP is closest to
-                // m_vKPList[i]. The null check reads the record at iBeg, not at i.
+                // m_vKPList[i]. The null check reads the record at i.
                 for (int i = iBeg; i <= iEnd; i += ss)
                 {
-                    TrackRecord rov = GetTrackRecord(iBeg);
+                    TrackRecord rov = GetTrackRecord(i);
                     bool hasWritten = false;
                     if (rov != null)
                     {
