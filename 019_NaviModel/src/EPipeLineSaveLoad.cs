@@ -493,7 +493,7 @@ namespace NaviModel
                 // Only the "_X" header of each flag group is kept so every flag line yields one
                 // entry; "Pipe" columns are blanked unless the word also holds "userdefined", so
                 // user lines keep their entry.
-                if (saRet[counter].Contains("_Y") || saRet[counter].Contains("_Z") || saRet[counter].Contains("_U") || (saRet[counter].Contains("Pipe") && !saRet[counter].ToLower().Contains("userdefined"))) {
+                if (saRet[counter].EndsWith("_Y") || saRet[counter].EndsWith("_Z") || saRet[counter].EndsWith("_U") || (saRet[counter].Contains("Pipe") && !saRet[counter].ToLower().Contains("userdefined"))) {
                     saRet[counter] = "";
                 }
             }
