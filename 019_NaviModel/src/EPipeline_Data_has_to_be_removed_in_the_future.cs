@@ -111,6 +111,7 @@ namespace NaviModel
                     cd.Properties.AddPropertie(new AsciiExportForm.PropertyObject.DGCObject("PipeLine System", GetDataModel().projectSettings.exportSettings, "m_sPipeLineSystem", "", "PipeLine System"));
                 }
 
+                lastVideoUsed = null;
                 // The same loop bounds as the other branches keep row counts equal across columns.
                 for (int i = iBeg; i <= iEnd; i += ss)
                 {
@@ -178,9 +179,9 @@ namespace NaviModel
                                 {
                                     // Consecutive samples usually fall in the same video, so the
                                     // KP strings are computed once per video and reused. The cache
-                                    // compares by reference and keeps strings already formatted
-                                    // with the decimal count and clamp rules of whichever column
-                                    // filled it.
+                                    // compares by reference and is cleared before each column, so
+                                    // its strings follow this column's decimal count and clamp
+                                    // rules.
                                     if (firstVideo == lastVideoUsed)
                                     {
                                         sData = (DataType == "Video" + cd.sSep + vType[91] || DataType == "Video" + cd.sSep + vType[99])
