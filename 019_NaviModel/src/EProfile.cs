@@ -345,9 +345,9 @@ namespace NaviModel
         {
             int a = frm.ContextMenuStrip.Items.IndexOf(e.ClickedItem);
             ProfileMenuSettings mss = frm.ContextMenuStrip.Tag as ProfileMenuSettings;
-            // Skips "General Settings". It is counted unconditionally, even when none of its three
-            // flags is set.
-            a--;
+            // Skips "General Settings", which is present only when one of its three flags is set.
+            if (mss.IncludeGridSettings || mss.IncludeBackgroundSettings || mss.IncludeLegendSettings)
+                a--;
             if (mss.IncludePointsSettings)
             {
                 // The post-decrement compares first and then decrements, so each enabled entry
@@ -968,6 +968,9 @@ namespace NaviModel
             }
             if (obj.sel is EDigitizedLine)
             {
+
+                if (mode == MouseMode.ClickToMoveDigi)
+                    return true;
 
                 var type = (obj.sel as EDigitizedLine).m_type;
                 if (type == EDigitizedLine.Types.LeftSeabedOuter ||
