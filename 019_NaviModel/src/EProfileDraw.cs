@@ -467,15 +467,27 @@ namespace NaviModel
                                 // Each is reset to 0 or 1 below when that end needs no clipping.
                                 double e13_big = (0-t0) / (t1 - t0); // t0+e13*(t1-t0) = 0
                                 double fa = (1-t0)/ (t1 - t0);   // t0+fa_big*(t1-t0) = 1                  
+                                double s0 = e13_big;
+                                double s1 = fa;
                                 if( e9 )
                                 {
                                     t0 = 0;
+                                }
+                                else if( e11 )
+                                {
+                                    t0 = 1;
+                                    e13_big = s1;
                                 }
                                 else
                                     e13_big = 0;
                                 if( e12 )
                                 {
                                     t1 = 1;
+                                }
+                                else if( e10 )
+                                {
+                                    t1 = 0;
+                                    fa = s0;
                                 }
                                 else
                                     fa = 1;
@@ -595,7 +607,7 @@ namespace NaviModel
                                          drawColor = specialColor.Value;
 
                                     pen.Color = drawColor;
-                                    double y_cm = d * (pts[k].z + edy * (pts[k + 1].z - pts[k].z));
+                                    double y_cm = d * (pts[k].z + edx * (pts[k + 1].z - pts[k].z));
                                     y_cm = globalZtoLocalY( y_cm );
                                     // Crossings outside the view height are left out of the
                                     // elements, but they still count toward the legend.
