@@ -145,6 +145,7 @@ namespace NaviModel
                         if (thumbRect.Contains(mp))
                         {
                             menuState = 1;
+                            repaint = true;
                         }
                     }
                 }
