@@ -272,6 +272,9 @@ namespace NaviModel
                 return true;
             }
 
+            if (!Directory.Exists(SourcePath))
+                return false;
+
             //Now Create all of the directories
             foreach (string dirPath in Directory.GetDirectories(SourcePath, "*", SearchOption.AllDirectories))
             {
@@ -290,22 +293,23 @@ namespace NaviModel
 
         /// <summary>
         /// Seeds the export from the install's NewProject template. The windows and settings
-        /// templates are copied into this project's own mandatory-files folder under the style's
-        /// file names, not into the export folder.
+        /// templates are copied into the export's ProjectExport folder under the style's file
+        /// names, where the template project file reads them (settings in its Toppings folder),
+        /// not into this project's own mandatory-files folder.
         /// </summary>
         private static void CopyNewNaviModelProject(string DestinationPath)
         {
             ProjectStyle myprojectstyle = GlobalSingleton.DataModel.ProjectStyle;
             string BasicProjectFolder = EUtil.GetInstallFolder() + "\\NewProject";
             string Destinationfoldersettings = DestinationPath + "\\ProjectExport";
-            string SourceFolderSettings = myprojectstyle.GetMandatoryFilesFolderPath();
+            string DestinationToppings = Path.Combine(Destinationfoldersettings, "Toppings");
 
             //Copying Project File
-            Directory.CreateDirectory(SourceFolderSettings);
+            Directory.CreateDirectory(DestinationToppings);
             Directory.CreateDirectory(Destinationfoldersettings);
             
-            File.Copy(Path.Combine(BasicProjectFolder, "windows.xml"), Path.Combine(SourceFolderSettings, myprojectstyle.GetWindowsFileNameWithExt()),true);
-            File.Copy(Path.Combine(BasicProjectFolder, "Settings.xml"), Path.Combine(SourceFolderSettings, myprojectstyle.GetSettingsFileNameWithExt()), true);
+            File.Copy(Path.Combine(BasicProjectFolder, "windows.xml"), Path.Combine(Destinationfoldersettings, myprojectstyle.GetWindowsFileNameWithExt()),true);
+            File.Copy(Path.Combine(BasicProjectFolder, "Settings.xml"), Path.Combine(DestinationToppings, myprojectstyle.GetSettingsFileNameWithExt()), true);
             File.Copy(Path.Combine(BasicProjectFolder, "NewProject.nmp"), Path.Combine(DestinationPath, "ProjectExport.nmp"), true);
         }
 
