@@ -119,6 +119,10 @@ namespace NaviModel
             CalculationSetup.PipeFindType = _pipeFindMode;
             CalculationSetup.usePreviousResult = usePrevious;
             CalculationSetup.MaksimumPipeCenterDiagonalMovement = MaksimumPipeCenterDiagonalMovement;
+            CalculationSetup.numberOfPointsToFitCircle = numberOfPointsToFitCircle;
+            CalculationSetup.useFixedPipeRadius = useFixedPipeRadius;
+            CalculationSetup.sideSupportumberOfPoints = numberOfSideSupportPoints;
+            CalculationSetup.centerSupportNumberOfPoints = numberOfCenterPoints;
 
         }
 
@@ -661,11 +665,12 @@ namespace NaviModel
         {
 
             int n = 0;
-            // An empty result triggers a recalculation from the draw call, at most 100 times per
-            // object; this caps retries when an area really yields no results.
-            if (CalculationResult.CrossBeamDataCollection.Count == 0)
+            // An empty result triggers a recalculation from the draw call, at most once per
+            // object and only when an area is stored; this avoids retries when an area really
+            // yields no results.
+            if (CalculationResult.CrossBeamDataCollection.Count == 0 && m_calculationArea_cm.Count > 0)
             {
-                if (drawCounter < 100)
+                if (drawCounter < 1)
                 {
                     RecalculateScanFitArea();
                     drawCounter++;
@@ -911,6 +916,8 @@ namespace NaviModel
 
             CalculationSetup.sideSupportumberOfPoints = cgd.SideSupportPointNumber;
             CalculationSetup.centerSupportNumberOfPoints = cgd.CenterSectionPointNumber;
+            numberOfSideSupportPoints = cgd.SideSupportPointNumber;
+            numberOfCenterPoints = cgd.CenterSectionPointNumber;
 
             // Picks the enum value whose position equals the chosen index, and relies on GetValues
             // order matching the combo list.
@@ -955,14 +962,15 @@ namespace NaviModel
         }
 
         /// <summary>
-        /// Only the setup is updated, not the fields, so updateSetup does not overwrite these
-        /// values; they are also not serialized.
+        /// Both the setup and the fields are updated, so updateSetup keeps these values.
         /// </summary>
         void CalHiFinishedOK(object args)
         {
             CreateGenerateHighLowModeInSurvey cgd = args as CreateGenerateHighLowModeInSurvey;
             CalculationSetup.sideSupportumberOfPoints = cgd.SideSupportPointNumber;
             CalculationSetup.centerSupportNumberOfPoints = cgd.CenterSectionPointNumber;
+            numberOfSideSupportPoints = cgd.SideSupportPointNumber;
+            numberOfCenterPoints = cgd.CenterSectionPointNumber;
         }
 
 
