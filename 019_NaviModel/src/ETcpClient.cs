@@ -129,7 +129,16 @@ namespace NaviModel
            
             while (ns.DataAvailable)
             {
-                int i = ns.Read(header, 0, 8);
+                int i = 0;
+                while (i < 8)
+                {
+                    int k = ns.Read(header, i, 8 - i);
+                    if (k == 0)
+                    {
+                        return;
+                    }
+                    i += k;
+                }
                 int l = BitConverter.ToInt32(header, 4);
                 if (l > 1000000) {
                     //Should not happen - drain and leave
