@@ -32,7 +32,15 @@ namespace NaviModel
         private void run(string ip, int port)
         {
             TcpListener server = new TcpListener(IPAddress.Parse(ip), port);
-            server.Start();
+            try
+            {
+                server.Start();
+            }
+            catch (SocketException)
+            {
+                GlobalSingleton.LogMessage("Server could not start on port " + port);
+                return;
+            }
 
             while (true)
             {
@@ -54,7 +62,16 @@ namespace NaviModel
             byte[] bytes = new byte[1024];
             while (client.Connected)
             {
-                int i = ns.Read(bytes, 0, 1024);
+                int i;
+                try
+                {
+                    i = ns.Read(bytes, 0, 1024);
+                }
+                catch (Exception)
+                {
+                    GlobalSingleton.LogMessage("Server ending reading from " + client.ToString());
+                    break;
+                }
                 if (i == 0)
                 {
                     break;
