@@ -186,7 +186,7 @@ namespace NaviModel
                 // Files staged under a RemoteServiceFiles folder are copied out to the same path
                 // without that folder segment, and the object is pointed at the copy before
                 // loading. On failure the path is left unchanged and only an info alert is raised.
-                if (selFileInfo.filepath.ToLower().Contains("RemoteServiceFiles\\".ToLower()))
+                if (selFileInfo.filepath != null && selFileInfo.filepath.ToLower().Contains("RemoteServiceFiles\\".ToLower()))
                 {
                     var newFP = selFileInfo.filepath.Replace("RemoteServiceFiles\\", "");
                     try
@@ -628,10 +628,6 @@ namespace NaviModel
                 }, null);
             op.WaitForFinished(false);
             if (string.IsNullOrEmpty(tempPath)) return;
-            // Runline children are removed before the file is replaced so they can be rebuilt from
-            // the downloaded copy.
-            foreach (var child in getSelectables<Runline.NMRunline>())
-                RemoveChild(child, RemoveEvents.all);
 
             var fi = EFile.GetFileInfo(tempPath);
             // An empty download means master has no matching file. In the dialog, 1 keeps the
@@ -648,6 +644,11 @@ namespace NaviModel
                     return;
                 }
             }
+            // Runline children are removed before the file is replaced so they can be rebuilt from
+            // the downloaded copy.
+            foreach (var child in getSelectables<Runline.NMRunline>())
+                RemoveChild(child, RemoveEvents.all);
+
             // The local file is deleted before the move because File.Move does not overwrite an
             // existing target.
             File.Delete(FilePath);
