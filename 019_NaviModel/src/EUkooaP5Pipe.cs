@@ -571,7 +571,7 @@ namespace NaviModel
                                 break;
                             case 42:
                                 myEllipsoid.Name = record.Substring(32, 24).Trim();
-                                if (double.TryParse(record.Substring(56, 12).Trim(), out userValue))
+                                if (double.TryParse(record.Substring(56, 12).Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out userValue))
                                 {
                                     myEllipsoid.SemiMajor = userValue;
                                     // status adds 1 for the semi-major axis and 2 for inverse
@@ -579,7 +579,7 @@ namespace NaviModel
                                     status += 1;
                                 }
 
-                                if (double.TryParse(record.Substring(68, 12).Trim(), out userValue))
+                                if (double.TryParse(record.Substring(68, 12).Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out userValue))
                                 {
                                     myEllipsoid.InverseFlattening = userValue;
                                     status += 2;
@@ -596,10 +596,10 @@ namespace NaviModel
                                     tempVal = tempVal.Substring(0, tempVal.Length - 1);
                                 }
 
-                                // The parsed zone is kept local only and is never written to
-                                // myProjection.
+                                // The parsed zone is written to myProjection.
                                 int myZone = 0;
                                 int.TryParse(tempVal, out myZone);
+                                myProjection.Zone = myZone;
 
                                 break;
                             case 47:
@@ -732,17 +732,17 @@ namespace NaviModel
                     {
                         if (myProjection.Zone != 0)
                         {
-                            if (AlvetroReferenceSystem.CompareFloatingPointValue(myProjection.Easting, 0, 9))
+                            if (AlvetroReferenceSystem.CompareFloatingPointValue(myProjection.Easting, 500000, 9))
                             {
                                 //UTM
-                                if (AlvetroReferenceSystem.CompareFloatingPointValue(myProjection.Easting, 0, 9))
+                                if (AlvetroReferenceSystem.CompareFloatingPointValue(myProjection.Northing, 0, 9))
                                 {
                                     myProjection.ProjectionType = AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes.UTM_NORTH;
 
                                 }
                                 else
                                 {
-                                    if (AlvetroReferenceSystem.CompareFloatingPointValue(myProjection.Easting, 10000000, 9))
+                                    if (AlvetroReferenceSystem.CompareFloatingPointValue(myProjection.Northing, 10000000, 9))
                                     {
                                         myProjection.ProjectionType = AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes.UTM_SOUTH;
                                     }
@@ -807,7 +807,7 @@ namespace NaviModel
                 if (!LocateNumericData(inData, ref startPoint, 1, true)) { return 0.0; }
                 if (!LocateNumericData(inData, ref endPoint, -1, false)) { return 0.0; }
                 double userValue = 0.0;
-                if (!double.TryParse(inData.Substring(startPoint, endPoint - startPoint + 1), out userValue))
+                if (!double.TryParse(inData.Substring(startPoint, endPoint - startPoint + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out userValue))
                 {
                     return 0.0;
                 }
