@@ -93,8 +93,8 @@ namespace NaviModel
 
             if (Ellipse_m != null && !Ellipse_m.Equals(new EVector3D(0, 0, 0)))
             {
-                // Uses _ellipse_m, not Ellipse_m, so a linked radius does not take part here.
-                ellipseBoundaryPx = GetPolygonFromEllipse_cm(Owner, _ellipse_m * 100);
+                // Uses Ellipse_m, so a linked radius takes part here as well.
+                ellipseBoundaryPx = GetPolygonFromEllipse_cm(Owner, Ellipse_m * 100);
             }
 
             Boundary_cm = ellipseBoundaryPx;
@@ -212,9 +212,9 @@ namespace NaviModel
             // Local copies are edited by the form; the DirtyCheck blocks below apply only changed
             // values.
             var r1EllipseRadius = _radius_m.val;
-            var e1X = Ellipse_m.x;
-            var e1Y = Ellipse_m.y;
-            var e1Z = Ellipse_m.z;
+            var e1X = Ellipse_m?.x ?? 0.0;
+            var e1Y = Ellipse_m?.y ?? 0.0;
+            var e1Z = Ellipse_m?.z ?? 0.0;
             var name = string.Format("Ellipse {0}", id);
             v.Section(name, false);
 
@@ -339,7 +339,7 @@ namespace NaviModel
             if (dtm_container == null) return false;
             // NaN asks the surface to drape the circle; otherwise a fixed depth is used.
             var depth_cm = drapeRadius ? double.NaN : fixedRadiusDepth_cm;
-            return dtm_container.drawFastSurfaceCircle(pos_cm.x, pos_cm.Y, radius_cm, 30, Glp, c, depth_cm * 100);
+            return dtm_container.drawFastSurfaceCircle(pos_cm.x, pos_cm.Y, radius_cm, 30, Glp, c, depth_cm);
         }
 
         public static EPolygon2D GetPolygonFromEllipse_cm(E3DLink wp, EVector3D ellipse_cm)
