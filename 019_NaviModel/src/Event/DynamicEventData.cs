@@ -1269,7 +1269,7 @@ namespace NaviModel.Event
                 double doubleV = double.NaN;
                 if (double.TryParse(val, NumberStyles.Any, CultureInfo.InvariantCulture, out doubleV))
                 {
-                    return doubleV.ToString("D" + $"{decimalCount}");
+                    return doubleV.ToString("F" + $"{decimalCount}", CultureInfo.InvariantCulture);
                 }
             }
             catch (Exception)
