@@ -159,7 +159,7 @@ namespace NaviModel.Event
             {
                 for (int y = -r / 2; y <= r / 2; y++)
                 {
-                    EVector2D p = new EVector2D((x) * y_step, (y) * x_step);
+                    EVector2D p = new EVector2D((x) * x_step, (y) * y_step);
                     p.rotateDEG(Rotation);
                     p.x += Location_m.x * 100;
                     p.y += Location_m.y * 100;
