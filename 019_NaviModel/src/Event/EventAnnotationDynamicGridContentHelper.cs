@@ -19,7 +19,7 @@ namespace NaviModel.Event
             ENMSelectable sel, string annotationSeparator)
         {
             // An empty or null separator setting falls back to '|'.
-            char separatorChar = annotationSeparator?.FirstOrDefault() ?? '|';
+            char separatorChar = string.IsNullOrEmpty(annotationSeparator) ? '|' : annotationSeparator[0];
             for (int i = 0; i < vDynData.Count; i++)
             {
                 var dynData = vDynData[i];
