@@ -150,8 +150,8 @@ namespace NaviModel.Event
                 return;
             }
 
-            // The event comes from the current row, not from e.RowIndex.
-            EventItem item = (dataGridView1.CurrentRow?.DataBoundItem as EventItem);
+            // The event comes from the changed row, e.RowIndex.
+            EventItem item = (dataGridView1.Rows[e.RowIndex].DataBoundItem as EventItem);
 
             if (item !=null)
                 {
@@ -945,19 +945,15 @@ DataGridViewCellContextMenuStripNeededEventArgs dataGridViewCellContextMenuStrip
 
             var selectedRows = GetSelectedRows(dataGridView1).ToList();
 
-            // Min throws on an empty sequence. This handler is only offered when more than one row
-            // is selected.
-            int index = selectedRows.Min(o => o.Index);
-
             foreach (var row in selectedRows)
             {
                 var eventItem = row.DataBoundItem as EventItem;
                 if (eventItem != null)
                 {
                     thingsToDelete.Add(eventItem.m_Ev);
-                    // Every removal uses the lowest selected index. The rows below move up one
-                    // each time, so n removals clear n consecutive rows starting at that index.
-                    dataGridView1.Rows.RemoveAt(index);
+                    // Each selected row is removed by reference, so the rows moving up after a
+                    // removal do not change which rows are removed.
+                    dataGridView1.Rows.Remove(row);
                 }
             }
             foreach (var thingToDelete in thingsToDelete)
@@ -1100,11 +1096,13 @@ DataGridViewCellContextMenuStripNeededEventArgs dataGridViewCellContextMenuStrip
             //then remove ASCII 13
             String[] lines = clipboardValue.Replace("\r", "").Split('\n');
 
-            // Only pieces followed by a newline become rows, which matches the text OnClickCopy
-            // writes. "a\tb\r\nc\r\n" becomes ["a\tb", "c", ""], giving rows {0: a, 1: b} and {0:
+            // The empty piece after a trailing newline does not become a row, which matches the
+            // text OnClickCopy writes. "a\tb\r\nc\r\n" becomes ["a\tb", "c", ""], giving rows {0: a, 1: b} and {0:
             // c}. Empty text gives no rows.
-            for (int i = 0; i <= lines.Length - 2; i++)
+            for (int i = 0; i < lines.Length; i++)
             {
+                if (i == lines.Length - 1 && lines[i].Length == 0)
+                    break;
                 copyValues[i] = new Dictionary<int, string>();
                 //Split value by tab space character ('\t')
                 string[] lineContent = lines[i].Split('\t');
@@ -1319,7 +1317,12 @@ DataGridViewCellContextMenuStripNeededEventArgs dataGridViewCellContextMenuStrip
         }
         private void DataGridView1_Sorted(object sender, EventArgs e)
         {
-            // CurrentCell must be set when Sorted fires, otherwise these lines throw.
+            // Without a current cell, only the sort column and direction are remembered.
+            if (dataGridView1.CurrentCell == null)
+            {
+                getSortedColumn();
+                return;
+            }
             int rowIndex = dataGridView1.CurrentCell.RowIndex;
             int columnIndex = dataGridView1.CurrentCell.ColumnIndex;
             if (rowIndex < 0)
