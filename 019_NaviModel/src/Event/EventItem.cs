@@ -245,7 +245,7 @@ namespace NaviModel.Event
                 {
                     // Shows the parent's model name, or empty without a parent. A write renames
                     // the parent's model, not this event's.
-                    AddProperty("Type", e => e.m_Parent?.EModel.Name ?? "", (e, input) => e.m_Parent.EModel.Name = input);
+                    AddProperty("Type", e => e.m_Parent?.EModel.Name ?? "", (e, input) => { if (e.m_Parent != null) e.m_Parent.EModel.Name = input; });
                 }
                 if (tableSetup.IncludeProperty("Easting"))
                 {
@@ -366,7 +366,7 @@ namespace NaviModel.Event
                         });
                     }
                 }
-                else if (bAnyRectangle)
+                else if (bAnyRectangle && !(m_Ev is LineEvent))
                 {
                     if (tableSetup.IncludeProperty("Rotation"))
                     {
