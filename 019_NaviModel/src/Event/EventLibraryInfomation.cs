@@ -582,8 +582,7 @@ namespace NaviModel.Event
             }
 
             // An empty list still creates the property and event type key with no entries. This
-            // keeps the event type listed in exports, but it throws if the property key already
-            // exists.
+            // keeps the event type listed in exports.
             if (eventsWithCommentsForType.Any())
             {
                 if (!commentsForEventType.TryGetValue(staticProperty, out var eti))
@@ -619,14 +618,21 @@ namespace NaviModel.Event
             }
             else
             {
-                var eti = new EventTypeInformation
+                if (!commentsForEventType.TryGetValue(staticProperty, out var eti))
                 {
+                    eti = new EventTypeInformation
                     {
-                        eventType,
-                        new List<string>()
-                    }
-                };
-                commentsForEventType.Add(staticProperty, eti);
+                        {
+                            eventType,
+                            new List<string>()
+                        }
+                    };
+                    commentsForEventType.Add(staticProperty, eti);
+                }
+                else if (!eti.ContainsKey(eventType))
+                {
+                    eti.Add(eventType, new List<string>());
+                }
             }
         }
 
