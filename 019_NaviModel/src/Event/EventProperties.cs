@@ -26,6 +26,7 @@ namespace NaviModel.Event
             }
         }
         private NMReference<Event> _evRef = new NMReference<Event>();
+        private Event _gridEvent;
 
         /// <summary>
         /// Constructor
@@ -55,17 +56,24 @@ namespace NaviModel.Event
             // A null or non-Event selection keeps the old title and adds no update handler, but
             // the grid below is still refreshed.
             Event rObj = obj as Event;
+            if (_gridEvent != null)
+            {
+                _gridEvent.OnUpdateGrid -= Event_OnUpdateGrid;
+                _gridEvent = null;
+            }
             if (rObj != null)
             {
                 this.Text = rObj.EModel.Name + " Properties";
-                rObj.OnUpdateGrid += delegate ()
-                {
-                    // Rebuilds the grid content from scratch each time the event raises
-                    // OnUpdateGrid, so filtering is applied again.
-                    this.propertyGrid1.SelectedObject = GetProperties(obj);
-                };
+                _gridEvent = rObj;
+                rObj.OnUpdateGrid += Event_OnUpdateGrid;
             }
             this.propertyGrid1.SelectedObject = GetProperties(obj);
+        }
+        private void Event_OnUpdateGrid()
+        {
+            // Rebuilds the grid content from scratch each time the event raises
+            // OnUpdateGrid, so filtering is applied again.
+            this.propertyGrid1.SelectedObject = GetProperties(_gridEvent);
         }
         private dynamicGridContent GetProperties(ESelectable obj)
         {
