@@ -227,10 +227,9 @@ namespace NaviModel.Event
                             if (string.IsNullOrEmpty(value)) continue;
                         }
 
-                        // Dots are separators too, so values can only be whole numbers. For
-                        // example, "100.5 200" splits into 100, 5, 200 and gives x = 100, y = 5, z
-                        // = 200.
-                        string[] parts = value.Split(new string[] { " ", ",", ";", "." }, StringSplitOptions.RemoveEmptyEntries);
+                        // Spaces, commas and semicolons separate the numbers, and dots are read as
+                        // decimal points. For example, "100.5 200" gives x = 100.5 and y = 200.
+                        string[] parts = value.Split(new string[] { " ", ",", ";" }, StringSplitOptions.RemoveEmptyEntries);
                         if (parts.Count() >= 2 && defaultZSearch && double.TryParse(parts[0], NumberStyles.Any, CultureInfo.InvariantCulture, out double x) &&
                             double.TryParse(parts[1], NumberStyles.Any, CultureInfo.InvariantCulture, out double y))
                         {
@@ -408,7 +407,7 @@ namespace NaviModel.Event
 
                     break;
                 case PropertyType.Location:
-                    string[] parts = value.Split(new string[] { " ", ",", ";", "." }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] parts = value.Split(new string[] { " ", ",", ";" }, StringSplitOptions.RemoveEmptyEntries);
                     if (parts.Count() >= 2 && defaultZSearch && double.TryParse(parts[0], NumberStyles.Any, CultureInfo.InvariantCulture, out double x) &&
                         double.TryParse(parts[1], NumberStyles.Any, CultureInfo.InvariantCulture, out double y))
                     {
@@ -604,7 +603,7 @@ namespace NaviModel.Event
                             // The track points are sorted by chainage so they can be interpolated
                             // by chainage, even when the recording went back and forth.
                             var pointsAlongTrack = points.PairWith(kps).OrderBy(x => x.Item2);
-                            EVector3D normalAlongTrack = Alvetro.Common.MGeometry.Geometry.PointAlongLine(pointsAlongTrack.Select(x => x.Item1).ToList(), pointsAlongTrack.Select(x => x.Item2).ToList(), kp);
+                            EVector3D normalAlongTrack = Alvetro.Common.MGeometry.Geometry.PointAlongLine(Alvetro.Common.MGeometry.Geometry.CalculateNormalList(pointsAlongTrack.Select(x => x.Item1).ToList()), pointsAlongTrack.Select(x => x.Item2).ToList(), kp);
                             ev.Location_m += (normalAlongTrack * dol);
                         }
                     }
