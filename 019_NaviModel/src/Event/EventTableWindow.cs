@@ -349,6 +349,11 @@ namespace NaviModel.Event
                 if (String.IsNullOrEmpty(name))
                     return;
                 tab.Text = name;
+                var grid = tab.Controls.OfType<EventGridControl>().FirstOrDefault();
+                if (grid != null)
+                    grid.m_Title = name;
+                if (EventManager.ActiveChild != null)
+                    EventManager.ActiveChild.EventWindowTabs = GetTabsSummary();
             }
         }
 
