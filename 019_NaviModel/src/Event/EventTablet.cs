@@ -382,14 +382,16 @@ namespace NaviModel.Event
         private void NormalToolStripMenuItem_Click(object sender, EventArgs e)
         {
             var et = GetEventType();
-            et.ButtonSettingsForTablet.ButtonSize = EventType.ButtonSettings.buttonSizes.normal;
+            if (et != null)
+                et.ButtonSettingsForTablet.ButtonSize = EventType.ButtonSettings.buttonSizes.normal;
             SetToDefaultSize(et);
         }
 
         private void BigToolStripMenuItem_Click(object sender, EventArgs e)
         {
             var et = GetEventType();
-            et.ButtonSettingsForTablet.ButtonSize = EventType.ButtonSettings.buttonSizes.big;
+            if (et != null)
+                et.ButtonSettingsForTablet.ButtonSize = EventType.ButtonSettings.buttonSizes.big;
             SetToDefaultSize(et);
             // Big means the default size plus the configured difference, with half of it added to
             // the height. A 100x40 default with a difference of 20 becomes 120x50.
@@ -399,7 +401,8 @@ namespace NaviModel.Event
         private void SmallToolStripMenuItem_Click(object sender, EventArgs e)
         {
             var et = GetEventType();
-            et.ButtonSettingsForTablet.ButtonSize = EventType.ButtonSettings.buttonSizes.small;
+            if (et != null)
+                et.ButtonSettingsForTablet.ButtonSize = EventType.ButtonSettings.buttonSizes.small;
             SetToDefaultSize(et);
             ChangeButtonSize(GlobalSingleton.NaviModelOptions.GetEventingSettings().m_smallbuttonDiff, et);
         }
@@ -425,15 +428,13 @@ namespace NaviModel.Event
             
         }
         /// <summary>
-        /// Writes the new size back to the event type so it is kept. Odd amounts lose a pixel on
+        /// Changes only this control; the stored default size stays as it is. Odd amounts lose a pixel on
         /// the height through integer division, so 5 adds 2.
         /// </summary>
         void ChangeButtonSize(int extra, EventType et)
         {
             this.Width += extra;
             this.Height += extra / 2;
-            et.ButtonSettingsForTablet.Width = this.Width;
-            et.ButtonSettingsForTablet.Height = this.Height;
         }
         private void deleteToolStripMenuItem_Click(object sender, EventArgs e)
         {
