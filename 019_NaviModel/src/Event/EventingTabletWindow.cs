@@ -546,7 +546,7 @@ namespace NaviModel.Event
                     EventType.ButtonSettings.buttonSizes size = EventType.ButtonSettings.buttonSizes.normal;
                     // Layout fields run from index 8 to 13, so all 14 fields must be present once
                     // this block is entered.
-                    if (vField.Length >= 9)
+                    if (vField.Length >= 14)
                     {
                         int.TryParse(vField[8], out int eventLocationX);
                         int.TryParse(vField[9], out int eventLocationY);
