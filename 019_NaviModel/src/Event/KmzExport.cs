@@ -96,11 +96,11 @@ namespace NaviModel.Event
                 Feature = document
             };
 
-            // OpenWrite does not truncate an existing file. A shorter KMZ written over a longer
-            // file would leave trailing bytes from the old file.
+            // Create truncates an existing file, so a shorter KMZ written over a longer
+            // file leaves no trailing bytes from the old file.
             using (var kmz = KmzFile.Create(KmlFile.Create(kml, true)))
             {
-                using (var stream = new FileInfo(filename).OpenWrite())
+                using (var stream = new FileInfo(filename).Create())
                 {
                     kmz.Save(stream);
                 }
