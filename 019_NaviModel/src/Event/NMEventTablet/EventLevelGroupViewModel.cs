@@ -446,7 +446,7 @@ namespace NaviModel.Event.NMEventTablet
                         if (insertIndex > -1 && insertIndex < targetItemParent.m_Children.Count)
                         {
                             if (targetItemParent != null)
-                                targetItemParent.m_Children.Insert(targetIndex, dropdata);
+                                targetItemParent.m_Children.Insert(insertIndex, dropdata);
                         }
                         else
                         {
