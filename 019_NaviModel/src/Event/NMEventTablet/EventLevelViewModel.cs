@@ -135,11 +135,11 @@ namespace NaviModel.Event.NMEventTablet
             }
 
             var thisDirtyList = DirtyCheck.getList(this);
-            // When the resolved type changes, the stored GUID follows it. If the target is lost,
-            // the GUID becomes Empty and the lookup above stops.
+            // When the resolved type changes, the stored GUID follows it. If the target is not
+            // resolved, the stored GUID is kept so the lookup above can retry.
             if (thisDirtyList.begin("eventLevelViewModel").add(eventType?.GUID.GetHashCode()).isDirty())
             {
-                eventTypeGuid = eventType?.GUID ?? Guid.Empty;
+                eventTypeGuid = eventType?.GUID ?? eventTypeGuid;
             }
 
             // The bound values are polled and hashed, so PropertyChanged is raised only on ticks
@@ -334,15 +334,16 @@ namespace NaviModel.Event.NMEventTablet
 
         public void ActivateShortcut()
         {
+            // The old registration under this tree path is removed first, so assigning a new key
+            // replaces the previous one instead of adding a second.
+            GlobalSingleton.DataModel.RemoveShortcut(GetTreePath(typeof(EventCollection)));
+
             // None registers nothing.
             if (ShortcutKey == Shortcut.None)
             {
                 return;
             }
 
-            // The old registration under this tree path is removed first, so assigning a new key
-            // replaces the previous one instead of adding a second.
-            GlobalSingleton.DataModel.RemoveShortcut(GetTreePath(typeof(EventCollection)));
             GlobalSingleton.DataModel.AddShortcut(GetTreePath(typeof(EventCollection)), OnClickHandler,"Events", ShortcutKey);
         }
     }
