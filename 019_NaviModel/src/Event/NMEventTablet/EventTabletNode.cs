@@ -324,7 +324,8 @@ namespace NaviModel.Event.NMEventTablet
             }
         }
         /// <summary>
-        /// Reorders a column among its siblings by index in the parent's child list.
+        /// Reorders a column among its siblings. The drop index counts columns only, so it is mapped
+        /// to the parent's child list, which also holds the shortcut group.
         /// </summary>
         private static void DropColumnInColumn(GongSolutions.Wpf.DragDrop.IDropInfo dropInfo, GroupColumnViewModel source, GroupColumnViewModel target)
         {
@@ -348,11 +349,12 @@ namespace NaviModel.Event.NMEventTablet
                     insertIndex--;
             }
  
-            if (insertIndex >= 0 && insertIndex < target.m_Parent.m_Children.Count)
+            var columns = target.m_Parent.m_Children.OfType<GroupColumnViewModel>().ToList();
+            if (insertIndex >= 0 && insertIndex < columns.Count)
             {
-                target.m_Parent.AddChildAt(source, insertIndex);
+                target.m_Parent.AddChildAt(source, target.m_Parent.m_Children.IndexOf(columns[insertIndex]));
             }
-            else if (insertIndex == target.m_Parent.m_Children.Count)
+            else if (insertIndex == columns.Count)
             {
                 target.m_Parent.AddChild(source);
             }          
