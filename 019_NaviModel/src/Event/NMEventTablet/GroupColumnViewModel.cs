@@ -227,12 +227,13 @@ namespace NaviModel.Event.NMEventTablet
 
         public override bool OnTimer(int ticks)
         {
-            // Only the group set and visibility are checked; EventLevels gets no notification of
-            // its own.
+            // The group set, the level set and visibility are checked; Groups and EventLevels
+            // are notified together.
             int nGroupsOrEventLevels = getSelectablesHash<EventLevelGroupViewModel>();
-            if (Alvetro.Common.Utils.DirtyCheck.begin(this, "groupcheck").add(nGroupsOrEventLevels).add(Visible).isDirty())
+            if (Alvetro.Common.Utils.DirtyCheck.begin(this, "groupcheck").add(nGroupsOrEventLevels).add(getSelectablesHash<EventLevelViewModel>()).add(Visible).isDirty())
             {
                 OnPropertyChanged(nameof(Groups));
+                OnPropertyChanged(nameof(EventLevels));
                 OnPropertyChanged(nameof(Visible));
             }
             return base.OnTimer(ticks);
