@@ -68,6 +68,7 @@ namespace NaviModel.Event
                 comboBoxShortcut.Items.Insert(1, eventType.ShortcutKey);
             comboBoxShortcut.SelectedItem = eventType.ShortcutKey;
             comboBoxSnapTo.SelectedIndex = (int)eventType.SnapToAfterCreation;
+            comboBoxButtonSize.SelectedIndex = (int)eventType.ButtonSettingsForTablet.ButtonSize;
 
             button_image.Image = EventType.Base64ToImage(eventType.ButtonImageInBase64);
             var removeImage = Resources.close;
@@ -89,6 +90,7 @@ namespace NaviModel.Event
             var eventTypes = EventManager.ActiveChild.getSelectables<EventType>().ToList();
             comboBoxEventingStandardMode.SelectedIndex = (int)eventTypes[comboBoxLocation.SelectedIndex].EventingStandardMode;
             comboBoxSnapTo.SelectedIndex = (int)eventTypes[comboBoxLocation.SelectedIndex].SnapToAfterCreation;
+            comboBoxButtonSize.SelectedIndex = (int)eventTypes[comboBoxLocation.SelectedIndex].ButtonSettingsForTablet.ButtonSize;
             button_image.Image = EventType.Base64ToImage(eventTypes[comboBoxLocation.SelectedIndex].ButtonImageInBase64);
             textBox_Colour.BackColor = eventTypes[comboBoxLocation.SelectedIndex].m_EventGui.SymbolColor;
             SetUpButtonPreview();
@@ -126,6 +128,8 @@ namespace NaviModel.Event
             Init();
 
             comboBoxLocation.SelectedIndexChanged += ComboBoxLocationOnSelectedIndexChanged;
+            if (comboBoxLocation.SelectedIndex >= 0)
+                ComboBoxLocationOnSelectedIndexChanged(comboBoxLocation, EventArgs.Empty);
             SetUpButtonPreview();
         }
 
