@@ -264,8 +264,8 @@ namespace NaviModel.Event
                 int minTrace = Math.Min(p0, p1);
                 int maxTrace = Math.Max(p0, p1);
 
-                int pq = 0, pk = 0;
-                double maxWidthIn = double.MinValue, maxWidthOut = double.MinValue;
+                int pq = minTrace, pk = minTrace;
+                double maxWidthIn = 0, maxWidthOut = 0;
                 for (int i = 0; i < relativeCoordinates_cm.Count; i++)
                 {
                     double dist = relativeCoordinates_cm[i].HorizontalDistanceToLine(pdis.p0, uX);
@@ -286,8 +286,8 @@ namespace NaviModel.Event
                         }
                     }
                 }
-                // If one side has no vertices, its maximum stays double.MinValue and the sum
-                // becomes meaningless.
+                // If one side has no vertices, its maximum stays 0 and its point stays on the
+                // chord.
                 width = maxWidthIn + maxWidthOut;
                 string name = "Width";
                 // Removes the earlier "Width" size line so that repeated calls keep only one.
