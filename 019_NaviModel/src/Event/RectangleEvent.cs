@@ -259,8 +259,8 @@ namespace NaviModel.Event
             {
                 for (int j = -n / 2; j <= n / 2; j++)
                 {
-                    EVector2D moving_point = new EVector2D(i * dXStep, j * dYStep);
-                    moving_point.rotateDEG(this.Rotation);
+                    EVector2D moving_point = new EVector2D(j * dYStep, i * dXStep);
+                    moving_point.rotateDEG(-this.Rotation);
                     moving_point.x += this.Location_m.x * 100;
                     moving_point.y += this.Location_m.y * 100;
                     points.Add(new EVector3D(moving_point.x, moving_point.y, 0));//NOTE: Not sets Z component here
