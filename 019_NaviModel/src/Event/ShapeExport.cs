@@ -141,6 +141,11 @@ namespace NaviModel.Event
         {
             // A single file uses the standard ready message. Multiple files get a custom dialog
             // that lists them all.
+            if (vFiles.Count == 0)
+            {
+                EMessageBox.Show("No events were found to export.", "Export shp", "OK", MessageIcon.Information);
+                return;
+            }
             if (vFiles.Count == 1)
             {
                 EUtil.showFileReadyMessage(vFiles.First(), null, false, true);
