@@ -311,9 +311,9 @@ namespace NaviModel.Event
                         }
                     }
                 }
-                else if (!xValue.Equals(yValue))
+                else if (!object.Equals(xValue, yValue))
                 {
-                    retValue = xValue.ToString().CompareTo(yValue.ToString());
+                    retValue = (xValue?.ToString() ?? "").CompareTo(yValue?.ToString() ?? "");
                 }
 
                 if (direction == ListSortDirection.Ascending)
