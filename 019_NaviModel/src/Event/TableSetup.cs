@@ -75,6 +75,10 @@ namespace NaviModel.Event
         }
         public List<string> GetRemaningItems(Dictionary<string, int> vAlreadyIncludedItems)
         {
+            if (ColumnIndex == null)
+            {
+                return new List<string>();
+            }
             var allItem = ColumnIndex.Keys.Where(key => !vAlreadyIncludedItems.ContainsKey(key));
             return allItem.ToList();
         }
