@@ -251,7 +251,10 @@ namespace NaviModel.Event
                 using (MemoryStream m = new MemoryStream(Convert.FromBase64String(_targetImageBase64)))
                 {
                     m.Position = 0;
-                    TargetImage = Image.FromStream(m) as Bitmap;
+                    using (Image img = Image.FromStream(m))
+                    {
+                        TargetImage = new Bitmap(img);
+                    }
                 }
             }
         }
@@ -278,9 +281,9 @@ namespace NaviModel.Event
                 System.Windows.Point heightPoint = new System.Windows.Point(halfWidth, Altitude_m);
 
                 double dToHeight = System.Windows.Point.Subtract(centrePoint, heightPoint).Length;
-                double dCentreDistance = System.Windows.Point.Subtract(centrePoint, startPoint).Length;
-                System.Windows.Point heightTargeter = (System.Windows.Point.Subtract(centrePoint, endPoint).Length > dCentreDistance) ? endPoint : startPoint;
-                double dCentreDistTarget = System.Windows.Point.Subtract(centrePoint, heightTargeter).Length;
+                double dCentreDistance = Math.Abs(startPoint.X - centrePoint.X);
+                System.Windows.Point heightTargeter = (Math.Abs(endPoint.X - centrePoint.X) > dCentreDistance) ? endPoint : startPoint;
+                double dCentreDistTarget = Math.Abs(heightTargeter.X - centrePoint.X);
 
                 // When both points lie on the centre line the divisor is zero.
                 return length * dToHeight / dCentreDistTarget;
