@@ -150,25 +150,41 @@ namespace NaviModel
 			public override string getFieldtext(args aa)
 			{
 				var pt = tc.getPixel(aa.cellx, aa.celly);
+				if (pt == int.MinValue)
+					return "NA";
 				var pt_x_m1 = tc.getPixel(aa.cellx - 1, aa.celly);
 				var pt_x_p1 = tc.getPixel(aa.cellx + 1, aa.celly);
 				var pt_y_m1 = tc.getPixel(aa.cellx, aa.celly - 1);
 				var pt_y_p1 = tc.getPixel(aa.cellx, aa.celly + 1);
 				// An empty neighbour is replaced by the centre value, so at an edge the slope
 				// comes from a one-sided difference instead of from a fill value.
+				int runx = 2;
+				int runy = 2;
 				if (pt_x_m1 == int.MinValue)
+				{
 					pt_x_m1 = pt;
+					runx--;
+				}
 				if (pt_x_p1 == int.MinValue)
+				{
 					pt_x_p1 = pt;
+					runx--;
+				}
 				if (pt_y_m1 == int.MinValue)
+				{
 					pt_y_m1 = pt;
+					runy--;
+				}
 				if (pt_y_p1 == int.MinValue)
+				{
 					pt_y_p1 = pt;
+					runy--;
+				}
 
-				t.x = (pt_x_p1 - pt_x_m1);
-				t.y = (pt_y_p1 - pt_y_m1);
-				// The run spans two cells (from -1 to +1), so z is twice the cell size. A flat
-				// cell gives t parallel to up and an angle of 0.
+				t.x = (pt_x_p1 - pt_x_m1) * 2.0 / Math.Max(runx, 1);
+				t.y = (pt_y_p1 - pt_y_m1) * 2.0 / Math.Max(runy, 1);
+				// Differences are scaled to a run of two cells (from -1 to +1), so z is twice the
+				// cell size. A flat cell gives t parallel to up and an angle of 0.
 				t.z = -(2 * tc.CellSize_cm);
 				var ang = t.Angle(up);
 				return ang.ToString(f, CultureInfo.InvariantCulture);
