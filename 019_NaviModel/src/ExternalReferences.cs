@@ -51,13 +51,12 @@ namespace NaviModel
             public int numEntries => v.Count;
 
             /// <summary>
-            /// Inactive means the owner is gone or the list is empty. Cleanup drops both kinds, so
-            /// an empty list handed out earlier loses its entry and its edits.
+            /// Inactive means the owner is gone. Cleanup drops such entries; an empty list handed
+            /// out earlier keeps its entry and its edits.
             /// </summary>
             internal bool active()
             {
                 if (owner == null) return false;
-                if (v.empty()) return false;
                 return true;
             }
         }
@@ -73,7 +72,7 @@ namespace NaviModel
                 if (entries[i].owner == owner)
                     return entries[i].v;
             }
-            // Dead and empty entries are pruned only when a new entry is added.
+            // Dead entries are pruned only when a new entry is added.
             cleanup();
             var v = new Entry(owner);
             entries.Add(v);
@@ -97,11 +96,11 @@ namespace NaviModel
         public static void s_onAddExternalReference()
         {
             var item = GlobalSingleton.DataModel.GetSelectedItem();
-            var er = item.getExternalReferences();
+            var er = item?.getExternalReferences();
             var m = er;
             if (m != null)
             {
-                m.addReference("AA", "c:\\temp");
+                m.onManage();
             }
         }
     }
