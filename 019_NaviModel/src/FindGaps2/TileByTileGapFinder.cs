@@ -166,6 +166,8 @@ namespace NaviModel.FindGaps2
                     EUtil.Assert(Geometry.area(poly[0]) > 0);
                     EUtil.Assert(Geometry.area(poly[1]) < 0);
                 }
+                if (poly.Count != 2)
+                    return null;
                 poly.RemoveAt(1);
                 return poly;
             }
@@ -207,6 +209,7 @@ namespace NaviModel.FindGaps2
             int i;
             int numdone = 0;
             List<job> jobs;
+            Exception error;
 
             public joblist(IEnumerable<job> v) { jobs = v.ToList(); }
 
@@ -255,6 +258,11 @@ namespace NaviModel.FindGaps2
                         break;
                     System.Threading.Thread.Sleep(50);
                 }
+                lock (jobs)
+                {
+                    if (error != null)
+                        throw new AggregateException(error);
+                }
             }
 
             private void thread()
@@ -264,8 +272,21 @@ namespace NaviModel.FindGaps2
                     var j = next();
                     if (j == null)
                         break;
-                    j.execute();
-                    jobdone();
+                    try
+                    {
+                        j.execute();
+                    }
+                    catch (Exception e)
+                    {
+                        lock (jobs)
+                        {
+                            error = e;
+                        }
+                    }
+                    finally
+                    {
+                        jobdone();
+                    }
                 }
             }
         }
