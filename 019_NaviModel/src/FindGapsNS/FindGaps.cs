@@ -175,6 +175,11 @@ namespace NaviModel.FindGapsNS
 
         private static void onFindGapsOkClick(Settings settings)
         {
+            if (settings.sur == null)
+            {
+                EMessageBox.ShowError("No DTM model selected", task);
+                return;
+            }
             FindGaps cmd = new FindGaps(settings);
             GlobalSingleton.CmdManager.AddCommand(cmd);
         }
