@@ -96,11 +96,12 @@ namespace NaviModel.FindGapsNS
                         // corner; cell x = 4 on strip y = 7 is sampled at image position (4.5,
                         // 7.5).
                         EVector2D pos_m = gaps.image2en(new ImagePos(x + 0.5, s.y + 0.5));
-                        // Positions are held in units of a tenth of a metre (x 10) and scaled back
-                        // by 0.001 on output, so 12.3 m becomes 123 and is written as 0.12 times
-                        // m2u.
+                        // image2en gives centimetres (cell size units), held in millimetres (x 10);
+                        // the outline is in metres, so the depth is looked up at the position in
+                        // metres and held in millimetres (x 1000). All are scaled back by 0.001 on
+                        // output, so 12.3 m is written as 12.3 times m2u.
                         EVector3D p_mm = new EVector3D(pos_m.x * 10, pos_m.y * 10, int.MinValue);
-                        p_mm.z = poly.getZ_IDW(pos_m.x, pos_m.y, 2.0, 1e-9) * 10;
+                        p_mm.z = poly.getZ_IDW(pos_m.x * 0.01, pos_m.y * 0.01, 2.0, 1e-9) * 1000;
                         // The lookup rounds the easting/northing in metres to ints, so this
                         // assumes the tile cache is addressed in those units rather than in image
                         // cells.
