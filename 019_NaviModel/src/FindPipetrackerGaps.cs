@@ -275,7 +275,7 @@ namespace NaviModel
                         i_back = 0;
                     var kp0 = m_Line_all.m_vKp[i_back];
                     int fix = -1;
-                    for (int j = i + 1; j < (m_Line_all.m_vKp.Count - 1); j++)
+                    for (int j = i + 1; j < m_Line_all.m_vKp.Count; j++)
                     {
                         if (m_Line_all.m_vMeta[j].isAccepted() == true)
                         {
