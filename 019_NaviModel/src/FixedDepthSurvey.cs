@@ -52,14 +52,14 @@ namespace NaviModel {
             }
         }
         /// <summary>
-        /// This writes z = 0 into the caller's points and ignores the surface, range and sample
-        /// size. It does not write m_dDepth.
+        /// This writes z = m_dDepth into the caller's points and ignores the surface, range and sample
+        /// size.
         /// </summary>
         public override void GetDTMZ(List<EVector3D> vEND_cm, string surface, int iBeg, int iEnd, int nSampleSize, geometryProgress progressCallback)
         {
             foreach (EVector3D P in vEND_cm)
             {
-                P.z = 0;
+                P.z = m_dDepth;
             }
         }
 
