@@ -218,8 +218,8 @@ namespace NaviModel
                 bool relativeDepths = t.m_bRelativDepths;
 
                 
-                // Counts only rows that produced points. It is the index passed to
-                // Geometry.getNormal.
+                // Counts rows with valid position columns, matching the position list. It is the
+                // index passed to Geometry.getNormal.
                 int counter = 0;
                 while (true)
                 {                   
@@ -236,6 +236,7 @@ namespace NaviModel
                     // be empty or "-1". In that case the direction comes from the position list.
                     t.ParseDouble(data, t.m_sH, out heading);
                     bValid &= t.ParseDouble(data, t.m_sRd, out reference);
+                    bool bPosValid = bValid;
                     bValid &= t.ParseDouble(data, t.m_sRI_x, out dx[1]);
                     bValid &= t.ParseDouble(data, t.m_sRI_z, out dz[1]);
                     bValid &= t.ParseDouble(data, t.m_sRO_x, out dx[0]);
@@ -250,7 +251,7 @@ namespace NaviModel
 
                     // A row missing any required column is dropped before anything is added to the
                     // covered list. This keeps the covered list aligned with the points.
-                    if (!bValid) { continue; }
+                    if (!bValid) { if (bPosValid) counter++; continue; }
 
                     double covered;
                     bool isFlag = false;
@@ -261,7 +262,7 @@ namespace NaviModel
                         isFlag = (covered > 0);
                         list_covered.Add(isFlag);
                     }
-                    else { continue; }
+                    else { counter++; continue; }
 
                     EPolyline3D poly_pipe = null;
 
@@ -346,8 +347,8 @@ namespace NaviModel
                         //bounding box
                         m_BoundingBox_cm.Add(pos_cm);
                     }
-                    // This advances only after a row produced points, so skipped rows do not
-                    // consume a position index.
+                    // Rows skipped earlier also advance it when their position columns are valid,
+                    // so it stays aligned with the position list.
                     counter++;
 
                 }
