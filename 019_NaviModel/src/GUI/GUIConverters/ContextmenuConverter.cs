@@ -11,10 +11,10 @@ namespace NaviModel.GUI.GUIConverters
         {
             // Records every item's text as crash-log context for the build; popped again once the
             // strip is built.
-            ECrashLog.sPushParameters().add(string.Join(" ", menuStrip.Items.Select(x => { return string.Format("Item: {0} Text: {1}", x, x.Text); })));
+            ECrashLog.sPushParameters().add(string.Join(" ", menuStrip.Items.Where(x => x != null).Select(x => { return string.Format("Item: {0} Text: {1}", x, x.Text); })));
             ContextMenuStrip output = new ContextMenuStrip();
 
-            // Null entries in Items are skipped here but not in the logging above.
+            // Null entries in Items are skipped here and in the logging above.
             foreach (var item in menuStrip.Items.Where(x => x != null))
             {
                 ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem(item.Text, item.Image);
