@@ -69,7 +69,7 @@ namespace NaviModel.GUI.Menu
             if (items.Count() != itemsNew.Count())
             {
                 this.Items = itemsNew;
-                this.UpdateItemsEvent();
+                this.UpdateItemsEvent?.Invoke();
             }
             else
             {
