@@ -208,7 +208,7 @@ namespace NaviModel
             if (sNames == EModel.Name)
             {
                 Runline.NMRunline rl = GlobalSingleton.DataModel.GetKpProvider();
-                if (rl == null) return v;
+                if (rl == null || m_vPointList_cm.Count == 0) return v;
                 Pen pen = new Pen(m_Color, 2);
 
                 // Points are converted from centimetres to metres before the kp lookup.
