@@ -406,7 +406,13 @@ namespace NaviModel {
 		/// one load runs at a time.
 		/// </summary>
 		void wload(int state) {
-			nextLoad.wload(state);
+			try {
+				nextLoad.wload(state);
+			} catch(Exception) {
+				// An unreadable file counts as loaded, like a missing full image, so it is not
+				// picked again ahead of the images after it.
+				nextLoad.data.state = state;
+			}
 			nextLoad = null;
 			GlobalSingleton.updateAllViews();
 		}
@@ -425,6 +431,10 @@ namespace NaviModel {
 				}
 				fs = new FileStream(fn, System.IO.FileMode.Open, FileAccess.Read);
 				return fs;
+			}
+			public void close() {
+				if(fs != null) fs.Dispose();
+				fs = null;
 			}
 			string _extension;
 			public string extension {
@@ -462,6 +472,7 @@ namespace NaviModel {
 				if(gi == null) gi = geoImageFromTif(ii, track_m, us);
 				if(gi == null) gi = geoImageFromPng(ii);
 				if(gi == null) gi = geoImageFromJpg(ii);
+				ii.close();
 				if(gi != null) {
 					// Images go into newImages under a lock. DrawGL moves them into geoImages on
 					// the render thread.
