@@ -150,9 +150,8 @@ namespace NaviModel
                             }
                             catch (ArgumentException ex)
                             {
-                                // An unreadable image ends the whole load, not just this file: the
-                                // lists are never published and fisishedLoading stays false.
-                                return;
+                                // An unreadable image is skipped and the remaining files still load.
+                                continue;
                             }
                             if (b != null)
                             {
@@ -286,9 +285,7 @@ namespace NaviModel
             for (int j = 0; j < anObjList.Count; j++)
             {
                 List<string> tempObjList = new List<string>();
-                // The inner loop runs once per header and adds all eight columns each time, so
-                // each row holds eight times as many values as there are headers.
-                for (int i = 0; i < headers.Count; i++)
+                // All eight columns are added once, one value per header.
                 {
                     string aPictureNameWithPath = anObjList[j].PictureName;
                     int pos = aPictureNameWithPath.LastIndexOf("\\", StringComparison.Ordinal) + 1;
@@ -463,8 +460,7 @@ namespace NaviModel
                         double pixelHightConverter = (lastPicture.TopVector.x * transId_X + lastPicture.TopVector.y * transId_Y) * lastPicture.invTopVectorLenSqr;
                         double pixelWidthConverter = (lastPicture.BottomVector.x * transId_X + lastPicture.BottomVector.y * transId_Y) * lastPicture.invBottomVectorLenSqr;
 
-                        // Upper bounds are strict here but inclusive in the search below, so a
-                        // point exactly on the far edge can be accepted there.
+                        // Upper bounds are strict here and in the search below.
                         if ((pixelHightConverter >= 0) && (pixelHightConverter < lastPicture.imageHightPixelNumber) &&
                             (pixelWidthConverter >= 0) && (pixelWidthConverter < lastPicture.imageWidthPixelNumber))
                         {
@@ -489,8 +485,8 @@ namespace NaviModel
                         double pixelHightConverter = (aPicture.TopVector.x * transId_X + aPicture.TopVector.y * transId_Y) * aPicture.invTopVectorLenSqr;
                         double pixelWidthConverter = (aPicture.BottomVector.x * transId_X + aPicture.BottomVector.y * transId_Y) * aPicture.invBottomVectorLenSqr;
 
-                        if ((pixelHightConverter >= 0) && (pixelHightConverter <= aPicture.imageHightPixelNumber) &&
-                            (pixelWidthConverter >= 0) && (pixelWidthConverter <= aPicture.imageWidthPixelNumber))
+                        if ((pixelHightConverter >= 0) && (pixelHightConverter < aPicture.imageHightPixelNumber) &&
+                            (pixelWidthConverter >= 0) && (pixelWidthConverter < aPicture.imageWidthPixelNumber))
                         {
 
                             pictureWindowPosition_X_Y_ia_ib[4 * index] = (ushort)j;
@@ -525,7 +521,7 @@ namespace NaviModel
         /// <returns></returns>
         public int[,] GetPictureColor(List<List<int>> PictureInformation, ushort[] pictureInfo, int numberOfPixel_H, int numberOfPixel_W)
         {
-            int[,] pixelColorArray = new int[numberOfPixel_H, numberOfPixel_W];
+            int[,] pixelColorArray = new int[numberOfPixel_W, numberOfPixel_H];
             List<List<int>> PictureList = PictureInformation;        //List of the pictures
             if (PictureList == null) // avoid crashes
             {
