@@ -664,17 +664,17 @@ namespace NaviModel.Geofences
                 if (zones == null)
                     return entering;
 
-                // entering is overwritten on every pass, so only the last zone in the list decides
-                // the result. Pipe zones here also ignore the vessel whitelist.
+                // entering stays true once any zone is crossed, and every zone is still checked.
+                // Pipe zones here also ignore the vessel whitelist.
                 foreach (var nogoZone in zones)
                 {
                     if (nogoZone.ExclusionZoneType == ExclusionZoneTypes.Column)
                     {
-                        entering = EnteringNoGoZoneColumn(runline, npObject, nogoZone, runlinePoints);
+                        entering |= EnteringNoGoZoneColumn(runline, npObject, nogoZone, runlinePoints);
                     }
                     else if (nogoZone.ExclusionZoneType == ExclusionZoneTypes.Pipe)
                     {
-                        entering = EnteringNoGoZonePipe(nogoZone, runlinePoints);
+                        entering |= EnteringNoGoZonePipe(nogoZone, runlinePoints.Select(o => o * 100).ToList());
                     }
                 }
                 return entering;
@@ -1864,6 +1864,7 @@ namespace NaviModel.Geofences
 
             //#################### ONLY DOING THIS BECAUSE FROM AND TO IS IN THE SAME LAYER AS EXCLUSION ZONE #####################
             RemoveEndPointsInsideExclusionZone(v, zones);
+            line = v.Select(o => new EVector2D(o)).ToList();
 
             //If all the points are removed because they are too close to the exclusion zone we can just return now
             if (!v.Any())
@@ -1918,12 +1919,13 @@ namespace NaviModel.Geofences
                 // earlier pass went around.
                 calculatedForZones.AddRange(zones);
                 
-                // This trims the caller's list v, but the line that gets rerouted comes from v's
-                // contents as they were at entry.
-                RemoveEndPointsInsideExclusionZone(v, zones);
+                // This trims the line that gets rerouted, so it starts and ends outside the zones.
+                var trimmed = line.Select(o => new EVector3D(o)).ToList();
+                RemoveEndPointsInsideExclusionZone(trimmed, zones);
+                line = trimmed.Select(o => new EVector2D(o)).ToList();
 
                 //If all the points are removed because they are too close to the exclusion zone we can just return now
-                if (!v.Any())
+                if (!line.Any())
                 {
                     return new List<EVector3D>();
                 }
