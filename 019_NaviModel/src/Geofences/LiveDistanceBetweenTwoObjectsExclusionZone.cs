@@ -92,13 +92,14 @@ namespace NaviModel.Geofences
             var fromPos = f.GetCenterPositionENZ_cm();
             var toPos = t.GetCenterPositionENZ_cm();
 
-            // The corridor is rebuilt only when either end position changes, judged by their hash
-            // codes. A change of width alone does not change this hash.
+            // The corridor is rebuilt when either end position or the width changes, judged by
+            // their hash codes, or when the host has been cleared.
             var hash = new Hash();
             hash.add(fromPos.GetHashCode());
             hash.add(toPos.GetHashCode());
+            hash.add(this.CorridorWidth_m.GetHashCode());
 
-            if (DirtyCheck.begin(this, nameof(this.host)).add(hash.val).isDirty())
+            if (DirtyCheck.begin(this, nameof(this.host)).add(hash.val).isDirty() || host == null || host.Count == 0)
             {
                 List<EVector3D> corridorMiddle = new List<EVector3D>
                 {
