@@ -237,6 +237,7 @@ namespace NaviModel {
 					int offset = 2;
 					RectangleF dr = new RectangleF(offset, offset, noalpha.Width-offset*2, noalpha.Height-offset*2);
 					graphics.DrawImage(noalpha, dr, dr, GraphicsUnit.Pixel);
+					noalpha.Dispose();
 				}
 			}
 			return mergedImage;
