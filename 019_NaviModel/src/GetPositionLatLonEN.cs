@@ -45,14 +45,14 @@ namespace NaviModel
         {
             v.DoubleWithXYUnit("Easting", ref postion.x);
             v.DoubleWithXYUnit("Northing", ref postion.y);
-            v.DoubleWithXYUnit("Depth", ref postion.z);
+            v.DoubleWithZUnit("Depth", ref postion.z);
         }
         void GetLatLonFromUser(Handler v, ref EVector3D position)
         {
-            // In lat/lon mode x is shown as Lat and y as Lon, holding whatever EN2LonLat_deg put
-            // in those components.
-            v.Double("Lat", ref position.x, "deg", 1);
-            v.Double("Lon", ref position.y, "deg", 1);
+            // In lat/lon mode y is shown as Lat and x as Lon, matching the lon-first order
+            // EN2LonLat_deg puts in those components.
+            v.Double("Lat", ref position.y, "deg", 1);
+            v.Double("Lon", ref position.x, "deg", 1);
             v.DoubleWithZUnit("Depth", ref position.z);
         }
 
