@@ -65,9 +65,10 @@ namespace NaviModel
 					if (track==null)
 						return "No track!";
 					// The track gives cm; multiplied by 0.01 for meters.
-					pos_m=(EVector3D)track.GetPositionForTime(time, false)*0.01;
-					if (pos_m==null)
+					var pos_cm=(EVector3D)track.GetPositionForTime(time, false);
+					if (pos_cm==null)
 						return "Couldn't get position for time";
+					pos_m=pos_cm*0.01;
 					return null;
 				}
 				var ds=Geometry.parseLine(input, 1.0);
