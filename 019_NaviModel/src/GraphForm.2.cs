@@ -127,7 +127,7 @@ namespace NaviModel
                     var history = GlobalSingleton.LiveDataHandler.GetHistory<double>(LiveData.DataProvider, LiveData.DataName);
                     foreach(var s in history)
                     {
-                        AddData(line, s.Data, s.TimeStamp, node.timeOffset, node.AxisDomain);
+                        AddData(line, ToDisplayUnit(LiveData, s.Data), s.TimeStamp, node.timeOffset, node.AxisDomain);
                     }
                 }
                 node.invalidate();
@@ -162,9 +162,9 @@ namespace NaviModel
                         }
                     }
                 }
-                // In Count mode the X value is the number of points already on the line, so a
-                // sample's position depends on what is still stored.
-                if (axisDomain == XAxisDomain.Count) line.add(new EVector2D(line.pts.Count, value));
+                // In Count mode the X value is one more than the last point's X, so samples keep
+                // advancing after old points are dropped.
+                if (axisDomain == XAxisDomain.Count) line.add(new EVector2D(line.pts.Count > 0 ? line.pts.Last().x + 1 : 0, value));
             }
         }
         /// <summary>
@@ -393,9 +393,9 @@ namespace NaviModel
             form.painter.addLine(ss.line);
             AddChild(ss);
             var history = GlobalSingleton.LiveDataHandler.GetHistory<double>(timeSeriesKey.DataProvider, timeSeriesKey.DataName);
-            // History is always laid out as seconds since 1970 whatever the current axis domain
-            // is, and it is read as double only.
-            ss.line.addRange(history.Select(x => new EVector2D((x.TimeStamp - timeOffset).TotalSeconds, x.Data)));
+            // History is laid out in the current axis domain and display unit, and it is read as
+            // double only.
+            foreach (var x in history) ss.AddData(ss.line, ToDisplayUnit(timeSeriesKey, x.Data), x.TimeStamp, timeOffset, AxisDomain);
             GlobalSingleton.LiveDataHandler.StartListening<double>(timeSeriesKey.DataProvider, timeSeriesKey.DataName, (value, time) =>
             {
                 // The raw value is turned into a unit-formatted string and then stripped back to a
@@ -415,6 +415,10 @@ namespace NaviModel
             });
         }
 
+        private static double ToDisplayUnit(TimeSeriesKey key, double value)
+        {
+            return ParseDouble(new UnitFormatter(GlobalSingleton.LiveDataHandler.getUnit(key.DataProvider, key.DataName)).asString(value));
+        }
         public static double ParseDouble(string input)
         {
             // Every character other than digits, '.', ',', '+' and '-' is removed, so "12.5 m"
