@@ -370,6 +370,12 @@ namespace NaviModel
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing && timer != null)
+            {
+                timer.Stop();
+                timer.Tick -= onTimer;
+                timer.Dispose();
+            }
             if (disposing && components != null)
             {
                 components.Dispose();
