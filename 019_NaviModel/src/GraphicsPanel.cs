@@ -243,7 +243,7 @@ namespace NaviModel
 			for (int i = 0; i < m_Axisy.m_vTicks.Count; i++)
 			{
 				double tick_y = m_Axisy.m_vTicks[i];
-                int tick_py = (int)Math.Round((cy_px + ((tick_y - m_dOriginy_m) * m_dpxpermy)));
+                int tick_py = (int)Math.Round((cy_px - ((tick_y - m_dOriginy_m) * m_dpxpermy)));
 
                 e.Graphics.DrawLine(pGrid, this.ClientRectangle.Left, tick_py, this.ClientRectangle.Right, tick_py);
 				String strTick = tick_y.ToString();
@@ -267,7 +267,7 @@ namespace NaviModel
                     double dy_m = dy / m_dpxpermy;
 
 					m_dOriginx_m -= dx_m;
-					m_dOriginy_m -= dy_m;
+					m_dOriginy_m += dy_m;
 
 					Invalidate();
 				}
@@ -455,7 +455,7 @@ namespace NaviModel
 			double cy_px = this.Height * 0.5;
 
 			s = ((x_px - cx_px) / m_dpxpermx) + m_dOriginx_m;
-			t = ((y_px - cy_px) / m_dpxpermy) + m_dOriginy_m;
+			t = m_dOriginy_m - ((y_px - cy_px) / m_dpxpermy);
 		}
 
 		internal void DrawImage(System.Drawing.Bitmap bm, EVector2D pos0, double w_m, double h_m)
