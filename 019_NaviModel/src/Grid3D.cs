@@ -293,9 +293,8 @@ namespace NaviModel
 
             if (wps.Count > v.Count)
             {
-                // Starting at v.Count - 1 also removes the waypoint at index v.Count - 1, one more
-                // than the count difference.
-                for (int i = v.Count - 1; i < wps.Count; i++)
+                // Starting at v.Count removes exactly the waypoints beyond the given points.
+                for (int i = v.Count; i < wps.Count; i++)
                 {
                     if (i >= 0 && i < wps.Count)
                     {
