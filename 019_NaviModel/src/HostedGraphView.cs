@@ -185,6 +185,9 @@ namespace NaviModel
 			ser.SerializeReference(host, "Host");
 
 			ser.SerializeBool(ref positiveup, "PositiveUp", true);
+			bool xaxisNumber = xaxis == axisstyle.number;
+			ser.SerializeBool(ref xaxisNumber, "XAxisNumber", false);
+			xaxis = xaxisNumber ? axisstyle.number : axisstyle.kp;
 			ser.SerializeString(ref syncedViewsKey, "SyncedViewKey");
 			ser.SerializeString(ref labelx, "LabelX");
 			ser.SerializeString(ref labely, "LabelY");
