@@ -179,7 +179,7 @@ namespace NaviModel {
 
     /// <summary>
     /// Writes one "x,y" line per point with invariant culture so the decimal point survives other
-    /// locales. If the file cannot be opened, nothing is written and no error is reported.
+    /// locales. If the file cannot be opened, nothing is written and the error is logged.
     /// </summary>
     private void save(string fn) {
       if (fn == null)
@@ -189,7 +189,9 @@ namespace NaviModel {
       try {
         sw = new StreamWriter(fn);
       }
-      catch (Exception) { };
+      catch (Exception e) {
+        GlobalSingleton.LogError("Couldn't save graph to file " + fn + ". " + e.Message);
+      };
 
       if (sw == null)
         return;
