@@ -25,6 +25,7 @@ namespace NaviModel.IntensityWaterfall
         public Point SelectionEndPosition = new Point();
         public int selectedImageIndex = 0;
         private Point _cursorLocation = new Point();
+        private Bitmap _overlayImage;
         public int currentImageLine = 10;
         public IntensityWaterfallView(string Name, List<IntensityImage> imagesToDraw)
         {
@@ -285,6 +286,9 @@ namespace NaviModel.IntensityWaterfall
                 }
 
                 this.pictureBox1.Image = overlayImage;
+                if (_overlayImage != null)
+                    _overlayImage.Dispose();
+                _overlayImage = overlayImage;
             }
         }
 
@@ -433,8 +437,8 @@ namespace NaviModel.IntensityWaterfall
                         position = new EVector3D((ll0_1 + 0.5 * width_cm) * 0.01, (ll1_1 + 0.5 * height_cm) * 0.01, (z) * 0.01);
                         pointsList.Add(new EVector3D(ll0_1, ll1_1, z));
                         pointsList.Add(new EVector3D(ll0_1 + width_cm, ll1_1, z));
-                        pointsList.Add(new EVector3D(ll0_1, ll1_1 + height_cm, z));
                         pointsList.Add(new EVector3D(ll0_1 + width_cm, ll1_1 + height_cm, z));
+                        pointsList.Add(new EVector3D(ll0_1, ll1_1 + height_cm, z));
                         cellsize_cm = _intensityImageList[selectedImageIndex].cellsize_cm;
                     }
                     else
@@ -452,6 +456,7 @@ namespace NaviModel.IntensityWaterfall
                     {
                         Alvetro.Utils.EMessageBox.ShowWarning("Couldn't save image\n\n" + fullFileName + "\n\nMaybe in use in another application?", "Couldn't save image!");
                     });
+                    return;
                 }
                 if (sourceList != null && sourceList.Count > 0)
                 {
