@@ -400,10 +400,9 @@ namespace NaviModel.Ixrario
             foreach(TrackRecord trackRec in this.selectedRec)
             {
 
-                // The match key joins hour, minute and second with no padding. For example
-                // 10:05:03 gives "1053", which 10:53 and 1:05:03 would also produce, so one record
-                // can pull in images with other times in their file names.
-                String time = trackRec.time.Hour.ToString() + trackRec.time.Minute.ToString() + trackRec.time.Second.ToString();
+                // The match key joins hour, minute and second, each padded to two digits. For
+                // example 10:05:03 gives "100503".
+                String time = trackRec.time.Hour.ToString("D2") + trackRec.time.Minute.ToString("D2") + trackRec.time.Second.ToString("D2");
 
                 foreach (String path in imagePathList)
                 {
@@ -1052,10 +1051,9 @@ namespace NaviModel.Ixrario
             EMatrix x_rec = new EMatrix(4, 1) { 1, 0, 0, 0 };
             EMatrix x_H = SE3.invH(H_rec_ned) * x_rec;
 
-            // The heading is the angle between the record's x axis, mapped back into NED, and NED
-            // x, in degrees. Acos gives 0 to 180 only, so the turn direction is not carried, and
-            // using 3.14 for pi makes the result slightly larger.
-            return Math.Acos((x_rec.t() * x_H)[0, 0]) * 180 / 3.14;
+            // The heading is the clockwise angle from NED x to the record's x axis, mapped back
+            // into NED, in degrees. Atan2 keeps the turn direction.
+            return Math.Atan2(-x_H[1, 0], x_H[0, 0]) * 180 / Math.PI;
         }
 
         /// <summary>
