@@ -209,7 +209,7 @@ namespace NaviModel.Ixrario
             var ai = new AttributesInfo();
 
             var cs = new ConvexSet<DatabaseRecord>();
-            cs.faces = new List<CSFace<DatabaseRecord>>(input.faces);
+            cs.AddRangeFaces(new List<CSFace<DatabaseRecord>>(input.faces));
             cs.initialRec = input.initialRec;
             cs.initialEdge = input.initialEdge;
 
