@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace NaviModel.Ixrario
 {
     /// <summary>
-    /// Equality uses blobIndex and nodeInternalID, but the hash uses nodeIndex and nodeInternalID.
+    /// Equality and the hash both use blobIndex and nodeInternalID.
     /// </summary>
     public class DatabaseRecordIdCompare : IEqualityComparer<DatabaseRecord>
     {
@@ -17,7 +17,7 @@ namespace NaviModel.Ixrario
 
         public int GetHashCode(DatabaseRecord obj)
         {
-            return (obj.nodeIndex, obj.nodeInternalID).GetHashCode();
+            return (obj.blobIndex, obj.nodeInternalID).GetHashCode();
         }
     }
 }
