@@ -39,7 +39,7 @@ namespace NaviModel.Ixrario
             {
                 // The pattern requires the 'N' hemisphere literal right after the latitude. Lines
                 // with 'S' never match and are silently dropped. The latitude and longitude are
-                // taken as raw field text and parsed as plain decimal numbers. The id group sits
+                // read as degrees and minutes packed together and turned into degrees. The id group sits
                 // inside a repeated group, so it only captures the last character before the '*'.
                 Regex regex = new Regex("\\$GPGGA,(?<time>[^,]*),(?<lat>[^,]*),N,(?<long>[^,]*),([^,]*,){4}(?<depth>[^,]*),([^,]*,){4}(?<id>[^\\*])*\\*");
                 var match = regex.Match(line);
@@ -49,12 +49,12 @@ namespace NaviModel.Ixrario
                     // default(DateTime), and that packet sorts first. With only a time of day, the
                     // date part comes from the current date.
                     DateTime.TryParseExact(match.Groups["time"].Value, "HHmmss.fff", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AssumeUniversal, out DateTime time);
-                    double latitude = double.Parse(match.Groups["lat"].Value, System.Globalization.CultureInfo.InvariantCulture);
-                    double longitude = double.Parse(match.Groups["long"].Value, System.Globalization.CultureInfo.InvariantCulture);
-                    // The first EVector2D component is given the latitude even though the call is
-                    // named LonLat. The XML and TSV loaders pass their first column in the same
+                    double latitude = degMinToDegrees(double.Parse(match.Groups["lat"].Value, System.Globalization.CultureInfo.InvariantCulture));
+                    double longitude = degMinToDegrees(double.Parse(match.Groups["long"].Value, System.Globalization.CultureInfo.InvariantCulture));
+                    // The first EVector2D component is given the longitude, as the call name
+                    // LonLat says. The XML and TSV loaders pass their first column in the same
                     // slot.
-                    var enPosition = geodesy.LonLat2EN_m(new EVector2D(latitude, longitude));
+                    var enPosition = geodesy.LonLat2EN_m(new EVector2D(longitude, latitude));
                     double depth = double.Parse(match.Groups["depth"].Value, System.Globalization.CultureInfo.InvariantCulture);
 
                     
@@ -82,6 +82,11 @@ namespace NaviModel.Ixrario
                 file.Write(package.paket.ToString());
             }
             file.Close();
+        }
+        private static double degMinToDegrees(double degMin)
+        {
+            double degrees = Math.Truncate(degMin / 100);
+            return degrees + (degMin - degrees * 100) / 60.0;
         }
         /// <summary>
         /// Pairs a packet with its parsed time so the list can be sorted by time without re-reading
@@ -246,7 +251,7 @@ namespace NaviModel.Ixrario
                 int nmin = (int)Math.Floor(val2 % 60);
                 int nhour = int.Parse(match.Groups["hour"].Value);
                 int day = int.Parse(match.Groups["day"].Value);
-                int month = int.Parse(match.Groups["month"].Value)-32;
+                int month = int.Parse(match.Groups["month"].Value);
                 int year = int.Parse(match.Groups["year"].Value);
                 // The hour plus the carry is not wrapped. If it reaches 24, the DateTime
                 // constructor throws, and so does any out-of-range field.

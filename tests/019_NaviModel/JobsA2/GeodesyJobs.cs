@@ -17,17 +17,17 @@ namespace Tests.JobsA2
     {
         // F35: the log command gpggaconvert asks for a log of GPGGA sentences and writes "<file>alvetro" beside it: one
         // position packet a sentence that its pattern reads, sorted by time, E/N in the project's projection, Z = -depth.
-        // The first commit reads the fields as decimal degrees and puts the latitude field in the longitude slot of
-        // LonLat2EN (its comment says so): a sentence "lat 9, lon 60" lands at lon 9, lat 60.
+        // The fields are degrees and minutes packed together (ddmm.m, dddmm.m): a sentence "lat 6000.0, lon 00900.0" lands
+        // at lon 9, lat 60.
         [Fact]
         public void F35_GpggaConvertWritesThePositionsSortedByTime()
         {
             var w = MainWindow.Instance;
             w.Command("utm 32 n");
             string fn = Path.Combine(MainWindow.Dir(), "nav.log");
-            File.WriteAllText(fn, "$GPGGA,120002.000,9.0,N,60.0,E,1,08,0.9,25.5,M,46.9,M,,0007*47\n" +
-                "$GPGGA,120001.000,9.0,N,0.0,E,1,08,0.9,12.0,M,46.9,M,,0003*41\n" +
-                "$GPGGA,120003.000,9.0,S,60.0,E,1,08,0.9,30.0,M,46.9,M,,0009*40\n");
+            File.WriteAllText(fn, "$GPGGA,120002.000,6000.0,N,00900.0,E,1,08,0.9,25.5,M,46.9,M,,0007*47\n" +
+                "$GPGGA,120001.000,0000.0,N,00900.0,E,1,08,0.9,12.0,M,46.9,M,,0003*41\n" +
+                "$GPGGA,120003.000,6000.0,S,00900.0,E,1,08,0.9,30.0,M,46.9,M,,0009*40\n");
             w.Form.BeginInvoke(new Action(() => MainWindow.DM.OnLogWindowUserCommand("gpggaconvert")));
             w.FileDialog(fn);
             string text = w.Until(() => File.Exists(fn + "alvetro") && new FileInfo(fn + "alvetro").Length > 0 ? File.ReadAllText(fn + "alvetro") : null);
