@@ -284,9 +284,9 @@ namespace NaviModel.Ixrario
                     EMatrix px_loc = (cameraMatrix * local_rec).hnormalized();
                     // widder widens the pixel window by a fraction of the image on each side. With
                     // resolution_x 10 and widder 0.1, x is accepted in (-1, 11). The bounds use
-                    // camera.resolution_x, not the resolution_x field the matrix was built with.
-                    var horizontalBounds = (0 - camera.resolution_x * widder) < px_loc[0, 0] && px_loc[0, 0] < (camera.resolution_x + camera.resolution_x * widder);
-                    var vecticalBounds = 0 - camera.resolution_y * widder < px_loc[1, 0] && px_loc[1, 0] < camera.resolution_y + camera.resolution_y * widder;
+                    // the resolution_x field the matrix was built with.
+                    var horizontalBounds = (0 - resolution_x * widder) < px_loc[0, 0] && px_loc[0, 0] < (resolution_x + resolution_x * widder);
+                    var vecticalBounds = 0 - resolution_y * widder < px_loc[1, 0] && px_loc[1, 0] < resolution_y + resolution_y * widder;
                     if (horizontalBounds && vecticalBounds)
                     {
                         internal_data.Add(rec);
@@ -548,7 +548,7 @@ namespace NaviModel.Ixrario
             //  for px_i od M
             //      if r_i*z < closest_point_on_px_i
             //          closest_point_on_px_i = r_i
-            Tuple<double, DataRecord>[] closestRecord = new Tuple<double, DataRecord>[this.camera.resolution_x * this.camera.resolution_y];
+            Tuple<double, DataRecord>[] closestRecord = new Tuple<double, DataRecord>[this.resolution_x * this.resolution_y];
             for(int i = 0; i < closestRecord.Length; i++)
             {
                 closestRecord[i] = null;
@@ -563,12 +563,12 @@ namespace NaviModel.Ixrario
                     EMatrix px_loc = (this.cameraMatrix * local_rec).hnormalized();
                     // A rounded pixel must be below the resolution, so px_idx stays inside the
                     // array. The lower bound is tested before rounding.
-                    var horizontalBounds = 0 < px_loc[0, 0] && Math.Round(px_loc[0, 0]) < this.camera.resolution_x;
-                    var vecticalBounds = 0 < px_loc[1, 0] && Math.Round(px_loc[1, 0]) < this.camera.resolution_y;
+                    var horizontalBounds = 0 < px_loc[0, 0] && Math.Round(px_loc[0, 0]) < this.resolution_x;
+                    var vecticalBounds = 0 < px_loc[1, 0] && Math.Round(px_loc[1, 0]) < this.resolution_y;
                     if (horizontalBounds && vecticalBounds)
                     {
                         // Row-major index: x + y*resolution_x.
-                        int px_idx = (int)Math.Round(px_loc[0, 0]) + ((int)Math.Round(px_loc[1, 0]) * this.camera.resolution_x);
+                        int px_idx = (int)Math.Round(px_loc[0, 0]) + ((int)Math.Round(px_loc[1, 0]) * this.resolution_x);
                         // The strict > keeps the first record seen when depths are equal.
                         if (closestRecord[px_idx] == null || closestRecord[px_idx].Item1 > local_rec[2, 0])
                         {
