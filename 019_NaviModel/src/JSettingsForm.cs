@@ -94,6 +94,11 @@ namespace NaviModel
 			{
 				form.apply();
 			}
+
+			internal void copyToVariable(ref string s)
+			{
+				s = tb.Text;
+			}
 		}
 		private class Length : Property
 		{
@@ -196,6 +201,17 @@ namespace NaviModel
 				switch (action)
 				{
 					case 0: addProperty(new String(form, name, s)); break;
+
+					case 1:
+						{
+							String p = map[name] as String;
+							if (p == null)
+							{
+								return;
+							}
+							p.copyToVariable(ref s);
+							break;
+						}
 
 				}
 			}
