@@ -133,8 +133,9 @@ namespace NaviModel
                     }
                 }
 
-                // Reached when kp is at or beyond the last row's kp, or below every row, so both
-                // cases fall back to the first row.
+                // Reached when kp is at or beyond the last row's kp, which gives the last row, or
+                // below every row, which falls back to the first row.
+                if (kp >= rows[rows.Count - 1].kp) return rows[rows.Count - 1];
                 return rows[0];
 
             }
