@@ -53,7 +53,8 @@ namespace NaviModel
         static public lasstats getLasStats(string lasfile) {
             laszip.net.laszip_dll reader = new laszip.net.laszip_dll();
             bool b;
-            reader.laszip_open_reader(lasfile, out b);
+            if (reader.laszip_open_reader(lasfile, out b) != 0)
+                throw new System.IO.IOException("Cannot open las file: " + lasfile);
             // LAS 1.4 files may leave the legacy 32-bit count at zero and store the real count
             // only in the extended field, so the larger of the two is used; older files leave the
             // extended field zero.
