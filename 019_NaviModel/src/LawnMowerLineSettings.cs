@@ -322,9 +322,10 @@ namespace NaviModel
                 {
                     if (pls.ConnectionType == Geometry.LawnMowerLineSettings.ConnectionTypes.Arc)
                     {
-                        // Each step inserts a connector after line i, so i += 2 moves to the next
-                        // original line. The loop bound is read each pass and so takes the
-                        // inserted items into account.
+                        // Each step normally inserts a connector after line i, so i += 2 moves to
+                        // the next original line; a step that inserts none first steps back by one.
+                        // The loop bound is read each pass and so takes the inserted items into
+                        // account.
                         for (int i = 0; i < LawnMowerPatternsList.Count - 1; i += 2)
                         {
                             // A turn needs the last two points of one line and the first two of
@@ -349,14 +350,18 @@ namespace NaviModel
                             if (ExclusionZone.LinePassesThroughNoGoZone(v3l, null, out ez))
                             {
                                 var newLine = ExclusionZone.GetReRoutedLine(
-                                            boundaryList, v3l,
-                                            (int)pls.turnRadius, (int)pls.avoideZoneOffset);
+                                            boundaryPoints.ConvertTo2D().ToList(), v3l,
+                                            (int)(pls.turnRadius * 100), (int)(pls.avoideZoneOffset * 100));
 
                                 // One rerout is enough. No need to implement infinite loop here
                                 if (!ExclusionZone.LinePassesThroughNoGoZone(newLine, null, out ez))
                                 {
                                     newLine = Geometry.scale(newLine, 0.01);
                                     LawnMowerPatternsList.Insert(i + 1, (newLine.ConvertTo2D()).ToList());
+                                }
+                                else
+                                {
+                                    i--;
                                 }
                             }
                             else
@@ -429,7 +434,9 @@ namespace NaviModel
                 list.Add(dl);
             }
 
-            pls.Boundary.LawnMowerLineSettings = null;
+            var el = pls.Boundary;
+            if (el != null)
+                el.LawnMowerLineSettings = null;
 
             return list;
         }
