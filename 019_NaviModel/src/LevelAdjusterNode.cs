@@ -229,7 +229,7 @@ namespace NaviModel
                         // Values are written with the invariant culture and a " : " separator,
                         // which Load splits on exactly. Adjustments are written in centimetres, as
                         // stored.
-                        sw.WriteLine(String.Format("{0} : {1}", useKp ? kplist[i].ToString(m_Ci) : Timelist[i].ToString(m_Ci), AdjustList[i].ToString(m_Ci)));
+                        sw.WriteLine(String.Format("{0} : {1}", useKp ? kplist[i].ToString(m_Ci) : Timelist[i].ToString("MM/dd/yyyy HH:mm:ss.fffffff", m_Ci), AdjustList[i].ToString(m_Ci)));
                     }
                 }
             }
@@ -396,7 +396,7 @@ namespace NaviModel
                 for (int j = 0; j < i; j++)
                 {
                     v.Add(
-                        (m_bUseKp ? m_vKp[j].ToString(ci) : m_vTime[j].ToString(ci)) + m_SplitToken[0].ToString() + m_vAdjust[j].ToString(ci)
+                        (m_bUseKp ? m_vKp[j].ToString(ci) : m_vTime[j].ToString("MM/dd/yyyy HH:mm:ss.fffffff", ci)) + m_SplitToken[0].ToString() + m_vAdjust[j].ToString(ci)
                         );
                 }
             }
