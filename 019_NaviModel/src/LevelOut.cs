@@ -79,7 +79,8 @@ namespace NaviModel
                         break;
                 }
 
-                wCopyFile(tree.db.FileName, backupFile, progress);
+                if (!wCopyFile(tree.db.FileName, backupFile, progress))
+                    return;
             }
             
             
