@@ -64,7 +64,8 @@ namespace NaviModel
             while (vinterp.Remove(null)) ;
             double r = r_m * 100;
             var filestats = wCalcFileStatsForPoints(vinterp, r * 2);
-            ETouchTree touch = new ETouchTree(vinterp, 0.01);
+            List<EVector3D> vflat = vinterp.Select(v => new EVector3D(v.x, v.y, 0)).ToList();
+            ETouchTree touch = new ETouchTree(vflat, 0.01);
             List<int[]> vtiles = new List<int[]>();
 
             // The map tracks which tiles are already queued, so a tile overlapping several
@@ -103,11 +104,11 @@ namespace NaviModel
                 List<Alvetro.Common.BasicStructure.DatabaseRecord> l = ntp.db.iteratePointsInTile(tilexyz[0], tilexyz[1]).ToList();
                 foreach (Alvetro.Common.BasicStructure.DatabaseRecord p in l)
                 {
-                    EVector3D dpt = new EVector3D(p.E_cm, p.N_cm, p.depth_cm);
+                    EVector3D dpt = new EVector3D(p.E_cm, p.N_cm, 0);
                     int closestIndex = touch.FindNearestPoint(dpt);
                     if (closestIndex < 0 || closestIndex >= vinterp.Count)
                         continue;
-                    EVector3D closest = vinterp[closestIndex];
+                    EVector3D closest = vflat[closestIndex];
                     double dsq = dpt.SquaredDistance(closest);
                     if (dsq >= rsq) //too far away, ignore this point
                         continue;
