@@ -123,6 +123,8 @@ namespace NaviModel.Lidar
 
             if (center != null && direction != null)
             {
+                stabilizationHistory.barycenter = center;
+                stabilizationHistory.direction = direction;
                 return (center, direction);
             }
             else
@@ -244,7 +246,7 @@ namespace NaviModel.Lidar
                         var pPrev = candidateCenters[candidateCenters.Count - 1];
                         // Candidates less than one diameter apart along the axis are treated as
                         // the same crossing, and only the higher-weighted one is kept.
-                        if ((pCand.c - pPrev.center) * targetDirection < targetRadius_m * 2.0)
+                        if (Math.Abs((pCand.c - pPrev.center) * targetDirection) < targetRadius_m * 2.0)
                         {
                             if (pCand.weightCandidate < pPrev.weight)
                             {
@@ -403,10 +405,10 @@ namespace NaviModel.Lidar
         /// <param name="top_k">Number of points to take</param>
         private static List<(EVector3D point, double weight)> BestInliersWithWeigths(EVector3D center, EVector3D direction, List<(EVector3D point, double weight)> points, double threshold, int top_k = 1)
         {
-            // Ascending order with a take count of 1 picks the lowest-weighted inlier.
+            // Descending order with a take count of 1 picks the highest-weighted inlier.
             return points
                 .Where(point => Geometry.LineProjection(center, direction, point.point).Length < threshold)
-                .OrderBy(point => point.weight)
+                .OrderByDescending(point => point.weight)
                 .Take(top_k).ToList();
         }
 
