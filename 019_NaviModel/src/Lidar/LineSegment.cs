@@ -54,11 +54,12 @@ namespace NaviModel.Lidar
             }
 
             direction = direction.normalize();
-            // Points are ordered by their z coordinate, and the first and last define the ends.
+            // Points are projected onto the line and ordered by their position along the direction,
+            // and the first and last define the ends.
             var sortetPoints =
                 pointsOnLine
-                    .Select(p => p - Geometry.LineProjection(center_m, direction, p))
-                    .OrderBy(p => p.z);
+                    .Select(p => p + Geometry.LineProjection(center_m, direction, p))
+                    .OrderBy(p => (p - center_m) * direction);
             // The first point's distance is negated so the start lies behind the centre. Both ends
             // use absolute distances from the centre.
             var start = -(sortetPoints.First() - center_m).Length;
