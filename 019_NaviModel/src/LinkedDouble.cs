@@ -314,6 +314,16 @@ namespace NaviModel
                 // FORMULA and DATAPART are optional and have their own flags, so their absence
                 // does not reject the record.
                 string formula = getString(v,"FORMULA",ref ok2);
+                // FORMULA is written after VAL and before the optional DATAPART, so its text is
+                // taken whole from the string, since it may contain commas.
+                int formulaStart = s.IndexOf(", FORMULA=");
+                if (formulaStart >= 0)
+                {
+                    formulaStart += ", FORMULA=".Length;
+                    int formulaEnd = s.LastIndexOf(", DATAPART=");
+                    formula = (formulaEnd >= formulaStart ? s.Substring(formulaStart, formulaEnd - formulaStart) : s.Substring(formulaStart)).Trim();
+                    ok2 = true;
+                }
                 int dataPart = getInt(v, "DATAPART", ref ok3);
 
                 if (!ok)
