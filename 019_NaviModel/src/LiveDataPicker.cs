@@ -34,6 +34,7 @@ namespace NaviModel
         public LiveDataPicker(TimeSeriesKey liveDataType)
         {
             this.LiveDataType = liveDataType;
+            this._LiveDataType = liveDataType;
         }
 
         public override void OKClicked()
@@ -54,9 +55,10 @@ namespace NaviModel
         public override DialogResult ShowDialog()
         {
             // This dialog offers only 3D vector series, whatever the picker's own type.
-            this._LiveDataType = GlobalSingleton.LiveDataHandler.SelectLiveDataType<EVector3D>();
-            if (this._LiveDataType != null)
+            var selected = GlobalSingleton.LiveDataHandler.SelectLiveDataType<EVector3D>();
+            if (selected != null)
             {
+                this._LiveDataType = selected;
                 return DialogResult.OK;
             }
 
@@ -82,7 +84,7 @@ namespace NaviModel
     /// </summary>
     public class LiveDataPicker<T> : LiveDataPicker
     {
-        public LiveDataPicker()
+        public LiveDataPicker() : base(null)
         {
             this._LiveDataType = GlobalSingleton.LiveDataHandler.SelectLiveDataType<T>();
         }
