@@ -42,7 +42,7 @@ namespace NaviModel
         public override void Serialize(ESerializer ser)
         {
             base.Serialize(ser);
-            int liveDataCount = this._LiveData.Count;
+            int liveDataCount = this._LiveData.Count + this._RecreateObjects.Count;
             ser.SerializeInt(ref liveDataCount, "liveDataCount", 0);
             if (ser.IsSaving())
             {
@@ -53,6 +53,11 @@ namespace NaviModel
                     // The per-entry key is the runtime type name plus its index, so loading must
                     // use the same type and order.
                     source.Serialize(ser, $"{this.GetType()}{num++}");
+                }
+
+                foreach (var recreateObject in this._RecreateObjects)
+                {
+                    recreateObject.Serialize(ser, $"{this.GetType()}{num++}");
                 }
 
                 double timeSpan = this._MaxRefreshRate.TotalMilliseconds;
@@ -99,8 +104,8 @@ namespace NaviModel
                 if (DirtyCheck.begin(this, "LiveDataChecker").add(GlobalSingleton.LiveDataHandler.numTimeSeries()).isDirty())
                 {
                     List<ILiveDataProvider> dataProviders = GlobalSingleton.LiveDataHandler.GetDataProducers();
-                    // Walks backwards so RemoveAt does not shift entries still to be visited.
-                    for (int i = this._RecreateObjects.Count - 1; i >= 0; i--)
+                    // Walks forwards in saved order; the index steps back after each RemoveAt.
+                    for (int i = 0; i < this._RecreateObjects.Count; i++)
                     {
                         LiveDataSerializeObject recreateChild = this._RecreateObjects[i];
                         if (dataProviders.Any(x => x.GetTypeName().Equals(recreateChild.typename) &&
@@ -122,10 +127,17 @@ namespace NaviModel
                             if (liveData != null)
                             {
                                 this._RecreateObjects.RemoveAt(i);
+                                i--;
                                 // Restored series always replay their history, using the saved
                                 // rate limit.
                                 this.StartListening(liveData, true, this._MaxRefreshRate);
-                                this._LiveData.Add(new LiveDataPicker(liveData));
+                                var picker = new LiveDataPicker(liveData);
+                                picker.OnDataItemChanged += (oldDataProvider, newDataProvider) =>
+                                {
+                                    StopListeningAll(oldDataProvider);
+                                    StartListening(newDataProvider, true, this._MaxRefreshRate);
+                                };
+                                this._LiveData.Add(picker);
                             }
                         }
                     }
