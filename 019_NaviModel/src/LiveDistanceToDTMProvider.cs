@@ -149,9 +149,7 @@ namespace NaviModel
 
         public override bool OnTimer(int ticks)
         {
-            // No recalculation until a surface point has been found once. Before that, only the
-            // dialog, project load or CalculateDistance itself can set _toPos.
-            if (From == null || _dtm1?.Target == null || _toPos == null)
+            if (From == null || _dtm1?.Target == null)
             {
                 return base.OnTimer(ticks);
             }
@@ -163,9 +161,9 @@ namespace NaviModel
                 .add(From.Easting)
                 .add(From.Northing)
                 .add(From.Depth)
-                .add(_toPos.X)
-                .add(_toPos.Y)
-                .add(_toPos.Z);
+                .add(_toPos?.X)
+                .add(_toPos?.Y)
+                .add(_toPos?.Z);
 
             // Check whether any of the handed-over variables have changed.
             if (dc.isDirty())
