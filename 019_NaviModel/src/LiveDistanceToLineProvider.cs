@@ -196,9 +196,8 @@ namespace NaviModel
             EVector3D from = _knownPoint_m * 100;
             EVector3D To = _pointOnLine_m * 100;
 
-            // The bearing from the line point toward the object. It is taken between a centimetre
-            // point and a metre point, so it uses mixed units.
-            double bear = To.bearingTo(_knownPoint_m);
+            // The bearing from the line point toward the object. Both points are in centimetres.
+            double bear = To.bearingTo(from);
             NaviModel.Live_Data.LiveDistanceProviderGen2.DrawDistanceProvider(Glp, To, from, Distance, bear, _liveDistanceSettings);
         }
 
