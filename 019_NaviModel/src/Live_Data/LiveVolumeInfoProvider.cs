@@ -92,9 +92,9 @@ namespace NaviModel.Live_Data {
                     GlobalSingleton.LiveDataHandler.AddData(this, GlobalUnitScheme.GetVolumeValue(_dVolAbove), "Cut volume", "Volume Info", GlobalUnitScheme.GetVolumeUnitBaseName());
                     GlobalSingleton.LiveDataHandler.AddData(this, GlobalUnitScheme.GetVolumeValue(_dVolBelow), "Fill volume", "Volume Info", GlobalUnitScheme.GetVolumeUnitBaseName());
                     GlobalSingleton.LiveDataHandler.AddData(this, GlobalUnitScheme.GetVolumeValue(_dVolCut), "Cut-Fill volume", "Volume Info", GlobalUnitScheme.GetVolumeUnitBaseName());
-                    GlobalSingleton.LiveDataHandler.AddData(this, GlobalUnitScheme.GetVolumeValue(_dAreaTotal), "Total area", "Volume Info", GlobalUnitScheme.GetAreaUnitBaseName());
-                    GlobalSingleton.LiveDataHandler.AddData(this, GlobalUnitScheme.GetVolumeValue(_dAreaAbove), "Cut area", "Volume Info", GlobalUnitScheme.GetAreaUnitBaseName());
-                    GlobalSingleton.LiveDataHandler.AddData(this, GlobalUnitScheme.GetVolumeValue(_dAreaBelow), "Fill area", "Volume Info", GlobalUnitScheme.GetAreaUnitBaseName());
+                    GlobalSingleton.LiveDataHandler.AddData(this, GlobalUnitScheme.GetAreaValue(_dAreaTotal), "Total area", "Volume Info", GlobalUnitScheme.GetAreaUnitBaseName());
+                    GlobalSingleton.LiveDataHandler.AddData(this, GlobalUnitScheme.GetAreaValue(_dAreaAbove), "Cut area", "Volume Info", GlobalUnitScheme.GetAreaUnitBaseName());
+                    GlobalSingleton.LiveDataHandler.AddData(this, GlobalUnitScheme.GetAreaValue(_dAreaBelow), "Fill area", "Volume Info", GlobalUnitScheme.GetAreaUnitBaseName());
 
                 }, TaskScheduler.FromCurrentSynchronizationContext());
             }
@@ -111,9 +111,9 @@ namespace NaviModel.Live_Data {
             dgc.addDoubleReadOnly("Cut volume", GlobalUnitScheme.GetVolumeValue(_dVolAbove), GlobalUnitScheme.GetVolumeUnitBaseName());
             dgc.addDoubleReadOnly("Fill volume", GlobalUnitScheme.GetVolumeValue(_dVolBelow), GlobalUnitScheme.GetVolumeUnitBaseName());
             dgc.addDoubleReadOnly("Cut-Fill volume", GlobalUnitScheme.GetVolumeValue(_dVolCut), GlobalUnitScheme.GetVolumeUnitBaseName());
-            dgc.addDoubleReadOnly("Total area", GlobalUnitScheme.GetVolumeValue(_dAreaTotal), GlobalUnitScheme.GetAreaUnitBaseName());
-            dgc.addDoubleReadOnly("Cut area", GlobalUnitScheme.GetVolumeValue(_dAreaAbove), GlobalUnitScheme.GetAreaUnitBaseName());
-            dgc.addDoubleReadOnly("Fill are", GlobalUnitScheme.GetVolumeValue(_dAreaBelow), GlobalUnitScheme.GetAreaUnitBaseName());
+            dgc.addDoubleReadOnly("Total area", GlobalUnitScheme.GetAreaValue(_dAreaTotal), GlobalUnitScheme.GetAreaUnitBaseName());
+            dgc.addDoubleReadOnly("Cut area", GlobalUnitScheme.GetAreaValue(_dAreaAbove), GlobalUnitScheme.GetAreaUnitBaseName());
+            dgc.addDoubleReadOnly("Fill are", GlobalUnitScheme.GetAreaValue(_dAreaBelow), GlobalUnitScheme.GetAreaUnitBaseName());
             base.GetDynamicGrid(dgc);
         }
 
