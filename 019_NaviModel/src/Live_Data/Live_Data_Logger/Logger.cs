@@ -290,7 +290,7 @@ namespace NaviModel.Live_Data.Live_Data_Logger
 
             // Unescaping lets users enter escape sequences as text. For example, the typed
             // characters \r\n become a real carriage return and line feed.
-            var unescapedPackageStartIndicator = Regex.Unescape(this.packageStartIndicator);
+            var unescapedPackageStartIndicator = UnescapeIndicator(this.packageStartIndicator);
             loggingText.Append(unescapedPackageStartIndicator);
 
             this.AppendDateTime(loggingText);
@@ -314,10 +314,27 @@ namespace NaviModel.Live_Data.Live_Data_Logger
                 }
             }
 
-            var unescapedPackageEndIndicator = Regex.Unescape(this.packageEndIndicator);
+            var unescapedPackageEndIndicator = UnescapeIndicator(this.packageEndIndicator);
             loggingText.Append(unescapedPackageEndIndicator);
 
             this.logText = loggingText.ToString();
+        }
+
+        /// <summary>
+        /// Unescape an indicator, keeping the text as typed when it is not a valid escape sequence.
+        /// </summary>
+        /// <param name="indicator">Indicator text entered by the user.</param>
+        /// <returns>Unescaped indicator, or the original text.</returns>
+        private static string UnescapeIndicator(string indicator)
+        {
+            try
+            {
+                return Regex.Unescape(indicator);
+            }
+            catch (ArgumentException)
+            {
+                return indicator;
+            }
         }
 
         /// <summary>
