@@ -22,6 +22,7 @@ namespace NaviModel.Live_Data.Live_Data_Logger
         private const int MIN_RECONNECT_TIME_SECONDS = 10;
         private int MinReconnectTimeSeconds => MIN_RECONNECT_TIME_SECONDS;
         private int reconnectTime_s = MIN_RECONNECT_TIME_SECONDS;
+        private readonly object socketLock = new object();
 
         /// <summary>
         /// Create logger for logging to TCP interface.
@@ -43,29 +44,42 @@ namespace NaviModel.Live_Data.Live_Data_Logger
         /// <returns>True if the connection has been created. False if the connection failed.</returns>
         public bool Connect()
         {
+            Socket newSocket = null;
             try
             {
-                this.TryCloseExistingConnection();
+                lock (this.socketLock)
+                {
+                    this.TryCloseExistingConnection();
+                    this.socket = null;
+                }
 
                 // Only IPv4 is supported. An IPv6 endpoint fails here and leads into the reconnect
                 // state.
-                this.socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-                this.socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+                newSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                newSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
                 // Binds to any local address on a port chosen by the system.
-                this.socket.Bind(new IPEndPoint(IPAddress.Any, 0));
-                this.socket.Connect(this.endpoint);
+                newSocket.Bind(new IPEndPoint(IPAddress.Any, 0));
+                newSocket.Connect(this.endpoint);
             }
             catch (Exception)
             {
                 this.Alert(AlertAbout.AlertType.Error, "Connect", string.Format("Failed to connect to: {0}:{1}", this.endpoint.Address, this.endpoint.Port));
                 this.PrintLogMessage(string.Format("Failed to connect to: {0}:{1}", this.endpoint.Address, this.endpoint.Port), true);
                 // The failure is handed to the reconnect timer rather than thrown to the caller.
-                this.SetReconnectState();
+                lock (this.socketLock)
+                {
+                    this.SetReconnectState();
+                }
+
                 return false;
             }
 
             this.PrintLogMessage("Successfully connected");
-            this.connectionState = CONNECTION_STATE.CONNECTED;
+            lock (this.socketLock)
+            {
+                this.socket = newSocket;
+                this.connectionState = CONNECTION_STATE.CONNECTED;
+            }
             return true;
         }
 
@@ -187,10 +201,11 @@ namespace NaviModel.Live_Data.Live_Data_Logger
         /// <param name="text">Text to be logged.</param>
         protected override void Log(string text)
         {
+            var activeSocket = this.socket;
             try
             {
                 // While there is no connection, records are dropped without reporting an error.
-                if (this.socket == null)
+                if (activeSocket == null)
                 {
                     return;
                 }
@@ -203,7 +218,7 @@ namespace NaviModel.Live_Data.Live_Data_Logger
                 var msg = Encoding.ASCII.GetBytes(text);
 
                 // Try to write to location
-                this.socket.Send(msg);
+                activeSocket.Send(msg);
             }
             catch (Exception ex)
             {
@@ -213,8 +228,15 @@ namespace NaviModel.Live_Data.Live_Data_Logger
                 this.PauseLogging();
                 this.Alert(AlertAbout.AlertType.Error, "Logging", "Error encountered while logging");
                 this.PrintLogMessage("Error encountered while logging", true);
-                this.TryCloseExistingConnection();
-                this.SetReconnectState();
+                lock (this.socketLock)
+                {
+                    if (this.socket == activeSocket)
+                    {
+                        this.TryCloseExistingConnection();
+                        this.SetReconnectState();
+                    }
+                }
+
                 this.ResumeLogging();
             }
         }
