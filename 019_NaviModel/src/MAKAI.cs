@@ -65,8 +65,9 @@ namespace NaviModel
         }
         public override TouchedObject GetMouseTouchPoint(GLParameters glp)
         {
-            // line is null until a telegram is parsed, so touching the cable before that throws
-            // here.
+            // line is null until a telegram is parsed, so there is nothing to touch before that.
+            if (line == null)
+                return null;
             var p = line.TouchAlong(glp);
             if (p == null)
                 return null;
@@ -258,8 +259,8 @@ namespace NaviModel
                 var N8D8 = new EVector3D(lon_deg, lat_deg, 0);
                 var localGeopos = localGeodesy.WGS84LonLat2EN_m(N8D8);
                 // Height is given in cm below the surface and stored negated as z, e.g. "-210"
-                // becomes 210, with no unit change.
-                localGeopos.z = Double.Parse(HEIGHT_cm, CultureInfo.InvariantCulture) * -1;
+                // becomes 2.1, converted to metres like x and y.
+                localGeopos.z = Double.Parse(HEIGHT_cm, CultureInfo.InvariantCulture) * -1 / 100.0;
                 pts.Add(localGeopos);
                 flags.Add(FLAGS);
                 types.Add(NAME);

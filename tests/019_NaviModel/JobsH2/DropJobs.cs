@@ -44,7 +44,7 @@ namespace Tests.JobsH2
         }
 
         // Two files of MAKAI $MOECS cable shape telegrams dropped ("Load Makai lines") become two cables, each of its file's
-        // points at their WGS 84 positions and depths (the height in cm below the surface).
+        // points at their WGS 84 positions and depths in metres (the height in cm below the surface).
         [Fact]
         public void DroppedMakaiLinesBecomeCables()
         {
@@ -64,7 +64,7 @@ namespace Tests.JobsH2
             var geodesy = W.Do(() => DM.GetGeodesy());
             foreach (var (cable, shape) in cables.OrderByDescending(c => c.pts.Count).Zip(shapes, (c, s) => (c, s)))
             {
-                Assert.Equal(shape.Select(p => -(double)p.Item3), cable.pts.Select(p => p.z));
+                Assert.Equal(shape.Select(p => -(double)p.Item3 / 100.0), cable.pts.Select(p => p.z));
                 var last = geodesy.WGS84LonLat2EN_m(new EVector3D(shape.Last().Item2, shape.Last().Item1, 0));
                 Assert.Equal(last.x, cable.pts.Last().x, 3);
                 Assert.Equal(last.y, cable.pts.Last().y, 3);

@@ -79,7 +79,7 @@ namespace Tests.JobsP
                 Thread.Sleep(1000); // the node's timer has read the last telegram, the refused one: the shape stays
                 var geodesy = W.Do(() => DM.GetGeodesy());
                 var mid = geodesy.WGS84LonLat2EN_m(new EVector3D(10.705, 59.905, 0));
-                Assert.Equal(new[] { 210.0, 120.0, 0.0 }, cable.pts.Select(p => -p.z));
+                Assert.Equal(new[] { 2.1, 1.2, 0.0 }, cable.pts.Select(p => -p.z));
                 Assert.Equal(mid.x, cable.pts[1].x, 3);
                 Assert.Equal(mid.y, cable.pts[1].y, 3);
             }
