@@ -58,7 +58,7 @@ namespace NaviModel.MBE
                         }
                         break;
                     }
-                    if (avrBeamsPrCell <= 15)
+                    if (avrBeamsPrCell <= 15 || cellSize <= 1)
                         break;
                     cellSize >>= 1; // divide by two 
                 }
@@ -161,8 +161,10 @@ namespace NaviModel.MBE
                 return int.MinValue; ;
             int nCellCoord = (int)(x / cellSize) - xOff;
             int eCellCoord = (int)(y / cellSize) - yOff;
-            // Only the combined address is range checked, so an x beyond the row width can wrap
-            // into a neighbouring row.
+            // The x index is checked against the row width so it cannot wrap into a neighbouring
+            // row.
+            if (nCellCoord < 0 || (dx > 0 && nCellCoord >= dx))
+                return int.MinValue;
             int addr = nCellCoord + eCellCoord * dx;
             if (addr < 0)
                 return int.MinValue;
