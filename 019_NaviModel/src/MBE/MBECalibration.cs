@@ -736,10 +736,10 @@ namespace NaviModel.MBE
 
             public override double progress()
             {
-                // Returns 2 once past the last scale, so the Auto loop sees a value above 1 and
-                // stops waiting.
-                if (currentScale >= AcceptanceScale) return 2;
-                return currentScale * (1.0 / AcceptanceScale);
+                // Returns 2 once the step after the last scale has run, so the Auto loop sees a
+                // value above 1 and stops waiting.
+                if (currentScale > AcceptanceScale + 1) return 2;
+                return Math.Min(1.0, currentScale * (1.0 / AcceptanceScale));
             }
 
             public override void abort()
@@ -887,9 +887,9 @@ namespace NaviModel.MBE
                     lastCenterVal = lastHighVal;
                 }
 
-                // At the final scale, the best standard deviation among all logged results that
-                // differ only in this parameter is checked; it replaces the centre if it is below
-                // the centre's score.
+                // At the final scale, the best score of the chosen method among all logged results
+                // that differ only in this parameter is checked; it replaces the centre if it is
+                // below the centre's score.
                 if (currentScale == AcceptanceScale)
                 {
                     calcResult lastBest = null;
@@ -898,15 +898,16 @@ namespace NaviModel.MBE
                     double bestStdVal = 0;
                     foreach (var key in stats)
                     {
-                        if (key.Value.stddev < bestStd)
+                        double score = autoMethod == autoMethods.Average ? key.Value.mean
+                            : autoMethod == autoMethods.Median ? key.Value.median : key.Value.stddev;
+                        if (score < bestStd)
                         {
-                            bestStd = key.Value.stddev;
+                            bestStd = score;
                             bestStdVal = key.Key;
                         }
                     }
 
-                    // bestStd is a standard deviation while C is the chosen method's score, so for
-                    // Average and Median two different measures are compared here.
+                    // bestStd is scored with the chosen method, the same measure as C.
                     if (bestStd < C)
                     {
                         lastCenterVal = bestStdVal;
@@ -931,12 +932,12 @@ namespace NaviModel.MBE
                     // Halving the step: with an interval of 20.48 and 18 steps, the last
                     // half-width is 20.48 / 2^17, about 0.00016.
                     scaleValue *= 0.5;
-                    lastLowVal = lastCenterVal - scaleValue;
-                    lastHighVal = lastCenterVal + scaleValue;
-
-                    high = calibration.setValue(center.setup, sensor, Parameter, lastHighVal, logSettings);
-                    low = calibration.setValue(center.setup, sensor, Parameter, lastLowVal, logSettings);
                 }
+                lastLowVal = lastCenterVal - scaleValue;
+                lastHighVal = lastCenterVal + scaleValue;
+
+                high = calibration.setValue(center.setup, sensor, Parameter, lastHighVal, logSettings);
+                low = calibration.setValue(center.setup, sensor, Parameter, lastLowVal, logSettings);
                 return true;
             }
 
