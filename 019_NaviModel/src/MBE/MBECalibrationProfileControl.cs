@@ -168,7 +168,9 @@ namespace NaviModel.MBE
                 hat.normalize(1.0);
                 p0 =  mid + hat * defaultWidth/2;
                 p1 =  mid - hat * defaultWidth / 2;
-                this.textBox1.Text = string.Format(System.Globalization.CultureInfo.InvariantCulture,"{0:0.00} m", point0.Distance(mid));
+                // The text is left alone while the user types in it.
+                if (!textBox1.Focused)
+                    this.textBox1.Text = string.Format(System.Globalization.CultureInfo.InvariantCulture,"{0:0.00} m", point0.Distance(mid));
             }
 
             if (ProfileType == ProfileTypeEnum.LongProfile)
@@ -191,7 +193,8 @@ namespace NaviModel.MBE
                 }
                 p0 =  point0 + hat * pos;
                 p1 =  point1 + hat * pos;
-                this.textBox1.Text = string.Format(System.Globalization.CultureInfo.InvariantCulture,"{0:0.00} m", pos);
+                if (!textBox1.Focused)
+                    this.textBox1.Text = string.Format(System.Globalization.CultureInfo.InvariantCulture,"{0:0.00} m", pos);
             }
             // The line stores its points in centimetres, so the metre values are multiplied by
             // 100.
@@ -268,7 +271,7 @@ namespace NaviModel.MBE
             Profile.frm.Show(dockPanel1, WeifenLuo.WinFormsUI.Docking.DockState.Document);
             // The profile follows the newly selected block: from the first to the last vessel
             // position, with depths from the block's bounding box converted from centimetres.
-            MBE_Calibration.MBE_Calibration_MainWindow.MBECalibrationObject.OnNewBlockSelected += (beamCalcClass block) =>
+            Action<beamCalcClass> onBlockSelected = (beamCalcClass block) =>
             {
                 var x = block?.collection?.vesselInfo?.list_posE?.vals?.FirstOrDefault();
                 var y = block?.collection?.vesselInfo?.list_posN?.vals?.FirstOrDefault();
@@ -288,6 +291,8 @@ namespace NaviModel.MBE
                     SetNewLocation(firstPoint , lastPoint);
                 });
             };
+            MBE_Calibration.MBE_Calibration_MainWindow.MBECalibrationObject.OnNewBlockSelected += onBlockSelected.Invoke;
+            FormClosed += (s, e) => MBE_Calibration.MBE_Calibration_MainWindow.MBECalibrationObject.OnNewBlockSelected -= onBlockSelected.Invoke;
             
         }
         
@@ -309,8 +314,12 @@ namespace NaviModel.MBE
             // NumberStyles.Any.
             if (double.TryParse(textBox1.Text.Replace(',','.'), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out d))
             {
-                // The typed value sets the slider position directly and is clamped to its range.
-                trackBar1.Value = (int)Geometry.limit(d, trackBar1.Minimum, trackBar1.Maximum);
+                // The typed metres set the slider position in tenths, of metres for a long profile
+                // and of percent of the line length for a cross profile, clamped to its range.
+                double len = First.Distance(Last);
+                double tenths = ProfileType == ProfileTypeEnum.CrossProfile ? (len > 0 ? d * 1000 / len : 0) : d * 10;
+                trackBar1.Value = (int)Math.Round(Geometry.limit(tenths, trackBar1.Minimum, trackBar1.Maximum));
+                SetNewLocation(First, Last);
             }
         }
 
