@@ -19,7 +19,7 @@ namespace NaviModel.MBE_Calibration
 
         /// <summary>
         /// Held weakly so the plot does not keep the calibration alive; the data-changed handler
-        /// still dereferences the target without a null check.
+        /// checks that the target is still alive.
         /// </summary>
         System.WeakReference m_mbecalib;
 
@@ -234,9 +234,9 @@ namespace NaviModel.MBE_Calibration
 
                 id_x = 0;
                 // Skip X samples that lie entirely before the Y series starts.
-                for (; id_x < data_x.Length - 1; id_x++)
+                for (; id_x < data_x.Length; id_x++)
                 {
-                    if (data_x[id_x + 1].x >= data_y[0].x)
+                    if (data_x[id_x].x >= data_y[0].x)
                         break;
                 }
 
@@ -247,15 +247,15 @@ namespace NaviModel.MBE_Calibration
                         break;
                 }
 
-                // The pre-increment starts at the first X sample that follows the overlap start.
-                for (id_x++; id_x < data_x.Length; id_x++)
+                // Pairing starts at the first X sample at or after the start of the Y series.
+                for (; id_x < data_x.Length; id_x++)
                 {
-                    for (; id_y + 1 < data_y.Length && data_y[id_y + 1].x < data_x[id_x].x; id_y++)
+                    for (; id_y + 1 < data_y.Length && data_y[id_y + 1].x <= data_x[id_x].x; id_y++)
                     {
                     }
-                    // Stop once Y has no later sample, so no X point is paired with a Y value
-                    // taken from past its end.
-                    if (id_y + 1 >= data_y.Length)
+                    // Stop once X runs past the last Y sample, so no X point is paired with a Y
+                    // value taken from past its end.
+                    if (id_y + 1 >= data_y.Length && data_y[id_y].x < data_x[id_x].x)
                         break;
 
                     res.Add(new EVector2D(data_x[id_x].y, data_y[id_y].y));
@@ -351,6 +351,9 @@ namespace NaviModel.MBE_Calibration
 
         void MBEc_onDataChanged()
         {
+            // A killed plot has no painter left to update.
+            if (painter == null)
+                return;
             NaviModel.MBE.MBECalibration m_mbeCalib = m_mbecalib.Target as NaviModel.MBE.MBECalibration;
 
             int line = 0;
@@ -363,7 +366,7 @@ namespace NaviModel.MBE_Calibration
                         mbeLine ml = l as mbeLine;
                         // Non-mbeLine entries still advance the counter, so scan indices only line
                         // up while every line is an mbeLine.
-                        if(line < m_mbeCalib.scans.Length)
+                        if(m_mbeCalib != null && line < m_mbeCalib.scans.Length)
                             ml.visible = m_mbeCalib.scans[line].blockVisible;
                         ml.updateData();
                     }
