@@ -165,6 +165,7 @@ namespace NaviModel.MOVE3
                                 this.readerObsList.Add(obsDataItem);
                         }
                     }
+                    this.referenceIndex = this.readerObsList.Count > 0 ? 0 : -1;
                     // The selection is only read when the count is above 0; otherwise the
                     // selection from before the load is kept.
                     ser.SerializeListBinary(ref this.readerSelectedObsList, "ReaderSelectedObsList");
