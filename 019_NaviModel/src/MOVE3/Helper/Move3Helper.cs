@@ -172,7 +172,7 @@ namespace NaviModel.MOVE3.Helper
                 case Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes.OBLIQUE_STEREOGRAPHIC:
                     return move3ProjectionType.cProjectionSTEREOGRAPHIC;
                 case Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes.AZIMUTHAL_EQUIDISTANT:
-                    return move3ProjectionType.cProjectionSTEREOGRAPHIC;
+                    return move3ProjectionType.cProjectionLOCAL;
                 case Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes.POLAR_STEREOGRAPHIC:
                     return move3ProjectionType.cProjectionSTEREOGRAPHIC;
                 case Alvetro.MGeodesy.Definitions.AlvetroReferenceSystem.AlvetroProjection.ProjectionTypes.UTM_NORTH:
