@@ -587,7 +587,7 @@ namespace NaviModel.MOVE3 {
 		}
 
 		public void SetAdjustedGpsTransformationParametres( move3IndexGPSTrf indexGpsTransformation , double adjustedGpsTransformation , double adjustedGpsTransformationSd , move3ComputationType computationType ) {
-			M3AdjustmentConfig.GetAdjustedGPSTrfPars( indexGpsTransformation , ref adjustedGpsTransformation , ref adjustedGpsTransformationSd , ref computationType );
+			M3AdjustmentConfig.SetAdjustedGPSTrfPars( indexGpsTransformation , adjustedGpsTransformation , adjustedGpsTransformationSd , computationType );
 		}
 
 		/// <summary>
@@ -604,8 +604,8 @@ namespace NaviModel.MOVE3 {
 		}
 
 		public void SetAdjustedLocalTransformationParametres( move3IndexLocalTrf indexLocalTransformation , double adjustedLocalTransformation , double adjustedLocalTransformationSd , move3ComputationType computationType ) {
-			M3AdjustmentConfig.GetAdjustedLocalTrfPars( indexLocalTransformation , ref adjustedLocalTransformation ,
-			 ref adjustedLocalTransformationSd , ref computationType );
+			M3AdjustmentConfig.SetAdjustedLocalTrfPars( indexLocalTransformation , adjustedLocalTransformation ,
+			 adjustedLocalTransformationSd , computationType );
 		}
 
 		/// <summary>

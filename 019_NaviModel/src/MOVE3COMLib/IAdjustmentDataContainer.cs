@@ -80,7 +80,11 @@ namespace MOVE3COMLib
 
         void GetAdjustedGPSTrfPars(move3IndexGPSTrf Index, ref double Value, ref double Sd, ref move3ComputationType ComputationType);
 
+        void SetAdjustedGPSTrfPars(move3IndexGPSTrf Index, double Value, double Sd, move3ComputationType ComputationType);
+
         void GetAdjustedLocalTrfPars(move3IndexLocalTrf Index, ref double Value, ref double Sd, ref move3ComputationType ComputationType);
+
+        void SetAdjustedLocalTrfPars(move3IndexLocalTrf Index, double Value, double Sd, move3ComputationType ComputationType);
     }
 
     /// <summary>
