@@ -445,7 +445,7 @@ namespace NaviModel.MOVE3
         #region Move3 Preprocesing
         /// <summary>
         /// These preprocessing steps create the progress bar inside the try, so a failure to create
-        /// it is swallowed as well.
+        /// it is also rethrown as EMOVE3Exception.
         /// </summary>
         public Move3Statistics VerifyInput()
         {
@@ -455,7 +455,7 @@ namespace NaviModel.MOVE3
 
                 GetEMOVE3().GetMove3Engine().VerifyInput(progressbar1);
             }
-            catch { }
+            catch (Exception E) { throw new EMOVE3Exception("Error in MOVE3 input verification. " + E.Message); }
 
             return new Move3Statistics(this);
         }
@@ -468,7 +468,7 @@ namespace NaviModel.MOVE3
 
                 GetEMOVE3().GetMove3Engine().PreAnalyses(progressbar);
             }
-            catch { }
+            catch (Exception E) { throw new EMOVE3Exception("Error in MOVE3 pre-analysis. " + E.Message); }
 
             return new Move3Statistics(this);
         }
@@ -483,7 +483,7 @@ namespace NaviModel.MOVE3
 
 
             }
-            catch { }
+            catch (Exception E) { throw new EMOVE3Exception("Error in MOVE3 loop detection. " + E.Message); }
 
             return new Move3Statistics(this);
         }
@@ -497,7 +497,7 @@ namespace NaviModel.MOVE3
 
 
             }
-            catch { }
+            catch (Exception E) { throw new EMOVE3Exception("Error in MOVE3 geoid interpolation. " + E.Message); }
 
             return new Move3Statistics(this);
         }
@@ -512,7 +512,7 @@ namespace NaviModel.MOVE3
 
 
             }
-            catch { }
+            catch (Exception E) { throw new EMOVE3Exception("Error computing MOVE3 provisional coordinates. " + E.Message); }
 
             return new Move3Statistics(this);
         }
