@@ -178,9 +178,8 @@ namespace NaviModel.MOVE3
         public override double TargetDepth
         {
             get { return HeightConverter.HeightToDepth(Obs.TargetHeight, GetProject().UseDepthAsHeight); }
-            // The setter converts with HeightToDepth, while InstrumentDepth converts with
-            // DepthToHeight.
-            set { Obs.TargetHeight = HeightConverter.HeightToDepth(value, GetProject().UseDepthAsHeight); }
+            // The setter converts with DepthToHeight, as InstrumentDepth does.
+            set { Obs.TargetHeight = HeightConverter.DepthToHeight(value, GetProject().UseDepthAsHeight); }
         }
 
         protected override StatusBulb UpdateStatusBulb()
@@ -263,9 +262,9 @@ namespace NaviModel.MOVE3
             set
             {
                 _dReadingDistanceTwt = value;
-                // Passing the same factor twice makes the old and new delays cancel, so only the
-                // travel time drives the distance.
-                UpdateReadingDistanceFromTravelTime(_dReadingDistanceTwt, _stationDelayFactor, _stationDelayFactor);       // No change in station delay factor
+                // Passing 0 as the old factor removes the current station delay from the travel
+                // time before it drives the distance.
+                UpdateReadingDistanceFromTravelTime(_dReadingDistanceTwt, _stationDelayFactor, 0);       // No change in station delay factor
             }
         }
 
@@ -291,9 +290,9 @@ namespace NaviModel.MOVE3
             // and the old one comes from the parameter.
             _stationDelayFactor = stationDelayFactor;
             _dReadingDistanceTwt = readingDistanceTwt;
-            // The old delay is added back and the new one subtracted. Example: factor 2 going to 3
-            // with Twt2Distance giving 100.0 yields 100.0 + 0.125 - 0.1875 = 99.9375.
-            ReadingDistance = Twt2Distance(_dReadingDistanceTwt) + twtDelaySecondsOld - GetTwtDelay(_stationDelayFactor);
+            // The old delay is added back to the travel time and the new one subtracted before
+            // conversion. Example: factor 2 going to 3 converts the travel time less 0.0625.
+            ReadingDistance = Twt2Distance(_dReadingDistanceTwt + twtDelaySecondsOld - GetTwtDelay(_stationDelayFactor));
         }
 
         public int StationDelayFactor
