@@ -261,7 +261,7 @@ namespace NaviModel.MOVE3
             }
             set
             {
-                Obs.TargetHeight = HeightConverter.HeightToDepth(value, GetProject().UseDepthAsHeight);
+                Obs.TargetHeight = HeightConverter.DepthToHeight(value, GetProject().UseDepthAsHeight);
             }
         }
         protected override StatusBulb UpdateStatusBulb()
@@ -402,9 +402,9 @@ namespace NaviModel.MOVE3
             // left unchanged.
             if (surveyObservationContainer.SelectedObservationIndex < 0)
                 return;
-            // The range is computed from the stored one-way time minus the station delay, in
-            // seconds.
-            double owt_s = surveyObservationContainer.GetSelectedObservationTravelTimeOwt() - GetOwtDelay(_stationDelayFactor);
+            // The range is computed from the stored one-way time, in seconds, which already
+            // excludes the station delay.
+            double owt_s = surveyObservationContainer.GetSelectedObservationTravelTimeOwt();
             ReadingDistance = Owt2Distance(owt_s);
         }
         private void RefreshReadingDistanceAll()
