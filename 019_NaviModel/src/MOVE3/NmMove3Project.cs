@@ -258,6 +258,7 @@ namespace NaviModel.MOVE3
             catch
             {
                 GenerateErrorReportAndPromptForAction("Error Calculating Provisional Coordinates.");
+                return null;
             }
 
             Move3Statistics stat = GetProject().CalculateProvisionalCoordinates();
@@ -286,6 +287,7 @@ namespace NaviModel.MOVE3
             catch
             {
                 GenerateErrorReportAndPromptForAction("Error Adjusting Network.");
+                return null;
             }
 
             Move3Statistics stat = GetProject().AdjustNetwork();
@@ -314,6 +316,7 @@ namespace NaviModel.MOVE3
             catch
             {
                 GenerateErrorReportAndPromptForAction("Error Designing Network.");
+                return null;
             }
 
             Move3Statistics stat = GetProject().DesignNetwork();
@@ -330,6 +333,7 @@ namespace NaviModel.MOVE3
             catch
             {
                 GenerateErrorReportAndPromptForAction("Error Verifying Input.");
+                return null;
             }
 
             Move3Statistics stat = GetProject().VerifyInput();
@@ -346,6 +350,7 @@ namespace NaviModel.MOVE3
             catch
             {
                 GenerateErrorReportAndPromptForAction("Error performing Pre-analysis.");
+                return null;
             }
 
             Move3Statistics stat = GetProject().PreAnalyses();
@@ -362,6 +367,7 @@ namespace NaviModel.MOVE3
             catch
             {
                 GenerateErrorReportAndPromptForAction("Error performing Loop Detection.");
+                return null;
             }
 
             Move3Statistics stat = GetProject().LoopDetection();
@@ -378,6 +384,7 @@ namespace NaviModel.MOVE3
             catch
             {
                 GenerateErrorReportAndPromptForAction("Error performing Geoid Interpolation.");
+                return null;
             }
 
             Move3Statistics stat = GetProject().GeoidInterpolation();
