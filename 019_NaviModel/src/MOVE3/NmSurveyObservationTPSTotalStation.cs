@@ -203,7 +203,7 @@ namespace NaviModel.MOVE3
         public override double TargetDepth
         {
             get => HeightConverter.HeightToDepth(Obs.TargetHeight, GetProject().UseDepthAsHeight);
-            set => Obs.TargetHeight = HeightConverter.HeightToDepth(value, GetProject().UseDepthAsHeight);
+            set => Obs.TargetHeight = HeightConverter.DepthToHeight(value, GetProject().UseDepthAsHeight);
         }
 
         protected override StatusBulb UpdateStatusBulb()
