@@ -143,7 +143,7 @@ namespace NaviModel.MOVE3
             dgc.addDoubleWithZUnit(HeightConverter.GenerateDepthHeightLabel("%DH%", depthAsHeight), "Depth", 1.0, HeightConverter.GenerateDepthHeightLabel("Geocentric %DH% coordinate", depthAsHeight));
             if (bValidDTM && depthAsHeight)
                 dgc.addDoubleWithZUnit(HeightConverter.GenerateDepthHeightLabel("Station height", depthAsHeight), "DepthOffset", 1.0, HeightConverter.GenerateDepthHeightLabel("Station height above seafloor.", depthAsHeight));
-            else
+            else if (!bValidDTM)
                 DepthOffset = 0d;
             dgc.addCategory("Settings");
             dynamicEntry deFixedPosition = (dynamicEntry)dgc.addEnum("Fixed Position", "FixedPosition", "Position constraint. For Control Points set to Fixed. Default = Free.");
