@@ -97,12 +97,12 @@ namespace NaviModel.MOVE3
 		}
 
 		/// <summary>
-		/// pos.x is treated as latitude and pos.y as longitude here.
+		/// pos.x is treated as longitude and pos.y as latitude, the order RefreshStatistics uses.
 		/// </summary>
 		public override void SetPosition(Alvetro.Common.MGeometry.EVector3D pos, Move3Project m3Project)
 		{
-			this.Latitude = pos.x;
-			this.Longitude = pos.y;
+			this.Longitude = pos.x;
+			this.Latitude = pos.y;
 			this.SetDepth(pos.z, m3Project);
 
 		}
@@ -166,11 +166,10 @@ namespace NaviModel.MOVE3
 				// dragging is ignored then.
 				if (this.bAdjustedCoordinatesInUse == false)
 				{
-					// center.x goes to Latitude and center.y to Longitude, the same order
-					// SetPosition uses, although RefreshStatistics puts Longitude into
-					// position_m.X.
-					this.Latitude = center.x * 0.01;
-					this.Longitude = center.y * 0.01;
+					// center.x goes to Longitude and center.y to Latitude, the same order
+					// RefreshStatistics uses when it puts Longitude into position_m.X.
+					this.Longitude = center.x * 0.01;
+					this.Latitude = center.y * 0.01;
 				}
 			}
 
@@ -243,11 +242,10 @@ namespace NaviModel.MOVE3
 				dgc.addDoubleWithZUnit(Helper.HeightConverter.GenerateDepthHeightLabel("Station height", bIsDepth), "DepthOffset", 1.0,
 																										Helper.HeightConverter.GenerateDepthHeightLabel("Station height above seafloor.", bIsDepth));
 			}
-			else
+			else if (!bContainsDTM)
 			{
-				// Building the grid resets the offset whenever the offset row is hidden, that is
-				// without a terrain model or when height rather than depth is in use. Opening the
-				// grid therefore has this side effect.
+				// Without a terrain model the offset is cleared while the grid is built. Opening
+				// the grid therefore has this side effect.
 				this.DepthOffset = 0.0;
 			}
 
@@ -780,7 +778,7 @@ namespace NaviModel.MOVE3
 			if (this.HasAdjustedCoordinates && this._bDrawStatisticSymbolsForStations == true)
 			{
 				// Draw error ellipse
-				Alvetro.Common.MGeometry.EVector3D pos = new Alvetro.Common.MGeometry.EVector3D(this.LatitudeAdjusted, this.LongitudeAdjusted, this.DepthAdjusted);
+				Alvetro.Common.MGeometry.EVector3D pos = new Alvetro.Common.MGeometry.EVector3D(this.LongitudeAdjusted, this.LatitudeAdjusted, this.DepthAdjusted);
 
 				// The axes and the vertical extent are scaled by the same factor. The depth
 				// residual serves as the vertical size.
@@ -800,7 +798,7 @@ namespace NaviModel.MOVE3
 				// Note the original position ( in map only or both 2d/3d, used by drawOriginStation )  = (staticPosition) 
 				if (this._bShowOriginalStationPoints == true)
 				{
-					Alvetro.Common.MGeometry.EVector3D staticPosition = new Alvetro.Common.MGeometry.EVector3D(this.Latitude, this.Longitude, this.Depth);
+					Alvetro.Common.MGeometry.EVector3D staticPosition = new Alvetro.Common.MGeometry.EVector3D(this.Longitude, this.Latitude, this.Depth);
 					Helper.GlpHelper.DrawGhostSphere(Glp, staticPosition, this.WPColor, geodeticStationName);
 				}
 
