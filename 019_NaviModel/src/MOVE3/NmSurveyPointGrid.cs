@@ -402,9 +402,9 @@ namespace NaviModel.MOVE3
                         dgc.addDoubleWithZUnit(HeightConverter.GenerateDepthHeightLabel("Station height", useDepthAsHeight),
                             "DepthOffset", 1.0,
                             HeightConverter.GenerateDepthHeightLabel("Station height above seafloor.", useDepthAsHeight));
-            else
+            else if (!bHasValidDTM)
             {
-                // In every other case the offset is cleared while the grid is built. Building the
+                // Without a valid DTM the offset is cleared while the grid is built. Building the
                 // grid therefore also changes the stored DepthOffset.
                 DepthOffset = 0.0;
             }
