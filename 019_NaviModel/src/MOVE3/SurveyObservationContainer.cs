@@ -151,10 +151,9 @@ namespace NaviModel.MOVE3
                 // Reset first, so a previous filtered item does not survive a reload that has no
                 // filter.
                 m3ObsFiltered = null;
-                if (filterApplied != NmSurveyObservation.MeasurementsFilterTypes.IndividualMeasurements)
+                if (addrCount > 0 && filterApplied != NmSurveyObservation.MeasurementsFilterTypes.IndividualMeasurements)
                 {
-                    // Reuses the item type name, which is empty when the count was 0, so this
-                    // relies on a stored filter coming with stored items.
+                    // Reuses the item type name, which is only stored with stored items.
                     Object obsFilteredObj = Activator.CreateInstance(obsDataType.GetTypeFrom());
                     ser.SerializeClass(obsFilteredObj, "m3ObsFiltered", false);
                     m3ObsFiltered = (SurveyObservation)obsFilteredObj;
@@ -388,8 +387,8 @@ namespace NaviModel.MOVE3
 
         public void UpdateObservationTravelTimeOwtFromSelected(List<IGeodeticNetworkObservationMeasurement> observationDataList, List<int> observationDataSelectedList)
         {
-            // The list is rebuilt from the selection, and null measurements are skipped, which can
-            // leave it shorter than m3ObsList.
+            // The list is rebuilt from the selection; a null measurement gets NaN, so the list
+            // keeps one entry per selected measurement.
             this.m3ObsTraveltimeOwtList.Clear();
             foreach (Int32 selIdx in observationDataSelectedList)
             {
@@ -397,6 +396,10 @@ namespace NaviModel.MOVE3
                 if (observationMeasurement != null)
                 {
                     this.m3ObsTraveltimeOwtList.Add(observationMeasurement.GetObservationTATCorrectedOwt_s());
+                }
+                else
+                {
+                    this.m3ObsTraveltimeOwtList.Add(Double.NaN);
                 }
             }
         }
@@ -421,16 +424,18 @@ namespace NaviModel.MOVE3
         #region Selected Observation pointing to measurement
 
         /// <summary>
-        /// The label must be the prefix plus a one-based number: "#3" removes position 2. A label
-        /// that cannot be parsed gives -1, and RemoveAt then throws.
+        /// The label must be the prefix plus a one-based number: "#3" removes the observation whose
+        /// processing index is 2. A label that is not found gives -1, and RemoveAt then throws.
         /// </summary>
         public void DeleteSelectedMeasurementFromIndex(String selectedMeasurementLabel)
         {
             Int32 selectedIndex = MeasurementLabelToIndex(prefixMeasurementIndex, selectedMeasurementLabel);
 
+            Int32 listPosition = this.m3ObsSelectedIndexesUsedForProcessing.IndexOf(selectedIndex);
+
             // Both parallel lists are removed at the same position, so they stay aligned.
-            this.m3ObsTraveltimeOwtList.RemoveAt(selectedIndex);
-            this.m3ObsList.RemoveAt(selectedIndex);
+            this.m3ObsTraveltimeOwtList.RemoveAt(listPosition);
+            this.m3ObsList.RemoveAt(listPosition);
             this.m3ObsSelectedIndexesUsedForProcessing.RemoveAll(x => x == selectedIndex);
 
             // Update the index on the new elements having positions below the removed items
@@ -493,20 +498,20 @@ namespace NaviModel.MOVE3
         }
 
         /// <summary>
-        /// Uses the sound velocity of the reader measurement at this container's selected index.
-        /// The positions are not used.
+        /// Uses the sound velocity of the reader measurement behind this container's selected
+        /// observation. The positions are not used.
         /// </summary>
         public double CalcRangeFromOwt(EVector3D posFrom, EVector3D posTo, double owt_s, GeodeticNetworkObservationContainer geodeticNetworkObservationContainer)
         {
             Int32 selectedIndex = this.SelectedObservationIndex;
-            Double svUsed = geodeticNetworkObservationContainer.GetObservationAt(selectedIndex).SoundVelocity_mps;
+            Double svUsed = geodeticNetworkObservationContainer.GetObservationAt(this.m3ObsSelectedIndexesUsedForProcessing[selectedIndex]).SoundVelocity_mps;
             return owt_s * svUsed;
         }
 
         public double CalcOwtFromRange(EVector3D posFrom, EVector3D posTo, double range_m, GeodeticNetworkObservationContainer geodeticNetworkObservationContainer)
         {
             Int32 selectedIndex = this.SelectedObservationIndex;
-            Double svUsed = geodeticNetworkObservationContainer.GetObservationAt(selectedIndex).SoundVelocity_mps;
+            Double svUsed = geodeticNetworkObservationContainer.GetObservationAt(this.m3ObsSelectedIndexesUsedForProcessing[selectedIndex]).SoundVelocity_mps;
             // A velocity of zero or less, or NaN, returns NaN instead of dividing. NaN fails the
             // <= test and goes on to divide, which also gives NaN.
             if (svUsed <= 0.0) return Double.NaN;
