@@ -21,13 +21,13 @@ namespace NaviModel.MOVE3
         }
 
         /// <summary>
-        /// stationName is not applied to the engine point, so the point keeps the engine's default
-        /// name until StationName is set.
+        /// stationName is applied to the engine point once it has been created.
         /// </summary>
         public SurveyPointCartesian(Move3Project move3Project, string stationName = "New Cartesian Survey Point")
             : base(move3Project, PointTypes.Cartesian, stationName)
         {
             _surveyPoint = this.GetMove3Project().GetEMOVE3().CreateSurveyPoint(move3PointType.cCartesian);
+            GetSPCar().StationName = stationName;
         }
         #endregion
 

@@ -25,6 +25,7 @@ namespace NaviModel.MOVE3
             // The point is created through the given project's engine but is not added to its
             // collection until AddToProject is called.
             _surveyPoint = move3Project.GetEMOVE3().CreateSurveyPoint(move3PointType.cGeodetic);
+            GetSPGeo().StationName = stationName;
         }
 
         /// <summary>

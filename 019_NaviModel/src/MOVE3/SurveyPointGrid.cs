@@ -22,6 +22,7 @@ namespace NaviModel.MOVE3
             // The point is created through GetMove3Project() rather than the parameter; this
             // relies on the base constructor having already stored move3Project.
             _surveyPoint = GetMove3Project().GetEMOVE3().CreateSurveyPoint(move3PointType.cGrid);
+            GetSPGrd().StationName = stationName;
         }
 
         public override int AddToProject(Move3Project move3Project)
