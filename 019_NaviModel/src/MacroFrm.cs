@@ -37,6 +37,7 @@ namespace NaviModel
       tm = new Timer();
       tm.Tick += tm_Tick;
       tm.Interval = 100;
+      this.FormClosed += (s, e) => tm.Stop();
       
     }
 
@@ -69,6 +70,12 @@ namespace NaviModel
     private void stop_Click(object sender, System.EventArgs e)
     {
       tm.Enabled = false;
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+      if (disposing) tm.Dispose();
+      base.Dispose(disposing);
     }
 
   }
