@@ -374,7 +374,8 @@ namespace NaviModel
             string npath;
             FindComponent(y, x, Control.FromHandle(m.HWnd), out npath);
             if(npath!="")
-                path += "." + npath;
+                path += npath;
+            path = path.TrimEnd('.');
             path=path.Replace(" ", "");
             // Everything before "DataModel" is cut off, so tree clicks are recorded relative to
             // the data model namespace.
