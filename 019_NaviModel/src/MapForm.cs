@@ -71,7 +71,7 @@ namespace NaviModel
 
 		/// <summary>
 		/// Construction failures are reported to the user instead of thrown, so the form still
-		/// opens; _MapView may then be null and the handlers below would throw on use.
+		/// opens; _MapView may then be null and the select, refresh and update handlers below skip it.
 		/// </summary>
 		public MapForm()
 		{
@@ -100,17 +100,20 @@ namespace NaviModel
 
 	    public override void OnSelect(ESelectable selectedObject)
 		{
-		    Map3D.GlParam.updateView();
+		    if (Map3D != null)
+		        Map3D.GlParam.updateView();
 		}
 
 		public override void OnRefresh(ESelectable selectedObject)
 		{
-		    Map3D.GlParam.updateView();
+		    if (Map3D != null)
+		        Map3D.GlParam.updateView();
 		}
 
 		public override void OnUpdate(object param)
 		{
-		    Map3D.GlParam.updateView();
+		    if (Map3D != null)
+		        Map3D.GlParam.updateView();
 		}
         /// <summary>
         /// Only a data-loaded notification rebinds the view to the current data model; other codes
