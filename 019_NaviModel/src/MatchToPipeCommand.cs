@@ -187,10 +187,13 @@ namespace NaviModel
                     pointsPlayList.clear();
                 }
                 glp.DrawPointList(profilePoints, this.pointsPlayList, System.Drawing.Color.Green, 3);
-                eGl.PushMatrix();
-                eGl.glTranslate(this.pipe*100-ogl);
-                glp.DrawString(profilePoints.Count.ToString() + " pts", 1, 2);
-                eGl.PopMatrix();
+                if (this.pipe != null)
+                {
+                    eGl.PushMatrix();
+                    eGl.glTranslate(this.pipe*100-ogl);
+                    glp.DrawString(profilePoints.Count.ToString() + " pts", 1, 2);
+                    eGl.PopMatrix();
+                }
 
 
             }
