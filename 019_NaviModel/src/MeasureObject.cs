@@ -424,9 +424,9 @@ namespace NaviModel
 			{
 				EVector3D lastPoint = null;
 				if (m_vPointList_cm != null && m_vPointList_cm.Any()) {
-					// The first point of the path is sent, together with range and bearing of the
+					// The last point of the path is sent, together with range and bearing of the
 					// segment ending at the insertion point.
-					lastPoint = m_vPointList_cm.First();
+					lastPoint = m_vPointList_cm.Last();
 				}
 				MeasuresFolder?.OnPublishLiveData(lastPoint, m_LastRange, m_LastBearing);
 
