@@ -339,10 +339,10 @@ namespace NaviModel
 
 							  j = j + 3;
 
-							  // j has already moved on to the next point here, so the ids added
-							  // are 3, 6, 9 … rather than 0, 3, 6 …, unlike _selectedIds, which
-							  // holds the x index of each selected point.
-							  if (_selected && !_partlySelected && _selectedIds == null) selectedIds.Add(j); //add all points when only flag selected 
+							  // j has already moved on to the next point here, so j - 3 is added,
+							  // giving 0, 3, 6 … like _selectedIds, which holds the x index of
+							  // each selected point.
+							  if (_selected && !_partlySelected && _selectedIds == null) selectedIds.Add(j - 3); //add all points when only flag selected 
 						   }
 						}
 						dto.Add(info, glPoints, selectedIds, _dbRawIndexes, glPointsRotated, null);
@@ -582,6 +582,7 @@ namespace NaviModel
 					 else if (_selected)
 					 {
 						// leaf
+						var removedPoints = GetAllrgbiPoints().ToList();
 						_selected = false;
 						// A fully selected leaf is emptied by swapping in zero-length arrays
 						// rather than null, so the parent's cleanup pass sees zero points and can
@@ -590,9 +591,8 @@ namespace NaviModel
 						glColors = new byte[0];
 						glTexCoordinates = null;
 						glIntensities = new float[0];
-						// This runs after the arrays were emptied above, so it reads whatever
-						// GetAllrgbiPoints returns for an empty leaf.
-						return GetAllrgbiPoints().ToList();
+						// The removed points were read before the arrays were emptied above.
+						return removedPoints;
 					 }
 					 else
 					 {
