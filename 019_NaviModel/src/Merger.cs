@@ -36,7 +36,7 @@ namespace NaviModel
                 List<double> vt = trackdata.getTimeList();
                 // Finds each common time within this track's own times, giving a segment start
                 // index and a fraction for interpolation.
-                var ii = getIndexList(tt, vt);
+                var ii = vt.Count == 0 ? new List<index>() : getIndexList(tt, vt);
 
                 for(int twc = 0; twc < trackdata.table.columns.Length; twc++) {
                     // Each track's own time column is skipped, so the merged table has only the
@@ -46,19 +46,19 @@ namespace NaviModel
                     }
                     string name = trackdata.table.columns[twc];
                     Qcolumn scol = trackdata.table.getColumn(twc);
-                    List<string> ncol = buildColumn(ii, scol);
+                    List<string> ncol = vt.Count == 0 ? Enumerable.Repeat("", tt.Count).ToList() : buildColumn(ii, scol);
                     cols.Add(new col(name, ncol));
                 }
             }
 
-            // East and north indices are copied unchanged from the first track that has both set;
-            // otherwise they stay at -1.
+            // East and north indices are taken from the first track that has both set, mapped to
+            // their positions in the merged table; otherwise they stay at -1.
             int outimportx = -1;
             int outimporty = -1;
             foreach(DataLine trackdata in v) {
                 if(trackdata.ieast != -1 && trackdata.inorth != -1) {
-                    outimportx = trackdata.ieast;
-                    outimporty = trackdata.inorth;
+                    outimportx = mergedIndex(v, trackdata, trackdata.ieast);
+                    outimporty = mergedIndex(v, trackdata, trackdata.inorth);
                     break;
                 }
             }
@@ -72,6 +72,19 @@ namespace NaviModel
             outline.table.columns = getHeaders(cols);
             outline.table.rows = buildRows(cols);
             outline.addToProject();
+        }
+
+        private static int mergedIndex(List<DataLine> v, DataLine track, int column) {
+            int offset = 1;
+            foreach(DataLine d in v) {
+                int len = d.table.columns.Length;
+                bool hasTime = d.itime >= 0 && d.itime < len;
+                if(ReferenceEquals(d, track)) {
+                    return offset + column - (hasTime && d.itime < column ? 1 : 0);
+                }
+                offset += len - (hasTime ? 1 : 0);
+            }
+            return -1;
         }
 
         private static string[] getHeaders(List<col> cols) {
