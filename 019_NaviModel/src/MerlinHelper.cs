@@ -211,11 +211,11 @@ namespace NaviModel
                     var Z = p["z"] as JValue;
 
                     // Each point must carry easting_m, northing_m and z; a missing field or
-                    // non-double value throws and the points collected so far are returned after
+                    // non-numeric value throws and the points collected so far are returned after
                     // the alert.
-                    double x = (double)X.Value;
-                    double y = (double)Y.Value;
-                    double z = (double)Z.Value;
+                    double x = (double)X;
+                    double y = (double)Y;
+                    double z = (double)Z;
                     vs.Add(new EVector3D(x, y, z));
                 }
                 return vs;
