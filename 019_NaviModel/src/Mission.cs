@@ -458,9 +458,8 @@ namespace NaviModel
 
         private void AddWaypoint()
         {
-            // The id comes from the enclosing Mission found through the parent chain, not from
-            // this instance directly.
-            MissionWaypoint wp = new MissionWaypoint(getParent<Mission>().getNextid());
+            // The id comes from this mission, which takes it from its vehicle.
+            MissionWaypoint wp = new MissionWaypoint(getNextid());
             wp.EModel.Name = $"Mission Waypoint {getSelectables<MissionWaypoint>().ToList().Count + 1}";
             AddMissionItem(wp);
         }
@@ -754,7 +753,7 @@ namespace NaviModel
             MarkWaypointsAcceptedOrLocal();
 
             // Mark the last waypoint as completed
-            if (currentAction?.Id != "-1")
+            if (GetCurrentActionIDFromMissionSettings() != "-1")
                 return;
 
             MarkLastWaypointAsCompleted();
