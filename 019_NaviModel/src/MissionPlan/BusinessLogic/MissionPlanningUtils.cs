@@ -247,9 +247,9 @@ namespace NaviModel.MissionPlan.BusinessLogic
                     {
                         var preInstruments = prebehavior.EModel.Instruments;
                         // Settings are copied by index and assume both behaviors list their
-                        // instruments in the same order. If the current behavior has fewer
-                        // instruments, the indexer throws.
-                        for (int i = 0; i < preInstruments.Count; i++)
+                        // instruments in the same order. Only indices present in both
+                        // behaviors are copied.
+                        for (int i = 0; i < preInstruments.Count && i < currentMissionBehavior.EModel.Instruments.Count; i++)
                         {
                             var newInstrument = currentMissionBehavior.EModel.Instruments[i];
                             if (i >= 0 && i < preInstruments.Count)
