@@ -89,7 +89,7 @@ namespace NaviModel.MissionPlan.ExportBehaviors
       double travelTime = travelTimes.Sum();
       var firstMissionBehavior = iSaberToothBehaviors.FirstOrDefault() as MissionControlItem;
       var xml = new XElement("Mission",
-        new XAttribute("name", (target as Mission).Id),
+        new XAttribute("name", oceanBottomNodeMission.Id),
         new XAttribute("id", oceanBottomNodeMission.Id),
         new XElement("ProtocolVersion", "2"),
         new XElement("StartRouteId", firstMissionBehavior?.Id ?? "0"),
