@@ -62,11 +62,12 @@ namespace NaviModel.MissionPlan.ExportBehaviors
 			for(int i = 0; i < descendants.Count; i++)
 			{
 				var s = descendants[i].ExportGeoJson(minSegmentLengthGeoJson);
-				// Separators are added only between items; an empty string from the last item can
-				// still leave a trailing comma before the zones.
+				// Separators are added only between items; a comma left by an empty last item is
+				// trimmed below.
 				if (!string.IsNullOrEmpty(s) && i < descendants.Count - 1) s += ",\n";
 				featuresString += s;
 			}
+			featuresString = featuresString.TrimEnd(',', '\n');
 			str += featuresString;
 
 			// A comma joins the two lists only when both have content.
@@ -81,6 +82,7 @@ namespace NaviModel.MissionPlan.ExportBehaviors
                 str += noGo;
             }
 
+			str = str.TrimEnd(',', '\n');
 			str += "]}";
 			StreamWriter file = EFile.writeFile(fileName);
 			if (file == null) return;

@@ -65,6 +65,7 @@ namespace NaviModel.MissionPlan.ExportBehaviors
                     res += ",\n";
                 L += res;
             }
+            L = L.TrimEnd(',', '\n');
             s += L;
 
             // The comma between routes and zones is added only when there are both route text and
@@ -79,6 +80,7 @@ namespace NaviModel.MissionPlan.ExportBehaviors
                     res += ",\n";
                 s += res;
             }
+            s = s.TrimEnd(',', '\n');
             s += "]}";
             StreamWriter writer = EFile.writeFile(fn);
                 if (writer == null)

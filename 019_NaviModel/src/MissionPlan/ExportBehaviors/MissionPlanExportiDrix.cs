@@ -190,6 +190,7 @@ namespace NaviModel.MissionPlan.ExportBehaviors
 
         text2 += text3;
       }
+      text2 = text2.TrimEnd(',', '\n');
       text += text2;
       // The separator between route features and zones is added only when both sides have content.
       if (!string.IsNullOrEmpty(text2) && zones.Any())
@@ -207,6 +208,7 @@ namespace NaviModel.MissionPlan.ExportBehaviors
 
         text += text4;
       }
+      text = text.TrimEnd(',', '\n');
       text += "]}";
       return text;
     }
@@ -284,8 +286,13 @@ namespace NaviModel.MissionPlan.ExportBehaviors
       }
       else
       {
-        // If the target has no IDrix parent, drix2 is null and reading its address throws.
+        // If the target has no IDrix parent, there is nothing to send.
         IDrix drix2 = target.getParent<IDrix>();
+        if (drix2 == null)
+        {
+          return;
+        }
+
         SendViaTcp(new AlvetroIO.EUri("tcp", drix2.IpAddress)
         {
           Port = drix2.Port
