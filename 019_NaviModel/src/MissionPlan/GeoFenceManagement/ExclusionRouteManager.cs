@@ -225,8 +225,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
         /// <param name="ser"></param>
         public void Serialize(ESerializer ser)
         {
-            // Pending loaded pairs are dropped on every save or load before being rebuilt.
-            ogToRemadeGuidsSerialize.Clear();
+            // Pending loaded pairs are kept on save and replaced on load.
             ser.SerializeBool(ref isDisabled, "Intersection_logic_disabled");
             var a = String.Empty;
             if (ser.IsSaving())
@@ -234,10 +233,16 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
                 foreach(var pair in ogToRemadeGuids)
                 {
                     var ogGuid = pair.Key.GetGuid();
+                    if (ogToRemadeGuidsSerialize.ContainsKey(ogGuid))
+                        continue;
                     var remadeGuid = pair.Value;
                     // Pairs are stored as "og€remade" separated by commas, and the trailing comma
                     // is trimmed below.
                     a += $"{ogGuid}€{remadeGuid},";
+                }
+                foreach(var pair in ogToRemadeGuidsSerialize)
+                {
+                    a += $"{pair.Key}€{pair.Value},";
                 }
                 if (!String.IsNullOrEmpty(a))
                     a = a.Substring(0, a.Length - 1);
@@ -248,6 +253,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
             ser.SerializeString(ref a, "Intersection_og_to_remade_guids", "ERROR");
             if (ser.IsLoading())
             {
+                ogToRemadeGuidsSerialize.Clear();
                 intersectionSegments.Clear();
                 if (a == "" || a == "ERROR")
                 {
@@ -290,6 +296,11 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
 
             foreach(var chageableRoute in allChangeableRoutes)
             {
+                if (ogToRemadeGuids.TryGetValue(chageableRoute, out var value) && value != Guid.Empty)
+                {
+                    continue;
+                }
+
                 CheckIntersectionWithExclusionZones(chageableRoute);
             }
         }
@@ -545,9 +556,8 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
             while (index < ogPoints.Count)
             {
                 newRoute.Add(ogPoints[index] * UnitConversion_m_cm);
-                // Reads ogPoints[index + 1], so the start point must fall on a segment before the
-                // last point is reached.
-                if (PointWithinLineSegment(intersectionMarkerPosition, ogPoints[index], ogPoints[index + 1]))
+                // Reads ogPoints[index + 1] only while a next point exists.
+                if (index + 1 < ogPoints.Count && PointWithinLineSegment(intersectionMarkerPosition, ogPoints[index], ogPoints[index + 1]))
                 {
                     // Positions are compared in metres, and only what is added to newRoute is
                     // scaled to cm.
@@ -576,7 +586,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
             {
                 // Adds nothing until the end point is found on a segment; after that the loop
                 // copies the following original points.
-                if (!isAdded && PointWithinLineSegment(endPointPosition, ogPoints[j], ogPoints[j + 1]))
+                if (!isAdded && j + 1 < ogPoints.Count && PointWithinLineSegment(endPointPosition, ogPoints[j], ogPoints[j + 1]))
                 {
                     newRoute.Add(endPointPosition * UnitConversion_m_cm);
                     isAdded = true;
