@@ -34,7 +34,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement.IntersectionAlgorithm
             IList<ICollidableObject> collidableObjects = new List<ICollidableObject>();
 
             intersectionPoints = FindAllRouteIntersectionPoints(routePoints, exclusionZones, out collidableObjects);
-            intersectionPoints = RemoveInsidePoints(intersectionPoints, collidableObjects);
+            intersectionPoints = RemoveInsidePoints(intersectionPoints, exclusionZones);
             intersectionPoints = SortPointsOnPolyline(intersectionPoints, routePoints).ToList();
             intersectionPoints = MovePointsAppartFromExclusionZone(intersectionPoints, routePoints, collidableObjects);
 
@@ -219,7 +219,7 @@ namespace NaviModel.MissionPlan.GeoFenceManagement.IntersectionAlgorithm
                             legalPoints[k] = !legalPoints[k];
                         }
                     }
-                    else if (j < intersectionPoints.Count - 2)
+                    else if (j < intersectionPoints.Count - 1)
                     {
                         if (AreVectorsEqual(intersectionPoints[j], intersectionPoints[j + 1]))
                         {
@@ -487,9 +487,9 @@ namespace NaviModel.MissionPlan.GeoFenceManagement.IntersectionAlgorithm
                 cumulativeDistance += segmentLength;
             }
 
-            // A second point sitting exactly at the route start has distance 0 and also raises
-            // this error.
-            if (!firstPointFound || distanceToSecondPoint == 0)
+            // A second point sitting exactly at the route start has distance 0 and is still
+            // accepted.
+            if (!firstPointFound || !secondPointFound)
                 throw new ArgumentException("Both points must lie on the polyline.");
 
             // Return the difference in cumulative distances
