@@ -208,8 +208,8 @@ namespace NaviModel.MissionPlan.ManualMission
         }
 
         /// <summary>
-        /// Moves every current event into the completed type, then sends the collected parameters
-        /// to the database in one call.
+        /// Sends the collected parameters of every current event to the database in one call, then
+        /// moves the events into the completed type.
         /// </summary>
         private void ProcessCompletedEvent(string eventType, Func<Event.Event, object> parametersSelector, Func<List<object>, Task> eventAction)
         {
@@ -232,14 +232,6 @@ namespace NaviModel.MissionPlan.ManualMission
             {
                 nodeData.Add(parametersSelector(ev));
                 events.Add(ev);
-            }
-
-            // Events are moved to the completed type before the database call, so they stay moved
-            // even if that call fails.
-            foreach (Event.Event ev in events)
-            {
-                (ev.m_Parent as EventType)?.RemoveChild(ev);
-                completedEventType.AddEvent(ev);
             }
 
             var error = "";
@@ -265,6 +257,19 @@ namespace NaviModel.MissionPlan.ManualMission
                     error += "Timeout";
                 }
             }).GetAwaiter().GetResult();
+
+            if (!string.IsNullOrEmpty(error))
+            {
+                Alvetro.Utils.EMessageBox.ShowError(error, $"{eventType} Completed Task");
+                return;
+            }
+
+            // Events are moved to the completed type only after the database call succeeds.
+            foreach (Event.Event ev in events)
+            {
+                (ev.m_Parent as EventType)?.RemoveChild(ev);
+                completedEventType.AddEvent(ev);
+            }
         }
 
 
