@@ -220,5 +220,20 @@ namespace Tests.JobsA
             Assert.Empty(x.Root.Descendants("Runlines").Concat(x.Root.Descendants("SURVEYS")));
             Assert.True(File.Exists(Path.Combine(export, "ProjectExport", "DTMs", "Seabed.db")));
         }
+
+        // The project export (on the project the test above opened) seeds the export's folder from the template; the open
+        // project's own settings file stays as it was.
+        [Fact]
+        public void ProjectExportLeavesTheOpenProjectsSettingsFile()
+        {
+            string settings = W.Do(() => DM.ProjectStyle.GetSettingsFilePath(out _));
+            File.AppendAllText(settings, "<!-- kept -->");
+            string export = Dir();
+            Tests.JobsC.Steps.Start(W.Do(() => DM.GetProjectManager()), "onExportProjectToNavimodelFormat");
+            var folder = W.Dialog<SelectFolderDialog>();
+            W.Do(() => { All(folder).OfType<System.Windows.Forms.TextBox>().First().Text = export; Click(folder, "OK"); });
+            W.Message("Project Exported");
+            Assert.EndsWith("<!-- kept -->", File.ReadAllText(settings));
+        }
     }
 }

@@ -112,5 +112,37 @@ namespace Tests.JobsB2
             Assert.True(W.Wait(() => Math.Abs(s.GetDTMZ((E0 + 0.5) * 100, (N0 + 0.5) * 100) - 1250) < 1, 60));
             Assert.Equal(4250, W.Do(() => s.GetDTMZ((E0 + 2.5) * 100, (N0 + 3.5) * 100)), 0);
         }
+
+        class EC3DView : NaviModel.EC3D.IEC3DView { public NaviModel.EC3D.EC3DPresenter Presenter { set { } } }
+
+        [Fact]
+        public void B14_EC3DMoveUpAndDownKeepTheSequentialMethodsChainedInGridOrder()
+        {
+            // EC-3D stops at its feature; behind it, the window's "Move down" and "Move up" on the sequential grid. Each
+            // method cuts scores above 10 from the points the one before it left.
+            var abs = NaviModel.EC3D.EC3DPresenter.Type.Abs;
+            var p = new NaviModel.EC3D.EC3DPresenter(new EC3DView(), null, null);
+            var a = new NaviModel.EC3D.MeanDistanceKNeighbours { NeighborScores = new float[] { 1, 50 }, MaxThresshold = 10, IsFilteredPrevMethod = new bool[2] };
+            var b = new NaviModel.EC3D.MeanDistanceKNeighbours { NeighborScores = new float[] { 50, 1 }, MaxThresshold = 10 };
+            b.IsFilteredPrevMethod = a.ComputeFiltered();
+            p.AddNewCleaningMethod(a, abs);
+            p.AddNewCleaningMethod(b, abs);
+            // Moving a down: b takes the input (nothing cut), a gets what b left.
+            p.SwapCleaningMethod(0, 1, abs);
+            Assert.Equal(new[] { false, false }, b.IsFilteredPrevMethod);
+            Assert.Equal(new[] { true, false }, a.IsFilteredPrevMethod);
+            // Moving a up again: a takes the input, b gets what a left.
+            p.SwapCleaningMethod(1, 0, abs);
+            Assert.Equal(new[] { false, false }, a.IsFilteredPrevMethod);
+            Assert.Equal(new[] { false, true }, b.IsFilteredPrevMethod);
+        }
+
+        [Fact]
+        public void B14_EC3DWithoutARightCutOffKeepsTheHighestScore()
+        {
+            // A method with no right cut-off sets its upper threshold above the largest preview score, so nothing is cut there.
+            var m = new NaviModel.EC3D.MeanDistanceKNeighbours { RightPercent = null, RightInterSection = null, PreviewValues = new float[] { 3.2f, 12.5f, 27.6f } };
+            Assert.True(m.GetThreshold(false) > 27.6f, "the threshold " + m.GetThreshold(false));
+        }
     }
 }

@@ -37,6 +37,15 @@ namespace Tests.JobsB2
         /// <summary>"Select", a box over the whole view, then "Select radius" of 1.7 m: the 12 points nearest the centre.</summary>
         static void SelectCentre(MemoryPointCloud pc)
         {
+            SelectAll(pc);
+            W.Context(pc, "Select radius");
+            W.Fill("Select radius", ("Radius", "1.7"));
+            Assert.True(W.Wait(() => pc.getSelectedPoints(null).Count() == 12));
+        }
+
+        /// <summary>"Select", a box over the whole view: all 36 points.</summary>
+        static void SelectAll(MemoryPointCloud pc)
+        {
             // The tool mode is the program's, shared by all clouds: once on, selecting the cloud gives it the tool.
             if (W.Do(() => pc.GetCurrentTool()) != NaviModel.Pointcloud.PointCloudTools.Selector)
                 W.Context(pc, "Select");
@@ -53,9 +62,17 @@ namespace Tests.JobsB2
                 tool.MouseUp(new MouseEventArgs(MouseButtons.Left, 1, cam.m_nWindowSizeX_px - 1, cam.m_nWindowSizeY_px - 1, 0));
             });
             Assert.Equal(36, Selected(pc));
-            W.Context(pc, "Select radius");
-            W.Fill("Select radius", ("Radius", "1.7"));
-            Assert.True(W.Wait(() => pc.getSelectedPoints(null).Count() == 12));
+        }
+
+        [Fact]
+        public void B13_CuttingOutTheWholeCloudMovesAllItsPointsIntoTheCutout()
+        {
+            var pc = Cloud("whole");
+            SelectAll(pc);
+            W.Context(pc, "Cutout selection");
+            var cut = Named(pc.GetLabel() + " (Cutout)");
+            Assert.Equal(36, Distances(cut).Length);
+            Assert.Empty(Distances(pc));
         }
 
         [Fact]

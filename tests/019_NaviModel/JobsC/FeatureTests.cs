@@ -45,6 +45,23 @@ namespace Tests.JobsC
             Assert.InRange(W.Do(() => gap.Location_m.y), N0 + 3, N0 + 5);
         }
 
+        // The same on a flat 8 x 8 cell model at 20 m with the 2 x 2 hole from (3, 3): its "- DTM QC.xyz" export lists
+        // the 4 gap cells at their centres, at the 20 m depth around them.
+        [Fact]
+        public void C20_TheGapCellsAreExportedAtTheirCentresAndDepth()
+        {
+            var s = W.Dtm("holed", Xyz("holed", 0, 8, 8, (i, j) => i >= 3 && i <= 4 && j >= 3 && j <= 4 ? double.NaN : 20));
+            W.Answer("OK");
+            Call(typeof(FindGaps), "onFindGapsOkClick", new FindGaps.Settings { sur = s });
+            W.Message("Gaps");
+            var xyz = File.ReadAllLines(Path.Combine(W.Do(() => DM.ExportPath), "holed - DTM QC.xyz"))
+                .Select(l => l.Split(' ').Take(3).Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray()).ToList();
+            Assert.Equal(4, xyz.Count);
+            Assert.Equal(new[] { E0 + 3.5, E0 + 4.5 }, xyz.Select(p => p[0]).Distinct().OrderBy(x => x));
+            Assert.Equal(new[] { N0 + 3.5, N0 + 4.5 }, xyz.Select(p => p[1]).Distinct().OrderBy(y => y));
+            Assert.Equal(new[] { 20.0 }, xyz.Select(p => p[2]).Distinct());
+        }
+
         // "Identify DTM rock events..." on a model of 14 x 14 cells at 20 m with a 4 x 4 cell bump up to 17 m and 16.5 m
         // at (6, 6), within a boundary 2 cells inside its edge (picked in the settings window; the edge itself is steep
         // to the rock finder): OK finds one rock, topped at (6, 6), 3.5 m high, of the bump's volume, 15 x 3 + 3.5 m³.

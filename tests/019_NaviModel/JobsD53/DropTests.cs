@@ -56,6 +56,21 @@ namespace Tests.JobsD53
             Assert.Equal(N0 + 2, W.Do(() => cover.m_vPointList_cm[1].y / 100), 6);
         }
 
+        // A pipe file of format 7 (the one Save writes) with a user defined flag line named "Top Up": its header columns
+        // (spaces written as '_') are read back, so the line keeps its type and its distance.
+        [Fact]
+        public void D26_AUserFlagLineNamedWithACapitalUKeepsItsTypeAndDistance()
+        {
+            string Row(double kp, double e) => FormattableString.Invariant($"{kp:F5} Digitized OK Calc Exposed Calc {e:F6} {N0:F6} -20.000000 False 0.50000 {e:F3} {N0 + 3:F3} -19.500 False 0.00\n");
+            var eff = File("UserFlag.eff", "#Alvetro Flag Format Version 7\n#FlagDist:[0m;3m] DealtKP:0.1 Diameter:0.5000\n#FlagColor:[-65536;]\n#Reversed: False\n#UserFlagZ: \n" +
+                "#KP(km) BasedOn Status SSource Burial BSource Pipe_X Pipe_Y Pipe_Z Pipe_U Pipe_D UserDefined|Top_Up_X UserDefined|Top_Up_Y UserDefined|Top_Up_Z UserDefined|Top_Up_U DCC\n" +
+                Row(0, E0) + Row(0.1, E0 + 100));
+            var pipe = W.Do(() => EPipeLineSaveLoad.LoadPipeLine(eff, DM.projectSettings?.flagSettings));
+            var flag = W.Do(() => pipe.getSelectables<EFlagLine>().Single());
+            Assert.Equal(EDigitizedLine.Types.UserDefined, W.Do(() => flag.m_type));
+            Assert.Equal(3.0, W.Do(() => flag.GetDistance()));
+        }
+
         // A Kalman line file (.kal) has no reader: the drop hands it to the ASCII import, which stops at its feature.
         [Fact]
         public void D26_AKalmanLineFileGoesToTheAsciiImportsFeatureStop()

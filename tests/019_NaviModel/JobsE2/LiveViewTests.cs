@@ -103,6 +103,18 @@ namespace Tests.JobsE2
             Assert.NotEqual(bar, bmp.GetPixel((int)(size.Width * 0.8), size.Height / 2));
         }
 
+        // A graph on the Count axis keeps numbering its samples once its line holds Max Series Size points: each new sample
+        // lands one further right.
+        [Fact]
+        public void ACountAxisGraphKeepsNumberingItsSamplesOnceItsLineIsFull()
+        {
+            var line = new GraphPainter.GraphLine { maxSize = 3 };
+            var series = MainWindow.Checked.Do(() => new LiveGraphSeries());
+            for (int i = 0; i < 5; i++)
+                series.AddData(line, 10 + i, DateTime.Now, new DateTime(1970, 1, 1), XAxisDomain.Count);
+            Assert.Equal(new[] { (2.0, 12.0), (3, 13), (4, 14) }, line.pts.Select(p => (p.x, p.y)));
+        }
+
         /// <summary>The live data list, once it shows, with the view's rows of these names ticked (or the one selected), then OK.</summary>
         static void Pick(ENMSelectable provider, params string[] names)
         {

@@ -111,5 +111,34 @@ namespace Tests.JobsG
             Assert.True(ring.Count > 8);
             Assert.All(ring, p => Assert.Equal(25, System.Math.Sqrt((p.x - centre.x) * (p.x - centre.x) + (p.y - centre.y) * (p.y - centre.y)), 2));
         }
+
+        // A runline assigned to a vessel is checked against every no-go zone: one across the first of two digitized pipes'
+        // zones (40 m wide) is found though it misses the last.
+        [Fact]
+        public void ARunlineAcrossAnEarlierOfTwoPipeZonesPassesThroughANoGoZone()
+        {
+            var c = W.Do(() => DM.GetGeodesy().LonLat2EN_m(new EVector3D(10.90, 59.80, 0)));
+            var zones = W.Do(() => new[] { 0.0, 1000.0 }.Select(e => new ExclusionZone(new EDigitizedLine(EDigitizedLine.Types.Pipe,
+                new[] { 0.0, 100 }.Select(n => new EVector3D(c.x + e + 50, c.y + n, 0) * 100)) { m_diameter = 40 })).ToList());
+            W.Do(() => zones.ForEach(z => DM.GetManager<GeofencesManager>(true).GetChild<ExclusionZonesManager>(true).AddChild(z)));
+            string rlx = System.IO.Path.Combine(Dir(), "Through.rlx");
+            System.IO.File.WriteAllText(rlx, System.FormattableString.Invariant($"\"Through\"; 65; 0; \"Meter\"\n{c.x - 100}; {c.y + 50}; {c.x + 200}; {c.y + 50}; 0; 0.1; 0; 1; 64\n"));
+            var kp = W.Do(() => DM.GetKpProvider());
+            var runlines = W.Do(() => Tests.JobsE.Steps.LoadRunlines(rlx).Single());
+            try
+            {
+                Assert.True(W.Do(() => ExclusionZone.NavigationOfRunlineThroughNoGoZone(runlines.getSelectables<NaviModel.Runline.NMRunline>().Single(), new Vessel())));
+            }
+            finally
+            {
+                // The zones and the runline go again, so the later jobs find the project without them.
+                W.Do(() =>
+                {
+                    zones.ForEach(z => z.m_Parent.RemoveChild(z, ENMSelectable.RemoveEvents.Silent));
+                    runlines.m_Parent.RemoveChild(runlines, ENMSelectable.RemoveEvents.Silent);
+                    DM.SetKpProvider(kp);
+                });
+            }
+        }
     }
 }

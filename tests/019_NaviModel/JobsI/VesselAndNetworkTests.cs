@@ -128,5 +128,21 @@ namespace Tests.JobsI
             Assert.Equal(cone, z(10.5, 10.5));
             Assert.Equal(bottom, z(17.5, 10.5));
         }
+
+        [Fact]
+        public void AnExcavatorSetupWithACustomParameterKeepsItsBucketCalibrationWhenSaved()
+        {
+            // A setup with a custom parameter (as "New Custom Parameter..." adds it) and a single-bucket calibration of
+            // 12.5°, saved by the setup selector's "Save current setup" after its name prompt: the angle stays, in the
+            // setup and in its file.
+            var setup = W.Do(() => new NaviModel.Dredging.ExcavatorSetupNode());
+            var size = Call(typeof(NaviModel.Dredging.ExcavatorSetupNode).GetNestedType("ExcavatorSize", System.Reflection.BindingFlags.NonPublic), "FromSerializeString", "Boom:3:Length:");
+            W.Do(() => ((System.Collections.IList)Get(setup, "_excavatorSizeValues")).Add(size));
+            Call(setup, "UpdateExcavatorSizeValuesWithCalibration", new Alvetro.Dredging.Calibration.UcaCalibrationResult(setup.GUID, new EVector3D(12.5, 0, 0)));
+            var file = System.IO.Path.Combine(Dir(), "M65 calibrated.ucaSetup");
+            Call(W.Do(() => new NaviModel.Dredging.SetupSelectorDialog(setup, new NaviModel.Dredging.ManageExternalPrograms())), "SaveSetup", file);
+            Assert.Equal(12.5, (double)Get(setup, "UcaCalibrationSingleBucketResult"));
+            Assert.Contains("12.5", System.IO.File.ReadAllText(file));
+        }
     }
 }

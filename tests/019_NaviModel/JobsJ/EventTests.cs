@@ -43,6 +43,39 @@ namespace Tests.JobsJ
             Assert.Equal(Lines.Split('\n').Where(l => l.Length > 0).Select(Key), rows.Skip(1).Select(Key));
         }
 
+        [Fact] // J59: a dropped tablet file with a button line that stops after its position (10 fields) still gives every button.
+        public void TabletFileWithAShortButtonLineKeepsEveryButton()
+        {
+            W.Answer();
+            W.Do(() => onNewEventCollection.execute());
+            string d = Dir(), setup = Path.Combine(d, "Setup.txt"), etf = Path.Combine(d, "Short.etf");
+            File.WriteAllText(setup, "#Version 1.5\n" + Lines + "Debris/Tyre|0|Debris/Tyre||Start event|None||NoSnap|95|95\n");
+            new ZipPacker().PackageFiles(new List<string> { setup }, etf, true);
+            W.Do(() => DM.OnDragDrop(new[] { etf }, false));
+            Assert.Equal(new[] { "Debris/Anchor", "Debris/Can", "Debris/Tyre", "Pipe/Free span" },
+                W.Do(() => GlobalSingleton.MF._EventingTablet.vEventTabletButtons.Select(b => b.Name).OrderBy(n => n).ToArray()));
+        }
+
+        [Fact] // Recalculating positions from a static Location property moves the events to the decimal coordinates it holds.
+        public void EventsMoveToTheDecimalLocationInTheirStaticProperty()
+        {
+            var ev = W.Do(() =>
+            {
+                var e = new PointEvent("Can 3", new Alvetro.Common.MGeometry.EVector3D(500000, 6640000, -30));
+                e.AddStaticValue("Position", "500100.5 6640200.25 -30.75");
+                EventRelocation.RelocateEvent(new List<NaviModel.Event.Event> { e }, EventRelocation.BasedOn.StaticProperty, EventRelocation.PropertyType.Location, "Position", false);
+                return e;
+            });
+            Assert.Equal((500100.5, 6640200.25, -30.75), W.Do(() => (ev.Location_m.x, ev.Location_m.y, ev.Location_m.z)));
+        }
+
+        [Fact] // A flat triangle, 10 m long and 1 m high (its longest side joins neighbouring vertices), is 1 m wide.
+        public void FlatTrianglePolygonIsAsWideAsItsHeight()
+        {
+            var pts = new List<Alvetro.Common.MGeometry.EVector3D> { new Alvetro.Common.MGeometry.EVector3D(0, 0, 0), new Alvetro.Common.MGeometry.EVector3D(1000, 0, 0), new Alvetro.Common.MGeometry.EVector3D(500, 100, 0) };
+            Assert.Equal(1.0, W.Do(() => new PolygonEvent("Tri", new Alvetro.Common.MGeometry.EVector3D(500000, 6640000, -30), pts).GetWidth()), 6);
+        }
+
         /// <summary>A tablet line's name, tree path, position, colour and size.</summary>
         static string Key(string line)
         {

@@ -61,5 +61,24 @@ namespace Tests.JobsK
             Assert.IsType<GeodeticNetworkNullReader>(factory.CreateGeodeticNetworkReader(ReaderTypes.Fusion2Xml, other + ".missing", out error));
             Assert.Contains("does not exists", error);
         }
+
+        // The imported measurements of an observation are saved with the project; loaded again, their filtered
+        // measurement (here the average range) is taken from the first of them, as before saving.
+        [Fact]
+        public void SavedObservationMeasurementsGiveTheirFilteredMeasurementAfterLoading()
+        {
+            var measurements = new System.Collections.Generic.List<IGeodeticNetworkObservationMeasurement>
+            {
+                new GeodeticNetworkFusion2ReaderObservationMeasurement(new DateTime(2021, 3, 4, 5, 6, 7, DateTimeKind.Utc), 0.3, 0.29, 223.6, 10, 1500, 0.05),
+                new GeodeticNetworkFusion2ReaderObservationMeasurement(new DateTime(2021, 3, 4, 5, 7, 7, DateTimeKind.Utc), 0.31, 0.3, 223.7, 10, 1510, 0.06),
+            };
+            var file = Path.Combine(Tests.NaviModelProgram.MainWindow.Dir(), "measurements.xml");
+            Assert.True(Alvetro.Common.ESerializer.ESerializer.Save(file, new NaviModel.MOVE3.GeodeticNetworkObservationContainer(measurements, new System.Collections.Generic.List<int> { 0, 1 })));
+            var loaded = new NaviModel.MOVE3.GeodeticNetworkObservationContainer();
+            Assert.True(Alvetro.Common.ESerializer.ESerializer.Load(file, loaded, null));
+            var average = loaded.GetFilteredMeasurement(NaviModel.MOVE3.NmSurveyObservation.MeasurementsFilterTypes.Average);
+            Assert.Equal(223.65, average.ObservationRange_m, 9);
+            Assert.Equal(1500, average.SoundVelocity_mps);
+        }
     }
 }

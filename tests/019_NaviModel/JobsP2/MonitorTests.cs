@@ -155,5 +155,74 @@ namespace Tests.JobsP2
             Assert.True(W.Wait(() => live.GetHistory<double>(volume, "Cut area").Count == 1, 60));
             Assert.Equal(new[] { 24.0, 0, 24, 8, 0 }, new[] { "Cut volume", "Fill volume", "Cut-Fill volume", "Cut area", "Fill area" }.Select(n => Math.Round(live.GetHistory<double>(volume, n).Single().Data, 1)));
         }
+
+        // "Distance to DTM": the distance from the object chosen to the surface under it (a TIN 10 m deep); an object
+        // off the surface when the monitor is made gets its distance once it moves over the surface.
+        [Fact]
+        public void TheDistanceToDtmMonitorPublishesOnceItsObjectMovesOverTheSurface()
+        {
+            const double E0 = 530000, N0 = 6210000;
+            W.Answer("TIN model", "Create a new TIN");
+            W.Drop(Tests.JobsB.Job.Xyz(Path.Combine(Dir(), "dd.xyz"), E0, N0, 6, (i, j) => 10));
+            var tin = W.Until(() => DM.getSelectables<TinSurvey>().FirstOrDefault(x => x.EModel.Name == "dd" && x.GetFastZ((E0 + 3) * 100, (N0 + 3) * 100) != int.MinValue));
+            var rov = Host("DTM ROV", E0 - 10, N0 + 3);
+            // What onNewDistanceToDTMMonitor does, the manager got behind its check.
+            W.Form.BeginInvoke(new Action(() => Steps.Manager().AddChild(LiveDistanceToDTMProvider.GetLiveDataNode(), true)));
+            var form = W.Settings("Select DTM");
+            W.Do(() =>
+            {
+                var host = Steps.Host(form);
+                foreach (var (row, target) in new (string, ENMSelectable)[] { ("From", rov), ("dtm1", tin) })
+                {
+                    var reference = Steps.Field<object>(host, row);
+                    reference.GetType().GetProperty("Target").SetValue(reference, target);
+                }
+                Click(form, "OK");
+            });
+            var monitor = W.Until(() => DM.getSelectables<LiveDistanceToDTMProvider>().FirstOrDefault());
+            W.Do(() => rov.SetPositionEND_cm((E0 + 3) * 100, (N0 + 3) * 100, 0));
+            var live = GlobalSingleton.LiveDataHandler;
+            Assert.True(W.Wait(() => live.GetHistory<double>(monitor, "Range 3D").Count >= 1));
+            Assert.Equal(10.0, live.GetHistory<double>(monitor, "Range 3D").Last().Data, 3);
+        }
+
+        // The same volume difference in a project in US survey feet: its areas in square feet (8 m² = 86.1 ft²).
+        [Fact]
+        public void TheVolumeDifferenceMonitorPublishesItsAreasInTheProjectsAreaUnit()
+        {
+            var a = W.Dtm("fa", Tests.JobsC.Steps.Xyz("fa", 300, 8, 8, (i, j) => 10));
+            var b = W.Dtm("fb", Tests.JobsC.Steps.Xyz("fb", 304, 8, 8, (i, j) => 13));
+            var box = Tests.JobsC.Steps.Line("FtBox", (305, 2), (307, 2), (307, 6), (305, 6), (305, 2));
+            int before = W.Do(() => DM.getSelectables<LiveVolumeInfoProvider>().Count);
+            W.Command("setusfeet");
+            try
+            {
+                W.Form.BeginInvoke(new Action(() =>
+                {
+                    var producer = LiveVolumeInfoProvider.GetLiveDataProducer();
+                    if (producer != null)
+                        Steps.Manager().AddChild(producer, true);
+                }));
+                var form = W.Until(() => Application.OpenForms.OfType<SelectSurfacesWindow>().FirstOrDefault(f => f.Visible));
+                W.Do(() =>
+                {
+                    foreach (var (row, pick) in new (string, Func<object, bool>)[] { ("comboModel1", x => ((DBSurvey.DBGeo)x).sur == a && ((DBSurvey.DBGeo)x).geo.name() == "Average"),
+                        ("comboModel0", x => ((DBSurvey.DBGeo)x).sur == b && ((DBSurvey.DBGeo)x).geo.name() == "Average"), ("comboBoundary", x => x == box) })
+                    {
+                        var combo = Steps.Field<ComboBox>(form, row);
+                        combo.SelectedItem = combo.Items.Cast<object>().First(pick);
+                    }
+                    ((Button)form.AcceptButton).PerformClick();
+                });
+                var volume = W.Until(() => DM.getSelectables<LiveVolumeInfoProvider>().Skip(before).FirstOrDefault());
+                var live = GlobalSingleton.LiveDataHandler;
+                Assert.True(W.Wait(() => live.GetHistory<double>(volume, "Cut area").Count == 1, 60));
+                Assert.Equal(86.1, Math.Round(live.GetHistory<double>(volume, "Cut area").Single().Data, 1));
+            }
+            finally
+            {
+                W.Command("setmetric");
+            }
+        }
     }
 }
