@@ -28,11 +28,6 @@ namespace NaviModel
         private int[] m_PaletteColors = null;
 
         /// <summary>
-        /// Stores the individual height for one color entry in pixels.
-        /// </summary>
-        private int m_nIndivudalHeight = 0;
-
-        /// <summary>
         /// Flag that stores if the mouse cursor is inside this panel.
         /// </summary>
         private bool m_bMouseInside = false;
@@ -106,10 +101,6 @@ namespace NaviModel
 
             int nHeight = pictureBox1.Height;
             int nWidth = pictureBox1.Width;
-
-            // Whole pixels per entry, kept at least 1.
-            m_nIndivudalHeight = nHeight / vColorArray.Length;
-            if (m_nIndivudalHeight < 1) m_nIndivudalHeight = 1;
 
             Bitmap bitmap = new Bitmap(nWidth, nHeight);
             Rectangle rect = new Rectangle(0, 0, nWidth, nHeight);

@@ -322,7 +322,6 @@ namespace NaviModel
                     formulaStart += ", FORMULA=".Length;
                     int formulaEnd = s.LastIndexOf(", DATAPART=");
                     formula = (formulaEnd >= formulaStart ? s.Substring(formulaStart, formulaEnd - formulaStart) : s.Substring(formulaStart)).Trim();
-                    ok2 = true;
                 }
                 int dataPart = getInt(v, "DATAPART", ref ok3);
 

@@ -395,7 +395,7 @@ namespace NaviModel.Event
             SetToDefaultSize(et);
             // Big means the default size plus the configured difference, with half of it added to
             // the height. A 100x40 default with a difference of 20 becomes 120x50.
-            ChangeButtonSize(GlobalSingleton.NaviModelOptions.GetEventingSettings().m_bigbuttonDiff, et);
+            ChangeButtonSize(GlobalSingleton.NaviModelOptions.GetEventingSettings().m_bigbuttonDiff);
         }
 
         private void SmallToolStripMenuItem_Click(object sender, EventArgs e)
@@ -404,7 +404,7 @@ namespace NaviModel.Event
             if (et != null)
                 et.ButtonSettingsForTablet.ButtonSize = EventType.ButtonSettings.buttonSizes.small;
             SetToDefaultSize(et);
-            ChangeButtonSize(GlobalSingleton.NaviModelOptions.GetEventingSettings().m_smallbuttonDiff, et);
+            ChangeButtonSize(GlobalSingleton.NaviModelOptions.GetEventingSettings().m_smallbuttonDiff);
         }
         /// <summary>
         /// With no event type, the global default size applies. Header buttons get half the height,
@@ -431,7 +431,7 @@ namespace NaviModel.Event
         /// Changes only this control; the stored default size stays as it is. Odd amounts lose a pixel on
         /// the height through integer division, so 5 adds 2.
         /// </summary>
-        void ChangeButtonSize(int extra, EventType et)
+        void ChangeButtonSize(int extra)
         {
             this.Width += extra;
             this.Height += extra / 2;

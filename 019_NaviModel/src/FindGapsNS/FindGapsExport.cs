@@ -102,7 +102,7 @@ namespace NaviModel.FindGapsNS
                         // output, so 12.3 m is written as 12.3 times m2u.
                         EVector3D p_mm = new EVector3D(pos_m.x * 10, pos_m.y * 10, int.MinValue);
                         p_mm.z = poly.getZ_IDW(pos_m.x * 0.01, pos_m.y * 0.01, 2.0, 1e-9) * 1000;
-                        // The lookup rounds the easting/northing in metres to ints, so this
+                        // The lookup rounds the easting/northing in centimetres to ints, so this
                         // assumes the tile cache is addressed in those units rather than in image
                         // cells.
                         int val = tc.getCell((int)Math.Round(pos_m.x), (int)Math.Round(pos_m.y));

@@ -1851,9 +1851,6 @@ namespace NaviModel.Geofences
         /// </summary>
         public static List<EVector3D> GetReRoutedLine(List<EVector2D> boundaryPoints, List<EVector3D> v, double turnRadius_cm, double offsetFromExclusionZones_cm)
         {
-            var line = v.Select(o => new EVector2D(o)).ToList();
-
-
             var zones = GetAllNoGoZonesInProject();
 
             //If there are no exclusion zones there is no need for rerouting the line
@@ -1864,7 +1861,7 @@ namespace NaviModel.Geofences
 
             //#################### ONLY DOING THIS BECAUSE FROM AND TO IS IN THE SAME LAYER AS EXCLUSION ZONE #####################
             RemoveEndPointsInsideExclusionZone(v, zones);
-            line = v.Select(o => new EVector2D(o)).ToList();
+            var line = v.Select(o => new EVector2D(o)).ToList();
 
             //If all the points are removed because they are too close to the exclusion zone we can just return now
             if (!v.Any())

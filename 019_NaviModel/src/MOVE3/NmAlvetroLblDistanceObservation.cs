@@ -264,7 +264,7 @@ namespace NaviModel.MOVE3
                 _dReadingDistanceTwt = value;
                 // Passing 0 as the old factor removes the current station delay from the travel
                 // time before it drives the distance.
-                UpdateReadingDistanceFromTravelTime(_dReadingDistanceTwt, _stationDelayFactor, 0);       // No change in station delay factor
+                UpdateReadingDistanceFromTravelTime(_dReadingDistanceTwt, _stationDelayFactor, 0);
             }
         }
 

@@ -284,8 +284,8 @@ namespace NaviModel.MissionPlan.GeoFenceManagement
 
         private void ExclusionZoneManager_OnExclusionZoneCreated(ICollidableObject collidable)
         {
-            // A new zone can affect any route, so all markers are cleared and every route is
-            // checked again.
+            // A new zone can affect any route, so all markers are cleared and every route not yet
+            // rebuilt is checked again.
             intersectionSegments.Clear();
             var routeManagers = RouteManagerUtility.GetAllRouteManagers();
             var allChangeableRoutes = new List<IChangeableRoute>();
