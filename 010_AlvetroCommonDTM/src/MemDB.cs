@@ -176,7 +176,7 @@ namespace Alvetro.Common.DTM
 				return -1;
 			// The new id is one more than the largest id in use, so on an unbroken list the ids run
 			// 0, 1, 2 and so on.
-			f = new filename(filenames.Count == 0 ? 0 : filenames.Max(k => k.id) + 1, fileName);
+			f = new filename(getMaxFileID() + 1, fileName);
 			filenames.Add(f);
 			return f.id;
 		}

@@ -245,7 +245,6 @@ namespace Alvetro.DBIO
                 if (!(msReader.Read().ElementAt(0).Xyz.Count > 0))
                     return;
 
-                int maxBeamCount = msReader.Read().ElementAtOrDefault(0).Xyz.Count;
                 int scanCnt = 0;
 
                 double scale2D = 100.0 / GlobalUnitScheme.GetXYUnitScale();

@@ -84,14 +84,7 @@ namespace Alvetro.DBIO
                     return true;
                 }
 
-                if (i < corners.Length - 1)
-                {
-                    lastZone = getUtmZone((long)corners[i].x, (long)corners[i].y, level);
-                } 
-                else 
-                {
-                    return false;
-                }
+                lastZone = getUtmZone((long)corners[i].x, (long)corners[i].y, level);
             }
             return false;
         }
@@ -139,14 +132,7 @@ namespace Alvetro.DBIO
                     return true;
                 }
 
-                if (i < corners.Length - 1)
-                {
-                    lastZone = getUtmZone((long)corners[i].x, (long)corners[i].y, maxLevel);
-                }
-                else
-                {
-                    return false;
-                }
+                lastZone = getUtmZone((long)corners[i].x, (long)corners[i].y, maxLevel);
             }
             return false;
         }

@@ -740,7 +740,6 @@ namespace CaltaTec
                                         j++;
                                     else
                                     {
-                                        if (idx > 2) break;
                                         double val1;
                                         if (double.TryParse(newWords[j], NumberStyles.Float, CultureInfo.InvariantCulture, out val1))
                                         {
@@ -807,7 +806,6 @@ namespace CaltaTec
                                             j++;
                                         else
                                         {
-                                            if (idx > 1) break;
                                             float val1;
                                             if (float.TryParse(newWords[j], NumberStyles.Float, CultureInfo.InvariantCulture, out val1))
                                             {
@@ -868,7 +866,6 @@ namespace CaltaTec
                                         j++;
                                     else
                                     {
-                                        if (idx > 2) break;
                                         float val1;
                                         if (float.TryParse(newWords[j], NumberStyles.Float, CultureInfo.InvariantCulture, out val1))
                                         {

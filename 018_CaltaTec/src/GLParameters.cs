@@ -1788,7 +1788,6 @@ namespace CaltaTec
         /// </summary>
         public void DrawPointList(List<EVector3D> points_cm, List<EVector3D> otherPoints_cm, GLPlayList playlist, Color col1, Color col2)
         {
-            if (points_cm == null && otherPoints_cm == null) return;
             if ((points_cm == null || points_cm.Count == 0) && (otherPoints_cm == null || otherPoints_cm.Count == 0)) return;
 
             eGl.PushAttributes(eGl.AttributeMask.EnableBit, eGl.AttributeMask.LightingBit,

@@ -12,6 +12,7 @@ namespace CaltaTec
         SQLite.Statement selectStmt;
         SQLite.Statement insertStmt;
         SQLite.Statement setExtraStmt;
+        SQLite.Statement deleteExtraStmt;
         SQLite.Statement getExtraStmt;
         private bool disposed;
         private bool locked;
@@ -51,6 +52,7 @@ END;
             // setExtra removes any existing rows for the key before inserting, so getExtra sees
             // only the latest value.
             setExtraStmt = SQLite.Statement.create(db, "INSERT INTO extra (key,val) VALUES (?,?);");
+            deleteExtraStmt = SQLite.Statement.create(db, "DELETE FROM extra WHERE key=?;");
             getExtraStmt = SQLite.Statement.create(db, "SELECT val FROM extra WHERE key=?;");
 
             if (selectStmt == null)
@@ -73,11 +75,9 @@ END;
 
         public void setExtra(string key, string val)
         {
-            using (SQLite.Statement del = SQLite.Statement.create(db, "DELETE FROM extra WHERE key=?;"))
-            {
-                del.bind_string(0, key);
-                del.step();
-            }
+            deleteExtraStmt.bind_string(0, key);
+            deleteExtraStmt.step();
+            deleteExtraStmt.reset();
             setExtraStmt.bind_string(0, key);
             setExtraStmt.bind_string(1, val);
             setExtraStmt.step();
@@ -119,6 +119,7 @@ END;
             selectStmt.Dispose();
             insertStmt.Dispose();
             setExtraStmt.Dispose();
+            deleteExtraStmt.Dispose();
             getExtraStmt.Dispose();
             db.Dispose();
         }

@@ -415,12 +415,9 @@ var db = tree.db;
                         flushedKeys.Add(tile.key);
                     }
                 }
-            }
 
-            // Removal happens after the loop because a Dictionary cannot be changed while it is
-            // being enumerated.
-            lock (cache)
-            {
+                // Removal happens after the loop because a Dictionary cannot be changed while it is
+                // being enumerated.
                 foreach (var k in flushedKeys)
                 {
                     cache.Remove(k);

@@ -59,11 +59,6 @@ namespace CaltaTec
             int tmp = 1;
             while (tmp < colors.Length) tmp *= 2; texWidth = tmp;
             texturepixels = new int[tmp * 2];
-            for (int i = tmp; i < texturepixels.Length; i++)
-            {
-                // The second row starts opaque black; updateTexture then copies each colour into it.
-                texturepixels[i] = unchecked((int)(0xFF000000));
-            }
             updateTexture();
 
             if (texturename != null) glDeleteTextures(texturename);
@@ -90,17 +85,6 @@ namespace CaltaTec
             for (int i = 0; i < texturepixels.Length / 2; i++)
             {
                 texturepixels[i] |= unchecked((int)0xFF000000);
-            }
-
-            // pos starts at the second row; only its alpha bits change, keeping the rgb from the
-            // copy above.
-            int pos = (texturepixels.Length) / 2;
-            for (int j = 0; j < colors.Length; j++)
-            {
-                int Alpha = (colors[j] & unchecked((int)0xff000000));
-                texturepixels[pos] &= 0x00ffffff; // slet alpha
-                texturepixels[pos] |= Alpha; // put alpha
-                pos++;
             }
         }
 

@@ -198,14 +198,15 @@ namespace NaviModel
             // ViewToggle switches range and bearings to the proposed position instead of the
             // current anchor position. Positions are in cm, and * 0.01 gives metres.
             var anchorpos = proposedToggle ? getChild<ProposedAnchorLocation>()?.GetCenterPositionENZ_cm() : GetCenterPositionENZ_cm();
-            if (GetFairleadPosition_cm() == null)
+            var fairLead = GetFairleadPosition_cm();
+            if (fairLead == null)
                 return double.NaN;
             // In the 2D view only the horizontal distance counts.
             if (GlobalSingleton.glp?.Camera?.Display2D == true && anchorpos != null)
-                return (anchorpos.horizontalDistance(GetFairleadPosition_cm()) * 0.01);
+                return (anchorpos.horizontalDistance(fairLead) * 0.01);
             if (anchorpos == null)
                 return double.NaN;
-            return (anchorpos.Distance(GetFairleadPosition_cm()) * 0.01);
+            return (anchorpos.Distance(fairLead) * 0.01);
         }
 
         private double GridBearingFairleadToAnchorValue()

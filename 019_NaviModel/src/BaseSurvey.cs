@@ -373,12 +373,8 @@ namespace NaviModel {
 
         /// <summary>
         /// Averages the valid cells of the 3x3 block around (x, y). It returns int.MinValue when
-        /// all nine are empty. This overload uses GetSurface().
+        /// all nine are empty.
         /// </summary>
-        private double getAverageZofNeighbors(double x, double y, int cellSize) {
-            return getAverageZofNeighbors(x, y, cellSize, GetSurface());
-        }
-
         private double getAverageZofNeighbors(double x, double y, int cellSize, string surface) {
             // A cell size of 0 would collapse all nine samples onto one point, so the survey's own
             // cell size is used instead.

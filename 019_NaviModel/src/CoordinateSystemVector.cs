@@ -332,7 +332,7 @@ namespace NaviModel
 			ser.SerializeString(ref name,"Model3D",null);
 			if (ser.IsLoading() && name!=null)
 			{
-				name=Path.Combine(EUtil.GetProgramDataFolder(),"ExcavatorParts")+"\\"+name;
+				name=partsFolder+name;
 				TryAttach3DObject(name);
 			}
 			// The scales are read after the model is attached, because attaching can link scale3Dy

@@ -186,7 +186,8 @@ namespace NaviModel
           {
             continue;
           }
-          resultList.Add(new List<string>());
+          var row = new List<string>();
+          resultList.Add(row);
 
           // Empty scan lists are skipped above, so index 0 exists here. The fit spans
           // first to last point of the scan, with no sorting, so the span follows insertion order.
@@ -230,17 +231,17 @@ namespace NaviModel
 
           // resultList gets one new row per scan in each section, and values are written to that
           // newest row.
-          resultList[resultList.Count - 1].Add(i.ToString());
-          resultList[resultList.Count - 1].Add(j.ToString());
-          resultList[resultList.Count - 1].Add(rsquare.ToString());
+          row.Add(i.ToString());
+          row.Add(j.ToString());
+          row.Add(rsquare.ToString());
 
           double adjustedRsquare = Polynom.CalculateAdjustedRsquare(realValue, predValue, 4);
           double bic = Polynom.CalculateBIC(realValue, predValue, 4);
           double aic = Polynom.CalculateAIC(realValue, predValue, 4);
 
-          resultList[resultList.Count - 1].Add(adjustedRsquare.ToString());
-          resultList[resultList.Count - 1].Add(bic.ToString());
-          resultList[resultList.Count - 1].Add(aic.ToString());
+          row.Add(adjustedRsquare.ToString());
+          row.Add(bic.ToString());
+          row.Add(aic.ToString());
         }
 
         polyfit.Close();

@@ -81,7 +81,8 @@ namespace NaviModel {
 					}
 
 			line=0; // start from the start again. 
-			List<int> keptLines = new List<int>();
+			// Add the "line number" column at the start...
+			Column lineColumn = new Column("LINE NUMBER");
 			while(true) {
 				string s = sr.ReadLine();
 				if(s==null) break;
@@ -91,7 +92,9 @@ namespace NaviModel {
 					// Lines with any other field count are skipped, but 'line' still advances, so
 					// stored line numbers keep their gaps.
 					if(ss.Length==atIDX) {
-						keptLines.Add(line);
+						// The real line number is kept, so it agrees with the data columns even when
+						// lines were skipped.
+						lineColumn.add(line, line.ToString());
 						if(ss.Length>0) ss=new List<string>(ss).GetRange(1, ss.Length-1).ToArray(); // Skipping the index.
 						for(int i = 0; i<ss.Length; i++) {
 							// Columns are created lazily by the first kept line. Every kept line
@@ -104,16 +107,9 @@ namespace NaviModel {
 			}
 			sr.Close();
 
-			// Add the "line number" column at the start...
-			Column lineColumn = new Column("LINE NUMBER");
 			// Inserting at index 0 shifts every data column by one. Formula letters and the
 			// selection indices used by the graph commands include this column.
 			columns.Insert(0, lineColumn);
-			// This loops over the kept lines, using the real line numbers the data columns store,
-			// so the two agree even when lines were skipped.
-			foreach(int lineno in keptLines) {
-				lineColumn.add(lineno, lineno.ToString());
-			}
 		}
 
 		public string GetFolderTypeName() {

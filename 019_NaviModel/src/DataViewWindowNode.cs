@@ -777,7 +777,6 @@ namespace NaviModel
                 // listener once the first sample arrives.
                 var last = GlobalSingleton.LiveDataHandler.Last<T>(liveDataType.DataProvider, liveDataType.DataName);
 
-                var d = last != null ? last.Data : default(T);
                 Item = item;
 
                 // KP series get 6 decimals on the item.
@@ -788,21 +787,25 @@ namespace NaviModel
 
                 // Values that are neither numeric, string nor DateTime (for example EVector2D) get
                 // no initial value here, and the listener below never sets one either.
-                if (last != null && !IsNumericType(d))
+                if (last != null)
                 {
-                    if (Type.GetTypeCode(d.GetType()) == TypeCode.String)
+                    var d = last.Data;
+                    if (!IsNumericType(d))
                     {
-                        item.StringValue = Convert.ToString(d);
-                    }
+                        if (Type.GetTypeCode(d.GetType()) == TypeCode.String)
+                        {
+                            item.StringValue = Convert.ToString(d);
+                        }
 
-                    if (Type.GetTypeCode(d.GetType()) == TypeCode.DateTime)
-                    {
-                        item.StringValue = Convert.ToDateTime(d).ToString();
+                        if (Type.GetTypeCode(d.GetType()) == TypeCode.DateTime)
+                        {
+                            item.StringValue = Convert.ToDateTime(d).ToString();
+                        }
                     }
-                }
-                else if (last != null)
-                {
-                    item.DoubleValue = Convert.ToDouble(d);
+                    else
+                    {
+                        item.DoubleValue = Convert.ToDouble(d);
+                    }
                 }
 
                 item.unit = liveDataType.Unit;

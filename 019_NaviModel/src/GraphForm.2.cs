@@ -400,7 +400,7 @@ namespace NaviModel
             {
                 // The raw value is turned into a unit-formatted string and then stripped back to a
                 // number, so the plotted value is in the display unit rather than the raw unit.
-                double parsedValue = ParseDouble(new UnitFormatter(GlobalSingleton.LiveDataHandler.getUnit(timeSeriesKey.DataProvider, timeSeriesKey.DataName)).asString(value));
+                double parsedValue = ToDisplayUnit(timeSeriesKey, value);
                 ss.AddData(ss.line, parsedValue, time, timeOffset, AxisDomain);
                 // With a manual Y axis the fitted view is recomputed on every sample and only its
                 // Y limits are overridden, so X keeps following the data while Y stays fixed.

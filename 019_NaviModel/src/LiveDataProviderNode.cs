@@ -131,13 +131,7 @@ namespace NaviModel
                                 // Restored series always replay their history, using the saved
                                 // rate limit.
                                 this.StartListening(liveData, true, this._MaxRefreshRate);
-                                var picker = new LiveDataPicker(liveData);
-                                picker.OnDataItemChanged += (oldDataProvider, newDataProvider) =>
-                                {
-                                    StopListeningAll(oldDataProvider);
-                                    StartListening(newDataProvider, true, this._MaxRefreshRate);
-                                };
-                                this._LiveData.Add(picker);
+                                this.AddPicker(liveData, true, this._MaxRefreshRate);
                             }
                         }
                     }
@@ -264,6 +258,19 @@ namespace NaviModel
             this.StartListening(liveDataProvider, useHistoryData, TimeSpan.Zero);
         }
 
+        private void AddPicker(TimeSeriesKey item, bool useHistoryData, TimeSpan maxDataRate)
+        {
+            var picker = new LiveDataPicker(item);
+            // Changing a picker moves every callback from the old series to the new one with
+            // the same settings.
+            picker.OnDataItemChanged += (oldDataProvider, newDataProvider) =>
+            {
+                StopListeningAll(oldDataProvider);
+                StartListening(newDataProvider, useHistoryData, maxDataRate);
+            };
+            this._LiveData.Add(picker);
+        }
+
         private void StartListening(List<TimeSeriesKey> liveDataProvider, bool useHistoryData, TimeSpan maxDataRate)
         {
             // Null or empty input leaves the current pickers and subscriptions in place.
@@ -276,15 +283,7 @@ namespace NaviModel
             this._LiveData.Clear();
             foreach (var item in liveDataProvider)
             {
-                var picker = new LiveDataPicker(item);
-                // Changing a picker moves every callback from the old series to the new one with
-                // the same settings.
-                picker.OnDataItemChanged += (oldDataProvider, newDataProvider) =>
-                {
-                    StopListeningAll(oldDataProvider);
-                    StartListening(newDataProvider, useHistoryData, maxDataRate);
-                };
-                this._LiveData.Add(picker);
+                this.AddPicker(item, useHistoryData, maxDataRate);
             }
 
             foreach (var item in liveDataProvider)

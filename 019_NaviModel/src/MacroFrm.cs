@@ -37,7 +37,6 @@ namespace NaviModel
       tm = new Timer();
       tm.Tick += tm_Tick;
       tm.Interval = 100;
-      this.FormClosed += (s, e) => tm.Stop();
       
     }
 

@@ -43,17 +43,11 @@ namespace Alvetro.DBIO.Kmall
                 // Phase entries follow the amplitudes of each beam when phaseFlag is set.
                 if (rxinfo.phaseFlag == 1)
                 {
-                    for (int p = 0; p < rx.numSampleData; p++)
-                    {
-                        new EMdgmMWCrxBeamPhase1_def(bg);
-                    }
+                    bg.skip(rx.numSampleData);
                 }
                 else if (rxinfo.phaseFlag == 2)
                 {
-                    for (int p = 0; p < rx.numSampleData; p++)
-                    {
-                        new EMdgmMWCrxBeamPhase2_def(bg);
-                    }
+                    bg.skip(2 * rx.numSampleData);
                 }
             }
         }        

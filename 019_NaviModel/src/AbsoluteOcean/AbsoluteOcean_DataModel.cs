@@ -466,6 +466,7 @@ namespace NaviModel.AbsoluteOcean
             public System.Collections.Generic.List<int> SelectedFileIndex { get; set; } = new System.Collections.Generic.List<int>();
             public int FileVerticalCRS { get; set; } = 5714; // default MSL height
             public int FileHorizontalCRS { get; set; } = 32632; // default UTM zone 32N
+            public VisualisationParameters Clone() => (VisualisationParameters)MemberwiseClone();
         }
         internal static void CreateVisualisation()
         {
@@ -500,27 +501,11 @@ namespace NaviModel.AbsoluteOcean
             // command keeps its own file name.
             foreach (var item in visualisationParameters.SelectedFileIndex)
             {
-                var itemParameters = CopyVisualisationParameters(visualisationParameters);
+                var itemParameters = visualisationParameters.Clone();
                 itemParameters.VisualisationName = visualisationParameters.SelectedFileIndex.Count == 1 ? visualisationParameters.VisualisationName : AO_File_list[item].Name;
                 GlobalSingleton.CmdManager.Add($"Requesting Visualisation for {AO_File_list[item].FilePath + AO_File_list[item].Name}",
                     (o, cb) => { wCollectProcessVisualisation(AO_File_list[item], itemParameters, projectName, cb); });
             }
-        }
-        private static VisualisationParameters CopyVisualisationParameters(VisualisationParameters source)
-        {
-            return new VisualisationParameters
-            {
-                OrganisationID = source.OrganisationID,
-                ProjectID = source.ProjectID,
-                FileType = source.FileType,
-                DataProductType = source.DataProductType,
-                DataProductSubType = source.DataProductSubType,
-                VisualisationName = source.VisualisationName,
-                VectorColour = source.VectorColour,
-                SelectedFileIndex = source.SelectedFileIndex,
-                FileVerticalCRS = source.FileVerticalCRS,
-                FileHorizontalCRS = source.FileHorizontalCRS
-            };
         }
         static void wCollectProcessVisualisation(ObvoRix.Models.Domain.FileDomain file, VisualisationParameters parameters, string activeProjectName, Alvetro.Common.MGeometry.progressCallback cb)
         {

@@ -160,8 +160,15 @@ namespace NaviModel.BackgroundMap
             {
                 path = path + "," + this.extraSettings.AppendExtraInfoForCaching();
             }
-            // Only the file-name part is made legal. Characters from layer names such as ':' would
-            // otherwise break the path.
+            return LegalCachePath(path);
+        }
+
+        /// <summary>
+        /// Only the file-name part is made legal. Characters from layer names such as ':' would
+        /// otherwise break the path.
+        /// </summary>
+        private static string LegalCachePath(string path)
+        {
             string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(path);
             fileNameWithoutExtension = EUtil.GetLegalFileName(fileNameWithoutExtension);
             return (Path.GetDirectoryName(path) + @"\" + fileNameWithoutExtension);
@@ -225,9 +232,7 @@ namespace NaviModel.BackgroundMap
                     num++;
                 }
             }
-            string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(path);
-            fileNameWithoutExtension = EUtil.GetLegalFileName(fileNameWithoutExtension);
-            return (Path.GetDirectoryName(path) + @"\" + fileNameWithoutExtension);
+            return LegalCachePath(path);
         }
 
         /// <summary>

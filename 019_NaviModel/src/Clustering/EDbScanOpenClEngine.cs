@@ -78,11 +78,6 @@ namespace NaviModel.Clustering
                     if (_clEngine.SetupCalculation(activeDeviceNumber, "AddKernel"))
                         outputScan2 = _clEngine.AddKernel(outputScan2, originalOffsetList, wgSize * 2);
 
-                    if (outputScan2 != null)
-                    {
-                        if (outputScan2.Skip(1).Count(x => x < 1) == 0)
-                            loop = false;
-                    }
                     // A further pass recomputes the same values, so the loop ends after one add.
                     loop = false;
                 }

@@ -1248,9 +1248,10 @@ namespace NaviModel.Commands
             {
                 m_Survey.GetDTMZ(vDtmPoints, 0, null, xmd.ToString());
                 // Spots with no DTM value come back as int.MinValue and are dropped.
-                vFinal.AddRange(vDtmPoints.Where(k => k.z != int.MinValue));
+                var valid = vDtmPoints.Where(k => k.z != int.MinValue).ToList();
+                vFinal.AddRange(valid);
                 if (vSound != null)
-                    vSound.AddRange(vDtmPoints.Where(k => k.z != int.MinValue));
+                    vSound.AddRange(valid);
             }
 
             {

@@ -720,8 +720,7 @@ namespace NaviModel.CrossProfileAnalyzers
                                 GlobalSingleton.MF_Invoke(() => oldParent.RemoveChild(oPointsInList2[i]));
 
                                 var e_line = new EDigitizedLine(linePoints, dia) { m_type = EDigitizedLine.Types.Pipe };
-                                GlobalSingleton.MF_Invoke(() => oldParent.AddChild(e_line));
-                                GlobalSingleton.MF_Invoke(() => oldParent.Refresh());
+                                GlobalSingleton.MF_Invoke(() => { oldParent.AddChild(e_line); oldParent.Refresh(); });
 
                                 CreatedPipe.AlignToObservations(CreatedPipe.minKP, CreatedPipe.maxKP, true);
                                 CreatedPipe.applyDiameter(CalculationSetup.minPipeRadius_cm * 2);
@@ -739,8 +738,7 @@ namespace NaviModel.CrossProfileAnalyzers
 
                                 var ResultingLine = new EDigitizedLine(originalpoints, dia) { m_type = EDigitizedLine.Types.Pipe };
                                 ResultingLine.EModel.Name = oldName;
-                                GlobalSingleton.MF_Invoke(() => oldParent.AddChild(ResultingLine));
-                                GlobalSingleton.MF_Invoke(() => oldParent.Refresh());
+                                GlobalSingleton.MF_Invoke(() => { oldParent.AddChild(ResultingLine); oldParent.Refresh(); });
                             }
                         }
 

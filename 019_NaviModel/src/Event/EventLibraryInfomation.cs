@@ -583,57 +583,36 @@ namespace NaviModel.Event
 
             // An empty list still creates the property and event type key with no entries. This
             // keeps the event type listed in exports.
-            if (eventsWithCommentsForType.Any())
+            if (!commentsForEventType.TryGetValue(staticProperty, out var eti))
             {
-                if (!commentsForEventType.TryGetValue(staticProperty, out var eti))
+                eti = new EventTypeInformation
                 {
-                    eti = new EventTypeInformation
                     {
-                        {
-                            eventType,
-                            eventsWithCommentsForType.ToList()
-                        }
-                    };
-                    commentsForEventType.Add(staticProperty, eti);
-                }
-                else if (!eti.TryGetValue(eventType, out var val))
-                    {
-                        eti.Add(eventType, eventsWithCommentsForType.ToList());
+                        eventType,
+                        eventsWithCommentsForType.ToList()
                     }
-                    else
+                };
+                commentsForEventType.Add(staticProperty, eti);
+            }
+            else if (!eti.TryGetValue(eventType, out var val))
+                {
+                    eti.Add(eventType, eventsWithCommentsForType.ToList());
+                }
+                else
+                {
+                    // Merging into an existing list splits each entry again and adds only
+                    // items that are not already present. The order of existing items is kept.
+                    foreach (var s in eventsWithCommentsForType)
                     {
-                        // Merging into an existing list splits each entry again and adds only
-                        // items that are not already present. The order of existing items is kept.
-                        foreach (var s in eventsWithCommentsForType)
+                        foreach (var item in s.Split(separator).Select(o => o.Trim()).Distinct().ToList())
                         {
-                            foreach (var item in s.Split(separator).Select(o => o.Trim()).Distinct().ToList())
+                            if (!val.Contains(item))
                             {
-                                if (!val.Contains(item))
-                                {
-                                    val.Add(item);
-                                }
+                                val.Add(item);
                             }
                         }
                     }
-            }
-            else
-            {
-                if (!commentsForEventType.TryGetValue(staticProperty, out var eti))
-                {
-                    eti = new EventTypeInformation
-                    {
-                        {
-                            eventType,
-                            new List<string>()
-                        }
-                    };
-                    commentsForEventType.Add(staticProperty, eti);
                 }
-                else if (!eti.ContainsKey(eventType))
-                {
-                    eti.Add(eventType, new List<string>());
-                }
-            }
         }
 
         public void SerializeInformationLibrary(ESerializer ser, InformationLibrary informationLibrary)

@@ -97,12 +97,7 @@ namespace NaviModel.AIS.SyntheticBuoyInformation
                 success = false;
             }
 
-            if (creater != null)
-            {
-                creater.BuoyCreated -= Creater_BuoyCreated;
-                creater.BuoyCreateFailed -= Creater_BuoyCreateFailed;
-                BuoyManager.Transmitter.ResponseParsed -= creater.Transmitter_ResponseParsed;
-            }
+            UnsubscribeCreater();
 
             return success;
         }
@@ -153,6 +148,16 @@ namespace NaviModel.AIS.SyntheticBuoyInformation
             }
         }
 
+        private void UnsubscribeCreater()
+        {
+            if (creater != null)
+            {
+                creater.BuoyCreated -= Creater_BuoyCreated;
+                creater.BuoyCreateFailed -= Creater_BuoyCreateFailed;
+                BuoyManager.Transmitter.ResponseParsed -= creater.Transmitter_ResponseParsed;
+            }
+        }
+
         private void ReAddOldBuoy()
         {
             DateTime startTime = DateTime.Now;
@@ -166,12 +171,7 @@ namespace NaviModel.AIS.SyntheticBuoyInformation
                     return;
                 }
                 // The previous creater is unsubscribed before a new one is built.
-                if (creater != null)
-                {
-                    creater.BuoyCreated -= Creater_BuoyCreated;
-                    creater.BuoyCreateFailed -= Creater_BuoyCreateFailed;
-                    BuoyManager.Transmitter.ResponseParsed -= creater.Transmitter_ResponseParsed;
-                }
+                UnsubscribeCreater();
                 createState = CREATE_STATES.UNKNOWN;
                 AddToAIS(oldBuoy);
                 WaitForAddResponse();

@@ -100,12 +100,7 @@ namespace NaviModel.AIS.VirtualBuoyInformation
 
             // creater is null when the delete step failed on the first edit, because AddToAIS
             // never ran.
-            if (creater != null)
-            {
-                creater.BuoyCreated -= Creater_BuoyCreated;
-                creater.BuoyCreateFailed -= Creater_BuoyCreateFailed;
-                BuoyManager.Transmitter.ResponseParsed -= creater.Transmitter_ResponseParsed;
-            }
+            UnsubscribeCreater();
 
             return editedSuccessfully;
         }
@@ -161,6 +156,16 @@ namespace NaviModel.AIS.VirtualBuoyInformation
             }
         }
 
+        private void UnsubscribeCreater()
+        {
+            if (creater != null)
+            {
+                creater.BuoyCreated -= Creater_BuoyCreated;
+                creater.BuoyCreateFailed -= Creater_BuoyCreateFailed;
+                BuoyManager.Transmitter.ResponseParsed -= creater.Transmitter_ResponseParsed;
+            }
+        }
+
         private void ReAddOldBuoy()
         {
             DateTime time = DateTime.Now;
@@ -175,12 +180,7 @@ namespace NaviModel.AIS.VirtualBuoyInformation
                 }
                 // Each retry builds a new creater and subscribes the handlers again. The previous
                 // creater is unsubscribed first, and the last one is unsubscribed in HandleAIS.
-                if (creater != null)
-                {
-                    creater.BuoyCreated -= Creater_BuoyCreated;
-                    creater.BuoyCreateFailed -= Creater_BuoyCreateFailed;
-                    BuoyManager.Transmitter.ResponseParsed -= creater.Transmitter_ResponseParsed;
-                }
+                UnsubscribeCreater();
                 createState = CREATE_STATES.UNKNOWN;
                 AddToAIS(oldBuoy);
                 WaitForAddResponse();
