@@ -119,9 +119,12 @@ namespace NaviModel.MissionPlan.MissionTypes
         /// </summary>
         public override void StartMission()
         {
-            // The controller is opened first and every time, even when the connection check below
-            // then stops the start.
-            OnStartMissionController();
+            // The controller is opened only when no coordinator is set yet, so a configured
+            // vehicle coordinator is kept.
+            if (MissionsCoordinator == null)
+            {
+                OnStartMissionController();
+            }
             if (!ConnectionReady())
             {
                 return;
@@ -192,7 +195,7 @@ namespace NaviModel.MissionPlan.MissionTypes
                 // Completion is detected only when the current ID equals the last waypoint ID sent
                 // to the vehicle.
                 List<string> lastBehaviors = settings.GetWaypointIds();
-                if (currentActionId == lastBehaviors.LastOrDefault())
+                if (currentActionId != null && currentActionId == lastBehaviors.LastOrDefault())
                 {
                     RovMission.MissionBehavior currentMissionBehavior = GetMissionWaypoint(currentActionId);
                     currentMissionBehavior.SetCompleted();
