@@ -75,8 +75,7 @@ namespace NaviModel.MissionPlan.MissionTypes
                         obnNodes = databaseClient.GetNodesFromIds(nodeIds);
 
                         // Only nodes in the "DeployInProgress" state are passed on for matching.
-                        // The empty check below is made on the full reserved list, so the
-                        // extraction can still run with an empty filtered list.
+                        // The empty check below is made on this filtered list.
                         nodesDeployed = obnNodes.Where(o => o.Status == "DeployInProgress").ToList();
                     }
                     else
@@ -92,7 +91,7 @@ namespace NaviModel.MissionPlan.MissionTypes
 
             // Covers both "vehicle not found" and "timeout", since in each case the list stays
             // empty. The error text is appended to the message.
-            if (obnNodes.Count == 0)
+            if (nodesDeployed.Count == 0)
             {
                 EMessageBox.ShowError("No DeployInProgress or no RecoverInProgress.  " + error, "Request data");
                 return;
@@ -118,8 +117,14 @@ namespace NaviModel.MissionPlan.MissionTypes
                 }
             }).GetAwaiter().GetResult();
 
-            // The last behavior is marked completed only after the deploy call has been awaited. A
-            // timeout on that call still reaches this line.
+            if (error != "")
+            {
+                EMessageBox.ShowError("Deploying nodes failed.  " + error, "Request data");
+                return;
+            }
+
+            // The last behavior is marked completed only after the deploy call has been awaited
+            // without a timeout.
             getChildren<MissionBehavior>().LastOrDefault()?.SetCompleted();
         }
 
