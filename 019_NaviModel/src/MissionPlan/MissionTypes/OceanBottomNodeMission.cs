@@ -237,8 +237,8 @@ namespace NaviModel.MissionPlan.MissionTypes
             // separator. The regex's "." also accepts any single character in that position.
             var de = Convert.ToDouble(depth, CultureInfo.InvariantCulture);
 
-            // Built as (lat, lon, depth) and passed to WGS84LonLat2EN_m as it stands.
-            var lonlat = new EVector3D(lat, lon, de);
+            // Built as (lon, lat, depth) and passed to WGS84LonLat2EN_m as it stands.
+            var lonlat = new EVector3D(lon, lat, de);
             //Convert to EN :
             var geodetic = GlobalSingleton.DataModel.GetGeodesy();
             return geodetic.WGS84LonLat2EN_m(lonlat);
