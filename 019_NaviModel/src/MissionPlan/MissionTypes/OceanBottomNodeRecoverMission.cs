@@ -41,8 +41,8 @@ namespace NaviModel.MissionPlan.MissionTypes
         }
 
         /// <summary>
-        /// Same flow as the deploy OnRequestData, but unlike it this method does not return on an
-        /// empty list or a cancelled dialog. It also never marks a behavior completed.
+        /// Same flow as the deploy OnRequestData, but unlike it this method does not return on a
+        /// cancelled dialog. It also never marks a behavior completed.
         /// </summary>
         public override void OnRequestData()
         {
@@ -77,9 +77,10 @@ namespace NaviModel.MissionPlan.MissionTypes
 
             }).GetAwaiter().GetResult();
 
-            if (obn.Count == 0)
+            if (obn.Count == 0 || nodesDeployed.Count == 0)
 			{
                 EMessageBox.ShowError("No DeployInProgress or no RecoverInProgress.  " + error, "Request data");
+                return;
             }
 
 
@@ -99,6 +100,11 @@ namespace NaviModel.MissionPlan.MissionTypes
                 }
 
             }).GetAwaiter().GetResult();
+
+            if (!string.IsNullOrEmpty(error))
+            {
+                EMessageBox.ShowError("Recovery data was not stored.  " + error, "Request data");
+            }
         }
 
         /// <summary>
