@@ -24,6 +24,7 @@ namespace NaviModel.MissionPlan.MissionTypes
 	public class SaberTooth : Mission
 	{
 		private bool doSendOnTCP = true;
+		private int instrumentConfigSelectedIndex = 0;
 
 		public SaberTooth()
 		{
@@ -210,9 +211,10 @@ namespace NaviModel.MissionPlan.MissionTypes
 		public void ExposeGuiAddInstrumentConfiguration(ref Handler v)
 		{
 			//Choose instrument configuration file.
-			int selectedIndex = 0;
+			int selectedIndex = instrumentConfigSelectedIndex;
 
 			v.Radio("Instrument configuration file", ref selectedIndex, new List<string>() { "Sabertooth v1", "Sabertooth v2", "Custom" });
+			instrumentConfigSelectedIndex = selectedIndex;
 			if (selectedIndex == 0)
 			{
 				vesselConfiguration.InstrumentConfigurationFileName = "SaberToothV1.xml";
