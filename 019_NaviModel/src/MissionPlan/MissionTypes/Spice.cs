@@ -17,6 +17,7 @@ namespace NaviModel.MissionPlan.MissionTypes
     /// </summary>
     public class Spice : Mission
     {
+        private string instrumentConfigurationFileName = "SpiceConfigFile.xml";
 
         public static String s_GetTypeName()
         {
@@ -66,24 +67,24 @@ namespace NaviModel.MissionPlan.MissionTypes
         public override void OnNewMissionSettings(Handler v)
         {
             base.OnNewMissionSettings(v);
-            // Replaces the parent's vessel configuration. The instrument file is set to
-            // "SpiceConfigFile.xml" and no IP or port is set.
+            // Replaces the parent's vessel configuration. The instrument file is the one entered
+            // below, "SpiceConfigFile.xml" until changed, and no IP or port is set.
             getParent<MissionVehicle>().VesselConfiguration = new VesselConfiguration()
             {
                 MissionType = this.GetType(),
-                InstrumentConfigurationFileName = "SpiceConfigFile.xml"
+                InstrumentConfigurationFileName = instrumentConfigurationFileName
             };
 
-            // This field is labeled as the instrument file, but it reads and writes
-            // vesselConfiguration.IPAddress.
+            // This field is labeled as the instrument file, and it reads and writes
+            // vesselConfiguration.InstrumentConfigurationFileName.
             v.String("Instrument configuration file",
             getValue: () =>
             {
-                return vesselConfiguration.IPAddress;
+                return vesselConfiguration.InstrumentConfigurationFileName;
             },
                 setValue: (value) =>
                 {
-                    vesselConfiguration.IPAddress = value;
+                    vesselConfiguration.InstrumentConfigurationFileName = instrumentConfigurationFileName = value;
                 }
             );
 
