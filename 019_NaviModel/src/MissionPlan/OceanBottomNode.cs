@@ -451,7 +451,7 @@ namespace NaviModel.MissionPlan
         private OceanBottomNodeRov findCorrectObnRov(string vehicleID)
         {
             // Vehicle IDs in messages are compared to ObjectNo as decimal text. With no match the
-            // result is null, and the handlers then throw on its first use.
+            // result is null.
             return GlobalSingleton.DataModel.getSelectables<OceanBottomNodeRov>().FirstOrDefault(o => o.OceanBottomNodeVessel.ObjectNo.ToString() == vehicleID);
         }
 
@@ -460,6 +460,8 @@ namespace NaviModel.MissionPlan
             for (int i = 0; i < m.VehicleIDs.Count; i++)
             {
                 OceanBottomNodeRov obnRov = findCorrectObnRov(m.VehicleIDs[i]);
+                if (obnRov == null)
+                    continue;
                 // The state arrays are indexed in parallel with VehicleIDs, so all of them must be
                 // at least as long.
                 switch (m.EthernetStates[i])
@@ -499,6 +501,8 @@ namespace NaviModel.MissionPlan
         private void VehicleConnectionStatusEventHandler(VehicleConnectionStatusMessage m)
         {
             OceanBottomNodeRov obnRov = findCorrectObnRov(m.VehicleID);
+            if (obnRov == null)
+                return;
             switch (m.EthernetState)
             {
                 case "E":
@@ -535,6 +539,8 @@ namespace NaviModel.MissionPlan
         private void MissionListInformationEventHandler(MissionListInformationMessage m)
         {
             OceanBottomNodeRov obnRov = findCorrectObnRov(m.VehicleID);
+            if (obnRov == null)
+                return;
 
             // All lists are ordered by the mission ids.
             string[] ids = m.MissionIDs.ToArray();
@@ -605,6 +611,8 @@ namespace NaviModel.MissionPlan
         private void SurveyMissionStatusEventHandler(SurveyMissionStatusMessage m)
         {
             OceanBottomNodeRov obnRov = findCorrectObnRov(m.VehicleID);
+            if (obnRov == null)
+                return;
 
             switch (m.OperationMode)
             {
@@ -703,6 +711,8 @@ namespace NaviModel.MissionPlan
         private void GarageLocationEventHandler(GarageLocationMessage m)
         {
             OceanBottomNodeRov obnRov = findCorrectObnRov(m.VehicleID);
+            if (obnRov == null)
+                return;
 
             obnRov.GarageID = m.GarageID;
             obnRov.GarageLatitude = m.Latitude;
@@ -777,6 +787,8 @@ namespace NaviModel.MissionPlan
         private void MissionListChangedEventHandler(MissionListChangedMessage m)
         {
             OceanBottomNodeRov obnRov = findCorrectObnRov(m.VehicleID);
+            if (obnRov == null)
+                return;
 
             if (m.ChangeType == "A") // "A" Means added
             {
