@@ -208,7 +208,7 @@ namespace NaviModel.MissionPlan
             deployType = nodeEvent.getChildren<EventType>().FirstOrDefault(o => o.EModel.Name.StartsWith("Deploy"));
             if (deployType == null)
             {
-                deployType = new ObnEventTypeDeploy(mission);
+                deployType = new ObnEventTypeDeploy("Deploy");
 
                 nodeEvent.AddEventType(deployType, true);
 
@@ -220,7 +220,7 @@ namespace NaviModel.MissionPlan
             recoverType = nodeEvent.getChildren<EventType>().FirstOrDefault(o => o.EModel.Name.StartsWith("Recover"));
             if (recoverType == null)
             {
-                recoverType = new ObnEventTypeRecover(mission);
+                recoverType = new ObnEventTypeRecover("Recover");
 
                 nodeEvent.AddEventType(recoverType, true);
 
