@@ -76,7 +76,7 @@ namespace NaviModel.MissionPlan.SaberToothMissionPlan
                 // A custom choice starts from a folder path when the vehicle's file lacks an .xml
                 // extension, or when the field still holds a built-in name, so the file picker
                 // does not open on a built-in file.
-                if (!Path.GetExtension(saberToothMissionManager.VesselConfiguration.InstrumentConfigurationFileName).Equals(".xml", StringComparison.OrdinalIgnoreCase) ||
+                if (!string.Equals(Path.GetExtension(saberToothMissionManager.VesselConfiguration.InstrumentConfigurationFileName), ".xml", StringComparison.OrdinalIgnoreCase) ||
                     instrumentConfigurationFileName == "SaberToothV1.xml" ||
                     instrumentConfigurationFileName == "SaberToothV2.xml")
                 {
@@ -86,9 +86,8 @@ namespace NaviModel.MissionPlan.SaberToothMissionPlan
                 // The picker reads from the vehicle's configuration but writes only to the local
                 // field.
                 v.File(() => saberToothMissionManager.VesselConfiguration.InstrumentConfigurationFileName, value => instrumentConfigurationFileName = value, "Choose file", fileName);
-                // Only the bare file name is kept, taken from the vehicle configuration rather
-                // than from the value just picked.
-                instrumentConfigurationFileName = Path.GetFileName(saberToothMissionManager.VesselConfiguration.InstrumentConfigurationFileName);
+                // Only the bare file name is kept, taken from the value just picked.
+                instrumentConfigurationFileName = Path.GetFileName(instrumentConfigurationFileName);
             }
         }
     }
