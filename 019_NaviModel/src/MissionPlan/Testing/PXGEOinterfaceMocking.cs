@@ -503,9 +503,14 @@ namespace NaviModel.MissionPlan.Testing
                     {
                         synefenTesting.sendAcknowledgementOfReception();
                         // Acknowledges first, then reads mission names from every XML file in the
-                        // folder of the given path. The file's own existence is checked only
-                        // afterwards.
+                        // folder of the given path. The file's own existence is checked before
+                        // that.
                         LoadMissionMessage missionImported = new LoadMissionMessage(messageFields[2], messageFields[3], messageFields[4], Int32.Parse(messageFields[5]));
+                        if (!System.IO.File.Exists(missionImported.Path))
+                        {
+                            synefenTesting.sendMissionLoadFailed("F", "Failed to find file at path", commandIdThatInitiatedTheChange);
+                            break;
+                        }
                         // Keeps the old list object. The new list replaces it without changing it,
                         // so the duplicate check below can still compare against it.
                         var oldMissionNames = synefenTesting.missionNames;
@@ -521,14 +526,9 @@ namespace NaviModel.MissionPlan.Testing
 
                         synefenTesting.CommandIDsThatInitiatedTheChange = missionImported.CommandID;
 
-                        if (!System.IO.File.Exists(missionImported.Path))
-                        {
-                            synefenTesting.sendMissionLoadFailed("F", "Failed to find file at path", commandIdThatInitiatedTheChange);
-                            break;
-                        }
-                        // Any name already present counts as a duplicate. The new list has already
-                        // been stored by this point.
-                        if (oldMissionNames.Intersect(newMissionNames).Any())
+                        // A load that adds no name not already present counts as a duplicate. The
+                        // new list has already been stored by this point.
+                        if (!newMissionNames.Except(oldMissionNames).Any())
                         {
                             synefenTesting.sendMissionLoadFailed("E", "Mission already exists", commandIdThatInitiatedTheChange);
                             break;
