@@ -43,6 +43,8 @@ namespace NaviModel.MissionPlan
                 if (value == null)
                 {
                     _managerGroup = new ObservableCollection<TreeViewGroupBaseViewModel>();
+                    OnPropertyChanged(nameof(ManagerGroup));
+                    return;
                 }
                 TreeViewGroupBaseViewModel managerGroupViewModel;
                 // MissionPlan managers get the ROV-specific group view model; all others get the
@@ -200,11 +202,11 @@ namespace NaviModel.MissionPlan
                 }
                 if (intersectionHandlerEnabled)
                 {
-                    exclusionRouteManager.Enable();
+                    exclusionRouteManager?.Enable();
                 }
                 else
                 {
-                    exclusionRouteManager.Disable();
+                    exclusionRouteManager?.Disable();
                 }
             }
 	        
