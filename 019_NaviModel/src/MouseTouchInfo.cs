@@ -151,7 +151,7 @@ namespace NaviModel
 
                 // The WGS84 values equal the local ones unless a datum shift is defined, and
                 // NADCON uses the forward direction.
-                if (geodesy.DatumShiftDefined)
+                if (lonLat_deg != null && geodesy.DatumShiftDefined)
                 {
                     if (geodesy.IsNADCONTransformation)
                     {
@@ -163,8 +163,8 @@ namespace NaviModel
                     }
                 }
 
-                GlobalSingleton.LiveDataHandler.AddDataWithLatFormat(project, wgs84LonLat_deg.y, "Latitude (WGS84)", "Cursor");
-                GlobalSingleton.LiveDataHandler.AddDataWithLonFormat(project, wgs84LonLat_deg.x, "Longitude (WGS84)", "Cursor");
+                GlobalSingleton.LiveDataHandler.AddDataWithLatFormat(project, wgs84LonLat_deg?.y ?? double.NaN, "Latitude (WGS84)", "Cursor");
+                GlobalSingleton.LiveDataHandler.AddDataWithLonFormat(project, wgs84LonLat_deg?.x ?? double.NaN, "Longitude (WGS84)", "Cursor");
             }
         }
 
@@ -185,8 +185,8 @@ namespace NaviModel
 
         private double getColorValue_()
         {
-            // Throws if nothing was touched, because to is null after SetTouchNothing.
-            var i = to.m_TouchPosition as CaltaTec.EMouseIntersectionPoint3D;
+            // Returns NaN if nothing was touched, because to is null after SetTouchNothing.
+            var i = to?.m_TouchPosition as CaltaTec.EMouseIntersectionPoint3D;
 
             if (i == null)
                 return double.NaN;
