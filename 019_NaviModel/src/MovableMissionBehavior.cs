@@ -161,10 +161,13 @@ namespace NaviModel
 				Z = Waypoint?.Depth ?? _z;
 			}
 
+			double ox = _x, oy = _y, oz = _z;
 			// The fields are only editable when a Waypoint is linked.
 			v.JekDoubleXY(" Easting"	, ref _x, readOnly: Waypoint == null);
 			v.JekDoubleXY(" Northing"   , ref _y, readOnly: Waypoint == null);
 			v.DoubleWithZUnit(" Depth"  , ref _z, readOnly: Waypoint == null);
+			if (Waypoint != null && (ox != _x || oy != _y || oz != _z))
+				Position_m = new EVector3D { x = _x, y = _y, z = _z };
 		}
 
 		protected Hash GetHash()
@@ -253,7 +256,7 @@ namespace NaviModel
 
 		public override double GetTime()
 		{
-			double distance = Geometry.calculateLength(new List<EVector3D>() { LastMissionBehaviourPosition(), GetCenterPositionENZ_cm() }, false);
+			double distance = Geometry.calculateLength(new List<EVector3D>() { LastMissionBehaviourPosition(), GetCenterPositionENZ_cm() * 1e-2 }, false);
 			// Seconds from the straight distance to the previous step at the model speed.
 			return distance / EModel.speed_mps;
 		}
