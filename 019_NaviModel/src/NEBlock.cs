@@ -784,10 +784,10 @@ namespace NaviModel {
 			}
 
 			public override void savePoints() {
-				// The display offset C_O is removed before writing back. The loop indexes origVals
-				// by position in pts directly, and does not go through curIdx.
+				// The display offset C_O is removed before writing back. The loop maps each
+				// position in pts to its index in origVals through curIdx.
 				for (int i = 0; i < this.pts.Count; i++) {
-					origVals[i].x = this.pts[i].x-C_O;
+					origVals[curIdx[i]].x = this.pts[i].x-C_O;
 				}
 				block.updateSensorData(origVals, type);
 			}
