@@ -392,9 +392,9 @@ namespace NaviModel
         /// </summary>
         private void wUpdateDB()
         {
-            // This local hides the field of the same name, so the error status set here only
-            // drives _forceConnectionToDsnRefresh.
-            bool updateDBError = false;
+            // The error status is kept in the field, so OnTimer can count failed runs once this
+            // thread has stopped.
+            updateDBError = false;
             bool prevConnectionStatus = _isConnectedToDsn;
             try
             {
@@ -415,12 +415,10 @@ namespace NaviModel
             }
             // A change in connection state also counts as a reason to refresh, so the status bulb
             // is redrawn when the server comes back or goes away.
-            updateDBError |= _isConnectedToDsn != prevConnectionStatus;
-            _forceConnectionToDsnRefresh = updateDBError;
+            _forceConnectionToDsnRefresh = updateDBError || _isConnectedToDsn != prevConnectionStatus;
 
-            // Clearing this lets OnTimer start the next load. OnTimer first copies the field into
-            // a local, so this clearing and OnTimer's own clearing do not conflict.
-            updateThread = null;
+            // The slot stays set until OnTimer sees this thread stopped, counts the result and
+            // clears it.
         }
         /// <summary>
         /// Runs on the UI timer and drives the background sync. Each tick does at most one step:
@@ -458,8 +456,7 @@ namespace NaviModel
                 }
 
 
-                // This clears the field. wUpdateDB only sets a local of the same name, so this
-                // field stays false unless other code sets it.
+                // This clears the field before each load. wUpdateDB sets it when the load fails.
                 updateDBError = false;
                 updateThread = new Thread(wUpdateDB);
                 try
