@@ -810,7 +810,7 @@ namespace NaviModel
 
 			public OverlayFunctionSettings(List<OverlayToolbarSection> overlayToolbarSection)
 			{
-				OverlayToolbarSections = overlayToolbarSection;
+				OverlayToolbarSections = new List<OverlayToolbarSection>(overlayToolbarSection);
 				checkItems = OverlayToolbarSections.Select(o => new CheckItem(o.Name, false, o)).ToList();
 			}
 
