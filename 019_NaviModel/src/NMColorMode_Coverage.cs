@@ -181,8 +181,9 @@ namespace NaviModel
         }
 
         /// <summary>
-        /// Two separate dirty checks: changes to line geometry, swath angle or depth mode rebuild
-        /// the volumes, while range, sonar and palette changes only recompute k and the colours.
+        /// Two separate dirty checks: changes to line geometry, swath angle, depth mode or fixed Z
+        /// rebuild the volumes, while range, sonar and palette changes only recompute k and the
+        /// colours.
         /// </summary>
         public override bool OnTimer(NMColorMode.TimerArguments args)
         {
@@ -214,6 +215,7 @@ namespace NaviModel
 
             linec.add(EModel.angle);
             linec.add(EModel.sonar_z_mode);
+            linec.add(EModel.sonarZ_m);
 
             if (linec.isDirty())
             {
