@@ -55,7 +55,7 @@ namespace NaviModel
             base.GetDynamicGrid(dgc);
             dgc.addDoubleWithZUnit("Step", EModel, "step", 1);
             dgc.addReference("Vessel", vessel, "");
-            dgc.addDoubleWithXYUnit("Keel z", EModel, "keel_offset", 1, "Vertical distance from vessel reference point to keel");
+            dgc.addDoubleWithZUnit("Keel z", EModel, "keel_offset", 1, -1, "Vertical distance from vessel reference point to keel");
             GetDynamicGrid_Colors(dgc);
         }
 
