@@ -104,6 +104,9 @@ namespace NaviModel
 				// The start is floored to a multiple of the step, and the end is rebuilt from
 				// steps. For example, 3..47 with 4 steps and a nice step of 20 becomes 0..80.
 				v1 = System.Math.Floor(v1 / nice) * nice;
+				// If the lowered start leaves the end short of the maximum, a larger step is chosen.
+				if (v1 + nice * steps < v2)
+					nice = Alvetro.Common.MGeometry.Geometry.FindNiceStep((v2 - v1) / steps, GlobalUnitScheme.GetXYUnitScale());
 				v2 = v1 + nice * steps;
 			}
 		}
