@@ -99,6 +99,7 @@ namespace NaviModel
 			{
 				
 				m_GeoTiffSerie = new GeoTiffSeries(EModel.MDirectoryPath, new List<string>());
+				ImageDrapingImageCount = -1;
 			}
 			// This rechecks the project's GeoTIFF items about every 100 ticks, and only when no
 			// directory path is set.
