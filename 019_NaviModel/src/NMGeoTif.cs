@@ -1202,7 +1202,7 @@ namespace NaviModel
             double width_m = Math.Tan((fov * 0.5) * Math.PI / 180) * altitude * 2;
             GlobalSingleton.LogMessage("Position = " + p);
             GlobalSingleton.LogMessage("Heading = " + rot);
-            double cellsize = width_m / h;
+            double cellsize = width_m / w;
             EVector2D v0 = new EVector2D(cellsize, 0.0);
             v0.rotateDEG(-rot);
             EVector2D v1 = v0.hat();
