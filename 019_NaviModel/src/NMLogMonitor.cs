@@ -213,14 +213,16 @@ namespace NaviModel
 
                 fileNameCollection = remoteIgnoreFiles(fileNameCollection);
 
-                // The first pass only records the files without reading their state, so existing
-                // files are not reported as new. The real result comes from the next check.
+                // The first pass only records the files and their current state, so existing
+                // files are not reported as new or changed. The real result comes from the next check.
                 if (fileinfomap == null) { 
                     fileinfomap = new SortedDictionary<string, info>(); // New file info map
 
                     // Read each log file in the folder.
                     foreach (var fn in fileNameCollection) {
-                        fileinfomap.Add(fn, new info(fn));
+                        var firstinfo = new info(fn);
+                        firstinfo.changed();
+                        fileinfomap.Add(fn, firstinfo);
                     }
                     return new Status("Initializing", null);
                 }
@@ -261,9 +263,9 @@ namespace NaviModel
     }
 
     string[] getignorefilesarray() {
-      // Empty entries, such as those from a trailing ';', become "", and Contains("") matches
-      // every name, so all files would be ignored.
-      return ignorefiles.Split(';').Select(q => q.Trim()).ToArray();
+      // Empty entries, such as those from a trailing ';', are dropped, since Contains("") matches
+      // every name and would ignore all files.
+      return ignorefiles.Split(';').Select(q => q.Trim()).Where(q => q.Length > 0).ToArray();
     }
 
     List<string> remoteIgnoreFiles(List<string> files) {
