@@ -161,7 +161,7 @@ namespace NaviModel {
                 nextLine++;
                 return tickResult.OK;
             }
-            if (txt.StartsWith("endfunction") || txt.StartsWith("return")) {
+            if (txt.ToLower().StartsWith("endfunction") || txt.ToLower().StartsWith("return")) {
                 // A return or endfunction reached outside any call fails without setting
                 // lastError, which stays "OK".
                 if (callStack.Count == 0) return tickResult.Failed;
