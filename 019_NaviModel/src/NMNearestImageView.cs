@@ -261,7 +261,7 @@ namespace NaviModel
         public override void OnRemoved(RemoveEvents mode)
         {
             if (mode == RemoveEvents.Deleted)
-                form.Close();
+                form?.Close();
             base.OnRemoved(mode);
         }
 
