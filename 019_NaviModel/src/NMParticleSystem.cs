@@ -198,11 +198,10 @@ namespace NaviModel
             if (edi != null)
             {
                 var xyz = edi.m_vPointList_cm;
-                if (xyz.Count >= 2)
+                if (xyz.Count >= 2 && ps.particles.Count > 0)
                 {
                     int first = 0;
-                    // Assumes the particle list is not empty; a count of zero would put both
-                    // anchors at index -1.
+                    // Only reached when the particle list is not empty.
                     int last = ps.particles.Count - 1;
                     ps.particles[first].p = xyz.First() * 0.01;
                     ps.particles[last].p = xyz.Last() * 0.01;
