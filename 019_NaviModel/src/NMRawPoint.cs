@@ -298,6 +298,10 @@ namespace NaviModel
 
 		public override bool OnDoubleClick(GLParameters glp, EventArgs e)
 		{
+			if (p == null)
+			{
+				return false;
+			}
 			glp.Camera.FlyTo(p.E_cm, p.N_cm, p.depth_cm, 50);
 			return true;
 		}
@@ -324,6 +328,10 @@ namespace NaviModel
 		{
 			// The color is keyed by source file and database file name hash, and the raw points
 			// are reset so the new color shows.
+			if (p == null || sur == null)
+			{
+				return;
+			}
 			DBNode.setColor(p.sourceID, sur.tree.db.FileName.GetHashCode(), EUtil.getRandomColor(Environment.TickCount));
 			sur.tree.ResetRawPoints(false);
 		}
