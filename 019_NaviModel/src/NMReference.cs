@@ -128,9 +128,9 @@ namespace NaviModel
             var wr = nmReference.wr;
 
             int index = -1;
-            // Only a live target is saved; a reference that holds just a GUID key with its weak
-            // target gone is written as empty.
-            Guid guid = (wr?.Target as ENMSelectable)?.GUID ?? Guid.Empty;
+            // A live target is saved directly; when the weak target is gone, saving resolves it
+            // again by its GUID key.
+            Guid guid = (wr?.Target as ENMSelectable)?.GUID ?? (ser.IsLoading() ? Guid.Empty : nmReference.guid);
 
             ser.SerializeGuid(ref guid, name, Guid.Empty);
             // When loading, resolution is handed to the ref manager, which fills the weak
