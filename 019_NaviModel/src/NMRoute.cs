@@ -523,7 +523,7 @@ namespace NaviModel
 			ser.SerializeOptions("FreespanCalculator", ref fsc, this.fscalculators, alternative_fs_load);
 
 			ser.SerializeDouble(ref cp.cableWeightDry, "CableWeightDry_kgpm", 80);
-			ser.SerializeDouble(ref cp.cableWeightWet, "CableWeightDry_kgpm", 48);
+			ser.SerializeDouble(ref cp.cableWeightWet, "CableWeightWet_kgpm", 48);
 			ser.SerializeDouble(ref cp.tension_kg, "Tension_kg", 750);
 
 			ser.SerializeSerializable(this.surfaceBridge, "Surface");
@@ -1361,7 +1361,7 @@ namespace NaviModel
 			// A build whose revision is out of date is dropped, so a slow older build cannot
 			// overwrite a route from a newer one. A null result also leaves the previous route
 			// shown.
-			if (this.lineRevision != lineRevision) return;
+			if (this.lineRevision != myRevision) return;
 			if (glp == null) return;
 
 			this._route = glp;
