@@ -377,7 +377,7 @@ namespace NaviModel
             if (filterReverseMapping == null)
                 return 0;
             var xx = filterMapping[x];
-            if (xx >= PointSourceValues.GetLength(0) || y >= PointSourceValues.GetLength(1))
+            if (xx < 0 || xx >= PointSourceValues.GetLength(0) || y >= PointSourceValues.GetLength(1))
                 return 0;
             return PointSourceValues[xx, y];
         }
@@ -492,8 +492,8 @@ namespace NaviModel
 			// value.
 			ser.SerializeInt(ref TopOrBottomOrBoth, "TopOrBottom");
 			ser.SerializeInt(ref insideOrOutside, "insideOrOutside");
-			ser.SerializeInt(ref TraceWidthMax, "TraceWidthMax", 8);
-			ser.SerializeInt(ref TraceWidthMin, "TraceWidthMin", 20);
+			ser.SerializeInt(ref TraceWidthMax, "TraceWidthMax", 20);
+			ser.SerializeInt(ref TraceWidthMin, "TraceWidthMin", 8);
 			ser.SerializeInt(ref MaxNumberOfElements, "MaxNumberOfElements", 50);
 			ser.SerializeInt(ref MinNumberOfElements, "MinNumberOfElements", 5);
 			ser.SerializeDouble(ref maximumNeighbourAboveDistance, "maximumNeighbourAboveDistance", 10.0);
@@ -558,13 +558,14 @@ namespace NaviModel
 					{
 						// The threshold is applied to the magnitude, with the sign deciding the
 						// side. With a threshold of 0.7, a peak of 0.5 or -0.5 is rejected and 0.9
-						// or -0.9 is kept. A peak of exactly 0 is kept, because 0 < -0.7 is false.
+						// or -0.9 is kept. A peak of exactly 0 is kept, because only negative peaks
+						// are tested on the negative side.
 						if (pp.MaxIntensity > 0)
 						{
 							if (pp.MaxIntensity < intensityThreshold)
 								continue;
 						}
-						else if (pp.MaxIntensity < -intensityThreshold)
+						else if (pp.MaxIntensity < 0 && pp.MaxIntensity > -intensityThreshold)
 						{
 							continue;
 						}
