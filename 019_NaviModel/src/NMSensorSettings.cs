@@ -79,14 +79,15 @@ namespace NaviModel
 		{
 			foreach(var item in ss.parameters)
 			{
-				// Non-integer parameters arrive as null, which requestIntegerParameter does not
-				// check.
+				// Non-integer parameters arrive as null, which requestIntegerParameter
+				// skips.
 				requestIntegerParameter(item as SensorSettings.IntParam, rc);
 			}
 		}
 
 		private void requestIntegerParameter(SensorSettings.IntParam p, RovControl rc)
 		{
+			if(p == null) return;
 			List<byte> param = new List<byte>();
 			param.AddRange(BitConverter.GetBytes((short)ss.sensor.type));
 			param.AddRange(BitConverter.GetBytes((short)ss.sensor.seq));
