@@ -1173,7 +1173,7 @@ namespace NaviModel
                         // segment p in the current part.
                         int ik0 = k + p;        //ik0 is the starting index in partsItem.vm[k0]
                         int ik1 = ik0 + 1;
-                        EVector3D v = poly.m_vPoints[ik0] + (poly.m_vPoints[ik1] - poly.m_vPoints[ik0]) * a;
+                        EVector3D v = poly.m_vPoints[p] + (poly.m_vPoints[p + 1] - poly.m_vPoints[p]) * a;
                         double distanceToVertex = v.squaredHorizontalDistance(hit_pos); // Just a rough 2d measure
 
                         if (distanceToVertex < best)
