@@ -242,7 +242,7 @@ namespace NaviModel
             int x1 = (i) * w/(ww.Length + 1);
             int x2 = (i + 1) * w/(ww.Length + 1);
 
-            int v = 255 * s / t;
+            int v = t > 0 ? System.Math.Max(0, System.Math.Min(255, 255 * s / t)) : 0;
             g.FillRectangle(new SolidBrush(Color.FromArgb(v, v, v)), x1, yy, x2 - x1, 20);
 
             // Red dots plot the stepped gray level. Blue dots plot Geometry.screen_to_frac at the
