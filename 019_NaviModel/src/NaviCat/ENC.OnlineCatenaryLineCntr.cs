@@ -200,6 +200,10 @@ namespace NaviModel.NaviCat
 
 		private void OnAddProfile(object sender, System.EventArgs e)
 		{
+			if (m_Children.Count == 0)
+			{
+				return;
+			}
 			GetDataModel().addWaypointProfile((m_Children[0] as E3DLink), (m_Children[m_Children.Count-1] as E3DLink), GetLabel());
 		}	
 	
