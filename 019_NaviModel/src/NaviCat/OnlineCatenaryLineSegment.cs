@@ -200,7 +200,10 @@ namespace NaviModel.NaviCat
                 case PolylineCollectionParameters.polylineTask.getPolylines:
                     // The vertices are handed over at scale 1.0, which means in metres. The
                     // bounding box works in centimetres instead.
-                    pcp.addLine(this, Geometry.scale(v, 1.0d), GetLabel());
+                    lock (v)
+                    {
+                        pcp.addLine(this, Geometry.scale(v, 1.0d), GetLabel());
+                    }
                     return true;//we have it
                 default: return false;
             }
