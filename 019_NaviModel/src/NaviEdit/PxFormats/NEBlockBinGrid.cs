@@ -258,8 +258,8 @@ namespace NaviModel.NaviEdit.PxFormats
         {
             // The export uses the model's CRS, and an EPSG code is required because the shapefile
             // layer is created with it.
-            AlvetroReferenceSystem crs = GlobalSingleton.DataModel.GetGeodesy().GetAlvetroReferenceSystem();
-            if (crs.RefSystemEpsg == null)
+            AlvetroReferenceSystem crs = GlobalSingleton.DataModel.GetGeodesy()?.GetAlvetroReferenceSystem();
+            if (crs?.RefSystemEpsg == null)
             {
                 EMessageBox.ShowError($"Unable to export P6 perimetres as an ESRI Shape file. No valid EPSG number has been specified.\nPlease verify Geodesy Settings and retry export.", "Export error");
                 return;
