@@ -248,7 +248,7 @@ namespace NaviModel
             center = _center;
             maxBoxSize = _maxBoxSize;
             {
-                EBoundingBox box = new EBoundingBox();
+                EBoundingBox box = m_boundingBox;
                 EVector3D c = new EVector3D( size / 2, size / 2, size / 2 );
                 box.Add( center + c );
                 box.Add( center - c );
@@ -368,7 +368,7 @@ namespace NaviModel
                 double newCentreX = center.X + (point.E_cm >= center.X ? newSize : -newSize);
                 double newCentreY = center.Y + (point.N_cm >= center.Y ? newSize : -newSize);
                 double newCentreZ = center.Z + (point.depth_cm >= center.Z ? newSize : -newSize);
-                children[chIndex] = new OcNodeSimple(size / 2, maxBoxSize, new EVector3D( newCentreX, newCentreY, newCentreZ ));
+                System.Threading.Interlocked.CompareExchange(ref children[chIndex], new OcNodeSimple(size / 2, maxBoxSize, new EVector3D( newCentreX, newCentreY, newCentreZ )), null);
 
             }
             children[chIndex].AddPointParallel(point);
@@ -397,23 +397,24 @@ namespace NaviModel
                 double newCentreX = center.X + (point.x >= center.X ? newSize : -newSize);
                 double newCentreY = center.Y + (point.y >= center.Y ? newSize : -newSize);
                 double newCentreZ = center.Z + (point.z >= center.Z ? newSize : -newSize);
-                children[chIndex] = new OcNodeSimple(size / 2, maxBoxSize, new EVector3D( newCentreX, newCentreY, newCentreZ ));
+                System.Threading.Interlocked.CompareExchange(ref children[chIndex], new OcNodeSimple(size / 2, maxBoxSize, new EVector3D( newCentreX, newCentreY, newCentreZ )), null);
             }
             children[chIndex].AddPointParallel(point);
         }
         /// <summary>
-        /// If the children array exists, the result is the sum over the children, and this node's
-        /// own dataPoints are not added. dataPoints is counted only once the array has been set to
-        /// null.
+        /// The result is the sum over the children, if the children array exists, plus this
+        /// node's own dataPoints.
         /// </summary>
         public int GetNumberOfPoints()
         {
-            return children?.Where(child => child != null)
+            return (children?.Where(child => child != null)
                    .Sum(child => child.GetNumberOfPoints())
                    ??
-                   dataPoints?.Count 
+                   0)
+                   +
+                   (dataPoints?.Count 
                    ?? 
-                   0;
+                   0);
         }
 
         public int GetTest( ref int cnt )
