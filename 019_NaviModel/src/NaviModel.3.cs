@@ -501,6 +501,12 @@ namespace NaviModel
             ser.LinkedDouble( liveItem, "LiveItem" );
             ser.SerializeDouble( ref min, "Min", -10 );
             ser.SerializeDouble( ref max, "Max", 10 );
+            ser.SerializeDouble( ref penw_minor, "PenWidthMinor", 2 );
+            ser.SerializeDouble( ref penw_major, "PenWidthMajor", 3 );
+            ser.SerializeDouble( ref barpos_frac, "BarPos", 0.4 );
+            ser.SerializeDouble( ref barh_frac, "BarHeight", 0.15 );
+            ser.SerializeDouble( ref tickmargin_frac, "TickStandoff", 0.05 );
+            ser.SerializeDouble( ref barmargin_frac, "BarMargin", 0.1 );
         }
 
         public override void paint(GraphicsWrapper g, double x, double y, DrawInfo di ) {
