@@ -154,6 +154,8 @@ namespace NaviModel
                }
                if (n <= 0)
                   break;
+               try
+               {
                string[] ss = Encoding.ASCII.GetString(buf, 0, n).Split(new char[] { '\r', '\n' });
                if (!ss[0].StartsWith("GET /") || !ss[0].EndsWith("HTTP/1.1"))
                {
@@ -172,6 +174,11 @@ namespace NaviModel
                if (ss[0] == "SETTING")
                {
                   getSetting(s, ss);
+               }
+               }
+               catch (Exception)
+               {
+                  break;
                }
             }
 
