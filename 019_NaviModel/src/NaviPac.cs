@@ -304,14 +304,14 @@ namespace NaviModel
         }
 
         /// <summary>
-        /// Inputs are full width, length and depth. Halving x and dividing y into thirds puts the
+        /// Inputs are full width, length and depth. Halving x and dividing y into sixths puts the
         /// sides at ±rx and the hull from -3ry to 2ry, with the bow tip at 3ry. The deck outline is
         /// at z 0, the bottom at -rz, and the ridge at +rz.
         /// </summary>
         private static void drawDefaultShipHull(double rx, double ry, double rz)
         {
             rx /= 2.0;
-            ry /= 3.0;
+            ry /= 6.0;
             rz /= 1.0;
 
             eGl.glColor((byte)80, (byte)100, (byte)220);
