@@ -65,8 +65,8 @@ namespace NaviModel.NaviPac.PositionFix.BusinessLogic.Calculator
 
             var stat = new PositionFixStatistics();
 
-            stat.TrueHeadingStdDev = _helper.SampleStdDev(pfLists.TrueHeadings);
-            stat.GridHeadingStdDev = _helper.SampleStdDev(pfLists.GridHeadings);
+            stat.TrueHeadingStdDev = _helper.SampleStdDev(UnwrapHeadings(pfLists.TrueHeadings));
+            stat.GridHeadingStdDev = _helper.SampleStdDev(UnwrapHeadings(pfLists.GridHeadings));
             // KP spread goes through GetKPValue, and the cross-track spreads are scaled by the XY
             // unit scale, so these figures are in display units, unlike the _m position fields.
             stat.KPStdDev = _helper.GetKPValue(_helper.SampleStdDev(pfLists.KPs));
@@ -121,6 +121,15 @@ namespace NaviModel.NaviPac.PositionFix.BusinessLogic.Calculator
             result.statistics = stat;
 
             return result;
+        }
+
+        /// <summary>
+        /// Maps headings (degrees) to within +/-180 of the first sample so the 0/360 wrap does not inflate the spread.
+        /// </summary>
+        private static List<double> UnwrapHeadings(List<double> headings)
+        {
+            var reference = headings.FirstOrDefault();
+            return headings.Select(h => reference + ((h - reference) % 360.0 + 540.0) % 360.0 - 180.0).ToList();
         }
 
         /// <summary>
