@@ -157,7 +157,7 @@ namespace NaviModel.NaviPac.PositionFix.View
 
         private void OnStopped(object sender, EventArgs e)
         {
-            var posFixData = PosFixModel.Data;
+            var posFixData = PosFixModel?.Data;
             if (posFixData == null) return;
             // Returning when already complete keeps SetName from running twice for a fix that is
             // already finished.
@@ -175,9 +175,10 @@ namespace NaviModel.NaviPac.PositionFix.View
                 return;
             }
 
-            // The waypoint is created through the view form, so the form must already have been
-            // opened through getForm.
-            _positionFixView.CreateWaypoint();
+            // The waypoint is created through the view form, which getForm creates if it has not
+            // been opened yet.
+            getForm();
+            _positionFixView?.CreateWaypoint();
         }
 
         protected override void getPropertyFlags(PropertyFlags pf)
