@@ -147,8 +147,8 @@ namespace NaviModel.NaviPac.RigMove
                 return double.NaN;
             EVector3D tugP1_cm = Tug?.GetCenterPositionENZ_cm();
             EVector3D tugP2_cm = Anchor?.GetFairleadPosition_cm();
-            // Bearing is taken from the tug towards the fairlead, in that argument order.
-            double fairleadToTugBearing = GridBearing(tugP1_cm, tugP2_cm);
+            // Bearing is taken from the fairlead towards the tug, in that argument order.
+            double fairleadToTugBearing = GridBearing(tugP2_cm, tugP1_cm);
             // A bearing of exactly 0 is treated as no reading and shown as NaN. A true bearing of
             // due north therefore shows as NaN too.
             if (fairleadToTugBearing != 0) return fairleadToTugBearing;
@@ -200,7 +200,7 @@ namespace NaviModel.NaviPac.RigMove
 
 
             GlobalSingleton.LiveDataHandler.AddData(this, Tug.Smg, "Smg", "Tugs", MeterPerSecond);
-            GlobalSingleton.LiveDataHandler.AddData(this, _knotScale * Tug.Smg, "Cmg", "Tugs", Degrees);
+            GlobalSingleton.LiveDataHandler.AddData(this, Tug.Cmg, "Cmg", "Tugs", Degrees);
 
             GlobalSingleton.LiveDataHandler.AddDoubleWithXYUnit(this, FairleadRange, "Fairlead To Tug", "Tugs");
             GlobalSingleton.LiveDataHandler.AddData(this, GridBearingFairleadToTug, "Fairlead To Tug Grid Bearing", "Tugs", Degrees);
