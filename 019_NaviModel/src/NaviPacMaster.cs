@@ -25,6 +25,7 @@ namespace NaviModel
             for (int i = 0; i < 10000; i++)
             {
                 threads[i] = new Thread(() => ListenLoopTestAsync(listener, contextCount));
+                threads[i].IsBackground = true;
                 threads[i].Start();
             }
 
@@ -32,8 +33,7 @@ namespace NaviModel
             // single moment.
             Thread.Sleep(TimeSpan.FromSeconds(1000));
 
-            // True only when the count is exactly 10000, one per started thread; any other count
-            // returns false.
+            // True only when exactly 10000 requests were handled; any other count returns false.
             if (10000 == contextCount.Value)
             {
                 listener.Close();
@@ -46,15 +46,22 @@ namespace NaviModel
 
         private static void ListenLoopTestAsync(HttpListener listener, AtomicInteger contextCount)
         {
-            // Each worker loops without an exit condition and keeps incrementing the counter.
+            // Each worker accepts requests and increments the counter until the listener is closed.
             while (true)
             {
                 try
                 {
+                    var context = listener.GetContext();
                     contextCount.Increment();
+                    context.Response.Close();
                 }
                 catch (HttpListenerException)
                 {
+                    return;
+                }
+                catch (ObjectDisposedException)
+                {
+                    return;
                 }
 
             }
