@@ -78,9 +78,9 @@ namespace NaviModel
                 XDocument xmlFileTwo = XDocument.Load(f2);
                 var ListFileOne = xmlFileOne.Descendants("STATICOBJECT").ToList();
                 var ListFileTwo = xmlFileTwo.Descendants("STATICOBJECT").ToList();
-                // Only the first file's STATICOBJECT count drives the loop, so extra objects in
-                // the second file are never reported.
-                for (int i = 0; i < ListFileOne.Count(); i++)
+                // The larger STATICOBJECT count drives the loop, so extra objects in either
+                // file are reported.
+                for (int i = 0; i < Math.Max(ListFileOne.Count, ListFileTwo.Count); i++)
                 {
                     XElement newOutsideElement = null;
                     if (ListFileOne != null && i >= 0 && ListFileOne.Count > i)
@@ -128,10 +128,10 @@ namespace NaviModel
                                 //dont check if it is color value
                                 //These need to be ignored as they are editable for minesite use
                             }
-                            // The inner element is matched by name, not position, and only the
-                            // first master element with that name counts. So repeated names in one
-                            // object all compare against the same master element.
-                            XElement masterInsideElement = masterOutsideElement != null ? masterOutsideElement.Descendants(ListNewInside[j].Name).FirstOrDefault() : null;//avoid Null pointer exception finding file
+                            // The inner element is matched by name and by its occurrence among
+                            // elements of that name, so repeated names pair up in order.
+                            int occurrence = ListNewInside.Take(j).Count(e => e.Name == newInsideElement.Name);
+                            XElement masterInsideElement = masterOutsideElement != null ? masterOutsideElement.Descendants(ListNewInside[j].Name).ElementAtOrDefault(occurrence) : null;//avoid Null pointer exception finding file
                             // This is always true, because newInsideElement was set above.
                             if (newInsideElement != null || masterInsideElement != null)
                             {
@@ -141,8 +141,7 @@ namespace NaviModel
                     }
                 }
 
-                // An empty result means no differences were found. An empty first file also ends
-                // here and reads as matching.
+                // An empty result means no differences were found.
                 if (string.IsNullOrEmpty(ErrorData))
                 {
                     ErrorData = "Files Match" +
@@ -271,21 +270,20 @@ namespace NaviModel
             }
 
             /// <summary>
-            /// A mirror is added only if Contains finds no match. Otherwise the entry found by a
+            /// A mirror is added only if no entry has a matching HostName. Otherwise the entry found by a
             /// case-insensitive HostName match gets its SeenAt and HasFile updated.
             /// </summary>
             public void Add(RemoteMirror remote)
             {
-                // List.Contains uses the object Equals override, which is reference-based, so a
-                // new instance with the same host name is appended, not merged.
-                if (!Remotes.Contains(remote))
+                // A new instance with the same host name, ignoring case, is merged, not appended.
+                var index = Remotes.FindIndex(r => r != null && remote != null && string.Equals(r.HostName, remote.HostName, StringComparison.OrdinalIgnoreCase));
+                if (index < 0)
                 {
                     Remotes.Add(remote);
                     return;
                 }
 
                 // update existing remote
-                var index = Remotes.FindIndex(r => r != null && remote != null && r.HostName.Equals(remote.HostName, StringComparison.OrdinalIgnoreCase));
                 if (remote.HostName != null && Remotes[index] != null)
                 {
                     Remotes[index].SeenAt = remote.SeenAt;
