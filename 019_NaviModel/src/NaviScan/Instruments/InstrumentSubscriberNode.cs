@@ -9,7 +9,7 @@ namespace NaviModel.NaviScan.Instruments
 {
     /// <summary>
     /// Instrument node bound to a subscriber. The parameterless constructor leaves _subscriber
-    /// null, and most members call it without checking.
+    /// null.
     /// </summary>
     public abstract class InstrumentSubscriberNode<T> : InstrumentNode, INaviScanDdsSubscriberNode
     {
@@ -48,13 +48,13 @@ namespace NaviModel.NaviScan.Instruments
 
         public void Disconnect()
         {
-            _subscriber.Stop();
+            if (_subscriber != null) _subscriber.Stop();
         }
 
         public override void GetTreeNodeInfo(TreeNodeInfo tni)
         {
             base.GetTreeNodeInfo(tni);
-            if (_subscriber.IsMatched())
+            if (_subscriber != null && _subscriber.IsMatched())
             {
                 tni.status_bulps.Add(StatusBulbs.Type.OK, "Subscribed");
             }
@@ -67,7 +67,7 @@ namespace NaviModel.NaviScan.Instruments
         public override void GetContextMenuItems(ToolStripItemCollection items)
         {
             base.GetContextMenuItems(items);
-            items.Add(_subscriber.IsRunning() ? "Stop" : "Start");
+            if (_subscriber != null) items.Add(_subscriber.IsRunning() ? "Stop" : "Start");
         }
 
         /// <summary>
@@ -78,6 +78,8 @@ namespace NaviModel.NaviScan.Instruments
         public override int OnContextMenuCommand(int nIndex)
         {
             nIndex = base.OnContextMenuCommand(nIndex);
+            if (_subscriber == null)
+                return nIndex;
             if (_subscriber.IsRunning())
             {
                 if (nIndex-- == 0)
@@ -109,7 +111,7 @@ namespace NaviModel.NaviScan.Instruments
         {
             Disconnect();
             base.Dispose();
-            _subscriber.Dispose();
+            if (_subscriber != null) _subscriber.Dispose();
         }
     }
 }
