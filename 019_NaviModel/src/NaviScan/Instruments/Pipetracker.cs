@@ -47,11 +47,11 @@ namespace NaviModel.NaviScan.Instruments
                 // factor 0.4.
                 colorInterpolationFactors = _qualities.Select(x => Math.Min(x / 15f, 1)).ToList();
             }
-            // Snapshot of the points; if the queues differ in length during drawing, the index
-            // into the factors can go past their end.
+            // Snapshot of the points; if the queues differ in length during drawing, points past
+            // the end of the factors keep the last colour set.
             foreach (var point in _points.ToList())
             {
-                if (colorInterpolationFactors != null)
+                if (colorInterpolationFactors != null && qualityIndex < colorInterpolationFactors.Count)
                 {
                     var interpolationFactor = colorInterpolationFactors[qualityIndex];
                     var color = Geometry.interpolate(_red, _green, interpolationFactor);
