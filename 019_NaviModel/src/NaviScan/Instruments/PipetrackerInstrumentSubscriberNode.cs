@@ -22,7 +22,7 @@ namespace NaviModel.NaviScan.Instruments
         protected FrequencyCalculator m_FreqCalc = new FrequencyCalculator();
 
         /// <summary>
-        /// Parameterless constructor leaves the subscriber null; only IsReceivingData handles that.
+        /// Parameterless constructor leaves the subscriber null.
         /// </summary>
         public PipetrackerInstrumentSubscriberNode()
         { }
@@ -50,13 +50,14 @@ namespace NaviModel.NaviScan.Instruments
 
         public void Disconnect()
         {
-            _subscriber.Stop();
+            if (_subscriber != null)
+                _subscriber.Stop();
         }
 
         public override void GetTreeNodeInfo(TreeNodeInfo tni)
         {
             base.GetTreeNodeInfo(tni);
-            if (_subscriber.IsMatched())
+            if (_subscriber != null && _subscriber.IsMatched())
                 tni.status_bulps.Add(StatusBulbs.Type.Green, "Subscribed");
             else
                 tni.status_bulps.Add(StatusBulbs.Type.Red, "Unsubscribed");
@@ -65,7 +66,8 @@ namespace NaviModel.NaviScan.Instruments
         public override void GetContextMenuItems(ToolStripItemCollection items)
         {
             base.GetContextMenuItems(items);
-            items.Add(_subscriber.IsRunning() ? "Stop" : "Start");
+            if (_subscriber != null)
+                items.Add(_subscriber.IsRunning() ? "Stop" : "Start");
         }
 
         /// <summary>
@@ -75,6 +77,8 @@ namespace NaviModel.NaviScan.Instruments
         public override int OnContextMenuCommand(int nIndex)
         {
             nIndex = base.OnContextMenuCommand(nIndex);
+            if (_subscriber == null)
+                return nIndex;
 
             if (_subscriber.IsRunning())
                 if (nIndex-- == 0)
@@ -100,7 +104,8 @@ namespace NaviModel.NaviScan.Instruments
         {
             Disconnect();
             base.Dispose();
-            _subscriber.Dispose();
+            if (_subscriber != null)
+                _subscriber.Dispose();
         }
     }
 }
