@@ -668,7 +668,7 @@ namespace NaviModel.NaviScan.Instruments
             ser.SerializeSerializable(this._palette, "Palette");
 
             ser.SerializeBool(ref this._onlineDTMOnlyLogging, "OnlyWhenLogging", true);
-            ser.SerializeBool(ref this.onlinePCOnlyWhenLogging, "OnlyWhenLogging", true);
+            ser.SerializeBool(ref this.onlinePCOnlyWhenLogging, "PCOnlyWhenLogging", this._onlineDTMOnlyLogging);
 
             ser.SerializeBool(ref _useOnlineCleaning, "UseOnlineCleaning", false);
             ser.SerializeString(ref _filters, "FiltersString", "<NONE>");
