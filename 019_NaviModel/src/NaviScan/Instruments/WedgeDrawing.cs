@@ -192,12 +192,15 @@ namespace NaviModel.NaviScan.Instruments
                     _colorTableShader.SetUniform("Brightness", (float)_brightness);
                     _colorTableShader.SetUniform("Contrast", (float)_contrast);
 
-                    // highLightCheck is only ever set to 1 here and is never reset to 0. After one
-                    // highlighted frame the shader keeps that value until the uniform changes.
+                    // highLightCheck is set to 1 for highlighted frames and back to 0 otherwise.
                     if (shouldShowHighlightedPoints)
                     {
                         _colorTableShader.SetUniform("texHighlightData", 2);
                         _colorTableShader.SetUniform("highLightCheck", 1);
+                    }
+                    else
+                    {
+                        _colorTableShader.SetUniform("highLightCheck", 0);
                     }
                     if (showLabelImage && labelImage != null)
                     {
@@ -732,7 +735,9 @@ namespace NaviModel.NaviScan.Instruments
                 double dlh = Math.Log((double)maxHeight);
                 for (int i = 0; i < intensityHistogram.Length; ++i)
                 {
-                    double unscaledHeight = 255.0 * Math.Log((double)intensityHistogram[i]) / dlh;
+                    double unscaledHeight = intensityHistogram[i] > 0 && dlh > 0
+                        ? 255.0 * Math.Log((double)intensityHistogram[i]) / dlh
+                        : 0.0;
                     glVertex(i, 0);
                     glVertex(i, unscaledHeight);
                 }
