@@ -170,7 +170,7 @@ namespace NaviModel.NaviScan.SideScan
 
             var channelStrings = host?.GetChannelNumbers().OrderBy(a => a).Select(x => Waterfall.Waterfall.ChannelCoder.DecodeAsString(x)).ToList();
 
-            if (channelStrings != null && !channelStrings.Contains(_channelAsString))
+            if (channelStrings != null && channelStrings.Count > 0 && !channelStrings.Contains(_channelAsString))
             {
                 ChannelAsString = channelStrings.First();
             }
@@ -494,6 +494,8 @@ namespace NaviModel.NaviScan.SideScan
             SetScreenShotGainNode();
 
             var tex = GetChannelTexture();
+            if (tex == null)
+                return;
             // Headers are reversed so that index 0 is the newest scan, which is the top row of the
             // image.
             var histUnordered = tex.HeaderQueue.Reverse().ToArray();
@@ -829,7 +831,7 @@ namespace NaviModel.NaviScan.SideScan
             if (this._waterFallShader == null)
                 return;
             
-            if (this._historyHeaders == null)
+            if (!_isLive && this._historyHeaders == null)
                 return;
             
             if (!_isLive && (HistoryScanTex == null || _historyHeaders.Length == 0))
@@ -1212,7 +1214,7 @@ namespace NaviModel.NaviScan.SideScan
             }
             var i = 0;
 
-            if (_historyHeaders.Any())
+            if (_historyHeaders != null && _historyHeaders.Any())
             {
                 var closetsHeader = _historyHeaders.MinBy(x => x.CRP_m.Distance(pos_m));
                 i = Array.IndexOf(_historyHeaders, closetsHeader);
