@@ -93,12 +93,12 @@ namespace NaviModel
         protected override void OnMouseWheel(MouseEventArgs e)
         {
             // One wheel notch is 120 in Delta, so each notch moves one image; with Ctrl held, the
-            // project's scroll speed is used instead, whatever the wheel direction.
+            // project's scroll speed is used instead, in the wheel direction.
             int move = e.Delta / 120;
             if (ctrlKeyDown)
             {
                 //speed up
-                move = GlobalSingleton.DataModel.projectSettings.generalSettings.m_iSpeedScroll;
+                move = Math.Sign(e.Delta) * GlobalSingleton.DataModel.projectSettings.generalSettings.m_iSpeedScroll;
             }
             LoadImageFromIndex(move);
             base.OnMouseWheel(e);
