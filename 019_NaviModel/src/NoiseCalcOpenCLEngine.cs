@@ -24,9 +24,8 @@ namespace NaviModel
         /// </summary>
         public Tuple<float[], int> setupNoiseCalculation(EC3D.OpenClDto dto, EC3D.CleaningMethod method, ref EVector3D cameraPosition, bool applyChange, bool CLI = false, progressCallback cb = null, double progress = 0, string progressMsg = "EC-3D calculation")
         {
-            // The mutex is only released at the end of a completed run; the early returns below
-            // leave it held and leave isCalculating set, so later calls on this instance report an
-            // ongoing calculation.
+            // The mutex is released and isCalculating cleared on every return below, so an early
+            // return does not leave later calls on this instance reporting an ongoing calculation.
             _mut.WaitOne();
             if (isCalculating)
             {
@@ -34,9 +33,12 @@ namespace NaviModel
                 {
                     EMessageBox.ShowWarning("OpenCL is already calculating. This could be caused by missing OpenCL.dll. There is more information under EC-3D in the manual.", "Wait for calculation to complete");
                 });
+                _mut.ReleaseMutex();
                 return null;
             }
             isCalculating = true;
+            try
+            {
             int selectedDevice = 0;
             string selectedPlatform = null;
             if (!CLI)
@@ -72,7 +74,7 @@ namespace NaviModel
                 if (!CLI) { GlobalSingleton.NaviModelOptions.GetGeneralSettings().m_selectedPlatform = selectedPlatform; }
             }
             int counter = 0;
-            if (calculationEngine == null) { return NoValidCalcEngine(); }
+            if (calculationEngine == null || calculationEngine.PlatformAndDeviceList == null) { return NoValidCalcEngine(); }
             // The counter only advances over platforms that have a device list, so selectedDevice
             // indexes the filtered list, not PlatformAndDeviceList. If nothing matches, the count
             // of filtered platforms before the end is used.
@@ -93,12 +95,16 @@ namespace NaviModel
             }
             float[] resultValues = null;
             int nodesCalculated = 0;
-            // Cleared only after a normal return; NoiseRemoveCalculation catches its own
-            // exceptions, so this line is reached for failed runs too.
+            // NoiseRemoveCalculation catches its own exceptions, so failed runs still return a
+            // result here.
             nodesCalculated = NoiseRemoveCalculation(method, dto, calculationEngine, applyChange, out resultValues, out cameraPosition, CLI, selectedDevice, cb, progress, progressMsg);
-            isCalculating = false;
-            _mut.ReleaseMutex();
             return new Tuple<float[], int>(resultValues, nodesCalculated);
+            }
+            finally
+            {
+                isCalculating = false;
+                _mut.ReleaseMutex();
+            }
         }
 
         private static Tuple<float[], int> NoValidCalcEngine()
@@ -225,7 +231,7 @@ namespace NaviModel
                 {
                     CameraPosition = new EVector3D(GlobalSingleton.glp.Camera.TargetENZ_cm);
                     EVector3D CPos = CameraPosition;
-                    foreach (EC3D.OpenClDtoInfo cell_node in dto.DataBag.OrderBy(x => ((x.Info.X - CPos.X) * (x.Info.X - CPos.X) + (x.Info.Y - CPos.Y) * (x.Info.Y - CPos.Y))))
+                    foreach (EC3D.OpenClDtoInfo cell_node in dto.DataBag.OrderBy(x => x.Info == null ? double.MaxValue : ((x.Info.X - CPos.X) * (x.Info.X - CPos.X) + (x.Info.Y - CPos.Y) * (x.Info.Y - CPos.Y))))
                     {
                         // howMuchToAdd goes from 1 to the cell count, so the fraction passed on
                         // grows with each cell processed.
@@ -380,6 +386,7 @@ namespace NaviModel
             //check for overlapping nodes also ref the activeBox pointlist
             foreach (EC3D.OpenClDtoInfo activeBox in dto.DataBag)
             {
+                if (activeBox.Info == null) { continue; }
                 List<EC3D.XyzPointInfo> checkedNodes = new List<EC3D.XyzPointInfo>();
                 bool nodeExists = false;
                 foreach (EC3D.XyzPointInfo pointInfo in pointInfoList)
