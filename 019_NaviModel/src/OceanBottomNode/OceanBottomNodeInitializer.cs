@@ -425,8 +425,7 @@ namespace NaviModel.OceanBottomNode
                 {
                     Cursor.Current = Cursors.Default;
                     EMessageBox.Show(errorMessageTmp, "Error connecting to AUV hardware", MessageIcon.error);
-                    // This return and the two below it leave Cancel disabled, because
-                    // enableButtons[0] was cleared above and is not set back on these paths.
+                    enableButtons[0] = true;
                     return;
                 }
 
@@ -436,6 +435,7 @@ namespace NaviModel.OceanBottomNode
                     {
                         Cursor.Current = Cursors.Default;
                         EMessageBox.Show(errorMessageTmp, "Error connecting to AUV hardware", MessageIcon.error);
+                        enableButtons[0] = true;
                         return;
                     }
                 }
@@ -443,6 +443,7 @@ namespace NaviModel.OceanBottomNode
                 {
                     Cursor.Current = Cursors.Default;
                     EMessageBox.Show(ex.Message, "Error connecting to AUV hardware", MessageIcon.error);
+                    enableButtons[0] = true;
                     return;
                 }
 
@@ -762,8 +763,8 @@ namespace NaviModel.OceanBottomNode
             }
 
             /// <summary>
-            /// Returns null only on a timeout, and that is what callers treat as failure. Other
-            /// exceptions are not caught here and propagate out of Wait.
+            /// Returns null when the listing fails, and that is what callers treat as failure. The
+            /// error message then says why.
             /// </summary>
             private List<ObnDataSetListItem> GetListOfObnDataSets(SynefenDatabaseClient obn, out string errorMessage)
             {
@@ -793,6 +794,11 @@ namespace NaviModel.OceanBottomNode
                     {
                         internalErrorMessage = "Timeout - Failed to get datasets from OBN dataset server";
                         Alvetro.Common.AlertCenter.AlertAbout.Error("OBN dataset server", internalErrorMessage);
+                        connectionFailed = true;
+                    }
+                    catch (Exception ex)
+                    {
+                        internalErrorMessage = ex.Message;
                         connectionFailed = true;
                     }
                 }).Wait();
