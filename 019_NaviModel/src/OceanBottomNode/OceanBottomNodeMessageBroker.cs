@@ -678,11 +678,13 @@ namespace NaviModel.OceanBottomNode
                               exchange: QueuesNames.NodeUpdatedBroadCastQueue,
                               routingKey: string.Empty);
             var consumer = new EventingBasicConsumer(channel);
-            // This is an async void event handler. Exceptions thrown after the first await do not
-            // reach the consumer, so only TimeoutException is caught around the refetch. A message
-            // that is not JSON throws before that point.
+            // This is an async void event handler. Exceptions thrown in it do not reach the
+            // consumer, so the whole body is guarded, and a TimeoutException from the refetch is
+            // reported with the affected ids.
             consumer.Received += async (model, ea) =>
             {
+                try
+                {
                 var body = ea.Body.ToArray();
                 var response = Encoding.UTF8.GetString(body);
                 var result = JsonConvert.DeserializeObject<ResponseMessageDto<BaseResponseResultDto>>(response);
@@ -713,6 +715,11 @@ namespace NaviModel.OceanBottomNode
                     // A broadcast that reports failure is shown together with the server address
                     // and the function type.
                     AlertAbout.Error("Pxgeo - Server error from " + hostAddress.ToString()+":"+port.ToString() + $" [{result.FunctionType}]", result.Result.Message);
+                }
+                }
+                catch (Exception ex)
+                {
+                    AlertAbout.Error("Broadcast error", ex.Message);
                 }
 
             };
