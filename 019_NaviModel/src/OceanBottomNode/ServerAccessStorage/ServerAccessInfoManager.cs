@@ -74,7 +74,7 @@ namespace NaviModel.OceanBottomNode.ServerAccessStorage
                 // succeeds.
                 var oldInfo = GetAccessInfoForServer(info.ServerAddress, info.Port, out errorMessage);
                 if (oldInfo != null)
-                    container.ServerAccessInfoList.Remove(oldInfo);
+                    container.ServerAccessInfoList.Remove(container.ServerAccessInfoList.First(x => x.ServerAddress.Equals(info.ServerAddress) && x.Port == info.Port));
                 // Stores a copy so later changes to the caller's object do not alter the stored
                 // list.
                 container.ServerAccessInfoList.Add(new ServerAccessInfo(info));
