@@ -714,7 +714,7 @@ namespace NaviModel.OceanBottomNode
                 GlobalSingleton.MF_Invoke(new GlobalSingleton.voidDel(() =>
                 {
                     vessels = GlobalSingleton.DataModel.MyNaviSuitConnectionNode?.getSelectables<Vessel>();
-                    if (!vessels.Any())
+                    if (vessels == null || !vessels.Any())
                     {
                         vessels = GlobalSingleton.DataModel.getSelectable<VehicleManager>()?.getSelectables<Vessel>();
                     }
@@ -723,7 +723,7 @@ namespace NaviModel.OceanBottomNode
             else
             {
                 vessels = GlobalSingleton.DataModel.MyNaviSuitConnectionNode?.getSelectables<Vessel>();
-                if (!vessels.Any())
+                if (vessels == null || !vessels.Any())
                 {
                     vessels = GlobalSingleton.DataModel.getSelectable<VehicleManager>()?.getSelectables<Vessel>();
                 }
