@@ -52,6 +52,9 @@ public static class OnlineFiltersIO
 
         // The entry is removed even if the save reports failure, but not if the call throws.
         Alvetro.Common.Utils.Temp.remove("refmanager");
+
+        if (!ok)
+            Alvetro.Utils.EMessageBox.ShowError("Could not save filters to " + path, "Save filters");
     }
 
     //Loading
