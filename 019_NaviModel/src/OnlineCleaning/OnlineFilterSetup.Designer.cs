@@ -85,7 +85,7 @@ namespace NaviModel.OnlineCleaning
             this.tableLayoutScan.ColumnCount = 1;
             this.tableLayoutScan.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
             this.tableLayoutScan.Controls.Add(this.labelScan, 0, 0);
-            this.tableLayoutScan.Controls.Add(this.listEditorScan, 1, 0);
+            this.tableLayoutScan.Controls.Add(this.listEditorScan, 0, 1);
             this.tableLayoutScan.Dock = System.Windows.Forms.DockStyle.Fill;
             this.tableLayoutScan.Location = new System.Drawing.Point(3, 3);
             this.tableLayoutScan.Name = "tableLayoutScan";
