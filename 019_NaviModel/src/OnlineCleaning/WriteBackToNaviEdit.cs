@@ -42,6 +42,7 @@ public class WriteBackToNaviEdit
     private AttributesInfo header = new AttributesInfo();
     private uint _scanCounterFile;
     private bool _isFinalising = false;
+    private bool _timerStopped = false;
 
     /// <summary>
     /// The file is created before the timer starts, so the first tick always has a target.
@@ -69,6 +70,7 @@ public class WriteBackToNaviEdit
                     if (++_noDataCycles >= (_minTimeOut_ms / _loggingInterval_ms))
                     {
                         GlobalTimer.removeTimerTarget(this);
+                        _timerStopped = true;
                         return;
                     }
                 }
@@ -81,8 +83,14 @@ public class WriteBackToNaviEdit
             // The mutex keeps ticks run as overlapping tasks from writing or rotating the file at
             // the same time.
             _mutex.WaitOne();
-            HandleWriteEvent();
-            _mutex.ReleaseMutex();
+            try
+            {
+                HandleWriteEvent();
+            }
+            finally
+            {
+                _mutex.ReleaseMutex();
+            }
         });
     }
 
@@ -124,6 +132,7 @@ public class WriteBackToNaviEdit
     private void ResetInternalVariables()
     {
         _firstPingInitialized = false;
+        _firstPingTimeval = new TIMEVAL();
         _scanCounterFile = 0;
     }
 
@@ -195,7 +204,7 @@ public class WriteBackToNaviEdit
                     // missing beams are reported as deleted.
                     foreach (var newBeamIdx in scanToFilter.BeamIdxs)
                     {
-                        for (; lastBeamIdx < newBeamIdx - 1; lastBeamIdx++)
+                        for (; lastBeamIdx < newBeamIdx; lastBeamIdx++)
                         {
                             beamIdxs.Insert(lastBeamIdx, lastBeamIdx);
                             try
@@ -219,7 +228,7 @@ public class WriteBackToNaviEdit
                             scanToFilter.NbrOfBeams++;
                         }
 
-                        lastBeamIdx = newBeamIdx;
+                        lastBeamIdx = (ushort)(newBeamIdx + 1);
                     }
 
                     var (beamStatus, metastring) = EncodeBeams(dbrs, beamIdxs, scanToFilter.NbrOfBeams);
@@ -267,6 +276,12 @@ public class WriteBackToNaviEdit
         lock (_onlineScans)
         {
             _onlineScans.Add(scanToFilter);
+            if (_timerStopped && !_isFinalising)
+            {
+                _timerStopped = false;
+                _noDataCycles = 0;
+                GlobalTimer.addTimerTarget(Timer_Elapsed, _loggingInterval_ms);
+            }
         }
     }
 
