@@ -461,7 +461,7 @@ namespace NaviModel.OnlineConnection
                         break;
                     }
 
-                    NetworkStream dataStream = _centerDepthClient.Connected ? _centerDepthClient.GetStream() : null;
+                    NetworkStream dataStream = _centerDepthClient.Client != null && _centerDepthClient.Connected ? _centerDepthClient.GetStream() : null;
 
                     if (IsTcpConnected(_centerDepthClient) == false || forceReconnect)
                     {
@@ -522,8 +522,8 @@ namespace NaviModel.OnlineConnection
                     if (_isBeingRemoved == false)
                     {
                         AlertAbout.Warning("87945672", "Connection lost");
-                        if (_dataExchangeClient != null)
-                            _dataExchangeClient.Client = null;
+                        if (_centerDepthClient != null)
+                            _centerDepthClient.Client = null;
                     }
                 }
                 catch (Exception e)
@@ -531,8 +531,8 @@ namespace NaviModel.OnlineConnection
                     AlertAbout.Warning("87943561", e.Message);
 
                     Console.WriteLine(e);
-                    if (_dataExchangeClient != null)
-                        _dataExchangeClient.Client = null;
+                    if (_centerDepthClient != null)
+                        _centerDepthClient.Client = null;
 
                 }
             }
@@ -1268,7 +1268,7 @@ namespace NaviModel.OnlineConnection
                 remaining += num;
                 if (num == 0)
                 {
-                    if (IsTcpConnected(_dataExchangeClient) == false)
+                    if (IsTcpConnected(_centerDepthClient) == false)
                     {
                         throw new SocketException();
                     }
@@ -2264,11 +2264,11 @@ namespace NaviModel.OnlineConnection
 
                 for (int i = 0; i < Convert.ToInt32(n); i++)
                 {
-                    npo = plinecontainer.GetNaviPacObject(id + i);
+                    npo = getNaviPacObject(id + i);
                     if (npo == null)
                     {
                         npo = new NaviPacObject(id + i);
-                        plinecontainer.AddNaviPacObject(npo);
+                        plinecontainer?.AddNaviPacObject(npo);
                         wAddChild(npo);
                         wRefresh(this);
                     }
@@ -3055,7 +3055,10 @@ namespace NaviModel.OnlineConnection
                 {
                     if (instrumentNode is Position || instrumentNode is Motion || instrumentNode is Gyro)
                     {
-                        InstrumentsOffline = DateTime.Now;
+                        if (InstrumentsOffline == DateTime.MinValue)
+                        {
+                            InstrumentsOffline = DateTime.Now;
+                        }
                         continue;
                     }
                 }
@@ -3070,7 +3073,7 @@ namespace NaviModel.OnlineConnection
 
             if (InstrumentsOffline != DateTime.MinValue)
             {
-                if ((InstrumentsOffline - DateTime.Now).TotalSeconds > AutoEmergencyStopTimeout)
+                if ((DateTime.Now - InstrumentsOffline).TotalSeconds > AutoEmergencyStopTimeout)
                 {
                     _globalSingletonWrapper.LogMessage("Instruments offline for more than " + AutoEmergencyStopTimeout +
                                                        " seconds. Sending emergency stop to autopilot");
