@@ -29,7 +29,8 @@ namespace NaviModel.OnlineConnection
 
         public void waitfor(int y)
         {
-            double dt = Math.Round(x(y)) - Environment.TickCount;
+            double now = x0 + unchecked(Environment.TickCount - (int)x0);
+            double dt = Math.Round(x(y)) - now;
             // If a record is more than 1 s overdue (first record, file wrap, speed change,
             // backwards timestamp), the anchor is reset to this record instead of rushing to catch
             // up.
