@@ -279,7 +279,7 @@ namespace NaviModel
         }
 
         /// <summary>
-        /// Unlike setVertex, this writes without locking v.
+        /// Like setVertex, this writes under the lock on v.
         /// </summary>
         internal void setVertexLabel(int idx, string sLabel)
         {
@@ -289,10 +289,13 @@ namespace NaviModel
             if (idx < 0)
                 return;
 
-            if (idx >= vLabelList.Count)
-                return;
+            lock (v)
+            {
+                if (idx >= vLabelList.Count)
+                    return;
 
-            vLabelList[idx] = sLabel;
+                vLabelList[idx] = sLabel;
+            }
             dirty = true;
         }
 
@@ -422,11 +425,13 @@ namespace NaviModel
                 int i = 0;
                 // Index i walks vLabelList in step with polyline.m_vPoints, so both are read
                 // position by position.
+                lock (v)
+                {
                 foreach (String s in vLabelList)
                 {
                     // Null or empty labels are skipped but still advance i, so the next label
                     // stays paired with its own vertex.
-                    if (s != null && s.CompareTo(String.Empty) != 0)
+                    if (s != null && s.CompareTo(String.Empty) != 0 && i < polyline.m_vPoints.Count && polyline.m_vPoints[i] != null)
                     {
                         // The vertex is scaled to centimetres, the same as in CalcBoundingBox.
                         EVector3D vPositionENZ = polyline.m_vPoints[i] * 100.0;
@@ -441,6 +446,7 @@ namespace NaviModel
 
                     i++;
                 }
+                }
 
                 eGl.PopMatrix();
             }
@@ -453,7 +459,7 @@ namespace NaviModel
 
             if (dirty)
             {
-                polyline.m_dLineDiameter_cm = this.diameter_m * 0.01;
+                polyline.m_dLineDiameter_cm = this.diameter_m * 100.0;
                 polyline.m_dPointSize_m = 0.0;
                 polyline.SetColor(color);
                 // SetPoints reads v under the lock so that a concurrent resize cannot be seen half
