@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Alvetro.Utils;
 
@@ -226,7 +227,7 @@ namespace NaviModel
                 List<EVector3D> v3dList = new List<EVector3D>();
 
                 // Iterate over the child objects 
-                foreach (OnlinePLine entry in this.m_Children)
+                foreach (OnlinePLine entry in this.m_Children.OfType<OnlinePLine>())
                 {
                     // Append polylines to v3dList vector list
                     entry.AppendPolyLineToList(ref v3dList);
@@ -326,7 +327,7 @@ namespace NaviModel
 
                 // Assigning displaysegmenttype flag to the child objects internally
                 // object are using the settings in the parent objects 
-                foreach (OnlinePLine entry in this.m_Children)
+                foreach (OnlinePLine entry in this.m_Children.OfType<OnlinePLine>())
                 {
                     entry.SetDisplaySegmentType(m_bDisplaySegmentType);
                 }
@@ -348,7 +349,7 @@ namespace NaviModel
 
                 // Assigning segmenttype position flag to the child objects internally
                 // object are using the settings in the parent objects 
-                foreach (OnlinePLine entry in this.m_Children)
+                foreach (OnlinePLine entry in this.m_Children.OfType<OnlinePLine>())
                 {
                     entry.SetDisplaySegmentLableVerticalPosition(m_DisplaySegmentLableVerticalPosition);
                 }
@@ -370,7 +371,7 @@ namespace NaviModel
 
                 // Assigning itemlables flag to the child objects internally
                 // object are using the settings in the parent objects 
-                foreach (OnlinePLine entry in this.m_Children)
+                foreach (OnlinePLine entry in this.m_Children.OfType<OnlinePLine>())
                 {
                     entry.SetDisplayItemLables(m_bDisplayItemLables);
                 }
