@@ -180,7 +180,7 @@ namespace NaviModel.OptimalParallelRunlines
 					EVector2D endp=currentp + K * (a.Distance(b));
 					List<EVector2D> cutPoints=polygon.intersections(startp, endp);
 
-					allnewPoints.AddRange(cutPoints); // we only need the cutpoints, because the realpoint is directly behind the cutpoint
+					allnewPoints.AddRange(cutPoints.Take(cutPoints.Count - cutPoints.Count % 2)); // we only need the cutpoints, because the realpoint is directly behind the cutpoint
 				}
 			}
 
