@@ -420,6 +420,9 @@ namespace NaviModel
                     case "Slider":
                         AddChild(new SliderWidget(startAlignH, startAlignV));
                         break;
+                    case "PitchRoll":
+                        AddChild(new PitchRollWidget(startAlignH, startAlignV));
+                        break;
                 }
 
                 // The list is reset to its placeholder entry so that choosing the same widget type
