@@ -129,7 +129,7 @@ namespace NaviModel
                 if (l == null) break;
                 // Clears the angle slot so a line with only X, Y and Z yields angle 0 instead of
                 // the previous line's angle.
-                ret[4] = 0.0;
+                ret[3] = 0.0;
                 if (Geometry.parseLine(l, ret, 1.0) >= 3)
                 {
                     // Input X, Y and Z are scaled by 100 (metres to the centimetre units used by
@@ -193,7 +193,15 @@ namespace NaviModel
             if (GlobalSingleton.CmdManager.SimpleCommandExist(this))
                 return;
 
-            GlobalSingleton.CmdManager.Add("Vertical Uncertainty Analysis", new simpleCommand(recalc), this);
+            GlobalSingleton.CmdManager.Add("Vertical Uncertainty Analysis", new simpleCommand(lockedRecalc), this);
+        }
+
+        private readonly object recalcLock = new object();
+
+        private void lockedRecalc(Object obj, progressCallback cb)
+        {
+            lock (recalcLock)
+                recalc(obj, cb);
         }
 
         /// <summary>
@@ -292,11 +300,11 @@ namespace NaviModel
                 n += 99;
                 double delta = (v.pointZ - v.z) / 100;
                 delta -= meanserrors[n].Mean();
-                // Deviations below the bucket mean go into the "pos" set and those above it into
+                // Deviations above the bucket mean go into the "pos" set and those below it into
                 // the "neg" set. Each set gives a one-sided RMS spread used for its own edge of
                 // the band.
-                if (delta < 0) angleError_posMean[n].AddValue(delta);
-                if (delta > 0) angleError_negMean[n].AddValue(delta);
+                if (delta > 0) angleError_posMean[n].AddValue(delta);
+                if (delta < 0) angleError_negMean[n].AddValue(delta);
             }
             List<EVector2D> negPts = new List<EVector2D>();
             List<EVector2D> posPts = new List<EVector2D>();
@@ -584,17 +592,17 @@ namespace NaviModel
             if (useUSACE)
             {
                 dgc.addCategory("USACE Standards (In US Survey ft)");
-                double mean_depth = meandepth;
+                double mean_depth = difference.Mean();
                 double outlier = Math.Max(Math.Abs(difference.Min()), Math.Abs(difference.Max()));
-                // The factor 3.0 is used as feet per metre. All values in this block, including
+                // The factor 3937/1200 is US survey feet per metre. All values in this block, including
                 // confidence, are scaled by it.
-                double feetInM = (3.0);
+                double feetInM = (3937.0 / 1200.0);
                 outlier *= feetInM;
                 mean_depth *= feetInM;
                 confidence *= feetInM;
                 dgc.add("Max outlier", outlier.ToString("F3")).setReadOnly(true);
-                // This row is labelled as a difference, but it shows the scaled limit depth, and
-                // that depth is what the Difference tests check.
+                // This row shows the scaled mean difference, which is what the Difference tests
+                // check.
                 dgc.add("Mean difference", mean_depth.ToString("F3")).setReadOnly(true);
                 dgc.add("Depth confidence", confidence.ToString("F3")).setReadOnly(true);
 
@@ -623,12 +631,19 @@ namespace NaviModel
         }
 
         /// <summary>
-        /// Runs recalc on the calling thread without progress reporting. Select then refreshes the
+        /// Runs recalc on the calling thread without progress reporting, or queues it when a
+        /// recalculation is already running. Select then refreshes the
         /// grid so fields that appear or become read-only match the new settings.
         /// </summary>
         void RecalculateAndUpdateDynamicGrid()
         {
-            recalc(null, null);
+            if (System.Threading.Monitor.TryEnter(recalcLock))
+            {
+                try { recalc(null, null); }
+                finally { System.Threading.Monitor.Exit(recalcLock); }
+            }
+            else
+                doRecalc();
             Select(this);
         }
 
