@@ -31,9 +31,11 @@ namespace NaviModel.Perio.Clustering
             this.BecomeActive = BecomeActive;
             this.BecomePassive = BecomePassive;
 
+            config = new ConfigGuard();
+            localStore = new LocalStorage(config);
+
             // Loading and activation run on a worker thread, so the constructor returns before the
-            // config is loaded and the other members can see null fields until the task has
-            // created them.
+            // config is loaded.
             Task.Run(BecomeActiveTask);
         }
 
@@ -42,9 +44,6 @@ namespace NaviModel.Perio.Clustering
         {
             // State stays BecomingActive if the file fails to load or the callback returns false.
             PerioStateEditor.Set(ServerState.BecomingActive);
-
-            config = new ConfigGuard();
-            localStore = new LocalStorage(config);
 
             if(LoadConfigFile(out PerioConfig from_file))
             {
@@ -77,6 +76,7 @@ namespace NaviModel.Perio.Clustering
             {
                 // Saving happens on the storage thread; this call only wakes it.
                 localStore.RequestSaveConfig(false);
+                return true;
             }
 
             return false;
