@@ -79,6 +79,7 @@ internal class DeleteBuoyForm : Ctrls.AutoForm.Host
         // with this AIS id exists.
         var buoyGuid = manager.GetBuoyIdWithBuoyAISId(int.Parse(buoyId));
         manager.DeleteBuoy(buoyGuid!.Value, groupId);
+        idIsValid = false;
     }
 
     private void OnCloseClick()
