@@ -82,13 +82,18 @@ namespace NaviModel.Perio.Group_Information
         {
             handler.setNameSize(NameSize);
             handler.String(XmlName, ref Name,nameValidator:Utility.IsGroupNameValid);
+            modeChoiceIndex = (int) Mode;
             handler.Combo(XmlMode, ref modeChoiceIndex, modeChoiceOptions);
             // Mode is taken from the combo after each exposure, so it always reflects the selected
             // option.
             Mode = (GroupMode) modeChoiceIndex;
             // Slot settings only apply in automatic mode, so manual groups never show them.
             if (Mode == GroupMode.Automatic) 
+            {
+                if (SlotSettings == null)
+                    SlotSettings = SlotSettings.GetDefaultSettings();
                 SlotSettings.ExposeGui(handler);
+            }
         }
 
         /// <summary>
