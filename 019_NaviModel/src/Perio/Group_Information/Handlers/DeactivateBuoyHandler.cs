@@ -43,6 +43,10 @@ namespace NaviModel.Perio.Group_Information.Handlers
                         ": Attempted to deactivate a buoy that did not exist.");
                 }
 
+                var previousGroupId = buoy.ActiveGroupId;
+                var previousConsistencyState = buoy.ConsistencyState;
+                var previousLastSeen = buoy.LastSeen;
+
                 // An empty group id marks the buoy inactive.
                 buoy.ActiveGroupId = Guid.Empty;
                 // Maybe the whole point with the not checked, is that we never 
@@ -59,13 +63,18 @@ namespace NaviModel.Perio.Group_Information.Handlers
                 if (radio == null)
                 {
                     // The buoy was on no transmitter, so there is no channel to free. The state
-                    // change is not registered here.
+                    // change is still registered.
+                    utility.RegisterChanges(new System.Collections.Generic.List<ClusterChangeObject>()
+                    {
+                        ClusterChangeObject.Produce_AddOrUpdate(utility.Owner),
+                        ClusterChangeObject.Produce_AddOrUpdate(buoy)
+                    });
                     return true;
                 }
 
                 // Channels are freed and the change is registered only when the transmitter
-                // confirms the delete. Any other result leaves the buoy attached, yet the method
-                // returns true.
+                // confirms the delete. Any other result leaves the buoy attached, restores its
+                // previous state and returns false.
                 if (radio.DeleteBuoy(buoy.Id) == ActionResult.Success)
                 {
                     utility.FreeChannelSettings(buoy.Id);
@@ -75,6 +84,13 @@ namespace NaviModel.Perio.Group_Information.Handlers
                         ClusterChangeObject.Produce_AddOrUpdate((IRadio)radio), //contains both Radio and Buoy
                         ClusterChangeObject.Produce_AddOrUpdate(buoy)
                     });
+                }
+                else
+                {
+                    buoy.ActiveGroupId = previousGroupId;
+                    buoy.ConsistencyState = previousConsistencyState;
+                    buoy.LastSeen = previousLastSeen;
+                    return false;
                 }
             }
             catch (XmlException)
