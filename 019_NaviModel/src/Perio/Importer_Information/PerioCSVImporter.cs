@@ -109,18 +109,18 @@ namespace NaviModel.Perio.Importer_Information {
             return true;
         }
 
-        private double ConvertDecimalMinutesToDecimalDegrees(int degrees, double minutes) {
+        private double ConvertDecimalMinutesToDecimalDegrees(int degrees, double minutes, bool negative) {
             var convertedMinutes = minutes / 60.0;
-            return degrees + convertedMinutes;
+            return negative ? degrees - convertedMinutes : degrees + convertedMinutes;
         }
 
         /// <summary>
-        /// Example: 52 30 36 gives 52 + 0.5 + 0.01 = 52.51. A negative degree value still has its
-        /// minutes added, so -4 30 gives -3.5.
+        /// Example: 52 30 36 gives 52 + 0.5 + 0.01 = 52.51. A negative degree value has its
+        /// minutes subtracted, so -4 30 gives -4.5 and -0 30 gives -0.5.
         /// </summary>
         private double ConvertDecimalMinutesSecondsToDecimalDegrees(int degrees, int minutes,
-            double seconds) {
-            return degrees + (minutes / 60.0) + (seconds / 3600.0);
+            double seconds, bool negative) {
+            return negative ? degrees - (minutes / 60.0) - (seconds / 3600.0) : degrees + (minutes / 60.0) + (seconds / 3600.0);
         }
 
         public void ProcessAsync(Guid groupId, string importPath, BuoyType buoyType,
@@ -194,16 +194,15 @@ namespace NaviModel.Perio.Importer_Information {
         }
 
         private void ProcessFields(string[] fields, Dictionary<FieldName, object> results) {
-            // Columns beyond the expected count must not be mapped. In non-advanced mode
-            // requiredFields[i] throws once i reaches 11, so extra columns fall to the catch.
-            for (var i = 0; i < fields.Length; i++) {
+            // Columns beyond the expected count must not be mapped. Extra columns are ignored.
+            var fieldCount = useAdvancedFields ? requiredFields.Length + advancedFields.Length : requiredFields.Length;
+            for (var i = 0; i < Math.Min(fields.Length, fieldCount); i++) {
                 if (useAdvancedFields) {
                     FieldName fieldName;
                     if (i < requiredFields.Length) {
                         fieldName = requiredFields[i];
                     } else {
-                        // In advanced mode, a column past index 18 makes this index go out of
-                        // range and throws.
+                        // In advanced mode, a column past index 18 is never reached here.
                         fieldName = advancedFields[i - requiredFields.Length];
                     }
                     ProcessField(fieldName, fields[i], results);
@@ -286,12 +285,12 @@ namespace NaviModel.Perio.Importer_Information {
             }
             if(chunks.Length == 2) {
                 convertedPositionValue = ConvertDecimalMinutesToDecimalDegrees(int.Parse(chunks[0], CultureInfo.InvariantCulture),
-                                                                               double.Parse(chunks[1], CultureInfo.InvariantCulture));
+                                                                               double.Parse(chunks[1], CultureInfo.InvariantCulture), chunks[0].StartsWith("-"));
             }
             if(chunks.Length == 3) {
                 convertedPositionValue = ConvertDecimalMinutesSecondsToDecimalDegrees(int.Parse(chunks[0], CultureInfo.InvariantCulture),
                                                                                       int.Parse(chunks[1], CultureInfo.InvariantCulture),
-                                                                                      double.Parse(chunks[2], CultureInfo.InvariantCulture));
+                                                                                      double.Parse(chunks[2], CultureInfo.InvariantCulture), chunks[0].StartsWith("-"));
             }
 
             // -1.0 marks "not converted". A position that really is exactly -1.0 is therefore
