@@ -112,8 +112,8 @@ namespace NaviModel.Perio.Message_Bus {
 
 
         /// <summary>
-        /// Register2, Unregister2 and Publish2 take no lock, so their list operations are not
-        /// serialized against each other or against the typed methods.
+        /// Register2, Unregister2 and Publish2 serialize their list operations on busLock;
+        /// Publish2 delivers messages outside the lock.
         /// </summary>
         public static void Register2(MessageType messageType, IRegistable registrator) {
             if (registrator == null) {
@@ -124,7 +124,9 @@ namespace NaviModel.Perio.Message_Bus {
                 registration2.TryAdd(messageType, new List<IRegistable>());
             }
 
-            registration2[messageType].Add(registrator);
+            lock (busLock) {
+                registration2[messageType].Add(registrator);
+            }
         }
 
         public static void Unregister2(MessageType messageType, IRegistable registrator) {
@@ -136,8 +138,10 @@ namespace NaviModel.Perio.Message_Bus {
                 return;
             }
 
-            var registeredRegistrator = registration2[messageType].FirstOrDefault(registratorForType => registratorForType == registrator);
-            registration2[messageType].Remove(registeredRegistrator);
+            lock (busLock) {
+                var registeredRegistrator = registration2[messageType].FirstOrDefault(registratorForType => registratorForType == registrator);
+                registration2[messageType].Remove(registeredRegistrator);
+            }
         }
 
         public static void Publish2(MessageType messageType, BasePerioMessage message) {
@@ -150,7 +154,12 @@ namespace NaviModel.Perio.Message_Bus {
             }
 
             // The copy guards against changes made during delivery on the same thread.
-            foreach (var registratorForType in registration2[messageType].ToList()) {
+            List<IRegistable> snapshot;
+            lock (busLock) {
+                snapshot = registration2[messageType].ToList();
+            }
+
+            foreach (var registratorForType in snapshot) {
                 registratorForType.ConsumeMessage(message);
             }
         }
