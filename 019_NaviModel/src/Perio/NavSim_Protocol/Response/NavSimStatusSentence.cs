@@ -27,7 +27,7 @@ namespace NaviModel.Perio.NavSim_Protocol.Response
             // Only the exact text "1" means a fix was received.
             GNSSPositionFixReceived = values[3] == "1" ? true : false;
             UptimeSinceLastRestart = values[4];
-            NumberOfActiveBuoys = int.Parse(values[5]);
+            NumberOfActiveBuoys = int.Parse(values[5].Split('*')[0]);
         }
     }
 }
