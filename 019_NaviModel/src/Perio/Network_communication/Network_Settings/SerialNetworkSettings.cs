@@ -84,10 +84,9 @@ namespace NaviModel.Perio.Network_communication.Network_Settings
             "Space"
         };
         /// <summary>
-        /// Index 6 selects "9600", but the BaudRate field starts at 38400. The field changes to
-        /// match the combo box once ExposeGui has run.
+        /// Index 9 selects "38400", which matches the starting value of the BaudRate field.
         /// </summary>
-        private int baudRateIndex = 6;
+        private int baudRateIndex = 9;
         private int dataBitsIndex;
         private int stopBitsIndex = 1;
         private int parityIndex;
@@ -176,13 +175,25 @@ namespace NaviModel.Perio.Network_communication.Network_Settings
         {
             handler.setNameSize(15);
 
-            // Each Expose call writes the public field from its combo box, so values read from XML
-            // are replaced by the combo box indexes.
+            // The combo box indexes are first taken from the current field values, then each
+            // Expose call writes the public field from its combo box.
+            portIndex = IndexOrCurrent(availablePorts, Port, portIndex);
+            baudRateIndex = IndexOrCurrent(baudRateChoises, BaudRate.ToString(), baudRateIndex);
+            dataBitsIndex = IndexOrCurrent(dataBitsChoises, DataBits.ToString(), dataBitsIndex);
+            stopBitsIndex = IndexOrCurrent(stopBitsChoises, StopBitsAsString, stopBitsIndex);
+            parityIndex = IndexOrCurrent(parityChoises, Parity.ToString(), parityIndex);
+
             ExposePort(handler);
             ExposeBaudRate(handler);
             ExposeDataBits(handler);
             ExposeStopBits(handler);
             ExposeParity(handler);
+        }
+
+        private static int IndexOrCurrent(List<string> choices, string value, int current)
+        {
+            int index = choices.IndexOf(value);
+            return index >= 0 ? index : current;
         }
 
         public XElement Serialize()
