@@ -22,9 +22,9 @@ namespace NaviModel.Perio.Network_communication
 
         private void SerialPort_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
-            // Replaces rather than appends, so each processing call sees only this event's text;
+            // Appends to any unprocessed text, so a sentence split across events stays whole;
             // SerialPort raises this on its own thread.
-            this.inputBuffer = string.Join("", this.serialPort.ReadExisting());
+            this.inputBuffer += string.Join("", this.serialPort.ReadExisting());
             this.HandleInternalReceived();
         }
 
