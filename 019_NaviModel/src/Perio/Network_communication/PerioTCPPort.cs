@@ -18,7 +18,11 @@ namespace NaviModel.Perio.Network_communication
         private readonly TCPNetworkSettings settings;
         private readonly IPEndPoint remoteEndPoint;
 
-        public event TCPPortExceptionEventHandler PortException;
+        public event TCPPortExceptionEventHandler PortException
+        {
+            add { port.PortException += value; }
+            remove { port.PortException -= value; }
+        }
 
         protected DateTime reconnectingSince = DateTime.MinValue;
 
@@ -31,9 +35,7 @@ namespace NaviModel.Perio.Network_communication
             port = new ETcpPort(remoteEndPoint, 30000);
 
             port.PortDataReceived += new TCPPortDataReceivedEventHandler(InternalDataReceivedEvent);
-            // Copies the current handler list of PortException, which is empty in the constructor,
-            // so later subscribers are not attached.
-            port.PortException += PortException;
+            // Subscribers to PortException are attached directly to the port by the event accessors.
             port.PortStateChanged += new TCPPortConnectionStateEventHandler(InternalPortStateChanged);
         }
 
