@@ -132,8 +132,8 @@ namespace NaviModel.Perio.Radio_Information
 			// because count has already reached 3.
 			bool isTimeOut = (count == 3);
 			
-			 // responseMessage keeps the last response ever received, so a stale one from an
-			 // earlier command can count here.
+			 // responseMessage and the signal are cleared before each command is sent, so only
+			 // a reply that came after that send counts here.
 			 if (responseMessage == null || isTimeOut)
             {
 				return ActionResult.Timeout;
@@ -172,6 +172,8 @@ namespace NaviModel.Perio.Radio_Information
 
 
             var sentence = new NavSimAddSentence(buoy).ToSentence();
+            responseMessage = null;
+            responseSignal.Reset();
             radio.SendSentence(sentence);
 
 			ActionResult result = WaitResponse(radio, sentence);
@@ -193,6 +195,8 @@ namespace NaviModel.Perio.Radio_Information
         {
             currentCommandName = "Edit buoy";
             var sentence = new NavSimAddSentence(newSettings).ToSentence();
+            responseMessage = null;
+            responseSignal.Reset();
             radio.SendSentence(sentence);
             return WaitResponse(radio, sentence);
         }
@@ -211,6 +215,8 @@ namespace NaviModel.Perio.Radio_Information
             }
             // This throws if the Guid is unknown, since the indexer is used rather than TryRemove.
             var sentence = new NavSimRemoveSentence(buoyIds[buoyId]).ToSentence();
+            responseMessage = null;
+            responseSignal.Reset();
             radio.SendSentence(sentence);
 			
 			var result = WaitResponse(radio, sentence);
