@@ -58,9 +58,9 @@ namespace NaviModel.Perio.Radio_Information
             if (UI_Objects.UIPerio.InSimulationMode) protocolChoises.Add(RadioProtocolType.Simulator.FriendlyName());
 
 
-            // Starts as a separate TCP instance, not the one in supportedSettings, so the first
-            // switch to TCP keeps this object.
-            NetworkSettings = new TCPNetworkSettings(manager);
+            // Starts as the TCP instance in supportedSettings, so switching protocol and back
+            // returns this object.
+            NetworkSettings = supportedSettings[RadioProtocolType.TCP];
         }
 
         public static RadioSettings GetDefaultSettings(PerioManager manager)
@@ -167,6 +167,8 @@ namespace NaviModel.Perio.Radio_Information
             Name = settingsRoot.Element(XmlName).Value;
             RadioType = (RadioType)Enum.Parse(typeof(RadioType), settingsRoot.Element(XmlRadioType).Value);
             ProtocolType = (RadioProtocolType)Enum.Parse(typeof(RadioProtocolType), settingsRoot.Element(XmlProtocolType).Value);
+            typeIndex = (int)RadioType;
+            protocolIndex = (int)ProtocolType;
             NetworkSettings = supportedSettings[ProtocolType];
             NetworkSettings.Deserialize(settingsRoot);
         }
