@@ -56,6 +56,7 @@ namespace NaviModel.Perio.UI_Objects
 
         private void OnAddGroup()
         {
+            if (perioManager == null) return;
             AddGroupForm addGroupForm = new AddGroupForm(perioManager.GetGroups());
             GroupSettings newGroupSettings = addGroupForm.ShowDialog();
             if (newGroupSettings == null) return;
@@ -79,8 +80,7 @@ namespace NaviModel.Perio.UI_Objects
                         return child;
                     }
                 }
-                // Null when no group matches; DeleteRadio, AddBuoy and DeleteBuoy dereference the
-                // result without checking.
+                // Null when no group matches; callers check the result before using it.
                 return null;
             }
             else
@@ -145,7 +145,7 @@ namespace NaviModel.Perio.UI_Objects
 
         public void DeleteRadio(Guid groupId, Guid radioId)
         {
-            GetChildMatchingId(groupId).DeleteRadio(radioId);
+            GetChildMatchingId(groupId)?.DeleteRadio(radioId);
         }
 
         public void AddBuoy(Guid groupId, IBuoy buoy)
@@ -154,13 +154,14 @@ namespace NaviModel.Perio.UI_Objects
 
            
             UIGroup group = GetChildMatchingId(groupId);
+            if (group == null) return;
             PerioLogger.Log("UIPerio-AddBuoy", $"Located UI group: {group.Group.Settings.Name} to add buoy: {buoy.Settings.BuoyName} to");
             group.AddBuoy(buoy);
         }
 
         public void DeleteBuoy(Guid buoyId, Guid groupId, BuoyType buoyType)
         {
-            GetChildMatchingId(groupId).DeleteBuoy(buoyId, buoyType);
+            GetChildMatchingId(groupId)?.DeleteBuoy(buoyId, buoyType);
         }
 
         private bool BecomeActive(PerioConfig config)
