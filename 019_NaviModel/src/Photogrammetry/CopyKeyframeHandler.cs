@@ -36,7 +36,7 @@ namespace NaviModel.Photogrammetry
         private static void CopyKeyframeInternal(string outputFolder)
         {
             // Every return path below must clear IsCopying, or later copies are refused. An
-            // exception from the file operations would leave the flag set.
+            // exception from the file operations is reported and the flag is still cleared.
             string currentPath = GetCurrentPath(outputFolder);
             if (currentPath == null)
             {
@@ -59,22 +59,31 @@ namespace NaviModel.Photogrammetry
                 return;
             }
 
-            string[] leftLines = File.ReadAllLines(leftKeyframePath);
-            string[] rightLines = File.ReadAllLines(rightKeyframePath);
-
-            string leftProcessedFolder = GetProcessedFolder(currentPath, "left");
-            string rightProcessedFolder = GetProcessedFolder(currentPath, "right");
-
-            string leftKeyframeDir = Path.Combine(currentPath, "left");
-            string rightKeyframeDir = Path.Combine(currentPath, "right");
-
-            CreateKeyframeDirectories(leftKeyframeDir, rightKeyframeDir);
-            CopyKeyframes(leftLines, leftProcessedFolder, leftKeyframeDir);
-            CopyKeyframes(rightLines, rightProcessedFolder, rightKeyframeDir);
-
-            lock (copyLock)
+            try
             {
-                IsCopying = false;
+                string[] leftLines = File.ReadAllLines(leftKeyframePath);
+                string[] rightLines = File.ReadAllLines(rightKeyframePath);
+
+                string leftProcessedFolder = GetProcessedFolder(currentPath, "left");
+                string rightProcessedFolder = GetProcessedFolder(currentPath, "right");
+
+                string leftKeyframeDir = Path.Combine(currentPath, "left");
+                string rightKeyframeDir = Path.Combine(currentPath, "right");
+
+                CreateKeyframeDirectories(leftKeyframeDir, rightKeyframeDir);
+                CopyKeyframes(leftLines, leftProcessedFolder, leftKeyframeDir);
+                CopyKeyframes(rightLines, rightProcessedFolder, rightKeyframeDir);
+            }
+            catch (System.Exception ex)
+            {
+                ShowError(ex.Message, "Cannot copy keyframes");
+            }
+            finally
+            {
+                lock (copyLock)
+                {
+                    IsCopying = false;
+                }
             }
         }
 
