@@ -119,6 +119,7 @@ internal class CurrentSettingsSender {
                 // Runs once. A failed send falls through to the fallback below, and so does an
                 // echo that differs or does not arrive within 10 s.
                 for (var i = 0; i < 1; i++) {
+                    settingsAutoResetEvent.Reset();
                     var code = bradanexApiInstance.SendNewSettingsRequest(SettingsRequestNonNull.ToNullable(currentSettings), 4f)
                         .code;
 
