@@ -153,8 +153,10 @@ namespace NaviModel.Photogrammetry.Data_Publishing
                 }
             }
 
-            // When no source is live, the getters fall back to NaN and the previous provider keeps
-            // its handler attached.
+            // When no source is live, the getters fall back to NaN and the previous provider has
+            // its handler detached.
+            if (highestPriorityAttitudeProvider != null)
+                highestPriorityAttitudeProvider.AttitudeDataUpdated -= AttitudeProvider_AttitudeDataUpdated;
             return null;
         }
 
@@ -201,6 +203,8 @@ namespace NaviModel.Photogrammetry.Data_Publishing
                 }
             }
 
+            if (highestPriorityNavProvider != null)
+                highestPriorityNavProvider.NavDataUpdated -= NavProvider_NavDataUpdated;
             return null;
         }
         /// <summary>
