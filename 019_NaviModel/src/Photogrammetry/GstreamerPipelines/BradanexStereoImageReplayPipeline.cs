@@ -40,6 +40,8 @@ namespace NaviModel.Photogrammetry.GstreamerPipelines
 
             // Cancels any earlier reader before starting a new one over a fresh file snapshot.
             imageReaderCancelSource?.Cancel();
+            // Setting the event wakes an earlier paused reader so it can see the cancellation and exit.
+            imageReaderResetEvent.Set();
             // Files are played in the order Directory.GetFiles returns them. An empty folder ends
             // the reader immediately.
             Queue<string> files = new Queue<string>(Directory.GetFiles(imageFolder));
