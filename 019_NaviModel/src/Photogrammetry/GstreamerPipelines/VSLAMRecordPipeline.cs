@@ -30,18 +30,22 @@ namespace NaviModel.Photogrammetry.GstreamerPipelines
         }
 
         /// <summary>
-        /// The channel must carry H264 for h264parse to link, since nothing here encodes.
+        /// Encodes the channel's raw video with x264 and muxes it to MP4.
         /// </summary>
         public static RecordPipeline GetInterH264RecordPipeline(string channel)
         {
             Gst.Pipeline pipeline = GStreamerManager.CreatePipeline();
             Gst.Element interSrc = GStreamerManager.CreateElement("intervideosrc");
             interSrc["channel"] = channel;
+            Gst.Element videoConvert = GStreamerManager.CreateElement("videoconvert");
+            Gst.Element x264Enc = GStreamerManager.CreateElement("x264enc");
             Gst.Element h264Parse = GStreamerManager.CreateElement("h264parse");
             Gst.Element mp4Mux = GStreamerManager.CreateElement("mp4mux");
             Gst.Element fileSink = GStreamerManager.CreateElement("filesink");
-            pipeline.Add(interSrc, h264Parse, mp4Mux, fileSink);
-            interSrc.Link(h264Parse);
+            pipeline.Add(interSrc, videoConvert, x264Enc, h264Parse, mp4Mux, fileSink);
+            interSrc.Link(videoConvert);
+            videoConvert.Link(x264Enc);
+            x264Enc.Link(h264Parse);
             h264Parse.Link(mp4Mux);
             mp4Mux.Link(fileSink);
 
