@@ -208,6 +208,7 @@ namespace NaviModel.Photogrammetry.Instruments
         public virtual void Activate()
         {
             isActive = true;
+            connectionStateChangedAutoResetEvent.Set();
             SetName();
         }
 
@@ -312,11 +313,11 @@ namespace NaviModel.Photogrammetry.Instruments
                 // wait for the next signal.
                 if (ConnectionState != ConnectionState.Connected && ConnectionState != ConnectionState.Disconnected)
                 {
-                    // An inactive instrument ends the connection loop for good. Calling Activate
-                    // later does not restart it.
+                    // An inactive instrument skips the uplink test. Activate signals the loop so it
+                    // re-evaluates later.
                     if (!isActive)
                     {
-                        return;
+                        continue;
                     }
 
                     if (BeginUplinkTest(cancelToken))
