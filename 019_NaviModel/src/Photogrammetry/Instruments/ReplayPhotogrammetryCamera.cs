@@ -33,6 +33,7 @@ namespace NaviModel.Photogrammetry.Instruments
         private IINSDataHandler insDataHandler;
         private string pathToInputYML = null;
         private bool shouldReadingImages;
+        private Task imageReaderTask;
 
         /// <summary>
         /// The ¤ separated strings returned by Start carry the selected replay folder.
@@ -63,6 +64,7 @@ namespace NaviModel.Photogrammetry.Instruments
             navDataProvider = new ReplayNavDataProvider();
             settingsRequestHandler = new ReplaySettingsRequestHandler();
             videoStreamer = new ReplayVideoStreamer();
+            leftRightPipeline = new LeftRightPipeline();
         }
 
         public override void ToggleLeftRightImages(bool on)
@@ -71,8 +73,8 @@ namespace NaviModel.Photogrammetry.Instruments
 
             if (on)
             {
-                // Stop then start restarts reading from the first image pair. The old loop exits
-                // at its next flag check.
+                // Stop then start restarts reading from the first image pair. The old loop is
+                // waited for before the new one starts.
                 StopImageReaderTask();
                 StartImageReaderTask();
             }
@@ -84,12 +86,17 @@ namespace NaviModel.Photogrammetry.Instruments
 
         private void StartImageReaderTask()
         {
-            Task.Run(ReadImages);
+            shouldReadingImages = true;
+            imageReaderTask = Task.Run(ReadImages);
         }
 
         private void StopImageReaderTask()
         {
             shouldReadingImages = false;
+            if (imageReaderTask != null)
+            {
+                Task.WaitAny(imageReaderTask);
+            }
         }
 
         /// <summary>
@@ -99,8 +106,6 @@ namespace NaviModel.Photogrammetry.Instruments
         /// </summary>
         void ReadImages()
         {
-            shouldReadingImages = true;
-
             String leftFolderPath = null;
             String rightFolderPath = null;
 
@@ -145,8 +150,7 @@ namespace NaviModel.Photogrammetry.Instruments
                         break;
                     }
 
-                    // The Image objects are not disposed, so their files stay open until
-                    // collected.
+                    // The Image objects are disposed once both have been pushed.
                     Image leftImage = Image.FromFile(leftFileArray[i]);
                     Image rightImage = Image.FromFile(rightFileArray[i]);
 
@@ -161,6 +165,9 @@ namespace NaviModel.Photogrammetry.Instruments
                         rightImage.Save(ms, rightImage.RawFormat);
                         leftRightPipeline.PushRightByteArray(ms.ToArray());
                     }
+
+                    leftImage.Dispose();
+                    rightImage.Dispose();
 
                     Thread.Sleep(500);
                 }
