@@ -191,6 +191,8 @@ namespace NaviModel.Photogrammetry.Interface
 			base.Dispose();
 			UnsubscribeToFormHandleEvent();
 			RemoveScreenOverlay();
+			cameraFeedStreamHandler?.Dispose();
+			cameraFeedStreamHandler = null;
 			cameraFeedForm?.Dispose();
 		}
 
@@ -205,16 +207,16 @@ namespace NaviModel.Photogrammetry.Interface
 
 		/// <summary>
 		/// AddChild calls back here only when no dashboard is set yet, so the property is assigned
-		/// after AddChild to avoid binding twice.
+		/// before AddChild to avoid binding twice.
 		/// </summary>
 		private void SetCameraFeedOverlayDashboard(ICameraFeedOverlayDashboard cameraFeedOverlayDashboard)
 		{
+			CameraFeedOverlayDashboard = cameraFeedOverlayDashboard;
+
 			if (cameraFeedOverlayDashboard is ESelectable esel)
 			{
 				AddChild(esel);
 			}
-
-			CameraFeedOverlayDashboard = cameraFeedOverlayDashboard;
 
 			// Without a form, the overlay is bound later in GForm_HandleCreated.
 			if (cameraFeedForm != null)
