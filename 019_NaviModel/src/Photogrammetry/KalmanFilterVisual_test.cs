@@ -365,6 +365,7 @@ namespace NaviModel.Photogrammetry
                 // Each sample is a random tangent perturbation mapped through exp, inverted,
                 // reduced to its SE3 part and applied to the mean pose.
                 var test_2 = (new SE23.TF(SE23.invH(SE23.exp(LL * NextGaussian(9, 1)))).se3) * H_auv_world;
+                test_2.block(3, 1)[0, 3] = test_2.block(3, 1)[0, 3] * 100.0;
                 l.Add(test_2);
             }
 
