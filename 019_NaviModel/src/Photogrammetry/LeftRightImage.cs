@@ -82,7 +82,7 @@ namespace NaviModel.Photogrammetry
 
             // The VSLAM manager is told about the image state on every visibility change as well
             // as on explicit toggles.
-            VSLAMManager.ToggleLeftRightImages(toggledOn);
+            VSLAMManager.ToggleLeftRightImages(on);
             toggledOn = on;
         }
 
