@@ -230,7 +230,7 @@ namespace NaviModel.Photogrammetry
                 }
 
                 var trackRecord = this.keyframeTrackRecords[id];
-                var H_0_pose = SE3.invH(H_pose_world);
+                var H_0_pose = SE3.invH(H_pose_world * this.H_0_world);
                 trackRecord.X = H_0_pose[0, 3] * Meter2Centimeter;
                 trackRecord.Y = H_0_pose[1, 3] * Meter2Centimeter;
                 trackRecord.Z = H_0_pose[2, 3] * Meter2Centimeter;
