@@ -85,9 +85,20 @@ namespace NaviModel.Photogrammetry
         public void SavedKnown()
         {
             var sol = new ListOfSavedServers();
-            // GetActiveProviderList reloads the saved file first, so names already saved are kept
+            // Names already in the saved file are kept, even when they could not be installed now,
             // and merged with the ones installed in this session.
-            sol.ServerFullNames = GetActiveProviderList();
+            var names = GetActiveProviderList();
+            if (File.Exists(SavedServersFileName))
+            {
+                ListOfSavedServers saved;
+                using (var savedReader = File.OpenText(SavedServersFileName))
+                {
+                    saved = new Deserializer().Deserialize<ListOfSavedServers>(savedReader);
+                }
+                if (saved?.ServerFullNames != null)
+                    names = names.Union(saved.ServerFullNames).ToList();
+            }
+            sol.ServerFullNames = names;
             using (var reader = new StreamWriter(SavedServersFileName))
             {
                 var ser = new SerializerBuilder().Build();
