@@ -36,11 +36,12 @@ namespace NaviModel.Photogrammetry
             // be reached this throws, and GetProvider is never reached.
             PhotogrammetryProviderManager.Instance.InstallNewProvider(providerName);
             var provider = PhotogrammetryProviderManager.Instance.GetProvider(providerName);
-            // Once stopped, the monitor is told the job finished, but the lookup below still runs.
+            // Once stopped, the monitor is told the job finished and the lookup below is skipped.
             if (isFinished)
             {
                 monitor.SetStatus("Cancelled");
                 monitor.Finished(new Dictionary<string, string>());
+                return;
             }
             if (provider != null)
             {
@@ -107,6 +108,7 @@ namespace NaviModel.Photogrammetry
             {
                 monitor.SetStatus("Cancelled");
                 monitor.Finished(new Dictionary<string,string>());
+                return;
             }
             if (provider != null)
             {
