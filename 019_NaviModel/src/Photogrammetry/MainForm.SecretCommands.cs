@@ -230,8 +230,9 @@ namespace NaviModel.Photogrammetry
                                 var task = new Task<Bitmap>(() =>
                                 {
                                     using (MemoryStream st = stream)
+                                    using (Image decoded = Image.FromStream(st))
                                     {
-                                        return Image.FromStream(st) as Bitmap;
+                                        return new Bitmap(decoded);
                                     }
                                 });
                                 task.Start();
