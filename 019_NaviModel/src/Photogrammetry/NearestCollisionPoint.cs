@@ -60,8 +60,9 @@ namespace NaviModel.Photogrammetry
             foreach (var item in source)
             {
                 var d = (kf_0 - item).len();
-                // SortedList.Add throws on a duplicate key, so two source points at exactly the
-                // same distance make this call throw.
+                // SortedList.Add throws on a duplicate key, so a point at exactly the same
+                // distance as one already kept is skipped.
+                if (list.ContainsKey(d)) { continue; }
                 list.Add(d, item);
                 // Dropping the last entry after each insert removes the farthest point, so the
                 // list never holds more than five.
