@@ -25,6 +25,7 @@ namespace NaviModel.Photogrammetry.Overlay
         public override void TurnOverlayOff(ref IOverlayToolbar overlayToolbar)
         {
             this.overlaytb = new NoOverlayToolbar();
+            overlayToolbar = this.overlaytb;
         }
 
         public override void TurnOverlayOn(ref IOverlayToolbar overlayToolbar)
@@ -36,6 +37,7 @@ namespace NaviModel.Photogrammetry.Overlay
             }
 
             this.overlaytb = new OverlayToolbar(this.menuItemsList);
+            overlayToolbar = this.overlaytb;
         }
 
         protected override void AddToOverlay(List<OMenuContainer> gg)
