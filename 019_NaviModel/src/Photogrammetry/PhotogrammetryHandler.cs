@@ -471,6 +471,10 @@ namespace NaviModel.Photogrammetry
             var lProcessName = "Camera pose estimation procedure";
 
             // The default name comes from the first job, so sfm_parameters must not be empty.
+            if (sfm_parameters.Count == 0)
+            {
+                return;
+            }
             var sProcessName = EUtil.GetUserString("Name", lProcessName, sfm_parameters[0].input_data.GetName());
 
             if (string.IsNullOrWhiteSpace(sProcessName))
