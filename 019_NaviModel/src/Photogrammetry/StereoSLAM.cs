@@ -229,6 +229,7 @@ namespace NaviModel.Photogrammetry
             // The token is captured here so the command below watches this run's source even if a
             // later start swaps cancelationSource.
             CancellationToken cancel = cancelationSource.Token;
+            System.Threading.CancellationTokenSource runSource = cancelationSource;
             // The start time feeds InitializationPeriodExceeded, which gives the process 10
             // seconds to connect before a lost connection is reported as an internal error.
             timeOfVSLAMStart = DateTime.Now;
@@ -259,7 +260,7 @@ namespace NaviModel.Photogrammetry
 
                         // Cancelling after a normal exit releases anything else still waiting on
                         // this run's token.
-                        cancelationSource.Cancel();
+                        runSource.Cancel();
                     }
                     catch (Exception ex)
                     {
@@ -272,7 +273,7 @@ namespace NaviModel.Photogrammetry
                             // After a failure the token is cancelled and the process is monitored
                             // again with an empty callback, so the command does not finish while
                             // the process is still alive; a second failure is only logged.
-                            cancelationSource.Cancel();
+                            runSource.Cancel();
                             exePlatform.MonitorProcess(vslamProcess, cancel, () => { });
                         }
                         catch (Exception ex2)
