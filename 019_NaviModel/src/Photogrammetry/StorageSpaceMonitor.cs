@@ -31,14 +31,14 @@ namespace NaviModel.Photogrammetry
         /// </summary>
         public void Start()
         {
-            if (storageSpaceMonitorTask == null || storageSpaceMonitorTask.IsCompleted)
+            if (storageSpaceMonitorTask == null || storageSpaceMonitorTask.IsCompleted || cancelSource.IsCancellationRequested)
             {
                 InitializeStorageSpaceMonitorTask();
             }
 
             // Only tasks still in the Created state can be started; this returns early when the
-            // task is already running.
-            if (storageSpaceMonitorTask.Status == TaskStatus.Running)
+            // task has already been started.
+            if (storageSpaceMonitorTask.Status != TaskStatus.Created)
             {
                 return;
             }
@@ -61,7 +61,8 @@ namespace NaviModel.Photogrammetry
 
         private void StorageSpaceMonitorWork()
         {
-            while (!cancelSource.IsCancellationRequested)
+            var source = cancelSource;
+            while (!source.IsCancellationRequested)
             {
                 DriveInfo drive = GetDriveToMonitor();
                 double spaceRemainingPercentage = ComputeDriveSpaceRemainingPercentage(drive);
