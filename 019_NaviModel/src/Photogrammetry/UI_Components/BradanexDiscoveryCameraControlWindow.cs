@@ -883,7 +883,7 @@ namespace NaviModel.Photogrammetry.UI_Components
             // dashboard being created, replaced or set to null triggers a rebuild.
             if (DirtyCheck
                 .begin(this, "camera_feed_overlay_dashboard")
-                .add(cameraFeedViewNode.CameraFeedOverlayDashboard)
+                .add(cameraFeedViewNode?.CameraFeedOverlayDashboard)
                 .isDirty())
             {
                 // Events are turned back on before renewGui so the rebuilt controls respond to
