@@ -67,6 +67,7 @@ namespace NaviModel.Photogrammetry.UI_Components
         private void onAutoWhiteBalance(int index)
         {
             autoWhiteBalanceButton = index + 1;
+            currentSettings.camera_settings.auto_white_balance = (WhiteBalanceMode)autoWhiteBalanceButton;
         }
 
         /// <summary>
