@@ -117,14 +117,26 @@ namespace NaviModel.Photogrammetry.UI_Components
         }
 
         /// <summary>
-        /// Hides rather than overrides Dispose, so the pipelines are released only when called
-        /// through this type.
+        /// Hides Dispose; the pipelines are released in the Dispose(bool) override, so any
+        /// disposal path releases them.
         /// </summary>
         new public void Dispose()
         {
             base.Dispose();
             leftPipeline?.Dispose();
             rightPipeline?.Dispose();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                leftPipeline?.Dispose();
+                rightPipeline?.Dispose();
+                leftPipeline = null;
+                rightPipeline = null;
+            }
+            base.Dispose(disposing);
         }
 
         /// <summary>
