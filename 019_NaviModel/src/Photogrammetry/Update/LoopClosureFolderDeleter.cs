@@ -143,11 +143,14 @@ namespace NaviModel.Photogrammetry.Update
 
         /// <summary>
         /// Reads the second-to-last space-separated token, so a name like "pc 3 x" gives 3. A name
-        /// with no space makes the index -1 and throws.
+        /// with no space gives false.
         /// </summary>
         private bool ExtractLoopClosureNumberFromFileName(string fileName, out int loopClosureNumber)
         {
             string[] tokens = fileName.Split(' ');
+            loopClosureNumber = 0;
+            if (tokens.Length < 2)
+                return false;
             if(int.TryParse(tokens[tokens.Length - 2], out loopClosureNumber))
             {
                 return true;
