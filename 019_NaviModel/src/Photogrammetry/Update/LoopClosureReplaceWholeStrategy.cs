@@ -95,11 +95,11 @@ namespace NaviModel.Photogrammetry.Update
 
             LogPointCloudChildren(pointCloudParent);
 
-            logger.LogCrashMessage("Starting to delete " + databasePointcloud.EModel.Name);
+            logger?.LogCrashMessage("Starting to delete " + databasePointcloud.EModel.Name);
             // The old cloud is removed before the new one is added, so the parent never shows
             // both.
             pointCloudParent.RemoveChild(databasePointcloud, NaviModel.ENMSelectable.RemoveEvents.BeforeRemove);
-            logger.LogCrashMessage("Finished deleting " + databasePointcloud.EModel.Name);
+            logger?.LogCrashMessage("Finished deleting " + databasePointcloud.EModel.Name);
 
             LogPointCloudChildren(pointCloudParent);
 
@@ -112,7 +112,7 @@ namespace NaviModel.Photogrammetry.Update
         }
         private void LogPointCloudChildren(ENMSelectable parent)
         {
-            logger.LogCrashMessage($"Point cloud parent has { parent.m_Children.Count} children:");
+            logger?.LogCrashMessage($"Point cloud parent has { parent.m_Children.Count} children:");
 
             if (parent.m_Children.Count == 0)
                 return;
@@ -121,7 +121,7 @@ namespace NaviModel.Photogrammetry.Update
 
             foreach (ENMSelectable child in parent.m_Children)
             {
-                logger.LogCrashMessage($"Child #{i++}: { child.EModel.Name}");
+                logger?.LogCrashMessage($"Child #{i++}: { child.EModel.Name}");
             }
         }
 
