@@ -373,7 +373,6 @@ namespace NaviModel.Photogrammetry
             InitializeStreamHandler();
             InitializeStorageSpaceMonitor();
         }
-        ~VSLAMManager() { Dispose(); }
 
         DateTime timeOfTrackLost;
 
@@ -553,10 +552,11 @@ namespace NaviModel.Photogrammetry
             if (stereoSLAM == null)
             {
                 stereoSLAM = StereoSLAM.InstallNew();
-                vslamLiveDataHandler.SetVSlamLiveDataProvider(stereoSLAM);
                 SubscribeStereoSLAMEvents(stereoSLAM);
                 AddChild(stereoSLAM);
             }
+
+            vslamLiveDataHandler.SetVSlamLiveDataProvider(stereoSLAM);
         }
 
         /// <summary>
@@ -951,7 +951,7 @@ namespace NaviModel.Photogrammetry
 
         public override void Dispose()
         {
-            // Guarded because both the finalizer and deletion in OnRemoved call this method.
+            // Guarded so that a second call does nothing.
             if (isDisposed) return;
 
             BasePhotogrammetryInstrument cameraInstrument = GetInstrument();
@@ -1199,7 +1199,7 @@ namespace NaviModel.Photogrammetry
 
             if (HasVSLAMPermission())
             {
-                if (GlobalSingleton.DataModel.getSelectable<VSLAMManager>() == null)
+                if (GlobalSingleton.DataModel.getSelectable<VSLAMManager>() != null)
                 {
                     vslamLayoutDeleted = true;
                 }
