@@ -506,14 +506,14 @@ namespace NaviModel
         }
 
         /// <summary>
-        /// Empty flag lines are skipped, so a file with no marker columns adds no flag children to
-        /// the pipe.
+        /// Empty flag lines, and lines whose points all lack a depth, are skipped, so a file with
+        /// no marker columns adds no flag children to the pipe.
         /// </summary>
         private static void finish(EFlagLine f, ProjectSettings.FlagSettings fs)
         {
             // Color comes from the flag type, the pipe color and the project flag settings, and is
             // applied before the line is attached to the pipe.
-            if (f.m_vPointList_cm.Count == 0) return;
+            if (f.m_vPointList_cm.All(p => double.IsNaN(p.z))) return;
             f.m_polyline = new CaltaTec.EPolyline3D();
             f.m_polyline.SetPoints(f.m_vPointList_cm, 0.01);
 
