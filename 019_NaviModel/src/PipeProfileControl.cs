@@ -27,7 +27,7 @@ namespace NaviModel
       base.OnPaint(pea);
 
       // Drawing needs one point per record, so any mismatch draws nothing.
-      if (pipe.numberOfRecords == 0)
+      if (pipe == null || pipe.m_vPoints_cm == null || pipe.numberOfRecords == 0)
         return;
 
       if (pipe.m_vPoints_cm.Count == 0)
@@ -90,9 +90,10 @@ namespace NaviModel
           {
             kp = pipe.getKpAt(i);
 
-            // A point mapping outside 0..w_px−1 raises IndexOutOfRangeException, which ends
-            // drawing and is handled below.
+            // A point mapping outside 0..w_px−1 is skipped.
             int posX = (int)(((double)kp - m_dOriginx_m) * m_dpxpermx + cx);
+            if (posX < 0 || posX >= w_px)
+              continue;
             float posY = (float)pipe.m_vPoints_cm[i].z;
             if (lowestValue[posX] == Single.MaxValue)
             {
