@@ -82,10 +82,10 @@ namespace NaviModel.PipeTrackers
                 left += array[i - width / 2 - 1];
 
                 center -= array[i - width / 2 - 1];
-                center += array[i + width / 2];
+                center += array[i - width / 2 + width - 1];
 
-                right -= array[i + width / 2];
-                right += array[i + width + width / 2];
+                right -= array[i - width / 2 + width - 1];
+                right += array[i - width / 2 + 2 * width - 1];
 
                 CheckForPeak(i, left, center, right, distance, peaks, prominence, positive, negative);
             }
