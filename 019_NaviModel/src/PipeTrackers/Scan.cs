@@ -32,12 +32,11 @@ namespace NaviModel.PipeTrackers
             }
             xy = new double[beam_num];
             z = new double[beam_num];
-            // Positions use the unfiltered ranges even when median is true. Only the ranges field
-            // is filtered.
+            // Positions use the filtered ranges when median is true.
             for (int i = 0; i < angles.Length; i++)
             {
-                xy[i] = Math.Sin(angles[i]) * ranges[i];
-                z[i] = Math.Cos(angles[i]) * ranges[i];
+                xy[i] = Math.Sin(angles[i]) * this.ranges[i];
+                z[i] = Math.Cos(angles[i]) * this.ranges[i];
             }
         }
 
