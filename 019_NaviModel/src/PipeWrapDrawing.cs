@@ -180,7 +180,7 @@ namespace NaviModel
                 m_bDrawPoints = false,
                 m_aAttributeArray = attrib,
                 m_aDiameter_m = diameters_m.ToArray(),
-                pixelGetter = new VideoImagePixelGetter(m_diameter_m * 100, imagingOwner.ImagePaths)
+                pixelGetter = new VideoImagePixelGetter(Geometry.calcAverage(diameters_m.ToArray()) * 100, imagingOwner.ImagePaths)
             };
             
             return texPline;
