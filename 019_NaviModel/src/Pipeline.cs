@@ -123,7 +123,7 @@ namespace NaviModel
                 // so no empty pipe is left in the model.
                 if (pipe.m_vPoints_cm.Count == 0)
                 {
-                    pipe.m_Parent?.RemoveChild(this, RemoveEvents.Undoable);
+                    pipe.m_Parent?.RemoveChild(pipe, RemoveEvents.Undoable);
                 }
             }
             // Returning true consumes every key, not only Escape.
