@@ -56,13 +56,14 @@ namespace NaviModel {
 		private void PlaySound()
 		{
 			// Null or not soundAlertPlayer ?
+			if (SoundAlertPlayer == null && !string.IsNullOrEmpty(SoundFile)) SoundAlertPlayer = new SoundPlayer(SoundFile);
 			if (string.IsNullOrEmpty(SoundAlertPlayer?.SoundLocation)) return;
 
 			try
 			{
-				// Play is asynchronous, so the immediate Stop can cut the sound off. The player is
-				// cleared afterwards, so a later call returns early.
-				SoundAlertPlayer?.Play();
+				// PlaySync blocks this background task until the sound ends. The player is
+				// cleared afterwards and built again from the sound file on the next call.
+				SoundAlertPlayer?.PlaySync();
 				SoundAlertPlayer?.Stop();
 				SoundAlertPlayer = null;
 			}
@@ -75,6 +76,7 @@ namespace NaviModel {
 		private void PlayLoopingSound()
 		{
 			// Null or not soundAlertPlayer ?
+			if (SoundAlertPlayer == null && !string.IsNullOrEmpty(SoundFile)) SoundAlertPlayer = new SoundPlayer(SoundFile);
 			if (string.IsNullOrEmpty(SoundAlertPlayer?.SoundLocation))
 				return;
 			try
