@@ -204,14 +204,15 @@ namespace NaviModel.PointSlice
                 // The flag list is rebuilt from m_vIndexCacheList on every save, so it always
                 // mirrors the current selector state in slice order.
                 m_bScanSetSelectionFlagsList.Clear();
-                // The file name is built from the survey name plus the GUID. Saving needs
-                // m_oSelectedSurvey to be set.
-                string sSliceSelectionFileName = this.m_oSelectedSurvey.EModel.Name + ".SliceProfileScanSelector." + m_sGUID;
+                // The file name is built from the survey name plus the GUID. Without
+                // m_oSelectedSurvey the survey name part is left empty.
+                string sSliceSelectionFileName = this.m_oSelectedSurvey?.EModel.Name + ".SliceProfileScanSelector." + m_sGUID;
                 // While saving, the file name passes by reference only to write it. The default is
                 // ignored.
                 ser.SerializeString(ref sSliceSelectionFileName, "SliceSetSelectionFile", string.Empty);
                 m_sScanSetSelectionFile = Path.Combine(ProfilesManager.GetFolderPath(true), sSliceSelectionFileName + ProfilesManager.fileExtension);
 
+                if (m_vIndexCacheList != null)
                 foreach (ScanProfileCache.CacheIndexType cacheIndexItem in m_vIndexCacheList)
                 {
                     m_bScanSetSelectionFlagsList.Add(new ScanSetSelectionFlag(cacheIndexItem.dKPAlongTrack, cacheIndexItem.Selected));
@@ -339,7 +340,10 @@ namespace NaviModel.PointSlice
 
                 var polyline = m_AlignmentLine.getPolylines(null).getPoints();
                 if (polyline == null)
+                {
                     ECrashLog.sLogMessage("Tried to use LING (First()) on a null object");
+                    return;
+                }
 
                 // The ends are snapped to multiples of the step, so the same line always gives the
                 // same slice KPs. With a step of 0.001, a start KP of 12.3456 becomes 12.346.
@@ -646,7 +650,7 @@ namespace NaviModel.PointSlice
 
         protected override void ProfileNameUpdated()
         {
-            _ScanSelectorForm.ForceUpdate();
+            _ScanSelectorForm?.ForceUpdate();
         }
 
         public override void OnF2Renamed(string newName)
