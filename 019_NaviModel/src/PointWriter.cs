@@ -122,8 +122,8 @@ namespace NaviModel
         {
             double x = us.GetXYValue(vec.x);
             double y = us.GetXYValue(vec.y);
-            // Z goes through the XY conversion here as well.
-            double z = us.GetXYValue(vec.z);
+            // Z goes through the Z conversion, matching the interval file names.
+            double z = us.GetZValue(vec.z);
 
             var line = string.Format(CultureInfo.InvariantCulture, ff, x, y, z, rejected ? " R" : string.Empty);
 
