@@ -150,9 +150,9 @@ namespace NaviModel.Pointcloud.Database.ColorModes
         }
         /// <summary>
         /// Uses the 5% and 95% points of the value distribution rather than the raw extremes, so
-        /// outliers do not stretch the palette. Values are scaled by 1000 and rounded to ints for
-        /// the histogram, which keeps three decimals: 12.3456 becomes 12346 and reads back as
-        /// 12.346.
+        /// outliers do not stretch the palette. Values are taken relative to the first value,
+        /// scaled by 1000 and rounded to ints for the histogram, which keeps three decimals:
+        /// 12.3456 reads back as 12.346.
         /// </summary>
         private void AssignMinMaxForColoringAttribute()
         {
@@ -160,16 +160,18 @@ namespace NaviModel.Pointcloud.Database.ColorModes
 
             double precision = 1000;
             Histogram histogram = new Histogram();
+            double? offset = null;
             foreach (double value in values)
             {
-                // A value beyond about ±2.1 million overflows the int cast.
-                int val = (int)Math.Round(precision * value);
+                // A spread beyond about ±2.1 million from the first value overflows the int cast.
+                offset = offset ?? value;
+                int val = (int)Math.Round(precision * (value - offset.Value));
                 histogram.add(val);
             }
             // These fields are written directly, bypassing the setters, so no swap and no redraw
             // happen here.
-            coloringAttributeMin = histogram.getMedian(0.05) / precision;
-            coloringAttributeMax = histogram.getMedian(0.95) / precision;
+            coloringAttributeMin = histogram.getMedian(0.05) / precision + (offset ?? 0);
+            coloringAttributeMax = histogram.getMedian(0.95) / precision + (offset ?? 0);
         }
 
         public override void Serialize(ESerializer ser)
