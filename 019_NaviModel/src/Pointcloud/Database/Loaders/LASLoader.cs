@@ -730,9 +730,15 @@ namespace NaviModel.Pointcloud.Database.Loaders {
                 attributeClassificationFlags.max = Math.Max(attributeClassificationFlags.max, value);
             };
 
+            // The waveform fields are not read from the point, so their slots are filled with 0.
+            Action<laszip_point, double[], int> noValue = (laszip_point point, double[] list, int idx) => {
+                list[idx] = 0;
+            };
+
             // Creates a map of attribute handlers (against their names)
             Dictionary<string, Action<laszip_point, double[], int>> attributeMap = new Dictionary<string, Action<laszip_point, double[], int>>() {
-                { "red", red }, { "green", green }, { "blue", blue }, { "intensity", intensity }, { "return number", returnNumber }, { "number of returns", numberOfReturns }, { "classification", classification }, { "scan angle rank", scanAngleRank }, { "scan angle", scanAngle }, { "user data", userData }, { "point source id", pointSourceId }, { "gps-time", gpsTime }, { "classification flags", classificationFlags }
+                { "red", red }, { "green", green }, { "blue", blue }, { "intensity", intensity }, { "return number", returnNumber }, { "number of returns", numberOfReturns }, { "classification", classification }, { "scan angle rank", scanAngleRank }, { "scan angle", scanAngle }, { "user data", userData }, { "point source id", pointSourceId }, { "gps-time", gpsTime }, { "classification flags", classificationFlags },
+                { "wave packet descriptor index", noValue }, { "byte offset to waveform data", noValue }, { "waveform packet size", noValue }, { "return point waveform location", noValue }, { "xyz(t)", noValue }
             };
 
             // Add the handlers of the standard attributes in the order they are stored.
@@ -748,8 +754,8 @@ namespace NaviModel.Pointcloud.Database.Loaders {
                 bool hasHandler = attributeMap.Keys.Contains(attribute.name);
                 EAttribute outputAttribute;
                 attributesInfo.GetAttribute(attribute.name, out outputAttribute);
-                // Both a handler and an attribute in the layout are required. Standard attributes
-                // that are not in the map, such as the waveform fields, get no handler here.
+                // Both a handler and an attribute in the layout are required. The waveform fields
+                // get a handler that stores 0, so every standard attribute keeps its slot.
                 if (hasHandler && outputAttribute != null) {
                     output.Add(attributeMap[attribute.name]);
                 }
