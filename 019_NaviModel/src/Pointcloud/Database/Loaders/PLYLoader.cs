@@ -132,7 +132,7 @@ namespace NaviModel.Pointcloud.Database.Loaders
                 {
                     break;
                 }
-                if (!(parseOverview ^ (processed == 0 || processed % step == 0)))
+                if (parseOverview ^ (processed == 0 || processed % step == 0))
                 {
                     amount++;
                     processed++;
