@@ -32,6 +32,7 @@ namespace NaviModel.Pointcloud.Database.Loaders
         private int xIdx = 0;
         private int yIdx = 1;
         private int zIdx = 2;
+        private List<int> attributeColumns = new List<int>();
 
         private ulong step = DatabaseManager.overviewStep;
         private int srcID;
@@ -141,7 +142,7 @@ namespace NaviModel.Pointcloud.Database.Loaders
                 string[] pieces = line.Split(separator);
                 // The three coordinate columns are not counted in attributesAmount, hence the
                 // subtraction before deciding to fall back to the regex split.
-                if (pieces.Length - 3 > attributesAmount)
+                if (pieces.Length - 3 > attributesAmount && (char.IsWhiteSpace(separator) || separator == ','))
                 {
                     pieces = Regex.Split(line.Trim(), pattern);
                 }
@@ -171,6 +172,10 @@ namespace NaviModel.Pointcloud.Database.Loaders
                     {
                         break;
                     }
+                    if (template != null && i != xIdx - 1 && i != yIdx - 1 && i != zIdx - 1 && !attributeColumns.Contains(i + 1))
+                    {
+                        continue;
+                    }
                     string piece = pieces[i];
                     if (string.IsNullOrWhiteSpace(piece))
                     {
@@ -178,7 +183,7 @@ namespace NaviModel.Pointcloud.Database.Loaders
                     }
                     double value;
 
-                    bool parsed = double.TryParse(piece, NumberStyles.Number, CultureInfo.InvariantCulture, out value);
+                    bool parsed = double.TryParse(piece, NumberStyles.Number | NumberStyles.AllowExponent, CultureInfo.InvariantCulture, out value);
 
                     if (parsed)
                     {
@@ -219,27 +224,15 @@ namespace NaviModel.Pointcloud.Database.Loaders
                             }
                             else if (i == zIdx - 1)
                             {
-                                EVector2D v = geodesy.LonLat2EN_m(new EVector2D(lat, lon));
-                                bool changedX;
-                                // The template command is applied only if it reports a change.
-                                // Otherwise the converted value is kept.
-                                double x = template.ValueAndCommandToNumber(v.x, template.X, out changedX);
-
-                                bool changedY;
-                                double y = template.ValueAndCommandToNumber(v.y, template.Y, out changedY);
-
                                 bool changedZ;
                                 double z = template.ValueAndCommandToNumber(value, template.Z, out changedZ);
 
-                                pb.XArray[pb.Counter] = changedX ? x : v.x;
-                                pb.YArray[pb.Counter] = changedY ? y : v.y;
                                 pb.ZArray[pb.Counter] = changedZ ? z : value;
                             }
                             else
                             {
-                                // realAtt counts only the numeric values consumed, so date/time
-                                // columns and blank pieces do not shift the attribute slots.
-                                pb.AttributesArray[pb.Counter][realAtt - 3] = value;
+                                // Each mapped column fills the attribute slot of its column position.
+                                pb.AttributesArray[pb.Counter][attributeColumns.IndexOf(i + 1)] = value;
                             }
                         }
                     }
@@ -257,6 +250,20 @@ namespace NaviModel.Pointcloud.Database.Loaders
                         break;
                     }
                     realAtt++;
+                }
+                if (ok && template != null)
+                {
+                    EVector2D v = geodesy.LonLat2EN_m(new EVector2D(lat, lon));
+                    bool changedX;
+                    // The template command is applied only if it reports a change.
+                    // Otherwise the converted value is kept.
+                    double x = template.ValueAndCommandToNumber(v.x, template.X, out changedX);
+
+                    bool changedY;
+                    double y = template.ValueAndCommandToNumber(v.y, template.Y, out changedY);
+
+                    pb.XArray[pb.Counter] = changedX ? x : v.x;
+                    pb.YArray[pb.Counter] = changedY ? y : v.y;
                 }
                 if (ok)
                 {
@@ -291,7 +298,7 @@ namespace NaviModel.Pointcloud.Database.Loaders
                                                       //or when not in priority and is not first and remainder of step
 
                 string[] pieces = line.Split(separator);
-                if (pieces.Length - 3 > attributesAmount)
+                if (pieces.Length - 3 > attributesAmount && (char.IsWhiteSpace(separator) || separator == ','))
                 {
                     pieces = Regex.Split(line.Trim(), pattern);
                 }
@@ -315,6 +322,10 @@ namespace NaviModel.Pointcloud.Database.Loaders
                     {
                         break;
                     }
+                    if (template != null && i != xIdx - 1 && i != yIdx - 1 && i != zIdx - 1 && !attributeColumns.Contains(i + 1))
+                    {
+                        continue;
+                    }
                     string piece = pieces[i];
                     if (string.IsNullOrWhiteSpace(piece))
                     {
@@ -322,7 +333,7 @@ namespace NaviModel.Pointcloud.Database.Loaders
                     }
                     double value;
 
-                    bool parsed = double.TryParse(piece, NumberStyles.Number, CultureInfo.InvariantCulture, out value);
+                    bool parsed = double.TryParse(piece, NumberStyles.Number | NumberStyles.AllowExponent, CultureInfo.InvariantCulture, out value);
 
                     if (parsed)
                     {
@@ -369,7 +380,7 @@ namespace NaviModel.Pointcloud.Database.Loaders
                             }
                             else
                             {
-                                pb.AttributesArray[pb.Counter][realAtt - 3] = value;
+                                pb.AttributesArray[pb.Counter][attributeColumns.IndexOf(i + 1)] = value;
                             }
                         }
                     }
@@ -563,6 +574,7 @@ namespace NaviModel.Pointcloud.Database.Loaders
                     // Attribute order follows column order, which is the order the parse loops
                     // fill attribute slots in.
                     attributes.AddRange(sortedAttributes.Values);
+                    attributeColumns = sortedAttributes.Keys.Where(k => k != xIdx && k != yIdx && k != zIdx).ToList();
                     return new AttributesInfo(attributes);
                 }
             }
