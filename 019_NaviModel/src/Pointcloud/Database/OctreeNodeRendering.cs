@@ -211,21 +211,19 @@ namespace NaviModel.Pointcloud.Database
 			AttributesBuffer attBuffer = new AttributesBuffer(loop, attInfo);
 			for (int i = 0; i < loop; i++)
 			{
-				// Points flagged 1 are hidden and are not returned.
-				if (visibilityFlags[i] == 1) continue;
-
 				int amountOfPoints = elm.Value.amount;
-				// Moves to the next row block once the index reaches the current block's size. For
+				// Moves to the next row block once the index reaches the current block's end. For
 				// example, with a first block of 100 points, i = 100 gives bufferLimit 100 and
 				// blobIndex 0.
-				if (i == amountOfPoints)
+				while (i >= bufferLimit + amountOfPoints && bufferLimit + amountOfPoints < loop)
 				{
 					bufferLimit += amountOfPoints;
-					if (bufferLimit < loop)
-					{
-						elm = nodeInfo.rowInfo.ElementAt(rowStep++);
-					}
+					elm = nodeInfo.rowInfo.ElementAt(rowStep++);
+					amountOfPoints = elm.Value.amount;
 				}
+
+				// Points flagged 1 are hidden and are not returned.
+				if (visibilityFlags[i] == 1) continue;
 
 				var dbRecord = new DatabaseRecord(easting_m[i], northing_m[i], depth_m[i], attBuffer, i);
 				dbRecord.nodeInternalID = internalID;
@@ -290,16 +288,14 @@ namespace NaviModel.Pointcloud.Database
 			int ptIdx = 0;
 			foreach (var idx in idxs)
 			{
-				if (visibilityFlags[idx] == 1) continue;
 				int amountOfPoints = elm.Value.amount;
-				if (idx == amountOfPoints)
+				while (idx >= bufferLimit + amountOfPoints && bufferLimit + amountOfPoints < maxPoints)
 				{
 					bufferLimit += amountOfPoints;
-					if (bufferLimit < maxPoints)
-					{
-						elm = nodeInfo.rowInfo.ElementAt(rowStep++);
-					}
+					elm = nodeInfo.rowInfo.ElementAt(rowStep++);
+					amountOfPoints = elm.Value.amount;
 				}
+				if (visibilityFlags[idx] == 1) continue;
 
 				var dbRecord = new DatabaseRecord(easting_m[idx], northing_m[idx], depth_m[idx], attBuffer, ptIdx);
 				dbRecord.nodeInternalID = internalID;
