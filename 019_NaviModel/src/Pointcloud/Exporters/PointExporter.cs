@@ -676,8 +676,8 @@ namespace NaviModel.Pointcloud.Exporters
         #region PUBLICS
 
         /// <summary>
-        /// Also runs on failure: an exception triggers the callback twice, first with the message
-        /// and the exception, then with the file name and null.
+        /// Also runs on failure: an exception triggers the callback once with the message and the
+        /// exception. On success it receives the file name and null.
         /// </summary>
         override public void Execute()
         {
@@ -688,6 +688,7 @@ namespace NaviModel.Pointcloud.Exporters
             catch (Exception ex)
             {
                 onWritingComplete(ex.Message,ex);
+                return;
             }
             var fileName = _writer.FileName;
             onWritingComplete(fileName,null);
