@@ -55,10 +55,10 @@ namespace NaviModel.pointcloud.Exporters
       this._pointProvider = provider;
       this._pointWriterList = writerList;
 
-      // With fewer than three attributes no default format is built and m_AddTagMenu stays null,
-      // so ExposeGui would fail on it.
+      // With fewer than three attributes no default format is built; only the menu is made.
       if (provider.AttributeCount < 3)
       {
+        m_AddTagMenu = new AddTagMenu(provider.AttributeNameList, _separatorSelectionString);
         return;
       }
 
@@ -176,9 +176,8 @@ namespace NaviModel.pointcloud.Exporters
 
     /// <summary>
     /// Extracts each "{...}" token with its spaces removed. The last '{' before a '}' starts a
-    /// token, so "{a{b}" yields "{b}". A '}' with no '{' before it is remembered until the next '{'
-    /// closes a token, so "}x{" gives an empty result because the substring length would be
-    /// negative. Text outside braces is discarded.
+    /// token, so "{a{b}" yields "{b}". A '}' with no '{' before it is ignored, so "}x{" gives an
+    /// empty result. Text outside braces is discarded.
     /// </summary>
     private static List<string> CreateExportElementList(string exportFormat)
     {
@@ -193,7 +192,7 @@ namespace NaviModel.pointcloud.Exporters
       {
         if (c == '{') firstCurlyBraketIdx = i;
 
-        if (c == '}') secondCurlyBraketIdx = i;
+        if (c == '}' && firstCurlyBraketIdx >= 0) secondCurlyBraketIdx = i;
 
         if (firstCurlyBraketIdx >= 0 && secondCurlyBraketIdx >= 0)
         {
