@@ -68,8 +68,8 @@ namespace NaviModel.Pointcloud.Memory
                         for (int j = 0; j < mapCols; j++) //Inner loop half
                         {
                             // Colours are produced only once three samples have been collected;
-                            // the sample list is cleared after each row.
-                            if(stripeSamplePoints.Count >= 3)
+                            // the sample list is cleared after each stripe.
+                            if(stripeSamplePoints.Count >= 3 && j < stripeSamplePoints.Count)
                             {
                                 if (currentPoint.matchType == 1)
                                 {
@@ -89,9 +89,9 @@ namespace NaviModel.Pointcloud.Memory
                                 }
                             }
                         }
-                        stripeSamplePoints.Clear();
                         currentPoint = currentPoint.next;
                     }
+                    stripeSamplePoints.Clear();
                     firstPoint = (firstPoint == lastPoint) ? null : firstPoint.right;
                 }
             }
@@ -101,7 +101,7 @@ namespace NaviModel.Pointcloud.Memory
                 var colorVec_rbf_x = Math.Atan2(colorVec.y - CenterPoint.z, colorVec.x - CenterPoint.x);
                 var colorVec_rbf_y = Math.Atan(CenterPoint.y / Math.Sqrt(colorVec.x * colorVec.x + colorVec.y * colorVec.y));
 
-                var color = Color.FromArgb((int)colorVec_rbf_x, 0, (int)colorVec_rbf_y);
+                var color = Color.FromArgb((int)((colorVec_rbf_x + Math.PI) / (2 * Math.PI) * 255), 0, (int)((colorVec_rbf_y + Math.PI / 2) / Math.PI * 255));
 
                 return color;
             }
