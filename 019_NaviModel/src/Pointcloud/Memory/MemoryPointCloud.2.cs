@@ -476,8 +476,9 @@ namespace NaviModel.Pointcloud.Memory
                 {
                     for (int j = 0; j < sq; j++)
                     {
-                        if (cntFittingPts > constNoiseSelectionCnt) break;
+                        if (cntFittingPts >= constNoiseSelectionCnt) break;
                         fixedPlane.Add(new EVector3D(0, distBetweenPts * i, distBetweenPts * j));
+                        cntFittingPts++;
                     }
 
                 }
