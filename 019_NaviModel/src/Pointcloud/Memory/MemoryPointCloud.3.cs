@@ -549,6 +549,8 @@ namespace NaviModel.Pointcloud.Memory
             pointCloudProcess.StartInfo.Arguments = "\"" + temppath + "\"";
             GlobalSingleton.LogMessage("PointCloudFeatures: Starting");
             pointCloudProcess.Start();
+            var stdOutTask = pointCloudProcess.StandardOutput.ReadToEndAsync();
+            var stdErrTask = pointCloudProcess.StandardError.ReadToEndAsync();
             // The tool reports no progress, so the bar creeps forward by 0.0001 to 0.0009 every
             // 300 ms, starting from 0.15 and never passing 0.8. The real completion steps then set
             // 0.95.
@@ -573,12 +575,12 @@ namespace NaviModel.Pointcloud.Memory
                 GlobalSingleton.LogMessage("PointCloudAlign: Progress");
             }
             GlobalSingleton.LogMessage("PointCloudFeatures: Done");
-            var alignStdOut = pointCloudProcess.StandardOutput.ReadToEnd();
+            var alignStdOut = stdOutTask.Result;
             GlobalSingleton.LogMessage("PointCloudFeatures: StdOut:" + alignStdOut);
             var errorCode = pointCloudProcess.ExitCode;
             GlobalSingleton.LogMessage("PointCloudFeatures: ErrorCode:" + errorCode.ToString());
             threadInfo.onProgress(0.95f, "Applying editing");
-            var alignStdErr = pointCloudProcess.StandardError.ReadToEnd();
+            var alignStdErr = stdErrTask.Result;
             if (!userStoppedExecution)
             {
                 // Any standard-error output or a nonzero exit code counts as a failure, except for
