@@ -302,8 +302,10 @@ namespace NaviModel.Pointcloud.Memory
 
 		public static void s_onNearestNeighbour(ENMSelectable.logWindowParams param)
 		{
-			// No check is made for a null choice before noise removal runs.
+			// A null choice means the prompt was cancelled, so noise removal does not run.
 			MemoryPointCloud pc = GlobalSingleton.DataModel.getSelectableFromUser<MemoryPointCloud>("Select Point Cloud (nearest neighbour)", GlobalSingleton.MF, null);
+			if (pc == null)
+				return;
 			CleaningMethod method = new DistanceToNeighbour();
 			pc.RemoveNoise(method);
 		}
