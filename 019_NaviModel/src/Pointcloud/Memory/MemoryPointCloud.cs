@@ -736,6 +736,7 @@ namespace NaviModel.Pointcloud.Memory
         public VectorType GetAbsolutePoint(VectorType input)
         {
             var result = new VectorType();
+            input = new VectorType(input.x, input.y, input.z);
             input.Sub(GetManipulatorPosition());
             // The offset from the manipulator position is multiplied by the transposed rotation,
             // then the position is added back. For an orthonormal rotation, this undoes the
