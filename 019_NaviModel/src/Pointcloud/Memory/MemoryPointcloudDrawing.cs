@@ -285,7 +285,7 @@ namespace NaviModel.Pointcloud.Memory
 
             // For example, min 0 and max 510 gives a step of 2, so a value of 100 maps to rainbow
             // index 50.
-            var stepsize = (max - min) / 255;
+            var stepsize = max != min ? (max - min) / 255 : 1;
             Parallel.For(0, length, (i) =>
             {
                 // The index is clamped to 0..255, so values outside the range take the end
