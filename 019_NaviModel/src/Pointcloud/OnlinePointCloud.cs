@@ -47,7 +47,9 @@ namespace NaviModel.Pointcloud
     /// Cache for latest points resulting from double buffered version of point cloud data.
     /// </summary>
     private int[] _pointCache_cm = new int[300000];
+    private readonly object _pointCacheLock = new object();
     private EVector3 _pointCacheCenter_cm;
+    private bool _pointCacheCenterSet;
     private readonly EBoundingBox _boundingBox = new EBoundingBox();
 
 
@@ -66,9 +68,9 @@ namespace NaviModel.Pointcloud
         if (value == _pointCacheSize)
           return;
 
-        // The lock is on the old array object; after Resize, _pointCache_cm refers to a new array,
-        // so later locks use a different monitor.
-        lock (_pointCache_cm)
+        // The lock is on a dedicated object, so replacing the array on Resize keeps the same
+        // monitor.
+        lock (_pointCacheLock)
         {
           Array.Resize(ref _pointCache_cm, value * 3);
           _pointCacheSize = value;
@@ -101,7 +103,7 @@ namespace NaviModel.Pointcloud
       // When there is no scan yet, center and range are NaN and are passed as they are.
       _rainbowTexture.setupTexGen(currentcenter, _pointCacheCenter_cm.z, currentrange);
 
-      lock (_pointCache_cm)
+      lock (_pointCacheLock)
       {
         CaltaTec.eGl.PushMatrix();
         var offset = _pointCacheCenter_cm - cameraOffset;
@@ -133,18 +135,18 @@ namespace NaviModel.Pointcloud
       tmp.x = firstPoint.X * 100;
       tmp.y = firstPoint.Y * 100;
       tmp.z = firstPoint.Z * 100;
-      // EVector3 is a struct, and this is how the code tests whether a centre has not been set
-      // yet.
-      if (_pointCacheCenter_cm.Equals(null))
+      // EVector3 is a struct, so a separate flag records whether a centre has been set yet.
+      if (!_pointCacheCenterSet)
       {
         _pointCacheCenter_cm = tmp;
+        _pointCacheCenterSet = true;
       }
       else
       {
         // The threshold is a squared distance in cm²: 10e12 equals 1e13, which is about 31.6 km.
         if (_pointCacheCenter_cm.squaredHorizontalDistance(tmp) > 10e12)
         {
-          lock (_pointCache_cm)
+          lock (_pointCacheLock)
           {
             // if far from last point cloud center, translate the old points
             // back and reset cache.
@@ -163,7 +165,7 @@ namespace NaviModel.Pointcloud
         }
       }
 
-      lock (_pointCache_cm)
+      lock (_pointCacheLock)
       {
         if (_pointCache_cm.Length == 0)
           return;
