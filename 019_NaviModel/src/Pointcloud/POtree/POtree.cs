@@ -142,12 +142,12 @@ namespace NaviModel.Pointcloud.POtree
                             switch (attr)
                             {
                                 case PotreeAttributes.POSITION_CARTESIAN:
-                                    // Encoding divides by 100 and then by scale, while GetPoints
-                                    // multiplies only by scale. With scale 0.001, offset 0 and X =
-                                    // 5, the stored value is 50 and it reads back as 0.05.
-                                    writer.Write((int)Math.Round((p.X - offset.X) / 100 / scale));
-                                    writer.Write((int)Math.Round((p.Y - offset.Y) / 100 / scale));
-                                    writer.Write((int)Math.Round((p.Z - offset.Z) / 100 / scale));
+                                    // Encoding divides by scale, and GetPoints multiplies by scale.
+                                    // With scale 0.001, offset 0 and X = 5, the stored value is
+                                    // 5000 and it reads back as 5.
+                                    writer.Write((int)Math.Round((p.X - offset.X) / scale));
+                                    writer.Write((int)Math.Round((p.Y - offset.Y) / scale));
+                                    writer.Write((int)Math.Round((p.Z - offset.Z) / scale));
                                     break;
                                 case PotreeAttributes.COLOR_PACKED:
                                     writer.Write((byte)0);
@@ -394,9 +394,8 @@ namespace NaviModel.Pointcloud.POtree
                 yIndex = Math.Min(yIndex, _size - 1);
                 zIndex = Math.Min(zIndex, _size - 1);
 
-                // The y index moves up 20 bits but z only 8, so once x reaches 256 different cells
-                // can share a key. The shifts happen in int before widening to long.
-                long key = ((long)xIndex) | ((long)(yIndex << 20)) | ((long)(zIndex << 8));
+                // The y index moves up 20 bits and z 40 bits. The shifts happen in long.
+                long key = ((long)xIndex) | ((long)yIndex << 20) | ((long)zIndex << 40);
 
                 GridCell cell;
                 if (!SparseGrid.TryGetValue(key, out cell))
@@ -532,7 +531,7 @@ namespace NaviModel.Pointcloud.POtree
                         {
                             for (int kk = Math.Max(kIndex - 1, 0); kk <= Math.Min(node._size - 1, kIndex + 1); kk++)
                             {
-                                long key = ((long)ii) | ((long)(jj << 20)) | ((long)(kk << 8));
+                                long key = ((long)ii) | ((long)jj << 20) | ((long)kk << 40);
                                 GridCell neighbour;
                                 if (node.SparseGrid.TryGetValue(key, out neighbour))
                                 {
