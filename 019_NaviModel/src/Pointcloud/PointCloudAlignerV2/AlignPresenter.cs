@@ -189,14 +189,14 @@ namespace NaviModel.Pointcloud.PointCloudAlignerV2
             // Refresh from manager in case items were deleted elsewhere
             _PointManager = GlobalSingleton.DataModel.GetWaypointManager(true);
 
-            // When either file is missing, or both are empty, both files are recreated together so
-            // the pair stays consistent.
+            // When either file is missing, or both are empty at startup, both files are recreated
+            // together so the pair stays consistent.
             if (_SourcePoints == null || _TargetPoints == null)
             {
                 _SourcePoints = _PointManager.CreateNewWaypointFile("Source Points");
                 _TargetPoints = _PointManager.CreateNewWaypointFile("Target Points");
             }
-            else if (_SourcePoints.m_Children.Count == 0 && _TargetPoints.m_Children.Count == 0)
+            else if (_view == null && _SourcePoints.m_Children.Count == 0 && _TargetPoints.m_Children.Count == 0)
             {
                 _SourcePoints = _PointManager.CreateNewWaypointFile("Source Points");
                 _TargetPoints = _PointManager.CreateNewWaypointFile("Target Points");
@@ -277,6 +277,15 @@ namespace NaviModel.Pointcloud.PointCloudAlignerV2
                     EMessageBox.ShowError(
                         "Select at least 4 point correspondences in the point clouds",
                         "Not enough points");
+                    return;
+                }
+
+                if (_view.source_grid.Rows.Cast<DataGridViewRow>().Concat(_view.target_grid.Rows.Cast<DataGridViewRow>())
+                    .Any(r => r.Index < r.DataGridView.Rows.Count - 1 && r.Cells[1].FormattedValue as string == "Click to add point"))
+                {
+                    EMessageBox.ShowError(
+                        "Add the missing points of every pair before previewing",
+                        "Incomplete point pairs");
                     return;
                 }
 
@@ -900,6 +909,7 @@ namespace NaviModel.Pointcloud.PointCloudAlignerV2
 
             _maps.sourceborder = SystemColors.Control;
 
+            GlobalSingleton.glp.Camera.m_bLeftMouseRotation = true;
             _view.HelpBox = helpString;
         }
 
@@ -1009,6 +1019,7 @@ namespace NaviModel.Pointcloud.PointCloudAlignerV2
             {
                 // get average point position
                 List<EVector3D> points = _targetDbPointcloud.GetPoints_IEnumerable(out Dictionary<string, List<int>> id, 100).ToList();
+                if (points.Count == 0) return;
                 EVector3D position = new EVector3D(
                         points.Average(p => p.x),
                         points.Average(p => p.y),
@@ -1025,6 +1036,7 @@ namespace NaviModel.Pointcloud.PointCloudAlignerV2
             {
                 // get avg position of region..
                 List<EVector3D> points = _srcDbPointcloud.GetPoints_IEnumerable(out Dictionary<string, List<int>> id, 100).ToList();
+                if (points.Count == 0) return;
                 EVector3D position = new EVector3D(
                         points.Average(p => p.x),
                         points.Average(p => p.y),
@@ -1049,6 +1061,7 @@ namespace NaviModel.Pointcloud.PointCloudAlignerV2
 
             _maps._targetNode.mapView.Cursor = Cursors.Default;
             _maps._srcNode.mapView.Cursor = Cursors.Default;
+            GlobalSingleton.glp.Camera.m_bLeftMouseRotation = true;
 
             _maps.targetborder = SystemColors.Control;
             _maps.sourceborder = SystemColors.Control;
@@ -1057,6 +1070,7 @@ namespace NaviModel.Pointcloud.PointCloudAlignerV2
 
         void OnWaypointEscape(object sender, KeyEventArgs e)
         {
+            GlobalSingleton.glp.Camera.m_bLeftMouseRotation = true;
             _maps._targetNode.mapView.Cursor = Cursors.Default;
             _maps._srcNode.mapView.Cursor = Cursors.Default;
             _maps.targetborder = SystemColors.Control;
@@ -1101,6 +1115,8 @@ namespace NaviModel.Pointcloud.PointCloudAlignerV2
 
             // The grids are rebuilt from the loaded files, which pads the shorter one so the pairs
             // stay aligned.
+            while (_view.source_grid.Rows.Count > 1) _view.source_grid.Rows.RemoveAt(0);
+            while (_view.target_grid.Rows.Count > 1) _view.target_grid.Rows.RemoveAt(0);
             LoadWaypoints(_SourcePoints, _TargetPoints);
             _maps._srcNode.SetSelected(true);
             _TargetPoints.m_bVisible = false;
@@ -1150,8 +1166,8 @@ namespace NaviModel.Pointcloud.PointCloudAlignerV2
         private static byte GetJetRed(double t)
         {
             if (t < 0.7)
-                return (byte)(4.0 * t * 255);
-            return (byte)((1.8 - 4.0 * (t - 0.7)) * 255);
+                return (byte)(Math.Min(1.0, 4.0 * t) * 255);
+            return (byte)(Math.Min(1.0, 1.8 - 4.0 * (t - 0.7)) * 255);
         }
 
         /// <summary>
@@ -1160,7 +1176,7 @@ namespace NaviModel.Pointcloud.PointCloudAlignerV2
         private static byte GetJetGreen(double t)
         {
             if (t < 0.5)
-                return (byte)(4.0 * t * 255);
+                return (byte)(Math.Min(1.0, 4.0 * t) * 255);
             if (t < 0.75)
                 return (byte)((1.0 - 4.0 * (t - 0.5)) * 255);
             return 0;
