@@ -249,9 +249,9 @@ namespace NaviModel.Pointcloud
             result.set(rx, ry, rz);
 
             rot = result;
-            // Translation from the world position of pcIn's slot 4 to that of pcTarget's slot 5,
-            // each rotated about its own cloud's manipulator position.
-            move = pcTarget.rotation * (_points[5] - pcTarget.GetManipulatorPosition()) + pcTarget.GetManipulatorPosition() - ((pcIn.rotation * (_points[4] - pcIn.GetManipulatorPosition()) + pcIn.GetManipulatorPosition()));
+            // Translation from the world position of pcIn's slot 4, after rot is applied about pcIn's
+            // manipulator position, to the world position of pcTarget's slot 5.
+            move = pcTarget.rotation * (_points[5] - pcTarget.GetManipulatorPosition()) + pcTarget.GetManipulatorPosition() - ((result * (pcIn.rotation * (_points[4] - pcIn.GetManipulatorPosition())) + pcIn.GetManipulatorPosition()));
         }
 
         private void p1_Click(object sender, EventArgs e)
