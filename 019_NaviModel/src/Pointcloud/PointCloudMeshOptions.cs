@@ -849,8 +849,8 @@ namespace NaviModel.Pointcloud
                 MemoryPointCloud.CreatePCDFile(cloud, points, info.filename, container);
             }
 
-            // Check if there is something selected
-            if (cloud.GetSelectTool() != null && cloud.GetSelectTool().SomethingSelected())
+            // Check if only the selection taken at Apply time is meshed
+            if (onlySelected)
             {
                 // Create the PCD file from the selected points
                 info.filename = info.filename + "(Selected)";
