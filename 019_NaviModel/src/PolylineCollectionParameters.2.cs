@@ -1249,7 +1249,7 @@ namespace NaviModel
                 return;
             if (!choose3dModelDiam.originalDiam)
             {
-                r_m = choose3dModelDiam.settings.interval_m;
+                r_m = choose3dModelDiam.settings.interval_m * 0.5;
             }
             // The mesh style question is only asked when the first collection has more than one
             // line; otherwise individual meshes are used.
@@ -1506,9 +1506,8 @@ namespace NaviModel
                     colors.Add(new double[] { c.R / 255.0, c.G / 255.0, c.B / 255.0 });
                     var parent = curve.m_Parent;
                     name = polyline ? parent.EModel.Name : curve.EModel.Name;
-                    // Converted to centimetres here; the catenary branch above uses diameter_m
-                    // unchanged.
-                    double lineDiam = curve.linediameter_m * 100;
+                    // Kept in metres, like diameter_m in the catenary branch above.
+                    double lineDiam = curve.linediameter_m;
                     if (lineDiam > 0 & changeDiameter)
                     {
                         radius = lineDiam * 0.5;
@@ -1524,7 +1523,7 @@ namespace NaviModel
                     colors.Add(new double[] { c.R / 255.0, c.G / 255.0, c.B / 255.0 });
                     var parent = pipeline.m_Parent;
                     name = polyline ? parent.EModel.Name : pipeline.EModel.Name;
-                    double pipeDiam = pipeline.getPipeDiameterGeneral_cm();
+                    double pipeDiam = pipeline.getPipeDiameterGeneral_cm() * 0.01;
                     if (pipeDiam > 0 & changeDiameter)
                     {
                         radius = pipeDiam * 0.5;
@@ -1540,7 +1539,7 @@ namespace NaviModel
                     colors.Add(new double[] { c.R / 255.0, c.G / 255.0, c.B / 255.0 });
                     var parent = tracks.m_Parent;
                     name = polyline ? parent.EModel.Name : tracks.EModel.Name;
-                    double lineDiam = polyline3d.m_dLineDiameter_cm;
+                    double lineDiam = polyline3d.m_dLineDiameter_cm * 0.01;
                     if (lineDiam > 0 & changeDiameter)
                     {
                         radius = lineDiam * 0.5;
@@ -2795,9 +2794,9 @@ namespace NaviModel
             double lengthA = Math.Sqrt(Math.Pow((a.x - p.x), 2) + Math.Pow((a.y - p.y), 2));
             double lengthB = Math.Sqrt(Math.Pow((b.x - p.x), 2) + Math.Pow((b.y - p.y), 2));
 
-            // Exact floating-point equality, so a point will often fail the test because of
-            // rounding.
-            return lineLength == (lengthA + lengthB);
+            // Compared with a small relative tolerance so that rounding does not reject points
+            // lying on the segment.
+            return Math.Abs(lineLength - (lengthA + lengthB)) <= lineLength * 1e-9;
         }
 
         /// <summary>
