@@ -264,8 +264,11 @@ namespace NaviModel
 			// the combined polyline joins separate lines end to end.
 			if (polyline == null)
 				setPoints(arEVector3D);
-			else
-				AddMore(arEVector3D);
+			else {
+				EPolyline3D scaled = new EPolyline3D();
+				scaled.SetPoints(arEVector3D, 100);
+				AddMore(scaled.m_vPointList);
+			}
 			// An array snapshot of the points taken at this moment.
 			AddLine(arEVector3D.ToArray());
 		}
