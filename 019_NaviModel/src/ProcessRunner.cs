@@ -25,6 +25,13 @@ namespace NaviModel {
 		public void start() {
 			// Runs on a pool thread so the caller is not blocked; the task is not kept or awaited.
 			Task t = Task.Factory.StartNew(run);
+			t.ContinueWith(task => {
+				var ex = task.Exception.GetBaseException();
+				GlobalSingleton.invoke(() => {
+					stderr(ex.Message);
+					ondone(ex.HResult);
+				});
+			}, TaskContinuationOptions.OnlyOnFaulted);
 		}
 
 		public int run() {
