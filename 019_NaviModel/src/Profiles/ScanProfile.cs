@@ -421,7 +421,7 @@ namespace NaviModel.Profiles
 
 		protected override void ProfileNameUpdated()
 		{
-			m_oScanSelectorForm.ForceUpdate();
+			m_oScanSelectorForm?.ForceUpdate();
 		}
 
 		public override void OnF2Renamed(string newName)
@@ -1556,6 +1556,10 @@ namespace NaviModel.Profiles
 
 		private void drawRawPoints(Alvetro.Utils.GraphicsWrapper g, profileDefinition profile)
 		{
+			if (m_ScanProfileCacheSelectedScan == null)
+			{
+				return;
+			}
 			// This list holds one point list per head, indexed by head number. This assumes the
 			// master and slave indices are 0 and 1.
 			List<List<EVector3D>> list = new List<List<EVector3D>>();
