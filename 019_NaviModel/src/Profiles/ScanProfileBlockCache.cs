@@ -284,12 +284,12 @@ namespace NaviModel.Profiles
             foreach (var headCachelist in headCacheList)
             {
                 // Scan durations are the differences between consecutive sorted scan times. For
-                // example, keys 100, 150, 220 and 300 give the differences 50 and 70 checked here,
-                // so the result is max 70, min 50.
+                // example, keys 100, 150, 220 and 300 give the differences 50, 70 and 80 checked
+                // here, so the result is max 80, min 50.
                 int iTotalNumberOfScansForHead = headCachelist.Count - 1;
                 int dHighestScanTime = int.MinValue;
                 int dLowestScanTime = int.MaxValue;
-                for (int i = 1; i < iTotalNumberOfScansForHead; i++)
+                for (int i = 1; i <= iTotalNumberOfScansForHead; i++)
                 {
                     int dScanTime = headCachelist.Keys[i] - headCachelist.Keys[i - 1];
                     dHighestScanTime = Math.Max(dHighestScanTime, dScanTime);
