@@ -1049,6 +1049,8 @@ namespace NaviModel.Profiles
                 ScanProfileSingleFileBlockCache fileBlockCache = scanBlockCache.GetSingleBlockCache(iFileBlockIndex);
 
                 int iSlaveHead = GetSlaveHeadFromMaster(iMasterHead);
+                int iMasterIdx = iMasterHead < iSlaveHead ? 0 : 1;
+                int iSlaveIdx = 1 - iMasterIdx;
                 Tuple<int, int> searchRangeForHead;
                 SortedList<int, ScanProfileBlockCacheItem> vMasterHeads = fileBlockCache.GetScansForHead(iMasterHead, out searchRangeForHead);
 
@@ -1071,10 +1073,10 @@ namespace NaviModel.Profiles
                     idxCache.bPreSelected = false;
                     idxCache.iBlockId = iFileBlockIndex;
                     idxCache.iNeBlockId = fileBlockCache.GetFileNEBlockId;
-                    idxCache.iScanIndexForMasterInBlock = oScanResult.m_vScanCacheIndexList[iMasterHead];
-                    idxCache.bFlipMaster = oScanResult.m_vScanCacheDoFlipList[iMasterHead];
-                    idxCache.iScanIndexForSlaveInBlock = oScanResult.m_vScanCacheIndexList[iSlaveHead];
-                    idxCache.bFlipSlave = oScanResult.m_vScanCacheDoFlipList[iSlaveHead];
+                    idxCache.iScanIndexForMasterInBlock = oScanResult.m_vScanCacheIndexList[iMasterIdx];
+                    idxCache.bFlipMaster = oScanResult.m_vScanCacheDoFlipList[iMasterIdx];
+                    idxCache.iScanIndexForSlaveInBlock = oScanResult.m_vScanCacheIndexList[iSlaveIdx];
+                    idxCache.bFlipSlave = oScanResult.m_vScanCacheDoFlipList[iSlaveIdx];
                     idxCache.iTimeMs = iFileBlockDataStartTimeMs + iRelativeTimeOfMasterScanMs;
                     idxCache.AbsTime = fileBlockStartTime.AddMilliseconds(iRelativeTimeOfMasterScanMs);
                     idxCache.iPositionIndexInTrack = vLocalPositionTrackList.Count() - 1;
@@ -1135,22 +1137,24 @@ namespace NaviModel.Profiles
                 return;
             }
 
+            IndexSortType eSortMethod = this.m_vCacheIndexBlockListCurrentSortMethod;
+
             wGeneratePositionTrackAndCacheIndexLists(
                 this.m_oScanBlockCache, this.m_iMasterHeadId, this.m_oSurveyRef,
                 this.m_vPositionTrackBlockList, this.m_vCacheIndexBlockList, 
                 progress);
 
-            if (this.m_vCacheIndexBlockListCurrentSortMethod == IndexSortType.Time)
+            if (eSortMethod == IndexSortType.Time)
             {
                 this.ReIndexByTime(ref vIndexCacheList, true);
             }
 
-            if (this.m_vCacheIndexBlockListCurrentSortMethod == IndexSortType.Kp)
+            if (eSortMethod == IndexSortType.Kp)
             {
                 this.ReIndexByKp(ref vIndexCacheList, GlobalSingleton.DataModel.GetKpProvider(), true);
             }
 
-            if (this.m_vCacheIndexBlockListCurrentSortMethod == IndexSortType.Distance)
+            if (eSortMethod == IndexSortType.Distance)
             {
                 this.ReIndexByDistance(ref vIndexCacheList, false);
             }
