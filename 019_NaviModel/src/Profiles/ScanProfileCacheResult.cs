@@ -23,6 +23,9 @@ namespace NaviModel.Profiles
 
         public int iFileBlockId = -1;
 
+        // Never reports two keys as equal, so a SortedList built with it keeps points at equal distance.
+        private static readonly Comparer<double> s_EqualDistanceComparer = Comparer<double>.Create((a, b) => a < b ? -1 : 1);
+
         /// <summary>
         /// When the flag is true every point is returned; when false, rejected points are skipped.
         /// Deferred: the lists are read when enumerated.
@@ -48,8 +51,8 @@ namespace NaviModel.Profiles
             EVector3D scanCenterPoint = new EVector3D(m_ScanPlane.m_P);
             EVector3D scanSurfaceNormal = new EVector3D(m_ScanPlane.m_N).hat();
 
-            SortedList<double, EVector3D> portSortedList = new SortedList<double, EVector3D>();
-            SortedList<double, EVector3D> starboardSortedList = new SortedList<double, EVector3D>();
+            SortedList<double, EVector3D> portSortedList = new SortedList<double, EVector3D>(s_EqualDistanceComparer);
+            SortedList<double, EVector3D> starboardSortedList = new SortedList<double, EVector3D>(s_EqualDistanceComparer);
 
             foreach (var subList in m_vScanList)
             {
@@ -68,9 +71,8 @@ namespace NaviModel.Profiles
                         // Points lying in the plane (d equal to 0) go to the port list.
                         if (d >= 0)
                         {
-                            // SortedList.Add throws ArgumentException on a duplicate key, so two
-                            // accepted points at the same distance on one side make enumeration
-                            // fail.
+                            // The comparer never reports equal keys, so two accepted points at the
+                            // same distance on one side are both kept.
                             portSortedList.Add(dotNorm, xyzRaw);
                         }
                         else
@@ -94,7 +96,7 @@ namespace NaviModel.Profiles
             EVector3D scanCenterPoint = new EVector3D(m_ScanPlane.m_P);
             EVector3D scanSurfaceNormal = new EVector3D(m_ScanPlane.m_N).hat();
 
-            SortedList<double, EVector3D> portSortedList = new SortedList<double, EVector3D>();
+            SortedList<double, EVector3D> portSortedList = new SortedList<double, EVector3D>(s_EqualDistanceComparer);
 
             // Only the first sub-list is read. FirstOrDefault on an empty m_vScanList returns null
             // and the foreach then throws.
@@ -123,7 +125,7 @@ namespace NaviModel.Profiles
             EVector3D scanCenterPoint = new EVector3D(m_ScanPlane.m_P);
             EVector3D scanSurfaceNormal = new EVector3D(m_ScanPlane.m_N).hat();
 
-            SortedList<double, EVector3D> starboardSortedList = new SortedList<double, EVector3D>();
+            SortedList<double, EVector3D> starboardSortedList = new SortedList<double, EVector3D>(s_EqualDistanceComparer);
 
             foreach (var item in m_vScanList.LastOrDefault())
             {
