@@ -350,7 +350,7 @@ namespace NaviModel.Profiles
                 // does not run a second time for them.
                 if (e.Control)
                 { 
-                    switch (e.KeyData)
+                    switch (e.KeyCode)
                     {
                         case Keys.Up:
                             {
