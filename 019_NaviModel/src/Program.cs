@@ -121,7 +121,14 @@ namespace NaviModel
                     StreamReader sr = new StreamReader(ee);
                     // Skips lines until the "!if" line whose CFG_APP_NAME comparison names this
                     // application.
-                    while (sr.ReadLine() != "!if \"${CFG_APP_NAME}\" == \"" + p + "\"") { }
+                    string line;
+                    while ((line = sr.ReadLine()) != "!if \"${CFG_APP_NAME}\" == \"" + p + "\"")
+                    {
+                        if (line == null)
+                        {
+                            throw new Exception("no block found in install.nsi for " + p);
+                        }
+                    }
                     while (true)
                     {
                         string l = sr.ReadLine();
