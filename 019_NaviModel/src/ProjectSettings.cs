@@ -846,6 +846,9 @@ namespace NaviModel
                 ser.SerializeInt(ref m_nPipeFixQualityH_cm, "Pipe_FixQualityH|Pipe_FixQuality", 1);
                 ser.SerializeInt(ref m_nPipeFixQualityV_cm, "Pipe_FixQualityV|Pipe_FixQuality", 1);
                 ser.SerializeDouble(ref m_dPipetrackerSplitDistance_kp, "Line_Threshold", 0.01);
+                ser.SerializeEnum(ref _FilterFunction, "Pipe_FilterFunction", FilterFunction.Kalman);
+                ser.SerializeInt(ref _nXYSmoothLevel, "Pipe_XYSmoothLevel", 100);
+                ser.SerializeInt(ref _nZSmoothLevel, "Pipe_ZSmoothLevel", 100);
             }
         }
 
@@ -1003,13 +1006,13 @@ namespace NaviModel
             public void ManageExclusionZoneCategories()
             {
                 var z = new ExclusionZoneCategoriesSettings();
-                z.CategoryManager = CategoryManager;
+                z.CategoryManager.Categories = CategoryManager.Categories.ToDictionary(o => o.Key, o => JsonConvert.DeserializeObject<ExclusionZoneCategory>(JsonConvert.SerializeObject(o.Value)));
                 var form = new AutoForm(z, "Exclusion Zone Categories Manager");
-                // The manager held by the dialog host is assigned back only when the dialog
+                // The categories edited by the dialog host are assigned back only when the dialog
                 // returns true.
                 if (form.ShowDialog(GlobalSingleton.MF))
                 {
-                    CategoryManager = z.CategoryManager;
+                    CategoryManager.Categories = z.CategoryManager.Categories;
                 }
             }
 
