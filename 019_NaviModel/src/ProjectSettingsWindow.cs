@@ -160,6 +160,7 @@ namespace NaviModel
                 // The current settings are replaced only after the file has loaded, so a failed
                 // load keeps the values being edited.
                 settings = k;
+                settings.Update = updateui;
                 updateui();
             }
             catch (Exception ex)
@@ -172,6 +173,7 @@ namespace NaviModel
         {
             ProjectSettings s = new ProjectSettings(false);
             settings = s;
+            settings.Update = updateui;
             updateui();
             // Only the dialog's copy is reset. The stored default template stays unchanged until
             // Set as default is used.
