@@ -118,8 +118,8 @@ namespace NaviModel.ProjectTree
 			sr.Close();
 			
 			var v1 = header.Split(',');
-			var v2 = header.Split(',');
-			if(v1.Length == v2.Length) {
+			var v2 = header.Split(' ');
+			if(v1.Length > 1 || v2.Length == 1) {
 				return ',';
 			} else {
 				return ' ';
@@ -240,8 +240,8 @@ namespace NaviModel.ProjectTree
 			sr.Close();
 			
 			var v1 = header.Split(',');
-			var v2 = header.Split(',');
-			if(v1.Length == v2.Length) {
+			var v2 = header.Split(' ');
+			if(v1.Length > 1 || v2.Length == 1) {
 				return ',';
 			} else {
 				return ' ';
