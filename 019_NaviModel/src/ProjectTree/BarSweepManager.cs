@@ -252,7 +252,7 @@ namespace NaviModel.ProjectTree
     private static void onDropProjects(IEnumerable<EFileInfo> v)
     {
       foreach(var dfi in v) {
-        addNewBarSweepProject(dfi.fn);
+        addNewBarSweepProject(getBarSweepProjectFolder(dfi.fn) ?? dfi.fn);
       }
     }
     
