@@ -74,8 +74,8 @@ namespace NaviModel.ProjectTree
                             GlobalSingleton.MF_Invoke(() =>
                             {
                                 // The notification is sent on the UI thread and carries the
-                                // dictionary entry, not the pipe.
-                                GetDataModel().Notify(ENMSelectable.NotificationType.OnPipeChanged, p);
+                                // pipe.
+                                GetDataModel().Notify(ENMSelectable.NotificationType.OnPipeChanged, p.Key);
                             });
                         }
                     }
