@@ -48,6 +48,26 @@ namespace Tests.JobsA4
             Assert.Equal("Seabed Surveys", after.exportSettings.m_sCompanyName);
         }
 
+        [Fact] // A7: the pipetracker's filter (Running Average, its XY and Z levels) comes through the saved copy the dialog edits.
+        public void ProjectSettingsKeepThePipetrackerFilter()
+        {
+            var pt = W.Do(() => DM.projectSettings.pipeTrackerSettings);
+            var old = (pt._FilterFunction, pt._nXYSmoothLevel, pt._nZSmoothLevel);
+            try
+            {
+                W.Do(() => (pt._FilterFunction, pt._nXYSmoothLevel, pt._nZSmoothLevel) = (ProjectSettings.PipeTrackerSettings.FilterFunction.RunningAverage, 7, 9));
+                W.Menu("ProjectSettings");
+                var f = W.Dialog<ProjectSettingsWindow>();
+                var copy = W.Do(() => f.settings.pipeTrackerSettings);
+                W.Do(() => Click(f, "Cancel"));
+                Assert.Equal((ProjectSettings.PipeTrackerSettings.FilterFunction.RunningAverage, 7, 9), (copy._FilterFunction, copy._nXYSmoothLevel, copy._nZSmoothLevel));
+            }
+            finally
+            {
+                W.Do(() => (pt._FilterFunction, pt._nXYSmoothLevel, pt._nZSmoothLevel) = old);
+            }
+        }
+
         [Fact] // A7: Options shows the program's options, a row each, a tab per group; OK writes the rows typed (two tabs) into them.
         public void OptionsTakeTheRowsTypedOnOk()
         {

@@ -102,6 +102,20 @@ namespace Tests.JobsB
             Assert.Equal(new[] { a, b }, W.Do(() => DM.getSelectables<DatabasePointcloud>().Where(x => x.GetLabel() == "pcA" || x.GetLabel() == "pcB").ToArray()));
         }
 
+        // An export whose file name a folder holds fails: the error is reported, and no success after it.
+        [Fact]
+        public void B12_AFailedCloudExportReportsOnlyItsError()
+        {
+            var a = Cloud("pcF", E0 + 120, 3);
+            string dir = Dir();
+            Directory.CreateDirectory(Path.Combine(dir, "pcF.xyz"));
+            W.Answer("OK");
+            W.Context(a, "Export points...");
+            W.Fill("Export points", ("Format", "{x,2}<Comma>{y,2}<Comma>{z,2}"), ("Name", "pcF"), ("Folder", dir));
+            W.Message("Point Export Error");
+            Assert.False(W.Wait(() => W.Recent.Any(m => m.StartsWith("Point Export:")), 3));
+        }
+
         [Fact]
         public void B12_TheModelsCreatePointCloudMakesACloudOfItsSoundings()
         {

@@ -41,6 +41,28 @@ namespace Tests.JobsB53
             Assert.All(File.ReadAllLines(Interval(1, 10)), l => Assert.InRange(Numbers(l)[2], 10, 17));
         }
 
+        // "Points..." with depths in feet and eastings/northings in metres: the depth column is in feet.
+        [Fact]
+        public void C23_PointsWriteDepthsInTheDepthUnit()
+        {
+            var s = Dtm.Value;
+            string d = Dir();
+            var units = W.Do(() => DM.projectSettings.unitSettings);
+            W.Do(() => { units._zUnit = Alvetro.Utils.UnitScheme.LengthUnits.InternationalFeet; units.SetUnits(); });
+            try
+            {
+                W.Answer();
+                W.Context(s, "Export", "Points...");
+                W.Fill("Export points", ("Folder", d));
+                Assert.True(W.Wait(() => Lines(Path.Combine(d, "a.xyz")).Length == 64, 60));
+                Assert.Contains($"{E0 + 3.5:F2} {N0 + 2.5:F2} 42.65", Lines(Path.Combine(d, "a.xyz")));
+            }
+            finally
+            {
+                W.Do(() => { units._zUnit = Alvetro.Utils.UnitScheme.LengthUnits.Meter; units.SetUnits(); });
+            }
+        }
+
         // "Grid..." with the format "easting northing average depth" writes a line per cell centre.
         [Fact]
         public void C23_GridWritesTheSurfaceAtTheCellCentres()

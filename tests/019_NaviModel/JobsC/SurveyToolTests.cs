@@ -48,5 +48,27 @@ namespace Tests.JobsC
             Assert.Empty(blocks);
             Assert.Contains("Not a NaviEdit block URL: ", W.Message("Error reading block"));
         }
+
+        // "Statistics" > "Vertical uncertainty analysis..." compares an "E N Z angle" file with the model (30 m here):
+        // its USACE rows give the file's mean difference from the model (0.5 m) in US survey feet.
+        [Fact]
+        public void C18_VerticalUncertaintyGivesTheMeanDifferenceInUsSurveyFeet()
+        {
+            var s = Sonar.Value;
+            string fn = Path.Combine(Dir(), "check.xyz");
+            File.WriteAllText(fn, FormattableString.Invariant($"{E0 + 0.5} {N0 + 0.5} 30.5 10\n{E0 + 1.5} {N0 + 1.5} 30.5 -10\n"));
+            W.Context(s, "Statistics", "Vertical uncertainty analysis...");
+            W.FileDialog(fn);
+            var t = Type("NaviModel.PerformanceTest");
+            var pt = W.Until(() => W.Do(() => s.m_Children.Cast<object>().FirstOrDefault(t.IsInstanceOfType)));
+            t.GetField("useUSACE", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(pt, true);
+            string rows = null;
+            Assert.True(W.Wait(() => (rows = W.Do(() =>
+            {
+                var g = new SelroNor.dynamicGridContent { currentClientObject = pt };
+                Call(pt, "localGetDynamicGrid", g);
+                return string.Join("; ", Enumerable.Range(0, g.Count).Select(i => g[i].DisplayName + "=" + g[i].val));
+            })).Contains("Mean difference=1.640;"), 30), rows);
+        }
     }
 }

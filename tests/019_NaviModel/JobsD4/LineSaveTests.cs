@@ -181,6 +181,25 @@ namespace Tests.JobsD4
             }
         }
 
+        // OBJ keeping the original diameter of a polyline (.pol, its "Diameter" in metres): rings of half of it.
+        [Fact]
+        public void ObjWriterTakesAPolylinesDiameter()
+        {
+            var w = MainWindow.Instance;
+            var fn = JobsD.Jobs.File("Tube.pol", $"{Steps.E0} {Steps.N0} -10\n{Steps.E0 + 100} {Steps.N0} -10\n");
+            var ring = w.Do(() =>
+            {
+                var p = new GeneralPolyline { linediameter_m = 0.5 };
+                p.LoadNow(fn);
+                var pcp = p.getPolylines();
+                var args = new object[] { new List<PolylineCollectionParameters> { pcp }, 0.0, (ushort)16, true, false, new CaltaTec.E3DModelExport(), 0, new List<EVector3D>() };
+                typeof(PolylineCollectionParameters).GetMethod("SaveOBJIndividualMeshes", Any).Invoke(pcp, args);
+                return ((CaltaTec.E3DModelExport)args[5]).allVertices[0].Take(16).Select(v => new EVector3D(v[0], v[1], v[2])).ToList();
+            });
+            var c = new EVector3D(ring.Average(q => q.x), ring.Average(q => q.y), ring.Average(q => q.z));
+            Assert.All(ring, q => Assert.Equal(0.25, q.Distance(c), 3));
+        }
+
         // Runline (*.rln / *.rlx) (save_files: saveAsRunlineRln / saveAsRunlineRlx per line) write the vertices with KP =
         // distance along the line in km; read back as a drop's "Load Runline" option loads them behind LoadRunline.
         [Fact]

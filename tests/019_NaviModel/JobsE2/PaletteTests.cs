@@ -42,5 +42,15 @@ namespace Tests.JobsE2
                 Assert.Equal(colours.Select(c => System.Drawing.Color.FromArgb(c.Item1, c.Item2, c.Item3).ToArgb()), w.Do(() => dtm.getInstance().getColorMode().getPalette().getColors()));
             }
         }
+
+        // The palette fitted to a new terrain model (its ends on nice steps) takes in all its depths, here -3 to 9 m.
+        [Fact]
+        public void TheFittedPaletteCoversTheTerrainModelsDepths()
+        {
+            var w = MainWindow.Checked;
+            var dtm = w.Dtm("E2 fit", Tests.JobsC.Steps.Xyz("E2 fit", 300, 4, 4, (i, j) => -3 + 4 * i));
+            double from = 0, to = 0;
+            Assert.True(w.Wait(() => w.Do(() => { string t = ""; bool f = false; dtm.getInstance().getColorMode().getRange(ref t, ref from, ref to, ref f); return from <= -3 && to >= 9; })), from + " to " + to);
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
@@ -63,6 +64,23 @@ namespace Tests.JobsG
             W.Message("No Valid Pipe Dongle found");
             W.Menu("snappipe");
             Assert.Equal("Can't snap: No runline in project!", W.Message("Can't snap"));
+        }
+
+        [Fact] // The ASCII import's "Pipe" (as the import form runs it): a template with no seabed marker columns gives the
+               // pipe its points and no flag lines.
+        public void PipeImportWithoutMarkerColumnsAddsNoFlagLines()
+        {
+            string fn = File("pipe.txt", string.Concat(Route.Select(p => FormattableString.Invariant($"{p.e} {p.n} {p.z}\n"))));
+            var pipe = W.Do(() =>
+            {
+                var b = ((System.Collections.Generic.List<EImportableBuilder>)Call(DM, "getImportables")).Single(x => x.GetObjectName() == "Pipe");
+                var t = (PipeImporter.ImportTemplate)b.CreateImportableTemplate();
+                (t.m_sE, t.m_sN, t.m_sZ) = ("1", "2", "3");
+                b.CreateImportableInstance().LoadFromTemplate(t, fn);
+                return DM.GetPipesManager(true).getSelectables<EPipeLine>().Last();
+            });
+            Assert.Equal(Route.Length, W.Do(() => pipe.m_vPoints_cm.Count));
+            Assert.Empty(W.Do(() => pipe.getSelectables<EFlagLine>()));
         }
     }
 }

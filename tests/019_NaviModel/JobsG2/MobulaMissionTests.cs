@@ -54,5 +54,36 @@ namespace Tests.JobsG2
             // The controller and the waypoints' settings windows (opened as each was added) are closed.
             W.Do(() => Application.OpenForms.OfType<SelroNor.AutoForm>().Where(x => x == controller || x.Text.StartsWith("Settings : Go To Waypoint")).ToList().ForEach(x => x.Close()));
         }
+
+        // Two Go To Waypoints, each put on a project waypoint picked through the "..." of its settings' "Position" row; the
+        // second's Easting typed there moves it, 60 m east of the first: 60 s at its speed (1 m/s).
+        [Fact]
+        public void AGoToWaypointsTypedEastingMovesItAndSetsItsTime()
+        {
+            W.Answer("OK");
+            W.Form.BeginInvoke(new Action(() =>
+            {
+                DM.OnLogWindowUserCommand("alvetromissioncontrol");
+                DM.GetViews().GetChildren<TreeViewViewNodeBase>().ToList().ForEach(n => DM.GetViews().RemoveChild(n, ENMSelectable.RemoveEvents.Silent));
+            }));
+            var f = W.Settings("New Vessel Configuration");
+            W.Do(() => All(f).OfType<RadioButton>().First(r => r.Text == "MobulaMission").Checked = true);
+            W.Fill("New Vessel Configuration", ("Vessel Name", "ROV 2"));
+            var v = W.Until(() => DM.GetManager<MissionPlan>(false)?.GetChildren<MissionVehicle>().FirstOrDefault(x => x.EModel.Name == "ROV 2"));
+            W.Click(W.Action(v, "Add Mission"));
+            var m = W.Until(() => v.GetChildren<MobulaMission>().FirstOrDefault());
+            for (int i = 0; i < 2; i++)
+            {
+                W.NewWaypoint("Mobula WP " + i, new Alvetro.Common.MGeometry.EVector3D(500200 + 30 * i, 6200300, 0));
+                W.Click(W.Action(m, "Go To Waypoint"));
+                var s = W.Until(() => Application.OpenForms.OfType<SelroNor.AutoForm>().LastOrDefault(x => x.Visible && x.Text.StartsWith("Settings : Go To Waypoint")));
+                W.Form.BeginInvoke(new Action(() => All(s).SkipWhile(c => c.Text != "Position").OfType<Button>().First(b => b.Text == "...").PerformClick()));
+                W.Pick("Mobula WP " + i);
+                W.Do(() => { if (i == 1) Row(s, " Easting").Text = "500260"; Click(s, "OK"); });
+            }
+            var wp = W.Do(() => m.GetChildren<NaviModel.RovMission.MissionBehavior>()[1]);
+            Assert.Equal(50026000, W.Do(() => wp.GetCenterPositionENZ_cm().x), 3);
+            Assert.Equal(60, W.Do(() => wp.GetTime()), 3);
+        }
     }
 }

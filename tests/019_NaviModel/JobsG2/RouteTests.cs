@@ -65,5 +65,24 @@ namespace Tests.JobsG2
             }
             Assert.Equal((-10.0, -16.0, -10.0), (rows[0][11], rows[19][11], rows[38][11]));
         }
+
+        [Fact]
+        public void RouteKeepsItsDryAndWetCableWeightsThroughSaveAndLoad()
+        {
+            // Each weight has its own key in the route's file, so neither takes the other's value when read back.
+            string fn = Path.Combine(Dir(), "weights.route");
+            var route = W.Do(() => new NMRoute());
+            Property(route, "Cable weight dry", 90.0);
+            Property(route, "Cable weight wet", 30.0);
+            var cp = typeof(NMRoute).GetField("cp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            var loaded = W.Do(() =>
+            {
+                var r = new NMRoute();
+                Assert.True(Alvetro.Common.ESerializer.ESerializer.Save(fn, route, true) && Alvetro.Common.ESerializer.ESerializer.Load(fn, r, DM));
+                return cp.GetValue(r);
+            });
+            double Kg(string field) => (double)loaded.GetType().GetField(field).GetValue(loaded);
+            Assert.Equal((90.0, 30.0), (Kg("cableWeightDry"), Kg("cableWeightWet")));
+        }
     }
 }

@@ -48,6 +48,18 @@ namespace Tests.JobsG3
             Assert.Equal(Marks, w.Do(() => back.getSelectables<Waypoint>().Select(p => (p.EModel.Name, p.Easting, p.Northing, p.Depth)).ToArray()));
         }
 
+        // Compared with a master .wp3 that holds one waypoint more, the file does not match: the extra one is reported.
+        [Fact]
+        public void ComparedWithAMasterHoldingOneWaypointMoreTheFileReportsIt()
+        {
+            var f = File("Compared");
+            string master = Path.Combine(MainWindow.Dir(), "Master.wp3"), local = Path.Combine(MainWindow.Dir(), "Local.wp3");
+            // Both saved in one call on the window's thread, so no view draws the waypoints in between.
+            Assert.True(MainWindow.W.Do(() => (bool)MainWindow.Call(f, "SearializeWaypointToFile", f.getSelectables<Waypoint>(), master)
+                && (bool)MainWindow.Call(f, "SearializeWaypointToFile", f.getSelectables<Waypoint>().Take(2).ToList(), local)));
+            Assert.Equal("Waypoint\t\tnot in Remote file\n", MainWindow.Call(f, "CompareFiles", local, master));
+        }
+
         // Start 2026-12-13 10:00:00, a sample every 10 m at 2 m/s: A to B is 50 m (25 s), B to C 60 m (30 s).
         [Fact]
         public void TrackFromWaypointsSamplesTheirLegsAtTheSpeedGiven()

@@ -125,5 +125,18 @@ namespace Tests.JobsH
                 });
             }
         }
+
+        // A position fix's heading spread is taken across north: headings of 359 and 1 degrees are 2 apart, not 358.
+        [Fact]
+        public void APositionFixHeadingSpreadAcrossNorthIsSmall()
+        {
+            var data = new NaviModel.NaviPac.PositionFix.Model.PositionalFixDataContainer();
+            foreach (var heading in new[] { 359.0, 1.0 })
+                data.AddFixSample(new NaviModel.NaviPac.PositionFix.Model.PositionalFixData { TrueHeading = heading, GridHeading = heading });
+            var stat = MainWindow.Instance.Do(() => new NaviModel.NaviPac.PositionFix.BusinessLogic.PositionFixFactory().CreateCalculatorInstance()
+                .CalculatePositionFix(data, NaviModel.NaviPac.PositionFix.Model.PositionalFixTechnique.Average).statistics);
+            Assert.Equal(Math.Sqrt(2), stat.TrueHeadingStdDev, 9);
+            Assert.Equal(Math.Sqrt(2), stat.GridHeadingStdDev, 9);
+        }
     }
 }

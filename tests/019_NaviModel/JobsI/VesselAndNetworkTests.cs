@@ -144,5 +144,20 @@ namespace Tests.JobsI
             Assert.Equal(12.5, (double)Get(setup, "UcaCalibrationSingleBucketResult"));
             Assert.Contains("12.5", System.IO.File.ReadAllText(file));
         }
+
+        [Fact]
+        public void APointCloudInstrumentKeepsItsDtmAndPointCloudLoggingOptionsThroughSaveAndLoad()
+        {
+            // DTM only while logging, the point cloud always: each option has its own key, so both read back as set.
+            var file = System.IO.Path.Combine(Dir(), "I56 instrument.xml");
+            var (dtm, pc) = W.Do(() =>
+            {
+                var saved = new NaviModel.NaviScan.Instruments.PointCloudInstrument { _onlineDTMOnlyLogging = true, onlinePCOnlyWhenLogging = false };
+                var loaded = new NaviModel.NaviScan.Instruments.PointCloudInstrument();
+                Assert.True(Alvetro.Common.ESerializer.ESerializer.Save(file, saved, true) && Alvetro.Common.ESerializer.ESerializer.Load(file, loaded, null));
+                return (loaded._onlineDTMOnlyLogging, loaded.onlinePCOnlyWhenLogging);
+            });
+            Assert.Equal((true, false), (dtm, pc));
+        }
     }
 }

@@ -119,5 +119,23 @@ namespace Tests.JobsK
             Assert.Empty((IList)Call(east, "GetBuoys"));
             Assert.Empty(Nodes("UIBuoy"));
         }
+
+        // Western and southern positions keep their sign through the minutes and seconds ("-0 30" is half a degree
+        // west), and a column past the eleventh is left out rather than failing the import.
+        [Fact]
+        public void NegativePositionsKeepTheirSignAndExtraColumnsAreIgnored()
+        {
+            string csv = Path.Combine(Tests.NaviModelProgram.MainWindow.Dir(), "west.csv");
+            File.WriteAllLines(csv, new[] { "992571003,WEST_3,-0 30,-51 59 24,1,1,2,3,4,1W,<10m,spare" });
+            var buoySettings = Program("NaviModel.Perio.Buoy_Information.BuoySettings");
+            var take = Delegate.CreateDelegate(typeof(Action<,>).MakeGenericType(typeof(Guid), typeof(List<>).MakeGenericType(buoySettings)),
+                typeof(PerioTests).GetMethod("Imported", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).MakeGenericMethod(buoySettings));
+            imported = null;
+            var importer = Activator.CreateInstance(Program("NaviModel.Perio.Importer_Information.PerioCSVImporter"), NaviModel.Perio.Group_Information.GroupMode.Automatic);
+            W.Do(() => Call(importer, "ProcessAsync", Guid.NewGuid(), csv, NaviModel.Perio.Buoy_Information.BuoyType.Virtual, take));
+            Assert.True(W.Wait(() => imported != null, 20), string.Join("; ", W.Recent));
+            Assert.Equal(-0.5, (double)Get(imported.Single(), "Longitude"), 9);
+            Assert.Equal(-(51 + 59 / 60.0 + 24 / 3600.0), (double)Get(imported[0], "Latitude"), 9);
+        }
     }
 }

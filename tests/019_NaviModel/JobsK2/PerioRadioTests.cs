@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using Alvetro.Utils.AIS;
 using Xunit;
 using static Tests.JobsK.Steps;
@@ -110,6 +111,24 @@ namespace Tests.JobsK2
                 // The group's upkeep goes on (it would end on the buoy's stale mapping from before the flush).
                 System.Threading.Thread.Sleep(1000);
                 Assert.Equal("Running", Get(Get(group, "worker"), "Status").ToString());
+            }
+        }
+
+        [Fact] // The address typed for a new device stays after a look at the Serial protocol and back to TCP in the dialog.
+        public void AddDeviceKeepsTheTypedAddressAfterSwitchingProtocolAndBack()
+        {
+            var manager = Perio();
+            using (var radio = new NavSimRadio())
+            {
+                var group = Group(manager, "SOUTH", "10", "300");
+                W.Context(Nodes("UIRadioManager").Single(n => W.Do(() => n.m_Parent.EModel.Name) == "SOUTH"), "Add Device");
+                var form = W.Settings("Add AIS Device");
+                W.Do(() => { Steps.Row(form, "Name").Text = "TX3"; Steps.Row(form, "Port").Text = radio.TxPort.ToString(); });
+                foreach (var protocol in new[] { 1, 0 })
+                    W.Do(() => ((ComboBox)Steps.Row(form, "Protocol")).SelectedIndex = protocol);
+                W.Do(() => Click(form, "OK"));
+                Assert.Equal(radio.TxPort.ToString(), Get(Get(Get(Radio(group, "TX3"), "Settings"), "NetworkSettings"), "Port"));
+                Assert.True(W.Wait(() => radio.Heard.Count > 0, 60), "the radio is not reached");
             }
         }
 

@@ -132,7 +132,7 @@ namespace Tests.JobsK2
                 try
                 {
                     for (; running; Thread.Sleep(500))
-                        Write(s, $"$VATONSELFDIAG,NS,0042,07,1,{(int)(DateTime.Now - start).TotalSeconds},{Slots.Count}\r\n");
+                        Write(s, Nmea($"$VATONSELFDIAG,NS,0042,07,1,{(int)(DateTime.Now - start).TotalSeconds},{Slots.Count}"));
                 }
                 catch (Exception) { }
             }) { IsBackground = true }.Start();

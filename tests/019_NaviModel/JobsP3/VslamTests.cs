@@ -35,5 +35,28 @@ namespace Tests.JobsP3
             Assert.DoesNotContain(W.Do(() => DM.getSelectables<SelroNor.ESelectable>().Select(s => s.GetType().Name).ToList()),
                 name => name == "VSLAMManager" || name == "ReplayPhotogrammetryCamera");
         }
+
+        // J61: a keyframe list naming an image the processed folder lacks is reported, and the next copy (the image there) runs.
+        [Fact]
+        public void AKeyframeCopyMissingAnImageIsReportedAndTheNextCopyRuns()
+        {
+            W.Answer();
+            Tests.JobsK.Steps.Program("NaviModel.Photogrammetry.VSLAMManager").GetField("CurrentRunName").SetValue(null, "run1");
+            string output = Path.Combine(DM.getProjectFolder(), "vSLAMCache", "run1", "Aoutput"), keyframes = Path.Combine(output, "Keyframe");
+            Directory.CreateDirectory(keyframes);
+            foreach (var side in new[] { "left", "right" })
+            {
+                Directory.CreateDirectory(Path.Combine(output, "processed", side));
+                File.WriteAllText(Path.Combine(output, "processed", side, "k0.jpg"), side);
+                File.WriteAllLines(Path.Combine(keyframes, side == "left" ? "LeftKeyframe.txt" : "RightKeyframe.txt"), new[] { "k0.jpg", "k1.jpg" });
+            }
+            var handler = Tests.JobsK.Steps.Program("NaviModel.Photogrammetry.CopyKeyframeHandler");
+            Call(handler, "CopyKeyframes", "Aoutput");
+            Assert.Contains("k1.jpg", W.Message("Cannot copy keyframes"));
+            foreach (var side in new[] { "left", "right" })
+                File.WriteAllText(Path.Combine(output, "processed", side, "k1.jpg"), side);
+            Call(handler, "CopyKeyframes", "Aoutput");
+            Assert.True(W.Wait(() => File.Exists(Path.Combine(keyframes, "right", "k1.jpg"))));
+        }
     }
 }
