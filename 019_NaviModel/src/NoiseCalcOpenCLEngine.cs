@@ -24,8 +24,9 @@ namespace NaviModel
         /// </summary>
         public Tuple<float[], int> setupNoiseCalculation(EC3D.OpenClDto dto, EC3D.CleaningMethod method, ref EVector3D cameraPosition, bool applyChange, bool CLI = false, progressCallback cb = null, double progress = 0, string progressMsg = "EC-3D calculation")
         {
-            // The mutex is released and isCalculating cleared on every return below, so an early
-            // return does not leave later calls on this instance reporting an ongoing calculation.
+            // The mutex is released on every return below, and isCalculating is cleared on every
+            // return after it is set, so an early return does not leave later calls on this
+            // instance reporting an ongoing calculation.
             _mut.WaitOne();
             if (isCalculating)
             {

@@ -27,7 +27,7 @@ namespace NaviModel.Photogrammetry
 
         /// <summary>
         /// A finished task cannot be restarted, so a fresh one with a new cancellation source is
-        /// created whenever the previous one has completed or none exists.
+        /// created whenever the previous one has completed or been stopped, or none exists.
         /// </summary>
         public void Start()
         {

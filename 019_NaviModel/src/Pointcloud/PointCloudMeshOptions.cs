@@ -798,8 +798,8 @@ namespace NaviModel.Pointcloud
                 info.filepath = EUtil.GetDocumentsFolder();
             }
 
-            // Base name for the written files. It may be suffixed further down when something is
-            // selected.
+            // Base name for the written files. It is suffixed further down when only the
+            // selection is meshed.
             info.filename = cloud.Label;
             info.pcdpath = EUtil.getTempFolder(null);
 

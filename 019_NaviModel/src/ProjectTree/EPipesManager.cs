@@ -73,8 +73,7 @@ namespace NaviModel.ProjectTree
                             m_vPipePointHashes[p.Key] = hash;
                             GlobalSingleton.MF_Invoke(() =>
                             {
-                                // The notification is sent on the UI thread and carries the
-                                // pipe.
+                                // The notification is sent on the UI thread and carries the pipe.
                                 GetDataModel().Notify(ENMSelectable.NotificationType.OnPipeChanged, p.Key);
                             });
                         }

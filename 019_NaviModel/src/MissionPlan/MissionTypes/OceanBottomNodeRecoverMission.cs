@@ -77,7 +77,7 @@ namespace NaviModel.MissionPlan.MissionTypes
 
             }).GetAwaiter().GetResult();
 
-            if (obn.Count == 0 || nodesDeployed.Count == 0)
+            if (nodesDeployed.Count == 0)
 			{
                 EMessageBox.ShowError("No DeployInProgress or no RecoverInProgress.  " + error, "Request data");
                 return;

@@ -31,11 +31,6 @@ namespace NaviModel.NaviPac.RigMove
         public override string GetLabel() { return EModel.Name; }
 
         NaviModelOptions.GeneralSettings.TugDefaultView _tugViewSettings = new NaviModelOptions.GeneralSettings.TugDefaultView();
-        /// <summary>
-        /// Knots per metre per second, times the XY unit scale. With a scale of 1, a speed of 2 m/s
-        /// gives about 3.888.
-        /// </summary>
-        readonly double _knotScale = GlobalUnitScheme.GetXYUnitScale() * 1.94384449244;
 
         public TugViewModel()
         {

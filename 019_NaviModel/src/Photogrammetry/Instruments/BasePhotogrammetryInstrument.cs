@@ -300,8 +300,8 @@ namespace NaviModel.Photogrammetry.Instruments
 
             while (!cancelToken.IsCancellationRequested)
             {
-                // Woken by every SetConnectionState call, even when the state is unchanged, and by
-                // Dispose.
+                // Woken by every SetConnectionState call, even when the state is unchanged, by
+                // Activate and by Dispose.
                 connectionStateChangedAutoResetEvent.WaitOne();
 
                 if (cancelToken.IsCancellationRequested)
