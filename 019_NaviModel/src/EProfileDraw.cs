@@ -468,7 +468,6 @@ namespace NaviModel
                                 double e13_big = (0-t0) / (t1 - t0); // t0+e13*(t1-t0) = 0
                                 double fa = (1-t0)/ (t1 - t0);   // t0+fa_big*(t1-t0) = 1                  
                                 double s0 = e13_big;
-                                double s1 = fa;
                                 if( e9 )
                                 {
                                     t0 = 0;
@@ -476,7 +475,7 @@ namespace NaviModel
                                 else if( e11 )
                                 {
                                     t0 = 1;
-                                    e13_big = s1;
+                                    e13_big = fa;
                                 }
                                 else
                                     e13_big = 0;

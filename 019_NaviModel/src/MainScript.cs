@@ -373,8 +373,7 @@ namespace NaviModel
             int y = ((int)m.LParam)&0xffff;
             string npath;
             FindComponent(y, x, Control.FromHandle(m.HWnd), out npath);
-            if(npath!="")
-                path += npath;
+            path += npath;
             path = path.TrimEnd('.');
             path=path.Replace(" ", "");
             // Everything before "DataModel" is cut off, so tree clicks are recorded relative to

@@ -392,9 +392,6 @@ namespace NaviModel
         /// </summary>
         private void wUpdateDB()
         {
-            // The error status is kept in the field, so OnTimer can count failed runs once this
-            // thread has stopped.
-            updateDBError = false;
             bool prevConnectionStatus = _isConnectedToDsn;
             try
             {

@@ -453,7 +453,7 @@ namespace NaviModel
 
                                     if (TraceHeaders[u].in_line_number == inline && TraceHeaders[u].cross_line_number == crossline)
                                     {
-                                        TestActions[j].position_m = TraceHeaders[u].pos_m * 1.0;
+                                        TestActions[j].position_m = new EVector3D(TraceHeaders[u].pos_m);
                                         // The horizontal position comes from the matching trace,
                                         // and the depth is overwritten with the slice depth.
                                         TestActions[j].position_m.z = (sampleDepth_m * i);

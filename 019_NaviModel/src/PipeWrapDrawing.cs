@@ -173,14 +173,15 @@ namespace NaviModel
                 diameters_m = diameters_m.reverse();
             }
             
+            double lineDiameter_cm = Geometry.calcAverage(diameters_m.ToArray()) * 100;
             var texPline = new EPolyline3D(center, 0.01)
             {
-                m_dLineDiameter_cm = Geometry.calcAverage(diameters_m.ToArray()) * 100,
+                m_dLineDiameter_cm = lineDiameter_cm,
                 m_dPointSize_m = 0.1,
                 m_bDrawPoints = false,
                 m_aAttributeArray = attrib,
                 m_aDiameter_m = diameters_m.ToArray(),
-                pixelGetter = new VideoImagePixelGetter(Geometry.calcAverage(diameters_m.ToArray()) * 100, imagingOwner.ImagePaths)
+                pixelGetter = new VideoImagePixelGetter(lineDiameter_cm, imagingOwner.ImagePaths)
             };
             
             return texPline;

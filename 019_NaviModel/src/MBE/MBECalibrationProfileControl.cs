@@ -271,7 +271,7 @@ namespace NaviModel.MBE
             Profile.frm.Show(dockPanel1, WeifenLuo.WinFormsUI.Docking.DockState.Document);
             // The profile follows the newly selected block: from the first to the last vessel
             // position, with depths from the block's bounding box converted from centimetres.
-            Action<beamCalcClass> onBlockSelected = (beamCalcClass block) =>
+            NewBlockSelected onBlockSelected = (beamCalcClass block) =>
             {
                 var x = block?.collection?.vesselInfo?.list_posE?.vals?.FirstOrDefault();
                 var y = block?.collection?.vesselInfo?.list_posN?.vals?.FirstOrDefault();
@@ -291,8 +291,8 @@ namespace NaviModel.MBE
                     SetNewLocation(firstPoint , lastPoint);
                 });
             };
-            MBE_Calibration.MBE_Calibration_MainWindow.MBECalibrationObject.OnNewBlockSelected += onBlockSelected.Invoke;
-            FormClosed += (s, e) => MBE_Calibration.MBE_Calibration_MainWindow.MBECalibrationObject.OnNewBlockSelected -= onBlockSelected.Invoke;
+            MBE_Calibration.MBE_Calibration_MainWindow.MBECalibrationObject.OnNewBlockSelected += onBlockSelected;
+            FormClosed += (s, e) => MBE_Calibration.MBE_Calibration_MainWindow.MBECalibrationObject.OnNewBlockSelected -= onBlockSelected;
             
         }
         

@@ -117,16 +117,8 @@ namespace NaviModel.Photogrammetry.UI_Components
         }
 
         /// <summary>
-        /// Hides Dispose; the pipelines are released in the Dispose(bool) override, so any
-        /// disposal path releases them.
+        /// The pipelines are released here, so any disposal path releases them.
         /// </summary>
-        new public void Dispose()
-        {
-            base.Dispose();
-            leftPipeline?.Dispose();
-            rightPipeline?.Dispose();
-        }
-
         protected override void Dispose(bool disposing)
         {
             if (disposing)

@@ -68,7 +68,7 @@ namespace NaviModel.Pointcloud.Memory
                         for (int j = 0; j < mapCols; j++) //Inner loop half
                         {
                             // Colours are produced only once three samples have been collected;
-                            // the sample list is cleared after each stripe.
+                            // each stripe starts a new sample list.
                             if(stripeSamplePoints.Count >= 3 && j < stripeSamplePoints.Count)
                             {
                                 if (currentPoint.matchType == 1)
@@ -91,7 +91,6 @@ namespace NaviModel.Pointcloud.Memory
                         }
                         currentPoint = currentPoint.next;
                     }
-                    stripeSamplePoints.Clear();
                     firstPoint = (firstPoint == lastPoint) ? null : firstPoint.right;
                 }
             }
