@@ -1072,10 +1072,10 @@ namespace NaviModel.ProjectTree
             for(int i = 0; i < allRecords.Count; i++)
             {
                 long oldState = allRecords.m_vMeta[i].nRejectionFlag;
-                // The first AND keeps only bit 15, and the second keeps only the sign bit. Applied
-                // in sequence they leave the flag at zero.
-                allRecords.m_vMeta[i].nRejectionFlag &= 32768L;    // remove NM flags (including outside-DTM flag)
-                allRecords.m_vMeta[i].nRejectionFlag &= -2147483648L;     // remove NM obsolete flag
+                // The first AND clears bit 15 (NM rejected), and the second clears the sign bit and
+                // above (NM accepted). Flags set outside NaviModel are kept.
+                allRecords.m_vMeta[i].nRejectionFlag &= ~32768L;    // remove NM flags (including outside-DTM flag)
+                allRecords.m_vMeta[i].nRejectionFlag &= ~(-2147483648L);     // remove NM obsolete flag
                 long newState = allRecords.m_vMeta[i].nRejectionFlag;
                 // Quality is set to 16 only for records whose flag actually changed.
                 if (oldState != newState)
@@ -1247,7 +1247,7 @@ namespace NaviModel.ProjectTree
                 {
                     ser.SerializeString(ref projectfn, "File", ""); // filename of Pipefile: .PIP or .NEP or .PT
                 }
-                allRecords = PtFormat.loadPt(projectfn);
+                allRecords.Renew(PtFormat.loadPt(projectfn));
             }
         }
 
@@ -1565,7 +1565,7 @@ namespace NaviModel.ProjectTree
         {
             ValueProvider vp;
             // Providers are cached per datatype and hold the container given at the time they were
-            // created, so they keep reading it even after allRecords is replaced on load.
+            // created. That container is renewed in place on load, so they read current records.
             if (!providers.TryGetValue(datatype, out vp))
             {
                 if (datatype == "Quality")
@@ -1580,19 +1580,12 @@ namespace NaviModel.ProjectTree
         private class MetaGetter : ValueProvider
         {
             PipContainer allRecords;
-            List<double> val = new List<double>();
+            string datatype;
 
             public MetaGetter(PipContainer allRecords, string datatype)
             {
                 this.allRecords = allRecords;
-                foreach (GPipe.MetaRecord record in allRecords.m_vMeta)
-                {
-                    double v = record.get(datatype);
-                    // NaN values are skipped. After that, val[i] no longer lines up with record i,
-                    // and val can be shorter than getNumPoints.
-                    if (!double.IsNaN(v))
-                        val.Add(v);
-                }
+                this.datatype = datatype;
             }
 
             public int getNumPoints()
@@ -1603,7 +1596,7 @@ namespace NaviModel.ProjectTree
             public void getXY(int i, ref double x, ref double y)
             {
                 x = allRecords.m_vKp[i];
-                y = val[i];
+                y = allRecords.m_vMeta[i].get(datatype);
             }
         }
 
