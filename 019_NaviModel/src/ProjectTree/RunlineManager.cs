@@ -436,8 +436,8 @@ namespace NaviModel.ProjectTree
                 if (start >= end) end += 360;
                 double totalAngle = end > start ? end - start : (360 - start + end);
 
-                // A zero step would never advance the loop.
-                if (results[1] == 0) return;
+                // A zero or negative step would never advance the loop.
+                if (results[1] <= 0) return;
 
                 NMRunlineContainer container = new NMRunlineContainer();
                 container.EModel.Name = "Star" + GenerateRandomNo();
