@@ -70,8 +70,9 @@ namespace NaviModel.ROV_Controllers.Forms
 			// when the dialog opened.
 			KeyValuePair<JoystickAxis, GamepadAnalogStick.AxisType> keyValuePair = (KeyValuePair<JoystickAxis, GamepadAnalogStick.AxisType>)id;
 			dialogBlockForm = new MoveJoystickToEndOfDesiredDirectionBlockForm();
+			analogAxisMoved = keyValuePair.Value;
 			// Blocks until OnAnalogMoved closes the prompt or the user closes it; in the second
-			// case analogAxisMoved keeps its previous value.
+			// case analogAxisMoved keeps the entry's current binding.
 			dialogBlockForm.ShowDialog();
 			dialogBlockForm = null;
 			// Rebinding to the axis the entry already has leaves the map unchanged.
