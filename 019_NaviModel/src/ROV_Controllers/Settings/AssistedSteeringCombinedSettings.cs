@@ -103,6 +103,8 @@ namespace NaviModel.ROV_Controllers.Settings
            if(rovFrame == null)
                 return;
 
+            rovFrame.OnChangingActuatorFrame -= RovFrame_OnChangingThrusterFrame;
+            rovFrame.OnActuatorFrameChanged -= RovFrame_OnThrusterFrameChanged;
             rovFrame.OnChangingActuatorFrame += RovFrame_OnChangingThrusterFrame;
             rovFrame.OnActuatorFrameChanged += RovFrame_OnThrusterFrameChanged;
         }
