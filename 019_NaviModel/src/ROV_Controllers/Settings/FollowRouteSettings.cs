@@ -26,11 +26,10 @@ namespace NaviModel.ROV_Controllers.Settings
         }
 
         /// <summary>
-        /// This checks the holder, which is created at construction and is not reassigned, so Start
-        /// proceeds even when no route is selected. UpdateReference then returns early because
-        /// Target is null.
+        /// This checks the selected target of the holder, so Start is blocked when no route is
+        /// selected.
         /// </summary>
-        override protected bool ReferenceIsNull() => line == null;
+        override protected bool ReferenceIsNull() => line == null || line.Target == null;
 
         override protected void UpdateReference()
         { 
