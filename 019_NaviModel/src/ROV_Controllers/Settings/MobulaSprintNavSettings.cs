@@ -87,7 +87,7 @@ namespace NaviModel.ROV_Controllers.Settings
             byte[] data = Encoding.UTF8.GetBytes(ggaString);
             // endPoint is set only by a successful address parse inside the ping task. The
             // Initialize button is enabled only after the ping succeeded.
-            client.SendAsync(data, data.Length, endPoint);
+            client.SendAsync(data, data.Length, new IPEndPoint(endPoint.Address, this.port));
         }
         private static string CreateGGAString(DateTime utcTime, double latitude, double longitude, int fixQuality, int numSatellites, double hdop, double altitude, double geoidSeparation)
         {
@@ -171,7 +171,7 @@ namespace NaviModel.ROV_Controllers.Settings
                 // Send blocks for up to 2000 ms, which is why it runs on its own task rather than
                 // the UI thread.
                 PingReply reply = this.pingSender.Send(this.ip, 2000);
-                if (!IPAddress.TryParse(this.ip, out var result)) return;
+                if (!IPAddress.TryParse(this.ip, out var result)) { this.ipStatus = IPStatus.Unknown; return; }
                 this.endPoint = new IPEndPoint(result, this.port);
                 this.ipStatus = reply.Status;
             }
