@@ -191,6 +191,7 @@ namespace NaviModel.ROV_Controllers.Settings
             ExposeDirection(handler);
             ExposeMode(handler);
             ExposeVelocity(handler);
+            ExposeAdjusting(handler);
             ExposeButtons(handler);
 
             SetupTuningSection(handler);
