@@ -152,6 +152,7 @@ namespace NaviModel.ROV_Protocols.BLUEROVPROTOCOL
             if (!base.InitializeComponents(isLoading))
             {
                 GlobalSingleton.LogError("Failed to initialize BlueROV as general ROV components was not initialized.");
+                return false;
             }
 
             GlobalSingleton.LogMessage(@"Starting BlueROV initialization.");
@@ -645,7 +646,7 @@ namespace NaviModel.ROV_Protocols.BLUEROVPROTOCOL
                 GlobalSingleton.LogMessage("[Debug_ZORC]\tZero'ing out PWM");
             }
             SetThrustPWM(true);
-            ZeroOutInstrumentPWM<BlueROVLightInstrument>();
+            ZeroOutInstrumentsPWM<BlueROVLightInstrument>();
             ZeroOutInstrumentPWM<BlueROVCameraInstrument>();
             ZeroOutInstrumentPWM<BlueROVManipulatorInstrument>();
             sender?.SendRCOverride(channelHandler.RcOverride);
