@@ -56,9 +56,9 @@ namespace NaviModel.ROV_Protocols.BLUEROVPROTOCOL
                 received.Add(parameterName, false);
             }
             var start = DateTime.Now;
-            var lastRequest = DateTime.Now;
-            // No request goes out immediately: lastRequest starts at now, so the first ReadParam
-            // is sent after about 3 seconds, and again every 3 seconds for names still missing.
+            var lastRequest = DateTime.Now.AddSeconds(-3);
+            // lastRequest starts 3 seconds back, so the first ReadParam is sent at once, and again
+            // every 3 seconds for names still missing.
             while ((DateTime.Now - start).TotalSeconds < timeout_s)
             {
                 if (TimeToSendRequest(lastRequest, 3) && sender != null)
@@ -79,7 +79,7 @@ namespace NaviModel.ROV_Protocols.BLUEROVPROTOCOL
                     var parameterValues = new float[parameterNames.Length];
                     for (int i = 0; i < parameterNames.Length; i++)
                     {
-                        parameterValues[i] = parameters[parameterNames[i]].Value;
+                        parameterValues[i] = GetValue(parameterNames[i]);
                     }
                     callback(true, parameterValues);
                     return;
@@ -103,7 +103,7 @@ namespace NaviModel.ROV_Protocols.BLUEROVPROTOCOL
         private static void TryRetrieveTask(string parameterName, int timeout_s, Action<bool, float> callback)
         {
             var start = DateTime.Now;
-            var lastRequest = DateTime.Now;
+            var lastRequest = DateTime.Now.AddSeconds(-3);
             while ((DateTime.Now - start).TotalSeconds < timeout_s)
             {
                 if (TimeToSendRequest(lastRequest, 3))
@@ -118,7 +118,7 @@ namespace NaviModel.ROV_Protocols.BLUEROVPROTOCOL
                 {
                     if (Contains(parameterName))
                     {
-                        callback(true, parameters[parameterName].Value);
+                        callback(true, GetValue(parameterName));
                         return;
                     }
                 }
@@ -164,7 +164,7 @@ namespace NaviModel.ROV_Protocols.BLUEROVPROTOCOL
                     parameterValues = new float[parameterNames.Length];
                     for (int i = 0; i < parameterNames.Length; i++)
                     {
-                        parameterValues[i] = parameters[parameterNames[i]].Value;
+                        parameterValues[i] = GetValue(parameterNames[i]);
                     }
                     return true;
                 }
@@ -197,7 +197,7 @@ namespace NaviModel.ROV_Protocols.BLUEROVPROTOCOL
             {
                 if (Contains(parameterName))
                 {
-                    parameterValue = parameters[parameterName].Value;
+                    parameterValue = GetValue(parameterName);
                     return true;
                 }
                 Thread.Sleep(50);
@@ -236,13 +236,16 @@ namespace NaviModel.ROV_Protocols.BLUEROVPROTOCOL
                     throw new ArgumentNullException("parameterName", "Parameter name is null");
                 }
                 var value = new BlueROVParameterValue(parameterValue);
-                if (Contains(parameterName))
+                lock (parameters)
                 {
-                    parameters[parameterName] = value;
-                }
-                else
-                {
-                    parameters.Add(parameterName, value);
+                    if (Contains(parameterName))
+                    {
+                        parameters[parameterName] = value;
+                    }
+                    else
+                    {
+                        parameters.Add(parameterName, value);
+                    }
                 }
             }
             catch (Exception)
@@ -257,11 +260,22 @@ namespace NaviModel.ROV_Protocols.BLUEROVPROTOCOL
             {
                 return false;
             }
-            return parameters.ContainsKey(parameterName);
+            lock (parameters)
+            {
+                return parameters.ContainsKey(parameterName);
+            }
         }
         #endregion
 
         #region Helper methods
+        private static float GetValue(string parameterName)
+        {
+            lock (parameters)
+            {
+                return parameters[parameterName].Value;
+            }
+        }
+
         /// <summary>
         /// An empty dictionary counts as all received.
         /// </summary>
