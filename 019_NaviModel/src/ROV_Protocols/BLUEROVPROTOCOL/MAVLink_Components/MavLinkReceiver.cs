@@ -522,7 +522,7 @@ namespace NaviModel.ROV_Protocols.BLUEROVPROTOCOL.MAVLink_Components
 
                 case MAVLink.MAVLINK_MSG_ID.NAMED_VALUE_FLOAT:
                     valueFloat = (MAVLink.mavlink_named_value_float_t)message.data;
-                    status.NamedFloats.Enqueue(new MavLinkNamedFloat(Encoding.ASCII.GetString(valueFloat.name), valueFloat.value));
+                    status.NamedFloats.Enqueue(new MavLinkNamedFloat(CleanParameterName(Encoding.ASCII.GetString(valueFloat.name)), valueFloat.value));
                     break;
 
                 default:
