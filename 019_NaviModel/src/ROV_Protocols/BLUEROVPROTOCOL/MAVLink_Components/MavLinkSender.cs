@@ -168,11 +168,11 @@ namespace NaviModel.ROV_Protocols.BLUEROVPROTOCOL.MAVLink_Components
             setMessage.target_component = BlueROV.GlobalTargetComponent;
             setMessage.command = (ushort)MAVLink.MAV_CMD.DO_SET_MODE;
             setMessage.confirmation = 0;
-            // Mode flag 64 in param1 and custom mode 19 in param3 are the same values that
+            // Custom-mode flag 1 in param1 and custom mode 19 in param2; 19 is the same value that
             // MavLinkState's heartbeat sends as custom_mode.
-            setMessage.param1 = 64;
-            setMessage.param2 = 1;
-            setMessage.param3 = 19;
+            setMessage.param1 = 1;
+            setMessage.param2 = 19;
+            setMessage.param3 = 0;
             setMessage.param4 = 0;
             setMessage.param5 = 0;
             setMessage.param6 = 0;
