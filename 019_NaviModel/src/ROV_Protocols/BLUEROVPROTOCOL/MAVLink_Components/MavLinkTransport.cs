@@ -265,9 +265,10 @@ namespace NaviModel.ROV_Protocols.BLUEROVPROTOCOL.MAVLink_Components
 					}
 					try
 					{
-						// Passing remoteEndPoint by ref overwrites it with each datagram's sender,
-						// so outgoing packets go to whoever sent last.
-						var receivedBytes = udpClient.Receive(ref remoteEndPoint);
+						// Each datagram's sender is read into a local endpoint, so remoteEndPoint
+						// keeps the discovered vehicle address.
+						var senderEndPoint = new IPEndPoint(IPAddress.Any, 0);
+						var receivedBytes = udpClient.Receive(ref senderEndPoint);
 						incomingMessageQueue.Enqueue(receivedBytes);
 						incomingSignal.Set();
 					}
