@@ -181,9 +181,15 @@ namespace NaviModel.ROV_Protocols.Calibration
         /// </summary>
         private void UpdateCancel()
         {
-            // Only the state and prompt are reset; collected means and counters are kept.
+            // The state, prompt, collected means and counters are all reset.
             internalCalibrationStage = CalibrationState.NotActive;
             calibrationProgress.SetCurrentStage(0, calibrationProgressStageTypes[0]);
+            numSamples = 0;
+            samplesCollected = 0;
+            skips = 0;
+            secondSampleState = 0;
+            samples = null;
+            sampleArray = new EMatrix[calibrationProgress.TotalStageCount];
         }
         
 
