@@ -118,12 +118,12 @@ namespace NaviModel.ROV_Protocols.Calibrators
         }
 
         /// <summary>
-        /// Applies to every key in Sensors and recalibrates each one. The foreach cast throws
-        /// InvalidCastException if any key is not an IMU.
+        /// Applies to every IMU key in Sensors and recalibrates each one. Keys that are not IMUs
+        /// are skipped.
         /// </summary>
         public void UpdateMagneticDeclination(double magneticDeclination)
         {
-            foreach (IMU imu in payload.SensorPayload.Sensors.Keys)
+            foreach (IMU imu in payload.SensorPayload.Sensors.Keys.OfType<IMU>())
             {
                 imu.MagneticDeclination = magneticDeclination;
                 imu.Calibrate();
