@@ -90,6 +90,7 @@ namespace NaviModel.ROV_Protocols.Calibrators
                         {
                             if (!sensor.Calibration.IsDefaultCalibration)
                             {
+                                AllSensorsIsDefault = true;
                                 break;
                             }
                             else
