@@ -450,9 +450,8 @@ namespace NaviModel.ROV_Protocols.Calibrators.Calibration_Parameters
         public bool SaveMagnetometerCalibrationOutput(ICalibratableMagnetometer calibratableMagnetometer)
         {
             CalibrationOutput calibration = calibratableMagnetometer.Calibration;
-            // This needs a board orientation that has already been read or saved; while the cache
-            // is null there is no matrix to multiply by.
-            EMatrix toApplicationBodyCoordinates = boardRotationMatrix_body_sensor;
+            // Without a cached board orientation, sensor coordinates are taken as body coordinates.
+            EMatrix toApplicationBodyCoordinates = boardRotationMatrix_body_sensor ?? EMatrix.Eye(3);
             // Convert calibration from sensor coordinates to application body coordinates.
             CalibrationOutput calibrationInBodyCoordinates = new CalibrationOutput(
                 toApplicationBodyCoordinates * calibration.CalibrationMatrix * toApplicationBodyCoordinates.t(),
@@ -522,9 +521,8 @@ namespace NaviModel.ROV_Protocols.Calibrators.Calibration_Parameters
                 new EMatrix(3, 1) { offset_x, offset_y, offset_z }
                 );
 
-            // Requests the board orientation when none is cached.
-            if(boardRotationMatrix_body_sensor == null) GetBoardOrientation(null,null);
-            EMatrix sensorToBody = boardRotationMatrix_body_sensor;
+            // Without a cached board orientation, sensor coordinates are taken as body coordinates.
+            EMatrix sensorToBody = boardRotationMatrix_body_sensor ?? EMatrix.Eye(3);
 
             // Rᵀ·C·R and Rᵀ·o rotate from sensor to body coordinates, the inverse of the rotation
             // used when saving.
