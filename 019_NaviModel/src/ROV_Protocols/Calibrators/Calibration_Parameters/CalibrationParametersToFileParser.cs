@@ -320,7 +320,7 @@ namespace NaviModel.ROV_Protocols.Calibrators.Calibration_Parameters
         /// </summary>
         private static void WriteHandler(object o)
         {
-            while (writeHandlerShouldRun)
+            while (writeHandlerShouldRun || pendingUpdates.Any())
             {
                 if (!pendingUpdates.Any())
                 {
@@ -334,13 +334,15 @@ namespace NaviModel.ROV_Protocols.Calibrators.Calibration_Parameters
                     Write(update);
                 }
 
-                // After Dispose, updates still in the queue are not written, because the loop
-                // exits on the flag.
+                // After Dispose, updates still in the queue are written before the loop exits.
                 if (pendingUpdates.Any())
                 {
                     writeUpdateSignal.Set();
                 }
             }
+
+            // Pass the wake-up on so any other waiting handler also sees the stop flag.
+            writeUpdateSignal.Set();
         }
 
         /// <summary>
