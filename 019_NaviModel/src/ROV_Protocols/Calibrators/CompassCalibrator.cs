@@ -136,7 +136,7 @@ namespace NaviModel.ROV_Protocols.Calibrators
                 if (fit_step >= 10)
                 {
                     if (Equals(fitness, initial_fitness) || double.IsNaN(fitness))
-                        state = InternalCalibrationState.FAILED;
+                        SetState(InternalCalibrationState.FAILED);
                     else
                         SetState(InternalCalibrationState.RUNNING_STEP_TWO);
                 } else
@@ -331,12 +331,12 @@ namespace NaviModel.ROV_Protocols.Calibrators
                 JTJ2[j, j] += sphereLambda / 10;
             }
 
-            // A singular normal matrix ends the fit. state is assigned directly rather than
-            // through SetState, so sampleBuffer and calibrationState are left as they are.
+            // A singular normal matrix ends the fit through SetState, which releases sampleBuffer
+            // and reports the failure in calibrationState.
             // IsFitting is false from the next loop on.
             if (JTJ.i() == null)
             {
-                state = InternalCalibrationState.FAILED;
+                SetState(InternalCalibrationState.FAILED);
                 return;
             }
 
@@ -344,7 +344,7 @@ namespace NaviModel.ROV_Protocols.Calibrators
 
             if (JTJ2.i() == null)
             {
-                state = InternalCalibrationState.FAILED;
+                SetState(InternalCalibrationState.FAILED);
                 return;
             }
 
@@ -444,7 +444,7 @@ namespace NaviModel.ROV_Protocols.Calibrators
 
             if (JTJ.i() == null)
             {
-                state = InternalCalibrationState.FAILED;
+                SetState(InternalCalibrationState.FAILED);
                 return;
             }
 
@@ -452,7 +452,7 @@ namespace NaviModel.ROV_Protocols.Calibrators
 
             if (JTJ2.i() == null)
             {
-                state = InternalCalibrationState.FAILED;
+                SetState(InternalCalibrationState.FAILED);
                 return;
             }
             
@@ -841,7 +841,7 @@ namespace NaviModel.ROV_Protocols.Calibrators
                 case InternalCalibrationState.RUNNING_STEP_TWO:
                     // The fitting phase starts from the collection share and adds up to
                     // COMPASS_FIT_ALLOCATION.
-                    percent = (int)(COMPASS_COLLECTION_ALLOCATION + (COMPASS_FIT_ALLOCATION) * ((double)(sampleBuffer.Count - samplesThinned) / (COMPASS_CAL_NUM_SAMPLES - sampleBuffer.Count)));
+                    percent = (int)(COMPASS_COLLECTION_ALLOCATION + (COMPASS_FIT_ALLOCATION) * ((double)fit_step / (30 + 6)));
                     message = "Calibrating.";
                     break;
                 case InternalCalibrationState.SUCCESS:
