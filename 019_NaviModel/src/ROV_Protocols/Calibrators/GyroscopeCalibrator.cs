@@ -170,6 +170,9 @@ namespace NaviModel.ROV_Protocols.Calibrators
         {
             internalCalibrationStage = CalibrationState.NotActive;
             calibrationProgress.SetCurrentStage(0, "Face bottom(+Z) downwards");
+            samplingInitialized = false;
+            numSamples = 0;
+            samples = null;
         }
 
         /// <summary>
