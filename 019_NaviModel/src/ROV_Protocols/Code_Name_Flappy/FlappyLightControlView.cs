@@ -46,8 +46,8 @@ namespace NaviModel.ROV_Protocols.Code_Name_Flappy
 
         private void SetupLight(Handler handler, ILight light, int lightIndex)
         {
-            // Button callbacks act on currentLight, which after a pass holds the last light laid
-            // out, not necessarily the one whose row was clicked.
+            // Button callbacks set currentLight to the light of the clicked row before acting on
+            // it.
             currentLight = light;
 
             SetupLightLabel(handler, lightIndex);
@@ -92,8 +92,9 @@ namespace NaviModel.ROV_Protocols.Code_Name_Flappy
         private void SetupLightButtons(Handler handler, int lightIndex)
         {
             var spaces = ComputeSpaces(lightIndex);
-            handler.Buttons("Light" + spaces, new string[] { "Off", "On" }, OnOnOffClick);
-            handler.Buttons("%" + spaces, new string[] { "0%", "50%", "100%" }, OnPercentClick);
+            var rowLight = lights[lightIndex];
+            handler.Buttons("Light" + spaces, new string[] { "Off", "On" }, i => { currentLight = rowLight; OnOnOffClick(i); });
+            handler.Buttons("%" + spaces, new string[] { "0%", "50%", "100%" }, i => { currentLight = rowLight; OnPercentClick(i); });
         }
 
         private void OnOnOffClick(int index)
