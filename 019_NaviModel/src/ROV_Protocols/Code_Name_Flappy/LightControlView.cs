@@ -17,8 +17,8 @@ namespace NaviModel.ROV_Protocols.Code_Name_Flappy
     {
         private readonly List<ILight> lights;
         /// <summary>
-        /// Edited addresses, one per BowTechLight, filled only in the constructor, so lights added
-        /// later have no entry here.
+        /// Edited addresses, one per BowTechLight, filled in the constructor and extended when a
+        /// light added later is first laid out.
         /// </summary>
         private readonly List<int> addresses;
         private readonly BowTechDiscoverer bowTechDiscoverer;
@@ -46,9 +46,9 @@ namespace NaviModel.ROV_Protocols.Code_Name_Flappy
 
             lightForm = new AutoForm(this, "Light View", 300, false, null, null, 600);
             lightForm.onClosing += OnClosing;
-            lightForm.ShowDialogNoOkCancel(GlobalSingleton.MF);
-            // Set only after ShowDialogNoOkCancel returns.
+            // Set before ShowDialogNoOkCancel, which returns only once the window has closed.
             isOpen = true;
+            lightForm.ShowDialogNoOkCancel(GlobalSingleton.MF);
         }
 
         private void InitializeAddresses()
@@ -87,8 +87,7 @@ namespace NaviModel.ROV_Protocols.Code_Name_Flappy
         
         private void SetupLight(Handler handler, ILight light, int lightIndex)
         {
-            // Button callbacks act on currentLight, which after a pass holds the last light laid
-            // out, not necessarily the one whose row was clicked.
+            // Button callbacks set currentLight to their own row's light before acting on it.
             currentLight = light;
 
             SetupLightLabel(handler, lightIndex);
@@ -133,8 +132,9 @@ namespace NaviModel.ROV_Protocols.Code_Name_Flappy
         private void SetupLightButtons(Handler handler, int lightIndex)
         {
             var spaces = ComputeSpaces(lightIndex);
-            handler.Buttons("Light" + spaces, new string[] { "Off", "On" }, OnOnOffClick);
-            handler.Buttons("%" + spaces, new string[] { "0%", "50%", "100%" }, OnPercentClick);
+            var rowLight = lights[lightIndex];
+            handler.Buttons("Light" + spaces, new string[] { "Off", "On" }, index => { currentLight = rowLight; OnOnOffClick(index); });
+            handler.Buttons("%" + spaces, new string[] { "0%", "50%", "100%" }, index => { currentLight = rowLight; OnPercentClick(index); });
         }
 
         private void OnOnOffClick(int index)
@@ -174,13 +174,19 @@ namespace NaviModel.ROV_Protocols.Code_Name_Flappy
                 return;
             }
 
-            // Indexed by light index, which matches addresses only while every light is a
-            // BowTechLight and none were added after construction.
-            int address = addresses[lightIndex];
+            // Indexed by the count of BowTechLights before this one; a light added later gets
+            // its entry when first laid out.
+            int addressIndex = lights.Take(lightIndex).Count(l => l is BowTechLight);
+            if (addressIndex >= addresses.Count)
+            {
+                addresses.Add(bowTechLight.Address);
+            }
+
+            int address = addresses[addressIndex];
             string spaces = ComputeSpaces(lightIndex);
             handler.Int("Address" + spaces, ref address);
             // The edited value is kept so the field shows it on later passes.
-            addresses[lightIndex] = address;
+            addresses[addressIndex] = address;
             // Runs on every pass, not only when the field changed, so the light is told its
             // address each redraw.
             bowTechLight.ChangeAddress(address);
