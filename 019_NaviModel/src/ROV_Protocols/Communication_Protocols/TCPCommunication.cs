@@ -275,6 +275,12 @@ namespace NaviModel.ROV_Protocols.Communication_Protocols
 					if (socket != null)
 					{
 						int count = socket.Available;
+						// A readable socket with nothing available means the peer closed the link.
+						if (count == 0 && socket.Connected && socket.Poll(0, SelectMode.SelectRead) && socket.Available == 0)
+						{
+							Close();
+							SetReconnectState();
+						}
 						// A single waiting byte is not read until more arrive, since count must be
 						// at least 2.
 						if (count > 1)
@@ -466,9 +472,9 @@ namespace NaviModel.ROV_Protocols.Communication_Protocols
         {
             try
             {
-                // Clearing the socket first makes PingConnect build a fresh socket for the new end
+                // Closing the socket first makes PingConnect build a fresh socket for the new end
                 // point.
-                socket = null;
+                Close();
                 remoteEndPoint = new IPEndPoint(ip, port);
                 PingConnect();
             }
@@ -522,11 +528,11 @@ namespace NaviModel.ROV_Protocols.Communication_Protocols
 
 		public void Serialize(ESerializer ser)
 		{
-			if (localEndPoint != null)
+			if (localEndPoint != null || ser.IsLoading())
 			{
 				ser.SerializeIPEndPoint(ref localEndPoint, "LocalEndPoint");
 			}
-			if (remoteEndPoint != null)
+			if (remoteEndPoint != null || ser.IsLoading())
 			{
 				ser.SerializeIPEndPoint(ref remoteEndPoint, "RemoteEndPoint");
 			}
