@@ -168,6 +168,7 @@ namespace NaviModel.ROV_Protocols.Communication_Protocols
 
 							if (dataCount > 1)
 							{
+								Array.Resize(ref data, dataCount);
 								// Only the millisecond part of the current second, 0 to 999, is
 								// passed as the time.
 								OnPortDataReceived?.Invoke(DateTime.UtcNow.Millisecond, data);
@@ -260,11 +261,11 @@ namespace NaviModel.ROV_Protocols.Communication_Protocols
 
 		public void Serialize(ESerializer ser)
 		{
-			if (localEndPoint != null)
+			if (localEndPoint != null || ser.IsLoading())
 			{
 				ser.SerializeIPEndPoint(ref localEndPoint, "LocalEndPoint");
 			}
-			if (remoteEndPoint != null)
+			if (remoteEndPoint != null || ser.IsLoading())
 			{
 				ser.SerializeIPEndPoint(ref remoteEndPoint, "RemoteEndPoint");
 			}
