@@ -60,7 +60,9 @@ namespace NaviModel.ROV_Protocols {
         return;
       }
 
-      // Unsubscribing is handled in the event itself
+      // Removing first keeps a single subscription across frame changes
+      rovFrame.OnChangingActuatorFrame -= RovFrame_OnChangingThrusterFrame;
+      rovFrame.OnActuatorFrameChanged -= RovFrame_OnThrusterFrameChanged;
       rovFrame.OnChangingActuatorFrame += RovFrame_OnChangingThrusterFrame;
       rovFrame.OnActuatorFrameChanged += RovFrame_OnThrusterFrameChanged;
 
@@ -97,10 +99,9 @@ namespace NaviModel.ROV_Protocols {
         return;
       }
 
-      // Removes a handler that was never added to this event; the added frame-changed handlers and
-      // the centre-of-mass handler stay attached, so re-subscribing after a frame change stacks
-      // them.
-      rovFrame.OnActuatorFrameChanged -= RovFrame_OnChanged;
+      // The frame-changed handlers stay attached so the new frame is picked up; subscribing
+      // removes them before adding them again.
+      rovFrame.CenterOfMass.OnChanged -= RovFrame_OnChanged;
       UnsubscribeThrusterFrameEvents(rovFrame.ActuatorFrame);
 
     }
@@ -247,6 +248,8 @@ namespace NaviModel.ROV_Protocols {
 
     public void Dispose() {
       UnsubscribeROVFrameEvents(rovFrame);
+      rovFrame.OnChangingActuatorFrame -= RovFrame_OnChangingThrusterFrame;
+      rovFrame.OnActuatorFrameChanged -= RovFrame_OnThrusterFrameChanged;
     }
   }
 }
