@@ -543,9 +543,11 @@ namespace NaviModel.ROV_Protocols.Controllers.Basic_Controllers
                         newReference = true;
                     }
 
-                // This reset sets finalVelocity back to 0 after it was just stored, so the
-                // trajectory is always built with a final speed of 0.
+                // This reset sets finalVelocity back to 0, so a given final speed is stored again
+                // after it.
                 ResetLocalVariables();
+                if (data.Length > 3)
+                    finalVelocity = Utility.Clamp(data[3], 0, 1);
 
                 // A double[] target always forces the internal trajectory to be regenerated, even
                 // when nothing changed.
