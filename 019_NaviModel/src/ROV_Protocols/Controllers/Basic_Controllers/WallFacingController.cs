@@ -176,7 +176,7 @@ namespace NaviModel.ROV_Protocols.Controllers.Basic_Controllers
 
             // Corrects only when a new sonar sample has arrived; otherwise the filter runs on
             // prediction alone.
-            if (lastFLSuPdate != status.LatestFLSUpdateReceived)  //Corrector
+            if (lastFLSuPdate != status.LatestFLSUpdateReceived && !double.IsNaN(currentPsi))  //Corrector
             {
                 FilterCorrector(currentPsi);
             }
