@@ -505,7 +505,7 @@ namespace NaviModel.ROV_Protocols.Controllers.Complex_Controllers
             // The center cannot be placed from a heading when there is none, so null is returned
             // and the caller does not start the orbit.
             bool checkCondition = !AttitudeHandler.HeadingAvailable 
-                && PositionHandler.PositionAvailable;
+                || !PositionHandler.PositionAvailable;
 
             if(checkCondition)
             {
@@ -871,7 +871,7 @@ namespace NaviModel.ROV_Protocols.Controllers.Complex_Controllers
 
             if (paused)
             {
-                return false;
+                return pauseController.ReferenceControl();
             }
 
             if (!initialized)
