@@ -541,6 +541,7 @@ namespace NaviModel.ROV_Protocols.Controllers.Complex_Controllers
                             isNavigating = true;
                             paused = false;
 
+                            isAltitudeReference = HeaveHandler.AltitudeAvailable;
                             if (HeaveHandler.AltitudeAvailable)
                             {
                                 SetActivationFlag(BasicControllerType.Altitude, true);
