@@ -339,9 +339,12 @@ namespace NaviModel.ROV_Protocols.Controllers.Complex_Controllers
             }
 
 
-            headingReference = CalculateTargetFacingHeading(centerGlobalCoordinates, positionSource);
+            if (faceTarget)
+            {
+                headingReference = CalculateTargetFacingHeading(centerGlobalCoordinates, positionSource);
 
-            _ = UpdateBasicController(BasicControllerType.Yaw, headingReference);
+                _ = UpdateBasicController(BasicControllerType.Yaw, headingReference);
+            }
 
             if (!doNotAdvance)
             {
