@@ -955,6 +955,7 @@ namespace NaviModel.ROV_Protocols.Controllers.Complex_Controllers
                     case "heading":
                         UpdateBasicController(BasicControllerType.Yaw, new object[] { "adjustablereference", true });
                         faceTarget = false;
+                        faceWaypoint = false;
                         rateJSYaw = (double)UpdateBasicController(BasicControllerType.Yaw, new object[] { "defaultrate" });
                         stepSizeJSYaw = (double)UpdateBasicController(BasicControllerType.Yaw, new object[] { "defaultstepsize" });
                         UpdateBasicController(BasicControllerType.Yaw, updateArray[1]);
@@ -1003,13 +1004,13 @@ namespace NaviModel.ROV_Protocols.Controllers.Complex_Controllers
                         break;
                 }
 
-                // An array whose first element is a Waypoint also sets the speed. Because this
-                // runs after TargetWaypointUpdated, the trajectory was built with the default
-                // speed of 0.2.
+                // An array whose first element is a Waypoint also sets the speed. TargetWaypointUpdated
+                // resets the speed to 0.2, so the trajectory is rebuilt after the speed is stored.
                 if (updateArray[0] as Waypoint != null)
                 {
                     TargetWaypointUpdated(updateArray[0] as Waypoint);
                     controlState.ModeState.VelocityReference = (double)updateArray[1];
+                    CreateNewTrajectory();
                 }
 
             }
