@@ -942,6 +942,7 @@ namespace NaviModel.ROV_Protocols.Controllers.Complex_Controllers
                     case "heading":
                         UpdateBasicController(BasicControllerType.Yaw, new object[] { "adjustablereference", true });
                         faceTarget = false;
+                        faceWaypoint = false;
                         rateJSYaw = (double)UpdateBasicController(BasicControllerType.Yaw, new object[] { "defaultrate" });
                         stepSizeJSYaw = (double)UpdateBasicController(BasicControllerType.Yaw, new object[] { "defaultstepsize" });
 
@@ -982,11 +983,13 @@ namespace NaviModel.ROV_Protocols.Controllers.Complex_Controllers
                 }
 
                 // The Waypoint form sets velocity after TargetWaypointUpdated. The displacement
-                // controller was already sent the 0.2 default inside that call.
+                // controller was sent the 0.2 default inside that call, so the target is sent
+                // again with the requested velocity.
                 if (updateSettings[0] is Waypoint)
                 {
                     TargetWaypointUpdated((Waypoint)updateSettings[0]);
                     controlState.ModeState.VelocityReference = (double)updateSettings[1];
+                    UpdateBasicController(BasicControllerType.Displace, new double[] { northingPositionReference, eastingPositionReference, controlState.ModeState.VelocityReference });
                     return null;
                 }
             }
