@@ -92,10 +92,11 @@ namespace NaviModel.ROV_Protocols.Controllers.Controller_Parameters {
         }
 
         private void RovFrame_OnChangingThrusterFrame(object sender, EventArgs e) {
-            UnsubscribeROVFrameEvents(rovFrame);
+            rovFrame.OnChangingActuatorFrame -= RovFrame_OnChangingThrusterFrame;
         }
 
         private void RovFrame_OnThrusterFrameChanged(object sender, EventArgs e) {
+            UnsubscribeROVFrameEvents(rovFrame);
             SubscribeROVFrameEvents(rovFrame);
             // Called with null sender and arguments, so the handlers must not use them.
             RovFrame_OnChanged(null, null);
@@ -103,9 +104,9 @@ namespace NaviModel.ROV_Protocols.Controllers.Controller_Parameters {
 
         private void UnsubscribeROVFrameEvents(BaseROVFrame rovFrame) {
             if (rovFrame == null) return;
-            // Removes the RovFrame_OnChanged handler, which is not the one SubscribeROVFrameEvents
-            // attaches.
-            rovFrame.OnActuatorFrameChanged -= RovFrame_OnChanged;
+            // Removes the handlers that SubscribeROVFrameEvents attaches.
+            rovFrame.OnChangingActuatorFrame -= RovFrame_OnChangingThrusterFrame;
+            rovFrame.OnActuatorFrameChanged -= RovFrame_OnThrusterFrameChanged;
         }
     }
 }
