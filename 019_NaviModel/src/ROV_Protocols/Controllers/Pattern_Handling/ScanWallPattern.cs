@@ -11,9 +11,11 @@ namespace NaviModel.ROV_Protocols.Controllers.Pattern_Handling
         private double maxVertical;
         private double overlap;
         /// <summary>
-        /// There is no field for the downward-positive or sway-first choices.
+        /// Direction and ordering choices used when the pattern is generated.
         /// </summary>
         private bool starbordPositiveDirection;
+        private bool downPositiveDirection;
+        private bool swayFirst;
 
         public ScanWallPattern(double maxHorizontal, double maxVertical, double overlap, IReadOnlyList<double> initialReference, bool starbordPositiveDirection = true, bool downPositiveDirection = true, bool swayFirst = true)
         {
@@ -21,6 +23,8 @@ namespace NaviModel.ROV_Protocols.Controllers.Pattern_Handling
             this.maxVertical = maxVertical;
             this.overlap = overlap;
             this.starbordPositiveDirection = starbordPositiveDirection;
+            this.downPositiveDirection = downPositiveDirection;
+            this.swayFirst = swayFirst;
             this.initialReference = initialReference;
 
             scanWallPattern = new Queue<PatternElement>();
@@ -36,9 +40,9 @@ namespace NaviModel.ROV_Protocols.Controllers.Pattern_Handling
 
         private bool CreatePattern()
         {
-            // The last two arguments are always true, whatever values were passed for
+            // The last two arguments are the values passed for
             // downPositiveDirection and swayFirst.
-            return ScanWallPatternHelper.CreatePattern(ref scanWallPattern, ref previousPatternElement, maxHorizontal, maxVertical, overlap, initialReference, starbordPositiveDirection, true, true);
+            return ScanWallPatternHelper.CreatePattern(ref scanWallPattern, ref previousPatternElement, maxHorizontal, maxVertical, overlap, initialReference, starbordPositiveDirection, downPositiveDirection, swayFirst);
         }
     }
 }
