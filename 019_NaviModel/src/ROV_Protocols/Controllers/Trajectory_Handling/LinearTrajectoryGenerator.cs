@@ -34,9 +34,9 @@ namespace NaviModel.ROV_Protocols.Controllers.Trajectory_Handling
 
             double movementReference = averageVelocity * sampleTime;
 
-            // Unit direction vector. Equal points give a zero distance, so the division has no
-            // finite result.
-            EMatrix deltaEMatrix = (finalPosition - initialPosition) / trajectoryDistance;
+            // Unit direction vector. Equal points give a zero distance, so the direction is left
+            // as zero.
+            EMatrix deltaEMatrix = trajectoryDistance == 0 ? new EMatrix(3, 1) : (finalPosition - initialPosition) / trajectoryDistance;
 
             // The fixed displacement applied at each inner sample.
             EMatrix dPositionMatrix = deltaEMatrix * movementReference;
@@ -89,12 +89,12 @@ namespace NaviModel.ROV_Protocols.Controllers.Trajectory_Handling
 
             double trajectoryAccelerationTime = Math.Abs(finalVelocity - initialVelocity) / accelerationReference;
             // After the speed change, the rest of the distance is covered at finalVelocity.
-            double trajectoryConstantVelocityTime = ((finalPosition - initialPosition).l2norm() - (0.5 * accelerationReference * trajectoryAccelerationTime * trajectoryAccelerationTime)) / finalVelocity;
+            double trajectoryConstantVelocityTime = ((finalPosition - initialPosition).l2norm() - (initialVelocity * trajectoryAccelerationTime + 0.5 * accelerationReference * trajectoryAccelerationTime * trajectoryAccelerationTime)) / finalVelocity;
 
             // When the speed change is 0.05 or less, the trajectory collapses to a single step.
             double trajectoryTime = Math.Abs(finalVelocity - initialVelocity) <= 0.05 ? sampleTime : trajectoryConstantVelocityTime + trajectoryAccelerationTime;
 
-            EMatrix deltaEMatrix = (finalPosition - initialPosition) / trajectoryDistance;
+            EMatrix deltaEMatrix = trajectoryDistance == 0 ? new EMatrix(3, 1) : (finalPosition - initialPosition) / trajectoryDistance;
 
             List<double> timeVector = TimeVector.CreateTimeVector(0, trajectoryTime, sampleTime).ToList();
             List<TrajectoryPoint3D> trajectory = new List<TrajectoryPoint3D>();
@@ -126,12 +126,12 @@ namespace NaviModel.ROV_Protocols.Controllers.Trajectory_Handling
                     if (currentTime <= trajectoryAccelerationTime)
                     {
                         desiredVelocity = deltaEMatrix * initialVelocity + desiredAcceleration * currentTime;
-                        desiredPosition = initialPosition + 0.5 * desiredAcceleration * currentTime * currentTime;
+                        desiredPosition = initialPosition + deltaEMatrix * initialVelocity * currentTime + 0.5 * desiredAcceleration * currentTime * currentTime;
                     }
                     else
                     {
                         desiredVelocity = deltaEMatrix * finalVelocity;
-                        desiredPosition = initialPosition + (0.5 * desiredAcceleration * trajectoryAccelerationTime * trajectoryAccelerationTime) + (desiredVelocity * (currentTime - trajectoryAccelerationTime));
+                        desiredPosition = initialPosition + (deltaEMatrix * initialVelocity * trajectoryAccelerationTime) + (0.5 * desiredAcceleration * trajectoryAccelerationTime * trajectoryAccelerationTime) + (desiredVelocity * (currentTime - trajectoryAccelerationTime));
                     }
                 }
                 trajectory.Add(new TrajectoryPoint3D(desiredPosition, desiredVelocity, desiredAcceleration));
@@ -167,7 +167,7 @@ namespace NaviModel.ROV_Protocols.Controllers.Trajectory_Handling
             double trajectoryDecelerationTime = Math.Abs(finalVelocity - initialVelocity) / decelerationReference;
             // The constant-speed part comes first, at initialVelocity. Whatever distance the
             // deceleration ramp does not cover is run at that speed.
-            double trajectoryConstantVelocityTime = ((finalPosition - initialPosition).l2norm() - (0.5 * decelerationReference * trajectoryDecelerationTime * trajectoryDecelerationTime)) / initialVelocity;
+            double trajectoryConstantVelocityTime = ((finalPosition - initialPosition).l2norm() - (initialVelocity * trajectoryDecelerationTime - 0.5 * decelerationReference * trajectoryDecelerationTime * trajectoryDecelerationTime)) / initialVelocity;
 
             // When the speed change is 0.05 or less, the trajectory collapses to a single step.
             double trajectoryTime = Math.Abs(finalVelocity - initialVelocity) <= 0.05 ? sampleTime : trajectoryConstantVelocityTime + trajectoryDecelerationTime;
