@@ -15,9 +15,11 @@ namespace NaviModel.ROV_Protocols.Controllers.Trajectory_Handling
             double                                          initialTime      = 0;
 
             // The duration comes from distance over average speed: moving 2 m at 0.5 m/s takes 4
-            // s. A zero average velocity gives an infinite duration, and equal positions give a
-            // zero duration.
+            // s. A zero average velocity would give an infinite duration and is rejected, and equal
+            // positions give a zero duration.
             double                                          finalTime        = Math.Abs(initialPosition - finalPosition) / averageVelocity;
+            if(double.IsInfinity(finalTime))
+                throw new ArgumentOutOfRangeException(nameof(averageVelocity));
             
             // The six coefficients come from the helper in ascending power order, a0 first, as the
             // position formula below uses them.
