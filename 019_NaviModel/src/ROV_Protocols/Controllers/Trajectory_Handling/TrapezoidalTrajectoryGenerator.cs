@@ -187,6 +187,7 @@ namespace NaviModel.ROV_Protocols.Controllers.Trajectory_Handling
             {
                 accelerationTime = 0.75 * ((finalPosition - initialPosition).l2norm() / maximumVelocity) * 0.5;
                 maximumAcceleration = maximumVelocity * (1 / accelerationTime);
+                decelerationTime = maximumVelocity / maximumAcceleration;
             }
 
             // Cruise time is the distance left after both ramps, each counted as a·t²/2, divided
@@ -201,30 +202,34 @@ namespace NaviModel.ROV_Protocols.Controllers.Trajectory_Handling
 
             EMatrix desiredPosition;
             EMatrix desiredVelocity;
-            // Set here because the cruise and braking branches read desiredAcceleration without
-            // assigning it, so they keep the acceleration-phase vector.
+            // Set here before the loop; every branch below assigns its own value.
             EMatrix desiredAcceleration = deltaEMatrix * maximumAcceleration;
+            // Ramp-up acceleration, toward the target when the initial velocity is below the
+            // maximum velocity and against it when above.
+            EMatrix rampAcceleration = deltaEMatrix * maximumAcceleration * Math.Sign(maximumVelocity - initialVelocity);
 
             for (int i = 0; i < timeVector.Count; i++)
             {
                 double time = timeVector[i];
                 if (time < accelerationTime)
                 {
-                    desiredAcceleration = deltaEMatrix * maximumAcceleration;
-                    desiredVelocity = deltaEMatrix * (initialVelocity + maximumAcceleration * time);
-                    desiredPosition = initialPosition + (deltaEMatrix * 0.5 * maximumAcceleration * time * time);
+                    desiredAcceleration = rampAcceleration;
+                    desiredVelocity = (deltaEMatrix * initialVelocity) + (rampAcceleration * time);
+                    desiredPosition = initialPosition + (deltaEMatrix * initialVelocity * time) + (0.5 * rampAcceleration * time * time);
                 }
                 else if (time >= accelerationTime && time < (accelerationTime + cruiseTime))
                 {
+                    desiredAcceleration = new EMatrix(3, 1);
                     desiredVelocity = deltaEMatrix * maximumVelocity;
-                    desiredPosition = initialPosition + (0.5 * desiredAcceleration * accelerationTime * accelerationTime) + (desiredVelocity * (time - accelerationTime));
+                    desiredPosition = initialPosition + (deltaEMatrix * initialVelocity * accelerationTime) + (0.5 * rampAcceleration * accelerationTime * accelerationTime) + (desiredVelocity * (time - accelerationTime));
                 }
                 else if (time >= (accelerationTime + cruiseTime) && time < trajectoryTime)
                 {
+                    desiredAcceleration = -deltaEMatrix * maximumAcceleration;
                     desiredVelocity = deltaEMatrix * (maximumVelocity - (maximumAcceleration * (time - (accelerationTime + cruiseTime))));
                     double calculation = ((2.0 * maximumAcceleration * trajectoryTime * maximumVelocity) - (2.0 * maximumVelocity * maximumVelocity) - (Math.Pow(maximumAcceleration, 2.0) * (Math.Pow(time - trajectoryTime, 2.0)))) / (2.0 * maximumAcceleration);
                     double calculation2 = desiredVelocity.l2norm();
-                    desiredPosition = initialPosition + (0.5 * desiredAcceleration * accelerationTime * accelerationTime) + (deltaEMatrix * maximumVelocity * cruiseTime) + (deltaEMatrix * maximumVelocity * (time - accelerationTime - cruiseTime)) - (0.5 * deltaEMatrix * maximumAcceleration * ((time - accelerationTime - cruiseTime) * (time - accelerationTime - cruiseTime)));
+                    desiredPosition = initialPosition + (deltaEMatrix * initialVelocity * accelerationTime) + (0.5 * rampAcceleration * accelerationTime * accelerationTime) + (deltaEMatrix * maximumVelocity * cruiseTime) + (deltaEMatrix * maximumVelocity * (time - accelerationTime - cruiseTime)) - (0.5 * deltaEMatrix * maximumAcceleration * ((time - accelerationTime - cruiseTime) * (time - accelerationTime - cruiseTime)));
                 }
                 else
                 {
