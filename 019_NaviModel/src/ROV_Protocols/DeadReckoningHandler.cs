@@ -43,6 +43,7 @@ namespace NaviModel.ROV_Protocols {
         instrumentState.DVLFaultyData = false;
       }
       else {
+        if (!double.IsNaN(surgeMeasurment)) previousSurgeMeasurement = surgeMeasurment;
         previousPackageTimeStamp = currentPackageTimeStamp;
         instrumentState.DVLFaultyData = true;
         return;
@@ -53,6 +54,7 @@ namespace NaviModel.ROV_Protocols {
         instrumentState.DVLFaultyData = false;
       }
       else {
+        if (!double.IsNaN(swayMeasurement)) previousSwayMeasurement = swayMeasurement;
         previousPackageTimeStamp = currentPackageTimeStamp;
         instrumentState.DVLFaultyData = true;
         return;
@@ -125,15 +127,15 @@ namespace NaviModel.ROV_Protocols {
 
     public static void UpdateVelocity(EMatrix bodyFrameVelocitiesVector) {
       bodyFrameVelocities = bodyFrameVelocitiesVector;
-      // Ticks are 100 ns units, not seconds, so mixing this overload with the seconds one makes
-      // the gap check fail and drop the step.
-      currentPackageTimeStamp = System.DateTime.Now.Ticks;
+      // Wall-clock time converted to seconds; mixing this overload with the timestamped one gives
+      // gaps on different time bases.
+      currentPackageTimeStamp = System.DateTime.Now.Ticks / (double)System.TimeSpan.TicksPerSecond;
       velocityUpdated = true;
     }
 
     /// <summary>
     /// True means faulty: DVL off, above the magnitude limit, NaN, invalid, or a jump over 0.3 from
-    /// the last accepted value.
+    /// the last recorded value.
     /// </summary>
     private static bool CheckFault(double DVLMeasurement, double DVLPreviousMeasurement, double maxThreshold,
       double previousMeasurementThreshold, ref uint tick_counter, double secondsToUpdate, ref InstrumentState instrumentState) {
