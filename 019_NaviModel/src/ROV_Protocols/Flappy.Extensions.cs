@@ -25,7 +25,7 @@ namespace NaviModel.ROV_Protocols
         {
             // Blocks until OnButtonClicked closes the form; only the Add button sets addClicked.
             form.ShowDialogNoOkCancel(GlobalSingleton.MF);
-            if (!addClicked)
+            if (!addClicked || portIndex >= availablePorts.Length)
                 return null;
 
             // portIndex indexes the list captured in the constructor.
