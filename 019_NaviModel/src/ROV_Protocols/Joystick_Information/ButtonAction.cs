@@ -3,8 +3,8 @@ using System;
 namespace NaviModel.ROV_Protocols.Joystick_Information
 {
     /// <summary>
-    /// Value equality on category and action. GetHashCode is not overridden, so dictionary lookups
-    /// by key use reference identity.
+    /// Value equality on category and action. GetHashCode is consistent with Equals, so dictionary lookups
+    /// by key use value equality.
     /// </summary>
     public class ButtonAction : IEquatable<ButtonAction>
     {
@@ -25,6 +25,19 @@ namespace NaviModel.ROV_Protocols.Joystick_Information
             }
 
             return Category == other.Category && Action == other.Action;
+        }
+
+        public override bool Equals(object obj)
+        {
+            return Equals(obj as ButtonAction);
+        }
+
+        public override int GetHashCode()
+        {
+            unchecked
+            {
+                return (Category.GetHashCode() * 397) ^ Action.GetHashCode();
+            }
         }
     }
 }
