@@ -202,11 +202,11 @@ namespace NaviModel.ROV_Protocols.Joystick_Information
         protected override void ButtonPressed(Action action)
         {
             // Button dependent
-            if (action == Action.Lights1On)
+            if (action == Action.Lights1On || action == Action.LightsEnable)
             {
                 this.OnLightOn?.Invoke(this, new EventArgs());
             }
-            else if (action == Action.Lights1Off)
+            else if (action == Action.Lights1Off || action == Action.LightsDisable)
             {
                 this.OnLightOff?.Invoke(this, new EventArgs());
             }
