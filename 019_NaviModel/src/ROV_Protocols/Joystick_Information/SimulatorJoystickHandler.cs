@@ -13,7 +13,7 @@ namespace NaviModel.ROV_Protocols.Joystick_Information
         {
             base.PopulateAxisList();
 
-            base.JoystickAxisHandler.Add(JoystickAxis.Pitch, GamepadAnalogStick.AxisType.X);
+            base.JoystickAxisHandler.Add(JoystickAxis.Pitch, GamepadAnalogStick.AxisType.Y);
             base.JoystickAxisHandler.Add(JoystickAxis.Roll, GamepadAnalogStick.AxisType.X);
         }
 
