@@ -20,6 +20,8 @@ namespace NaviModel.ROV_Protocols.Lights
 
         private readonly BowtechProtocol protocol;
 
+        private int? pendingAddress;
+
         private const int IncrementStep = 10;
         
         public BowTechLight(BowTechLightSetting bowTechLight)
@@ -43,6 +45,7 @@ namespace NaviModel.ROV_Protocols.Lights
                 return;
             }
 
+            this.pendingAddress = newAddress;
             var msg = new WriteAddressMessage((byte) this.Address, (byte) newAddress);
             this.protocol.Send(msg);
         }
@@ -58,9 +61,13 @@ namespace NaviModel.ROV_Protocols.Lights
             if (command == EMessageType.ReplyWriteAddress)
             {
                 var message = new ReplyWriteAddressMessage(replyMessage);
-                // Every light on the same protocol receives this reply, so a light updates its
-                // address even if the reply was meant for another.
-                this.Address = message.NewAddress;
+                // Every light on the same protocol receives this reply, so a light only updates its
+                // address when it asked for that address itself.
+                if (this.pendingAddress.HasValue && this.pendingAddress.Value == message.NewAddress)
+                {
+                    this.Address = message.NewAddress;
+                    this.pendingAddress = null;
+                }
             }
         }
 
