@@ -99,6 +99,13 @@ namespace NaviModel.ROV_Protocols.Manipulator.BluePrintLab.ReachAlpha5Mini.Conne
             byte device = this.decodedPackage[this.packageLength - 3];
             byte packet = this.decodedPackage[this.packageLength - 4];
 
+            // The length byte counts the whole decoded package (payload plus the 4 footer and CRC
+            // bytes), so it may be neither below 4 nor above the decoded length.
+            if (payloadLength < Reach5MiniFooter.FOOTER_LENGTH || payloadLength > this.packageLength)
+            {
+                return Reach5MiniPackageParser.REACH_5_MINI_PARSE_STATE.ERROR;
+            }
+
             if (!Reach5MiniFooter.LegalPacket(packet))
             {
                 return Reach5MiniPackageParser.REACH_5_MINI_PARSE_STATE.ERROR;
@@ -143,11 +150,12 @@ namespace NaviModel.ROV_Protocols.Manipulator.BluePrintLab.ReachAlpha5Mini.Conne
 
                     this.distanceToTerminator++;
                     // A terminator at the very front (distance 1) is an empty frame. It returns
-                    // false and is not popped, so the parser stops there.
+                    // false and is popped, so the parser can move past it.
                     if (this.distanceToTerminator >= 2)
                     {
                         return true;
                     }
+                    this.buffer.PopFrontMultiple(this.distanceToTerminator);
                     return false;
                 }
                 if (!this.buffer.MoveFront())
