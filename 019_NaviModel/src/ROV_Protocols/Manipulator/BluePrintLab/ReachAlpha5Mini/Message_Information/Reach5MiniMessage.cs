@@ -15,12 +15,12 @@ namespace NaviModel.ROV_Protocols.Manipulator.BluePrintLab.ReachAlpha5Mini.Messa
 
         public byte[] ToByteArray()
         {
-            // The packet is sized from the footer's declared length, so the payload and footer
-            // bytes copied below must fit inside it.
-            var packet = new byte[this.Footer.PackageLength];
-
+            // The packet is sized to hold exactly the payload and footer
+            // bytes copied below.
             byte[] footerBytes = this.Footer.ToByteArray();
             byte[] payloadBytes = this.Payload.ToByteArray();
+
+            var packet = new byte[payloadBytes.Length + footerBytes.Length];
 
             // The payload goes first and the footer after it, because the decoder reads the footer
             // fields back from the end of the decoded package.
