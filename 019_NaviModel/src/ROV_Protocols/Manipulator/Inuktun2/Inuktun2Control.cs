@@ -38,9 +38,9 @@ namespace NaviModel.ROV_Protocols.Manipulator.Inuktun2 {
             this.gripperControlPackage.SetAmplitude(amplitude);
             this.connection.Send(this.gripperControlPackage.ToByteArray());
 
-            // The flag is set after Send even when Send dropped the packet for lack of a
-            // connection, so later zero commands are skipped as well.
-            if (amplitude == 0)
+            // The flag is only set when a connection existed for Send, so a zero dropped
+            // for lack of a connection is sent again later.
+            if (amplitude == 0 && this.Connected())
                 zeroGripperCommandSent = true;
             else
                 zeroGripperCommandSent = false;
@@ -57,9 +57,9 @@ namespace NaviModel.ROV_Protocols.Manipulator.Inuktun2 {
             this.wristControlPackage.SetAmplitude(amplitude);
             this.connection.Send(this.wristControlPackage.ToByteArray());
 
-            // The flag is set after Send even when Send dropped the packet for lack of a
-            // connection, so later zero commands are skipped as well.
-            if (amplitude == 0)
+            // The flag is only set when a connection existed for Send, so a zero dropped
+            // for lack of a connection is sent again later.
+            if (amplitude == 0 && this.Connected())
                 zeroWristCommandSent = true;
             else
                 zeroWristCommandSent = false;
