@@ -10,8 +10,8 @@ namespace NaviModel.ROV_Protocols.Manipulator.Inuktun2.PackageInformation {
         private byte[] crc;
 
         /// <summary>
-        /// Header.ToByteArray already holds the sync byte at index 0, so ToByteArray below puts a
-        /// second 0xAA in front of it.
+        /// Header.ToByteArray already holds the sync byte at index 0, so ToByteArray below does not
+        /// put a second 0xAA in front of it.
         /// </summary>
         public Inuktun2Package(Inuktun2Header header, Inuktun2IPayload payload) {
             this.header = header;
@@ -31,13 +31,15 @@ namespace NaviModel.ROV_Protocols.Manipulator.Inuktun2.PackageInformation {
         }
 
         public byte[] ToByteArray() {
-            // Size is 1 start byte plus header plus payload plus 2 CRC bytes; with the 8-byte
-            // header and a 4-byte amplitude payload this is 15.
-            byte[] packet = new byte[1 + header.ToByteArray().Length + payload.ToByteArray().Length + 2];
-            packet[0] = START_BYTE;
-            Buffer.BlockCopy(header.ToByteArray(), 0, packet, 1, header.ToByteArray().Length);
-            Buffer.BlockCopy(payload.ToByteArray(), 0, packet, header.ToByteArray().Length + 1, payload.ToByteArray().Length);
-            Buffer.BlockCopy(crc, 0, packet, payload.ToByteArray().Length + header.ToByteArray().Length + 1, crc.Length);
+            // Size is the header plus payload plus 2 CRC bytes, with 1 start byte added only when
+            // the header does not already begin with it.
+            byte[] headerBytes = header.ToByteArray();
+            int start = (headerBytes.Length > 0 && headerBytes[0] == START_BYTE) ? 0 : 1;
+            byte[] packet = new byte[start + headerBytes.Length + payload.ToByteArray().Length + 2];
+            if (start == 1) packet[0] = START_BYTE;
+            Buffer.BlockCopy(headerBytes, 0, packet, start, headerBytes.Length);
+            Buffer.BlockCopy(payload.ToByteArray(), 0, packet, headerBytes.Length + start, payload.ToByteArray().Length);
+            Buffer.BlockCopy(crc, 0, packet, payload.ToByteArray().Length + headerBytes.Length + start, crc.Length);
 
             return packet;
         }
