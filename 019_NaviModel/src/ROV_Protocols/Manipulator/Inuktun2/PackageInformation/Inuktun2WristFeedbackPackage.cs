@@ -14,8 +14,8 @@ namespace NaviModel.ROV_Protocols.Manipulator.Inuktun2.PackageInformation
         /// </summary>
         public byte[] ToByteArray()
         {
-            // 14 bytes are allocated but only 12 written; the trailing two bytes are zero.
-            byte[] packet = new byte[14];
+            // 12 bytes: 10-byte payload followed by the 2-byte checksum.
+            byte[] packet = new byte[12];
             byte[] payload = new byte[10];
 
             // The field is named gripperFeedbackHeader, but the header built here is for the WRIST
