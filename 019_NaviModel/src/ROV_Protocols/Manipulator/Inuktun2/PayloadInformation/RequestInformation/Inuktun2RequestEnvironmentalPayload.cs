@@ -36,9 +36,10 @@ namespace NaviModel.ROV_Protocols.Manipulator.Inuktun2.PayloadInformation.Reques
 
         public byte[] ToByteArray()
         {
-            // Sent in host byte order without reversal, unlike the other multi-byte fields in this
+            // Sent in big-endian order, like the other multi-byte fields in this
             // protocol.
             byte[] bytes = BitConverter.GetBytes(data);
+            if (BitConverter.IsLittleEndian) { Array.Reverse(bytes); }
             return bytes;
         }
     }
