@@ -470,9 +470,11 @@ namespace NaviModel.ROV_Protocols.PRO4PROTOCOL.Communication_Protocols.Serial_Co
             Helper_Classes.Vector target = new Helper_Classes.Vector(targetEasting, targetNorthing, targetDepth);
 
             abort = false;
-            // These go through HandleRequest, so the second unlock falls inside the 17 ms window
-            // and is dropped.
+            // These go through HandleRequest, so each unlock first waits for the 17 ms window to
+            // pass.
+            WaitForRequestWindow();
             HandleRequest("lock", ROV_REQUESTS.UNLOCK_HEADING);
+            WaitForRequestWindow();
             HandleRequest("lock", ROV_REQUESTS.UNLOCK_DEPTH);
 
             if (DestinationReached(target))
@@ -504,8 +506,18 @@ namespace NaviModel.ROV_Protocols.PRO4PROTOCOL.Communication_Protocols.Serial_Co
             // navigation.
             MaxThrusterPower = 60;
 
+            WaitForRequestWindow();
             HandleRequest("lock", ROV_REQUESTS.UNLOCK_HEADING);
+            WaitForRequestWindow();
             HandleRequest("lock", ROV_REQUESTS.UNLOCK_DEPTH);
+        }
+
+        private void WaitForRequestWindow()
+        {
+            while ((DateTime.Now - timeOfLastRequest).TotalMilliseconds <= timeBetweenRequestHandlingMilliseconds)
+            {
+                Thread.Sleep(1);
+            }
         }
 
         private const double proximity = 0.05;
@@ -546,6 +558,18 @@ namespace NaviModel.ROV_Protocols.PRO4PROTOCOL.Communication_Protocols.Serial_Co
             {
                 payload.SternThrusterRequest((Int16)(-50), timeBetweenPollMilliseconds);
             }
+            byte[] turnRequest = new byte[8 + payload.Data.Length];
+            turnRequest[0] = 0xFA;     //sync bytes
+            turnRequest[1] = 0xAF;     //sync bytes
+            turnRequest[2] = 0x01;     //flags 0x01 (non looping requests)
+            turnRequest[3] = 0x04;     //rov address / flags  0x04 rov destination
+            turnRequest[4] = 0x00;     //CSR address
+            turnRequest[5] = (byte)payload.Data.Length;     //length of payload
+            turnRequest[6] = Utility.Checksum(turnRequest, 6);     //header checksum (XOR for all data in header)
+            Buffer.BlockCopy(payload.Data, 0, turnRequest, 7, payload.Data.Length);
+            turnRequest[turnRequest.Length - 1] = payload.Checksum;     //payload checksum
+            Write(turnRequest, turnRequest.Length);
+            timeOfLastRequest = DateTime.Now;
             return true;
         }
 
