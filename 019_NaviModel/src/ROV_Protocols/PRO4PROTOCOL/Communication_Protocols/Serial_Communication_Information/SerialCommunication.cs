@@ -32,8 +32,8 @@ namespace NaviModel.ROV_Protocols.PRO4PROTOCOL.Communication_Protocols.Serial_Co
                 {
                     serialPort.PortName = port;
                     serialPort.BaudRate = baudRate;
-                    // Attached only when the port is closed, so reopening after Close adds the
-                    // handler again and each byte is then parsed more than once.
+                    // Detached before attaching, so reopening after Close leaves a single handler.
+                    serialPort.DataReceived -= new System.IO.Ports.SerialDataReceivedEventHandler(SerialPort_DataReceived);
                     serialPort.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(SerialPort_DataReceived);
                     serialPort.Open();
                 }
