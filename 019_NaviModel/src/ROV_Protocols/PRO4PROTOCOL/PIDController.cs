@@ -112,10 +112,10 @@ namespace NaviModel.ROV_Protocols.PRO4PROTOCOL
                 {
                     // Wraps large errors the short way round, e.g. setpoint 10, heading 350 gives
                     // -340, which becomes 20.
-                    if (error < -270)
+                    if (error < -180)
                         error = error + 360;
 
-                    if (error > 270)
+                    if (error > 180)
                         error = error - 360;
                 }
             }
