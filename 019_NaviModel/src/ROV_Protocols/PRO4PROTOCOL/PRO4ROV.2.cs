@@ -38,6 +38,7 @@ namespace NaviModel.ROV_Protocols.PRO4PROTOCOL
         public bool SerialCommunicationOpen = false;
         private SerialCommunication serialCommunication;
         private BackgroundWorker backgroundLoopWorker;
+        private readonly object loopLock = new object();
 
         public bool IsDepthLocked = false;
         public bool IsHeadingLocked = false;
@@ -305,7 +306,12 @@ namespace NaviModel.ROV_Protocols.PRO4PROTOCOL
                 // about one Loop plus 50 ms.
                 while (!backgroundLoopWorker.CancellationPending)
                 {
-                    Loop();
+                    lock (loopLock)
+                    {
+                        if (backgroundLoopWorker.CancellationPending)
+                            break;
+                        Loop();
+                    }
                     Thread.Sleep(sleepLoop_ms);
                 }
             });
@@ -674,9 +680,9 @@ namespace NaviModel.ROV_Protocols.PRO4PROTOCOL
 
         private double GetHeadingToTarget(EVector3D source, EVector3D target)
         {
-            EVector3D Delta = source - target;
-            // Converts radians to degrees. Delta is source minus target, so for example a target
-            // due +Y of the source gives atan2(0, -d), which is 180 degrees.
+            EVector3D Delta = target - source;
+            // Converts radians to degrees. Delta is target minus source, so for example a target
+            // due +Y of the source gives atan2(0, d), which is 0 degrees.
             double headingToTarget = Math.Atan2(Delta.X, Delta.Y) * 57.29577951308232;
             if (headingToTarget < 0)
             {
@@ -704,7 +710,14 @@ namespace NaviModel.ROV_Protocols.PRO4PROTOCOL
         {
             try
             {
-                HandleRequest("movement", ROV_REQUESTS.NO_MOVEMENT, false);
+                // The loop is stopped first, and the stop request is sent after its last pass, past
+                // the gap that pass started, so no thrust follows it.
+                StopLooping();
+                lock (loopLock)
+                {
+                    timeOfLastRequest = DateTime.MinValue;
+                    HandleRequest("movement", ROV_REQUESTS.NO_MOVEMENT, false);
+                }
                 HandleRequest("illumination", ROV_REQUESTS.LIGHT_OFF, false);
                 CloseCommunication();
             }
