@@ -71,6 +71,7 @@ namespace NaviModel.ROV_Protocols.PRO4PROTOCOL
         public PIDController DepthController;
 
         Thread runThread;
+        private readonly object loopLock = new object();
         // Set up run thread for background cycling requests
         BackgroundWorker runWorker;
 
@@ -242,7 +243,12 @@ namespace NaviModel.ROV_Protocols.PRO4PROTOCOL
             {
                 while (!runWorker.CancellationPending)
                 {
-                    Loop();
+                    lock (loopLock)
+                    {
+                        if (runWorker.CancellationPending)
+                            break;
+                        Loop();
+                    }
                     // 140 / 4 is integer division, giving a 35 ms pause, the same period as Run.
                     Thread.Sleep(140 / 4);
                 }
@@ -814,8 +820,9 @@ namespace NaviModel.ROV_Protocols.PRO4PROTOCOL
                 // the abort flag is set.
                 if (autoNavigationAborted)
                     return;
-                // Each leg clears autoNavigationEnabled when it ends, so from the second leg
-                // onward user thrust is mixed in again.
+                // Each leg clears autoNavigationEnabled when it ends, so it is set again before
+                // every leg.
+                autoNavigationEnabled = true;
                 Navigate2Destination(destination);
             }
         }
@@ -836,6 +843,7 @@ namespace NaviModel.ROV_Protocols.PRO4PROTOCOL
             var circlePoints = DivideCircleIntoNPoints(circleCenter, radius, 16);
             var closestPointInCircle = GetClosestPoint(circlePoints);
             Navigate2Destination(closestPointInCircle);
+            autoNavigationEnabled = true;
             Observe(circleCenter, radius, closestPointInCircle, circlePoints);
             // Observe returns only after an abort, so this call blocks the caller until
             // AbortAutoNavigation is called from another thread.
@@ -976,12 +984,16 @@ namespace NaviModel.ROV_Protocols.PRO4PROTOCOL
         {
             try
             {
-                // The stop request goes out first, with no response expected, and the short pause
-                // lets it go out before the lights-off request and before the port closes.
-                HandleRequest("movement", ROVCommunication.ROV_REQUESTS.NO_MOVEMENT, false);
+                // The loop is stopped and the stop request goes out first, with no response
+                // expected, and the short pause lets it go out before the lights-off request and
+                // before the port closes.
+                StopLooping();
+                lock (loopLock)
+                {
+                    HandleRequest("movement", ROVCommunication.ROV_REQUESTS.NO_MOVEMENT, false);
+                }
                 Thread.Sleep(25);
                 HandleRequest("illumination", ROVCommunication.ROV_REQUESTS.LIGHT_OFF, false);
-                StopLooping();
                 CloseCommunication();
             }
             catch (Exception curEx)
