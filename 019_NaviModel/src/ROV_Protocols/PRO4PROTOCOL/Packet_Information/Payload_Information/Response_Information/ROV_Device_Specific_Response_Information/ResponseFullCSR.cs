@@ -32,7 +32,7 @@ namespace NaviModel.ROV_Protocols.PRO4PROTOCOL.Packet_Information.Payload_Inform
                 PRO4ROV.Status.ThrusterState.StarboardThrusterPower = BitConverter.ToInt16(csr, 2);
 
                 // The vertical thruster uses two bytes: the forward byte at 4 is used when
-                // nonzero, otherwise byte 5. Here byte 5 is taken without negation, unlike
+                // nonzero, otherwise byte 5. Here byte 5 is negated, as in
                 // ResponseVerticalThrusterPayload.
                 if (csr[4] != 0)
                 {
@@ -40,7 +40,7 @@ namespace NaviModel.ROV_Protocols.PRO4PROTOCOL.Packet_Information.Payload_Inform
                 }
                 else
                 {
-                    PRO4ROV.Status.ThrusterState.VerticalThrusterPower = csr[5];
+                    PRO4ROV.Status.ThrusterState.VerticalThrusterPower = (short)(-csr[5]);
                 }
 
                 // PIDCOntroller Profile      38-53        Size            16
