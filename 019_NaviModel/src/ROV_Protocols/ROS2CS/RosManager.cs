@@ -393,6 +393,8 @@ namespace NaviModel.ROV_Protocols.ROS2CS
 
             public bool restartTopics;
 
+            private readonly object topicLock = new object();
+
             public AlvetroRos(Nodes name, List<AlvetroRosTopicType> topicTypes)
             {
                 this.name = name;
@@ -426,6 +428,7 @@ namespace NaviModel.ROV_Protocols.ROS2CS
 
             public void StartTopic(Topic topic, string topicname)
             {
+                lock (topicLock)
                 if (!topics.Contains(topic))
                 {
                     topics.Add(topic);
@@ -438,18 +441,24 @@ namespace NaviModel.ROV_Protocols.ROS2CS
 
             public void StopTopic(Topic topic)
             {
-                topics.Remove(topic);
-                restartTopics = true;
-                spinning = false;
+                lock (topicLock)
+                {
+                    topics.Remove(topic);
+                    restartTopics = true;
+                    spinning = false;
+                }
             }
 
             public void AddMessage(Topic topic, Message message)
             {
-                foreach(var alvetroTopic in alvetroTopics)
+                lock (topicLock)
                 {
-                    if (alvetroTopic.TopicMatch(topic))
+                    foreach(var alvetroTopic in alvetroTopics)
                     {
-                        alvetroTopic.AddMessage(message);
+                        if (alvetroTopic.TopicMatch(topic))
+                        {
+                            alvetroTopic.AddMessage(message);
+                        }
                     }
                 }
             }
@@ -458,7 +467,11 @@ namespace NaviModel.ROV_Protocols.ROS2CS
             {
                 // The cast throws if the matching topic is not a subscriber, so call this only on
                 // subscriber nodes.
-                var subscriber = (AlvetroSubscriber)alvetroTopics.Where(alvetroTopic => alvetroTopic.TopicMatch(topic)).FirstOrDefault();
+                AlvetroSubscriber subscriber;
+                lock (topicLock)
+                {
+                    subscriber = (AlvetroSubscriber)alvetroTopics.Where(alvetroTopic => alvetroTopic.TopicMatch(topic)).FirstOrDefault();
+                }
                 if(subscriber != null)
                 {
                     var message = subscriber.GetMessage();
@@ -488,6 +501,8 @@ namespace NaviModel.ROV_Protocols.ROS2CS
 
             public void CreateTopics()
             {
+                lock (topicLock)
+                {
                 if (restartTopics)
                 {
                     // The old node is removed before a new one is made under the same name.
@@ -518,14 +533,15 @@ namespace NaviModel.ROV_Protocols.ROS2CS
                         .Invoke(this, new object[] { topic, topictype.topicName });
                     }
 
-                    // Set only after every topic has been created; a restart requested while this
-                    // runs can be lost here.
+                    // Set only after every topic has been created; StartTopic and StopTopic wait on
+                    // topicLock, so a restart requested meanwhile is applied on the next pass.
                     restartTopics = false;
                     
                 }
 
                 // Runs even with no restart, so the loop resumes after every pass.
                 spinning = true;
+                }
                 
             }
 
