@@ -11,8 +11,8 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information
         #region Protected Methods
         /// <summary>
         /// Throws ArgumentException, after raising an alert, when the child text holds any letter
-        /// or is not a number in invariant culture, so "1,5" style input is parsed by invariant
-        /// rules.
+        /// or is not a number in invariant culture without thousands separators, so "1,5" style
+        /// input is rejected.
         /// </summary>
         protected static double GetDouble(XmlNode node, string childNodeName)
         {
@@ -26,7 +26,7 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information
                 AlarmAndThrow(type, inputString, "Decimal number");
             }
 
-            if (double.TryParse(inputString, NumberStyles.Any, CultureInfo.InvariantCulture, out double value))
+            if (double.TryParse(inputString, NumberStyles.Any & ~NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value))
             {
                 return value;
             }
