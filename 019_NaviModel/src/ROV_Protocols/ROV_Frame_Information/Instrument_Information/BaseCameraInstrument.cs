@@ -28,7 +28,7 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information.Instrument_Information
         /// </summary>
         public void Tilt(Double amount)
         {
-            if (amount > this.Value)
+            if ((amount - this.Value) * GetStepValue() > 0)
             {
                 tiltUp = true;
             }
