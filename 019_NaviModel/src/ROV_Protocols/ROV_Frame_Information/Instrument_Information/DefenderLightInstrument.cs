@@ -13,13 +13,13 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information.Instrument_Information
         public DefenderLightInstrument(string name, int id, byte groupId) : base(name, id)
         {
             GroupId = groupId;
-            // Only this constructor creates Diagnostics; after the parameterless one it is null
-            // and SetDiagnostics will throw.
+            // Both constructors create Diagnostics so that SetDiagnostics can record values.
             this.Diagnostics = new InstrumentDiagnostics();
         }
 
         public DefenderLightInstrument() : base()
         {
+            this.Diagnostics = new InstrumentDiagnostics();
         }
 
         public override double GetStepValue()
