@@ -275,15 +275,15 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information.Payload_information
         public IList<ICalibratableSensor> GetDirtySensors()
         {
             List<ICalibratableSensor> retList = new List<ICalibratableSensor>();
-            // Both loops cast every key, so each top-level sensor must be an ICalibratableSensor
-            // and an IComplexSensor, or InvalidCastException is thrown.
-            foreach (ICalibratableSensor sensor in Sensors.Keys)
+            // Each loop skips top-level sensors that do not implement the interface it uses.
+            foreach (var key in Sensors.Keys)
             {
-                if (sensor.IsDirty)
+                if (key is ICalibratableSensor sensor && sensor.IsDirty)
                     retList.Add(sensor);
             }
-            foreach (IComplexSensor complexSensor in Sensors.Keys)
+            foreach (var key in Sensors.Keys)
             {
+                if (key is IComplexSensor complexSensor)
                     retList.AddRange(complexSensor.GetDirtySensors());
             }
             return retList;
@@ -436,9 +436,9 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information.Payload_information
             double[] matrixData = new double[matrixDataStringEntries.Length];
             for (int i = 0; i < matrixData.Length; i++)
             {
-                // NumberStyles.Number has no exponent, so a value the writer emitted in exponent
-                // form (for example 1E-05) fails to parse here.
-                matrixData[i] = double.Parse(matrixDataStringEntries[i], NumberStyles.Number,
+                // The exponent is allowed, so a value the writer emitted in exponent form (for
+                // example 1E-05) parses here.
+                matrixData[i] = double.Parse(matrixDataStringEntries[i], NumberStyles.Number | NumberStyles.AllowExponent,
                     CultureInfo.InvariantCulture);
             }
 
