@@ -264,10 +264,13 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information
             // Set camera
             rememberUserCamera = GlobalSingleton.glp?.Camera;
             var toFrameCamera = GlobalSingleton.glp?.Camera;
-            // Expects a vessel named " ROV " with the surrounding spaces; if none exists
-            // FirstOrDefault returns null and this throws.
-            var bb = GlobalSingleton.DataModel.getSelectables<Vessel>().Where(wp => wp.Name == " ROV ").FirstOrDefault().GetBoundingBox();
-            toFrameCamera.ZoomTo(bb);
+            // Expects a vessel named " ROV " with the surrounding spaces; if none exists the
+            // zoom is skipped.
+            var rovVessel = GlobalSingleton.DataModel.getSelectables<Vessel>().Where(wp => wp.Name == " ROV ").FirstOrDefault();
+            if (rovVessel != null)
+            {
+                toFrameCamera.ZoomTo(rovVessel.GetBoundingBox());
+            }
             originWp.doMoveTo(toFrameCamera);
             isDrawn = true;
         }
@@ -389,7 +392,7 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information
             {
                 DeleteFrame();
             }
-            UnsubscribeROVFrameEvents(rovFrame);
+            UnsubscribeThrusterFrameEvents(rovFrame.ActuatorFrame);
         }
 
         /// <summary>
@@ -398,7 +401,7 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information
         /// </summary>
         private void RovFrame_OnThrusterFrameChanged(object sender, EventArgs e)
         {
-            SubscribeROVFrameEvents(rovFrame);
+            SubscribeThrusterFrameEvents(rovFrame.ActuatorFrame);
             RovFrame_OnChanged(null, null);
         }
 
@@ -418,7 +421,11 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information
         {
             if (rovFrame == null) return;
 
-            rovFrame.OnActuatorFrameChanged -= RovFrame_OnChanged;
+            rovFrame.OnChangingActuatorFrame -= RovFrame_OnChangingThrusterFrame;
+            rovFrame.OnActuatorFrameChanged -= RovFrame_OnThrusterFrameChanged;
+
+            rovFrame.CenterOfMass.OnChanged -= COM_OnChanded;
+            rovFrame.CenterOfBuoyancy.OnChanged -= COB_OnChanded;
 
             UnsubscribeThrusterFrameEvents(rovFrame.ActuatorFrame);
         }
@@ -429,7 +436,7 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information
 
             foreach (var thruster in thrusterFrame.Actuators.Where(actuator => actuator.GetActuatorType() == ActuatorType.Thruster))
             {
-                ((BaseThruster)thruster).OnIsBrokenChanged -= RovFrame_OnChanged;
+                ((BaseThruster)thruster).OnIsBrokenChanged -= Thruster_OnBroken;
                 ((BaseThruster)thruster).OnSpinDirectionChanged -= RovFrame_OnChanged;
             }
         }
