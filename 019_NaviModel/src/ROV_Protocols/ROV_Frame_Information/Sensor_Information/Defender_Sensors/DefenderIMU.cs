@@ -58,6 +58,7 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information.Sensor_Information.Defen
             {
                 ser.SerializeStringList(ref list, "DefenderIMU");
 
+                Sensors.Clear();
                 foreach (var s in list)
                 {
                     BaseSensor sensor;
