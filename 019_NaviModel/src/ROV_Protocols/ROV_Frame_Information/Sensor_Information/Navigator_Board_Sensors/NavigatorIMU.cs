@@ -65,6 +65,7 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information.Sensor_Information.Navig
                 // missing.
                 ser.SerializeStringList(ref list, "NavigatorIMU");
 
+                Sensors.Clear();
                 foreach (var s in list)
                 {
                     BaseSensor sensor;
