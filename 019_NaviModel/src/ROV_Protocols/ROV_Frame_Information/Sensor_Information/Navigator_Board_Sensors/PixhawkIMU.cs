@@ -64,6 +64,7 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information.Sensor_Information.Navig
                 // loading.
                 ser.SerializeStringList(ref list, "NavigatorIMU");
 
+                Sensors.Clear();
                 foreach (var s in list)
                 {
                     BaseSensor sensor;
