@@ -178,14 +178,14 @@ namespace NaviModel.ROV_Protocols.ROV_Simulator
             string installFolder = EUtil.GetInstallFolder();
             string gameAbsPath = installFolder + "\\" + environmetName + GameExecutableAbsPath;
             // The loop below keeps polling the process list until it contains at least one process
-            // whose main window handle is zero. If no matching process ever appears, the loop
+            // whose main window handle is non-zero. If no matching process ever appears, the loop
             // never ends and the calling thread hangs.
             if (File.Exists(gameAbsPath))
             {
                 EProcess.Start(gameAbsPath);
                 Thread.Sleep(5000);
                 Process[] processes = new Process[] { };
-                while (processes.Where(p => p.MainWindowHandle == IntPtr.Zero).Count() == 0)
+                while (processes.Where(p => p.MainWindowHandle != IntPtr.Zero).Count() == 0)
                 {
                     processes = Process.GetProcesses().Where(p => p.ProcessName.Contains("ALVETROSimulator-Win64-Shipping") || p.ProcessName.Contains("ALVETROSimulator") || p.ProcessName.Contains("Blocks-Win64-Shipping") ).ToArray();
                 }
@@ -355,11 +355,11 @@ namespace NaviModel.ROV_Protocols.ROV_Simulator
         /// <returns></returns>
         public override bool InitializeComponents(bool isLoading)
         {
-            // A failed base initialisation is only logged; setup carries on and the method still
-            // returns true.
+            // A failed base initialisation is logged and ends the setup.
             if (!base.InitializeComponents(isLoading))
             {
                 GlobalSingleton.LogError("Failed to initialize BlueROV as general ROV components was not initialized.");
+                return false;
             }
 
             GlobalSingleton.LogMessage("Starting BlueROV initialization.");
@@ -428,8 +428,8 @@ namespace NaviModel.ROV_Protocols.ROV_Simulator
             }
             else
             {
-                // When disarmed, the physics still advances but the allocator is not run again, so
-                // the last actuator values are reused. The zeroOutThrust flag is not read.
+                // When disarmed, the physics still advances but the allocator is not run again, and
+                // the idle PWM (zero thrust) is integrated instead of the last actuator values.
                 SetThrustPWM(true);
             }
         }
@@ -462,6 +462,8 @@ namespace NaviModel.ROV_Protocols.ROV_Simulator
             status.rcChannel6 = rovFrame.ActuatorFrame.Actuators[5].Value;
             status.rcChannel7 = rovFrame.ActuatorFrame.Actuators[6].Value;
             status.rcChannel8 = rovFrame.ActuatorFrame.Actuators[7].Value;
+            if (zeroOutThrust)
+                for (int i = 0; i < 8; i++) thrusts[i, 0] = ThrustersIdlePWMValue;
             SE3State state = simulator.state;
             // Integrates in steps until one SampleTime has passed. The half-step margin stops an
             // extra step from being caused by rounding; for example, with SampleTime 0.1 and step
