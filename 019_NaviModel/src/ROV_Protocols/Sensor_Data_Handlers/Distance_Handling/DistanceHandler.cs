@@ -134,6 +134,7 @@ namespace NaviModel.ROV_Protocols.Sensor_Data_Handlers.Distance_Handling
             else
             {
                 flsSourceSetter.SetSlopeAvailable(false);
+                DistanceAvailable = false;
                 return;
             }
 
@@ -344,8 +345,8 @@ namespace NaviModel.ROV_Protocols.Sensor_Data_Handlers.Distance_Handling
                 return true;
             }
 
-            bool onlyAlt1IsAvailable = !double.IsNaN(alt2) && (double.IsNaN(alt1) || CheckForError(alt1) || !CheckForUnderRange(alt1));
-            bool onlyAlt2IsAvailable = !double.IsNaN(alt1) && (double.IsNaN(alt2) || CheckForError(alt2) || !CheckForUnderRange(alt2));
+            bool onlyAlt1IsAvailable = !double.IsNaN(alt2) && (double.IsNaN(alt1) || CheckForError(alt1) || CheckForUnderRange(alt1));
+            bool onlyAlt2IsAvailable = !double.IsNaN(alt1) && (double.IsNaN(alt2) || CheckForError(alt2) || CheckForUnderRange(alt2));
 
             if (onlyAlt1IsAvailable)
             {
