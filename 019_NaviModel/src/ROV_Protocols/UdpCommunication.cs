@@ -103,8 +103,8 @@ namespace NaviModel.ROV_Protocols
 				// port.
 				if (remoteIPEndPoint.Address.Equals(wantedRemoteIP) && remoteIPEndPoint.Port != 5600)
 				{
-					// Any 0xFD anywhere in the datagram counts, not only the first byte, so a
-					// version 1 payload that happens to contain that value also triggers the
+					// Only a 0xFD start-of-frame as the first byte of the datagram counts, so a
+					// version 1 payload that happens to contain that value does not trigger the
 					// request.
 					if (ReceivedMavLinkV2StartOfFrameByte(receiveBytes))
 					{
@@ -132,9 +132,9 @@ namespace NaviModel.ROV_Protocols
         /// </summary>
         private bool ReceivedMavLinkV2StartOfFrameByte(Byte[] buffer)
 		{
-			foreach (byte value in buffer)
+			if (buffer.Length > 0)
 			{
-				if (value == 0xFD)
+				if (buffer[0] == 0xFD)
 				{
 					return true;
 				}
