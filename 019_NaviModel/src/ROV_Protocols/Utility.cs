@@ -558,8 +558,8 @@ namespace NaviModel.ROV_Protocols
 		public static double EquirectangularApproximation(Vector source, Vector target)
 		{
 			const double radiusOfEarth = 6371e3;//m
-			double y = (target.Y - source.Y) * Math.Cos((source.X + target.X) / 2);
-			double x = target.X - source.X;
+			double y = Convert.DegToRad(target.Y - source.Y) * Math.Cos(Convert.DegToRad((source.X + target.X) / 2));
+			double x = Convert.DegToRad(target.X - source.X);
 			return Math.Sqrt(y * y + x * x) * radiusOfEarth;
 		}
 
