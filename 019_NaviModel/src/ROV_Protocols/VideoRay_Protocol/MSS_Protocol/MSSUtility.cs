@@ -22,8 +22,8 @@ namespace NaviModel.ROV_Protocols.VideoRay_Protocol.MSS_Protocol
             byte[] payloadByteArray = mssPackage.Payload.ToByteArray();
 
             // Frame layout is 2 sync bytes, the header, a 4-byte header CRC, the payload and a
-            // 4-byte payload CRC; the fixed 14 assumes an 8-byte header (2 + 8 + 4 = 14).
-            byte[] returnArray = new byte[14 + payloadByteArray.Length];
+            // 4-byte payload CRC; the size is computed from the actual header and payload lengths.
+            byte[] returnArray = new byte[2 + headerByteArray.Length + ChecksumSize + payloadByteArray.Length + ChecksumSize];
             returnArray[0] = 0xF5; //MSS Standard
             returnArray[1] = 0x5F; //MSS Standard
 
