@@ -94,7 +94,7 @@ namespace NaviModel.ROV_Protocols.VideoRay_Protocol.MSS_Protocol.Transport_Infor
                             {
                                 // An unknown device type is skipped using the length from the
                                 // header, which keeps the queue aligned on the following frame.
-                                buffer.DequeueRange(header.Length);
+                                buffer.DequeueRange((int)header.Length - 1);
 
                                 messageParsed = false;
                                 break;
@@ -176,7 +176,7 @@ namespace NaviModel.ROV_Protocols.VideoRay_Protocol.MSS_Protocol.Transport_Infor
                 {
                     // Moves past both sync bytes and the block, so the scan continues after it;
                     // the last full block found is the one returned.
-                    lastIndex = lastIndex + 2 + messageBlock.Block.Length;
+                    lastIndex = messageBlock.IndexOfSecondSyncInBlock + 1 + messageBlock.Block.Length;
                     fullMessageBlock = messageBlock.Block;
                     packageFound = true;
                 }
