@@ -62,7 +62,7 @@ namespace NaviModel.ROV_Protocols.VideoRay_Protocol.MSS_Protocol.Transport_Infor
             //Setup
             this.connection = connection;
             // The callback runs on the queue-processing thread, so it must marshal to the UI
-            // thread itself. An exception it throws is not caught there and ends that thread.
+            // thread itself. An exception it throws is caught there and that message is dropped.
             this.MessageReceivedCallback = MessageReceivedCallback;
         }
 
@@ -136,7 +136,7 @@ namespace NaviModel.ROV_Protocols.VideoRay_Protocol.MSS_Protocol.Transport_Infor
                 }
                 catch (Exception)
                 {
-
+                    Thread.Sleep(25);
                 }
             }
         }
@@ -189,8 +189,8 @@ namespace NaviModel.ROV_Protocols.VideoRay_Protocol.MSS_Protocol.Transport_Infor
                 //Check if message block was located - if so then enqueue block
                 if (messageBlock.FullBlockLocated)
                 {
-                    //Shift buffer to continue searching for message blocks - since block was compelete we move past all data in block (preamble, size, block) + 2 bytes
-                    bufferIndex += 2 + messageBlock.Block.Length;
+                    //Shift buffer to continue searching for message blocks - since block was compelete we move past the block, which starts after its second sync byte
+                    bufferIndex = messageBlock.IndexOfSecondSyncInBlock + 1 + messageBlock.Block.Length;
 
                     //Enqueue message
                     incomingMessageQueue.Enqueue(messageBlock.Block);
@@ -255,11 +255,17 @@ namespace NaviModel.ROV_Protocols.VideoRay_Protocol.MSS_Protocol.Transport_Infor
                 // wait.
                 if (incomingMessageQueue.TryDequeue(out messageBlock))
                 {
-                    //Create MSS message object
-                    var message = new MSSMessage(messageBlock);
+                    try
+                    {
+                        //Create MSS message object
+                        var message = new MSSMessage(messageBlock);
 
-                    //Invoke callback function
-                    MessageReceivedCallback(message);
+                        //Invoke callback function
+                        MessageReceivedCallback(message);
+                    }
+                    catch (Exception)
+                    {
+                    }
                     // Loops straight back, so a burst of queued blocks is drained without waiting
                     // on the signal between them.
                     continue;
