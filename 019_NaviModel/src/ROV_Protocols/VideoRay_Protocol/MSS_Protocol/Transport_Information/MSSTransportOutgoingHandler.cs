@@ -165,6 +165,7 @@ namespace NaviModel.ROV_Protocols.VideoRay_Protocol.MSS_Protocol.Transport_Infor
         {
             //Set status
             isDisposed = true;
+            isInitialized = false;
 
             //Trigger all threads to wakeup and exit
             connectedSignal.Set();
