@@ -76,7 +76,7 @@ namespace NaviModel.ROV_Protocols.VideoRay_Protocol.MSS_Protocol.Transport_Infor
 
         private void InitializeClient()
         {
-            client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            client = new UdpClient(new IPEndPoint(IPAddress.Any, localEndPoint.Port));
         }
 
         private void InitializeCancelSource()
