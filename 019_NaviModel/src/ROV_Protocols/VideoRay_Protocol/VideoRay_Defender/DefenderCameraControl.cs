@@ -195,9 +195,10 @@ namespace NaviModel.ROV_Protocols.VideoRay_Protocol.VideoRay_Defender
                     if (string.IsNullOrEmpty(configOption)) { continue; }
 
                     string[] configParameter = configOption.Split(new char[] { '=' });
+                    if (configParameter.Length < 2) { continue; }
                     string option = configParameter[0];
                     string value = configParameter[1];
-                    cameraOptions.Add(option, value);
+                    cameraOptions[option] = value;
                 }
                 InitializeFocusChoises();
                 SetFocus(FocusOption.Auto);
@@ -255,12 +256,12 @@ namespace NaviModel.ROV_Protocols.VideoRay_Protocol.VideoRay_Defender
 
         private void FocusIn()
         {
-            ChangeFocus(focusOptions[FocusOption.FocusIn]);
+            if (focusOptions.TryGetValue(FocusOption.FocusIn, out string focusValue)) { ChangeFocus(focusValue); }
         }
 
         private void FocusOut()
         {
-            ChangeFocus(focusOptions[FocusOption.FocusOut]);
+            if (focusOptions.TryGetValue(FocusOption.FocusOut, out string focusValue)) { ChangeFocus(focusValue); }
         }
 
         private void ZoomIn()
@@ -275,7 +276,8 @@ namespace NaviModel.ROV_Protocols.VideoRay_Protocol.VideoRay_Defender
 
         private void Zoom(bool zoomIn)
         {
-            double newZoomLevel = double.Parse(cameraOptions[ZoomOptionName], CultureInfo.InvariantCulture);
+            double newZoomLevel = ZoomLevel;
+            if (newZoomLevel < 0) { return; }
             if (zoomIn)
             {
                 newZoomLevel--;
