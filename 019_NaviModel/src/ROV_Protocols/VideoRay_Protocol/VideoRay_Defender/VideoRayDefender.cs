@@ -613,6 +613,7 @@ namespace NaviModel.ROV_Protocols.VideoRay_Protocol.VideoRay_Defender
         public void FlipLight(bool on)
         {
             rovFrame.Payload.InstrumentPayload.GetInstrumentOfType<DefenderLightInstrument>().Turn(on);
+            SetLight();
         }
 
         public void TiltCamera(bool startTilt, bool tiltUp)
@@ -649,10 +650,14 @@ namespace NaviModel.ROV_Protocols.VideoRay_Protocol.VideoRay_Defender
 
         protected override void CleanUp()
         {
-            // Thrust and light are zeroed before the clients close, while the send path still
-            // exists.
+            StopROVLoop();
+
+            // Thrust and light are zeroed and sent before the clients close, while the send path
+            // still exists.
             SetThrust(zeroOutThrust: true);
             SetLight(zeroOutLight: true);
+            defenderSender?.SendThrust(thrustManager.ThrustRequest);
+            defenderSender?.SendLight(lightManager.LightRequest);
 
             defenderReceiver?.Dispose();
             // The connect handler is removed before closing so a late connect event cannot set the
@@ -667,7 +672,6 @@ namespace NaviModel.ROV_Protocols.VideoRay_Protocol.VideoRay_Defender
             sensorListener?.CleanUp();
             controllerManager?.Dispose();
             cameraControl?.Dispose();
-            StopROVLoop();
         }
 
         public void OperateGripper(float amplitude)
