@@ -237,9 +237,9 @@ namespace NaviModel
 
             ProduceLiveData();
             var g = _rbViewSettings;
-            var liveData = GlobalSingleton.LiveDataHandler.GetDataType<double>(From);
+            var liveData = GlobalSingleton.LiveDataHandler.GetDataType<double>(this);
             // Rebuilds only when the distance changed, when not yet initialised, or when the
-            // display flags or the count of live values on From changed; this keeps per-tick work
+            // display flags or the count of this widget's live values changed; this keeps per-tick work
             // down.
             if (LiveDistanceProviderGen2.LiveDistanceHasChanged(this, From, To)
                 || !_initialized
