@@ -55,8 +55,8 @@ namespace NaviModel
         }
 
         /// <summary>
-        /// Shows the dialog again until both references exist or the user cancels. The check is on
-        /// the references, not their targets, so an unpicked end still passes.
+        /// Shows the dialog again until both references have a target or the user cancels. The check
+        /// is on the targets, so an unpicked end does not pass.
         /// </summary>
         private RBParameters GetWaypointsFromUser(RBParameters g)
         {
@@ -68,7 +68,7 @@ namespace NaviModel
                 if (!af.ShowDialog(GlobalSingleton.MF))
                     return null;
 
-                if (g.from != null && g.to != null)
+                if (g.from?.Target != null && g.to?.Target != null)
                     break;
 
                 // Result 1 is taken as Retry; any other answer cancels.
