@@ -57,7 +57,7 @@ namespace NaviModel.RawIoMonitor
                 }
                 // The subscription at the old rate is released before the index changes, since the
                 // pool call takes both Id and rate.
-                SubscriberPool.DisconnectRaw(Id, _rateIndex);
+                if(Model != null) SubscriberPool?.DisconnectRaw(Id, _rateIndex);
                 _rateIndex = value;
                 OnPropertyChanged();
                 // With index 0 or Id 0, the old subscription stays released and no new one is
@@ -66,7 +66,7 @@ namespace NaviModel.RawIoMonitor
                 {
                     return;
                 }
-                if(Id == 0)
+                if(Model == null || Id == 0)
                 {
                     return;
                 }
