@@ -340,7 +340,7 @@ namespace NaviModel.RawIoMonitor
         {
             s = new RawIoInstrumentSettings
             {
-                freq = _freq,
+                freq = RateOptions.FreqValues.IndexOf(_freq),
             };
 
             var dlg = new SelroNor.AutoForm(s, Label + " Settings", 300, false, null, null, 600);
