@@ -41,12 +41,12 @@ namespace NaviModel
             }
 
             /// <summary>
-            /// Polls every 10 ms until onDone; points still queued when _done is set are not
-            /// yielded, because the loop ends as soon as the flag is seen.
+            /// Polls every 10 ms until onDone; points still queued when _done is set are still
+            /// yielded, because the loop ends only once the flag is seen and the queue is empty.
             /// </summary>
             public IEnumerable<double[]> GetPoints()
             {
-                while (!_done)
+                while (!_done || !_points.IsEmpty)
                 {
                     double[] p;
                     if (_points.TryDequeue(out p))
