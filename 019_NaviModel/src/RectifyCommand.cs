@@ -261,6 +261,10 @@ namespace NaviModel
                     double z = cloud.pts[i++] + cloud.center.z;
                     EVector3D p0 = cas.xyz2stz(new EVector3D(x, y, z));
                     EVector3D p1 = cad.stz2xyz(p0);
+                    if (p1 == null)
+                    {
+                        p1 = new EVector3D(x, y, z);
+                    }
                     ps.Add(p1);
                     // Z is rounded to whole centimetres for the histogram. The 5% and 95%
                     // quantiles give a colour range that outlying points cannot stretch.
