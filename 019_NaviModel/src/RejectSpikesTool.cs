@@ -69,7 +69,7 @@ namespace NaviModel
             int howManyToPreserve = (int)Math.Round(sortedDistances.Count * percentage / 100);
             int residueIndex = sortedDistances.Count - 1 - howManyToPreserve;
             // Points at exactly the threshold distance stay accepted.
-            double maxAllowableDist = sortedDistances[residueIndex];
+            double maxAllowableDist = residueIndex >= 0 ? sortedDistances[residueIndex] : double.NegativeInfinity;
 
             // Reject points where the distance from 'line' is larger than what is allowed
             int iDistance = 0;
