@@ -63,8 +63,9 @@ namespace NaviModel
 				return;
 			}
 
-			var uu = new Rectangle(2, 2, bmp.Width, bmp.Height);
-			var uu2 = new Rectangle(0, 0, bmp.Width, bmp.Height);
+			int frameWidth = bmp.Width > bmp.Height ? bmp.Height : bmp.Width;
+			var uu = new Rectangle(2, 2, frameWidth, bmp.Height);
+			var uu2 = new Rectangle(0, 0, frameWidth, bmp.Height);
 
 
 			// A checked button whose bitmap is wider than tall draws from x = height. For example,
