@@ -35,8 +35,15 @@ namespace NaviModel
 				}
 				else
 				{
-					// An exception here ends the thread and stops all later requests.
-					r.execute();
+					// An exception here is caught so later requests still run.
+					try
+					{
+						r.execute();
+					}
+					catch(Exception e)
+					{
+						System.Diagnostics.Debug.WriteLine(e);
+					}
 				}
 			}
 		}
