@@ -40,9 +40,9 @@ namespace NaviModel
             string themeNamespace = "Alvetro.Utils.Themes." + name + ".";
             foreach (string resName in typeof(EUtil).Assembly.GetManifestResourceNames().Where(x => x.StartsWith(themeNamespace)))
             {
-                // OpenWrite does not truncate, so a shorter resource leaves old trailing bytes in
+                // Create truncates, so a shorter resource leaves no old trailing bytes in
                 // an existing file.
-                FileStream fs = System.IO.File.OpenWrite(Path.Combine(ThemeManager.themeFolder, name, resName.Replace(themeNamespace, "")));
+                FileStream fs = System.IO.File.Create(Path.Combine(ThemeManager.themeFolder, name, resName.Replace(themeNamespace, "")));
                 Stream s = typeof(EUtil).Assembly.GetManifestResourceStream(resName);
                 s.CopyTo(fs);
                 fs.Close();
@@ -79,7 +79,7 @@ namespace NaviModel
                     }
                     using (Stream s = this.GetType().Assembly.GetManifestResourceStream(resName))
                     {
-                        using (FileStream fs = System.IO.File.OpenWrite(Path.Combine(dir, resName.Replace(iconsNameSpace, ""))))
+                        using (FileStream fs = System.IO.File.Create(Path.Combine(dir, resName.Replace(iconsNameSpace, ""))))
                         {
                             s.CopyTo(fs);
                         }
