@@ -67,8 +67,8 @@ namespace NaviModel
         internal override Color getColor(EVector3D pi)
         {
             // Position along the ramp: with zmin 0, zmax 10 and 5 ramp colours, z 5 gives 2.0.
-            // Equal zmin and zmax divide by zero.
-            double p = (pi.z - zmin) / (zmax - zmin) * (shire.Count - 1);
+            // Equal zmin and zmax give the first ramp colour.
+            double p = zmax != zmin ? (pi.z - zmin) / (zmax - zmin) * (shire.Count - 1) : 0;
             var c = Geometry.PointAlongLine(shire, p);
             int r = (int)c.x;
             int g = (int)c.y;
