@@ -254,9 +254,9 @@ namespace NaviModel
             TileSet parents = new TileSet();
             foreach (int[] t in tiles)
             {
-                // Integer division truncates toward zero, so negative indices pair up differently
-                // from floor division: -1/2 is 0, not -1.
-                parents.add(t[0] / 2, t[1] / 2);
+                // Arithmetic shift floors toward negative infinity, so -1 maps to -1 and negative
+                // indices pair up the same way buildLevel loads the children.
+                parents.add(t[0] >> 1, t[1] >> 1);
             }
             return parents.getTiles();
         }
