@@ -42,8 +42,9 @@ namespace NaviModel
                     continue;
                 }
                 rd.dal.Add(rr.dal2d[i]);
-                // Values are shown in metres, since terrain and cable z are stored in centimetres.
-                rd.val.Add(z0 * 0.01);
+                // Values are shown in metres, since terrain and cable z are stored in centimetres; a
+                // gap keeps its int.MinValue marker, which the drawing skips.
+                rd.val.Add(z0 == int.MinValue ? int.MinValue : z0 * 0.01);
                 rd.valline.Add(rr.v[i].cable_bottom_pos_cm.z * 0.01);
             }                
             {
