@@ -160,7 +160,7 @@ namespace NaviModel
                 }
                 // Bounds come from heights taken before any point moves in this iteration, so the
                 // update order along the list does not matter.
-                for (int i = 0; i < v.Count; i++)
+                for (int i = 1; i < v.Count - 1; i++)
                 {
                     v[i].z += dzz[i];
                     v[i].z = v[i].z.limit(lower[i], upper[i]);
