@@ -147,7 +147,7 @@ namespace NaviModel
 			Waypoint w = this.p.Target;
 			if(w == null)
 				return double.NaN;
-			return w.Gyro;
+			return w.Gyro + EModel.rotation_deg;
 		}
 
 		public override EVector3D GetCenterPositionENZ_cm()
