@@ -307,11 +307,11 @@ namespace NaviModel
 		protected override List<EVector3D> UpdateControlPoints(List<EVector3D> v)
 		{
 			List<MissionWaypoint> children = GetChildren<MissionWaypoint>();
-			// Surplus children are removed from index Count-1 on, so the child at the last index
-			// of v is removed too, and the loop below then sees fewer children than v has points.
+			// Surplus children are removed from index Count on, so every point of v keeps its
+			// child for the loop below.
 			if (children.Count > v.Count)
 			{
-				int num = v.Count - 1;
+				int num = v.Count;
 				if (!v.Any())
 				{
 					num = 0;
@@ -410,7 +410,7 @@ namespace NaviModel
 			List<MissionWaypoint> children = GetChildren<MissionWaypoint>();
 			if (children.Count > v.Count)
 			{
-				int num = v.Count - 1;
+				int num = v.Count;
 				if (!v.Any())
 				{
 					num = 0;
