@@ -49,12 +49,12 @@ namespace NaviModel
         public override void Serialize(ESerializer ser)
         {
             base.Serialize(ser);
-            // Ha, Hb, Hc and Hd are all written under the same key, so they do not round-trip as
+            // Ha, Hb, Hc and Hd are each written under their own key, so they round-trip as
             // four separate values.
             ser.SerializeDouble(() => EModel.Ha, (newValue) => EModel.Ha = newValue, "ha");
-            ser.SerializeDouble(() => EModel.Hb, (newValue) => EModel.Hb = newValue, "ha");
-            ser.SerializeDouble(() => EModel.Hc, (newValue) => EModel.Hc = newValue, "ha");
-            ser.SerializeDouble(() => EModel.Hd, (newValue) => EModel.Hd = newValue, "ha");
+            ser.SerializeDouble(() => EModel.Hb, (newValue) => EModel.Hb = newValue, "hb");
+            ser.SerializeDouble(() => EModel.Hc, (newValue) => EModel.Hc = newValue, "hc");
+            ser.SerializeDouble(() => EModel.Hd, (newValue) => EModel.Hd = newValue, "hd");
             ser.SerializeDouble(() => EModel.offset, (newValue) => EModel.offset = newValue, "Offset");
             ser.SerializeInt(() => EModel.Vc, (newValue) => EModel.Vc = newValue, "Checks");
             ser.SerializeDouble(() => EModel.maxDis, (newValue) => EModel.maxDis = newValue, "MaxDis");
