@@ -189,7 +189,7 @@ namespace NaviModel
             double Op_knots = (EUtil.mps2knots(EModel.speed_min));
             // ARM is 1 when the robot arm is used and 2 when it is not. It is never 0.
             int withRobotArmValue = EModel.withRobotArm ? 1 : 2;
-            string cmdStr = $"{exportString}, VEL=[{maxs_knots}, {Op_knots}],ARM={withRobotArmValue},ALT={EModel.altitude.ToString(CultureInfo.InvariantCulture)}";
+            string cmdStr = $"{exportString}, VEL=[{maxs_knots.ToString(CultureInfo.InvariantCulture)}, {Op_knots.ToString(CultureInfo.InvariantCulture)}],ARM={withRobotArmValue},ALT={EModel.altitude.ToString(CultureInfo.InvariantCulture)}";
 
             string signalString = GetInstrumentsExportString();
             if (!string.IsNullOrEmpty(signalString))
