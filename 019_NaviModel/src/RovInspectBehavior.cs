@@ -25,7 +25,7 @@ namespace NaviModel
         private double altitude;
         private bool priorityLayer;
         /// <summary>
-        /// The inspect type is never serialized, so a loaded plan always starts as Pipe.
+        /// The inspect type is serialized with the other fields; a new step starts as Pipe.
         /// </summary>
         private InspectType inspectType;
 
@@ -123,6 +123,7 @@ namespace NaviModel
             ser.SerializeDouble(ref altitude, "Altitude");
             ser.SerializeBool(ref priorityLayer, "PriorityLayer");
             ser.SerializeBool(ref cp, "CP");
+            ser.SerializeEnum(ref inspectType, "InspectType");
         }
 
         public string GetFlatfishExportString()
