@@ -169,12 +169,12 @@ namespace NaviModel
                () => { return EModel.speed_mps; },
                newValue => { EModel.speed_mps = newValue; },
                "Speed", 1);
-            // Plans saved without a zmode load the string "depth". That matches neither combo
-            // entry, so the form takes the altitude branch.
+            // Plans saved without a zmode load "InitialDepth", the same as the constructor
+            // default.
             ser.SerializeString(
                () => { return EModel.zmode; },
                newValue => { EModel.zmode = newValue; },
-               "zmode", "depth");
+               "zmode", "InitialDepth");
             ser.SerializeDouble(
                () => { return EModel.headingToCentrePointDeg; },
                newValue => { EModel.headingToCentrePointDeg = newValue; },
