@@ -643,7 +643,7 @@ namespace NaviModel.RovMission
 
         /// <summary>
         /// Zero speed returns 0 and does not divide. Otherwise the track length is divided by
-        /// speed_mps. Because the points are scaled by 100, a 5 m hop at 1 m/s gives 500, not 5.
+        /// speed_mps. Because the points are scaled by 100, the length is divided by 100 first.
         /// </summary>
         public double GetTranstTime
         {
@@ -654,7 +654,7 @@ namespace NaviModel.RovMission
                     return 0;
                 }
 
-                return TransitTrack.calculateLength() / EModel.speed_mps;
+                return TransitTrack.calculateLength() / 100 / EModel.speed_mps;
             }
         }
 
