@@ -88,7 +88,7 @@ namespace NaviModel
                 spiceString += behavior.GetSpiceExportString() + "\n";
             }
 
-            // A write failure is logged, but the file-ready message below is still shown.
+            // A write failure is logged, and the file-ready message below is then not shown.
             try
             {
                 System.IO.File.WriteAllText(outfile, spiceString);
@@ -97,6 +97,7 @@ namespace NaviModel
             {
                 GlobalSingleton.LogError(e1.ToString());
                 ECrashLog.writeLogLine(e1.ToString());
+                return;
             }
 
             EUtil.showFileReadyMessage(outfile, "Export Mission Commands");
