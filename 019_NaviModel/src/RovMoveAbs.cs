@@ -61,10 +61,10 @@ namespace NaviModel
         private NMReference<Waypoint> waypointRef = new();
 
         /// <summary>
-        /// Runs the parameterless constructor first implicitly only through field initializers, so
-        /// EModel here is whatever the base constructor supplied.
+        /// Runs the parameterless constructor first, so EModel here is the wrapped model with its
+        /// defaults.
         /// </summary>
-        public RovMoveAbs(double x, double y, double z)
+        public RovMoveAbs(double x, double y, double z) : this()
         {
             EModel._x = x;
             EModel._y = y;
