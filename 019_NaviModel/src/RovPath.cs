@@ -141,10 +141,10 @@ namespace NaviModel
             var target = import.LineRef?.Target;
             if (target == null)
                 return;
-            // The imported line is simplified with a 0.25 tolerance, then multiplied by 100 into
-            // centimetres before it becomes waypoints.
+            // The imported line is simplified with the entered minimum segment distance, then
+            // multiplied by 100 into centimetres before it becomes waypoints.
             var m = target.getPolylineCollectionLine();
-            m = Geometry.SimplifyPolylineImproved(m, 0.25);
+            m = Geometry.SimplifyPolylineImproved(m, import.minSegmentDistance_m);
             setPoints(m.Select(o => o * 100).ToList());
         }
 
