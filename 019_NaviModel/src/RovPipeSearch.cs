@@ -62,8 +62,7 @@ namespace NaviModel
         }
 
         /// <summary>
-        /// Only x, y and z are written; the mode and direction flags are not serialized here, so
-        /// they return to their model defaults on load.
+        /// Writes x, y and z, and the mode and direction flags.
         /// </summary>
         public override void Serialize(ESerializer ser)
         {
@@ -71,6 +70,8 @@ namespace NaviModel
             ser.SerializeDouble(() => EModel.x, (newValue) => EModel.x = newValue, "x", 0);
             ser.SerializeDouble(() => EModel.y, (newValue) => EModel.y = newValue, "y", 0);
             ser.SerializeDouble(() => EModel.z, (newValue) => EModel.z = newValue, "z", 0);
+            ser.SerializeBool(() => EModel.mode, (newValue) => EModel.mode = newValue, "mode", false);
+            ser.SerializeBool(() => EModel.dir, (newValue) => EModel.dir = newValue, "dir", false);
         }
         public override bool isvalid()
         {
