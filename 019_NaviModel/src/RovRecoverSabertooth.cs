@@ -308,8 +308,8 @@ namespace NaviModel
             for (int i = 0; i < EModel.ActualLocations.Count; i++)
             {
                 var node = EModel.ActualLocations[i];
-                // Uses the node's X/Y/Z, not the Actual* values used for the time estimate.
-                var pp = new EVector3D(node.X, node.Y, node.Z);
+                // Uses the node's Actual* values, the same as the time estimate.
+                var pp = new EVector3D(node.ActualX, node.ActualY, node.ActualZ);
                 var pp_LatLonDeg = MissionPlanningUtils.EVector3dToWGS84_deg(GlobalSingleton.DataModel.GetGeodesy().EN2LonLat_deg(pp));
                 var globalWaypoint = "GlobalWaypoint";
                 var wpId = manager.getNextid();
