@@ -469,8 +469,8 @@ namespace NaviModel
             var useStartingPoint = false;
             List<int> removedIndexes = new List<int>();
             var simplifiedPath = Geometry.simplifyPolylineMinDistance(path.m_vPoints?.ConvertTo2D()?.ToList(), minSegmentLength, ref removedIndexes);
-            // The header count is half the number of simplified points, rounded down.
-            var c = ((simplifiedPath.Count + (useStartingPoint ? 1 : 0)) / 2);
+            // The header count is half the number of simplified points, rounded up.
+            var c = ((simplifiedPath.Count + (useStartingPoint ? 1 : 0) + 1) / 2);
             var wpId = 1;
             var seqId = 1;
             // The header line takes two sequence ids, 001 and 002. After it, seqId is 3 and wpId
