@@ -402,6 +402,11 @@ namespace NaviModel.Runline
         {
             // A new vertex takes the current radius so the corner it creates is rounded like the
             // others.
+            while (_curves.Count < nIndex)
+            {
+                _curves.Add(_currentArcRadius);
+            }
+
             _curves.Insert(nIndex, _currentArcRadius);
             UpdateSortedLists(null);
         }
