@@ -141,8 +141,8 @@ namespace NaviModel.Runline
                                 double begAngle = (seg.beg - seg.center).heading_deg();
                                 double endAngle = (seg.end - seg.center).heading_deg();
 
-                                // cw is always false here, so the angle unwinding never runs and
-                                // the midpoint is the plain average of the two headings.
+                                // cw is always false here, so the angle unwinding never runs; the
+                                // midpoint is taken opposite the minor-side middle of the headings.
                                 if (cw)
                                 {
                                     while (endAngle < begAngle) 
@@ -156,10 +156,14 @@ namespace NaviModel.Runline
                                     }
                                 }
 
-                                // The midpoint heading and line reference are simple averages; for
-                                // example begin 0 and end 180 degrees gives 90, and references 1.0
-                                // and 1.4 give 1.2.
-                                double midAngle = (begAngle + endAngle) / 2;  
+                                // The midpoint heading lies opposite the middle of the shorter way
+                                // between the headings; for example begin 0 and end 90 degrees
+                                // gives 225. The line reference is a simple average; references
+                                // 1.0 and 1.4 give 1.2.
+                                double angleDiff = endAngle - begAngle;
+                                while (angleDiff > 180) angleDiff -= 360;
+                                while (angleDiff <= -180) angleDiff += 360;
+                                double midAngle = begAngle + angleDiff / 2 + 180;
                                 double kpMid = (kp0SegCircle + kp1SegCircle) / 2;
                                 
                                 //create additional waypoint for the major arc
@@ -240,12 +244,12 @@ namespace NaviModel.Runline
 				List<double> vKps = segments.Select ( x => x.StartKP).ToList();
                 vKps.Add(segments.Last().EndKP);
 				// When every reference is the same, the stored values carry no information and
-				// cumulative distance along the start points in metres is used instead.
+				// cumulative distance along the start points in kilometres is used instead.
 				if (vKps.All (x => x == vKps.First ())) 
 				{
 					var vSample = segments.Select (x => x.Start * 0.01).ToList ();
 					vSample.Add (segments.Last().End * 0.01);
-					vKps = Geometry.calculateDal (vSample.ToList ());
+					vKps = Geometry.calculateDal (vSample.ToList ()).Select (d => d * 0.001).ToList ();
 				}
 
 				for (int i = 0; i < segments.Count; i++) 
@@ -714,6 +718,7 @@ namespace NaviModel.Runline
             // ignored even if they hold values.
             string headingArea = "################################################################################";
             int headingAreaCount = 0;
+            bool arcBeginAdded = false;
 
             char[] delimiters = new char[] { ' ', ',', ';', ':', Convert.ToChar(9), Convert.ToChar(10) };
 
@@ -784,7 +789,7 @@ namespace NaviModel.Runline
                                 // and negative otherwise.
                                 radius = Math.Abs(arcBeginWayPoint.Distance(center)) * (clockwise ? 1 : -1);
 
-                                addWayPoint(ref runline, arcBeginWayPoint, beginKP);
+                                if (!arcBeginAdded) addWayPoint(ref runline, arcBeginWayPoint, beginKP);
                                 waypointCount++;
                                 // waypointCount was just incremented, so this check always passes.
                                 if (waypointCount > 0)
@@ -799,7 +804,7 @@ namespace NaviModel.Runline
                                 clockwise = Convert.ToInt32(cols[5]) == (int)Alvetro.GeneralObject.GRunline.ClockwiseType.clockwise;
                                 radius = ToDouble(cols[3]) * (clockwise ? 1 : -1);
 
-                                addWayPoint(ref runline, arcBeginWayPoint, beginKP);
+                                if (!arcBeginAdded) addWayPoint(ref runline, arcBeginWayPoint, beginKP);
                                 waypointCount++;
                                 if (waypointCount > 0)
                                 {
@@ -810,6 +815,7 @@ namespace NaviModel.Runline
 
                             }
 
+                            arcBeginAdded = false;
                             // Looks one row ahead; at end of file the index throws and the loop
                             // stops.
                             try
@@ -833,6 +839,7 @@ namespace NaviModel.Runline
 
                                 addWayPoint(ref runline, waypoint, kp);
                                 waypointCount++;
+                                arcBeginAdded = true;
                             }
                         } // end arc segment
                     }
@@ -1206,7 +1213,7 @@ namespace NaviModel.Runline
 		private bool LoadFromRLXP()
 		{
             ReadRunlineProperties();
-			List<NMRunline> runlines = this.getSelectables<NMRunline>();
+			List<NMRunline> runlines = runlineProperties.runlines;
 			foreach (NMRunline nmRunline in runlines)
 			{
 				string str = WriteRLXstringtoTempFile(nmRunline);
@@ -1363,12 +1370,11 @@ namespace NaviModel.Runline
 
         private int UpdateExistingOrAddNewRunline(List<NMRunline> v, int id, NMRunline nmr)
         {
-            // id is 0 on the first call, so the first line from the file is always added new, not
-            // matched.
-            if (v.Count != 0 && id > 0 && id-1 < v.Count)
+            // id is the index of the next existing line to match; lines past the end are added new.
+            if (v.Count != 0 && id < v.Count)
             {
-                if (v[id - 1].EModel.Name != nmr.EModel.Name) v[id - 1].EModel.Name = nmr.EModel.Name;
-                v[id - 1].UpdateRunline(nmr); // update runline that was added from loop or add from proejct file
+                if (v[id].EModel.Name != nmr.EModel.Name) v[id].EModel.Name = nmr.EModel.Name;
+                v[id].UpdateRunline(nmr); // update runline that was added from loop or add from proejct file
                 id++;
                 Refresh(nmr);
             }
@@ -1386,11 +1392,10 @@ namespace NaviModel.Runline
             int tmp2 = v.Count - _rc.Objects.Count;
             if (tmp2 > 0)
             {
-                // tmp2 is positive here, so the loop condition is never true and nothing is
-                // removed.
-                for (; tmp2 < -1; tmp2--)
+                // Removes the last tmp2 lines, which have no counterpart in the file.
+                for (; tmp2 > 0; tmp2--)
                 {
-                    RemoveChild(v[v.Count - 1], RemoveEvents.Locally); // remove runlines not in file
+                    RemoveChild(v[v.Count - tmp2], RemoveEvents.Locally); // remove runlines not in file
                 }
             }
         }
@@ -1432,10 +1437,9 @@ namespace NaviModel.Runline
             if (Path.GetExtension(this.FilePath) == ".rlx")
                 propertiesFilePath = this.FilePath + ".properties";
 
-            // GetExtension returns the leading dot, so the second test never matches and only
-            // ".rlxp" paths continue.
+            // Only ".rlxp" and ".properties" paths continue.
             if (Path.GetExtension(propertiesFilePath)?.ToLower() != ".rlxp" &&
-                Path.GetExtension(propertiesFilePath)?.ToLower() != "properties") return;
+                Path.GetExtension(propertiesFilePath)?.ToLower() != ".properties") return;
 
             List<NMRunline> runlines = new List<NMRunline>();
             List<NMRunline> existingRunlines = this.getSelectables<NMRunline>();
