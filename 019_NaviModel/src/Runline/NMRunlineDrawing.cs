@@ -469,9 +469,8 @@ namespace NaviModel.Runline
                 }
                 else
                 {
-                    // Declining the revert restarts editing of the stored geometry, so the invalid
-                    // edits are lost.
-                    onEditRunline( true );
+                    // Declining the revert keeps the current edit open so editing can continue.
+                    GlobalSingleton.DataModel.SetSelectedItem( _editLine );
                 }
             }
             GlobalSingleton.updateAllViews();
