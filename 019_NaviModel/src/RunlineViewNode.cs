@@ -117,7 +117,16 @@ namespace NaviModel
 
         private void onSelectObjects(object sender, EventArgs e)
         {
+            Vessel previous = _vehicleRef.Target;
             _vehicleRef.Target = GlobalSingleton.DataModel.getSelectableFromUser<Vessel>("Vehicle", GlobalSingleton.MF);
+
+            // Widgets are bound to the vessel they were built for, so a new vessel needs new widgets.
+            if (!ReferenceEquals(previous, _vehicleRef.Target))
+            {
+                foreach (ENMSelectable child in getSelectables<ENMSelectable>().ToList())
+                    RemoveChild(child);
+                UpdateChildrenWidgets();
+            }
         }
 
         /// <summary>
