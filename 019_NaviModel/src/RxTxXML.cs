@@ -98,9 +98,10 @@ namespace NaviModel
                 runC.AddNewRunlineFromPoints(Alvetro.Common.MGeometry.Geometry.scale(coord, 100), 1e300, 1e300, Alvetro.GeneralObject.GRunline.RunlineTypes.TransitEndOfSegment | Alvetro.GeneralObject.GRunline.RunlineTypes.ContinueToNextSegment, 0, coor[0].id, true);
             }
 
-            // Makes the container's first runline the KP provider. This expects at least one
-            // runline in the container.
-            GlobalSingleton.DataModel.SetKpProvider(runC.m_Children[0] as NMRunline);
+            // Makes the container's first runline the KP provider, when the container has
+            // at least one runline.
+            if (runC.m_Children.Count > 0)
+                GlobalSingleton.DataModel.SetKpProvider(runC.m_Children[0] as NMRunline);
 
             runMgr.Refresh();
         }
