@@ -129,7 +129,7 @@ namespace NaviModel.SVProfiles
             var clone = new NMSelectionFilterRemoveSamplesBelow();
             clone._filter = _filter.Clone() as SVPSelectionFilterRemoveProfileSamplesBelow;
             clone._removeSamplesBelowThreshold_m = this._removeSamplesBelowThreshold_m;
-            clone._control = CreateFilterSettingsControl();
+            clone._control = clone.CreateFilterSettingsControl();
             return clone;
         }
 
