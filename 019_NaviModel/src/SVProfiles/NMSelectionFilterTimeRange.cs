@@ -145,7 +145,7 @@ namespace NaviModel.SVProfiles
             clone._filter = _filter.Clone() as SVPSelectionFilterTimeRange;
             clone._startTime = _startTime;
             clone._endTime = _endTime;
-            clone._control = CreateFilterSettingsControl();
+            clone._control = clone.CreateFilterSettingsControl();
             return clone;
         }
 
