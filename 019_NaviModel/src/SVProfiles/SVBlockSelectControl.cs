@@ -90,7 +90,7 @@ namespace NaviModel.SVProfiles
 
         public bool IsFixed
         {
-            get { return _isFixed; }
+            get { return keepFixedCheckBox.Checked; }
             set
             {
                 _isFixed = value;
