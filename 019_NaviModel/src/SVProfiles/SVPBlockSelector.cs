@@ -51,6 +51,7 @@ namespace NaviModel.SVProfiles
                 segmentRects.Add(rect);
             }
 
+            _blockSelectorBlocks.Clear();
             foreach (DBSurvey survey in _surveyList)
             {
                 foreach (ERect rect in segmentRects)
