@@ -327,7 +327,7 @@ namespace NaviModel.SVProfiles
         private void buttonApplyProfileSelections_Click(object sender, EventArgs e)
         {
             // Make a copy of current filter chain in case the dialog is closed by cancel
-            _filterChainBackup = GetFilterChain();
+            _filterChainBackup = CreateWorkingClone(GetFilterChain());
             _selectedSVProfileListUpdateCallback.Invoke(GetSelectedProfileList(), GetFilterChain());
         }
 
