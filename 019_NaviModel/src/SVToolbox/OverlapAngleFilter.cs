@@ -64,8 +64,8 @@ namespace NaviModel.SVToolbox
             
             Geometry.getWidthAndHeightOfPolygon(blockB.Outline.First(), out widthB, out heightB, out depthB, out centroidB);
             
-            // A negative heading keeps its sign after %, so headings -10 and 170 give a difference
-            // of 180, not 0.
+            // Headings are reduced to 0 to under 180, so headings -10 and 170 give a difference
+            // of 0.
             var angle = CalculateHeadingDifference_deg(depthA, depthB);
 
             //Accept if difference between found headings are within accepted difference of angle and angle + accepted difference
@@ -87,16 +87,17 @@ namespace NaviModel.SVToolbox
 
         /// <summary>
         /// Headings 10 and 190 both reduce to 10, giving a difference of 0. The result range is 0
-        /// to under 180, so 170 and 10 differences are not folded together.
+        /// to 90, so 170 and 10 differences are folded together.
         /// </summary>
         private double CalculateHeadingDifference_deg(double headingA, double headingB) {
 
             //When two lines are perpendicular the bisecting angle is the same for both sides of the lines.
             //Therefor all angles are limitted to 180 degrees.
             //This is corrected by the module operation
-            double angle1 = headingA % 180.0;
-            double angle2 = headingB % 180.0;
-            return Math.Abs(angle1 - angle2);
+            double angle1 = ((headingA % 180.0) + 180.0) % 180.0;
+            double angle2 = ((headingB % 180.0) + 180.0) % 180.0;
+            double difference = Math.Abs(angle1 - angle2);
+            return Math.Min(difference, 180.0 - difference);
         }
 
         /// <summary>
