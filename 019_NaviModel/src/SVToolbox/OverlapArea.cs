@@ -213,7 +213,8 @@ namespace NaviModel.SVToolbox
                     bool hasOverlapStat = (_overlapStatistics != null);
                     ser.SerializeBool(ref hasOverlapStat, "HasOverlapStatistics");
 
-                    ser.SerializeSerializable((ESerializable)_overlapStatistics, "OverlapStatistics");
+                    if (hasOverlapStat)
+                        ser.SerializeSerializable((ESerializable)_overlapStatistics, "OverlapStatistics");
                 }
                 else
                 {
