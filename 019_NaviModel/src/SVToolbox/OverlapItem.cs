@@ -126,9 +126,11 @@ namespace NaviModel.SVToolbox
             {
                 string[] options = {""};
                 gCollection = gCollection.MakeValid(options);
-                // MakeValid can return null, and then it stays null here. GetGeometryCount is
-                // called on it right below.
+                // MakeValid can return null, and then it stays null here. An empty outline is
+                // returned in that case.
                 gCollection = (gCollection != null ? gCollection.RemoveLowerDimensionSubGeoms() : null);
+                if (gCollection == null)
+                    return validOutlineList; //EMPTY
             }
 
             //Convert back to native representation
