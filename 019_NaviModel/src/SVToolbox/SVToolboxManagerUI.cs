@@ -973,8 +973,12 @@ namespace NaviModel.SVToolbox
             });
 
             IsComputing = true;
-            // Using the finder here assumes one already exists from an earlier block selection or
-            // a load.
+            // A finder from an earlier block selection or a load is reused; otherwise an empty one
+            // is created for the imported blocks.
+            if (_overlapFinder == null)
+            {
+                _overlapFinder = new OverlapFinder(_commandResultContainer.Survey.tree.db, new List<DBSurveyFile>());
+            }
             _overlapFinder.ConstructAndAppendOutlinesFor(surveyFileList2Surf, _filterSelected, ContinueWithFindingOverlapAreasForImportedBlocks);
         }
 
