@@ -124,7 +124,7 @@ namespace NaviModel
                     var N = this.n_cm + t;
                     var Z = survey.GetFastZ(E, N);
 
-                    eGl.glVertex((E - target.x), (N - target.y), (Z - target.z) - nudge);
+                    eGl.glVertex((E - target.x), (N - target.y), (Z - target.z) + nudge * Glp.Camera.GetUpDirection());
                 }
 
                 eGl.End();
