@@ -185,7 +185,15 @@ namespace NaviModel
         {
             string fileCrsInWkt = efile.GetCrsInfoAsWkt();
             // An empty WKT returns false before any CRSReference is built.
-            return !string.IsNullOrEmpty(fileCrsInWkt) && (new CRSReference(fileCrsInWkt).TryGetAxisZScaling(out double zScaling, out bool zAxisInverted));
+            try
+            {
+                return !string.IsNullOrEmpty(fileCrsInWkt) && (new CRSReference(fileCrsInWkt).TryGetAxisZScaling(out double zScaling, out bool zAxisInverted));
+            }
+            catch (Exception ex)
+            {
+                GlobalSingleton.LogError($"Failed to extract CRS info from file: {efile.fn} that has this WKT registered inside: {fileCrsInWkt} with this error message: {ex.Message}");
+                return false;
+            }
         }
 
         /// <summary>
