@@ -98,9 +98,9 @@ namespace NaviModel
             String s;
             while ((s = sr.ReadLine()) != null)
             {
-                // An empty line makes s[0] throw; lines starting with '$' are header keys, and any
-                // other line is a sample.
-                if (s[0] == '$')
+                // An empty line is treated as a sample line and dropped; lines starting with '$'
+                // are header keys, and any other line is a sample.
+                if (s.Length > 0 && s[0] == '$')
                 {
                     // Header lines are key=value; keys not listed below are ignored.
                     String[] parts = s.Split('=');
