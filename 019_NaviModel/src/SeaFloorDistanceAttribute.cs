@@ -183,7 +183,7 @@ namespace NaviModel
                             // This translation adds to the earlier one toward the vessel position,
                             // which is why the midpoint is also taken relative to x0, y0, z0.
                             eGl.glTranslate( interpPoint.x - x0, interpPoint.y - y0, interpPoint.z - z0 );
-                            Glp.DrawString( GlobalUnitScheme.GetXYValueText( t_m, 2, true, true ), 0, 1 );
+                            Glp.DrawString( GlobalUnitScheme.GetZValueText( t_m, 2, true, true ), 0, 1 );
                         }
                     }
 
