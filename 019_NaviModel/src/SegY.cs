@@ -214,7 +214,7 @@ namespace NaviModel
             byte[] bytes = new byte[3600];
             try
             {
-                BinaryReader br = new BinaryReader(new FileStream(fn, System.IO.FileMode.Open));
+                BinaryReader br = new BinaryReader(new FileStream(fn, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read));
                 bytes = br.ReadBytes(3600);
                 br.Close();
             }
@@ -685,7 +685,7 @@ namespace NaviModel
         private BinaryReader begin(string fn)
         {
             System.IO.BinaryReader br;
-            br = new BinaryReader(new FileStream(fn, System.IO.FileMode.Open));
+            br = new BinaryReader(new FileStream(fn, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read));
             _fileSize = br.BaseStream.Length;
             fileHeader = readHeader(br);
             traces = new Trace[numTraces];
@@ -787,17 +787,24 @@ namespace NaviModel
             {
                 for (int i = 0; i < th.numSamples; i++)
                 {
-                    data[i] = bg.getUShort();
+                    data[i] = bg.getShort();
                 }
             }
             else if (fh.sampleFormat == 5)
             {
-                // Reversing the whole byte array flips the bytes inside each 4-byte word but also
-                // reverses the word order. Reversing the float array afterwards restores the
-                // sample order.
-                Array.Reverse(bg.a);
-                Buffer.BlockCopy(bg.a, 0, data, 0, bg.a.Length);
-                Array.Reverse(data);
+                // For big-endian files, reversing the whole byte array flips the bytes inside each
+                // 4-byte word but also reverses the word order. Reversing the float array
+                // afterwards restores the sample order.
+                if (fh.getBigEndian())
+                {
+                    Array.Reverse(bg.a);
+                    Buffer.BlockCopy(bg.a, 0, data, 0, bg.a.Length);
+                    Array.Reverse(data);
+                }
+                else
+                {
+                    Buffer.BlockCopy(bg.a, 0, data, 0, bg.a.Length);
+                }
             }
             return new Trace() { header = th, data = data };
         }
