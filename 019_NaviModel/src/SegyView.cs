@@ -110,6 +110,8 @@ namespace NaviModel
 			if (newProfileTraceIndex.Count != profiletraceIndex.Count && newProfileTraceIndex.Count > 10
 				|| axismode != AxisMode.Horizontal)
 			{
+				if (newDataPackets.Count == 0)
+					return;
 				profiletraceIndex = newProfileTraceIndex;
 				horizontalLayerHeaders = newDataPackets;
 				NMSegYLine segyLine = new NMSegYLine("DigitizedLine", newDataPackets, file.FilePath);
