@@ -96,7 +96,7 @@ namespace NaviModel.SideScanSonar.SSSClassifierTool.Presenter
         {
             var rotationAngle = Degree2Radian(theta);
             var x = (float)((input.X - rotateAbout.X) * Math.Cos(rotationAngle) - (rotateAbout.Y - input.Y) * Math.Sin(rotationAngle)) + rotateAbout.X;
-            var y = (float)((rotateAbout.Y - input.Y) * Math.Cos(rotationAngle) + (input.X - rotateAbout.X) * Math.Sin(rotationAngle)) + rotateAbout.Y;
+            var y = rotateAbout.Y - (float)((rotateAbout.Y - input.Y) * Math.Cos(rotationAngle) + (input.X - rotateAbout.X) * Math.Sin(rotationAngle));
             return new PointF(x, y);
         }
 
