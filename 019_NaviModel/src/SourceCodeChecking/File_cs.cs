@@ -17,7 +17,7 @@ namespace NaviModel.SourceCodeChecking {
                 lnr++;
                 // A trailing ignore_tag on a line turns off every check for it, including the
                 // bracket tracking.
-                if (line.EndsWith("ignore_tag") || isComment(line)) continue;
+                if (line == null || line.EndsWith("ignore_tag") || isComment(line)) continue;
                 string code = removeDashDashComment(line);
 
                 // Only the exact pattern guarded by Debugger.IsAttached, with all whitespace
@@ -116,18 +116,18 @@ namespace NaviModel.SourceCodeChecking {
             pos2++;
             int part1 = pos1 - linestart;
             int part3 = length - pos2;
-            var n = new string[part1 + part3];
+            var n = new string[length];
             Array.Copy(a, linestart, n, linestart, part1);
-            // Drops lines pos1 through pos2 inclusive, e.g. 10 lines with a block at 2 to 4 keep
-            // 7, then repeats for the next block.
-            Array.Copy(a, pos2, n, pos1, part3);
+            // Leaves lines pos1 through pos2 inclusive as null so later line numbers stay the
+            // same, then repeats for the next block.
+            Array.Copy(a, pos2, n, pos2, part3);
             return removeLinesInCommentScope(n);
         }
 
         private static int findline(string[] a, string line) {
             for (int i = 0; i < a.Length; i++) {
                 string s = a[i];
-                if (!s.Contains(line)) continue;
+                if (s == null || !s.Contains(line)) continue;
                 if (s.Trim() != line) continue;
                 return i;
             }
