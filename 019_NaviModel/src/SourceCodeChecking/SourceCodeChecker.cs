@@ -279,8 +279,13 @@ namespace NaviModel.SourceCodeChecking
             EUtil.listSelect(header, rows, "Source code issue count", 0, (int i) =>
             {
                 List<string> row = rows[i];
-                // Picking the "Total count" row makes Enum.Parse throw, because that text is not a
-                // WarningType name.
+                // Picking the "Total count" row, which is last, shows every issue, because that text
+                // is not a WarningType name.
+                if (i == rows.Count - 1)
+                {
+                    onShowSourceCodeErrors(errors);
+                    return true;
+                }
                 WarningType wType = (WarningType)Enum.Parse(typeof(WarningType), row[0]);
 
                 onShowSourceCodeErrors(errors.Where(x => x.t == wType).ToList());
