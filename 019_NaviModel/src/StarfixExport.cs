@@ -82,9 +82,9 @@ namespace NaviModel
 					rlResult = rlList.IndexOf(GlobalSingleton.DataModel.GetKpProvider().EModel.Name);
 				}
 				rlResult = Recent.getInt("StarfixExchangeRunline", rlResult);
-				// Only the upper bound is clamped. The stored index may still point past a list
-				// that has shrunk since it was saved.
-				if (rlResult >= rl.Count)
+				// An index outside the list, such as -1 from IndexOf or a stored index past a list
+				// that has shrunk since it was saved, falls back to the first runline.
+				if (rlResult < 0 || rlResult >= rl.Count)
 				{
 					rlResult = 0;
 				}
@@ -352,8 +352,10 @@ namespace NaviModel
 							.setContent(exportData.s_pipe);
 					}
 				}
-				catch (Exception)
+				catch (Exception ex)
 				{
+					EMessageBox.Show(ex.Message, "Exiting export", "OK", MessageIcon.Error);
+					return;
 				}
 			}
 			if (list[0])
@@ -369,10 +371,9 @@ namespace NaviModel
 					{
 						text3 += ((double)e.LinkedEvent.GetDynamicData(DynamicEventData.DynamicEventTypes.KP)).ToString();
 					}
-					// KP is taken from the data model's current KP provider, not from the runline
-					// chosen in the form. Events outside [startKP, endKP] are dropped, and the
-					// bounds themselves are kept.
-					double num = dataModel.GetKpProvider().PositionToKp(e.Location_m);
+					// KP is taken from the runline chosen in the form. Events outside
+					// [startKP, endKP] are dropped, and the bounds themselves are kept.
+					double num = nMRunline.PositionToKp(e.Location_m);
 					if (num < startKP || num > endKP)
 					{
 						continue;
@@ -764,8 +765,8 @@ namespace NaviModel
 				var obj = readOnlyList[i];
 				EVector3D point = new EVector3D((double)obj.x * 0.01, (double)obj.y * 0.01, (double)obj.z * 0.01);
 				double num = nMRunline.PositionToKp(point);
-				// Values use the current culture and are not rounded, unlike the other tags.
-				trackdata = trackdata + num + "," + point.x + "," + point.y + "," + -point.z + "\n";
+				// Values are not rounded, unlike the other tags.
+				trackdata = trackdata + num.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + point.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + point.y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + (-point.z).ToString(System.Globalization.CultureInfo.InvariantCulture) + "\n";
 				pf.onProgress((double)i / (double)count, $"{i + 1}/{count}");
 				if (!pf.running)
 				{
@@ -868,12 +869,15 @@ namespace NaviModel
 
 		private static string DeltasFromRawPointsForCrossProfile(TagSettings tagSettings, EVector3D record_cm, EVector3D NonOneNormalizedNormal, BaseSurvey sur, double depth_topOfPipe_cm, string deltas, ref int numpoints)
 		{
-			// The rectangle spans the profile width across the pipe and ±6 cm in grid Y around
-			// each end. Raw points inside it become the profile.
-			EVector2D corner1 = new EVector2D(record_cm.x + NonOneNormalizedNormal.x * (double)tagSettings.settings.noOfPoints / 2.0, record_cm.y + (NonOneNormalizedNormal.y * (double)tagSettings.settings.noOfPoints / 2.0 - 6.0));
-			EVector2D corner2 = new EVector2D(record_cm.x + NonOneNormalizedNormal.x * (double)tagSettings.settings.noOfPoints / 2.0, record_cm.y + (NonOneNormalizedNormal.y * (double)tagSettings.settings.noOfPoints / 2.0 + 6.0));
-			EVector2D corner4 = new EVector2D(record_cm.x + NonOneNormalizedNormal.x * (double)(-tagSettings.settings.noOfPoints / 2), record_cm.y + (NonOneNormalizedNormal.y * (double)(-tagSettings.settings.noOfPoints / 2) - 6.0));
-			EVector2D corner3 = new EVector2D(record_cm.x + NonOneNormalizedNormal.x * (double)(-tagSettings.settings.noOfPoints / 2), record_cm.y + (NonOneNormalizedNormal.y * (double)(-tagSettings.settings.noOfPoints / 2) + 6.0));
+			// The rectangle spans the profile width across the pipe and ±6 cm along the pipe
+			// around each end. Raw points inside it become the profile.
+			double normalLength = Math.Sqrt(NonOneNormalizedNormal.x * NonOneNormalizedNormal.x + NonOneNormalizedNormal.y * NonOneNormalizedNormal.y);
+			double alongX = (0.0 - NonOneNormalizedNormal.y) / normalLength * 6.0;
+			double alongY = NonOneNormalizedNormal.x / normalLength * 6.0;
+			EVector2D corner1 = new EVector2D(record_cm.x + NonOneNormalizedNormal.x * (double)tagSettings.settings.noOfPoints / 2.0 - alongX, record_cm.y + (NonOneNormalizedNormal.y * (double)tagSettings.settings.noOfPoints / 2.0 - alongY));
+			EVector2D corner2 = new EVector2D(record_cm.x + NonOneNormalizedNormal.x * (double)tagSettings.settings.noOfPoints / 2.0 + alongX, record_cm.y + (NonOneNormalizedNormal.y * (double)tagSettings.settings.noOfPoints / 2.0 + alongY));
+			EVector2D corner4 = new EVector2D(record_cm.x + NonOneNormalizedNormal.x * (double)(-tagSettings.settings.noOfPoints / 2) - alongX, record_cm.y + (NonOneNormalizedNormal.y * (double)(-tagSettings.settings.noOfPoints / 2) - alongY));
+			EVector2D corner3 = new EVector2D(record_cm.x + NonOneNormalizedNormal.x * (double)(-tagSettings.settings.noOfPoints / 2) + alongX, record_cm.y + (NonOneNormalizedNormal.y * (double)(-tagSettings.settings.noOfPoints / 2) + alongY));
 			EPolygon2D polygon_cm = new EPolygon2D(new List<EVector2D> { corner1, corner2, corner3, corner4 });
 			List<EVector3D> rawPoints = sur.GetRawPoints(polygon_cm);
 			for (int i = 0; i < rawPoints.Count; i++)
