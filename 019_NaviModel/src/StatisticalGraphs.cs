@@ -154,13 +154,13 @@ namespace NaviModel
             this.points = points ?? new List<EVector3D>();
             if (GlobalSingleton.DataModel.GetKpProvider() != null)
             {
-                dal = GlobalSingleton.DataModel.GetKp(points);
+                dal = GlobalSingleton.DataModel.GetKp(this.points);
             }
             else
             {
                 // Without a KP provider, the x-values come from calculateDal multiplied by 0.001,
                 // so 2500 becomes 2.5.
-                dal = Geometry.calculateDal(points);
+                dal = Geometry.calculateDal(this.points);
                 dal = Geometry.scale(dal, 0.001);
             }
             // The cached providers hold the old point and x-value lists, so they are dropped to
