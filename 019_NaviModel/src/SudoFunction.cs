@@ -69,9 +69,9 @@ namespace NaviModel
 				CreateNoWindow = true
 			};
 			process.Start();
+			string output = process.StandardOutput.ReadToEnd();
 			process.WaitForExit();
 			GlobalSingleton.LogMessage("ExitCode: " + process.ExitCode);
-			string output = process.StandardOutput.ReadToEnd();
 			GlobalSingleton.LogMessage("output: " + output);
 		}
 
@@ -134,7 +134,7 @@ namespace NaviModel
 			GlobalSingleton.LogMessage("Fetched " + filename);
 
 			// delete old/updated files
-			foreach (var updatedFilename in Directory.EnumerateFiles(folder, "*.updated"))
+			foreach (var updatedFilename in Directory.EnumerateFiles(folder, "*.updated", SearchOption.AllDirectories))
 			{
 				try
 				{
@@ -184,6 +184,9 @@ namespace NaviModel
 						}
 						else
 							GlobalSingleton.LogMessage("Old file not found: " + entryFilename);
+						Directory.CreateDirectory(Path.GetDirectoryName(entryFilename));
+						if (string.IsNullOrEmpty(entry.Name))
+							continue; // directory entry
 						entry.ExtractToFile(entryFilename);
 						undoCommands.WriteLine("move /y \"" + entryFilename + ".updated" + "\" \"" + entryFilename + "\"");
 					}
