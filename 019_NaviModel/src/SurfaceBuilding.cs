@@ -108,8 +108,8 @@ namespace NaviModel
 
             try
             {
-                // One "name,equation" line per entry. An equation containing a comma is cut at the
-                // first comma when read back.
+                // One "name,equation" line per entry. Everything after the first comma is read back
+                // as the equation.
                 equationdata.AddRange(equations.Select(setting => setting.Key + "," + setting.Value));
                 File.WriteAllLines(fileName, equationdata);
             }
@@ -163,9 +163,9 @@ namespace NaviModel
                     {
                         try
                         {
-                            // Only the first two comma fields are kept. A line without a comma
+                            // The line is split at the first comma only. A line without a comma
                             // throws on equation[1] and is logged and skipped.
-                            var equation = equationline.Split(',');
+                            var equation = equationline.Split(new[] { ',' }, 2);
                             // Add throws on a repeated name, so the first occurrence in the file
                             // wins and later duplicates are logged.
                             surfaceEquations.Add(equation[0], equation[1]);
