@@ -48,7 +48,7 @@ namespace NaviModel
 			}
 
 			// Setting points rebuilds the bounding box and a closed polyline (first point repeated
-			// at the end); setting null clears both, and an empty list throws when it reads p2[0].
+			// at the end); setting null clears both, and an empty list gives an empty polyline.
 			set
 			{
 				_points = value;
@@ -64,7 +64,8 @@ namespace NaviModel
 					bb.Scale(100);
 
 					List<EVector3D> p2 = new List<EVector3D>(points);
-					p2.Add(p2[0]);
+					if (p2.Count > 0)
+						p2.Add(p2[0]);
 					polyline = new CaltaTec.EPolyline3D(p2, 0.01);
 				}
 			}
