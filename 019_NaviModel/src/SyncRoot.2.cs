@@ -51,9 +51,9 @@ namespace NaviModel
                     {
                         WriteInDiagnostics(
                             $"Selectable with GUID: {guid} is part of the prevention syncing list so no need to be checked if it differs from Master.");
-                        // One match with the prevention list ends the whole check as "not
-                        // different". GUIDs later in the list are then never looked at.
-                        return false;
+                        // A GUID on the prevention list is skipped, and the check goes on with
+                        // the GUIDs later in the list.
+                        continue;
                     }
 
                     WriteInDiagnostics(
@@ -71,10 +71,10 @@ namespace NaviModel
                 if (!(string.IsNullOrEmpty(filename) ||
                     filename == "$NULL"))
                 {
-                    // An item whose file name hits the blacklist makes the whole comparison return
-                    // false, not just skip this item.
+                    // An item whose file name hits the blacklist is skipped, and the comparison
+                    // goes on with the next item.
                     if (FileUtils.FilterBlacklistsWord(filename))
-                        return false;
+                        continue;
                 }
 
                 // A missing or unparsable RevisionNumber counts as 0. A remote revision of 0
