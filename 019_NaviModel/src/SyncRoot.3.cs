@@ -76,8 +76,8 @@ namespace NaviModel
                 }
 
                 List<string> localFilesInProjectFolder = GetFilteredLocalRelativeFiles(blackList);
-                // This is worked out before the SHAPE3D files are added and before copying, so it
-                // reflects the project folder as it was.
+                // This is worked out before the SHAPE3D files are added, and is narrowed after
+                // copying to the files that are still absent from the project folder.
                 List<string> localFilesThatArentRemote = possibleRelativeFiles.Except(localFilesInProjectFolder).ToList();
                 List<string> possibleRelativeFiles2 = GetAllRelativeFilesRelatedtoObject(node);
                 possibleRelativeFiles.AddRange(possibleRelativeFiles2);
@@ -86,6 +86,9 @@ namespace NaviModel
                 {
                     return false;
                 }
+
+                localFilesInProjectFolder = GetFilteredLocalRelativeFiles(blackList);
+                localFilesThatArentRemote = localFilesThatArentRemote.Except(localFilesInProjectFolder).ToList();
 
                 if (localFilesThatArentRemote.Any())
                 {
