@@ -177,7 +177,9 @@ namespace NaviModel
                 var tempPath = Path.Combine(GlobalSingleton.DataModel.DataPath, "Temp");
 
                 // ExtractToDirectory throws if a file already exists, so leftovers from an
-                // interrupted run make this fail and the error is only logged.
+                // interrupted run are cleared first.
+                if (Directory.Exists(tempPath))
+                    Directory.Delete(tempPath, true);
                 Directory.CreateDirectory(tempPath);
 
                 ZipFile.ExtractToDirectory(file, tempPath);
@@ -365,7 +367,8 @@ namespace NaviModel
                 }
 
                 // check available space
-                if (GetTotalFreeSpace(projectpath) - remoteLength < 0)
+                long freeSpace = GetTotalFreeSpace(projectpath);
+                if (freeSpace >= 0 && freeSpace - remoteLength < 0)
                 {
                     throw new ApplicationException("Not enough space available");
                 }
@@ -482,7 +485,7 @@ namespace NaviModel
             foreach (var drive in DriveInfo.GetDrives()
             )
             {
-                if (drive.IsReady && drive.Name == driveName)
+                if (drive.IsReady && string.Equals(drive.Name, driveName, StringComparison.OrdinalIgnoreCase))
                 {
                     return drive.AvailableFreeSpace;
                 }
@@ -821,11 +824,12 @@ namespace NaviModel
 
         private static List<ENMSelectable> FilterDuplicates(List<ENMSelectable> selectedItemsToUpload)
         {
-            // Count is re-read on each pass because RemoveAll can shrink the list, including
-            // removing the current item, which makes the next item skipped.
+            // Count is re-read on each pass because RemoveAll can shrink the list; the current
+            // item is kept and its index is found again after removals.
             for (var i = 0; i < selectedItemsToUpload.Count; i++)
             {
-                var syncFile = selectedItemsToUpload[i].getSyncFile();
+                var current = selectedItemsToUpload[i];
+                var syncFile = current.getSyncFile();
                 if (!string.IsNullOrWhiteSpace(syncFile))
                 {
                     var xmlFile = ReadXMLFile(syncFile);
@@ -836,8 +840,9 @@ namespace NaviModel
                     if (xGuids is object)
                         foreach (var ele in xGuids)
                         {
-                            selectedItemsToUpload.RemoveAll(x => x.GUID.ToString() == ele.Value);
+                            selectedItemsToUpload.RemoveAll(x => x != current && x.GUID.ToString() == ele.Value);
                         }
+                    i = selectedItemsToUpload.IndexOf(current);
                 }
             }
 
