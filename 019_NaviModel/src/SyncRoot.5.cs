@@ -27,7 +27,10 @@ namespace NaviModel {
             // Save first so the project file on disk holds the latest state, including the
             // revision numbers just bumped; the lookup below reads that saved file, not the
             // in-memory model.
-            var elementFromMaster = ReadProjectFile(GlobalSingleton.DataModel._ProjectFilePath).Descendants("GUID")?.Where(x => x.Value == selectable.GUID.ToString())?.FirstOrDefault();
+            var projectDoc = ReadProjectFile(GlobalSingleton.DataModel._ProjectFilePath);
+            if (projectDoc == null)
+                return false;
+            var elementFromMaster = projectDoc.Descendants("GUID")?.Where(x => x.Value == selectable.GUID.ToString())?.FirstOrDefault();
 
             // If the item has no GUID element of its own in the saved file, retry with its parent.
             // This climbs until an ancestor is found; a null parent ends the climb at the check
