@@ -82,6 +82,8 @@ namespace NaviModel
 
             void run()
             {
+                try
+                {
                 // Sorted so getState can use BinarySearch to test whether a file is awaiting
                 // writeback.
                 List<int> mods = db.getModifiedFiles();
@@ -102,7 +104,11 @@ namespace NaviModel
                         });
                     }
                 }
-                done = true;
+                }
+                finally
+                {
+                    done = true;
+                }
             }
 
             FileSyncState getState(int nmid, List<int> mods)
