@@ -193,6 +193,9 @@ namespace NaviModel.TPUTPE {
             disambiagtionList.Add("Likelihood");
             disambiagtionList.Add("Posterior");
             disambiagtionList.Add("Predsurf");
+            int configuredMethod = disambiagtionList.FindIndex(m => string.Equals(m, CubeGrid_Disambiguation_Method, StringComparison.OrdinalIgnoreCase));
+            if (configuredMethod >= 0)
+                disambiguation_method = configuredMethod;
 
             string bagMetadataTemplate = Path.Combine(TPUHelper.getCHRTInstallFolder(), "chrt_bag_metadata_template.xml");
             var outBagMetadataTemplate = Path.Combine(TPUHelper.getCHRTSetupFolder(true), "chrt_bag_metadata_template.xml");
@@ -371,6 +374,7 @@ namespace NaviModel.TPUTPE {
                 // A result of 0 means the first button, "Terminate". Any other choice leaves the
                 // running engine alone and starts nothing new.
                 if (opt == 0) {
+                    CUBEProcess.Exited -= new EventHandler(CHRT_Exited);
                     CUBEProcess.Kill();
                     StartCHRTProcess(exepath, arguments);
                 }
@@ -582,10 +586,13 @@ namespace NaviModel.TPUTPE {
 
                 IEnumerable<XElement> Disambiguation = element.DescendantsAndSelf("Disambiguation");
                 foreach (XElement ele in Disambiguation) {
-                    // The method text is kept as read, but the combo index disambiguation_method
-                    // is not derived from it. The save writes the combo choice, so the file's
-                    // method is replaced with "prior" unless the user picks another.
+                    // The method text is kept as read, and the combo index disambiguation_method
+                    // is derived from it when it names a list entry. The save writes the combo
+                    // choice, so the file's method is kept unless the user picks another.
                     CubeGrid_Disambiguation_Method = ele.Element("Method").FirstAttribute.Value;
+                    int methodIndex = disambiagtionList.FindIndex(m => string.Equals(m, CubeGrid_Disambiguation_Method, StringComparison.OrdinalIgnoreCase));
+                    if (methodIndex >= 0)
+                        disambiguation_method = methodIndex;
                     CubeGrid_Disambiguation_MinContext = int.Parse(ele.Element("MinContext").FirstAttribute.Value, CultureInfo.InvariantCulture);
                     CubeGrid_Disambiguation_MaxContext = int.Parse(ele.Element("MaxContext").FirstAttribute.Value, CultureInfo.InvariantCulture);
                 }
@@ -1062,6 +1069,9 @@ namespace NaviModel.TPUTPE {
             }
             file.Close();
 
+            if (m1.dataValues != null)
+                mapList.Add(m1);
+
             // The camera moves to the eleventh point only when more than ten were collected.
             if (position.Count > 10)
                 GlobalSingleton.setCameraTarget(position[10]);
@@ -1181,6 +1191,7 @@ namespace NaviModel.TPUTPE {
             GenerateBAGfile.add(m_GenerateBAGFile);
             GenerateBAGfile.add(m_UTMZone);
             GenerateBAGfile.add(m_BAGOutputPath);
+            GenerateBAGfile.add(m_datafolder);
             if (GenerateBAGfile.isDirty()) {
                 if (m_GenerateBAGFile) {
                     // The script is rewritten at the user path the engine will read, so BAG
