@@ -465,9 +465,10 @@ namespace NaviModel.TPUTPE
                     db.tile2en(MapList[i][0], MapList[i][1], MapList[i][2], out var enmin_x,
                                out var enmin_y);
                     var res_x = (int)Math.Sqrt(heightMapV.Length);
-                    for (int kk = 0; kk < 32 - MapList[kk][2]; kk++)
+                    var tileleafsize = initialleafsize;
+                    for (int kk = 0; kk < 32 - MapList[i][2]; kk++)
                     {
-                        initialleafsize *= 2;
+                        tileleafsize *= 2;
                     }
 
                     for (var j = 0; j < heightMapV.Length; j++)
@@ -476,7 +477,7 @@ namespace NaviModel.TPUTPE
                         // with res_x 4, index 6 is column 2, row 1.
                         var col = j % res_x;
                         var row = j / res_x;
-                        var leafsize = initialleafsize / res_x;
+                        var leafsize = tileleafsize / res_x;
                         var posx = col * leafsize + enmin_x;
                         var posy = row * leafsize + enmin_y;
                         Geometry.calculateMapCell(posx, posy, db.cellSize, out var map_x, out var map_y);
