@@ -53,7 +53,10 @@ namespace NaviModel.TPUTPE
                 blockTPU.writeheader(parameters, true, rangeEq, phaseEq, ampEq);
                 // File reading stays disabled while this block is being written and is only
                 // enabled again after the writer closes.
-                tpuDataWriter._canReadFiles = false;
+                if (tpuDataWriter != null)
+                {
+                    tpuDataWriter._canReadFiles = false;
+                }
 
                 List<scanindex> scans = getEveryNthScan(bc, NthScanNumber);
                 for (int s = 0; s < scans.Count; s++)
@@ -82,19 +85,26 @@ namespace NaviModel.TPUTPE
                     blockTPU.WriteScanResultToFile(Vresult, scanTPU);
                 }
                 blockTPU.closeWriter();
-                tpuDataWriter._canReadFiles = true;
-
-                if (tpuDataWriter.m_ResultList == null)
+                if (tpuDataWriter != null)
                 {
-                    tpuDataWriter.m_ResultList = new List<TPUReader.BlockTPU>();
+                    tpuDataWriter._canReadFiles = true;
+
+                    if (tpuDataWriter.m_ResultList == null)
+                    {
+                        tpuDataWriter.m_ResultList = new List<TPUReader.BlockTPU>();
+                    }
+                    tpuDataWriter.blockResultIDList.Add(block.name);
                 }
-                tpuDataWriter.blockResultIDList.Add(block.name);
             }
             catch (Exception)
             {
                 if (blockTPU != null)
                 {
                     blockTPU.closeWriter();
+                }
+                if (tpuDataWriter != null)
+                {
+                    tpuDataWriter._canReadFiles = true;
                 }
                 GlobalSingleton.MF_BeginInvoke(new GlobalSingleton.voidDel(() =>
                 {
@@ -193,6 +203,10 @@ namespace NaviModel.TPUTPE
             List<UUU> list = new List<UUU>();
             EVector3D Vall = new EVector3D();
             int count = 0;
+            if (beam.Count == 0)
+            {
+                return list;
+            }
             foreach (var item in ParameterInfoList)
             {
                 // A zero-valued parameter gets a zero entry and consumes no setup. Total and the
@@ -694,11 +708,11 @@ namespace NaviModel.TPUTPE
             setupvalues[6] = r.sinBearing;
             setupvalues[7] = r.cosBearing;
             // For motion-corrected scans, slots 6 and 7 are recomputed from the corrected bearing.
-            // Slot 6 takes the cosine and slot 7 the sine.
+            // Slot 6 takes the sine and slot 7 the cosine.
             if (motionCorrected)
             {
-                setupvalues[6] = Math.Cos((r.bearing_rad + r.bearingCorr_rad));
-                setupvalues[7] = Math.Sin((r.bearing_rad + r.bearingCorr_rad));
+                setupvalues[6] = Math.Sin((r.bearing_rad + r.bearingCorr_rad));
+                setupvalues[7] = Math.Cos((r.bearing_rad + r.bearingCorr_rad));
             }
             setupvalues[8] = q.data[0];
             setupvalues[9] = q.data[3];
