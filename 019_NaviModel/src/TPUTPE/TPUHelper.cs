@@ -34,10 +34,10 @@ namespace NaviModel.TPUTPE
 
         public static string getCHRTRootFolder(bool createIfNotExist)
         {
-            // The temp path is lower-cased and spaces become underscores before "ALVETRO\CHRT" is
+            // The temp path is lower-cased before "ALVETRO\CHRT" is
             // added.
             string folder = Path.Combine(EUtil.getTempFolder()
-                .ToLower().Replace(" ", "_"), "ALVETRO", "CHRT");
+                .ToLower(), "ALVETRO", "CHRT");
             if (createIfNotExist)
             {
                 Directory.CreateDirectory(folder);
