@@ -32,7 +32,9 @@ namespace NaviModel.TPUTPE
 		public static void s_onCompareTpu()
 		{
 			CompareSettings s = AutoForm.getFromUser<CompareSettings>("Compare TPU folders");
-			compareTpuFolders(s.dir1, s.dir2);
+			Worst worst = compareTpuFolders(s.dir1, s.dir2);
+			if (worst.fn != null)
+				GlobalSingleton.LogError("Worst difference " + worst.dif_um + " um in " + worst.fn + " line " + worst.line + ".");
 		}
 
 		/// <summary>
