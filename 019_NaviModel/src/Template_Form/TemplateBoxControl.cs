@@ -183,6 +183,11 @@ namespace NaviModel.Template_Form
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                OnHighlightImage -= HighlightImage;
+                OnChangeColor -= ChangeColor;
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();
