@@ -452,7 +452,7 @@ namespace NaviModel.Tide
             this.UTCTimeOffset_hours = TimeSpan.FromHours(form.UtcTimeOffset_hours);
             // The form supplies a new calculator, so every setting held on this object is pushed
             // into it again; mean sea level, offset and LAT would otherwise be lost.
-            this.calc = form.GetCalculator;
+            this.calculator = form.GetCalculator;
             this.useAdmiralityMethod = form.useAdmiralityMethod;
             this.calc.useAdmiralityMethod = form.useAdmiralityMethod;
             this.admiral_Phasef4 = this.calc.f4;
