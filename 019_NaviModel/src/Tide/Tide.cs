@@ -203,8 +203,8 @@ namespace NaviModel.Tide
 					// the invariant culture.
 					foreach (var constantPair in currentPort.calc.Constants)
 						file.WriteLine(constantPair.Item1 + " " + constantPair.Item2.Phaseshift_deg.ToString() + "deg " + GlobalUnitScheme.GetZValue(constantPair.Item2.Amplitude_m).ToString(CultureInfo.InvariantCulture) + GlobalUnitScheme.GetZUnitShortName());
-					file.WriteLine("F4 " + GlobalUnitScheme.GetZValue(currentPort.calc.F4).ToString() + GlobalUnitScheme.GetZUnitShortName() + " f4 " + GlobalUnitScheme.GetZValue(currentPort.calc.f4).ToString() + "deg");
-					file.WriteLine("F6 " + GlobalUnitScheme.GetZValue(currentPort.calc.F6).ToString() + GlobalUnitScheme.GetZUnitShortName() + " f6 " + GlobalUnitScheme.GetZValue(currentPort.calc.f6).ToString() + "deg");
+					file.WriteLine("F4 " + GlobalUnitScheme.GetZValue(currentPort.calc.F4).ToString() + GlobalUnitScheme.GetZUnitShortName() + " f4 " + currentPort.calc.f4.ToString() + "deg");
+					file.WriteLine("F6 " + GlobalUnitScheme.GetZValue(currentPort.calc.F6).ToString() + GlobalUnitScheme.GetZUnitShortName() + " f6 " + currentPort.calc.f6.ToString() + "deg");
 					file.WriteLine("Start Time : " + String.Format("{0:ddd-dd-MMM-yyyy-HH-mm-ss}", rep));
 					file.WriteLine("End Time : " + String.Format("{0:ddd-dd-MMM-yyyy-HH-mm-ss}", endTime));
 					file.WriteLine("Time span : " + String.Format("{0:D2} days, {1:D2} hrs, {2:D2} mins, {3:D2} secs", span.Days, span.Hours, span.Minutes, span.Seconds));
