@@ -41,7 +41,7 @@ namespace NaviModel.Tide
 		public TideCalculatorAutoForm()
 		{
 			this.dateTimeFormatString = "yyyy/MM/dd HH:mm:ss";
-			this.startTime = DateTime.Now.ToString(dateTimeFormatString);
+			this.startTime = DateTime.Now.ToString(dateTimeFormatString, CultureInfo.InvariantCulture);
         }
 
 		/// <summary>
@@ -51,7 +51,7 @@ namespace NaviModel.Tide
 		public TideCalculatorAutoForm(string dateTimeFormatString, TideCalculator tideCalculator, double meanSealevel_m, TimeSpan utcTimeOffsetHours) : this()
 		{
 			this.dateTimeFormatString = dateTimeFormatString;
-			this.startTime = DateTime.Now.ToString(dateTimeFormatString);
+			this.startTime = DateTime.Now.ToString(dateTimeFormatString, CultureInfo.InvariantCulture);
 			this.tideCalculator = tideCalculator;
 			this.meanSealevel_m = meanSealevel_m;
 			this.utcAndLocalTimeHelper = new TideHelper.UtcAndLocalTimeHelper(utcTimeOffsetHours);
