@@ -147,8 +147,8 @@ namespace NaviModel
             }
             // Points closer than minSegmentLength are dropped; only the kept line is exported.
             var line = Geometry.simplifyPolylineMinDistance(points2D, minSegmentLength, ref keptIndices);
-            // Half the kept point count, rounded down; e.g. 7 points give 3.
-            int nWaypoints = (int)(line.Count * 0.5);
+            // Half the kept point count, rounded up, as each sentence covers two points; e.g. 7 points give 4.
+            int nWaypoints = (line.Count + 1) / 2;
             var nSequence = 1;
             var nWaypoint = 1;
 

@@ -33,7 +33,7 @@ namespace NaviModel.MissionPlan.ExportBehaviors
 			if (behaviors == null) return;
 			foreach (var b in behaviors) 
 				str += b.GetFlatfishExportString() + "\n";
-			// A write failure is logged, but the ready message below still shows.
+			// A write failure is logged, and the ready message below is then not shown.
 			try
 			{
 				File.WriteAllText(fileName, str);
@@ -42,6 +42,7 @@ namespace NaviModel.MissionPlan.ExportBehaviors
 			{
 				GlobalSingleton.LogError($"ERR5107: {e.Message}");
 				ECrashLog.writeLogLine(e.ToString());
+				return;
 			}
 			EUtil.showFileReadyMessage(fileName, "Export Mission Commands");
 		}

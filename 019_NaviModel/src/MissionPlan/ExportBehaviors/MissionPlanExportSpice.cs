@@ -53,7 +53,7 @@ namespace NaviModel.MissionPlan.ExportBehaviors
             }
 
 
-            // A failed write is logged, not rethrown, and the ready message below is still shown.
+            // A failed write is logged, not rethrown, and the ready message below is then not shown.
             try
             {
                 File.WriteAllText(txt, exportText);
@@ -62,6 +62,7 @@ namespace NaviModel.MissionPlan.ExportBehaviors
             {
                 GlobalSingleton.LogError("ERR5107: " + e.Message);
                 ECrashLog.writeLogLine(e.ToString());
+                return;
             }
             EUtil.showFileReadyMessage(txt, "Export Mission Commands", true, true);
         }

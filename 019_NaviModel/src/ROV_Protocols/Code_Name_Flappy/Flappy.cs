@@ -510,11 +510,11 @@ namespace NaviModel.ROV_Protocols.Code_Name_Flappy
         /// </summary>
         private void ZeroOutInstrumentPWM<T>() where T : BaseInstrument
         {
-            BaseInstrument instrument = rovFrame.Payload.InstrumentPayload.GetInstrumentOfType<T>();
-            if (instrument == null)
-                return;
-            instrument.ZeroOut();
-            channelHandler.SetChannelPWM(instrument);
+            foreach (BaseInstrument instrument in rovFrame.Payload.InstrumentPayload.GetInstrumentsOfType<T>())
+            {
+                instrument.ZeroOut();
+                channelHandler.SetChannelPWM(instrument);
+            }
         }
 
         private void SetThrustPWM(bool zeroOutThrust)
@@ -647,10 +647,11 @@ namespace NaviModel.ROV_Protocols.Code_Name_Flappy
         /// <returns>True if initialized.</returns>
         public override bool InitializeComponents(bool isLoading)
         {
-            // A failed base initialisation is only logged and setup continues.
+            // A failed base initialisation is logged and ends the setup.
             if (base.InitializeComponents(isLoading) == false)
             {
                 GlobalSingleton.LogError("Failed to initialize BlueROV as general ROV components was not initialized.");
+                return false;
             }
             controlParameterHandler.UpdateAllControllerParameters(true);
 

@@ -11,9 +11,8 @@ namespace NaviModel.ROV_Protocols.Manipulator.Inuktun2.PackageInformation {
         /// 'gripperFeedbackHeader' (8 bytes), payloadData (2 bytes), checksum (2 bytes).
         /// </summary>
         public byte[] ToByteArray() {
-            // The packet is 14 bytes but only the first 12 are filled, so the last two stay zero,
-            // while the header Length says 12.
-            byte[] packet = new byte[14];
+            // 12 bytes: 10-byte payload followed by the 2-byte checksum, as the header Length says.
+            byte[] packet = new byte[12];
             byte[] payload = new byte[10];
 
             byte[] headerBytes = gripperFeedbackHeader.ToByteArray();
