@@ -183,5 +183,24 @@ namespace Tests.JobsB
             W.Until(() => W.Log().Contains("Unsupported SEG-Y sample format code: 99") ? "" : null);
             Assert.Equal(0, W.Do(() => DM.GetProjectManager(false).getSelectables<NMSegYFile>().First(x => x.selFileInfo.filepath == f).traceCount));
         }
+
+        // A little-endian SEG-Y file of format 5 (IEEE floats), one trace of 8 samples: the samples read as written.
+        [Fact]
+        public void B17_ALittleEndianSegYFileOfFormat5ReadsItsSamples()
+        {
+            var f = Path.Combine(Dir(), "le.sgy");
+            using (var w = new BinaryWriter(File.Create(f)))
+            {
+                w.Write(new byte[3600]);
+                w.Seek(3220, SeekOrigin.Begin); w.Write((short)8); w.Write((short)8); w.Write((short)5);
+                w.Seek(3600, SeekOrigin.Begin);
+                var h = new byte[240];
+                BitConverter.GetBytes((short)8).CopyTo(h, 114);
+                w.Write(h);
+                for (int s = 0; s < 8; s++) w.Write(s - 3f);
+            }
+            var segy = W.Do(() => NaviModel.SegY.startReadingTraces(f, new NaviModel.SegY.LoaderData(false), null));
+            Assert.Equal(new float[] { -3, -2, -1, 0, 1, 2, 3, 4 }, segy.traces[0].data);
+        }
     }
 }

@@ -119,6 +119,74 @@ namespace Tests.JobsD53
             Assert.Contains((E0 + 50, N0 + 60, -22.5), points);
         }
 
+        // The pipe tracker's "Remove NaviModel flags" takes away NaviModel's own flags (NM rejected, bit 15; NM accepted,
+        // bit 31) and keeps those set outside NaviModel (NaviEdit's spike detection, bit 11).
+        [Fact]
+        public void G41_RemoveNaviModelFlagsKeepsTheFlagsSetOutsideNaviModel()
+        {
+            var meta = new Alvetro.GeneralObject.GPipe.MetaRecord { nRejectionFlag = (1 << 11) | (1 << 15) | int.MinValue };
+            var pc = new PipContainer();
+            pc.AddRecord(new EVector3D(E0 * 100, (N0 + 500) * 100, -2000), 16, 0, new DateTime(2024, 5, 3, 9, 0, 0), new PtSource("flags.pt", "flags.pt"), meta);
+            var mpt = W.Do(() => DM.GetPipeTrackerManager());
+            W.Do(() => { mpt.LoadNewPipetrackerData(pc); mpt.onRecalculate(); });
+            W.Answer("Yes");
+            W.Context(mpt, "Remove NaviModel flags");
+            Assert.True(W.Wait(() => W.Recent.Any(m => m.StartsWith("Remove NaviModel Flags"))));
+            Assert.True(W.Wait(() => meta.nRejectionFlag == 1 << 11), "flag " + meta.nRejectionFlag);
+        }
+
+        // An attribute graph of the pipe tracker (here LAT, which a plain record does not carry) gives each record its own
+        // value at its KP, NaN where the record has none.
+        [Fact]
+        public void G41_AttributeGraphKeepsEachRecordsValueAtItsKp()
+        {
+            var plain = new Alvetro.GeneralObject.GPipe.MetaRecord();
+            var tss = new Alvetro.GeneralObject.GPipe.MetaDataTSS340 { fLat = 1.5f };
+            var pc = new PipContainer();
+            pc.AddRecord(new EVector3D(E0 * 100, (N0 + 600) * 100, -2000), 16, 0, new DateTime(2024, 5, 4, 9, 0, 0), new PtSource("graph.pt", "graph.pt"), plain);
+            pc.AddRecord(new EVector3D((E0 + 1) * 100, (N0 + 600) * 100, -2000), 16, 0, new DateTime(2024, 5, 4, 9, 0, 1), new PtSource("graph.pt", "graph.pt"), tss);
+            var mpt = W.Do(() => DM.GetPipeTrackerManager());
+            W.Do(() => { mpt.LoadNewPipetrackerData(pc); mpt.onRecalculate(); });
+            var values = W.Do(() =>
+            {
+                var vp = mpt.getValueProvider("LAT");
+                var all = mpt.getAllRecords();
+                double x = 0, y = 0;
+                var byRecord = new System.Collections.Generic.Dictionary<object, (double, double)>();
+                for (int i = 0; i < vp.getNumPoints(); i++)
+                {
+                    vp.getXY(i, ref x, ref y);
+                    byRecord[all.m_vMeta[i]] = (x, y);
+                }
+                return (plain: byRecord[plain], tss: byRecord[tss], kpPlain: all.m_vKp[all.m_vMeta.IndexOf(plain)], kpTss: all.m_vKp[all.m_vMeta.IndexOf(tss)]);
+            });
+            Assert.True(double.IsNaN(values.plain.Item2));
+            Assert.Equal(1.5, values.tss.Item2);
+            Assert.Equal((values.kpPlain, values.kpTss), (values.plain.Item1, values.tss.Item1));
+        }
+
+        // The pipe tracker's "Reject Spikes..." at its strongest, 100 % (its dialog takes it), rejects every accepted point.
+        [Fact]
+        public void G41_RejectSpikesAtFullStrengthRejectsEveryPoint()
+        {
+            var pc = new PipContainer();
+            for (int i = 0; i < 10; i++)
+                pc.AddRecord(new EVector3D((E0 + i) * 100, N0 * 100, i == 5 ? -1500 : -2000), 16, i * 0.001, new DateTime(2024, 5, 1, 10, 0, i), new PtSource("spikes.pt", "spikes.pt"), new Alvetro.GeneralObject.GPipe.MetaRecord());
+            var tool = Activator.CreateInstance(typeof(PipContainer).Assembly.GetType("NaviModel.RejectSpikesTool"), pc);
+            Exception error = null;
+            bool done = false;
+            W.Form.BeginInvoke(new Action(() =>
+            {
+                try { tool.GetType().GetMethod("execute").Invoke(tool, null); }
+                catch (System.Reflection.TargetInvocationException e) { error = e.InnerException; }
+                done = true;
+            }));
+            W.Fill("Reject Spikes", ("Strength", "100"));
+            Assert.True(W.Wait(() => done));
+            Assert.Null(error);
+            Assert.DoesNotContain(true, W.Do(() => pc.m_vMeta.Select(m => m.isAccepted()).ToArray()));
+        }
+
         // A waypoint/runline XML file (its second line "<sls"): receiver drops whose id holds "Rx" become waypoints of
         // "<file>_Rx", tow lines become two-point runlines of "<file>_Tx".
         [Fact]
@@ -138,6 +206,22 @@ namespace Tests.JobsD53
             var tx = W.Until(() => DM.getSelectables<NMRunlineContainer>().FirstOrDefault(c => c.Name == "Spread_Tx"));
             var lines = W.Do(() => tx.getSelectables<NMRunline>().Select(l => l.EModel.Name + ": " + string.Join(" ", l.getPoints().Select(p => p.x + "," + p.y))).ToArray());
             Assert.Equal(new[] { $"T1: {E0},{N0} {E0 + 100},{N0}", $"T2: {E0},{N0 + 50} {E0 + 100},{N0 + 50}" }, lines);
+        }
+
+        // A waypoint/runline XML file with no tow lines gives its receivers and an empty "_Tx" folder, and the file dropped
+        // with it is read too.
+        [Fact]
+        public void G36_SlsXmlWithoutTowLinesKeepsItsReceiversAndTheNextFileLoads()
+        {
+            string Sls(string rx, string towlines) => "<?xml version=\"1.0\"?>\n<sls version=\"1\">\n<receiverdrops>\n" +
+                $"<drop id=\"{rx}\"><position northing=\"{N0 + 70}\" easting=\"{E0 + 70}\"/></drop>\n</receiverdrops>\n<towlines>\n{towlines}</towlines>\n</sls>\n";
+            var rxOnly = File("RxOnly.xml", Sls("Rx7", ""));
+            var next = File("Next.xml", Sls("Rx8", $"<towline id=\"T8\"><sol><position northing=\"{N0}\" easting=\"{E0}\"/></sol><eol><position northing=\"{N0}\" easting=\"{E0 + 80}\"/></eol></towline>\n"));
+            W.Answer("WaypointsRunlines XML file");
+            W.Drop(rxOnly, next);
+            W.Until(() => DM.getSelectables<NMRunlineContainer>().FirstOrDefault(c => c.Name == "Next_Tx" && c.getSelectables<NMRunline>().Count == 1));
+            Assert.Equal(new[] { "Rx7" }, W.Do(() => DM.getSelectables<WaypointFile>().Single(f => f.Name == "RxOnly_Rx").getSelectables<Waypoint>().Select(p => p.EModel.Name).ToArray()));
+            Assert.Empty(W.Do(() => DM.getSelectables<NMRunlineContainer>().Single(c => c.Name == "RxOnly_Tx").getSelectables<NMRunline>()));
         }
 
         // A mission file (.m3) in the action-list format ("type" names the class): its Dive, Wait and Surface behaviours

@@ -27,6 +27,20 @@ namespace Tests.JobsE
             Assert.Equal(new[] { (2000.0, 3000.0, 0.0), (2200.0, 3000.0, 0.2), (2200.0, 3100.0, 0.3) }, Steps.Points(lines[2]));
         }
 
+        // A runline folder's "Refresh" reads its file again: the file's lines update the folder's lines in their order.
+        [Fact]
+        public void RefreshReadsTheFileAgainIntoTheLinesInTheirOrder()
+        {
+            string rln = Steps.File(Dir(), "Reload.rln", "\"A\"\n7000.0,8000.0,0.0\n7100.0,8000.0,0.1\n\"B\"\n7000.0,8100.0,0.0\n7100.0,8100.0,0.1\n");
+            var c = Steps.LoadRunlines(rln).Single();
+            System.IO.File.WriteAllText(rln, "\"A2\"\n7000.0,8200.0,0.0\n7100.0,8200.0,0.1\n\"B2\"\n7000.0,8300.0,0.0\n7100.0,8300.0,0.1\n");
+            W.Context(c, "Refresh");
+            Assert.True(W.Wait(() => c.getSelectables<NMRunline>().Any(l => l.EModel.Name == "B2")));
+            var lines = W.Do(() => c.getSelectables<NMRunline>().ToList());
+            Assert.Equal(new[] { "A2", "B2" }, W.Do(() => lines.Select(l => l.EModel.Name).ToArray()));
+            Assert.Equal(new[] { 8200.0, 8300.0 }, lines.Select(l => Steps.Points(l)[0].y));
+        }
+
         // "Create Parallel Lines..." (1 left, 1 right, 25 m apart) puts a line 25 m to each side; "Create Perpendicular
         // Lines..." (40 m wide, every 100 m) puts 40 m cross lines across it every 100 m from its start (0, 100, 200 m
         // of 300 m: Geometry.CreatePerpendicularLines stops before the end).

@@ -39,5 +39,16 @@ namespace Tests.JobsG
             Assert.Equal(new[] { (-5.0, 3000.0), (-7.0, 1000.0) }, new[] { 0, 1 }.Select(r => (F(r, "Z_VALUE"), Math.Round(F(r, "Area"), 3))));
             Assert.Equal(new[] { 1, 1 }, sf.m_vItems.Cast<ShapeFile.PolygonType>().Select(p => p.parts.Count));
         }
+
+        // A .bsl without a line of five numbers gives an empty area (depth 0), dropped beside a strip.
+        [Fact]
+        public void SweepFileWithoutLinesGivesAnEmptyArea()
+        {
+            W.Answer();
+            W.Drop(File("Strip6.bsl", "0 0 20 0 6\n0 50 20 50 6\n"), File("Header.bsl", "x1 y1 x2 y2 depth\n"));
+            var project = W.Until(() => DM.getSelectables<BarSweepManager>().FirstOrDefault(x => x.getSelectables<SweepDepthFolder>().Any(f => f.depth_cm == 0)));
+            var folders = W.Do(() => project.getSelectables<SweepDepthFolder>().Where(f => f.depth_cm == 0 || f.depth_cm == 600).Select(f => (f.depth_cm, f.m_Children.Count)).ToList());
+            Assert.Equal(new[] { (0, 1), (600, 1) }, folders);
+        }
     }
 }

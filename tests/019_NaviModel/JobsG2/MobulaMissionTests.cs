@@ -85,5 +85,43 @@ namespace Tests.JobsG2
             Assert.Equal(50026000, W.Do(() => wp.GetCenterPositionENZ_cm().x), 3);
             Assert.Equal(60, W.Do(() => wp.GetTime()), 3);
         }
+
+        // A dock homing step's Ha, Hb, Hc and Hd each have their own key in its file, so all four come back as set.
+        [Fact]
+        public void DockHomingKeepsItsFourHomingValuesThroughSaveAndLoad()
+        {
+            string fn = System.IO.Path.Combine(Dir(), "homing.xml");
+            var t = typeof(NMRoute).Assembly.GetType("NaviModel.RovHoming");
+            NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehavior.RovHomingModel Model(object o) =>
+                (NaviModel.MissionPlan.Datamodel.MissionPlanning.MissionBehavior.RovHomingModel)t.GetProperty("EModel", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly).GetValue(o);
+            var loaded = W.Do(() =>
+            {
+                var h = (ENMSelectable)Activator.CreateInstance(t);
+                var r = (ENMSelectable)Activator.CreateInstance(t);
+                (Model(h).Ha, Model(h).Hb, Model(h).Hc, Model(h).Hd) = (1.5, 2.5, 3.5, 4.5);
+                Assert.True(Alvetro.Common.ESerializer.ESerializer.Save(fn, h, true) && Alvetro.Common.ESerializer.ESerializer.Load(fn, r, DM));
+                return (Model(r).Ha, Model(r).Hb, Model(r).Hc, Model(r).Hd);
+            });
+            Assert.Equal((1.5, 2.5, 3.5, 4.5), loaded);
+        }
+
+        // An inspect step's type (set to Riser, as its settings' radio buttons set it) has its own key in its file, so the
+        // loaded step exports the riser inspection.
+        [Fact]
+        public void AnInspectStepKeepsItsTypeThroughSaveAndLoad()
+        {
+            string fn = System.IO.Path.Combine(Dir(), "inspect.xml");
+            var t = typeof(NMRoute).Assembly.GetType("NaviModel.RovInspectBehavior");
+            var type = t.GetField("inspectType", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            var exported = W.Do(() =>
+            {
+                var s = (ENMSelectable)Activator.CreateInstance(t);
+                var r = (ENMSelectable)Activator.CreateInstance(t);
+                type.SetValue(s, Enum.Parse(type.FieldType, "Riser"));
+                Assert.True(Alvetro.Common.ESerializer.ESerializer.Save(fn, s, true) && Alvetro.Common.ESerializer.ESerializer.Load(fn, r, DM));
+                return (string)t.GetMethod("GetFlatfishExportString").Invoke(r, null);
+            });
+            Assert.StartsWith("INSPECT_Riser ", exported);
+        }
     }
 }

@@ -62,6 +62,21 @@ namespace Tests.JobsH2
             Assert.InRange(heights.Max(), 2.79, 2.8 + 1e-6);
         }
 
+        // "Edit..." on a typed port: the constants typed there are the ones its project saves (its constant list).
+        [Fact]
+        public void APortsEditedConstantsAreTheOnesItSaves()
+        {
+            var ports = W.Do(() => DM.GetManager<Tide>(true));
+            W.Answer();
+            W.Context(ports, "Add port and tidal parameters...");
+            W.Fill("Add Port", ("Port name", "Jetty"), ("S2 amplitude", "0.3"), ("S2 phase", "100"));
+            var port = W.Until(() => ports.m_Children.OfType<PortList>().FirstOrDefault(p => p.Name == "Jetty"));
+            W.Context(port, "Edit...");
+            W.Fill("Edit Port", ("S2 amplitude", "0.6"));
+            Assert.True(W.Wait(() => port.calc.Constants.Any(c => c.Item1 == "S2" && c.Item2.Amplitude_m == 0.6)));
+            Assert.StartsWith("S2;0.6;100;", Assert.Single((System.Collections.Generic.List<string>)Field(port, "Dictstringlist")));
+        }
+
         static object Field(object o, string name) => W.Do(() => o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o));
     }
 }

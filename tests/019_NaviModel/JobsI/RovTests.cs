@@ -77,5 +77,57 @@ namespace Tests.JobsI
                 DirectInput.Detach(pad);
             }
         }
+
+        [Fact]
+        public void DisarmingMidTurnStopsTheSimulatedVehicleTurning()
+        {
+            var sim = Simulator();
+            var cm = Get(sim, "controllerManager");
+            try
+            {
+                // A heading hold 150 degrees away turns the vehicle on its thrusters; the pilot disarms mid-turn.
+                double h0 = Pose(sim)[3];
+                W.Do(() =>
+                {
+                    Call(cm, "AddBasicController", BasicControllerType.Yaw);
+                    Call(cm, "UpdateBasicController", BasicControllerType.Yaw, (h0 + 150) % 360);
+                });
+                System.Threading.Thread.Sleep(1500);
+                Call(sim, "ArmDisarmMotors", false);
+                // Without thrust the water stops the turn, and the vehicle stays level.
+                System.Threading.Thread.Sleep(2000);
+                double h1 = Pose(sim)[3];
+                System.Threading.Thread.Sleep(1000);
+                double turned = Math.Abs(((Pose(sim)[3] - h1) % 360 + 540) % 360 - 180);
+                Assert.True(turned < 1, "turned " + turned + " degrees in 1 s while disarmed");
+                Assert.InRange(D(Get(sim, "status"), "ROVPitch"), -5, 5);
+            }
+            finally
+            {
+                Call(sim, "ArmDisarmMotors", true);
+                Call(cm, "RemoveBasicController", BasicControllerType.Yaw);
+            }
+        }
+
+        [Fact]
+        public void OneAltimeterGivesTheDistanceWhileTheOtherReportsItsErrorCode()
+        {
+            var sim = Simulator();
+            var st = Get(sim, "status");
+            var instruments = Get(Get(sim, "controlState"), "InstrumentState");
+            var handler = Program("NaviModel.ROV_Protocols.Sensor_Data_Handlers.Distance_Handling.DistanceHandler");
+            try
+            {
+                // Left altimeter 4 m, right one its error code 9999.
+                W.Do(() => { Set(st, "AltitudeLeft", 4.0); Set(st, "AltitudeRight", 9999.0); Set(instruments, "DistanceAltimeterOn", true); });
+                var distance = Until(() => D(Call(handler, "GetDistanceSource"), "Distance"), d => d == 4.0, 10);
+                Assert.Equal(4.0, distance);
+                Assert.True((bool)Get(handler, "DistanceAvailable"));
+            }
+            finally
+            {
+                W.Do(() => { Set(instruments, "DistanceAltimeterOn", false); Set(st, "AltitudeLeft", double.NaN); Set(st, "AltitudeRight", double.NaN); });
+            }
+        }
     }
 }

@@ -78,6 +78,9 @@ namespace Tests.JobsI2
             W.Do(() => panel.GetType().BaseType.GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, null));
             var manager = Get(sim, "controllerManager");
             Assert.Equal("WaypointController", Get(manager, "complexController").GetType().Name);
+            // The displacement's trajectory runs at that speed, not at the 0.2 m/s a new target starts with.
+            var displace = W.Do(() => ((IEnumerable)Get(Get(manager, "basicControllers"), "Values")).Cast<object>().Single(c => c.GetType().Name == "DisplaceController"));
+            Assert.Equal(0.5, D(displace, "averageVelocity"), 9);
             Assert.True((bool)W.Do(() => Call(manager, "UpdateComplexController", (object)new object[] { "isnavigating" })));
             // Its own check: the position can't be initialised while the vehicle navigates.
             W.Answer();

@@ -70,5 +70,23 @@ namespace Tests.JobsK
             }
             finally { Steps.Remove("BlueROV"); }
         }
+
+        // On connection the program asks ArduSub for its manual mode: DO_SET_MODE with the custom-mode flag (1) in param1
+        // and the custom mode, MANUAL (19), in param2.
+        [Fact]
+        public void TheBlueRovAsksTheAutopilotForManualModeOnConnection()
+        {
+            using (var peer = new MavPeer(14550))
+            try
+            {
+                W.Answer();
+                var (rov, _) = Vehicle("NaviModel.ROV_Protocols.BLUEROVPROTOCOL.BlueROV");
+                W.Do(() => Call(rov, "InitializeComponents", false));
+                Set(Get(rov, "transport"), "remoteIP", IPAddress.Loopback);
+                Assert.True(W.Wait(() => peer.SetMode != null, 30), "no DO_SET_MODE");
+                Assert.Equal(new[] { 1f, 19f }, peer.SetMode);
+            }
+            finally { Steps.Remove("BlueROV"); }
+        }
     }
 }

@@ -75,5 +75,33 @@ namespace Tests.JobsK
             }
             finally { Steps.Remove("VideoRayDefender"); }
         }
+
+        [Fact]
+        public void DeadReckoningGoesOnAfterTheDvlVelocityJumps()
+        {
+            try
+            {
+                W.Answer();
+                var rov = Vehicle("NaviModel.ROV_Protocols.VideoRay_Protocol.VideoRay_Defender.VideoRayDefender").rov;
+                Assert.True(W.Do(() => (bool)Call(rov, "InitializeComponents", false)));
+                // 0.8 m/s ahead from the first DVL line on, a jump of over 0.3 m/s from the velocity before: that line is
+                // refused as a fault, the 30 after it (0.1 s apart) count, 30 steps of 0.08 m.
+                var status = Get(rov, "status");
+                double n0 = Convert.ToDouble(Get(status, "GlobalDeadReckoningNorthing")), e0 = Convert.ToDouble(Get(status, "GlobalDeadReckoningEasting"));
+                var handler = Program("NaviModel.ROV_Protocols.DeadReckoningHandler");
+                using (var udp = new UdpClient())
+                    for (int i = 0; i <= 30; i++)
+                    {
+                        double t = 4000 + i * 0.1;
+                        var line = string.Format(System.Globalization.CultureInfo.InvariantCulture, "$NSDVL,{0:F1},0.0,0.8,0.0,12.5,1\r\n", t);
+                        udp.Send(Encoding.ASCII.GetBytes(line), line.Length, new IPEndPoint(IPAddress.Loopback, 2340));
+                        Assert.True(W.Wait(() => Math.Abs((double)Get(handler, "currentPackageTimeStamp") - t) < 1e-6 && !(bool)Get(handler, "velocityUpdated"), 10), "line " + i + " not taken");
+                    }
+                double dn = Convert.ToDouble(Get(status, "GlobalDeadReckoningNorthing")) - n0, de = Convert.ToDouble(Get(status, "GlobalDeadReckoningEasting")) - e0;
+                Assert.InRange(Math.Sqrt(dn * dn + de * de), 2.3, 2.5);
+                W.Do(() => rov.m_Parent.RemoveChild(rov, ESelectable.RemoveEvents.Gui_Delete));
+            }
+            finally { Steps.Remove("VideoRayDefender"); }
+        }
     }
 }

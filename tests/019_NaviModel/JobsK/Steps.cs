@@ -97,6 +97,7 @@ namespace Tests.JobsK
         public volatile bool Armed;
         public MAVLink.mavlink_rc_channels_override_t Override;
         public int HeartbeatsHeard;
+        public float[] SetMode;   // param1, param2 of the last DO_SET_MODE
         public float Yaw = 1.2f, VoltageV = 15.6f;
 
         readonly UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
@@ -140,6 +141,7 @@ namespace Tests.JobsK
                     case MAVLink.MAVLINK_MSG_ID.COMMAND_LONG:
                         var c = (MAVLink.mavlink_command_long_t)m.data;
                         if (c.command == (ushort)MAVLink.MAV_CMD.COMPONENT_ARM_DISARM) Armed = c.param1 == 1;
+                        if (c.command == (ushort)MAVLink.MAV_CMD.DO_SET_MODE) SetMode = new[] { c.param1, c.param2 };
                         break;
                     case MAVLink.MAVLINK_MSG_ID.RC_CHANNELS_OVERRIDE:
                         Override = (MAVLink.mavlink_rc_channels_override_t)m.data;

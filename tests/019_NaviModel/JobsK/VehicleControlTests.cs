@@ -37,5 +37,19 @@ namespace Tests.JobsK
             W.Do(() => Call(manager, "UpdateTrimController", (object)new object[] { "updatetrims", new SE3.Wrench { 0, 0, 0, 0, 0, 0 } }));
             Assert.Equal(0, ((EMatrix)W.Do(() => Call(manager, "UpdateTrimController", (object)"gettrims")))[3, 0], 9);
         }
+
+        [Fact]
+        public void ApplyingTheFrameAgainLeavesOneFrameHandlerOfTheAllocationAndTheTuning()
+        {
+            var sim = Simulator();
+            var frame = Get(sim, "rovFrame");
+            var owners = new[] { Get(sim, "allocatorManager"), Get(sim, "controlParameterHandler") };
+            // The frame panel's "Apply frame" on the vehicle's own (heavy) layout, twice.
+            for (int i = 0; i < 2; i++)
+                Call(frame, "InitializeFrame", NaviModel.ROV_Protocols.ROV_Frame_Information.Thruster_Frame_Information.FrameType.Heavy);
+            foreach (var ev in new[] { "OnChangingActuatorFrame", "OnActuatorFrameChanged" })
+                foreach (var owner in owners)
+                    Assert.Equal(1, W.Do(() => ((Delegate)Get(frame, ev)).GetInvocationList().Count(d => d.Target == owner)));
+        }
     }
 }

@@ -148,6 +148,17 @@ namespace Tests.JobsP
             Assert.Equal(new[] { "500.000 6000.000 13.000", "500.000 6001.500 10.000" }, lines.Skip(6));
         }
 
+        // P70: a scour file with a blank line (here a trailing one) still loads; the blank line is skipped.
+        [Fact]
+        public void AScourFileWithABlankLineStillLoads()
+        {
+            string raw = Path.Combine(Dir(), "Pier5.raw");
+            File.WriteAllText(raw, "$SensorSet=1\n$MountNorthing=6000\n$MountEasting=500\n$MountDepth=10\n$SoundVel=1500\n0 0 0.002\n\n");
+            W.Answer("Load Scour Files");
+            W.Drop(raw);
+            Assert.NotNull(W.Until(() => DM.getSelectables<ScourMonitoring>().FirstOrDefault(s => s.EModel.Name == "Pier5.raw"), 30));
+        }
+
         /// <summary>A VLP-16 data packet: 12 blocks of 32 returns (all at distance_m, reflectivity 77), timestamp, mode, product.</summary>
         static byte[] Vlp16(double distance_m, int azimuth0)
         {
