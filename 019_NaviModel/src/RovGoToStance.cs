@@ -312,10 +312,6 @@ namespace NaviModel
 			if (children.Count > v.Count)
 			{
 				int num = v.Count;
-				if (!v.Any())
-				{
-					num = 0;
-				}
 				for (int i = num; i < children.Count; i++)
 				{
 					MissionWaypoint child = children[i];
@@ -411,10 +407,6 @@ namespace NaviModel
 			if (children.Count > v.Count)
 			{
 				int num = v.Count;
-				if (!v.Any())
-				{
-					num = 0;
-				}
 				for (int i = num; i < children.Count; i++)
 				{
 					MissionWaypoint child = children[i];

@@ -279,8 +279,8 @@ namespace NaviModel.SourceCodeChecking
             EUtil.listSelect(header, rows, "Source code issue count", 0, (int i) =>
             {
                 List<string> row = rows[i];
-                // Picking the "Total count" row, which is last, shows every issue, because that text
-                // is not a WarningType name.
+                // The "Total count" row, which is last, is not a WarningType name, so picking it
+                // shows every issue.
                 if (i == rows.Count - 1)
                 {
                     onShowSourceCodeErrors(errors);

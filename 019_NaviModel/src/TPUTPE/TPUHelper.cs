@@ -34,8 +34,7 @@ namespace NaviModel.TPUTPE
 
         public static string getCHRTRootFolder(bool createIfNotExist)
         {
-            // The temp path is lower-cased before "ALVETRO\CHRT" is
-            // added.
+            // The temp path is lower-cased before "ALVETRO\CHRT" is added.
             string folder = Path.Combine(EUtil.getTempFolder()
                 .ToLower(), "ALVETRO", "CHRT");
             if (createIfNotExist)

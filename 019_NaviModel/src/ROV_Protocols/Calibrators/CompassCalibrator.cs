@@ -42,7 +42,6 @@ namespace NaviModel.ROV_Protocols.Calibrators
         private int fit_step;
         private double sphereLambda;
         private double ellipsoidLambda;
-        private double samplesThinned;
         private int samplesCollected;
 
         // Compass settings
@@ -622,8 +621,6 @@ namespace NaviModel.ROV_Protocols.Calibrators
 
         private void ResetState()
         {
-            samplesThinned = 0;
-
             parameters = new CompassCalibrationParameters();
             // The starting radius also sets the minimum sample spacing in AcceptableSample during
             // collection, before any fit has run.
@@ -662,8 +659,6 @@ namespace NaviModel.ROV_Protocols.Calibrators
             if (sampleBuffer == null)
                 return;
 
-            samplesThinned = 0;
-
             // Shuffle the samples
             for (int i = sampleBuffer.Count - 1; i >= 1; i--)
             {
@@ -681,8 +676,6 @@ namespace NaviModel.ROV_Protocols.Calibrators
                 {
                     sampleBuffer[i] = sampleBuffer[sampleBuffer.Count - 1];
                     sampleBuffer.RemoveAt(sampleBuffer.Count - 1);
-
-                    samplesThinned += 1;
                 }
             }
         }

@@ -46,10 +46,6 @@ namespace NaviModel.ROV_Protocols.Code_Name_Flappy
 
         private void SetupLight(Handler handler, ILight light, int lightIndex)
         {
-            // Button callbacks set currentLight to the light of the clicked row before acting on
-            // it.
-            currentLight = light;
-
             SetupLightLabel(handler, lightIndex);
             SetupLightSlider(handler, light, lightIndex);
             SetupLightButtons(handler, lightIndex);

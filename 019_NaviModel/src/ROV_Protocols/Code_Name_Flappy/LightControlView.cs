@@ -87,9 +87,6 @@ namespace NaviModel.ROV_Protocols.Code_Name_Flappy
         
         private void SetupLight(Handler handler, ILight light, int lightIndex)
         {
-            // Button callbacks set currentLight to their own row's light before acting on it.
-            currentLight = light;
-
             SetupLightLabel(handler, lightIndex);
             SetupLightSlider(handler, light, lightIndex);
             SetupLightButtons(handler, lightIndex);

@@ -502,7 +502,7 @@ namespace NaviModel.ROV_Protocols.Controllers.Complex_Controllers
 
         private EMatrix CalculateCenterCoordinates()
         {
-            // The center cannot be placed from a heading when there is none, so null is returned
+            // The center cannot be placed without a heading and a position, so null is returned
             // and the caller does not start the orbit.
             bool checkCondition = !AttitudeHandler.HeadingAvailable 
                 || !PositionHandler.PositionAvailable;

@@ -40,8 +40,7 @@ namespace NaviModel.ROV_Protocols.Controllers.Pattern_Handling
 
         private bool CreatePattern()
         {
-            // The last two arguments are the values passed for
-            // downPositiveDirection and swayFirst.
+            // The last two arguments are the values passed for downPositiveDirection and swayFirst.
             return ScanWallPatternHelper.CreatePattern(ref scanWallPattern, ref previousPatternElement, maxHorizontal, maxVertical, overlap, initialReference, starbordPositiveDirection, downPositiveDirection, swayFirst);
         }
     }

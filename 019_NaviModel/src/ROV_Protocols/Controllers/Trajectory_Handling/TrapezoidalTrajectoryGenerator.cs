@@ -190,9 +190,9 @@ namespace NaviModel.ROV_Protocols.Controllers.Trajectory_Handling
                 decelerationTime = maximumVelocity / maximumAcceleration;
             }
 
-            // Cruise time is the distance left after both ramps, each counted as a·t²/2, divided
-            // by the cruise speed.
-            double cruiseTime = ((finalPosition - initialPosition).l2norm() - (0.5 * maximumAcceleration * accelerationTime * accelerationTime) - (0.5 * maximumAcceleration * decelerationTime * decelerationTime)) / maximumVelocity;
+            // Cruise time is the distance left after both ramps, the ramp up counted from the
+            // initial velocity and the ramp down as a·t²/2, divided by the cruise speed.
+            double cruiseTime = ((finalPosition - initialPosition).l2norm() - (initialVelocity * accelerationTime) - (0.5 * Math.Sign(maximumVelocity - initialVelocity) * maximumAcceleration * accelerationTime * accelerationTime) - (0.5 * maximumAcceleration * decelerationTime * decelerationTime)) / maximumVelocity;
             double trajectoryTime = cruiseTime + accelerationTime + decelerationTime;
 
             List<double> timeVector = TimeVector.CreateTimeVector(0, trajectoryTime, sampleTime).ToList();
@@ -202,8 +202,7 @@ namespace NaviModel.ROV_Protocols.Controllers.Trajectory_Handling
 
             EMatrix desiredPosition;
             EMatrix desiredVelocity;
-            // Set here before the loop; every branch below assigns its own value.
-            EMatrix desiredAcceleration = deltaEMatrix * maximumAcceleration;
+            EMatrix desiredAcceleration;
             // Ramp-up acceleration, toward the target when the initial velocity is below the
             // maximum velocity and against it when above.
             EMatrix rampAcceleration = deltaEMatrix * maximumAcceleration * Math.Sign(maximumVelocity - initialVelocity);

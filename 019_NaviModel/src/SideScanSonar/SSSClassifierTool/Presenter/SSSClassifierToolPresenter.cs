@@ -90,7 +90,7 @@ namespace NaviModel.SideScanSonar.SSSClassifierTool.Presenter
 
         /// <summary>
         /// Offsets are taken with Y flipped (rotateAbout.Y - input.Y) so the angle is measured as
-        /// on a math plot, while the result is added back in screen coordinates.
+        /// on a math plot, and the rotated Y is flipped back to screen coordinates.
         /// </summary>
         public PointF RotatePointF(PointF input, double theta, PointF rotateAbout)
         {
