@@ -123,7 +123,7 @@ namespace NaviModel
             // Widgets are bound to the vessel they were built for, so a new vessel needs new widgets.
             if (!ReferenceEquals(previous, _vehicleRef.Target))
             {
-                foreach (ENMSelectable child in getSelectables<ENMSelectable>().ToList())
+                foreach (ENMSelectable child in getChildren<ENMSelectable>())
                     RemoveChild(child);
                 UpdateChildrenWidgets();
             }

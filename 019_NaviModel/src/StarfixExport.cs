@@ -871,7 +871,7 @@ namespace NaviModel
 		{
 			// The rectangle spans the profile width across the pipe and ±6 cm along the pipe
 			// around each end. Raw points inside it become the profile.
-			double normalLength = Math.Sqrt(NonOneNormalizedNormal.x * NonOneNormalizedNormal.x + NonOneNormalizedNormal.y * NonOneNormalizedNormal.y);
+			double normalLength = NonOneNormalizedNormal.lenXY();
 			double alongX = (0.0 - NonOneNormalizedNormal.y) / normalLength * 6.0;
 			double alongY = NonOneNormalizedNormal.x / normalLength * 6.0;
 			EVector2D corner1 = new EVector2D(record_cm.x + NonOneNormalizedNormal.x * (double)tagSettings.settings.noOfPoints / 2.0 - alongX, record_cm.y + (NonOneNormalizedNormal.y * (double)tagSettings.settings.noOfPoints / 2.0 - alongY));

@@ -2268,7 +2268,6 @@ namespace NaviModel.OnlineConnection
                     if (npo == null)
                     {
                         npo = new NaviPacObject(id + i);
-                        plinecontainer?.AddNaviPacObject(npo);
                         wAddChild(npo);
                         wRefresh(this);
                     }

@@ -31,10 +31,12 @@ namespace NaviModel.Photogrammetry
 
         /// <summary>
         /// Called again from GetActiveProviderList, so it must stay repeatable: names already
-        /// present only get their cache path refreshed and are not added twice.
+        /// present only get their cache path refreshed and are not added twice. Returns the names
+        /// read from the saved file.
         /// </summary>
-        private void LoadSaved()
+        private List<string> LoadSaved()
         {
+            var serverFullNames = new List<string>();
             if (File.Exists(SavedServersFileName))
             {
                 var ser = new Deserializer();
@@ -45,8 +47,8 @@ namespace NaviModel.Photogrammetry
                 }                
                 // An empty or partly filled file gives null here, which counts as an empty list
                 // instead of an error.
-                var serverFullNames = list_of_saved_servers?.ServerFullNames;
-                if (serverFullNames == null) serverFullNames = new List<string>();
+                if (list_of_saved_servers?.ServerFullNames != null)
+                    serverFullNames = list_of_saved_servers.ServerFullNames;
 
                 foreach (var name in serverFullNames)
                 {
@@ -76,6 +78,7 @@ namespace NaviModel.Photogrammetry
                 }
                 catch { }
             }
+            return serverFullNames;
         }
 
         /// <summary>
@@ -87,18 +90,8 @@ namespace NaviModel.Photogrammetry
             var sol = new ListOfSavedServers();
             // Names already in the saved file are kept, even when they could not be installed now,
             // and merged with the ones installed in this session.
-            var names = GetActiveProviderList();
-            if (File.Exists(SavedServersFileName))
-            {
-                ListOfSavedServers saved;
-                using (var savedReader = File.OpenText(SavedServersFileName))
-                {
-                    saved = new Deserializer().Deserialize<ListOfSavedServers>(savedReader);
-                }
-                if (saved?.ServerFullNames != null)
-                    names = names.Union(saved.ServerFullNames).ToList();
-            }
-            sol.ServerFullNames = names;
+            var saved = LoadSaved();
+            sol.ServerFullNames = providers.Keys.Union(saved).ToList();
             using (var reader = new StreamWriter(SavedServersFileName))
             {
                 var ser = new SerializerBuilder().Build();

@@ -848,9 +848,8 @@ namespace NaviModel.Pointcloud
                 // Create the PCD file from the input points
                 MemoryPointCloud.CreatePCDFile(cloud, points, info.filename, container);
             }
-
-            // Check if only the selection taken at Apply time is meshed
-            if (onlySelected)
+            // Otherwise only the selection taken at Apply time is meshed
+            else
             {
                 // Create the PCD file from the selected points
                 info.filename = info.filename + "(Selected)";

@@ -377,7 +377,7 @@ namespace NaviModel.Segy
                 // CenterPoint.X is used as the index of a trace within this line and must be below
                 // traceHeaders.Count. CenterPoint.Y is a sample number, which is turned into depth
                 // through sampleDepth_m.
-                results[j].position_m = new EVector3D(traceHeaders[results[j].CenterPoint.X].pos_m.x, traceHeaders[results[j].CenterPoint.X].pos_m.y, traceHeaders[results[j].CenterPoint.X].pos_m.z);
+                results[j].position_m = new EVector3D(traceHeaders[results[j].CenterPoint.X].pos_m);
                 // The position is copied from the trace header into the result, and its Z is then
                 // changed.
                 results[j].position_m.z = sampleDepth_m * results[j].CenterPoint.Y;

@@ -535,6 +535,9 @@ namespace NaviModel.ROV_Protocols.Controllers.Basic_Controllers
                     averageVelocity = Utility.Clamp(averageVelocity, 0.05, 1);
                     newReference = true;
                 }
+                // This reset sets finalVelocity back to 0, so it runs before a given final speed is
+                // stored.
+                ResetLocalVariables();
                 if (data.Length > 3)
                     if (finalVelocity != data[3])
                     {
@@ -542,12 +545,6 @@ namespace NaviModel.ROV_Protocols.Controllers.Basic_Controllers
                         finalVelocity = Utility.Clamp(finalVelocity, 0, 1);
                         newReference = true;
                     }
-
-                // This reset sets finalVelocity back to 0, so a given final speed is stored again
-                // after it.
-                ResetLocalVariables();
-                if (data.Length > 3)
-                    finalVelocity = Utility.Clamp(data[3], 0, 1);
 
                 // A double[] target always forces the internal trajectory to be regenerated, even
                 // when nothing changed.

@@ -170,7 +170,7 @@ namespace NaviModel.ROV_Protocols.Manipulator.Inuktun2 {
         /// <summary>
         /// Gets the correct endian 'float' from a byte array. Uses startIndex in accordance to BitConverter.ToSingle().
         /// </summary>
-        private float GetCorrectEndianFloat(byte[] data, int startIndex) {
+        internal static float GetCorrectEndianFloat(byte[] data, int startIndex) {
             if (BitConverter.IsLittleEndian)
             {
                 byte[] temp = new byte[4];

@@ -129,7 +129,7 @@ namespace NaviModel.NaviPac.PositionFix.BusinessLogic.Calculator
         private static List<double> UnwrapHeadings(List<double> headings)
         {
             var reference = headings.FirstOrDefault();
-            return headings.Select(h => reference + ((h - reference) % 360.0 + 540.0) % 360.0 - 180.0).ToList();
+            return headings.Select(h => reference + Alvetro.Utils.LocalGeometry.normalizeAngleToRange180(h - reference)).ToList();
         }
 
         /// <summary>

@@ -6,7 +6,6 @@ namespace NaviModel.ROV_Protocols.Manipulator.Inuktun2.PackageInformation {
     internal class Inuktun2Package {
         private Inuktun2Header header;
         private Inuktun2IPayload payload;
-        private const byte START_BYTE = 0xAA;
         private byte[] crc;
 
         /// <summary>
@@ -31,15 +30,12 @@ namespace NaviModel.ROV_Protocols.Manipulator.Inuktun2.PackageInformation {
         }
 
         public byte[] ToByteArray() {
-            // Size is the header plus payload plus 2 CRC bytes, with 1 start byte added only when
-            // the header does not already begin with it.
-            byte[] headerBytes = header.ToByteArray();
-            int start = (headerBytes.Length > 0 && headerBytes[0] == START_BYTE) ? 0 : 1;
-            byte[] packet = new byte[start + headerBytes.Length + payload.ToByteArray().Length + 2];
-            if (start == 1) packet[0] = START_BYTE;
-            Buffer.BlockCopy(headerBytes, 0, packet, start, headerBytes.Length);
-            Buffer.BlockCopy(payload.ToByteArray(), 0, packet, headerBytes.Length + start, payload.ToByteArray().Length);
-            Buffer.BlockCopy(crc, 0, packet, payload.ToByteArray().Length + headerBytes.Length + start, crc.Length);
+            // Size is the header, which begins with the start byte, plus payload plus 2 CRC bytes;
+            // with the 8-byte header and a 4-byte amplitude payload this is 14.
+            byte[] packet = new byte[header.ToByteArray().Length + payload.ToByteArray().Length + 2];
+            Buffer.BlockCopy(header.ToByteArray(), 0, packet, 0, header.ToByteArray().Length);
+            Buffer.BlockCopy(payload.ToByteArray(), 0, packet, header.ToByteArray().Length, payload.ToByteArray().Length);
+            Buffer.BlockCopy(crc, 0, packet, payload.ToByteArray().Length + header.ToByteArray().Length, crc.Length);
 
             return packet;
         }

@@ -19,15 +19,8 @@ namespace NaviModel.ROV_Protocols.Manipulator.Inuktun2.PayloadInformation.Respon
 
             for (int i = 0; i < dataLength; i++)
             {
-                // These floats arrive in big-endian protocol order and are reversed to host
-                // order when the host is little-endian.
-                byte[] raw = new byte[4];
-                Array.Copy(data, index, raw, 0, 4);
-                if (BitConverter.IsLittleEndian)
-                {
-                    Array.Reverse(raw);
-                }
-                parameters[i] = System.BitConverter.ToSingle(raw, 0);
+                // These floats arrive in big-endian protocol order, as the state handler reads them.
+                parameters[i] = Inuktun2StateHandler.GetCorrectEndianFloat(data, index);
                 index += 4;
             }
         }
