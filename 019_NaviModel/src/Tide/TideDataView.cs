@@ -324,10 +324,8 @@ namespace NaviModel.Tide
                 // ExecuteScalar return the new block's key, which every Tide row below references
                 // as BlockID.
                 newBlockId = (int)comm.ExecuteScalar();
-                // The block row is committed before any tide rows are written, so a failure in the
-                // second phase leaves a committed block in the folder. A later export with the
-                // same name is then stopped by the duplicate check above.
-                transaction.Commit();
+                // The block row is committed together with the tide rows below, so a failure in
+                // the second phase leaves no block in the folder.
             }
             catch (Exception exc)
             {
@@ -357,8 +355,6 @@ namespace NaviModel.Tide
                     sb.Append("(@blockID,@time,@tide)");
 
                     SqlCommand comm = new SqlCommand(sb.ToString(), conn);
-                    // transaction start    
-                    transaction = conn.BeginTransaction("TideTransaction");
                     comm.Transaction = transaction;
 
                     comm.Parameters.AddWithValue("@blockID", newBlockId);
@@ -366,13 +362,13 @@ namespace NaviModel.Tide
                     comm.Parameters.AddWithValue("@tide", dataItem.value);
 
                     comm.ExecuteScalar();
-                    transaction.Commit();
                     count++;
                 }
+                transaction.Commit();
             }
             catch (Exception exc)
             {
-                transaction.Rollback("TideTransaction");
+                transaction.Rollback();
                 messageStr = "Unable to write tide data for NaviEdit Block ID=" + newBlockId.ToString() + ". " + exc.Message;
                 return false;
             }
