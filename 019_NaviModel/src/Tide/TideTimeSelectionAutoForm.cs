@@ -49,7 +49,7 @@ namespace NaviModel.Tide
         /// </summary>
         static String GetStartTime(String dateTimeFormatString)
         {
-            return DateTime.Now.ToString(dateTimeFormatString);
+            return DateTime.Now.ToString(dateTimeFormatString, CultureInfo.InvariantCulture);
         }
 
         public void ExposeGui(Handler v)
