@@ -350,6 +350,7 @@ namespace NaviModel
             Method.Input input;
             int hash;
             public DataSet rs;
+            public bool failed;
 
             public job(Method m, Method.Input input, int hash)
             {
@@ -365,10 +366,17 @@ namespace NaviModel
             {                
                 // A new TileCache is built for every job, so each timing includes only sampling,
                 // not cache construction, since the timer starts inside calculateData.
-                input.tc = new TileCache(input.db, 32, "depth.map");
-                input.grid = getGrid(input);
+                try
+                {
+                    input.tc = new TileCache(input.db, 32, "depth.map");
+                    input.grid = getGrid(input);
 
-                rs = m.calculateData(input, settings, hash);
+                    rs = m.calculateData(input, settings, hash);
+                }
+                catch (Exception)
+                {
+                    failed = true;
+                }
             }
             
 
@@ -461,6 +469,11 @@ namespace NaviModel
         {
             if (currentjob != null)
             {
+                if (currentjob.failed)
+                {
+                    currentjob = null;
+                    return;
+                }
                 if (currentjob.rs != null)
                 {
                     // Setting currentset before clearing currentjob means the next tick compares
