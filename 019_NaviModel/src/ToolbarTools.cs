@@ -27,10 +27,10 @@ namespace NaviModel
             List<ToolStrip> toolStrips = m_ToolStripContainer.TopToolStripPanel.Controls.OfType<ToolStrip>().Where(x => x.Tag is GUI.Menu.EMenuContainer).ToList();
             IEnumerable<GUI.Menu.EMenuContainer> menus = toolStrips.Select(x => x.Tag).OfType<GUI.Menu.EMenuContainer>();
 
-            // Max throws when no existing top-panel toolbar carries an EMenuContainer tag; the new
+            // With no tagged top-panel toolbar the new one goes in row 0, order 0; otherwise the new
             // toolbar always goes in the highest row already used, not in a new row.
-            int firstFreeRow = menus.Max(x => x.Row);
-            int firstFreeColumn = menus.Where(x => x.Row == firstFreeRow).Max(x => x.Order);
+            int firstFreeRow = menus.Select(x => x.Row).DefaultIfEmpty(0).Max();
+            int firstFreeColumn = menus.Where(x => x.Row == firstFreeRow).Select(x => x.Order).DefaultIfEmpty(-1).Max();
             toolbar.Row = firstFreeRow;
             // The new toolbar goes one step after the last order in that row, e.g. orders 0,1,2 in
             // row 3 give row 3, order 3.
