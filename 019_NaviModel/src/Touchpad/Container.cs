@@ -105,12 +105,13 @@ namespace NaviModel.Touchpad
                 {
                     string guid = parts[1];
                     TouchWidget w = ESerializer.Load(parts[2], GlobalSingleton.DataModel) as TouchWidget;
-                    if (w != null)
+                    var source = GlobalSingleton.DataModel.GetSelectableByGUID(guid);
+                    if (w != null && source != null)
                     {
                         // On a cut, the copy is added first and the source is then deleted by
                         // guid, so the widget is not lost if loading fails.
                         AddChild(w);
-                        GlobalSingleton.DataModel.GetSelectableByGUID(guid).Delete();
+                        source.Delete();
                     }
                 }
             }
