@@ -29,6 +29,7 @@ namespace NaviModel.Touchpad
         /// ID.
         /// </summary>
         public List<KeyValuePair<int, string>> log = new List<KeyValuePair<int, string>>();
+        private readonly object logLock = new object();
 
         public int maxLogSize = 1000;
         public bool fetchErrors = true;
@@ -111,29 +112,33 @@ namespace NaviModel.Touchpad
         {
             // Only entries with IDs after lastID are requested, so each refresh fetches the new
             // ones.
-            foreach (var log in (host.Target as Host).GetNewLogEntries(fetchErrors, fetchWarnings, fetchInfos, fetchEvents, lastID))
+            var newEntries = (host.Target as Host).GetNewLogEntries(fetchErrors, fetchWarnings, fetchInfos, fetchEvents, lastID);
+            lock (logLock)
             {
-                // Drops the entry with the lowest ID once the count exceeds maxLogSize, keeping
-                // about maxLogSize + 1 entries.
-                if (this.log.Count > maxLogSize)
+                foreach (var log in newEntries)
                 {
-                    this.log.Remove(this.log.MinBy(kvp => kvp.Key));
+                    // Drops the entry with the lowest ID once the count exceeds maxLogSize, keeping
+                    // about maxLogSize + 1 entries.
+                    if (this.log.Count > maxLogSize)
+                    {
+                        this.log.Remove(this.log.MinBy(kvp => kvp.Key));
+                    }
+
+                    // Skips an entry with both the same ID and the same text that is already kept.
+                    if (!this.log.Contains(log))
+                    {
+                        this.log.Add(log);
+                    }
+
+                    if (log.Key > lastID)
+                    {
+                        lastID = log.Key;
+                    }
                 }
 
-                // Skips an entry with both the same ID and the same text that is already kept.
-                if (!this.log.Contains(log))
-                {
-                    this.log.Add(log);
-                }
-
-                if (log.Key > lastID)
-                {
-                    lastID = log.Key;
-                }
+                // Newest first, so startIndex 0 shows the latest entries.
+                this.log.Sort((a, b) => b.Key.CompareTo(a.Key));
             }
-
-            // Newest first, so startIndex 0 shows the latest entries.
-            this.log.Sort((a, b) => b.Key.CompareTo(a.Key));
         }
 
         public override void onLeftMouseDown(TouchMouseArgs e)
@@ -299,7 +304,11 @@ namespace NaviModel.Touchpad
             // Rows that fit below the button strip, e.g. height 300, button strip 60 and spacing
             // 14 give 17 rows.
             numberOfEntriesInWindow = (int)Math.Floor((r.Height - buttonHeight) / logSpacing);
-            var entries = log;
+            List<KeyValuePair<int, string>> entries;
+            lock (logLock)
+            {
+                entries = log.ToList();
+            }
             
             if (autoScroll)
             {
