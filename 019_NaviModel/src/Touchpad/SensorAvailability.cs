@@ -308,6 +308,7 @@ namespace NaviModel.Touchpad {
 			Host hh = host.Target as Host;
 			if (hh == null)
 				return;
+			lock (recordedSensorDataFromSensors) {
 
 			DateTime now = getnow();
 
@@ -343,8 +344,8 @@ namespace NaviModel.Touchpad {
 				}
 				DateTime end = DateTimeOffset.FromUnixTimeMilliseconds(ff).LocalDateTime;
 
-				// ss and ff here are the bounds of one cell, so this count is always 1.
-				int numCells = (int)((ff - ss) / ll);
+				// Cells from the start of the cell holding the last update to the end of the cell holding now.
+				int numCells = (int)((ff - ((DateTimeOffset)lastOldDataUpdate).ToUnixTimeMilliseconds()) / ll);
 
 				try {
 	foreach (var strip in names.v) {
@@ -390,6 +391,7 @@ namespace NaviModel.Touchpad {
 						recordedSensorDataFromSensors.Add(SD);
 					}
 				} catch (InvalidOperationException) { } catch (Exception ex) { GlobalSingleton.LogError("Error in SensorAvailabilityWidget: " + ex.Message); }
+			}
 			}
 
 		}
