@@ -208,7 +208,7 @@ namespace NaviModel.Touchpad
             }
             tc.addline(name, pa.font1);
 
-            tc.paint(gw, pa, namerect.deflate(tobars[2].Left + indiw, 0), enabled);
+            tc.paint(gw, pa, tobars[2].deflateLeft(indiw), enabled);
         }
         
         private void DrawData(GraphicsWrapper gw, ERectangle r, PaintArgs pa)
