@@ -725,7 +725,7 @@ namespace NaviModel.Touchpad
 				}
 				/// <summary>
 				/// "20,20,-1" gives explicit widths in caps. A single value n gives ceil(n)
-				/// flexible columns, e.g. "2.5" gives 3. Text that fails to parse gives one
+				/// flexible columns, at least one, e.g. "2.5" gives 3. Text that fails to parse gives one
 				/// flexible column.
 				/// </summary>
 				static double[] getWidthsFromUserDefinition(string s)
@@ -749,7 +749,7 @@ namespace NaviModel.Touchpad
 					}
 					else if(result.Length == 1)
 					{
-						int exp = (int)Math.Ceiling(result[0]);
+						int exp = Math.Max(1,(int)Math.Ceiling(result[0]));
 						result = new double[exp];
 						for(int i=0; i<exp; i++)
 							result[i] = -1;
