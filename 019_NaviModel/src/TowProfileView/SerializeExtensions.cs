@@ -10,7 +10,7 @@ namespace NaviModel.TowProfileView {
 		/// the count first; on save it reads objects.Count, so objects must not be null then.
 		/// </summary>
 		public static void SerializeReferenceList<T>(this ESerializer ser, ref List<NMReference<T>> objects, string name) where T : ENMSelectable{
-			int count = objects.Count;
+			int count = ser.IsSaving() ? objects.Count : 0;
 			ser.SerializeInt(ref count, name + "COUNT");
 			if (ser.IsSaving()) {
 				for (int i = 0; i < count; i++) {
