@@ -210,6 +210,7 @@ namespace NaviModel.TowProfileView {
 								h0 = h;
 							}
 						}
+						q = adjustBoxToHeight(q, h1, w_per_h);
 					}
 					return q;
 				}
