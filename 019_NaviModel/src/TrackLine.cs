@@ -345,13 +345,16 @@ namespace NaviModel{
         }
         /// <summary>
         /// Index 0 is "Activate"; the index is decremented before handing on to the base items.
-        /// "Activate" is only added when the parent track is not already active, so this assumes
-        /// the same condition holds here.
+        /// "Activate" is only added when the parent track is not already active, so the same
+        /// condition is checked here.
         /// </summary>
         public override int OnContextMenuCommand(int nIndex) {
-            if (nIndex-- == 0) {
-                onActivate();
-                return nIndex;
+            var ptrack = this.m_Parent as ETrack;
+            if ((null != ptrack) && (GetDataModel().getTrack() != ptrack)) {
+                if (nIndex-- == 0) {
+                    onActivate();
+                    return nIndex;
+                }
             }
             nIndex = base.OnContextMenuCommand(nIndex);
             return nIndex;
@@ -455,10 +458,11 @@ namespace NaviModel{
         }
         /// <summary>
         /// Computes the kp range of the first and last records and a sorted kp-to-position sample
-        /// list. Only runs when a kp provider exists. m_vRoughTrack is added to and never cleared
-        /// here, so repeated calls keep earlier samples.
+        /// list. Only runs when a kp provider exists. m_vRoughTrack is cleared first, so repeated
+        /// calls rebuild it from the current records.
         /// </summary>
         public void BuildKpTimeTable() {
+            m_vRoughTrack.Clear();
             var kpprovider=GetDataModel()?.GetKpProvider();
             if(null!=kpprovider){
                 var v = new EVector2D();
