@@ -53,13 +53,13 @@ namespace NaviModel
         }
 
         /// <summary>
-        /// z is converted with the XY unit and then scaled by the sign convention.
+        /// z is converted with the Z unit and then scaled by the sign convention.
         /// </summary>
         public void transform(double x_m, double y_m, double z_m, out double ox, out double oy, out double oz)
         {
             ox = us.GetXYValue(x_m);
             oy = us.GetXYValue(y_m);
-            oz = us.GetXYValue(z_m) * zscale;
+            oz = us.GetZValue(z_m) * zscale;
         }
     }
 
