@@ -855,7 +855,12 @@ namespace NaviModel
             int maxIterations = 100;
             // The pose is solved again on every frame at the camera target, apart from the route
             // calculation.
-            vehiclePosition = findRollPitchOfObject(vehicleUnderside, pos_cm, heading, maxIterations, new zgetter3(surface.getSurface()));
+            var db = surface.getSurface();
+            if (db == null)
+            {
+                return;
+            }
+            vehiclePosition = findRollPitchOfObject(vehicleUnderside, pos_cm, heading, maxIterations, new zgetter3(db));
             var pos = vehiclePosition.getPosition_cm();
             var pitch = vehiclePosition.getPitch();
             var roll = vehiclePosition.getRoll();
