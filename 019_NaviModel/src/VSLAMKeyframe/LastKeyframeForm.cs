@@ -35,13 +35,22 @@ namespace NaviModel.VSLAMKeyframe
         }
 
         /// <summary>
-        /// This method hides the base Dispose, so the pipeline is only released when it is called
-        /// through this type.
+        /// This method hides the base Dispose; the pipeline is released in Dispose(bool), which
+        /// runs however the form is disposed.
         /// </summary>
         public void Dispose()
         {
             base.Dispose();
-            windowPipeline?.Dispose();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                windowPipeline?.Dispose();
+                windowPipeline = null;
+            }
+            base.Dispose(disposing);
         }
 
         protected override string GetPersistString()
