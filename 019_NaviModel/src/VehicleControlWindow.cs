@@ -491,7 +491,7 @@ namespace NaviModel
 						wp.GUID, wpContaier.GUID,
 						point_cm.x, point_cm.y, point_cm.z);
                     
-					SendRALNOTRACommand_GoToPoint(obj, point_cm);
+					SendRALNOTRACommand_GoToPoint(obj, point_cm * 0.01);
 					if (GlobalSingleton.DataModel.InputListenerIs(typeof(NewWayPointLocationTool)))
 					{
 						GlobalSingleton.DataModel.SetInputListenerToNothing();
@@ -1116,7 +1116,7 @@ namespace NaviModel
             var af = new AutoForm(x, "Emergency Stop Settings", 300);
             if (!af.ShowDialog())
                 return;
-            if (online != null) online.AutoEmergencyStopTimeout = levelEm;
+            if (online != null) online.AutoEmergencyStopTimeout = x.em;
             // The value edited in the dialog is the one sent to the vehicle.
             obj.SendEmergencyStopTime(x.em);
         }
