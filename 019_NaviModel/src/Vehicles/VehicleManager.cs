@@ -142,9 +142,8 @@ namespace NaviModel.Vehicles
 
         private void SupervisorAcknowledge(object sender, TypedMessageEventArgs<HK2_Acknowledge> e)
         {
-            // NaviScanConnection is dereferenced without a null check; only remoteIP is
-            // null-guarded here.
-            NaviPacConnectionNode.OnSupervisorAcknowledge(this, NaviScanConnection.remoteIP?.ToString(), e);
+            // Both NaviScanConnection and remoteIP are null-guarded here.
+            NaviPacConnectionNode.OnSupervisorAcknowledge(this, NaviScanConnection?.remoteIP?.ToString(), e);
         }
 
         private void SupervisorBoundaryMessage(object sender, TypedMessageEventArgs<HK2_SupervisorSendBoundaryLineToMaster> e)
