@@ -89,9 +89,9 @@ namespace NaviModel
       if (!m.Success)
         return IpPortParseStatus.Bogus;
 
-      // The query is lazy, so int.Parse runs only when the numbers are enumerated. A digit run too
-      // long for an int throws OverflowException instead of returning a status.
-      var numbers = m.Groups.Cast<Group>().Skip(1).Select(c => int.Parse(c.Value));
+      // The query is lazy, so parsing runs only when the numbers are enumerated. A digit run too
+      // long for an int becomes -1, which the range checks below report as invalid.
+      var numbers = m.Groups.Cast<Group>().Skip(1).Select(c => int.TryParse(c.Value, out int n) ? n : -1);
 
       // Without an IP part, the endpoint listens on every local interface.
       IPAddress a = IPAddress.Any;
