@@ -174,9 +174,9 @@ public class VesselSimulator : ENMSelectable
                 return;
             }
             // This loops until the KP reaches the end of the runline. Each pass advances the KP by
-            // 0.0001 times speed, so with a speed of 0 or below it never ends. OnStartQuickSurvey
+            // 0.0001 times speed, so it only runs while the speed is above 0. OnStartQuickSurvey
             // sets the speed to 1 before this runs.
-            while (kp < Runline?.EndKP)
+            while (kp < Runline?.EndKP && speed > 0)
             {
                 running = true;
                 SendToNaviScan();
@@ -279,7 +279,7 @@ public class VesselSimulator : ENMSelectable
             abs_time = new TIMEVAL
             {
                 tv_sec  = (int)timeInSeconds,
-                tv_usec = t.Milliseconds
+                tv_usec = t.Milliseconds * 1000
             },
             crp_depth = (float) position_m.z,
             crp_easting = position_m.x,
@@ -431,6 +431,8 @@ public class VesselSimulator : ENMSelectable
 
         CoverageAssist.StartCoverageAssist(boundaryRef.Target);
         var assist = GlobalSingleton.DataModel.getSelectable<CoverageAssist>();
+        if (sensorRef?.Target == null)
+            AddSensor();
         // The coverage settings are built only once per instance. Later calls reuse the stored
         // value, so changes to the depth or opening angle after the first prepare are not picked
         // up.
