@@ -463,7 +463,7 @@ namespace NaviModel
                 commands = "-i \"" + m_sFile + "\" -qscale:v " + qual + " -r " + fpsString + resString +
                                     " -f image2 \"" + targetFolder + "\\" + sFilePrefix + "%6d.jpg\"";                              
             else
-                commands = "-i \"" + m_sFile + "\" -qscale:v " + qual + " -vf fps=" + fps + resString + " \"" +
+                commands = "-i \"" + m_sFile + "\" -qscale:v " + qual + " -vf fps=" + fps.ToString(CultureInfo.InvariantCulture) + resString + " \"" +
                                 targetFolder + "\\" + sFilePrefix + "%6d.jpg\"";
 
             // If this is a drape video, a temporary function is called instead.
@@ -954,6 +954,7 @@ namespace NaviModel
             process.StartInfo.Arguments = parameters;
             process.Start();
             try {
+                process.StandardError.ReadToEnd();
                 process.WaitForExit();
             }
             catch (Exception ex)
@@ -987,6 +988,7 @@ namespace NaviModel
 
                 try
                 {
+                    pVideoFrame.StandardError.ReadToEnd();
                     pVideoFrame.WaitForExit();
                     pVideoFrame.Close();
                     return true;
@@ -1066,7 +1068,7 @@ namespace NaviModel
             }
             else
                 time += s.ToString();
-            time = time + "." + ms.ToString();
+            time = time + "." + ms.ToString("000");
             return time;
         }
 
@@ -1114,10 +1116,10 @@ namespace NaviModel
                 if (S < 10)
                 {
                     currentTime += "0";
-                    currentTime = currentTime + S + "." + MS;
+                    currentTime = currentTime + S + "." + MS.ToString("000");
                 }
                 else
-                    currentTime = currentTime + S + "." + MS;
+                    currentTime = currentTime + S + "." + MS.ToString("000");
 
                 var millisecSpan = 1000d / fps;
                 // The file name advances by the frame interval truncated to whole milliseconds,
@@ -1136,6 +1138,7 @@ namespace NaviModel
                 process.StartInfo.FileName = ffmpeg;
                 process.StartInfo.Arguments = parameters1;
                 process.Start();
+                process.StandardError.ReadToEnd();
                 process.WaitForExit();
             }
         }
@@ -1161,8 +1164,8 @@ namespace NaviModel
 
                     pVideoMetadata.Start();
                     StreamReader sOut = pVideoMetadata.StandardError;
-                    pVideoMetadata.WaitForExit();
                     var ffmpegInfoResult = sOut.ReadToEnd();
+                    pVideoMetadata.WaitForExit();
                     string bitRate = GetBitRate(ffmpegInfoResult);
 
                     string width = GetVideoWidth(ffmpegInfoResult);
@@ -1212,8 +1215,10 @@ namespace NaviModel
         {
             try
             {
-                // Reads four characters after "bitrate: ", so "bitrate: 5012 kb/s" gives "5012".
-                return ffmpegInfoResult.Substring(ffmpegInfoResult.IndexOf("bitrate: ") + "bitrate: ".Length, "0000".Length);
+                // Reads the characters after "bitrate: " up to the next whitespace, so
+                // "bitrate: 5012 kb/s" gives "5012".
+                int start = ffmpegInfoResult.IndexOf("bitrate: ") + "bitrate: ".Length;
+                return new string(ffmpegInfoResult.Skip(start).TakeWhile(c => !char.IsWhiteSpace(c)).ToArray());
             }
             catch (Exception)
             {
