@@ -102,7 +102,8 @@ namespace NaviModel.VideoDisplay
 
         public void Kill()
         {
-            // Unlike Reset, this drops the pipeline without setting its state to Null first.
+            // Like Reset, this sets the pipeline to Null before dropping it.
+            gstPipeline?.pipeline?.SetState(Gst.State.Null);
             gstPipeline.pipeline = null;
             recordingControles?.Kill();
             form?.Kill();
@@ -243,10 +244,13 @@ namespace NaviModel.VideoDisplay
 
         public void Play()
         {
-            // Going through Ready first resets the stream position. If the jump to Playing does
-            // not return Success, for example because it is Async, a Paused to Playing change is
-            // requested as well.
-            gstPipeline.pipeline.SetState(Gst.State.Ready);
+            // Going through Ready first resets the stream position, except from Paused, where the
+            // position is kept. If the jump to Playing does not return Success, for example
+            // because it is Async, a Paused to Playing change is requested as well.
+            if (gstPipeline.pipeline.CurrentState != Gst.State.Paused)
+            {
+                gstPipeline.pipeline.SetState(Gst.State.Ready);
+            }
             if (gstPipeline.pipeline.SetState(Gst.State.Playing) !=
                                            StateChangeReturn.Success)
             {
@@ -256,7 +260,6 @@ namespace NaviModel.VideoDisplay
 
         public void Pause()
         {
-            gstPipeline.pipeline.SetState(Gst.State.Ready);
             if (gstPipeline.pipeline.SetState(Gst.State.Paused) != StateChangeReturn.Success)
             {
                 gstPipeline.pipeline.ChangeState(Gst.StateChange.PlayingToPaused);
@@ -387,9 +390,11 @@ namespace NaviModel.VideoDisplay
             var ts = TimeSpan.MinValue;
             if (gstPipeline.pipeline != null)
             {
-                // The clock time is in nanoseconds. For example, 5,000,000,000 ns gives 5 seconds.
+                // The stream position is in nanoseconds. For example, 5,000,000,000 ns gives 5 seconds.
                 // Without a pipeline this returns TimeSpan.MinValue.
-                var position = (int)(gstPipeline.pipeline.Clock.Time / 1000000000);
+                long positionNs = 0;
+                gstPipeline.pipeline.QueryPosition(Gst.Format.Time, out positionNs);
+                var position = (int)(positionNs / 1000000000);
 
                 ts = new TimeSpan(0, 0, 0, position);
             }
@@ -818,7 +823,7 @@ namespace NaviModel.VideoDisplay
                     dynamicEntry useChannelForCustomPipeline = (dynamicEntry)dgc.addBool("Add Option for Recording", "UseChannelForCustomPipe", "");
                     useChannelForCustomPipeline.onChanged += () =>
                     {
-                        if (string.IsNullOrEmpty(_pipelineArgument))
+                        if (!string.IsNullOrEmpty(_pipelineArgument))
                         {
                             UpdatePipeline();
                         }
@@ -896,10 +901,10 @@ namespace NaviModel.VideoDisplay
                         if (!string.IsNullOrEmpty(localRemoteUrl))
                         {
                             this._remoteUrl = localRemoteUrl;
-                            if (string.IsNullOrEmpty(_remoteUrl) && !string.IsNullOrEmpty(_url))
-                            {
-                                this._remoteUrl = _url;
-                            }
+                        }
+                        if (string.IsNullOrEmpty(_remoteUrl) && !string.IsNullOrEmpty(_url))
+                        {
+                            this._remoteUrl = _url;
                         }
                         if (!String.IsNullOrEmpty(pipelineArgument))
                         {
