@@ -14,7 +14,7 @@ namespace NaviModel.VideoDisplay
     public class DisplayWindow : EDockForm, TimerTarget
     {
         private readonly CameraInstance _owner;
-        private bool gstreamerInitialiced { get { return _owner.gstPipeline.pipeline != null; } }
+        private bool gstreamerInitialiced { get { return _owner.gstPipeline?.pipeline != null; } }
         private GStreamerInstanceForWindowHost gsInstance;
         private WindowInteropHelper wiHelper;
         public System.Windows.Forms.Panel panel1;
@@ -196,6 +196,11 @@ namespace NaviModel.VideoDisplay
             if (this.gsInstance == null)
                 return;
 
+            // The stream instance is assigned in the constructor before the overlay exists, and the
+            // owner's form is set only after the constructor returns, so the overlay is first tied
+            // to its camera here.
+            if (!overlayForm.isInitiated)
+                overlayForm.InitOverlayForm(_owner, null);
             overlayForm.UpdateOverlay();
 
         }
@@ -248,7 +253,7 @@ namespace NaviModel.VideoDisplay
         void ControlMouseMove(object sender, EventArgs e)
         {
             // No slider is shown until the pipeline exists.
-            if (_owner.gstPipeline.pipeline == null)
+            if (_owner.gstPipeline?.pipeline == null)
                 return;
 
             if (!elementHost1.Visible)
@@ -303,6 +308,7 @@ namespace NaviModel.VideoDisplay
 
             this.ClientSize = new System.Drawing.Size(585, 283);
             this.Controls.Add(this.panel1);
+            this.Controls.Add(this.elementHost1);
             this.ResumeLayout(false);
 
             this.videoSlider1.OnSlider_LeftMouseButtonUp += MySlider_MouseLeftButtonUp;
