@@ -28,6 +28,9 @@ namespace NaviModel
             previousTimer = new SubtitleTime();
             addSubtitleHeader = true;
             this.path = path;
+            string startDir = Path.GetDirectoryName(path);
+            if (!string.IsNullOrEmpty(startDir) && !Directory.Exists(startDir))//make sure directory exists
+                Directory.CreateDirectory(startDir);
             streamWriter = new System.IO.StreamWriter(path, true);
         }
 
@@ -158,6 +161,8 @@ Wrap Style: 0
             // Commas split the Dialogue fields, so they are stored as "¤¤" and turned back into
             // commas when the file is read.
             wv = wv.Replace(",", "¤¤");
+            if (wv == "")
+                wv = "£&";
             EModelName = widget.EModel.Name;
             EModelName = EModelName.Replace(",", "¤¤");
             // An empty or all-space name would leave an empty part that the reader's split would
@@ -232,6 +237,7 @@ Wrap Style: 0
         void ReadFile(string subtitlePath)
         {
             string subtitleRead = File.ReadAllText(subtitlePath);
+            subtitleStartTimes = new List<TimeSpan>();
             // Empty entries are dropped, so the blank lines written after each entry do not appear
             // here.
             List<string> fileContents = new List<string>(subtitleRead.Split(new [] { "\n" }, StringSplitOptions.RemoveEmptyEntries));
