@@ -23,6 +23,7 @@ namespace NaviModel.VideoImaging
         private string newfile;
         private imagefile currentimage;
         private int irot;
+        private volatile bool reload;
 
         public NewestImageView()
         {
@@ -135,17 +136,19 @@ namespace NaviModel.VideoImaging
         private void onchanged(object sender, FileSystemEventArgs e)
         {
             newfile = e.FullPath;
+            reload = true;
         }
         private void loadthread()
         {
             string lastfile = null;
             while(fsw != null)
             {
-                // Compares to the last attempted path, so a file that failed to load is not
-                // retried until another file arrives.
-                if (newfile != lastfile)
+                // Compares to the last attempted path; a changed or failed file is loaded
+                // again on a later pass.
+                if (newfile != lastfile || reload)
                 {
                     lastfile = newfile;
+                    reload = false;
                     try
                     {
                         var f = newfile;
@@ -166,6 +169,7 @@ namespace NaviModel.VideoImaging
                     }
                     catch (Exception)
                     {
+                        reload = true;
                     }
                 }
                 // Polling interval of 20 ms bounds the delay between a file event and loading.
