@@ -112,8 +112,8 @@ namespace NaviModel.VideoImaging
 
             public void getRect(Bitmap bm, int along_px, int image_length_px, out int xx_px, out int yy_px, out int ww_px, out int hh_px)
             {
-                xx_px = along_px;
-                yy_px = bm.Height / 2;
+                xx_px = along_px - image_length_px / 2;
+                yy_px = 0;
                 ww_px = image_length_px;
                 hh_px = bm.Height;
             }
@@ -126,9 +126,10 @@ namespace NaviModel.VideoImaging
             }
             public void getRect(Bitmap bm, int along_px, int image_length_px, out int xx_px, out int yy_px, out int ww_px, out int hh_px)
             {
-                xx_px = bm.Width / 2;
-                // Counts along from the bottom edge, so larger positions move up the picture.
-                yy_px = bm.Height-along_px;
+                xx_px = 0;
+                // Counts along from the bottom edge, so larger positions move up the picture; the
+                // window is centred on the position.
+                yy_px = bm.Height-along_px - image_length_px / 2;
                 ww_px = bm.Width;
                 hh_px = image_length_px;
             }
