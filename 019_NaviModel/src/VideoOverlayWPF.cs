@@ -25,7 +25,7 @@ namespace NaviModel
         private WriteSubtitleFile writer;
         private int prevWidgetLabelCount;
         public string subtitleTextFileType = ".ass";
-        private int prevI;
+        private int prevI = -1;
 
 
         public VideoOverlayWPF(System.Windows.Point pos, System.Windows.Size size, NaviModel.VideoDisplay.InterfacesAbstractsStructs.IOverlayPainter paintowner) : base(pos, size, paintowner) { }
@@ -175,12 +175,14 @@ namespace NaviModel
                 return;
 
             // BinarySearch gives the complement of the next larger start time when there is no
-            // exact match; that is clamped to the last entry.
+            // exact match; the entry before it is used, clamped to the last entry.
             int i = stStartTimes.BinarySearch(videoPosition);
             if (i < 0)
-                i = ~i;
+                i = ~i - 1;
             if (i > stStartTimes.Count - 1)
                 i = stStartTimes.Count - 1;
+            if (i < 0)
+                return;
 
             // The dashboard is rebuilt only when the subtitle entry changes.
             if (i == prevI)
@@ -224,12 +226,12 @@ namespace NaviModel
 
                                 if (playbackWidget != null)
                                 {
-                                    // Name and anchors come from the widget's latest entry, with
-                                    // field index j taken from the current entry.
-                                    playbackWidget.EModel.Name = this.slvList[lastIndex].widgetInfo[j][1];
-                                    if (Enum.TryParse(this.slvList[lastIndex].widgetInfo[j][2], out DrawInfo.WidgetHOptions anchorH))
+                                    // Name and anchors come from the widget's latest entry.
+                                    var lastInfo = this.slvList[lastIndex].widgetInfo.FirstOrDefault(x => x[5].Equals(guid.ToString())) ?? this.slvList[i].widgetInfo[j];
+                                    playbackWidget.EModel.Name = lastInfo[1];
+                                    if (Enum.TryParse(lastInfo[2], out DrawInfo.WidgetHOptions anchorH))
                                         playbackWidget.alignH = anchorH;
-                                    if (Enum.TryParse(this.slvList[lastIndex].widgetInfo[j][3], out DrawInfo.WidgetVOptions anchorV))
+                                    if (Enum.TryParse(lastInfo[3], out DrawInfo.WidgetVOptions anchorV))
                                         playbackWidget.alignV = anchorV;
                                     playbackWidget.SetValue(this.slvList[i].widgetInfo[j][4]);
                                     playbackWidget.SetGUID(guid);
@@ -296,6 +298,7 @@ namespace NaviModel
         {
             try
             {
+                StopRecordint();
                 base.Kill();
                 this.iController = null;
                 // The controller is dropped so a later InitOverlayForm can attach again.
