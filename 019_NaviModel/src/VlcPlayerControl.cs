@@ -509,11 +509,12 @@ namespace NaviModel
                     image.fn = fn;
                     image.diameter_m = this.diameter_cm * 0.01;
 
-                    // Frames stay in file order; findFrame's binary search requires that order to
-                    // be ascending in time.
+                    // Frames are sorted by time below; findFrame's binary search requires that
+                    // order to be ascending in time.
                     ret.Add(image);
                 }
             }
+            ret.Sort((a, b) => a.t.CompareTo(b.t));
             return ret;
         }
 
@@ -589,11 +590,17 @@ namespace NaviModel
 
         private void wgetPixels(CaltaTec.EPolyline3D.PLDrawNode.TextureSegment.Load load)
         {
-            load.pixels = this.buildTexture_Method1(load.segment, load.i);
-            load.done = true;
-            // The flag is cleared only after the pixels are stored, so the next load waits for
-            // this one.
-            loading = false;
+            try
+            {
+                load.pixels = this.buildTexture_Method1(load.segment, load.i);
+                load.done = true;
+            }
+            finally
+            {
+                // The flag is cleared only once the build ends, also when it fails, so the next
+                // load waits for this one.
+                loading = false;
+            }
             GlobalSingleton.updateAllViews();
         }
 
