@@ -179,7 +179,7 @@ namespace NaviModel.WPF {
         // If at the end we insert new empty column
         if (sourceIndex == targetList.Count)    // Notice that targetList does not count self
         {
-          var item = targetList[sourceIndex];
+          var item = sourceIndex < targetList.Count ? targetList[sourceIndex] : null;
           if (item is GroupColumnViewModel) {
             targetList.Remove(item);
           }
