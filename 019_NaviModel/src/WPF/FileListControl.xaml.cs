@@ -413,7 +413,11 @@ namespace NaviModel.WPF
         {
             if (this.Manager != null)
             {
-                _rovs = new ObservableCollection<RovViewModel>(this.Manager.getChildren<ENMSelectable>().Select(o => new RovViewModel(o, _rovs)));
+                _rovs = new ObservableCollection<RovViewModel>();
+                foreach (var o in this.Manager.getChildren<ENMSelectable>())
+                {
+                    _rovs.Add(new RovViewModel(o, _rovs));
+                }
                 OnPropertyChanged(nameof(Rovs));
             }
 
