@@ -220,13 +220,13 @@ namespace NaviModel.WPF
                 OnPropertyChanged("SelectedGroup");
             }
 
-            // An empty action list is never hashed, so going from some actions to none raises no
+            // An empty action list is hashed as well, so going from some actions to none raises a
             // notification.
-            if (OwnerHeaderActionItems.Any() && ActionsDirty(OwnerHeaderActionItems, dirtyList, "HeaderActions"))
+            if (ActionsDirty(OwnerHeaderActionItems, dirtyList, "HeaderActions"))
             {
                 OnPropertyChanged("HeaderActions");
             }
-            if (OwnerFootActionItems.Any() && ActionsDirty(OwnerFootActionItems, dirtyList, "FootActions"))
+            if (ActionsDirty(OwnerFootActionItems, dirtyList, "FootActions"))
             {
                 OnPropertyChanged("FootActions");
             }
