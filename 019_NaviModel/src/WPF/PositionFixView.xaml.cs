@@ -18,7 +18,7 @@ namespace NaviModel.WPF
         }
 
         /// <summary>
-        /// A canvas with no explicit size gets 200 x 200. The view model is then reset to that size
+        /// A canvas with no explicit size gets 200 x 200. The view model is then reset to the canvas size
         /// and its scaling is recomputed.
         /// </summary>
         private void CoordinateCanvas_Loaded(object sender, RoutedEventArgs e)
@@ -33,8 +33,8 @@ namespace NaviModel.WPF
                     // rescaling.
                     if (Math.Abs(vm.Width - c.Width) > 0.1 || Math.Abs(vm.Height - c.Height) > 0.1)
                     {
-                        vm.Width = 200;
-                        vm.Height = 200;
+                        vm.Width = c.Width;
+                        vm.Height = c.Height;
                         vm.SetScalingFactors();
                     }
                 }
