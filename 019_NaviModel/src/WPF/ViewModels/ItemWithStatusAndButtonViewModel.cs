@@ -50,11 +50,7 @@ namespace NaviModel.WPF.ViewModels
         }
         public void OnKeyUp(KeyEventArgs args)
         {
-            if (args.IsRepeat)
-                return;
-
-            MSwinFormsKeyEventArgs wfArgs = ToWinforms(args);
-            this.Owner?.OnKeyDown(wfArgs);
+            // A selectable takes key presses only (ESelectable.OnKeyDown), so a release reaches none.
         }
         /// <summary>
         /// WPF reports Alt combinations as Key.System with the real key in SystemKey. Unwrapping it
