@@ -32,6 +32,7 @@ namespace NaviModel.Watercolumn.Lormemex
         }
         internal override bool isValid()
         {
+            updateIndex();
             return index.isValid();
         }
         internal override List<HeadInfo> getHeadInfo()
@@ -295,7 +296,8 @@ namespace NaviModel.Watercolumn.Lormemex
 
                 /// <summary>
                 /// Opens the file anew for each request and re-parses every chunk of the ping; only
-                /// the last chunk's tx info, rx info and beam data survive the loop.
+                /// the last chunk's tx info and rx info survive the loop, while the beams of all
+                /// chunks are gathered.
                 /// </summary>
                 internal FanImage getImage(string fn)
                 {
@@ -303,6 +305,7 @@ namespace NaviModel.Watercolumn.Lormemex
                     EMdgmMWCtxInfo_def wci = null;
                     EMdgmMWCrxInfo_def rxinfo = null;
                     RxData rxdata = null;
+                    List<Rx> allBeams = new List<Rx>();
                     using (var stream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
                     using (var reader = new BinaryReader(stream))
                     {
@@ -324,13 +327,14 @@ namespace NaviModel.Watercolumn.Lormemex
                             new TxData(bg, wci);
                             rxinfo =                    new EMdgmMWCrxInfo_def(bg);
                             rxdata = new RxData(bg, rxinfo);
+                            allBeams.AddRange(rxdata.beams);
                             bg.getInt(); // cksum
                             bg.atEnd();
                         }
                     }
                     // Sorted by descending pointing angle so that, after negating, columns run
                     // from minA on the left to maxA on the right.
-                    List<Rx> beams = rxdata.beams.OrderByDescending(k => k.beamPointAngReVertical_deg).ToList();
+                    List<Rx> beams = allBeams.OrderByDescending(k => k.beamPointAngReVertical_deg).ToList();
                     int w;
                     // Each texture scale step doubles the width; for example 256 beams at scale 2
                     // give 1024 columns.
