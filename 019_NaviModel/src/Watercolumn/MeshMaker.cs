@@ -45,6 +45,7 @@ namespace NaviModel.Watercolumn
         {
             double cellsize = 1000;
             var avg = Geometry.calcAverage(v);
+            int distinct = v.Select(p => Tuple.Create(p.x, p.y, p.z)).Distinct().Count();
             while (true)
             {
                 var cells = new SortedDictionary<long, cell>();
@@ -74,11 +75,11 @@ namespace NaviModel.Watercolumn
                 }
                 // If every point falls into a single cell, the size is halved to get out of that
                 // case quickly.
-                if (cells.Count == 1)
+                if (cells.Count == 1 && distinct > 1)
                 {
                     cellsize *= 0.5f;
                 }
-                else if (cells.Count > v.Count / 10)
+                else if (cells.Count > v.Count / 10 || cells.Count >= distinct)
                 {
                     return cellsize;
                 }
