@@ -457,7 +457,8 @@ namespace NaviModel.Watercolumn
 
     /// <summary>
     /// Counts the boundary vertices on the positive side of the fan plane. All or none means the
-    /// polygon does not cross the fan. An empty polygon therefore counts as outside.
+    /// polygon does not cross the fan. An empty polygon never counts as outside; a fan without a
+    /// position always does, so it is skipped.
     /// </summary>
     private bool fanOutsidePolygon(NMHeadNode hn, int index, List<EVector2D> polygon)
     {
@@ -466,6 +467,10 @@ namespace NaviModel.Watercolumn
         return false;
 
       var tr = getPosition(t);
+      if (tr == null)
+        return true;
+      if (polygon.Count == 0)
+        return false;
       var k = hn.getFanCSAtTrackRecord(tr);
 
       int x = 0;
