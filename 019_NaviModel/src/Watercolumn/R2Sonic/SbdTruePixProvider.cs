@@ -21,6 +21,8 @@ namespace NaviModel.Watercolumn.R2Sonic
 
 		internal override bool isValid()
 		{
+			updateIndex();
+
 			return index.isValid();
 		}
 
