@@ -57,6 +57,7 @@ namespace NaviModel.Watercolumn.R2Sonic
 
 				double wid_deg = 120;
 				int w = 240;
+				if (parts.Count == 0) return null;
 				int h =(int) parts[0].pack.D1_TotalSamples;
 
 				double halfwidth = wid_deg * 0.5;
@@ -241,7 +242,7 @@ namespace NaviModel.Watercolumn.R2Sonic
 
 			DateTime dt_sbd = new DateTime(year, month, day, hour, minute, second, milli);
 
-			DateTime dt_u = DateTimeOffset.FromUnixTimeSeconds(h.abs_sec).AddSeconds(h.abs_usec / 1000000000.0).DateTime;
+			DateTime dt_u = DateTimeOffset.FromUnixTimeSeconds(h.abs_sec).AddSeconds(h.abs_usec / 1000000.0).DateTime;
 			id.time_offset_hrs = (dt_sbd - dt_u).TotalHours;
 		}
 
