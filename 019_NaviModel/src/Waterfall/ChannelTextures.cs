@@ -353,7 +353,7 @@ namespace NaviModel.Waterfall
 
             // The lookup goes into the bare FilePath, which has no number suffix, so it never
             // collides with chunk files and LoadLookup can filter it out by name.
-            using (var fs = new FileStream(FilePath, FileMode.Append, FileAccess.Write, FileShare.Read))
+            using (var fs = new FileStream(FilePath, FileMode.Create, FileAccess.Write, FileShare.Read))
             using (var bw = new BinaryWriter(fs))
             {
                 bw.Write((int)1);
@@ -768,7 +768,7 @@ namespace NaviModel.Waterfall
                 {
                     var previousPif = _fileLookup[currPifIndex - 1];
                     // The previous chunk is read up to where this read began.
-                    posInScans -= noLines;
+                    posInScans = posInScans == -1 ? pif.ScanNo : posInScans - noLines;
                     int linesLeft = Height - noLines;
                     int noLines2 = GetHistoryValues(FilePath + previousPif.FileNo, posInScans, previousPif, out float[] scans2, out float[] infos2, out float[] autoGainVals2, out WaterfallHeader[] headerCache2, linesLeft);
 
