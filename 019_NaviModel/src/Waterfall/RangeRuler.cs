@@ -43,7 +43,7 @@ namespace NaviModel.Waterfall
 
 
             // CLEAR
-            g.FillRectangle(backBrush, Bounds);
+            g.FillRectangle(backBrush, ClientRectangle);
 
             int width = Bounds.Width / 2;
 
