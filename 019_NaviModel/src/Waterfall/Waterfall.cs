@@ -617,11 +617,12 @@ namespace NaviModel.Waterfall
                         float textXCoord = target.Column / (float)width;
                         float textYCoord = target.Row / (float)height;
 
-                        // eventScan indexes headerArray directly, so an event is made only when 0
-                        // < eventScan < headerArray.Length; targets outside that range are dropped
-                        // silently.
-                        if (eventScan < headerArray.Length && eventScan > 0)
-                            CreateEventWithScreenshot(channelNumber, eventScan, textXCoord, true, headerArray[eventScan], et, EventSources.Automatic, textYCoord, jsonStream);
+                        // The headers end just before newestScan, so the event header sits
+                        // actualScanOffset entries from their end; targets outside the headers are
+                        // dropped silently.
+                        long headerIndex = headerArray.Length - actualScanOffset;
+                        if (headerIndex >= 0 && headerIndex < headerArray.Length && eventScan > 0)
+                            CreateEventWithScreenshot(channelNumber, eventScan, textXCoord, true, headerArray[headerIndex], et, EventSources.Automatic, textYCoord, jsonStream);
                     }
                 }
             }
@@ -985,7 +986,7 @@ namespace NaviModel.Waterfall
                 Image pics = null;
                 if (ms == null)
                 {
-                    using (MemoryStream tempMs = new MemoryStream())
+                    MemoryStream tempMs = new MemoryStream();
                     {
                         WaterfallHeader[] onScreenWaterfallHeaders;
                         this.CreateScreenshot(channelNo, eventHeader.SampleCount, scanHeight, centerFrame, tempMs, out onScreenWaterfallHeaders, eventHeader.AvgSpeed_mPerScan);
