@@ -357,8 +357,8 @@ namespace NaviModel
             var eol_list_attr = GetAttributesOfType<PositionalFixAttribute>().FirstOrDefault(o => o.Name == "EOL List");
             var sol_list_attr = GetAttributesOfType<PositionalFixAttribute>().FirstOrDefault(o => o.Name == "SOL List");
 
-            // Easting, northing and depth are the required lists. The other lists are read below
-            // without a null check, so each must be present and hold a value at every index used.
+            // Easting, northing and depth are the required lists. The other lists are optional,
+            // and a missing list or value leaves its cell empty.
             if (easting_list_attr == null || northing_list_attr == null || depth_list_attr == null)
                 return null;
 
@@ -366,14 +366,14 @@ namespace NaviModel
             var northing_list = northing_list_attr.value.Split(',').Select(Convert.ToDouble).ToList();
             var depth_list = depth_list_attr.value.Split(',').Select(Convert.ToDouble).ToList();
 
-            var trueheading_list = trueheading_list_attr.value.Split(',').Select(Convert.ToDouble).ToList();
-            var gridheading_list = gridheading_list_attr.value.Split(',').Select(Convert.ToDouble).ToList();
-            var range_list = range_list_attr.value.Split(',').Select(Convert.ToDouble).ToList();
-            var bearing_list = bearing_list_attr.value.Split(',').Select(Convert.ToDouble).ToList();
-            var kp_list = kp_list_attr.value.Split(',').Select(Convert.ToDouble).ToList();
-            var dcc_list = dcc_list_attr.value.Split(',').Select(Convert.ToDouble).ToList();
-            var eol_list = eol_list_attr.value.Split(',').Select(Convert.ToDouble).ToList();
-            var sol_list = sol_list_attr.value.Split(',').Select(Convert.ToDouble).ToList();
+            var trueheading_list = trueheading_list_attr?.value.Split(',').Select(Convert.ToDouble).ToList() ?? new List<double>();
+            var gridheading_list = gridheading_list_attr?.value.Split(',').Select(Convert.ToDouble).ToList() ?? new List<double>();
+            var range_list = range_list_attr?.value.Split(',').Select(Convert.ToDouble).ToList() ?? new List<double>();
+            var bearing_list = bearing_list_attr?.value.Split(',').Select(Convert.ToDouble).ToList() ?? new List<double>();
+            var kp_list = kp_list_attr?.value.Split(',').Select(Convert.ToDouble).ToList() ?? new List<double>();
+            var dcc_list = dcc_list_attr?.value.Split(',').Select(Convert.ToDouble).ToList() ?? new List<double>();
+            var eol_list = eol_list_attr?.value.Split(',').Select(Convert.ToDouble).ToList() ?? new List<double>();
+            var sol_list = sol_list_attr?.value.Split(',').Select(Convert.ToDouble).ToList() ?? new List<double>();
 
 
             System.Data.DataTable positionalAttributeTable = new System.Data.DataTable("Samples");
@@ -401,20 +401,20 @@ namespace NaviModel
                 {
                     // KP goes through GetKPValue instead of the XY scale, and the headings and
                     // bearing stay unscaled because they are angles.
-                    double KP_m = GlobalUnitScheme.GetKPValue(kp_list[i]);
+                    object KP_m = i < kp_list.Count ? (object)GlobalUnitScheme.GetKPValue(kp_list[i]) : DBNull.Value;
 
                     positionalAttributeTable.Rows.Add(
                         easting_list[i] * GlobalUnitScheme.GetXYUnitScale(),
                         northing_list[i] * GlobalUnitScheme.GetXYUnitScale(),
                         depth_list[i] * GlobalUnitScheme.GetZUnitScale(),
-                        trueheading_list[i],
-                        gridheading_list[i],
-                        range_list[i] * GlobalUnitScheme.GetXYUnitScale(),
-                        bearing_list[i],
+                        ValueAt(trueheading_list, i, 1.0),
+                        ValueAt(gridheading_list, i, 1.0),
+                        ValueAt(range_list, i, GlobalUnitScheme.GetXYUnitScale()),
+                        ValueAt(bearing_list, i, 1.0),
                         KP_m,
-                        dcc_list[i] * GlobalUnitScheme.GetXYUnitScale(),
-                        eol_list[i] * GlobalUnitScheme.GetXYUnitScale(),
-                        sol_list[i] * GlobalUnitScheme.GetXYUnitScale()
+                        ValueAt(dcc_list, i, GlobalUnitScheme.GetXYUnitScale()),
+                        ValueAt(eol_list, i, GlobalUnitScheme.GetXYUnitScale()),
+                        ValueAt(sol_list, i, GlobalUnitScheme.GetXYUnitScale())
                         );
                 }
 
@@ -423,6 +423,13 @@ namespace NaviModel
 
 
             return positionalAttributeTable;
+        }
+
+        private static object ValueAt(List<double> list, int i, double scale)
+        {
+            if (i < list.Count)
+                return scale == 1.0 ? list[i] : list[i] * scale;
+            return DBNull.Value;
         }
 
         public double Median(IEnumerable<double> values)
