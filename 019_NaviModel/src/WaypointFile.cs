@@ -839,7 +839,8 @@ namespace NaviModel
                             if (loadWPts.Select(o => o.EModel.Name).ToList().Contains(wp.EModel.Name))
                             {
                                 int index = loadWPts.Select(o => o.EModel.Name).ToList().IndexOf(wp.EModel.Name);
-                                loadWPts[index] = wp;
+                                loadWPts[index].SetPositionEND_cm(new EVector3D(e, n) * 100.0);
+                                loadWPts[index].setRadius(r);
                                 loadWPts[index].updateLivaeDataPosition();
                             }
                             else
@@ -976,7 +977,13 @@ namespace NaviModel
                             if (loadWPts.Select(o => o.EModel.Name).ToList().Contains(wp.EModel.Name))
                             {
                                 int index = loadWPts.Select(o => o.EModel.Name).ToList().IndexOf(wp.EModel.Name);
-                                loadWPts[index] = wp;
+                                loadWPts[index].SetPositionEND_cm(new EVector3D(GlobalUnitScheme.GetXYValueInMeter(e), GlobalUnitScheme.GetXYValueInMeter(n), GlobalUnitScheme.GetZValueInMeter(d)) * 100.0);
+                                fetchColor(records2, loadWPts[index]);
+                                fetchSafetyZone(records2, loadWPts[index]);
+                                foreach (Ellipse el in wp.Ellipses)
+                                {
+                                    loadWPts[index].SetEllipse(el.Ellipse_m);
+                                }
                                 loadWPts[index].updateLivaeDataPosition();
                             }
                             else
@@ -1072,9 +1079,9 @@ namespace NaviModel
 
             if (wpCounter < loadWPts.Count)
             {
-                for (int i = wpCounter; i < loadWPts.Count; i++)
+                for (int i = loadWPts.Count - 1; i >= wpCounter; i--)
                 {
-                    RemoveChild(m_Children[i] as ENMSelectable, RemoveEvents.OnlyRemove);
+                    RemoveChild(loadWPts[i] as ENMSelectable, RemoveEvents.OnlyRemove);
                 }
             }
 
