@@ -57,7 +57,8 @@ namespace NaviModel
                 errord = vessel.Cmg - BearingToTarget; // Computing Course error
                 //' *** Course error correction
                 double ed1 = (vessel.Cmg + (360 - BearingToTarget)) % 360;
-                if (ed1 < Math.Abs(errord)) errord = ed1;
+                if (ed1 > 180) ed1 -= 360;
+                errord = ed1;
             }
 
             // A result of -1 from SecondsToWaypoint means no estimate; ETT then stays zero and ETA
@@ -115,7 +116,7 @@ namespace NaviModel
                 "Direction To Steer",
                 "Waypoint");
             _liveDataHandler.AddData(liveDataProvider,
-                Math.Abs(errord),
+                errord == double.MinValue ? double.NaN : Math.Abs(errord),
                 "Heading off Target",
                 "Waypoint");
             _liveDataHandler.AddData(liveDataProvider,
