@@ -267,7 +267,7 @@ namespace NaviModel
         void onCreateCasingSection()
         {
             var cs = new CasingSection();
-            if (m_Children.Count == 0)
+            if (m_Children.Count == 0 && records.Count > 0)
             {
                 cs.md0 = 0;
                 cs.md1 = records.Last().md;
@@ -309,8 +309,8 @@ namespace NaviModel
                     double md_a = css[i].md0;
                     double md_b = css[i].md1;
 
-                    md_a = Math.Min(md_a, md_b);
-                    md_b = Math.Max(md_a, md_b);
+                    md_a = Math.Min(css[i].md0, css[i].md1);
+                    md_b = Math.Max(css[i].md0, css[i].md1);
 
 
 
@@ -396,7 +396,7 @@ namespace NaviModel
 
             {
                 var model = object_lastRecord.Target;
-                if (model != null)
+                if (model != null && absoluteLine.Count >= 2)
                 {
                     // The last-record model is oriented along the final segment, which needs at
                     // least two path points. Azimuth turns it about the vertical axis, then
@@ -425,7 +425,7 @@ namespace NaviModel
                 }
             }
 
-            if (object_seafloor.Target != null)
+            if (object_seafloor.Target != null && getSeafloorPoint() != null)
             {
                 var model = object_seafloor.Target;
                 // getSeafloorPoint returns null for a path shorter than two points.
@@ -539,7 +539,7 @@ namespace NaviModel
 
                 if (file == null) return false;
                 if (newfn == null) return false;
-                if (file == newfn) return false;
+                if (string.Equals(file, newfn, StringComparison.OrdinalIgnoreCase)) return false;
                 var dir0 = Path.GetDirectoryName(file);
                 var dir1 = Path.GetDirectoryName(newfn);
 
@@ -573,6 +573,7 @@ namespace NaviModel
         protected override bool DoFileSave(string absolutePath)
         {
             bool b = save(absolutePath);
+            if (!b) return false;
             if (deleteOldFile(absolutePath))
             {
                 try
@@ -854,6 +855,7 @@ namespace NaviModel
         {
             var pen = gw.CreatePen(Color.Red);
 
+            if (records.Count < 2) return;
             double seaFloor_md = records[1].md;
             double maxMD = records.Last().md;
 
@@ -865,7 +867,7 @@ namespace NaviModel
 
             // Widths are relative to the widest casing outer diameter, which takes half the panel
             // width.
-            double maxdiam = css.Max(x => x.outer_diameter_m);
+            double maxdiam = css.Select(x => x.outer_diameter_m).DefaultIfEmpty(0).Max();
             double maxWidth = gw.Width * 0.5;
 
             double midx = gw.Width * 0.5;
