@@ -30,9 +30,16 @@ namespace NaviModel.Wizards
             ///Load the file as xml and remove the Geodesy element
             /// so we don't need to compare the geodesy
             /// when determing the unike configs
-            var doc = XDocument.Load(path);
-            doc?.Root?.Element("Geodesy")?.Remove();
-            xml = doc.ToString();
+            try
+            {
+                var doc = XDocument.Load(path);
+                doc?.Root?.Element("Geodesy")?.Remove();
+                xml = doc.ToString();
+            }
+            catch (System.Xml.XmlException)
+            {
+                xml = File.ReadAllText(path);
+            }
         }
 
         public event PropertyChangedEventHandler? PropertyChanged;
