@@ -191,8 +191,10 @@ namespace NaviModel.Wizards
             {
                 if (conf.IsTemplate)
                 {
+                    var selectedPath = ProjectSettings.SelectedConfig?.Path;
                     File.Delete(conf.Path);
                     UpdateRecentConfigs();
+                    ProjectSettings.SelectedConfig = RecentConfigs.FirstOrDefault(x => x.Path == selectedPath) ?? RecentConfigs.FirstOrDefault();
                 }
             }
 
