@@ -133,6 +133,8 @@ namespace NaviModel.Workspace
             List<StreamWriter> writers    = null;
             StringBuilder  errors     = new StringBuilder();
             int            lineno     = 0;
+            try
+            {
             while ((s = sr.ReadLine()) != null)
             {
                 lineno++;
@@ -184,7 +186,12 @@ namespace NaviModel.Workspace
                 }
 
             }
-            closeWriters(writers, master);
+            }
+            finally
+            {
+                sr.Close();
+                closeWriters(writers, master);
+            }
             showErrorDialogIfAnyErrors(master, errors);
         }
 
