@@ -426,6 +426,10 @@ namespace NaviModel.Workspace
                         if (!allAvailableWorkSpaces.Any() || selectedProgram == null)
                         {
                             allAvailableWorkSpaces = GetAvailableWorkSpaces(path);
+                            if (selectedProgram == null)
+                            {
+                                return;
+                            }
                         }
                         //filter out the workspace with the best match
                         var availableWorkspaces = allAvailableWorkSpaces.ToDictionary(x => Path.GetFileName(x), y => y);
@@ -532,9 +536,9 @@ namespace NaviModel.Workspace
 
         public void PropertyGridFilter()
         {
-            // Writes to the context menu filter file, not a file of its own, and does nothing
+            // Writes to the property grid filter file, and does nothing
             // useful when that file is missing.
-            _PropertyGrid.WriteXMLFilter(GetContextFilterFile());
+            _PropertyGrid.WriteXMLFilter(getWorkspaceFilePath(_PropertyGrid.GetFileName()));
         }
 
         public void SetPropertyGridFilter(string typeName, string itemName, bool value)
@@ -544,7 +548,7 @@ namespace NaviModel.Workspace
 
         public void SavePropertyGridFilter()
         {
-            _PropertyGrid.WriteXMLFilter(GetContextFilterFile());
+            _PropertyGrid.WriteXMLFilter(getWorkspaceFilePath(_PropertyGrid.GetFileName()));
         }
 
         /// <summary>
