@@ -87,7 +87,7 @@ namespace NaviModel.Workspace
             // also matches a function.
             if (element.HasElements)
             {
-                childItems = element.Elements().Select(GetItem).ToList();
+                childItems = element.Elements().Select(GetItem).Where(x => x != null).ToList();
 
                 var fun = Functions.GetFunction(name);
 
