@@ -84,6 +84,7 @@ namespace NaviModel.WorkspaceEditor.WorkspaceEditorControl
         /// </summary>
         private void NewWorkspaceClick(object sender, RoutedEventArgs e)
         {
+            if (SelectedProgramViewModel == null) return;
             var i = 0;
             if (i < SelectedProgramViewModel.Workspaces.Count)
                 SelectedProgramViewModel.Workspaces[i].CloneWorkspace(i);
