@@ -127,13 +127,14 @@ namespace NaviModel.WorkspaceEditor
                     {
                         inheritedWorkspaces[index].IsChecked = true;
                         features.Add(new WorkSpaceFunctionModel(nodeName, ele.Value, "", null, inheritedWorkspaces, sectionModel.Name, true, id.ToString()));
-                        // The counter advances only when a new separator is created, so a
-                        // separator matched in another workspace does not move it forward.
+                        // The counter advances for every separator, whether it is created here
+                        // or matched from another workspace.
                         id++;
                     }
                     else
                     {
                         separator.WorkspaceMappings[index].IsChecked = true;
+                        id++;
                     }
                 }
                 else
@@ -180,8 +181,9 @@ namespace NaviModel.WorkspaceEditor
                             o.Tag.Tag == nodeName && o.Id == sepId.ToString());
                     if (separator == null)
                     {
-                        // Unlike top-level separators, a new nested separator does not tick this
-                        // workspace's mapping, so it starts unchecked everywhere.
+                        // Like top-level separators, a new nested separator ticks this
+                        // workspace's mapping.
+                        inheritedWorkspaces[index].IsChecked = true;
                         separator = new WorkSpaceFunctionModel(nodeName, el.Value, "", null, inheritedWorkspaces, sectionModel.Name, true, id.ToString());
                         workSpaceFunctionModel.Features.Add(separator);
                         id++;
@@ -189,6 +191,7 @@ namespace NaviModel.WorkspaceEditor
                     else
                     {
                         separator.WorkspaceMappings[index].IsChecked = true;
+                        id++;
                     }
                 }
                 else
@@ -295,6 +298,8 @@ namespace NaviModel.WorkspaceEditor
                         // is assumed to be new and copies the checks of the program chosen once in
                         // the prompt below.
                         programChecks[programChecks.Length - 1] = programChecks[(int)selIndex];
+                        Array.Resize(ref parts, ProgramWorkSpacesMapping.Count + 1);
+                        parts[parts.Length - 1] = parts[(int)selIndex + 1];
                     }
 
                     var tag = parts[0].Trim();
