@@ -104,6 +104,7 @@ namespace NaviModel
     public static WriteStats wsaveBlocksToExternal(List<blockInfo> kkk, NaviModelBaseDB db, progressCallback cb)
     {
       WriteStats wstats = new WriteStats();
+      bool cancelled = false;
       try
       {
         foreach (blockInfo element in kkk)
@@ -123,14 +124,19 @@ namespace NaviModel
                 wstats.accepted++;
             }
 
-            // A false return means the progress callback cancelled. Even then the writer is closed
-            // and the block is marked unmodified below.
+            // A false return means the progress callback cancelled. Even then the writer is closed,
+            // but the block stays marked as modified.
             if (!writer.updatePoints(bRecords))
+            {
+              cancelled = true;
               break; // Writing cancelled from cb function
+            }
           }
 
           //clear dtm modified flag 
           writer.close();
+          if (cancelled)
+            break;
           // The update time is registered and the modified flag cleared only after close, so a
           // thrown write leaves the block still marked as modified.
           writer.registerUpdateTime(db, element.nmid);
