@@ -359,7 +359,7 @@ namespace NaviModel
                         object c = v[i].val;
                         if (i == 0)
                             b = c;
-                        else if (!b.Equals(c))
+                        else if (!object.Equals(b, c))
                         {
                             if (b is System.Drawing.Color)
                                 return Color.Transparent;
