@@ -101,6 +101,7 @@ namespace NaviModel
                 if (child.EModel.Name == eventArgs.cameraName)
                 {
                     selectedCameraNode = child;
+                    availableCameraNodes.Add(child);
                     break;
                 }
                 availableCameraNodes.Add(child);
@@ -122,6 +123,7 @@ namespace NaviModel
                     if (child.EModel.Name == eventArgs.cameraName)
                     {
                         selectedCameraNode = child;
+                        availableCameraNodes.Add(child);
                         break;
                     }
                     availableCameraNodes.Add(child);
