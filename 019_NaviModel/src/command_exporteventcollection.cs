@@ -57,7 +57,7 @@ namespace NaviModel
         private static void CreateMissingDirectories(string filePath)
         {
             string dirpath = Path.GetDirectoryName(filePath);
-            if (!Directory.Exists(dirpath))
+            if (!string.IsNullOrEmpty(dirpath) && !Directory.Exists(dirpath))
             {
                 Directory.CreateDirectory(dirpath);
             }
