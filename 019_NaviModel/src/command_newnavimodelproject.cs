@@ -125,7 +125,7 @@ namespace NaviModel
         /// </summary>
         private static void TryCopySettingsAndToppings(string existingProjectDir, string projectFolder)
         {
-            string projectFolderName = Path.GetFileNameWithoutExtension(existingProjectDir);
+            string projectFolderName = Path.GetFileName(existingProjectDir);
             string existingProjectfolder = Path.Combine(existingProjectDir, projectFolderName);
 
             CopyFileIfNotExists(Path.Combine(existingProjectfolder, "windows.xml"), Path.Combine(projectFolder, "windows.xml"));
@@ -175,7 +175,7 @@ namespace NaviModel
 
             xmlDoc = null;
 
-            string existingProjectName = fileSystem.Path.GetFileNameWithoutExtension(existingProject.ProjectDirectory);
+            string existingProjectName = fileSystem.Path.GetFileName(existingProject.ProjectDirectory);
             string suffixXAML = ".nmp";
             string existingProjectPath = fileSystem.Path.Combine(existingProject.ProjectDirectory, existingProjectName + suffixXAML);
 
