@@ -28,7 +28,11 @@ namespace NaviModel
             dbfolder = dbfolder.Trim('/');
             dbfolder = dbfolder.Replace('\\', '/');
             List<string> path = new List<string>(dbfolder.Split('/'));
-            NEDBAccess.loadTree lt = findFolder(rootFolder, path);
+            NEDBAccess.loadTree lt = dbfolder.Length == 0 ? rootFolder : findFolder(rootFolder, path);
+            if (lt == null)
+            {
+                throw new Exception("Folder " + dbfolder + " not found in database " + database);
+            }
             List<int> allRunlines = new List<int>();
             collectRunlineExternalPathsUnderFolder(lt, allRunlines);
             return allRunlines.Select(x => NaviEditExternalPath.formatExternalPath(server, database, x)).ToList();
