@@ -879,7 +879,7 @@ namespace NaviModel
 
                     Notify(ENMSelectable.NotificationType.OnProjectSaved, _ProjectFilePath);
                 }
-                catch (System.IO.IOException e)
+                catch (Exception e) when (e is System.IO.IOException || e is UnauthorizedAccessException)
                 {
                     EMessageBox.Show("Project was not properly saved!\n\n" +
                                      e.Message +
