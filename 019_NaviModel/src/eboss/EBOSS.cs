@@ -580,8 +580,8 @@ namespace NaviModel.eboss
 				EVector3D e3 = e + e2 * (double)xL;
 				// The gate window is clamped to each scan's own height, since scans can differ in
 				// h.
-				num = Geometry.limit(num, 0, scan.h);
-				num2 = Geometry.limit(num2, 0, scan.h);
+				num = Geometry.limit(s.gate0, 0, scan.h);
+				num2 = Geometry.limit(s.gate1, 0, scan.h);
 				for (int j = xL; j < xR; j++)
 				{
 					// Starting index for column j at row gate0. Adding scan.w each step moves down
