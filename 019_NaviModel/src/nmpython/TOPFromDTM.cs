@@ -25,9 +25,12 @@ namespace NaviModel.nmpython {
 			if (dtm == null) return;
 			// Stops when the dialog is cancelled; the settings object starts with the surveyed DTM
 			// preselected.
-			if (!new AutoForm(new Settings { sur = { Target = dtm } }, "Find pipe")
+			var settings = new Settings { sur = { Target = dtm } };
+			if (!new AutoForm(settings, "Find pipe")
 				.ShowDialog(GlobalSingleton.MF))
 				return;
+			dtm = settings.sur.Target;
+			if (dtm == null) return;
 
 			this.dbfn = dtm.tree.db.FileName;
 			// The timestamp gives each run its own temp folder, so results from earlier runs are
