@@ -15,6 +15,7 @@ namespace NaviModel
             m_nTotalTicks = nTotalTicks;
             m_sMessage = sMessage;
             pcb = callBack;
+            m_nLastTime = System.Environment.TickCount;
         }
 
         public void Tick()
@@ -25,7 +26,7 @@ namespace NaviModel
 
                 int nNow = System.Environment.TickCount;
                 // The tick count is subtracted as an int, so the interval still works when the
-                // counter wraps. The first report comes only once the tick count passes 200.
+                // counter wraps. The first report comes once 200 ms have passed since construction.
                 if (nNow - m_nLastTime > 200)
                 {
                     m_nLastTime = nNow;
