@@ -156,7 +156,7 @@ namespace NaviModel
                     string fromFile = aFile;
                     // Source and output would both be the same .mpg, so the source is moved to the
                     // temp folder first and the encoder writes to the original location.
-                    if (Path.GetExtension(aFile) == ext_mpg)
+                    if (string.Equals(Path.GetExtension(aFile), ext_mpg, StringComparison.OrdinalIgnoreCase))
                     {
 
                         fromFile = EUtil.getTempFolder() + "\\" + Path.GetFileName(aFile);
@@ -210,10 +210,21 @@ namespace NaviModel
 
 
                     p.WaitForExit();
+                    int exitCode = p.ExitCode;
                     p.Close();
 
-                    // The source is removed only after the encoder exits. For a non-.mpg input
-                    // this deletes the original file, whatever the encoder's exit code.
+                    if (exitCode != 0)
+                    {
+                        if (fromFile != aFile)
+                        {
+                            deleteVideoFile(aFile);
+                            EFile.Move(fromFile, aFile);
+                        }
+                        throw new Exception("Encoder exited with code " + exitCode);
+                    }
+
+                    // The source is removed only after the encoder exits successfully. For a
+                    // non-.mpg input this deletes the original file.
                     deleteVideoFile(fromFile);
                 }
                 catch
