@@ -145,7 +145,7 @@ namespace NaviModel
         private void MySlider_MouseLeftButtonUp(object sender, System.EventArgs e)
         {
             this.slider_mouseDown = false;
-            this.videoSlider1.SliderText.Text = this.m_vVideoForms.FirstOrDefault().GetPosition().ToStringHH();
+            this.videoSlider1.SliderText.Text = this.m_vVideoForms.FirstOrDefault()?.GetPosition().ToStringHH();
 
             // Resume only if the drag itself paused playback.
             if (this.isplaying == true)
@@ -195,8 +195,8 @@ namespace NaviModel
                 var tmpx = m_vVideoForms.FirstOrDefault();
                 if (tmpx == null) return;
                 if (tmpx.m_Video == null) return;
-                var t = tmpx.m_Video.Duration.TotalSeconds + e.Delta * 0.01;
-                var p = t / 100.0;
+                var t = tmpx.GetPosition().Subtract(tmpx.m_Video.StartTime).TotalSeconds + e.Delta * 0.01;
+                var p = t / tmpx.m_Video.Duration.TotalSeconds * 100.0;
                 videoSlider1.MySlider.Value = p;
             }
             catch (Exception ex) { ECrashLog.writeLogLine(ex.ToString()); }
@@ -298,17 +298,18 @@ namespace NaviModel
             {
                 var vtmp = vf.GetPosition();
                 if (vtmp != DateTime.MinValue)
-                    vtime[ii++] = vtmp;
+                    vtime[ii] = vtmp;
+                ii++;
             }
 
             ii = 0;
             foreach (var vf in m_vVideoForms)
             {
+                var vtmp = vtime[ii++];
                 // Forms loaded less than 5 s ago are skipped. They are not checked for a failed
                 // seek.
                 if ((DateTime.Now - vf.videoLoadTime).TotalSeconds < 5)
                     continue;//we may be waiting for him to seek after play back load.
-                var vtmp = vtime[ii++];
                 if (vtmp != DateTime.MinValue)
                 {
                      // A position still more than 2 s from the target after the jump marks the
@@ -335,7 +336,7 @@ namespace NaviModel
             foreach (var vf in this.m_vVideoForms)
             {
                 if (vf.needReencoding())
-                    return;//re encoding needed for this distination no need to touch video
+                    continue;//re encoding needed for this distination no need to touch video
                 vf.JumpToVideoTimePosition(time);
             }
         }
