@@ -89,7 +89,7 @@ namespace SelroNor.WPF.Controls
             {
                 // Bindings write through SetValue and skip this setter, so the combo box follows a
                 // new path only when it is set from code and the path is already listed.
-                LocationItem item = Locations.FirstOrDefault(x => x.FullPath == value);
+                LocationItem item = Locations.FirstOrDefault(x => x?.FullPath == value);
 
                 if (item != null && SelectedLocation != item)
                 {
