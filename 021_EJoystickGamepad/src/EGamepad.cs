@@ -146,8 +146,8 @@ namespace EJoystick.Gamepad
                 }
                 else
                 {
-                    // A failure while opening or acquiring is swallowed, and the outer loop
-                    // enumerates again straight away without the one-second wait.
+                    // A failure while opening or acquiring is reported as an error, and the outer
+                    // loop enumerates again after a one-second wait.
                     try
                     {
                         foreach (var deviceInstance in devices)
@@ -175,9 +175,10 @@ namespace EJoystick.Gamepad
                             break;
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-                        // ignored
+                        OnGamepadError?.Invoke(ex);
+                        Thread.Sleep(1000);
                     }
                 }
             }
@@ -187,7 +188,9 @@ namespace EJoystick.Gamepad
         {
             // Each pass reads the live state for axes, rotations and sliders, and the buffered
             // changes since the last pass for buttons and the d-pad.
-            while (!looperCancelToken.IsCancellationRequested)
+            var ownCancelSource = looperCancelSource;
+            var ownCancelToken = looperCancelToken;
+            while (!ownCancelToken.IsCancellationRequested)
             {
                 
                 try
@@ -225,7 +228,7 @@ namespace EJoystick.Gamepad
                         Connected = false;
                         OnConnectionChanged?.Invoke(this, new Event_Arguments.ConnectionChangedEventArgs(owner, Connected));
                         OnGamepadError?.Invoke(sharpEx);
-                        looperCancelSource.Cancel();
+                        ownCancelSource.Cancel();
                     }
                 }
                 catch (Exception ex)
@@ -236,7 +239,7 @@ namespace EJoystick.Gamepad
                     Connected = false;
                     OnConnectionChanged?.Invoke(this, new Event_Arguments.ConnectionChangedEventArgs(owner, Connected));
                     OnGamepadError?.Invoke(ex);
-                    looperCancelSource.Cancel();
+                    ownCancelSource.Cancel();
                 }
                 // About 40 polls per second.
                 Thread.Sleep(25);
@@ -286,7 +289,7 @@ namespace EJoystick.Gamepad
                     var gamepadButton = new GamepadButton(GamepadButton.BUTTON_TYPE.BUTTON, buttonIndex);
 
                     // A non-zero buffered value means pressed, and zero means released.
-                    if (button.Value > 0 && OnButtonPressed!=null)
+                    if (button.Value > 0)
                     {
                         OnButtonPressed?.Invoke(this, new Event_Arguments.ButtonPressEventArgs(owner, gamepadButton));
                     }
@@ -302,7 +305,7 @@ namespace EJoystick.Gamepad
                 {
                     // A value of zero or more is a direction in hundredths of a degree. A centred
                     // pad reports a negative value and takes the release branch.
-                    if (button.Value >= 0 && OnButtonPressed != null)
+                    if (button.Value >= 0)
                     {
                         var dPadBtnNmbr = GetButtonNumberFromDPadInput(button.Value);
                         GamepadButton _gamepadBtn = new GamepadButton(GamepadButton.BUTTON_TYPE.DPAD, dPadBtnNmbr);
