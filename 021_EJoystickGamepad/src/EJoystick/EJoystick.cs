@@ -230,26 +230,29 @@ namespace EJoystick
             double x = 0;
             double y = 0;
             double z = 0;
+            bool hasX = false, hasY = false, hasZ = false;
             foreach (var axis in axises)
             {
                 if (axis.Offset == JoystickOffset.X)
                 {
                     x = axis.Value;
+                    hasX = true;
                 }
                 else if (axis.Offset == JoystickOffset.Y)
                 {
                     y = axis.Value;
+                    hasY = true;
                 }
                 else if (axis.Offset == JoystickOffset.Z || axis.Offset == JoystickOffset.RotationZ)
                 {
                     // Z and RotationZ both feed the Z value.
                     z = axis.Value;
+                    hasZ = true;
                 }
             }
 
-            // A raw value of zero means the axis had no update in this batch, so the previous
-            // scaled value is kept.
-            if (x != 0)
+            // An axis with no update in this batch keeps its previous scaled value.
+            if (hasX)
             {
                 // Maps the raw range 0..65535 onto about -1..1; for example 49152 becomes (49152 -
                 // 32768) * 2 / 65536 = 0.5.
@@ -260,7 +263,7 @@ namespace EJoystick
             {
                 x = Joysticks[owner].X;
             }
-            if (y != 0)
+            if (hasY)
             {
                 y = ((y - halfResolution) * resolution1);
                 y = Math.Abs(y) > deadZone ? y : 0;
@@ -269,7 +272,7 @@ namespace EJoystick
             {
                 y = Joysticks[owner].Y;
             }
-            if (z != 0)
+            if (hasZ)
             {
                 z = ((z - halfResolution) * resolution1);
                 z = Math.Abs(z) > deadZone ? z : 0;
