@@ -255,7 +255,7 @@ namespace EPDF
 			string[] longestWords = GetLongestWordsPerColumn(table, insertImageIntoTable);
 			int[] columnWidths = GetColumnWidths(gfx, font, longestWords);
 
-			var maxRowsPerPage = (int)((pdfPage.Height - 20) / lineHeight);
+			var maxRowsPerPage = (int)((pdfPage.Height - 20) / (lineHeight + yPadding));
 			// The row count passed here still includes the header row. SplitTableIntoPages removes
 			// that row from the caller's table, so the table is changed after this call.
 			List<Page> pagesData = SplitTableIntoPages(table, table.Count, maxRowsPerPage - 2, (int)(double)pdfPage.Width, columnWidths, xPadding, xBorder);
@@ -284,10 +284,10 @@ namespace EPDF
 		private static void WriteImagesToExtraPages(Dictionary<PdfPage, XGraphics> pages, List<ImageForPDF> images, bool insertImageIntoTable, PdfDocument document, XGraphics gfx, XFont font, int fontHeight, int yPadding, int xPadding, int xBorder, ref int lineHeight)
 		{
 			font = new XFont("Helvetica", 10, XFontStyle.Bold);
-			string[] longestWordsPerColumnLine1 = GetLongestWordsPerColumn(images.Select(o => o.Line1).ToList(), insertImageIntoTable);
+			string[] longestWordsPerColumnLine1 = GetLongestWordsPerColumn(images.Select(o => o.Line1).OrderByDescending(l => l.Count).ToList(), insertImageIntoTable);
 			int[] columnWidthsForLine1 = GetColumnWidths(gfx, font, longestWordsPerColumnLine1);
 
-			string[] longestWordsPerColumnLine2 = GetLongestWordsPerColumn(images.Select(o => o.Line2).ToList(), insertImageIntoTable);
+			string[] longestWordsPerColumnLine2 = GetLongestWordsPerColumn(images.Select(o => o.Line2).OrderByDescending(l => l.Count).ToList(), insertImageIntoTable);
 			int[] columnWidthsForLine2 = GetColumnWidths(gfx, font, longestWordsPerColumnLine2);
 
 			// Shared columns take the larger of the two widths, and the longer array keeps its
@@ -434,10 +434,10 @@ namespace EPDF
 				}
 				else if (i >= maxRowsPerPage)
 				{
-					pageIndex = 1;
-					// The heading is drawn again on the next contents page only when the first
-					// overflowing row arrives, and the line offset restarts near the top.
-					if(i == maxRowsPerPage)
+					pageIndex = i / maxRowsPerPage;
+					// The heading is drawn again on each later contents page only when its first
+					// row arrives, and the line offset restarts near the top.
+					if(i % maxRowsPerPage == 0)
 					{
 						pdfPage = pagesList[pageIndex].Key;
 						rect = new XRect(pdfPage.Width / 2, yPadding * 2 + (headerHeigth * 2), heightForMeasureing.Width + xPadding, heightForMeasureing.Height + yPadding);
@@ -602,7 +602,7 @@ namespace EPDF
 		private static string GetUrl(string relativePathBase, string item)
 		{
 			// Replace removes every occurrence of the base directory, not only a leading one.
-			var relative = item.Replace(relativePathBase, "");
+			var relative = string.IsNullOrEmpty(relativePathBase) ? item : item.Replace(relativePathBase, "");
 			var url = "./" + relative;
 			return url;
 		}
