@@ -571,7 +571,7 @@ namespace Alvetro.Utils.AIS
 			else
 			{
 				var destinationMMSI1 = AISParserUtility.ToUInt(payload, 31, 30);
-				var destinationMMSI2 = AISParserUtility.ToUInt(payload, 61, 30);
+				var destinationMMSI2 = AISParserUtility.ToUInt(payload, 66, 30);
 				data.Add(AISParameter.DestinationMMSI1, destinationMMSI1);
 				data.Add(AISParameter.DestinationMMSI2, destinationMMSI2);
 			}
