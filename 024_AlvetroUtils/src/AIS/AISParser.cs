@@ -118,6 +118,7 @@ namespace Alvetro.Utils.AIS
                     payload = value + payload;
                     continue;
                 }
+                payload = null;
                 return;
             }
         }
