@@ -83,7 +83,7 @@ namespace Alvetro.Utils.AIS {
         }
 
         public static double ToDraught(string payload, int start, int length, double resolution = 10.0, int decimals = 1, int fromBase = 2) {
-            return Math.Round(AISParserUtility.ToDouble(payload, start, length, decimals, fromBase) / resolution, decimals);
+            return Math.Round((double)AISParserUtility.ToUInt(payload, start, length, fromBase) / resolution, decimals);
         }
     }
 }
