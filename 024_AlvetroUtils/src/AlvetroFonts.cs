@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Drawing;
 using System.Drawing.Text;
+using System.Runtime.InteropServices;
 
 namespace Alvetro.Utils
 {
@@ -38,10 +39,10 @@ namespace Alvetro.Utils
                 byte[] fontData = new byte[s.Length];
                 s.Read(fontData, 0, (int)s.Length);
                 s.Close();
-                fixed (byte* p = fontData)
-                {
-                    pfc.AddMemoryFont((IntPtr)p, fontData.Length);
-                }
+                // The collection keeps using this memory, so it stays allocated for the process lifetime.
+                IntPtr p = Marshal.AllocCoTaskMem(fontData.Length);
+                Marshal.Copy(fontData, 0, p, fontData.Length);
+                pfc.AddMemoryFont(p, fontData.Length);
             }
             catch (Exception)
             {
