@@ -130,9 +130,9 @@ namespace Alvetro.Utils.AlvetroIO
 
                             var n = Read(buffer, 0, 65533);
 
-                            var notUsed = Encoding.Convert(Encoding.GetEncoding("iso-8859-1"), Encoding.UTF8, buffer);
+                            var notUsed = Encoding.Convert(Encoding.GetEncoding("iso-8859-1"), Encoding.UTF8, buffer, 0, n);
 
-                            s += Encoding.UTF8.GetString(notUsed, 0, n);
+                            s += Encoding.UTF8.GetString(notUsed);
                             if (s.Contains("\n"))
                                 return s;
                         }
@@ -181,9 +181,9 @@ namespace Alvetro.Utils.AlvetroIO
 
                         var n = Read(buffer, 0, 65533);
 
-                        var notUsed = Encoding.Convert(Encoding.GetEncoding("iso-8859-1"), Encoding.UTF8, buffer);
+                        var notUsed = Encoding.Convert(Encoding.GetEncoding("iso-8859-1"), Encoding.UTF8, buffer, 0, n);
 
-                        s += Encoding.UTF8.GetString(notUsed, 0, n);
+                        s += Encoding.UTF8.GetString(notUsed);
                     }
                     else
                     {
@@ -207,12 +207,14 @@ namespace Alvetro.Utils.AlvetroIO
                 int maxReadLen = 65535;
                 int nBytesInStreamer = BytesToRead();
                 // The read size is capped at 65535 bytes. The returned array length equals the
-                // number of bytes that were available at the time of the call.
+                // number of bytes actually read.
                 if (nBytesInStreamer < 65535)
                     maxReadLen = nBytesInStreamer;
 
                 var buffer = new byte[maxReadLen];
-                Read(buffer, 0, maxReadLen);
+                var n = Read(buffer, 0, maxReadLen);
+                if (n < maxReadLen)
+                    Array.Resize(ref buffer, n);
 
                 return buffer;
             }
@@ -475,6 +477,13 @@ namespace Alvetro.Utils.AlvetroIO
             {
                 s.Flush();
             }
+
+            protected override void Dispose(bool disposing)
+            {
+                if (disposing)
+                    s.Dispose();
+                base.Dispose(disposing);
+            }
         }
 
         public class SerialInteruptEventArgs : EventArgs
@@ -704,6 +713,7 @@ namespace Alvetro.Utils.AlvetroIO
                 }
     
                 socket = new Socket(ep2.Address.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
+                ep = new IPEndPoint(ep2.Address, 0);
 
                 socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
 
