@@ -456,9 +456,9 @@ namespace Alvetro.Utils.AlvetroIO{
 
             DataSource=0x440010,
 
-            Global_RequestServer=0x470301,
-            Global_ServerInfo=0x470302,
-            Global_SetEnv=0x470303,
+            Global_RequestServer=0x470001,
+            Global_ServerInfo=0x470002,
+            Global_SetEnv=0x470003,
             Test_Dongle=0x540001,
         }
 
@@ -526,6 +526,10 @@ namespace Alvetro.Utils.AlvetroIO{
             // disconnectAll.
             this.AllowConnections=false;
             this.disconnectAll();
+            if(udpserverV4!=null) {
+                udpserverV4.Dispose();
+                udpserverV4=null;
+            }
 
 
         }
@@ -1000,7 +1004,7 @@ namespace Alvetro.Utils.AlvetroIO{
             }
 
 
-            if ((int)level <= priority)
+            if (priority != (int)Priority.OFF && (int)level <= priority)
              { 
                 try
                 {
