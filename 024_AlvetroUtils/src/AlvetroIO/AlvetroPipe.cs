@@ -46,7 +46,24 @@ namespace Alvetro.Utils.AlvetroIO
         {
             this.fhandle = CreateNamedPipe(this.name, 0x40000003, 0x00000000, 255, this.N_BYTES, this.N_BYTES, 0x00000000, IntPtr.Zero);
             // Blocks until a client opens the pipe.
-            ConnectNamedPipe(this.fhandle, IntPtr.Zero);
+            using (ManualResetEvent connected = new ManualResetEvent(false))
+            {
+                NativeOverlapped overlapped = new NativeOverlapped();
+                overlapped.EventHandle = connected.SafeWaitHandle.DangerousGetHandle();
+                IntPtr pOverlapped = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(NativeOverlapped)));
+                try
+                {
+                    Marshal.StructureToPtr(overlapped, pOverlapped, false);
+                    if (ConnectNamedPipe(this.fhandle, pOverlapped) == 0 && Marshal.GetLastWin32Error() == /*ERROR_IO_PENDING*/ 997)
+                    {
+                        connected.WaitOne();
+                    }
+                }
+                finally
+                {
+                    Marshal.FreeHGlobal(pOverlapped);
+                }
+            }
             return new FileStream(this.fhandle, FileAccess.ReadWrite, (int)this.N_BYTES, true);
         }
 
