@@ -295,7 +295,7 @@ namespace Alvetro.Utils.AlvetroIO
                 }
                 if (m_socClient != null)
                 {
-                    m_asynResult = m_socClient.BeginReceive(m_DataBuffer, 0, m_DataBuffer.Length, SocketFlags.None, pfnCallBack, null);
+                    m_asynResult = m_socClient.BeginReceive(m_DataBuffer, 0, m_DataBuffer.Length, SocketFlags.None, pfnCallBack, m_socClient);
                 }
             }
             catch (ObjectDisposedException)
@@ -317,7 +317,7 @@ namespace Alvetro.Utils.AlvetroIO
             try
             {
                 int iRx = 0;
-                if (m_socClient!=null)
+                if (m_socClient!=null && ReferenceEquals(asyn.AsyncState, m_socClient))
                 {
                     iRx = m_socClient.EndReceive(asyn);
                     if (iRx > 0)
@@ -363,8 +363,18 @@ namespace Alvetro.Utils.AlvetroIO
                         }
                     }
 
-                    // Re-arm the receive after every completion, so exactly one receive is pending
-                    // while the socket is non-null.
+                    if (iRx == 0)
+                    {
+                        // A zero-byte receive means the peer closed the connection.
+                        Close();
+                        lock (_socketOpenCloseLock) {
+                            _keepClosed = false;
+                        }
+                        throw new SocketException(10053);
+                    }
+
+                    // Re-arm the receive after every completion that delivered data, so exactly
+                    // one receive is pending while the socket is non-null.
                     WaitForData();
                 }
                 
