@@ -229,10 +229,13 @@ namespace Alvetro.Utils.AlvetroIO
 			}
 			catch (Exception ex)
 			{
-				// The receive is not re-armed after an error, so packets stop arriving until the
-				// port is reopened.
+				// After an error is reported the receive is re-armed, so later packets still arrive
+				// while the port is open.
 				if (PortException != null)
 					PortException(this, ex);
+
+				if (_Socket != null)
+					WaitForData();
 			}
 		}
 	}
