@@ -223,7 +223,8 @@ namespace Alvetro.Utils.AlvetroIO
             {
                 _UdpClient = udpclient;
                 _bRun = true;
-                _sHostAddress = IPAddress.Parse(sHost);
+                if (!IPAddress.TryParse(sHost, out _sHostAddress))
+                    _sHostAddress = IPAddress.Any;
             }
 
             public void ThreadProc()
