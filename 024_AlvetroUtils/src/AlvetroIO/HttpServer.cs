@@ -124,9 +124,9 @@ namespace Alvetro.Utils.AlvetroIO
 
             public Url(string s)
             {
-                string[] ss = urlDecode(s).Split(new char[] { '?' }, 2);
+                string[] ss = s.Split(new char[] { '?' }, 2);
 
-                fileName = ss[0];
+                fileName = urlDecode(ss[0]);
 
                 if (ss.Length > 1)
                 {
@@ -137,7 +137,7 @@ namespace Alvetro.Utils.AlvetroIO
                         string[] keyVal = v.Split(new char[] { '=' }, 2);
 
                         if (keyVal.Length == 2)
-                            pars.Add(keyVal[0], keyVal[1]);
+                            pars[urlDecode(keyVal[0])] = urlDecode(keyVal[1]);
                     }
                 }
             }
@@ -153,7 +153,7 @@ namespace Alvetro.Utils.AlvetroIO
                     else
                         res += s[i];
 
-                return res;
+                return Uri.UnescapeDataString(res);
             }
         }
 
@@ -476,6 +476,8 @@ namespace Alvetro.Utils.AlvetroIO
 
             protected override void onReadData(byte[] bytes, IPEndPoint remote)
             {
+                lastRequest = DateTime.Now;
+
                 if (path == null)
                 {
                     byte[] tmp = new byte[header.Length + bytes.Length];
