@@ -111,6 +111,7 @@ namespace Alvetro.Utils.AlvetroIO
         protected override void run_risky(string connectstring)
         {
             int port = Int32.Parse(connectstring.Substring("udp://".Length));
+            client?.Close();
             client = new UdpClient(port);
 
             IPEndPoint ep = new IPEndPoint(IPAddress.Any, 0);
@@ -150,6 +151,8 @@ namespace Alvetro.Utils.AlvetroIO
             string[] server = connectstring.Substring("tcp://".Length).Split(new char[] { ':' });
 
             int port = Int32.Parse(server[1]);
+            ns?.Close();
+            client?.Close();
             client = new TcpClient(server[0], port);
             ns = client.GetStream();
 
