@@ -15,7 +15,12 @@ namespace Alvetro.Utils.AlvetroIO
                     ReceiveTimeout = 1000
                 })
                 {
-                    tcpClient.Connect(ip, port);
+                    IAsyncResult connectResult = tcpClient.BeginConnect(ip, port, null, null);
+                    if (!connectResult.AsyncWaitHandle.WaitOne(1000))
+                    {
+                        return false;
+                    }
+                    tcpClient.EndConnect(connectResult);
                 }
                 return true;
             }
