@@ -35,9 +35,9 @@ namespace Alvetro.Utils
             try
             {
                 // Tries the name with a "_" plus the lower-case theme suffix first; if lookup
-                // throws, falls back to the plain name. With ThemeName null the suffix is just
+                // throws or finds nothing, falls back to the plain name. With ThemeName null the suffix is just
                 // "_".
-                return base.GetObject(name + "_" + AlvetroThemeColors.ThemeName?.ToLower());
+                return base.GetObject(name + "_" + AlvetroThemeColors.ThemeName?.ToLower()) ?? base.GetObject(name);
             }
             catch (Exception)
             {
@@ -48,7 +48,7 @@ namespace Alvetro.Utils
         {
             try
             {
-                return base.GetObject(name + "_" + AlvetroThemeColors.ThemeName?.ToLower(), culture);
+                return base.GetObject(name + "_" + AlvetroThemeColors.ThemeName?.ToLower(), culture) ?? base.GetObject(name, culture);
             }
             catch (Exception)
             {
