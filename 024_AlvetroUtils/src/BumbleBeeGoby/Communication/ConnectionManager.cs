@@ -67,8 +67,8 @@ namespace Alvetro.Utils.BumbleBeeGoby.Communication
 
                 if (workerBeeInfo.LastConnectionUtc.AddMinutes(10) < DateTime.UtcNow)
                 {
-                    connectionManager._connectedWorkerBees.TryRemove(workerBeeInfo.WorkerIP, out workerBeeInfo);
-                    workerBeeInfo.Dispose();
+                    if (connectionManager._connectedWorkerBees.TryRemove(workerBeeInfo.WorkerIP, out workerBeeInfo))
+                        workerBeeInfo.Dispose();
                 }
             }
         }
