@@ -88,7 +88,12 @@ namespace Alvetro.Utils.BumbleBeeGoby.Communication.Sockets
                     {
                         Int32 readBytes = 0;
 
-                        while (readBytes < msgBuffer.Length) { readBytes+= _nStream.Read(msgBuffer, readBytes, msgBuffer.Length - readBytes); }
+                        while (readBytes < msgBuffer.Length)
+                        {
+                            Int32 read = _nStream.Read(msgBuffer, readBytes, msgBuffer.Length - readBytes);
+                            if (read <= 0) { throw new EndOfStreamException(); }
+                            readBytes += read;
+                        }
 
                         Int32 taskID = BitConverter.ToInt32(msgBuffer.Take(msgBuffer.Length / 2).ToArray(), 0);
 
@@ -106,7 +111,12 @@ namespace Alvetro.Utils.BumbleBeeGoby.Communication.Sockets
                                     Byte[] messageLength = new Byte[4];
 
                                     readBytes = 0;
-                                    while (readBytes < messageLength.Length) { readBytes += _nStream.Read(messageLength, readBytes, messageLength.Length - readBytes); }
+                                    while (readBytes < messageLength.Length)
+                                    {
+                                        Int32 read = _nStream.Read(messageLength, readBytes, messageLength.Length - readBytes);
+                                        if (read <= 0) { throw new EndOfStreamException(); }
+                                        readBytes += read;
+                                    }
 
                                     this._taskLimit = BitConverter.ToInt32(messageLength, 0);
                                     _log.LogEntry("Changed TaskLimit for " + this.WorkerIP.ToString() + " to " + this._taskLimit.ToString() + " tasks");
@@ -145,6 +155,8 @@ namespace Alvetro.Utils.BumbleBeeGoby.Communication.Sockets
                 catch (Exception e)
                 {
                     _log.LogEntry("Exception: " + e.Message + " in " + e.StackTrace);
+                    ConnectionDead = true;
+                    _listeningForData = false;
                 }
             }
         }
