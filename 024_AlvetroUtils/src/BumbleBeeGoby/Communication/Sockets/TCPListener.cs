@@ -57,6 +57,10 @@ namespace Alvetro.Utils.BumbleBeeGoby.Communication.Sockets
                                 newWorker.Dispose();
                             }
                         }
+                        else
+                        {
+                            client.Close();
+                        }
 
                     }
                     Thread.Sleep(20);
