@@ -18,6 +18,7 @@ namespace Alvetro.Utils.BumbleBeeGoby.Communication.Sockets
         {
             _log = Log;
             _socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+            _socket.EnableBroadcast = true;
         }
 
         public void BroadcastNeedForWorkers(FunctionID FunctionID)
@@ -47,18 +48,24 @@ namespace Alvetro.Utils.BumbleBeeGoby.Communication.Sockets
             {
                 if (adapter.NetworkInterfaceType != NetworkInterfaceType.Loopback && adapter.OperationalStatus == OperationalStatus.Up)
                 {
+                    ipAdress = null;
+                    subnetMask = null;
                     foreach (UnicastIPAddressInformation unicastIPAddressInformation in adapter.GetIPProperties().UnicastAddresses)
                     {
-                        ipAdress = unicastIPAddressInformation.Address.GetAddressBytes();
-                        if (ipAdress.Length <= 4)
+                        Byte[] candidateAddress = unicastIPAddressInformation.Address.GetAddressBytes();
+                        if (candidateAddress.Length == 4 && unicastIPAddressInformation.IPv4Mask != null)
                         {
+                            ipAdress = candidateAddress;
                             subnetMask = unicastIPAddressInformation.IPv4Mask.GetAddressBytes();
                         }
                     }
 
-                    broadcastAddress = new Byte[ipAdress.Length];
-                    for (Int32 i = 0; i < ipAdress.Length; i++) { broadcastAddress[i] = (Byte)(ipAdress[i] | (~subnetMask[i])); }
-                    broadcastAddresses.Add(new IPAddress(broadcastAddress));
+                    if (ipAdress != null && subnetMask != null && subnetMask.Length == ipAdress.Length)
+                    {
+                        broadcastAddress = new Byte[ipAdress.Length];
+                        for (Int32 i = 0; i < ipAdress.Length; i++) { broadcastAddress[i] = (Byte)(ipAdress[i] | (~subnetMask[i])); }
+                        broadcastAddresses.Add(new IPAddress(broadcastAddress));
+                    }
                 }
             }
 
