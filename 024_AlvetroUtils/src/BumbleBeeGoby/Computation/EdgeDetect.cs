@@ -20,9 +20,9 @@ namespace Alvetro.Utils.BumbleBeeGoby.Computation
             }
             catch (Exception)
             {
-                // On any error a one-byte array is returned, not null, so ResultHelper treats it
-                // as success rather than retrying, and the temp file may be left behind.
-                res = new byte[1];
+                // On any error null is returned, so ResultHelper treats it as a failure
+                // and retries; the temp file may be left behind.
+                res = null;
             }
 
             return new TaskResult(TaskID, res);
