@@ -31,7 +31,7 @@ namespace Alvetro.Utils.BumbleBeeGoby.HelperClasses
         /// Connected is true.
         /// </summary>
         public DateTime LastConnectionUtc { get => _connectedWorker.LastConnectionUtc; }
-        public bool Connected { get { if (_connectedWorker == null) { return false; } return true; } }
+        public bool Connected { get { var worker = _connectedWorker; if (worker == null || worker.ConnectionDead) { return false; } return true; } }
         public int TaskLimit { get => _connectedWorker.TaskLimit; }
         public System.Net.IPAddress WorkerIP { get => _workerIP;}
         #endregion
