@@ -121,7 +121,16 @@ namespace Alvetro.Utils.BumbleBeeGoby.JobHandler
             {
                 var thisTask = Task<TaskResult>.Factory.StartNew(() =>
                 {
-                    return _computation.GetCompute(TaskID, Data);
+                    try
+                    {
+                        return _computation.GetCompute(TaskID, Data);
+                    }
+                    catch
+                    {
+                        // A null result marks the task failed, so ResultHelper retries it or,
+                        // after 5 failures, counts it done.
+                        return new TaskResult(TaskID, null);
+                    }
                 });
                 lock (_selfComputingTasks)
                 {
