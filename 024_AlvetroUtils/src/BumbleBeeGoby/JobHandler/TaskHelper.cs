@@ -49,13 +49,17 @@ namespace Alvetro.Utils.BumbleBeeGoby.JobHandler
         {
             var timeout = DateTime.Now;
             // The time is truncated to whole seconds, so batches given out within the same second
-            // share one key and one list. TaskTimeoutCheck looks up only the exact current second.
+            // share one key and one list. TaskTimeoutCheck handles every key up to the current second.
             timeout = new DateTime(timeout.Year, timeout.Month, timeout.Day, timeout.Hour, timeout.Minute, timeout.Second, timeout.Kind);
             var timeOutStamp= timeout.AddSeconds(120);
 
-            if (!_workingTasksDict.TryGetValue(timeOutStamp, out List<int> workingTasks))
+            List<int> workingTasks;
+            lock (_workingTasksDict)
             {
-                workingTasks = new List<int>();
+                if (!_workingTasksDict.TryGetValue(timeOutStamp, out workingTasks))
+                {
+                    workingTasks = new List<int>();
+                }
             }
 
             var sendArray = new List<WorkTask>();
@@ -151,7 +155,7 @@ namespace Alvetro.Utils.BumbleBeeGoby.JobHandler
         {
             while (true)
             {
-                _taskLeft = _job.Count;
+                _taskLeft = _job.Count - _nextTask;
                 _prepTasks.WaitOne(500);
 
                 if (_preparedList.Count < _maxPrep && 
@@ -213,8 +217,8 @@ namespace Alvetro.Utils.BumbleBeeGoby.JobHandler
         #region Static
 
         /// <summary>
-        /// Timer callback, and state must be a TaskHelper. Only the batch whose deadline equals the
-        /// current whole second is checked, so the one-second timer period must not grow.
+        /// Timer callback, and state must be a TaskHelper. Every batch whose deadline is at or
+        /// before the current whole second is checked.
         /// </summary>
         public static void TaskTimeoutCheck(object state)
         {
@@ -230,26 +234,38 @@ namespace Alvetro.Utils.BumbleBeeGoby.JobHandler
             var workingTasks = new List<int>();
             lock (taskHelper._workingTasksDict)
             {
-                if (taskHelper._workingTasksDict.TryGetValue(timeNow, out workingTasks))
+                var dueStamps = new List<DateTime>();
+                foreach (var stamp in taskHelper._workingTasksDict.Keys)
                 {
-                    foreach (var taskId in workingTasks)
+                    if (stamp <= timeNow)
                     {
-                        WorkTask task;
-                        lock (taskHelper._job)
-                        {
-                            task = taskHelper._job[taskId];
-                        }
-                        // Only unfinished tasks go back to the failed queue. Finished ones are
-                        // dropped along with the key.
-                        if (!task.Done)
-                        {
-                            Console.WriteLine("Failed task, trying to resend {0}", task.ID);
-                            taskHelper._failedTaskQueue.Add(taskId);
-                        }
+                        dueStamps.Add(stamp);
                     }
-                    taskHelper._workingTasksDict.Remove(timeNow);
-                    // Clearing this lets the controller broadcast and send again.
-                    taskHelper._allTasksWorking = false;
+                }
+
+                foreach (var dueStamp in dueStamps)
+                {
+                    if (taskHelper._workingTasksDict.TryGetValue(dueStamp, out workingTasks))
+                    {
+                        foreach (var taskId in workingTasks)
+                        {
+                            WorkTask task;
+                            lock (taskHelper._job)
+                            {
+                                task = taskHelper._job[taskId];
+                            }
+                            // Only unfinished tasks go back to the failed queue. Finished ones are
+                            // dropped along with the key.
+                            if (!task.Done)
+                            {
+                                Console.WriteLine("Failed task, trying to resend {0}", task.ID);
+                                taskHelper._failedTaskQueue.Add(taskId);
+                            }
+                        }
+                        taskHelper._workingTasksDict.Remove(dueStamp);
+                        // Clearing this lets the controller broadcast and send again.
+                        taskHelper._allTasksWorking = false;
+                    }
                 }
             }
         }
