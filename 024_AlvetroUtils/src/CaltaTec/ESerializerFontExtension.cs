@@ -20,7 +20,7 @@ namespace CaltaTec
 			{
 				string s = FontConverter.ToBase64String(font);
 				XElement element = new XElement(sName);
-				element.Value = s;
+				element.Value = s ?? string.Empty;
 				serializer.Peek().Add(element);
 
 			}
@@ -36,7 +36,7 @@ namespace CaltaTec
 					{
 						string v = element.Value;
 						if (!string.IsNullOrEmpty(v))
-							font = FontConverter.FromBase64String(v);
+							font = FontConverter.FromBase64String(v) ?? defaultFont;
 					}
 				}
 			}
