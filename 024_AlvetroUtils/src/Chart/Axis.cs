@@ -260,9 +260,9 @@ namespace Alvetro.Utils.Chart
 				int axisLength = (int)this.GetAxisLength();
 
 				valueSpacing = PrettySpacing(_minimum, _maximum, ((double)min_pxl_spacing/(double)axisLength));
-				// The first round tick above the minimum, rounded to a whole number; for example
+				// The first multiple of the step above the minimum; for example
 				// min 3 with step 5 gives 5.
-				int rounded = (int)System.Math.Round(this._minimum+valueSpacing-(this._minimum%valueSpacing));
+				double rounded = System.Math.Floor(this._minimum/valueSpacing)*valueSpacing+valueSpacing;
 				pxlSpacing = this.ValToPxl(valueSpacing, axisLength);
 
 				//mark first value
