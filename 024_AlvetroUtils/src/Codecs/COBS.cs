@@ -28,10 +28,14 @@ namespace Alvetro.Utils.Codecs
             for (int i = 1; i < zeroes.Count; i++) //don't start at 0. 
             {
                 //Replace delimiter with relative distance to the next delimiter.
+                if (zeroes[i] - zeroes[i - 1] > 255)
+                    throw new ArgumentException("Input contains a run of 255 or more non-zero bytes.", nameof(input));
                 Buffer.BlockCopy(BitConverter.GetBytes(zeroes[i] - zeroes[i - 1]), 0, extended, zeroes[i - 1], 1);
             }
 
             // The leading byte holds the distance from index 0 to the first zero.
+            if (zeroes[0] > 255)
+                throw new ArgumentException("Input contains a run of 255 or more non-zero bytes.", nameof(input));
             var first = BitConverter.GetBytes(zeroes[0]);
             extended[0] = first[0];
 
