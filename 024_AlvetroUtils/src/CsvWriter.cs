@@ -126,7 +126,7 @@ namespace Alvetro.Utils {
             string[] cols = new string[row.Length];
             for (int i = 0; i < cols.Length; i++) {
                 if (i < formaters.Count)
-                    cols[i] = formaters[i].format(row[i]);
+                    cols[i] = row[i] == null ? "NA" : formaters[i].format(row[i]);
                 else {
                     var o = row[i];
                     cols[i] = o == null ? "NA" : tsf.format(o);
@@ -152,7 +152,7 @@ namespace Alvetro.Utils {
             /// Calling add more times than there are columns overflows cols.
             /// </summary>
             public void add(object d) {
-                cols[i] = formaters[i].format(d);
+                cols[i] = d == null ? "NA" : formaters[i].format(d);
                 ++i;
             }
         }
