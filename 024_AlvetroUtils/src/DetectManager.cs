@@ -39,6 +39,11 @@ namespace Alvetro.Utils {
                     start(files[this.nextStart++]);
                 }
 
+                if (this.files.Count == 0) {
+                    //nothing to do
+                    break;
+                }
+
                 if (numDone > 0) {
                     // Average time per finished image since the start, in milliseconds.
                     int timePer = (Environment.TickCount - t0) / numDone;
@@ -46,8 +51,8 @@ namespace Alvetro.Utils {
                         1.0 * numDone / this.files.Count,
                         numDone + "/" + this.files.Count + " (" + timePer + " ms per image)"
                         );
-                    // The loop ends only when every file has finished. With an empty list numDone
-                    // stays 0, so the loop never exits.
+                    // The loop ends only when every file has finished. An empty list ends it
+                    // before this point.
                     if (numDone == this.files.Count) {
                         //done
                         break;
