@@ -17,6 +17,7 @@ namespace Alvetro.Utils
         Semaphore workerSem = new Semaphore(100, Int32.MaxValue);
 		List<Thread> workers = new List<Thread>();
 		List<Thread> specialWorkers = new List<Thread>();
+		List<Thread> pausedWorkers = new List<Thread>();
 		List<Command> runQueue = new List<Command>();
 		List<Command> waitQueue = new List<Command>();
 		/// <summary>
@@ -305,6 +306,7 @@ namespace Alvetro.Utils
 			if (np == 0) np = 1;
 			
 			int cnt = 0;
+			int doneCnt = 0;
 			object lck = new object();
 			for (int i = 0; i < np; i++)
 			{
@@ -320,13 +322,16 @@ namespace Alvetro.Utils
 							cnt = sCnt + 1;
 						}
 						fnc(sCnt + 1);
+						lock (lck)
+						{
+							doneCnt++;
+						}
 					}
 				});
 			}
 
-			// The wait ends once the last index has been claimed, not when it has finished. The
-			// final fnc calls may still be running when this returns.
-			ThreadSleep(() => cnt < loops);
+			// The wait ends once every index has finished running.
+			ThreadSleep(() => { lock (lck) { return doneCnt < loops; } });
 		}
 
 		public delegate bool continueSleepDel();
@@ -504,10 +509,9 @@ namespace Alvetro.Utils
 
 		private int ThreadIDX = 0;
 		/// <summary>
-		/// This consumes one semaphore count when it succeeds, so reading it changes what the
-		/// runners see.
+		/// True when no command is queued or running.
 		/// </summary>
-		public bool isDone {  get { return workerSem.WaitOne(0); }}
+		public bool isDone {  get { return queueSize() == 0; }}
 
 		private void runner(object idx)
 		{
@@ -519,9 +523,15 @@ namespace Alvetro.Utils
 				// interrupts it, and an abort during the sleep ends the runner.
 				if (isSuspended)
 				{
+					bool paused;
+					lock (workers)
+					{
+						paused = isSuspended;
+						if (paused) pausedWorkers.Add(Thread.CurrentThread);
+					}
 					try
 					{
-						Thread.Sleep(-1);
+						if (paused) Thread.Sleep(-1);
 					}
 					catch (Exception e)
 					{
@@ -725,10 +735,11 @@ namespace Alvetro.Utils
             {
                 // The loop variable shadows the Thread type name. Interrupt wakes the workers that
                 // are sleeping because of Pause.
-                foreach (var Thread in workers)
+                foreach (var Thread in pausedWorkers)
                 {
                     Thread.Interrupt();
                 }
+                pausedWorkers.Clear();
             }
         }
 
