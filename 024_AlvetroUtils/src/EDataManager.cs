@@ -60,6 +60,8 @@ namespace Alvetro.Utils {
 
                     lock (this.m_vContainers) {
                         this.m_nAquiredBuffers--;
+                        while (n >= this.m_vContainers.Count)
+                            this.m_vContainers.Add(new BufferStack());
                         this.m_vContainers[n].Push(a);
                     }
                     a = null;
