@@ -692,7 +692,7 @@ namespace Alvetro.Utils
 
                         }
                         int l = "{first string after column".Length + 1;
-                        sCommand = sCommand.Remove(i - l, ii + 1);
+                        sCommand = sCommand.Remove(i - l, ii + 1 - (i - l));
                     }
 
                     if (sCommand.ToLower().Contains("{first string}"))
@@ -753,7 +753,7 @@ namespace Alvetro.Utils
 
                         }
                         int l = "{first number after column".Length + 1;
-                        sCommand = sCommand.Remove(ii1 - l, ii2 + 1); //remove number signs "{}"
+                        sCommand = sCommand.Remove(ii1 - l, ii2 + 1 - (ii1 - l)); //remove number signs "{}"
                         
                     }
 
