@@ -13,6 +13,7 @@ namespace Alvetro.Utils
     {
         private List<EVector3D> known_points;
         private double[,] matrix;
+        private double correlation;
 
         private double[] distance;
         private double[] result;
@@ -22,6 +23,7 @@ namespace Alvetro.Utils
             // Exact duplicate samples would make two matrix rows equal and the matrix singular, so
             // they are dropped first.
             known_points = (from p in known_samples select p).Distinct().ToList();
+            this.correlation = correlation;
             matrix = buildMatrix(known_points, correlation);
             matrix = MatrixInvert(matrix);
 
@@ -30,7 +32,7 @@ namespace Alvetro.Utils
         }
 
         /// <summary>
-        /// Distances from (x, y) to each sample, times the inverted matrix, give weights; z is
+        /// Variogram values of the distances from (x, y) to each sample, times the inverted matrix, give weights; z is
         /// their weighted mean, normalised by the weight sum. Shared buffers make this unsafe for
         /// concurrent calls.
         /// </summary>
@@ -42,7 +44,7 @@ namespace Alvetro.Utils
             {
                 double num1 = x - known_points[i].x;
                 double num2 = y - known_points[i].y;
-                distance[i] = Math.Sqrt(num1 * num1 + num2 * num2);
+                distance[i] = 1.0 - Math.Exp(-Math.Sqrt(num1 * num1 + num2 * num2) / correlation);
             }
             MatrixVectorMultiply(matrix, distance, result);
 
