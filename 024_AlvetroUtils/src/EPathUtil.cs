@@ -128,7 +128,7 @@ namespace Alvetro.Utils{
       string sPath = "";
       if (!GetApplicationDataPath(sApplicationName, out sPath)) return false;
       EUtil.StartTextEditor(sPath +"\\" + sName, waitForExit);
-      return LoadLocal(sName, so);
+      return LoadAppData(sApplicationName, sName, so);
     }
 
     public static bool EditAppData(string sName, bool waitForExit, ISettingsObject so)
@@ -782,7 +782,9 @@ namespace Alvetro.Utils{
         if(m_CurrentSection.TryGetValue(sName, out temp))
         {
           TypeConverter conv = System.ComponentModel.TypeDescriptor.GetConverter(typeof(System.Drawing.Font));
-          System.Drawing.Font loadedFont = conv.ConvertFromInvariantString(temp) as System.Drawing.Font;
+          System.Drawing.Font loadedFont = null;
+          try { loadedFont = conv.ConvertFromInvariantString(temp) as System.Drawing.Font; }
+          catch (Exception) { loadedFont = null; }
 
           if(loadedFont != null)
           {
