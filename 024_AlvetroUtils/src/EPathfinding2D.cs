@@ -44,12 +44,20 @@ namespace Alvetro.Utils
             obsticalNodes = AddNodeToNeighbourhood(startPos, obsticalNodes, areaBoundary);
             obsticalNodes = AddNodeToNeighbourhood(endPos, obsticalNodes, areaBoundary);
 
-            // Find returns null when start is not on the obstacle outline, so the next line would
-            // throw.
+            // Find returns null when start or end is not on the obstacle outline; then null is
+            // returned.
             Node startNode = obsticalNodes.Find(x => x.pos == startPos.to2D());
+            if (startNode == null)
+            {
+                return null;
+            }
             startNode.blocked = false;
 
             Node endNode = obsticalNodes.Find(x => x.pos == endPos.to2D());
+            if (endNode == null)
+            {
+                return null;
+            }
             endNode.blocked = false;
 
             // The A* path is added both before and after the outline walk, so the result can hold
@@ -120,6 +128,8 @@ namespace Alvetro.Utils
                 return null;
             }
             endNode.blocked = false;
+            startNode.gCost = 0;
+            startNode.hCost = GetDistanceBetweenNodes(startNode, endNode);
 
             //Solve using A* Algorithm
             //https://en.wikipedia.org/wiki/A*_search_algorithm
@@ -327,6 +337,8 @@ namespace Alvetro.Utils
                 }
             }
 
+            startNode.gCost = 0;
+            startNode.hCost = GetDistanceBetweenNodes(startNode, endNode);
             List<Node> openSet = new List<Node>() { startNode };
             List<Node> closedSet = new List<Node>();
             openSet.Add(startNode);
@@ -475,7 +487,7 @@ namespace Alvetro.Utils
                 path.Add(nodePos);
                 curNode = curNode.Parent;
             }
-            path.Add(startNode.pos);
+            path.Add(divedeBy100 ? startNode.pos / 100.0f : startNode.pos);
             path.Reverse();
             return path;
         }
