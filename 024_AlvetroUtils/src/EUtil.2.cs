@@ -710,7 +710,7 @@ namespace Alvetro.Utils
 
         /// <summary>
         /// Reads the whole file into memory, so the file is not locked. A copy is then made so the
-        /// result does not depend on the memory stream, which is disposed. A non-bitmap image makes
+        /// result does not depend on the memory stream. A non-bitmap image makes
         /// the cast yield null, and then the Bitmap constructor throws.
         /// </summary>
         public static Bitmap ImageFromFile(string fn)
@@ -724,10 +724,9 @@ namespace Alvetro.Utils
 
         public static Bitmap FastLoadImageFromFile(string path)
         {
-            using (var stream = new MemoryStream(File.ReadAllBytes(path)))
-            {
-                return Image.FromStream(stream) as Bitmap;
-            }
+            // The stream stays open for the lifetime of the image, as GDI+ requires.
+            var stream = new MemoryStream(File.ReadAllBytes(path));
+            return Image.FromStream(stream) as Bitmap;
         }
 
         /// <summary>
