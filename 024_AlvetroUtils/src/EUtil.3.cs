@@ -101,8 +101,19 @@ namespace Alvetro.Utils
     
     public static ImageSource GetImageSource(Bitmap bmp)
     {
-      return Imaging.CreateBitmapSourceFromHBitmap(bmp.GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+      IntPtr hBitmap = bmp.GetHbitmap();
+      try
+      {
+        return Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+      }
+      finally
+      {
+        DeleteGdiObject(hBitmap);
+      }
     }
+
+    [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "DeleteObject")]
+    private static extern bool DeleteGdiObject(IntPtr hObject);
 
     internal static Bitmap getApplicationIconAsBitmap()
     {
