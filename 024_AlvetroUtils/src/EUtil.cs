@@ -41,6 +41,7 @@ namespace Alvetro.Utils
 							// revisit that index. Only j-side removals happen, and i is never the
 							// removed item.
 							children.Remove(children[j]);
+							if (j < i) i--;
 							j--;
 						}
 					}
