@@ -548,10 +548,10 @@ namespace Alvetro.Utils
                     ok &= !okTest;
                     tst.Clear();
                 }
-                else if (lines[i].StartsWith("==NO"))
+                else if (lines[i].StartsWith("=="))
                 {
                     var notokTest = EUtil.iscsv(tst.ToArray());
-                    ok &= !notokTest;
+                    ok &= notokTest;
                     tst.Clear();
                 }
                 else
@@ -559,7 +559,7 @@ namespace Alvetro.Utils
                     tst.Add(lines[i]);
                 }
             }
-            return true;
+            return ok;
         }
     }
 }
