@@ -185,20 +185,28 @@ public class TextureTextRenderer : EFormsTextPainter
 {
     static DynFontTexture ft;
     static System.Drawing.Bitmap fbm;
+    static string ftName;
+    static int ftCaph;
+
+    // Builds the static texture when missing or when the outline, font name or cap height no
+    // longer match the one it was built for.
+    private static void ensureTexture(Graphics g, Font f)
+    {
+        int outline = Common.Utils.Temp.getInt("outline", 0);
+        int caph = (int)FontMetricsCache.getFontMetrics(f, g).caph;
+        if (ft != null && (ft.outline != outline || ftName != f.Name || ftCaph != caph)) { ft = null; }
+        if (ft == null)
+        {
+            ft = new DynFontTexture(f.Name, outline, caph, true);
+            ftName = f.Name;
+            ftCaph = caph;
+        }
+    }
     public override void DrawString(Graphics g, string s, Font f, Brush b, double x, double y,
         int alignx, int aligny)
     {
         // construct if needed:
-        int outline = Common.Utils.Temp.getInt("outline", 0);
-        // A change of the "outline" setting drops the cached texture, so the next block rebuilds
-        // it. Only the outline is checked, so a later call with another font keeps the texture
-        // built for the first font.
-        if (ft != null && ft.outline != outline) { ft = null; }
-        if (ft == null)
-        {
-            int caph = (int)FontMetricsCache.getFontMetrics(f, g).caph;
-            ft = new DynFontTexture(f.Name, outline, caph, true);
-        }
+        ensureTexture(g, f);
         // When prepare reports that glyphs were added, the old bitmap is disposed and replaced, so
         // glyph rectangles always index the current bitmap.
         if (ft.prepare(s)) { fbm?.Dispose(); fbm = ft.getBitmap(); }
@@ -226,8 +234,8 @@ public class TextureTextRenderer : EFormsTextPainter
     }
     public override StringSize MeasureString(Graphics g, Font f, String s, bool caps)
     {
-        // Reuses the static texture built by DrawString, so ft must already exist here; measuring
-        // before any draw has nothing to read from.
+        // Builds or reuses the same static texture that DrawString uses.
+        ensureTexture(g, f);
         if (ft.prepare(s)) { fbm?.Dispose(); fbm = ft.getBitmap(); }
 
         StringSize r = new StringSize();
