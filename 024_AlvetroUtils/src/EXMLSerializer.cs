@@ -1,11 +1,14 @@
 using System;
 using System.IO;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.InteropServices;
 
 namespace Alvetro.Utils {
 
   public class EXMLSerializer {
+    private readonly List<object> path = new List<object>();
+
     private void doSerializeClass(simpleXMLTag tag, object obj) {
       Type t = obj.GetType();
       while (t != null) {
@@ -56,6 +59,8 @@ namespace Alvetro.Utils {
     private void doSerialize(simpleXMLTag tag, object obj) {
       if (obj == null)
         return;
+      if (path.Exists(p => ReferenceEquals(p, obj)))
+        return;
 
       Type t = obj.GetType();
       tag.setParam("asm", t.Assembly.FullName.Split(',')[0]);
@@ -89,8 +94,13 @@ namespace Alvetro.Utils {
         return;
       }
 
-      if (t.IsClass) {
-        doSerializeClass(tag, obj);
+      if (t.IsClass || (t.IsValueType && !t.IsPrimitive)) {
+        path.Add(obj);
+        try {
+          doSerializeClass(tag, obj);
+        } finally {
+          path.RemoveAt(path.Count - 1);
+        }
         return;
       }
 
@@ -156,7 +166,7 @@ namespace Alvetro.Utils {
         return tag.getContent();
       }
 
-      if (t.IsClass) {
+      if (t.IsClass || (t.IsValueType && !t.IsPrimitive)) {
         object o = Activator.CreateInstance(t);
 
         Type curType = t;
