@@ -14,8 +14,8 @@ namespace Alvetro.Utils {
 		private class LineString : Element {
 			public override void save(StreamWriter sw) {
 				sw.WriteLine("<Placemark>");
-				// The name goes into the XML unescaped.
-				sw.WriteLine("   <name>" + name + "</name>");
+				// The name is escaped before it goes into the XML.
+				sw.WriteLine("   <name>" + System.Security.SecurityElement.Escape(name) + "</name>");
 				sw.WriteLine("   <LineString>");
 				sw.WriteLine("      <tessellate>0</tessellate>");
 				sw.WriteLine("      <coordinates>");
