@@ -82,7 +82,7 @@ namespace Alvetro.Utils
 
                 for (int i = 4; i >= 0; i--)
                 {
-                    seg[i] = mul % timebase[i];
+                    seg[i] = i > 0 ? mul % timebase[i] : mul;
                     mul /= timebase[i];
                 }
 
