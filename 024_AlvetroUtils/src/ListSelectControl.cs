@@ -78,7 +78,7 @@ namespace Alvetro.Utils
 
 			// Drives updateList and the count label every 100 ms. While no fill is pending,
 			// updateList returns at once.
-			timer = new System.Windows.Forms.Timer();
+			timer = new System.Windows.Forms.Timer(components);
 			timer.Tick += timer_Tick;
 			timer.Interval = 100;
 			timer.Start();
@@ -86,16 +86,16 @@ namespace Alvetro.Utils
 
 		public void setRowValue(int row, int column, string value)
 		{
-			rows[column][row] = value;
+			rows[row][column] = value;
 		}
 		public void setRow(int row, string value)
 		{
-			for (int column = 0; column < rows.Count; column++) // loop cols
-				rows[column][row] = value;
+			for (int column = 0; column < rows[row].Count; column++) // loop cols
+				rows[row][column] = value;
 		}
 		public string getRow(int row, int column)
 		{
-			return rows[column][row];
+			return rows[row][column];
 		}
 
 		public void updateListE()
@@ -106,7 +106,8 @@ namespace Alvetro.Utils
 				for (int j = 0; j < item.SubItems.Count; j++)
 				{
 					item.SubItems[j].Text = rows[i][j];
-					item.ForeColor = rowColors[i];
+					if (rowColors != null)
+						item.ForeColor = rowColors[i];
 				}
 			}
 		}
@@ -758,7 +759,7 @@ namespace Alvetro.Utils
 				foreach (var subI in (i as ListViewItem).SubItems)
                 {
 					var val = subI as ListViewItem.ListViewSubItem;
-					row.Add(val.Text.Replace(',', ';'));
+					row.Add(val.Text.Replace(';', ','));
                 }
 				table.Add(row);
 			}
