@@ -183,7 +183,14 @@ namespace Alvetro.Utils
 					String[] vSplitEntries = returnString.Split(m_ListParser.m_SplitToken);
 					for (int j = 0; j < vSplitEntries.Length; j++)
 					{
-						vItem.SubItems[j].Text = vSplitEntries[j];
+						if (j < vItem.SubItems.Count)
+							vItem.SubItems[j].Text = vSplitEntries[j];
+						else
+							vItem.SubItems.Add(vSplitEntries[j]);
+					}
+					while (vItem.SubItems.Count > vSplitEntries.Length)
+					{
+						vItem.SubItems.RemoveAt(vItem.SubItems.Count - 1);
 					}
 				}
 				else
