@@ -173,6 +173,8 @@ namespace Alvetro.Utils.LiveData
 
         private readonly ConcurrentDictionary<ILiveDataProvider, SeriesList> _DataObjects = new ConcurrentDictionary<ILiveDataProvider, SeriesList>();
 
+        private readonly ConcurrentDictionary<Tuple<ILiveDataProvider, string, Delegate>, Delegate> _throttledListeners = new ConcurrentDictionary<Tuple<ILiveDataProvider, string, Delegate>, Delegate>();
+
         public LiveDataHandler(INowProvider nowProvider)
         {
             this.nowProvider = nowProvider;
@@ -537,6 +539,7 @@ namespace Alvetro.Utils.LiveData
                         lastData = now;
                     }
                 });
+                _throttledListeners[Tuple.Create(dataProducer, name, (Delegate)methodToCall)] = jj;
             }
 
             this.StartListening(dataProducer, name, jj);
@@ -708,6 +711,9 @@ namespace Alvetro.Utils.LiveData
 
         public void StopListening<T>(ILiveDataProvider dataProducer, string name, Action<T, DateTime> methodToCall)
         {
+            Delegate wrapper;
+            if (_throttledListeners.TryRemove(Tuple.Create(dataProducer, name, (Delegate)methodToCall), out wrapper))
+                methodToCall = (Action<T, DateTime>)wrapper;
             var series = this.getTimeSeries(dataProducer, name) as TimeSeries<T>;
             series?.RemoveListener(methodToCall);
         }
