@@ -83,9 +83,9 @@ namespace Alvetro.Utils.LiveData
             TimeOfLastUtc = DateTime.UtcNow;
 
             Cleanup();
-            // Listeners are called on the adding thread after trimming; adding or removing a
-            // listener from inside a callback changes the list during enumeration.
-            foreach (var listener in listeners)
+            // Listeners are called on the adding thread after trimming, from a copy of the list,
+            // so a callback may add or remove listeners.
+            foreach (var listener in listeners.ToArray())
             {
                 listener.Invoke(value, time);
             }
