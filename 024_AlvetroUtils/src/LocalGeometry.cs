@@ -142,7 +142,7 @@ namespace Alvetro.Utils
                         // exists, i.e. a single-line pattern.
                         if (j != 0 || j + 2 < secantPoints.Count - 1)
                         {
-                            var otherEnd = new EVector2D();
+                            EVector2D otherEnd = null;
                             // Only an end inside the zone triggers the look-ahead. A start inside
                             // keeps just the crossing point.
                             if (endInside)
@@ -166,6 +166,7 @@ namespace Alvetro.Utils
                                                 break;
                                             }
                                         }
+                                        j -= j % 2;
                                         if (lookAhead >= 0 && secantPoints.Count > lookAhead)
                                         {
                                             endlookAhead = secantPoints[lookAhead];
@@ -383,7 +384,7 @@ namespace Alvetro.Utils
         /// a back-and-forth path. Secants with 4 or more points are split by a concave boundary
         /// into several pieces. Their pieces are held per column and emitted only when the next
         /// simple 2-point secant comes along, so a concave lobe is swept fully before the path
-        /// continues. Pieces still held after the last simple secant are never emitted.
+        /// continues. Pieces still held after the last simple secant are emitted at the end.
         /// </summary>
         private static List<EVector2D> SortSecantList(List<List<EVector2D>> secants)
         {
@@ -473,6 +474,22 @@ namespace Alvetro.Utils
                         tmpInt++;
                     }
                 }
+            }
+
+            for (int k = 0; k < disconnectedIntersections.Count; k++)
+            {
+                for (int j = 0; j < disconnectedIntersections[k].Count - 1; j += 2)
+                {
+                    if (reverseSortingDirection)
+                    {
+                        // Swap
+                        var tmpObject = disconnectedIntersections[k][j];
+                        disconnectedIntersections[k][j] = disconnectedIntersections[k][j + 1];
+                        disconnectedIntersections[k][j + 1] = tmpObject;
+                    }
+                    reverseSortingDirection = !reverseSortingDirection;
+                }
+                newList.AddRange(disconnectedIntersections[k]);
             }
 
             return newList;
@@ -956,7 +973,7 @@ namespace Alvetro.Utils
             {
                 // hat() gives the perpendicular of refDir. The lateral distance is measured along
                 // it, so samples in a strip of width ignoreWidth centred on pos_cm along refDir
-                // are dropped. This can leave fewer than three samples for the fit.
+                // are dropped. If fewer than three samples remain, false is returned.
                 var perpendicularDirection = new EVector2D(refDir).hat();
                 perpendicularDirection.normalize(1);
 
@@ -971,6 +988,10 @@ namespace Alvetro.Utils
                         remainingSamples.Add(sample);
                 }
                 samples = remainingSamples;
+                if (samples.Count < 3)
+                {
+                    return false;
+                }
             }
 
             // Plane-fit all remaining samples
