@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 
 namespace Alvetro.Utils
 {
@@ -112,19 +113,21 @@ public class LockFreeQueue<T>
     {
         bool ret = false;
 
-        if (_RecycleHead.Next != null)
+        SingleLinkNode head;
+        SingleLinkNode next;
+        while ((next = (head = _RecycleHead).Next) != null)
         {
-            // nodeOut is set before _RecycleHead moves on, so the caller would get the old head
-            // and the next node becomes the new sentinel.
-            nodeOut = _RecycleHead;
-            _RecycleHead = _RecycleHead.Next;
-            return ret;
+            // nodeOut is set to the old head once _RecycleHead moves on, and the next node
+            // becomes the new sentinel.
+            if (Interlocked.CompareExchange(ref _RecycleHead, next, head) == head)
+            {
+                nodeOut = head;
+                return ret;
+            }
         }
-        else
-        {
-            nodeOut = null;
-            return ret;
-        }
+
+        nodeOut = null;
+        return ret;
     }
 
     /// <summary>
@@ -178,8 +181,7 @@ public class LockFreeQueue<T>
     /// <param name="newNode">Node containing actual data</param>
     private void PushNode(SingleLinkNode newNode)
     {
-        SingleLinkNode oldTail = _Tail;
-        _Tail = newNode;
+        SingleLinkNode oldTail = Interlocked.Exchange(ref _Tail, newNode);
         // _Tail moves before the old tail is linked. Between these two writes a consumer can see
         // _Tail on a node that head.Next cannot reach yet.
         oldTail.Next = newNode;
