@@ -93,7 +93,11 @@ namespace Alvetro.Utils
             double height = PdfFile.pageSize.A4.y - 100.0;
             page.writeString(30.0, height, title, false, 100.0);
             byte[] img = null;
-            if (vImages.ContainsKey(key))
+            if (vImages.ContainsKey(pageItem.Key))
+            {
+                img = vImages[pageItem.Key];
+            }
+            else if (vImages.ContainsKey(key))
             {
                 img = vImages[key];
             }
