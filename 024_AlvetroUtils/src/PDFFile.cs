@@ -349,7 +349,7 @@ namespace Alvetro.Utils
                 catch (Exception ex)
                 {
                     if (EMessageBox.Show("Error creating PDF:\nFilename:" + sFile + "\n" + ex.Message + "\n\nRetry?", "Error Creating Report", MessageBoxButtons.YesNo) == DialogResult.No)
-                        break;
+                        throw;
                     retry = true;
                 }
             }
@@ -762,6 +762,11 @@ namespace Alvetro.Utils
 
                 for (int _i = 0; _i < data.Length; _i++)
                 {
+                    if (data[_i] == '\r')
+                    {
+                        file.writeASCII("\\r");
+                        continue;
+                    }
                     if (data[_i] == '(' || data[_i] == ')' || data[_i] == '\\')
                         file.write((byte)'\\');
                     file.write(data[_i]);
@@ -904,7 +909,7 @@ namespace Alvetro.Utils
                 for (int i = 0; i < sText.Length; i++)
                 {
                     char c = sText[i];
-                    int _ic = c;
+                    int _ic = enc.GetBytes(c.ToString())[0];
                     // Widths are measured once per character and cached, and the first and last
                     // used codes are tracked for the Widths array.
                     if (widths[_ic] == 0)
@@ -939,7 +944,7 @@ namespace Alvetro.Utils
                 for (int i = 0; i < sText.Length; i++)
                 {
                     char c = sText[i];
-                    w += widths[c];
+                    w += widths[enc.GetBytes(c.ToString())[0]];
                 }
                 return w / 1000;
             }
@@ -954,7 +959,7 @@ namespace Alvetro.Utils
 
             public string fontID = "";
             /// <summary>
-            /// The table is indexed by UTF-16 code unit, so every char value has a slot.
+            /// The table is indexed by the single-byte code each character is encoded to.
             /// </summary>
             int[] widths = new int[65536];
             int first = Int32.MaxValue;
@@ -2358,7 +2363,7 @@ namespace Alvetro.Utils
                     w = Math.Max(w, TextWidth(v) + 5);
                 }
                 for (int i = 0; i < multipleLines.Length; i++)
-                    writeString(x + 5, y + i * dLineHeight, multipleLines[i]);
+                    writeString(x + 5, y + (multipleLines.Length - 1 - i) * dLineHeight, multipleLines[i]);
 
                 drawRect(x, y, w, h, strokeType.StrokePath);
             }
