@@ -106,10 +106,10 @@ namespace Alvetro.Utils
             var center = new EVector2D(CenterX, CenterY);
             var innerP1 = (R_perp * -innerRad + R * R_offset_px + center);
             var innerP2 = (R_perp * innerRad + R * R_offset_px + center);
-            // The band extends 100 pixels along R from the horizon line; the fill reaches the
-            // circle edge only when the circle radius is within that distance.
-            var innerP3 = (R_perp * innerRad + R * (R_offset_px + 100) + center);
-            var innerP4 = (R_perp * -innerRad + R * (R_offset_px + 100) + center);
+            // The band extends along R from the horizon line past the far side of the circle,
+            // so the fill always reaches the circle edge.
+            var innerP3 = (R_perp * innerRad + R * (R_offset_px + Math.Abs(R_offset_px) + 2 * innerRad) + center);
+            var innerP4 = (R_perp * -innerRad + R * (R_offset_px + Math.Abs(R_offset_px) + 2 * innerRad) + center);
 
 
             List<EVector2D> inner = new List<EVector2D>();
