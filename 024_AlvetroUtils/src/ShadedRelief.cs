@@ -194,7 +194,7 @@ namespace Alvetro.Utils
         }
 
         /// <summary>
-        /// Each squeeze rebuilds the map. Old cell (x,y) merges into (x/2,y/2), and the four merged
+        /// Each squeeze rebuilds the map. Old cell (x,y) merges into (floor(x/2),floor(y/2)), and the four merged
         /// cells' statistics are combined with Add. numPoints is kept, so the 10000-point cadence
         /// continues.
         /// </summary>
@@ -208,8 +208,8 @@ namespace Alvetro.Utils
             stats2.iterateValues((x, y, k) =>
             {
                 if (k == null) return;
-                x /= 2;
-                y /= 2;
+                x >>= 1;
+                y >>= 1;
                 rect_px.Add(x, y);
                 var stats = statsMap.getPixel(x, y);
                 if (stats == null)
@@ -334,7 +334,7 @@ namespace Alvetro.Utils
             for (int i = 0; i < colorSettings.secondaryFill; i++)
                 map = map.fillSecondary();
             var nmap = map.createNormalMap(ushort.MaxValue, Geometry.getLightVector(70, 270), mapSettings.cellSize_cm);
-            nummap = nummap.scale(vscale);
+            nummap = nummap.scale(10);
             for (int i = 0; i < colorSettings.secondaryFill; i++)
                 nummap = nummap.fillSecondary();
 
@@ -482,7 +482,7 @@ namespace Alvetro.Utils
                             // With 5 colours, vb=0, ab=4000 and val=2000, this gives 3*2000/4000+1
                             // = 2.
                             var localidx = ((palette.Count - 2) * (val - vb)) / (ab - vb) + 1;
-                            last = palette[localidx];
+                            last = palette[Math.Min(localidx, palette.Count - 1)];
                         }
 
                         if (lightSettings.m_bLightEnabled)
