@@ -43,8 +43,11 @@ namespace Alvetro.Utils {
 			}
 		}
 
+		private bool writeFailed;
+
 		public bool save(string file, SimpleGeodesy geodesy) {
 			checkSanity();
+			writeFailed = false;
 
 			var sa = new SaveAssistant();
 
@@ -56,13 +59,14 @@ namespace Alvetro.Utils {
 
 			FileGeodesy.writePrj(file, geodesy);
 
-			return true;
+			return !writeFailed;
 		}
 
 		private void save_shx(string file, SaveAssistant sa) {
 			var file_shx = Path.ChangeExtension(file, ".shx");
 			var writer = new ShapeWriter(file_shx);
 			if (!writer.isOpen()) {
+				writeFailed = true;
 				return;
 			}
 
@@ -218,6 +222,7 @@ namespace Alvetro.Utils {
 		private void save_shp(string file, SaveAssistant sa) {
 			var writer = new ShapeWriter(Path.ChangeExtension(file, ".shp"));
 			if (!writer.isOpen()) {
+				writeFailed = true;
 				return;
 			}
 			writeHeader(writer);
@@ -557,7 +562,7 @@ namespace Alvetro.Utils {
 			}
 
 			public override double getAverageZ() {
-				return 0;
+				return type == POINTZ ? point.z : 0;
 			}
 
 			public override void write(SaveAssistant sa, ShapeWriter writer) {
@@ -887,6 +892,7 @@ namespace Alvetro.Utils {
 				}
 				column_names.Add(s);
 			}
+			f.Close();
 			return column_names.ToArray();
 		}
 
