@@ -9,6 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Security.Principal;
 using System.Text;
 using System.Windows.Forms;
@@ -385,11 +386,10 @@ namespace Alvetro.Utils
             byte[] fontdata = new byte[fontStream.Length];
             fontStream.Read(fontdata, 0, (int)fontStream.Length);
             fontStream.Close();
-            // The array is pinned so the pointer stays valid during AddMemoryFont.
-            fixed (byte* pByte = fontdata)
-            {
-                pfc.AddMemoryFont((IntPtr)pByte, fontdata.Length);
-            }
+            // The data is copied to unmanaged memory that stays valid for as long as the collection uses it.
+            IntPtr fontPtr = Marshal.AllocCoTaskMem(fontdata.Length);
+            Marshal.Copy(fontdata, 0, fontPtr, fontdata.Length);
+            pfc.AddMemoryFont(fontPtr, fontdata.Length);
             // If the embedded font is missing or cannot be used, the designer fonts stay in place.
             try
             {
