@@ -53,6 +53,8 @@ namespace Alvetro.Utils
 
 			for (int i = 0; i < potentialPaths.Count; i++)
 			{
+				if (!potentialPaths[i].Any())
+					continue;
 				double newDist = Geometry.calculateLength(potentialPaths[i]);
 				// Strict less-than, so on equal lengths the earlier candidate in LL, LR, RL, RR
 				// order is kept.
