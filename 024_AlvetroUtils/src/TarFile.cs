@@ -107,6 +107,8 @@ namespace Alvetro.Utils
 
             IntPtr ptr = Marshal.AllocHGlobal(len);
 
+            Marshal.Copy(arr, 0, ptr, len);
+
             Marshal.StructureToPtr(obj, ptr, true);
 
             Marshal.Copy(ptr, arr, 0, len);
