@@ -368,8 +368,8 @@ namespace Alvetro.Utils.TestTools
             catch (Exception exception)
             {
                 string exceptionString = "Test Item Equality:  " +
-                                       testValue.ToString() + " (" + testValue.GetType() + ") " +
-                                       referenceValue.ToString() + " (" + referenceValue.GetType() + ")";
+                                       testValue + " (" + (testValue == null ? "null" : testValue.GetType().ToString()) + ") " +
+                                       referenceValue + " (" + (referenceValue == null ? "null" : referenceValue.GetType().ToString()) + ")";
                 exceptionString += "\nStack Trace:" + exception.StackTrace;
                 if (exception.InnerException != null)
                 {
