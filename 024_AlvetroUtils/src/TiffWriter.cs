@@ -254,6 +254,8 @@ namespace Alvetro.Utils
             if (options.nodata != null) {
                 tags.Add(new IFDTags(42113, options.nodata));
             }
+            // Directory entries must be in ascending tag order.
+            tags.Sort();
             // Out-of-line values go into the stream first, so each tag knows its offset before the
             // directory entries are written.
             foreach (var tag in tags) {
@@ -321,10 +323,10 @@ namespace Alvetro.Utils
             return b;
         }
         private byte[] getBytes(int[] argb) {
-            // The pixel count comes from the tile size, not the array length, so argb must hold at
-            // least TileWidth*TileHeight entries. For GrayScale or ColorMap nothing is converted
-            // and null is returned.
-            int npix = options.TileWidth * options.TileHeight;
+            // The pixel count comes from the row width for scan-line storage and from the tile
+            // size otherwise, not the array length, so argb must hold at least that many entries.
+            // For GrayScale or ColorMap nothing is converted and null is returned.
+            int npix = options.storageType == StorageTypes.ScanLine ? options.ImageWidth : options.TileWidth * options.TileHeight;
             byte[] ret = null;
             int index = 0;
             if (options.pixelFormat == TiffWriter.PixelFormats.RGB) {
@@ -455,7 +457,7 @@ namespace Alvetro.Utils
         /// One IFD entry: ID, type, count and a 4-byte field that holds the value itself when it
         /// fits, or else the offset of data written by writeValues.
         /// </summary>
-        private class IFDTags {
+        private class IFDTags : IComparable<IFDTags> {
             public enum ifdTypes { BYTE = 1, ASCII = 2, SHORT = 3, LONG = 4, 
                 RATIONAL = 5, SBYTE = 6, UNDEF = 7, SSHORT = 8, SLONG = 9, SRATIONAL = 10, FLOAT = 11, DOUBLE = 12}
             uint ID;
@@ -463,6 +465,9 @@ namespace Alvetro.Utils
             byte[] values;
             uint valOrOffset;
             uint nVals;
+            int IComparable<IFDTags>.CompareTo(IFDTags other) {
+                return ID.CompareTo(other.ID);
+            }
             
             /// <summary>
             /// A single int fits in the 4-byte field. Longer arrays, such as strip offsets, go out
