@@ -84,7 +84,7 @@ namespace Alvetro.Utils
 
         public bool Remove(T item)
         {
-            var removeItem = _Items.FirstOrDefault(x => x.Value.Equals(item));
+            var removeItem = _Items.FirstOrDefault(x => x.Value.Value.Equals(item));
 
             if (removeItem.Equals(default(T)))
                 return false;
@@ -98,7 +98,7 @@ namespace Alvetro.Utils
         public bool IsReadOnly => false;
         public int IndexOf(T item)
         {
-            var removeItem = _Items.FirstOrDefault(x => x.Value.Equals(item));
+            var removeItem = _Items.FirstOrDefault(x => x.Value.Value.Equals(item));
             // Key 0 is never issued, so it marks no match.
             if (removeItem.Key != 0)
                 return removeItem.Key;
