@@ -32,6 +32,9 @@ namespace Alvetro.Utils
         }
       }
       
+      if (flag && length > 0)
+        --length;
+      
       var str = new string(_str, 0, length);
       
       return str.Split(new[]{'¤'});
