@@ -134,17 +134,17 @@ namespace Alvetro.Utils
             };
 
         /// <summary>
-        /// Each scale is the number of units per degree. Mils uses the degrees-per-radian constant
-        /// divided by 1000, giving about 0.0573, and radians use 180/π ≈ 57.2958, which is degrees
-        /// per radian rather than radians per degree.
+        /// Each scale is the number of units per degree. Mils uses the radians-per-degree constant
+        /// multiplied by 1000, giving about 17.45, and radians use π/180 ≈ 0.01745, which is radians
+        /// per degree.
         /// </summary>
         private static readonly List<DirectionUnitObject> vDirectionUnits =
             new List<DirectionUnitObject>
             {
                 new DirectionUnitObject(DirectionUnits.Degree, "deg", 1, 9102),
                 new DirectionUnitObject(DirectionUnits.Grade, "gon", 200 / 180.0, 9105),
-                new DirectionUnitObject(DirectionUnits.Mils, "mils", 0.057295779513082325, 0),
-                new DirectionUnitObject(DirectionUnits.Radians, "rad", 57.29577951308232, 9101),
+                new DirectionUnitObject(DirectionUnits.Mils, "mils", 17.453292519943295, 0),
+                new DirectionUnitObject(DirectionUnits.Radians, "rad", 0.017453292519943295, 9101),
             };
 
         /// <summary>
