@@ -196,7 +196,7 @@ namespace Alvetro.Utils
 
         public static string GetNameString()
         {
-            object[] attributes = GetAssemblyInfo(typeof(AssemblyName)); ;
+            object[] attributes = new object[] { Assembly.GetEntryAssembly().GetName() };
 
             //check that there is at least one attribute
             if (attributes.Length == 0)
