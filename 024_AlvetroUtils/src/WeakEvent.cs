@@ -10,7 +10,7 @@ namespace Alvetro.Utils {
     public void invoke(params object[] pars) {
       for(int ii = 0;ii < targets.Count; ii++) {
         object obj = targets[ii].targetObj.Target;
-        if (obj == null) {
+        if (obj == null && !targets[ii].method.IsStatic) {
           targets.RemoveAt(ii);
           ii--;
         } else {
