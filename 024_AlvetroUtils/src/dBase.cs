@@ -535,6 +535,10 @@ namespace Alvetro.Utils
                             int.TryParse(s.Substring(6, 2), out day);
                             rec.fields[iField] = s2;
                         }
+                        else
+                        {
+                            rec.fields[iField] = s2;
+                        }
                     }
                 }
             }
@@ -725,11 +729,13 @@ namespace Alvetro.Utils
 
         /// <summary>
         /// Creates the target folder, then writes header, records and the 0x1A end marker.
-        /// Path.GetDirectoryName returns "" for a bare file name, which CreateDirectory rejects.
+        /// Path.GetDirectoryName returns "" for a bare file name, so no folder is created then.
         /// </summary>
         internal void save(string fn)
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(fn));
+            string dir = Path.GetDirectoryName(fn);
+            if (!string.IsNullOrEmpty(dir))
+                Directory.CreateDirectory(dir);
             BinaryWriter bw = new BinaryWriter(new FileStream(fn, FileMode.Create, FileAccess.Write));
             saveHead(this.head, bw);
             saveRecords(records, bw);
