@@ -63,11 +63,15 @@ namespace Alvetro.Utils
 
 		/// <summary>
 		/// Copies every block whole, so the result holds the block-rounded capacity, not just
-		/// Length; more than 3,000,000 capacity overflows the shared buffer.
+		/// Length; the shared buffer is enlarged when the capacity exceeds it.
 		/// </summary>
 		public T[] getStaticBuffer()
 		{
 			int copyOffset = 0;
+			if (staticVar.Length < data.Length * 8192)
+			{
+				staticVar = new T[data.Length * 8192];
+			}
 
 			for (int i = 0; i < data.Length; i++)
 			{
