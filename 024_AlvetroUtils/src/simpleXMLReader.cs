@@ -24,8 +24,8 @@ namespace Alvetro.Utils
         public simpleXMLReader(byte[] data, int offset, int count)
             : base(null)
         {
-            // Bytes are decoded as ASCII, and this overload always expects the XML header.
-            string fd = Encoding.ASCII.GetString(data, offset, count);
+            // Bytes are decoded as UTF-8, and this overload always expects the XML header.
+            string fd = Encoding.UTF8.GetString(data, offset, count);
             commonConstruct(fd);
         }
 
@@ -42,7 +42,7 @@ namespace Alvetro.Utils
             if (s == null)
                 return;
             // Groups: 1 is the text before a tag, 2 the tag name, 3 the attribute text.
-            Regex r = new Regex("([^<]*)<([^> ]+)([^>]*)>");
+            Regex r = new Regex("([^<]*)<(/?[^>\\s/]+)([^>]*)>");
             // Group 2 captures each attribute name and group 3 its value, quoted or bare, one
             // capture per attribute.
             Regex p = new Regex("(([^=\\s]+)=(([^=\"]*)|(\"[^\"]*\"))(?:\\s+|$))+");
