@@ -15,8 +15,7 @@ namespace Drametix
     public static class CachingType
     {
         /// <summary>
-        /// Serializes writers to s_Types. Reads on the fast path in GetType happen without this
-        /// lock.
+        /// Serializes every write to and lookup in s_Types.
         /// </summary>
         private static readonly object s_ThreadLock = new object();
 
@@ -59,9 +58,12 @@ namespace Drametix
         /// </returns>
         internal static bool ContainsType([NotNull] string assemblyQualifiedName)
         {
-            // The check is made without the lock and reflects only types that resolved
+            // The check is made under the lock and reflects only types that resolved
             // successfully. Failed lookups are never stored.
-            return s_Types.ContainsKey(ArgumentExtensions.NotEmpty(assemblyQualifiedName, "assemblyQualifiedName"));
+            lock (s_ThreadLock)
+            {
+                return s_Types.ContainsKey(ArgumentExtensions.NotEmpty(assemblyQualifiedName, "assemblyQualifiedName"));
+            }
         }
 
         #endregion <Renamed Assemblies>
@@ -106,9 +108,12 @@ namespace Drametix
         /// </remarks>
         public static void Clear()
         {
-            // This runs without s_ThreadLock, so it can race with an Add inside GetType on another
+            // This runs under s_ThreadLock, so it cannot race with an Add inside GetType on another
             // thread.
-            s_Types.Clear();
+            lock (s_ThreadLock)
+            {
+                s_Types.Clear();
+            }
         }
 
         #endregion <Clear>
@@ -247,10 +252,13 @@ namespace Drametix
         {
             Type type;
 
-            // Fast path without the lock. Cached types are returned without any further resolving.
-            if (s_Types.TryGetValue(ArgumentExtensions.NotEmpty(assemblyQualifiedTypeName, "assemblyQualifiedTypeName"), out type))
+            // Fast path under the lock. Cached types are returned without any further resolving.
+            lock (s_ThreadLock)
             {
-                return type;
+                if (s_Types.TryGetValue(ArgumentExtensions.NotEmpty(assemblyQualifiedTypeName, "assemblyQualifiedTypeName"), out type))
+                {
+                    return type;
+                }
             }
 
             object @lock = null;
@@ -258,8 +266,8 @@ namespace Drametix
             try
             {
                 System.Threading.Monitor.Enter(@lock = s_ThreadLock, ref lockTaken);
-                // Checked again under the lock, because another thread may have added the same
-                // name between the unlocked check and Monitor.Enter.
+                // Checked again, because another thread may have added the same name between the
+                // first check and Monitor.Enter.
                 if (s_Types.TryGetValue(assemblyQualifiedTypeName, out type))
                 {
                     return type;
