@@ -17,7 +17,7 @@ namespace Drametix.Collections {
         readonly Dictionary<TKey, LinkedListNode<CacheEntry<TKey, TValue>>> m_EntryTable;
         bool MakeSpaceForNewEntry() {
             // A capacity of zero means no limit, so this check never evicts in that case.
-            if (m_Capacity != 0 && m_EntryList.Count == m_Capacity) {
+            if (m_Capacity != 0 && m_EntryList.Count >= m_Capacity) {
                 var node = m_EntryList.Last;
                 if (node != null) {
                     // The tail of the list is the least recently used entry; locked entries are
@@ -214,15 +214,17 @@ namespace Drametix.Collections {
         /// Next is read before Remove because Remove detaches the current node from the list.
         /// </summary>
         public void DisposeUnlockedEntries() {
-            LinkedListNode<CacheEntry<TKey, TValue>> current = m_EntryList.First;
-            while (current != null) {
-                LinkedListNode<CacheEntry<TKey, TValue>> next = current.Next;
+            lock (m_EntryList) {
+                LinkedListNode<CacheEntry<TKey, TValue>> current = m_EntryList.First;
+                while (current != null) {
+                    LinkedListNode<CacheEntry<TKey, TValue>> next = current.Next;
 
-                if (!current.Value.IsLocked) {
-                    Remove(node: current);
+                    if (!current.Value.IsLocked) {
+                        Remove(node: current);
+                    }
+
+                    current = next;
                 }
-
-                current = next;
             }
         }
     }
