@@ -93,15 +93,17 @@ namespace Drametix.Collections
 
     /// <summary>
     /// Each Move places the item at its sorted index, so after processing indices 0 through k the
-    /// first k+1 slots already match the sorted order. With duplicate items IndexOf finds the first
-    /// equal one in both lists, so equal items keep their relative order. Each IndexOf is linear,
+    /// first k+1 slots already match the sorted order. With duplicate items the search starts at the
+    /// current index, so equal items keep their relative order. Each search is linear,
     /// so the whole pass is quadratic.
     /// </summary>
     private static void Sort<T>([NotNull] IList<T> ordered, [NotNull] ObservableCollection<T> collection)
     {
-      foreach (var item in ordered)
+      for (var i = 0; i < ordered.Count; i++)
       {
-        collection.Move(collection.IndexOf(item), ordered.IndexOf(item));
+        var j = i;
+        while (!EqualityComparer<T>.Default.Equals(collection[j], ordered[i])) j++;
+        collection.Move(j, i);
       }
     }
   }
