@@ -309,7 +309,7 @@ namespace Drametix.MsgFormat
                             // value, e.g. Offset 0x0002 and NumberOfElements 0x0005 give
                             // 0x00020005. Such a member has no storage, so its offset is recorded
                             // as 0.
-                            noOfElements |= accessor.Field.Offset << SizeOfHeader;
+                            noOfElements = (accessor.Field.NumberOfElements & ushort.MaxValue) | accessor.Field.Offset << SizeOfHeader;
                             offsetToField = 0;
                         }
                         else
@@ -385,7 +385,7 @@ namespace Drametix.MsgFormat
             accessor.Header.NumberOfFields = (ushort) m_Fields.Count;
             // Each character is written as one byte. The version must fit the 8-byte slot, meaning
             // at most 7 characters plus the terminator.
-            PutCString(accessor.Header.Version, m_Version);
+            PutCString(accessor.Header.Version, m_Version.Length > VersionLength ? m_Version.Substring(0, VersionLength) : m_Version);
             if (nonnative)
             {
                 accessor.Header.Swap();
@@ -817,6 +817,11 @@ namespace Drametix.MsgFormat
                 else
                 {
                     elementsToProcess = outerArraySize = 1;
+                    // An array reported as one unit still takes the space of all its elements.
+                    if (originalField.IsArray && originalField.FieldPurpose != FieldPurpose.DynamicArray)
+                    {
+                        outerArraySize = originalField.NumberOfArrayElements;
+                    }
                 }
                 // A structure array with zero elements is skipped along with all of its nested
                 // entries. The increment jumps past the matching StructureEnd, and no action is
@@ -934,7 +939,7 @@ namespace Drametix.MsgFormat
             [NotNull] Action<DefinedField> action)
         {
             ArgumentHelper.AssertNotNull(action, "action");
-            Iterate(true, 0, arrayReferenceResolver, action);
+            Iterate(false, 0, arrayReferenceResolver, action);
         }
     }
 }
