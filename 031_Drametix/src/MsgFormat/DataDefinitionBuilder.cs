@@ -284,7 +284,7 @@ namespace Drametix.MsgFormat
 					m_Offsets[fieldIndex] = m_Levels[m_LevelIndex].Offset;
 					fieldIndex = m_Levels[m_LevelIndex].StartIndex;
 					m_Levels[m_LevelIndex - 1].Offset = m_Levels[m_LevelIndex].Offset;
-					m_Levels[m_LevelIndex - 1].Alignment = m_Levels[m_LevelIndex].Alignment;
+					m_Levels[m_LevelIndex - 1].Alignment = Math.Max(m_Levels[m_LevelIndex - 1].Alignment, m_Levels[m_LevelIndex].Alignment);
 					m_LevelIndex--;
 				}
 				if (m_Fields[fieldIndex].FieldType != FieldType.EnumerationMember)
