@@ -130,6 +130,7 @@ namespace Drametix.MsgFormat
             {
                 if(    (type != FieldType.StructureStart)
                     && (type != FieldType.StructureEnd)
+                    && (type != FieldType.UnionEnd)
                     && (type != FieldType.EnumerationEnd)
                     && (type != FieldType.BitFieldEnd)
                     && (type != FieldType.ArrayIndexStart)
