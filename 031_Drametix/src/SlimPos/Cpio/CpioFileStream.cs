@@ -18,6 +18,7 @@ namespace Drametix.SlimPos.Cpio
       private readonly Stream m_Stream;
       private readonly long m_InitialPosition;
       private readonly long m_HeaderLength;
+      private bool m_Closed;
 
       public CpioFileStream([NotNull] Stream stream, [NotNull] CpioHeader header, [NotNull] Action unlock)
       {
@@ -72,8 +73,8 @@ namespace Drametix.SlimPos.Cpio
       /// <inheritdoc />
       public override void Flush()
       {
-         // Throws even though the stream is writable, so callers must not call Flush.
-         throw new NotSupportedException();
+         // Passes the flush through to the underlying stream.
+         m_Stream.Flush();
       }
 
       /// <inheritdoc />
@@ -102,6 +103,12 @@ namespace Drametix.SlimPos.Cpio
 
       public override void Close()
       {
+         if (m_Closed)
+         {
+            return;
+         }
+         m_Closed = true;
+
          // Captured before seeking, because the position moves during the rewrite.
          long length = Length;
 
@@ -114,8 +121,7 @@ namespace Drametix.SlimPos.Cpio
          // end position.
          m_Stream.Seek(length, SeekOrigin.Current);
 
-         // Runs on every Close, including a second one, which would repatch the header and move
-         // the position again.
+         // Runs only on the first Close; later calls return early.
          m_Unlock();
       }
 
