@@ -97,6 +97,8 @@ namespace Alvetro.Common.MGeometry
             if (end == null) { return null; }
             end.blocked = false;
 
+            start.gCost = 0;
+            start.hCost = GetDistanceBetweenNodes(start, end);
             List<Node> openSet = new List<Node> { start };
             List<Node> closedSet = new List<Node>();
 
@@ -304,6 +306,8 @@ namespace Alvetro.Common.MGeometry
                 }
             }
 
+            start.gCost = 0;
+            start.hCost = GetDistanceBetweenNodes(start, end);
             List<Node> openSet = new List<Node>() { start };
             List<Node> closedSet = new List<Node>();
             // The start is added twice; Remove only takes out one copy per pop.
@@ -462,7 +466,7 @@ namespace Alvetro.Common.MGeometry
                 currentNode = currentNode.Parent;
             }
 
-            path.Add(startNode.pos);
+            path.Add(divedeBy100 ? startNode.pos / 100 : startNode.pos);
             path.Reverse();
             return path;
 

@@ -718,7 +718,7 @@ namespace Alvetro.Common.MGeometry
                             // This is true unless this is the only line pair.
                             if (secantI != 0 || secantI + 2 < secantPoints.Count - 1)
                             {
-                                EVector2D intersectionPoint = new EVector2D();
+                                EVector2D intersectionPoint = null;
                                 if (hasEnd)
                                 {
                                     int i = secantI + 2;
@@ -742,6 +742,7 @@ namespace Alvetro.Common.MGeometry
                                                     break;
                                                 }                                            
                                             }
+                                            secantI -= secantI % 2;
                                             if (i >= 0 && secantPoints.Count > i)
                                             {
                                                 startRay = secantPoints[i];

@@ -884,10 +884,12 @@ namespace Alvetro.Common.MGeometry
                     }
                 }
                 samples = newSamples;
+                if (samples.Count < 3)
+                {
+                    return false;
+                }
             }
 
-            // Removing samples can leave fewer than three, and the count is not checked again
-            // before the fit.
             EPlane plane = new EPlane(samples, EPlane.FitMethod.WeightedLeastSquare);
             EVector3D northPole = new EVector3D(0, 0, 1);
 

@@ -901,8 +901,8 @@ namespace Alvetro.Common.MGeometry
                     {
                         secantList.Add(pnt);
                     }
-                    // The collected pieces are consumed once attached, so a run of multi-crossing
-                    // secants at the end of the list is never emitted.
+                    // The collected pieces are consumed once attached; a run of multi-crossing
+                    // secants at the end of the list is emitted after the loop.
                     inSideOfPolygon = new List<List<EVector2D>>();
                     continue;
                 }
@@ -924,6 +924,20 @@ namespace Alvetro.Common.MGeometry
                         count += 1;
                     }
                 }
+            }
+            foreach (List<EVector2D> piece in inSideOfPolygon)
+            {
+                for (int i = 0; i < piece.Count - 1; i += 2)
+                {
+                    if (reverse == true)
+                    {
+                        EVector2D tempPoint = piece[i];
+                        piece[i] = piece[i + 1];
+                        piece[i + 1] = tempPoint;
+                    }
+                    reverse = !reverse;
+                }
+                secantList.AddRange(piece);
             }
             return secantList;
         }

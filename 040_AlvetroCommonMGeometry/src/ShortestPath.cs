@@ -28,12 +28,11 @@ namespace Alvetro.Common.MGeometry
         }
 
         /// <summary>
-        /// Linear scan keeping the first of equal-length paths. An empty candidate counts through
-        /// Geometry.calculateLength like any other.
+        /// Linear scan keeping the first of equal-length paths. An empty candidate is passed over.
         /// </summary>
         public List<EVector2D> getShortestPath()
         {
-            return potentialPaths.Aggregate((a, b) => Geometry.calculateLength(a) < Geometry.calculateLength(b) ? a : b);
+            return potentialPaths.Where(p => p.Any()).Aggregate((a, b) => Geometry.calculateLength(a) < Geometry.calculateLength(b) ? a : b);
         }
 
         private static List<EVector2D> RR(EVector2D p0, EVector2D p1, EVector2D p2, EVector2D p3, double radius)

@@ -26,6 +26,7 @@ namespace NaviModel.Watercolumn.Lormemex
 
 		internal override bool isValid()
 		{
+			updateIndex();
 			return index.isValid();
 		}
 
