@@ -50,6 +50,11 @@ namespace Tests.EJoystickGamepad
                 joystick.Poll();
                 Assert.Equal(0.5, state.Value.X, 6);
                 Assert.Equal(0, state.Value.Y);
+
+                // Full deflection to the low end (raw 0) is a value like any other.
+                device.Set(JoystickOffset.X, 0);
+                joystick.Poll();
+                Assert.Equal(-1, state.Value.X, 6);
             }
             finally { DirectInput.Detach(device); }
         }

@@ -1,6 +1,8 @@
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Alvetro.Utils;
+using Alvetro.Utils.LiveData;
 using Xunit;
 
 namespace Tests.AlvetroUtils
@@ -39,6 +41,16 @@ namespace Tests.AlvetroUtils
         }
 
         [Fact]
+        public void DirectionInRadiansIsShownAsRadians()
+        {
+            var scheme = new UnitScheme();
+            scheme.set(UnitScheme.LengthUnits.Meter, UnitScheme.LengthUnits.Meter, UnitScheme.LengthUnits.KP, UnitScheme.AreaUnits.SquareMeter,
+                UnitScheme.VolumeUnits.CubicMeter, UnitScheme.DirectionUnits.Radians, UnitScheme.TravelTimeUnits.Seconds, UnitScheme.SpeedUnits.Knots);
+            Assert.Equal(System.Math.PI, scheme.GetDirectionValue(180), 9);
+            Assert.Equal(90.0, scheme.GetDirectionValueInDeg(System.Math.PI / 2), 9);
+        }
+
+        [Fact]
         public void RowsShareWhatIsLeft()
         {
             var rows = new ERectangle(0, 10, 100, 100).SplitVertical(new double[] { 20, -1, -1 }, 10);
@@ -73,6 +85,64 @@ namespace Tests.AlvetroUtils
             using (var d = new System.IO.Compression.DeflateStream(new MemoryStream(z, 2, z.Length - 6), System.IO.Compression.CompressionMode.Decompress))
                 d.CopyTo(back);
             Assert.Equal(new byte[] { 2, 3, 4, 1, 2, 3, 4, 1, 2, 3, 4, 1, 2, 3, 4, 1 }, back.ToArray());
+        }
+
+        // command_shadedrelief writes its image through TiffWriter: directory entries must come in ascending tag order.
+        [Fact]
+        public void ScanLineTiffHoldsWholeRowsAndSortedTags()
+        {
+            var ms = new MemoryStream();
+            var o = new TiffWriter.TiffOptions(1, 3) { storageType = TiffWriter.StorageTypes.ScanLine, pixelFormat = TiffWriter.PixelFormats.RGB };
+            var tw = new TiffWriter(o, ms);
+            tw.addImageData(0, new[] { 0x010203, 0x040506, 0x070809 });
+            tw.Done();
+            var b = ms.ToArray();
+            int ifd = System.BitConverter.ToInt32(b, 4), n = System.BitConverter.ToUInt16(b, ifd);
+            var tags = new int[n];
+            for (int i = 0; i < n; i++)
+                tags[i] = System.BitConverter.ToUInt16(b, ifd + 2 + 12 * i);
+            Assert.Equal(tags.OrderBy(t => t), tags);
+            int strip = System.Array.IndexOf(tags, 279);
+            Assert.Equal(9, System.BitConverter.ToInt32(b, ifd + 2 + 12 * strip + 8));
+        }
+
+        private class Provider : ILiveDataProvider
+        {
+            public string GetTypeName() => "Test";
+            public string GetLabel() => "P";
+            public bool IsAlive() => true;
+            public bool IsValidData() => true;
+        }
+
+        // LiveDataProviderNode stops a rate-limited subscription with the same callback it started it with.
+        [Fact]
+        public void RateLimitedListenerStopsWithItsOwnCallback()
+        {
+            var h = new LiveDataHandler(new DefaultNowProvider());
+            var p = new Provider();
+            int calls = 0;
+            System.Action<double, System.DateTime> a = (v, t) => calls++;
+            h.StartListening(System.TimeSpan.FromMilliseconds(1), p, "Depth", a);
+            h.AddData(p, 1.0, "Depth", "Nav");
+            h.StopListening(p, "Depth", a);
+            System.Threading.Thread.Sleep(20);
+            h.AddData(p, 2.0, "Depth", "Nav");
+            Assert.Equal(1, calls);
+        }
+
+        [Fact]
+        public void ListenerMayStopItselfWhileTheOthersAreCalled()
+        {
+            var h = new LiveDataHandler(new DefaultNowProvider());
+            var p = new Provider();
+            int calls = 0;
+            System.Action<double, System.DateTime> once = null;
+            once = (v, t) => { calls++; h.StopListening(p, "Depth", once); };
+            h.StartListening(p, "Depth", once);
+            h.StartListening<double>(p, "Depth", (v, t) => calls++);
+            h.AddData(p, 1.0, "Depth", "Nav");
+            h.AddData(p, 2.0, "Depth", "Nav");
+            Assert.Equal(3, calls);
         }
     }
 }

@@ -40,6 +40,33 @@ namespace Tests.AlvetroUtils
         }
 
         [Fact]
+        public void DisposedFilePortReleasesTheFile()
+        {
+            string fn = Path.Combine(EUtil.getTempFolder("UtilTests"), "port_" + Guid.NewGuid().ToString("N") + ".txt");
+            using (var port = AlvetroIO.CreatePort(new EUri("file://" + (fn.StartsWith("/") ? "" : "/") + fn), FileAccess.ReadWrite, FileMode.Create))
+                port.Write("x");
+            using (var again = new FileStream(fn, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                Assert.Equal(1, again.Length);
+        }
+
+        [Fact]
+        public void UdpPortReadsTheWholeLatin1Datagram()
+        {
+            int portNo;
+            using (var probe = new System.Net.Sockets.UdpClient(0))
+                portNo = ((System.Net.IPEndPoint)probe.Client.LocalEndPoint).Port;
+            const string text = "Position \u00d8 56\u00b0 N\n";
+            using (var port = AlvetroIO.CreatePort(new EUri("udp://127.0.0.1:" + portNo)))
+            using (var sender = new System.Net.Sockets.UdpClient())
+            {
+                byte[] b = Encoding.GetEncoding("iso-8859-1").GetBytes(text);
+                sender.Send(b, b.Length, "127.0.0.1", portNo);
+                Assert.True(port.waitForData(2000000));
+                Assert.Equal(text, port.ReadExisting());
+            }
+        }
+
+        [Fact]
         public void LzwAndRc4StreamsRoundTrip()
         {
             byte[] data = Encoding.ASCII.GetBytes(string.Concat(Enumerable.Repeat("TOBEORNOTTOBEORTOBEORNOT#", 40)));
@@ -61,6 +88,17 @@ namespace Tests.AlvetroUtils
             new RC4Crypt("key", new MemoryStream(secret.ToArray())).Read(plain, 0, plain.Length);
             Assert.NotEqual(data, secret.ToArray());
             Assert.Equal(data, plain);
+        }
+
+        [Fact]
+        public void XmlTagsSpreadOverLinesKeepTheirNamesAndAttributes()
+        {
+            string fn = Path.Combine(EUtil.getTempFolder("UtilTests"), "tags_" + Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(fn, "<?xml version=\"1.0\"?>\n<LandXML\n  version=\"1.2\">\n<Units><Metric\nlinearUnit=\"meter\"/></Units>\n</LandXML>\n");
+            var xml = new simpleXMLReader(fn);
+            Assert.Equal("LandXML", xml.getName());
+            Assert.Equal("1.2", xml.getParam("version"));
+            Assert.Equal("meter", xml.findChild("Units").findChild("Metric").getParam("linearUnit"));
         }
 
         [Fact]

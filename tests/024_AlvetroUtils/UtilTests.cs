@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
 using Alvetro.Utils;
 using Xunit;
 
@@ -53,6 +56,43 @@ namespace Tests.AlvetroUtils
             Assert.True(EUtilQuickTest.parseTimeForgiving(), "parseTimeForgiving");
             Assert.True(EUtilQuickTest.TestSplitString(), "TestSplitString");
             Assert.True(EUtilQuickTest.getUniqueFilename_check_rev_3(), "getUniqueFilename_check_rev_3");
+        }
+
+        [Fact]
+        public void TokenizerIgnoresATrailingSeparator()
+        {
+            Assert.Equal(new[] { "1.5", "2", "3" }, new Tokenizer().TokenizeLine(" 1.5, 2;3,\t"));
+        }
+
+        [Fact]
+        public void ColumnSearchAfterAnOffsetPrefixGivesTheColumn()
+        {
+            var cols = new[] { "", "a", "b", "1.5", "x", "2.5" };
+            // The first number at or after column 3 is column 3; the prefix 1 moves it to 4.
+            Assert.Equal(4, EImportTemplate.CommandToIndex(cols, "1{first number after column 3}"));
+        }
+
+        [Fact]
+        public void RunParallelReturnsOnlyWhenEveryIndexHasRun()
+        {
+            var m = new ECmdManager(2);
+            try
+            {
+                int done = 0;
+                m.runParallel(4, k => { Thread.Sleep(300); Interlocked.Increment(ref done); });
+                Assert.Equal(4, done);
+            }
+            finally
+            {
+                m.Dispose();
+            }
+        }
+
+        [Fact]
+        public void DetectingAnEmptyFileListEnds()
+        {
+            var run = Task.Run(() => new DetectManager(false).wRun(null, new List<string>()));
+            Assert.True(run.Wait(5000));
         }
     }
 }

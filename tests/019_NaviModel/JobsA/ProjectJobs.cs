@@ -235,5 +235,16 @@ namespace Tests.JobsA
             W.Message("Project Exported");
             Assert.EndsWith("<!-- kept -->", File.ReadAllText(settings));
         }
+
+        // newnavimodelproject's existing project lives in a folder named like its .nmp; a name with a dot (Survey.2021) is whole.
+        [Fact]
+        public void NewNaviModelProjectFindsAnExistingProjectWhoseNameHoldsADot()
+        {
+            string dir = Dir(), existing = Directory.CreateDirectory(Path.Combine(dir, "Survey.2021")).FullName;
+            File.WriteAllText(Path.Combine(existing, "Survey.2021.nmp"), "<PROJECT><NAME>Survey.2021.nmp</NAME><CHILDREN/></PROJECT>");
+            Assert.True(command_newnavimodelproject.TryCreateNewProjectTemplate(new System.IO.Abstractions.FileSystem(), new System.Collections.Generic.List<string>(),
+                Path.Combine(dir, "out"), new ExistingProject { ProjectDirectory = existing }, out var xml));
+            Assert.Equal("$$PROJECTNAME.nmp", xml.SelectSingleNode("//NAME").InnerText);
+        }
     }
 }

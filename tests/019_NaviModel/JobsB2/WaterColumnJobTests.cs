@@ -66,6 +66,43 @@ namespace Tests.JobsB2
             Assert.True(float.IsNaN(Px(2, 3))); // the short beam ends a sample early
         }
 
+        /// <summary>One KMALL water-column datagram (#MWC) of ping 1, head 0: fan `fan` of a ping split over two, 10 kHz, 1500 m/s, no tx sectors.</summary>
+        static void Mwc(BinaryWriter w, byte fan, float[] angles, sbyte[][] beams)
+        {
+            var m = new MemoryStream();
+            var d = new BinaryWriter(m);
+            d.Write(System.Text.Encoding.ASCII.GetBytes("#MWC")); d.Write((byte)0); d.Write((byte)0); d.Write((short)0); d.Write(1797123723); d.Write(0);
+            d.Write((ushort)2); d.Write((ushort)(fan + 1)); // partition
+            d.Write((ushort)12); d.Write((ushort)1); d.Write((byte)2); d.Write(fan); d.Write((byte)1); d.Write((byte)0); d.Write((byte)0); d.Write((byte)0); d.Write((byte)1); d.Write((byte)0);
+            d.Write((ushort)12); d.Write((ushort)0); d.Write((ushort)16); d.Write((short)0); d.Write(0f); // tx info
+            d.Write((ushort)16); d.Write((ushort)beams.Length); d.Write((byte)16); d.Write((byte)0); d.Write((byte)0); d.Write((sbyte)0); d.Write(10000f); d.Write(1500f);
+            for (int k = 0; k < beams.Length; k++)
+            {
+                d.Write(angles[k]); d.Write((ushort)0); d.Write((ushort)0); d.Write((ushort)0); d.Write((ushort)beams[k].Length); d.Write(0f);
+                foreach (var s in beams[k]) d.Write(s);
+            }
+            int size = (int)m.Length + 8;
+            w.Write(size); w.Write(m.ToArray()); w.Write(size);
+        }
+
+        [Fact]
+        public void B15_AKmwcdPingSplitOverTwoDatagramsGivesAllItsBeams()
+        {
+            string f = Path.Combine(Dir(), "line2.kmwcd");
+            using (var w = new BinaryWriter(File.Create(f)))
+            {
+                Mwc(w, 0, new[] { 30f, 0f }, new[] { new sbyte[] { 1, 2, 3, 4 }, new sbyte[] { 11, 12, 13, 14 } });
+                Mwc(w, 1, new[] { -30f }, new[] { new sbyte[] { 20, 22, 23 } });
+            }
+            var wc = Dropped(f);
+            var fan = W.Do(() => Call(wc, "getFanImageAtIndex", 0, 0));
+            Assert.NotNull(fan);
+            var image = Get(fan, "image");
+            Assert.Equal(new object[] { 3, 4, -30.0, 30.0 }, new[] { Get(image, "w"), Get(image, "h"), Get(fan, "abeg"), Get(fan, "aend") });
+            float Px(int x, int y) => (float)Call(fan, "getPixel", x, y);
+            Assert.Equal(new[] { 4f, 12f, 20f, 23f }, new[] { Px(0, 3), Px(1, 1), Px(2, 0), Px(2, 2) });
+        }
+
         [Fact]
         public void B15_AWcdFileWithoutItsDatagramStartIsReportedAndGivesNoPings()
         {

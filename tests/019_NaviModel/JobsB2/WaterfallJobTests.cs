@@ -52,6 +52,33 @@ namespace Tests.JobsB2
             Assert.Equal(0.075f, c.LastHeader.Sample2Meter(), 5); // 0.1 ms two way at 1500 m/s
         }
 
+        // A second chunk of 2 scans (from scan 3 on, further east and higher) after Write's: the newest chunk cannot fill
+        // the channel, so the 3 scans of the chunk before it come first.
+        [Fact]
+        public void B16_AWaterfallOfTwoChunksHoldsTheScansOfBoth()
+        {
+            var f = Write(Path.Combine(Dir(), "two.waterfall"), 1);
+            using (var w = new BinaryWriter(File.Create(f)))
+            {
+                w.Write(1); w.Write(2); w.Write(5L); w.Write(90f); w.Write(0f); w.Write(false);
+            }
+            using (var w = new BinaryWriter(File.Create(f + "1")))
+            {
+                w.Write(0); w.Write(8); w.Write(3L);
+                for (int s = 3; s < 5; s++)
+                {
+                    w.Write(Steps.E0 + 2 * s); w.Write(Steps.N0); w.Write(-5.0);
+                    w.Write(1e-4f); w.Write(1500f); w.Write(12.5f + s); w.Write(90f); w.Write(100 * s);
+                    for (int i = 0; i < 8; i++) w.Write(10f * s + i);
+                }
+            }
+            W.Answer("Waterfall");
+            W.Drop(f);
+            var c = W.Until(() => DM.getSelectables<Waterfall>().Select(x => x.GetChannel(0)).FirstOrDefault(x => x?.FilePath == f && x.LastHeader != null));
+            Assert.Equal(new[] { 12.5f, 13.5f, 14.5f, 15.5f, 16.5f }, W.Do(() => c.HeaderQueue.Select(x => x.Altitude_m).ToArray()));
+            Assert.Equal(5L, c.ScanCount);
+        }
+
         [Fact]
         public void B16_AWaterfallOfANewerVersionIsRefused()
         {

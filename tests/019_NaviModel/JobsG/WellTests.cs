@@ -52,5 +52,19 @@ namespace Tests.JobsG
             Assert.Equal(9.625 * 0.0254, (double)Field(casing, "outer_diameter_m"), 6);
             Assert.Equal(8.681 * 0.0254, (double)Field(casing, "inner_diameter_m"), 6);
         }
+
+        // A casing section whose ends are entered bottom first (md0 250, md1 100) spans 100 to 250 m all the same.
+        [Fact]
+        public void ACasingSectionEnteredBottomFirstSpansBothItsDepths()
+        {
+            W.Drop(File("W2.wellpath", "Position\n1000,2000,50\nMD,I,A\n0,30,90\n100,30,90\n250,30,90\n"));
+            var well = W.Until(() => DM.getSelectables<WellPath>().FirstOrDefault(x => x.EModel.Name == "W2"));
+            W.Context(well, "Create casing section");
+            var casing = W.Until(() => well.m_Children.Cast<object>().FirstOrDefault(x => Field(x, "polyline") != null));
+            W.Do(() => { casing.GetType().GetField("md0").SetValue(casing, 250.0); casing.GetType().GetField("md1").SetValue(casing, 100.0); });
+            double c = Math.Cos(Math.PI / 6);
+            Assert.True(W.Wait(() => Math.Abs((double)Field(casing, "tvd0") - (50 + 100 * c)) < 1e-6));
+            Assert.Equal(Math.Round(50 + 250 * c, 6), W.Do(() => Math.Round((double)Field(casing, "tvd1"), 6)));
+        }
     }
 }

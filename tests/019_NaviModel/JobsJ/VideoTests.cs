@@ -84,6 +84,24 @@ namespace Tests.JobsJ
             }
         }
 
+        [Fact] // A pipe's wrap texture takes each row from the photo nearest in time: found so also when the folder walk gives a
+               // subfolder's later photo before the folder's own earlier one.
+        public void PipeWrapPhotosAreFoundByTheirTime()
+        {
+            string d = Dir(), early = Path.Combine(d, "20240102-103000.000.jpg"), late = Path.Combine(Directory.CreateDirectory(Path.Combine(d, "b")).FullName, "20240102-103001.000.jpg");
+            File.WriteAllText(early, "");
+            File.WriteAllText(late, "");
+            var getter = Activator.CreateInstance(typeof(NaviModel.Video).Assembly.GetType("NaviModel.VideoImagePixelGetter"), 10.0, d);
+            var frames = (System.Collections.IList)getter.GetType().GetField("frames", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(getter);
+            string At(DateTime t)
+            {
+                var frame = frames[(int)Call(getter, "findFrame", (t - new DateTime(2010, 1, 1)).TotalSeconds)];
+                return (string)frame.GetType().GetField("fn").GetValue(frame);
+            }
+            Assert.Equal(early, At(new DateTime(2024, 1, 2, 10, 30, 0)));
+            Assert.Equal(late, At(new DateTime(2024, 1, 2, 10, 30, 1)));
+        }
+
         [Fact] // J57's own check: a video whose name holds no start time is not offered, so nothing is added.
         public void VideoWithoutTimeInItsNameIsNotLoaded()
         {

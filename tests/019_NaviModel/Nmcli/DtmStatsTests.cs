@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using Alvetro.Common.DTM;
+using Alvetro.Common.MGeometry;
 using NaviModel;
 using Xunit;
 
@@ -28,6 +29,18 @@ namespace Tests.Nmcli
             Assert.Equal(new[] { 1000, 1020, 1040, 900 }, new[] { Cell(depth, 1, 1), Cell(depth, 7, 5), Cell(depth, 12, 1), Cell(depth, 2, 12) });
             Assert.Equal(new[] { 1000, 1040 }, new[] { Cell(min, 7, 5), Cell(max, 7, 5) });
             Assert.Equal(int.MinValue, Cell(depth, 12, 11));
+        }
+
+        // A ray from 5 m depth over cell (12, 5), heading west and 45 degrees down, meets the surface in cell 7 (the overlap's
+        // 10.2 m), 5.2 m west of its start.
+        [Fact]
+        public void RayHeadingWest_MeetsTheSurface()
+        {
+            var depth = new TileCache(NaviModel.DbFactory.opendb(DtmJob.Db), 32, "depth.map");
+            var origin = new EVector3D(DtmJob.E0 * 100 + 1250, DtmJob.N0 * 100 + 550, 500);
+            var hit = Assert.Single(depth.getRayIntersections(origin, new EVector3D(-1, 0, 1)));
+            Assert.Equal(DtmJob.E0 * 100 + 730, hit.x, 0);
+            Assert.Equal(1020, hit.z, 0);
         }
 
         [Fact]
