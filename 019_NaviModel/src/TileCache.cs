@@ -493,7 +493,7 @@ namespace NaviModel
             // components equals a tenth of a cell. With 100 cm cells the ray advances about 10 cm
             // horizontally per step.
             direction.Scale(1 / direction.Length);
-            direction.Scale(Math.Abs(0.1 * CellSize_cm / Math.Max(Math.Abs(direction.x), Math.Abs(direction.y))));
+            direction.Scale(0.1 * CellSize_cm / Math.Max(Math.Abs(direction.x), Math.Abs(direction.y)));
             EVector3D pnew = new EVector3D(origin_cm);
             double d_new = getDistancetoSurface(pnew);
             // The loop is bounded by straight-line distance from the origin, so it ends even when

@@ -55,7 +55,7 @@ namespace NaviModel
                     return hasSameParentType(drag, target) || target.GetType() == drag.m_Parent.GetType();
 
                 case ENMSelectable.moveToOptions.toAll:
-                    return !IsDescendantOf(target, drag);
+                    return target?.HasAncestor(drag) != true;
 
                 default: return false;
             }
@@ -101,14 +101,6 @@ namespace NaviModel
             if (targetParentType == null) return false;
 
             return dragParentType.GetType() == targetParentType.GetType();
-        }
-        private static bool IsDescendantOf(ENMSelectable item, ENMSelectable ancestor)
-        {
-            for (ESelectable p = item?.m_Parent; p != null; p = p.m_Parent)
-            {
-                if (p == ancestor) return true;
-            }
-            return false;
         }
         private static bool hasSameParent(ENMSelectable drag, ENMSelectable target)
         {

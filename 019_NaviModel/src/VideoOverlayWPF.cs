@@ -175,12 +175,10 @@ namespace NaviModel
                 return;
 
             // BinarySearch gives the complement of the next larger start time when there is no
-            // exact match; the entry before it is used, clamped to the last entry.
+            // exact match; the entry before it is used.
             int i = stStartTimes.BinarySearch(videoPosition);
             if (i < 0)
                 i = ~i - 1;
-            if (i > stStartTimes.Count - 1)
-                i = stStartTimes.Count - 1;
             if (i < 0)
                 return;
 
@@ -302,7 +300,6 @@ namespace NaviModel
                 base.Kill();
                 this.iController = null;
                 // The controller is dropped so a later InitOverlayForm can attach again.
-                isRecording = false; 
             }
             catch
             {

@@ -428,7 +428,7 @@ namespace NaviModel
         private static object ValueAt(List<double> list, int i, double scale)
         {
             if (i < list.Count)
-                return scale == 1.0 ? list[i] : list[i] * scale;
+                return list[i] * scale;
             return DBNull.Value;
         }
 

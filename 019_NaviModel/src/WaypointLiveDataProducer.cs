@@ -54,7 +54,6 @@ namespace NaviModel
             double BearingToTarget = vessel.GetPositionEND_cm().bearingTo(to_cm);
             if (vessel.Smg > 0.0001)
             {
-                errord = vessel.Cmg - BearingToTarget; // Computing Course error
                 //' *** Course error correction
                 double ed1 = (vessel.Cmg + (360 - BearingToTarget)) % 360;
                 if (ed1 > 180) ed1 -= 360;

@@ -262,7 +262,7 @@ namespace NaviModel
 
         /// <summary>
         /// The first casing section defaults to the full measured-depth range, 0 to the last
-        /// record's md. This needs at least one record.
+        /// record's md. With no records the range keeps its defaults.
         /// </summary>
         void onCreateCasingSection()
         {
@@ -306,11 +306,8 @@ namespace NaviModel
             {
                 try
                 {
-                    double md_a = css[i].md0;
-                    double md_b = css[i].md1;
-
-                    md_a = Math.Min(css[i].md0, css[i].md1);
-                    md_b = Math.Max(css[i].md0, css[i].md1);
+                    double md_a = Math.Min(css[i].md0, css[i].md1);
+                    double md_b = Math.Max(css[i].md0, css[i].md1);
 
 
 

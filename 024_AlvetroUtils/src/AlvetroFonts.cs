@@ -29,7 +29,7 @@ namespace Alvetro.Utils
         /// A missing resource is skipped and any load error is swallowed, so a name then falls back
         /// to Arial.
         /// </summary>
-        unsafe private void add(string resource)
+        private void add(string resource)
         {
             try
             {

@@ -119,7 +119,7 @@ namespace Alvetro.Utils {
         }
 
         /// <summary>
-        /// Columns beyond the formatter list use a default formatter, and null there becomes "NA".
+        /// Columns beyond the formatter list use a default formatter. A null value becomes "NA".
         /// </summary>
         public void addrow(object[] row) {
             toStringFormater tsf = new toStringFormater();

@@ -321,10 +321,16 @@ namespace Alvetro.Utils
 							sCnt = cnt;
 							cnt = sCnt + 1;
 						}
-						fnc(sCnt + 1);
-						lock (lck)
+						try
 						{
-							doneCnt++;
+							fnc(sCnt + 1);
+						}
+						finally
+						{
+							lock (lck)
+							{
+								doneCnt++;
+							}
 						}
 					}
 				});

@@ -136,7 +136,7 @@ namespace Alvetro.Utils{
       string sPath = "";
       if (!GetApplicationDataPath(out sPath)) return false;
       EUtil.StartTextEditor(sPath +"\\" + sName, waitForExit);
-      return LoadLocal(sName, so);
+      return LoadAppData(sName, so);
     }
 
 	  /// <summary>

@@ -377,7 +377,7 @@ namespace Alvetro.Utils
             }
             return base.ProcessCmdKey(ref msg, keyData);
         }
-        private unsafe void SharedAboutBox_Load(object sender, EventArgs e)
+        private void SharedAboutBox_Load(object sender, EventArgs e)
         {
             var fontStream = GetType().Assembly.GetManifestResourceStream("Alvetro.Utils.Resources.AktivGrotesk_Std_Lt.ttf");
             if (fontStream == null)

@@ -196,16 +196,7 @@ namespace Alvetro.Utils
 
         public static string GetNameString()
         {
-            object[] attributes = new object[] { Assembly.GetEntryAssembly().GetName() };
-
-            //check that there is at least one attribute
-            if (attributes.Length == 0)
-                return string.Empty;
-
-            if (attributes[0] == null)
-                return string.Empty;
-
-            return (attributes[0] as AssemblyName).Name;
+            return Assembly.GetEntryAssembly().GetName().Name;
         }
 
         public static string GetTitleString()

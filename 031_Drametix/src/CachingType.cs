@@ -252,23 +252,13 @@ namespace Drametix
         {
             Type type;
 
-            // Fast path under the lock. Cached types are returned without any further resolving.
-            lock (s_ThreadLock)
-            {
-                if (s_Types.TryGetValue(ArgumentExtensions.NotEmpty(assemblyQualifiedTypeName, "assemblyQualifiedTypeName"), out type))
-                {
-                    return type;
-                }
-            }
-
             object @lock = null;
             bool lockTaken = false;
             try
             {
                 System.Threading.Monitor.Enter(@lock = s_ThreadLock, ref lockTaken);
-                // Checked again, because another thread may have added the same name between the
-                // first check and Monitor.Enter.
-                if (s_Types.TryGetValue(assemblyQualifiedTypeName, out type))
+                // Cached types are returned without any further resolving.
+                if (s_Types.TryGetValue(ArgumentExtensions.NotEmpty(assemblyQualifiedTypeName, "assemblyQualifiedTypeName"), out type))
                 {
                     return type;
                 }

@@ -449,8 +449,8 @@ namespace Alvetro.Common.MGeometry
 
 
         /// <summary>
-        /// Walks parent links from the end back to the start. Every node except the start is
-        /// divided by 100 when asked, so the start stays in its input units.
+        /// Walks parent links from the end back to the start. Every node, the start included, is
+        /// divided by 100 when asked.
         /// </summary>
         private List<EVector2D> RetraceFromEndNode(Node startNode, Node endNode, bool divedeBy100 = false)
         {

@@ -35,14 +35,8 @@ namespace NaviModel.VSLAMKeyframe
         }
 
         /// <summary>
-        /// This method hides the base Dispose; the pipeline is released in Dispose(bool), which
-        /// runs however the form is disposed.
+        /// The pipeline is released here, which runs however the form is disposed.
         /// </summary>
-        public void Dispose()
-        {
-            base.Dispose();
-        }
-
         protected override void Dispose(bool disposing)
         {
             if (disposing)

@@ -174,16 +174,6 @@ namespace NaviModel.WPF {
             --targetIndex;
           }
         }
-        // Notice that sourceIndex and targetIndex are the same.
-        // In this case we remove a null element and insert an empty column and put the dragged element in...
-        // If at the end we insert new empty column
-        if (sourceIndex == targetList.Count)    // Notice that targetList does not count self
-        {
-          var item = sourceIndex < targetList.Count ? targetList[sourceIndex] : null;
-          if (item is GroupColumnViewModel) {
-            targetList.Remove(item);
-          }
-        }
         // At the end the new column is appended; otherwise inserted at the index.
         if (targetIndex == targetList.Count) {
           // add empty column

@@ -38,8 +38,8 @@ namespace NaviModel.Watercolumn
 
         /// <summary>
         /// Picks a sphere radius by shrinking a grid until the points fill more than a tenth as
-        /// many cells as there are points. For example, 1000 points need more than 100 occupied
-        /// cells.
+        /// many cells as there are points, or until every distinct point has a cell of its own.
+        /// For example, 1000 points need more than 100 occupied cells.
         /// </summary>
         private static double calcRadius(List<EVector3D> v)
         {

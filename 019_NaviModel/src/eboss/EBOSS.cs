@@ -557,8 +557,8 @@ namespace NaviModel.eboss
 
 		private void IteratePoints(int s0, int s1, float minimum_intensity, Action<double, double, double, float> eater, JellySettings s)
 		{
-			int num = s.gate0;
-			int num2 = s.gate1;
+			int num;
+			int num2;
 			// The scan range is clamped to [0, Count], so a window around the target near either
 			// end of the track is trimmed, not shifted.
 			s0 = Geometry.limit(s0, 0, scans.Count);

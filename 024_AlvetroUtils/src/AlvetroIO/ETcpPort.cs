@@ -341,35 +341,19 @@ namespace Alvetro.Utils.AlvetroIO
                         m_socClient.Close();
                         throw new SocketException((int)SocketError.ConnectionReset);
                     }
-                    else if(_activeConnectionCheck)
-                    {
-                        // Active disconnection test
-                        // from http://stackoverflow.com/a/19081813
-                        if( !m_socClient.Poll(-1, SelectMode.SelectWrite) && m_socClient.Available==0)
-                        {
-                            // A zero-byte receive with a socket that is not writable and has
-                            // nothing buffered is treated as a dead link.
-                            Close();
-                            
-                            // Close() has just set _keepClosed. Clearing it again lets the
-                            // reconnect timer started by the catch below actually reconnect
-                            // instead of stopping on its first tick.
-                            lock (_socketOpenCloseLock) {
-                                _keepClosed = false;
-                            }
-                            // Error 10053 routes this dead link into the SocketException handler
-                            // below, which raises Reconnecting and starts the reconnect timer.
-                            throw new SocketException(10053);
-                        }
-                    }
 
                     if (iRx == 0)
                     {
                         // A zero-byte receive means the peer closed the connection.
                         Close();
+                        // Close() has just set _keepClosed. Clearing it again lets the
+                        // reconnect timer started by the catch below actually reconnect
+                        // instead of stopping on its first tick.
                         lock (_socketOpenCloseLock) {
                             _keepClosed = false;
                         }
+                        // Error 10053 routes this dead link into the SocketException handler
+                        // below, which raises Reconnecting and starts the reconnect timer.
                         throw new SocketException(10053);
                     }
 

@@ -498,8 +498,6 @@ namespace Alvetro.Utils.AlvetroIO
                 if (contentLength != -1 && content.Length < contentLength)
                     return;
 
-                lastRequest = DateTime.Now;
-
                 HttpdResponse res = svr.handleRequest(this);
 
                 int responseLength = res.response.Length;

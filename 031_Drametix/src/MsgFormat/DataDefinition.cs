@@ -383,8 +383,8 @@ namespace Drametix.MsgFormat
             accessor.Header.DataSize = (ushort) m_DataSize;
             accessor.Header.FormatSize = (ushort) totalSize;
             accessor.Header.NumberOfFields = (ushort) m_Fields.Count;
-            // Each character is written as one byte. The version must fit the 8-byte slot, meaning
-            // at most 7 characters plus the terminator.
+            // Each character is written as one byte. The version is cut to 7 characters so it fits
+            // the 8-byte slot with the terminator.
             PutCString(accessor.Header.Version, m_Version.Length > VersionLength ? m_Version.Substring(0, VersionLength) : m_Version);
             if (nonnative)
             {
