@@ -24,17 +24,23 @@ namespace Tests.JobsB2
             {
                 w.Write(version); w.Write(1); w.Write(3L); w.Write(90f); w.Write(0f); w.Write(false);
             }
-            using (var w = new BinaryWriter(File.Create(path + "0")))
+            Chunk(path + "0", 0, 3);
+            return path;
+        }
+
+        /// <summary>A chunk file of count scans from scan first on, 2 m apart eastwards from (E0, N0) at scan 0.</summary>
+        static void Chunk(string file, int first, int count)
+        {
+            using (var w = new BinaryWriter(File.Create(file)))
             {
-                w.Write(0); w.Write(8); w.Write(0L);
-                for (int s = 0; s < 3; s++)
+                w.Write(0); w.Write(8); w.Write((long)first);
+                for (int s = first; s < first + count; s++)
                 {
                     w.Write(Steps.E0 + 2 * s); w.Write(Steps.N0); w.Write(-5.0);
                     w.Write(1e-4f); w.Write(1500f); w.Write(12.5f + s); w.Write(90f); w.Write(100 * s);
                     for (int i = 0; i < 8; i++) w.Write(10f * s + i);
                 }
             }
-            return path;
         }
 
         [Fact]
@@ -62,16 +68,7 @@ namespace Tests.JobsB2
             {
                 w.Write(1); w.Write(2); w.Write(5L); w.Write(90f); w.Write(0f); w.Write(false);
             }
-            using (var w = new BinaryWriter(File.Create(f + "1")))
-            {
-                w.Write(0); w.Write(8); w.Write(3L);
-                for (int s = 3; s < 5; s++)
-                {
-                    w.Write(Steps.E0 + 2 * s); w.Write(Steps.N0); w.Write(-5.0);
-                    w.Write(1e-4f); w.Write(1500f); w.Write(12.5f + s); w.Write(90f); w.Write(100 * s);
-                    for (int i = 0; i < 8; i++) w.Write(10f * s + i);
-                }
-            }
+            Chunk(f + "1", 3, 2);
             W.Answer("Waterfall");
             W.Drop(f);
             var c = W.Until(() => DM.getSelectables<Waterfall>().Select(x => x.GetChannel(0)).FirstOrDefault(x => x?.FilePath == f && x.LastHeader != null));
