@@ -98,13 +98,12 @@ namespace NaviModel
             foreach (VideoManager.VideoType child in videoManager.m_Children)
             {
                 VideoManager.FindVideoDuration(child);
+                availableCameraNodes.Add(child);
                 if (child.EModel.Name == eventArgs.cameraName)
                 {
                     selectedCameraNode = child;
-                    availableCameraNodes.Add(child);
                     break;
                 }
-                availableCameraNodes.Add(child);
             }
             // With no camera name given, a directory holding exactly one video picks it; with two
             // or more, nothing is picked and image series are tried next.
@@ -120,13 +119,12 @@ namespace NaviModel
                 imageryManager._AddFolder(eventArgs.cameraDirectory);
                 foreach (ImagingSeries child in imageryManager.m_Children)
                 {
+                    availableCameraNodes.Add(child);
                     if (child.EModel.Name == eventArgs.cameraName)
                     {
                         selectedCameraNode = child;
-                        availableCameraNodes.Add(child);
                         break;
                     }
-                    availableCameraNodes.Add(child);
                 }
                 if (availableCameraNodes.Count == 1 && string.IsNullOrWhiteSpace(eventArgs.cameraName))
                     selectedCameraNode = availableCameraNodes[0];

@@ -43,31 +43,27 @@ namespace Alvetro.Utils {
 			}
 		}
 
-		private bool writeFailed;
-
 		public bool save(string file, SimpleGeodesy geodesy) {
 			checkSanity();
-			writeFailed = false;
 
 			var sa = new SaveAssistant();
 
 			// The .shp must be written before the .shx, because writing the records is what fills
 			// sa.shx with the offset and length pairs.
-			save_shp(file, sa);
+			bool written = save_shp(file, sa);
 			save_dbf(file);
-			save_shx(file, sa);
+			written &= save_shx(file, sa);
 
 			FileGeodesy.writePrj(file, geodesy);
 
-			return !writeFailed;
+			return written;
 		}
 
-		private void save_shx(string file, SaveAssistant sa) {
+		private bool save_shx(string file, SaveAssistant sa) {
 			var file_shx = Path.ChangeExtension(file, ".shx");
 			var writer = new ShapeWriter(file_shx);
 			if (!writer.isOpen()) {
-				writeFailed = true;
-				return;
+				return false;
 			}
 
 			writeHeader(writer);
@@ -76,6 +72,7 @@ namespace Alvetro.Utils {
 				writer.WriteUInt32_big(t);
 			}
 			writer.close();
+			return true;
 		}
 
 		public const int POINT = 1;
@@ -219,11 +216,10 @@ namespace Alvetro.Utils {
 			return true;
 		}
 
-		private void save_shp(string file, SaveAssistant sa) {
+		private bool save_shp(string file, SaveAssistant sa) {
 			var writer = new ShapeWriter(Path.ChangeExtension(file, ".shp"));
 			if (!writer.isOpen()) {
-				writeFailed = true;
-				return;
+				return false;
 			}
 			writeHeader(writer);
 
@@ -231,6 +227,7 @@ namespace Alvetro.Utils {
 				m.write(sa, writer);
 			}
 			writer.close();
+			return true;
 		}
 
 		private void read_shp(string file) {

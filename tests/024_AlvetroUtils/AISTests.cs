@@ -34,13 +34,7 @@ namespace Tests.AlvetroUtils
             // Type 22, addressed: destination 1 at bits 69-98, five spare bits, destination 2 at bits 104-133.
             string bits = Bits(22, 6) + Bits(0, 2) + Bits(2053999, 30) + Bits(0, 2) + Bits(2087, 12) + Bits(2088, 12) + Bits(0, 4) + Bits(0, 1)
                 + Bits(244000001, 30) + Bits(0, 5) + Bits(211000002, 30) + Bits(0, 5) + Bits(1, 1) + Bits(0, 1) + Bits(0, 1) + Bits(4, 3) + Bits(0, 23);
-            string payload = "";
-            for (int i = 0; i < bits.Length; i += 6)
-            {
-                int v = System.Convert.ToInt32(bits.Substring(i, 6), 2);
-                payload += (char)(v < 40 ? v + 48 : v + 56);
-            }
-            AISReport r = AISParser.Parse("!AIVDM,1,1,,A," + payload + ",0*00");
+            AISReport r = AISParser.Parse("!AIVDM,1,1,,A," + Payload(bits) + ",0*00");
             Assert.Equal(22u, r.MessageID);
             Assert.Equal(Addressed.Addressed, r.Parameters[AISParameter.Addressed]);
             Assert.Equal(244000001u, r.Parameters[AISParameter.DestinationMMSI1]);
@@ -49,20 +43,25 @@ namespace Tests.AlvetroUtils
 
         private static string Bits(long value, int length) => System.Convert.ToString(value, 2).PadLeft(length, '0');
 
+        /// <summary>The six-bit armoured payload of the bits, padded with zeros to whole characters.</summary>
+        private static string Payload(string bits)
+        {
+            bits = bits.PadRight((bits.Length + 5) / 6 * 6, '0');
+            string payload = "";
+            for (int i = 0; i < bits.Length; i += 6)
+            {
+                int v = System.Convert.ToInt32(bits.Substring(i, 6), 2);
+                payload += (char)(v < 40 ? v + 48 : v + 56);
+            }
+            return payload;
+        }
+
         [Fact]
         public void DeepDraughtIsReadAsUnsignedTenths()
         {
             // A static and voyage report (type 5) whose 8-bit draught field holds 150, i.e. 15.0 m.
-            var bits = new System.Text.StringBuilder("000101" + "00" + System.Convert.ToString(477553000, 2).PadLeft(30, '0'));
-            bits.Append('0', 256).Append("10010110").Append('0', 121);
-            while (bits.Length % 6 != 0) bits.Append('0');
-            var payload = new System.Text.StringBuilder();
-            for (int i = 0; i < bits.Length; i += 6)
-            {
-                int v = System.Convert.ToInt32(bits.ToString(i, 6), 2);
-                payload.Append((char)(v < 40 ? v + 48 : v + 56));
-            }
-            AISReport r = AISParser.Parse("!AIVDM,1,1,,A," + payload + ",2*00");
+            string bits = Bits(5, 6) + Bits(0, 2) + Bits(477553000, 30) + Bits(0, 256) + Bits(150, 8) + Bits(0, 121);
+            AISReport r = AISParser.Parse("!AIVDM,1,1,,A," + Payload(bits) + ",2*00");
             Assert.Equal(5u, r.MessageID);
             Assert.Equal(15.0, (double)r.Parameters[AISParameter.Draught], 1);
         }

@@ -104,7 +104,6 @@ namespace NaviModel.SourceCodeChecking {
         }
 
         private static string[] removeLinesInCommentScope(string[] a) {
-            int linestart = 0;
             int pos1 = findline(a, "/*");
             if (pos1 == -1) return a;
             int pos2 = findline(a, "*/");
@@ -112,16 +111,11 @@ namespace NaviModel.SourceCodeChecking {
             // Pairs the first opening line with the first closing line; if the closing line comes
             // first, removal stops for the whole file.
             if (pos2 <= pos1) return a;
-            int length = a.Length;
             pos2++;
-            int part1 = pos1 - linestart;
-            int part3 = length - pos2;
-            var n = new string[length];
-            Array.Copy(a, linestart, n, linestart, part1);
-            // Leaves lines pos1 through pos2 inclusive as null so later line numbers stay the
+            // Sets lines pos1 through pos2 inclusive to null so later line numbers stay the
             // same, then repeats for the next block.
-            Array.Copy(a, pos2, n, pos2, part3);
-            return removeLinesInCommentScope(n);
+            Array.Clear(a, pos1, pos2 - pos1);
+            return removeLinesInCommentScope(a);
         }
 
         private static int findline(string[] a, string line) {

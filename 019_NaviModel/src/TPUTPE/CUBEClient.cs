@@ -185,17 +185,14 @@ namespace NaviModel.TPUTPE {
             File.Copy(m_setupConfigFile, temp_setup);
 
             m_setupConfigFile = temp_setup;
-            // This loads every engine parameter shown in the form. loadXMLFile must run before
-            // saveXMLFile, or the save would write the zero defaults back.
-            loadXMLFile(m_setupConfigFile);
-
             disambiagtionList.Add("Prior");
             disambiagtionList.Add("Likelihood");
             disambiagtionList.Add("Posterior");
             disambiagtionList.Add("Predsurf");
-            int configuredMethod = disambiagtionList.FindIndex(m => string.Equals(m, CubeGrid_Disambiguation_Method, StringComparison.OrdinalIgnoreCase));
-            if (configuredMethod >= 0)
-                disambiguation_method = configuredMethod;
+            // This loads every engine parameter shown in the form, and picks the configured
+            // method from the list above. loadXMLFile must run before saveXMLFile, or the save
+            // would write the zero defaults back.
+            loadXMLFile(m_setupConfigFile);
 
             string bagMetadataTemplate = Path.Combine(TPUHelper.getCHRTInstallFolder(), "chrt_bag_metadata_template.xml");
             var outBagMetadataTemplate = Path.Combine(TPUHelper.getCHRTSetupFolder(true), "chrt_bag_metadata_template.xml");

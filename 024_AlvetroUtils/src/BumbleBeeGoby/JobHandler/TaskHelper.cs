@@ -231,41 +231,37 @@ namespace Alvetro.Utils.BumbleBeeGoby.JobHandler
             var timeNow = DateTime.Now;
             timeNow = new DateTime(timeNow.Year, timeNow.Month, timeNow.Day, timeNow.Hour, timeNow.Minute, timeNow.Second, timeNow.Kind);
 
-            var workingTasks = new List<int>();
             lock (taskHelper._workingTasksDict)
             {
-                var dueStamps = new List<DateTime>();
-                foreach (var stamp in taskHelper._workingTasksDict.Keys)
+                var dueBatches = new List<KeyValuePair<DateTime, List<int>>>();
+                foreach (var batch in taskHelper._workingTasksDict)
                 {
-                    if (stamp <= timeNow)
+                    if (batch.Key <= timeNow)
                     {
-                        dueStamps.Add(stamp);
+                        dueBatches.Add(batch);
                     }
                 }
 
-                foreach (var dueStamp in dueStamps)
+                foreach (var batch in dueBatches)
                 {
-                    if (taskHelper._workingTasksDict.TryGetValue(dueStamp, out workingTasks))
+                    foreach (var taskId in batch.Value)
                     {
-                        foreach (var taskId in workingTasks)
+                        WorkTask task;
+                        lock (taskHelper._job)
                         {
-                            WorkTask task;
-                            lock (taskHelper._job)
-                            {
-                                task = taskHelper._job[taskId];
-                            }
-                            // Only unfinished tasks go back to the failed queue. Finished ones are
-                            // dropped along with the key.
-                            if (!task.Done)
-                            {
-                                Console.WriteLine("Failed task, trying to resend {0}", task.ID);
-                                taskHelper._failedTaskQueue.Add(taskId);
-                            }
+                            task = taskHelper._job[taskId];
                         }
-                        taskHelper._workingTasksDict.Remove(dueStamp);
-                        // Clearing this lets the controller broadcast and send again.
-                        taskHelper._allTasksWorking = false;
+                        // Only unfinished tasks go back to the failed queue. Finished ones are
+                        // dropped along with the key.
+                        if (!task.Done)
+                        {
+                            Console.WriteLine("Failed task, trying to resend {0}", task.ID);
+                            taskHelper._failedTaskQueue.Add(taskId);
+                        }
                     }
+                    taskHelper._workingTasksDict.Remove(batch.Key);
+                    // Clearing this lets the controller broadcast and send again.
+                    taskHelper._allTasksWorking = false;
                 }
             }
         }

@@ -86,14 +86,7 @@ namespace Alvetro.Utils.BumbleBeeGoby.Communication.Sockets
                 {
                     if (_nStream.DataAvailable)
                     {
-                        Int32 readBytes = 0;
-
-                        while (readBytes < msgBuffer.Length)
-                        {
-                            Int32 read = _nStream.Read(msgBuffer, readBytes, msgBuffer.Length - readBytes);
-                            if (read <= 0) { throw new EndOfStreamException(); }
-                            readBytes += read;
-                        }
+                        msgBuffer = ReadPayload(msgBuffer.Length);
 
                         Int32 taskID = BitConverter.ToInt32(msgBuffer.Take(msgBuffer.Length / 2).ToArray(), 0);
 
@@ -108,15 +101,7 @@ namespace Alvetro.Utils.BumbleBeeGoby.Communication.Sockets
                                     break;
 
                                 case Instructions.WorkableTaskLimit:
-                                    Byte[] messageLength = new Byte[4];
-
-                                    readBytes = 0;
-                                    while (readBytes < messageLength.Length)
-                                    {
-                                        Int32 read = _nStream.Read(messageLength, readBytes, messageLength.Length - readBytes);
-                                        if (read <= 0) { throw new EndOfStreamException(); }
-                                        readBytes += read;
-                                    }
+                                    Byte[] messageLength = ReadPayload(4);
 
                                     this._taskLimit = BitConverter.ToInt32(messageLength, 0);
                                     _log.LogEntry("Changed TaskLimit for " + this.WorkerIP.ToString() + " to " + this._taskLimit.ToString() + " tasks");

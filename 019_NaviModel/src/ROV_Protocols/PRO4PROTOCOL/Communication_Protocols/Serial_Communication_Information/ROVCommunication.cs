@@ -558,16 +558,7 @@ namespace NaviModel.ROV_Protocols.PRO4PROTOCOL.Communication_Protocols.Serial_Co
             {
                 payload.SternThrusterRequest((Int16)(-50), timeBetweenPollMilliseconds);
             }
-            byte[] turnRequest = new byte[8 + payload.Data.Length];
-            turnRequest[0] = 0xFA;     //sync bytes
-            turnRequest[1] = 0xAF;     //sync bytes
-            turnRequest[2] = 0x01;     //flags 0x01 (non looping requests)
-            turnRequest[3] = 0x04;     //rov address / flags  0x04 rov destination
-            turnRequest[4] = 0x00;     //CSR address
-            turnRequest[5] = (byte)payload.Data.Length;     //length of payload
-            turnRequest[6] = Utility.Checksum(turnRequest, 6);     //header checksum (XOR for all data in header)
-            Buffer.BlockCopy(payload.Data, 0, turnRequest, 7, payload.Data.Length);
-            turnRequest[turnRequest.Length - 1] = payload.Checksum;     //payload checksum
+            byte[] turnRequest = CommunicationHandler.BuildRequest(payload, 0x01, 0x04);
             Write(turnRequest, turnRequest.Length);
             timeOfLastRequest = DateTime.Now;
             return true;
