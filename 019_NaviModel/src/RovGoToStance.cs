@@ -311,8 +311,7 @@ namespace NaviModel
 			// child for the loop below.
 			if (children.Count > v.Count)
 			{
-				int num = v.Count;
-				for (int i = num; i < children.Count; i++)
+				for (int i = v.Count; i < children.Count; i++)
 				{
 					MissionWaypoint child = children[i];
 					RemoveChild(child, ESelectable.RemoveEvents.Slim);
@@ -406,8 +405,7 @@ namespace NaviModel
 			List<MissionWaypoint> children = GetChildren<MissionWaypoint>();
 			if (children.Count > v.Count)
 			{
-				int num = v.Count;
-				for (int i = num; i < children.Count; i++)
+				for (int i = v.Count; i < children.Count; i++)
 				{
 					MissionWaypoint child = children[i];
 					RemoveChild(child, ESelectable.RemoveEvents.Slim);

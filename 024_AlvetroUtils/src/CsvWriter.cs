@@ -125,12 +125,8 @@ namespace Alvetro.Utils {
             toStringFormater tsf = new toStringFormater();
             string[] cols = new string[row.Length];
             for (int i = 0; i < cols.Length; i++) {
-                if (i < formaters.Count)
-                    cols[i] = row[i] == null ? "NA" : formaters[i].format(row[i]);
-                else {
-                    var o = row[i];
-                    cols[i] = o == null ? "NA" : tsf.format(o);
-                }
+                IFormater f = i < formaters.Count ? formaters[i] : tsf;
+                cols[i] = row[i] == null ? "NA" : f.format(row[i]);
             }
             rows.Add(cols);
         }

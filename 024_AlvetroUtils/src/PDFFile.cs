@@ -893,10 +893,11 @@ namespace Alvetro.Utils
             static Bitmap bm;
             static Graphics g;
 
-            public void ensureChars(string text)
+            /// <summary>Measures the characters not measured yet, and gives the text's width in 1000-unit ems.</summary>
+            public double ensureChars(string text)
             {
                 if (text == null)
-                    return;
+                    return 0;
 
                 if (g == null)
                 {
@@ -905,6 +906,7 @@ namespace Alvetro.Utils
                     g = Graphics.FromImage(bm);
                 }
 
+                double total = 0;
                 string sText = text;
                 for (int i = 0; i < sText.Length; i++)
                 {
@@ -930,23 +932,14 @@ namespace Alvetro.Utils
 
                         widths[_ic] = (int)(wd * 1000);
                     }
+                    total += widths[_ic];
                 }
+                return total;
             }
 
             public double getWidth(string s)
             {
-                ensureChars(s);
-
-                double w = 0;
-                if (s == null)
-                    return 0;
-                string sText = s;
-                for (int i = 0; i < sText.Length; i++)
-                {
-                    char c = sText[i];
-                    w += widths[enc.GetBytes(c.ToString())[0]];
-                }
-                return w / 1000;
+                return ensureChars(s) / 1000;
             }
 
             public string Name

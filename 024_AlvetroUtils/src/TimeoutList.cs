@@ -84,13 +84,9 @@ namespace Alvetro.Utils
 
         public bool Remove(T item)
         {
-            var removeItem = _Items.FirstOrDefault(x => x.Value.Value.Equals(item));
-
-            if (removeItem.Equals(default(T)))
-                return false;
-            
+            int key = IndexOf(item);
             KeyValuePair<DateTime, T> removedItem;
-            return _Items.TryRemove(removeItem.Key, out removedItem);
+            return key != -1 && _Items.TryRemove(key, out removedItem);
         }
 
         public int Count => _Items.Count;

@@ -249,7 +249,7 @@ namespace NaviModel.Runline
 				{
 					var vSample = segments.Select (x => x.Start * 0.01).ToList ();
 					vSample.Add (segments.Last().End * 0.01);
-					vKps = Geometry.calculateDal (vSample.ToList ()).Select (d => d * 0.001).ToList ();
+					vKps = Geometry.scale (Geometry.calculateDal (vSample.ToList ()), 0.001);
 				}
 
 				for (int i = 0; i < segments.Count; i++) 

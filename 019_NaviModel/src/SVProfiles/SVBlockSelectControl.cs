@@ -10,7 +10,6 @@ namespace NaviModel.SVProfiles
     {
         private ISVPBlock _block = null;
         private Color _blockColor = Color.White;
-        private bool _isFixed = true;
         private ToolTip _svpNameTooltip = null;
 
         private readonly string dateTimeFormatString;
@@ -25,7 +24,7 @@ namespace NaviModel.SVProfiles
             InitializeComponent();
 
             blockColorPanel.BackColor = _blockColor;
-            keepFixedCheckBox.Checked = _isFixed;
+            keepFixedCheckBox.Checked = true;
             blockNameLabel.Text = "Not assigned";
 
             dateTimeFormatString = SVPHelper.GetDateTimeFormatString();
@@ -93,8 +92,7 @@ namespace NaviModel.SVProfiles
             get { return keepFixedCheckBox.Checked; }
             set
             {
-                _isFixed = value;
-                keepFixedCheckBox.Checked = _isFixed;
+                keepFixedCheckBox.Checked = value;
             }
         }
 

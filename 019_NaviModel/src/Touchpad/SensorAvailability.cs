@@ -334,7 +334,8 @@ namespace NaviModel.Touchpad {
 
 				// Start of the cell containing the last update, so that partly filled cell is
 				// fetched again and its records replaced through AddSensorData.
-				DateTime lastOldDataUpdate = DateTimeOffset.FromUnixTimeMilliseconds(ss).LocalDateTime;
+				long lastCellStart = ss;
+				DateTime lastOldDataUpdate = DateTimeOffset.FromUnixTimeMilliseconds(lastCellStart).LocalDateTime;
 
 				long tNow = ((DateTimeOffset)now).ToUnixTimeMilliseconds();
 				for (ss = ((DateTimeOffset)tRange.t0).ToUnixTimeMilliseconds(); ss <= ((DateTimeOffset)tRange.t1).ToUnixTimeMilliseconds(); ss += ll) {
@@ -345,7 +346,7 @@ namespace NaviModel.Touchpad {
 				DateTime end = DateTimeOffset.FromUnixTimeMilliseconds(ff).LocalDateTime;
 
 				// Cells from the start of the cell holding the last update to the end of the cell holding now.
-				int numCells = (int)((ff - ((DateTimeOffset)lastOldDataUpdate).ToUnixTimeMilliseconds()) / ll);
+				int numCells = (int)((ff - lastCellStart) / ll);
 
 				try {
 	foreach (var strip in names.v) {

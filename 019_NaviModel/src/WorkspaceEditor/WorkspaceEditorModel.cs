@@ -127,15 +127,14 @@ namespace NaviModel.WorkspaceEditor
                     {
                         inheritedWorkspaces[index].IsChecked = true;
                         features.Add(new WorkSpaceFunctionModel(nodeName, ele.Value, "", null, inheritedWorkspaces, sectionModel.Name, true, id.ToString()));
-                        // The counter advances for every separator, whether it is created here
-                        // or matched from another workspace.
-                        id++;
                     }
                     else
                     {
                         separator.WorkspaceMappings[index].IsChecked = true;
-                        id++;
                     }
+                    // The counter advances for every separator, whether it is created here or
+                    // matched from another workspace.
+                    id++;
                 }
                 else
                 {
@@ -186,13 +185,12 @@ namespace NaviModel.WorkspaceEditor
                         inheritedWorkspaces[index].IsChecked = true;
                         separator = new WorkSpaceFunctionModel(nodeName, el.Value, "", null, inheritedWorkspaces, sectionModel.Name, true, id.ToString());
                         workSpaceFunctionModel.Features.Add(separator);
-                        id++;
                     }
                     else
                     {
                         separator.WorkspaceMappings[index].IsChecked = true;
-                        id++;
                     }
+                    id++;
                 }
                 else
                 {

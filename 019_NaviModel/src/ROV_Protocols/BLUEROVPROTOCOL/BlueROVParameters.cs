@@ -238,14 +238,7 @@ namespace NaviModel.ROV_Protocols.BLUEROVPROTOCOL
                 var value = new BlueROVParameterValue(parameterValue);
                 lock (parameters)
                 {
-                    if (Contains(parameterName))
-                    {
-                        parameters[parameterName] = value;
-                    }
-                    else
-                    {
-                        parameters.Add(parameterName, value);
-                    }
+                    parameters[parameterName] = value;
                 }
             }
             catch (Exception)

@@ -28,6 +28,7 @@ namespace NaviModel.ROV_Protocols.Calibrators
         private const double FIELD_RADIUS_MAX = 950; // 950uT
         private const double COMPASS_COLLECTION_ALLOCATION = 33.3;
         private const double COMPASS_FIT_ALLOCATION = 65.7;
+        private const int COMPASS_FIT_STEPS = 30 + 6;
         private List<CompassSample> sampleBuffer;
         private ROvClock samplingClock;
 
@@ -154,7 +155,7 @@ namespace NaviModel.ROV_Protocols.Calibrators
                 // fit_step restarts at 0 when this phase begins (InitializeFit). Steps 0-14 are
                 // sphere fits and steps 15-35 are ellipsoid fits, 36 in all, before the result is
                 // judged.
-                if (fit_step >= 30 + 6)
+                if (fit_step >= COMPASS_FIT_STEPS)
                 {
                     // The && chain short-circuits. The later checks run only when fit_acceptable
                     // passes.
@@ -834,7 +835,7 @@ namespace NaviModel.ROV_Protocols.Calibrators
                 case InternalCalibrationState.RUNNING_STEP_TWO:
                     // The fitting phase starts from the collection share and adds up to
                     // COMPASS_FIT_ALLOCATION.
-                    percent = (int)(COMPASS_COLLECTION_ALLOCATION + (COMPASS_FIT_ALLOCATION) * ((double)fit_step / (30 + 6)));
+                    percent = (int)(COMPASS_COLLECTION_ALLOCATION + (COMPASS_FIT_ALLOCATION) * ((double)fit_step / COMPASS_FIT_STEPS));
                     message = "Calibrating.";
                     break;
                 case InternalCalibrationState.SUCCESS:
