@@ -178,9 +178,9 @@ namespace Drametix.SlimPos.Description
                     var element = CreateElement(data, ref current, delimiterIndex);
                     if (element == null)
                     {
-                        // An empty element ends collection, and any elements left before the close
-                        // are not added.
-                        break;
+                        // An empty element adds nothing, and collection goes on with the elements
+                        // after it.
+                        continue;
                     }
 
                     elements.Add(element);
@@ -300,10 +300,8 @@ namespace Drametix.SlimPos.Description
         [NotNull]
         public static string CleanWhiteSpaces([NotNull] string value)
         {
-            // Runs of spaces do not always collapse to one. Four spaces become one, but five
-            // become two: three turn into one, and the remaining two stay, then those two become
-            // one, leaving two. A CR LF pair becomes two spaces, then one.
-            return value.Trim().Replace('\t', ' ').Replace('\n', ' ').Replace('\r', ' ').Replace("   ", " ").Replace("  ", " ").Trim();
+            // Tabs and line breaks become spaces, and any run of spaces collapses to one.
+            return Regex.Replace(value.Trim().Replace('\t', ' ').Replace('\n', ' ').Replace('\r', ' '), " {2,}", " ").Trim();
         }
 
         /// <summary>
