@@ -68,9 +68,9 @@ namespace Drametix.SlimPos
             // is only known after the last record has been written.
             string temporaryPath = Path.GetTempPath() + Guid.NewGuid() + "posgroup";
 
-            // OpenWrite does not truncate, so overwriting a longer existing file leaves its old
-            // tail bytes after the new archive.
-            m_FileStream = File.OpenWrite(filePath);
+            // FileMode.Create truncates an existing file, so none of its old bytes remain after
+            // the new archive.
+            m_FileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write, FileShare.None);
             m_TemporaryStream = File.Open(temporaryPath, FileMode.Create, FileAccess.ReadWrite);
             m_DescribedData = new DescribedData(definition);
             m_RecordSize = m_DescribedData.DataSize;
