@@ -93,7 +93,7 @@ namespace Drametix
          int by1 = assemblyQualifiedName.IndexOf('[');
          int by2 = assemblyQualifiedName.LastIndexOf(']');
 
-         int genericCount = int.Parse(assemblyQualifiedName.Substring(by + 1, by1 - by - 1), CultureInfo.InvariantCulture);
+         int genericCount = SumGenericArity(assemblyQualifiedName.Substring(by, by1 - by));
          int parameterCount = 0;
          string[] parameters = new string[genericCount];
 
@@ -354,6 +354,20 @@ namespace Drametix
          }
 
          return null;
+      }
+
+      private static int SumGenericArity(string segment)
+      {
+         int count = 0;
+         foreach (string part in segment.Split('+'))
+         {
+            int tick = part.IndexOf('`');
+            if (tick != -1)
+            {
+               count += int.Parse(part.Substring(tick + 1), CultureInfo.InvariantCulture);
+            }
+         }
+         return count;
       }
    }
 }
