@@ -60,13 +60,12 @@ namespace JaldaZa
                 if (!((bool)allowed))
                 {
                      OpenFirewallPort(31231.ToString());
-                    fwMgr.IsPortAllowed(emptyStr, NET_FW_IP_VERSION_.NET_FW_IP_VERSION_V4, 31232, null, NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_TCP, out allowed, out restricted);
-                    if (!((bool)allowed))
-                    {
-                         OpenFirewallPort(31232.ToString());
-                    }
+                }
 
-                     return true;
+                fwMgr.IsPortAllowed(emptyStr, NET_FW_IP_VERSION_.NET_FW_IP_VERSION_V4, 31232, null, NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_TCP, out allowed, out restricted);
+                if (!((bool)allowed))
+                {
+                     OpenFirewallPort(31232.ToString());
                 }
 
                 return true;
