@@ -246,7 +246,7 @@ namespace ImageProcessing.Detectors
             // Compute sum of squared differences seen above
             double sumsqdiff = data2.AsParallel().Select(v => ((v - mean) * (v - mean))).Average();
 
-            return sumsqdiff > thresholdBlurry; //image is blurry
+            return sumsqdiff < thresholdBlurry; //image is blurry
         }
 
         /// <summary>
