@@ -353,7 +353,9 @@ namespace ImageProcessing.Detectors
                 }
 
                 // The median of up to 20 samples gives the corner's hue; with no valid samples the
-                // indexing throws.
+                // peak keeps its current hue.
+                if (hues.Count == 0)
+                    continue;
                 hues.Sort();
                 int halfCount = hues.Count / 2;
                 float hval = hues.Count % 2 != 0 ? hues[halfCount] : (hues[halfCount] + hues[halfCount - 1]) / 2;
