@@ -59,7 +59,7 @@ namespace ImageProcessing.Detectors
 
         public RectangleCandidate(List<PeakDetection> detections, double scoreDetection)
         {
-            points = detections;
+            points = new List<PeakDetection>(detections);
             ScoreDetection = scoreDetection / points.Count;
             Initialize();
         }
@@ -261,13 +261,12 @@ namespace ImageProcessing.Detectors
         }
 
         /// <summary>
-        /// Hash uses all four points in order, so equal candidates with differing fourth corners
-        /// can hash differently.
+        /// Equal candidates need share only three corners in any order, so no corner can feed the
+        /// hash; all candidates hash alike.
         /// </summary>
         public override int GetHashCode()
         {
-            var (p0, p1, p2, p3) = (points[0].Point, points[1].Point, points[2].Point, points[3].Point);
-            return (p0, p1, p2, p3).GetHashCode();
+            return typeof(RectangleCandidate).GetHashCode();
         }
         #endregion
 
