@@ -37,13 +37,19 @@ namespace ImageProcessing.Utils
         }
       }
 
-      // A final row of windows is added flush with the bottom edge. Its loop uses < where the main
-      // loop uses <=, so it stops before the rightmost position.
+      // A final row of windows is added flush with the bottom edge. Like the main loop, it ends
+      // with a window flush with the right edge.
       if ((y - stepSize) < imHeight - windowHeight) //Take the last little bit of the x-axis
       {
-        for (x = 0; x < imWidth - windowWidth; x += stepSize)
+        for (x = 0; x <= imWidth - windowWidth; x += stepSize)
         {
           var rect = new Rectangle(x, imHeight - windowHeight, windowWidth, windowHeight);
+          yield return sourceBitmap.Clone(rect, pxFormat);
+        }
+
+        if ((x - stepSize) < imWidth - windowWidth)
+        {
+          var rect = new Rectangle(imWidth - windowWidth, imHeight - windowHeight, windowWidth, windowHeight);
           yield return sourceBitmap.Clone(rect, pxFormat);
         }
       }
