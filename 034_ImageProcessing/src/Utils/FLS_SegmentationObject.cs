@@ -194,7 +194,7 @@ namespace ImageProcessing.Utils
       var ua = dividend / divisor;
       var ub = divider / divisor;
 
-      if (ua < 0.0 || ua > 1.0 || ub < 0.0 || ub > 1.0)
+      if (!(ua >= 0.0 && ua <= 1.0 && ub >= 0.0 && ub <= 1.0))
         return null;
 
 
