@@ -34,9 +34,9 @@ namespace Alvetro.MGeodesy.EPSG
                     return GeodeticObject.VerticalCoordinateSystem;
                 case "engineering":
                     return GeodeticObject.EngineeringCoordinateSystem;
-                // Only the spelling "compund" is matched here, so the text "compound" falls
-                // through to NotDefined.
+                // Both the spelling "compund" and the text "compound" are matched here.
                 case "compund":
+                case "compound":
                     return GeodeticObject.CompoundCoordinateSystem;
                 case "affine":
                     return GeodeticObject.AffineCoordinateSystem;
