@@ -766,7 +766,7 @@ from Header Control (index data):
                         // Index of unit of measurement for coordinate system axes.
                         int uom;
                         // 0 marks a coordinate system with no axis unit given.
-                        uom = int.TryParse(data[10], out uom) ? uom : 0;
+                        uom = int.TryParse(data[10], out uom) && TrackUnits.ContainsKey(uom) ? TrackUnits[uom] : 0;
 
                         int index = myGeodesy.AddSource(
                                    myGeodesy.DataSource,
