@@ -48,7 +48,7 @@ namespace Alvetro.MGeodesy.EPSG
         {
             get {
                 if (Type == GeodeticObject.ellipsoid) {
-                    if (Definition == 1) {
+                    if (Definition == 2) {
                         return (SemiMajor) / (SemiMajor - SecondParameter);
                     }
                     return SecondParameter;
@@ -64,7 +64,7 @@ namespace Alvetro.MGeodesy.EPSG
             // on which second parameter was stored.
             get {
                 if (Type == GeodeticObject.SPHERE) {return SemiMajor; }
-                if (Definition == 1) {
+                if (Definition == 2) {
                     return SecondParameter;
                 } else {
                     // With inverse flattening 298.257223563 and a = 6378137, this gives about
