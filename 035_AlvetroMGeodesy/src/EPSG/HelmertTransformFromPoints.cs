@@ -201,9 +201,9 @@ namespace Alvetro.MGeodesy.EPSG
             double resid = 0;
             for (i = 0; i < pr.X; i++)
             {
-                double xv = dX[0, i] + RInv[3, 0] - pm[0, i];
-                double yv = dX[1, i] + RInv[4, 0] - pm[1, i];
-                double zv = dX[2, i] + RInv[5, 0] - pm[2, i];
+                double xv = RInv[6, 0] * dX[0, i] + RInv[3, 0] - pm[0, i];
+                double yv = RInv[6, 0] * dX[1, i] + RInv[4, 0] - pm[1, i];
+                double zv = RInv[6, 0] * dX[2, i] + RInv[5, 0] - pm[2, i];
                 // The residuals array must hold at least one entry per point pair.
                 residuals[i] = Math.Sqrt(xv * xv + yv * yv + zv * zv);
                 resid += Math.Pow(residuals[i], 2);
