@@ -117,7 +117,7 @@ namespace Alvetro.MGeodesy.EPSG
         public Int32 Code { get; set; }
 
         private ISource _dataSource;
-        public String Source { get { return _dataSource.Description; } }
+        public String Source { get { return _dataSource == null ? null : _dataSource.Description; } }
 
         public EPSG_Format Format { get; set; }
 
