@@ -141,7 +141,7 @@ namespace Alvetro.MGeodesy
                 // south zone
                 zone = projid - 16100;
                 nsIndicator = "S";
-                falseNorthing = 1000000;
+                falseNorthing = 10000000;
             }
             // UTM zones are 6 degrees wide, and zone 32 is centred on 9 degrees. For example, zone
             // 33 gives 15.0 and zone 1 gives -177.0. IDs outside both ranges keep the zone 32N
