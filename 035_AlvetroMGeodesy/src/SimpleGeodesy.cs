@@ -877,16 +877,19 @@ namespace Alvetro.MGeodesy
                             phi = double.Parse(parameter.getParameter(0, "A"), CultureInfo.InvariantCulture);
 
                         if (parameter.name.ToLower().Contains("parallel"))      // Any writing of "Standard_parallel_1"
+                        {
                             phi1 = double.Parse(parameter.getParameter(0, "A"), CultureInfo.InvariantCulture);
-                        versionC = true;
+                            versionC = true;
+                        }
 
                         if (parameter.name.ToLower().Contains("longitude"))      // Origo not parallel (any writing of 'longitude')
                             l = double.Parse(parameter.getParameter(0, "A"), CultureInfo.InvariantCulture);
 
                         if (parameter.name.ToLower().Contains("scale"))         // Always any mercator type
+                        {
                             k = double.Parse(parameter.getParameter(0, "A"), CultureInfo.InvariantCulture);
-
-                        versionB = true;
+                            versionB = true;
+                        }
 
                         if (parameter.name.ToLower().Contains("easting"))       // The longitude of the point where
                             x = double.Parse(parameter.getParameter(0, "A"), CultureInfo.InvariantCulture);
@@ -1373,7 +1376,9 @@ namespace Alvetro.MGeodesy
             }
 
             // First transform from base WGS84 to local reference system
-            EVector3D xyz = _projLibTransformation.ForwardTransformation_deg(wgs84LonLat_deg, ref errCode);
+            EVector3D xyz = _projLibTransformation != null
+                ? _projLibTransformation.ForwardTransformation_deg(wgs84LonLat_deg, ref errCode)
+                : wgs84LonLat_deg;
 
             // Then convert to UTM.
             return _projLibConversion.LonLat2EN_m(xyz);
