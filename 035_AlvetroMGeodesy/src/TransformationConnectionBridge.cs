@@ -189,15 +189,15 @@ namespace Alvetro.MGeodesy
                     if (method == MethodCode.Position_Vector_Transformation_2D ||
                         method == MethodCode.Molodensky_Badekas_2D)
                         sign = -1;
-                    // Each Find throws if no parameter has the code, because Find then returns
-                    // null before .Value is read.
+                    // Each translation Find throws if no parameter has the code, because Find then
+                    // returns null before .Value is read. Missing rotations and scale count as zero.
                     info.TranslationX = myParameters.Find(x => (int)x.Code == 8605).Value;
                     info.TranslationY = myParameters.Find(x => (int)x.Code == 8606).Value;
                     info.TranslationZ = myParameters.Find(x => (int)x.Code == 8607).Value;
-                    info.RotationX = sign * myParameters.Find(x => (int)x.Code == 8608).Value;
-                    info.RotationY = sign * myParameters.Find(x => (int)x.Code == 8609).Value;
-                    info.RotationZ = sign * myParameters.Find(x => (int)x.Code == 8610).Value;
-                    info.ScaleFactor = myParameters.Find(x => (int)x.Code == 8611).Value;
+                    info.RotationX = sign * (myParameters.Find(x => (int)x.Code == 8608)?.Value ?? 0);
+                    info.RotationY = sign * (myParameters.Find(x => (int)x.Code == 8609)?.Value ?? 0);
+                    info.RotationZ = sign * (myParameters.Find(x => (int)x.Code == 8610)?.Value ?? 0);
+                    info.ScaleFactor = myParameters.Find(x => (int)x.Code == 8611)?.Value ?? 0;
                     break;
                 case MethodCode.NADCON_2D:
                     info.DatumshiftType = (byte)Geodesy.TransformationMethod.GridShift;
