@@ -153,8 +153,8 @@ namespace Alvetro.MGeodesy
                 AlvetroPRojection.LongitudeLabel = "Longitude of natural origin";
                 AlvetroPRojection.LongitudeEditable = true;
                 AlvetroPRojection.Scale = Parameter(8805);
-                AlvetroPRojection.LatitudeLabel = "Scale factor at natural origin";
-                AlvetroPRojection.LatitudeEditable = true;
+                AlvetroPRojection.ScaleLabel = "Scale factor at natural origin";
+                AlvetroPRojection.ScaleEditable = true;
                 AlvetroPRojection.Easting = Parameter(8806);
                 AlvetroPRojection.EastingLabel = "False easting";
                 AlvetroPRojection.EastingEditable = true;
@@ -195,7 +195,7 @@ namespace Alvetro.MGeodesy
             if (fraction < 1e-8 || (1 - fraction) < 1e-8)
             {
                 double UTMZoneNumber = 31 + inAngle / 6.0;
-                if (Math.Abs(UTMZoneNumber - Convert.ToInt32(UTMZoneNumber) - .5) < 1e-8)
+                if (Math.Abs(UTMZoneNumber - Math.Floor(UTMZoneNumber) - .5) < 1e-8)
                 {
                     return true;
                 }
