@@ -289,6 +289,7 @@ namespace Alvetro.MGeodesy.Definitions
             Ellipsoid = new AlvetroEllipsoid() { InverseFlattening = hom.InvFlat, SemiMajor = hom.SemiMajor, Name = "User defined" };
             Projection = new AlvetroProjection()
             {
+                Name = "Hotine Oblique Mercator",
                 ProjectionType = hom.projType,
                 Longitude = hom.LongitudeCentre,
                 LongitudeLabel = "Longitude of projection centre",
@@ -337,6 +338,7 @@ namespace Alvetro.MGeodesy.Definitions
 
             Projection = new AlvetroProjection()
             {
+                Name = "Mercator",
                 Easting = mercator.FalseEasting,
                 EastingLabel = "False easting",
                 EastingEditable = true,
@@ -758,7 +760,7 @@ namespace Alvetro.MGeodesy.Definitions
 
             if (Projection.ProjectionType == AlvetroProjection.ProjectionTypes.MERCATOR)
             {
-                return new Mercator(Ellipsoid.InverseFlattening, Ellipsoid.SemiMajor, Projection.Longitude, Projection.Latitude, Projection.Easting, Projection.Northing);
+                return new Mercator(Ellipsoid.InverseFlattening, Ellipsoid.SemiMajor, Projection.Longitude, Projection.FirstParallelLabel != null ? Projection.FirstParallel : Projection.Latitude, Projection.Easting, Projection.Northing);
             }
 
             if (Projection.ProjectionType == AlvetroProjection.ProjectionTypes.RECTIFIED_SKEW_ORTHO || Projection.ProjectionType == AlvetroProjection.ProjectionTypes.HotineObliqueMercator_A || Projection.ProjectionType == AlvetroProjection.ProjectionTypes.HotineObliqueMercator_B)
@@ -1539,14 +1541,12 @@ namespace Alvetro.MGeodesy.Definitions
             protected bool Equals(AlvetroProjection other)
             {
 
-                // A type mismatch rejects in only two cases. One is this side transverse Mercator
-                // and the other UTM. The other is this side UTM and the other not transverse
-                // Mercator. Every other mismatch continues to the value comparison.
+                // A type mismatch rejects unless both sides belong to the transverse Mercator
+                // family (TRANSVERSE_MERCATOR, UTM_NORTH, UTM_SOUTH, GAUSS_KRUEGER); such pairs
+                // continue to the value comparison.
                 if (ProjectionType != other.ProjectionType)
                 {
-                    if ((ProjectionType.ToString().ToLower().Contains("transverse_mercator") && other.ProjectionType.ToString().ToLower().Contains("utm"))
-                        || (ProjectionType.ToString().ToLower().Contains("utm") && !other.ProjectionType.ToString().ToLower().Contains("transverse_mercator"))
-                        )
+                    if (!(IsTransverseMercator && other.IsTransverseMercator))
                     {
                         return false;
                     }
