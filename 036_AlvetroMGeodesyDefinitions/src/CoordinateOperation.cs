@@ -247,10 +247,10 @@ namespace Alvetro.MGeodesy.Definitions
 			this.destinationSystem = record.IsDBNull(5) ? -1 : record.GetInt32(5);
 			this.area = record.IsDBNull(6) ? 0 : record.GetInt32(6);
 
-			this.scope = record.GetString(7);
+			this.scope = record.IsDBNull(7) ? "" : record.GetString(7);
 			this.accuracy = record.IsDBNull(8) ? 0 : record.GetDouble(8);
 
-			this.remarks = record.GetString(9);
+			this.remarks = record.IsDBNull(9) ? "" : record.GetString(9);
 		}
 
 		internal void AddVal(SimpleSQLReader.SQLRow dr)
@@ -288,13 +288,13 @@ namespace Alvetro.MGeodesy.Definitions
 			get
 			{
 				String res = "";
-				if (this.remarks != "")
+				if (!String.IsNullOrEmpty(this.remarks))
 					res += "Remarks:\n" + this.remarks.Replace(". ", ".\n");
 
-				if (this.remarks != "" && this.scope != "")
+				if (!String.IsNullOrEmpty(this.remarks) && !String.IsNullOrEmpty(this.scope))
 					res += "\n\n";
 
-				if (this.scope != "")
+				if (!String.IsNullOrEmpty(this.scope))
 					res += "Scope:\n" + this.scope.Replace(". ", ".\n");
 
 				return res;
