@@ -103,9 +103,9 @@ namespace Alvetro.MGeodesy.Definitions
             {
                 ChainedOperationMethod other = obj as ChainedOperationMethod;
                 if (other == null) return false;
-                // Throws if this step's source or destination system is null.
-                if (!sourceSystem.Equals(other.sourceSystem)) return false;
-                if (!destinationSystem.Equals(other.destinationSystem)) return false;
+                // A null source or destination system matches only a null one on the other step.
+                if (!object.Equals(sourceSystem, other.sourceSystem)) return false;
+                if (!object.Equals(destinationSystem, other.destinationSystem)) return false;
                 if (reverse != other.reverse) return false;
                 return (operation.Equals(other.operation));
             }
@@ -268,8 +268,9 @@ namespace Alvetro.MGeodesy.Definitions
                     {
                         // A reversed step runs from the operation's destination to its source, so
                         // the ends of the operation are swapped here.
-                        if (subSource != null) src = subSource;
+                        if (subDest != null) src = subDest;
                         if (conv.destination != null) src = conv.destination;
+                        subDest = subSource;
                         if (subDest == null) subDest = conv.source;
                         cop.Add(conv, src, subDest, reverse);
                     }
@@ -433,13 +434,19 @@ namespace Alvetro.MGeodesy.Definitions
         }
 
         /// <summary>
-        /// ENz is in destination coordinates; it is taken back to the chain source before the last
-        /// step is asked for its convergence.
+        /// ENz is in destination coordinates; it is taken back through the last step to that
+        /// step's input before the last step is asked for its convergence.
         /// </summary>
         internal double MeridianConvergence(EVector3D ENz)
         {
-            EVector3D LonLat = convertBackwards(ENz);
+            EVector3D LonLat = lastStepInput(ENz);
             return MeridianConvergenceLL(LonLat);
+        }
+
+        private EVector3D lastStepInput(EVector3D ENz)
+        {
+            if (methods.Count == 0) return ENz;
+            return methods[methods.Count - 1].method.projectBackward(ENz);
         }
 
         /// <summary>
@@ -458,7 +465,7 @@ namespace Alvetro.MGeodesy.Definitions
 
         internal double pointScale(EVector3D ENz)
         {
-            EVector3D LonLat = convertBackwards(ENz);
+            EVector3D LonLat = lastStepInput(ENz);
             return pointScaleLL(LonLat);
         }
 
