@@ -56,7 +56,7 @@ namespace Alvetro.MGeodesy.Definitions
                     CoordinateSystem.UnitOfMeasurement u;
                     if (CoordinateSystem.UnitOfMeasurement.units.TryGetValue(UnitOfMeasure, out u))
                     {
-                        CoordinateSystem.UnitOfMeasurement v = u.targetUnit;
+                        CoordinateSystem.UnitOfMeasurement v = u;
                         if (v.id != v.target_uom)
                             return v.targetUnit.name;
                         return "";
