@@ -12,9 +12,9 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
         public Geographic2Doffsets(List<opParam> pars)
         {
             // Codes 8601 and 8602 give the latitude and longitude offsets, each 0 when absent,
-            // placed as x from 8601 and y from 8602.
-            offset = new EVector3D(getOPValue(pars, 8601, 0),
-                getOPValue(pars, 8602, 0),
+            // placed as x from 8602 and y from 8601.
+            offset = new EVector3D(getOPValue(pars, 8602, 0),
+                getOPValue(pars, 8601, 0),
                 0);
         }
 
