@@ -166,7 +166,7 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
                     tr_P[2, 0] += v0[2, 0] * 0.5;
                     // The threshold is in radians and applies to the raw corrections, before they
                     // are halved.
-                    if ((dabs(v0[0, 0]) < 3.490658503988659e-06)
+                    if (itter > 2 && (dabs(v0[0, 0]) < 3.490658503988659e-06)
                         && (dabs(v0[1, 0]) < 3.490658503988659e-06)
                         && (dabs(v0[2, 0]) < 3.490658503988659e-06)
                         ) break; //stop iterations based on the change
@@ -186,9 +186,9 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
             double StdV = 0;
             for (int i = 0; i < pr.X; i++)
             {
-                double dx = R[0, i] + v0[3, 0] - pm[0, i];
-                double dy = R[1, i] + v0[4, 0] - pm[1, i];
-                double dz = R[2, i] + v0[5, 0] - pm[2, i];
+                double dx = R[0, i] * v0[6, 0] + v0[3, 0] - pm[0, i];
+                double dy = R[1, i] * v0[6, 0] + v0[4, 0] - pm[1, i];
+                double dz = R[2, i] * v0[6, 0] + v0[5, 0] - pm[2, i];
                 // residuals must have at least as many entries as there are point pairs.
                 residuals[i] = Math.Sqrt(dx * dx + dy * dy + dz * dz);
                 StdV += Math.Pow(residuals[i], 2);
