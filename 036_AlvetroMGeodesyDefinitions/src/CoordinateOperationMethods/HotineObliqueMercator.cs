@@ -152,8 +152,8 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
             // roots below from becoming NaN.
             double DD = (D < 1) ? 1 : D * D;
             // The sign of the centre latitude selects the hemisphere branch; at a centre latitude
-            // of exactly zero F becomes zero and H and G are no longer finite.
-            F = (D + Math.Sqrt(DD - 1)) * Math.Sign(PhiC);
+            // of exactly zero the root term drops out and F equals D.
+            F = D + Math.Sqrt(DD - 1) * Math.Sign(PhiC);
             H = F * Math.Pow(t0, B);
             G = (F - 1.0 / F) * 0.5;
 
