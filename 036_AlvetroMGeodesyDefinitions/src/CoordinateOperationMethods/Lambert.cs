@@ -162,7 +162,7 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
             this.t1_conical = Constant_T(this.OrgPhi);
             this._f_conical = m1_conical / (_n_conical * Math.Pow(t1_conical, _n_conical));
             // In the one-parallel form the scale factor is built into rho0; the two-parallel
-            // branch below leaves it out.
+            // branch below builds it in as well.
             this.rho0_conical = this.SemiMajor * _f_conical * Math.Pow(Constant_T(OrgPhi), _n_conical) * this.OrgScale;
 
 
@@ -182,7 +182,7 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
                     // parallels.
                     _n_conical = Math.Log(m1_conical / m2_conical) / Math.Log(t1_conical / t2_conical);
                     _f_conical = m1_conical / (_n_conical * Math.Pow(t1_conical, _n_conical));
-                    rho0_conical = this.SemiMajor * _f_conical * Math.Pow(Constant_T(OrgPhi), _n_conical);
+                    rho0_conical = this.SemiMajor * _f_conical * Math.Pow(Constant_T(OrgPhi), _n_conical) * this.OrgScale;
                 }
 
             }
@@ -311,8 +311,8 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
                 theta1 = Math.Atan2(this.nsign_conical * y, this.nsign_conical * rho1);
                 if (Math.Abs(_n_conical) > 0)
                 {
-                    // t = (rho / (a·k0·F))^(1/n); this includes OrgScale, which the two-parallel
-                    // rho0 leaves out.
+                    // t = (rho / (a·k0·F))^(1/n); this includes OrgScale, as rho0 does in both
+                    // forms.
                     double t = Math.Pow(rho / (this.SemiMajor * this.OrgScale * this._f_conical), 1.0 / (double)this._n_conical);
                     phi = Phi2_angle(t);
                 }
@@ -384,7 +384,7 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
             double rho;
             if (Math.Abs(Math.Abs(phi) - (Math.PI / 2.0)) > CloseToZeroConical)
             {
-                rho = this.SemiMajor * _f_conical * Math.Pow(Constant_T(phi), _n_conical);
+                rho = this.SemiMajor * _f_conical * Math.Pow(Constant_T(phi), _n_conical) * this.OrgScale;
             }
             else
             {
@@ -394,8 +394,8 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
                 else
                     rho = 0.0;
             }
-            // k = rho·n / (a·m); OrgScale is left out, so one-parallel scale factors other than 1
-            // are not shown here.
+            // k = rho·n / (a·m); rho includes OrgScale, so one-parallel scale factors other than 1
+            // are shown here.
             double k = rho * _n_conical / (this.SemiMajor * Constant_M(phi));
             return k;
         }
