@@ -129,14 +129,14 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
         }
 
         /// <summary>
-        /// Convergence from a series in sin and cos of latitude. Both angles are taken relative to
+        /// Convergence from a series in sin and cos of latitude. Longitude is taken relative to
         /// the origin, and the 1e-4, 1e-8 and 1e-12 factors balance the powers used in the sin_1s
         /// constants.
         /// </summary>
         public override double MeridianConvergence(EVector3D point)
         {
             double deltaLamda = (point.x - orgLon_deg) * Math.PI / 180.0;
-            double phi = (point.y - orgLat_deg) * Math.PI / 180.0;
+            double phi = point.y * Math.PI / 180.0;
 
             double sinPhi = Math.Sin(phi);
             double cosPhi = Math.Cos(phi);
@@ -162,7 +162,7 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
         public override double PointScaleFactor(EVector3D point)
         {
             double deltaLamda = (point.x - orgLon_deg) * Math.PI / 180;
-            double phi = (point.y - orgLat_deg) * Math.PI / 180;
+            double phi = point.y * Math.PI / 180;
             // Near ±90° cos φ is close to zero and sec/tan would overflow, so the origin scale is
             // returned instead.
             if (Math.Abs(phi) >= 1.5707953267948966) return scale;
