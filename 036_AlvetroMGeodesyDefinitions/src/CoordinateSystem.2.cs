@@ -35,6 +35,7 @@ namespace Alvetro.MGeodesy.Definitions
                 case "ellipsoidal":
                     return GeodeticObject.ellipsoidal;
                 case "oridinal":
+                case "ordinal":
                     return GeodeticObject.ordinal;
                 case "spherical":
                     // The spherical name is mapped to vertical, not to a separate value.
