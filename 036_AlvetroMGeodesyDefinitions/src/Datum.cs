@@ -109,7 +109,7 @@ namespace Alvetro.MGeodesy.Definitions
 			root.addChild("AUTHORITY", "EPSG").addOptions(this.ID.ToString());
 
 			//save ellipsoid
-			if (amount != Geodesy.saveAmount.Reduced)
+			if (amount != Geodesy.saveAmount.Reduced && this.ellipsoid != null)
 				root.addChild(this.ellipsoid.saveConversion(amount));
 
 			//return the result
