@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
+using System.Globalization;
 
 namespace Alvetro.MGeodesy.Definitions
 {
@@ -217,9 +218,11 @@ namespace Alvetro.MGeodesy.Definitions
                 // values and the authority.
                 rt.name = name;
             }
-            // Uses the source text, not the doubles, so the written numbers keep their original
-            // form.
-            rt.addOptions(new string[] { s_semiMajor, s_invFlat });
+            // Uses the source text when present, so the written numbers keep their original
+            // form. Otherwise the doubles are written.
+            rt.addOptions(new string[] {
+                s_semiMajor ?? semiMajor.ToString("R", CultureInfo.InvariantCulture),
+                s_invFlat ?? invFlat.ToString("R", CultureInfo.InvariantCulture) });
             rt.addChild("AUTHORITY", "EPSG").addOptions(new string[] { ID.ToString() });
             return rt;
         }
