@@ -392,6 +392,7 @@ CONSTRAINT pk_versionhistory PRIMARY KEY ( version_history_code ) );
                             if(path.ToLower().EndsWith(".conf"))
                             {
                                 clearGeodesy();
+                                _configurationFile = path;
                                 _mySource = ReadGeodeticConfiguration();
                             }
                             else if (path.ToLower().EndsWith(".db"))
@@ -441,6 +442,11 @@ CONSTRAINT pk_versionhistory PRIMARY KEY ( version_history_code ) );
 
                 // Every branch that did not return reaches this, including those that did not
                 // clear the caches.
+                if (_mySource == null)
+                {
+                    setDefaults(basePath);
+                    _mySource = ReadGeodeticConfiguration();
+                }
                 doInit();
 
             }
@@ -919,7 +925,7 @@ CONSTRAINT pk_versionhistory PRIMARY KEY ( version_history_code ) );
                 tableName = record.GetString(1).ToLower();
                 objectCode = record.GetInt32(2);
                 nameSystem = record.GetInt32(3);
-                alias = record.GetString(4);
+                alias = record.GetString(4).ToLower();
             }
         }
 
