@@ -359,7 +359,7 @@ namespace Alvetro.MGeodesy.Definitions
 
                     int remainder = length - (height * width);
                     int lengthErrors = (strideSize - height);
-                    if ((remainder / lengthErrors) != width)
+                    if (lengthErrors != 0 && (remainder / lengthErrors) != width)
                         return false;
 
                     // Reads n rows of e values each, starting every row at its stride offset.
@@ -691,7 +691,7 @@ namespace Alvetro.MGeodesy.Definitions
 
             foreach (var item in inputRows)
             {
-                if (item.StartsWith("#"))
+                if (item.StartsWith("#") || string.IsNullOrWhiteSpace(item))
                     continue;
                 var split = item.Split(new char[] { ' ', '\t' }).Where(x => !string.IsNullOrEmpty(x))
                     .Select(number => double.Parse(number.Trim(), NumberStyles.Any, CultureInfo.InvariantCulture))
