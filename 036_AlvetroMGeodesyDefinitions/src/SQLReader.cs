@@ -54,6 +54,7 @@ namespace Alvetro.MGeodesy.Definitions
                 if (!getTableData("coordoperationparamvalue")) return false;                // This one MUST be fetched after coordinateOperation, but before parameter
                 if (!getTableData("coordinatereferencesystem")) return false;               // This one MUST come after coordinateOperation but before operationparamUsage
                 if (!getTableData("coordoperationparam")) return false;
+                if (!getTableData("coordoperationparamusage")) return false;
               
             
               
@@ -262,6 +263,7 @@ namespace Alvetro.MGeodesy.Definitions
             {
                 case "alias":
                 case "coordinateaxis":
+                case "coordoperationparamusage":
                 case "coordoperationparamvalue":    
                     {
                         // These tables are read in full, deprecated rows included.
