@@ -92,12 +92,20 @@ namespace Alvetro.MGeodesy.Definitions
                 }
                 pars.Add(m.Groups[2].Value);
                 for (int i=0; i < m.Groups[3].Captures.Count; i++)
-                    pars.Add(m.Groups[3].Captures[i].Value.Trim(new char[] { ' ', ',', '\'' }).Replace('¶','\n'));
+                    pars.Add(unquoteValue(m.Groups[3].Captures[i].Value).Replace('¶','\n'));
                 table.addRow(pars);
                 pars = new List<string>();
             }
         }
  
+        private static string unquoteValue(string v)
+        {
+            v = v.Substring(1).TrimStart(' ');
+            if (v.StartsWith("'"))
+                return v.Substring(1, v.Length - 2).Replace("''", "'");
+            return v.Trim(' ');
+        }
+
         /// <summary>
         /// Returns null, not an empty list, for a table never seen.
         /// </summary>
