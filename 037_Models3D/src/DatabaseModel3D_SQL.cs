@@ -363,7 +363,8 @@ namespace Models3D
             }
         }
         /// <summary>
-        /// Returns the numeric value of the second character of the stored version text. Any other
+        /// Returns a version stored as a number directly. For version text, returns the numeric
+        /// value of the second character of the stored text. Any other
         /// character or a one-character string does not give a version number. With no matching row
         /// or an error, the result is -1.
         /// </summary>
@@ -375,7 +376,12 @@ namespace Models3D
                 {
                     if (reader.Read())
                     {
-                        var info = reader.GetString(0);
+                        var value = reader.GetValue(0);
+                        if (!(value is string))
+                        {
+                            return Convert.ToInt32(value);
+                        }
+                        var info = (string)value;
                         // char.GetNumericValue gives -1 for a non-digit, so that value can also
                         // come back from this line.
                         return (int)char.GetNumericValue(info[1]);
@@ -634,7 +640,7 @@ namespace Models3D
         /// </summary>
         public override void WaitToFinish()
         {
-            this.pipelineTask.Wait();
+            this.pipelineTask?.Wait();
         }
     }
 }
