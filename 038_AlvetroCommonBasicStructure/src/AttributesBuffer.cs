@@ -137,7 +137,7 @@ namespace Alvetro.Common.BasicStructure
                 else
                 {
                     newArray[i] = nanValue;
-                    if (indexInThisPoint == lastNewAttribute) nanCounter++;
+                    nanCounter++;
                 }
             }
 
