@@ -127,8 +127,8 @@ namespace Alvetro.Common.BasicStructure
             if(attrX is null) // We weren't able to find it, but we might be able to find something with the name easting
             {
                 // Prioritize Easting
-                var eastOrLat = attributes.Where(x => x.name.ToLower() == "easting").FirstOrDefault();
-                if (eastOrLat is null) eastOrLat = attributes.Where(x => x.name.ToLower() == "latitude").FirstOrDefault();
+                var eastOrLat = attributes.Where(x => x.name.ToLower() == "easting" && x is EAttributeDouble).FirstOrDefault();
+                if (eastOrLat is null) eastOrLat = attributes.Where(x => x.name.ToLower() == "longitude" && x is EAttributeDouble).FirstOrDefault();
 
                 if(!(eastOrLat is null)) // Found an attribute that we will use as X
                 {
@@ -147,8 +147,8 @@ namespace Alvetro.Common.BasicStructure
             if (attrY is null) // We weren't able to find it, but we might be able to find something with the name northing
             {
                 // Prioritize Northing
-                var nortOrLon = attributes.Where(x => x.name.ToLower() == "northing").FirstOrDefault();
-                if (nortOrLon is null) nortOrLon = attributes.Where(x => x.name.ToLower() == "longitude").FirstOrDefault();
+                var nortOrLon = attributes.Where(x => x.name.ToLower() == "northing" && x is EAttributeDouble).FirstOrDefault();
+                if (nortOrLon is null) nortOrLon = attributes.Where(x => x.name.ToLower() == "latitude" && x is EAttributeDouble).FirstOrDefault();
 
                 if (!(nortOrLon is null)) // Found an attribute that we will use as Y
                 {
@@ -169,8 +169,8 @@ namespace Alvetro.Common.BasicStructure
             if (attrZ is null) // We weren't able to find it, but we might be able to find something with the name depth or height
             {
                 // Prioritize depth
-                var depthOrHeight = attributes.Where(x => x.name.ToLower() == "depth").FirstOrDefault();
-                if (depthOrHeight is null) depthOrHeight = attributes.Where(x => x.name.ToLower() == "height").FirstOrDefault();
+                var depthOrHeight = attributes.Where(x => x.name.ToLower() == "depth" && x is EAttributeDouble).FirstOrDefault();
+                if (depthOrHeight is null) depthOrHeight = attributes.Where(x => x.name.ToLower() == "height" && x is EAttributeDouble).FirstOrDefault();
 
                 if (!(depthOrHeight is null)) // Found an attribute that we will use as Z
                 {
