@@ -15,8 +15,8 @@ namespace Alvetro.Common.BasicStructure
         }
 
         /// <summary>
-        /// Shared static instance; SHA256 ComputeHash is not thread-safe, so concurrent calls to
-        /// GetUniqueID can interfere.
+        /// Shared static instance; SHA256 ComputeHash is not thread-safe, so GetUniqueID locks the
+        /// instance while hashing.
         /// </summary>
         public static SHA256 sha256 = SHA256.Create();
 
@@ -30,7 +30,10 @@ namespace Alvetro.Common.BasicStructure
             byte[] bytes = ConvertDoublesToBytesUnsafe(x, y, z);
 
             // get the hash of the byte array
-            byte[] hash = sha256.ComputeHash(bytes);
+            byte[] hash;
+            SHA256 hasher = sha256;
+            lock (hasher)
+                hash = hasher.ComputeHash(bytes);
 
             // Takes the first 8 hash bytes in native byte order.
             return ConvertBytesToULongUnsafe(hash);
