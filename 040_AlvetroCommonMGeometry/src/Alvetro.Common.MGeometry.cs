@@ -130,7 +130,14 @@ namespace Alvetro.Common.MGeometry
         {
             Decrement(ref start);
             buffer[start] = item;
-            size++;
+            if (IsFull)
+            {
+                end = start;
+            }
+            else
+            {
+                size++;
+            }
         }
 
         public void PushFrontMultiple(T[] items)
@@ -206,7 +213,14 @@ namespace Alvetro.Common.MGeometry
         {
             buffer[end] = item;
             Increment(ref end);
-            size++;
+            if (IsFull)
+            {
+                start = end;
+            }
+            else
+            {
+                size++;
+            }
         }
 
         public void PushBackMultiple(T[] items)
@@ -229,7 +243,7 @@ namespace Alvetro.Common.MGeometry
 
         public int ElementsInBuffer()
         {
-            if (start <= end)
+            if (start <= end && !IsFull)
             {
                 return end - start;
             }
