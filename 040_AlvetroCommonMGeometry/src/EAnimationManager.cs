@@ -33,11 +33,13 @@ namespace Alvetro.Common.MGeometry
 				ani.OnTimer();
 				if (ani.Done)
 				{
-					// Owner callbacks during OnTimer may call Stop and shrink the list, so the
-					// index is checked before removing.
-					if (m_vAnimations.Count > i)
+					// Owner callbacks during OnTimer may call Stop, Animate or SetTarget and change
+					// the list, so the finished animation is looked up by reference before removing.
+					int nIndex = m_vAnimations.IndexOf(ani);
+					if (nIndex >= 0)
 					{
-						m_vAnimations.RemoveAt(i);
+						m_vAnimations.RemoveAt(nIndex);
+						i = nIndex;
 					}
 					// Stepping back re-examines the item that shifted into slot i.
 					i--;
