@@ -497,10 +497,11 @@ namespace Alvetro.Common.MGeometry
         }
 
         /// <summary>
-        /// Algebraic least-squares fit to x²+y²+Dx+Ey+F=0 using normal equations. The result is {D,
-        /// E, F}, so the centre is (-D/2, -E/2) and the radius is sqrt(D²/4+E²/4-F). It returns
-        /// null when the matrix cannot be inverted, for example with fewer than three points or
-        /// with collinear points.
+        /// Algebraic least-squares fit to x²+y²+Dx+Ey+F=0 using normal equations. The doubled D
+        /// and E columns make the result {D/2, E/2, F}, so the centre is (-r[0], -r[1]) and the
+        /// radius is sqrt(r[0]²+r[1]²-r[2]), as the callers read it. It returns null when the
+        /// matrix cannot be inverted, for example with fewer than three points or with collinear
+        /// points.
         /// </summary>
         public static List<double> GetCircleValuesFromPoints(List<EVector2D> v)
         {
