@@ -87,14 +87,24 @@ namespace Alvetro.Common.MGeometry
 
             double hWidth = m_dWidth * 0.5;
             double hHeight = m_dHeight * 0.5;
-            // Corners are offset in z by ±hWidth·N.z, so they lie on the plane only for some
-            // orientations; m_vCorners and the centre are left unset here.
-            double a = hWidth * m_N.z;
-            double b = hWidth * -m_N.z;
-            corner1 = new EVector3D(-1 * hWidth, hHeight, a) + p0;
-            corner2 = new EVector3D(hWidth, hHeight, b) + p0;
-            corner3 = new EVector3D(hWidth, -1 * hHeight, b) + p0;
-            corner4 = new EVector3D(-1 * hWidth, -1 * hHeight, a) + p0;
+            // Corners are offset along two axes lying in the plane; m_vCorners and the centre
+            // are left unset here.
+            double nx = m_N.x, ny = m_N.y, nz = m_N.z;
+            double nLen = Math.Sqrt(nx * nx + ny * ny + nz * nz);
+            double h = Math.Sqrt(nx * nx + ny * ny);
+            double ux = 1.0, uy = 0.0;
+            if (h > 1e-12)
+            {
+                ux = -ny / h;
+                uy = nx / h;
+            }
+            double vx = -nz * uy / nLen;
+            double vy = nz * ux / nLen;
+            double vz = (nx * uy - ny * ux) / nLen;
+            corner1 = new EVector3D(-hWidth * ux + hHeight * vx, -hWidth * uy + hHeight * vy, hHeight * vz) + p0;
+            corner2 = new EVector3D(hWidth * ux + hHeight * vx, hWidth * uy + hHeight * vy, hHeight * vz) + p0;
+            corner3 = new EVector3D(hWidth * ux - hHeight * vx, hWidth * uy - hHeight * vy, -hHeight * vz) + p0;
+            corner4 = new EVector3D(-hWidth * ux - hHeight * vx, -hWidth * uy - hHeight * vy, -hHeight * vz) + p0;
 
             boundingbox.Add(corner1);
             boundingbox.Add(corner2);
@@ -119,9 +129,53 @@ namespace Alvetro.Common.MGeometry
         {
             if (ReferenceEquals(null, other)) return false;
             if (ReferenceEquals(this, other)) return true;
-            // Equals on the arrays compares references, so two planes with separate but equal
-            // corner arrays are not equal.
-            return Equals(other.boundingbox, boundingbox) && Equals(other.m_vCorners, m_vCorners) && Equals(other.m_Centrum, m_Centrum);
+            // EVector3D and EBoundingBox compare by reference, so the box, the corners and the
+            // centre are compared by their coordinates.
+            return SameBox(other.boundingbox, boundingbox) && CornersEqual(other.m_vCorners, m_vCorners) && SameVector(other.m_Centrum, m_Centrum);
+        }
+
+        private static bool SameVector(EVector3D a, EVector3D b)
+        {
+            if (ReferenceEquals(a, b)) return true;
+            if (a == null || b == null) return false;
+            return a.x == b.x && a.y == b.y && a.z == b.z;
+        }
+
+        private static bool SameBox(EBoundingBox a, EBoundingBox b)
+        {
+            if (ReferenceEquals(a, b)) return true;
+            if (a == null || b == null) return false;
+            return a.xmin == b.xmin && a.xmax == b.xmax && a.ymin == b.ymin && a.ymax == b.ymax && a.zmin == b.zmin && a.zmax == b.zmax;
+        }
+
+        private static bool CornersEqual(EVector3D[] x, EVector3D[] y)
+        {
+            if (ReferenceEquals(x, y)) return true;
+            if (x == null || y == null || x.Length != y.Length) return false;
+            for (int i = 0; i < x.Length; i++)
+                if (!SameVector(x[i], y[i])) return false;
+            return true;
+        }
+
+        private static int VectorHash(EVector3D v)
+        {
+            if (v == null) return 0;
+            unchecked
+            {
+                return (((v.x.GetHashCode() * 397) ^ v.y.GetHashCode()) * 397) ^ v.z.GetHashCode();
+            }
+        }
+
+        private static int CornersHash(EVector3D[] corners)
+        {
+            if (corners == null) return 0;
+            int hash = 0;
+            unchecked
+            {
+                foreach (EVector3D c in corners)
+                    hash = (hash * 397) ^ VectorHash(c);
+            }
+            return hash;
         }
 
         public override bool Equals(object obj)
@@ -136,9 +190,9 @@ namespace Alvetro.Common.MGeometry
         {
             unchecked
             {
-                int result = (boundingbox != null ? boundingbox.GetHashCode() : 0);
-                result = (result * 397) ^ (m_vCorners != null ? m_vCorners.GetHashCode() : 0);
-                result = (result * 397) ^ (m_Centrum != null ? m_Centrum.GetHashCode() : 0);
+                int result = (boundingbox != null ? (VectorHash(boundingbox.MinVector) * 397) ^ VectorHash(boundingbox.MaxVector) : 0);
+                result = (result * 397) ^ CornersHash(m_vCorners);
+                result = (result * 397) ^ VectorHash(m_Centrum);
                 return result;
             }
         }
