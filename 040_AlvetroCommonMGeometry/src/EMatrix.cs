@@ -1094,7 +1094,7 @@ namespace Alvetro.Common.MGeometry
 
             for (int i = 0; i < mat.data.Length; ++i)
             {
-                this_.data[i % this_.data.Length] += mat.data[i];
+                this_.data[aggregateX ? i / mat.X : i % mat.X] += mat.data[i];
             }
 
 
