@@ -314,8 +314,8 @@ namespace Alvetro.Common.MGeometry
             return res;
         }
         /// <summary>
-        /// Series log(I + A) = A - A²/2 + A³/3 - ... with A = this - I, but every term is added
-        /// with a plus sign. Its convergence needs A small.
+        /// Series log(I + A) = A - A²/2 + A³/3 - ... with A = this - I, the terms added
+        /// with alternating signs. Its convergence needs A small.
         /// </summary>
         public EMatrix3D logm()
         {
@@ -327,7 +327,7 @@ namespace Alvetro.Common.MGeometry
             // A fixed 99 terms; there is no convergence check.
             for (double i = 1.0; i < 100.0; i++)
             {
-                Res += Apower * (1.0 / i);
+                Res += Apower * ((i % 2.0 == 1.0 ? 1.0 : -1.0) / i);
                 Apower *= A;
             }
             return Res;
@@ -495,9 +495,9 @@ namespace Alvetro.Common.MGeometry
 					break;
 
 				case TaitBryanRotationOrder.GyroRollPitch:
-					R = Math.Asin(data[6]) * 180 / Math.PI;
-					G = Math.Atan2(data[7], data[8]) * 180 / Math.PI;
-					P = Math.Atan2(-data[1], data[4]) * 180 / Math.PI;
+					R = Math.Asin(-1 * data[6]) * 180 / Math.PI;
+					G = Math.Atan2(data[3], data[0]) * 180 / Math.PI;
+					P = Math.Atan2(data[7], data[8]) * 180 / Math.PI;
 					break;
 
 				case TaitBryanRotationOrder.GyroPitchRoll:
