@@ -36,6 +36,7 @@ namespace Alvetro.Common.MGeometry
 
             X = normal.cross(Y);
             X.normalize(1.0);
+            Y = X.cross(normal);
             Y.normalize(1.0);
         }
 
