@@ -103,8 +103,8 @@ namespace Alvetro.Common.MGeometry
         #region Overrides
         public override int GetHashCode()
         {
-            // Built on the list reference, so two polygons that are Equals can still hash
-            // differently.
+            // Built on the list reference. Equals also needs the same EBoundingBox object (it
+            // compares by reference), so only a polygon equals itself and the hash agrees.
             return lines.GetHashCode();
         }
         public override bool Equals(object obj)
@@ -527,7 +527,7 @@ namespace Alvetro.Common.MGeometry
 
         public double getCommonArea(EBoundingBox bb)
         {
-            // The box is split into two triangles that share the p1 to p3 diagonal; only the
+            // The box is split into two triangles that share the p2 to p3 diagonal; only the
             // second value from calcVolume is added up as the area inside.
             Triangulator.tinPoint p1 = new Triangulator.tinPoint(new EVector3D(bb.xmin, bb.ymin, 0));
             Triangulator.tinPoint p2 = new Triangulator.tinPoint(new EVector3D(bb.xmax, bb.ymin, 0));
@@ -537,9 +537,9 @@ namespace Alvetro.Common.MGeometry
             Triangulator.tinLine l2 = new Triangulator.tinLine(p2, p3);
             Triangulator.tinLine l3 = new Triangulator.tinLine(p1, p3);
             Triangulator.tinLine l4 = new Triangulator.tinLine(p3, p4);
-            Triangulator.tinLine l5 = new Triangulator.tinLine(p4, p1);
+            Triangulator.tinLine l5 = new Triangulator.tinLine(p4, p2);
             Triangulator.tinTriangle t1 = new Triangulator.tinTriangle(l1, l2, l3);
-            Triangulator.tinTriangle t2 = new Triangulator.tinTriangle(l4, l5, l3);
+            Triangulator.tinTriangle t2 = new Triangulator.tinTriangle(l4, l5, l2);
             double vol = 0;
             double a1, a2;
             t1.calcVolume(this, out a1, out a2);
@@ -604,7 +604,7 @@ namespace Alvetro.Common.MGeometry
             if (offset == 0)
                 return points;
 
-            List<EVector2D> vertices = this.points; // polygon
+            List<EVector2D> vertices = new List<EVector2D>(this.points); // polygon
             if (!PolygonIsOrientedClockwise())
                 vertices.Reverse();
             List<EVector2D> result = new List<EVector2D>();
@@ -728,11 +728,15 @@ namespace Alvetro.Common.MGeometry
                             ZonesPoints[i] = mergedPolygons.SelectMany(o => o).ToList();
                         else if (j >= 0 && ZonesPoints.Count > j)
                             ZonesPoints[j] = mergedPolygons.SelectMany(o => o).ToList();
+                        currentPointsGroup = ZonesPoints[i];
+                        pp0 = new EPolygon2D(currentPointsGroup);
                         if (ZonesPoints.Count == 1)
                             return ZonesPoints;
                         // Zone j has been absorbed into zone i; j-- makes the loop look again at
                         // the item that moved into j's place.
                         ZonesPoints.RemoveAt(j);
+                        if (j < i)
+                            i--;
                         j--;
                     }
                 }
