@@ -84,7 +84,7 @@ namespace Alvetro.Common.MGeometry
                 if (index < 0 || index >= m_vPoints.Count)
                     continue;
 
-                double dist = pos.SquaredDistance(m_vPoints [index].GetLocation());
+                double dist = pos.SquaredDistance(m_vPoints [index].GetLocation() * (100.0 * m_dResolution_m));
 
                 if (dist < nearestDistance)
                 {
@@ -182,7 +182,7 @@ namespace Alvetro.Common.MGeometry
                         sd = horizontalDistance ? m_vPoints [i].GetLocation().squaredHorizontalDistance(pos) : m_vPoints [i].GetLocation().SquaredDistance(pos);
                     } else
                     {
-                        sd = horizontalDistance ? m_vPoints [i].GetLocation().SquaredHorizontalDistanceToLine(pos_cm, ray) : m_vPoints [i].GetLocation().SquaredDistanceToLine(pos_cm, ray);
+                        sd = horizontalDistance ? m_vPoints [i].GetLocation().SquaredHorizontalDistanceToLine(pos, ray) : m_vPoints [i].GetLocation().SquaredDistanceToLine(pos, ray);
                     }
 
                     // Index 0 needs a strictly smaller distance, but later points win ties, so
