@@ -95,10 +95,12 @@ namespace Alvetro.Common.MGeometry
                 EVector3D e2 = m_P2 - m_P;
                 EVector3D v1 = IntersectionPoint - m_P;
 
-                // Barycentric weights are taken from the xy projection only, so a triangle that is
-                // vertical in xy divides by zero.
-                double w1 = ((v1.x * e2.y) - (v1.y * e2.x)) / ((e1.x * e2.y) - (e1.y * e2.x));
-                double w2 = ((v1.x * e1.y) - (v1.y * e1.x)) / ((e2.x * e1.y) - (e2.y * e1.x));
+                // Barycentric weights are taken in 3D from cross products with the triangle normal,
+                // so the triangle may have any orientation.
+                EVector3D n = e1.cross(e2);
+                double d = n * n;
+                double w1 = (v1.cross(e2) * n) / d;
+                double w2 = (e1.cross(v1) * n) / d;
 
                 // The output length sets the attribute count and must not exceed the count
                 // allocated in the constructor.
