@@ -557,7 +557,7 @@ namespace Alvetro.Common.MGeometry
             var lineperp = line.hat();
 
 
-            var detM = ((1.0 / lineperp.x) * line.y - ((lineperp.y) * line.x));
+            var detM = -(((lineperp.x) * line.y) - ((lineperp.y) * line.x));
             var detts = (-(lineperp.y) * (p.x - B.x) + ((lineperp.x) * (p.y - B.y)));
 
             detts = detts / detM;
@@ -565,7 +565,7 @@ namespace Alvetro.Common.MGeometry
                 return (B);
             if (detts >= 1.0)
                 return (A);
-            return (line * detts + B);
+            return (B - line * detts);
         }
 
         /// <summary>
@@ -649,7 +649,7 @@ namespace Alvetro.Common.MGeometry
         public double DistanceToLine(EVector2D offset, EVector2D unit_dir)
         {
             var euw = unit_dir.x;
-            return (-((-unit_dir.y) * (this.x - offset.x)) + euw * (this.y - offset.y));
+            return (((-unit_dir.y) * (this.x - offset.x)) + euw * (this.y - offset.y));
         }
 
         public bool equalTo(double x, double y)
