@@ -50,7 +50,7 @@ namespace Alvetro.Common.MGeometry.Filters {
 
 			public double GetValue(int index, double dProc) {
 				// dProc is the position inside the segment, from 0 to 1.
-				if (index < 0 || index >= input.Count)
+				if (index < 0 || index >= outABCD.Length)
 					return -1;
 				double value2 = dProc;
 				double a = outABCD[index][0];
@@ -93,10 +93,10 @@ namespace Alvetro.Common.MGeometry.Filters {
 				E[i, i - 1] = 1;
 				E[i - 1, i] = 1;
 			}
-			num[0, 0] = input[1] - input[0];
-			num[input.Length - 1, 0] = input[input.Length - 1] - input[input.Length - 2];
+			num[0, 0] = 3 * (input[1] - input[0]);
+			num[input.Length - 1, 0] = 3 * (input[input.Length - 1] - input[input.Length - 2]);
 			for (i = 1; i < input.Length - 1; i++) {
-				num[i, 0] = input[i + 1] - input[i - 1];
+				num[i, 0] = 3 * (input[i + 1] - input[i - 1]);
 			}
 			E = E.i() * num;
 			// now create the outABCD array
