@@ -35,7 +35,7 @@ namespace Alvetro.Common.MGeometry.Filters
 		public PipeDetector(double diameter_cm,double width,bool drawLines)
 		{
 			double radius = diameter_cm/2.0;
-		    drawLines = true;       
+		    this.drawLines = drawLines;
             int r = (int)(radius + width + 1.5);
 			List<EVector2D> circle = new List<EVector2D>(Math.Abs(2 * r * r));
 			double rmax = radius + width;
@@ -150,6 +150,7 @@ namespace Alvetro.Common.MGeometry.Filters
         private int m_maxVal;
         private int m_maxIdx;
         private bool drawLines;
+        private int m_reach;
 
         private void addCircle(int x, int y) {
             // Centres beyond ±450 cm are dropped. This leaves a 50-cell margin for template
@@ -158,6 +159,7 @@ namespace Alvetro.Common.MGeometry.Filters
             if (y < -450) return;
             if (x > 450) return;
             if (y > 450) return;
+            if (x < m_reach - 500 || x > 500 - m_reach || y < m_reach - 500) return;
 
             for (int i = 0; i < circ_xy.Length; i++) {
                 // Flattened index = (y + 500) * 1000 + (x + 500) + offset, where offset = dx + dy
@@ -177,6 +179,7 @@ namespace Alvetro.Common.MGeometry.Filters
             double radius = diameter_cm / 2.0;
             this.drawLines = true;
             int r = (int)(radius + width + 1.5);
+            m_reach = r;
             List<EVector2D> circle = new List<EVector2D>(Math.Abs(2 * r * r));
             double rmax = radius + width;
             double rmin = radius - width;
@@ -232,6 +235,8 @@ namespace Alvetro.Common.MGeometry.Filters
         public void reset() {
             grid = new int[1000 * 1000];
             firstPoint = 1;
+            m_maxVal = 0;
+            m_maxIdx = 0;
         }
 
         private int maxVal(out int x, out int y) {
