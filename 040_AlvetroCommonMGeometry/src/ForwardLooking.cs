@@ -60,7 +60,8 @@ namespace Alvetro.Common.MGeometry
             if (v.BinarySearchForIndexAndFrac(time, k => k.x, true, out i, out frac))
             {
                 double Base = v[i].y;
-                return (v[i].y - Base) * frac + Base;
+                double Next = i + 1 < v.Count ? v[i + 1].y : Base;
+                return (Next - Base) * frac + Base;
             }
             return 0f;
         }
