@@ -127,6 +127,8 @@ namespace Alvetro.Common.MGeometry
 			var t0 = v.getTimeAtIndex_s(i);
 			var t1 = v.getTimeAtIndex_s(last_index);
 			var Dt = t1 - t0;
+			if (Dt == 0)
+				return 0;
 			var f = num / Dt;
 
 			var timeSinceLast = tnow_s - t1;
