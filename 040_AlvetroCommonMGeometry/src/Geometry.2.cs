@@ -1117,10 +1117,10 @@ namespace Alvetro.Common.MGeometry
             sb.Append("Origin_Lower_Left_Y = " + iLowerLeftY.ToString("F2", System.Globalization.CultureInfo.InvariantCulture) + "\r\n");
             sb.Append("Pixel_Size_X = " + pixelSizeX.ToString("F2", System.Globalization.CultureInfo.InvariantCulture) + "\r\n");
             sb.Append("Pixel_Size_Y = " + pixelSizeY.ToString("F2", System.Globalization.CultureInfo.InvariantCulture) + "\r\n");
-            // The Image_Width key is written with the imgHeight value, and Image_Height with
-            // imgWidth.
-            sb.Append("Image_Width = " + imgHeight.ToString("F0", System.Globalization.CultureInfo.InvariantCulture) + "\r\n");
-            sb.Append("Image_Height = " + imgWidth.ToString("F0", System.Globalization.CultureInfo.InvariantCulture) + "\r\n");
+            // The Image_Width key is written with the imgWidth value, and Image_Height with
+            // imgHeight.
+            sb.Append("Image_Width = " + imgWidth.ToString("F0", System.Globalization.CultureInfo.InvariantCulture) + "\r\n");
+            sb.Append("Image_Height = " + imgHeight.ToString("F0", System.Globalization.CultureInfo.InvariantCulture) + "\r\n");
             sb.Append("Rotation = " + rotation.ToString("F2", System.Globalization.CultureInfo.InvariantCulture) + "\r\n");
             sb.Append("Affinity = " + affinity.ToString("F0", System.Globalization.CultureInfo.InvariantCulture) + "\r\n");
             sb.Append("\r\n");
@@ -1251,7 +1251,7 @@ namespace Alvetro.Common.MGeometry
             string sName = "";
             string sSub = Path.GetDirectoryName(sImageFile);
             sName = Path.GetFileNameWithoutExtension(sImageFile);
-            string sWorldFile = sSub + "\\" + sName + sEx;
+            string sWorldFile = Path.Combine(sSub, sName + sEx);
             return sWorldFile;
         }
         /// <summary>
@@ -1288,8 +1288,11 @@ namespace Alvetro.Common.MGeometry
         private static string getWorldReferenceFileName(string fn)
         {
             if (fn.Length < 2) return null;
-            // Drops the last two characters and appends the final character plus 'w', so "a.tif"
-            // becomes "a.tfw". This is only correct for three-letter extensions.
+            // Uses the same naming rule as the writer, so "a.tif" becomes "a.tfw"; when that file
+            // is missing, the older name ("a.tiff" gives "a.tifw", as WorldFileWriter writes it)
+            // is used.
+            string wfn = getWorldFileName(fn);
+            if (File.Exists(wfn)) return wfn;
             return fn.Substring(0, fn.Length - 2) + fn[fn.Length - 1] + "w";
         }
 
