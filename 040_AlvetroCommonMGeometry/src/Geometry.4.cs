@@ -118,12 +118,12 @@ namespace Alvetro.Common.MGeometry
             Random r = new Random(123456);
             for (int i = 0; i < v.Count; i++)
             {
-                // The upper bound of Random.Next is exclusive, so the last point of v is never
-                // picked; with fewer than 3 distinct points no proper triangle can form and
+                // The upper bound of Random.Next is exclusive, so v.Count lets every point of v
+                // be picked; with fewer than 3 distinct points no proper triangle can form and
                 // normals stays empty.
-                int ri1 = r.Next(0, v.Count - 1);
-                int ri2 = r.Next(0, v.Count - 1);
-                int ri3 = r.Next(0, v.Count - 1);
+                int ri1 = r.Next(0, v.Count);
+                int ri2 = r.Next(0, v.Count);
+                int ri3 = r.Next(0, v.Count);
 
                 EVector3D p1 = v[ri1];
                 EVector3D p2 = v[ri2];
@@ -410,6 +410,7 @@ namespace Alvetro.Common.MGeometry
                         // direction for the run.
                         for (int i = i0; i < i3; i++)
                         {
+                            if (vSource[i] == null) continue;
                             avg += vSource[i]; avgweights++;
                         }
                         avg /= avgweights;
@@ -430,7 +431,7 @@ namespace Alvetro.Common.MGeometry
                             // Walks back from i3 to the last point within one twentieth of the
                             // radius of that line; that point becomes the next kept vertex, e.g.
                             // with dRadius = 1 the limit is 0.05.
-                            if (Math.Abs(yanka * vSource[i].x + xanka * vSource[i].y + gama) / Math.Sqrt(Math.Pow(yanka, 2) + Math.Pow(xanka, 2)) <= dRadius / 20)
+                            if (vSource[i] != null && Math.Abs(yanka * vSource[i].x + xanka * vSource[i].y + gama) / Math.Sqrt(Math.Pow(yanka, 2) + Math.Pow(xanka, 2)) <= dRadius / 20)
                             {
                                 iminimum = i;
                                 break;
