@@ -354,6 +354,7 @@ namespace Alvetro.Common.MGeometry
                     // i is stepped back to the last valid point before the run. -1 means the run
                     // starts at index 0.
                     i--;
+                    while (i >= 0 && v[i] == null) i--;
 
                     if (i == -1)
                     {
@@ -702,12 +703,12 @@ namespace Alvetro.Common.MGeometry
             for (int i = 0; i < Output.Count; ++i)
             {
                 Output[i] = Math.Abs(Output[i] - TotalDistanceAverage);
-                StdDevSum += Output[i];
+                StdDevSum += Output[i] * Output[i];
             }
 
-            // This equals the mean absolute deviation times sqrt(Count), not a standard deviation.
+            // This is the standard deviation of the spike sizes.
             // It is the threshold for replacing a point.
-            double StandardDeviationVariance = Math.Sqrt(StdDevSum * StdDevSum / (double)Output.Count);
+            double StandardDeviationVariance = Math.Sqrt(StdDevSum / (double)Output.Count);
 
             for (int i = 1; i < Output.Count - 1; ++i)
             {
