@@ -103,7 +103,8 @@ namespace Alvetro.Common.MGeometry {
 
          // A polyline whose first and last points are equal is treated as closed, and neighbours
          // wrap around. Repeated points equal to vertex i are skipped on both sides so that no
-         // zero-length segment gets normalised. If every point is equal, these loops never end.
+         // zero-length segment gets normalised. If every point is equal, each loop stops after one
+         // full turn.
          if (v.First().equalTo( v.Last() )) {
 
             //close
@@ -113,11 +114,17 @@ namespace Alvetro.Common.MGeometry {
             while (v[i0].equalTo( v[i1] )) {
                //minus 1
                i0 = indexModuloCircularArray( i0 - 1, v.Count );
+               if (i0 == i1) {
+                  break;
+               }
             }
 
             while (v[i2].equalTo( v[i1] )) {
                //plus 1
                i2 = indexModuloCircularArray( i2 + 1, v.Count );
+               if (i2 == i1) {
+                  break;
+               }
             }
 
             var v0 = v[i2] - v[i1];
