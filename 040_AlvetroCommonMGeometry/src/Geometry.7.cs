@@ -1458,7 +1458,7 @@ namespace Alvetro.Common.MGeometry
                             // Near the low and high polar bin indices, whole polar bands are
                             // cleared for every spherical index, so directions close to the poles
                             // are not picked again.
-                            if (maxj > 350 || maxj < 10)
+                            if (maxj > resolution_polar_angle - 10 || maxj < 10)
                             {
                                 if (Math.Abs(j - maxj) < 10)
                                 {
