@@ -112,9 +112,9 @@ namespace Alvetro.Common.MGeometry
                 }
             }
 
-            // The divisor is one more than the accepted count, so the initial zero vector counts
-            // as a term.
-            center /= acceptedPoints + 1;
+            // The divisor is the accepted count, so the center is the mean of the accepted
+            // points.
+            center /= acceptedPoints;
 
             return new EPlane(center, NV);
         }
@@ -434,8 +434,8 @@ namespace Alvetro.Common.MGeometry
                             }
                         }
 
-                    X = (x - matrixSize / 2) / 10000.0;
-                    Y = (y - matrixSize / 2) / 10000.0;
+                    X = (x - matrixSize / 2) / 1000.0;
+                    Y = (y - matrixSize / 2) / 1000.0;
                     // Z is rebuilt from unit length, which assumes a normal on the upper
                     // half-sphere.
                     Z = Math.Sqrt(1.0 - (Math.Pow(X, 2) + Math.Pow(Y, 2)));
@@ -1112,7 +1112,7 @@ namespace Alvetro.Common.MGeometry
                 result.RemoveAt(i);
                 i = i - 2;
                 if (i < 1) i = 1;
-                if (getPointDotAngle(result, i) <= dot) continue;
+                if (getPointDotAngle(result, i) > dot) continue;
                 i = i + 2;
                 result.Insert(i, p2);
                 result.Insert(i, p1);
