@@ -232,9 +232,11 @@ namespace Alvetro.Common.MGeometry
                 _Error.Add(Math.Sqrt(x * x + y * y + z * z));
             }
 
-            // The point matrices are replaced after the fit.
-            Pr = new EMatrix(0, 0);
-            Pm = new EMatrix(0, 0);
+            // The point matrices are reset to their initial empty 3 x 3 state after the fit, so
+            // the instance takes new points from the first column again.
+            Pr = new EMatrix(3, 3);
+            Pm = new EMatrix(3, 3);
+            matrixDim = 0;
 
             return converged;
         }
