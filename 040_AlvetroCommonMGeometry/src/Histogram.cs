@@ -289,6 +289,7 @@ namespace Alvetro.Common.MGeometry
 					this.values[index]++;
 					if (this.values[index] > m_nMaxCount)
 								this.m_nMaxCount = this.values[index];
+					this.updateMinCount();
 
 				}
 				else
@@ -309,6 +310,7 @@ namespace Alvetro.Common.MGeometry
 					// largest single-value count after adds.
 					if (this.children[index].m_nMaxCount > this.m_nMaxCount)
 						this.m_nMaxCount = this.children[index].m_nMaxCount;
+					this.updateMinCount();
 				}
 			} // add()
 
@@ -346,6 +348,7 @@ namespace Alvetro.Common.MGeometry
 						for (int x = 0; x < this.values.Length; x++)
 							if (this.values[x] > this.m_nMaxCount)
 								this.m_nMaxCount = this.values[x];
+						this.updateMinCount();
 					}
 				}
 				else
@@ -367,8 +370,30 @@ namespace Alvetro.Common.MGeometry
 								this.m_nMaxCount = child.m_nMaxCount;
 						}
 					}
+					this.updateMinCount();
 				}
 			} // remove()
+
+			private void updateMinCount()
+			{
+				this.m_nMinCount = 0;
+				if (this.children == null)
+				{
+					if (this.values == null) return;
+					for (int x = 0; x < this.values.Length; x++)
+						if (this.values[x] > 0 && (this.m_nMinCount == 0 || this.values[x] < this.m_nMinCount))
+							this.m_nMinCount = this.values[x];
+				}
+				else
+				{
+					for (int x = 0; x < this.children.Length; x++)
+					{
+						var child = this.children[x];
+						if (child != null && child.num > 0 && (this.m_nMinCount == 0 || child.m_nMinCount < this.m_nMinCount))
+							this.m_nMinCount = child.m_nMinCount;
+					}
+				}
+			} // updateMinCount()
 
 			public int getMedio(int index, uint numbefore)
 			{
@@ -455,7 +480,7 @@ namespace Alvetro.Common.MGeometry
 					else
 					{
 						foreach (Node child in this.children)
-							if (child != null)
+							if (child != null && child.num > 0)
 								return child.MinRangeValue;
 					}
 					return long.MaxValue;
@@ -475,7 +500,7 @@ namespace Alvetro.Common.MGeometry
 					else
 					{
 						for (int c = children.Length - 1; c >= 0; c--)
-							if (children[c] != null)
+							if (children[c] != null && children[c].num > 0)
 								return children[c].MaxRangeValue;
 					}
 					return long.MinValue;
