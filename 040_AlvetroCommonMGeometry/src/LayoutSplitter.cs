@@ -50,11 +50,10 @@ namespace Alvetro.Common.MGeometry
 
 		private static void add(double d, List<int> v)
 		{
-			// The value is rounded to five decimals and then integer-divided by 100000, so the
-			// stored position is a whole number. For example, 2.7 gives 270000, which becomes 2.
+			// The value is rounded to five decimals and stored scaled by 100000, so the stored
+			// position keeps five decimals. For example, 2.7 gives 270000.
 			const int decimals = 100000; // allow for five decimals
 			int x = (int)Math.Round(d * decimals);
-			x /= decimals;
 			v.Add(x);
 		}
 
@@ -74,8 +73,8 @@ namespace Alvetro.Common.MGeometry
 			for (int i = 1; i < list.Count; i++)
 			{
 				LayoutRange r = new LayoutRange();
-				r.a = list[i-1];
-				r.b = list[i];
+				r.a = list[i-1] / 100000.0;
+				r.b = list[i] / 100000.0;
 				newList.Add(r);
 			}
 			return newList;
