@@ -57,7 +57,7 @@ namespace Alvetro.Common.MGeometry
 				{
 					distBetweenDataPoints = Math.Sqrt(Math.Pow(dataPoints[i - 1].x - dataPoints[i].x, 2) + Math.Pow(dataPoints[i - 1].y - dataPoints[i].y, 2));
 					// don't know how correct the next statement is.
-					if (!(dataPoints[i - 1].x - dataPoints[i].x < 0))
+					if (dataPoints[i - 1].x - dataPoints[i].x > 0)
 						distBetweenDataPoints *= -1;
 					m_distanceBetweenDataPoints.Add(distBetweenDataPoints);
 				}
@@ -378,7 +378,7 @@ namespace Alvetro.Common.MGeometry
 			{
 				for (int j = 0; j < degreeOfPolynomial; j++)
 				{
-					matrix[i, j] = Math.Pow(zValues[i], j);
+					matrix[i, j] = Math.Pow(distanceBetween2Points[i], j);
 				}
 			}
 			EMatrix U, V;
@@ -395,7 +395,8 @@ namespace Alvetro.Common.MGeometry
 				polynomialValues.Add(0);
 				for (int j = 0; j < zValues.Count; j++)
 				{
-					polynomialValues[i] += (1.0 / Sigma[i, i]) * zValues[j] * Ut[i, j] * V[i, i];
+					for (int k = 0; k < degreeOfPolynomial; k++)
+						polynomialValues[i] += V[i, k] * (1.0 / Sigma[k, k]) * Ut[k, j] * zValues[j];
 				}
 			}
 			return polynomialValues;
@@ -522,7 +523,7 @@ namespace Alvetro.Common.MGeometry
 			EMatrix Sig = new EMatrix(Sigma.X, Sigma.X);
 			for (int i = 0; i < Sigma.X; i++)
 			{
-				Sig[i, i] = 1.0 / Sigma[i, i];
+				Sig[i, i] = Sigma[i, i] == 0 ? 0 : 1.0 / Sigma[i, i];
 			}
 			EMatrix inverse = V * Sig * Ut;
 			if (inverse == null)
@@ -727,9 +728,8 @@ namespace Alvetro.Common.MGeometry
 			for (int i = 0; i < Points.Count; i++)
 			{
 				double ret = 0;
-				// Unlike the overload above, the raw x is used here with no offset from the first
-				// point.
-				double distance = Points[i].x;
+				// As in the overload above, x is taken relative to the first point.
+				double distance = Points[i].x - Points[0].x;
 
 				for (int j = 0; j < PolyItems.Count; j++)
 				{
@@ -762,7 +762,7 @@ namespace Alvetro.Common.MGeometry
 
 			double distance = Math.Sqrt(Math.Pow(Points[0].x - Points[Points.Count - 1].x, 2) + Math.Pow(Points[0].y - Points[Points.Count - 1].y, 2));
 			double i = 0;
-			double returnVal = 0;
+			double returnVal = PolyItems.FirstOrDefault();
 			double distAtMaxValue = 0;
 			//Find the maximum value in the polynomial. This searches the polunomial with small steps and hereby find the maximum value.
 
@@ -788,6 +788,8 @@ namespace Alvetro.Common.MGeometry
 		public double GetValueAt(List<EVector3D> Points, EVector3D p, int degreeOfPolynomium)
 		{
 			double dist = Math.Sqrt(Math.Pow(Points[0].x - p.x, 2) + Math.Pow(Points[0].y - p.y, 2));
+			if (Points[0].x - p.x > 0)
+				dist *= -1;
 			double returnVal = 0;
 			for (int i = 0; i < m_polynomialConstants.Count; i++)
 			{
