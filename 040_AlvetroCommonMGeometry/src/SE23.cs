@@ -351,7 +351,7 @@ namespace Alvetro.Common.MGeometry
 
         /// <summary>
         /// Coupling block of the SE3-type Jacobian for rotation omega and translation v. Its
-        /// coefficients collapse to zero only when theta^2 is below Double.Epsilon.
+        /// coefficients switch to their Taylor series when theta^2 is below 1e-3.
         /// </summary>
         public static EMatrix Q(EMatrix omega, EMatrix v)
         {
@@ -361,15 +361,15 @@ namespace Alvetro.Common.MGeometry
             double theta3 = theta2 * theta;
             double theta4 = theta3 * theta;
             double theta5 = theta4 * theta;
-            bool smalltheta = theta2 < Double.Epsilon;
+            bool smalltheta = theta2 < 1e-3;
 
             // Compute sine/cosine functions of theta-related stuff
             double ct = Math.Cos(theta);
             double st = Math.Sin(theta);
 
-            double s = smalltheta ? 0.0 : (theta - st) / theta3;
-            double c = smalltheta ? 0.0 : (theta2 + 2.0 * ct - 2.0) / theta4;
-            double d = smalltheta ? 0.0 : (2.0 * theta - 3.0 * st + theta * ct) / (2 * theta5);
+            double s = smalltheta ? 1.0 / 6.0 - theta2 / 120.0 : (theta - st) / theta3;
+            double c = smalltheta ? 1.0 / 24.0 - theta2 / 720.0 : (theta2 + 2.0 * ct - 2.0) / (2 * theta4);
+            double d = smalltheta ? 1.0 / 120.0 - theta2 / 2520.0 : (2.0 * theta - 3.0 * st + theta * ct) / (2 * theta5);
 
             // Pre-compute skew(w), skew(v) and products
             EMatrix Sw = SO3.skew(omega);
@@ -428,7 +428,7 @@ namespace Alvetro.Common.MGeometry
         }
         /// <summary>
         /// Series I + c1*ad + c2*ad^2 + c3*ad^3 + c4*ad^4 in the small adjoint. The c1..c4 ratios
-        /// fall back to fixed values when theta^2 &lt; Double.Epsilon.
+        /// switch to their Taylor series when theta^2 &lt; 1e-3.
         /// </summary>
         public static EMatrix jacobianL(EMatrix T1)
         {
@@ -441,14 +441,14 @@ namespace Alvetro.Common.MGeometry
             double theta3 = theta2 * theta;
             double theta4 = theta3 * theta;
             double theta5 = theta4 * theta;
-            bool smalltheta = theta2 < Double.Epsilon;
+            bool smalltheta = theta2 < 1e-3;
             double st = Math.Sin(theta);
             double ct = Math.Cos(theta);
 
-            double c1 = smalltheta ? 0.5 : 0.5 * (4.0 - theta * st - 4.0 * ct) / theta2;
-            double c2 = smalltheta ? 0.0 : 0.5 * (4.0 * theta - 5 * st + theta * ct) / theta3;
-            double c3 = smalltheta ? 0.0 : 0.5 * (2.0 - theta * st - 2.0 * ct) / theta4;
-            double c4 = smalltheta ? 120.0 : 0.5 * (2.0 * theta - 3.0 * st + theta * ct) / theta5;
+            double c1 = smalltheta ? 0.5 - theta4 / 720.0 : 0.5 * (4.0 - theta * st - 4.0 * ct) / theta2;
+            double c2 = smalltheta ? 1.0 / 6.0 - theta4 / 5040.0 : 0.5 * (4.0 * theta - 5 * st + theta * ct) / theta3;
+            double c3 = smalltheta ? 1.0 / 24.0 - theta2 / 360.0 : 0.5 * (2.0 - theta * st - 2.0 * ct) / theta4;
+            double c4 = smalltheta ? 1.0 / 120.0 - theta2 / 2520.0 : 0.5 * (2.0 * theta - 3.0 * st + theta * ct) / theta5;
 
             EMatrix adj = Adjoint(T);
 
