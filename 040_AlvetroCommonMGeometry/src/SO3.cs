@@ -175,7 +175,7 @@ namespace Alvetro.Common.MGeometry
                 double th2 = (th < 1e-3) ? 1.0 : th / Math.Sin(th);
                 res *= th2;
 
-                r = _R * (exp(res)).t();
+                r = _Ra * (exp(res)).t();
 
             }
             else
@@ -200,7 +200,7 @@ namespace Alvetro.Common.MGeometry
 
                 res *= Math.Abs(th);
 
-                r = (EMatrix)_R * (exp(res)).t();
+                r = _Ra * (exp(res)).t();
             }
 
 
@@ -211,7 +211,7 @@ namespace Alvetro.Common.MGeometry
             {
                 res += jacobianInv(res) * (EMatrix)logm(r);
 
-                r = (EMatrix)_R * (exp(res)).t();
+                r = _Ra * (exp(res)).t();
 
             }
 
