@@ -440,7 +440,7 @@ namespace Alvetro.Common.MGeometry
                     U_deg = 6.0 * (-s_deg + h_deg) + 6.0 * (ksi_deg - nu_deg) - 3.0 * w;
                     break;
                 case "MK3":
-                    f = Math.Pow(Math.Cos((1.0 / 2.0) * I_rad), 4) / 0.91544 * Math.Sqrt(0.8965 * Math.Sin(2.0 * I_rad) * Math.Sin(2.0 * I_rad) + 0.6001 * Math.Sin(2.0 * I_rad) * Math.Cos(nu_deg) + 0.1006);
+                    f = Math.Pow(Math.Cos((1.0 / 2.0) * I_rad), 4) / 0.91544 * Math.Sqrt(0.8965 * Math.Sin(2.0 * I_rad) * Math.Sin(2.0 * I_rad) + 0.6001 * Math.Sin(2.0 * I_rad) * Math.Cos(nu_deg * Math.PI / 180.0) + 0.1006);
                     U_deg = 3.0 * h_deg - 2.0 * s_deg - 90.0 + 2.0 * (ksi_deg - nu_deg) - w - nup_deg;
                     break;
                 case "S4":
@@ -561,7 +561,7 @@ namespace Alvetro.Common.MGeometry
                     U_deg = -s_deg + 2.0 * h_deg - p_deg + 180.0 + 2.0 * (ksi_deg - nu_deg) - w - Q_l2;
                     break;
                 case "2MK3":
-                    f = Math.Pow(Math.Pow(Math.Cos((1.0 / 2.0) * I_rad), 4) / 0.91544, 2) * Math.Sqrt(0.8965 * Math.Sin(2.0 * I_rad) * Math.Sin(2.0 * I_rad) + 0.6001 * Math.Sin(2.0 * I_rad) * Math.Cos(nu_deg) + 0.1006);
+                    f = Math.Pow(Math.Pow(Math.Cos((1.0 / 2.0) * I_rad), 4) / 0.91544, 2) * Math.Sqrt(0.8965 * Math.Sin(2.0 * I_rad) * Math.Sin(2.0 * I_rad) + 0.6001 * Math.Sin(2.0 * I_rad) * Math.Cos(nu_deg * Math.PI / 180.0) + 0.1006);
                     U_deg = 3.0 * h_deg - 4.0 * s_deg + 90.0 + 4.0 * (ksi_deg - nu_deg) + nup_deg;
                     break;
                 case "K2":
@@ -1233,9 +1233,9 @@ namespace Alvetro.Common.MGeometry
             double b_m2 = -0.2505 * Math.Sin(2 * Math.PI / 180 * p) - 0.1102 * Math.Sin(2 * Math.PI / 180 * p - N) - 0.0156 * Math.Sin(2 * Math.PI / 180 * p - 2 * N) - 0.0370 * Math.Sin(N);
             double a_k1 = 2 * Math.Cos(Math.PI / 180 * p) + 0.4 * Math.Cos(Math.PI / 180 * p - N);
             double b_k1 = Math.Sin(Math.PI / 180 * p) + 0.2 * Math.Sin(Math.PI / 180 * p - N);
-            double b_m2_atan2 = Math.Tanh(b_m2 / a_m2);
+            double b_m2_atan2 = Math.Atan2(b_m2, a_m2);
             double r = a_m2 / Math.Cos(b_m2_atan2);
-            double b_k1_atan2 = Math.Tanh(b_k1 / a_k1);
+            double b_k1_atan2 = Math.Atan2(b_k1, a_k1);
             double alfa = a_k1 / Math.Cos(b_k1_atan2);
             double epsilon = b_k1_atan2 * 180.0 / Math.PI;
 
