@@ -5,6 +5,7 @@ namespace Alvetro.Common.MGeometry
     public class nowchecker
     {
         int tnext = 0;
+        bool started = false;
 
         public int w = 0;
 
@@ -26,7 +27,15 @@ namespace Alvetro.Common.MGeometry
                 w = wait_ms;
             }
 
-            if (t < tnext)
+            if (!started)
+            {
+                // The first call fires and starts the schedule from now, also when the tick
+                // counter has already wrapped to a negative value.
+                started = true;
+                tnext = t;
+            }
+
+            if (unchecked(t - tnext) < 0)
                 return false;
 
             if (t - tnext > w)
