@@ -386,7 +386,10 @@ namespace Alvetro.Common.PointCloud
                 // Climbing past the root (point outside the root box) ends here, and that point is
                 // not stored.
                 if (node == null)
+                {
+                    node = root;
                     return;
+                }
 
                 if (node.gridCells == null)
                     LoadNodeGrid(node);
