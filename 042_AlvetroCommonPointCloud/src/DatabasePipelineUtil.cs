@@ -29,7 +29,7 @@ namespace Alvetro.Common.PointCloud
         {
             if (type == DbType.SByte)
             {
-                return data[offset];
+                return (sbyte)data[offset];
             }
             else if (type == DbType.Byte)
             {
@@ -339,6 +339,7 @@ namespace Alvetro.Common.PointCloud
                     // Cleared so the attributes of an earlier hit do not mix with this one.
                     attInfo.Clear();
                     info.distance = lineParameter;
+                    distance = lineParameter;
                     // Copied so the reused loop vector does not alter the stored hit.
                     info.touchedPoint = new EVector3D(point);
 
