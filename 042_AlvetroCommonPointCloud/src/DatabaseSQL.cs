@@ -496,6 +496,7 @@ namespace Alvetro.Common.PointCloud
             // This runs only when closing succeeded. On failure the field keeps the old
             // connection, so Overwrite will keep refusing.
             ReleaseDatabase(ref database);
+            databaseInitialized = false;
             return true;
         }
 
@@ -800,7 +801,7 @@ namespace Alvetro.Common.PointCloud
                     updateDatabaseData.Parameters.AddWithValue("@revision", pcInfo.revision);
                     updateDatabaseData.Parameters.AddWithValue("@usedCells", nodeHelper.Cells);
                     updateDatabaseData.Parameters.AddWithValue("@internalID", nodeHelper.InternalID);
-                    updateDatabaseData.ExecuteNonQueryAsync();
+                    updateDatabaseData.ExecuteNonQuery();
                 }
 
                 //---------- Insert Blobs ----------
@@ -830,7 +831,7 @@ namespace Alvetro.Common.PointCloud
                     insertData.Parameters.AddWithValue("@ymax", bbox.ymax);
                     insertData.Parameters.AddWithValue("@zmax", bbox.zmax);
 
-                    insertData.ExecuteNonQueryAsync();
+                    insertData.ExecuteNonQuery();
                 }
 
                 var pc = pcInfo.pcImportInfo;
@@ -1272,7 +1273,7 @@ namespace Alvetro.Common.PointCloud
         }
 
         /// <summary>
-        /// Without nodeName, every node is searched in parallel. With it, one node is searched, or
+        /// Without nodeName, every node is searched in turn. With it, one node is searched, or
         /// only the point at placementIdx is flagged.
         /// </summary>
         public override void UpdateFlagsByAttributes(DatabasePipelineUtil.Flag flag, Dictionary<string, double> conditions, string nodeName = null, int placementIdx = -1, AttributesInfo attributesInfo = null, OctreeNodeBasic root = null)
@@ -1291,10 +1292,10 @@ namespace Alvetro.Common.PointCloud
             {
                 List<OctreeNodeBasic> allNodes = new List<OctreeNodeBasic>();
                 GetAllNodesInACollection(refRoot, allNodes);
-                Parallel.ForEach(allNodes, (node) =>
+                foreach (var node in allNodes)
                 {
                     SearchAttributesConditionAndUpdate(flag, node, attInfoSource, conditions);
-                });
+                }
             }
             //Update a single node or a single point in node!
             else
@@ -1321,19 +1322,18 @@ namespace Alvetro.Common.PointCloud
         private void SearchAttributesConditionAndUpdate(DatabasePipelineUtil.Flag flag, OctreeNodeBasic node, AttributesInfo attInfoSource, Dictionary<string, double> conditions)
         {
             var data = node.GetNodeData_m(this, attInfoSource);
-            int placementCount = 0;
             foreach (var record in data)
             {
-                // Records already hidden are skipped and do not advance placementCount.
+                // GetNodeData_m leaves hidden points out, so the record's own nodeIndex, not a
+                // count of the records returned, gives its place in the node.
                 if (record.deleted) continue;
                 bool foundCandidate = CheckupConditions(attInfoSource, conditions, record);
 
                 if (foundCandidate)
                 {
                     long totalAffectedPoints = 0;
-                    UpdateFlagsInNode(node.name, new List<int> { placementCount }, flag, ref totalAffectedPoints);
+                    UpdateFlagsInNode(node.name, new List<int> { record.nodeIndex }, flag, ref totalAffectedPoints);
                 }
-                placementCount++;
             }
         }
 
