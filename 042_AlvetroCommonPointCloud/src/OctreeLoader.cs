@@ -96,7 +96,7 @@ namespace Alvetro.Common.PointCloud
             // around the same point the offset branch adds.
             var pivot = transformation.Pivot_cm * 0.01f; // from centimeter to meters
 
-            int counter = easting.Length;
+            int counter = easting?.Length ?? 0;
             EVector3D p = new EVector3D();
             var offset = transformation.PointOffset_m;
 
@@ -169,7 +169,7 @@ namespace Alvetro.Common.PointCloud
             var T = transformation.RotationScaleMatrix;
             var pivot = transformation.Pivot_cm;
 
-            int counter = easting.Length;
+            int counter = easting?.Length ?? 0;
             EVector3D p = new EVector3D();
             var offset = transformation.PointOffset_m;
 
