@@ -128,9 +128,9 @@ namespace Alvetro.Common.PointCloud
 
                 rowInfoByte = rowInfoKV.Value.amount;
 
-                // The switch to the next blob only happens when i lands exactly on the current
-                // blob's amount. If a deleted point sits at that index, the switch is skipped.
-                if (i == rowInfoByte)
+                // The switch to the next blob happens once i reaches the end of the current
+                // blob, so a deleted point at that index does not hold it back.
+                while (i >= sum + rowInfoByte)
                 {
                     sum += rowInfoByte;
                     // No further blob is fetched once the total reaches the point count, which
@@ -138,6 +138,7 @@ namespace Alvetro.Common.PointCloud
                     if (sum < loop)
                     {
                         rowInfoKV = rowInfo.ElementAt(rowStep++);
+                        rowInfoByte = rowInfoKV.Value.amount;
                     }
                 }
 
@@ -211,12 +212,13 @@ namespace Alvetro.Common.PointCloud
 
                 rowInfoByte = rowInfoKV.Value.amount;
 
-                if (i == rowInfoByte)
+                while (i >= sum + rowInfoByte)
                 {
                     sum += rowInfoByte;
                     if (sum < loop)
                     {
                         rowInfoKV = rowInfo.ElementAt(rowStep++);
+                        rowInfoByte = rowInfoKV.Value.amount;
                     }
                 }
 
