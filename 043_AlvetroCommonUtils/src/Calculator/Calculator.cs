@@ -62,8 +62,10 @@ namespace Alvetro.Common.Utils.Calculator {
         /// <param name="str"> The string with a formula. </param>
         /// <returns> true if init from the formula does not fail; false otherwise. </returns>
         public bool init(string str) {
-            if (vFailStrings.Contains(str)) {
-                return false;
+            lock (vFailStrings) {
+                if (vFailStrings.Contains(str)) {
+                    return false;
+                }
             }
             if (scanner == null) {
                 scanner = new Scanner();
@@ -79,9 +81,10 @@ namespace Alvetro.Common.Utils.Calculator {
 					onError(exx.ToString());
 				}
                 try {
-                    // The catch keeps a failing set insert, for example during a concurrent
-                    // update, from replacing the parse failure.
-                    vFailStrings.Add(str);
+                    // The catch keeps a failing set insert from replacing the parse failure.
+                    lock (vFailStrings) {
+                        vFailStrings.Add(str);
+                    }
                 } catch (System.Exception) {
                     ;
                 }
