@@ -85,7 +85,10 @@ namespace Alvetro.Common.Utils.Calculator.Scripter
                 }
                 // Arguments are evaluated at call time, left to right, and each argument may add
                 // zero or more strings.
-                return ret.ScriptCallFunction(fnc, vals.getVals(rootNameSpace));
+                string[] pars = vals.getVals(rootNameSpace);
+                if (pars == null)
+                    return null;
+                return ret.ScriptCallFunction(fnc, pars);
             }
         }
         //**********************************
@@ -132,6 +135,7 @@ namespace Alvetro.Common.Utils.Calculator.Scripter
                     // Only the first returned string is stored; an empty result leaves the old
                     // value unchanged.
                     System.Collections.Generic.List<string> vvalue = getVal.Execute(rootNamespace);
+                    if (vvalue == null) return null;
                     if (vvalue.Count > 0)
                     {
                         kv[v] = vvalue[0];
@@ -211,6 +215,7 @@ namespace Alvetro.Common.Utils.Calculator.Scripter
             public override System.Collections.Generic.List<string>  Execute(IScriptable rootNamespace)
             {
                 System.Collections.Generic.List<string>  srcA = src.Execute(rootNamespace);
+                if (srcA == null) return null;
                 System.Collections.Generic.List<string>  res = new System.Collections.Generic.List<string>();
                 foreach (string sr in srcA)
                 {
@@ -282,7 +287,9 @@ namespace Alvetro.Common.Utils.Calculator.Scripter
                 System.Collections.Generic.List<string> res = new System.Collections.Generic.List<string>();
                 foreach (ScriptFunction sf in vals)
                 {
-                    res.AddRange(sf.Execute(rootNameSpace));
+                    System.Collections.Generic.List<string> r = sf.Execute(rootNameSpace);
+                    if (r == null) return null;
+                    res.AddRange(r);
                 }
                 return res.ToArray();
             }
