@@ -65,6 +65,8 @@ namespace Alvetro.Common.Utils.Calculator.Scripter
                     readeridx++;
                     // There are no escape sequences: a quoted string ends at the next double
                     // quote. An unclosed quote returns EOF.
+                    if (readeridx >= reader.Length)
+                        return 127;
                     while (reader[readeridx] != '\"') {
                         buf += reader[readeridx++];
                         if (readeridx >= reader.Length)
@@ -78,12 +80,12 @@ namespace Alvetro.Common.Utils.Calculator.Scripter
                         yylval.ERR_INF = "Line " + line + " Column " + col;
                         buf += ch.ToString();
                         readeridx++;
-                        // Reads past the end of the input when a number is its last character.
-                        while ((reader[readeridx] >= '0') &&(reader[readeridx] <='9'))
+                        // Reads digits up to the end of the input.
+                        while (readeridx < reader.Length && (reader[readeridx] >= '0') &&(reader[readeridx] <='9'))
                         {
                             buf += reader[readeridx++];
                             if (readeridx >= reader.Length)
-                                return 127;
+                                break;
                         }
                         yylval.s = buf;
                         return (int)Tokens.ConstVal;
