@@ -31,7 +31,7 @@ namespace Alvetro.Common.Utils
 
         /// <summary>
         /// Builds the variogram matrix 1 - exp(-d/L) between samples and solves it against the
-        /// target distances. The weights are normalised by their sum instead of using a Lagrange
+        /// target variogram values. The weights are normalised by their sum instead of using a Lagrange
         /// constraint. Duplicate sample positions make the matrix singular.
         /// </summary>
         public static double InterpolateKriging(List<EVector3> points, double x, double y, double correlationLength)
@@ -57,7 +57,7 @@ namespace Alvetro.Common.Utils
 
                 double dx_target = x - points[i].x;
                 double dy_target = y - points[i].y;
-                vector[i] = Math.Sqrt(dx_target * dx_target + dy_target * dy_target);
+                vector[i] = 1 - Math.Exp(-Math.Sqrt(dx_target * dx_target + dy_target * dy_target) / correlationLength);
             }
 
             double[]? weights = MatrixVectorMultiply(MatrixInvert(matrix), vector);
