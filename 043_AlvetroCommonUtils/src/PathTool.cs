@@ -70,7 +70,7 @@ namespace Alvetro.Common.Utils
             if (abs == null) { return ""; }
             if (abs == "") { return ""; }
             string a = abs.ToLower();
-            string r = refdir.ToLower();
+            string r = refdir.ToLower().TrimEnd('\\');
             if (!sameDrive(a, r)) { return abs; }
             string prefix = "";
             while (r.Length > 0)
@@ -106,13 +106,13 @@ namespace Alvetro.Common.Utils
         }
         /// <summary>
         /// Drops the last segment of target (normally the file name) before the prefix test. The
-        /// test is by string prefix, so "c:\ab" also matches reference "c:\a".
+        /// test matches whole directory segments, so "c:\ab" does not match reference "c:\a".
         /// </summary>
         private static bool StartsWithSameDirectory(string target, string reference)
         {
             int k = target.LastIndexOf(@"\");
             target = target.Substring(0, k); // remove last local directory
-            if (target.StartsWith(reference)) { return true; }
+            if (target == reference || target.StartsWith(reference + @"\")) { return true; }
             return false;
         }
         /// <summary>
