@@ -160,11 +160,12 @@ public class Temp
             if (pilist[i].owner.Target == owner)
             {
                 var pi = pilist[i];
-                // pop removes the owner's whole entry, so every other name pushed for that owner
-                // is lost too.
-                pilist.RemoveAt(i);
+                // pop removes only the given name; the owner's entry goes once no names remain.
                 object[] value;
                 pi.args.TryGetValue(name, out value);
+                pi.args.Remove(name);
+                if (pi.args.Count == 0)
+                    pilist.RemoveAt(i);
                 return value;
             }
         }
