@@ -318,7 +318,7 @@ public class SidescanDTM_t : global::System.IDisposable, global::FastDDS.IRTPSDa
 
   public float_vector Data() {
     // Like CommonInstrumentData(), the vector returned here does not own its native memory.
-    return new float_vector(csharp_fastdds_idlPINVOKE.ALVETRO_NaviScanOutput_SidescanDTM_t_Data__SWIG_1(swigCPtr), false);
+    return new float_vector(csharp_fastdds_idlPINVOKE.ALVETRO_NaviScanOutput_SidescanDTM_t_Data__SWIG_2(swigCPtr), false);
   }
 
 }

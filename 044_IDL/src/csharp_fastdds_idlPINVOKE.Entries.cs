@@ -1230,8 +1230,8 @@ partial class csharp_fastdds_idlPINVOKE {
   [global::System.Runtime.InteropServices.DllImport("csharp_fastdds_idl", EntryPoint="CSharp_ALVETRO_NaviScanOutput_SidescanDTM_t_Data__SWIG_0")]
   public static extern void ALVETRO_NaviScanOutput_SidescanDTM_t_Data__SWIG_0(global::System.Runtime.InteropServices.HandleRef jarg1, global::System.Runtime.InteropServices.HandleRef jarg2);
 
-  [global::System.Runtime.InteropServices.DllImport("csharp_fastdds_idl", EntryPoint="CSharp_ALVETRO_NaviScanOutput_SidescanDTM_t_Data__SWIG_1")]
-  public static extern global::System.IntPtr ALVETRO_NaviScanOutput_SidescanDTM_t_Data__SWIG_1(global::System.Runtime.InteropServices.HandleRef jarg1);
+  [global::System.Runtime.InteropServices.DllImport("csharp_fastdds_idl", EntryPoint="CSharp_ALVETRO_NaviScanOutput_SidescanDTM_t_Data__SWIG_2")]
+  public static extern global::System.IntPtr ALVETRO_NaviScanOutput_SidescanDTM_t_Data__SWIG_2(global::System.Runtime.InteropServices.HandleRef jarg1);
 
   [global::System.Runtime.InteropServices.DllImport("csharp_fastdds_idl", EntryPoint="CSharp_ALVETRO_NaviScanOutput_SidescanWaterfall_tPubSubType_SWIGUpcast")]
   public static extern global::System.IntPtr ALVETRO_NaviScanOutput_SidescanWaterfall_tPubSubType_SWIGUpcast(global::System.IntPtr jarg1);
