@@ -47,14 +47,28 @@ namespace PrisaVex.WpfControlLibrary.AttachedProperties
         }
 
         /// <summary>
-        /// Replaces the attached value with the ListBox's own SelectedItems collection rather than
-        /// copying into the bound list. The new reference runs the change callback again.
+        /// Copies the ListBox's selection changes into the bound list, keeping the same list reference.
         /// </summary>
         private static void ListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (sender is ListBox listBox)
             {
-                SetSelectedItemList(listBox, listBox.SelectedItems);
+                var list = GetSelectedItemList(listBox);
+                if (list != null)
+                {
+                    foreach (var item in e.RemovedItems)
+                    {
+                        list.Remove(item);
+                    }
+
+                    foreach (var item in e.AddedItems)
+                    {
+                        if (!list.Contains(item))
+                        {
+                            list.Add(item);
+                        }
+                    }
+                }
             }
         }
 
@@ -68,7 +82,7 @@ namespace PrisaVex.WpfControlLibrary.AttachedProperties
                 }
             }
 
-            if (!listBox.SelectedItems.Contains(eNewValue))
+            if (listBox.Items.Contains(eNewValue) && !listBox.SelectedItems.Contains(eNewValue))
             {
                 listBox.SelectedItems.Add(eNewValue);
             }
