@@ -126,11 +126,11 @@ namespace PrisaVex.WpfControlLibrary.AttachedProperties
             {
                 if (e.NewValue != null && e.OldValue == null)
                 {
-                    element.SetValue(CommandPeramProperty, e.NewValue);
+                    element.SetCurrentValue(CommandPeramProperty, e.NewValue);
                 }
                 else if (e.NewValue == null && e.OldValue != null)
                 {
-                    element.SetValue(CommandPeramProperty, e.NewValue);
+                    element.SetCurrentValue(CommandPeramProperty, e.NewValue);
                 }
             }
         }
