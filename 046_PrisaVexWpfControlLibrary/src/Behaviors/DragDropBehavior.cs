@@ -51,7 +51,7 @@ namespace PrisaVex.WpfControlLibrary.Behaviors
                 }
              
 
-                if (dataObject.GetDataPresent(typeof(StackPanel)))
+                else if (dataObject.GetDataPresent(typeof(StackPanel)))
                 {
                  
                     e.Effects = DragDropEffects.Move;
@@ -242,7 +242,7 @@ namespace PrisaVex.WpfControlLibrary.Behaviors
         {
             if (target is UIElement element)
             {
-                element.SetValue(CommandSourcePeramProperty, e.NewValue);
+                element.SetCurrentValue(CommandSourcePeramProperty, e.NewValue);
             }
         }
 
@@ -266,7 +266,7 @@ namespace PrisaVex.WpfControlLibrary.Behaviors
         {
             if (target is UIElement element)
             {
-                element.SetValue(CommandTargetPeramProperty, e.NewValue);
+                element.SetCurrentValue(CommandTargetPeramProperty, e.NewValue);
             }
         }
 
