@@ -17,6 +17,7 @@ namespace EMWFastDDS
         private readonly Dictionary<Guid, EDataReaderInfo> m_Subscribers;
         private readonly Dictionary<Guid, EDataWriterInfo> m_Publishers;
         private readonly Dictionary<Guid, EParticipantInfo> m_Participants;
+        private readonly object m_Lock = new object();
 
         public event NewParticipantDelegate OnNewParticipant;
         public event NewDataWriterDelegate OnNewPublisher;
@@ -35,19 +36,22 @@ namespace EMWFastDDS
         /// </summary>
         public List<string> GetAvailableTopics()
         {
-            var writers = m_Publishers.Values.Select(p => p.TopicType);
-            var readers = m_Subscribers.Values.Select(s => s.TopicType);
+            lock (m_Lock)
+            {
+                var writers = m_Publishers.Values.Select(p => p.TopicType);
+                var readers = m_Subscribers.Values.Select(s => s.TopicType);
 
-            return writers.Concat(readers).Distinct().ToList();
+                return writers.Concat(readers).Distinct().ToList();
+            }
         }
 
-        public List<EParticipantInfo> GetParticipants() => m_Participants.Values.ToList();
+        public List<EParticipantInfo> GetParticipants() { lock (m_Lock) { return m_Participants.Values.ToList(); } }
 
         public List<EDataWriterInfo> GetPublishersForTopic(string topicTypeName)
-            => FilterDataWritersByTopic(m_Publishers.Values, topicTypeName);
+        { lock (m_Lock) { return FilterDataWritersByTopic(m_Publishers.Values, topicTypeName); } }
 
         public List<EDataReaderInfo> GetSubscribersForTopic(string topicTypeName)
-            => FilterDataReadersByTopic(m_Subscribers.Values, topicTypeName);
+        { lock (m_Lock) { return FilterDataReadersByTopic(m_Subscribers.Values, topicTypeName); } }
 
         /// <summary>
         /// An empty or null filter returns every writer; otherwise the filter is treated as a
@@ -97,20 +101,20 @@ namespace EMWFastDDS
             switch (reason)
             {
                 case ParticipantDiscoveryStatus.DISCOVERED_PARTICIPANT:
-                    m_Participants[participantInfo.Guid] = participantInfo;
+                    lock (m_Lock) { m_Participants[participantInfo.Guid] = participantInfo; }
                     // Only a first discovery raises the event; QoS changes update the cache
                     // silently.
                     OnNewParticipant?.Invoke(participantInfo);
                     break;
 
                 case ParticipantDiscoveryStatus.CHANGED_QOS_PARTICIPANT:
-                    m_Participants[participantInfo.Guid] = participantInfo;
+                    lock (m_Lock) { m_Participants[participantInfo.Guid] = participantInfo; }
                     break;
 
                 case ParticipantDiscoveryStatus.REMOVED_PARTICIPANT:
                 case ParticipantDiscoveryStatus.DROPPED_PARTICIPANT:
                 case ParticipantDiscoveryStatus.IGNORED_PARTICIPANT:
-                    m_Participants.Remove(participantInfo.Guid);
+                    lock (m_Lock) { m_Participants.Remove(participantInfo.Guid); }
                     break;
 
                 default:
@@ -129,17 +133,17 @@ namespace EMWFastDDS
             switch (reason)
             {
                 case ReaderDiscoveryStatus.DISCOVERED_READER:
-                    m_Subscribers[dataReaderInfo.Guid] = dataReaderInfo;
+                    lock (m_Lock) { m_Subscribers[dataReaderInfo.Guid] = dataReaderInfo; }
                     OnNewSubscriber?.Invoke(dataReaderInfo);
                     break;
 
                 case ReaderDiscoveryStatus.CHANGED_QOS_READER:
-                    m_Subscribers[dataReaderInfo.Guid] = dataReaderInfo;
+                    lock (m_Lock) { m_Subscribers[dataReaderInfo.Guid] = dataReaderInfo; }
                     break;
 
                 case ReaderDiscoveryStatus.REMOVED_READER:
                 case ReaderDiscoveryStatus.IGNORED_READER:
-                    m_Subscribers.Remove(dataReaderInfo.Guid);
+                    lock (m_Lock) { m_Subscribers.Remove(dataReaderInfo.Guid); }
                     break;
 
                 default:
@@ -157,19 +161,19 @@ namespace EMWFastDDS
             switch (reason)
             {
                 case WriterDiscoveryStatus.DISCOVERED_WRITER:
-                    m_Publishers[dataWriterInfo.Guid] = dataWriterInfo;
+                    lock (m_Lock) { m_Publishers[dataWriterInfo.Guid] = dataWriterInfo; }
                     // The event gets a second conversion of the same data, so it receives a
                     // different instance from the one stored in the cache.
                     OnNewPublisher?.Invoke(info.ToDataWriterInfo());
                     break;
 
                 case WriterDiscoveryStatus.CHANGED_QOS_WRITER:
-                    m_Publishers[dataWriterInfo.Guid] = dataWriterInfo;
+                    lock (m_Lock) { m_Publishers[dataWriterInfo.Guid] = dataWriterInfo; }
                     break;
 
                 case WriterDiscoveryStatus.REMOVED_WRITER:
                 case WriterDiscoveryStatus.IGNORED_WRITER:
-                    m_Publishers.Remove(dataWriterInfo.Guid);
+                    lock (m_Lock) { m_Publishers.Remove(dataWriterInfo.Guid); }
                     break;
 
                 default:
