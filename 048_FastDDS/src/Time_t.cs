@@ -68,7 +68,7 @@ public class Time_t : IDisposable {
     return (obj is Time_t p) && Equals(p);
   }
   public override int GetHashCode() {
-    return HashCode.Combine(swigCPtr, swigCMemOwn);
+    return HashCode.Combine(seconds, nanosec);
   }
   /// <summary>
   /// Reference and null checks come first so a null operand never reaches the native comparison.
