@@ -150,7 +150,7 @@ namespace Alvetro.NaviCat.Online
 
         public CatenaryPackage CreatePackage()
         {
-            var package = new CatenaryPackage();
+            var package = new CatenaryPackageTest();
             // dummy data
             package.GUID = "15AF8549-AF0F-438E-9CFA-FDBE2CA44A30";
             package.Name = "Debug Line";
