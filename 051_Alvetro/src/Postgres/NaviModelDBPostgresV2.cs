@@ -845,13 +845,19 @@ namespace Alvetro.Postgres
             // Holds the target's lock for the whole copy so the settings arrive as one unit with
             // respect to other lock holders.
             newDB.MonitorLockDB();
-            this.copySettingsWithKey("ExternalPath", newDB);
-            this.copySettingsWithKey("NEBlockEndTime", newDB);
-            this.copySettingsWithKey("NEBlockStartTime", newDB);
-            this.copySettingsWithKey("NE_TimeHead", newDB);
-            this.copySettingsWithKey("NEReportSize", newDB);
-            this.copySettingsWithKey("ModifiedFiles", newDB);
-            newDB.MonitorUnLockDB();
+            try
+            {
+                this.copySettingsWithKey("ExternalPath", newDB);
+                this.copySettingsWithKey("NEBlockEndTime", newDB);
+                this.copySettingsWithKey("NEBlockStartTime", newDB);
+                this.copySettingsWithKey("NE_TimeHead", newDB);
+                this.copySettingsWithKey("NEReportSize", newDB);
+                this.copySettingsWithKey("ModifiedFiles", newDB);
+            }
+            finally
+            {
+                newDB.MonitorUnLockDB();
+            }
         }
 
         private void copySettingsWithKey(string key, NaviModelBaseDB newDB)
@@ -1020,7 +1026,7 @@ namespace Alvetro.Postgres
             ExecuteQuery("INSERT INTO Report (line, who, time) VALUES('"
                 + escapeSql(msg) + "','"
                 + escapeSql((who == null) ? Environment.UserName : who)
-                + "',datetime('now'));"
+                + "',to_char(now() AT TIME ZONE 'UTC', 'YYYY-MM-DD HH24:MI:SS'));"
                 );
         }
 
@@ -1033,7 +1039,7 @@ namespace Alvetro.Postgres
                 conn.Open();
 
                 var sqlc = conn.CreateCommand();
-                sqlc.CommandText = "SELECT line, who, datetime(time,'localtime') FROM Report ORDER BY id;";
+                sqlc.CommandText = "SELECT line, who, time FROM Report ORDER BY id;";
                 using (var reader = sqlc.ExecuteReader())
                 {
                     while (reader.Read())
@@ -1042,9 +1048,10 @@ namespace Alvetro.Postgres
                         re.str = reader.GetString(0);
                         re.who = reader.GetString(1);
                         // Falls back to the current time, but TryParse writes DateTime.MinValue on
-                        // failure, which replaces that fallback.
+                        // failure, which replaces that fallback. time holds UTC text, which is
+                        // read back as local time.
                         re.when = DateTime.Now;
-                        DateTime.TryParse(reader.GetString(2), out re.when);
+                        DateTime.TryParse(reader.GetString(2), CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out re.when);
                         str.Add(re);
                     }
                 }
