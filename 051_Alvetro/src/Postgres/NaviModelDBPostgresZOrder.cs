@@ -11,6 +11,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using System.Globalization;
 using Alvetro.Common.DTM.Maps.Helpers;
 using Npgsql;
 using NpgsqlTypes;
@@ -415,7 +416,7 @@ namespace Alvetro.Postgres
             string q;
             // This is an UPDATE only. It changes nothing when the tile row does not exist yet, so
             // saveMap must run first.
-            q = string.Format("UPDATE data SET zmin={0}, zmax={1} WHERE (x={2} AND y={3} AND z={4} and fileid={5});", new object[] { zmin, zmax, dtmTile.tX, dtmTile.tY, dtmTile.level, dtmTile.mapID });
+            q = string.Format(CultureInfo.InvariantCulture, "UPDATE data SET zmin={0}, zmax={1} WHERE (x={2} AND y={3} AND z={4} and fileid={5});", new object[] { zmin, zmax, dtmTile.tX, dtmTile.tY, dtmTile.level, dtmTile.mapID });
 
             ExecuteQuery(q);
         }
@@ -1042,7 +1043,7 @@ namespace Alvetro.Postgres
                 return;
 
             var who1 = who ?? Environment.UserName;
-            ExecuteQuery("INSERT INTO Report (line, who, time) VALUES(" + SqlString(msg) + "," + SqlString(who1) + ",datetime('now'));");
+            ExecuteQuery("INSERT INTO Report (line, who, time) VALUES(" + SqlString(msg) + "," + SqlString(who1) + ",to_char(now() AT TIME ZONE 'UTC', 'YYYY-MM-DD HH24:MI:SS'));");
         }
 
         public override List<ReportEntry> getReport()
@@ -1052,7 +1053,7 @@ namespace Alvetro.Postgres
             {
                 conn.Open();
                 NpgsqlCommand command = conn.CreateCommand();
-                command.CommandText = @"SELECT line, who, datetime(time,'localtime') FROM Report ORDER BY id;";
+                command.CommandText = @"SELECT line, who, time FROM Report ORDER BY id;";
                 using (NpgsqlDataReader reader = command.ExecuteReader(System.Data.CommandBehavior.Default))
                 {
                     while (reader.Read())
@@ -1064,7 +1065,7 @@ namespace Alvetro.Postgres
                         // Now is the fallback, but TryParse overwrites rep.when, with
                         // DateTime.MinValue when parsing fails.
                         rep.when = DateTime.Now;
-                        DateTime.TryParse(reader.GetString(2), out rep.when);
+                        DateTime.TryParse(reader.GetString(2), CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out rep.when);
 
                         res.Add(rep);
                     }
