@@ -282,7 +282,7 @@ namespace Alvetro.Postgres
             // totalCount is the sum of the per-file npointsdata counters kept by the triggers,
             // which is the number of blobs. If the query yields no value, the method returns
             // without visiting any blob.
-            if (!PostgresUtils.TryGetFirstRowInt32FromQuery("SELECT SUM(value) FROM metadata WHERE key='npointsdata'", out totalCount, connectionString))
+            if (!PostgresUtils.TryGetFirstRowInt32FromQuery("SELECT SUM(value::int)::int FROM metadata WHERE key='npointsdata'", out totalCount, connectionString))
             {
                 return;
             }
@@ -292,7 +292,7 @@ namespace Alvetro.Postgres
             {
                 conn.Open();
                 NpgsqlCommand cmd = conn.CreateCommand();
-                cmd.CommandText = "SELECT id, data, bbxmin, bbxmax, bbymin, bbymax, bbzmin, bbzmax FROM pointsdata";
+                cmd.CommandText = "SELECT id, data, bbxmin, bbxmax, bbymin, bbymax, bbzmin, bbzmax, sourceid FROM pointsdata";
                 using (NpgsqlDataReader reader = cmd.ExecuteReader())
                 {
                     while (reader.Read())
@@ -304,21 +304,22 @@ namespace Alvetro.Postgres
                             output.CopyTo(ms);
                         byte[] data = ms.ToArray();
                         data = CompressionTool.DecompressByteArray(data);
-                        // Every blob is unpacked with the attributes of file id 0 and tagged with
-                        // file id 0, whatever its real sourceid. Only the coordinates are used
+                        // Every blob is unpacked with the attributes of its own file and tagged
+                        // with that file id. Only the coordinates are used
                         // afterwards, to rebuild the bounding box.
-                        List<DatabaseRecord> points = blobPackerFactory.CreateBlobPacker(DBRevisionNumber, GetAttributesInfo(0)).blob2points(data, 0, blobid);
+                        int fileID = reader.GetInt32(8);
+                        List<DatabaseRecord> points = blobPackerFactory.CreateBlobPacker(DBRevisionNumber, GetAttributesInfo(fileID)).blob2points(data, fileID, blobid);
                         //check bounding box in the database
                         long oldxmin, oldxmax, oldymin, oldymax, oldzmin, oldzmax;
                         // isOk starts at 1, and each bitwise AND with a comparison result drops it
                         // to 0 on the first mismatching bound.
                         int isOk = 1;
-                        oldxmin = reader.GetInt64(2);
-                        oldxmax = reader.GetInt64(3);
-                        oldymin = reader.GetInt64(4);
-                        oldymax = reader.GetInt64(5);
-                        oldzmin = reader.GetInt64(6);
-                        oldzmax = reader.GetInt64(7);
+                        oldxmin = (long)reader.GetDouble(2);
+                        oldxmax = (long)reader.GetDouble(3);
+                        oldymin = (long)reader.GetDouble(4);
+                        oldymax = (long)reader.GetDouble(5);
+                        oldzmin = (long)reader.GetDouble(6);
+                        oldzmax = (long)reader.GetDouble(7);
                         BoundingBox bb = GetBoundingBox(points);
                         isOk &= oldxmin == bb.xmin ? 1 : 0;
                         isOk &= oldxmax == bb.xmax ? 1 : 0;
@@ -541,7 +542,8 @@ namespace Alvetro.Postgres
             // This insert fires _beams_rows_a, which creates the npointsdata and npoints counter
             // rows at 0. The blob triggers only update existing counter rows, so a file should get
             // its id here before blobs are inserted for it.
-            getFirstRowInt32WithName("INSERT INTO pointsnames (name) VALUES (@name) RETURNING id;", fileName, out ret);
+            if (!getFirstRowInt32WithName("INSERT INTO pointsnames (name) VALUES (@name) RETURNING id;", fileName, out ret))
+                return -1;
             return ret;
         }
 
