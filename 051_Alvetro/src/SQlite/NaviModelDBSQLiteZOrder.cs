@@ -1034,8 +1034,8 @@ namespace Alvetro.SQlite
             int y = dtmTile.tY;
             int z = dtmTile.level;
 
-            setSetting(x, y, z, "zmin" + dtmTile.mapID.ToString(), zmin.ToString());
-            setSetting(x, y, z, "zmax" + dtmTile.mapID.ToString(), zmax.ToString());
+            setSetting(x, y, z, "zmin" + dtmTile.mapID.ToString(), zmin.ToString("R", CultureInfo.InvariantCulture));
+            setSetting(x, y, z, "zmax" + dtmTile.mapID.ToString(), zmax.ToString("R", CultureInfo.InvariantCulture));
         }
 
         public override void removeZMinMax(DTMTileInfo dtmTile)
