@@ -49,16 +49,19 @@ namespace NaviSuiteCommunication
 
 
         /// <summary>
-        /// Copies exactly dst_length bytes of the ANSI form of src, so a shorter string needs its
-        /// terminator and following bytes within dst_length to stay inside the allocation.
+        /// Copies exactly dst_length bytes of the ANSI form of src; a shorter string is padded with
+        /// zero bytes after its terminator.
         /// </summary>
         public static unsafe void StringToAnsiBuffer(string src, byte* dst, int dst_length)
         {
             IntPtr src_ptr = Marshal.StringToHGlobalAnsi(src);
             byte* srcPtr = (byte*)(src_ptr.ToPointer());
+            bool end = false;
             for (int i = 0; i < dst_length; ++i)
             {
-                dst[i] = srcPtr[i];
+                if (!end && srcPtr[i] == 0)
+                    end = true;
+                dst[i] = end ? (byte)0 : srcPtr[i];
             }
 
             // Freed only after the copy, because srcPtr points into this unmanaged block.
