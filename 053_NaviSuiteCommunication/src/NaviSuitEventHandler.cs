@@ -540,7 +540,7 @@ namespace NaviSuiteCommunication
 
             // The sender address is built from the numeric address held in the packet header.
             var senderIp = new IPAddress(packet.head.sender.ipAddress);
-            if (!localhost.Equals(senderIp))
+            if (!senderIp.Equals(localhost))
             {
                 return false;
             }
