@@ -61,10 +61,11 @@ namespace NaviSuiteCommunication
                                         }
                                         else
                                         {
-                                            // A peek with a 10 s timeout throws if the connection
-                                            // has failed, which sends it to ReportError.
+                                            // A peek, made only once the socket polls readable, throws
+                                            // if the connection has failed, which sends it to ReportError.
                                             conn.socket.ReceiveTimeout = 10 * 1000;
-                                            conn.socket.Receive(test_byte, 1, SocketFlags.Peek | SocketFlags.Partial);
+                                            if(conn.socket.Poll(0, SelectMode.SelectRead))
+                                                conn.socket.Receive(test_byte, 1, SocketFlags.Peek | SocketFlags.Partial);
                                         }
                                     }
                                     catch(Exception e)
@@ -159,6 +160,8 @@ namespace NaviSuiteCommunication
                 ReportEvent(NaviSuiteComSocketEventKind.Connected);
                 disconnected = false;
                 WatchForSocketErrors(this);
+                // Buffers queued before the connect completed are sent now.
+                ScheduleNewTxWhenIdle();
             }
             catch(Exception e) { ReportError(e); }
 
@@ -180,13 +183,13 @@ namespace NaviSuiteCommunication
 
         /// <summary>
         /// tx_buffer acts as a lock: only the caller that swaps it from null owns the send, so only
-        /// one send runs at a time.
+        /// one send runs at a time. Nothing is claimed before the connect completes.
         /// </summary>
         private void
         ScheduleNewTxWhenIdle()
         {
             byte[] msg = null;
-            if(send_queue.TryPeek(out msg) &&
+            if(!disconnected && send_queue.TryPeek(out msg) &&
                 Interlocked.CompareExchange(ref tx_buffer, msg, null) == null)
             {
                 tx_buffer_sent = 0;
@@ -201,7 +204,7 @@ namespace NaviSuiteCommunication
         private void
         Send()
         {
-            // A buffer taken while disconnected stays in tx_buffer, so nothing further is sent.
+            // Nothing is sent while disconnected or after an error.
             if(disconnected || error)
                 return;
             try
@@ -278,7 +281,7 @@ namespace NaviSuiteCommunication
                 int rx_buffer_recieve_bytes = rx_buffer_control(rx_buffer, rx_buffer_used);
                 // A non-positive result means a full message; for 100 bytes used and -20 returned,
                 // the first 80 bytes are reported and the 20 remaining bytes move to the front.
-                if(rx_buffer_recieve_bytes <= 0)
+                while(rx_buffer_recieve_bytes <= 0)
                 {
                     int rx_buffer_bytes_read = rx_buffer_used + rx_buffer_recieve_bytes;
                     byte [] temp = new byte[rx_buffer_bytes_read];
@@ -287,11 +290,12 @@ namespace NaviSuiteCommunication
                     Array.Copy(rx_buffer, rx_buffer_bytes_read,
                                rx_buffer, 0, rx_buffer_used - rx_buffer_bytes_read);
                     rx_buffer_used -= rx_buffer_bytes_read;
+                    rx_buffer_recieve_bytes = rx_buffer_control(rx_buffer, rx_buffer_used);
                 }
             }
             catch(Exception e) { ReportError(e); }
 
-            // Asks for the next read size from whatever remains, so one message per read is
+            // Asks for the next read size from whatever remains after every full message is
             // extracted.
             Receive(rx_buffer_control(rx_buffer, rx_buffer_used));
         }
