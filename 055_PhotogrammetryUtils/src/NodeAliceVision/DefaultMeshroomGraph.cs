@@ -177,8 +177,13 @@ namespace PhotogrammetryUtils.NodeAliceVision
                     task.Start();
                 }
                 // A failed half only shows up in that task's own result. The method returns true
-                // once both tasks have completed.
+                // once both tasks have completed and both report success.
                 Task.WaitAll(tasks.ToArray());
+                foreach (var task in tasks)
+                {
+                    if (!((Task<bool>)task).Result)
+                        return false;
+                }
             }
             catch (ThreadAbortException)
             {
@@ -218,11 +223,11 @@ namespace PhotogrammetryUtils.NodeAliceVision
 			cb.Invoke(-1, "DepthMap Filtering");
 			Directory.CreateDirectory(FilterFolder);
 
-			// Depth maps are copied into the filter folder before filtering. File.Copy with no
-			// overwrite throws if the files are already there from an earlier run.
+			// Depth maps are copied into the filter folder before filtering. Files already there
+			// from an earlier run are overwritten.
 			foreach (var file in Directory.GetFiles(DepthFolder))
 			{
-				File.Copy(file, FilterFolder + "\\" + Path.GetFileName(file));
+				File.Copy(file, FilterFolder + "\\" + Path.GetFileName(file), true);
 			}
 			
 			var p = new EProcess();
