@@ -112,7 +112,7 @@ namespace PhotogrammetryUtils {
 		{
 			this.meshing = new PossionMeshing(data_pcd,cache_folder);
 			this.texturing=new Texturing(data_json, cache_folder, meshing.MeshFolder, final_mesh_name);
-			this.densePointCloudFile	= data_json;
+			this.densePointCloudFile	= data_pcd;
 			this.texturedModel		= texturing.meshfileName;
 
 			this.cache_folder = cache_folder;
