@@ -102,6 +102,20 @@ namespace RTSP
                     pair.Item1.Dispose();
                 }
             }
+
+            mediaPlayer.Stop();
+            while (FilesToProcess.TryDequeue(out (MemoryMappedFile, MemoryMappedViewAccessor) rest))
+            {
+                rest.Item2?.Dispose();
+                rest.Item1?.Dispose();
+            }
+            CurrentMappedViewAccessor?.Dispose();
+            CurrentMappedFile?.Dispose();
+            CurrentMappedViewAccessor = null;
+            CurrentMappedFile = null;
+            media.Dispose();
+            mediaPlayer.Dispose();
+            libvlc.Dispose();
         }
         /// <summary>
         /// LibVLC calls this before decoding each frame. A new mapped file is created per frame,
