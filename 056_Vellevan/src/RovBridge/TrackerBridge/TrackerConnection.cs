@@ -61,8 +61,8 @@ namespace RovBridge.TrackerBridge
         {
         }
         /// <summary>
-        /// swtch only ever moves between 0 and 1, so case 2 (object messages) is never reached and
-        /// this method hands out only images or null.
+        /// swtch moves between 0 and 1; case 1 continues into case 2 (object messages), so this
+        /// method hands out images and objects in turn, or null.
         /// </summary>
         public object getMessage()
         {
@@ -94,11 +94,10 @@ namespace RovBridge.TrackerBridge
                     break;
 
                 case 1:
-                    swtch = 0;
-                    break;
+                    goto case 2;
 
                 case 2:
-                    swtch += 1;
+                    swtch = 0;
                     try
                     {
                         // MoveNext is not awaited, so Status is read while the task may still be
@@ -136,7 +135,8 @@ namespace RovBridge.TrackerBridge
                     }
                     break;
             }
-            swtch = 0;
+            // swtch is left as the case set it, so a call with no image still passes the next
+            // turn to the objects.
             return null;
         }
 
