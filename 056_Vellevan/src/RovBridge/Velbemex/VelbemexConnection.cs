@@ -89,16 +89,15 @@ namespace RovBridge.Velbemex
                         }
 
                         // Only this exact type, version and header-size combination is decoded.
-                        // Any other header is skipped, and its bytes stay unread.
+                        // Any other header is skipped together with its body and trailing bytes.
                         if (messageType == 30306 && version == 100 && headerSize == 256 && messageSize >= 0)
                         {
-                            // If the body has not fully arrived, the header is already consumed
-                            // and the body will not be matched with it on a later pass.
-                            if (_client.Available >= messageSize)
+                            // The body is read in full, waiting for any part that has not yet
+                            // arrived, so it stays matched with its header.
                             {
                                 byte[] buffer = new byte[messageSize];
                                 ObstaclesPackage o = null;
-                                networkStream.Read(buffer, 0, buffer.Length);
+                                ReadFully(networkStream, buffer);
                                 var aliveMessage = AlvetroMessage.Parser.ParseFrom(buffer.ToArray());
                                 switch(aliveMessage.MessageContentCase) {
                                     case AlvetroMessage.MessageContentOneofCase.AliveMessage:
@@ -126,8 +125,14 @@ namespace RovBridge.Velbemex
                                 // Two trailing bytes follow each body and are read and thrown
                                 // away, so the next read starts on a header.
                                 buffer = new byte[2];
-                                networkStream.Read(buffer, 0, buffer.Length);
+                                ReadFully(networkStream, buffer);
                             }
+                        }
+                        else if (messageSize >= 0)
+                        {
+                            // The body and its two trailing bytes are read and thrown away, so
+                            // the next read starts on a header.
+                            ReadFully(networkStream, new byte[messageSize + 2]);
                         }
                     }
                 }
@@ -144,6 +149,18 @@ namespace RovBridge.Velbemex
             // Thread.Abort is only available on .NET Framework. If close calls this from the
             // listener thread itself, the call aborts that same thread.
             _serverListener?.Abort(); // Stop the server thread
+        }
+
+        private static void ReadFully(NetworkStream stream, byte[] buffer)
+        {
+            int offset = 0;
+            while (offset < buffer.Length)
+            {
+                int read = stream.Read(buffer, offset, buffer.Length - offset);
+                if (read == 0)
+                    throw new System.IO.IOException("Connection closed.");
+                offset += read;
+            }
         }
         public void close()
         {
