@@ -90,12 +90,15 @@ public WedgeInstrumentDataV2Full FillAcousticImage(SonarData sd, string id)
 			var selectables = ((DataModel)GlobalSingleton.DataModel)?.getSelectables<Wedge>();
 			if (selectables != null && selectables.Count > 0)
 			{
-				// First() throws if the data model has wedges but none whose type_seq matches this
-				// sensor.
-				var wedge = (from x in selectables where x.type_seq == sensorSeq select x).First();
-				mountRoll = (float)wedge.MountRoll_deg;
-				mountPitch = (float)wedge.MountPitch_deg;
-				mountHeading = (float)wedge.MountHeading_deg;
+				// If the data model has wedges but none whose type_seq matches this sensor, the
+				// mount values stay 0.
+				var wedge = (from x in selectables where x.type_seq == sensorSeq select x).FirstOrDefault();
+				if (wedge != null)
+				{
+					mountRoll = (float)wedge.MountRoll_deg;
+					mountPitch = (float)wedge.MountPitch_deg;
+					mountHeading = (float)wedge.MountHeading_deg;
+				}
 			}
 			var wedgePacket = GetWedgePacket(sensorSeq, length, SensorDict[sensorSeq].Count, 0, sd.Range, 0, 0, 0, mountRoll, mountPitch, mountHeading);
 			var values = SensorDict[sensorSeq].Keys.ToArray();
@@ -321,7 +324,11 @@ internal static KeyObjectList FillUnknown(IMessage message, string category, str
 			}
 			else
 			{
-				FillUnknown((IMessage)field.Accessor.GetValue(message), "", prefix + "/" + field.Name, keyValue);
+				var nested = (IMessage)field.Accessor.GetValue(message);
+				if (nested != null)
+				{
+					FillUnknown(nested, "", prefix + "/" + field.Name, keyValue);
+				}
 			}
 		}
 		else if (field.Name == Header.Descriptor.FindFieldByNumber(1).Name) // Time
@@ -551,7 +558,10 @@ internal static KeyObjectList FillUnknown(IMessage message, string category, str
 					x = 0;
 					y++;
 				}
-				data[x, y,-1] = imageStream.Data.Values[i];
+				for (int c = 0; c < 3; c++)
+				{
+					data[x, y, c] = imageStream.Data.Values[i];
+				}
 			}
 		}
 		else
@@ -567,7 +577,10 @@ internal static KeyObjectList FillUnknown(IMessage message, string category, str
 					x = 0;
 					y++;
 				}
-				data[x, y,-1] = imageRaw[0,i];
+				for (int c = 0; c < 3; c++)
+				{
+					data[x, y, c] = imageRaw[0,i];
+				}
 			}
 		}
 
@@ -578,7 +591,7 @@ internal static KeyObjectList FillUnknown(IMessage message, string category, str
 	{
 		MultibeamScan ret = new MultibeamScan
 		{
-			rel_time = (int)sd.Header.Timestamp / 1000000,
+			rel_time = (int)(sd.Header.Timestamp / 1000000),
 			unix_time_millis = (ulong)sd.Header.Timestamp / 1000000,
 			mnt_x = 0,
 			mnt_y = 0,
