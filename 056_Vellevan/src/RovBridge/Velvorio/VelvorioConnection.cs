@@ -53,6 +53,7 @@ namespace RovBridge.Velvorio
             public MessageDescriptor descriptor;
             public string type;
             public string uri;
+            public Task<bool> pending;
         }
 
         /// <summary>
@@ -88,9 +89,20 @@ namespace RovBridge.Velvorio
         {
             try
             {
-                // MoveNext is not awaited, so only a task already faulted at this point is caught
-                // here; a pending task falls through to ReadAny.
-                if (calls[idx].call.ResponseStream.MoveNext().Status == TaskStatus.Faulted)
+                // MoveNext is not awaited; its task is kept until it completes, and while it is
+                // pending nothing is read from the stream.
+                GrpcCall current = calls[idx];
+                if (current.pending == null)
+                {
+                    current.pending = current.call.ResponseStream.MoveNext();
+                }
+                if (!current.pending.IsCompleted)
+                {
+                    return null;
+                }
+                Task<bool> moved = current.pending;
+                current.pending = null;
+                if (moved.Status != TaskStatus.RanToCompletion || !moved.Result)
                 {
                     return null;
                 }
@@ -628,9 +640,9 @@ namespace RovBridge.Velvorio
             {
                 foreach (KeyValuePair<string, IService> services_key_value in hosts_key_value.Services)
                 {
-                    // Only the first property set of each service is read; a missing "protocol"
-                    // key throws.
-                    if (services_key_value.Value.Properties.First()["protocol"] == "grpc")
+                    // Only the first property set of each service is read; a service without a
+                    // "protocol" key is skipped.
+                    if (services_key_value.Value.Properties.First().TryGetValue("protocol", out string protocol) && protocol == "grpc")
                     {
                         ip = hosts_key_value.IPAddress + ":" + services_key_value.Value.Port;
 
@@ -644,13 +656,13 @@ namespace RovBridge.Velvorio
                             newGrpcMessages.Add(ip, new List<string>{ services_key_value.Value.Properties.First()["type"], services_key_value.Value.Name.Split('.')[0] });
                         }
                     }
-                    if (services_key_value.Value.Properties.First()["protocol"] == "lcm")
+                    if (protocol == "lcm")
                     {
                         if (string.IsNullOrEmpty(hosts_key_value.IPAddress) || string.IsNullOrEmpty(services_key_value.Value.Port.ToString()))
                         {
                             AlertAbout.Info("517-g47", "Discovered LCM service with no IP or Port.");
                         }
-                        else if (!newLcmMessages.ContainsKey(services_key_value.Value.Properties.First()["topic"]))
+                        else if (services_key_value.Value.Properties.First().ContainsKey("topic") && services_key_value.Value.Properties.First().ContainsKey("type") && !newLcmMessages.ContainsKey(services_key_value.Value.Properties.First()["topic"]))
                         {
                             LcmCall lcm = new LcmCall
                             {
@@ -725,9 +737,11 @@ namespace RovBridge.Velvorio
                 // missed reply does not drop the streams.
                 if (++grpcMissingTimes >= 2)
                 {
-                    clearGRPCCallsAndAttributes();
-
-                    grpcMessages.Clear();
+                    // The polling thread applies the empty set, which clears the calls.
+                    if (grpcMessages.Count > 0)
+                    {
+                        grpcConnections.Enqueue(new Dictionary<string, List<string>>());
+                    }
                     grpcMissingTimes = 0;
                 }
             }
@@ -779,9 +793,11 @@ namespace RovBridge.Velvorio
             {
                 if (++lcmMissingTimes >= 2)
                 {
-                    clearLCMBufferAndAttributes();
-
-                    lcmMessages.Clear();
+                    // The polling thread applies the empty set, which clears the buffer and topics.
+                    if (lcmMessages.Count > 0)
+                    {
+                        lcmConnections.Enqueue(new Dictionary<string, LcmCall>());
+                    }
                     lcmMissingTimes = 0;
                 }
             }
@@ -1017,9 +1033,8 @@ namespace RovBridge.Velvorio
                 if (!lcmConnections.IsEmpty)
                 {
                     lcmConnections.TryDequeue(out lcmMessages);
-                    LcmConnect();
-
                     LCM_ = true;
+                    LcmConnect();
                 }
             }
 
