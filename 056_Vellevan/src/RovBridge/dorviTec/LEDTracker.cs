@@ -56,11 +56,11 @@ namespace RovBridge.dorviTec
                     // repeatedly until the owner replaces it.
                     byte[,,] image = image_dict["grey"];
 
-                    // center_list is not cleared with the other two lists, so it grows by one
-                    // entry per scale on every pass and its indexes stop matching blobSize_list
-                    // after the first frame.
+                    // All three per-scale lists are cleared together, so their indexes match
+                    // on every pass.
                     blobSize_list.Clear();
                     boundingBox_list.Clear();
+                    center_list.Clear();
 
                     // Only one-channel or three-channel frames are accepted. Any other shape
                     // raises an alert and ends Run for good. The message reports the total element
@@ -76,10 +76,9 @@ namespace RovBridge.dorviTec
                     for (int i = 0; i < pyramidList.Count; i++)
                     {
                         FindBlobs(pyramidList[i], i, out var blobSize, out var boundingBox, out var center);
-                        // Removing entries from blobSize while enumerating it throws
-                        // InvalidOperationException as soon as a small blob is dropped, because
-                        // Dictionary does not allow changes during enumeration.
-                        foreach (var item in blobSize)
+                        // A copy of blobSize is enumerated, so entries can be removed from the
+                        // dictionaries while small blobs are dropped.
+                        foreach (var item in new List<KeyValuePair<int, int>>(blobSize))
                         {
                             if (item.Value < sizeThreshold)
                             {
@@ -97,8 +96,7 @@ namespace RovBridge.dorviTec
                     for (int i = 0; i < center_list.Count; i++)
                     {
                         // Distances are measured only for scales with at least four blobs.
-                        // squareform accepts only 10 distances, which means exactly 5 centres; any
-                        // other count above 3 throws NotImplementedException.
+                        // squareform accepts the full pairwise list for any number of centres.
                         if (blobSize_list[i].Count > 3)
                         {
                             double[] dist = pdist(center_list[i]);
@@ -155,16 +153,18 @@ namespace RovBridge.dorviTec
 
         /// <summary>
         /// Turns the condensed pairwise list from pdist into a symmetric matrix with a zero
-        /// diagonal. Only 10 distances (5 points) are supported. Order: dists[0..3] = (0,1)..(0,4),
+        /// diagonal. Any count of the form n(n-1)/2 is supported; for 5 points that is 10 distances, in this order: dists[0..3] = (0,1)..(0,4),
         /// dists[4..6] = (1,2)..(1,4), and so on.
         /// </summary>
         private double[,] squareform(double[] dists)
         {
             int sqrt;
 
-            if (dists.Length == 10)
+            int n = (int)Math.Round((1 + Math.Sqrt(1 + 8.0 * dists.Length)) / 2);
+
+            if (n * (n - 1) / 2 == dists.Length)
             {
-                sqrt = 5;
+                sqrt = n;
             }
             else
             {
@@ -264,8 +264,8 @@ namespace RovBridge.dorviTec
             center = new Dictionary<int, double[]>();
 
             int id = 0;
-            // Only the pixels on the walked path get labelled. Interior pixels of a filled blob
-            // stay 0 and can start a new blob later in the scan.
+            // Every pixel of a blob is labelled when the blob is first found, so interior pixels
+            // of a filled blob cannot start a new blob later in the scan.
             int[,] labels = new int[resBool.GetLength(0), resBool.GetLength(1)];
 
             for (int i = 0; i < resBool.GetLength(0);i++)
@@ -279,7 +279,7 @@ namespace RovBridge.dorviTec
                         int z = 0;
                         id += 1;
                         blobSize[id] = 0;
-                        labels[i, j] = id;
+                        LabelBlob(resBool, value, labels, i, j, id);
                         // The box is stored as {min first-index, max first-index, min
                         // second-index, max second-index}. It starts inverted so the first visited
                         // pixel sets all four bounds.
@@ -418,6 +418,33 @@ namespace RovBridge.dorviTec
                         center[id] = new double[2] { (boundingBox[id][0]+boundingBox[id][1])/2, (boundingBox[id][2]+boundingBox[id][3])/2 };
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// Gives id to every unlabelled marked pixel that is 4-connected to the start pixel.
+        /// </summary>
+        private static void LabelBlob(byte[,,] resBool, byte value, int[,] labels, int startX, int startY, int id)
+        {
+            Stack<int[]> stack = new Stack<int[]>();
+            stack.Push(new int[2] { startX, startY });
+
+            while (stack.Count > 0)
+            {
+                int[] p = stack.Pop();
+                int x = p[0];
+                int y = p[1];
+
+                if (x < 0 || y < 0 || x >= resBool.GetLength(0) || y >= resBool.GetLength(1) || resBool[x, y, 0] != value || labels[x, y] != 0)
+                {
+                    continue;
+                }
+
+                labels[x, y] = id;
+                stack.Push(new int[2] { x + 1, y });
+                stack.Push(new int[2] { x - 1, y });
+                stack.Push(new int[2] { x, y + 1 });
+                stack.Push(new int[2] { x, y - 1 });
             }
         }
 
