@@ -28,6 +28,7 @@ namespace SLAMBridge
             // waits up to one second for it to connect.
             if (this.channel == null || this.channel.State != ChannelState.Ready)
             {
+                this.channel?.ShutdownAsync();
                 this.channel = new Channel(this.fullServer, ChannelCredentials.Insecure);
                 this.channel.ConnectAsync(null).Wait(1000);
             }
