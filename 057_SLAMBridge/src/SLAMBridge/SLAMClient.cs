@@ -242,6 +242,7 @@ namespace SLAMBridge
             {
                 // A fresh channel gets at most one second to connect. Whether or not it connects
                 // in time, the Ready check below decides the outcome.
+                channel?.ShutdownAsync();
                 this.channel = new Channel(fullServer, ChannelCredentials.Insecure);
                 this.channel.ConnectAsync().Wait(1000);
             }
