@@ -731,6 +731,8 @@ namespace SLAMBridge
         {
             mapUpdateProvider?.Stop();
             liveDataProvider?.Stop();
+            distanceProvider?.Stop();
+            velocityProvider?.Stop();
             liveMapProvider?.Stop();
             loopMapProvider?.Stop();
             geoTransformProvider?.Stop();
@@ -755,8 +757,8 @@ namespace SLAMBridge
 
         private bool FieldIsSubOrPub(FieldInfo fieldInfo)
         {
-            if (fieldInfo.FieldType.Name.Contains("IDDSSubscriber<") ||
-                fieldInfo.FieldType.Name.Contains("IDDSPublisher<"))
+            if (fieldInfo.FieldType.Name.Contains("IDDSSubscriber`") ||
+                fieldInfo.FieldType.Name.Contains("IDDSPublisher`"))
             {
                 return true;
             }
