@@ -78,6 +78,8 @@ namespace SLAMBridge
         {
             try
             {
+                if (channel != null)
+                    channel.ShutdownAsync();
                 channel = new Channel(fullServer, ChannelCredentials.Insecure);
                 // Waits at most one second for the connection; the channel may still be connecting
                 // when this returns.
