@@ -245,7 +245,8 @@ namespace VLC
             media = new Media(instance, u, ft);
             if (media != null)
             {
-                InitializeMediaPlayer();
+                if (MediaPlayer == null)
+                    InitializeMediaPlayer();
                 MediaPlayer.Media = media;
                 // Options are added after the media is assigned but before play, so they apply to
                 // this stream; a null options array throws here.
