@@ -51,11 +51,12 @@ namespace VLC
         public static void DisposeInstance()
         {
             DisposeInstance(instance);
+            instance = null;
         }
 
         /// <summary>
-        /// Setting the parameter to null only clears the local copy, so the static field keeps
-        /// pointing at the disposed engine.
+        /// Setting the parameter to null only clears the local copy; the public overload clears
+        /// the static field.
         /// </summary>
         private static void DisposeInstance(LibVLCSharp.Shared.LibVLC vlcinstance)
         {
