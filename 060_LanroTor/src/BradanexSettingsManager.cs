@@ -3,6 +3,7 @@ using System.Threading;
 using JalriNor.Api;
 using System.Threading.Tasks;
 using System.Collections.Concurrent;
+using System.Runtime.CompilerServices;
 
 namespace LanroTor
 {
@@ -159,19 +160,39 @@ namespace LanroTor
 
         private void StartSenderLoop()
         {
-            senderLoop = Task.Run(() => DoSend());
+            var weakSelf = new WeakReference<BradanexSettingsManager>(this);
+            var resetEvent = senderLoopManualResetEvent;
+            var tokenSource = senderLoopCancellationTokenSource;
+            senderLoop = Task.Run(() => RunSenderLoop(weakSelf, resetEvent, tokenSource));
+        }
+
+        private static void RunSenderLoop(WeakReference<BradanexSettingsManager> weakSelf, ManualResetEvent resetEvent, CancellationTokenSource tokenSource)
+        {
+            while (!tokenSource.IsCancellationRequested)
+            {
+                bool signalled = resetEvent.WaitOne(SenderLoopWaitTime_ms);
+                if (tokenSource.IsCancellationRequested || !SendIfAlive(weakSelf, signalled)) break;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static bool SendIfAlive(WeakReference<BradanexSettingsManager> weakSelf, bool signalled)
+        {
+            BradanexSettingsManager self;
+            if (!weakSelf.TryGetTarget(out self)) return false;
+            if (signalled) self.DoSend();
+            return true;
         }
 
         private void DoSend()
         {
-            while (!senderLoopCancellationTokenSource.IsCancellationRequested)
+            if (!senderLoopCancellationTokenSource.IsCancellationRequested)
             {
                 try
                 {
-                    senderLoopManualResetEvent.WaitOne();
                     // Checked again after waking so that a cancel followed by Set ends the loop
                     // without sending.
-                    if (senderLoopCancellationTokenSource.IsCancellationRequested) break;
+                    if (senderLoopCancellationTokenSource.IsCancellationRequested) return;
                     // Debounce: waits until no request has been enqueued for 100 ms, so a burst of
                     // changes becomes one send.
                     while ((DateTime.Now - latestSettingsRequestEnqueueTime).TotalMilliseconds < SenderLoopWaitTime_ms)
@@ -210,14 +231,16 @@ namespace LanroTor
         #endregion sender related
 
         /// <summary>
-        /// Called from the finalizer; it removes callbacks and stops polling but leaves the sender
-        /// loop running.
+        /// Called from the finalizer; it removes callbacks, stops polling and ends the sender
+        /// loop.
         /// </summary>
         private void Stop()
         {
             bradanexApiInstance.RemoveCallback<SettingsRequest>(BradanexCallbackTypes.CurrentSettingsCallback, SettingsCallback);
             bradanexApiInstance.RemoveCallback<SystemStatus>(BradanexCallbackTypes.SystemStatusCallback, SystemStatusCallback);
             StopRequestLoop();
+            senderLoopCancellationTokenSource.Cancel();
+            senderLoopManualResetEvent.Set();
         }
     }
 }
