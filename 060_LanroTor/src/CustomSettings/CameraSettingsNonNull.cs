@@ -22,8 +22,8 @@ namespace LanroTor.CustomSettings
         #region Comparision
 
         /// <summary>
-        /// Compares field by field, including the nested auto exposure and auto gain values;
-        /// enable_169_aspect_ratio is not compared here.
+        /// Compares field by field, including the nested auto exposure and auto gain values
+        /// and enable_169_aspect_ratio.
         /// </summary>
         public bool Equals(CameraSettingsNonNull other)
         {
@@ -68,6 +68,10 @@ namespace LanroTor.CustomSettings
                 return false;
             }
             if (!auto_white_balance.Equals(other.auto_white_balance))
+            {
+                return false;
+            }
+            if (!enable_169_aspect_ratio.Equals(other.enable_169_aspect_ratio))
             {
                 return false;
             }
