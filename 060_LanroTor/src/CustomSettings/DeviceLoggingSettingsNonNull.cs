@@ -30,13 +30,13 @@ namespace LanroTor.CustomSettings
             {
                 return false;
             }
-            // When this side's directory is null the result is false even if the other side is
-            // also null, so two such values never compare equal.
-            if (project_directory == null)
+            // When only this side's directory is null the result is false; two null directories
+            // compare equal.
+            if (project_directory == null && other.project_directory != null)
             {
                 return false;
             }
-            if (!project_directory.Equals(other.project_directory))
+            if (!string.Equals(project_directory, other.project_directory))
             {
                 return false;
             }
