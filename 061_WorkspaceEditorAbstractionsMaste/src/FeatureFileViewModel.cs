@@ -455,16 +455,22 @@ namespace WorkspaceEditorAbstractions.MasterCsvEditor.ViewModels
 
                 foreach (var prog in Program.Programs)
                 {
-                    var section = Sections[oldIndex];
-                    Sections.Remove(section);
-
-                    if (newIndex >= 0 && newIndex < Sections.Count)
+                    var feat = prog.FeatureFiles.FirstOrDefault(ff => ff.Name == Name);
+                    if (feat == null || oldIndex >= feat.Sections.Count)
                     {
-                        Sections.Insert(newIndex, section);
+                        continue;
+                    }
+
+                    var section = feat.Sections[oldIndex];
+                    feat.Sections.Remove(section);
+
+                    if (newIndex >= 0 && newIndex < feat.Sections.Count)
+                    {
+                        feat.Sections.Insert(newIndex, section);
                     }
                     else
                     {
-                        Sections.Add(section);
+                        feat.Sections.Add(section);
                     }
                 }
             }
@@ -525,8 +531,8 @@ namespace WorkspaceEditorAbstractions.MasterCsvEditor.ViewModels
         }
 
         /// <summary>
-        /// Recurses depth-first through Functions. For a match deeper than one level, the entry
-        /// from the given list is returned.
+        /// Recurses depth-first through Functions. For a match deeper than one level, the nested
+        /// function that directly holds it is returned.
         /// </summary>
         public WorkSpaceFunctionViewModel SearchSectionFunctionsForFunctionParent(List<WorkSpaceFunctionViewModel> s,
             string name)
@@ -538,9 +544,10 @@ namespace WorkspaceEditorAbstractions.MasterCsvEditor.ViewModels
                     return f;
                 }
 
-                if (SearchSectionFunctionsForFunctionParent(f.Functions.ToList(), name) != null)
+                var parent = SearchSectionFunctionsForFunctionParent(f.Functions.ToList(), name);
+                if (parent != null)
                 {
-                    return f;
+                    return parent;
                 }
             }
 
