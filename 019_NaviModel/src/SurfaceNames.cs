@@ -407,9 +407,9 @@ namespace NaviModel
         public override void setZMinMax(DTMTileInfo dtmTile, double zmin, double zmax)
         {
             this.setSetting(dtmTile.tX, dtmTile.tY, dtmTile.level,
-                "zmin" + dtmTile.mapID.ToString(), zmin.ToString());
+                "zmin" + dtmTile.mapID.ToString(), zmin.ToString(System.Globalization.CultureInfo.InvariantCulture));
             this.setSetting(dtmTile.tX, dtmTile.tY, dtmTile.level,
-                "zmax" + dtmTile.mapID.ToString(), zmax.ToString());
+                "zmax" + dtmTile.mapID.ToString(), zmax.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
 
         public override void removeZMinMax(DTMTileInfo dtmTile)

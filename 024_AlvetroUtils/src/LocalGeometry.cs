@@ -614,11 +614,6 @@ namespace Alvetro.Utils
             List<EVector2D> overlapPathA = pointsLeftSide.Distinct().ToList();
             List<EVector2D> overlapPathB = pointsRightSide.Distinct().ToList();
 
-            // The polygons for the length comparison are built here, before the boundary trimming
-            // below, so the trimmed paths are not what gets measured.
-            EPolygon2D testA = new EPolygon2D(overlapPathA);
-            EPolygon2D testB = new EPolygon2D(overlapPathB);
-
             //lastly changeit so the the point outside the boundary is being moved to be exactly the boundary point.
             for (int i = 1; i < overlapPathA.Count; i++)
             {
@@ -628,7 +623,7 @@ namespace Alvetro.Utils
                 {
                     var newBoundaryIntersection = boundary.intersection(overlapPathA[i], overlapPathA[i - 1]);
                     overlapPathA[i] = newBoundaryIntersection;
-                    overlapPathA.RemoveRange(i, overlapPathA.Count - i);
+                    overlapPathA.RemoveRange(i + 1, overlapPathA.Count - i - 1);
                     overlapPathA.AddRange(overlapPathB);
                     break;
                 }
@@ -639,7 +634,7 @@ namespace Alvetro.Utils
                 {
                     var newBoundaryIntersection = boundary.intersection(overlapPathB[i], overlapPathB[i - 1]);
                     overlapPathB[i] = newBoundaryIntersection;
-                    overlapPathB.RemoveRange(i, overlapPathB.Count - i);
+                    overlapPathB.RemoveRange(i + 1, overlapPathB.Count - i - 1);
                     overlapPathB.AddRange(overlapPathA);
                     break;
                 }
@@ -647,11 +642,12 @@ namespace Alvetro.Utils
 
             //measure the length of path A and B and chose the best one
             double ALength = 0;
-            // Summed squared segment lengths are compared instead of true lengths. This favours
-            // paths with many short legs over a few long ones. Ties go to path A.
-            testA.GetLines().ForEach(x => ALength += x.A.SquaredDistance(x.B));
+            // The trimmed paths are measured by their true lengths. Ties go to path A.
+            for (int i = 1; i < overlapPathA.Count; i++)
+                ALength += overlapPathA[i - 1].Distance(overlapPathA[i]);
             double BLength = 0;
-            testB.GetLines().ForEach(x => BLength += x.A.SquaredDistance(x.B));
+            for (int i = 1; i < overlapPathB.Count; i++)
+                BLength += overlapPathB[i - 1].Distance(overlapPathB[i]);
 
             if (ALength <= BLength)
             {

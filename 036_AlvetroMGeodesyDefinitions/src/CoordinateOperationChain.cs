@@ -492,8 +492,8 @@ namespace Alvetro.MGeodesy.Definitions
         {
             CoordinateOperationChain other = obj as CoordinateOperationChain;
             if (other == null) return false;
-            if (!source.Equals(other.source)) return false;
-            if (!destination.Equals(other.destination)) return false;
+            if (!object.Equals(source, other.source)) return false;
+            if (!object.Equals(destination, other.destination)) return false;
             if (methods.Count != other.methods.Count) return false;
             // Steps must match in the same order.
             for (int i = 0; i < methods.Count; i++) if (!methods[i].Equals(other.methods[i])) return false;

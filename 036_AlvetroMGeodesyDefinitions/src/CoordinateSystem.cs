@@ -40,7 +40,7 @@ namespace Alvetro.MGeodesy.Definitions
 			this.name = record.GetString(1);
 			this.type = record.GetString(2);
 			this.axis = record.GetInt16(3);
-			this.scope = record.GetString(4);
+			this.scope = record.IsDBNull(4) ? "" : record.GetString(4);
 		}
 
 		//unit of measurement

@@ -78,8 +78,8 @@ namespace Alvetro.MGeodesy.Definitions
 			this.name = record.GetString(1);
 			this.ellipsoid_code = record.IsDBNull(3) ? 0 : record.GetInt32(3);
 			this.area = record.GetInt32(4);
-			this.scope = record.GetString(5);
-			this.remarks = record.GetString(6);
+			this.scope = record.IsDBNull(5) ? "" : record.GetString(5);
+			this.remarks = record.IsDBNull(6) ? "" : record.GetString(6);
 		}
 
 		public Datum(Datum other)

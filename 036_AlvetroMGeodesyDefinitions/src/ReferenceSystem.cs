@@ -85,11 +85,11 @@ namespace Alvetro.MGeodesy.Definitions
             get
             {
                 string s = "";
-                if (remarks != "")
+                if (!string.IsNullOrEmpty(remarks))
                     s += "Remarks:\n" + remarks.Replace(". ", ".\n");
-                if (remarks != "" && scope != "")
+                if (!string.IsNullOrEmpty(remarks) && !string.IsNullOrEmpty(scope))
                     s += "\n\n";
-                if (scope != "")
+                if (!string.IsNullOrEmpty(scope))
                     s+="Scope:\n"+scope.Replace(". ", ".\n");
                 return s;    
             }
@@ -133,11 +133,11 @@ namespace Alvetro.MGeodesy.Definitions
                 string s = "";
                 if (this.datum != null)
                 {
-                    if (this.datum.remarks != "")
+                    if (!string.IsNullOrEmpty(this.datum.remarks))
                         s += "Remarks:\n" + this.datum.remarks.Replace(". ", ".\n");
-                    if (this.datum.remarks != "" && this.datum.scope != "")
+                    if (!string.IsNullOrEmpty(this.datum.remarks) && !string.IsNullOrEmpty(this.datum.scope))
                         s += "\n\n";
-                    if (this.datum.scope != "")
+                    if (!string.IsNullOrEmpty(this.datum.scope))
                         s += "Scope:\n" + this.datum.scope.Replace(". ", ".\n");
                 }
                 return s;         
@@ -307,8 +307,8 @@ namespace Alvetro.MGeodesy.Definitions
             datum_id = record.IsDBNull(5) ? 0 : record.GetInt32(5);
             source_gcrs_code = record.IsDBNull(6) ? 0 : record.GetInt32(6);
             projection_code = record.IsDBNull(7) ? 0 : record.GetInt32(7);
-            scope = record.GetString(8);
-            remarks = record.GetString(9);
+            scope = record.IsDBNull(8) ? "" : record.GetString(8);
+            remarks = record.IsDBNull(9) ? "" : record.GetString(9);
             deprecated = false;
         }
 

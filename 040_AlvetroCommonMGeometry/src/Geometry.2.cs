@@ -1091,10 +1091,10 @@ namespace Alvetro.Common.MGeometry
             int imgHeight_px, int imgWidth_px,
             double dRotation, string sImageOwner)
         {
-            StreamWriter sr = new StreamWriter(
-                Path.GetDirectoryName(sImageFile) + "\\" +
+            StreamWriter sr = new StreamWriter(Path.Combine(
+                Path.GetDirectoryName(sImageFile),
                 Path.GetFileNameWithoutExtension(sImageFile) +
-                ".hgr");
+                ".hgr"));
             // Centimetre inputs are stored in metres.
             double iLowerLeftX = (double)((double)lowerLeftX * 0.01);
             double iLowerLeftY = (double)((double)lowerLeftY * 0.01);

@@ -86,14 +86,14 @@ namespace Alvetro.Common.MGeometry
                     }
 
                     acceptedPoints = 1;
-                    // Random.Next's upper bound is exclusive, so the last point of v is never
-                    // chosen here or in the samples below.
-                    center = v[r.Next(0, v.Count - 1)];
+                    // Random.Next's upper bound is exclusive, so v.Count lets every point of v
+                    // be chosen here and in the samples below.
+                    center = v[r.Next(0, v.Count)];
                 }
 
-                EVector3D p1 = v[r.Next(0, v.Count - 1)];
-                EVector3D p2 = v[r.Next(0, v.Count - 1)];
-                EVector3D p3 = v[r.Next(0, v.Count - 1)];
+                EVector3D p1 = v[r.Next(0, v.Count)];
+                EVector3D p2 = v[r.Next(0, v.Count)];
+                EVector3D p3 = v[r.Next(0, v.Count)];
 
                 // Triangles with side ratio between 0.5 and 2 are skipped here, and only the rest
                 // vote.
@@ -331,9 +331,9 @@ namespace Alvetro.Common.MGeometry
             double ThetaAngle = 0.0;
             while (true)
             {
-                EVector3D p1 = v[rnd.Next(v.Count - 1)];
-                EVector3D p2 = v[rnd.Next(v.Count - 1)];
-                EVector3D p3 = v[rnd.Next(v.Count - 1)];
+                EVector3D p1 = v[rnd.Next(v.Count)];
+                EVector3D p2 = v[rnd.Next(v.Count)];
+                EVector3D p3 = v[rnd.Next(v.Count)];
                 EVector3D Normal = (p3 - p1).cross(p2 - p1);
                 Normal.normalize();
                 // Normals are folded onto the upper half-sphere so a plane and its flipped normal
@@ -378,15 +378,15 @@ namespace Alvetro.Common.MGeometry
                 int phi = PhiIndex[n];
                 // Near the pole the theta angle is unstable, so the normal is found instead from a
                 // 1000 x 1000 grid over its x and y components.
-                if ((phi < 10) || (phi > 350))
+                if ((phi < 10) || (phi > NrdeltaPhi - 10))
                 {
                     init = true;
                     for (int i = 0;
                         i < Math.Min(Math.Pow(v.Count, 2), maxNumberOfTriangles); i++)
                     {
-                        EVector3D p1 = v[rnd.Next(0, v.Count - 1)];
-                        EVector3D p2 = v[rnd.Next(0, v.Count - 1)];
-                        EVector3D p3 = v[rnd.Next(0, v.Count - 1)];
+                        EVector3D p1 = v[rnd.Next(0, v.Count)];
+                        EVector3D p2 = v[rnd.Next(0, v.Count)];
+                        EVector3D p3 = v[rnd.Next(0, v.Count)];
                         double ratio = (p1 - p2).Length / (p3 - p2).Length;
                         if (!(ratio > 0.5 && ratio < 2))
                         {
@@ -461,9 +461,9 @@ namespace Alvetro.Common.MGeometry
                     int[,] his = new int[120, 120];
                     for (triangles = 0;; triangles++)
                     {
-                        EVector3D p1 = v[rnd.Next(v.Count - 1)];
-                        EVector3D p2 = v[rnd.Next(v.Count - 1)];
-                        EVector3D p3 = v[rnd.Next(v.Count - 1)];
+                        EVector3D p1 = v[rnd.Next(v.Count)];
+                        EVector3D p2 = v[rnd.Next(v.Count)];
+                        EVector3D p3 = v[rnd.Next(v.Count)];
                         EVector3D Normal = (p3 - p1).cross(p2 - p1);
                         Normal.normalize();
                         if (Normal.z < 0) Normal *= -1; // To current half-sphere

@@ -396,7 +396,7 @@ namespace Alvetro.Common.MGeometry
 				for (int j = 0; j < zValues.Count; j++)
 				{
 					for (int k = 0; k < degreeOfPolynomial; k++)
-						polynomialValues[i] += V[i, k] * (1.0 / Sigma[k, k]) * Ut[k, j] * zValues[j];
+						polynomialValues[i] += V[i, k] * (Sigma[k, k] == 0 ? 0 : 1.0 / Sigma[k, k]) * Ut[k, j] * zValues[j];
 				}
 			}
 			return polynomialValues;
@@ -446,7 +446,7 @@ namespace Alvetro.Common.MGeometry
 			EMatrix invSigma = new EMatrix(Sigma.X, Sigma.X);
 			for (int i = 0; i < Sigma.X; i++)
 			{
-				invSigma[i, i] = 1.0 / Sigma[i, i];
+				invSigma[i, i] = Sigma[i, i] == 0 ? 0 : 1.0 / Sigma[i, i];
 			}
 			//Calculation is done of (U'*b) / sigma where only the 0 value on the diagonal of sigma are omitted and not residvided
 			EMatrix coeffs = V * invSigma * U.t();
@@ -851,7 +851,7 @@ namespace Alvetro.Common.MGeometry
 			EMatrix Sig = new EMatrix(Sigma.X, Sigma.X);
 			for (int i = 0; i < Sigma.X; i++)
 			{
-				Sig[i, i] = 1.0 / Sigma[i, i];
+				Sig[i, i] = Sigma[i, i] == 0 ? 0 : 1.0 / Sigma[i, i];
 			}
 
 			EMatrix invMat = V * Sig * U.t();

@@ -587,11 +587,11 @@ namespace Alvetro.Common.PointCloud
             return false;
         }
         /// <summary>
-        /// This assumes a pipeline task exists. DatabaseFinished is the check that tolerates none.
+        /// With no pipeline task there is nothing to wait for; DatabaseFinished counts that as finished too.
         /// </summary>
         public override void WaitToFinish()
         {
-            pipelineTask.Wait();
+            pipelineTask?.Wait();
         }
 
         private void CreateTables()

@@ -37,6 +37,7 @@ namespace PhotogrammetryClient
             // connecting. It then waits up to one second for the connection.
             if (channel == null || channel.State != ChannelState.Ready)
             {
+                channel?.ShutdownAsync();
                 channel = new Channel(fullServer, ChannelCredentials.Insecure);
                 channel.ConnectAsync().Wait(1000);
             }

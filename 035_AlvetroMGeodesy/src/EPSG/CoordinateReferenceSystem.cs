@@ -41,11 +41,11 @@ namespace Alvetro.MGeodesy.EPSG
                 Descriptions = descriptions;
         }
         /// <summary>
-        /// Throws if the instance was built without a source, as happens with the parameterless
+        /// Null if the instance was built without a source, as happens with the parameterless
         /// constructor.
         /// </summary>
         public string Source {
-            get { return _dataSource.Description;} }
+            get { return _dataSource == null ? null : _dataSource.Description;} }
         /// <summary>
         /// Get the geodetic type (GeodeticType.CRS)
         /// </summary>

@@ -21,9 +21,9 @@ namespace Alvetro.MGeodesy.EPSG
         /// Get the dataset identification (e.g. EPSG dataset version (9.9.2 etc.)
         /// </summary>
         public string Source {
-            // Throws for ellipsoids made by the two-number constructor, because that path passes a
+            // Null for ellipsoids made by the two-number constructor, because that path passes a
             // null source.
-            get { return _dataSource.Description; } }
+            get { return _dataSource == null ? null : _dataSource.Description; } }
         /// <summary>
         /// Parameter definition (0=undefined, 1=semimajor-axis & inverse flattening,
         /// 2=semimajor-axis & semiminor-axis, 3=semimajor-axis & flattening

@@ -105,8 +105,8 @@ namespace Alvetro.MGeodesy.EPSG
             int loop;
             EMatrix P;
             int i;
-            // The loop stops at 100 iterations, or earlier once all three rotation corrections
-            // fall below the threshold on line 744.
+            // The loop stops at 100 iterations, or earlier once a seven-parameter pass (the fourth
+            // on) brings all three rotation corrections below the threshold.
             for (loop = 0; loop < 100; loop++)
             {
                 //Reconstruct approimate model
@@ -182,7 +182,7 @@ namespace Alvetro.MGeodesy.EPSG
                     angle2[2, 0] += RInv[2, 0] * 0.5;
 
                     // The limit is 0.0002 degrees expressed in radians: 0.0002 × pi / 180.
-                    if (dabs(RInv[0, 0]) < 0.000003490658503988659 && dabs(RInv[1, 0]) < 0.000003490658503988659 && dabs(RInv[2, 0]) < 0.000003490658503988659)
+                    if (loop > 2 && dabs(RInv[0, 0]) < 0.000003490658503988659 && dabs(RInv[1, 0]) < 0.000003490658503988659 && dabs(RInv[2, 0]) < 0.000003490658503988659)
                     {
                         break;
                     }

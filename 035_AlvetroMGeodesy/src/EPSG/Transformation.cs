@@ -9,9 +9,8 @@ namespace Alvetro.MGeodesy.EPSG
         private Source _dataSource;
         public string Source
         {
-            // The parameterless constructor leaves _dataSource null, so reading Source on such an
-            // object throws.
-            get => _dataSource.Description;
+            // The parameterless constructor leaves _dataSource null, so Source is then null.
+            get => _dataSource == null ? null : _dataSource.Description;
 
         }
         public MethodCode Method { get; set; }

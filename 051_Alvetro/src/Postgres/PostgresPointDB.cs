@@ -208,7 +208,7 @@ namespace Alvetro.Postgres
             using (var conn = new NpgsqlConnection(connectionString))
             {
                 conn.Open();
-                using (var reader = new NpgsqlCommand("SELECT id, data, zlow, zhigh FROM BeamData", conn).ExecuteReader())
+                using (var reader = new NpgsqlCommand("SELECT id, data, zlow, zhigh, fileid FROM BeamData", conn).ExecuteReader())
                 {
                     while (reader.Read())
                     {
@@ -216,7 +216,8 @@ namespace Alvetro.Postgres
                         beamCounter++;
 
                         int blobid = reader.GetInt32(0);
-                        List<DatabaseRecord> points = blobPackerFactory.CreateBlobPacker(DBRevisionNumber, GetAttributesInfo(0)).blob2points((byte[])reader.GetValue(1), 0, blobid);
+                        int fileID = reader.GetInt32(4);
+                        List<DatabaseRecord> points = blobPackerFactory.CreateBlobPacker(DBRevisionNumber, GetAttributesInfo(fileID)).blob2points((byte[])reader.GetValue(1), fileID, blobid);
                         long zff = ZOrderUtils.zfromEN(points[0].E_cm_asInteger, points[0].N_cm_asInteger, cellSize);
                         long zlf = ZOrderUtils.zfromEN(points[points.Count - 1].E_cm_asInteger, points[points.Count - 1].N_cm_asInteger, cellSize);
                         if (zff != reader.GetInt64(2) || zlf != reader.GetInt64(3))

@@ -225,7 +225,7 @@ namespace Alvetro.SQlite
 				int beamCounter = 0;
 				MonitorLockDB();
 				var cmd = connection.CreateCommand();
-				cmd.CommandText = "SELECT id, data, zlow, zhigh FROM BeamData";
+				cmd.CommandText = "SELECT id, data, zlow, zhigh, fileid FROM BeamData";
 
 				using (var rdr = cmd.ExecuteReader())
 				{
@@ -243,10 +243,9 @@ namespace Alvetro.SQlite
 						}
 						byte[] blob = ms.ToArray();
 
-						// Blobs are unpacked with file 0's attribute layout whatever file they
-						// belong to, since only the Z-order of the first and last point is needed
-						// here.
-						List<DatabaseRecord> points = blobPackerFactory.CreateBlobPacker(DBRevisionNumber, GetAttributesInfo(0)).blob2points(blob, 0, blobid);
+						// Each blob is unpacked with the attribute layout of its own file.
+						int fileID = rdr.GetInt32(4);
+						List<DatabaseRecord> points = blobPackerFactory.CreateBlobPacker(DBRevisionNumber, GetAttributesInfo(fileID)).blob2points(blob, fileID, blobid);
 
 						bool needsToBeUpdated = false;
 

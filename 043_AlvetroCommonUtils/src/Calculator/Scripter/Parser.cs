@@ -158,6 +158,7 @@ namespace Alvetro.Common.Utils.Calculator.Scripter
             public override System.Collections.Generic.List<string>  Execute(IScriptable rootNamespace)
             {
                 System.Collections.Generic.List<string> b = test.Execute(rootNamespace);
+                if (b == null) return null;
                 // The condition counts as false when it returns no strings or an empty first
                 // string, and as true otherwise, so the text "0" is true.
                 if (b.Count == 0)
@@ -186,6 +187,7 @@ namespace Alvetro.Common.Utils.Calculator.Scripter
                 while (true)
                 {
                     System.Collections.Generic.List<string>  b = test.Execute(rootNamespace);
+                    if (b == null) return null;
                     if (b.Count == 0)
                         return new System.Collections.Generic.List<string>();
                     if (b[0].Length == 0)

@@ -20,6 +20,7 @@ namespace RovBridge.TrackerBridge
         AsyncServerStreamingCall<Trackers.Objects> call;
         Task processTask;
         int swtch = 0;
+        Task<bool> pending;
 
         /// <summary>
         /// The "run" flag is shared with the LEDTracker worker; close clears it to stop that
@@ -100,9 +101,15 @@ namespace RovBridge.TrackerBridge
                     swtch = 0;
                     try
                     {
-                        // MoveNext is not awaited, so Status is read while the task may still be
-                        // running. Only a task that has already faulted is caught here.
-                        if (call.ResponseStream.MoveNext().Status == TaskStatus.Faulted)
+                        // MoveNext is not awaited; its task is kept until it completes, and while it
+                        // is pending nothing is read from the stream.
+                        if (pending == null)
+                            pending = call.ResponseStream.MoveNext();
+                        if (!pending.IsCompleted)
+                            return null;
+                        Task<bool> moved = pending;
+                        pending = null;
+                        if (moved.Status == TaskStatus.Faulted)
                         {
                             try
                             {
@@ -118,6 +125,8 @@ namespace RovBridge.TrackerBridge
                             }
                             return null;
                         }
+                        if (moved.Status != TaskStatus.RanToCompletion || !moved.Result)
+                            return null;
                         try
                         {
                             // Current throws InvalidOperationException if no message has arrived
