@@ -28,11 +28,13 @@ namespace Alvetro.Common.MGeometry
             area = AddNodeToNeighbourhood(endPos, area, areaBoundary);
 
             // Find matches by exact 2D position, so start and end must coincide with an outline
-            // vertex or have been inserted onto an edge; otherwise this is null and the next line
-            // throws.
+            // vertex or have been inserted onto an edge; otherwise this is null and null is
+            // returned.
             Node start = area.Find(x => x.pos == startPos.to2D());
+            if (start == null) { return null; }
             start.blocked = false;
             Node end = area.Find(x => x.pos == endPos.to2D());
+            if (end == null) { return null; }
             end.blocked = false;
 
             List<EVector2D> pathAroundObstical = FindPathAroundObstical(startPos, endPos, areaBoundary, obstical);

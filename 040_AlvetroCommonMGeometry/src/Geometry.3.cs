@@ -71,9 +71,6 @@ namespace Alvetro.Common.MGeometry
             // equals an intersection point.
             List<EVector2D> routeA = avoidZoneA.Distinct().ToList(); //A= Boundary points between the intersections list.
             List<EVector2D> routeB = avoidZoneB.Distinct().ToList(); //B = Boundary points between the intersections list.
-            
-            EPolygon2D boundaryA = new EPolygon2D(routeA);
-            EPolygon2D boundaryB = new EPolygon2D(routeB);
 
             #region we have two possible routes around the avoidzone, we need to find the points traveling the boundary start at an intersection.
             // When the detour leaves the survey area, it is cut at the boundary crossing, and the
@@ -84,7 +81,7 @@ namespace Alvetro.Common.MGeometry
                 {
                     EVector2D interSectionPoint = boundary.intersection(routeA[i], routeA[i - 1]);
                     routeA[i] = interSectionPoint;
-                    routeA.RemoveRange(i, routeA.Count - i);
+                    routeA.RemoveRange(i + 1, routeA.Count - i - 1);
                     routeA.AddRange(routeB);
                     break;
                 }
@@ -96,7 +93,7 @@ namespace Alvetro.Common.MGeometry
                 {
                     EVector2D interSectionPoint = boundary.intersection(routeB[i], routeB[i - 1]);
                     routeB[i] = interSectionPoint;
-                    routeB.RemoveRange(i, routeB.Count - i);
+                    routeB.RemoveRange(i + 1, routeB.Count - i - 1);
                     routeB.AddRange(routeA);
                     break;
                 }
@@ -105,13 +102,12 @@ namespace Alvetro.Common.MGeometry
 
             //Compare the length of the two routes to find the one that is shortest.
             double ALength = 0;
-            // The lengths are measured on boundaryA and boundaryB, which were built before the
-            // routes were clipped, and squared segment lengths are summed rather than real
-            // distances. Example: segments of length 3 and 4 score 9 + 16 = 25 instead of 7.
-            boundaryA.GetLines().ForEach(x => ALength += x.A.SquaredDistance(x.B));
+            // The lengths are measured along the clipped routes as the sum of real segment
+            // distances. Example: segments of length 3 and 4 score 7.
+            for (int i = 1; i < routeA.Count; i++) { ALength += routeA[i - 1].Distance(routeA[i]); }
             
             double BLength = 0;
-            boundaryB.GetLines().ForEach(x => BLength += x.A.SquaredDistance(x.B));
+            for (int i = 1; i < routeB.Count; i++) { BLength += routeB[i - 1].Distance(routeB[i]); }
             
             //Return route with shortest length.
             return (ALength > BLength) ? routeB : routeA;
@@ -155,7 +151,7 @@ namespace Alvetro.Common.MGeometry
                 #region If turnradius is bigger than distance between points, we update 'first' and 'second' points and make new newFirst and newSecond points.
                 // A segment too short for two full trims keeps only a tiny middle piece, about 2%
                 // of the trimmed span, centred on its midpoint.
-                if (newDistance < turnRadius)
+                if (distance < 2 * turnRadiusPlusBit)
                 {
                     firstPoint = newFirstPoint;
                     secondPoint = newSecondPoint;
@@ -403,9 +399,9 @@ namespace Alvetro.Common.MGeometry
         /// <returns></returns>
         private static bool LineToOneSideOfBoundary(EVector2D p0_cm, EVector2D p1_cm, List<EVector2D> boundary)
         {
-            // Projects each vertex onto the line's direction. If all projections share a sign, the
-            // polygon lies entirely before or after the segment's start along that axis, so the
-            // segment cannot reach it.
+            // Projects each vertex onto the line's normal (hat() is the perpendicular). If all
+            // projections share a sign, the polygon lies entirely on one side of the line, so the
+            // segment cannot cross it.
             EVector2D normHat = (p1_cm - p0_cm).hat();
             
             double previousResult = 0;
@@ -1063,8 +1059,8 @@ namespace Alvetro.Common.MGeometry
 
                 for (int j = 0; j < k; j++)
                 {
-                    // A centre that gets no points divides by zero here.
-                    EVector3D newMean = groups[j] / c[j];
+                    // A centre that gets no points keeps its position.
+                    EVector3D newMean = c[j] > 0 ? groups[j] / c[j] : means[j];
 
                     if (newMean.equalTo(means[j]))
                     {

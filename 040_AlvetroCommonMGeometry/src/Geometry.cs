@@ -113,6 +113,13 @@ namespace Alvetro.Common.MGeometry
                         // does not parse counts as 0.
                         String[] values = inData.Split(' ');
                         decimal deg = Decimal.TryParse(values[0], NumberStyles.Any, CultureInfo.InvariantCulture, out result) ? result : 0;
+                        // A leading minus sign is moved into sign, as above, so the minutes and
+                        // seconds add to the magnitude: "-12 30" gives -12.5.
+                        if (values[0].StartsWith("-"))
+                        {
+                            sign = -1;
+                            deg = Math.Abs(deg);
+                        }
                         decimal min = 0;
                         decimal sec = 0;
                         if (values.Length > 1) min = Decimal.TryParse(values[1], NumberStyles.Any, CultureInfo.InvariantCulture, out result) ? result : 0;

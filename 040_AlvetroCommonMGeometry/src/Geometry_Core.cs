@@ -629,7 +629,7 @@ namespace Alvetro.Common.MGeometry
                 if (!boundary_cm.Contains(nextPoint * 100) && RouteAToBPassesThroughBoundary(parallelLine[0], parallelLine[1], boundary_cm))
                 {
                     parallelLine = new List<EVector3D> { parallelLine[0] };
-                    UseBufferedEnterAndExitIntersectionsOfBoundary(boundary_cm, parallelLine, nextPoint, buffered_m, line[0], 0);
+                    UseBufferedEnterAndExitIntersectionsOfBoundary(boundary_cm, parallelLine, nextPoint, buffered_m, parallelLine[0], 0);
                     return parallelLine;
                 }
 
@@ -637,15 +637,18 @@ namespace Alvetro.Common.MGeometry
                 parallelLine.RemoveAt(0);
             }
 
-            // oldStartPoint is null only when the start was already inside, so the line is
-            // returned empty in that case as well as when too few points remain.
-            if (parallelLine.Count <= 1 || oldStartPoint == null)
+            // The line is returned empty when no point of it is inside. oldStartPoint is null only
+            // when the start was already inside, and then the start is kept as it is.
+            if (!boundary_cm.Contains(parallelLine.First() * 100))
                 return new List<EVector3D>();
 
             // The last removed outside point is put back so the entry crossing can be found on its
             // segment; that point is then replaced by the buffered entry.
-            parallelLine.Insert(0, oldStartPoint);
-            UseBufferedEntryIntersectionOfBoundary(boundary_cm, parallelLine, parallelLine[0], parallelLine[1], buffered_m);
+            if (oldStartPoint != null)
+            {
+                parallelLine.Insert(0, oldStartPoint);
+                UseBufferedEntryIntersectionOfBoundary(boundary_cm, parallelLine, parallelLine[0], parallelLine[1], buffered_m);
+            }
 
 
             EVector3D oldEndPoint = null;
@@ -655,8 +658,9 @@ namespace Alvetro.Common.MGeometry
                 parallelLine.RemoveAt(parallelLine.Count - 1);
             }
 
-            if (parallelLine.Count <= 1 || oldEndPoint == null)
-                return new List<EVector3D>();
+            // oldEndPoint is null only when the end was already inside, and then the line is done.
+            if (oldEndPoint == null)
+                return parallelLine;
 
 
             // Likewise the last removed outside point is put back to find the exit crossing, then
