@@ -170,6 +170,21 @@ namespace Tests.Drametix
         }
 
         [Fact]
+        public void PosFileReader_ReadsFieldsAfterAnEmptyElementInTheDescription()
+        {
+            WritePos(new[] { F(FieldType.SInt32, "Count") }, new object[] { ProcFlags.Good, 12 });
+            // The line break after "Time;" becomes a second delimiter: an empty element before
+            // the ProcFlags and Count lines.
+            byte[] bytes = File.ReadAllBytes(m_Path);
+            int at = Encoding.ASCII.GetString(bytes).IndexOf("Time;", StringComparison.Ordinal) + "Time;".Length;
+            bytes[at] = (byte)';';
+            File.WriteAllBytes(m_Path, bytes);
+
+            using (var reader = new PosFileReader(m_Path))
+                Assert.Equal(12, reader.Definition.ObtainField("Count").Value);
+        }
+
+        [Fact]
         public void PosFileReader_ReportsCorruptGroupHeader()
         {
             WritePos(new[] { F(FieldType.SInt32, "Count") }, new object[] { ProcFlags.Good, 1 });
@@ -181,6 +196,19 @@ namespace Tests.Drametix
             var error = Assert.Throws<InvalidDataException>(() => new PosFileReader(m_Path));
             Assert.Equal("Unable to find header identifier.", error.Message);
             Assert.False(PosFileReader.CanOpen(m_Path));
+        }
+
+        [Fact]
+        public void PosFileWriter_OverwritingALongerFile_LeavesNoOldBytes()
+        {
+            var fields = new[] { F(FieldType.SInt32, "Count") };
+            WritePos(fields, new object[] { ProcFlags.Good, 1 }, new object[] { ProcFlags.Good, 2 }, new object[] { ProcFlags.Good, 3 });
+            WritePos(fields, new object[] { ProcFlags.Good, 4 });
+            byte[] overwritten = File.ReadAllBytes(m_Path);
+
+            File.Delete(m_Path);
+            WritePos(fields, new object[] { ProcFlags.Good, 4 });
+            Assert.Equal(File.ReadAllBytes(m_Path), overwritten);
         }
     }
 }

@@ -60,6 +60,29 @@ namespace Tests.MGeodesyDefinitions
             Check(27700, -0.1246, 51.5007, 530156.9542, 179694.7037); // OSGB36 / British National Grid
         }
 
+        // British National Grid has its origin at 49N. Expected: the grid direction of the meridian
+        // and the grid length of a short meridian arc, both taken from the projection itself.
+        [Fact]
+        public void Transverse_mercator_convergence_and_scale_use_the_point_latitude()
+        {
+            Geodesy.init();
+            ReferenceSystem bng = ReferenceSystem.FromEPSG(27700);
+            GeodesyCalculator gc = Geodesy.create(bng);
+            double lon = -3.0, lat = 55.0, d = 1e-4;
+            EVector3D en = gc.Convert(new EVector3D(lon, lat, 0));
+            EVector3D south = gc.Convert(new EVector3D(lon, lat - d, 0));
+            EVector3D north = gc.Convert(new EVector3D(lon, lat + d, 0));
+
+            double convergence = System.Math.Atan2(south.x - north.x, north.y - south.y);
+            Assert.InRange(gc.MeridianConvergenceEN(en), convergence - 1e-5, convergence + 1e-5);
+
+            Ellipsoid ell = bng.datum.ellipsoid;
+            double f = 1 / ell.invFlat, e2 = 2 * f - f * f, sinPhi = System.Math.Sin(lat * System.Math.PI / 180);
+            double arc = ell.semiMajor * (1 - e2) / System.Math.Pow(1 - e2 * sinPhi * sinPhi, 1.5) * 2 * d * System.Math.PI / 180;
+            double scale = System.Math.Sqrt((north.x - south.x) * (north.x - south.x) + (north.y - south.y) * (north.y - south.y)) / arc;
+            Assert.Equal(scale, gc.PointScaleFactorEN(en), 7);
+        }
+
         // OSGB36 to WGS 84 (6), a 7-parameter position vector transformation; expected: PROJ 9.1 (cct).
         [Fact]
         public void Osgb36_to_Wgs84_goes_through_the_seven_parameter_transformation()

@@ -37,6 +37,26 @@ namespace Tests.BasicStructure
         }
 
         [Fact]
+        public void Buffer_KeepsStoredValuesWhenTheHeaderGainsTwoAttributesOfOneType()
+        {
+            var header = new AttributesInfo();
+            header.GetOrCreateAttributeFloat(AttributesInfo.intensity);
+            var buffer = new AttributesBuffer(2, header);
+            var a = new DatabaseRecord(1, 2, 3, buffer, 0);
+            var b = new DatabaseRecord(4, 5, 6, buffer, 1);
+            a.SetFloatValue(AttributesInfo.intensity, 17f);
+            b.SetFloatValue(AttributesInfo.intensity, 42f);
+
+            header.GetOrCreateAttributeFloat(AttributesInfo.quality);
+            b.SetFloatValue(AttributesInfo.range_sec, 3f);
+
+            Assert.Equal(17f, a.GetFloatValue(AttributesInfo.intensity));
+            Assert.Equal(42f, b.GetFloatValue(AttributesInfo.intensity));
+            Assert.Equal(float.MaxValue, a.GetFloatValue(AttributesInfo.quality));
+            Assert.Equal(3f, b.GetFloatValue(AttributesInfo.range_sec));
+        }
+
+        [Fact]
         public void GetUniqueID_DependsOnlyOnTheCoordinates()
         {
             Assert.Equal(DatabaseRecordUtilities.GetUniqueID(1, 2, 3), DatabaseRecordUtilities.GetUniqueID(1, 2, 3));

@@ -49,6 +49,22 @@ namespace Tests.MGeometry
         }
 
         [Fact]
+        public void InterpolateInvalidZ_RunAfterACutIsBlendedFromTheLastValidPoint()
+        {
+            // A null (a cut) lies between the last valid point and the invalid run.
+            var v = new List<EVector3D>
+            {
+                new EVector3D(0, 0, 10), null, new EVector3D(2, 0, -999), new EVector3D(3, 0, 16),
+            };
+
+            int n = Geometry.InterpolateInvalid_z(v, -999);
+
+            Assert.Equal(2, n);
+            Assert.Null(v[1]);
+            Assert.Equal(14.0, v[2].z, 9);
+        }
+
+        [Fact]
         public void LineLineIntersection_FindsClosestPointsOfSkewLines()
         {
             bool ok = Geometry.CalculateLineLineIntersection(
@@ -87,6 +103,18 @@ namespace Tests.MGeometry
         }
 
         [Fact]
+        public void CubicSpline_StraightInputGivesStraightCurve()
+        {
+            var spline = Alvetro.Common.MGeometry.Filters.CubicSpline.calc(new double[] { 0, 1, 2, 3 });
+
+            Assert.Equal(0.25, spline.GetValue(0, 0.25), 9);
+            Assert.Equal(1.25, spline.GetValue(1, 0.25), 9);
+            Assert.Equal(2.75, spline.GetValue(2, 0.75), 9);
+            // The last point starts no segment.
+            Assert.Equal(-1.0, spline.GetValue(3, 0.0));
+        }
+
+        [Fact]
         public void Kalman_MeasurementPullsStateToValue()
         {
             var k = new Kalman();
@@ -109,6 +137,44 @@ namespace Tests.MGeometry
             var hull = Geometry.GetConvexHull(pts);
             Assert.Equal(4, hull.Count);
             Assert.DoesNotContain(pts[4], hull);
+        }
+
+        [Fact]
+        public void WorldFile_WrittenForATiffImageIsReadBack()
+        {
+            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(dir);
+            try
+            {
+                string image = System.IO.Path.Combine(dir, "chart.tiff");
+                Assert.True(Geometry.writeWorldFile(image, new EVector2D(100, 200), 0, 100.0, 10, 10));
+
+                double[] wr = Geometry.tryGetWorldReferenceFromWorldFile(image);
+
+                Assert.NotNull(wr);
+                Assert.Equal(new[] { 1.0, 0.0, 0.0, -1.0, 95.5, 204.5 }, wr.Select(d => Math.Round(d, 9)));
+            }
+            finally
+            {
+                System.IO.Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void Kmeans_EqualValuesKeepEveryCentreANumber()
+        {
+            // ExtractVolumeTool's echo threshold: two clusters of a box whose pixels are all 5.
+            var values = Enumerable.Range(0, 10).Select(i => new EVector3D(5, 0, 0)).ToList();
+            var means = Geometry.kmeans(values, 2);
+
+            Assert.Equal(5.0, (means[0].x + means[1].x) * 0.5, 6);
+        }
+
+        [Fact]
+        public void EPSGFormat_NegativeDegreesTakeTheMinutesWithTheirSign()
+        {
+            Assert.Equal(-12.5, Geometry.GetValueFromEPSGFormatString(Geometry.EPSG_Format.D_M_S, 1.0, "-12 30 0"), 9);
+            Assert.Equal(12.5, Geometry.GetValueFromEPSGFormatString(Geometry.EPSG_Format.D_M_S, 1.0, "12 30 0"), 9);
         }
     }
 }

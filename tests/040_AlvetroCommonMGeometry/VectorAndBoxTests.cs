@@ -84,6 +84,19 @@ namespace Tests.MGeometry
         }
 
         [Fact]
+        public void Polygon_EnlargingKeepsStoredVertices()
+        {
+            // Counter-clockwise, so the enlargement works on the points in reverse order.
+            var poly = new EPolygon2D(new List<EVector2D> { new EVector2D(0, 0), new EVector2D(10, 0), new EVector2D(10, 10), new EVector2D(0, 10) });
+            var before = poly.getPoints();
+
+            var grown = poly.GetEnlargedPolygon(1);
+
+            Assert.Equal(4, grown.Count);
+            Assert.Equal(before, poly.getPoints());
+        }
+
+        [Fact]
         public void LinePlaneIntersect_HitsTriangleOnlyInsideAndAhead()
         {
             var p0 = new EVector3D(0, 0, 0);

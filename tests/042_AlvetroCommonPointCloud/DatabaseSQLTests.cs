@@ -78,5 +78,23 @@ namespace Tests.PointCloud
             db.CloseDatabase();
             Assert.Equal(new[] { 10.0 }, seen.Select(p => p.x));
         }
+
+        [Fact]
+        public void RejectByAttributeFlagsTheMatchingPointBehindAHiddenOne()
+        {
+            // Far apart, so all three land in the root node; the second is written deleted.
+            write("line1", 0, 0, -5, 1000000, 0, -6, 2000000, 0, -7);
+            var db = open();
+            var root = new OctreeNodeBasic("1") { level = 1 };
+            int deepest = 0;
+            Assert.True(db.LoadNodesHierarchy(root, 0, ref deepest, out List<OctreeNodeBasic> nodes));
+
+            db.UpdateFlagsByAttributes(DatabasePipelineUtil.Flag.Rejected, new Dictionary<string, double> { { AttributesInfo.x, 2000000 } }, root: root);
+
+            // 1000000 was written deleted and 2000000 is now rejected: only 0 is still seen.
+            var seen = db.GetCameraCoveragePointsWithinBBox(-1, -1, -10, 3000000, 1, 0);
+            db.CloseDatabase();
+            Assert.Equal(new[] { 0.0 }, seen.Select(p => p.x));
+        }
     }
 }

@@ -94,5 +94,12 @@ namespace Tests.CommonUtils
             Assert.Equal(12, Interpolator.InterpolateIDW(pts, 0, 0, 2), 9);
             Assert.Equal(int.MinValue, Interpolator.InterpolateIDW(new List<EVector3>(), 0, 0, 2));
         }
+
+        [Fact]
+        public void Interpolator_KrigingReproducesASampleAtItsOwnPosition()
+        {
+            var pts = new List<EVector3> { new EVector3(0, 0, 10), new EVector3(10, 0, 20), new EVector3(0, 10, 30) };
+            Assert.Equal(20, Interpolator.InterpolateKriging(pts, 10, 0, 5), 9);
+        }
     }
 }

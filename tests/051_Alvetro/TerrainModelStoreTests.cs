@@ -129,6 +129,28 @@ namespace Tests.AlvetroStores
             AssertModel(back, true);
         }
 
+        /// <summary>
+        /// A report line written to either PostgreSQL model is read back with its author and a time of now.
+        /// </summary>
+        [Fact]
+        public void PostgresReportLinesAreWrittenAndReadBack()
+        {
+            var stores = new NaviModelBaseDB[]
+            {
+                new NaviModelDBPostgresZOrder(new BlobPackerFactory(), Host, Login, Password, Fresh("nm051_report_zorder"), true, "zorder", 100),
+                new NaviModelDBPostgresV2(new BlobPackerFactory(), Host, Login, Password, Fresh("nm051_report_v2"), true, "v2", 100),
+            };
+            foreach (var db in stores)
+            {
+                DateTime before = DateTime.Now.AddSeconds(-2);
+                db.report("Tide applied to survey1", "anna");
+
+                ReportEntry entry = db.getReport().Single(e => e.str == "Tide applied to survey1");
+                Assert.Equal("anna", entry.who);
+                Assert.InRange(entry.when, before, DateTime.Now.AddSeconds(2));
+            }
+        }
+
         [Fact]
         public void StoresRefuseWhatIsNotTheirs()
         {

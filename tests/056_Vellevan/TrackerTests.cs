@@ -18,6 +18,31 @@ namespace Tests.Vellevan
             Marshallers.Create(m => m.ToByteArray(), global::Trackers.Objects.Parser.ParseFrom));
 
         /// <summary>
+        /// A started tracker service on 127.0.0.1 that calls onCall when asked, then streams one Objects message
+        /// (time 5, one object at bearing 0.5 and range 3) and holds the stream open until it is cancelled.
+        /// </summary>
+        static Server ObjectsPeer(Action<ServerCallContext> onCall)
+        {
+            var peer = new Server
+            {
+                Ports = { new ServerPort("127.0.0.1", ServerPort.PickUnused, ServerCredentials.Insecure) },
+                Services =
+                {
+                    ServerServiceDefinition.CreateBuilder().AddMethod(GetObjects, async (global::Trackers.Empty request, IServerStreamWriter<global::Trackers.Objects> stream, ServerCallContext context) =>
+                    {
+                        onCall(context);
+                        var objects = new global::Trackers.Objects { TimestampMs = 5 };
+                        objects.Object.Add(new global::Trackers.Objects.Types.Object { Bearing = 0.5, Range = 3, Height = 1, Width = 2 });
+                        await stream.WriteAsync(objects);
+                        await Task.Delay(-1, context.CancellationToken);
+                    }).Build()
+                }
+            };
+            peer.Start();
+            return peer;
+        }
+
+        /// <summary>
         /// A tracker service on 127.0.0.1 (the peer): TrackerConnection, loaded from RovBridge.dll by name, asks it for
         /// its object stream at once, reports Ready while the stream is open, and on close ends the stream and reports
         /// Shutdown.
@@ -27,23 +52,11 @@ namespace Tests.Vellevan
         {
             var asked = new ManualResetEventSlim();
             var ended = new ManualResetEventSlim();
-            var peer = new Server
+            var peer = ObjectsPeer(context =>
             {
-                Ports = { new ServerPort("127.0.0.1", ServerPort.PickUnused, ServerCredentials.Insecure) },
-                Services =
-                {
-                    ServerServiceDefinition.CreateBuilder().AddMethod(GetObjects, async (global::Trackers.Empty request, IServerStreamWriter<global::Trackers.Objects> stream, ServerCallContext context) =>
-                    {
-                        asked.Set();
-                        context.CancellationToken.Register(ended.Set);
-                        var objects = new global::Trackers.Objects { TimestampMs = 5 };
-                        objects.Object.Add(new global::Trackers.Objects.Types.Object { Bearing = 0.5, Range = 3, Height = 1, Width = 2 });
-                        await stream.WriteAsync(objects);
-                        await Task.Delay(-1, context.CancellationToken);
-                    }).Build()
-                }
-            };
-            peer.Start();
+                asked.Set();
+                context.CancellationToken.Register(ended.Set);
+            });
             try
             {
                 Type type = Bridge.Load().GetType("RovBridge.TrackerBridge.TrackerConnection");
@@ -57,6 +70,41 @@ namespace Tests.Vellevan
                 Assert.True(ended.Wait(20000), "the stream did not end");
                 Assert.True(Bridge.WaitFor(() => connection.getStatus() == "Shutdown", 10), connection.getStatus());
                 Assert.False(connection.isConnected());
+            }
+            finally
+            {
+                peer.KillAsync().Wait();
+            }
+        }
+
+        /// <summary>
+        /// The tracker service's objects reach the bridge: polled as the bridge polls it, with no camera image to take
+        /// turns with, TrackerConnection hands out the peer's objects in vehicle axes (forward = cos(bearing) * range,
+        /// side = sin(bearing) * range).
+        /// </summary>
+        [Fact]
+        public void ThePeersObjectsArriveInVehicleAxes()
+        {
+            var peer = ObjectsPeer(context => { });
+            try
+            {
+                Type type = Bridge.Load().GetType("RovBridge.TrackerBridge.TrackerConnection");
+                var connection = (IConnection)Activator.CreateInstance(type, "127.0.0.1:" + peer.Ports.Single().BoundPort);
+                ObjectsPackage package = null;
+                try
+                {
+                    Assert.True(Bridge.WaitFor(() => (package = connection.getMessage() as ObjectsPackage) != null, 20), "no objects were handed out");
+                }
+                finally
+                {
+                    connection.close();
+                }
+                Assert.Equal(5UL, package.unix_time_millis);
+                var o = Assert.Single(package.objects);
+                Assert.Equal(Math.Cos(0.5) * 3, o.forward_m, 9);
+                Assert.Equal(Math.Sin(0.5) * 3, o.side_m, 9);
+                Assert.Equal(1, o.height_m);
+                Assert.Equal(2, o.width_m);
             }
             finally
             {

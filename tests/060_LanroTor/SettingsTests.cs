@@ -91,5 +91,16 @@ namespace Tests.LanroTorPart
 
             Assert.Equal(-1, SettingsRequestNonNull.FromNullable(incomplete).camera_settings.frame_rate_hz);
         }
+
+        [Fact]
+        public void Equals_TheSameRequestWithoutAProjectDirectory_IsEqual()
+        {
+            // The settings sender compares the camera's echo with what it sent in this way.
+            SettingsRequestNonNull sent = SettingsRequestNonNull.FromNullable(Complete(30));
+            SettingsRequestNonNull echo = SettingsRequestNonNull.FromNullable(Complete(30));
+
+            Assert.Equal(30, sent.camera_settings.frame_rate_hz);
+            Assert.True(sent.Equals(echo));
+        }
     }
 }

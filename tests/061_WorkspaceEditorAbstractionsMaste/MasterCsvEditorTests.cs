@@ -72,6 +72,19 @@ namespace Tests.WorkspaceEditorAbstractions
         }
 
         [Fact]
+        public void RemoveFunction_TwoLevelsBelowASectionFunction_RemovesItFromItsOwnParent()
+        {
+            IProgram model = Program("Survey", true);
+            model.Files[0].Sections[0].Features[1].Features[0].Features.Add(Function("<ExportPdfA4/>", "Export PDF A4", true, false));
+            var file = Editor(model).SelectedProgram.FeatureFiles.Single();
+            var exportPdf = file.Sections.Single().Functions[1].Functions.Single();
+
+            Assert.Same(exportPdf, file.SearchFileSectionsForFunctionParent(file, "Export PDF A4"));
+            file.RemoveFunction(exportPdf.Functions.Single());
+            Assert.Empty(exportPdf.Functions);
+        }
+
+        [Fact]
         public void TickingAFileWorkspace_TicksItInSectionsAndFunctionsBelow()
         {
             var file = Editor(Program("Survey", false)).SelectedProgram.FeatureFiles.Single();
