@@ -641,13 +641,9 @@ namespace Alvetro.Utils
             }
 
             //measure the length of path A and B and chose the best one
-            double ALength = 0;
             // The trimmed paths are measured by their true lengths. Ties go to path A.
-            for (int i = 1; i < overlapPathA.Count; i++)
-                ALength += overlapPathA[i - 1].Distance(overlapPathA[i]);
-            double BLength = 0;
-            for (int i = 1; i < overlapPathB.Count; i++)
-                BLength += overlapPathB[i - 1].Distance(overlapPathB[i]);
+            double ALength = Geometry.calculateLength(overlapPathA);
+            double BLength = Geometry.calculateLength(overlapPathB);
 
             if (ALength <= BLength)
             {

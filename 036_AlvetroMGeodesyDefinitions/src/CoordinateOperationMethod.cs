@@ -56,9 +56,8 @@ namespace Alvetro.MGeodesy.Definitions
                     CoordinateSystem.UnitOfMeasurement u;
                     if (CoordinateSystem.UnitOfMeasurement.units.TryGetValue(UnitOfMeasure, out u))
                     {
-                        CoordinateSystem.UnitOfMeasurement v = u;
-                        if (v.id != v.target_uom)
-                            return v.targetUnit.name;
+                        if (u.id != u.target_uom)
+                            return u.targetUnit.name;
                         return "";
                     }
                     return "unknown";

@@ -136,9 +136,7 @@ namespace Alvetro.Common.MGeometry
 
         private static bool SameVector(EVector3D a, EVector3D b)
         {
-            if (ReferenceEquals(a, b)) return true;
-            if (a == null || b == null) return false;
-            return a.x == b.x && a.y == b.y && a.z == b.z;
+            return ReferenceEquals(a, b) || (a != null && a.equalTo(b));
         }
 
         private static bool SameBox(EBoundingBox a, EBoundingBox b)

@@ -101,13 +101,10 @@ namespace Alvetro.Common.MGeometry
             #endregion
 
             //Compare the length of the two routes to find the one that is shortest.
-            double ALength = 0;
             // The lengths are measured along the clipped routes as the sum of real segment
             // distances. Example: segments of length 3 and 4 score 7.
-            for (int i = 1; i < routeA.Count; i++) { ALength += routeA[i - 1].Distance(routeA[i]); }
-            
-            double BLength = 0;
-            for (int i = 1; i < routeB.Count; i++) { BLength += routeB[i - 1].Distance(routeB[i]); }
+            double ALength = calculateLength(routeA);
+            double BLength = calculateLength(routeB);
             
             //Return route with shortest length.
             return (ALength > BLength) ? routeB : routeA;

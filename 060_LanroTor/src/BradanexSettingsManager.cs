@@ -171,6 +171,8 @@ namespace LanroTor
             while (!tokenSource.IsCancellationRequested)
             {
                 bool signalled = resetEvent.WaitOne(SenderLoopWaitTime_ms);
+                // Checked again after waking so that a cancel followed by Set ends the loop
+                // without sending.
                 if (tokenSource.IsCancellationRequested || !SendIfAlive(weakSelf, signalled)) break;
             }
         }
@@ -190,9 +192,6 @@ namespace LanroTor
             {
                 try
                 {
-                    // Checked again after waking so that a cancel followed by Set ends the loop
-                    // without sending.
-                    if (senderLoopCancellationTokenSource.IsCancellationRequested) return;
                     // Debounce: waits until no request has been enqueued for 100 ms, so a burst of
                     // changes becomes one send.
                     while ((DateTime.Now - latestSettingsRequestEnqueueTime).TotalMilliseconds < SenderLoopWaitTime_ms)

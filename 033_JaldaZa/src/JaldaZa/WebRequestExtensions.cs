@@ -12,33 +12,19 @@ namespace JaldaZa
     {
         public static Stream GetRequestStreamWithTimeout(this WebRequest request, int? millisecondsTimeout = null)
         {
-            try
-            {
-                return AsyncToSyncWithTimeout(request.BeginGetRequestStream, request.EndGetRequestStream, millisecondsTimeout ?? request.Timeout);
-            }
-            catch (WebException ex)
-            {
-                if (ex.Status == WebExceptionStatus.Timeout)
-                    request.Abort();
-                throw;
-            }
+            return AsyncToSyncWithTimeout(request, request.BeginGetRequestStream, request.EndGetRequestStream, millisecondsTimeout ?? request.Timeout);
         }
 
         public static WebResponse GetResponseWithTimeout(this HttpWebRequest request, int? millisecondsTimeout = null)
         {
-            try
-            {
-                return AsyncToSyncWithTimeout(request.BeginGetResponse, request.EndGetResponse, millisecondsTimeout ?? request.Timeout);
-            }
-            catch (WebException ex)
-            {
-                if (ex.Status == WebExceptionStatus.Timeout)
-                    request.Abort();
-                throw;
-            }
+            return AsyncToSyncWithTimeout(request, request.BeginGetResponse, request.EndGetResponse, millisecondsTimeout ?? request.Timeout);
         }
 
-        private static T AsyncToSyncWithTimeout<T>(Func<AsyncCallback, object, IAsyncResult> begin, Func<IAsyncResult, T> end, int millisecondsTimeout)
+        /// <summary>
+        /// On timeout the request is aborted, and the pending operation is ended and its result
+        /// disposed once the abort completes it.
+        /// </summary>
+        private static T AsyncToSyncWithTimeout<T>(WebRequest request, Func<AsyncCallback, object, IAsyncResult> begin, Func<IAsyncResult, T> end, int millisecondsTimeout)
         {
             var asyncResult = begin(null, null);
 
@@ -56,6 +42,7 @@ namespace JaldaZa
                     {
                     }
                 }, null, Timeout.Infinite, true);
+                request.Abort();
                 var timeoutException = new TimeoutException();
                 throw new WebException(timeoutException.Message, timeoutException, WebExceptionStatus.Timeout, null);
             }

@@ -30,12 +30,7 @@ namespace LanroTor.CustomSettings
             {
                 return false;
             }
-            // When only this side's directory is null the result is false; two null directories
-            // compare equal.
-            if (project_directory == null && other.project_directory != null)
-            {
-                return false;
-            }
+            // Two null directories compare equal; a null and a set one do not.
             if (!string.Equals(project_directory, other.project_directory))
             {
                 return false;

@@ -94,39 +94,37 @@ namespace RovBridge.Velbemex
                         {
                             // The body is read in full, waiting for any part that has not yet
                             // arrived, so it stays matched with its header.
-                            {
-                                byte[] buffer = new byte[messageSize];
-                                ObstaclesPackage o = null;
-                                ReadFully(networkStream, buffer);
-                                var aliveMessage = AlvetroMessage.Parser.ParseFrom(buffer.ToArray());
-                                switch(aliveMessage.MessageContentCase) {
-                                    case AlvetroMessage.MessageContentOneofCase.AliveMessage:
-                                        // An alive message still pushes an empty package, so the
-                                        // consumer can see that the link is up.
-                                        o = new ObstaclesPackage(0);
-                                        _stack.Push(o);
-                                        break;
-                                    case AlvetroMessage.MessageContentOneofCase.ObstaclesMessage:
-                                        o = new ObstaclesPackage(0);
-                                        foreach (var oo in aliveMessage.ObstaclesMessage.ObstacleMessage)
-                                        {
-                                            // Bearing is used as radians, with zero straight
-                                            // ahead. For example, bearing 0.5 and range 10 give
-                                            // about 8.78 forward and 4.79 sideways.
-                                            var forward = Math.Cos(oo.Bearing) * oo.Range;
-                                            var side = Math.Sin(oo.Bearing) * oo.Range;
-                                            o.obstacles.Add(new ObstaclesPackage.Obstacle { forward_m = forward, side_m = side, size = oo.Size });
-                                        }
-                                        _stack.Push(o);
-                                        break;
-                                }
-
-
-                                // Two trailing bytes follow each body and are read and thrown
-                                // away, so the next read starts on a header.
-                                buffer = new byte[2];
-                                ReadFully(networkStream, buffer);
+                            byte[] buffer = new byte[messageSize];
+                            ObstaclesPackage o = null;
+                            ReadFully(networkStream, buffer);
+                            var aliveMessage = AlvetroMessage.Parser.ParseFrom(buffer.ToArray());
+                            switch(aliveMessage.MessageContentCase) {
+                                case AlvetroMessage.MessageContentOneofCase.AliveMessage:
+                                    // An alive message still pushes an empty package, so the
+                                    // consumer can see that the link is up.
+                                    o = new ObstaclesPackage(0);
+                                    _stack.Push(o);
+                                    break;
+                                case AlvetroMessage.MessageContentOneofCase.ObstaclesMessage:
+                                    o = new ObstaclesPackage(0);
+                                    foreach (var oo in aliveMessage.ObstaclesMessage.ObstacleMessage)
+                                    {
+                                        // Bearing is used as radians, with zero straight
+                                        // ahead. For example, bearing 0.5 and range 10 give
+                                        // about 8.78 forward and 4.79 sideways.
+                                        var forward = Math.Cos(oo.Bearing) * oo.Range;
+                                        var side = Math.Sin(oo.Bearing) * oo.Range;
+                                        o.obstacles.Add(new ObstaclesPackage.Obstacle { forward_m = forward, side_m = side, size = oo.Size });
+                                    }
+                                    _stack.Push(o);
+                                    break;
                             }
+
+
+                            // Two trailing bytes follow each body and are read and thrown
+                            // away, so the next read starts on a header.
+                            buffer = new byte[2];
+                            ReadFully(networkStream, buffer);
                         }
                         else if (messageSize >= 0)
                         {
