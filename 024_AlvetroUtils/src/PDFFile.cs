@@ -2408,7 +2408,6 @@ namespace Alvetro.Utils
                 {
                     throw new NullReferenceException("Please set currentFont");
                 }
-                currentFont.ensureChars(text);
                 return currentFont.getWidth(text) * this.FontSize;
             }
 
