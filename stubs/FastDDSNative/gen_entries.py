@@ -13,7 +13,7 @@ prefixes = [l.strip() for l in open(os.path.join(here, 'classes.txt')) if l.stri
 H = 'global::System.Runtime.InteropServices.HandleRef'
 P = 'global::System.IntPtr'
 ents = []
-for f in [os.path.join(root, '048_FastDDS/src/fastddsPINVOKE.cs')] + glob.glob(os.path.join(root, '044_IDL/src/csharp_fastdds_idlPINVOKE*.cs')):
+for f in [os.path.join(root, 'FastDDS/src/fastddsPINVOKE.cs')] + glob.glob(os.path.join(root, 'IDL/src/csharp_fastdds_idlPINVOKE*.cs')):
     for m in re.finditer(r'EntryPoint="CSharp_(\w+)"\)\]\s*public static extern (\S+) (\w+)\(([^)]*)\);', open(f).read()):
         args = [a.rsplit(' ', 1)[0].strip() for a in m.group(4).split(',') if a.strip()]
         ents.append((m.group(1), m.group(2), args))
@@ -41,7 +41,7 @@ for name, ret, args in ents:
     if name.startswith('new_'):
         if c.endswith('PubSubType'):
             tn = None
-            for cs in glob.glob(os.path.join(root, '044_IDL/src/**/*.cs'), recursive=True):
+            for cs in glob.glob(os.path.join(root, 'IDL/src/**/*.cs'), recursive=True):
                 src = open(cs, encoding='utf-8-sig').read()
                 if 'new_' + c + '()' in src and 'PINVOKE' not in cs:
                     ns = re.search(r'namespace\s+([\w.]+)', src).group(1)
