@@ -1,58 +1,54 @@
-using System.Collections.Generic;
-using System.Windows.Threading;
 using WeifenLuo.WinFormsUI.Docking;
-using Alvetro.Common.BasicStructure;
 using Alvetro.Common.ESerializer;
-using Alvetro.Common.MGeometry;
 using SelroNor;
-using Alvetro.GDAL;
-using Alvetro.GeneralObject;
-using Alvetro.Common.Model;
-using Alvetro.Common.PointCloud;
-using Alvetro.Utils;
 
 namespace NaviModel
-{   
+{
     /// <summary>
-    /// Profile line drawn along the vehicle heading, centred on the current vehicle position.
+    /// Base for the trencher-following profile views; keeps the route link and the draw flags shown
+    /// in the grid and saved.
     /// </summary>
-    class TrencherAlongProfile : TrencherProfile
+    class TrencherProfile : EProfile
     {
-        public TrencherAlongProfile() { }
+       /* parameters: model wise */
+        protected NMReference<TrenchingRoute> host = new NMReference<TrenchingRoute>();
+        public bool _drawShape = true, _drawImage = true, _drawText = true;
 
-        public TrencherAlongProfile(TrenchingRoute r) : base(r) { EModel.Name = "Trencher Long Profile"; }
+        public TrencherProfile() { }
 
-        public override List<EVector3D> getProfilePath(ref double xmin, ref double xmax)
+        /// <summary>
+        /// Opens docked on the right with the profile plane and cut line turned off.
+        /// </summary>
+        public TrencherProfile(TrenchingRoute r)
         {
-            // Returns null when no route is set or it has no vehicle position, so the view has no
-            // path to draw.
-            var d = host.Target?.currentVehiclePosition();
-            if (d == null)
-                return null;
-            var a = d.getPosition_cm();
-            var hdg = new EVector3D(d.getHeadingVector());
-            // Endpoints 1000 units either side of the position along the heading, e.g. a 2000-unit
-            // long section; xmin and xmax are left untouched.
-            return new List<EVector3D>() { a + hdg * -1000, a + hdg * 1000 };
+            host.Target = r;
+            ((DockContent)frm).ShowHint = DockState.DockRight;
+            m_bDrawProfilePlane_ = false;
+            m_bDrawCutLine_ = false;
         }
-    }
 
-    class TrencherCrossProfile : TrencherProfile
-    {
-        public TrencherCrossProfile() { }
+        /* parameters */
 
-        public TrencherCrossProfile(TrenchingRoute r) : base(r) { EModel.Name = "Trencher Cross Profile"; }
-
-        public override List<EVector3D> getProfilePath(ref double xmin, ref double xmax)
+        public override void GetDynamicGrid(dynamicGridContent dgc)
         {
-            var d= host.Target?.currentVehiclePosition();
-            if (d == null)
-                return null;
-            var a = d.getPosition_cm();
-            // hatcw turns the heading, so this section runs across the vehicle instead of along
-            // it.
-            var hdg = new EVector3D(d.getHeadingVector().hatcw());
-            return new List<EVector3D>() { a + hdg * -1000, a + hdg * 1000 };
+            base.GetDynamicGrid(dgc);
+            dgc.addReference<TrenchingRoute>("Route", host, "");
+
+            dgc.addCategory("Profile View");
+            dgc.addBool("Shape", "_drawShape", "");
+            dgc.addBool("Image", "_drawImage", "");
+            dgc.addBool("Text", "_drawText", "");
+        }
+
+        public override void Serialize(ESerializer ser)
+        {
+            base.Serialize(ser);
+            ser.SerializeReference(host, "Route");
+            // Saved names differ from the grid field names; both must stay as they are to keep old
+            // files and the grid working.
+            ser.SerializeBool(ref _drawShape, "DrawShape", true);
+            ser.SerializeBool(ref _drawImage, "DrawImage", true);
+            ser.SerializeBool(ref _drawText, "DrawText", true);
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Velodyne lidar driver's device discovery (namespace VelodyneLidar), which no registry serves and
-// whose sensor is not attached here (PLAN decision 5). It listens for UDP datagrams on the given endpoint and asks its
+// whose sensor is not attached here. It listens for UDP datagrams on the given endpoint and asks its
 // detectors whether a datagram comes from a known device; VelodyneDiscover knows the Velodyne data packet as the
 // public Velodyne user manuals describe it (1206 bytes: 12 blocks starting 0xFF 0xEE, a 4-byte timestamp, the
 // return mode byte and the product id byte).

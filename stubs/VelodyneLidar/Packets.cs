@@ -1,5 +1,5 @@
 // Stand-in for the Velodyne lidar driver's packet decoding (namespace VelodyneLidar), which no registry serves and
-// whose sensor is not attached here (PLAN decision 5). It decodes Velodyne data packets as the public Velodyne user
+// whose sensor is not attached here. It decodes Velodyne data packets as the public Velodyne user
 // manuals describe them: 12 blocks of 100 bytes (flag 0xFFEE, azimuth in hundredths of a degree, 32 returns of a
 // 2 mm distance and a reflectivity byte), then a 4-byte timestamp, the return mode and the product id. The 16-laser
 // models fire twice per block, the second firing half way to the next block's azimuth.

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests.SelroNorUi
 {
-    /// <summary>SelroNor called as 019's callers call it (issue 31, items 1-3).</summary>
+    /// <summary>SelroNor called as 019's callers call it.</summary>
     [Collection("WinForms")]
     public class CallerExpectationTests
     {

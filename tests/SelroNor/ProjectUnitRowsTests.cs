@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests.SelroNorUi
 {
-    /// <summary>The XY/Z rows beyond AutoControl's text rows in the project's unit (issue 31, item 3), called as 019 calls them.</summary>
+    /// <summary>The XY/Z rows beyond AutoControl's text rows in the project's unit, called as 019 calls them.</summary>
     [Collection("WinForms")]
     public class ProjectUnitRowsTests
     {

@@ -1,5 +1,5 @@
 // MOVE3COMLib engine types (the adjustment engine's COM type library, a COM server that is not here).
-// Merged from 015's MOVE3COMLib.cs (left out of the build: its two enums repeat MOVE3COMLib.2.cs), with
+// Merged from 015's MOVE3COMLib.cs (left out of the build: its two enums repeat MOVE3COMLib.Enums.cs), with
 // what 015's EMOVE3 and the program's MOVE3 classes call. No engine stand-in: EMOVE3 reaches the engine
 // only through COMFactory (CLSID activation), which finds no registered server here.
 using System.Runtime.CompilerServices;

@@ -2,7 +2,7 @@ using System;
 
 namespace NaviModel
 {
-    // The attributes the command methods of DataModel carry (DataModel.13.cs) beside SelroNor's
+    // The attributes the command methods of DataModel carry (DataModel.MenuActions.cs) beside SelroNor's
     // Caption/WindowsTarget/...: they only hold their values. No file of the program reads them
     // (the command framework that would turn them into menus, tool strips, job-runner entries and
     // start-up calls is not in the sources), so none of them gates or runs anything by itself;

@@ -15,8 +15,8 @@ using Xunit;
 
 namespace Tests.JobsMenus
 {
-    // The main window's menus and toolbars, built from the workspace defaults through Workspace.Functions' registry
-    // (issue 28), in the window behind the licence check.
+    // The main window's menus and toolbars, built from the workspace defaults through Workspace.Functions' registry,
+    // in the window behind the licence check.
     public class MenuTests
     {
         static string Caption(ToolStripItem i) => i is ToolStripSeparator ? "-" : i.Text;
