@@ -5,7 +5,7 @@ using Xunit;
 using static Tests.JobsB.Job;
 using static Tests.NaviModelProgram.MainWindow;
 
-namespace Tests.JobsB53
+namespace Tests.JobsB3
 {
     // Job C21: the program's TIN file (.tin), a LandXML surface and an .edm grid dropped together as "TIN model"
     // become three TIN surveys, each carrying its plane.

@@ -6,7 +6,7 @@ using NaviModel;
 using Xunit;
 using static Tests.NaviModelProgram.MainWindow;
 
-namespace Tests.JobsE53
+namespace Tests.JobsE4
 {
     // E31: the map view's camera modes (the 2D toolbar key and the log commands toggle3d, togglesideview, cycleview), the
     // bounding-box and quick-profile toggles, as the model holds them (the map view draws no frames here: README).

@@ -8,7 +8,7 @@ using Xunit;
 using static Tests.JobsB.Job;
 using static Tests.NaviModelProgram.MainWindow;
 
-namespace Tests.JobsB53
+namespace Tests.JobsB3
 {
     // Job C18: a terrain model's "Surfaces" menu: new stock surfaces, a surface from an equation over others,
     // interpolated and smoothed surfaces, and a copy of the model at another cell size.

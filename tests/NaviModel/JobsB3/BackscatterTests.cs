@@ -7,7 +7,7 @@ using Xunit;
 using static Tests.JobsB.Job;
 using static Tests.NaviModelProgram.MainWindow;
 
-namespace Tests.JobsB53
+namespace Tests.JobsB3
 {
     // Job B16: the log commands of corrected backscatter on the active terrain model.
     public class BackscatterTests

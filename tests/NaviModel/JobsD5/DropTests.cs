@@ -9,7 +9,7 @@ using NaviModel.Runline;
 using Xunit;
 using static Tests.NaviModelProgram.MainWindow;
 
-namespace Tests.JobsD53
+namespace Tests.JobsD5
 {
     // Drops of D26 (.eff pipes, .dig lines), G41 (pipe tracker .pip/.nep/.pt), G36/G37 (waypoint and runline XML) and
     // G39 (.m3 missions) into the main window, on files the tests write.

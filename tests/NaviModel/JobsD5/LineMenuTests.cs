@@ -9,7 +9,7 @@ using NaviModel.Runline;
 using Xunit;
 using static Tests.NaviModelProgram.MainWindow;
 
-namespace Tests.JobsD53
+namespace Tests.JobsD5
 {
     // D27: a line's "Line" menu (its items hidden by the General feature check; run as their click runs them): create a
     // runline, a track and a Kalman-filtered line from it; D28: a track's positions at the times of the files of a

@@ -7,7 +7,7 @@ using NaviModel.ProjectTree;
 using Xunit;
 using static Tests.NaviModelProgram.MainWindow;
 
-namespace Tests.JobsG53
+namespace Tests.JobsG4
 {
     // G42: the wells folder's "Create seafloor..." and "Edit casing specifications...".
     public class WellTests

@@ -7,7 +7,7 @@ using NaviModel.Runline;
 using Xunit;
 using static Tests.NaviModelProgram.MainWindow;
 
-namespace Tests.JobsE53
+namespace Tests.JobsE4
 {
     // E33: the KP axis window (workspace key kpaxis) and a dropped .ckr file of custom strips. The drop stops at its
     // LoadKpAxisObject feature; behind it the file's strips are made from two polylines' KP ranges along the KP line.

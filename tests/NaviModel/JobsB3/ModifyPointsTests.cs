@@ -10,7 +10,7 @@ using Xunit;
 using static Tests.JobsB.Job;
 using static Tests.NaviModelProgram.MainWindow;
 
-namespace Tests.JobsB53
+namespace Tests.JobsB3
 {
     // Job B14: a terrain model's "Modify points" menu beyond "Offset z..." (JobsB2): scale, offset in xyz, match up and
     // rectify stop at their features, and behind the first two the tests run the job the entry queues; level out,

@@ -7,7 +7,7 @@ using Xunit;
 using static Tests.JobsB.Job;
 using static Tests.NaviModelProgram.MainWindow;
 
-namespace Tests.JobsB53
+namespace Tests.JobsB3
 {
     // Job C23: a terrain model's exports beyond the ESRI grid (JobsB), on the two-file model of JobsB (a: 8 x 8 cells at
     // 10 m plus the column number, b: the next 8 columns at 30 m).
