@@ -535,12 +535,12 @@ namespace FastDDS {
   /// query_parameters is passed by handle, so a null StringVector reaches the native side as a zero
   /// pointer.
   /// </summary>
-  public SWIGTYPE_p_lorralor__fastdds__dds__QueryCondition create_querycondition(ushort sample_states, ushort view_states, ushort instance_states, string query_expression, StringVector query_parameters) {
+  public SWIGTYPE_p_eprosima__fastdds__dds__QueryCondition create_querycondition(ushort sample_states, ushort view_states, ushort instance_states, string query_expression, StringVector query_parameters) {
     // The wrapper is built before the pending-exception check. If an exception is rethrown, that
     // wrapper is simply dropped, and because it does not own the native condition, nothing is
     // freed by the drop.
     IntPtr cPtr = fastddsPINVOKE.DataReader_create_querycondition(swigCPtr, sample_states, view_states, instance_states, query_expression, StringVector.getCPtr(query_parameters));
-    SWIGTYPE_p_lorralor__fastdds__dds__QueryCondition ret = (cPtr == IntPtr.Zero) ? null : new SWIGTYPE_p_lorralor__fastdds__dds__QueryCondition(cPtr, false);
+    SWIGTYPE_p_eprosima__fastdds__dds__QueryCondition ret = (cPtr == IntPtr.Zero) ? null : new SWIGTYPE_p_eprosima__fastdds__dds__QueryCondition(cPtr, false);
     if (fastddsPINVOKE.SWIGPendingException.Pending) throw fastddsPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }

@@ -332,15 +332,15 @@ namespace FastDDS
 	  /// The result is an opaque pointer wrapper with no members beyond its handle. It is null when
 	  /// the native side returns no object.
 	  /// </summary>
-	  public SWIGTYPE_p_lorralor__fastdds__dds__MultiTopic create_multitopic(string name, string type_name, string subscription_expression, StringVector expression_parameters) {
+	  public SWIGTYPE_p_eprosima__fastdds__dds__MultiTopic create_multitopic(string name, string type_name, string subscription_expression, StringVector expression_parameters) {
 		IntPtr cPtr = fastddsPINVOKE.DomainParticipant_create_multitopic(swigCPtr, name, type_name, subscription_expression, StringVector.getCPtr(expression_parameters));
-		SWIGTYPE_p_lorralor__fastdds__dds__MultiTopic ret = (cPtr == IntPtr.Zero) ? null : new SWIGTYPE_p_lorralor__fastdds__dds__MultiTopic(cPtr, false);
+		SWIGTYPE_p_eprosima__fastdds__dds__MultiTopic ret = (cPtr == IntPtr.Zero) ? null : new SWIGTYPE_p_eprosima__fastdds__dds__MultiTopic(cPtr, false);
 		if (fastddsPINVOKE.SWIGPendingException.Pending) throw fastddsPINVOKE.SWIGPendingException.Retrieve();
 		return ret;
 	  }
 
-	  public int delete_multitopic(SWIGTYPE_p_lorralor__fastdds__dds__MultiTopic a_multitopic) {
-		return fastddsPINVOKE.DomainParticipant_delete_multitopic(swigCPtr, SWIGTYPE_p_lorralor__fastdds__dds__MultiTopic.getCPtr(a_multitopic));
+	  public int delete_multitopic(SWIGTYPE_p_eprosima__fastdds__dds__MultiTopic a_multitopic) {
+		return fastddsPINVOKE.DomainParticipant_delete_multitopic(swigCPtr, SWIGTYPE_p_eprosima__fastdds__dds__MultiTopic.getCPtr(a_multitopic));
 	  }
 
 	  /// <summary>
@@ -657,8 +657,8 @@ namespace FastDDS
 		return ret;
 	  }
 
-	  public int get_discovered_topic_data(SWIGTYPE_p_lorralor__fastdds__dds__builtin__TopicBuiltinTopicData topic_data, InstanceHandle_t topic_handle) {
-		int ret = fastddsPINVOKE.DomainParticipant_get_discovered_topic_data(swigCPtr, SWIGTYPE_p_lorralor__fastdds__dds__builtin__TopicBuiltinTopicData.getCPtr(topic_data), InstanceHandle_t.getCPtr(topic_handle));
+	  public int get_discovered_topic_data(SWIGTYPE_p_eprosima__fastdds__dds__builtin__TopicBuiltinTopicData topic_data, InstanceHandle_t topic_handle) {
+		int ret = fastddsPINVOKE.DomainParticipant_get_discovered_topic_data(swigCPtr, SWIGTYPE_p_eprosima__fastdds__dds__builtin__TopicBuiltinTopicData.getCPtr(topic_data), InstanceHandle_t.getCPtr(topic_handle));
 		if (fastddsPINVOKE.SWIGPendingException.Pending) throw fastddsPINVOKE.SWIGPendingException.Retrieve();
 		return ret;
 	  }

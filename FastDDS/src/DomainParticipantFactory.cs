@@ -80,8 +80,8 @@ public class DomainParticipantFactory : IDisposable {
 
    \return  A shared pointer of the singleton #DomainParticipantFactory.
  */
-  public static SWIGTYPE_p_std__shared_ptrT_lorralor__fastdds__dds__DomainParticipantFactory_t get_shared_instance() {
-    SWIGTYPE_p_std__shared_ptrT_lorralor__fastdds__dds__DomainParticipantFactory_t ret = new SWIGTYPE_p_std__shared_ptrT_lorralor__fastdds__dds__DomainParticipantFactory_t(fastddsPINVOKE.DomainParticipantFactory_get_shared_instance(), true);
+  public static SWIGTYPE_p_std__shared_ptrT_eprosima__fastdds__dds__DomainParticipantFactory_t get_shared_instance() {
+    SWIGTYPE_p_std__shared_ptrT_eprosima__fastdds__dds__DomainParticipantFactory_t ret = new SWIGTYPE_p_std__shared_ptrT_eprosima__fastdds__dds__DomainParticipantFactory_t(fastddsPINVOKE.DomainParticipantFactory_get_shared_instance(), true);
     return ret;
   }
 
@@ -459,8 +459,8 @@ public class DomainParticipantFactory : IDisposable {
 
    \return Reference to the DomainParticipantFactory's registry.
    */
-  public SWIGTYPE_p_lorralor__fastdds__dds__xtypes__ITypeObjectRegistry type_object_registry() {
-    SWIGTYPE_p_lorralor__fastdds__dds__xtypes__ITypeObjectRegistry ret = new SWIGTYPE_p_lorralor__fastdds__dds__xtypes__ITypeObjectRegistry(fastddsPINVOKE.DomainParticipantFactory_type_object_registry(swigCPtr), false);
+  public SWIGTYPE_p_eprosima__fastdds__dds__xtypes__ITypeObjectRegistry type_object_registry() {
+    SWIGTYPE_p_eprosima__fastdds__dds__xtypes__ITypeObjectRegistry ret = new SWIGTYPE_p_eprosima__fastdds__dds__xtypes__ITypeObjectRegistry(fastddsPINVOKE.DomainParticipantFactory_type_object_registry(swigCPtr), false);
     return ret;
   }
 

@@ -144,13 +144,13 @@ public class DomainParticipantQos : IDisposable {
     return new ThreadSettings(fastddsPINVOKE.DomainParticipantQos_builtin_controllers_sender_thread__SWIG_0(swigCPtr), false);
   }
 
-  public void setup_transports(SWIGTYPE_p_lorralor__fastdds__rtps__BuiltinTransports transports, SWIGTYPE_p_lorralor__fastdds__rtps__BuiltinTransportsOptions options) {
-    fastddsPINVOKE.DomainParticipantQos_setup_transports__SWIG_0(swigCPtr, SWIGTYPE_p_lorralor__fastdds__rtps__BuiltinTransports.getCPtr(transports), SWIGTYPE_p_lorralor__fastdds__rtps__BuiltinTransportsOptions.getCPtr(options));
+  public void setup_transports(SWIGTYPE_p_eprosima__fastdds__rtps__BuiltinTransports transports, SWIGTYPE_p_eprosima__fastdds__rtps__BuiltinTransportsOptions options) {
+    fastddsPINVOKE.DomainParticipantQos_setup_transports__SWIG_0(swigCPtr, SWIGTYPE_p_eprosima__fastdds__rtps__BuiltinTransports.getCPtr(transports), SWIGTYPE_p_eprosima__fastdds__rtps__BuiltinTransportsOptions.getCPtr(options));
     if (fastddsPINVOKE.SWIGPendingException.Pending) throw fastddsPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public void setup_transports(SWIGTYPE_p_lorralor__fastdds__rtps__BuiltinTransports transports) {
-    fastddsPINVOKE.DomainParticipantQos_setup_transports__SWIG_1(swigCPtr, SWIGTYPE_p_lorralor__fastdds__rtps__BuiltinTransports.getCPtr(transports));
+  public void setup_transports(SWIGTYPE_p_eprosima__fastdds__rtps__BuiltinTransports transports) {
+    fastddsPINVOKE.DomainParticipantQos_setup_transports__SWIG_1(swigCPtr, SWIGTYPE_p_eprosima__fastdds__rtps__BuiltinTransports.getCPtr(transports));
     if (fastddsPINVOKE.SWIGPendingException.Pending) throw fastddsPINVOKE.SWIGPendingException.Retrieve();
   }
 

@@ -56,8 +56,8 @@ public class IContentFilterFactory : IDisposable {
   /// filter_instance wraps a pointer to a pointer, so the native call can store the created filter
   /// through it. The int result is the native return code, passed through unchanged.
   /// </summary>
-  public virtual int create_content_filter(string filter_class_name, string type_name, TopicDataType data_type, string filter_expression, SWIGTYPE_p_LoanableTypedCollectionT_char_const_p_t filter_parameters, SWIGTYPE_p_p_lorralor__fastdds__dds__IContentFilter filter_instance) {
-    int ret = fastddsPINVOKE.IContentFilterFactory_create_content_filter(swigCPtr, filter_class_name, type_name, TopicDataType.getCPtr(data_type), filter_expression, SWIGTYPE_p_LoanableTypedCollectionT_char_const_p_t.getCPtr(filter_parameters), SWIGTYPE_p_p_lorralor__fastdds__dds__IContentFilter.getCPtr(filter_instance));
+  public virtual int create_content_filter(string filter_class_name, string type_name, TopicDataType data_type, string filter_expression, SWIGTYPE_p_LoanableTypedCollectionT_char_const_p_t filter_parameters, SWIGTYPE_p_p_eprosima__fastdds__dds__IContentFilter filter_instance) {
+    int ret = fastddsPINVOKE.IContentFilterFactory_create_content_filter(swigCPtr, filter_class_name, type_name, TopicDataType.getCPtr(data_type), filter_expression, SWIGTYPE_p_LoanableTypedCollectionT_char_const_p_t.getCPtr(filter_parameters), SWIGTYPE_p_p_eprosima__fastdds__dds__IContentFilter.getCPtr(filter_instance));
     // Rethrows a native exception raised while creating the filter, for example during argument
     // marshalling.
     if (fastddsPINVOKE.SWIGPendingException.Pending) throw fastddsPINVOKE.SWIGPendingException.Retrieve();

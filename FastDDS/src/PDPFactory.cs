@@ -61,13 +61,13 @@ public class PDPFactory : IDisposable {
   /// The getter wraps the stored function pointer without taking ownership and returns null when
   /// none is set. Disposing that wrapper frees nothing.
   /// </summary>
-  public SWIGTYPE_p_f_p_lorralor__fastdds__rtps__BuiltinProtocols__p_lorralor__fastdds__rtps__PDP CreatePDPInstance {
+  public SWIGTYPE_p_f_p_eprosima__fastdds__rtps__BuiltinProtocols__p_eprosima__fastdds__rtps__PDP CreatePDPInstance {
     set {
-      fastddsPINVOKE.PDPFactory_CreatePDPInstance_set(swigCPtr, SWIGTYPE_p_f_p_lorralor__fastdds__rtps__BuiltinProtocols__p_lorralor__fastdds__rtps__PDP.getCPtr(value));
+      fastddsPINVOKE.PDPFactory_CreatePDPInstance_set(swigCPtr, SWIGTYPE_p_f_p_eprosima__fastdds__rtps__BuiltinProtocols__p_eprosima__fastdds__rtps__PDP.getCPtr(value));
     } 
     get {
       IntPtr cPtr = fastddsPINVOKE.PDPFactory_CreatePDPInstance_get(swigCPtr);
-      SWIGTYPE_p_f_p_lorralor__fastdds__rtps__BuiltinProtocols__p_lorralor__fastdds__rtps__PDP ret = (cPtr == IntPtr.Zero) ? null : new SWIGTYPE_p_f_p_lorralor__fastdds__rtps__BuiltinProtocols__p_lorralor__fastdds__rtps__PDP(cPtr, false);
+      SWIGTYPE_p_f_p_eprosima__fastdds__rtps__BuiltinProtocols__p_eprosima__fastdds__rtps__PDP ret = (cPtr == IntPtr.Zero) ? null : new SWIGTYPE_p_f_p_eprosima__fastdds__rtps__BuiltinProtocols__p_eprosima__fastdds__rtps__PDP(cPtr, false);
       return ret;
     } 
   }
@@ -75,13 +75,13 @@ public class PDPFactory : IDisposable {
   /// <summary>
   /// Uses the same non-owning getter as CreatePDPInstance, returning null when nothing is set.
   /// </summary>
-  public SWIGTYPE_p_f_p_lorralor__fastdds__rtps__PDP__void ReleasePDPInstance {
+  public SWIGTYPE_p_f_p_eprosima__fastdds__rtps__PDP__void ReleasePDPInstance {
     set {
-      fastddsPINVOKE.PDPFactory_ReleasePDPInstance_set(swigCPtr, SWIGTYPE_p_f_p_lorralor__fastdds__rtps__PDP__void.getCPtr(value));
+      fastddsPINVOKE.PDPFactory_ReleasePDPInstance_set(swigCPtr, SWIGTYPE_p_f_p_eprosima__fastdds__rtps__PDP__void.getCPtr(value));
     } 
     get {
       IntPtr cPtr = fastddsPINVOKE.PDPFactory_ReleasePDPInstance_get(swigCPtr);
-      SWIGTYPE_p_f_p_lorralor__fastdds__rtps__PDP__void ret = (cPtr == IntPtr.Zero) ? null : new SWIGTYPE_p_f_p_lorralor__fastdds__rtps__PDP__void(cPtr, false);
+      SWIGTYPE_p_f_p_eprosima__fastdds__rtps__PDP__void ret = (cPtr == IntPtr.Zero) ? null : new SWIGTYPE_p_f_p_eprosima__fastdds__rtps__PDP__void(cPtr, false);
       return ret;
     } 
   }

@@ -107,8 +107,8 @@ public class Publisher : DomainEntity {
   /// The create_datawriter overloads differ only in which trailing arguments are supplied. A
   /// refused creation returns null, so callers must null-check as well as catch.
   /// </summary>
-  public DataWriter create_datawriter(Topic topic, DataWriterQos qos, DataWriterListener listener, StatusMask mask, SWIGTYPE_p_std__shared_ptrT_lorralor__fastdds__rtps__IPayloadPool_t payload_pool) {
-    global::System.IntPtr cPtr = fastddsPINVOKE.Publisher_create_datawriter__SWIG_0(swigCPtr, Topic.getCPtr(topic), DataWriterQos.getCPtr(qos), DataWriterListener.getCPtr(listener), StatusMask.getCPtr(mask), SWIGTYPE_p_std__shared_ptrT_lorralor__fastdds__rtps__IPayloadPool_t.getCPtr(payload_pool));
+  public DataWriter create_datawriter(Topic topic, DataWriterQos qos, DataWriterListener listener, StatusMask mask, SWIGTYPE_p_std__shared_ptrT_eprosima__fastdds__rtps__IPayloadPool_t payload_pool) {
+    global::System.IntPtr cPtr = fastddsPINVOKE.Publisher_create_datawriter__SWIG_0(swigCPtr, Topic.getCPtr(topic), DataWriterQos.getCPtr(qos), DataWriterListener.getCPtr(listener), StatusMask.getCPtr(mask), SWIGTYPE_p_std__shared_ptrT_eprosima__fastdds__rtps__IPayloadPool_t.getCPtr(payload_pool));
     // The returned writer is non-owning, so Dispose on it never frees the native writer. The null
     // mapping runs before the pending check, so an error still throws rather than returning null.
     DataWriter ret = (cPtr == global::System.IntPtr.Zero) ? null : new DataWriter(cPtr, false);
@@ -141,8 +141,8 @@ public class Publisher : DomainEntity {
   /// Same shape as create_datawriter, but the writer is set up from profile_name instead of a
   /// DataWriterQos object.
   /// </summary>
-  public DataWriter create_datawriter_with_profile(Topic topic, string profile_name, DataWriterListener listener, StatusMask mask, SWIGTYPE_p_std__shared_ptrT_lorralor__fastdds__rtps__IPayloadPool_t payload_pool) {
-    global::System.IntPtr cPtr = fastddsPINVOKE.Publisher_create_datawriter_with_profile__SWIG_0(swigCPtr, Topic.getCPtr(topic), profile_name, DataWriterListener.getCPtr(listener), StatusMask.getCPtr(mask), SWIGTYPE_p_std__shared_ptrT_lorralor__fastdds__rtps__IPayloadPool_t.getCPtr(payload_pool));
+  public DataWriter create_datawriter_with_profile(Topic topic, string profile_name, DataWriterListener listener, StatusMask mask, SWIGTYPE_p_std__shared_ptrT_eprosima__fastdds__rtps__IPayloadPool_t payload_pool) {
+    global::System.IntPtr cPtr = fastddsPINVOKE.Publisher_create_datawriter_with_profile__SWIG_0(swigCPtr, Topic.getCPtr(topic), profile_name, DataWriterListener.getCPtr(listener), StatusMask.getCPtr(mask), SWIGTYPE_p_std__shared_ptrT_eprosima__fastdds__rtps__IPayloadPool_t.getCPtr(payload_pool));
     DataWriter ret = (cPtr == global::System.IntPtr.Zero) ? null : new DataWriter(cPtr, false);
     if (fastddsPINVOKE.SWIGPendingException.Pending) throw fastddsPINVOKE.SWIGPendingException.Retrieve();
     return ret;

@@ -120,8 +120,8 @@ public class Subscriber : DomainEntity {
   /// Returns null when the native side creates no reader. The reader wrapper does not own its
   /// native object; delete_datareader removes it, and Dispose on the wrapper does not.
   /// </summary>
-  public DataReader create_datareader(TopicDescription topic, DataReaderQos reader_qos, DataReaderListener listener, StatusMask mask, SWIGTYPE_p_std__shared_ptrT_lorralor__fastdds__rtps__IPayloadPool_t payload_pool) {
-    IntPtr cPtr = fastddsPINVOKE.Subscriber_create_datareader__SWIG_0(swigCPtr, TopicDescription.getCPtr(topic), DataReaderQos.getCPtr(reader_qos), DataReaderListener.getCPtr(listener), StatusMask.getCPtr(mask), SWIGTYPE_p_std__shared_ptrT_lorralor__fastdds__rtps__IPayloadPool_t.getCPtr(payload_pool));
+  public DataReader create_datareader(TopicDescription topic, DataReaderQos reader_qos, DataReaderListener listener, StatusMask mask, SWIGTYPE_p_std__shared_ptrT_eprosima__fastdds__rtps__IPayloadPool_t payload_pool) {
+    IntPtr cPtr = fastddsPINVOKE.Subscriber_create_datareader__SWIG_0(swigCPtr, TopicDescription.getCPtr(topic), DataReaderQos.getCPtr(reader_qos), DataReaderListener.getCPtr(listener), StatusMask.getCPtr(mask), SWIGTYPE_p_std__shared_ptrT_eprosima__fastdds__rtps__IPayloadPool_t.getCPtr(payload_pool));
     // The wrapper is built before the pending check. If an exception is pending, it is thrown and
     // the wrapper is dropped.
     DataReader ret = (cPtr == IntPtr.Zero) ? null : new DataReader(cPtr, false);
@@ -157,8 +157,8 @@ public class Subscriber : DomainEntity {
   /// Takes the reader QoS from the named profile instead of an explicit QoS object. profile_name is
   /// marshalled to a native string on each call.
   /// </summary>
-  public DataReader create_datareader_with_profile(TopicDescription topic, string profile_name, DataReaderListener listener, StatusMask mask, SWIGTYPE_p_std__shared_ptrT_lorralor__fastdds__rtps__IPayloadPool_t payload_pool) {
-    IntPtr cPtr = fastddsPINVOKE.Subscriber_create_datareader_with_profile__SWIG_0(swigCPtr, TopicDescription.getCPtr(topic), profile_name, DataReaderListener.getCPtr(listener), StatusMask.getCPtr(mask), SWIGTYPE_p_std__shared_ptrT_lorralor__fastdds__rtps__IPayloadPool_t.getCPtr(payload_pool));
+  public DataReader create_datareader_with_profile(TopicDescription topic, string profile_name, DataReaderListener listener, StatusMask mask, SWIGTYPE_p_std__shared_ptrT_eprosima__fastdds__rtps__IPayloadPool_t payload_pool) {
+    IntPtr cPtr = fastddsPINVOKE.Subscriber_create_datareader_with_profile__SWIG_0(swigCPtr, TopicDescription.getCPtr(topic), profile_name, DataReaderListener.getCPtr(listener), StatusMask.getCPtr(mask), SWIGTYPE_p_std__shared_ptrT_eprosima__fastdds__rtps__IPayloadPool_t.getCPtr(payload_pool));
     DataReader ret = (cPtr == IntPtr.Zero) ? null : new DataReader(cPtr, false);
     if (fastddsPINVOKE.SWIGPendingException.Pending) throw fastddsPINVOKE.SWIGPendingException.Retrieve();
     return ret;
@@ -342,8 +342,8 @@ public class Subscriber : DomainEntity {
   /// These Topic overloads call separate native entry points from the TopicDescription overloads
   /// above.
   /// </summary>
-  public DataReader create_datareader(Topic topic, DataReaderQos reader_qos, DataReaderListener listener, StatusMask mask, SWIGTYPE_p_std__shared_ptrT_lorralor__fastdds__rtps__IPayloadPool_t payload_pool) {
-    IntPtr cPtr = fastddsPINVOKE.Subscriber_create_datareader__SWIG_4(swigCPtr, Topic.getCPtr(topic), DataReaderQos.getCPtr(reader_qos), DataReaderListener.getCPtr(listener), StatusMask.getCPtr(mask), SWIGTYPE_p_std__shared_ptrT_lorralor__fastdds__rtps__IPayloadPool_t.getCPtr(payload_pool));
+  public DataReader create_datareader(Topic topic, DataReaderQos reader_qos, DataReaderListener listener, StatusMask mask, SWIGTYPE_p_std__shared_ptrT_eprosima__fastdds__rtps__IPayloadPool_t payload_pool) {
+    IntPtr cPtr = fastddsPINVOKE.Subscriber_create_datareader__SWIG_4(swigCPtr, Topic.getCPtr(topic), DataReaderQos.getCPtr(reader_qos), DataReaderListener.getCPtr(listener), StatusMask.getCPtr(mask), SWIGTYPE_p_std__shared_ptrT_eprosima__fastdds__rtps__IPayloadPool_t.getCPtr(payload_pool));
     DataReader ret = (cPtr == IntPtr.Zero) ? null : new DataReader(cPtr, false);
     if (fastddsPINVOKE.SWIGPendingException.Pending) throw fastddsPINVOKE.SWIGPendingException.Retrieve();
     return ret;

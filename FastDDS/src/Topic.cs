@@ -95,9 +95,9 @@ public class Topic : DomainEntity {
     return ret;
   }
 
-  public SWIGTYPE_p_lorralor__fastdds__dds__TopicDescriptionImpl get_impl() {
+  public SWIGTYPE_p_eprosima__fastdds__dds__TopicDescriptionImpl get_impl() {
     IntPtr cPtr = fastddsPINVOKE.Topic_get_impl(swigCPtr);
-    return (cPtr == IntPtr.Zero) ? null : new SWIGTYPE_p_lorralor__fastdds__dds__TopicDescriptionImpl(cPtr, false);
+    return (cPtr == IntPtr.Zero) ? null : new SWIGTYPE_p_eprosima__fastdds__dds__TopicDescriptionImpl(cPtr, false);
   }
 
 }

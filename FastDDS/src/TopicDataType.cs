@@ -139,8 +139,8 @@ public class TopicDataType : IDisposable {
   /// <summary>
   /// Borrowed wrapper. The identifiers stay owned by this type object.
   /// </summary>
-  public SWIGTYPE_p_lorralor__fastdds__dds__xtypes__TypeIdentifierPair type_identifiers() {
-    SWIGTYPE_p_lorralor__fastdds__dds__xtypes__TypeIdentifierPair ret = new SWIGTYPE_p_lorralor__fastdds__dds__xtypes__TypeIdentifierPair(fastddsPINVOKE.TopicDataType_type_identifiers(swigCPtr), false);
+  public SWIGTYPE_p_eprosima__fastdds__dds__xtypes__TypeIdentifierPair type_identifiers() {
+    SWIGTYPE_p_eprosima__fastdds__dds__xtypes__TypeIdentifierPair ret = new SWIGTYPE_p_eprosima__fastdds__dds__xtypes__TypeIdentifierPair(fastddsPINVOKE.TopicDataType_type_identifiers(swigCPtr), false);
     return ret;
   }
 

@@ -78,9 +78,9 @@ public class TopicDescription : IDisposable {
   /// <summary>
   /// Returns a borrowed wrapper, or null when the native side returns none.
   /// </summary>
-  public virtual SWIGTYPE_p_lorralor__fastdds__dds__TopicDescriptionImpl get_impl() {
+  public virtual SWIGTYPE_p_eprosima__fastdds__dds__TopicDescriptionImpl get_impl() {
     IntPtr cPtr = fastddsPINVOKE.TopicDescription_get_impl(swigCPtr);
-    return (cPtr == IntPtr.Zero) ? null : new SWIGTYPE_p_lorralor__fastdds__dds__TopicDescriptionImpl(cPtr, false);
+    return (cPtr == IntPtr.Zero) ? null : new SWIGTYPE_p_eprosima__fastdds__dds__TopicDescriptionImpl(cPtr, false);
   }
 
 }

@@ -48,13 +48,13 @@ public class TypeIdV1 : Parameter_t {
   /// this object lives. A zero pointer comes back as null. The setter sends the value's handle, or
   /// a zero handle for null.
   /// </summary>
-  public SWIGTYPE_p_lorralor__fastdds__dds__xtypes__TypeIdentifier m_type_identifier {
+  public SWIGTYPE_p_eprosima__fastdds__dds__xtypes__TypeIdentifier m_type_identifier {
     set {
-      fastddsPINVOKE.TypeIdV1_m_type_identifier_set(swigCPtr, SWIGTYPE_p_lorralor__fastdds__dds__xtypes__TypeIdentifier.getCPtr(value));
+      fastddsPINVOKE.TypeIdV1_m_type_identifier_set(swigCPtr, SWIGTYPE_p_eprosima__fastdds__dds__xtypes__TypeIdentifier.getCPtr(value));
     } 
     get {
       IntPtr cPtr = fastddsPINVOKE.TypeIdV1_m_type_identifier_get(swigCPtr);
-      return (cPtr == IntPtr.Zero) ? null : new SWIGTYPE_p_lorralor__fastdds__dds__xtypes__TypeIdentifier(cPtr, false);
+      return (cPtr == IntPtr.Zero) ? null : new SWIGTYPE_p_eprosima__fastdds__dds__xtypes__TypeIdentifier(cPtr, false);
     } 
   }
 
@@ -68,7 +68,7 @@ public class TypeIdV1 : Parameter_t {
   /// <summary>
   /// Uses getCPtr, not swigRelease, so the argument wrapper keeps its ownership and stays usable.
   /// </summary>
-  public TypeIdV1(SWIGTYPE_p_lorralor__fastdds__dds__xtypes__TypeIdentifier identifier) : this(fastddsPINVOKE.new_TypeIdV1__SWIG_2(SWIGTYPE_p_lorralor__fastdds__dds__xtypes__TypeIdentifier.getCPtr(identifier)), true) {
+  public TypeIdV1(SWIGTYPE_p_eprosima__fastdds__dds__xtypes__TypeIdentifier identifier) : this(fastddsPINVOKE.new_TypeIdV1__SWIG_2(SWIGTYPE_p_eprosima__fastdds__dds__xtypes__TypeIdentifier.getCPtr(identifier)), true) {
     if (fastddsPINVOKE.SWIGPendingException.Pending) throw fastddsPINVOKE.SWIGPendingException.Retrieve();
   }
 
@@ -79,8 +79,8 @@ public class TypeIdV1 : Parameter_t {
   /// <summary>
   /// The returned wrapper is non-owning, and disposing this object ends its validity.
   /// </summary>
-  public SWIGTYPE_p_lorralor__fastdds__dds__xtypes__TypeIdentifier get() {
-    return new SWIGTYPE_p_lorralor__fastdds__dds__xtypes__TypeIdentifier(fastddsPINVOKE.TypeIdV1_get(swigCPtr), false);
+  public SWIGTYPE_p_eprosima__fastdds__dds__xtypes__TypeIdentifier get() {
+    return new SWIGTYPE_p_eprosima__fastdds__dds__xtypes__TypeIdentifier(fastddsPINVOKE.TypeIdV1_get(swigCPtr), false);
   }
 
 }

@@ -48,13 +48,13 @@ public class TypeObjectV1 : Parameter_t {
   /// this object lives. A zero pointer comes back as null. The setter sends the value's handle, or
   /// a zero handle for null.
   /// </summary>
-  public SWIGTYPE_p_lorralor__fastdds__dds__xtypes__TypeObject m_type_object {
+  public SWIGTYPE_p_eprosima__fastdds__dds__xtypes__TypeObject m_type_object {
     set {
-      fastddsPINVOKE.TypeObjectV1_m_type_object_set(swigCPtr, SWIGTYPE_p_lorralor__fastdds__dds__xtypes__TypeObject.getCPtr(value));
+      fastddsPINVOKE.TypeObjectV1_m_type_object_set(swigCPtr, SWIGTYPE_p_eprosima__fastdds__dds__xtypes__TypeObject.getCPtr(value));
     } 
     get {
       IntPtr cPtr = fastddsPINVOKE.TypeObjectV1_m_type_object_get(swigCPtr);
-      return (cPtr == IntPtr.Zero) ? null : new SWIGTYPE_p_lorralor__fastdds__dds__xtypes__TypeObject(cPtr, false);
+      return (cPtr == IntPtr.Zero) ? null : new SWIGTYPE_p_eprosima__fastdds__dds__xtypes__TypeObject(cPtr, false);
     } 
   }
 
@@ -68,7 +68,7 @@ public class TypeObjectV1 : Parameter_t {
   /// <summary>
   /// Uses getCPtr, not swigRelease, so the argument wrapper keeps its ownership and stays usable.
   /// </summary>
-  public TypeObjectV1(SWIGTYPE_p_lorralor__fastdds__dds__xtypes__TypeObject type) : this(fastddsPINVOKE.new_TypeObjectV1__SWIG_2(SWIGTYPE_p_lorralor__fastdds__dds__xtypes__TypeObject.getCPtr(type)), true) {
+  public TypeObjectV1(SWIGTYPE_p_eprosima__fastdds__dds__xtypes__TypeObject type) : this(fastddsPINVOKE.new_TypeObjectV1__SWIG_2(SWIGTYPE_p_eprosima__fastdds__dds__xtypes__TypeObject.getCPtr(type)), true) {
     if (fastddsPINVOKE.SWIGPendingException.Pending) throw fastddsPINVOKE.SWIGPendingException.Retrieve();
   }
 
@@ -79,8 +79,8 @@ public class TypeObjectV1 : Parameter_t {
   /// <summary>
   /// The returned wrapper is non-owning, and disposing this object ends its validity.
   /// </summary>
-  public SWIGTYPE_p_lorralor__fastdds__dds__xtypes__TypeObject get() {
-    return new SWIGTYPE_p_lorralor__fastdds__dds__xtypes__TypeObject(fastddsPINVOKE.TypeObjectV1_get(swigCPtr), false);
+  public SWIGTYPE_p_eprosima__fastdds__dds__xtypes__TypeObject get() {
+    return new SWIGTYPE_p_eprosima__fastdds__dds__xtypes__TypeObject(fastddsPINVOKE.TypeObjectV1_get(swigCPtr), false);
   }
 
 }

@@ -130,15 +130,15 @@ public class WireProtocolConfigQos : QosPolicy {
     } 
   }
 
-  public SWIGTYPE_p_lorralor__fastdds__rtps__ExternalLocators default_external_unicast_locators {
+  public SWIGTYPE_p_eprosima__fastdds__rtps__ExternalLocators default_external_unicast_locators {
     set {
-      fastddsPINVOKE.WireProtocolConfigQos_default_external_unicast_locators_set(swigCPtr, SWIGTYPE_p_lorralor__fastdds__rtps__ExternalLocators.getCPtr(value));
+      fastddsPINVOKE.WireProtocolConfigQos_default_external_unicast_locators_set(swigCPtr, SWIGTYPE_p_eprosima__fastdds__rtps__ExternalLocators.getCPtr(value));
       if (fastddsPINVOKE.SWIGPendingException.Pending) throw fastddsPINVOKE.SWIGPendingException.Retrieve();
     } 
     get {
       // Unlike the other getters, the returned wrapper owns its native object and deletes it on
       // dispose, independently of this config.
-      SWIGTYPE_p_lorralor__fastdds__rtps__ExternalLocators ret = new SWIGTYPE_p_lorralor__fastdds__rtps__ExternalLocators(fastddsPINVOKE.WireProtocolConfigQos_default_external_unicast_locators_get(swigCPtr), true);
+      SWIGTYPE_p_eprosima__fastdds__rtps__ExternalLocators ret = new SWIGTYPE_p_eprosima__fastdds__rtps__ExternalLocators(fastddsPINVOKE.WireProtocolConfigQos_default_external_unicast_locators_get(swigCPtr), true);
       if (fastddsPINVOKE.SWIGPendingException.Pending) throw fastddsPINVOKE.SWIGPendingException.Retrieve();
       return ret;
     } 

@@ -82,9 +82,9 @@ public class fastdds {
   /// Owning copy, as above: each read allocates a fresh two-byte native array that the wrapper
   /// releases.
   /// </summary>
-  public static SWIGTYPE_p_std__arrayT_unsigned_char_2_t c_VendorId_lorraLor { 
+  public static SWIGTYPE_p_std__arrayT_unsigned_char_2_t c_VendorId_eProsima { 
     get {
-      return new SWIGTYPE_p_std__arrayT_unsigned_char_2_t(fastddsPINVOKE.c_VendorId_lorraLor_get(), true);
+      return new SWIGTYPE_p_std__arrayT_unsigned_char_2_t(fastddsPINVOKE.c_VendorId_eProsima_get(), true);
     } 
   }
 

@@ -5119,8 +5119,8 @@ class fastddsPINVOKE {
   [global::System.Runtime.InteropServices.DllImport("fastdds", EntryPoint="CSharp_c_VendorId_Unknown_get")]
   public static extern global::System.IntPtr c_VendorId_Unknown_get();
 
-  [global::System.Runtime.InteropServices.DllImport("fastdds", EntryPoint="CSharp_c_VendorId_lorraLor_get")]
-  public static extern global::System.IntPtr c_VendorId_lorraLor_get();
+  [global::System.Runtime.InteropServices.DllImport("fastdds", EntryPoint="CSharp_c_VendorId_eProsima_get")]
+  public static extern global::System.IntPtr c_VendorId_eProsima_get();
 
   [global::System.Runtime.InteropServices.DllImport("fastdds", EntryPoint="CSharp_c_VendorId_opendds_get")]
   public static extern global::System.IntPtr c_VendorId_opendds_get();

@@ -7,25 +7,25 @@ using System.Runtime.InteropServices;
 /// Opaque handle for a native type that has no wrapper. It only carries the pointer. It never owns,
 /// frees or reads the target.
 /// </summary>
-public class SWIGTYPE_p_lorralor__fastdds__dds__detail__ConditionNotifier {
+public class SWIGTYPE_p_eprosima__fastdds__dds__detail__ConditionNotifier {
   private HandleRef swigCPtr;
 
-  internal SWIGTYPE_p_lorralor__fastdds__dds__detail__ConditionNotifier(IntPtr cPtr, bool futureUse) {
+  internal SWIGTYPE_p_eprosima__fastdds__dds__detail__ConditionNotifier(IntPtr cPtr, bool futureUse) {
     swigCPtr = new HandleRef(this, cPtr);
   }
 
-  protected SWIGTYPE_p_lorralor__fastdds__dds__detail__ConditionNotifier() {
+  protected SWIGTYPE_p_eprosima__fastdds__dds__detail__ConditionNotifier() {
     swigCPtr = new HandleRef(null, IntPtr.Zero);
   }
 
-  internal static HandleRef getCPtr(SWIGTYPE_p_lorralor__fastdds__dds__detail__ConditionNotifier obj) {
+  internal static HandleRef getCPtr(SWIGTYPE_p_eprosima__fastdds__dds__detail__ConditionNotifier obj) {
     return (obj == null) ? new HandleRef(null, IntPtr.Zero) : obj.swigCPtr;
   }
 
   /// <summary>
   /// Nothing is released. The stored handle is returned, or a zero handle for null.
   /// </summary>
-  internal static HandleRef swigRelease(SWIGTYPE_p_lorralor__fastdds__dds__detail__ConditionNotifier obj) {
+  internal static HandleRef swigRelease(SWIGTYPE_p_eprosima__fastdds__dds__detail__ConditionNotifier obj) {
     return (obj == null) ? new HandleRef(null, IntPtr.Zero) : obj.swigCPtr;
   }
 

@@ -3,22 +3,22 @@ namespace FastDDS {
 /// <summary>
 /// Opaque handle for a native pointer the wrappers pass through without looking inside.
 /// </summary>
-public class SWIGTYPE_p_std__shared_ptrT_lorralor__fastdds__dds__DomainParticipantFactory_t {
+public class SWIGTYPE_p_f_p_eprosima__fastdds__rtps__PDP__void {
   private global::System.Runtime.InteropServices.HandleRef swigCPtr;
 
-  internal SWIGTYPE_p_std__shared_ptrT_lorralor__fastdds__dds__DomainParticipantFactory_t(global::System.IntPtr cPtr, bool futureUse) {
+  internal SWIGTYPE_p_f_p_eprosima__fastdds__rtps__PDP__void(global::System.IntPtr cPtr, bool futureUse) {
     swigCPtr = new global::System.Runtime.InteropServices.HandleRef(this, cPtr);
   }
 
-  protected SWIGTYPE_p_std__shared_ptrT_lorralor__fastdds__dds__DomainParticipantFactory_t() {
+  protected SWIGTYPE_p_f_p_eprosima__fastdds__rtps__PDP__void() {
     swigCPtr = new global::System.Runtime.InteropServices.HandleRef(null, global::System.IntPtr.Zero);
   }
 
-  internal static global::System.Runtime.InteropServices.HandleRef getCPtr(SWIGTYPE_p_std__shared_ptrT_lorralor__fastdds__dds__DomainParticipantFactory_t obj) {
+  internal static global::System.Runtime.InteropServices.HandleRef getCPtr(SWIGTYPE_p_f_p_eprosima__fastdds__rtps__PDP__void obj) {
     return (obj == null) ? new global::System.Runtime.InteropServices.HandleRef(null, global::System.IntPtr.Zero) : obj.swigCPtr;
   }
 
-  internal static global::System.Runtime.InteropServices.HandleRef swigRelease(SWIGTYPE_p_std__shared_ptrT_lorralor__fastdds__dds__DomainParticipantFactory_t obj) {
+  internal static global::System.Runtime.InteropServices.HandleRef swigRelease(SWIGTYPE_p_f_p_eprosima__fastdds__rtps__PDP__void obj) {
     return (obj == null) ? new global::System.Runtime.InteropServices.HandleRef(null, global::System.IntPtr.Zero) : obj.swigCPtr;
   }
 }

@@ -6,28 +6,26 @@ using System.Runtime.InteropServices;
 /// <summary>
 /// Opaque handle for a native type that has no wrapper. It stores a pointer and never frees it.
 /// </summary>
-public class SWIGTYPE_p_lorralor__fastdds__dds__MultiTopic {
+public class SWIGTYPE_p_eprosima__fastdds__dds__TopicDescriptionImpl {
   private HandleRef swigCPtr;
 
-  internal SWIGTYPE_p_lorralor__fastdds__dds__MultiTopic(IntPtr cPtr, bool futureUse) {
+  internal SWIGTYPE_p_eprosima__fastdds__dds__TopicDescriptionImpl(IntPtr cPtr, bool futureUse) {
     swigCPtr = new HandleRef(this, cPtr);
   }
 
-  protected SWIGTYPE_p_lorralor__fastdds__dds__MultiTopic() {
+  protected SWIGTYPE_p_eprosima__fastdds__dds__TopicDescriptionImpl() {
     swigCPtr = new HandleRef(null, IntPtr.Zero);
   }
 
-  internal static HandleRef getCPtr(SWIGTYPE_p_lorralor__fastdds__dds__MultiTopic obj) {
+  internal static HandleRef getCPtr(SWIGTYPE_p_eprosima__fastdds__dds__TopicDescriptionImpl obj) {
     return (obj == null) ? new HandleRef(null, IntPtr.Zero) : obj.swigCPtr;
   }
 
   /// <summary>
   /// Nothing is released. The stored handle is returned, or a zero handle for null.
   /// </summary>
-  internal static HandleRef swigRelease(SWIGTYPE_p_lorralor__fastdds__dds__MultiTopic obj) {
+  internal static HandleRef swigRelease(SWIGTYPE_p_eprosima__fastdds__dds__TopicDescriptionImpl obj) {
     return (obj == null) ? new HandleRef(null, IntPtr.Zero) : obj.swigCPtr;
   }
-
 }
-
 }

@@ -3,22 +3,22 @@ namespace FastDDS {
 /// <summary>
 /// Opaque handle for a native pointer the wrappers pass through without looking inside.
 /// </summary>
-public class SWIGTYPE_p_std__allocatorT_lorralor__fastdds__rtps__Locator_t_t {
+public class SWIGTYPE_p_std__allocatorT_eprosima__fastdds__rtps__Locator_t_t {
   private global::System.Runtime.InteropServices.HandleRef swigCPtr;
 
-  internal SWIGTYPE_p_std__allocatorT_lorralor__fastdds__rtps__Locator_t_t(global::System.IntPtr cPtr, bool futureUse) {
+  internal SWIGTYPE_p_std__allocatorT_eprosima__fastdds__rtps__Locator_t_t(global::System.IntPtr cPtr, bool futureUse) {
     swigCPtr = new global::System.Runtime.InteropServices.HandleRef(this, cPtr);
   }
 
-  protected SWIGTYPE_p_std__allocatorT_lorralor__fastdds__rtps__Locator_t_t() {
+  protected SWIGTYPE_p_std__allocatorT_eprosima__fastdds__rtps__Locator_t_t() {
     swigCPtr = new global::System.Runtime.InteropServices.HandleRef(null, global::System.IntPtr.Zero);
   }
 
-  internal static global::System.Runtime.InteropServices.HandleRef getCPtr(SWIGTYPE_p_std__allocatorT_lorralor__fastdds__rtps__Locator_t_t obj) {
+  internal static global::System.Runtime.InteropServices.HandleRef getCPtr(SWIGTYPE_p_std__allocatorT_eprosima__fastdds__rtps__Locator_t_t obj) {
     return (obj == null) ? new global::System.Runtime.InteropServices.HandleRef(null, global::System.IntPtr.Zero) : obj.swigCPtr;
   }
 
-  internal static global::System.Runtime.InteropServices.HandleRef swigRelease(SWIGTYPE_p_std__allocatorT_lorralor__fastdds__rtps__Locator_t_t obj) {
+  internal static global::System.Runtime.InteropServices.HandleRef swigRelease(SWIGTYPE_p_std__allocatorT_eprosima__fastdds__rtps__Locator_t_t obj) {
     return (obj == null) ? new global::System.Runtime.InteropServices.HandleRef(null, global::System.IntPtr.Zero) : obj.swigCPtr;
   }
 }

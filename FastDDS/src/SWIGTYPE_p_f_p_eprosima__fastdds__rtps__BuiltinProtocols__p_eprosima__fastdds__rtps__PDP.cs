@@ -1,0 +1,26 @@
+namespace FastDDS {
+
+/// <summary>
+/// Opaque handle for a native pointer the wrappers pass through without looking inside.
+/// </summary>
+public class SWIGTYPE_p_f_p_eprosima__fastdds__rtps__BuiltinProtocols__p_eprosima__fastdds__rtps__PDP {
+  private global::System.Runtime.InteropServices.HandleRef swigCPtr;
+
+  internal SWIGTYPE_p_f_p_eprosima__fastdds__rtps__BuiltinProtocols__p_eprosima__fastdds__rtps__PDP(global::System.IntPtr cPtr, bool futureUse) {
+    swigCPtr = new global::System.Runtime.InteropServices.HandleRef(this, cPtr);
+  }
+
+  protected SWIGTYPE_p_f_p_eprosima__fastdds__rtps__BuiltinProtocols__p_eprosima__fastdds__rtps__PDP() {
+    swigCPtr = new global::System.Runtime.InteropServices.HandleRef(null, global::System.IntPtr.Zero);
+  }
+
+  internal static global::System.Runtime.InteropServices.HandleRef getCPtr(SWIGTYPE_p_f_p_eprosima__fastdds__rtps__BuiltinProtocols__p_eprosima__fastdds__rtps__PDP obj) {
+    return (obj == null) ? new global::System.Runtime.InteropServices.HandleRef(null, global::System.IntPtr.Zero) : obj.swigCPtr;
+  }
+
+  internal static global::System.Runtime.InteropServices.HandleRef swigRelease(SWIGTYPE_p_f_p_eprosima__fastdds__rtps__BuiltinProtocols__p_eprosima__fastdds__rtps__PDP obj) {
+    return (obj == null) ? new global::System.Runtime.InteropServices.HandleRef(null, global::System.IntPtr.Zero) : obj.swigCPtr;
+  }
+}
+
+}
