@@ -14,8 +14,8 @@ namespace DataIO
 			DBFile* ptr = this.f;
 			if (ptr != null)
 			{
-				Module1.kk(ptr);
-				Module1.delete((void*)ptr);
+				NativeMethods.kk(ptr);
+				NativeMethods.delete((void*)ptr);
 			}
 			// Clearing the pointer after the release makes a second call skip the native release
 			// instead of freeing the same block twice.

@@ -16,12 +16,12 @@ namespace DataIO
 			int rc;
 			fixed (char* name = fileName)
 			{
-				rc = Module1.sqlite3_open16(name, &handle);
+				rc = NativeMethods.sqlite3_open16(name, &handle);
 			}
 			if (rc != (int)SqlResult.OK)
 			{
-				string msg = handle != null ? new string((char*)Module1.sqlite3_errmsg16(handle)) : rc.ToString();
-				Module1.sqlite3_close_v2(handle);
+				string msg = handle != null ? new string((char*)NativeMethods.sqlite3_errmsg16(handle)) : rc.ToString();
+				NativeMethods.sqlite3_close_v2(handle);
 				throw new SQLiteException(fileName + ": " + msg);
 			}
 			this.db = handle;
@@ -46,7 +46,7 @@ namespace DataIO
 				while (*tail != '\0')
 				{
 					sqlite3_stmt* stmt = null;
-					int rc = Module1.sqlite3_prepare16_v2(this.db, tail, -1, &stmt, &tail);
+					int rc = NativeMethods.sqlite3_prepare16_v2(this.db, tail, -1, &stmt, &tail);
 					if (rc != (int)SqlResult.OK)
 					{
 						return SqlResultFromVal(rc);
@@ -57,10 +57,10 @@ namespace DataIO
 					}
 					do
 					{
-						rc = Module1.sqlite3_step(stmt);
+						rc = NativeMethods.sqlite3_step(stmt);
 					}
 					while (rc == (int)SqlResult.ROW);
-					Module1.sqlite3_finalize(stmt);
+					NativeMethods.sqlite3_finalize(stmt);
 					if (rc != (int)SqlResult.DONE)
 					{
 						return SqlResultFromVal(rc);
@@ -73,13 +73,13 @@ namespace DataIO
 		public unsafe long lastInsertID()
 		{
 			this.ensureNotDisposed();
-			return Module1.sqlite3_last_insert_rowid(this.db);
+			return NativeMethods.sqlite3_last_insert_rowid(this.db);
 		}
 
 		public unsafe string errorMessage()
 		{
 			this.ensureNotDisposed();
-			return new string((char*)Module1.sqlite3_errmsg16(this.db));
+			return new string((char*)NativeMethods.sqlite3_errmsg16(this.db));
 		}
 
 		private unsafe void pf()
@@ -90,7 +90,7 @@ namespace DataIO
 			if (handle != null)
 			{
 				// close_v2 leaves the connection open until its last statement is finalized.
-				Module1.sqlite3_close_v2(handle);
+				NativeMethods.sqlite3_close_v2(handle);
 			}
 		}
 
@@ -129,11 +129,11 @@ namespace DataIO
 				int rc;
 				fixed (char* text = sql)
 				{
-					rc = Module1.sqlite3_prepare16_v2(db.native(), text, -1, stmt, null);
+					rc = NativeMethods.sqlite3_prepare16_v2(db.native(), text, -1, stmt, null);
 				}
 				if (rc != (int)SqlResult.OK)
 				{
-					Module1.sqlite3_finalize(*stmt);
+					NativeMethods.sqlite3_finalize(*stmt);
 					*stmt = null;
 				}
 				return rc;
@@ -159,7 +159,7 @@ namespace DataIO
 				this.stmt = null;
 				if (s != null)
 				{
-					Module1.sqlite3_finalize(s);
+					NativeMethods.sqlite3_finalize(s);
 				}
 			}
 
@@ -168,7 +168,7 @@ namespace DataIO
 				int result;
 				fixed (char* text = val)
 				{
-					result = Module1.sqlite3_bind_text16(this.stmt, index + 1, text, -1, Module1.SQLITE_TRANSIENT);
+					result = NativeMethods.sqlite3_bind_text16(this.stmt, index + 1, text, -1, NativeMethods.SQLITE_TRANSIENT);
 				}
 				GC.KeepAlive(this);
 				return (SqlResult)result;
@@ -200,7 +200,7 @@ namespace DataIO
 				int result;
 				fixed (T* data = val)
 				{
-					result = Module1.sqlite3_bind_blob(this.stmt, index + 1, data, length * sizeof(T), Module1.SQLITE_TRANSIENT);
+					result = NativeMethods.sqlite3_bind_blob(this.stmt, index + 1, data, length * sizeof(T), NativeMethods.SQLITE_TRANSIENT);
 				}
 				GC.KeepAlive(this);
 				return (SqlResult)result;
@@ -229,8 +229,8 @@ namespace DataIO
 			// A blob column as an array of whole elements; NULL or an empty blob gives an empty array.
 			private unsafe T[] getColumn_array<T>(int index) where T : unmanaged
 			{
-				void* blob = Module1.sqlite3_column_blob(this.stmt, index);
-				int bytes = Module1.sqlite3_column_bytes(this.stmt, index);
+				void* blob = NativeMethods.sqlite3_column_blob(this.stmt, index);
+				int bytes = NativeMethods.sqlite3_column_bytes(this.stmt, index);
 				T[] result = new T[bytes / sizeof(T)];
 				fixed (T* dst = result)
 				{

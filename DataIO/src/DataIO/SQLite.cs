@@ -85,7 +85,7 @@ namespace DataIO
 			{
 				// Only the step result goes through SqlResultFromVal. The reset and bind results
 				// below are cast straight to the enum.
-				SQLite.SqlResult result = SQLite.SqlResultFromVal(Module1.sqlite3_step(this.stmt));
+				SQLite.SqlResult result = SQLite.SqlResultFromVal(NativeMethods.sqlite3_step(this.stmt));
 				// KeepAlive keeps this object reachable until the native call has returned, so its
 				// finalizer cannot run while the statement pointer is still in use.
 				GC.KeepAlive(this);
@@ -94,28 +94,28 @@ namespace DataIO
 
 			public unsafe int getColumnCount()
 			{
-				int result = Module1.sqlite3_column_count(this.stmt);
+				int result = NativeMethods.sqlite3_column_count(this.stmt);
 				GC.KeepAlive(this);
 				return result;
 			}
 
 			public unsafe int getColumn_int(int index)
 			{
-				int result = Module1.sqlite3_column_int(this.stmt, index);
+				int result = NativeMethods.sqlite3_column_int(this.stmt, index);
 				GC.KeepAlive(this);
 				return result;
 			}
 
 			public unsafe long getColumn_long(int index)
 			{
-				long result = Module1.sqlite3_column_int64(this.stmt, index);
+				long result = NativeMethods.sqlite3_column_int64(this.stmt, index);
 				GC.KeepAlive(this);
 				return result;
 			}
 
 			public unsafe double getColumn_double(int index)
 			{
-				double result = Module1.sqlite3_column_double(this.stmt, index);
+				double result = NativeMethods.sqlite3_column_double(this.stmt, index);
 				GC.KeepAlive(this);
 				return result;
 			}
@@ -124,7 +124,7 @@ namespace DataIO
 			{
 				// SQLite owns the UTF-16 buffer, which stays valid only until the next step, reset
 				// or conversion on this column. The string constructor copies it at once.
-				void* value = Module1.sqlite3_column_text16(this.stmt, index);
+				void* value = NativeMethods.sqlite3_column_text16(this.stmt, index);
 				string result;
 				// A SQL NULL value yields a null pointer, so the caller gets null rather than an
 				// empty string.
@@ -142,7 +142,7 @@ namespace DataIO
 
 			public unsafe string getColumnName(int index)
 			{
-				void* name = Module1.sqlite3_column_name16(this.stmt, index);
+				void* name = NativeMethods.sqlite3_column_name16(this.stmt, index);
 				// Unlike getColumn_string, a missing name comes back as an empty string, not null.
 				if (name == null)
 				{
@@ -179,7 +179,7 @@ namespace DataIO
 
 			public unsafe SQLite.SqlResult reset()
 			{
-				int result = Module1.sqlite3_reset(this.stmt);
+				int result = NativeMethods.sqlite3_reset(this.stmt);
 				GC.KeepAlive(this);
 				return (SQLite.SqlResult)result;
 			}
@@ -188,21 +188,21 @@ namespace DataIO
 			{
 				// Callers pass zero-based indexes and SQLite numbers parameters from one, so index
 				// 0 binds the first placeholder. The other bind methods shift the same way.
-				int result = Module1.sqlite3_bind_int(this.stmt, index + 1, val);
+				int result = NativeMethods.sqlite3_bind_int(this.stmt, index + 1, val);
 				GC.KeepAlive(this);
 				return (SQLite.SqlResult)result;
 			}
 
 			public unsafe SQLite.SqlResult bind_long(int index, long val)
 			{
-				int result = Module1.sqlite3_bind_int64(this.stmt, index + 1, val);
+				int result = NativeMethods.sqlite3_bind_int64(this.stmt, index + 1, val);
 				GC.KeepAlive(this);
 				return (SQLite.SqlResult)result;
 			}
 
 			public unsafe SQLite.SqlResult bind_double(int index, double val)
 			{
-				int result = Module1.sqlite3_bind_double(this.stmt, index + 1, val);
+				int result = NativeMethods.sqlite3_bind_double(this.stmt, index + 1, val);
 				GC.KeepAlive(this);
 				return (SQLite.SqlResult)result;
 			}

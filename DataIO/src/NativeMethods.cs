@@ -23,7 +23,7 @@ internal struct DBFile
 /// The native functions this module calls: the sqlite3 C interface (Mono maps "sqlite3" to
 /// libsqlite3.so.0) and the release of a DBFile. WSQLITE_DB* is the sqlite3 connection handle.
 /// </summary>
-internal static unsafe partial class Module1
+internal static unsafe partial class NativeMethods
 {
     private const string Lib = "sqlite3";
 

@@ -5,7 +5,7 @@ using System.Runtime.Serialization;
 using System.Security;
 using System.Threading;
 
-namespace d
+namespace CrtImplementationDetails
 {
 	[Serializable]
 	internal class Exception : global::System.Exception
@@ -191,7 +191,7 @@ namespace vc.cppcli.attributes.j
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple=true)]
     internal class CppInlineNamespaceAttribute : Attribute
     {
-        public CppInlineNamespaceAttribute(string A_0)
+        public CppInlineNamespaceAttribute(string inlineNamespace)
         {
         }
     }
@@ -204,7 +204,7 @@ namespace vc.cppcli.attributes.l
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple=true)]
     internal class CppInlineNamespaceAttribute : Attribute
     {
-        public CppInlineNamespaceAttribute(string A_0)
+        public CppInlineNamespaceAttribute(string inlineNamespace)
         {
         }
     }
@@ -217,7 +217,7 @@ namespace vc.cppcli.attributes.i
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple=true)]
     internal class CppInlineNamespaceAttribute : Attribute
     {
-        public CppInlineNamespaceAttribute(string A_0)
+        public CppInlineNamespaceAttribute(string inlineNamespace)
         {
         }
     }
@@ -230,7 +230,7 @@ namespace vc.cppcli.attributes.p
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple=true)]
     internal class CppInlineNamespaceAttribute : Attribute
     {
-        public CppInlineNamespaceAttribute(string A_0)
+        public CppInlineNamespaceAttribute(string inlineNamespace)
         {
         }
     }
@@ -243,7 +243,7 @@ namespace vc.cppcli.attributes.k
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple=true)]
     internal class CppInlineNamespaceAttribute : Attribute
     {
-        public CppInlineNamespaceAttribute(string A_0)
+        public CppInlineNamespaceAttribute(string inlineNamespace)
         {
         }
     }
@@ -256,7 +256,7 @@ namespace vc.cppcli.attributes.h
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple=true)]
     internal class CppInlineNamespaceAttribute : Attribute
     {
-        public CppInlineNamespaceAttribute(string A_0)
+        public CppInlineNamespaceAttribute(string inlineNamespace)
         {
         }
     }
@@ -269,7 +269,7 @@ namespace vc.cppcli.attributes.g
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple=true)]
     internal class CppInlineNamespaceAttribute : Attribute
     {
-        public CppInlineNamespaceAttribute(string A_0)
+        public CppInlineNamespaceAttribute(string inlineNamespace)
         {
         }
     }
@@ -282,7 +282,7 @@ namespace vc.cppcli.attributes.e
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple=true)]
     internal class CppInlineNamespaceAttribute : Attribute
     {
-        public CppInlineNamespaceAttribute(string A_0)
+        public CppInlineNamespaceAttribute(string inlineNamespace)
         {
         }
     }
@@ -295,7 +295,7 @@ namespace vc.cppcli.attributes.o
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple=true)]
     internal class CppInlineNamespaceAttribute : Attribute
     {
-        public CppInlineNamespaceAttribute(string A_0)
+        public CppInlineNamespaceAttribute(string inlineNamespace)
         {
         }
     }
@@ -308,7 +308,7 @@ namespace vc.cppcli.attributes.m
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple=true)]
     internal class CppInlineNamespaceAttribute : Attribute
     {
-        public CppInlineNamespaceAttribute(string A_0)
+        public CppInlineNamespaceAttribute(string inlineNamespace)
         {
         }
     }
