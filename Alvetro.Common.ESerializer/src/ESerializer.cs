@@ -275,10 +275,10 @@ namespace Alvetro.Common.ESerializer
 			// The root may be null here; element lookups then return nothing.
 			Push(xelement);
 			ser.Serialize(this);
-			bool flag = true;
+			bool success = true;
 			Pop();
 			NotifyProblems();
-			return flag;
+			return success;
 		}
 
 		public ESerializable Load(IObjectFactory of)
@@ -455,17 +455,17 @@ namespace Alvetro.Common.ESerializer
 					if (!vNameToSave.Any(x => x.Equals(memberName)))
 						continue;
 				}
-				object obj = fieldInfo.GetValue(val);
+				object fieldValue = fieldInfo.GetValue(val);
 				// Null members are skipped on save and leave no element, so on load they keep
 				// whatever the object already holds.
-				if (m_bSaving && obj == null)
+				if (m_bSaving && fieldValue == null)
 				{
 					continue;
 				}
 				try
 				{
-					obj = SerializeVariable(xelement2, fieldInfo, obj, bDontComplain, fieldInfo.FieldType);
-					fieldInfo.SetValue(val, obj);
+					fieldValue = SerializeVariable(xelement2, fieldInfo, fieldValue, bDontComplain, fieldInfo.FieldType);
+					fieldInfo.SetValue(val, fieldValue);
 				}
 				catch (Exception)
 				{
@@ -479,15 +479,15 @@ namespace Alvetro.Common.ESerializer
 					if (!vNameToSave.Any(x => x.Equals(memberName)))
 						continue;
 				}
-				object obj2 = propertyInfo.GetValue(val, null);
-				if (!m_bSaving || obj2 != null)
+				object propertyValue = propertyInfo.GetValue(val, null);
+				if (!m_bSaving || propertyValue != null)
 				{
 					try
 					{
-						obj2 = SerializeVariable(xelement2, propertyInfo, obj2, bDontComplain, propertyInfo.PropertyType);
+						propertyValue = SerializeVariable(xelement2, propertyInfo, propertyValue, bDontComplain, propertyInfo.PropertyType);
 						if (propertyInfo.CanWrite)
 						{
-							propertyInfo.SetValue(val, obj2, null);
+							propertyInfo.SetValue(val, propertyValue, null);
 						}
 					}
 					catch (Exception)
@@ -624,9 +624,9 @@ namespace Alvetro.Common.ESerializer
 			// Other [Serializable] types go through XmlSerializer.
 			if (objectType.IsSerializable)
 			{
-				object obj = o;
-				SerializeSerializable(ref obj, info.Name, reflectedType);
-				o = obj;
+				object boxed = o;
+				SerializeSerializable(ref boxed, info.Name, reflectedType);
+				o = boxed;
 
 				return o;
 			}
@@ -647,11 +647,11 @@ namespace Alvetro.Common.ESerializer
 			{
 				// The int is split into four bytes, high to low, and written as "A R G B";
 				// 0xFF102030 becomes "255 16 32 48".
-				int num = nColor >> 24 & 255;
-				int num2 = nColor >> 16 & 255;
-				int num3 = nColor >> 8 & 255;
-				int num4 = nColor & 255;
-				string value = num.ToString() + " " + num2 + " " + num3 + " " + num4;
+				int alpha = nColor >> 24 & 255;
+				int red = nColor >> 16 & 255;
+				int green = nColor >> 8 & 255;
+				int blue = nColor & 255;
+				string value = alpha.ToString() + " " + red + " " + green + " " + blue;
 				XElement xelement = new XElement(sName);
 				xelement.Value = value;
 				Peek().Add(xelement);
@@ -663,37 +663,37 @@ namespace Alvetro.Common.ESerializer
 				XElement xelement2 = Peek().Element(sName);
 				if (xelement2 != null)
 				{
-					string[] array = xelement2.Value.Split(new char[] { ' ' });
+					string[] parts = xelement2.Value.Split(new char[] { ' ' });
 					// Three values are read as R G B with alpha 255 added in front, so "16 32 48"
 					// loads as opaque.
-					if (array.Length == 3)
+					if (parts.Length == 3)
 					{
 						List<string> list = new List<string>(4) { "255" };
-						list.AddRange(array);
-						array = list.ToArray();
+						list.AddRange(parts);
+						parts = list.ToArray();
 					}
-					if (array.Length == 4)
+					if (parts.Length == 4)
 					{
-						int num5 = 0;
-						int num6 = 0;
+						int argb = 0;
+						int parsedCount = 0;
 						// Each parsed value is shifted in as one byte; any unparsable entry stops
 						// the loop, and the default is kept unless all four parsed.
 						for (int i = 0; i < 4; i++)
 						{
-							int num7;
-							if (!int.TryParse(array[i], NumberStyles.Integer, m_CultureInfo, out num7))
+							int component;
+							if (!int.TryParse(parts[i], NumberStyles.Integer, m_CultureInfo, out component))
 							{
 								break;
 							}
-							num5 <<= 8;
+							argb <<= 8;
 							// Values above 255 are not clamped, so they spill into the
 							// neighbouring byte.
-							num5 |= num7;
-							num6++;
+							argb |= component;
+							parsedCount++;
 						}
-						if (num6 == 4)
+						if (parsedCount == 4)
 						{
-							nColor = num5;
+							nColor = argb;
 						}
 					}
 				}
@@ -712,46 +712,46 @@ namespace Alvetro.Common.ESerializer
 				SerializeString(ref value, sName, null);
 				return;
 			}
-			string text = "";
-			SerializeString(ref text, sName, "DEFAULT");
-			if (text == "DEFAULT")
+			string stored = "";
+			SerializeString(ref stored, sName, "DEFAULT");
+			if (stored == "DEFAULT")
 			{
 				color = null;
 				return;
 			}
-			string[] array = text.Split(new char[] { ' ' });
+			string[] parts = stored.Split(new char[] { ' ' });
 			byte b = byte.MaxValue;
 			byte b2 = 0;
 			byte b3 = 0;
 			byte b4 = 0;
-			if (array.Length != 0)
+			if (parts.Length != 0)
 			{
 				// Missing or unparsable parts fall back to alpha 255 and colour 0.
-				byte.TryParse(array[0], out b);
+				byte.TryParse(parts[0], out b);
 			}
-			if (array.Length > 1)
+			if (parts.Length > 1)
 			{
-				byte.TryParse(array[1], out b2);
+				byte.TryParse(parts[1], out b2);
 			}
-			if (array.Length > 2)
+			if (parts.Length > 2)
 			{
-				byte.TryParse(array[2], out b3);
+				byte.TryParse(parts[2], out b3);
 			}
-			if (array.Length > 3)
+			if (parts.Length > 3)
 			{
-				byte.TryParse(array[3], out b4);
+				byte.TryParse(parts[3], out b4);
 			}
 			color = Color.FromArgb(b, b2, b3, b4);
 		}
 
 		public void SerializeColor(ref Color color, string sName, Color defaultValue)
 		{
-			int num = color.ToArgb();
+			int argb = color.ToArgb();
 			int nDefaultValue = defaultValue.ToArgb();
-			SerializeColor(ref num, sName, nDefaultValue);
+			SerializeColor(ref argb, sName, nDefaultValue);
 			if (!m_bSaving)
 			{
-				color = Color.FromArgb(num);
+				color = Color.FromArgb(argb);
 			}
 		}
 
@@ -871,32 +871,32 @@ namespace Alvetro.Common.ESerializer
 				SerializeString(ref s, name, "");
 				return;
 			}
-			string text = "";
-			SerializeString(ref text, name, "");
-			string[] array = text.Split(new char[] { ' ' });
-			d = new double[array.Length];
+			string stored = "";
+			SerializeString(ref stored, name, "");
+			string[] parts = stored.Split(new char[] { ' ' });
+			d = new double[parts.Length];
 			for (int i = 0;  i < d.Length;  i++)
 			{
-				if (array[i] == _doubleMaxValue)
+				if (parts[i] == _doubleMaxValue)
 				{
 					d[i] = double.MaxValue;
 				}
-				else if (array[i] == _doubleMinValue)
+				else if (parts[i] == _doubleMinValue)
 				{
 					d[i] = double.MinValue;
 				}
 				else
 				{
-					double.TryParse(array[i], NumberStyles.Any, m_CultureInfo, out d[i]);
+					double.TryParse(parts[i], NumberStyles.Any, m_CultureInfo, out d[i]);
 				}
 			}
 		}
 
 		public bool SerializeDouble(GetDoubleValueDelegate getValue, SetDoubleValueDelegate setValue, string name, double dDefaultValue)
 		{
-			double num = getValue();
-			bool result = SerializeDouble(ref num, name, dDefaultValue);
-			setValue(num);
+			double current = getValue();
+			bool result = SerializeDouble(ref current, name, dDefaultValue);
+			setValue(current);
 			return result;
 		}
 
@@ -936,9 +936,9 @@ namespace Alvetro.Common.ESerializer
 
 		public bool SerializeString(GetStringValueDelegate getValue, SetStringValueDelegate setValue, string name, string sDefaultValue)
 		{
-			string text = getValue();
-			bool result = SerializeString(ref text, name, sDefaultValue);
-			setValue(text);
+			string current = getValue();
+			bool result = SerializeString(ref current, name, sDefaultValue);
+			setValue(current);
 			return result;
 		}
 
@@ -988,8 +988,8 @@ namespace Alvetro.Common.ESerializer
 				{
 					typeToEncode = type;
 				}
-				string text = typeToEncode.ToString();
-				SerializeString(ref text, name, defaultvalue.ToString());
+				string typeText = typeToEncode.ToString();
+				SerializeString(ref typeText, name, defaultvalue.ToString());
 				return;
 			}
 			string typeName = defaultvalue.ToString();
@@ -1012,8 +1012,8 @@ namespace Alvetro.Common.ESerializer
 				{
 					typeToEncode = type;
 				}
-				string text = typeToEncode.AssemblyQualifiedName;
-				SerializeString(ref text, name, defaultvalue.AssemblyQualifiedName);
+				string typeText = typeToEncode.AssemblyQualifiedName;
+				SerializeString(ref typeText, name, defaultvalue.AssemblyQualifiedName);
 				return;
 			}
 			string typeName = defaultvalue.AssemblyQualifiedName;
@@ -1064,12 +1064,12 @@ namespace Alvetro.Common.ESerializer
 			{
 				return false;
 			}
-			string text = xelement.Value;
-			if (text == "")
+			string guidText = xelement.Value;
+			if (guidText == "")
 			{
-				text = Guid.Empty.ToString();
+				guidText = Guid.Empty.ToString();
 			}
-			return Guid.TryParse(text, out guid);
+			return Guid.TryParse(guidText, out guid);
 		}
 
 		public void SerializePalette(ref int[] colors, string name)
@@ -1094,22 +1094,22 @@ namespace Alvetro.Common.ESerializer
 				SerializeString(ref value, name, "");
 				return;
 			}
-			string text = "";
-			SerializeString(ref text, name, "[0.0.0.0]:0");
+			string stored = "";
+			SerializeString(ref stored, name, "[0.0.0.0]:0");
 			// Expects "[address]:port"; the text after ']' begins with ':' which is skipped.
 			// Anything else leaves ep unchanged.
-			string[] array = text.Split(new char[] { '[', ']' });
-			if (array.Length != 3)
+			string[] parts = stored.Split(new char[] { '[', ']' });
+			if (parts.Length != 3)
 			{
 				return;
 			}
 			IPAddress address;
-			if (!IPAddress.TryParse(array[1], out address))
+			if (!IPAddress.TryParse(parts[1], out address))
 			{
 				return;
 			}
 			int port;
-			if (!int.TryParse(array[2].Substring(1), out port))
+			if (!int.TryParse(parts[2].Substring(1), out port))
 			{
 				return;
 			}
@@ -1317,32 +1317,32 @@ namespace Alvetro.Common.ESerializer
 
 		public void SerializeDateTime(ref DateTime date, string name, DateTime defaultValue)
 		{
-			string text = "yyyy-MM-dd HH':'mm':'ss.fff";
+			string format = "yyyy-MM-dd HH':'mm':'ss.fff";
 			if (this.m_bSaving)
 			{
-				string value = date.ToString(text);
+				string value = date.ToString(format);
 				this.SerializeString(ref value, name, null);
 				return;
 			}
 			date = defaultValue;
-			string text2 = "";
-			this.SerializeString(ref text2, name, "");
-			if (text2 == "")
+			string stored = "";
+			this.SerializeString(ref stored, name, "");
+			if (stored == "")
 			{
 				return;
 			}
-			if (text2.Length != 23)
+			if (stored.Length != 23)
 			{
 				return;
 			}
 			// Only the exact "yyyy-MM-dd HH:mm:ss.fff" shape is passed on, e.g. "2021-03-04
 			// 05:06:07.089" is 23 chars with '-' at 4 and 7, ' ' at 10, ':' at 13 and 16, '.' at
 			// 19; anything else keeps the default.
-			if (text2[4] != '-' || text2[7] != '-' || text2[10] != ' ' || text2[13] != ':' || text2[16] != ':' || text2[19] != '.')
+			if (stored[4] != '-' || stored[7] != '-' || stored[10] != ' ' || stored[13] != ':' || stored[16] != ':' || stored[19] != '.')
 			{
 				return;
 			}
-			DateTime dateTime = ParsingTool.parseTime(text2, text);
+			DateTime dateTime = ParsingTool.parseTime(stored, format);
 			// A parse result of DateTime.MinValue is treated as failure, so a stored MinValue also
 			// loads as the default.
 			if (dateTime == DateTime.MinValue)
@@ -1354,18 +1354,18 @@ namespace Alvetro.Common.ESerializer
 
 		public void SerializeTimeSpan(ref TimeSpan timespan, string name, TimeSpan defaultValue)
 		{
-			double num = double.NaN;
+			double milliseconds = double.NaN;
 			if (m_bSaving)
 			{
-				num = timespan.TotalMilliseconds;
-				SerializeDouble(ref num, name, (Func<ESerializer, double>)null);
+				milliseconds = timespan.TotalMilliseconds;
+				SerializeDouble(ref milliseconds, name, (Func<ESerializer, double>)null);
 				return;
 			}
 			double defaultCalb = defaultValue.TotalMilliseconds;
-			// num starts as NaN but is replaced by the default or the stored value, since
+			// milliseconds starts as NaN but is replaced by the default or the stored value, since
 			// SerializeDouble sets it first when loading.
-			SerializeDouble(ref num, name, defaultCalb);
-			timespan = TimeSpan.FromMilliseconds(num);
+			SerializeDouble(ref milliseconds, name, defaultCalb);
+			timespan = TimeSpan.FromMilliseconds(milliseconds);
 		}
 
 		public void SerializeTimeZoneInfo(ref TimeZoneInfo timeZoneInfo, string name, TimeZoneInfo defaultValue)
@@ -1381,16 +1381,16 @@ namespace Alvetro.Common.ESerializer
 				return;
 			}
 			timeZoneInfo = defaultValue;
-			string text = "";
-			SerializeString(ref text, name, "");
-			if (text == "")
+			string stored = "";
+			SerializeString(ref stored, name, "");
+			if (stored == "")
 			{
 				return;
 			}
 			// The stored zone is used only if it equals a zone installed on this machine;
 			// otherwise the default stays.
 			List<TimeZoneInfo> list = TimeZoneInfo.GetSystemTimeZones().Cast<TimeZoneInfo>().ToList<TimeZoneInfo>();
-			TimeZoneInfo fromSerializedString = TimeZoneInfo.FromSerializedString(text);
+			TimeZoneInfo fromSerializedString = TimeZoneInfo.FromSerializedString(stored);
 			using (List<TimeZoneInfo>.Enumerator enumerator = list.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
@@ -1442,13 +1442,13 @@ namespace Alvetro.Common.ESerializer
 
 		public void SerializeList(ref List<List<EVector3D>> vv, string name)
 		{
-			int num = 0;
+			int listCount = 0;
 			if (IsSaving())
 			{
-				num = vv.Count;
+				listCount = vv.Count;
 				// The count is written first; on load it bounds the per-index elements
 				// "{name}ControlPoints{i}", so a missing count gives an empty list.
-				SerializeInt(ref num, name + "Count", 0);
+				SerializeInt(ref listCount, name + "Count", 0);
 				for (int i = 0; i < vv.Count; i++)
 				{
 					List<string> list = null;
@@ -1459,9 +1459,9 @@ namespace Alvetro.Common.ESerializer
 			}
 			if (IsLoading())
 			{
-				SerializeInt(ref num, name + "Count", 0);
+				SerializeInt(ref listCount, name + "Count", 0);
 				vv = new List<List<EVector3D>>();
-				for (int j = 0; j < num; j++)
+				for (int j = 0; j < listCount; j++)
 				{
 					List<string> list2 = null;
 					SerializeStringList(ref list2, string.Format("{0}ControlPoints{1}", name, j));
@@ -1483,7 +1483,7 @@ namespace Alvetro.Common.ESerializer
 			return v.Select(k => EVector3D.FromString(k)).Where(k => k != null).ToList<EVector3D>();
 		}
 
-		private XElement SerializeToXElement<T>(T obj, string parentName)
+		private XElement SerializeToXElement<T>(T instance, string parentName)
 		{
 			var serializer = new XmlSerializer(typeof(T));
 			var emptyNamespaces = new XmlSerializerNamespaces();
@@ -1491,7 +1491,7 @@ namespace Alvetro.Common.ESerializer
 
 			using (var writer = new StringWriter())
 			{
-				serializer.Serialize(writer, obj, emptyNamespaces);
+				serializer.Serialize(writer, instance, emptyNamespaces);
 
 				XElement result = XElement.Parse(writer.ToString());
 				return new XElement(parentName, result);
@@ -1603,7 +1603,7 @@ namespace Alvetro.Common.ESerializer
 
 			foreach (var itemXml in xmlElement.Elements(typeof(T).Name))
 			{
-				T obj = Activator.CreateInstance<T>();
+				T instance = Activator.CreateInstance<T>();
 				var properties = typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic).Where(property => property.CanRead && property.CanWrite);
 				foreach (var property in properties)
 				{
@@ -1614,11 +1614,11 @@ namespace Alvetro.Common.ESerializer
 						// Values are converted from text with Convert.ChangeType, so only property
 						// types it supports load; absent elements leave the property as
 						// constructed.
-						property.SetValue(obj, System.Convert.ChangeType(value, type));
+						property.SetValue(instance, System.Convert.ChangeType(value, type));
 					}
 				}
 
-				list.Add(obj);
+				list.Add(instance);
 			}
 
 			return list;
@@ -1636,8 +1636,8 @@ namespace Alvetro.Common.ESerializer
 						ESerializable eserializable = t;
 						if (eserializable != null)
 						{
-							string text = eserializable.GetTypeName();
-							if (text == null)
+							string typeName = eserializable.GetTypeName();
+							if (typeName == null)
 							{
 								RegisterProblem(((t != null) ? t.GetType().ToString() : null) + " did not implement GetTypeName(), and was not saved");
 							}
@@ -1645,8 +1645,8 @@ namespace Alvetro.Common.ESerializer
 							{
 								// Only the part before the first '|' is used as element name; the
 								// other parts are alternate names that getElement accepts on load.
-								text = text.Split(new char[] { '|' })[0];
-								XElement xelement2 = new XElement(text);
+								typeName = typeName.Split(new char[] { '|' })[0];
+								XElement xelement2 = new XElement(typeName);
 								xelement.Add(xelement2);
 								Push(xelement2);
 								eserializable.Serialize(this);
@@ -1699,8 +1699,8 @@ namespace Alvetro.Common.ESerializer
 				{
 					// The optional "GUID" child is handed to the factory, which may use it to link
 					// the new object with existing ones; a null factory result skips the node.
-					string text2 = xelement5.Element("GUID")?.Value;
-					ESerializable eserializable2 = m_ObjectFactory.CreateSerializable(xelement5.Name.LocalName, text2);
+					string guid = xelement5.Element("GUID")?.Value;
+					ESerializable eserializable2 = m_ObjectFactory.CreateSerializable(xelement5.Name.LocalName, guid);
 					if (eserializable2 != null)
 					{
 						Push(xelement5);
@@ -1727,16 +1727,16 @@ namespace Alvetro.Common.ESerializer
 					XElement xelement = new XElement(sName);
 					foreach (ESerializable eserializable in list)
 					{
-						string text = eserializable.GetTypeName();
-						if (text == null)
+						string typeName = eserializable.GetTypeName();
+						if (typeName == null)
 						{
 							RegisterProblem(((eserializable != null) ? eserializable.GetType().ToString() : null) +
 							                " did not implement GetTypeName(), and was not saved");
 						}
 						else
 						{
-							text = text.Split(new char[] { '|' })[0];
-							XElement xelement2 = new XElement(text);
+							typeName = typeName.Split(new char[] { '|' })[0];
+							XElement xelement2 = new XElement(typeName);
 							xelement.Add(xelement2);
 							Push(xelement2);
 							eserializable.Serialize(this);
@@ -1771,8 +1771,8 @@ namespace Alvetro.Common.ESerializer
 						}
 						foreach (XElement xelement6 in list2)
 						{
-							string text2 = xelement6.Element("GUID")?.Value;
-							ESerializable eserializable2 = m_ObjectFactory.CreateSerializable(xelement6.Name.LocalName, text2);
+							string guid = xelement6.Element("GUID")?.Value;
+							ESerializable eserializable2 = m_ObjectFactory.CreateSerializable(xelement6.Name.LocalName, guid);
 							if (eserializable2 != null)
 							{
 								Push(xelement6);
@@ -1895,9 +1895,9 @@ namespace Alvetro.Common.ESerializer
 						ser = default(T);
 						return;
 					}
-					string text = xelement2.Element("GUID")?.Value;
+					string guid = xelement2.Element("GUID")?.Value;
 					// The factory is keyed by the element name here, not by the saved type.
-					ser = (T)((object)m_ObjectFactory.CreateSerializable(name, text));
+					ser = (T)((object)m_ObjectFactory.CreateSerializable(name, guid));
 					Push(xelement2);
 					ser.Serialize(this);
 					Pop();
@@ -1931,9 +1931,9 @@ namespace Alvetro.Common.ESerializer
 				XElement xelement2 = Peek().Element(name);
 				if (xelement2 != null)
 				{
-					string text = (string)xelement2.Attribute("Type");
-					string text2 = xelement2.Element("GUID")?.Value;
-					T t = (T)((object)m_ObjectFactory.CreateSerializable(text, text2));
+					string typeName = (string)xelement2.Attribute("Type");
+					string guid = xelement2.Element("GUID")?.Value;
+					T t = (T)((object)m_ObjectFactory.CreateSerializable(typeName, guid));
 					if (t != null)
 					{
 						ser = t;
@@ -1978,10 +1978,10 @@ namespace Alvetro.Common.ESerializer
 				p = defaultValue;
 				string s = string.Empty;
 				SerializeString(ref s, name, string.Format("{0};{1}", defaultValue.X, defaultValue.Y));
-				string[] array = s.Split(new char[] { ';' });
+				string[] parts = s.Split(new char[] { ';' });
 				int x;
 				int y;
-				if (array.Length == 2 && int.TryParse(array[0], out x) && int.TryParse(array[1], out y))
+				if (parts.Length == 2 && int.TryParse(parts[0], out x) && int.TryParse(parts[1], out y))
 				{
 					p = new Point(x, y);
 				}
@@ -2000,10 +2000,10 @@ namespace Alvetro.Common.ESerializer
 				XElement xelement = new XElement(sName);
 				// Child elements are named with the first letter of the list name; on load every
 				// child is read whatever its name.
-				string text = sName.Substring(0, 1);
+				string childName = sName.Substring(0, 1);
 				foreach (EVector3D eVector3D in v)
 				{
-					XElement xelement2 = new XElement(text);
+					XElement xelement2 = new XElement(childName);
 					xelement2.Value = eVector3D.ToString(" ");
 					xelement.Add(xelement2);
 				}
@@ -2041,7 +2041,7 @@ namespace Alvetro.Common.ESerializer
 					return;
 				}
 				List<string> list = new List<string>();
-				int num = 0;
+				int pos = 0;
 				StringBuilder stringBuilder = new StringBuilder(width * 20);
 				// Values are written in rows of width numbers each; the last row may be shorter.
 				// width must be positive or the loop never ends for a non-empty array.
@@ -2049,7 +2049,7 @@ namespace Alvetro.Common.ESerializer
 				{
 					for (int i = 0; i < width; i++)
 					{
-						if (num == a.Length)
+						if (pos == a.Length)
 						{
 							break;
 						}
@@ -2057,7 +2057,7 @@ namespace Alvetro.Common.ESerializer
 						{
 							stringBuilder.Append(' ');
 						}
-						stringBuilder.Append(a[num++].ToString(CultureInfo.InvariantCulture));
+						stringBuilder.Append(a[pos++].ToString(CultureInfo.InvariantCulture));
 					}
 					if (stringBuilder.Length > 0)
 					{
@@ -2065,7 +2065,7 @@ namespace Alvetro.Common.ESerializer
 						stringBuilder.Clear();
 					}
 				}
-				while (num != a.Length);
+				while (pos != a.Length);
 				SerializeStringList(ref list, sName);
 				return;
 			}
@@ -2092,13 +2092,13 @@ namespace Alvetro.Common.ESerializer
 					return;
 				}
 				List<string> list = new List<string>();
-				int num = 0;
+				int pos = 0;
 				StringBuilder stringBuilder = new StringBuilder(width * 20);
 				do
 				{
 					for (int i = 0; i < width; i++)
 					{
-						if (num == a.Length)
+						if (pos == a.Length)
 						{
 							break;
 						}
@@ -2106,7 +2106,7 @@ namespace Alvetro.Common.ESerializer
 						{
 							stringBuilder.Append(' ');
 						}
-						stringBuilder.Append(a[num++].ToString(CultureInfo.InvariantCulture));
+						stringBuilder.Append(a[pos++].ToString(CultureInfo.InvariantCulture));
 					}
 					if (stringBuilder.Length > 0)
 					{
@@ -2114,7 +2114,7 @@ namespace Alvetro.Common.ESerializer
 						stringBuilder.Clear();
 					}
 				}
-				while (num != a.Length);
+				while (pos != a.Length);
 				SerializeStringList(ref list, sName);
 				return;
 			}
@@ -2123,10 +2123,10 @@ namespace Alvetro.Common.ESerializer
 			List<int> list3 = new List<int>();
 			for (int j = 0; j < list2.Count; j++)
 			{
-				foreach (double num2 in Geometry.parseLine(list2[j]))
+				foreach (double parsed in Geometry.parseLine(list2[j]))
 				{
 					// Values are parsed as double and truncated toward zero.
-					list3.Add((int)num2);
+					list3.Add((int)parsed);
 				}
 			}
 			a = list3.ToArray();
@@ -2285,21 +2285,21 @@ namespace Alvetro.Common.ESerializer
 
 		public void SerializeList<T>(ref List<T> list, string sName, Func<T, string> toString, Func<string, T> fromString, char seperator)
 		{
-			T[] array = null;
+			T[] items = null;
 			if (IsSaving())
 			{
-				array = list.ToArray();
+				items = list.ToArray();
 			}
-			SerializeArray(ref array, sName, toString, fromString, seperator);
+			SerializeArray(ref items, sName, toString, fromString, seperator);
 			if (IsLoading())
 			{
-				list = array.ToList<T>();
+				list = items.ToList<T>();
 			}
 		}
 
 		public void SerializeArray<T>(ref T[] array, string sName, Func<T, string> toString, Func<string, T> fromString, char seperator)
 		{
-			string text = string.Empty;
+			string joined = string.Empty;
 			if (IsSaving())
 			{
 				// Null or empty arrays write nothing; loading then finds the empty default and
@@ -2308,18 +2308,18 @@ namespace Alvetro.Common.ESerializer
 				{
 					return;
 				}
-				text = string.Join(seperator.ToString(), array.Select(toString).ToArray<string>());
+				joined = string.Join(seperator.ToString(), array.Select(toString).ToArray<string>());
 			}
-			SerializeString(ref text, sName, string.Empty);
+			SerializeString(ref joined, sName, string.Empty);
 			if (IsLoading())
 			{
-				if (text == "")
+				if (joined == "")
 				{
 					array = new T[0];
 					return;
 				}
 				// Items must not contain the separator, since it is split on with no escaping.
-				array = text.Split(new char[] { seperator }).Select(fromString).ToArray<T>();
+				array = joined.Split(new char[] { seperator }).Select(fromString).ToArray<T>();
 			}
 		}
 
@@ -2401,10 +2401,10 @@ namespace Alvetro.Common.ESerializer
 				XElement xelement2 = Peek().Element(listName);
 				if (xelement2 != null)
 				{
-					string text = xelement2.Value;
-					if (!string.IsNullOrEmpty(text))
+					string encoded = xelement2.Value;
+					if (!string.IsNullOrEmpty(encoded))
 					{
-						list = ListConverter.FromBase64String<T>(text);
+						list = ListConverter.FromBase64String<T>(encoded);
 					}
 				}
 			}
@@ -2427,8 +2427,8 @@ namespace Alvetro.Common.ESerializer
 
 		public bool SerializeOptions<T>(string name, ref T current, T[] options, Func<ESerializer, bool> alternatively = null) where T : ESerializable
 		{
-			string text = current.GetTypeName();
-			if (!SerializeString(ref text, name, ""))
+			string storedName = current.GetTypeName();
+			if (!SerializeString(ref storedName, name, ""))
 			{
 				if (alternatively == null)
 				{
@@ -2443,7 +2443,7 @@ namespace Alvetro.Common.ESerializer
 			if (IsLoading())
 			{
 				// An option matches if any of its '|' separated names equals the stored one.
-				current = options.FirstOrDefault(x => hasTypeName(x, text));
+				current = options.FirstOrDefault(x => hasTypeName(x, storedName));
 				if (current == null)
 				{
 					// A stored name that matches no option selects the first; options must not be

@@ -43,8 +43,8 @@ namespace Alvetro.Common.MGeometry
                 }
                 // Maps a logical position (0 is the front) to a slot in the array, wrapping past
                 // the end.
-                int num = InternalIndex(index);
-                return buffer[num];
+                int slot = InternalIndex(index);
+                return buffer[slot];
             }
             set
             {
@@ -56,8 +56,8 @@ namespace Alvetro.Common.MGeometry
                 {
                     throw new IndexOutOfRangeException(string.Format("Cannot acces index {0}. Buffer size is {1}.", index, size));
                 }
-                int num = InternalIndex(index);
-                buffer[num] = value;
+                int slot = InternalIndex(index);
+                buffer[slot] = value;
             }
         }
 
@@ -107,15 +107,15 @@ namespace Alvetro.Common.MGeometry
 
         public bool MoveFront(int amount)
         {
-            int num = InternalIndex(amount);
+            int newSlot = InternalIndex(amount);
             if (start > end)
             {
-                if (num > end && num < start)
+                if (newSlot > end && newSlot < start)
                 {
                     return false;
                 }
             }
-            else if (num >= end)
+            else if (newSlot >= end)
             {
                 return false;
             }
@@ -161,12 +161,12 @@ namespace Alvetro.Common.MGeometry
 
         public T[] PopFrontMultiple(int amountToPop)
         {
-            T[] array = new T[amountToPop];
+            T[] popped = new T[amountToPop];
             for (int i = 0; i < amountToPop; i++)
             {
-                array[i] = PopFront();
+                popped[i] = PopFront();
             }
-            return array;
+            return popped;
         }
 
         public T Back()
@@ -174,8 +174,8 @@ namespace Alvetro.Common.MGeometry
             ThrowIfEmpty("Cannot access an empty buffer.");
             // end points one past the last item, so the back item is at end - 1. When end is 0,
             // the back item is in the last slot. For example, capacity 5 and end 0 give slot 4.
-            int num = ((end != 0) ? end : Capacity) - 1;
-            return buffer[num];
+            int slot = ((end != 0) ? end : Capacity) - 1;
+            return buffer[slot];
         }
 
         public int BackIndex()
@@ -190,14 +190,14 @@ namespace Alvetro.Common.MGeometry
 
         public bool MoveBack(int amount)
         {
-            int num = InternalIndex(amount);
+            int newSlot = InternalIndex(amount);
             if (start > end)
             {
-                if (num < end && num < start)
+                if (newSlot < end && newSlot < start)
                 {
                     return false;
                 }
-                if (num < end && num > start)
+                if (newSlot < end && newSlot > start)
                 {
                     return false;
                 }
@@ -265,9 +265,9 @@ namespace Alvetro.Common.MGeometry
         private void Increment(ref int index)
         {
             ref int reference = ref index;
-            int num = index + 1;
-            reference = num;
-            if (num == Capacity)
+            int next = index + 1;
+            reference = next;
+            if (next == Capacity)
             {
                 index = 0;
             }
@@ -292,12 +292,12 @@ namespace Alvetro.Common.MGeometry
         /// </summary>
         private int InternalIndex(int index)
         {
-            int num = start + index;
-            if (num >= Capacity)
+            int slot = start + index;
+            if (slot >= Capacity)
             {
-                num -= Capacity;
+                slot -= Capacity;
             }
-            return num;
+            return slot;
         }
 
         public T[] Slice(int size)
@@ -307,44 +307,44 @@ namespace Alvetro.Common.MGeometry
 
         public T[] Slice(int startIndex, int size)
         {
-            int num = InternalIndex(startIndex);
-            int num2 = InternalIndex(startIndex + size);
-            T[] array = new T[size];
+            int startSlot = InternalIndex(startIndex);
+            int endSlot = InternalIndex(startIndex + size);
+            T[] result = new T[size];
             if (start > end)
             {
-                if (num < start && num >= end)
+                if (startSlot < start && startSlot >= end)
                 {
                     throw new IndexOutOfRangeException("Chosen start index is not within buffer.");
                 }
-                if (num2 < start && num2 > end)
+                if (endSlot < start && endSlot > end)
                 {
                     throw new IndexOutOfRangeException($"Cannot make slice of size {size} because the buffer only has space for {ElementsInBuffer()} more elements.");
                 }
-                if (num + size < Capacity)
+                if (startSlot + size < Capacity)
                 {
-                    Array.Copy(buffer, num, array, 0, size);
+                    Array.Copy(buffer, startSlot, result, 0, size);
                 }
                 else
                 {
-                    int num3 = ((num > start) ? ((num + size > Capacity) ? (Capacity - num) : size) : 0);
-                    int length = ((num2 < end) ? ((num3 == 0) ? size : (size - num3)) : 0);
-                    Array.Copy(buffer, num, array, 0, num3);
-                    Array.Copy(buffer, 0, array, num3, length);
+                    int firstLength = ((startSlot > start) ? ((startSlot + size > Capacity) ? (Capacity - startSlot) : size) : 0);
+                    int length = ((endSlot < end) ? ((firstLength == 0) ? size : (size - firstLength)) : 0);
+                    Array.Copy(buffer, startSlot, result, 0, firstLength);
+                    Array.Copy(buffer, 0, result, firstLength, length);
                 }
             }
             else
             {
-                if (num < start || num > end)
+                if (startSlot < start || startSlot > end)
                 {
                     throw new IndexOutOfRangeException("Chosen start index is not within buffer.");
                 }
-                if (num + size > end)
+                if (startSlot + size > end)
                 {
                     throw new IndexOutOfRangeException($"Cannot make slice of size {size} because the buffer only has space for {ElementsInBuffer()} more elements.");
                 }
-                Array.Copy(buffer, num, array, 0, size);
+                Array.Copy(buffer, startSlot, result, 0, size);
             }
-            return array;
+            return result;
         }
 
         /// <summary>
@@ -352,19 +352,19 @@ namespace Alvetro.Common.MGeometry
         /// </summary>
         public T[] ToArray()
         {
-            T[] array = new T[Size];
+            T[] result = new T[Size];
             int destinationIndex = 0;
-            ArraySegment<T>[] array2 = new ArraySegment<T>[2]
+            ArraySegment<T>[] segments = new ArraySegment<T>[2]
             {
                 ArrayOne(),
                 ArrayTwo()
             };
-            foreach (ArraySegment<T> arraySegment in array2)
+            foreach (ArraySegment<T> arraySegment in segments)
             {
-                Array.Copy(arraySegment.Array, arraySegment.Offset, array, destinationIndex, arraySegment.Count);
+                Array.Copy(arraySegment.Array, arraySegment.Offset, result, destinationIndex, arraySegment.Count);
                 destinationIndex += arraySegment.Count;
             }
-            return array;
+            return result;
         }
 
         /// <summary>
@@ -419,8 +419,8 @@ namespace Alvetro.Common.MGeometry
                 ArrayOne(),
                 ArrayTwo()
             };
-            ArraySegment<T>[] array = arraySegments;
-            foreach (ArraySegment<T> arraySegment in array)
+            ArraySegment<T>[] segments = arraySegments;
+            foreach (ArraySegment<T> arraySegment in segments)
             {
                 for (int i = 0; i < arraySegment.Count; i++)
                 {
@@ -571,13 +571,13 @@ namespace Alvetro.Common.MGeometry
         /// </summary>
         public static double GetStdDeviationAgainstTarget_m(List<double> values_m, double target_m)
         {
-            double num = 0.0;
+            double sumSquares = 0.0;
             foreach (double item in values_m)
             {
-                num += (item - target_m) * (item - target_m);
+                sumSquares += (item - target_m) * (item - target_m);
             }
-            num /= (double)values_m.Count;
-            return Math.Sqrt(num);
+            sumSquares /= (double)values_m.Count;
+            return Math.Sqrt(sumSquares);
         }
 
         public static double GetMeanDistance_m(LinkedList<EVector3D> referencePC_m, LinkedList<EVector3D> targetPC_m)
@@ -617,18 +617,18 @@ namespace Alvetro.Common.MGeometry
         {
             // The imaginary part is written as a sign and its magnitude. For example, 3 - 2i
             // prints as "3 -2 i".
-            string text = R.ToString() + " ";
-            double num = I;
-            if (num < 0.0)
+            string result = R.ToString() + " ";
+            double imag = I;
+            if (imag < 0.0)
             {
-                text += "-";
-                num = 0.0 - num;
+                result += "-";
+                imag = 0.0 - imag;
             }
             else
             {
-                text += "+";
+                result += "+";
             }
-            return text + num + " i";
+            return result + imag + " i";
         }
 
         private double _R => R;
@@ -743,18 +743,18 @@ namespace Alvetro.Common.MGeometry
         /// </summary>
         public static int bitrev(int i, int bits)
         {
-            int num = 0;
+            int reversed = 0;
             while (bits > 0)
             {
-                num <<= 1;
+                reversed <<= 1;
                 if ((i & 1) != 0)
                 {
-                    num++;
+                    reversed++;
                 }
                 i >>= 1;
                 bits--;
             }
-            return num;
+            return reversed;
         }
 
         /// <summary>
@@ -763,27 +763,27 @@ namespace Alvetro.Common.MGeometry
         /// </summary>
         public static Complex[] FFT(Complex[] c)
         {
-            Complex[] array = new Complex[c.Length / 2];
-            for (int i = 0; i < array.Length; i++)
+            Complex[] twiddles = new Complex[c.Length / 2];
+            for (int i = 0; i < twiddles.Length; i++)
             {
-                array[i] = Complex.ExpI(0.0 - Math.PI * (2.0 * (double)i / (double)c.Length));
+                twiddles[i] = Complex.ExpI(0.0 - Math.PI * (2.0 * (double)i / (double)c.Length));
             }
-            return fft_int(c, array);
+            return fft_int(c, twiddles);
         }
 
         public static Complex[] FFT(double[] data)
         {
-            Complex[] array = new Complex[data.Length / 2];
-            Complex[] array2 = new Complex[data.Length];
-            for (int i = 0; i < array.Length; i++)
+            Complex[] twiddles = new Complex[data.Length / 2];
+            Complex[] input = new Complex[data.Length];
+            for (int i = 0; i < twiddles.Length; i++)
             {
-                array[i] = Complex.ExpI(0.0 - Math.PI * (2.0 * (double)i / (double)data.Length));
+                twiddles[i] = Complex.ExpI(0.0 - Math.PI * (2.0 * (double)i / (double)data.Length));
             }
             for (int i = 0; i < data.Length; i++)
             {
-                array2[i] = new Complex(data[i], 0.0);
+                input[i] = new Complex(data[i], 0.0);
             }
-            return fft_int(array2, array);
+            return fft_int(input, twiddles);
         }
 
         /// <summary>
@@ -792,77 +792,77 @@ namespace Alvetro.Common.MGeometry
         /// </summary>
         public static Complex[] IFFT(Complex[] c)
         {
-            Complex[] array = new Complex[c.Length / 2];
-            for (int i = 0; i < array.Length; i++)
+            Complex[] twiddles = new Complex[c.Length / 2];
+            for (int i = 0; i < twiddles.Length; i++)
             {
-                array[i] = Complex.ExpI(Math.PI * (2.0 * (double)i / (double)c.Length));
+                twiddles[i] = Complex.ExpI(Math.PI * (2.0 * (double)i / (double)c.Length));
             }
-            c = fft_int(c, array);
-            double num = 1.0 / (double)c.Length;
+            c = fft_int(c, twiddles);
+            double scale = 1.0 / (double)c.Length;
             for (int i = 0; i < c.Length; i++)
             {
-                c[i] *= num;
+                c[i] *= scale;
             }
             return c;
         }
 
         /// <summary>
         /// Radix-2 decimation-in-frequency butterflies on a copy of c, so the caller's array is
-        /// left unchanged. The length is expected to be a power of two. num ends as log2(N), for
+        /// left unchanged. The length is expected to be a power of two. stages ends as log2(N), for
         /// example 3 for N = 8.
         /// </summary>
         private static Complex[] fft_int(Complex[] c, Complex[] W)
         {
-            Complex[] array = new Complex[c.Length];
-            int num = 0;
-            int num2 = c.Length;
-            while (num2 > 1)
+            Complex[] work = new Complex[c.Length];
+            int stages = 0;
+            int n = c.Length;
+            while (n > 1)
             {
-                num2 >>= 1;
-                num++;
+                n >>= 1;
+                stages++;
             }
             for (int i = 0; i < c.Length; i++)
             {
-                array[i] = new Complex(c[i]);
+                work[i] = new Complex(c[i]);
             }
-            // num3 is the number of blocks per stage and num4 the half-block width. For N = 8 they
-            // go (1,4), (2,2), (4,1). Stepping num6 by num3 picks every num3-th twiddle for the
+            // blocks is the number of blocks per stage and halfWidth the half-block width. For N = 8 they
+            // go (1,4), (2,2), (4,1). Stepping twiddleIndex by blocks picks every blocks-th twiddle for the
             // shorter blocks.
-            int num3 = 1;
-            int num4 = c.Length / 2;
-            for (int i = 0; i < num; i++)
+            int blocks = 1;
+            int halfWidth = c.Length / 2;
+            for (int i = 0; i < stages; i++)
             {
-                int num5 = 0;
-                for (int j = 0; j < num3; j++)
+                int pos = 0;
+                for (int j = 0; j < blocks; j++)
                 {
-                    int num6 = 0;
-                    for (int k = 0; k < num4; k++)
+                    int twiddleIndex = 0;
+                    for (int k = 0; k < halfWidth; k++)
                     {
-                        double num7 = array[num5 + num4].R;
-                        double num8 = array[num5 + num4].I;
-                        double r = array[num5].R;
-                        double i2 = array[num5].I;
-                        array[num5].R = r + num7;
-                        array[num5].I = i2 + num8;
-                        r -= num7;
-                        i2 -= num8;
-                        array[num5 + num4].R = r * W[num6].R - i2 * W[num6].I;
-                        array[num5 + num4].I = r * W[num6].I + i2 * W[num6].R;
-                        num6 += num3;
-                        num5++;
+                        double otherR = work[pos + halfWidth].R;
+                        double otherI = work[pos + halfWidth].I;
+                        double r = work[pos].R;
+                        double i2 = work[pos].I;
+                        work[pos].R = r + otherR;
+                        work[pos].I = i2 + otherI;
+                        r -= otherR;
+                        i2 -= otherI;
+                        work[pos + halfWidth].R = r * W[twiddleIndex].R - i2 * W[twiddleIndex].I;
+                        work[pos + halfWidth].I = r * W[twiddleIndex].I + i2 * W[twiddleIndex].R;
+                        twiddleIndex += blocks;
+                        pos++;
                     }
-                    num5 += num4;
+                    pos += halfWidth;
                 }
-                num3 <<= 1;
-                num4 >>= 1;
+                blocks <<= 1;
+                halfWidth >>= 1;
             }
             // The butterflies leave the results in bit-reversed order, and this undoes that order.
-            Complex[] array2 = new Complex[c.Length];
+            Complex[] reordered = new Complex[c.Length];
             for (int i = 0; i < c.Length; i++)
             {
-                array2[i] = array[bitrev(i, num)];
+                reordered[i] = work[bitrev(i, stages)];
             }
-            return array2;
+            return reordered;
         }
     }
     public class Cone
@@ -873,8 +873,8 @@ namespace Alvetro.Common.MGeometry
         /// </summary>
         public static Triangulator TinFromSideAngleAndHeight(EVector3D top, double coneSideAngle_deg, double height)
         {
-            double num = Math.Tan(coneSideAngle_deg * Math.PI / 180.0) * height;
-            return TinFromHeightAndRadius(top, height, num);
+            double radius = Math.Tan(coneSideAngle_deg * Math.PI / 180.0) * height;
+            return TinFromHeightAndRadius(top, height, radius);
         }
 
         public static Triangulator TinFromHeightAndRadius(EVector3D top, double height, double radius)
@@ -885,19 +885,19 @@ namespace Alvetro.Common.MGeometry
             EVector3D v = new EVector3D(0.0, 0.0, 1.0);
             List<EVector3D> list = new List<EVector3D>();
             list.Add(top);
-            int num = 100;
-            for (int i = 0; i < num; i++)
+            int segmentCount = 100;
+            for (int i = 0; i < segmentCount; i++)
             {
-                EVector3D u2 = u.rotate(360.0 * (double)i / (double)num, v);
+                EVector3D u2 = u.rotate(360.0 * (double)i / (double)segmentCount, v);
                 EVector3D item = top + u2;
                 list.Add(item);
             }
             // A fan of 100 side triangles that all share the apex, vertex 0. The modulo makes the
             // last triangle close back to rim vertex 1. No base cap is added.
-            List<int[]> list2 = new List<int[]>(num);
-            for (int j = 0; j < num; j++)
+            List<int[]> list2 = new List<int[]>(segmentCount);
+            for (int j = 0; j < segmentCount; j++)
             {
-                list2.Add(new int[3] { 0, 1 + j, 1 + (j + 1) % num });
+                list2.Add(new int[3] { 0, 1 + j, 1 + (j + 1) % segmentCount });
             }
             return Triangulator.fromTriangles(list, list2);
         }
@@ -913,9 +913,9 @@ namespace Alvetro.Common.MGeometry
         /// </summary>
         public static void getRadiusAndHeightFromAngleAndVolume(double coneSideAngle_deg, double volume, out double r, out double h)
         {
-            double num = Math.Tan(coneSideAngle_deg * Math.PI / 180.0);
-            r = Math.Pow(3.0 * volume * num / Math.PI, 1.0 / 3.0);
-            h = r / num;
+            double tanAngle = Math.Tan(coneSideAngle_deg * Math.PI / 180.0);
+            r = Math.Pow(3.0 * volume * tanAngle / Math.PI, 1.0 / 3.0);
+            h = r / tanAngle;
         }
     }
     /// <summary>
@@ -939,12 +939,12 @@ namespace Alvetro.Common.MGeometry
                 // A jump of more than 180° is taken as a wrap, not a real turn. For example, 350
                 // then 10 gives a difference of -340, so base becomes +360 and the result is 370.
                 // A difference of exactly ±180 shifts nothing.
-                double num = nextAngle - lastAngle;
-                if (num > 180.0)
+                double diff = nextAngle - lastAngle;
+                if (diff > 180.0)
                 {
                     baseAngle -= 360.0;
                 }
-                if (num < -180.0)
+                if (diff < -180.0)
                 {
                     baseAngle += 360.0;
                 }
@@ -1068,7 +1068,7 @@ namespace Alvetro.Common.MGeometry
         /// </summary>
         public EMatrix3D getMatrix()
         {
-            EMatrix3D obj = new EMatrix3D
+            EMatrix3D matrix = new EMatrix3D
             {
                 [0, 0] = u.x,
                 [0, 1] = v.x,
@@ -1078,7 +1078,7 @@ namespace Alvetro.Common.MGeometry
                 [1, 2] = swcorner.y,
                 [2, 2] = 1.0
             };
-            return obj;
+            return matrix;
         }
     }
 }

@@ -43,9 +43,9 @@ namespace Alvetro.Common.MGeometry
 		private void UpdateTicks()
 		{
 			m_vTicks.Clear();
-			double num = Math.Abs(m_dWindow);
-			double val = m_dCenter - num * 0.5;
-			double num2 = val + num;
+			double window = Math.Abs(m_dWindow);
+			double val = m_dCenter - window * 0.5;
+			double upper = val + window;
 			double dOptimalStep_out_unit = m_convertUnitForward(m_dOptimalStep);
 			m_dStep = Geometry.FindNiceStep(dOptimalStep_out_unit, out m_nNumDecimals, 1.0);
 			m_dStep = m_convertUnitBackward(m_dStep);
@@ -55,32 +55,32 @@ namespace Alvetro.Common.MGeometry
 				return;
 			}
 			// Anchors ticks on the step multiple nearest the centre so labels come out round.
-			double num3 = Math.Round(m_dCenter / m_dStep) * m_dStep;
-			int num4 = 0;
+			double anchor = Math.Round(m_dCenter / m_dStep) * m_dStep;
+			int stepIndex = 0;
 			while (true)
 			{
-				int num5 = 0;
+				int outsideCount = 0;
 				// Walks outward one step at a time, taking the tick below and above; at the centre
 				// only one is taken.
 				for (int i = -1; i <= 1; i += 2)
 				{
-					double num6 = num3 + (double)(num4 * i) * m_dStep;
-					bool flag = val <= num6 && num6 <= num2;
-					if (!flag)
+					double tick = anchor + (double)(stepIndex * i) * m_dStep;
+					bool inside = val <= tick && tick <= upper;
+					if (!inside)
 					{
-						num5++;
+						outsideCount++;
 					}
-					if (flag)
+					if (inside)
 					{
-						m_vTicks.Add(num6);
+						m_vTicks.Add(tick);
 					}
-					if (num4 == 0)
+					if (stepIndex == 0)
 					{
 						break;
 					}
 				}
 				// Stops once both candidates of a ring fall outside the window.
-				if (num5 == 2)
+				if (outsideCount == 2)
 				{
 					break;
 				}
@@ -90,7 +90,7 @@ namespace Alvetro.Common.MGeometry
 					m_vTicks.Clear();
 					break;
 				}
-				num4++;
+				stepIndex++;
 			}
 			m_vTicks.Sort();
 		}

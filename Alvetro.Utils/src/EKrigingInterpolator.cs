@@ -42,9 +42,9 @@ namespace Alvetro.Utils
 
             for (int i = 0; i < n; ++i)
             {
-                double num1 = x - known_points[i].x;
-                double num2 = y - known_points[i].y;
-                distance[i] = 1.0 - Math.Exp(-Math.Sqrt(num1 * num1 + num2 * num2) / correlation);
+                double dx = x - known_points[i].x;
+                double dy = y - known_points[i].y;
+                distance[i] = 1.0 - Math.Exp(-Math.Sqrt(dx * dx + dy * dy) / correlation);
             }
             MatrixVectorMultiply(matrix, distance, result);
 

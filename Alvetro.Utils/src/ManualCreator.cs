@@ -39,12 +39,12 @@ namespace Alvetro.Utils
 
         public static string TextFromDynamicPropertyGrid(ICustomTypeDescriptor dynamicGridContent)
         {
-            string text = "\r \n";
+            string result = "\r \n";
             foreach (PropertyDescriptor property in dynamicGridContent.GetProperties())
             {
-                text = text + property.Name + " : \t" + property.Description.Replace("\n", "\r\t") + "\n";
+                result = result + property.Name + " : \t" + property.Description.Replace("\n", "\r\t") + "\n";
             }
-            return text;
+            return result;
         }
 
         public static void AddFootnote(PdfFile pdfRaport, List<string> vLines)
@@ -114,19 +114,19 @@ namespace Alvetro.Utils
                 // The image is scaled to two thirds of the usable width, with height kept in
                 // ratio. For example, on A4 with 595 points of width, the image is 356.7 points
                 // wide, and a 4:3 image becomes about 267.5 points tall.
-                double num2 = ((double)image.width) / ((double)image.height);
-                double num4 = ((PdfFile.pageSize.A4.x - 60.0) / 3.0) * 2.0;
-                double num5 = num4 / num2;
-                height = (PdfFile.pageSize.A4.y - 110.0) - num5;
-                page.drawImage(30.0, height, num4, num5, image);
+                double aspectRatio = ((double)image.width) / ((double)image.height);
+                double imageWidth = ((PdfFile.pageSize.A4.x - 60.0) / 3.0) * 2.0;
+                double imageHeight = imageWidth / aspectRatio;
+                height = (PdfFile.pageSize.A4.y - 110.0) - imageHeight;
+                page.drawImage(30.0, height, imageWidth, imageHeight, image);
             }
             height -= 5.0;
             foreach (var tuple in pageItem.Value)
             {
                 // Asks the item for its height before drawing, so the item moves to a new page if
                 // it would end below the 50-point bottom margin.
-                double num6 = tuple.Value.Height();
-                if ((height - num6) < 50.0)
+                double itemHeight = tuple.Value.Height();
+                if ((height - itemHeight) < 50.0)
                 {
                     // Continuation pages get no title and no TOC entry, so addChild still points
                     // at the page's own outline node.
@@ -152,8 +152,8 @@ namespace Alvetro.Utils
             Bitmap image = Resources.Logo_150x57;
             PdfFile.PdfImage image2 = pdfRaport.addJpegImage(Bmp2MemoryStream(image, ImageFormat.Jpeg));
             // Scales the logo to 25 points tall, keeping its aspect ratio.
-            double num = ((double)image.Height) / 25.0;
-            Size size = new Size((int)(image.Width / num), (int)(image.Height / num));
+            double logoScale = ((double)image.Height) / 25.0;
+            Size size = new Size((int)(image.Width / logoScale), (int)(image.Height / logoScale));
             for (int i = 1; i < pdfRaport.Pages.Count; i++)
             {
                 PdfFile.PdfPage page = pdfRaport.Pages[i];
@@ -166,14 +166,14 @@ namespace Alvetro.Utils
                 page.setColor(Color.Black);
                 page.setFont(pdfRaport.getSimpleFont("Helvetica-Bold"), 14.0);
                 page.writeString((PdfFile.pageSize.A4.y - size.Height) - 9.0, PdfFile.TextPlacement.Center, sTopTitle);
-                int num2 = 30;
+                int labelOffset = 30;
                 // Two-digit page labels move 5 points left so they stay inside the margin.
                 if (i >= 10)
                 {
-                    num2 += 5;
+                    labelOffset += 5;
                 }
                 page.setFont(pdfRaport.getSimpleFont("Helvetica"), 10.0);
-                page.writeString((PdfFile.pageSize.A4.x - 30.0) - num2, (PdfFile.pageSize.A4.y - size.Height) - 9.0, "Page " + (i + 1).ToString(), false, 100.0);
+                page.writeString((PdfFile.pageSize.A4.x - 30.0) - labelOffset, (PdfFile.pageSize.A4.y - size.Height) - 9.0, "Page " + (i + 1).ToString(), false, 100.0);
             }
         }
 
@@ -335,16 +335,16 @@ namespace Alvetro.Utils
                 {
                     double imaginary = dH * ((double)y);
                     Complex z = new Complex(dW * ((double)drawX), imaginary);
-                    int num6 = 0;
+                    int iteration = 0;
                     double Rcons = 0.0;
                     while (z.Length < 2.0)
                     {
                         Rcons = z.Length;
                         z = getZValue(z, c);
-                        num6++;
-                        // This caps num6 at nMaxIterations - 1, which keeps vColors[num6] in range
+                        iteration++;
+                        // This caps iteration at nMaxIterations - 1, which keeps vColors[iteration] in range
                         // for a list of nMaxIterations colours.
-                        if (num6 >= (nMaxIterations - 1))
+                        if (iteration >= (nMaxIterations - 1))
                         {
                             break;
                         }
@@ -359,18 +359,18 @@ namespace Alvetro.Utils
                         // 2, so this index runs from 0 to just under 1. It blends the colours
                         // either side of the escape count.
                         double colorIndex = (50.0 * Rcons) * 0.01;
-                        color = vColors[num6];
-                        // Blending reads vColors[num6 - 1] and vColors[num6 + 1], so it only runs
+                        color = vColors[iteration];
+                        // Blending reads vColors[iteration - 1] and vColors[iteration + 1], so it only runs
                         // when both neighbours exist. vColors therefore needs at least
-                        // nMaxIterations entries, or vColors[num6] fails when the loop hits its
+                        // nMaxIterations entries, or vColors[iteration] fails when the loop hits its
                         // cap.
-                        if ((num6 >= 2) && (num6 < (nMaxIterations - 2)))
+                        if ((iteration >= 2) && (iteration < (nMaxIterations - 2)))
                         {
                             List<EVector3D> data = new List<EVector3D>();
-                            Color color1 = vColors[num6 + 1];
-                            data.Add(new EVector3D((double)color1.R, (double)vColors[num6 + 1].G, (double)vColors[num6 + 1].B));
-                            color1 = vColors[num6 - 1];
-                            data.Add(new EVector3D((double)color1.R, (double)vColors[num6 - 1].G, (double)vColors[num6 - 1].B));
+                            Color color1 = vColors[iteration + 1];
+                            data.Add(new EVector3D((double)color1.R, (double)vColors[iteration + 1].G, (double)vColors[iteration + 1].B));
+                            color1 = vColors[iteration - 1];
+                            data.Add(new EVector3D((double)color1.R, (double)vColors[iteration - 1].G, (double)vColors[iteration - 1].B));
                             List<double> indexes = new List<double> { 0.0, 1.0 };
                             EVector3D vectord = Geometry.PointAlongLine(data, indexes, colorIndex);
                             color = Color.FromArgb(0xff, (int)vectord.x, (int)vectord.y, (int)vectord.z);
@@ -415,31 +415,31 @@ namespace Alvetro.Utils
         private static void WrapText(PdfFile.PdfPage page, string sLine, ref List<string> vWrap, double extraMargin = 0.0)
         {
             string[] strArray = sLine.Split(new char[] { ' ' });
-            double num = 2147483647.0;
+            double lineWidth = 2147483647.0;
             string str = "";
             string item = "";
-            bool flag = true;
-            int num2 = 0;
+            bool wrapping = true;
+            int firstWord = 0;
             int length = strArray.Count<string>();
-            while (flag)
+            while (wrapping)
             {
-                // num starts at int.MaxValue so the first pass always runs the shrinking loop.
-                while (num > (PdfFile.pageSize.A4.x - 60.0) - extraMargin)
+                // lineWidth starts at int.MaxValue so the first pass always runs the shrinking loop.
+                while (lineWidth > (PdfFile.pageSize.A4.x - 60.0) - extraMargin)
                 {
                     str = "";
-                    for (int i = num2; i < length; i++)
+                    for (int i = firstWord; i < length; i++)
                     {
                         str = str + strArray[i] + " ";
                     }
                     length--;
                     str = str.TrimEnd(new char[0]);
-                    num = page.TextWidth(str);
+                    lineWidth = page.TextWidth(str);
                 }
                 // length was decremented once more after the fitting text was built, so the next
                 // unused word sits at length + 1.
-                num2 = length + 1;
+                firstWord = length + 1;
                 vWrap.Add(str);
-                for (int j = num2; j < strArray.Count<string>(); j++)
+                for (int j = firstWord; j < strArray.Count<string>(); j++)
                 {
                     item = item + strArray[j] + " ";
                 }
@@ -447,7 +447,7 @@ namespace Alvetro.Utils
                 if (page.TextWidth(item) < ((PdfFile.pageSize.A4.x - 60.0) - extraMargin))
                 {
                     vWrap.Add(item);
-                    flag = false;
+                    wrapping = false;
                 }
             }
         }
@@ -540,19 +540,19 @@ namespace Alvetro.Utils
                 foreach (string line in this.vLines)
                 {
                     List<string> vLinesBreak = new List<string>();
-                    string text = line.Replace("Description: ", "");
-                    int index = text.IndexOf('\t');
+                    string lineText = line.Replace("Description: ", "");
+                    int index = lineText.IndexOf('\t');
                     double nExtraLeftMargin = this.extraLeftMargin;
                     if (index >= 0)
                     {
-                        string name = text.Substring(0, index);
-                        text = text.Substring(index + 1);
+                        string name = lineText.Substring(0, index);
+                        lineText = lineText.Substring(index + 1);
                         page.writeString(30.0 + this.extraLeftMargin, yOffset - 10.0, name, false, 100.0);
                         nExtraLeftMargin += nNameWidth;
                     }
-                    if (page.TextWidth(text) + 60.0 + nExtraLeftMargin >= page.Width)
+                    if (page.TextWidth(lineText) + 60.0 + nExtraLeftMargin >= page.Width)
                     {
-                        string[] vWords = text.Split(new char[] { ' ' });
+                        string[] vWords = lineText.Split(new char[] { ' ' });
                         string newString = "";
                         for (int i = 0; i < vWords.Length; i++)
                         {
@@ -570,12 +570,12 @@ namespace Alvetro.Utils
                     }
                     else
                     {
-                        vLinesBreak.Add(text);
+                        vLinesBreak.Add(lineText);
                     }
                     foreach (string str3 in vLinesBreak)
                     {
-                        double num5 = page.TextWidth(str3);
-                        page.writeString(30.0 + nExtraLeftMargin, yOffset - 10.0, str3, num5 > (PdfFile.pageSize.A4.x - 60.0), (PdfFile.pageSize.A4.x - 60.0) - nExtraLeftMargin);
+                        double textWidth = page.TextWidth(str3);
+                        page.writeString(30.0 + nExtraLeftMargin, yOffset - 10.0, str3, textWidth > (PdfFile.pageSize.A4.x - 60.0), (PdfFile.pageSize.A4.x - 60.0) - nExtraLeftMargin);
                         yOffset -= 10.0;
                         vDrawnLines.Add(str3);
                     }

@@ -911,18 +911,18 @@ namespace CaltaTec
         static void PrepareEMeshInfo(E3DSMesh meshDet, ref uint[] faces, ref double[] points, ref float[] uvs)
         {
             // Prepare information for each mesh case
-            int num = 0;
+            int faceCount = 0;
             ushort[] m_aFaces = meshDet.m_aFaces;
             if (m_aFaces != null)
             {
                 // Each face is stored as four ushorts: three vertex indices and a flag. For
                 // example, 8 ushorts give 2 triangles and 6 indices. The flag is dropped.
-                num = m_aFaces.Length / 4;
+                faceCount = m_aFaces.Length / 4;
             }
-            if (num > 0)
+            if (faceCount > 0)
             {
-                faces = new uint[num * 3];
-                for (int i = 0; i < num; i++)
+                faces = new uint[faceCount * 3];
+                for (int i = 0; i < faceCount; i++)
                 {
                     faces[(i * 3)] = m_aFaces[i * 4];
                     faces[(i * 3) + 1] = m_aFaces[i * 4 + 1];
@@ -960,18 +960,18 @@ namespace CaltaTec
                     csPivot.X *= -1;
                 }
             }
-            int num2 = 0;
+            int pointCount = 0;
             float[] m_aPoints = meshDet.m_aPoints;
             if (m_aPoints != null)
             {
                 // Points are float triples, so any trailing one or two values are ignored.
-                num2 = m_aPoints.Length / 3;
+                pointCount = m_aPoints.Length / 3;
             }
-            if (num2 > 0)
+            if (pointCount > 0)
             {
-                points = new double[num2 * 3];
+                points = new double[pointCount * 3];
                 EVector3D inPos = new EVector3D();
-                for (int j = 0; j < num2; j++)
+                for (int j = 0; j < pointCount; j++)
                 {
                     inPos.x = (m_aPoints[j * 3]);
                     inPos.y = (m_aPoints[j * 3 + 1]);
@@ -1299,8 +1299,8 @@ namespace CaltaTec
             {
                 // The payload is the size less the 6 header bytes. This assumes a size of at least
                 // 6, because uint subtraction below that wraps around to a very large number.
-                uint num = m_nSize - 6;
-                m_Problems.m_nSkippedBytes += num;
+                uint bytesToSkip = m_nSize - 6;
+                m_Problems.m_nSkippedBytes += bytesToSkip;
                 m_Problems.m_vSkippedChunks.Add(m_nType);
 
                 if (m_nDebugOutputLevel >= 2)
@@ -1308,17 +1308,17 @@ namespace CaltaTec
                     // skipping this chunk         
                     int index = 0;
                     // At debug level 2 up to ten bytes are consumed one at a time before the seek.
-                    // The total distance moved is still m_nSize - 6, because num is decremented
+                    // The total distance moved is still m_nSize - 6, because bytesToSkip is decremented
                     // for each byte read.
-                    while (index < 10 && num > 0)
+                    while (index < 10 && bytesToSkip > 0)
                     {
                         fs.ReadByte();
-                        --num;
+                        --bytesToSkip;
                         ++index;
                     }
                 }
 
-                fs.Position += num;
+                fs.Position += bytesToSkip;
             }
 
             public void ChunkEnd(long nExpectedEndPosition)

@@ -45,8 +45,8 @@ namespace NaviModel
 			// Throws if the share is unreachable; nothing here catches it.
 			string[] directories = Directory.GetDirectories("\\\\corp.example\\data\\DataSets\\Internal_use_only\\RobotTests");
 			List<Version> list = new List<Version>();
-			string[] array = directories;
-			foreach (string dir in array)
+			string[] versionDirs = directories;
+			foreach (string dir in versionDirs)
 			{
 				Version version = Version.FromDir(dir);
 				if (version != null)
@@ -87,12 +87,12 @@ namespace NaviModel
 		{
 			List<string> names = collectScripts(versiondir);
 			// A negative index means the user cancelled the list.
-			int num = EUtil.listSelectSingle(names.Select(Path.GetFileNameWithoutExtension).ToList(), "Open Script");
-			if (num >= 0)
+			int selectedIndex = EUtil.listSelectSingle(names.Select(Path.GetFileNameWithoutExtension).ToList(), "Open Script");
+			if (selectedIndex >= 0)
 			{
 				// The index maps back into names because the displayed list is built from names in
 				// the same order.
-				string fn = names[num];
+				string fn = names[selectedIndex];
 				drop(fn);
 			}
 		}
@@ -106,24 +106,24 @@ namespace NaviModel
 			}
 			try
 			{
-				string text = Path.Combine(EUtil.GetDocumentsFolder(), "Robot", userString);
-				if (Directory.Exists(text))
+				string scriptDir = Path.Combine(EUtil.GetDocumentsFolder(), "Robot", userString);
+				if (Directory.Exists(scriptDir))
 				{
 					// Button index 1 is "Browse folder...".
-					if (EMessageBox.Show("Directory " + text + " already exists", "New script", "OK|Browse folder...", MessageIcon.Hand) == 1)
+					if (EMessageBox.Show("Directory " + scriptDir + " already exists", "New script", "OK|Browse folder...", MessageIcon.Hand) == 1)
 					{
-						EUtil.OpenFolder(text);
+						EUtil.OpenFolder(scriptDir);
 					}
 				}
 				else
 				{
-					Directory.CreateDirectory(text);
-					Directory.CreateDirectory(text + "/testdata");
+					Directory.CreateDirectory(scriptDir);
+					Directory.CreateDirectory(scriptDir + "/testdata");
 					// The script file takes the folder's name, with the .nms extension added when
 					// the name lacks it.
-					string text2 = Path.Combine(text, EUtil.ensureExtension(userString, ".nms"));
-					File.WriteAllText(text2, defaultscript);
-					EUtil.OpenFolder(text2);
+					string scriptPath = Path.Combine(scriptDir, EUtil.ensureExtension(userString, ".nms"));
+					File.WriteAllText(scriptPath, defaultscript);
+					EUtil.OpenFolder(scriptPath);
 				}
 			}
 			catch (Exception ex)
@@ -140,8 +140,8 @@ namespace NaviModel
 		{
 			string[] directories = Directory.GetDirectories(versiondir);
 			List<string> list = new List<string>();
-			string[] array = directories;
-			foreach (string path in array)
+			string[] subdirs = directories;
+			foreach (string path in subdirs)
 			{
 				list.AddRange(Directory.GetFiles(path, "*.nms"));
 			}

@@ -85,35 +85,35 @@ namespace NaviModel
             errorMessage = string.Empty;
             // Splitting on both "\n" and the platform newline and dropping empty entries makes the
             // two texts compare equally whatever line endings they use.
-            string[] array = s1.Split(new string[2]
+            string[] lines1 = s1.Split(new string[2]
             {
                 "\n", Environment.NewLine
             }, StringSplitOptions.RemoveEmptyEntries);
-            string[] array2 = s2.Split(new string[2]
+            string[] lines2 = s2.Split(new string[2]
             {
                 "\n", Environment.NewLine
             }, StringSplitOptions.RemoveEmptyEntries);
-            if (array.Length != array2.Length)
+            if (lines1.Length != lines2.Length)
             {
-                errorMessage = $"Raster compare mismatch in raster info line count: {array.Length} != {array2.Length}";
+                errorMessage = $"Raster compare mismatch in raster info line count: {lines1.Length} != {lines2.Length}";
                 return -1;
             }
 
             int ccc = 0;
-            int ccc1 = array.Length;
+            int ccc1 = lines1.Length;
             for (int i = 0; i < ccc1; i++)
             {
 
                 // Lines starting with "file" carry paths that differ between the two sources, so
                 // they are skipped.
-                if (array[i].ToLowerInvariant().StartsWith("file"))
+                if (lines1[i].ToLowerInvariant().StartsWith("file"))
                 {
                     ccc++;
                 }
                 
-                else if (string.Compare(array[i].Trim(), array2[i].Trim(), StringComparison.InvariantCulture) != 0)
+                else if (string.Compare(lines1[i].Trim(), lines2[i].Trim(), StringComparison.InvariantCulture) != 0)
                 {
-                    errorMessage = "Raster compare mismatch at line " + ccc.ToString() + ": " + array[i] + "\n differ from:\n " + array2[i];
+                    errorMessage = "Raster compare mismatch at line " + ccc.ToString() + ": " + lines1[i] + "\n differ from:\n " + lines2[i];
                     // A difference on the very first line returns 0, which the caller reads as no
                     // mismatch.
                     return i;

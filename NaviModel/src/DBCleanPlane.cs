@@ -87,18 +87,18 @@ namespace NaviModel
 				Pc = new EVector3D(points_cm[0]);
 				for (int i = 0; i < points_cm.Count; i++)
 				{
-					double num = 1.0;
-					double num2 = points_cm[i].x - Pc.x;
-					double num3 = points_cm[i].y - Pc.y;
-					eMatrix3D[0, 0] += num * num;
-					eMatrix3D[0, 1] += num * num2;
-					eMatrix3D[0, 2] += num * num3;
-					eMatrix3D[1, 1] += num2 * num2;
-					eMatrix3D[1, 2] += num2 * num3;
-					eMatrix3D[2, 2] += num3 * num3;
-					eVector3D.x += num * points_cm[i].z;
-					eVector3D.y += num2 * points_cm[i].z;
-					eVector3D.z += num3 * points_cm[i].z;
+					double weight = 1.0;
+					double dx = points_cm[i].x - Pc.x;
+					double dy = points_cm[i].y - Pc.y;
+					eMatrix3D[0, 0] += weight * weight;
+					eMatrix3D[0, 1] += weight * dx;
+					eMatrix3D[0, 2] += weight * dy;
+					eMatrix3D[1, 1] += dx * dx;
+					eMatrix3D[1, 2] += dx * dy;
+					eMatrix3D[2, 2] += dy * dy;
+					eVector3D.x += weight * points_cm[i].z;
+					eVector3D.y += dx * points_cm[i].z;
+					eVector3D.z += dy * points_cm[i].z;
 				}
 				// The normal matrix is symmetric, so only the upper triangle is summed and then
 				// mirrored here.
@@ -258,16 +258,16 @@ namespace NaviModel
 		{
 			for (int i = 0; i < points.Count; i++)
 			{
-				double num = planeDistance_cm[i];
-				bool flag = num < min_cm || max_cm < num;
-				if (flag != deleted[i])
+				double distance = planeDistance_cm[i];
+				bool isBad = distance < min_cm || max_cm < distance;
+				if (isBad != deleted[i])
 				{
-					deleted[i] = flag;
-					byte[] array = (flag ? color_bad : color_good);
-					rgb[i * 3] = array[0];
-					rgb[i * 3 + 1] = array[1];
-					rgb[i * 3 + 2] = array[2];
-					_numBad += (flag ? 1 : (-1));
+					deleted[i] = isBad;
+					byte[] pointColor = (isBad ? color_bad : color_good);
+					rgb[i * 3] = pointColor[0];
+					rgb[i * 3 + 1] = pointColor[1];
+					rgb[i * 3 + 2] = pointColor[2];
+					_numBad += (isBad ? 1 : (-1));
 				}
 			}
 			minz_cm = min_cm;

@@ -104,16 +104,16 @@ namespace NaviModel
 			CloseTool();
 			string filename = null;
 			// The button index follows the order of the button labels, and 2 means Cancel.
-			int num = EMessageBox.Show("Where to place the subset model?", "Create Subset", "Next to the source|Browse...|Cancel", MessageIcon.Question, null);
-			if (num == 2)
+			int choice = EMessageBox.Show("Where to place the subset model?", "Create Subset", "Next to the source|Browse...|Cancel", MessageIcon.Question, null);
+			if (choice == 2)
 			{
 				return;
 			}
-			if (num == 0)
+			if (choice == 0)
 			{
 				filename = getNextToFilename();
 			}
-			if (num == 1)
+			if (choice == 1)
 			{
 				filename = getFilenameFromUser();
 			}
@@ -136,9 +136,9 @@ namespace NaviModel
 				{
 					break;
 				}
-				string text = EUtil.hasWriteAccess(Path.GetDirectoryName(filename));
-				num = EMessageBox.Show(text ?? ("Could not create model file at " + filename), "Create Subset", "Browse for new location...|Cancel", MessageIcon.Warning, null);
-				if (num == 1)
+				string accessError = EUtil.hasWriteAccess(Path.GetDirectoryName(filename));
+				choice = EMessageBox.Show(accessError ?? ("Could not create model file at " + filename), "Create Subset", "Browse for new location...|Cancel", MessageIcon.Warning, null);
+				if (choice == 1)
 				{
 					return;
 				}
@@ -161,21 +161,21 @@ namespace NaviModel
 
 		private string getNextToFilename()
 		{
-			int num = 1;
+			int suffix = 1;
 			string result;
 			while (true)
 			{
-				result = sur.tree.db.FileName + ".SUBSET." + num + NaviModelDB.DBExtension();
+				result = sur.tree.db.FileName + ".SUBSET." + suffix + NaviModelDB.DBExtension();
 				if (!File.Exists(result))
 				{
 					break;
 				}
-				num++;
+				suffix++;
 			}
 			return result;
 		}
 
-		private void wCreateSubset(object obj, progressCallback progress)
+		private void wCreateSubset(object state, progressCallback progress)
 		{
 			DBTree tree = sur.tree;
 			if ((object)tree == null)
@@ -187,10 +187,10 @@ namespace NaviModel
 			{
 				return;
 			}
-			object[] array = obj as object[];
-			List<EVector3D> list = array[0] as List<EVector3D>;
-			EBoundingBox eBoundingBox = array[1] as EBoundingBox;
-			DBSurvey dBSurvey = array[2] as DBSurvey;
+			object[] args = state as object[];
+			List<EVector3D> list = args[0] as List<EVector3D>;
+			EBoundingBox eBoundingBox = args[1] as EBoundingBox;
+			DBSurvey dBSurvey = args[2] as DBSurvey;
 			if (eBoundingBox != null && (object)dBSurvey != null)
 			{
 				List<EVector2D> list2 = new List<EVector2D>();
@@ -257,9 +257,9 @@ namespace NaviModel
 			eBoundingBox.ymax = Math.Min(boundingBox.ymax, surbb.ymax);
 			db.en2tile((int)eBoundingBox.xmin, (int)eBoundingBox.ymin, 32, out var tx, out var ty);
 			db.en2tile((int)eBoundingBox.xmax, (int)eBoundingBox.ymax, 32, out var tx2, out var ty2);
-			int num = tx2 - tx + 1;
-			int num2 = ty2 - ty + 1;
-			int num3 = 0;
+			int tileCountX = tx2 - tx + 1;
+			int tileCountY = ty2 - ty + 1;
+			int tileIndex = 0;
 			string path = DataModel.getTempFolder() + "\\NAVIMODEL.SUBSET.XYZ." + DateTime.Now.ToStringDD();
 			EFile.CreateDirectory(path);
 			for (int i = ty; i <= ty2; i++)
@@ -268,11 +268,11 @@ namespace NaviModel
 				{
 					// Progress counts every tile in the range, including tiles the polygon does
 					// not touch.
-					progress((double)num3++ / (double)(num * num2), "Collecting points");
+					progress((double)tileIndex++ / (double)(tileCountX * tileCountY), "Collecting points");
 					db.tile2en(j, i, 32, out long e_cm, out long n_cm);
-					int num4 = (int)db.mapSize_cm(32);
-					int tileXmax_cm = (int)(e_cm + num4);
-					int tileYmax_cm = (int)(n_cm + num4);
+					int tileSize_cm = (int)db.mapSize_cm(32);
+					int tileXmax_cm = (int)(e_cm + tileSize_cm);
+					int tileYmax_cm = (int)(n_cm + tileSize_cm);
 					if (!polygon.touchesBox(e_cm, n_cm, tileXmax_cm, tileYmax_cm))
 					{
 						continue;

@@ -164,30 +164,30 @@ namespace NaviModel
             /// </summary>
             private bool sqDistLess(DatabaseRecord pt, DatabaseRecord p, int maxDist)
             {
-                int num = pt.E_cm_asInteger - p.E_cm_asInteger;
-                if (num > maxDist)
+                int diff = pt.E_cm_asInteger - p.E_cm_asInteger;
+                if (diff > maxDist)
                 {
                     return false;
                 }
-                if (num < -maxDist)
+                if (diff < -maxDist)
                 {
                     return false;
                 }
-                num = pt.N_cm_asInteger - p.N_cm_asInteger;
-                if (num > maxDist)
+                diff = pt.N_cm_asInteger - p.N_cm_asInteger;
+                if (diff > maxDist)
                 {
                     return false;
                 }
-                if (num < -maxDist)
+                if (diff < -maxDist)
                 {
                     return false;
                 }
-                num = pt.Depth_cm_asInteger - p.Depth_cm_asInteger;
-                if (num > maxDist)
+                diff = pt.Depth_cm_asInteger - p.Depth_cm_asInteger;
+                if (diff > maxDist)
                 {
                     return false;
                 }
-                if (num < -maxDist)
+                if (diff < -maxDist)
                 {
                     return false;
                 }
@@ -196,7 +196,7 @@ namespace NaviModel
 
             public override void clean()
             {
-                bool flag = true;
+                bool changed = true;
                 // With fewer than 10 points, the tile is left untouched.
                 if (points.Count < 10)
                 {
@@ -208,7 +208,7 @@ namespace NaviModel
                 {
                     points.Sort(new DataIOPointENSorter());
                 }
-                while (flag)
+                while (changed)
                 {
                     // Clearing Pc makes doCalc take the first undeleted point as the new origin.
                     // The sums start from zero on every pass.
@@ -216,24 +216,24 @@ namespace NaviModel
                     mat = new EMatrix3D();
                     R = new EVector3D();
                     doCalc();
-                    double num = 0.0;
+                    double limit = 0.0;
                     lock (points)
                     {
                         foreach (DatabaseRecord point in points)
                         {
                             if (!point.deleted)
                             {
-                                double num2 = (double)point.Depth_cm_asInteger - planeZ(point.E_cm_asInteger, point.N_cm_asInteger);
-                                num += num2 * num2;
+                                double residual = (double)point.Depth_cm_asInteger - planeZ(point.E_cm_asInteger, point.N_cm_asInteger);
+                                limit += residual * residual;
                             }
                         }
                     }
                     // The RMS residual scaled by stddevFactor becomes the rejection limit. For
                     // example, an RMS of 4 cm with factor 5 gives a limit of 20 cm.
-                    num /= (double)points.Count;
-                    num = Math.Sqrt(num);
-                    num *= stddevFactor;
-                    flag = false;
+                    limit /= (double)points.Count;
+                    limit = Math.Sqrt(limit);
+                    limit *= stddevFactor;
+                    changed = false;
                     lock (points)
                     {
                         foreach (DatabaseRecord point2 in points)
@@ -242,47 +242,47 @@ namespace NaviModel
                             {
                                 continue;
                             }
-                            double num3 = (double)point2.Depth_cm_asInteger - planeZ(point2.E_cm_asInteger, point2.N_cm_asInteger);
-                            if (num3 < 0.0)
+                            double deviation = (double)point2.Depth_cm_asInteger - planeZ(point2.E_cm_asInteger, point2.N_cm_asInteger);
+                            if (deviation < 0.0)
                             {
-                                num3 = 0.0 - num3;
+                                deviation = 0.0 - deviation;
                             }
                             // A point at or above specialThreshold_cm is deleted outright. A point
                             // between the limit and that threshold is kept only if it belongs to a
                             // dense cluster.
-                            if (num3 > num)
+                            if (deviation > limit)
                             {
-                                if (num3 < specialThreshold_cm)
+                                if (deviation < specialThreshold_cm)
                                 {
                                     // Counts points within _neighborDistance on every axis. The
                                     // point itself is included in the count.
-                                    int num4 = 0;
-                                    int num5 = point2.E_cm_asInteger - _neighborDistance;
-                                    int num6 = point2.E_cm_asInteger + _neighborDistance;
+                                    int neighborCount = 0;
+                                    int minE = point2.E_cm_asInteger - _neighborDistance;
+                                    int maxE = point2.E_cm_asInteger + _neighborDistance;
                                     // The scan skips points west of the window and stops at the
                                     // first point east of it, which relies on the sort.
                                     foreach (DatabaseRecord point3 in points)
                                     {
-                                        if (point3.E_cm_asInteger < num5)
+                                        if (point3.E_cm_asInteger < minE)
                                         {
                                             continue;
                                         }
-                                        if (point3.E_cm_asInteger > num6)
+                                        if (point3.E_cm_asInteger > maxE)
                                         {
                                             break;
                                         }
                                         if (sqDistLess(point3, point2, _neighborDistance))
                                         {
-                                            num4++;
+                                            neighborCount++;
                                         }
-                                        if (num4 > neighbors)
+                                        if (neighborCount > neighbors)
                                         {
                                             break;
                                         }
                                     }
                                     // Keeping a point requires strictly more than `neighbors`
                                     // matches. With 10, at least 11 are needed.
-                                    if (num4 > neighbors)
+                                    if (neighborCount > neighbors)
                                     {
                                         continue;
                                     }
@@ -294,7 +294,7 @@ namespace NaviModel
                             if (point2.deleted)
                             {
                                 modifyedPoints.Add(point2);
-                                flag = true;
+                                changed = true;
                             }
                         }
                     }
@@ -319,19 +319,19 @@ namespace NaviModel
                         {
                             Pc = new EVector3D(point.E_cm_asInteger, point.N_cm_asInteger, point.Depth_cm_asInteger);
                         }
-                        double num = point.Depth_cm_asInteger;
-                        double num2 = 1.0 / num;
-                        double num3 = ((double)point.E_cm_asInteger - Pc.x) / num;
-                        double num4 = ((double)point.N_cm_asInteger - Pc.y) / num;
-                        mat[0, 0] += num2 * num2;
-                        mat[0, 1] += num2 * num3;
-                        mat[0, 2] += num2 * num4;
-                        mat[1, 1] += num3 * num3;
-                        mat[1, 2] += num3 * num4;
-                        mat[2, 2] += num4 * num4;
-                        R.x += num2 * num / num;
-                        R.y += num3 * num / num;
-                        R.z += num4 * num / num;
+                        double depth = point.Depth_cm_asInteger;
+                        double weight = 1.0 / depth;
+                        double dx = ((double)point.E_cm_asInteger - Pc.x) / depth;
+                        double dy = ((double)point.N_cm_asInteger - Pc.y) / depth;
+                        mat[0, 0] += weight * weight;
+                        mat[0, 1] += weight * dx;
+                        mat[0, 2] += weight * dy;
+                        mat[1, 1] += dx * dx;
+                        mat[1, 2] += dx * dy;
+                        mat[2, 2] += dy * dy;
+                        R.x += weight * depth / depth;
+                        R.y += dx * depth / depth;
+                        R.z += dy * depth / depth;
                     }
                 }
                 // Only the upper triangle was summed, so it is mirrored to make the matrix
@@ -391,16 +391,16 @@ namespace NaviModel
             while (runners > 0)
             {
                 System.Threading.Thread.Sleep(100);
-                double num;
+                double fraction;
                 lock (recreateMaps)
                 {
-                    num = totalvalues - (double)recreateMaps.Count;
+                    fraction = totalvalues - (double)recreateMaps.Count;
                 }
                 // The fraction of tiles taken from the queue. For example, 10 tiles with 4 left
                 // gives 0.6.
-                num /= totalvalues;
-                progress = num;
-                cb.Invoke(num, "Cleaning");
+                fraction /= totalvalues;
+                progress = fraction;
+                cb.Invoke(fraction, "Cleaning");
             }
             if (EMessageBox.Show("Delete " + cleanPoints.Count + " points?", "delete?", MessageBoxButtons.YesNo) == DialogResult.Yes)
             {
@@ -414,7 +414,7 @@ namespace NaviModel
             }
         }
 
-        private void commit(object obj, progressCallback cb)
+        private void commit(object state, progressCallback cb)
         {
             tree.db.modifyPoints(cleanPoints, null);
             lock (this)
@@ -423,7 +423,7 @@ namespace NaviModel
             }
         }
 
-        private void cleanerRun(object obj, progressCallback cb)
+        private void cleanerRun(object state, progressCallback cb)
         {
             while (true)
             {

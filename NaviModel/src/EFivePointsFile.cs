@@ -147,7 +147,7 @@ namespace NaviModel
                 m_aFlagLists_cm[i].Clear();
             }
             m_TopOfPipe.Clear();
-            int num = 0;
+            int normalIndex = 0;
             foreach (FivePointRecord vFivePointRecord in m_vFivePointRecords)
             {
                 EVector3D eVector3D = new EVector3D(vFivePointRecord.dE_m * 100.0, vFivePointRecord.dN_m * 100.0, vFivePointRecord.aZ_m[0] * 100.0);
@@ -161,16 +161,16 @@ namespace NaviModel
                 {
                     // Normals are consumed one per record in order, so this relies on
                     // CalculateNormals having produced exactly one normal per record.
-                    EVector2D eVector2D = m_vNormals[num++];
+                    EVector2D eVector2D = m_vNormals[normalIndex++];
                     for (int j = 1; j < 5; j++)
                     {
                         double dist = vFivePointRecord.aX_m[j] * 100.0;
-                        double num2 = eVector2D.x * dist;
-                        double num3 = eVector2D.y * dist;
+                        double eastOffset = eVector2D.x * dist;
+                        double northOffset = eVector2D.y * dist;
                         // Side points are offset across track from the top-of-pipe position but
                         // take their own depth, so only x and y come from the offset. Example:
                         // normal (0,1) and offset -5 m gives a point 500 cm south of the centre.
-                        EVector3D item = new EVector3D(eVector3D2.x + num2, eVector3D2.y + num3, vFivePointRecord.aZ_m[j] * 100.0);
+                        EVector3D item = new EVector3D(eVector3D2.x + eastOffset, eVector3D2.y + northOffset, vFivePointRecord.aZ_m[j] * 100.0);
                         m_aFlagLists_cm[j].Add(item);
                     }
                 }
@@ -202,53 +202,53 @@ namespace NaviModel
                 {
                     return false;
                 }
-                string text = null;
-                int num = 0;
+                string line = null;
+                int lineCount = 0;
                 do
                 {
-                    text = streamReader.ReadLine();
-                    num++;
-                    if (text == null)
+                    line = streamReader.ReadLine();
+                    lineCount++;
+                    if (line == null)
                     {
                         break;
                     }
-                    string[] array = text.Split(new char[4] { ' ', ',', ';', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] fields = line.Split(new char[4] { ' ', ',', ';', '\t' }, StringSplitOptions.RemoveEmptyEntries);
                     // Lines with fewer than 16 fields are skipped silently, which is how headers
                     // and blank lines are passed over.
-                    if (array.Length < 16)
+                    if (fields.Length < 16)
                     {
                         continue;
                     }
                     FivePointRecord fivePointRecord = new FivePointRecord();
-                    bool flag = true;
-                    fivePointRecord.sDate = array[0];
-                    fivePointRecord.sText = array[1];
+                    bool parsedOk = true;
+                    fivePointRecord.sDate = fields[0];
+                    fivePointRecord.sText = fields[1];
                     // All numeric fields parse with the invariant culture, so a comma decimal
                     // separator is never read as a decimal point; the comma is also a field
                     // delimiter.
-                    flag = flag && double.TryParse(array[2], style, invariantCulture, out fivePointRecord.dE_m) && double.TryParse(array[3], style, invariantCulture, out fivePointRecord.dN_m) && double.TryParse(array[4], style, invariantCulture, out fivePointRecord.dKp) && double.TryParse(array[5], style, invariantCulture, out fivePointRecord.aZ_m[0]);
-                    fivePointRecord.sDepthIndicator = array[6];
+                    parsedOk = parsedOk && double.TryParse(fields[2], style, invariantCulture, out fivePointRecord.dE_m) && double.TryParse(fields[3], style, invariantCulture, out fivePointRecord.dN_m) && double.TryParse(fields[4], style, invariantCulture, out fivePointRecord.dKp) && double.TryParse(fields[5], style, invariantCulture, out fivePointRecord.aZ_m[0]);
+                    fivePointRecord.sDepthIndicator = fields[6];
                     // Columns 7 to 16 come in the order trench left, trench right, outer left,
                     // outer right (depth then offset each), then cover; they are stored by slot,
                     // not by file order, so index 3/4 are trench and 1/2 are outer.
-                    flag = flag && double.TryParse(array[7], style, invariantCulture, out fivePointRecord.aZ_m[3]) && double.TryParse(array[8], style, invariantCulture, out fivePointRecord.aX_m[3]) && double.TryParse(array[9], style, invariantCulture, out fivePointRecord.aZ_m[4]) && double.TryParse(array[10], style, invariantCulture, out fivePointRecord.aX_m[4]) && double.TryParse(array[11], style, invariantCulture, out fivePointRecord.aZ_m[1]) && double.TryParse(array[12], style, invariantCulture, out fivePointRecord.aX_m[1]) && double.TryParse(array[13], style, invariantCulture, out fivePointRecord.aZ_m[2]) && double.TryParse(array[14], style, invariantCulture, out fivePointRecord.aX_m[2]) && double.TryParse(array[15], style, invariantCulture, out fivePointRecord.m_dCover_m);
+                    parsedOk = parsedOk && double.TryParse(fields[7], style, invariantCulture, out fivePointRecord.aZ_m[3]) && double.TryParse(fields[8], style, invariantCulture, out fivePointRecord.aX_m[3]) && double.TryParse(fields[9], style, invariantCulture, out fivePointRecord.aZ_m[4]) && double.TryParse(fields[10], style, invariantCulture, out fivePointRecord.aX_m[4]) && double.TryParse(fields[11], style, invariantCulture, out fivePointRecord.aZ_m[1]) && double.TryParse(fields[12], style, invariantCulture, out fivePointRecord.aX_m[1]) && double.TryParse(fields[13], style, invariantCulture, out fivePointRecord.aZ_m[2]) && double.TryParse(fields[14], style, invariantCulture, out fivePointRecord.aX_m[2]) && double.TryParse(fields[15], style, invariantCulture, out fivePointRecord.m_dCover_m);
                     // A seventeenth field replaces the text taken from column 1; anything past it
                     // is ignored.
-                    if (array.Length > 16)
+                    if (fields.Length > 16)
                     {
-                        fivePointRecord.sText = array[16];
+                        fivePointRecord.sText = fields[16];
                     }
                     // Slot 0 is the centre point, so its across-track offset is always zero.
                     fivePointRecord.aX_m[0] = 0.0;
                     // A record with any unparsable number is dropped whole and does not grow the
                     // bounding box.
-                    if (flag)
+                    if (parsedOk)
                     {
                         m_BoundingBox_cm.Add(fivePointRecord.dE_m * 100.0, fivePointRecord.dN_m * 100.0, (fivePointRecord.aZ_m[0] + fivePointRecord.m_dCover_m) * 100.0);
                         m_vFivePointRecords.Add(fivePointRecord);
                     }
                 }
-                while (num <= 10 || m_vFivePointRecords.Count != 0);
+                while (lineCount <= 10 || m_vFivePointRecords.Count != 0);
             }
             catch (Exception ex)
             {

@@ -82,38 +82,38 @@ namespace NaviModel
             List<string> themes = ThemeManager.getThemes();
             Dictionary<string, Dictionary<string, Bitmap>> dictionary = new Dictionary<string, Dictionary<string, Bitmap>>();
             Dictionary<string, AlvetroTheme> dictionary2 = new Dictionary<string, AlvetroTheme>();
-            int num = 0;
-            foreach (string text in themes)
+            int themeCount = 0;
+            foreach (string themeName in themes)
             {
-                num++;
-                AlvetroTheme alvetroTheme = ThemeManager.createTheme(text);
+                themeCount++;
+                AlvetroTheme alvetroTheme = ThemeManager.createTheme(themeName);
                 // Add throws if getThemes returns the same name twice.
-                dictionary2.Add(text, alvetroTheme);
-                string path = Path.Combine(ThemeManager.themeFolder, text);
+                dictionary2.Add(themeName, alvetroTheme);
+                string path = Path.Combine(ThemeManager.themeFolder, themeName);
                 List<Bitmap> list = new List<Bitmap>();
                 List<string> list2 = new List<string>();
                 // Every theme also gets all icons from DefaultIcons, searched in subfolders too.
-                foreach (string text2 in Directory.EnumerateFiles(path, "*.png", SearchOption.AllDirectories).Concat(Directory.EnumerateFiles(Path.Combine(ThemeManager.themeFolder, "DefaultIcons"), "*.png", SearchOption.AllDirectories)))
+                foreach (string iconFile in Directory.EnumerateFiles(path, "*.png", SearchOption.AllDirectories).Concat(Directory.EnumerateFiles(Path.Combine(ThemeManager.themeFolder, "DefaultIcons"), "*.png", SearchOption.AllDirectories)))
                 {
-                    bool flag = true;
+                    bool include = true;
                     // A file ending in another theme's suffix belongs only to that theme and is
                     // skipped here. With themes Dark and Light, "save_light.png" is left out while
                     // building Dark.
-                    foreach (string text3 in themes.Where((string x)=>{return x != text;}).Select((string x)=>{return "_" + x.ToLower() + ".png";}))
+                    foreach (string otherSuffix in themes.Where((string x)=>{return x != themeName;}).Select((string x)=>{return "_" + x.ToLower() + ".png";}))
                     {
-                        if (text2.EndsWith(text3))
+                        if (iconFile.EndsWith(otherSuffix))
                         {
-                            flag = false;
+                            include = false;
                             break;
                         }
                     }
-                    if (flag)
+                    if (include)
                     {
-                        Bitmap themeBitmap = alvetroTheme.GetThemeBitmap(Path.GetFileNameWithoutExtension(text2));
+                        Bitmap themeBitmap = alvetroTheme.GetThemeBitmap(Path.GetFileNameWithoutExtension(iconFile));
                         // The file name without extension becomes the key used for grouping below.
-                        themeBitmap.Tag = Path.GetFileNameWithoutExtension(text2);
+                        themeBitmap.Tag = Path.GetFileNameWithoutExtension(iconFile);
                         list.Add(themeBitmap);
-                        list2.Add(Path.GetFileNameWithoutExtension(text2));
+                        list2.Add(Path.GetFileNameWithoutExtension(iconFile));
                     }
                 }
                 // Base names that also exist with the suffix of this window's theme name are
@@ -124,7 +124,7 @@ namespace NaviModel
                 {
                     // Removes the current theme's suffix, so "save_dark" and "save" in different
                     // themes share the key "save".
-                    bitmap2.Tag = ((string)bitmap2.Tag).Replace("_" + (text.ToLower() ?? ""), "");
+                    bitmap2.Tag = ((string)bitmap2.Tag).Replace("_" + (themeName.ToLower() ?? ""), "");
                     if (!dictionary.ContainsKey((string)bitmap2.Tag))
                     {
                         dictionary[(string)bitmap2.Tag] = new Dictionary<string, Bitmap>();
@@ -132,7 +132,7 @@ namespace NaviModel
                     // Each key maps theme name to bitmap. A later file with the same key replaces
                     // the earlier one, and files from DefaultIcons come after the theme's own
                     // files.
-                    dictionary[(string)bitmap2.Tag][text] = bitmap2;
+                    dictionary[(string)bitmap2.Tag][themeName] = bitmap2;
                 }
             }
             // IconNames fixes the row order. Each theme's Icons list is built in this same order,
@@ -140,11 +140,11 @@ namespace NaviModel
             this.IconNames = dictionary.Select((x)=>{return x.Key;}).Distinct().OrderBy((string x)=>{return x;}).ToList<string>();
             this.OnPropertyChanged("IconNames");
             List<ThemeIcons> list3 = new List<ThemeIcons>();
-            foreach (string text5 in themes)
+            foreach (string currentTheme in themes)
             {
                 ThemeIcons themeIcons = new ThemeIcons();
-                themeIcons.Name = text5;
-                System.Drawing.Color systemColor = dictionary2[text5].getSystemColor("MenuBar");
+                themeIcons.Name = currentTheme;
+                System.Drawing.Color systemColor = dictionary2[currentTheme].getSystemColor("MenuBar");
                 // Color.Empty means the theme defines no MenuBar colour, so a light grey of
                 // 240;240;240 is used instead.
                 if (systemColor == System.Drawing.Color.Empty)
@@ -155,13 +155,13 @@ namespace NaviModel
                 {
                     themeIcons.MenuBackground = System.Windows.Media.Color.FromRgb(systemColor.R, systemColor.G, systemColor.B);
                 }
-                foreach (string text6 in this.IconNames)
+                foreach (string iconName in this.IconNames)
                 {
                     Bitmap bitmap3;
-                    if (dictionary[text6].TryGetValue(text5, out bitmap3))
+                    if (dictionary[iconName].TryGetValue(currentTheme, out bitmap3))
                     {
                         // Only icons of the theme named "Dark" keep their name in Tag.
-                        if (text5 != "Dark")
+                        if (currentTheme != "Dark")
                         {
                             bitmap3.Tag = null;
                         }
@@ -190,13 +190,13 @@ namespace NaviModel
         }
         private void BitmapSaveAs(object sender, RoutedEventArgs e)
         {
-            string text = EFile.saveFileDialog("*.png|*.png", "c:\\ALVETRO\\Themes", null, null);
+            string fileName = EFile.saveFileDialog("*.png|*.png", "c:\\ALVETRO\\Themes", null, null);
             // A cancelled dialog yields no path, and nothing is saved.
-            if (string.IsNullOrEmpty(text))
+            if (string.IsNullOrEmpty(fileName))
             {
                 return;
             }
-            (((dynamic)sender).Parent.DataContext as Bitmap).Save(text);
+            (((dynamic)sender).Parent.DataContext as Bitmap).Save(fileName);
         }
         public List<string> IconNames { get; set; }
         public List<ThemeIcons> Icons2 { 

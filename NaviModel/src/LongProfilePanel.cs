@@ -206,32 +206,32 @@ namespace NaviModel
 				vGround = null;
 				return;
 			}
-			// Samples the view at 1/1000 of its KP width, so about a thousand points. num2 is the
+			// Samples the view at 1/1000 of its KP width, so about a thousand points. stepCm is the
 			// same step in cm (1 KP is 100000 cm) and is never below the survey cell size. A 2 KP
-			// wide view gives a 0.002 KP step and num2 = 200 cm.
-			double num = Math.Abs(dKpMaxX - dKpMinX) / 1000.0;
-			int num2 = (int)(num * 100000.0);
+			// wide view gives a 0.002 KP step and stepCm = 200 cm.
+			double kpStep = Math.Abs(dKpMaxX - dKpMinX) / 1000.0;
+			int stepCm = (int)(kpStep * 100000.0);
 			int cellsize = survey.GetCellsize();
-			if (num2 < cellsize)
+			if (stepCm < cellsize)
 			{
-				num2 = cellsize;
+				stepCm = cellsize;
 			}
 			List<double> list = new List<double>();
 			List<EVector3D> list2 = new List<EVector3D>();
-			for (double num3 = dKpMinX; num3 <= dKpMaxX; num3 += num)
+			for (double kp = dKpMinX; kp <= dKpMaxX; kp += kpStep)
 			{
 				EVector3D angle_deg;
-				EVector3D eVector3D = kpProvider.kpToPosition(num3, out angle_deg);
+				EVector3D eVector3D = kpProvider.kpToPosition(kp, out angle_deg);
 				if (eVector3D != null)
 				{
-					list.Add(num3);
+					list.Add(kp);
 					// Positions are scaled by 100 before the DTM lookup, and the returned z is
 					// scaled back by 0.01 below, so GetDTMZ works in the same unit as the *_cm
 					// fields.
 					list2.Add(eVector3D * 100.0);
 				}
 			}
-			survey.GetDTMZ(list2, num2, null);
+			survey.GetDTMZ(list2, stepCm, null);
 			List<Point> list3 = new List<Point>();
 			for (int i = 0; i < list2.Count; i++)
 			{
@@ -356,24 +356,24 @@ namespace NaviModel
 			// Vertical exaggeration. m_dPxperKp/1000 is pixels per horizontal metre. At 2000 px/KP
 			// and 10 px/m this gives 5, shown as "1:5". Values below 2, 1 and 0.1 get 1, 2 and 5
 			// decimals.
-			double num = 1000.0 * m_Lpd.m_dPxperMeter / m_Lpd.m_dPxperKp;
+			double exaggeration = 1000.0 * m_Lpd.m_dPxperMeter / m_Lpd.m_dPxperKp;
 			StringFormat stringFormat = new StringFormat();
 			stringFormat.Alignment = StringAlignment.Center;
-			int num2 = 0;
-			if (num < 2.0)
+			int decimals = 0;
+			if (exaggeration < 2.0)
 			{
-				num2 = 1;
+				decimals = 1;
 			}
-			if (num < 1.0)
+			if (exaggeration < 1.0)
 			{
-				num2 = 2;
+				decimals = 2;
 			}
-			if (num < 0.1)
+			if (exaggeration < 0.1)
 			{
-				num2 = 5;
+				decimals = 5;
 			}
-			string text = num.ToString("F" + num2, CultureInfo.InvariantCulture);
-			g.DrawString("1:" + text, f, Brushes.Yellow, (int)Math.Round(m_Lpd.m_dCenterX_px), 0f);
+			string label = exaggeration.ToString("F" + decimals, CultureInfo.InvariantCulture);
+			g.DrawString("1:" + label, f, Brushes.Yellow, (int)Math.Round(m_Lpd.m_dCenterX_px), 0f);
 		}
 
 		private void DrawGround(Graphics g, Point[] vGround, int y1, EPipeLine pipe)
@@ -395,15 +395,15 @@ namespace NaviModel
 			Point point = new Point(vGround[vGround.Length - 1].X, y1);
 			Point point2 = new Point(vGround[0].X, y1);
 			Point point3 = vGround[0];
-			Point[] array = new Point[vGround.Length + 3];
-			vGround.CopyTo(array, 0);
-			array[vGround.Length] = point;
-			array[vGround.Length + 1] = point2;
-			array[vGround.Length + 2] = point3;
+			Point[] polygon = new Point[vGround.Length + 3];
+			vGround.CopyTo(polygon, 0);
+			polygon[vGround.Length] = point;
+			polygon[vGround.Length + 1] = point2;
+			polygon[vGround.Length + 2] = point3;
 			HatchBrush brush = new HatchBrush(HatchStyle.Percent30, Color.SandyBrown, Color.Transparent);
 			try
 			{
-				g.FillPolygon(brush, array);
+				g.FillPolygon(brush, polygon);
 			}
 			catch (Exception)
 			{
@@ -446,22 +446,22 @@ namespace NaviModel
 				if (!(kp < m_Lpd.m_dKpMinX) && !(kp > m_Lpd.m_dKpMaxX))
 				{
 					int x = (int)(float)m_Lpd.Kp2Px(kp);
-					double num = @event.Location_m.z;
+					double eventZ = @event.Location_m.z;
 					if (m_bPipeDatum && pipe != null)
 					{
 						// Picks the pipe point at or after the event KP, clamped to the last valid
 						// index in both lists. There is no interpolation here, unlike
 						// getPixelPosition. BinarySearch needs m_vKPList sorted ascending.
-						int num2 = pipe.m_vKPList.BinarySearch(kp);
-						if (num2 < 0)
+						int pipeIndex = pipe.m_vKPList.BinarySearch(kp);
+						if (pipeIndex < 0)
 						{
-							num2 = ~num2;
+							pipeIndex = ~pipeIndex;
 						}
-						num2 = Math.Min(num2, pipe.m_vKPList.Count - 1);
-						num2 = Math.Min(num2, pipe.m_vPoints_cm.Count - 1);
-						num -= (pipe.m_vPoints_cm[num2].z - pipe.getPipeDiameterAt_cm(num2) / 2.0) * 0.01;
+						pipeIndex = Math.Min(pipeIndex, pipe.m_vKPList.Count - 1);
+						pipeIndex = Math.Min(pipeIndex, pipe.m_vPoints_cm.Count - 1);
+						eventZ -= (pipe.m_vPoints_cm[pipeIndex].z - pipe.getPipeDiameterAt_cm(pipeIndex) / 2.0) * 0.01;
 					}
-					int y = (int)(float)m_Lpd.Meter2Px(num);
+					int y = (int)(float)m_Lpd.Meter2Px(eventZ);
 					Pen pen = new Pen(@event.m_EventGui.SymbolColor, 2f);
 					try
 					{
@@ -601,8 +601,8 @@ namespace NaviModel
 				{
 					continue;
 				}
-				Point[] array = GetPointLine(pipe, selectable.m_vPointList_cm, selectable.GetvKpList(), m_Lpd.m_dKpMinX, m_Lpd.m_dKpMaxX).ToArray();
-				if (array.Length < 2)
+				Point[] points = GetPointLine(pipe, selectable.m_vPointList_cm, selectable.GetvKpList(), m_Lpd.m_dKpMinX, m_Lpd.m_dKpMaxX).ToArray();
+				if (points.Length < 2)
 				{
 					continue;
 				}
@@ -615,9 +615,9 @@ namespace NaviModel
 				{
 					if (bTest)
 					{
-						array = RemoveDublicateYValues(array);
+						points = RemoveDublicateYValues(points);
 					}
-					g.DrawLines(pen, array);
+					g.DrawLines(pen, points);
 				}
 				catch (Exception)
 				{
@@ -743,45 +743,45 @@ namespace NaviModel
 				{
 					return list;
 				}
-				int num = vKps.Count;
-				int num2 = 0;
+				int firstIndex = vKps.Count;
+				int lastIndex = 0;
 				for (int i = 0; i < vKps.Count; i++)
 				{
-					double num3 = vKps[i];
-					if (dKpMinX <= num3 && num3 <= dKpMaxX)
+					double candidateKp = vKps[i];
+					if (dKpMinX <= candidateKp && candidateKp <= dKpMaxX)
 					{
-						num = Math.Min(num, i);
-						num2 = Math.Max(num2, i);
+						firstIndex = Math.Min(firstIndex, i);
+						lastIndex = Math.Max(lastIndex, i);
 					}
 				}
 				// Widens the in-view index span by one point on each side, so lines run to the
 				// panel edges instead of stopping at the last point inside the view. Both ends are
 				// then clamped to valid indices.
-				num--;
-				num2++;
-				num = Geometry.limit(num, 0, vKps.Count - 1);
-				num2 = Geometry.limit(num2, 0, vKps.Count - 1);
+				firstIndex--;
+				lastIndex++;
+				firstIndex = Geometry.limit(firstIndex, 0, vKps.Count - 1);
+				lastIndex = Geometry.limit(lastIndex, 0, vKps.Count - 1);
 				// Starts far off screen, so the first point in the span is always kept.
 				Point point = new Point(-10000, -100000);
-				for (int j = num; j <= num2; j++)
+				for (int j = firstIndex; j <= lastIndex; j++)
 				{
 					double kp = vKps[j];
 					double dz_meter = vPointsxyz[j].z * 0.01;
 					getPixelPosition(kp, dz_meter, pipe, out var dx_px, out var dy_px);
-					int num4 = (int)Math.Round(dx_px);
-					int num5 = (int)Math.Round(dy_px);
-					int num6 = Math.Abs(num4 - point.X);
-					int num7 = Math.Abs(num5 - point.Y);
+					int pixelX = (int)Math.Round(dx_px);
+					int pixelY = (int)Math.Round(dy_px);
+					int deltaX = Math.Abs(pixelX - point.X);
+					int deltaY = Math.Abs(pixelY - point.Y);
 					// Drops points within 2 px of the last kept point on both axes. This keeps
 					// dense lines cheap to draw, so the result can have fewer points than the
 					// source.
-					if (num6 > 2 || num7 > 2)
+					if (deltaX > 2 || deltaY > 2)
 					{
 						// vIndexes[k] is the source index of returned point k. Callers use it to
 						// look up per-point data such as quality or burial status after points
 						// have been dropped.
 						vIndexes.Add(j);
-						Point point2 = new Point(num4, num5);
+						Point point2 = new Point(pixelX, pixelY);
 						list.Add(point2);
 						point = point2;
 					}
@@ -836,11 +836,11 @@ namespace NaviModel
 				{
 					continue;
 				}
-				Point[] array = item.ToArray();
+				Point[] outline = item.ToArray();
 				try
 				{
-					g.DrawPolygon(pen, array);
-					g.FillPolygon(brush, array);
+					g.DrawPolygon(pen, outline);
+					g.FillPolygon(brush, outline);
 				}
 				catch (OverflowException)
 				{
@@ -855,46 +855,46 @@ namespace NaviModel
 			List<List<Point>> list3 = new List<List<Point>>();
 			List<Point> list4 = new List<Point>();
 			List<Point> list5 = new List<Point>();
-			int num = 0;
-			int num2 = 0;
+			int startIndex = 0;
+			int endIndex = 0;
 			// BinarySearch needs ascending KPs. The complement of a negative result is the
 			// insertion index. The span is widened by one point before the view. The loop stops
-			// before num2.
-			num = pipe.m_vKPList.BinarySearch(dMinKp);
-			if (num < 0)
+			// before endIndex.
+			startIndex = pipe.m_vKPList.BinarySearch(dMinKp);
+			if (startIndex < 0)
 			{
-				num = ~num;
+				startIndex = ~startIndex;
 			}
-			num2 = pipe.m_vKPList.BinarySearch(dMaxKp);
-			if (num2 < 0)
+			endIndex = pipe.m_vKPList.BinarySearch(dMaxKp);
+			if (endIndex < 0)
 			{
-				num2 = ~num2;
+				endIndex = ~endIndex;
 			}
-			if (num > 0)
+			if (startIndex > 0)
 			{
-				num--;
+				startIndex--;
 			}
-			if (num2 < pipe.m_vKPList.Count - 1)
+			if (endIndex < pipe.m_vKPList.Count - 1)
 			{
-				num2++;
+				endIndex++;
 			}
-			for (int i = num; i < num2; i++)
+			for (int i = startIndex; i < endIndex; i++)
 			{
-				double num3 = pipe.m_vKPList[i];
-				double num4 = (pipe.m_vPoints_cm[i].z - pipe.getPipeDiameterAt_cm(i) / 2.0) * 0.01;
-				double num5 = (pipe.m_vPoints_cm[i].z + pipe.getPipeDiameterAt_cm(i) / 2.0) * 0.01;
+				double kp = pipe.m_vKPList[i];
+				double bottomZ = (pipe.m_vPoints_cm[i].z - pipe.getPipeDiameterAt_cm(i) / 2.0) * 0.01;
+				double topZ = (pipe.m_vPoints_cm[i].z + pipe.getPipeDiameterAt_cm(i) / 2.0) * 0.01;
 				// In pipe datum mode the bottom sits at 0 and the top equals the diameter.
 				if (m_bPipeDatum)
 				{
-					num5 -= num4;
-					num4 = 0.0;
+					topZ -= bottomZ;
+					bottomZ = 0.0;
 				}
-				double num6 = m_Lpd.Kp2Px(num3);
-				double num7 = m_Lpd.Meter2Px(num4);
-				double num8 = m_Lpd.Meter2Px(num5);
-				int x = (int)num6;
-				int y = (int)num7;
-				int y2 = (int)num8;
+				double xPx = m_Lpd.Kp2Px(kp);
+				double bottomPx = m_Lpd.Meter2Px(bottomZ);
+				double topPx = m_Lpd.Meter2Px(topZ);
+				int x = (int)xPx;
+				int y = (int)bottomPx;
+				int y2 = (int)topPx;
 				// With m_bShowNaPipe off, NA points split the pipe into separate polygons rather
 				// than bridging the gap.
 				if (pipe.m_PipeInformation[i].m_sQuality == "NA" && !m_bShowNaPipe)
@@ -926,9 +926,9 @@ namespace NaviModel
 				List<Point> list6 = list2[j];
 				List<Point> list7 = new List<Point>();
 				list7.AddRange(collection);
-				for (int num9 = list6.Count - 1; num9 >= 0; num9--)
+				for (int topIndex = list6.Count - 1; topIndex >= 0; topIndex--)
 				{
-					list7.Add(list6[num9]);
+					list7.Add(list6[topIndex]);
 				}
 				list3.Add(list7);
 			}
@@ -937,47 +937,47 @@ namespace NaviModel
 
 		private static bool IsPointOnScreen(int i, List<double> vKpList, double dMinKp, double dMaxKp)
 		{
-			bool flag = false;
-			bool flag2 = false;
-			bool flag3 = false;
-			bool flag4 = false;
-			double num = vKpList[i];
-			if (num >= dMinKp && num <= dMaxKp)
+			bool prevOnScreen = false;
+			bool currentOnScreen = false;
+			bool nextOnScreen = false;
+			bool spansView = false;
+			double kp = vKpList[i];
+			if (kp >= dMinKp && kp <= dMaxKp)
 			{
-				flag2 = true;
+				currentOnScreen = true;
 			}
 			if (i != 0)
 			{
-				num = vKpList[i - 1];
-				if (num >= dMinKp && num <= dMaxKp)
+				kp = vKpList[i - 1];
+				if (kp >= dMinKp && kp <= dMaxKp)
 				{
-					flag = true;
+					prevOnScreen = true;
 				}
 			}
 			if (i != vKpList.Count - 1)
 			{
-				num = vKpList[i + 1];
-				if (num >= dMinKp && num <= dMaxKp)
+				kp = vKpList[i + 1];
+				if (kp >= dMinKp && kp <= dMaxKp)
 				{
-					flag3 = true;
+					nextOnScreen = true;
 				}
 				if (i != 0 && dMinKp > vKpList[i - 1] && dMaxKp < vKpList[i + 1])
 				{
-					flag4 = true;
+					spansView = true;
 				}
 			}
-			return flag | flag2 | flag3 | flag4;
+			return prevOnScreen | currentOnScreen | nextOnScreen | spansView;
 		}
 
 		private void YAxisLines(Graphics g)
 		{
 			// One Y label per 40 px of plot height and one X label per 80 px of width. The integer
 			// division makes these whole counts.
-			double num = m_Lpd.h_px / 40;
-			double num2 = m_Lpd.h_m / num;
+			double labelCount = m_Lpd.h_px / 40;
+			double labelDist = m_Lpd.h_m / labelCount;
 			double dMin_in_m = GlobalUnitScheme.GetXYValue(m_Lpd.m_dCenterY_m);
 			double dMax_in_m = GlobalUnitScheme.GetXYValue(m_Lpd.h_m);
-			double dLabelDist_in_m = GlobalUnitScheme.GetXYValue(num2);
+			double dLabelDist_in_m = GlobalUnitScheme.GetXYValue(labelDist);
 			m_TickedAxisY.Setup(dMin_in_m, dMax_in_m, dLabelDist_in_m);
 			Brush brush = new SolidBrush(AlvetroThemeColors.GraphText);
 			foreach (double v in m_TickedAxisY.m_vTicks)
@@ -985,14 +985,14 @@ namespace NaviModel
 				double xYValueInMeter = GlobalUnitScheme.GetXYValueInMeter(v);
 				string xYValueText = GlobalUnitScheme.GetXYValueText(xYValueInMeter, 2, true, true);
 				SizeF sizeF = g.MeasureString(xYValueText, m_Lpd.f);
-				float num3 = (float)m_Lpd.Meter2Px(xYValueInMeter);
+				float tickY = (float)m_Lpd.Meter2Px(xYValueInMeter);
 				// Skips ticks that would fall into the bottom label strip.
-				if (num3 < (float)(Height - 20))
+				if (tickY < (float)(Height - 20))
 				{
-					g.DrawString(xYValueText, m_Lpd.f, brush, 0f, num3 - sizeF.Height * 0.5f);
+					g.DrawString(xYValueText, m_Lpd.f, brush, 0f, tickY - sizeF.Height * 0.5f);
 					if (m_bDrawgridLines)
 					{
-						g.DrawLine(Pens.DimGray, 0f + sizeF.Width, num3, m_Lpd.w_px, num3);
+						g.DrawLine(Pens.DimGray, 0f + sizeF.Width, tickY, m_Lpd.w_px, tickY);
 					}
 				}
 			}
@@ -1000,23 +1000,23 @@ namespace NaviModel
 
 		private void XAxisLines(Graphics g)
 		{
-			double num = m_Lpd.w_px / 80;
-			double num2 = m_Lpd.w_kp / num;
+			double labelCount = m_Lpd.w_px / 80;
+			double labelDist = m_Lpd.w_kp / labelCount;
 			double dMin_in_m = GlobalUnitScheme.GetKPValue(m_Lpd.m_dCenterX_Kp);
 			double dMax_in_m = GlobalUnitScheme.GetKPValue(m_Lpd.w_kp);
-			double dLabelDist_in_m = GlobalUnitScheme.GetKPValue(num2);
+			double dLabelDist_in_m = GlobalUnitScheme.GetKPValue(labelDist);
 			m_TickedAxisX.Setup(dMin_in_m, dMax_in_m, dLabelDist_in_m);
 			Brush brush = new SolidBrush(AlvetroThemeColors.GraphText);
 			foreach (double v in m_TickedAxisX.m_vTicks)
 			{
 				double kPValueInKP = GlobalUnitScheme.GetKPValueInKP(v);
-				string text = EUtil.FormatWithKPUnit(kPValueInKP, 3, false);
-				SizeF sizeF = g.MeasureString(text, m_Lpd.f);
-				float num3 = (float)m_Lpd.Kp2Px(kPValueInKP);
-				g.DrawString(text, m_Lpd.f, brush, num3 - sizeF.Width * 0.5f, m_Lpd.h_px + 3);
+				string label = EUtil.FormatWithKPUnit(kPValueInKP, 3, false);
+				SizeF sizeF = g.MeasureString(label, m_Lpd.f);
+				float tickX = (float)m_Lpd.Kp2Px(kPValueInKP);
+				g.DrawString(label, m_Lpd.f, brush, tickX - sizeF.Width * 0.5f, m_Lpd.h_px + 3);
 				if (m_bDrawgridLines)
 				{
-					g.DrawLine(Pens.DimGray, num3, 0f, num3, m_Lpd.h_px);
+					g.DrawLine(Pens.DimGray, tickX, 0f, tickX, m_Lpd.h_px);
 				}
 			}
 		}
@@ -1096,12 +1096,12 @@ namespace NaviModel
 		private List<bool> vInside(List<Point> vPoints)
 		{
 			List<bool> list = new List<bool>(vPoints.Count);
-			double num = 1764.0;
+			double radiusSquared = 1764.0;
 			EVector2D eVector2D = new EVector2D(_InvalidationPoint.X, _InvalidationPoint.Y);
 			for (int i = 0; i < vPoints.Count; i++)
 			{
 				EVector2D b = new EVector2D(vPoints[i].X, vPoints[i].Y);
-				bool item = eVector2D.SquaredDistance(b) < num;
+				bool item = eVector2D.SquaredDistance(b) < radiusSquared;
 				list.Add(item);
 			}
 			return list;
@@ -1125,22 +1125,22 @@ namespace NaviModel
 		{
 			EVector2D eVector2D = new EVector2D(invalidationCentrum.X, invalidationCentrum.Y);
 			EVector2D eVector2D2 = new EVector2D(point.X, point.Y);
-			double num = eVector2D.Distance(eVector2D2);
-			return num <= (double)invalidationSize;
+			double distance = eVector2D.Distance(eVector2D2);
+			return distance <= (double)invalidationSize;
 		}
 
 		protected override void OnMouseMove(MouseEventArgs e)
 		{
 			if (m_Pan)
 			{
-				double num = e.Location.X - m_MouseDown_px.X;
-				double num2 = e.Location.Y - m_MouseDown_px.Y;
+				double deltaX = e.Location.X - m_MouseDown_px.X;
+				double deltaY = e.Location.Y - m_MouseDown_px.Y;
 				// Offsets are measured from the mouse-down centre rather than accumulated, so a
 				// 200 px drag at 1000 px/KP moves the centre 0.2 KP. Dragging right moves the view
 				// to lower KP. Panning is horizontal only.
-				double num3 = num / m_Lpd.m_dPxperKp;
-				_ = num2 / m_Lpd.m_dPxperMeter;
-				m_Lpd.m_dCenterX_Kp = downCenterx - num3;
+				double kpOffset = deltaX / m_Lpd.m_dPxperKp;
+				_ = deltaY / m_Lpd.m_dPxperMeter;
+				m_Lpd.m_dCenterX_Kp = downCenterx - kpOffset;
 				updateCamera();
 			}
 			else
@@ -1206,12 +1206,12 @@ namespace NaviModel
 			}
 			double startKP = kpProvider.StartKP;
 			double endKP = kpProvider.EndKP;
-			double num = 1.05;
-			double num2 = (startKP + endKP) * 0.5;
+			double margin = 1.05;
+			double centerKp = (startKP + endKP) * 0.5;
 			// Adds a 5% margin. A 10 KP runline on a 1050 px wide panel gives 100 px/KP.
-			double num3 = (endKP - startKP) * num;
-			m_Lpd.m_dCenterX_Kp = num2;
-			m_Lpd.m_dPxperKp = (double)ClientRectangle.Width / num3;
+			double spanKp = (endKP - startKP) * margin;
+			m_Lpd.m_dCenterX_Kp = centerKp;
+			m_Lpd.m_dPxperKp = (double)ClientRectangle.Width / spanKp;
 			updateCamera();
 		}
 
@@ -1239,18 +1239,18 @@ namespace NaviModel
 			}
 			double min = minmaxd.min;
 			double max = minmaxd.max;
-			double num = minmaxd2.min * 0.01;
-			double num2 = minmaxd2.max * 0.01;
-			double num3 = (min + max) * 0.5;
+			double minZ = minmaxd2.min * 0.01;
+			double maxZ = minmaxd2.max * 0.01;
+			double centerKp = (min + max) * 0.5;
 			// The data fills 90% of the plot. Vertical bounds arrive in cm and are converted to
 			// metres, and 20 px are left for the label strip.
-			double num4 = 0.9 * (double)ClientRectangle.Width / (max - min);
-			double num5 = (num + num2) * 0.5;
-			double num6 = 0.9 * (double)(ClientRectangle.Height - 20) / (num2 - num);
-			m_Lpd.m_dPxperKp = num4;
-			m_Lpd.m_dPxperMeter = num6;
-			m_Lpd.m_dCenterX_Kp = num3;
-			m_Lpd.m_dCenterY_m = num5;
+			double pxPerKp = 0.9 * (double)ClientRectangle.Width / (max - min);
+			double centerZ = (minZ + maxZ) * 0.5;
+			double pxPerMeter = 0.9 * (double)(ClientRectangle.Height - 20) / (maxZ - minZ);
+			m_Lpd.m_dPxperKp = pxPerKp;
+			m_Lpd.m_dPxperMeter = pxPerMeter;
+			m_Lpd.m_dCenterX_Kp = centerKp;
+			m_Lpd.m_dCenterY_m = centerZ;
 			updateCamera();
 		}
 
@@ -1271,10 +1271,10 @@ namespace NaviModel
 						{
 							// Includes half the diameter, so both the pipe top and the pipe bottom
 							// fit in the zoom.
-							double num = vPipe.getPipeDiameterAt_cm(i) * 0.5;
-							double num2 = vPipe.m_vPoints_cm[i].z;
-							rangez.add(num2 - num);
-							rangez.add(num2 + num);
+							double halfDiameter = vPipe.getPipeDiameterAt_cm(i) * 0.5;
+							double pointZ = vPipe.m_vPoints_cm[i].z;
+							rangez.add(pointZ - halfDiameter);
+							rangez.add(pointZ + halfDiameter);
 						}
 					}
 				}
@@ -1394,8 +1394,8 @@ namespace NaviModel
 		public void setScale(double first, double second)
 		{
 			// Exaggeration is second/first. setScale(1, 10) makes the label read "1:10".
-			double num = second / first;
-			m_Lpd.m_dPxperMeter = m_Lpd.m_dPxperKp * 0.001 * num;
+			double exaggeration = second / first;
+			m_Lpd.m_dPxperMeter = m_Lpd.m_dPxperKp * 0.001 * exaggeration;
 		}
 
 		protected override bool ProcessCmdKey(ref Message m, Keys keyData)
@@ -1435,11 +1435,11 @@ namespace NaviModel
 
 		public void onPan(double fracx, double fracy)
 		{
-			double num = base.Width;
+			double panelWidth = base.Width;
 			// Moves the view by a fraction of the control width. 0.1 pans by 10% of the visible KP
 			// range.
-			double num2 = fracx * num / m_Lpd.m_dPxperKp;
-			m_Lpd.m_dCenterX_Kp += num2;
+			double kpOffset = fracx * panelWidth / m_Lpd.m_dPxperKp;
+			m_Lpd.m_dCenterX_Kp += kpOffset;
 			updateCamera();
 		}
 

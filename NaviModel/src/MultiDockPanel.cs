@@ -29,7 +29,7 @@ namespace NaviModel
         public void addContent(List<EDockForm> childs)
         {
             EDockForm anchor = null;
-            int num = 0;
+            int shownCount = 0;
             foreach (EDockForm child in childs)
             {
                 child.ShowHint = DockState.DockBottom;
@@ -51,9 +51,9 @@ namespace NaviModel
                     // Integer division makes the new pane take (n-1)/n of the previous one's
                     // space. For 3 children, the second gets 100/3=33, *2 gives 0.66, and the
                     // third gets 0.5.
-                    int num2 = childs.Count - num;
-                    child.Show(anchor.Pane, DockAlignment.Right, 100 / num2 * (num2 - 1) * 0.01);
-                    num++;
+                    int remaining = childs.Count - shownCount;
+                    child.Show(anchor.Pane, DockAlignment.Right, 100 / remaining * (remaining - 1) * 0.01);
+                    shownCount++;
                 }
                 anchor = child;
             }

@@ -31,12 +31,12 @@ namespace NaviModel
 
 		public override string GetLabel()
 		{
-			string text = EModel.Name;
+			string label = EModel.Name;
 			if (line != null)
 			{
-				text = text + " " + line.db_id;
+				label = label + " " + line.db_id;
 			}
-			return text;
+			return label;
 		}
 
 		public override string getRegionTypeName()
@@ -84,29 +84,29 @@ namespace NaviModel
 			}
 			// Info is a list of entries separated by ';', each as name=value or
 			// name=value=description; entries without '=' are skipped.
-			string[] array = info.Split(';');
-			foreach (string text in array)
+			string[] entries = info.Split(';');
+			foreach (string entry in entries)
 			{
-				string[] array2 = text.Split('=');
-				if (array2.Length < 2)
+				string[] parts = entry.Split('=');
+				if (parts.Length < 2)
 				{
 					continue;
 				}
-				string text2 = array2[0];
-				string text3 = array2[1];
+				string entryName = parts[0];
+				string entryValue = parts[1];
 				string value = null;
-				if (array2.Length > 2)
+				if (parts.Length > 2)
 				{
-					value = array2[2];
+					value = parts[2];
 				}
 				// Values that parse as times also show how long ago they were; parseTime returns
 				// DateTime.MinValue when the value is not a time.
-				DateTime dateTime = ParsingTool.parseTime(text3, "yyyy-MM-dd HH:mm");
+				DateTime dateTime = ParsingTool.parseTime(entryValue, "yyyy-MM-dd HH:mm");
 				if (dateTime != DateTime.MinValue)
 				{
-					text3 = text3 + " (" + EUtil.FormatHumanReadable(DateTime.Now - dateTime) + " ago)";
+					entryValue = entryValue + " (" + EUtil.FormatHumanReadable(DateTime.Now - dateTime) + " ago)";
 				}
-				dgc.add(text2, text3).setReadOnly(readOnly: true).setDescription(value);
+				dgc.add(entryName, entryValue).setReadOnly(readOnly: true).setDescription(value);
 			}
 		}
 	}

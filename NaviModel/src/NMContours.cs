@@ -135,16 +135,16 @@ namespace NaviModel
 
 		private void onRemoveSmall()
 		{
-			double num = 2.0;
-			if (EUtil.GetUserValueUseXYUnit("Remove curves smaller than?", "Remove small curves", ref num, "RemoveSmallValue"))
+			double minLength = 2.0;
+			if (EUtil.GetUserValueUseXYUnit("Remove curves smaller than?", "Remove small curves", ref minLength, "RemoveSmallValue"))
 			{
-				this.removeSmall(num);
+				this.removeSmall(minLength);
 			}
 		}
 
 		public void removeSmall(double d)
 		{
-			int num = this.countCurves();
+			int curvesBefore = this.countCurves();
 			// Levels that end up empty are removed. The index is stepped back after RemoveAt so
 			// the next level is not skipped.
 			for (int i = 0; i < base.m_Children.Count; i++)
@@ -156,8 +156,8 @@ namespace NaviModel
 					base.m_Children.RemoveAt(i--);
 				}
 			}
-			int num2 = this.countCurves();
-			GlobalSingleton.LogMessage((num - num2).ToString() + " curves removed");
+			int curvesAfter = this.countCurves();
+			GlobalSingleton.LogMessage((curvesBefore - curvesAfter).ToString() + " curves removed");
 			base.Refresh(this);
 		}
 
@@ -390,44 +390,44 @@ namespace NaviModel
 			List<EVector3D> v = null;
 			while (true)
 			{
-				string text = streamReader.ReadLine();
-				if (text == null)
+				string line = streamReader.ReadLine();
+				if (line == null)
 				{
 					break;
 				}
-				if (text.StartsWith("#"))
+				if (line.StartsWith("#"))
 				{
-					if (text.ToLower().StartsWith("#curve"))
+					if (line.ToLower().StartsWith("#curve"))
 					{
 						// The header of each new curve commits the curve collected so far, using
 						// the closed flag still left from that curve's own header.
 						NMContours.commitLine(v, closed, result);
 						v = new List<EVector3D>();
-						foreach (string text2 in text.Substring("#curve".Length).Trim().Split(new char[]
+						foreach (string setting in line.Substring("#curve".Length).Trim().Split(new char[]
 						{
 							' '
 						}))
 						{
-							string[] array2 = text2.Split(new char[]
+							string[] keyValue = setting.Split(new char[]
 							{
 								'='
 							});
-							if (array2.Length == 2)
+							if (keyValue.Length == 2)
 							{
-								array2[0] = array2[0].ToLower();
-								array2[1] = array2[1].ToLower();
-								if (array2[0] == "z")
+								keyValue[0] = keyValue[0].ToLower();
+								keyValue[1] = keyValue[1].ToLower();
+								if (keyValue[0] == "z")
 								{
 									// Depth stays at its last value when Z is missing or fails to
 									// parse, since TryParse leaves 0 only on failure. Every point
 									// after the header takes this depth.
-									double.TryParse(array2[1], NumberStyles.Float, CultureInfo.InvariantCulture, out depth);
+									double.TryParse(keyValue[1], NumberStyles.Float, CultureInfo.InvariantCulture, out depth);
 								}
-								else if (array2[0] == "closed")
+								else if (keyValue[0] == "closed")
 								{
 									// Missing or unrecognized CLOSED keeps the previous curve's
 									// flag.
-									closed = (array2[1] == "yes");
+									closed = (keyValue[1] == "yes");
 								}
 							}
 						}
@@ -437,8 +437,8 @@ namespace NaviModel
 				{
 					// Lines that do not yield exactly two numbers are skipped. A point line that
 					// comes before any #CURVE header has no list to go into.
-					int num = Geometry.parseLine(text, vBuf, 1.0);
-					if (num == 2)
+					int parsedCount = Geometry.parseLine(line, vBuf, 1.0);
+					if (parsedCount == 2)
 					{
 						v.Add(new EVector3D(vBuf[0], vBuf[1], depth));
 					}
@@ -456,29 +456,29 @@ namespace NaviModel
 
 			// Each level owns an equal slice of overall progress. With 4 levels and childCount 2
 			// the slice runs 0.25 to 0.5, so q 0.5 reports 0.375.
-			double num = (double)(this.childCount - 1) / (double)base.m_Children.Count;
-			double num2 = ((double)this.childCount / (double)base.m_Children.Count - num) * q + num;
-			this.gp(num2);
+			double sliceStart = (double)(this.childCount - 1) / (double)base.m_Children.Count;
+			double overallProgress = ((double)this.childCount / (double)base.m_Children.Count - sliceStart) * q + sliceStart;
+			this.gp(overallProgress);
 		}
 
 		public override void sortChildren()
 		{
 			base.m_Children.Sort();
-			foreach (object obj in base.m_Children)
+			foreach (object levelItem in base.m_Children)
 			{
-				Level level = (Level)obj;
+				Level level = (Level)levelItem;
 				level.m_Children.Sort();
 			}
 		}
 
 		internal void updatePolylines()
 		{
-			foreach (object obj in base.m_Children)
+			foreach (object levelItem in base.m_Children)
 			{
-				Level level = (Level)obj;
-				foreach (object obj2 in level.m_Children)
+				Level level = (Level)levelItem;
+				foreach (object curveItem in level.m_Children)
 				{
-					Curve curve = (Curve)obj2;
+					Curve curve = (Curve)curveItem;
 					curve.polyline.Update();
 				}
 			}
@@ -646,22 +646,22 @@ namespace NaviModel
 			{
 				// Width grows by one for hover and by one more for selection, so a hovered,
 				// selected curve is drawn two wider.
-				float num = 0f;
+				float extraWidth = 0f;
 				if (MouseTouchInfo.isMouseTouched(this))
 				{
-					num += 1f;
+					extraWidth += 1f;
 				}
 				if (base.IsSelected(this))
 				{
-					num += 1f;
+					extraWidth += 1f;
 				}
-				if (num != 0f)
+				if (extraWidth != 0f)
 				{
 					eGl.PushAttributes(eGl.AttributeMask.LineBit);
-					eGl.LineWidth(eGl.getLineWidth() + num);
+					eGl.LineWidth(eGl.getLineWidth() + extraWidth);
 				}
 				this.polyline.DrawGL(Glp);
-				if (num != 0f)
+				if (extraWidth != 0f)
 				{
 					eGl.PopAttributes();
 				}
@@ -755,30 +755,30 @@ namespace NaviModel
 				}
 				// Curves sort by length, then by point count, then point by point on x and y.
 				// Equal counts make the index loop stay within both lists.
-				int num = this.len.CompareTo(curve.len);
-				if (num != 0)
+				int comparison = this.len.CompareTo(curve.len);
+				if (comparison != 0)
 				{
-					return num;
+					return comparison;
 				}
-				num = this.polyline.m_vPoints.Count.CompareTo(curve.polyline.m_vPoints.Count);
-				if (num != 0)
+				comparison = this.polyline.m_vPoints.Count.CompareTo(curve.polyline.m_vPoints.Count);
+				if (comparison != 0)
 				{
-					return num;
+					return comparison;
 				}
 				int count = this.polyline.m_vPoints.Count;
 				for (int i = 0; i < count; i++)
 				{
 					EVector3D eVector3D = this.polyline.m_vPoints[i];
 					EVector3D eVector3D2 = curve.polyline.m_vPoints[i];
-					num = eVector3D.x.CompareTo(eVector3D2.x);
-					if (num != 0)
+					comparison = eVector3D.x.CompareTo(eVector3D2.x);
+					if (comparison != 0)
 					{
-						return num;
+						return comparison;
 					}
-					num = eVector3D.y.CompareTo(eVector3D2.y);
-					if (num != 0)
+					comparison = eVector3D.y.CompareTo(eVector3D2.y);
+					if (comparison != 0)
 					{
-						return num;
+						return comparison;
 					}
 				}
 				return 0;

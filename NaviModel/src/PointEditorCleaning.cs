@@ -67,22 +67,22 @@ namespace NaviModel
 				cb(-1.0, "Collecting points");
 				// The ".original" copy is kept so each record can be compared with the edited one
 				// afterwards.
-				string text = tempDir + "\\navimodel." + DateTime.Now.ToFileTime() + ".pointedit.dbpoints2";
-				string text2 = text + ".original";
-				writePointEditorFile(polygon_cm, dtms, text);
-				File.Copy(text, text2, overwrite: true);
-				if (!File.Exists(text))
+				string editFile = tempDir + "\\navimodel." + DateTime.Now.ToFileTime() + ".pointedit.dbpoints2";
+				string originalFile = editFile + ".original";
+				writePointEditorFile(polygon_cm, dtms, editFile);
+				File.Copy(editFile, originalFile, overwrite: true);
+				if (!File.Exists(editFile))
 				{
 					return new Result
 					{
 						error = "File not found!"
 					};
 				}
-				DateTime lastWriteTime = File.GetLastWriteTime(text);
+				DateTime lastWriteTime = File.GetLastWriteTime(editFile);
 				cb(0.5, "PointEditing");
-				openPointEditorFunc(text);
+				openPointEditorFunc(editFile);
 				cb(0.75, "Recreating maps..");
-				if (!File.Exists(text))
+				if (!File.Exists(editFile))
 				{
 					return new Result
 					{
@@ -91,10 +91,10 @@ namespace NaviModel
 				}
 				// An unchanged write time means the editor saved nothing, so no database is
 				// touched.
-				if (lastWriteTime != File.GetLastWriteTime(text))
+				if (lastWriteTime != File.GetLastWriteTime(editFile))
 				{
-					BinaryReader binaryReader = EFile.readFile(text, false);
-					BinaryReader binaryReader2 = EFile.readFile(text2, false);
+					BinaryReader binaryReader = EFile.readFile(editFile, false);
+					BinaryReader binaryReader2 = EFile.readFile(originalFile, false);
 					for (int i = 0; i < dtms.Count; i++)
 					{
 						long start = dtms[i].start;
@@ -111,8 +111,8 @@ namespace NaviModel
 					binaryReader?.Close();
 					binaryReader2?.Close();
 				}
-				EFile.Delete(text, true);
-				EFile.Delete(text2, true);
+				EFile.Delete(editFile, true);
+				EFile.Delete(originalFile, true);
 				return new Result();
 			}
 			catch (Exception ex)
@@ -192,51 +192,51 @@ namespace NaviModel
 			// Only the original reader is moved; the edited one is read in sequence, which assumes
 			// the DTM sections are processed in file order and have the same length.
 			br_old.BaseStream.Position = start;
-			long num = end - start;
-			int num2 = 500000;
-			List<ModifiedPoint> list = new List<ModifiedPoint>(num2);
+			long byteCount = end - start;
+			int batchSize = 500000;
+			List<ModifiedPoint> list = new List<ModifiedPoint>(batchSize);
 			CleaningStats cleaningStats = new CleaningStats();
 			// Records are six ints (24 bytes), or seven (28 bytes) with a source ID at the end in
 			// ".dbpoints2" files. For example, 280 bytes give 10 records.
-			int num3 = 24;
-			int num4 = 0;
+			int recordSize = 24;
+			int extraFields = 0;
 			if (br_new.BaseStream is FileStream && ((FileStream)br_new.BaseStream).Name.EndsWith(".dbpoints2"))
 			{
-				num4 = 2;
-				num3 = 28;
+				extraFields = 2;
+				recordSize = 28;
 			}
-			long num5 = num / num3;
+			long recordCount = byteCount / recordSize;
 			try
 			{
 				int i = 0;
 				while (true)
 				{
-					if (i >= num5)
+					if (i >= recordCount)
 					{
 						break;
 					}
-					int num6 = 0;
+					int pointSourceId = 0;
 					int blobid = br_new.ReadInt32();
 					int indexInBlob = br_new.ReadInt32();
 					br_new.ReadInt32();
 					br_new.ReadInt32();
 					br_new.ReadInt32();
-					int num7 = br_new.ReadInt32();
+					int newFlags = br_new.ReadInt32();
 					br_old.ReadInt32();
 					br_old.ReadInt32();
 					br_old.ReadInt32();
 					br_old.ReadInt32();
 					br_old.ReadInt32();
-					int num8 = br_old.ReadInt32();
-					if (num4 == 2)
+					int oldFlags = br_old.ReadInt32();
+					if (extraFields == 2)
 					{
-						num6 = br_new.ReadInt32();
+						pointSourceId = br_new.ReadInt32();
 						br_old.ReadInt32();
 					}
-					if (num7 != num8)
+					if (newFlags != oldFlags)
 					{
-						bool flag = (num7 & 1) != 0;
-						if (flag)
+						bool rejected = (newFlags & 1) != 0;
+						if (rejected)
 						{
 							cleaningStats.numbad++;
 						}
@@ -248,13 +248,13 @@ namespace NaviModel
 						{
 							blobID = blobid,
 							indexInBlob = indexInBlob,
-							deleted = flag,
-							sourceID = num6
+							deleted = rejected,
+							sourceID = pointSourceId
 						};
 						list.Add(modifiedPoint);
 						// Changes are sent in batches of 500000 to limit memory use; what remains
 						// is sent after the loop.
-						if (list.Count == num2)
+						if (list.Count == batchSize)
 						{
 							db.UpdateModifiedPoints(list);
 							list.Clear();
@@ -262,7 +262,7 @@ namespace NaviModel
 						// Progress is reported once every 512 records.
 						if ((i & 0x1FF) == 0)
 						{
-							progress((double)i / (double)num5, "Taking edited points");
+							progress((double)i / (double)recordCount, "Taking edited points");
 						}
 					}
 					i++;

@@ -62,9 +62,9 @@ namespace NaviModel
 			list2.Add(new E(mDB2));
 			string tempFolder = QuickTest.getTempFolder();
 			PointEditorCleaning.run(polygon_cm, list2, tempFolder, null, delete_all_points);
-			int[] array = mDB.loadMap(mDB.getFileID("depth.map", create: false), 0, 0, 32);
-			int[] array2 = mDB2.loadMap(mDB2.getFileID("depth.map", create: false), 0, 0, 32);
-			return 1 != 0 && array[0] == 0 && array[1] == 0 && array[2] == int.MinValue && array2[3] == int.MinValue && array2[4] == 0 && array2[5] == 0;
+			int[] depthMap1 = mDB.loadMap(mDB.getFileID("depth.map", create: false), 0, 0, 32);
+			int[] depthMap2 = mDB2.loadMap(mDB2.getFileID("depth.map", create: false), 0, 0, 32);
+			return 1 != 0 && depthMap1[0] == 0 && depthMap1[1] == 0 && depthMap1[2] == int.MinValue && depthMap2[3] == int.MinValue && depthMap2[4] == 0 && depthMap2[5] == 0;
 		}
 
 		private static void delete_all_points(string fn)
@@ -84,9 +84,9 @@ namespace NaviModel
 		{
 			BinaryReader binaryReader = EFile.readFile(fn, false);
 			// Each record is 28 bytes: seven ints in the ".dbpoints2" layout.
-			int num = (int)(binaryReader.BaseStream.Length / 28);
+			int recordCount = (int)(binaryReader.BaseStream.Length / 28);
 			List<rec> list = new List<rec>();
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < recordCount; i++)
 			{
 				rec item = new rec
 				{

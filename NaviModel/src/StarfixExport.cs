@@ -242,24 +242,24 @@ namespace NaviModel
 				startKP = ePipeLine.m_minKP;
 				endKP = ePipeLine.maxKP;
 			}
-			string text = "";
+			string contentNames = "";
 			for (int k = 0; k < list.Count; k++)
 			{
 				if (list[k])
 				{
-					text = text + l[k] + ",";
+					contentNames = contentNames + l[k] + ",";
 				}
 			}
-			if (string.IsNullOrEmpty(text))
+			if (string.IsNullOrEmpty(contentNames))
 			{
 				return;
 			}
 			// Drops the trailing comma. The text is known to be non-empty here, so the length is
 			// at least 1.
-			text = text.Remove(Enumerable.Count(text) - 1);
+			contentNames = contentNames.Remove(Enumerable.Count(contentNames) - 1);
 			SimpleGeodesy geodesy = dataModel.GetGeodesy();
 			simpleXMLWriter simpleXMLWriter = new simpleXMLWriter();
-			((simpleXMLTag)simpleXMLWriter).addTag("Header").setParam("FileVersion", "1.0").setContent("\nPipeCode = " + nMRunline.EModel.Name + " \nStartKP = " + startKP.ToString(System.Globalization.CultureInfo.InvariantCulture) + "\nEndKP = " + endKP.ToString(System.Globalization.CultureInfo.InvariantCulture) + "\nSpheroid = " + geodesy.DatumName + "\nProjection = " + geodesy.ProjectionName + "\nVertical Datum = \nContents = " + text + "\n");
+			((simpleXMLTag)simpleXMLWriter).addTag("Header").setParam("FileVersion", "1.0").setContent("\nPipeCode = " + nMRunline.EModel.Name + " \nStartKP = " + startKP.ToString(System.Globalization.CultureInfo.InvariantCulture) + "\nEndKP = " + endKP.ToString(System.Globalization.CultureInfo.InvariantCulture) + "\nSpheroid = " + geodesy.DatumName + "\nProjection = " + geodesy.ProjectionName + "\nVertical Datum = \nContents = " + contentNames + "\n");
 			// Button index 1 is "Cancel", the second choice.
 			if (EMessageBox.Show("This process can be long, and locks NaviModel to keep data integrity", "Starfix Export", "Continue|Cancel", MessageIcon.Information) == 1)
 			{
@@ -360,127 +360,127 @@ namespace NaviModel
 			}
 			if (list[0])
 			{
-				string text2 = "\n";
+				string eventData = "\n";
 				List<NaviModel.Event.Event> selectables2 = dataModel.getSelectables<NaviModel.Event.Event>();
 				// The value is read but not used.
 				string _ = GlobalSingleton.DataModel.projectSettings.exportSettings.m_sPipeLineSystem;
 				foreach (NaviModel.Event.Event e in selectables2)
 				{
-					string text3 = "";
+					string linkedKpValue = "";
 					if (e.LinkedEvent != null)
 					{
-						text3 += ((double)e.LinkedEvent.GetDynamicData(DynamicEventData.DynamicEventTypes.KP)).ToString();
+						linkedKpValue += ((double)e.LinkedEvent.GetDynamicData(DynamicEventData.DynamicEventTypes.KP)).ToString();
 					}
 					// KP is taken from the runline chosen in the form. Events outside
 					// [startKP, endKP] are dropped, and the bounds themselves are kept.
-					double num = nMRunline.PositionToKp(e.Location_m);
-					if (num < startKP || num > endKP)
+					double eventKp = nMRunline.PositionToKp(e.Location_m);
+					if (eventKp < startKP || eventKp > endKP)
 					{
 						continue;
 					}
 					// The names come from the fourth and second ancestors of the event in the
 					// project tree. This assumes that depth of nesting.
-					string text4 = e.m_Parent.m_Parent.m_Parent.m_Parent.EModel.Name;
-					string text5 = e.m_Parent.m_Parent.EModel.Name;
-					string text6 = "";
-					string text7 = "";
-					string text8 = "";
-					string text9 = "";
-					string text10 = "";
-					string text11 = "";
-					string text12 = "";
-					string text13 = "";
-					string text14 = "";
-					string text15 = "";
+					string typeText = e.m_Parent.m_Parent.m_Parent.m_Parent.EModel.Name;
+					string descriptionText = e.m_Parent.m_Parent.EModel.Name;
+					string drametixCode = "";
+					string clientCode = "";
+					string anomalyNumber = "";
+					string fieldJointNumber = "";
+					string comment = "";
+					string potential = "";
+					string wear = "";
+					string activity = "";
+					string videoNumber = "";
+					string diveNumber = "";
 					foreach (string dynamicKey in e.GetDynamicKeys())
 					{
-						string text16 = e.GetDynamicValueObject($"[{dynamicKey}]", 5, "yyyy/MM/dd HH:mm:ss.fff").ToString();
+						string dynamicValue = e.GetDynamicValueObject($"[{dynamicKey}]", 5, "yyyy/MM/dd HH:mm:ss.fff").ToString();
 						// The placeholder "not defined" is written as an empty field.
-						if (text16.ToLower() == "not defined")
+						if (dynamicValue.ToLower() == "not defined")
 						{
-							text16 = "";
+							dynamicValue = "";
 						}
 						if (dynamicKey.ToLower() == "anomaly number")
 						{
-							text8 += text16;
+							anomalyNumber += dynamicValue;
 						}
 						else if (dynamicKey.ToLower() == "field joint number")
 						{
-							text9 += text16;
+							fieldJointNumber += dynamicValue;
 						}
 						else if (dynamicKey.ToLower() == "comment")
 						{
-							text10 += text16;
+							comment += dynamicValue;
 						}
 						else if (dynamicKey.ToLower() == "potential")
 						{
-							text11 += text16;
+							potential += dynamicValue;
 						}
 						else if (dynamicKey.ToLower() == "wear")
 						{
-							text12 += text16;
+							wear += dynamicValue;
 						}
 						else if (dynamicKey.ToLower() == "activity")
 						{
-							text13 += text16;
+							activity += dynamicValue;
 						}
 						else if (dynamicKey.ToLower() == "videonumber")
 						{
-							text14 += text16;
+							videoNumber += dynamicValue;
 						}
 						else if (dynamicKey.ToLower() == "divenumber")
 						{
-							text15 += text16;
+							diveNumber += dynamicValue;
 						}
 					}
 					foreach (string staticKey in e.GetStaticKeys())
 					{
-						string text17 = e.GetDynamicValueObject($"[{staticKey}]", 5, "yyyy/MM/dd HH:mm:ss.fff").ToString();
-						if (text17.ToLower() == "not defined")
+						string staticValue = e.GetDynamicValueObject($"[{staticKey}]", 5, "yyyy/MM/dd HH:mm:ss.fff").ToString();
+						if (staticValue.ToLower() == "not defined")
 						{
-							text17 = "";
+							staticValue = "";
 						}
 						// These two keys are separate ifs, so a key can also fall through to the
 						// anomaly chain. Dynamic keys never feed these two columns.
 						if (staticKey.ToLower() == "drametix code")
 						{
-							text6 += text17;
+							drametixCode += staticValue;
 						}
 						if (staticKey.ToLower() == "client code")
 						{
-							text7 += text17;
+							clientCode += staticValue;
 						}
 						if (staticKey.ToLower() == "anomaly number")
 						{
-							text8 += text17;
+							anomalyNumber += staticValue;
 						}
 						else if (staticKey.ToLower() == "field joint number")
 						{
-							text9 += text17;
+							fieldJointNumber += staticValue;
 						}
 						else if (staticKey.ToLower() == "comment")
 						{
-							text10 += text17;
+							comment += staticValue;
 						}
 						else if (staticKey.ToLower() == "potential")
 						{
-							text11 += text17;
+							potential += staticValue;
 						}
 						else if (staticKey.ToLower() == "wear")
 						{
-							text12 += text17;
+							wear += staticValue;
 						}
 						else if (staticKey.ToLower() == "activity")
 						{
-							text13 += text17;
+							activity += staticValue;
 						}
 						else if (staticKey.ToLower() == "videonumber")
 						{
-							text14 += text17;
+							videoNumber += staticValue;
 						}
 						else if (staticKey.ToLower() == "divenumber")
 						{
-							text15 += text17;
+							diveNumber += staticValue;
 						}
 					}
 					// The order here fixes the column order of each event row. The extra columns
@@ -494,43 +494,43 @@ namespace NaviModel
 					list2.Add(DynamicEventData.DynamicEventTypes.Length);
 					list2.Add(DynamicEventData.DynamicEventTypes.Width);
 					list2.Add(DynamicEventData.DynamicEventTypes.Height);
-					string text18 = "";
+					string endKpText = "";
 					if (e.LinkedEvent != null)
 					{
-						text18 = e.LinkedEvent.GetDynamicValueObject($"[{DynamicEventData.DynamicEventTypes.KP}]", 5, "yyyy/MM/dd HH:mm:ss.fff").ToString();
+						endKpText = e.LinkedEvent.GetDynamicValueObject($"[{DynamicEventData.DynamicEventTypes.KP}]", 5, "yyyy/MM/dd HH:mm:ss.fff").ToString();
 					}
 					// The query is lazy, so values are read during the loop below.
 					IEnumerable<Tuple<DynamicEventData.DynamicEventTypes, object>> enumerable = Enumerable.Select(list2, (DynamicEventData.DynamicEventTypes x) => new Tuple<DynamicEventData.DynamicEventTypes, object>(x, e.GetDynamicValueObject($"[{x}]", 5, "yyyy/MM/dd HH:mm:ss.fff")));
-					string text19 = "";
+					string eventRow = "";
 					foreach (Tuple<DynamicEventData.DynamicEventTypes, object> item in enumerable)
 					{
-						text19 = text19 + item.Item2 + ",";
+						eventRow = eventRow + item.Item2 + ",";
 						// After DateTime come the code column and the two ancestor names, filling
 						// the three header columns after DateTime.
 						if (item.Item1 == DynamicEventData.DynamicEventTypes.Date)
 						{
-							text19 = text19 + text6 + ",";
-							text19 = text19 + text4 + ",";
-							text19 = text19 + text5 + ",";
+							eventRow = eventRow + drametixCode + ",";
+							eventRow = eventRow + typeText + ",";
+							eventRow = eventRow + descriptionText + ",";
 						}
 						// EndKp is the linked event's KP, or empty when there is no linked event.
 						if (item.Item1 == DynamicEventData.DynamicEventTypes.KP)
 						{
-							text19 = text19 + text18 + ",";
+							eventRow = eventRow + endKpText + ",";
 						}
 						// VideoNumber and DiveNumber follow Height.
 						if (item.Item1 == DynamicEventData.DynamicEventTypes.Height)
 						{
-							text19 = text19 + text14 + ",";
-							text19 = text19 + text15 + ",";
+							eventRow = eventRow + videoNumber + ",";
+							eventRow = eventRow + diveNumber + ",";
 						}
 					}
 					// Removes the trailing comma before the fixed trailing fields are appended.
-					text19 = text19.Remove(Enumerable.Count(text19) - 1);
-					text2 = text2 + text19 + "," + text8 + "," + text7 + "," + text9 + "," + text11 + "," + text12 + "," + text13 + "," + text10 + "\n";
+					eventRow = eventRow.Remove(Enumerable.Count(eventRow) - 1);
+					eventData = eventData + eventRow + "," + anomalyNumber + "," + clientCode + "," + fieldJointNumber + "," + potential + "," + wear + "," + activity + "," + comment + "\n";
 				}
 				((simpleXMLTag)simpleXMLWriter).addTag(l[0]).setParam("Version", "1").setParam("Format", "DateTime, DrametixCode, Type, Description, Kp, EndKp, Easting, Northing, Depth, Length, Width, Height, VideoNumber, DiveNumber, AnomalyNumber, ExportCode, FieldJointNumber, Potential, Wear, Activity, Comment")
-					.setContent(text2);
+					.setContent(eventData);
 			}
 			if (list[1])
 			{
@@ -616,42 +616,42 @@ namespace NaviModel
 		/// </summary>
 		private static void AddCrossProfileToTag(TagSettings tagSettings, ProgressForm progressForm, ExportData exportData, EPipeLine pipe)
 		{
-			double num = pipe.minKP;
-			double num2 = pipe.maxKP;
+			double kpStart = pipe.minKP;
+			double kpEnd = pipe.maxKP;
 			Settings settings = tagSettings.settings;
 			ETrack track = getTrack(settings);
 			// Without the first profile, the start moves to the first interval multiple strictly
 			// above min KP. Example: 25 m = 0.025 km and min KP 1.010 give a start of 1.025.
 			if (!settings.useFirstProfile)
 			{
-				double num3 = 0.0;
-				while (num3 <= num)
+				double firstNodeKp = 0.0;
+				while (firstNodeKp <= kpStart)
 				{
-					num3 += (double)settings.betweenNodes_m * 0.001;
+					firstNodeKp += (double)settings.betweenNodes_m * 0.001;
 				}
-				num = num3;
+				kpStart = firstNodeKp;
 			}
-			double num4 = Math.Abs(num2 - num);
-			int num5 = 0;
-			for (double num6 = num; num6 <= num2; num6 += (double)settings.betweenNodes_m * 0.001)
+			double kpRange = Math.Abs(kpEnd - kpStart);
+			int profileIndex = 0;
+			for (double kp = kpStart; kp <= kpEnd; kp += (double)settings.betweenNodes_m * 0.001)
 			{
-				EVector3D position_m = pipe.KpToPipePoint(num6);
+				EVector3D position_m = pipe.KpToPipePoint(kp);
 				EVector3D eVector3D = new EVector3D(position_m.X * 0.01, position_m.Y * 0.01, position_m.Z * 0.01);
 				// The fraction is KP divided by range length, not progress from the start, so it
 				// can exceed 1.
-				progressForm.onProgress(num6 / num4, num6.ToString() + "/" + num4);
+				progressForm.onProgress(kp / kpRange, kp.ToString() + "/" + kpRange);
 				if (!progressForm.running)
 				{
 					break;
 				}
-				bool flag = settings.res == 0;
+				bool useRawPoints = settings.res == 0;
 				// Whole seconds since 1970-01-01 (10,000,000 ticks per second), taken from the
 				// track time nearest this position.
-				long num7 = (track.getTimeForPosition(position_m, out var _).Ticks - new DateTime(1970, 1, 1).Ticks) / 10000000;
+				long unixSeconds = (track.getTimeForPosition(position_m, out var _).Ticks - new DateTime(1970, 1, 1).Ticks) / 10000000;
 				string deltas = "";
 				EVector3D delta = new EVector3D();
 				BaseSurvey sur = GlobalSingleton.DataModel.GetSurvey();
-				EVector3D nonOneNormalizedNormal = pipe.getInterpolatedNormalAt(num6);
+				EVector3D nonOneNormalizedNormal = pipe.getInterpolatedNormalAt(kp);
 				// Scales the normal so one step is width*100/noOfPoints cm. Example: 2.5 m and 500
 				// points give 0.5 cm, so noOfPoints steps span the full width.
 				nonOneNormalizedNormal.normalize((double)settings.width_m * 100.0 / (double)settings.noOfPoints);
@@ -663,8 +663,8 @@ namespace NaviModel
 				int numpoints = settings.noOfPoints;
 				// Depths are positive down in cm. Top of pipe is the centre depth minus half the
 				// diameter.
-				double depth_topOfPipe_cm = position_m.Z - pipe.getPipeDiameterAtKp_cm(num6) * 0.5;
-				if (flag)
+				double depth_topOfPipe_cm = position_m.Z - pipe.getPipeDiameterAtKp_cm(kp) * 0.5;
+				if (useRawPoints)
 				{
 					deltas = DeltasFromRawPointsForCrossProfile(tagSettings, position_m, nonOneNormalizedNormal, sur, depth_topOfPipe_cm, deltas, ref numpoints);
 				}
@@ -672,28 +672,28 @@ namespace NaviModel
 				{
 					deltas = DeltasFromCurrentDTMSurfaceForCrossProfile(tagSettings, delta, position_m, nonOneNormalizedNormal, sur, depth_topOfPipe_cm, deltas, ref numpoints);
 				}
-				string text = num6.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(eVector3D.X, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(eVector3D.Y, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
-				double num8 = 0.0 - depth_topOfPipe_cm * 0.01;
-				exportData.s_profile = exportData.s_profile + num7 + "," + text + Math.Round(num8, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(r, 2).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + (pipe.getPipeDiameterAtKp_cm(num6) * 0.01).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + numpoints.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + deltas + "\n";
+				string positionFields = kp.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(eVector3D.X, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(eVector3D.Y, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
+				double topOfPipeHeight = 0.0 - depth_topOfPipe_cm * 0.01;
+				exportData.s_profile = exportData.s_profile + unixSeconds + "," + positionFields + Math.Round(topOfPipeHeight, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(r, 2).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + (pipe.getPipeDiameterAtKp_cm(kp) * 0.01).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + numpoints.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + deltas + "\n";
 				// After the profile at exact min KP, the position jumps to the first interval
 				// multiple at or above min KP, and the loop step then adds one interval. Example:
 				// min 1.010 gives 1.025, and the next profile is at 1.050.
-				if (num5 == 0 && settings.useFirstProfile)
+				if (profileIndex == 0 && settings.useFirstProfile)
 				{
-					double num9 = 0.0;
-					while (num9 < num)
+					double nextNodeKp = 0.0;
+					while (nextNodeKp < kpStart)
 					{
-						num9 += (double)settings.betweenNodes_m * 0.001;
+						nextNodeKp += (double)settings.betweenNodes_m * 0.001;
 					}
-					num6 = Math.Round(num9, 4);
+					kp = Math.Round(nextNodeKp, 4);
 				}
-				num5++;
+				profileIndex++;
 				// When the next step would pass max KP, the position is pulled back so the step
 				// lands exactly on max KP. Example: max 2.010 and current 2.000 give 1.985, so the
 				// next profile is at 2.010.
-				if (settings.useLastProfile && num6 + (double)settings.betweenNodes_m * 0.001 > num2 && num6 + (double)settings.betweenNodes_m * 0.001 < num2 + (double)settings.betweenNodes_m * 0.001)
+				if (settings.useLastProfile && kp + (double)settings.betweenNodes_m * 0.001 > kpEnd && kp + (double)settings.betweenNodes_m * 0.001 < kpEnd + (double)settings.betweenNodes_m * 0.001)
 				{
-					num6 = Math.Round(num2 - (double)settings.betweenNodes_m * 0.001, 4);
+					kp = Math.Round(kpEnd - (double)settings.betweenNodes_m * 0.001, 4);
 				}
 			}
 		}
@@ -726,15 +726,15 @@ namespace NaviModel
 				{
 					// Deltas are in metres relative to the pipe point. The vertical delta is
 					// top-of-pipe depth minus seabed depth.
-					double num = (0.0 - (record_cm.X - delta.X)) / 100.0;
-					double num2 = (0.0 - (record_cm.Y - delta.Y)) / 100.0;
-					double num3 = (depth_topOfPipe_cm - delta.Z) / 100.0;
-					string text = Math.Round(num, 3).ToString(System.Globalization.CultureInfo.InvariantCulture);
-					string text2 = Math.Round(num2, 3).ToString(System.Globalization.CultureInfo.InvariantCulture);
-					string text3 = Math.Round(num3, 3).ToString(System.Globalization.CultureInfo.InvariantCulture);
-					deltas = deltas + text + ",";
-					deltas = deltas + text2 + ",";
-					deltas = deltas + text3 + ",";
+					double dEast = (0.0 - (record_cm.X - delta.X)) / 100.0;
+					double dNorth = (0.0 - (record_cm.Y - delta.Y)) / 100.0;
+					double dDepth = (depth_topOfPipe_cm - delta.Z) / 100.0;
+					string dEastText = Math.Round(dEast, 3).ToString(System.Globalization.CultureInfo.InvariantCulture);
+					string dNorthText = Math.Round(dNorth, 3).ToString(System.Globalization.CultureInfo.InvariantCulture);
+					string dDepthText = Math.Round(dDepth, 3).ToString(System.Globalization.CultureInfo.InvariantCulture);
+					deltas = deltas + dEastText + ",";
+					deltas = deltas + dNorthText + ",";
+					deltas = deltas + dDepthText + ",";
 				}
 				else
 				{
@@ -762,11 +762,11 @@ namespace NaviModel
 			int count = readOnlyList.Count;
 			for (int i = 0; i < count; i++)
 			{
-				var obj = readOnlyList[i];
-				EVector3D point = new EVector3D((double)obj.x * 0.01, (double)obj.y * 0.01, (double)obj.z * 0.01);
-				double num = nMRunline.PositionToKp(point);
+				var currentRecord = readOnlyList[i];
+				EVector3D point = new EVector3D((double)currentRecord.x * 0.01, (double)currentRecord.y * 0.01, (double)currentRecord.z * 0.01);
+				double kp = nMRunline.PositionToKp(point);
 				// Values are not rounded, unlike the other tags.
-				trackdata = trackdata + num.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + point.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + point.y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + (-point.z).ToString(System.Globalization.CultureInfo.InvariantCulture) + "\n";
+				trackdata = trackdata + kp.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + point.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + point.y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + (-point.z).ToString(System.Globalization.CultureInfo.InvariantCulture) + "\n";
 				pf.onProgress((double)i / (double)count, $"{i + 1}/{count}");
 				if (!pf.running)
 				{
@@ -787,11 +787,11 @@ namespace NaviModel
 				}
 				EVector3D eVector3D = pipe.m_vPoints_cm[i];
 				EVector3D eVector3D2 = new EVector3D(eVector3D.X * 0.01, eVector3D.Y * 0.01, eVector3D.Z * 0.01);
-				double num = tagSettings.kpProvider.PositionToKp(eVector3D2);
+				double kp = tagSettings.kpProvider.PositionToKp(eVector3D2);
 				// The bounds are strict, so vertices at exactly startKP or endKP are left out.
-				if (!(num <= tagSettings.startKP) && !(num >= tagSettings.endKP))
+				if (!(kp <= tagSettings.startKP) && !(kp >= tagSettings.endKP))
 				{
-					string s_ = num.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(eVector3D2.X, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(eVector3D2.Y, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
+					string s_ = kp.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(eVector3D2.X, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(eVector3D2.Y, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
 					if (tagSettings.b_contents[2])
 					{
 						AddTopOfPipeToTag(ref exportData.s_topofpipe, eVector3D, pipe, i, s_);
@@ -820,21 +820,21 @@ namespace NaviModel
 		{
 			// The top of pipe is the centre depth minus half the diameter, negated to metres.
 			// Example: 1000 cm with a 40 cm diameter gives -9.8.
-			double num = record_cm.Z - pipe.getPipeDiameterAt_cm(i) * 0.5;
-			s_topofpipe = s_topofpipe + s + Math.Round(0.0 - num * 0.01, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "\n";
+			double topOfPipeDepth = record_cm.Z - pipe.getPipeDiameterAt_cm(i) * 0.5;
+			s_topofpipe = s_topofpipe + s + Math.Round(0.0 - topOfPipeDepth * 0.01, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "\n";
 		}
 
 		private static void AddCoverToTag(TagSettings tagSettings, ref string s_cover, EVector3D record_cm, EPipeLine pipe, int i, string s)
 		{
 			if (tagSettings.cover != null && tagSettings.innerleft != null && tagSettings.innerright != null)
 			{
-				double num = record_cm.Z - pipe.getPipeDiameterAt_cm(i) * 0.5;
+				double topOfPipeDepth = record_cm.Z - pipe.getPipeDiameterAt_cm(i) * 0.5;
 				// Flag line points are indexed with the pipe vertex index i. This relies on the
 				// flag lines having one point per pipe vertex.
-				double num2 = (tagSettings.innerleft.m_vPointList_cm[i].Z + tagSettings.innerright.m_vPointList_cm[i].Z) * 0.5;
+				double meanAdjacentDepth = (tagSettings.innerleft.m_vPointList_cm[i].Z + tagSettings.innerright.m_vPointList_cm[i].Z) * 0.5;
 				// A row is written only where the top of pipe lies deeper than the mean adjacent
 				// seabed, that is, where the pipe is below the adjacent seabed.
-				if (num - num2 > 0.0)
+				if (topOfPipeDepth - meanAdjacentDepth > 0.0)
 				{
 					s_cover = s_cover + s + Math.Round(tagSettings.cover.m_vPointList_cm[i].Z * -0.01, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "\n";
 				}
@@ -845,8 +845,8 @@ namespace NaviModel
 		{
 			if (tagSettings.outerleft != null && tagSettings.outerright != null)
 			{
-				double num = 0.0 - (tagSettings.outerleft.m_vPointList_cm[i].Z + tagSettings.outerright.m_vPointList_cm[i].Z) * 0.5 * 0.01;
-				s_meanseabed = s_meanseabed + s + Math.Round(num, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "\n";
+				double meanSeabedHeight = 0.0 - (tagSettings.outerleft.m_vPointList_cm[i].Z + tagSettings.outerright.m_vPointList_cm[i].Z) * 0.5 * 0.01;
+				s_meanseabed = s_meanseabed + s + Math.Round(meanSeabedHeight, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "\n";
 			}
 		}
 
@@ -854,8 +854,8 @@ namespace NaviModel
 		{
 			if (tagSettings.innerleft != null && tagSettings.innerright != null)
 			{
-				double num = 0.0 - (tagSettings.innerleft.m_vPointList_cm[i].Z + tagSettings.innerright.m_vPointList_cm[i].Z) * 0.5 * 0.01;
-				s_meanadjacent = s_meanadjacent + s + Math.Round(num, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "\n";
+				double meanAdjacentHeight = 0.0 - (tagSettings.innerleft.m_vPointList_cm[i].Z + tagSettings.innerright.m_vPointList_cm[i].Z) * 0.5 * 0.01;
+				s_meanadjacent = s_meanadjacent + s + Math.Round(meanAdjacentHeight, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "\n";
 			}
 		}
 
@@ -863,8 +863,8 @@ namespace NaviModel
 		{
 			// The bottom of pipe is the centre plus half the diameter. Example: 1000 cm with a 40
 			// cm diameter gives -10.2.
-			double num = 0.0 - (record_cm.Z - pipe.getPipeDiameterAt_cm(i) * 0.5 + pipe.getPipeDiameterAt_cm(i)) * 0.01;
-			s_bottomofpipe = s_bottomofpipe + s + Math.Round(num, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "\n";
+			double bottomOfPipeHeight = 0.0 - (record_cm.Z - pipe.getPipeDiameterAt_cm(i) * 0.5 + pipe.getPipeDiameterAt_cm(i)) * 0.01;
+			s_bottomofpipe = s_bottomofpipe + s + Math.Round(bottomOfPipeHeight, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "\n";
 		}
 
 		private static string DeltasFromRawPointsForCrossProfile(TagSettings tagSettings, EVector3D record_cm, EVector3D NonOneNormalizedNormal, BaseSurvey sur, double depth_topOfPipe_cm, string deltas, ref int numpoints)
@@ -883,15 +883,15 @@ namespace NaviModel
 			for (int i = 0; i < rawPoints.Count; i++)
 			{
 				EVector3D eVector3D = rawPoints[i];
-				double num = (0.0 - (record_cm.X - eVector3D.X)) / 100.0;
-				double num2 = (0.0 - (record_cm.Y - eVector3D.Y)) / 100.0;
-				double num3 = (depth_topOfPipe_cm - eVector3D.Z) / 100.0;
-				string text = Math.Round(num, 3).ToString(System.Globalization.CultureInfo.InvariantCulture);
-				string text2 = Math.Round(num2, 3).ToString(System.Globalization.CultureInfo.InvariantCulture);
-				string text3 = Math.Round(num3, 3).ToString(System.Globalization.CultureInfo.InvariantCulture);
-				deltas = deltas + text + ",";
-				deltas = deltas + text2 + ",";
-				deltas = deltas + text3 + ",";
+				double dEast = (0.0 - (record_cm.X - eVector3D.X)) / 100.0;
+				double dNorth = (0.0 - (record_cm.Y - eVector3D.Y)) / 100.0;
+				double dDepth = (depth_topOfPipe_cm - eVector3D.Z) / 100.0;
+				string dEastText = Math.Round(dEast, 3).ToString(System.Globalization.CultureInfo.InvariantCulture);
+				string dNorthText = Math.Round(dNorth, 3).ToString(System.Globalization.CultureInfo.InvariantCulture);
+				string dDepthText = Math.Round(dDepth, 3).ToString(System.Globalization.CultureInfo.InvariantCulture);
+				deltas = deltas + dEastText + ",";
+				deltas = deltas + dNorthText + ",";
+				deltas = deltas + dDepthText + ",";
 			}
 			// The point count is replaced by the number of raw points found, which can differ from
 			// the setting.

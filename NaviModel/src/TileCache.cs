@@ -612,13 +612,13 @@ namespace NaviModel
             //   12
             // expecting z(50,50) == 100 ; z(150,50)==200; z(150,150)=300; z(50,150)=200; z(100,100)=200; z(100,150)=250;z(100,50)=150;z(50,100)=150;z(150,100)=250
 
-            List<string> array6 = new List<string>();
-            array6.Add("23");
-            array6.Add("12");
+            List<string> gridRows = new List<string>();
+            gridRows.Add("23");
+            gridRows.Add("12");
             // Going by the expected values, each digit is a cell of value digit*100 and a space is
             // an empty cell. The last string is the row at v = 0, and cells are 100 cm at level
             // 32.
-            NaviModelBaseDB db = (NaviModelBaseDB)CaltaTec.DbTestHelper.createdb(array6);
+            NaviModelBaseDB db = (NaviModelBaseDB)CaltaTec.DbTestHelper.createdb(gridRows);
             TileCache testMap = new TileCache(db, 32, "depth.map");
             // All checks are combined with a bitwise AND so that every call runs. The result is
             // true only if each one matches.
@@ -641,10 +641,10 @@ namespace NaviModel
             //check single cell return equavalent. cell value 100
             //   1 
             //    
-            List<string> array6 = new List<string>();
-            array6.Add(" 1");
-            array6.Add("  ");
-            NaviModelBaseDB db = (NaviModelBaseDB)CaltaTec.DbTestHelper.createdb(array6);
+            List<string> gridRows = new List<string>();
+            gridRows.Add(" 1");
+            gridRows.Add("  ");
+            NaviModelBaseDB db = (NaviModelBaseDB)CaltaTec.DbTestHelper.createdb(gridRows);
             TileCache testMap = new TileCache(db, 32, "depth.map");
             return
                  (1
@@ -659,10 +659,10 @@ namespace NaviModel
             //check single cell return equavalent. cell value 100
             //   1 
             //    
-            List<string> array6 = new List<string>();
-            array6.Add(" 1");
-            array6.Add("  ");
-            NaviModelBaseDB db = (NaviModelBaseDB)CaltaTec.DbTestHelper.createdb(array6);
+            List<string> gridRows = new List<string>();
+            gridRows.Add(" 1");
+            gridRows.Add("  ");
+            NaviModelBaseDB db = (NaviModelBaseDB)CaltaTec.DbTestHelper.createdb(gridRows);
             TileCache testMap = new TileCache(db, 32, "depth.map");
             return
                 (1 
@@ -674,10 +674,10 @@ namespace NaviModel
         }
         public static bool getInterpolatedz_ignore_empty_cells()
         {
-            List<string> array6 = new List<string>();
-            array6.Add("14");
-            array6.Add(" 1");
-            NaviModelBaseDB db = (NaviModelBaseDB)CaltaTec.DbTestHelper.createdb(array6);
+            List<string> gridRows = new List<string>();
+            gridRows.Add("14");
+            gridRows.Add(" 1");
+            NaviModelBaseDB db = (NaviModelBaseDB)CaltaTec.DbTestHelper.createdb(gridRows);
             TileCache testMap = new TileCache(db, 32, "depth.map");
             return
                   (1
@@ -778,9 +778,9 @@ namespace NaviModel
 
         public static bool getInterpolatedz_alongedge()
         {
-            List<string> array6 = new List<string>();
-            array6.Add("23");
-            NaviModelBaseDB db = (NaviModelBaseDB)CaltaTec.DbTestHelper.createdb(array6);
+            List<string> gridRows = new List<string>();
+            gridRows.Add("23");
+            NaviModelBaseDB db = (NaviModelBaseDB)CaltaTec.DbTestHelper.createdb(gridRows);
             TileCache testMap = new TileCache(db, 32, "depth.map");
             return
             (1
@@ -826,11 +826,11 @@ namespace NaviModel
 
         public static bool getInterpolatedz_at_any_cost_middle_of_single_empty_cell()
         {
-            List<string> array6 = new List<string>();
-            array6.Add("223");
-            array6.Add("8 4");
-            array6.Add("341");
-            NaviModelBaseDB db = (NaviModelBaseDB)CaltaTec.DbTestHelper.createdb(array6);
+            List<string> gridRows = new List<string>();
+            gridRows.Add("223");
+            gridRows.Add("8 4");
+            gridRows.Add("341");
+            NaviModelBaseDB db = (NaviModelBaseDB)CaltaTec.DbTestHelper.createdb(gridRows);
             TileCache testMap = new TileCache(db, 32, "depth.map");
             return
             (1 & (testMap.getInterpolatedz_at_any_cost(150, 150, 0) == 375 ? 1 : 0)

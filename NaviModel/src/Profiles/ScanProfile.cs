@@ -339,7 +339,7 @@ namespace NaviModel.Profiles
 			activeSurveyIndex = -1;
 			List<ENMSelectable> selectables = GlobalSingleton.DataModel.GetSelectables(typeof(DBSurvey));
 			List<DBSurvey> list = new List<DBSurvey>();
-			int num = 0;
+			int selectableIndex = 0;
 			foreach (ENMSelectable item in selectables)
 			{
 				if (item is DBSurvey dBSurvey)
@@ -347,10 +347,10 @@ namespace NaviModel.Profiles
 					list.Add(dBSurvey);
 					if (dBSurvey.isActive())
 					{
-						activeSurveyIndex = num;
+						activeSurveyIndex = selectableIndex;
 					}
 				}
-				num++;
+				selectableIndex++;
 			}
 			return list;
 		}
@@ -724,10 +724,10 @@ namespace NaviModel.Profiles
 					// LoadScanSetSelectionList reads it back to know how many tick and bool pairs
 					// follow.
 					writer.Write(scanSetSelectionFlagsList.Count);
-					foreach (ScanSetSelectionFlag flag in scanSetSelectionFlagsList)
+					foreach (ScanSetSelectionFlag selectionFlag in scanSetSelectionFlagsList)
 					{
-						writer.Write(flag.ScanTime.Ticks);
-						writer.Write(flag.IsSelected);
+						writer.Write(selectionFlag.ScanTime.Ticks);
+						writer.Write(selectionFlag.IsSelected);
 					}
 				}
 			}
@@ -1318,12 +1318,12 @@ namespace NaviModel.Profiles
 					// Neighbour scans are taken by list position, not by selected flag, so
 					// unselected scans can appear among the before and after scans. The loop stops
 					// at either end of the list.
-					int num = selectedIndex - i;
-					if (num < 0 || num > m_vIndexCacheList.Count - 1)
+					int beforeIndex = selectedIndex - i;
+					if (beforeIndex < 0 || beforeIndex > m_vIndexCacheList.Count - 1)
 					{
 						break;
 					}
-					ScanProfileCache.CacheIndexType cacheIndexType = m_vIndexCacheList[num];
+					ScanProfileCache.CacheIndexType cacheIndexType = m_vIndexCacheList[beforeIndex];
 					ScanProfileCacheResult item = m_ScanProfileCache.GetFullScan(cacheIndexType, m_oSurveySelected);
 					list.Add(item);
 				}
@@ -1338,12 +1338,12 @@ namespace NaviModel.Profiles
 				List<ScanProfileCacheResult> list2 = new List<ScanProfileCacheResult>();
 				for (int j = 1; j <= m_iScansToDisplayAfterSelected; j++)
 				{
-					int num2 = selectedIndex + j;
-					if (num2 < 0 || num2 > m_vIndexCacheList.Count - 1)
+					int afterIndex = selectedIndex + j;
+					if (afterIndex < 0 || afterIndex > m_vIndexCacheList.Count - 1)
 					{
 						break;
 					}
-					ScanProfileCache.CacheIndexType cacheIndexType2 = m_vIndexCacheList[num2];
+					ScanProfileCache.CacheIndexType cacheIndexType2 = m_vIndexCacheList[afterIndex];
 					ScanProfileCacheResult item2 = m_ScanProfileCache.GetFullScan(cacheIndexType2, m_oSurveySelected);
 					list2.Add(item2);
 				}
@@ -1365,12 +1365,12 @@ namespace NaviModel.Profiles
 
 		public override bool OnTimer(int ticks)
 		{
-			bool num = base.OnTimer(ticks);
+			bool baseResult = base.OnTimer(ticks);
 			// This is a re-entrancy guard. A timer tick that arrives during an update returns the
 			// base result and does no work.
 			if (m_bOntimerUpdate)
 			{
-				return num;
+				return baseResult;
 			}
 			try
 			{
@@ -1391,7 +1391,7 @@ namespace NaviModel.Profiles
 				m_bOntimerUpdate = false;
 			}
 			MainForm.handleSecondaryViewVisibility(this, m_oScanSelectorForm, "Scan Selector");
-			return num;
+			return baseResult;
 		}
 
 		private bool CurrentTargetPositionHasMoved(EVector3D newPosInCm)
@@ -1413,11 +1413,11 @@ namespace NaviModel.Profiles
 			{
 				return;
 			}
-			int num = FindSelectedScanClosestToCurrentIndex(eVector3D, m_vIndexCacheList);
+			int closestIndex = FindSelectedScanClosestToCurrentIndex(eVector3D, m_vIndexCacheList);
 			// A negative or out-of-range result leaves the current selection unchanged.
-			if (!(0 > num || num >= m_vIndexCacheList.Count))
+			if (!(0 > closestIndex || closestIndex >= m_vIndexCacheList.Count))
 			{
-				m_iSelectedCacheIndexListItem = num;
+				m_iSelectedCacheIndexListItem = closestIndex;
 				scanSelectorForm.SoftSelectScanClosestTo(m_iSelectedCacheIndexListItem);
 			}
 		}
@@ -1425,48 +1425,48 @@ namespace NaviModel.Profiles
 		private int FindSelectedScanClosestToCurrentIndex_unsafe(EVector3D currentPosInCm, List<ScanProfileCache.CacheIndexType> vIndexCacheList)
 		{
 			int cacheIndxListIndexClosestTo = m_ScanProfileCache.GetCacheIndxListIndexClosestTo(currentPosInCm);
-			int num = cacheIndxListIndexClosestTo;
+			int resultIndex = cacheIndxListIndexClosestTo;
 			if (cacheIndxListIndexClosestTo < 0)
 			{
-				return num;
+				return resultIndex;
 			}
 			// The closest index comes from the cache, but its selected flag is read from the list
 			// passed in, so both must be indexed the same way.
 			if (vIndexCacheList[cacheIndxListIndexClosestTo].bSelected)
 			{
-				return num;
+				return resultIndex;
 			}
-			int num2 = num;
-			int num3 = num;
+			int prevIndex = resultIndex;
+			int nextIndex = resultIndex;
 			// This looks for the nearest selected scan on each side. If none is found on one side,
 			// that side falls back to the start index.
-			while (!vIndexCacheList[num2].bSelected)
+			while (!vIndexCacheList[prevIndex].bSelected)
 			{
-				num2--;
-				if (num2 < 0)
+				prevIndex--;
+				if (prevIndex < 0)
 				{
-					num2 = num;
+					prevIndex = resultIndex;
 					break;
 				}
 			}
-			while (!vIndexCacheList[num3].bSelected)
+			while (!vIndexCacheList[nextIndex].bSelected)
 			{
-				num3++;
-				if (num3 >= vIndexCacheList.Count)
+				nextIndex++;
+				if (nextIndex >= vIndexCacheList.Count)
 				{
-					num3 = num;
+					nextIndex = resultIndex;
 					break;
 				}
 			}
 			EVector3D currentPosInm = new EVector3D(currentPosInCm);
-			EVector3D eVector3D = m_ScanProfileCache.GetFullScan(vIndexCacheList[num2], m_oSurveySelected).m_ScanPlane.OrtogonalProjectionOntoPlane(currentPosInm);
+			EVector3D eVector3D = m_ScanProfileCache.GetFullScan(vIndexCacheList[prevIndex], m_oSurveySelected).m_ScanPlane.OrtogonalProjectionOntoPlane(currentPosInm);
 			double a = currentPosInm.horizontalDistance(eVector3D);
-			EVector3D eVector3D2 = m_ScanProfileCache.GetFullScan(vIndexCacheList[num3], m_oSurveySelected).m_ScanPlane.OrtogonalProjectionOntoPlane(currentPosInm);
+			EVector3D eVector3D2 = m_ScanProfileCache.GetFullScan(vIndexCacheList[nextIndex], m_oSurveySelected).m_ScanPlane.OrtogonalProjectionOntoPlane(currentPosInm);
 			double b = currentPosInm.horizontalDistance(eVector3D2);
 			// Ties go to the following scan: the preceding scan is chosen only when it is strictly
 			// closer.
-			num = ((!(a < b)) ? num3 : num2);
-			return num;
+			resultIndex = ((!(a < b)) ? nextIndex : prevIndex);
+			return resultIndex;
 		}
 
 		/// <summary>
@@ -1491,31 +1491,31 @@ namespace NaviModel.Profiles
 			{
 				if (e.KeyData == Keys.Up || e.KeyData == Keys.Down)
 				{
-					int num = 0;
+					int direction = 0;
 					if (e.KeyData == Keys.Up)
 					{
-						num++;
+						direction++;
 					}
 					if (e.KeyData == Keys.Down)
 					{
-						num--;
+						direction--;
 					}
-					if (num == 0)
+					if (direction == 0)
 					{
 						return false;
 					}
-					int num2 = m_iSelectedCacheIndexListItem;
-					if (num < 0)
+					int newIndex = m_iSelectedCacheIndexListItem;
+					if (direction < 0)
 					{
-						num2 = SelectPreviousScan();
+						newIndex = SelectPreviousScan();
 					}
-					if (num > 0)
+					if (direction > 0)
 					{
-						num2 = SelectNextScan();
+						newIndex = SelectNextScan();
 					}
 					if (m_oScanSelectorForm != null)
 					{
-						m_oScanSelectorForm.UpdateSelection(num2, bSoftUpdate: false, bScrollTo: false);
+						m_oScanSelectorForm.UpdateSelection(newIndex, bSoftUpdate: false, bScrollTo: false);
 					}
 					Select(this);
 					result = true;
@@ -1564,17 +1564,17 @@ namespace NaviModel.Profiles
 			// master and slave indices are 0 and 1.
 			List<List<EVector3D>> list = new List<List<EVector3D>>();
 			list.Add(new List<EVector3D>());
-			bool flag = false;
+			bool masterCutLineDone = false;
 			list.Add(new List<EVector3D>());
-			bool flag2 = false;
-			bool flag3 = profile.drawDeleted();
-			string text = m_oSurveySelected?.tree?.db?.getFileName(m_ScanProfileCacheSelectedScan.iFileBlockId);
-			if (string.IsNullOrEmpty(text?.Trim()))
+			bool slaveCutLineDone = false;
+			bool showDeleted = profile.drawDeleted();
+			string surveyFileName = m_oSurveySelected?.tree?.db?.getFileName(m_ScanProfileCacheSelectedScan.iFileBlockId);
+			if (string.IsNullOrEmpty(surveyFileName?.Trim()))
 			{
-				text = "Undefined Survey File";
+				surveyFileName = "Undefined Survey File";
 			}
-			profile.addLegend(new legendInfo(m_oMasterHeadColour, text + " (Master)", profileDefinition.PointSymbol.Point));
-			profile.addLegend(new legendInfo(m_oSlaveHeadColour, text + " (Slave)", profileDefinition.PointSymbol.Point));
+			profile.addLegend(new legendInfo(m_oMasterHeadColour, surveyFileName + " (Master)", profileDefinition.PointSymbol.Point));
+			profile.addLegend(new legendInfo(m_oSlaveHeadColour, surveyFileName + " (Slave)", profileDefinition.PointSymbol.Point));
 			Alvetro.Utils.GraphicsWrapper.GraphicsBrush graphicsBrush = g.CreateBrush(Color.White);
 			int masterHead = m_ScanProfileCache.GetMasterHead();
 			int slaveHeadIdxFromMaster = ScanProfileCache.GetSlaveHeadIdxFromMaster(masterHead);
@@ -1586,7 +1586,7 @@ namespace NaviModel.Profiles
 				}
 				EVector2D eVector2D = segment.globalBegin;
 				EVector2D globalEnd = segment.globalEnd;
-				double num = eVector2D.Distance(globalEnd);
+				double segmentLength = eVector2D.Distance(globalEnd);
 				EVector2D eVector2D2 = (globalEnd - eVector2D).normalize();
 				Color color = m_ScansToDisplayAfterSelectedColour;
 				Color color2 = m_ScansToDisplayBeforeSelectedColour;
@@ -1605,8 +1605,8 @@ namespace NaviModel.Profiles
 							// A point is projected onto the segment direction and drawn only when
 							// it falls strictly between the segment ends, at a position greater
 							// than 0 and less than the segment length.
-							double num2 = eVector2D2.dot(new EVector2D(eVector3D) - eVector2D);
-							if (!(num2 <= 0.0) && !(num2 >= num))
+							double afterAlong = eVector2D2.dot(new EVector2D(eVector3D) - eVector2D);
+							if (!(afterAlong <= 0.0) && !(afterAlong >= segmentLength))
 							{
 								profile.globalToLocalCoordinate(eVector3D.x, eVector3D.y, eVector3D.z, segment, out double x, out double y);
 								g.FillRectangle(graphicsBrush, x - 1.5, y - 1.5, 2.0, 2.0);
@@ -1622,8 +1622,8 @@ namespace NaviModel.Profiles
 						foreach (Tuple<DatabaseRecord, fullData, rawPointInfo> item6 in item5)
 						{
 							EVector3D eVector3D2 = new EVector3D(item6.Item1.E_cm, item6.Item1.N_cm, item6.Item1.depth_cm);
-							double num3 = eVector2D2.dot(new EVector2D(eVector3D2) - eVector2D);
-							if (!(num3 <= 0.0) && !(num3 >= num))
+							double beforeAlong = eVector2D2.dot(new EVector2D(eVector3D2) - eVector2D);
+							if (!(beforeAlong <= 0.0) && !(beforeAlong >= segmentLength))
 							{
 								profile.globalToLocalCoordinate(eVector3D2.x, eVector3D2.y, eVector3D2.z, segment, out double x2, out double y2);
 								g.FillRectangle(graphicsBrush, x2 - 1.5, y2 - 1.5, 2.0, 2.0);
@@ -1635,20 +1635,20 @@ namespace NaviModel.Profiles
 				{
 					EVector3D eVector3D3 = new EVector3D(item7.Item1.E_cm, item7.Item1.N_cm, item7.Item1.depth_cm);
 					// The cut-line point lists are filled only during the first segment,
-					// controlled by flag and flag2. Rejected points are added only when
+					// controlled by masterCutLineDone and slaveCutLineDone. Rejected points are added only when
 					// IncludeRejectedPointsInCutLine is set.
-					if (!flag && (!item7.Item1.IsRejected || m_bIncludeRejectedPointsInCutLine))
+					if (!masterCutLineDone && (!item7.Item1.IsRejected || m_bIncludeRejectedPointsInCutLine))
 					{
 						list[masterHead].Add(eVector3D3);
 					}
-					double num4 = eVector2D2.dot(new EVector2D(eVector3D3) - eVector2D);
-					if (!(num4 <= 0.0) && !(num4 >= num))
+					double masterAlong = eVector2D2.dot(new EVector2D(eVector3D3) - eVector2D);
+					if (!(masterAlong <= 0.0) && !(masterAlong >= segmentLength))
 					{
 						// Rejected points are drawn in the deleted-point colour only when the
 						// profile shows deleted points; otherwise they are skipped.
 						if (item7.Item1.IsRejected)
 						{
-							if (!flag3)
+							if (!showDeleted)
 							{
 								continue;
 							}
@@ -1665,20 +1665,20 @@ namespace NaviModel.Profiles
 						}
 					}
 				}
-				flag = true;
+				masterCutLineDone = true;
 				foreach (Tuple<DatabaseRecord, fullData, rawPointInfo> item8 in m_ScanProfileCacheSelectedScan.m_vScanList[slaveHeadIdxFromMaster])
 				{
 					EVector3D eVector3D4 = new EVector3D(item8.Item1.E_cm, item8.Item1.N_cm, item8.Item1.depth_cm);
-					if (!flag2 && (!item8.Item1.IsRejected || m_bIncludeRejectedPointsInCutLine))
+					if (!slaveCutLineDone && (!item8.Item1.IsRejected || m_bIncludeRejectedPointsInCutLine))
 					{
 						list[slaveHeadIdxFromMaster].Add(eVector3D4);
 					}
-					double num5 = eVector2D2.dot(new EVector2D(eVector3D4) - eVector2D);
-					if (!(num5 <= 0.0) && !(num5 >= num))
+					double slaveAlong = eVector2D2.dot(new EVector2D(eVector3D4) - eVector2D);
+					if (!(slaveAlong <= 0.0) && !(slaveAlong >= segmentLength))
 					{
 						if (item8.Item1.IsRejected)
 						{
-							if (!flag3)
+							if (!showDeleted)
 							{
 								continue;
 							}
@@ -1695,7 +1695,7 @@ namespace NaviModel.Profiles
 						}
 					}
 				}
-				flag2 = true;
+				slaveCutLineDone = true;
 				// The head track list is replaced only inside the segment loop, so a profile with
 				// no segments keeps the previous tracks.
 				m_vHeadTrackList = list;
@@ -1732,25 +1732,25 @@ namespace NaviModel.Profiles
 			}
 			// Reading the list at the selected index requires that index to be valid whenever a
 			// scan is selected.
-			double num = m_vIndexCacheList[m_iSelectedCacheIndexListItem].dKPAlongTrack;
-			sLegendTitle = "KP " + num.ToString("F4");
+			double kpAlongTrack = m_vIndexCacheList[m_iSelectedCacheIndexListItem].dKPAlongTrack;
+			sLegendTitle = "KP " + kpAlongTrack.ToString("F4");
 			EVector3D eVector3D = new EVector3D(m_ScanProfileCacheSelectedScan.m_ScanPlane.m_P);
 			EVector3D eVector3D2 = new EVector3D(m_ScanProfileCacheSelectedScan.m_ScanPlane.m_N);
 			if (rln != null)
 			{
 				// The plane point is in cm and the runline works in metres, hence the 0.01 factor.
 				// A result of 1E+300 means there is no KP, and null is returned.
-				double num2 = rln.PositionToKp(new EVector2D(eVector3D * 0.01));
-				if (num2 == 1E+300)
+				double planeKp = rln.PositionToKp(new EVector2D(eVector3D * 0.01));
+				if (planeKp == 1E+300)
 				{
 					return null;
 				}
 				// Runline positions 0.003 KP on either side give the runline direction. The scan
 				// normal is flipped when it points against the runline, so the cross-section
 				// always has a consistent orientation.
-				EVector3D eVector3D3 = rln.KpToPosition(num2 - 0.003);
-				EVector3D eVector3D4 = rln.KpToPosition(num2);
-				EVector3D eVector3D5 = rln.KpToPosition(num2 + 0.003);
+				EVector3D eVector3D3 = rln.KpToPosition(planeKp - 0.003);
+				EVector3D eVector3D4 = rln.KpToPosition(planeKp);
+				EVector3D eVector3D5 = rln.KpToPosition(planeKp + 0.003);
 				if (eVector3D3 == null)
 				{
 					return null;
@@ -1766,12 +1766,12 @@ namespace NaviModel.Profiles
 				EVector2D eVector2D = new EVector2D(eVector3D3);
 				new EVector2D(eVector3D4);
 				EVector2D eVector2D2 = new EVector2D(eVector3D5);
-				sLegendTitle = Alvetro.Utils.EUtil.FormatWithKPUnit(num2, 4, true);
+				sLegendTitle = Alvetro.Utils.EUtil.FormatWithKPUnit(planeKp, 4, true);
 				if ((eVector2D2 - eVector2D).dot(eVector3D2.x, eVector3D2.y) <= 0.0)
 				{
 					eVector3D2 *= -1.0;
 				}
-				EVector3D eVector3D6 = rln.kpToPosition(num2, out EVector3D _);
+				EVector3D eVector3D6 = rln.kpToPosition(planeKp, out EVector3D _);
 				// The runline position is in metres and is scaled by 100 to cm before it is
 				// projected onto the scan plane. When terrain exists at the plane point, its
 				// height replaces z.
@@ -1965,14 +1965,14 @@ namespace NaviModel.Profiles
 						// project load. It puts back each scan's saved Selected state onto the
 						// rebuilt index list.
 						int count = m_bScanSetSelectionFlagsList.Count;
-						for (int num = 0; num < m_vIndexCacheList.Count; num++)
+						for (int scanIndex = 0; scanIndex < m_vIndexCacheList.Count; scanIndex++)
 						{
-							if (num < count)
+							if (scanIndex < count)
 							{
 								// Saved flags are matched to index entries by position only, not
 								// by time. If the reindexed list is longer than the saved list,
 								// the extra entries keep whatever selection they already had.
-								m_vIndexCacheList[num].Selected = m_bScanSetSelectionFlagsList[num].IsSelected;
+								m_vIndexCacheList[scanIndex].Selected = m_bScanSetSelectionFlagsList[scanIndex].IsSelected;
 							}
 						}
 						bKeepExistingSelections = true;
@@ -2006,16 +2006,16 @@ namespace NaviModel.Profiles
 			if (list.Any())
 			{
 				int result = 0;
-				double num = double.MaxValue;
+				double bestSquaredLength = double.MaxValue;
 				// The camera target is in cm and is scaled to metres to match the scan positions.
 				EVector3D b = GlobalSingleton.glp.Camera.TargetENZ_cm * 0.01;
 				for (int i = 0; i < list.Count; i++)
 				{
 					double squaredLength = (list[i] - b).SquaredLength;
-					if (squaredLength < num)
+					if (squaredLength < bestSquaredLength)
 					{
 						result = i;
-						num = squaredLength;
+						bestSquaredLength = squaredLength;
 					}
 				}
 				return result;
@@ -2090,24 +2090,24 @@ namespace NaviModel.Profiles
 
 		public int SelectPreviousScan()
 		{
-			int num = m_iSelectedCacheIndexListItem;
+			int candidate = m_iSelectedCacheIndexListItem;
 			// The loop stops at index 0 without checking whether it is selected. The check below
 			// then moves forward to the first selected scan instead.
 			do
 			{
-				num--;
+				candidate--;
 			}
-			while (num > 0 && !m_vIndexCacheList[num].bSelected);
-			// If the start index was 0 or below, num is negative here and the selection is left
+			while (candidate > 0 && !m_vIndexCacheList[candidate].bSelected);
+			// If the start index was 0 or below, candidate is negative here and the selection is left
 			// unchanged.
-			if (num >= 0 && num < m_vIndexCacheList.Count)
+			if (candidate >= 0 && candidate < m_vIndexCacheList.Count)
 			{
-				if (num == 0 && !m_vIndexCacheList[num].bSelected)
+				if (candidate == 0 && !m_vIndexCacheList[candidate].bSelected)
 				{
-					m_iSelectedCacheIndexListItem = num;
+					m_iSelectedCacheIndexListItem = candidate;
 					return SelectNextScan();
 				}
-				m_iSelectedCacheIndexListItem = num;
+				m_iSelectedCacheIndexListItem = candidate;
 			}
 			return m_iSelectedCacheIndexListItem;
 		}
@@ -2206,16 +2206,16 @@ namespace NaviModel.Profiles
 
 		public int SelectNextScan()
 		{
-			int num = m_iSelectedCacheIndexListItem;
-			// If no selected scan follows, num runs past the end and the current index is kept.
+			int candidate = m_iSelectedCacheIndexListItem;
+			// If no selected scan follows, candidate runs past the end and the current index is kept.
 			do
 			{
-				num++;
+				candidate++;
 			}
-			while (num < m_vIndexCacheList.Count && !m_vIndexCacheList[num].bSelected);
-			if (num >= 0 && num < m_vIndexCacheList.Count)
+			while (candidate < m_vIndexCacheList.Count && !m_vIndexCacheList[candidate].bSelected);
+			if (candidate >= 0 && candidate < m_vIndexCacheList.Count)
 			{
-				m_iSelectedCacheIndexListItem = num;
+				m_iSelectedCacheIndexListItem = candidate;
 			}
 			return m_iSelectedCacheIndexListItem;
 		}
@@ -2226,17 +2226,17 @@ namespace NaviModel.Profiles
 			{
 				return m_iSelectedCacheIndexListItem;
 			}
-			int num = m_iSelectedCacheIndexListItem;
-			int iBlockId = m_vIndexCacheList[num].iBlockId;
+			int walkIndex = m_iSelectedCacheIndexListItem;
+			int iBlockId = m_vIndexCacheList[walkIndex].iBlockId;
 			// This walks back to the first entry of a different block, stopping at index 0. If it
 			// ends inside the same block on an unselected entry, it moves forward instead.
-			for (; num > 0 && m_vIndexCacheList[num].iBlockId == iBlockId; num--)
+			for (; walkIndex > 0 && m_vIndexCacheList[walkIndex].iBlockId == iBlockId; walkIndex--)
 			{
 			}
-			if (num >= 0)
+			if (walkIndex >= 0)
 			{
-				m_iSelectedCacheIndexListItem = num;
-				if (m_vIndexCacheList[num].bSelected && m_vIndexCacheList[num].iBlockId == iBlockId)
+				m_iSelectedCacheIndexListItem = walkIndex;
+				if (m_vIndexCacheList[walkIndex].bSelected && m_vIndexCacheList[walkIndex].iBlockId == iBlockId)
 				{
 					return m_iSelectedCacheIndexListItem;
 				}
@@ -2259,15 +2259,15 @@ namespace NaviModel.Profiles
 			{
 				return m_iSelectedCacheIndexListItem;
 			}
-			int num = m_iSelectedCacheIndexListItem;
-			int iBlockId = m_vIndexCacheList[num].iBlockId;
+			int walkIndex = m_iSelectedCacheIndexListItem;
+			int iBlockId = m_vIndexCacheList[walkIndex].iBlockId;
 			// If the walk runs past the end of the list, SelectPreviousScan steps back from Count
 			// to the last selected scan.
-			for (; num < m_vIndexCacheList.Count && m_vIndexCacheList[num].iBlockId == iBlockId; num++)
+			for (; walkIndex < m_vIndexCacheList.Count && m_vIndexCacheList[walkIndex].iBlockId == iBlockId; walkIndex++)
 			{
 			}
-			m_iSelectedCacheIndexListItem = num;
-			if (num < m_vIndexCacheList.Count && m_vIndexCacheList[num].bSelected)
+			m_iSelectedCacheIndexListItem = walkIndex;
+			if (walkIndex < m_vIndexCacheList.Count && m_vIndexCacheList[walkIndex].bSelected)
 			{
 				return m_iSelectedCacheIndexListItem;
 			}
@@ -2325,8 +2325,8 @@ namespace NaviModel.Profiles
 			{
 				if (i.bSelected)
 				{
-					int num = index;
-					index = num + 1;
+					int previousIndex = index;
+					index = previousIndex + 1;
 					// The index counts selected scans starting at 1, so this yields the selected
 					// scans numbered nStart+1 to nStart+count.
 					if (index > nStart && index <= nStart + count)

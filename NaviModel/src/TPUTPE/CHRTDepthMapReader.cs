@@ -157,75 +157,75 @@ namespace NaviModel.TPUTPE
 				return list;
 			}
 			StreamReader streamReader = new StreamReader(m_strfilePath);
-			bool flag = true;
-			double num = 0.0;
-			double num2 = 0.0;
-			int num3 = 0;
-			int num4 = int.MaxValue;
-			int num5 = int.MaxValue;
+			bool firstLine = true;
+			double originX = 0.0;
+			double originY = 0.0;
+			int headerLineCount = 0;
+			int lastCol0 = int.MaxValue;
+			int lastCol1 = int.MaxValue;
 			LowResolutionResult cHRTChartEntry = new LowResolutionResult();
 			List<LowResolutionResult> list2 = new List<LowResolutionResult>();
-			double num6 = 0.0;
-			int num7 = 1;
-			int num8 = -1;
-			int[] array = new int[0];
-			int[] array2 = new int[0];
+			double highCellResolution = 0.0;
+			int highCellCount = 1;
+			int remainingHighCells = -1;
+			int[] lowResTile = new int[0];
+			int[] emptyTile = new int[0];
 			EVector3D eVector3D = new EVector3D();
-			double num10 = 0.0;
-			double num11 = 0.0;
-			string text;
-			while ((text = streamReader.ReadLine()) != null)
+			double cornerX = 0.0;
+			double cornerY = 0.0;
+			string line;
+			while ((line = streamReader.ReadLine()) != null)
 			{
-				string[] array3 = text.Split(' ');
+				string[] parts = line.Split(' ');
 				// Columns are space-separated and parsed with the invariant culture, so a decimal
 				// point is expected whatever the machine locale. Each value is rounded to 6
 				// decimals. Column 6 is read only after the first two lines, because those lines
 				// may be shorter.
-				double num12 = Math.Round(Convert.ToDouble(array3[0], CultureInfo.InvariantCulture), 6);
-				double num13 = Math.Round(Convert.ToDouble(array3[1], CultureInfo.InvariantCulture), 6);
-				double num14 = Math.Round(Convert.ToDouble(array3[2], CultureInfo.InvariantCulture), 6);
-				double num15 = Math.Round(Convert.ToDouble(array3[3], CultureInfo.InvariantCulture), 6);
-				double num16 = Math.Round(Convert.ToDouble(array3[4], CultureInfo.InvariantCulture), 6);
-				double num17 = Math.Round(Convert.ToDouble(array3[5], CultureInfo.InvariantCulture), 6);
-				if (flag)
+				double col0 = Math.Round(Convert.ToDouble(parts[0], CultureInfo.InvariantCulture), 6);
+				double col1 = Math.Round(Convert.ToDouble(parts[1], CultureInfo.InvariantCulture), 6);
+				double col2 = Math.Round(Convert.ToDouble(parts[2], CultureInfo.InvariantCulture), 6);
+				double col3 = Math.Round(Convert.ToDouble(parts[3], CultureInfo.InvariantCulture), 6);
+				double col4 = Math.Round(Convert.ToDouble(parts[4], CultureInfo.InvariantCulture), 6);
+				double col5 = Math.Round(Convert.ToDouble(parts[5], CultureInfo.InvariantCulture), 6);
+				if (firstLine)
 				{
 					// The first line holds the grid origin in metres in columns 2 and 3. It is
 					// stored in centimetres, so 1234.5 m becomes 123450. Every tile index below
 					// depends on it.
-					num = Math.Round(Convert.ToDouble(array3[2], CultureInfo.InvariantCulture), 6) * 100.0;
-					num2 = Math.Round(Convert.ToDouble(array3[3], CultureInfo.InvariantCulture), 6) * 100.0;
-					flag = false;
-					num3++;
+					originX = Math.Round(Convert.ToDouble(parts[2], CultureInfo.InvariantCulture), 6) * 100.0;
+					originY = Math.Round(Convert.ToDouble(parts[3], CultureInfo.InvariantCulture), 6) * 100.0;
+					firstLine = false;
+					headerLineCount++;
 					continue;
 				}
 				// The second line is always skipped. It carries no cell data.
-				if (num3 == 1)
+				if (headerLineCount == 1)
 				{
-					num3++;
+					headerLineCount++;
 					continue;
 				}
-				double num18 = Math.Round(Convert.ToDouble(array3[6], CultureInfo.InvariantCulture), 4);
+				double col6 = Math.Round(Convert.ToDouble(parts[6], CultureInfo.InvariantCulture), 4);
 				// While the header's line count is positive, each line is a high-resolution cell
 				// of the current low-resolution entry. Those lines are never treated as headers or
 				// new cells.
-				if (num8 > 0)
+				if (remainingHighCells > 0)
 				{
-					int row = (int)num13;
-					int column = (int)num12;
-					double depth_m = num14;
-					double uncertaintyVariance = num15;
-					int hypothesisCount = (int)num16;
-					double hypothesisStrength = num17;
-					int primaryHypothesisSoundingCount = (int)num18;
-					// num10/num11 are the low-resolution cell corner in centimetres, so 0.01 turns
+					int row = (int)col1;
+					int column = (int)col0;
+					double depth_m = col2;
+					double uncertaintyVariance = col3;
+					int hypothesisCount = (int)col4;
+					double hypothesisStrength = col5;
+					int primaryHypothesisSoundingCount = (int)col6;
+					// cornerX/cornerY are the low-resolution cell corner in centimetres, so 0.01 turns
 					// them into metres. For example, a corner of 1000 cm, row 2 and spacing 0.5 m
 					// give 10 + 2.5 × 0.5 = 11.25 m. High-resolution centres are therefore in
 					// metres, while low-resolution centres are in centimetres.
-					double num19 = num10 * 0.01 + ((double)row + 0.5) * num6;
-					double num20 = num11 * 0.01 + ((double)column + 0.5) * num6;
+					double centerX = cornerX * 0.01 + ((double)row + 0.5) * highCellResolution;
+					double centerY = cornerY * 0.01 + ((double)column + 0.5) * highCellResolution;
 					LowResolutionResult item = new LowResolutionResult
 					{
-						CellCenter = new EVector3D(num19, num20, depth_m),
+						CellCenter = new EVector3D(centerX, centerY, depth_m),
 						Row = row,
 						Column = column,
 						Depth_m = depth_m,
@@ -233,71 +233,71 @@ namespace NaviModel.TPUTPE
 						UncertaintyVariance = uncertaintyVariance,
 						hypothesisStrength = hypothesisStrength,
 						primaryHypothesisSoundingCount = primaryHypothesisSoundingCount,
-						highCUBECellResolution = num6
+						highCUBECellResolution = highCellResolution
 					};
 					cHRTChartEntry.HighResolutionCellList.Add(item);
-					num8--;
+					remainingHighCells--;
 				}
-				else if (Math.Abs(num12 - (double)num4) < 0.01 && Math.Abs(num13 - (double)num5) < 0.01 && num18 == 0.0)
+				else if (Math.Abs(col0 - (double)lastCol0) < 0.01 && Math.Abs(col1 - (double)lastCol1) < 0.01 && col6 == 0.0)
 				{
-					num6 = num14;
-					num7 = (int)num15;
-					num8 = (int)num17;
-					cHRTChartEntry.highResolutionCellNumber = num8;
+					highCellResolution = col2;
+					highCellCount = (int)col3;
+					remainingHighCells = (int)col5;
+					cHRTChartEntry.highResolutionCellNumber = remainingHighCells;
 				}
 				else
 				{
-					if (array2.Length > 1 && Math.Abs(num6) < 1E-10)
+					if (emptyTile.Length > 1 && Math.Abs(highCellResolution) < 1E-10)
 					{
-						num4 = (int)num12;
-						num5 = (int)num13;
+						lastCol0 = (int)col0;
+						lastCol1 = (int)col1;
 						continue;
 					}
 					// Tile index is position in cm divided by tile width in cm. Both sides are
 					// int, so this is integer division. With 64 cells of 50 cm (3200 cm per tile),
 					// 7000 cm falls in tile 2.
-					int num21 = (int)(num13 * m_CUBEMaxResolution * 100.0 + num);
-					eVector3D.X = num21 / (m_NMMapSize * m_cellSize_cm);
-					eVector3D.Y = (int)(num12 * m_CUBEMaxResolution * 100.0 + num2) / (m_NMMapSize * m_cellSize_cm);
+					int positionXCm = (int)(col1 * m_CUBEMaxResolution * 100.0 + originX);
+					eVector3D.X = positionXCm / (m_NMMapSize * m_cellSize_cm);
+					eVector3D.Y = (int)(col0 * m_CUBEMaxResolution * 100.0 + originY) / (m_NMMapSize * m_cellSize_cm);
 					eVector3D.Z = 32.0;
-					array = new int[m_NMMapSize * m_NMMapSize];
-					for (int i = 0; i < array.Length; i++)
+					lowResTile = new int[m_NMMapSize * m_NMMapSize];
+					for (int i = 0; i < lowResTile.Length; i++)
 					{
 						// The low-resolution depth is truncated to whole metres before scaling to
 						// centimetres.
-						array[i] = (int)num14 * 100;
+						lowResTile[i] = (int)col2 * 100;
 					}
 					Maps.Add(new int[3] { (int)eVector3D.x, (int)eVector3D.y, (int)eVector3D.z });
-					surfaceMapsLowRes.Add(array);
-					num4 = (int)num12;
-					num5 = (int)num13;
-					int num22 = (int)num12;
-					int num23 = (int)num13;
-					double depth_m = num14;
-					double uncertaintyVariance = num15;
-					int hypothesisCount = (int)num16;
-					double hypothesisStrength = num17;
-					int num9 = (int)num18;
+					surfaceMapsLowRes.Add(lowResTile);
+					lastCol0 = (int)col0;
+					lastCol1 = (int)col1;
+					int lowRow = (int)col0;
+					int lowColumn = (int)col1;
+					double depth_m = col2;
+					double uncertaintyVariance = col3;
+					int hypothesisCount = (int)col4;
+					double hypothesisStrength = col5;
+					int lowSoundingCount = (int)col6;
 					// Corner = origin + (index − 0.5) × resolution in cm. GetHighResolutionMaps
 					// later adds half a cell to move this to the centre.
-					num10 = num + ((double)num23 - 0.5) * m_CUBEMaxResolution * 100.0;
-					num11 = num2 + ((double)num22 - 0.5) * m_CUBEMaxResolution * 100.0;
+					cornerX = originX + ((double)lowColumn - 0.5) * m_CUBEMaxResolution * 100.0;
+					cornerY = originY + ((double)lowRow - 0.5) * m_CUBEMaxResolution * 100.0;
 					// The finished entry is stored only when the next low-resolution line starts.
 					// The very first store is the empty initial entry with a null CellCenter,
 					// which is why null centres are filtered later.
 					list2.Add(cHRTChartEntry);
 					cHRTChartEntry = new LowResolutionResult
 					{
-						CellCenter = new EVector3D(num10, num11, depth_m),
-						Row = num22,
-						Column = num23,
+						CellCenter = new EVector3D(cornerX, cornerY, depth_m),
+						Row = lowRow,
+						Column = lowColumn,
 						Depth_m = depth_m,
 						hypothesisCount = hypothesisCount,
 						UncertaintyVariance = uncertaintyVariance,
 						hypothesisStrength = hypothesisStrength,
-						primaryHypothesisSoundingCount = num9,
-						highCUBECellResolution = num6,
-						highCUBECellSize = 0.5 * num6 * (double)num7
+						primaryHypothesisSoundingCount = lowSoundingCount,
+						highCUBECellResolution = highCellResolution,
+						highCUBECellSize = 0.5 * highCellResolution * (double)highCellCount
 					};
 				}
 			}
@@ -346,30 +346,30 @@ namespace NaviModel.TPUTPE
 			{
 				maps.Add(item);
 				double[] nodeData = v[0].tree.GetNodeData(item[0], item[1], item[2], new ColMode_SlopeDisplayer(cMap));
-				int num = 0;
+				int retryCount = 0;
 				// Node data may not be ready on the first request. The call is retried up to 25
 				// more times, and the tile gets no arrays if it stays null.
-				while (nodeData == null && num < 25)
+				while (nodeData == null && retryCount < 25)
 				{
 					nodeData = v[0].tree.GetNodeData(item[0], item[1], item[2], new ColMode_SlopeDisplayer(cMap));
-					num++;
+					retryCount++;
 				}
 				if (nodeData == null)
 				{
 					continue;
 				}
-				int[] array = new int[m_NMMapSize * m_NMMapSize];
-				int[] array2 = new int[m_NMMapSize * m_NMMapSize];
-				int[] array3 = new int[m_NMMapSize * m_NMMapSize];
-				int[] array4 = new int[m_NMMapSize * m_NMMapSize];
-				int[] array5 = new int[m_NMMapSize * m_NMMapSize];
-				for (int i = 0; i < array.Length; i++)
+				int[] depthMap = new int[m_NMMapSize * m_NMMapSize];
+				int[] strengthMap = new int[m_NMMapSize * m_NMMapSize];
+				int[] hypothesisCountMap = new int[m_NMMapSize * m_NMMapSize];
+				int[] varianceMap = new int[m_NMMapSize * m_NMMapSize];
+				int[] soundingCountMap = new int[m_NMMapSize * m_NMMapSize];
+				for (int i = 0; i < depthMap.Length; i++)
 				{
-					array[i] = int.MinValue;
-					array2[i] = int.MinValue;
-					array3[i] = int.MinValue;
-					array4[i] = int.MinValue;
-					array5[i] = int.MinValue;
+					depthMap[i] = int.MinValue;
+					strengthMap[i] = int.MinValue;
+					hypothesisCountMap[i] = int.MinValue;
+					varianceMap[i] = int.MinValue;
+					soundingCountMap[i] = int.MinValue;
 				}
 				bool onEdge = true;
 				for (int j = 0; j < m_NMMapSize; j++)
@@ -391,24 +391,24 @@ namespace NaviModel.TPUTPE
 						// Cell centre in cm = tile index × tile width + (cell + 0.5) × cell size.
 						// For example, tile 2, 64 cells and 50 cm give 6400 + 25 = 6425 cm for
 						// cell 0.
-						double num2 = ((double)item[0] * (double)m_NMMapSize * (double)m_cellSize_cm) + ((double)j + 0.5) * (double)m_cellSize_cm;
-						double num3 = ((double)item[1] * (double)m_NMMapSize * (double)m_cellSize_cm) + ((double)k + 0.5) * (double)m_cellSize_cm;
-						GetChrtValuesFromMap(results, insideMap, onEdge, num2, num3, out var depth, out var hypoCount, out var variance, out var hypoStrength, out var soundingCount);
+						double cellEasting = ((double)item[0] * (double)m_NMMapSize * (double)m_cellSize_cm) + ((double)j + 0.5) * (double)m_cellSize_cm;
+						double cellNorthing = ((double)item[1] * (double)m_NMMapSize * (double)m_cellSize_cm) + ((double)k + 0.5) * (double)m_cellSize_cm;
+						GetChrtValuesFromMap(results, insideMap, onEdge, cellEasting, cellNorthing, out var depth, out var hypoCount, out var variance, out var hypoStrength, out var soundingCount);
 						// Stored as integers: depth, hypothesis values and sounding density are in
 						// hundredths, and variance in ten-thousandths. Values beyond the int range
 						// do not fit these scales.
-						array[j + m_NMMapSize * k] = (int)(depth * 100.0);
-						array2[j + m_NMMapSize * k] = (int)(hypoStrength * 100.0);
-						array3[j + m_NMMapSize * k] = (int)(hypoCount * 100.0);
-						array4[j + m_NMMapSize * k] = (int)(variance * 10000.0);
-						array5[j + m_NMMapSize * k] = (int)(soundingCount * 100.0);
+						depthMap[j + m_NMMapSize * k] = (int)(depth * 100.0);
+						strengthMap[j + m_NMMapSize * k] = (int)(hypoStrength * 100.0);
+						hypothesisCountMap[j + m_NMMapSize * k] = (int)(hypoCount * 100.0);
+						varianceMap[j + m_NMMapSize * k] = (int)(variance * 10000.0);
+						soundingCountMap[j + m_NMMapSize * k] = (int)(soundingCount * 100.0);
 					}
 				}
-				surfaceMapsHighRes.Add(array);
-				surfaceMapsHighHypothsisCount.Add(array3);
-				surfaceMapsHighVariance.Add(array4);
-				surfaceMapsHighHypothsisStrength.Add(array2);
-				surfaceMapsHighSoundingCount.Add(array5);
+				surfaceMapsHighRes.Add(depthMap);
+				surfaceMapsHighHypothsisCount.Add(hypothesisCountMap);
+				surfaceMapsHighVariance.Add(varianceMap);
+				surfaceMapsHighHypothsisStrength.Add(strengthMap);
+				surfaceMapsHighSoundingCount.Add(soundingCountMap);
 			}
 		}
 
@@ -424,39 +424,39 @@ namespace NaviModel.TPUTPE
 			variance = double.MinValue;
 			hypoStrength = double.MinValue;
 			soundingCount = double.MinValue;
-			double num = double.MaxValue;
-			bool flag = false;
+			double closestDistance = double.MaxValue;
+			bool searchAgain = false;
 			if (closestNode != null)
 			{
-				double num2 = Math.Abs(closestNode.CellCenter.x - Easting_cm);
-				double num3 = Math.Abs(closestNode.CellCenter.y - Northing_cm);
-				double num4 = closestNode.highCUBECellSize * 100.0 - num2 - 0.5 * (double)m_cellSize_cm;
-				double num5 = closestNode.highCUBECellSize * 100.0 - num3 - 0.5 * (double)m_cellSize_cm;
-				bool flag2 = num4 > 0.0 && num5 > 0.0;
-				bool flag3 = num4 < closestNode.highCUBECellSize && num5 < closestNode.highCUBECellSize;
-				if (!(flag2 && flag3))
+				double offsetX = Math.Abs(closestNode.CellCenter.x - Easting_cm);
+				double offsetY = Math.Abs(closestNode.CellCenter.y - Northing_cm);
+				double marginX = closestNode.highCUBECellSize * 100.0 - offsetX - 0.5 * (double)m_cellSize_cm;
+				double marginY = closestNode.highCUBECellSize * 100.0 - offsetY - 0.5 * (double)m_cellSize_cm;
+				bool positiveMargins = marginX > 0.0 && marginY > 0.0;
+				bool smallMargins = marginX < closestNode.highCUBECellSize && marginY < closestNode.highCUBECellSize;
+				if (!(positiveMargins && smallMargins))
 				{
-					flag = true;
+					searchAgain = true;
 				}
 			}
-			if (flag || closestNode == null)
+			if (searchAgain || closestNode == null)
 			{
 				foreach (LowResolutionResult result in results)
 				{
 					if (result != null && result.CellCenter != null)
 					{
-						double num6 = result.CellCenter.x - Easting_cm;
-						double num7 = result.CellCenter.y - Northing_cm;
-						double num8 = Math.Sqrt(num6 * num6 + num7 * num7);
-						if (num8 < num)
+						double deltaX = result.CellCenter.x - Easting_cm;
+						double deltaY = result.CellCenter.y - Northing_cm;
+						double distance = Math.Sqrt(deltaX * deltaX + deltaY * deltaY);
+						if (distance < closestDistance)
 						{
-							num = num8;
+							closestDistance = distance;
 							closestNode = result;
 						}
 					}
 				}
 			}
-			double num9 = double.MaxValue;
+			double nearestCellDistance = double.MaxValue;
 			LowResolutionResult lowResolutionResult = null;
 			if (closestNode == null)
 			{
@@ -466,8 +466,8 @@ namespace NaviModel.TPUTPE
 			LowResolutionResult lowResolutionResult3 = null;
 			LowResolutionResult lowResolutionResult4 = null;
 			LowResolutionResult lowResolutionResult5 = null;
-			double num10 = double.MaxValue;
-			// num10 is the smallest Chebyshev spacing among the first five high-resolution cells,
+			double minSpacing = double.MaxValue;
+			// minSpacing is the smallest Chebyshev spacing among the first five high-resolution cells,
 			// in metres. It stays double.MaxValue when fewer than two cells exist.
 			for (int i = 0; i < Math.Min(5, closestNode.HighResolutionCellList.Count); i++)
 			{
@@ -477,19 +477,19 @@ namespace NaviModel.TPUTPE
 					if (i != j)
 					{
 						LowResolutionResult lowResolutionResult7 = closestNode.HighResolutionCellList[j];
-						double num11 = Math.Max(Math.Abs(lowResolutionResult6.CellCenter.x - lowResolutionResult7.CellCenter.x), Math.Abs(lowResolutionResult6.CellCenter.y - lowResolutionResult7.CellCenter.y));
-						if (num11 < num10)
+						double spacing = Math.Max(Math.Abs(lowResolutionResult6.CellCenter.x - lowResolutionResult7.CellCenter.x), Math.Abs(lowResolutionResult6.CellCenter.y - lowResolutionResult7.CellCenter.y));
+						if (spacing < minSpacing)
 						{
-							num10 = num11;
+							minSpacing = spacing;
 						}
 					}
 				}
 			}
-			double num12 = closestNode.CellCenter.x - Easting_cm;
-			double num13 = closestNode.CellCenter.y - Northing_cm;
+			double centerOffsetX = closestNode.CellCenter.x - Easting_cm;
+			double centerOffsetY = closestNode.CellCenter.y - Northing_cm;
 			// The tile half-width is fixed at 32 cells here, independent of m_NMMapSize.
-			double num14 = (double)m_cellSize_cm * 32.0 - 0.5 * num10 * 100.0;
-			if (num12 > num14 || num13 > num14)
+			double edgeLimit = (double)m_cellSize_cm * 32.0 - 0.5 * minSpacing * 100.0;
+			if (centerOffsetX > edgeLimit || centerOffsetY > edgeLimit)
 			{
 				onEdge = true;
 			}
@@ -497,58 +497,58 @@ namespace NaviModel.TPUTPE
 			{
 				// High-resolution centres are in metres, so they are scaled to cm before comparing
 				// with the cell position.
-				double num15 = highResolutionCell.CellCenter.x * 100.0 - Easting_cm;
-				double num16 = highResolutionCell.CellCenter.y * 100.0 - Northing_cm;
-				double num17 = Math.Max(Math.Abs(num15), Math.Abs(num16));
-				if (num17 <= num10 * 100.0)
+				double cellDx = highResolutionCell.CellCenter.x * 100.0 - Easting_cm;
+				double cellDy = highResolutionCell.CellCenter.y * 100.0 - Northing_cm;
+				double chebyshevDistance = Math.Max(Math.Abs(cellDx), Math.Abs(cellDy));
+				if (chebyshevDistance <= minSpacing * 100.0)
 				{
 					// A cell within one spacing is sorted into the quadrant around the point. A
 					// zero offset matches the first fitting branch, so one cell can fill only one
 					// corner.
-					if (num15 <= 0.0 && num16 <= 0.0)
+					if (cellDx <= 0.0 && cellDy <= 0.0)
 					{
 						lowResolutionResult2 = highResolutionCell;
 					}
-					else if (num15 >= 0.0 && num16 <= 0.0)
+					else if (cellDx >= 0.0 && cellDy <= 0.0)
 					{
 						lowResolutionResult4 = highResolutionCell;
 					}
-					else if (num15 <= 0.0 && num16 >= 0.0)
+					else if (cellDx <= 0.0 && cellDy >= 0.0)
 					{
 						lowResolutionResult3 = highResolutionCell;
 					}
-					else if (num15 >= 0.0 && num16 >= 0.0)
+					else if (cellDx >= 0.0 && cellDy >= 0.0)
 					{
 						lowResolutionResult5 = highResolutionCell;
 					}
 				}
-				double num18 = Math.Sqrt(num15 * num15 + num16 * num16);
-				if (num18 < num9)
+				double cellDistance = Math.Sqrt(cellDx * cellDx + cellDy * cellDy);
+				if (cellDistance < nearestCellDistance)
 				{
-					num9 = num18;
+					nearestCellDistance = cellDistance;
 					lowResolutionResult = highResolutionCell;
 				}
 			}
-			int num19 = 0;
+			int cornerCount = 0;
 			if (lowResolutionResult2 != null)
 			{
-				num19++;
+				cornerCount++;
 			}
 			if (lowResolutionResult4 != null)
 			{
-				num19++;
+				cornerCount++;
 			}
 			if (lowResolutionResult3 != null)
 			{
-				num19++;
+				cornerCount++;
 			}
 			if (lowResolutionResult5 != null)
 			{
-				num19++;
+				cornerCount++;
 			}
 			// Interpolation needs all four corners. Corner 2 supplies (x1,y1) and corner 5
 			// supplies (x2,y2).
-			if (num19 == 4)
+			if (cornerCount == 4)
 			{
 				depth = BilinearInterpolation(Easting_cm, Northing_cm, lowResolutionResult2.CellCenter.x * 100.0, lowResolutionResult5.CellCenter.x * 100.0, lowResolutionResult2.CellCenter.y * 100.0, lowResolutionResult5.CellCenter.y * 100.0, lowResolutionResult2.Depth_m, lowResolutionResult3.Depth_m, lowResolutionResult4.Depth_m, lowResolutionResult5.Depth_m);
 				hypoCount = BilinearInterpolation(Easting_cm, Northing_cm, lowResolutionResult2.CellCenter.x * 100.0, lowResolutionResult5.CellCenter.x * 100.0, lowResolutionResult2.CellCenter.y * 100.0, lowResolutionResult5.CellCenter.y * 100.0, lowResolutionResult2.hypothesisCount, lowResolutionResult3.hypothesisCount, lowResolutionResult4.hypothesisCount, lowResolutionResult5.hypothesisCount);
@@ -556,16 +556,16 @@ namespace NaviModel.TPUTPE
 				hypoStrength = BilinearInterpolation(Easting_cm, Northing_cm, lowResolutionResult2.CellCenter.x * 100.0, lowResolutionResult5.CellCenter.x * 100.0, lowResolutionResult2.CellCenter.y * 100.0, lowResolutionResult5.CellCenter.y * 100.0, lowResolutionResult2.hypothesisStrength, lowResolutionResult3.hypothesisStrength, lowResolutionResult4.hypothesisStrength, lowResolutionResult5.hypothesisStrength);
 				// Dividing by the squared spacing in metres gives soundings per square metre. For
 				// example, 10 soundings at 0.5 m spacing give 40.
-				if (num10 < double.MaxValue)
+				if (minSpacing < double.MaxValue)
 				{
-					soundingCount = BilinearInterpolation(Easting_cm, Northing_cm, lowResolutionResult2.CellCenter.x * 100.0, lowResolutionResult5.CellCenter.x * 100.0, lowResolutionResult2.CellCenter.y * 100.0, lowResolutionResult5.CellCenter.y * 100.0, lowResolutionResult2.primaryHypothesisSoundingCount, lowResolutionResult3.primaryHypothesisSoundingCount, lowResolutionResult4.primaryHypothesisSoundingCount, lowResolutionResult5.primaryHypothesisSoundingCount) / (num10 * num10);
+					soundingCount = BilinearInterpolation(Easting_cm, Northing_cm, lowResolutionResult2.CellCenter.x * 100.0, lowResolutionResult5.CellCenter.x * 100.0, lowResolutionResult2.CellCenter.y * 100.0, lowResolutionResult5.CellCenter.y * 100.0, lowResolutionResult2.primaryHypothesisSoundingCount, lowResolutionResult3.primaryHypothesisSoundingCount, lowResolutionResult4.primaryHypothesisSoundingCount, lowResolutionResult5.primaryHypothesisSoundingCount) / (minSpacing * minSpacing);
 				}
 				else
 				{
 					soundingCount = BilinearInterpolation(Easting_cm, Northing_cm, lowResolutionResult2.CellCenter.x * 100.0, lowResolutionResult5.CellCenter.x * 100.0, lowResolutionResult2.CellCenter.y * 100.0, lowResolutionResult5.CellCenter.y * 100.0, lowResolutionResult2.primaryHypothesisSoundingCount, lowResolutionResult3.primaryHypothesisSoundingCount, lowResolutionResult4.primaryHypothesisSoundingCount, lowResolutionResult5.primaryHypothesisSoundingCount);
 				}
 			}
-			else if (lowResolutionResult != null && num9 < num10 * 100.0)
+			else if (lowResolutionResult != null && nearestCellDistance < minSpacing * 100.0)
 			{
 				// Outside the existing model the value is written only with enough support. That
 				// means three corners with spacing under about two grid cells, an edge cell with
@@ -573,23 +573,23 @@ namespace NaviModel.TPUTPE
 				// cell. Otherwise every output stays double.MinValue.
 				if (!insideMap)
 				{
-					bool flag4 = false;
-					if (num19 == 3)
+					bool enoughSupport = false;
+					if (cornerCount == 3)
 					{
-						if (num10 * 100.0 < (double)m_cellSize_cm * 2.01)
+						if (minSpacing * 100.0 < (double)m_cellSize_cm * 2.01)
 						{
-							flag4 = true;
+							enoughSupport = true;
 						}
 					}
-					else if (onEdge && (num19 >= 2 || num10 * 100.0 < (double)m_cellSize_cm * 2.01))
+					else if (onEdge && (cornerCount >= 2 || minSpacing * 100.0 < (double)m_cellSize_cm * 2.01))
 					{
-						flag4 = true;
+						enoughSupport = true;
 					}
-					else if (num10 * 100.0 < (double)m_cellSize_cm * 1.01 && num19 >= 1)
+					else if (minSpacing * 100.0 < (double)m_cellSize_cm * 1.01 && cornerCount >= 1)
 					{
-						flag4 = true;
+						enoughSupport = true;
 					}
-					if (!flag4)
+					if (!enoughSupport)
 					{
 						return;
 					}
@@ -598,9 +598,9 @@ namespace NaviModel.TPUTPE
 				hypoCount = lowResolutionResult.hypothesisCount;
 				variance = lowResolutionResult.UncertaintyVariance;
 				hypoStrength = lowResolutionResult.hypothesisStrength;
-				if (num10 < double.MaxValue)
+				if (minSpacing < double.MaxValue)
 				{
-					soundingCount = (double)lowResolutionResult.primaryHypothesisSoundingCount / (num10 * num10);
+					soundingCount = (double)lowResolutionResult.primaryHypothesisSoundingCount / (minSpacing * minSpacing);
 				}
 				else
 				{

@@ -618,15 +618,15 @@ namespace NaviModel.TPUTPE
         {
             if (scan.rollCorrected || scan.pitchCorrected)
             {
-                double num = scan.Vangle[0] * Math.PI / 180;
-                double num2 = scan.Vangle[1] * Math.PI / 180;
+                double rollRad = scan.Vangle[0] * Math.PI / 180;
+                double pitchRad = scan.Vangle[1] * Math.PI / 180;
                 if (scan.pitchCorrected)
                 {
                     r.tiltCorr_rad = (float)-(cosTxMountHeading * pitchTx - sinTxMountHeading * rollTx);
                 }
                 if (scan.rollCorrected)
                 {
-                    r.bearingCorr_rad = (float)(cosTxMountHeading * num + sinTxMountHeading * num2);
+                    r.bearingCorr_rad = (float)(cosTxMountHeading * rollRad + sinTxMountHeading * pitchRad);
                 }
             }
         }

@@ -38,38 +38,38 @@ internal class ExtractVolumeTool : ENMSelectable
 		{
 			pingno = fanImage.pingno;
 			Glp.CameraLightBeg();
-			// Cursor position normalised over the fan: num is the fraction across the angle span,
-			// num2 the fraction of max range.
-			double num = (mouse.angle_deg - fanCS.abeg) / (fanCS.aend - fanCS.abeg);
-			double num2 = mouse.range_m / fanCS.maxrange;
-			double num3 = 1.0 / (double)floatImage.w;
-			double num4 = 1.0 / (double)floatImage.h;
-			// Pixel under the cursor; e.g. w = 200 and num = 0.5 gives column 100.
-			int num5 = (int)Floor((double)floatImage.w * num);
-			int num6 = (int)Floor((double)floatImage.h * num2);
-			floatImage.getPixelCenterUV(num5, num6, out var u, out var v);
+			// Cursor position normalised over the fan: angleFrac is the fraction across the angle span,
+			// rangeFrac the fraction of max range.
+			double angleFrac = (mouse.angle_deg - fanCS.abeg) / (fanCS.aend - fanCS.abeg);
+			double rangeFrac = mouse.range_m / fanCS.maxrange;
+			double pixelWidthU = 1.0 / (double)floatImage.w;
+			double pixelHeightV = 1.0 / (double)floatImage.h;
+			// Pixel under the cursor; e.g. w = 200 and angleFrac = 0.5 gives column 100.
+			int cursorCol = (int)Floor((double)floatImage.w * angleFrac);
+			int cursorRow = (int)Floor((double)floatImage.h * rangeFrac);
+			floatImage.getPixelCenterUV(cursorCol, cursorRow, out var u, out var v);
 			Alvetro.Common.MGeometry.EVector3D p = fanCS.uv2enz(u, v);
 			Glp.DrawSphereManip(p);
 			// The edit box spans editw_pct of the image on each axis, centred on the cursor; with
 			// 0.05 and w = 200 that is about 10 columns.
-			int x = (int)Floor((double)floatImage.w * (num - editw_pct * 0.5));
-			int num7 = (int)Floor((double)floatImage.w * (num + editw_pct * 0.5));
-			int num8 = (int)Floor((double)floatImage.h * (num2 - editw_pct * 0.5));
-			int num9 = (int)Floor((double)floatImage.h * (num2 + editw_pct * 0.5));
+			int x = (int)Floor((double)floatImage.w * (angleFrac - editw_pct * 0.5));
+			int lastCol = (int)Floor((double)floatImage.w * (angleFrac + editw_pct * 0.5));
+			int firstRow = (int)Floor((double)floatImage.h * (rangeFrac - editw_pct * 0.5));
+			int lastRow = (int)Floor((double)floatImage.h * (rangeFrac + editw_pct * 0.5));
 			// Clamped so a box near the fan edge stays inside the pixel array.
 			x = Geometry.limit(x, 0, floatImage.w - 1);
-			num7 = Geometry.limit(num7, 0, floatImage.w - 1);
-			num8 = Geometry.limit(num8, 0, floatImage.h - 1);
-			num9 = Geometry.limit(num9, 0, floatImage.h - 1);
+			lastCol = Geometry.limit(lastCol, 0, floatImage.w - 1);
+			firstRow = Geometry.limit(firstRow, 0, floatImage.h - 1);
+			lastRow = Geometry.limit(lastRow, 0, floatImage.h - 1);
 			// The threshold is stored in a field so a later click uses the value shown under the
 			// cursor.
-			center = calculateThreshold(floatImage, x, num7, num8, num9);
-			for (int i = num8; i <= num9; i++)
+			center = calculateThreshold(floatImage, x, lastCol, firstRow, lastRow);
+			for (int i = firstRow; i <= lastRow; i++)
 			{
-				for (int j = x; j <= num7; j++)
+				for (int j = x; j <= lastCol; j++)
 				{
-					float num10 = floatImage.pixels[i * floatImage.w + j];
-					if ((double)num10 > center)
+					float pixelValue = floatImage.pixels[i * floatImage.w + j];
+					if ((double)pixelValue > center)
 					{
 						floatImage.getPixelCenterUV(j, i, out u, out v);
 						Alvetro.Common.MGeometry.EVector3D p2 = fanCS.uv2enz(u, v);
@@ -78,10 +78,10 @@ internal class ExtractVolumeTool : ENMSelectable
 				}
 			}
 			// The box edges use the outer pixel borders, so the last column adds one pixel width.
-			double umin = (double)x * num3;
-			double umax = (double)(num7 + 1) * num3;
-			double vmin = (double)num8 * num4;
-			double vmax = (double)(num9 + 1) * num4;
+			double umin = (double)x * pixelWidthU;
+			double umax = (double)(lastCol + 1) * pixelWidthU;
+			double vmin = (double)firstRow * pixelHeightV;
+			double vmax = (double)(lastRow + 1) * pixelHeightV;
 			drawLineBoxOnFanPlane(Glp, fanCS, umin, vmin, umax, vmax);
 			Glp.CameraLightEnd();
 		}
@@ -102,8 +102,8 @@ internal class ExtractVolumeTool : ENMSelectable
 				list.Add(item);
 			}
 		}
-		List<Alvetro.Common.MGeometry.EVector3D> array = Geometry.kmeans(list.Select((float k) => new Alvetro.Common.MGeometry.EVector3D(k, 0.0, 0.0)).ToList(), 2);
-		return (array[0].x + array[1].x) * 0.5;
+		List<Alvetro.Common.MGeometry.EVector3D> clusterCenters = Geometry.kmeans(list.Select((float k) => new Alvetro.Common.MGeometry.EVector3D(k, 0.0, 0.0)).ToList(), 2);
+		return (clusterCenters[0].x + clusterCenters[1].x) * 0.5;
 	}
 
 	/// <summary>
@@ -116,29 +116,29 @@ internal class ExtractVolumeTool : ENMSelectable
 		eGl.BeginLineStrip();
 		for (int i = 0; i <= 5; i++)
 		{
-			double num = (double)i * (umax - umin) / 5.0 + umin;
-			eGl.glVertex(fancs.uv2enz(num, vmin) - targetENZ_cm);
+			double uOnVmin = (double)i * (umax - umin) / 5.0 + umin;
+			eGl.glVertex(fancs.uv2enz(uOnVmin, vmin) - targetENZ_cm);
 		}
 		eGl.End();
 		eGl.BeginLineStrip();
 		for (int j = 0; j <= 5; j++)
 		{
-			double num2 = (double)j * (umax - umin) / 5.0 + umin;
-			eGl.glVertex(fancs.uv2enz(num2, vmax) - targetENZ_cm);
+			double uOnVmax = (double)j * (umax - umin) / 5.0 + umin;
+			eGl.glVertex(fancs.uv2enz(uOnVmax, vmax) - targetENZ_cm);
 		}
 		eGl.End();
 		eGl.BeginLineStrip();
 		for (int k = 0; k <= 5; k++)
 		{
-			double num3 = (double)k * (vmax - vmin) / 5.0 + vmin;
-			eGl.glVertex(fancs.uv2enz(umin, num3) - targetENZ_cm);
+			double vOnUmin = (double)k * (vmax - vmin) / 5.0 + vmin;
+			eGl.glVertex(fancs.uv2enz(umin, vOnUmin) - targetENZ_cm);
 		}
 		eGl.End();
 		eGl.BeginLineStrip();
 		for (int l = 0; l <= 5; l++)
 		{
-			double num4 = (double)l * (vmax - vmin) / 5.0 + vmin;
-			eGl.glVertex(fancs.uv2enz(umax, num4) - targetENZ_cm);
+			double vOnUmax = (double)l * (vmax - vmin) / 5.0 + vmin;
+			eGl.glVertex(fancs.uv2enz(umax, vOnUmax) - targetENZ_cm);
 		}
 		eGl.End();
 	}
@@ -173,10 +173,10 @@ internal class ExtractVolumeTool : ENMSelectable
 			FanInfo fi = selectable.fi;
 			if (fi != null && fi.fanImage != null && fi.fancs != null)
 			{
-				int num = fi.fanImage.pingno;
+				int currentPing = fi.fanImage.pingno;
 				for (int i = -10; i <= 10; i++)
 				{
-					FanInfo fanInfoAtPingNumber = selectable.getFanInfoAtPingNumber(num + i);
+					FanInfo fanInfoAtPingNumber = selectable.getFanInfoAtPingNumber(currentPing + i);
 					if (fanInfoAtPingNumber == null)
 					{
 						continue;

@@ -27,7 +27,7 @@ internal class FanRenderer
 
 	public void DrawGL(CaltaTec.GLParameters Glp, float[] imagef, int w, int h, double min, double max)
 	{
-		double num = 1.0;
+		double alpha = 1.0;
 		// Line, polygon, enable and texture state are saved so the wireframe and shader setup do
 		// not leak to later drawing.
 		OpenTK.Graphics.OpenGL.GL.PushAttrib(AttribMask.LineBit | AttribMask.PolygonBit | AttribMask.EnableBit | AttribMask.TextureBit);
@@ -42,8 +42,8 @@ internal class FanRenderer
 		}
 		OpenTK.Graphics.OpenGL.GL.Enable(EnableCap.Texture2D);
 		// Vertex colour is white so the shader output is not tinted; alpha is fixed at 1.
-		OpenTK.Graphics.OpenGL.GL.Color4(1.0, 1.0, 1.0, num);
-		startShader(imagef, w, h, num, min, max);
+		OpenTK.Graphics.OpenGL.GL.Color4(1.0, 1.0, 1.0, alpha);
+		startShader(imagef, w, h, alpha, min, max);
 		drawFan();
 		stopShader();
 		eGl.PopAttributes();
@@ -81,8 +81,8 @@ internal class FanRenderer
 
 	public void drawFan()
 	{
-		double num = abeg;
-		double num2 = aend;
+		double startAngle = abeg;
+		double endAngle = aend;
 		OpenTK.Graphics.OpenGL.GL.Begin(OpenTK.Graphics.OpenGL.PrimitiveType.TriangleFan);
 		OpenTK.Graphics.OpenGL.GL.TexCoord2(0, 0);
 		// Fan apex at the origin has texture v = 0; the arc vertices have v = 1, and u runs from 0
@@ -90,13 +90,13 @@ internal class FanRenderer
 		eGl.glVertex(new Alvetro.Common.MGeometry.EVector3D(0.0, 0.0, 0.0));
 		for (int i = 0; i <= numTriangles; i++)
 		{
-			double num3 = 1.0 * (double)i / (double)numTriangles;
+			double fraction = 1.0 * (double)i / (double)numTriangles;
 			// With numTriangles = 10 over -45..45 degrees, each triangle covers 9 degrees.
-			Alvetro.Common.MGeometry.EVector2D eVector2D = new Alvetro.Common.MGeometry.EVector2D(num3 * (num2 - num) + num);
+			Alvetro.Common.MGeometry.EVector2D eVector2D = new Alvetro.Common.MGeometry.EVector2D(fraction * (endAngle - startAngle) + startAngle);
 			double x = eVector2D.x * radius;
 			double z = eVector2D.y * radius;
 			Alvetro.Common.MGeometry.EVector3D eVector3D = new Alvetro.Common.MGeometry.EVector3D(x, 0.0, z);
-			OpenTK.Graphics.OpenGL.GL.TexCoord2(num3, 1.0);
+			OpenTK.Graphics.OpenGL.GL.TexCoord2(fraction, 1.0);
 			eGl.glVertex(eVector3D);
 		}
 		OpenTK.Graphics.OpenGL.GL.End();

@@ -37,12 +37,12 @@ namespace NaviModel.eboss
 				float ff = getIntensity(scan, 0, 0);
 				for (int i = 1; i < scan.h; i++)
 				{
-					float num = getIntensity(scan, 0, i);
-					if ((double)(num - ff) > bottomslope)
+					float intensity = getIntensity(scan, 0, i);
+					if ((double)(intensity - ff) > bottomslope)
 					{
 						return i;
 					}
-					ff = num;
+					ff = intensity;
 				}
 			}
 			return -1;
@@ -61,9 +61,9 @@ namespace NaviModel.eboss
 			int result = 0;
 			for (int i = 1; i < bottom.Count; i++)
 			{
-				int num = bottom[i - 1];
-				int num2 = bottom[i];
-				if (num != -1 && num2 != -1 && Math.Abs(num2 - num) < 2)
+				int previous = bottom[i - 1];
+				int current = bottom[i];
+				if (previous != -1 && current != -1 && Math.Abs(current - previous) < 2)
 				{
 					result++;
 				}
@@ -74,24 +74,24 @@ namespace NaviModel.eboss
 
 		public double score_averagechange()
 		{
-			int num = 0;
-			int num2 = 0;
+			int totalChange = 0;
+			int pairCount = 0;
 			for (int i = 1; i < bottom.Count; i++)
 			{
-				int num3 = bottom[i - 1];
-				int num4 = bottom[i];
-				if (num3 != -1 && num4 != -1)
+				int previous = bottom[i - 1];
+				int current = bottom[i];
+				if (previous != -1 && current != -1)
 				{
-					num += Math.Abs(num4 - num3);
-					num2++;
+					totalChange += Math.Abs(current - previous);
+					pairCount++;
 				}
 			}
 			// Fewer than 5 valid pairs give NaN, because the average would not be reliable.
-			if (num2 < 5)
+			if (pairCount < 5)
 			{
 				return double.NaN;
 			}
-			return 1.0 * (double)num / (double)num2;
+			return 1.0 * (double)totalChange / (double)pairCount;
 		}
 
 		public List<int> medianfilter(int kernelr)
@@ -146,10 +146,10 @@ namespace NaviModel.eboss
 				}
 				if (i >= v.Count)
 				{
-					int num = v.Count - 1;
-					int num2 = i - num;
-					int i2 = num - num2;
-					return v[num] - (getAt(i2) - v[num]);
+					int lastIndex = v.Count - 1;
+					int overshoot = i - lastIndex;
+					int i2 = lastIndex - overshoot;
+					return v[lastIndex] - (getAt(i2) - v[lastIndex]);
 				}
 				return v[i];
 			}

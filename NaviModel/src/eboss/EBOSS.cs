@@ -182,10 +182,10 @@ namespace NaviModel.eboss
 							// Lifts the curtain by the gate0 depth in centimetres, taking a fixed
 							// 0.05 per voxel step. For example, gate0=20 gives 20*100*0.05 = 100
 							// cm.
-							double num = (double)(gate0 * 100) * 0.05;
+							double curtainLift = (double)(gate0 * 100) * 0.05;
 							if (shouldDrawVolumes)
 							{
-								drawVolumes(Glp, planes, num);
+								drawVolumes(Glp, planes, curtainLift);
 							}
 							bb.Reset();
 							foreach (volumeplane item in planes)
@@ -199,7 +199,7 @@ namespace NaviModel.eboss
 							updateTexture(count, pixelsHeight, colormapper);
 							bp.startTextureMapping(pixels, count, pixelsHeight);
 							CaltaTec.eGl.SetMouseSelectionObject(this);
-							float num2 = 1f / (float)count;
+							float texStep = 1f / (float)count;
 							EVector3D targetENZ_cm = Glp.Camera.TargetENZ_cm;
 							eGl.PushAttributes(eGl.AttributeMask.CurrentBit);
 							eGl.glColor(1.0, 1.0, 1.0, nMEBossManager.opacity_pct * 0.01);
@@ -211,20 +211,20 @@ namespace NaviModel.eboss
 							{
 								// Texture s runs 0..1 across all scans, so scan 150 of 600 maps to
 								// 0.25.
-								float s = (float)planes[j].s * num2;
-								float s2 = (float)planes[j + 1].s * num2;
+								float s = (float)planes[j].s * texStep;
+								float s2 = (float)planes[j + 1].s * texStep;
 								EVector3D p = planes[j].p0;
 								EVector3D p2 = planes[j].p1;
 								EVector3D p3 = planes[j + 1].p0;
 								EVector3D p4 = planes[j + 1].p1;
 								eGl.TexCoord(s, 0f);
-								vertex_with_offset(p, targetENZ_cm, num);
+								vertex_with_offset(p, targetENZ_cm, curtainLift);
 								eGl.TexCoord(s, 1f);
-								vertex_with_offset(p2, targetENZ_cm, num);
+								vertex_with_offset(p2, targetENZ_cm, curtainLift);
 								eGl.TexCoord(s2, 1f);
-								vertex_with_offset(p4, targetENZ_cm, num);
+								vertex_with_offset(p4, targetENZ_cm, curtainLift);
 								eGl.TexCoord(s2, 0f);
-								vertex_with_offset(p3, targetENZ_cm, num);
+								vertex_with_offset(p3, targetENZ_cm, curtainLift);
 							}
 							eGl.End();
 							eGl.PopAttributes();
@@ -245,8 +245,8 @@ namespace NaviModel.eboss
 				// 10 pixels on screen. 1E+300 marks a size that cannot be projected.
 				if (uxo.voxels.Count >= 30 && uxo.voxels.Count <= 1000)
 				{
-					double num = camera.ScreenSize_px(uxo.size_cm + 5.0, uxo.center_cm);
-					if (num != 1E+300 && !(num < 10.0))
+					double screenSize = camera.ScreenSize_px(uxo.size_cm + 5.0, uxo.center_cm);
+					if (screenSize != 1E+300 && !(screenSize < 10.0))
 					{
 						foreach (EVector3D point_cm in uxo.points_cm)
 						{
@@ -357,12 +357,12 @@ namespace NaviModel.eboss
 			// Pushes the outline toward the camera by 1/1000 of the view distance, with the sign
 			// flipped when the camera looks up from below. This keeps the lines in front of the
 			// curtain.
-			double num = Glp.Camera.CameraDistance_cm / 1000.0;
+			double nudge = Glp.Camera.CameraDistance_cm / 1000.0;
 			if (Glp.Camera.m_CamZ.z < 0.0)
 			{
-				num *= -1.0;
+				nudge *= -1.0;
 			}
-			targetENZ_cm.z += num;
+			targetENZ_cm.z += nudge;
 			eGl.BeginLines();
 			for (int i = 0; i < planes.Count; i++)
 			{
@@ -388,19 +388,19 @@ namespace NaviModel.eboss
 		private static List<volumeinfo> createVolumeInfos(List<volume> volumes, ETrack track)
 		{
 			List<volumeinfo> list = new List<volumeinfo>();
-			int num = 0;
+			int scanStart = 0;
 			foreach (volume item in volumes)
 			{
 				volumeinfo volumeinfo = new volumeinfo();
-				volumeinfo.s0 = num;
+				volumeinfo.s0 = scanStart;
 				// Scan indices are cumulative across volumes. Volumes of 100 and 50 scans give
 				// ranges [0,100) and [100,150), with centres 50 and 125.
-				volumeinfo.s1 = num + item.numx;
+				volumeinfo.s1 = scanStart + item.numx;
 				volumeinfo.scenter = ((double)volumeinfo.s0 + (double)volumeinfo.s1) * 0.5;
 				volumeinfo.w_m = (double)item.dyv * (double)item.numy;
 				volumeinfo.t = EUtil.DateTimeFromUnixTime(item.time_s);
 				volumeinfo.p = new EVector3D((EVector3D)track.GetPositionForTime(volumeinfo.t, true));
-				num += item.numx;
+				scanStart += item.numx;
 				list.Add(volumeinfo);
 			}
 			return list;
@@ -445,22 +445,22 @@ namespace NaviModel.eboss
 		{
 			double time_ms = HiPerfTimer.GetTime_ms();
 			VoxelClustering voxelClustering = new VoxelClustering();
-			int num = 0;
-			int num2 = scans.Count;
-			num = 2600;
-			num2 = 3000;
-			float num3 = 15f;
-			for (int i = num; i < num2; i++)
+			int firstScan = 0;
+			int endScan = scans.Count;
+			firstScan = 2600;
+			endScan = 3000;
+			float threshold = 15f;
+			for (int i = firstScan; i < endScan; i++)
 			{
-				List<Voxel> voxels = getVoxels(scans[i], i, num3);
+				List<Voxel> voxels = getVoxels(scans[i], i, threshold);
 				voxelClustering.AddImage(voxels);
 			}
 			List<List<Voxel>> clusters = voxelClustering.getClusters();
 			uxos = convertToUxos(clusters);
-			string text = ((HiPerfTimer.GetTime_ms() - time_ms) / 1000.0).ToString("F3");
+			string elapsed = ((HiPerfTimer.GetTime_ms() - time_ms) / 1000.0).ToString("F3");
 			int count = uxos.Count;
-			int num4 = uxos.Sum((Uxo k) => k.points_cm.Count);
-			GlobalSingleton.LogMessage($"SCANS {num}-{num2} {text}s UXOS={count} VOXELS={num4} I>{num3}");
+			int voxelCount = uxos.Sum((Uxo k) => k.points_cm.Count);
+			GlobalSingleton.LogMessage($"SCANS {firstScan}-{endScan} {elapsed}s UXOS={count} VOXELS={voxelCount} I>{threshold}");
 		}
 
 		private List<Uxo> convertToUxos(List<List<Voxel>> clusters)
@@ -505,16 +505,16 @@ namespace NaviModel.eboss
 			getAcrossRange(scan, out var xL, out var xR);
 			float[] image = scan.image;
 			// Columns run from -w/2 to w/2; adding w/2 converts one to an image index in row 0.
-			for (short num = (short)xL; num < xR; num++)
+			for (short across = (short)xL; across < xR; across++)
 			{
-				int num2 = num + scan.w / 2;
-				for (short num3 = 0; num3 < scan.h; num3++)
+				int pixelIndex = across + scan.w / 2;
+				for (short row = 0; row < scan.h; row++)
 				{
-					if (image[num2] > intensity_threshold)
+					if (image[pixelIndex] > intensity_threshold)
 					{
-						list.Add(new Voxel(num, num3, i));
+						list.Add(new Voxel(across, row, i));
 					}
-					num2 += scan.w;
+					pixelIndex += scan.w;
 				}
 			}
 			return list;
@@ -557,8 +557,8 @@ namespace NaviModel.eboss
 
 		private void IteratePoints(int s0, int s1, float minimum_intensity, Action<double, double, double, float> eater, JellySettings s)
 		{
-			int num;
-			int num2;
+			int rowStart;
+			int rowEnd;
 			// The scan range is clamped to [0, Count], so a window around the target near either
 			// end of the track is trimmed, not shifted.
 			s0 = Geometry.limit(s0, 0, scans.Count);
@@ -576,28 +576,28 @@ namespace NaviModel.eboss
 				e2.Scale(scan.voxel_size_z_m * 100.0);
 				getAcrossRange(scan, out var xL, out var xR);
 				float[] image = scan.image;
-				float num3 = (float)(scan.voxel_size_z_m * 100.0);
+				float voxelSizeCm = (float)(scan.voxel_size_z_m * 100.0);
 				EVector3D e3 = e + e2 * (double)xL;
 				// The gate window is clamped to each scan's own height, since scans can differ in
 				// h.
-				num = Geometry.limit(s.gate0, 0, scan.h);
-				num2 = Geometry.limit(s.gate1, 0, scan.h);
+				rowStart = Geometry.limit(s.gate0, 0, scan.h);
+				rowEnd = Geometry.limit(s.gate1, 0, scan.h);
 				for (int j = xL; j < xR; j++)
 				{
 					// Starting index for column j at row gate0. Adding scan.w each step moves down
 					// one row in the row-major image.
-					int num4 = j + scan.w / 2 + num * scan.w;
-					for (int k = num; k < num2; k++)
+					int pixelIndex = j + scan.w / 2 + rowStart * scan.w;
+					for (int k = rowStart; k < rowEnd; k++)
 					{
-						float num5 = image[num4];
-						if (num5 > minimum_intensity)
+						float intensity = image[pixelIndex];
+						if (intensity > minimum_intensity)
 						{
 							double x = e3.x;
 							double y = e3.y;
-							double ii = e3.z + (double)k * (double)num3;
-							eater(x, y, ii, num5);
+							double ii = e3.z + (double)k * (double)voxelSizeCm;
+							eater(x, y, ii, intensity);
 						}
-						num4 += scan.w;
+						pixelIndex += scan.w;
 					}
 					e3.Add(e2);
 				}
@@ -616,8 +616,8 @@ namespace NaviModel.eboss
 			{
 				// "High intensity" keeps only samples above the palette maximum. "All" keeps every
 				// sample above 0.
-				double num = 1.0;
-				min_intensity = (float)((double)this.getParent<NMEBossManager>().palettemax * num);
+				double factor = 1.0;
+				min_intensity = (float)((double)this.getParent<NMEBossManager>().palettemax * factor);
 			}
 			return new PcSettings
 			{
@@ -649,15 +649,15 @@ namespace NaviModel.eboss
 		{
 			if (s != null && s.image != null)
 			{
-				int num = across + s.w / 2;
+				int column = across + s.w / 2;
 				// Out-of-range coordinates give 0 rather than throwing, and callers treat 0 as no
 				// echo.
-				if (0 <= num && num < s.w && 0 <= down && down < s.h)
+				if (0 <= column && column < s.w && 0 <= down && down < s.h)
 				{
-					int num2 = num + down * s.w;
-					if (0 <= num2 && num2 < s.image.Length)
+					int pixelIndex = column + down * s.w;
+					if (0 <= pixelIndex && pixelIndex < s.image.Length)
 					{
-						return s.image[num2];
+						return s.image[pixelIndex];
 					}
 				}
 			}
@@ -668,24 +668,24 @@ namespace NaviModel.eboss
 		{
 			if (s != null && s.image != null)
 			{
-				int num = across + s.w / 2;
-				if (0 <= num && num < s.w)
+				int column = across + s.w / 2;
+				if (0 <= column && column < s.w)
 				{
 					// A negative down is clamped to row 0, but the end stays at down+numLayers, so
 					// fewer layers are read.
-					int num2 = Math.Max(0, down);
+					int firstRow = Math.Max(0, down);
 					// Takes the brightest of numLayers rows starting at down, clipped to the
 					// image. When down is already at or past h, the count is ≤0 and the result is
 					// 0.
-					int num3 = Math.Min(down + numLayers, s.h) - num2;
-					int num4 = num + num2 * s.w;
-					float num5 = 0f;
-					for (int i = 0; i < num3; i++)
+					int layerCount = Math.Min(down + numLayers, s.h) - firstRow;
+					int pixelIndex = column + firstRow * s.w;
+					float maxValue = 0f;
+					for (int i = 0; i < layerCount; i++)
 					{
-						num5 = Math.Max(num5, s.image[num4]);
-						num4 += s.w;
+						maxValue = Math.Max(maxValue, s.image[pixelIndex]);
+						pixelIndex += s.w;
 					}
-					return num5;
+					return maxValue;
 				}
 			}
 			return 0f;
@@ -695,14 +695,14 @@ namespace NaviModel.eboss
 		{
 			if (s != null && s.image != null && 0 <= down && down < s.h)
 			{
-				float num = 0f;
-				int num2 = down * s.w;
+				float maxValue = 0f;
+				int pixelIndex = down * s.w;
 				for (int i = 0; i < s.w; i++)
 				{
-					num = Math.Max(num, s.image[num2]);
-					num2++;
+					maxValue = Math.Max(maxValue, s.image[pixelIndex]);
+					pixelIndex++;
 				}
-				return num;
+				return maxValue;
 			}
 			return 0f;
 		}
@@ -736,13 +736,13 @@ namespace NaviModel.eboss
 				foreach (Scan scan in scans)
 				{
 					float[] image = scan.image;
-					foreach (float num in image)
+					foreach (float sample in image)
 					{
 						// Zero samples are left out so that empty voxels do not dominate the
 						// histogram. It is built once and then cached.
-						if (num != 0f)
+						if (sample != 0f)
 						{
-							h.add(num);
+							h.add(sample);
 						}
 					}
 				}
@@ -752,14 +752,14 @@ namespace NaviModel.eboss
 
 		private static void build_time_vs_index(List<volume> volumes, TimeTable tt)
 		{
-			int num = 0;
+			int scanStart = 0;
 			for (int i = 0; i < volumes.Count; i++)
 			{
-				int num2 = num + volumes[i].numx;
+				int scanEnd = scanStart + volumes[i].numx;
 				// Maps each volume's time to its centre scan index, using the same cumulative
 				// numbering as createVolumeInfos.
-				tt.addScanIndex(volumes[i].time_s, ((double)num + (double)num2) * 0.5);
-				num = num2;
+				tt.addScanIndex(volumes[i].time_s, ((double)scanStart + (double)scanEnd) * 0.5);
+				scanStart = scanEnd;
 			}
 		}
 
@@ -767,7 +767,7 @@ namespace NaviModel.eboss
 		{
 			SimpleGeodesy geodesy = GlobalSingleton.DataModel.GetGeodesy();
 			EVector2D eVector2D = null;
-			double num = 0.0;
+			double distance = 0.0;
 			foreach (track_record item in track)
 			{
 				EVector2D eVector2D2 = geodesy.LonLat2EN_m(new EVector2D(item.lon_deg, item.lat_deg));
@@ -775,9 +775,9 @@ namespace NaviModel.eboss
 				{
 					// The distance along the line adds up planar steps between consecutive fixes
 					// in projected metres. The first fix starts at 0.
-					num += eVector2D.Distance(eVector2D2);
+					distance += eVector2D.Distance(eVector2D2);
 				}
-				tt.add(item.time_s, num, item.alt);
+				tt.add(item.time_s, distance, item.alt);
 				eVector2D = eVector2D2;
 			}
 		}
@@ -792,18 +792,18 @@ namespace NaviModel.eboss
 			{
 				return;
 			}
-			int num = (int)along;
-			Scan scan = getScan(num);
+			int scanIndex = (int)along;
+			Scan scan = getScan(scanIndex);
 			if (scan != null)
 			{
-				if (0 <= num && num < list.Count && list[num] >= 0)
+				if (0 <= scanIndex && scanIndex < list.Count && list[scanIndex] >= 0)
 				{
 					double voxel_size_z_m = scan.voxel_size_z_m;
 					// down and bottom are both in voxel rows, so the difference times the voxel
 					// size gives the burial depth in metres. For example, 30 rows at 0.05 m is 1.5
 					// m.
-					double num2 = down - (double)list[num];
-					dob_detected = num2 * voxel_size_z_m;
+					double rowsBelow = down - (double)list[scanIndex];
+					dob_detected = rowsBelow * voxel_size_z_m;
 				}
 				if (tt.scanIndex_2_alt(along, out var v) && v > 0.0)
 				{
@@ -811,8 +811,8 @@ namespace NaviModel.eboss
 					// Sensor depth is the echo depth minus the altimeter offset, and the altimeter
 					// height is then subtracted from it. The result is only set when the table
 					// gives a positive altitude for this scan index.
-					double num3 = down * voxel_size_z_m2 - offs_m;
-					dob_altimeter = num3 - v;
+					double sensorDepth = down * voxel_size_z_m2 - offs_m;
+					dob_altimeter = sensorDepth - v;
 				}
 				invalidate();
 			}
@@ -829,10 +829,10 @@ namespace NaviModel.eboss
 				{
 					continue;
 				}
-				for (double num = segment.localXbegin; num < segment.localXend; num += 1.0)
+				for (double localX = segment.localXbegin; localX < segment.localXend; localX += 1.0)
 				{
-					double num2 = (num - segment.localXbegin) / (segment.localXend - segment.localXbegin);
-					EVector2D eVector2D = (segment.globalEnd - segment.globalBegin) * num2 + segment.globalBegin;
+					double fraction = (localX - segment.localXbegin) / (segment.localXend - segment.localXbegin);
+					EVector2D eVector2D = (segment.globalEnd - segment.globalBegin) * fraction + segment.globalBegin;
 					ca.xyz2stz(new EVector3D(eVector2D), out var dx, out var dy, out var _);
 					Scan scan = getScan((int)dx);
 					profile.globalZtoLocalY(0.0);
@@ -851,7 +851,7 @@ namespace NaviModel.eboss
 						{
 							int argb = colormapper.getcolor(intensity);
 							graphicsBrush.Color = Color.FromArgb(argb);
-							g.FillRectangle(graphicsBrush, num, (double)i, 1.0, 1.0);
+							g.FillRectangle(graphicsBrush, localX, (double)i, 1.0, 1.0);
 						}
 					}
 				}
@@ -884,11 +884,11 @@ namespace NaviModel.eboss
 			int s = (int)ds;
 			// 5 cm of track per scan is assumed, so size_m=10 gives 200 scans centred on the
 			// requested point.
-			double num = 0.05;
-			double num2 = 1.0 / num;
-			int num3 = (int)(cs.size_m * num2);
-			int s2 = s - num3 / 2;
-			int s3 = s2 + num3;
+			double trackPerScan = 0.05;
+			double scansPerMetre = 1.0 / trackPerScan;
+			int scanCount = (int)(cs.size_m * scansPerMetre);
+			int s2 = s - scanCount / 2;
+			int s3 = s2 + scanCount;
 			JellySettings js = cs.hostsettings as JellySettings;
 			IteratePoints(s2, s3, cs.min_intensity, cb.addPoint, js);
 		}

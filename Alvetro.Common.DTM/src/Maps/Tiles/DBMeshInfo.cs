@@ -533,33 +533,33 @@ namespace Alvetro.Common.DTM.Maps.Tiles
             int n = pickingLeafSize_px;
             // Assumes priMap is square. The number of levels is the count of doublings from the
             // leaf size up to the map width.
-            int num = (int)Math.Sqrt(priMap.Length);
-            while (n < num)
+            int mapWidth = (int)Math.Sqrt(priMap.Length);
+            while (n < mapWidth)
             {
                 n *= 2;
                 this.numpickinglevels++;
             }
-            int num2 = 0;
-            int num3 = 1;
+            int treeSize = 0;
+            int levelNodes = 1;
             // Sum of 4^i over the levels gives the node count; doubled, it holds a min and max per
             // node.
             for (int i = 0; i < this.numpickinglevels; i++)
             {
-                num2 += num3;
-                num3 *= 4;
+                treeSize += levelNodes;
+                levelNodes *= 4;
             }
             // note, this creates min/max in the same space,
             // so the array has to be twice the size
-            num2 *= 2;
+            treeSize *= 2;
 
-            int[] array = new int[num2];
-            int acount = num2;
+            int[] treeValues = new int[treeSize];
+            int acount = treeSize;
             int zmin = int.MaxValue;
             int zmax = int.MinValue;
 
-            buildquad(priMap, secMap, array, num, 0, 0, ref acount, ref zmin, ref zmax);
+            buildquad(priMap, secMap, treeValues, mapWidth, 0, 0, ref acount, ref zmin, ref zmax);
 
-            return array;
+            return treeValues;
         }
 
         /// <summary>
@@ -576,7 +576,7 @@ namespace Alvetro.Common.DTM.Maps.Tiles
             }
             else
             {
-                int num = tilesize / 2;
+                int halfSize = tilesize / 2;
                 // quadtree construction order is 3,2,1,0
                 // or, sw, se, nw, ne
                 for (int i = 3; i >= 0; i--)
@@ -584,20 +584,20 @@ namespace Alvetro.Common.DTM.Maps.Tiles
                     // this is a typical tree select - i can be anything
                     // 3, 2, 1, 0, 3, 2, 1, 0, ....
                     // Take the lowest bit and the next bit up.
-                    int num2 = i & 1; // west - or - east
-                    int num3 = i >> 1; // south - or - north
-                    int x = x0 + num2 * num;
-                    int y = y0 + num3 * num;
-                    int num4 = int.MaxValue;
-                    int num5 = int.MinValue;
-                    buildquad(pri, sec, a, num, x, y, ref acount, ref num4, ref num5);
-                    if (num4 < zmin)
+                    int quadX = i & 1; // west - or - east
+                    int quadY = i >> 1; // south - or - north
+                    int x = x0 + quadX * halfSize;
+                    int y = y0 + quadY * halfSize;
+                    int childMin = int.MaxValue;
+                    int childMax = int.MinValue;
+                    buildquad(pri, sec, a, halfSize, x, y, ref acount, ref childMin, ref childMax);
+                    if (childMin < zmin)
                     {
-                        zmin = num4;
+                        zmin = childMin;
                     }
-                    if (num5 > zmax)
+                    if (childMax > zmax)
                     {
-                        zmax = num5;
+                        zmax = childMax;
                     } 
                 }
             }
@@ -621,27 +621,27 @@ namespace Alvetro.Common.DTM.Maps.Tiles
         private void expandRange(int[] map, int x0, int y0, int tilew, ref int z0, ref int z1)
         {
             // Rows are the square root of the length long, so the map must be square.
-            int num = (int)Math.Sqrt((double)map.Length);
-            int num2 = x0 + y0 * num;
+            int rowLength = (int)Math.Sqrt((double)map.Length);
+            int pos = x0 + y0 * rowLength;
             for (int i = 0; i < tilew; i++)
             {
                 for (int j = 0; j < tilew; j++)
                 {
-                    int num3 = map[num2];
-                    if (num3 != int.MinValue)
+                    int z = map[pos];
+                    if (z != int.MinValue)
                     {
-                        if (num3 < z0)
+                        if (z < z0)
                         {
-                            z0 = num3;
+                            z0 = z;
                         }
-                        if (num3 > z1)
+                        if (z > z1)
                         {
-                            z1 = num3;
+                            z1 = z;
                         }
                     }
-                    num2++;
+                    pos++;
                 }
-                num2 += num - tilew;
+                pos += rowLength - tilew;
             }
         }
 

@@ -155,62 +155,62 @@ namespace NaviModel.MissionPlan.ExportBehaviors
         list.Add(item);
       }
 
-      string text = "";
+      string gprtxText = "";
       for (int i = 0; i < list.Count; i++)
       {
         IGeoJSONBehavior geoJSONBehavior = list[i];
-        string text2 = geoJSONBehavior.ExportGPRTX(es.MinSegmentLength_m);
+        string itemText = geoJSONBehavior.ExportGPRTX(es.MinSegmentLength_m);
         // GPRTX pieces are joined with no separator, so each piece must carry its own line ends.
-        text += text2;
+        gprtxText += itemText;
       }
-      result += text;
+      result += gprtxText;
       return result;
     }
 
     private static string ExportGeoJson(ENMSelectable sel, ExportSettings es, List<ExclusionZone> zones)
     {
-      string text = "{ \"type\": \"FeatureCollection\",\"features\": [";
+      string json = "{ \"type\": \"FeatureCollection\",\"features\": [";
       List<IGeoJSONBehavior> list = sel?.GetChildren<MissionControlItem>().OfType<IGeoJSONBehavior>().ToList();
       if (!list.Any() && sel is IGeoJSONBehavior item)
       {
         list.Add(item);
       }
 
-      string text2 = "";
+      string routeFeatures = "";
       for (int i = 0; i < list.Count; i++)
       {
         IGeoJSONBehavior geoJSONBehavior = list[i];
-        string text3 = geoJSONBehavior.ExportGeoJson(es.MinSegmentLength_m);
+        string feature = geoJSONBehavior.ExportGeoJson(es.MinSegmentLength_m);
         // A comma follows every non-empty feature except the last, keeping the array valid when
         // the last item is non-empty.
-        if (!string.IsNullOrEmpty(text3) && i < list.Count - 1)
+        if (!string.IsNullOrEmpty(feature) && i < list.Count - 1)
         {
-          text3 += ",\n";
+          feature += ",\n";
         }
 
-        text2 += text3;
+        routeFeatures += feature;
       }
-      text2 = text2.TrimEnd(',', '\n');
-      text += text2;
+      routeFeatures = routeFeatures.TrimEnd(',', '\n');
+      json += routeFeatures;
       // The separator between route features and zones is added only when both sides have content.
-      if (!string.IsNullOrEmpty(text2) && zones.Any())
+      if (!string.IsNullOrEmpty(routeFeatures) && zones.Any())
       {
-        text += ",\n";
+        json += ",\n";
       }
 
       for (int j = 0; j < zones.Count; j++)
       {
-        string text4 = GeoJson.GeoJsonGeoFenceZoneCoordinatesAsFeatures(zones[j], GeoJson.geoJsonPolygonType.exclusion);
-        if (!string.IsNullOrEmpty(text4) && j < zones.Count - 1)
+        string zoneFeature = GeoJson.GeoJsonGeoFenceZoneCoordinatesAsFeatures(zones[j], GeoJson.geoJsonPolygonType.exclusion);
+        if (!string.IsNullOrEmpty(zoneFeature) && j < zones.Count - 1)
         {
-          text4 += ",\n";
+          zoneFeature += ",\n";
         }
 
-        text += text4;
+        json += zoneFeature;
       }
-      text = text.TrimEnd(',', '\n');
-      text += "]}";
-      return text;
+      json = json.TrimEnd(',', '\n');
+      json += "]}";
+      return json;
     }
 
     private void SendViaTcp(AlvetroIO.EUri uri, string s)
@@ -249,17 +249,17 @@ namespace NaviModel.MissionPlan.ExportBehaviors
         return;
       }
 
-      string text = EFile.saveFileDialog(string.Join("|", GetFilters()), null, "missionFolder", "upload");
-      if (!string.IsNullOrEmpty(text))
+      string fileName = EFile.saveFileDialog(string.Join("|", GetFilters()), null, "missionFolder", "upload");
+      if (!string.IsNullOrEmpty(fileName))
       {
-        StreamWriter streamWriter = EFile.writeFile(text);
+        StreamWriter streamWriter = EFile.writeFile(fileName);
         if (streamWriter != null)
         {
           streamWriter.WriteLine(s);
           streamWriter.Close();
-          if (!string.IsNullOrEmpty(text))
+          if (!string.IsNullOrEmpty(fileName))
           {
-            EUtil.showFileReadyMessage(text, "File successfully saved");
+            EUtil.showFileReadyMessage(fileName, "File successfully saved");
           }
         }
       }
