@@ -431,21 +431,21 @@ namespace Alvetro.Common.ESerializer
 				return;
 			}
 			Type type = val.GetType();
-			XElement xelement2;
+			XElement classElement;
 			if (m_bSaving)
 			{
-				xelement2 = new XElement(sName);
-				Push(xelement2);
+				classElement = new XElement(sName);
+				Push(classElement);
 			}
 			else
 			{
 				// The class's own child element must exist; otherwise no member is touched.
-				xelement2 = Peek().Element(sName);
-				if (xelement2 == null)
+				classElement = Peek().Element(sName);
+				if (classElement == null)
 				{
 					return;
 				}
-				Push(xelement2);
+				Push(classElement);
 			}
 			foreach (FieldInfo fieldInfo in type.GetFields())
 			{
@@ -464,7 +464,7 @@ namespace Alvetro.Common.ESerializer
 				}
 				try
 				{
-					fieldValue = SerializeVariable(xelement2, fieldInfo, fieldValue, bDontComplain, fieldInfo.FieldType);
+					fieldValue = SerializeVariable(classElement, fieldInfo, fieldValue, bDontComplain, fieldInfo.FieldType);
 					fieldInfo.SetValue(val, fieldValue);
 				}
 				catch (Exception)
@@ -484,7 +484,7 @@ namespace Alvetro.Common.ESerializer
 				{
 					try
 					{
-						propertyValue = SerializeVariable(xelement2, propertyInfo, propertyValue, bDontComplain, propertyInfo.PropertyType);
+						propertyValue = SerializeVariable(classElement, propertyInfo, propertyValue, bDontComplain, propertyInfo.PropertyType);
 						if (propertyInfo.CanWrite)
 						{
 							propertyInfo.SetValue(val, propertyValue, null);
@@ -501,7 +501,7 @@ namespace Alvetro.Common.ESerializer
 			{
 				// The element is attached to the parent only after all members are written into
 				// it.
-				Peek().Add(xelement2);
+				Peek().Add(classElement);
 			}
 		}
 
@@ -529,21 +529,21 @@ namespace Alvetro.Common.ESerializer
 			{
 				if (m_bSaving)
 				{
-					XElement xelement = new XElement(info.Name);
+					XElement newElement = new XElement(info.Name);
 					// Enums are stored by name, so renaming a member breaks loading of old files.
-					xelement.Value = o.ToString();
-					el.Add(xelement);
+					newElement.Value = o.ToString();
+					el.Add(newElement);
 				}
 				else
 				{
-					XElement xelement2 = Peek().Element(info.Name);
-					if (xelement2 != null)
+					XElement storedElement = Peek().Element(info.Name);
+					if (storedElement != null)
 					{
 						try
 						{
 							// The match ignores case; unknown names keep the current value, or
 							// yield null when bDontComplain is set.
-							o = Enum.Parse(objectType, xelement2.Value, true);
+							o = Enum.Parse(objectType, storedElement.Value, true);
 						}
 						catch (ArgumentException)
 						{
@@ -652,18 +652,18 @@ namespace Alvetro.Common.ESerializer
 				int green = nColor >> 8 & 255;
 				int blue = nColor & 255;
 				string value = alpha.ToString() + " " + red + " " + green + " " + blue;
-				XElement xelement = new XElement(sName);
-				xelement.Value = value;
-				Peek().Add(xelement);
+				XElement newElement = new XElement(sName);
+				newElement.Value = value;
+				Peek().Add(newElement);
 				return;
 			}
 			nColor = AARRGGBB;
 			if (m_Doc != null)
 			{
-				XElement xelement2 = Peek().Element(sName);
-				if (xelement2 != null)
+				XElement storedElement = Peek().Element(sName);
+				if (storedElement != null)
 				{
-					string[] parts = xelement2.Value.Split(new char[] { ' ' });
+					string[] parts = storedElement.Value.Split(new char[] { ' ' });
 					// Three values are read as R G B with alpha 255 added in front, so "16 32 48"
 					// loads as opaque.
 					if (parts.Length == 3)
@@ -720,28 +720,28 @@ namespace Alvetro.Common.ESerializer
 				return;
 			}
 			string[] parts = stored.Split(new char[] { ' ' });
-			byte b = byte.MaxValue;
-			byte b2 = 0;
-			byte b3 = 0;
-			byte b4 = 0;
+			byte alpha = byte.MaxValue;
+			byte red = 0;
+			byte green = 0;
+			byte blue = 0;
 			if (parts.Length != 0)
 			{
 				// Missing or unparsable parts fall back to alpha 255 and colour 0.
-				byte.TryParse(parts[0], out b);
+				byte.TryParse(parts[0], out alpha);
 			}
 			if (parts.Length > 1)
 			{
-				byte.TryParse(parts[1], out b2);
+				byte.TryParse(parts[1], out red);
 			}
 			if (parts.Length > 2)
 			{
-				byte.TryParse(parts[2], out b3);
+				byte.TryParse(parts[2], out green);
 			}
 			if (parts.Length > 3)
 			{
-				byte.TryParse(parts[3], out b4);
+				byte.TryParse(parts[3], out blue);
 			}
-			color = Color.FromArgb(b, b2, b3, b4);
+			color = Color.FromArgb(alpha, red, green, blue);
 		}
 
 		public void SerializeColor(ref Color color, string sName, Color defaultValue)
@@ -767,20 +767,20 @@ namespace Alvetro.Common.ESerializer
 			if (m_bSaving)
 			{
 				name = name.Split(new char[] { '|' })[0];
-				XElement xelement = new XElement(name);
-				xelement.Value = i.ToString(m_CultureInfo);
-				Peek().Add(xelement);
+				XElement newElement = new XElement(name);
+				newElement.Value = i.ToString(m_CultureInfo);
+				Peek().Add(newElement);
 				return;
 			}
 
 			i = nDefaultValue;
-			XElement xelement2 = this.getElement(name);
-			if (xelement2 == null)
+			XElement storedElement = this.getElement(name);
+			if (storedElement == null)
 			{
 				return;
 			}
 
-			if (string.IsNullOrEmpty(xelement2.Value))
+			if (string.IsNullOrEmpty(storedElement.Value))
 			{
 				// An element that is present but empty loads as -1, not as the default.
 				i = -1;
@@ -789,7 +789,7 @@ namespace Alvetro.Common.ESerializer
 
 			// On a parse failure TryParse sets i to 0, so bad text loads as 0 rather than the
 			// default.
-			int.TryParse(xelement2.Value, NumberStyles.Integer, m_CultureInfo, out i);
+			int.TryParse(storedElement.Value, NumberStyles.Integer, m_CultureInfo, out i);
 		}
 
 		public void SerializeUInt(ref uint i, string name, uint nDefaultValue)
@@ -797,21 +797,21 @@ namespace Alvetro.Common.ESerializer
 			if (m_bSaving)
 			{
 				name = name.Split(new char[] { '|' })[0];
-				XElement xelement = new XElement(name);
-				xelement.Value = i.ToString(m_CultureInfo);
-				Peek().Add(xelement);
+				XElement newElement = new XElement(name);
+				newElement.Value = i.ToString(m_CultureInfo);
+				Peek().Add(newElement);
 				return;
 			}
 			i = nDefaultValue;
-			XElement xelement2 = getElement(name);
-			if (xelement2 == null)
+			XElement storedElement = getElement(name);
+			if (storedElement == null)
 			{
 				return;
 			}
 			int nValue = 0;
 			// The value is read as a signed int and cast, so uint values above int.MaxValue fail
 			// to parse and load as 0, while negative text wraps to a large uint.
-			int.TryParse(xelement2.Value, NumberStyles.Integer, m_CultureInfo, out nValue);
+			int.TryParse(storedElement.Value, NumberStyles.Integer, m_CultureInfo, out nValue);
 			i = (uint)nValue;
 		}
 
@@ -820,36 +820,36 @@ namespace Alvetro.Common.ESerializer
 			if (m_bSaving)
 			{
 				name = name.Split(new char[] { '|' })[0];
-				XElement xelement = new XElement(name);
-				xelement.Value = i.ToString(m_CultureInfo);
-				Peek().Add(xelement);
+				XElement newElement = new XElement(name);
+				newElement.Value = i.ToString(m_CultureInfo);
+				Peek().Add(newElement);
 				return;
 			}
 			i = nDefaultValue;
-			XElement xelement2 = getElement(name);
-			if (xelement2 == null)
+			XElement storedElement = getElement(name);
+			if (storedElement == null)
 			{
 				return;
 			}
-			long.TryParse(xelement2.Value, NumberStyles.Integer, m_CultureInfo, out i);
+			long.TryParse(storedElement.Value, NumberStyles.Integer, m_CultureInfo, out i);
 		}
 
 		public void SerializeByte(ref byte i, string sName, byte nDefaultValue)
 		{
 			if (m_bSaving)
 			{
-				XElement xelement = new XElement(sName);
-				xelement.Value = i.ToString(m_CultureInfo);
-				Peek().Add(xelement);
+				XElement newElement = new XElement(sName);
+				newElement.Value = i.ToString(m_CultureInfo);
+				Peek().Add(newElement);
 				return;
 			}
 			i = nDefaultValue;
 			if (m_Doc != null)
 			{
-				XElement xelement2 = Peek().Element(sName);
-				if (xelement2 != null)
+				XElement storedElement = Peek().Element(sName);
+				if (storedElement != null)
 				{
-					byte.TryParse(xelement2.Value, NumberStyles.Integer, m_CultureInfo, out i);
+					byte.TryParse(storedElement.Value, NumberStyles.Integer, m_CultureInfo, out i);
 				}
 			}
 		}
@@ -905,33 +905,33 @@ namespace Alvetro.Common.ESerializer
 			if (m_bSaving)
 			{
 				name = name.Split(new char[] { '|' })[0];
-				XElement xelement = new XElement(name);
-				xelement.Value = d.ToString(m_CultureInfo);
-				Peek().Add(xelement);
+				XElement newElement = new XElement(name);
+				newElement.Value = d.ToString(m_CultureInfo);
+				Peek().Add(newElement);
 				return true;
 			}
 			d = dDefaultValue;
-			XElement xelement2 = getElement(name);
-			if (xelement2 == null)
+			XElement storedElement = getElement(name);
+			if (storedElement == null)
 			{
 				return false;
 			}
 
 			// MaxValue and MinValue are matched as exact text first, the same strings the
 			// invariant culture writes, so they load back as the extreme values.
-			if (xelement2.Value == _doubleMaxValue)
+			if (storedElement.Value == _doubleMaxValue)
 			{
 				d = double.MaxValue;
 				return true;
 			}
-			else if (xelement2.Value == _doubleMinValue)
+			else if (storedElement.Value == _doubleMinValue)
 			{
 				d = double.MinValue;
 				return true;
 			}
 			// On a parse failure d becomes 0, not the default, and the result is false so callers
 			// can fall back.
-			return double.TryParse(xelement2.Value, NumberStyles.Float, m_CultureInfo, out d);
+			return double.TryParse(storedElement.Value, NumberStyles.Float, m_CultureInfo, out d);
 		}
 
 		public bool SerializeString(GetStringValueDelegate getValue, SetStringValueDelegate setValue, string name, string sDefaultValue)
@@ -947,26 +947,26 @@ namespace Alvetro.Common.ESerializer
 			if (m_bSaving)
 			{
 				name = name.Split(new char[] { '|' })[0];
-				XElement xelement = new XElement(name);
+				XElement newElement = new XElement(name);
 				// Null is stored as the marker "$NULL" and a single space as "$0X20", so both
 				// survive the round trip; a real string equal to either marker loads back as null
 				// or as a space.
-				xelement.Value = ((s != null) ? s : "$NULL");
+				newElement.Value = ((s != null) ? s : "$NULL");
 				if (s == " ")
 				{
-					xelement.Value = "$0X20";
+					newElement.Value = "$0X20";
 				}
-				Peek().Add(xelement);
+				Peek().Add(newElement);
 			}
 			else
 			{
 				s = sDefaultValue;
-				XElement xelement2 = getElement(name);
-				if (xelement2 == null)
+				XElement storedElement = getElement(name);
+				if (storedElement == null)
 				{
 					return false;
 				}
-				s = xelement2.Value;
+				s = storedElement.Value;
 				if (s == "$NULL")
 				{
 					s = null;
@@ -1132,28 +1132,28 @@ namespace Alvetro.Common.ESerializer
 
 		public void SerializeFileList(ref List<string> absFiles, string name)
 		{
-			List<string> list = new List<string>();
+			List<string> relativePaths = new List<string>();
 			if (IsSaving() && absFiles != null)
 			{
 				foreach (string abs in absFiles)
 				{
 					string relativePath = GetRelativePath(abs);
-					list.Add(relativePath);
+					relativePaths.Add(relativePath);
 				}
 			}
-			SerializeStringList(ref list, name);
+			SerializeStringList(ref relativePaths, name);
 			if (IsLoading())
 			{
-				List<string> list2 = new List<string>();
-				if (list != null)
+				List<string> absolutePaths = new List<string>();
+				if (relativePaths != null)
 				{
-					foreach (string rel in list)
+					foreach (string rel in relativePaths)
 					{
 						string absolutePath = GetAbsolutePath(rel);
-						list2.Add(absolutePath);
+						absolutePaths.Add(absolutePath);
 					}
 				}
-				absFiles = list2;
+				absFiles = absolutePaths;
 			}
 		}
 
@@ -1180,26 +1180,26 @@ namespace Alvetro.Common.ESerializer
 					return;
 				}
 				sName = sName.Split(new char[] { '|' })[0];
-				XElement xelement = new XElement(sName);
+				XElement listElement = new XElement(sName);
 				foreach (string value in v)
 				{
-					XElement xelement2 = new XElement("S");
-					xelement2.Value = value;
-					xelement.Add(xelement2);
+					XElement itemElement = new XElement("S");
+					itemElement.Value = value;
+					listElement.Add(itemElement);
 				}
-				Peek().Add(xelement);
+				Peek().Add(listElement);
 				return;
 			}
 			// Loading always yields a list, empty when the element is missing.
 			v = new List<string>();
-			XElement xelement3 = this.getElement(sName);
-			if (xelement3 == null)
+			XElement storedListElement = this.getElement(sName);
+			if (storedListElement == null)
 			{
 				return;
 			}
-			foreach (XElement xelement4 in xelement3.Elements())
+			foreach (XElement storedItemElement in storedListElement.Elements())
 			{
-				v.Add(xelement4.Value);
+				v.Add(storedItemElement.Value);
 			}
 		}
 
@@ -1207,9 +1207,9 @@ namespace Alvetro.Common.ESerializer
 		{
 			if (m_bSaving)
 			{
-				XElement xelement = new XElement(name);
-				xelement.Value = var.ToString();
-				Peek().Add(xelement);
+				XElement newElement = new XElement(name);
+				newElement.Value = var.ToString();
+				Peek().Add(newElement);
 				return true;
 			}
 			var = eDefaultValue;
@@ -1217,10 +1217,10 @@ namespace Alvetro.Common.ESerializer
 			{
 				if (m_Doc != null)
 				{
-					XElement xelement2 = Peek().Element(name);
-					if (xelement2 != null)
+					XElement storedElement = Peek().Element(name);
+					if (storedElement != null)
 					{
-						var = (T)Enum.Parse(typeof(T), xelement2.Value, true);
+						var = (T)Enum.Parse(typeof(T), storedElement.Value, true);
 						return true;
 					}
 				}
@@ -1279,20 +1279,20 @@ namespace Alvetro.Common.ESerializer
 			if (m_bSaving)
 			{
 				name = name.Split(new char[] { '|' })[0];
-				XElement xelement = new XElement(name);
-				xelement.Value = (b ? "TRUE" : "FALSE");
-				Peek().Add(xelement);
+				XElement newElement = new XElement(name);
+				newElement.Value = (b ? "TRUE" : "FALSE");
+				Peek().Add(newElement);
 			}
 			else
 			{
 				b = bDefaultValue;
-				XElement xelement2 = getElement(name);
-				if (xelement2 == null)
+				XElement storedElement = getElement(name);
+				if (storedElement == null)
 				{
 					return false;
 				}
 				// Any text other than "true" in any case, including "1", loads as false.
-				b = (xelement2.Value.ToLower() == "true");
+				b = (storedElement.Value.ToLower() == "true");
 			}
 			return true;
 		}
@@ -1451,10 +1451,10 @@ namespace Alvetro.Common.ESerializer
 				SerializeInt(ref listCount, name + "Count", 0);
 				for (int i = 0; i < vv.Count; i++)
 				{
-					List<string> list = null;
-					List<EVector3D> list2 = vv[i];
-					list = getStringList(ref list2);
-					SerializeStringList(ref list, string.Format("{0}ControlPoints{1}", name, i));
+					List<string> pointStrings = null;
+					List<EVector3D> points = vv[i];
+					pointStrings = getStringList(ref points);
+					SerializeStringList(ref pointStrings, string.Format("{0}ControlPoints{1}", name, i));
 				}
 			}
 			if (IsLoading())
@@ -1463,9 +1463,9 @@ namespace Alvetro.Common.ESerializer
 				vv = new List<List<EVector3D>>();
 				for (int j = 0; j < listCount; j++)
 				{
-					List<string> list2 = null;
-					SerializeStringList(ref list2, string.Format("{0}ControlPoints{1}", name, j));
-					List<EVector3D> item = fromStringList(list2);
+					List<string> loadedStrings = null;
+					SerializeStringList(ref loadedStrings, string.Format("{0}ControlPoints{1}", name, j));
+					List<EVector3D> item = fromStringList(loadedStrings);
 					vv.Add(item);
 				}
 			}
@@ -1630,13 +1630,13 @@ namespace Alvetro.Common.ESerializer
 			{
 				if (list != null)
 				{
-					XElement xelement = new XElement(sName);
+					XElement listElement = new XElement(sName);
 					foreach (T t in list)
 					{
-						ESerializable eserializable = t;
-						if (eserializable != null)
+						ESerializable itemToSave = t;
+						if (itemToSave != null)
 						{
-							string typeName = eserializable.GetTypeName();
+							string typeName = itemToSave.GetTypeName();
 							if (typeName == null)
 							{
 								RegisterProblem(((t != null) ? t.GetType().ToString() : null) + " did not implement GetTypeName(), and was not saved");
@@ -1646,19 +1646,19 @@ namespace Alvetro.Common.ESerializer
 								// Only the part before the first '|' is used as element name; the
 								// other parts are alternate names that getElement accepts on load.
 								typeName = typeName.Split(new char[] { '|' })[0];
-								XElement xelement2 = new XElement(typeName);
-								xelement.Add(xelement2);
-								Push(xelement2);
-								eserializable.Serialize(this);
+								XElement itemElement = new XElement(typeName);
+								listElement.Add(itemElement);
+								Push(itemElement);
+								itemToSave.Serialize(this);
 								Pop();
 							}
 						}
 					}
 					// An empty list writes no element; on load the list is then left empty, not
 					// null.
-					if (xelement.Elements().Any<XElement>())
+					if (listElement.Elements().Any<XElement>())
 					{
-						Peek().Add(xelement);
+						Peek().Add(listElement);
 					}
 				}
 			}
@@ -1674,40 +1674,40 @@ namespace Alvetro.Common.ESerializer
 					// same list instance see the loaded items.
 					list.Clear();
 				}
-				XElement xelement3 = Peek();
-				if (xelement3 == null)
+				XElement parentElement = Peek();
+				if (parentElement == null)
 				{
 					return;
 				}
-				XElement xelement4 = xelement3.Element(sName);
-				if (xelement4 == null)
+				XElement storedListElement = parentElement.Element(sName);
+				if (storedListElement == null)
 				{
 					return;
 				}
-				List<XElement> list2 = new List<XElement>(xelement4.Elements().Count<XElement>());
-				foreach (XElement item in xelement4.Elements())
+				List<XElement> itemNodes = new List<XElement>(storedListElement.Elements().Count<XElement>());
+				foreach (XElement item in storedListElement.Elements())
 				{
-					list2.Add(item);
+					itemNodes.Add(item);
 				}
 				// Nodes are gathered first so the optional sorter can reorder them before objects
 				// are created.
 				if (nodeSorter != null)
 				{
-					nodeSorter.sortNodes(list2);
+					nodeSorter.sortNodes(itemNodes);
 				}
-				foreach (XElement xelement5 in list2)
+				foreach (XElement itemNode in itemNodes)
 				{
 					// The optional "GUID" child is handed to the factory, which may use it to link
 					// the new object with existing ones; a null factory result skips the node.
-					string guid = xelement5.Element("GUID")?.Value;
-					ESerializable eserializable2 = m_ObjectFactory.CreateSerializable(xelement5.Name.LocalName, guid);
-					if (eserializable2 != null)
+					string guid = itemNode.Element("GUID")?.Value;
+					ESerializable createdItem = m_ObjectFactory.CreateSerializable(itemNode.Name.LocalName, guid);
+					if (createdItem != null)
 					{
-						Push(xelement5);
-						eserializable2.Serialize(this);
+						Push(itemNode);
+						createdItem.Serialize(this);
 						Pop();
 						// A factory result that is not a T throws here.
-						list.Add((T)((object)eserializable2));
+						list.Add((T)((object)createdItem));
 					}
 				}
 			}
@@ -1715,75 +1715,75 @@ namespace Alvetro.Common.ESerializer
 
 		public void SerializeList(ESerializable owner, string sName)
 		{
-			List<ESerializable> list = new List<ESerializable>();
+			List<ESerializable> items = new List<ESerializable>();
 			if (m_bSaving)
 			{
 				// While saving, the owner fills the list; while loading, it receives the loaded
 				// objects in the final call below.
-				owner.SerializeList(sName, list, true);
+				owner.SerializeList(sName, items, true);
 
-				if (list.Count > 0)
+				if (items.Count > 0)
 				{
-					XElement xelement = new XElement(sName);
-					foreach (ESerializable eserializable in list)
+					XElement listElement = new XElement(sName);
+					foreach (ESerializable itemToSave in items)
 					{
-						string typeName = eserializable.GetTypeName();
+						string typeName = itemToSave.GetTypeName();
 						if (typeName == null)
 						{
-							RegisterProblem(((eserializable != null) ? eserializable.GetType().ToString() : null) +
+							RegisterProblem(((itemToSave != null) ? itemToSave.GetType().ToString() : null) +
 							                " did not implement GetTypeName(), and was not saved");
 						}
 						else
 						{
 							typeName = typeName.Split(new char[] { '|' })[0];
-							XElement xelement2 = new XElement(typeName);
-							xelement.Add(xelement2);
-							Push(xelement2);
-							eserializable.Serialize(this);
+							XElement itemElement = new XElement(typeName);
+							listElement.Add(itemElement);
+							Push(itemElement);
+							itemToSave.Serialize(this);
 							Pop();
 						}
 					}
-					if (xelement.Elements().Any<XElement>())
+					if (listElement.Elements().Any<XElement>())
 					{
-						Peek().Add(xelement);
+						Peek().Add(listElement);
 					}
 				}
 			}
 			else
 			{
-				XElement xelement3 = Peek();
-				if (xelement3 != null)
+				XElement parentElement = Peek();
+				if (parentElement != null)
 				{
-					XElement xelement4 = xelement3.Element(sName);
-					if (xelement4 != null)
+					XElement storedListElement = parentElement.Element(sName);
+					if (storedListElement != null)
 					{
-						List<XElement> list2 = new List<XElement>();
-						foreach (XElement xelement5 in xelement4.Elements())
+						List<XElement> itemNodes = new List<XElement>();
+						foreach (XElement childElement in storedListElement.Elements())
 						{
-							if (xelement5 != null)
+							if (childElement != null)
 							{
-								list2.Add(xelement5);
+								itemNodes.Add(childElement);
 							}
 						}
 						if (nodeSorter != null)
 						{
-							nodeSorter.sortNodes(list2);
+							nodeSorter.sortNodes(itemNodes);
 						}
-						foreach (XElement xelement6 in list2)
+						foreach (XElement itemNode in itemNodes)
 						{
-							string guid = xelement6.Element("GUID")?.Value;
-							ESerializable eserializable2 = m_ObjectFactory.CreateSerializable(xelement6.Name.LocalName, guid);
-							if (eserializable2 != null)
+							string guid = itemNode.Element("GUID")?.Value;
+							ESerializable createdItem = m_ObjectFactory.CreateSerializable(itemNode.Name.LocalName, guid);
+							if (createdItem != null)
 							{
-								Push(xelement6);
-								eserializable2.Serialize(this);
+								Push(itemNode);
+								createdItem.Serialize(this);
 								Pop();
-								list.Add(eserializable2);
+								items.Add(createdItem);
 							}
 						}
 					}
 				}
-				owner.SerializeList(sName, list, false);
+				owner.SerializeList(sName, items, false);
 			}
 		}
 
@@ -1805,19 +1805,19 @@ namespace Alvetro.Common.ESerializer
 			if (m_bSaving)
 			{
 				name = name.Split(new char[] { '|' })[0];
-				XElement xelement = new XElement(name);
-				Push(xelement);
+				XElement newElement = new XElement(name);
+				Push(newElement);
 				ser.Serialize(this);
 				Pop();
-				Peek().Add(xelement);
+				Peek().Add(newElement);
 				return;
 			}
 			// When the element is missing, the optional callback runs instead and the object keeps
 			// its values.
 			if (m_Doc != null)
 			{
-				XElement xelement2 = this.getElement(name);
-				if (xelement2 == null)
+				XElement storedElement = this.getElement(name);
+				if (storedElement == null)
 				{
 					if (alternatively != null)
 					{
@@ -1825,7 +1825,7 @@ namespace Alvetro.Common.ESerializer
 					}
 					return;
 				}
-				Push(xelement2);
+				Push(storedElement);
 				ser.Serialize(this);
 				Pop();
 				return;
@@ -1843,7 +1843,7 @@ namespace Alvetro.Common.ESerializer
 			}
 			if (m_bSaving)
 			{
-				XElement xelement = new XElement(name);
+				XElement newElement = new XElement(name);
 				XDocument xdocument = new XDocument();
 				using (XmlWriter xmlWriter = xdocument.CreateWriter())
 				{
@@ -1851,21 +1851,21 @@ namespace Alvetro.Common.ESerializer
 				}
 				if (xdocument != null && xdocument.Root != null)
 				{
-					xelement.Add(xdocument.Root);
+					newElement.Add(xdocument.Root);
 				}
-				Peek().Add(xelement);
+				Peek().Add(newElement);
 			}
 			else if (m_Doc != null)
 			{
-				XElement xelement2 = this.getElement(name);
-				if (xelement2 == null)
+				XElement storedElement = this.getElement(name);
+				if (storedElement == null)
 				{
 					return false;
 				}
 				XmlSerializer xmlSerializer = new XmlSerializer(objType);
 				// The reader starts at the wrapper element, not at the inner root that was
 				// written.
-				obj = xmlSerializer.Deserialize(xelement2.CreateReader());
+				obj = xmlSerializer.Deserialize(storedElement.CreateReader());
 			}
 			return true;
 		}
@@ -1878,27 +1878,27 @@ namespace Alvetro.Common.ESerializer
 				{
 					return;
 				}
-				XElement xelement = new XElement(name);
-				Push(xelement);
+				XElement newElement = new XElement(name);
+				Push(newElement);
 				ser.Serialize(this);
 				Pop();
-				Peek().Add(xelement);
+				Peek().Add(newElement);
 				return;
 			}
 			else
 			{
 				if (m_Doc != null)
 				{
-					XElement xelement2 = Peek().Element(name);
-					if (xelement2 == null)
+					XElement storedElement = Peek().Element(name);
+					if (storedElement == null)
 					{
 						ser = default(T);
 						return;
 					}
-					string guid = xelement2.Element("GUID")?.Value;
+					string guid = storedElement.Element("GUID")?.Value;
 					// The factory is keyed by the element name here, not by the saved type.
 					ser = (T)((object)m_ObjectFactory.CreateSerializable(name, guid));
-					Push(xelement2);
+					Push(storedElement);
 					ser.Serialize(this);
 					Pop();
 					return;
@@ -1916,28 +1916,28 @@ namespace Alvetro.Common.ESerializer
 				{
 					return;
 				}
-				XElement xelement = new XElement(name);
+				XElement newElement = new XElement(name);
 				// The type name is saved as an attribute so the loader can ask the factory for the
 				// same concrete type.
-				xelement.SetAttributeValue("Type", ser.GetTypeName());
-				Push(xelement);
+				newElement.SetAttributeValue("Type", ser.GetTypeName());
+				Push(newElement);
 				ser.Serialize(this);
 				Pop();
-				Peek().Add(xelement);
+				Peek().Add(newElement);
 				return;
 			}
 			else if (m_Doc != null)
 			{
-				XElement xelement2 = Peek().Element(name);
-				if (xelement2 != null)
+				XElement storedElement = Peek().Element(name);
+				if (storedElement != null)
 				{
-					string typeName = (string)xelement2.Attribute("Type");
-					string guid = xelement2.Element("GUID")?.Value;
+					string typeName = (string)storedElement.Attribute("Type");
+					string guid = storedElement.Element("GUID")?.Value;
 					T t = (T)((object)m_ObjectFactory.CreateSerializable(typeName, guid));
 					if (t != null)
 					{
 						ser = t;
-						Push(xelement2);
+						Push(storedElement);
 						ser.Serialize(this);
 						Pop();
 					}
@@ -1997,35 +1997,35 @@ namespace Alvetro.Common.ESerializer
 					return;
 				}
 				sName = sName.Split(new char[] { '|' })[0];
-				XElement xelement = new XElement(sName);
+				XElement listElement = new XElement(sName);
 				// Child elements are named with the first letter of the list name; on load every
 				// child is read whatever its name.
 				string childName = sName.Substring(0, 1);
-				foreach (EVector3D eVector3D in v)
+				foreach (EVector3D savedPoint in v)
 				{
-					XElement xelement2 = new XElement(childName);
-					xelement2.Value = eVector3D.ToString(" ");
-					xelement.Add(xelement2);
+					XElement pointElement = new XElement(childName);
+					pointElement.Value = savedPoint.ToString(" ");
+					listElement.Add(pointElement);
 				}
-				Peek().Add(xelement);
+				Peek().Add(listElement);
 				return;
 			}
 			v = new List<EVector3D>();
 			{
-				XElement xelement3 = getElement(sName);
-				if (xelement3 == null)
+				XElement storedListElement = getElement(sName);
+				if (storedListElement == null)
 				{
 					return;
 				}
-				using (IEnumerator<XElement> enumerator = xelement3.Elements().GetEnumerator())
+				using (IEnumerator<XElement> enumerator = storedListElement.Elements().GetEnumerator())
 				{
 					while (enumerator.MoveNext())
 					{
-						XElement xelement4 = enumerator.Current;
-						EVector3D eVector3D2 = EVector3D.FromString(xelement4.Value);
-						if (eVector3D2 != null)
+						XElement storedPointElement = enumerator.Current;
+						EVector3D loadedPoint = EVector3D.FromString(storedPointElement.Value);
+						if (loadedPoint != null)
 						{
-							v.Add(eVector3D2);
+							v.Add(loadedPoint);
 						}
 					}
 				}
@@ -2040,7 +2040,7 @@ namespace Alvetro.Common.ESerializer
 				{
 					return;
 				}
-				List<string> list = new List<string>();
+				List<string> rows = new List<string>();
 				int pos = 0;
 				StringBuilder stringBuilder = new StringBuilder(width * 20);
 				// Values are written in rows of width numbers each; the last row may be shorter.
@@ -2061,26 +2061,26 @@ namespace Alvetro.Common.ESerializer
 					}
 					if (stringBuilder.Length > 0)
 					{
-						list.Add(stringBuilder.ToString());
+						rows.Add(stringBuilder.ToString());
 						stringBuilder.Clear();
 					}
 				}
 				while (pos != a.Length);
-				SerializeStringList(ref list, sName);
+				SerializeStringList(ref rows, sName);
 				return;
 			}
-			List<string> list2 = null;
-			SerializeStringList(ref list2, sName);
-			List<float> list3 = new List<float>();
+			List<string> storedRows = null;
+			SerializeStringList(ref storedRows, sName);
+			List<float> values = new List<float>();
 			// Rows are joined back into one flat array, so width is not needed on load.
-			for (int j = 0; j < list2.Count; j++)
+			for (int j = 0; j < storedRows.Count; j++)
 			{
-				foreach (double d in Geometry.parseLine(list2[j]))
+				foreach (double d in Geometry.parseLine(storedRows[j]))
 				{
-					list3.Add((float)d);
+					values.Add((float)d);
 				}
 			}
-			a = list3.ToArray();
+			a = values.ToArray();
 		}
 
 		public void SerializeArray(ref int[] a, int width, string sName)
@@ -2091,7 +2091,7 @@ namespace Alvetro.Common.ESerializer
 				{
 					return;
 				}
-				List<string> list = new List<string>();
+				List<string> rows = new List<string>();
 				int pos = 0;
 				StringBuilder stringBuilder = new StringBuilder(width * 20);
 				do
@@ -2110,26 +2110,26 @@ namespace Alvetro.Common.ESerializer
 					}
 					if (stringBuilder.Length > 0)
 					{
-						list.Add(stringBuilder.ToString());
+						rows.Add(stringBuilder.ToString());
 						stringBuilder.Clear();
 					}
 				}
 				while (pos != a.Length);
-				SerializeStringList(ref list, sName);
+				SerializeStringList(ref rows, sName);
 				return;
 			}
-			List<string> list2 = null;
-			SerializeStringList(ref list2, sName);
-			List<int> list3 = new List<int>();
-			for (int j = 0; j < list2.Count; j++)
+			List<string> storedRows = null;
+			SerializeStringList(ref storedRows, sName);
+			List<int> values = new List<int>();
+			for (int j = 0; j < storedRows.Count; j++)
 			{
-				foreach (double parsed in Geometry.parseLine(list2[j]))
+				foreach (double parsed in Geometry.parseLine(storedRows[j]))
 				{
 					// Values are parsed as double and truncated toward zero.
-					list3.Add((int)parsed);
+					values.Add((int)parsed);
 				}
 			}
-			a = list3.ToArray();
+			a = values.ToArray();
 		}
 
 		public bool SerializeVector(ref EVector3D vec, string name, EVector3D defaultValue)
@@ -2212,18 +2212,18 @@ namespace Alvetro.Common.ESerializer
 		{
 			if (m_bSaving)
 			{
-				XElement xelement = new XElement(name);
-				xelement.Value = f.ToString(m_CultureInfo);
-				Peek().Add(xelement);
+				XElement newElement = new XElement(name);
+				newElement.Value = f.ToString(m_CultureInfo);
+				Peek().Add(newElement);
 				return;
 			}
 			f = defaultValue;
 			if (m_Doc != null)
 			{
-				XElement xelement2 = Peek().Element(name);
-				if (xelement2 != null)
+				XElement storedElement = Peek().Element(name);
+				if (storedElement != null)
 				{
-					float.TryParse(xelement2.Value, NumberStyles.Number, m_CultureInfo, out f);
+					float.TryParse(storedElement.Value, NumberStyles.Number, m_CultureInfo, out f);
 				}
 			}
 		}
@@ -2238,8 +2238,8 @@ namespace Alvetro.Common.ESerializer
 			{
 				return null;
 			}
-			XElement xelement = Peek();
-			if (xelement == null)
+			XElement currentElement = Peek();
+			if (currentElement == null)
 			{
 				return null;
 			}
@@ -2247,10 +2247,10 @@ namespace Alvetro.Common.ESerializer
 			// node wins, which lets renamed elements still load.
 			foreach (string name in typeName.Split(new char[] { '|' }))
 			{
-				XElement xelement2 = xelement.Element(name);
-				if (xelement2 != null)
+				XElement foundElement = currentElement.Element(name);
+				if (foundElement != null)
 				{
-					return xelement2;
+					return foundElement;
 				}
 			}
 			return null;
@@ -2389,19 +2389,19 @@ namespace Alvetro.Common.ESerializer
 			{
 				// The list is stored as one base64 text; empty text loads as an empty list.
 				string value = ListConverter.ToBase64String(list);
-				XElement xelement = new XElement(listName);
-				xelement.Value = value;
-				Peek().Add(xelement);
+				XElement newElement = new XElement(listName);
+				newElement.Value = value;
+				Peek().Add(newElement);
 				return;
 			}
 
 			list = new List<T>();
 			if (m_Doc != null)
 			{
-				XElement xelement2 = Peek().Element(listName);
-				if (xelement2 != null)
+				XElement storedElement = Peek().Element(listName);
+				if (storedElement != null)
 				{
-					string encoded = xelement2.Value;
+					string encoded = storedElement.Value;
 					if (!string.IsNullOrEmpty(encoded))
 					{
 						list = ListConverter.FromBase64String<T>(encoded);

@@ -582,9 +582,9 @@ namespace Alvetro.Common.MGeometry
 
         public static double GetMeanDistance_m(LinkedList<EVector3D> referencePC_m, LinkedList<EVector3D> targetPC_m)
         {
-            EVector3D eVector3D = GetMeanPoint(referencePC_m);
-            EVector3D eVector3D2 = GetMeanPoint(targetPC_m);
-            return eVector3D.Distance(eVector3D2);
+            EVector3D referenceMean = GetMeanPoint(referencePC_m);
+            EVector3D targetMean = GetMeanPoint(targetPC_m);
+            return referenceMean.Distance(targetMean);
         }
 
         public static EVector3D GetMeanPoint(LinkedList<EVector3D> points)
@@ -719,10 +719,10 @@ namespace Alvetro.Common.MGeometry
         /// </summary>
         public static Complex operator /(Complex c1, Complex c2)
         {
-            Complex complex = c2.Conj();
-            Complex complex2 = c1 * complex;
-            complex *= c2;
-            return complex2 / complex.R;
+            Complex conjugate = c2.Conj();
+            Complex numerator = c1 * conjugate;
+            conjugate *= c2;
+            return numerator / conjugate.R;
         }
 
         public static Complex operator /(Complex c1, double d)
@@ -883,23 +883,23 @@ namespace Alvetro.Common.MGeometry
             // made by rotating (radius, 0, height) about the Z axis.
             EVector3D u = new EVector3D(radius, 0.0, height);
             EVector3D v = new EVector3D(0.0, 0.0, 1.0);
-            List<EVector3D> list = new List<EVector3D>();
-            list.Add(top);
+            List<EVector3D> vertices = new List<EVector3D>();
+            vertices.Add(top);
             int segmentCount = 100;
             for (int i = 0; i < segmentCount; i++)
             {
                 EVector3D u2 = u.rotate(360.0 * (double)i / (double)segmentCount, v);
                 EVector3D item = top + u2;
-                list.Add(item);
+                vertices.Add(item);
             }
             // A fan of 100 side triangles that all share the apex, vertex 0. The modulo makes the
             // last triangle close back to rim vertex 1. No base cap is added.
-            List<int[]> list2 = new List<int[]>(segmentCount);
+            List<int[]> triangles = new List<int[]>(segmentCount);
             for (int j = 0; j < segmentCount; j++)
             {
-                list2.Add(new int[3] { 0, 1 + j, 1 + (j + 1) % segmentCount });
+                triangles.Add(new int[3] { 0, 1 + j, 1 + (j + 1) % segmentCount });
             }
-            return Triangulator.fromTriangles(list, list2);
+            return Triangulator.fromTriangles(vertices, triangles);
         }
 
         public static double calculateVolume(double h, double r)

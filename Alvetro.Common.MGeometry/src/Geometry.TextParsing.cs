@@ -141,19 +141,19 @@ namespace Alvetro.Common.MGeometry {
          // On an open polyline the segment indices are clamped to the ends. At i=0 both vectors
          // are the first segment, and at the last vertex both are the final segment, so the normal
          // there is that segment's direction.
-         var item0 = i;
-         var item1 = i - 1;
+         var nextSegment = i;
+         var prevSegment = i - 1;
 
-         if (item0 > v.Count - 2) {
-            item0 = v.Count - 2;
+         if (nextSegment > v.Count - 2) {
+            nextSegment = v.Count - 2;
          }
 
-         if (item1 < 0) {
-            item1 = 0;
+         if (prevSegment < 0) {
+            prevSegment = 0;
          }
          //not close
-         var v0i = v[item0 + 1] - v[item0];
-         var v1i = v[item1 + 1] - v[item1];
+         var v0i = v[nextSegment + 1] - v[nextSegment];
+         var v1i = v[prevSegment + 1] - v[prevSegment];
 
          v0i.normalize( 1 );
          v1i.normalize( 1 );

@@ -134,13 +134,13 @@ namespace Alvetro.Utils
                     height = PdfFile.pageSize.A4.y - 100.0;
                 }
                 page.setFont(pdfManual.getSimpleFont("Helvetica-Bold"), 10.0);
-                string str2 = tuple.Key.Split(new char[] { '/' }).Last<string>();
+                string itemName = tuple.Key.Split(new char[] { '/' }).Last<string>();
                 if (m_bIndexForAllItems)
                 {
-                    addChild.addChild(str2, page);
+                    addChild.addChild(itemName, page);
                 }
                 // The name line takes 15 points, and Draw then starts from the lowered height.
-                page.writeString(30.0, height = height - 15.0, str2.Replace("MainForm/", "").Replace("Tab: ", ""), false, 100.0);
+                page.writeString(30.0, height = height - 15.0, itemName.Replace("MainForm/", "").Replace("Tab: ", ""), false, 100.0);
                 tuple.Value.Draw(pdfManual, page, height);
                 height -= tuple.Value.Height();
                 height -= 10.0;
@@ -149,15 +149,15 @@ namespace Alvetro.Utils
 
         public static void AddTopnote(PdfFile pdfRaport, string sTopTitle)
         {
-            Bitmap image = Resources.Logo_150x57;
-            PdfFile.PdfImage image2 = pdfRaport.addJpegImage(Bmp2MemoryStream(image, ImageFormat.Jpeg));
+            Bitmap logoBitmap = Resources.Logo_150x57;
+            PdfFile.PdfImage logoImage = pdfRaport.addJpegImage(Bmp2MemoryStream(logoBitmap, ImageFormat.Jpeg));
             // Scales the logo to 25 points tall, keeping its aspect ratio.
-            double logoScale = ((double)image.Height) / 25.0;
-            Size size = new Size((int)(image.Width / logoScale), (int)(image.Height / logoScale));
+            double logoScale = ((double)logoBitmap.Height) / 25.0;
+            Size size = new Size((int)(logoBitmap.Width / logoScale), (int)(logoBitmap.Height / logoScale));
             for (int i = 1; i < pdfRaport.Pages.Count; i++)
             {
                 PdfFile.PdfPage page = pdfRaport.Pages[i];
-                page.drawImage(30.0, (PdfFile.pageSize.A4.y - size.Height) - 10, (double)size.Width, (double)size.Height, image2);
+                page.drawImage(30.0, (PdfFile.pageSize.A4.y - size.Height) - 10, (double)size.Width, (double)size.Height, logoImage);
                 page.setLineWidth(1.0);
                 page.drawLine(30.0, ((double)((PdfFile.pageSize.A4.y - size.Height) - 12)), PdfFile.pageSize.A4.x - 30.0, ((double)((PdfFile.pageSize.A4.y - size.Height) - 12)));
                 page.setColor(Color.Gray);
@@ -264,11 +264,11 @@ namespace Alvetro.Utils
             MemoryStream stream = new MemoryStream();
             ImageCodecInfo[] encoders = ImageCodecInfo.GetImageEncoders();
             ImageCodecInfo encoder = null;
-            foreach (ImageCodecInfo info2 in encoders)
+            foreach (ImageCodecInfo codecInfo in encoders)
             {
-                if (info2.MimeType.ToLower() == "image/jpeg")
+                if (codecInfo.MimeType.ToLower() == "image/jpeg")
                 {
-                    encoder = info2;
+                    encoder = codecInfo;
                 }
             }
 
@@ -301,13 +301,13 @@ namespace Alvetro.Utils
             // Stop positions must match data one for one and rise from 0 to 1 for the
             // interpolation.
             List<double> indexes = new List<double> { 0.0, 0.16, 0.32, 0.48, 0.64, 0.8, 1.0 };
-            List<Color> list3 = new List<Color>();
+            List<Color> palette = new List<Color>();
             for (int i = 0; i < numberOfColors; i++)
             {
                 EVector3D vectord = Geometry.PointAlongLine(data, indexes, ((double)i) / ((double)numberOfColors));
-                list3.Add(Color.FromArgb(0xff, (int)vectord.x, (int)vectord.y, (int)vectord.z));
+                palette.Add(Color.FromArgb(0xff, (int)vectord.x, (int)vectord.y, (int)vectord.z));
             }
-            return list3;
+            return palette;
         }
 
         /// <summary>
@@ -367,10 +367,10 @@ namespace Alvetro.Utils
                         if ((iteration >= 2) && (iteration < (nMaxIterations - 2)))
                         {
                             List<EVector3D> data = new List<EVector3D>();
-                            Color color1 = vColors[iteration + 1];
-                            data.Add(new EVector3D((double)color1.R, (double)vColors[iteration + 1].G, (double)vColors[iteration + 1].B));
-                            color1 = vColors[iteration - 1];
-                            data.Add(new EVector3D((double)color1.R, (double)vColors[iteration - 1].G, (double)vColors[iteration - 1].B));
+                            Color neighbourColor = vColors[iteration + 1];
+                            data.Add(new EVector3D((double)neighbourColor.R, (double)vColors[iteration + 1].G, (double)vColors[iteration + 1].B));
+                            neighbourColor = vColors[iteration - 1];
+                            data.Add(new EVector3D((double)neighbourColor.R, (double)vColors[iteration - 1].G, (double)vColors[iteration - 1].B));
                             List<double> indexes = new List<double> { 0.0, 1.0 };
                             EVector3D vectord = Geometry.PointAlongLine(data, indexes, colorIndex);
                             color = Color.FromArgb(0xff, (int)vectord.x, (int)vectord.y, (int)vectord.z);
@@ -572,12 +572,12 @@ namespace Alvetro.Utils
                     {
                         vLinesBreak.Add(lineText);
                     }
-                    foreach (string str3 in vLinesBreak)
+                    foreach (string lineToDraw in vLinesBreak)
                     {
-                        double textWidth = page.TextWidth(str3);
-                        page.writeString(30.0 + nExtraLeftMargin, yOffset - 10.0, str3, textWidth > (PdfFile.pageSize.A4.x - 60.0), (PdfFile.pageSize.A4.x - 60.0) - nExtraLeftMargin);
+                        double textWidth = page.TextWidth(lineToDraw);
+                        page.writeString(30.0 + nExtraLeftMargin, yOffset - 10.0, lineToDraw, textWidth > (PdfFile.pageSize.A4.x - 60.0), (PdfFile.pageSize.A4.x - 60.0) - nExtraLeftMargin);
                         yOffset -= 10.0;
-                        vDrawnLines.Add(str3);
+                        vDrawnLines.Add(lineToDraw);
                     }
                 }
                 // Stores the wrapped lines so that Height matches what was drawn. Before the first

@@ -81,7 +81,7 @@ namespace NaviModel
 			else
 			{
 				EMatrix3D eMatrix3D = new EMatrix3D();
-				EVector3D eVector3D = new EVector3D();
+				EVector3D rhs = new EVector3D();
 				// Offsets are taken from the first point so the sums stay small and the normal
 				// matrix keeps its precision with large easting and northing values.
 				Pc = new EVector3D(points_cm[0]);
@@ -96,9 +96,9 @@ namespace NaviModel
 					eMatrix3D[1, 1] += dx * dx;
 					eMatrix3D[1, 2] += dx * dy;
 					eMatrix3D[2, 2] += dy * dy;
-					eVector3D.x += weight * points_cm[i].z;
-					eVector3D.y += dx * points_cm[i].z;
-					eVector3D.z += dy * points_cm[i].z;
+					rhs.x += weight * points_cm[i].z;
+					rhs.y += dx * points_cm[i].z;
+					rhs.z += dy * points_cm[i].z;
 				}
 				// The normal matrix is symmetric, so only the upper triangle is summed and then
 				// mirrored here.
@@ -110,12 +110,12 @@ namespace NaviModel
 				{
 					return false;
 				}
-				EVector3D eVector3D2 = eMatrix3D * eVector3D;
+				EVector3D coefficients = eMatrix3D * rhs;
 				// Va and Vb hold the slopes along east and north. For example, b=0.02 means z
 				// rises 2 cm for every 100 cm east of Pc.
-				Va = new EVector3D(1.0, 0.0, eVector3D2.y);
-				Vb = new EVector3D(0.0, 1.0, eVector3D2.z);
-				Pc.z = eVector3D2.x;
+				Va = new EVector3D(1.0, 0.0, coefficients.y);
+				Vb = new EVector3D(0.0, 1.0, coefficients.z);
+				Pc.z = coefficients.x;
 			}
 			return true;
 		}

@@ -66,22 +66,22 @@ namespace NaviModel
 					// If the file cannot be created the error is only logged, so sw stays null.
 					sw = new StreamWriter(fn);
 				}
-				catch (PathTooLongException ex)
+				catch (PathTooLongException pathEx)
 				{
-					ECrashLog.sLogMessage("Path too long exception " + ex);
+					ECrashLog.sLogMessage("Path too long exception " + pathEx);
 					string message = "Could not create model file at " + fn;
 					GlobalSingleton.MF_Invoke(delegate
 					{
 						EMessageBox.ShowWarning(message, "Path Too Long");
 					});
 				}
-				catch (IOException ex2)
+				catch (IOException ioEx)
 				{
-					ECrashLog.sLogMessage("IOException " + ex2);
+					ECrashLog.sLogMessage("IOException " + ioEx);
 				}
-				catch (Exception ex3)
+				catch (Exception otherEx)
 				{
-					ECrashLog.sLogMessage("Exception " + ex3);
+					ECrashLog.sLogMessage("Exception " + otherEx);
 				}
 				ECrashLog.sLogMessage("done");
 			}
@@ -188,17 +188,17 @@ namespace NaviModel
 				return;
 			}
 			object[] args = state as object[];
-			List<EVector3D> list = args[0] as List<EVector3D>;
+			List<EVector3D> areaPoints = args[0] as List<EVector3D>;
 			EBoundingBox eBoundingBox = args[1] as EBoundingBox;
 			DBSurvey dBSurvey = args[2] as DBSurvey;
 			if (eBoundingBox != null && (object)dBSurvey != null)
 			{
-				List<EVector2D> list2 = new List<EVector2D>();
-				foreach (EVector3D item in list)
+				List<EVector2D> planPoints = new List<EVector2D>();
+				foreach (EVector3D item in areaPoints)
 				{
-					list2.Add(new EVector2D(item.x, item.y));
+					planPoints.Add(new EVector2D(item.x, item.y));
 				}
-				EPolygon2D polygon = new EPolygon2D(list2);
+				EPolygon2D polygon = new EPolygon2D(planPoints);
 				wCreateSubset(db, eBoundingBox, dBSurvey, polygon, progress);
 			}
 		}
@@ -255,16 +255,16 @@ namespace NaviModel
 			eBoundingBox.ymin = Math.Max(boundingBox.ymin, surbb.ymin);
 			eBoundingBox.xmax = Math.Min(boundingBox.xmax, surbb.xmax);
 			eBoundingBox.ymax = Math.Min(boundingBox.ymax, surbb.ymax);
-			db.en2tile((int)eBoundingBox.xmin, (int)eBoundingBox.ymin, 32, out var tx, out var ty);
-			db.en2tile((int)eBoundingBox.xmax, (int)eBoundingBox.ymax, 32, out var tx2, out var ty2);
-			int tileCountX = tx2 - tx + 1;
-			int tileCountY = ty2 - ty + 1;
+			db.en2tile((int)eBoundingBox.xmin, (int)eBoundingBox.ymin, 32, out var minTileX, out var minTileY);
+			db.en2tile((int)eBoundingBox.xmax, (int)eBoundingBox.ymax, 32, out var maxTileX, out var maxTileY);
+			int tileCountX = maxTileX - minTileX + 1;
+			int tileCountY = maxTileY - minTileY + 1;
 			int tileIndex = 0;
 			string path = DataModel.getTempFolder() + "\\NAVIMODEL.SUBSET.XYZ." + DateTime.Now.ToStringDD();
 			EFile.CreateDirectory(path);
-			for (int i = ty; i <= ty2; i++)
+			for (int i = minTileY; i <= maxTileY; i++)
 			{
-				for (int j = tx; j <= tx2; j++)
+				for (int j = minTileX; j <= maxTileX; j++)
 				{
 					// Progress counts every tile in the range, including tiles the polygon does
 					// not touch.

@@ -115,7 +115,7 @@ namespace NaviModel
           xCoordinate *= 3.0 / 100;
           yCoordinate *= 3.0 / 100;
 
-          EVector2D section7 = create2Dsurface(x + xCoordinate, yStartPoint + yCoordinate,
+          EVector2D regionDepth = create2Dsurface(x + xCoordinate, yStartPoint + yCoordinate,
                                                alim, blim, clim, dlim,
                                                alim1, blim1, clim1, dlim1,
                                                elim, flim,
@@ -124,34 +124,34 @@ namespace NaviModel
           
           // Only region codes 1, 21, 22, 31 and 32 are kept for fitting. The sixth section list is
           // never filled, so every one of its scans stays empty.
-          switch ((int) section7.x) {
+          switch ((int) regionDepth.x) {
             case 1:
-              noisyPoints[0][j].Add(new EVector3D(x + xCoordinate, yStartPoint + yCoordinate, section7.y));
+              noisyPoints[0][j].Add(new EVector3D(x + xCoordinate, yStartPoint + yCoordinate, regionDepth.y));
               break;
             case 21:
-              noisyPoints[1][j].Add(new EVector3D(x + xCoordinate, yStartPoint + yCoordinate, section7.y));
+              noisyPoints[1][j].Add(new EVector3D(x + xCoordinate, yStartPoint + yCoordinate, regionDepth.y));
               break;
             case 22:
-              noisyPoints[2][j].Add(new EVector3D(x + xCoordinate, yStartPoint + yCoordinate, section7.y));
+              noisyPoints[2][j].Add(new EVector3D(x + xCoordinate, yStartPoint + yCoordinate, regionDepth.y));
               break;
             case 31:
-              noisyPoints[3][j].Add(new EVector3D(x + xCoordinate, yStartPoint + yCoordinate, section7.y));
+              noisyPoints[3][j].Add(new EVector3D(x + xCoordinate, yStartPoint + yCoordinate, regionDepth.y));
               break;
             case 32:
-              noisyPoints[4][j].Add(new EVector3D(x + xCoordinate, yStartPoint + yCoordinate, section7.y));
+              noisyPoints[4][j].Add(new EVector3D(x + xCoordinate, yStartPoint + yCoordinate, regionDepth.y));
               break;
           }
 
           low.WriteLine((x + xCoordinate).ToString("F", CultureInfo.InvariantCulture) + " " +
                         (yStartPoint + yCoordinate).ToString("F", CultureInfo.InvariantCulture) + " " +
-                        section7.y.ToString("F", CultureInfo.InvariantCulture));
+                        regionDepth.y.ToString("F", CultureInfo.InvariantCulture));
 
           // Added noise is a whole step from -5 to 4 times 0.09, so from -0.45 to 0.36. Only the
           // "WithNoise" file gets it; the fit uses the values without it.
           double noiseRange = (r.Next(0, 10) - 5.0) * 0.09;
           noised.WriteLine((x + xCoordinate).ToString("F", CultureInfo.InvariantCulture) + " " +
                         (yStartPoint + yCoordinate).ToString("F", CultureInfo.InvariantCulture) + " " +
-                        (section7.y + noiseRange).ToString("F", CultureInfo.InvariantCulture));
+                        (regionDepth.y + noiseRange).ToString("F", CultureInfo.InvariantCulture));
 
           x = x + intDistance;
         }
@@ -340,29 +340,29 @@ namespace NaviModel
       }
     }
     private void onTestEGraphWindow() {
-      List<EVector2D> list = new List<EVector2D>();
+      List<EVector2D> originalPoints = new List<EVector2D>();
       Random r = new Random();
       // The loop bound is inclusive, so 361 samples cover 0..360 degrees. Each gets noise from
       // -0.05 to just under 0.05.
       for(int i = 0; i <= 360; i++) {
         double x = i;
         double y = Math.Cos(i * Math.PI / 180) + r.Next(-100,100)*0.0005;
-        list.Add(new EVector2D(x, y));
+        originalPoints.Add(new EVector2D(x, y));
       }
-      var y_list = list.Select(a => a.y).ToList<double>();
-      var nums = Geometry.smooth(y_list, 5);
-      var nums2 = Geometry.Smooth(y_list, 5);
+      var y_list = originalPoints.Select(a => a.y).ToList<double>();
+      var smoothedA = Geometry.smooth(y_list, 5);
+      var smoothedB = Geometry.Smooth(y_list, 5);
 
-      var list3 = new List<EVector2D>();
-      var list4 = new List<EVector2D>();
-      for(int i = 0; i < list.Count; i++) {
-        list3.Add(new EVector2D(list[i].x, nums[i]));
-        list4.Add(new EVector2D(list[i].x, nums2[i]));
+      var pointsA = new List<EVector2D>();
+      var pointsB = new List<EVector2D>();
+      for(int i = 0; i < originalPoints.Count; i++) {
+        pointsA.Add(new EVector2D(originalPoints[i].x, smoothedA[i]));
+        pointsB.Add(new EVector2D(originalPoints[i].x, smoothedB[i]));
       }
 
-      var l1 = new GraphLine(list, Color.Red, "original");
-      var l2 = new GraphLine(list3, Color.Blue, "a");
-      var l3 = new GraphLine(list4, Color.LightBlue, "b");
+      var l1 = new GraphLine(originalPoints, Color.Red, "original");
+      var l2 = new GraphLine(pointsA, Color.Blue, "a");
+      var l3 = new GraphLine(pointsB, Color.LightBlue, "b");
       var form = new EGraphForm("Caption");
       form.painter.addLine(l1);
       form.painter.addLine(l2);

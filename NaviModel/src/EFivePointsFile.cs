@@ -150,13 +150,13 @@ namespace NaviModel
             int normalIndex = 0;
             foreach (FivePointRecord vFivePointRecord in m_vFivePointRecords)
             {
-                EVector3D eVector3D = new EVector3D(vFivePointRecord.dE_m * 100.0, vFivePointRecord.dN_m * 100.0, vFivePointRecord.aZ_m[0] * 100.0);
-                m_aFlagLists_cm[0].Add(eVector3D);
-                EVector3D eVector3D2 = new EVector3D(eVector3D);
+                EVector3D seabedPoint = new EVector3D(vFivePointRecord.dE_m * 100.0, vFivePointRecord.dN_m * 100.0, vFivePointRecord.aZ_m[0] * 100.0);
+                m_aFlagLists_cm[0].Add(seabedPoint);
+                EVector3D topOfPipe = new EVector3D(seabedPoint);
                 // Top of pipe sits the cover thickness above the seabed point; e.g. seabed -30 m
                 // with cover 1.5 m gives z -2850 cm.
-                eVector3D2.z += vFivePointRecord.m_dCover_m * 100.0;
-                m_TopOfPipe.Add(eVector3D2);
+                topOfPipe.z += vFivePointRecord.m_dCover_m * 100.0;
+                m_TopOfPipe.Add(topOfPipe);
                 if (m_vNormals.Count > 0)
                 {
                     // Normals are consumed one per record in order, so this relies on
@@ -170,7 +170,7 @@ namespace NaviModel
                         // Side points are offset across track from the top-of-pipe position but
                         // take their own depth, so only x and y come from the offset. Example:
                         // normal (0,1) and offset -5 m gives a point 500 cm south of the centre.
-                        EVector3D item = new EVector3D(eVector3D2.x + eastOffset, eVector3D2.y + northOffset, vFivePointRecord.aZ_m[j] * 100.0);
+                        EVector3D item = new EVector3D(topOfPipe.x + eastOffset, topOfPipe.y + northOffset, vFivePointRecord.aZ_m[j] * 100.0);
                         m_aFlagLists_cm[j].Add(item);
                     }
                 }
@@ -383,23 +383,23 @@ namespace NaviModel
             for (int i = 0; i < count; i++)
             {
                 eGl.BeginLineStrip();
-                EVector3D eVector3D = m_aFlagLists_cm[1].m_vPoints[i];
-                EVector3D eVector3D2 = m_aFlagLists_cm[3].m_vPoints[i];
-                EVector3D eVector3D3 = m_aFlagLists_cm[0].m_vPoints[i];
-                EVector3D eVector3D4 = m_aFlagLists_cm[4].m_vPoints[i];
-                EVector3D eVector3D5 = m_aFlagLists_cm[2].m_vPoints[i];
-                double dist = eVector3D.Distance(eVector3D5);
+                EVector3D leftOuter = m_aFlagLists_cm[1].m_vPoints[i];
+                EVector3D leftTrench = m_aFlagLists_cm[3].m_vPoints[i];
+                EVector3D centre = m_aFlagLists_cm[0].m_vPoints[i];
+                EVector3D rightTrench = m_aFlagLists_cm[4].m_vPoints[i];
+                EVector3D rightOuter = m_aFlagLists_cm[2].m_vPoints[i];
+                double dist = leftOuter.Distance(rightOuter);
                 // A cross line is drawn only when the outer span covers more than 200 pixels on
                 // screen, so distant sections stay uncluttered.
-                if (Glp.Camera.ScreenSize_px(dist, (eVector3D + eVector3D5) * 0.5) > 200.0)
+                if (Glp.Camera.ScreenSize_px(dist, (leftOuter + rightOuter) * 0.5) > 200.0)
                 {
                     // Vertices go left outer, left trench, centre, right trench, right outer, each
                     // relative to the camera target to keep coordinates small.
-                    eGl.glVertex(eVector3D.x - targetENZ_cm.x, eVector3D.y - targetENZ_cm.y, eVector3D.z - targetENZ_cm.z);
-                    eGl.glVertex(eVector3D2.x - targetENZ_cm.x, eVector3D2.y - targetENZ_cm.y, eVector3D2.z - targetENZ_cm.z);
-                    eGl.glVertex(eVector3D3.x - targetENZ_cm.x, eVector3D3.y - targetENZ_cm.y, eVector3D3.z - targetENZ_cm.z);
-                    eGl.glVertex(eVector3D4.x - targetENZ_cm.x, eVector3D4.y - targetENZ_cm.y, eVector3D4.z - targetENZ_cm.z);
-                    eGl.glVertex(eVector3D5.x - targetENZ_cm.x, eVector3D5.y - targetENZ_cm.y, eVector3D5.z - targetENZ_cm.z);
+                    eGl.glVertex(leftOuter.x - targetENZ_cm.x, leftOuter.y - targetENZ_cm.y, leftOuter.z - targetENZ_cm.z);
+                    eGl.glVertex(leftTrench.x - targetENZ_cm.x, leftTrench.y - targetENZ_cm.y, leftTrench.z - targetENZ_cm.z);
+                    eGl.glVertex(centre.x - targetENZ_cm.x, centre.y - targetENZ_cm.y, centre.z - targetENZ_cm.z);
+                    eGl.glVertex(rightTrench.x - targetENZ_cm.x, rightTrench.y - targetENZ_cm.y, rightTrench.z - targetENZ_cm.z);
+                    eGl.glVertex(rightOuter.x - targetENZ_cm.x, rightOuter.y - targetENZ_cm.y, rightOuter.z - targetENZ_cm.z);
                 }
                 eGl.End();
             }

@@ -56,42 +56,42 @@ namespace NaviModel
         private void UpdateColors()
         {
             PropertyInfo[] properties = typeof(System.Drawing.SystemColors).GetProperties();
-            List<ColorInfo> list = new List<ColorInfo>();
+            List<ColorInfo> colorInfos = new List<ColorInfo>();
             foreach (PropertyInfo propertyInfo in properties)
             {
                 // SystemColors exposes only static Color properties, so GetValue(null) needs no
                 // instance. The name reads "PropertyName - R;G;B", and alpha is dropped.
-                System.Drawing.Color color = (System.Drawing.Color)propertyInfo.GetValue(null);
-                System.Windows.Media.Color color2 = System.Windows.Media.Color.FromRgb(color.R, color.G, color.B);
-                list.Add(new ColorInfo
+                System.Drawing.Color drawingColor = (System.Drawing.Color)propertyInfo.GetValue(null);
+                System.Windows.Media.Color mediaColor = System.Windows.Media.Color.FromRgb(drawingColor.R, drawingColor.G, drawingColor.B);
+                colorInfos.Add(new ColorInfo
                 {
-                    Color = color2,
+                    Color = mediaColor,
                     Name = string.Format("{0} - {1};{2};{3}", new object[]
                     {
                         propertyInfo.Name,
-                        color.R,
-                        color.G,
-                        color.B
+                        drawingColor.R,
+                        drawingColor.G,
+                        drawingColor.B
                     })
                 });
             }
-            this.ColorList = list;
+            this.ColorList = colorInfos;
         }
         private void UpdateIcons()
         {
             List<string> themes = ThemeManager.getThemes();
-            Dictionary<string, Dictionary<string, Bitmap>> dictionary = new Dictionary<string, Dictionary<string, Bitmap>>();
-            Dictionary<string, AlvetroTheme> dictionary2 = new Dictionary<string, AlvetroTheme>();
+            Dictionary<string, Dictionary<string, Bitmap>> iconsByName = new Dictionary<string, Dictionary<string, Bitmap>>();
+            Dictionary<string, AlvetroTheme> themesByName = new Dictionary<string, AlvetroTheme>();
             int themeCount = 0;
             foreach (string themeName in themes)
             {
                 themeCount++;
                 AlvetroTheme alvetroTheme = ThemeManager.createTheme(themeName);
                 // Add throws if getThemes returns the same name twice.
-                dictionary2.Add(themeName, alvetroTheme);
+                themesByName.Add(themeName, alvetroTheme);
                 string path = Path.Combine(ThemeManager.themeFolder, themeName);
-                List<Bitmap> list = new List<Bitmap>();
-                List<string> list2 = new List<string>();
+                List<Bitmap> themeBitmaps = new List<Bitmap>();
+                List<string> iconFileNames = new List<string>();
                 // Every theme also gets all icons from DefaultIcons, searched in subfolders too.
                 foreach (string iconFile in Directory.EnumerateFiles(path, "*.png", SearchOption.AllDirectories).Concat(Directory.EnumerateFiles(Path.Combine(ThemeManager.themeFolder, "DefaultIcons"), "*.png", SearchOption.AllDirectories)))
                 {
@@ -112,39 +112,39 @@ namespace NaviModel
                         Bitmap themeBitmap = alvetroTheme.GetThemeBitmap(Path.GetFileNameWithoutExtension(iconFile));
                         // The file name without extension becomes the key used for grouping below.
                         themeBitmap.Tag = Path.GetFileNameWithoutExtension(iconFile);
-                        list.Add(themeBitmap);
-                        list2.Add(Path.GetFileNameWithoutExtension(iconFile));
+                        themeBitmaps.Add(themeBitmap);
+                        iconFileNames.Add(Path.GetFileNameWithoutExtension(iconFile));
                     }
                 }
                 // Base names that also exist with the suffix of this window's theme name are
                 // dropped, so only the suffixed variant is kept. With "save" and "save_dark"
                 // present and _themeName "Dark", "save" is excluded.
-                IEnumerable<string> explicitDefineIcons = list2.Where((string x)=>{return list2.Contains(x + "_" + this._themeName.ToLower());});
-                foreach (Bitmap bitmap2 in list.Where((Bitmap x)=>{return !explicitDefineIcons.Contains((string)x.Tag);}))
+                IEnumerable<string> explicitDefineIcons = iconFileNames.Where((string x)=>{return iconFileNames.Contains(x + "_" + this._themeName.ToLower());});
+                foreach (Bitmap iconBitmap in themeBitmaps.Where((Bitmap x)=>{return !explicitDefineIcons.Contains((string)x.Tag);}))
                 {
                     // Removes the current theme's suffix, so "save_dark" and "save" in different
                     // themes share the key "save".
-                    bitmap2.Tag = ((string)bitmap2.Tag).Replace("_" + (themeName.ToLower() ?? ""), "");
-                    if (!dictionary.ContainsKey((string)bitmap2.Tag))
+                    iconBitmap.Tag = ((string)iconBitmap.Tag).Replace("_" + (themeName.ToLower() ?? ""), "");
+                    if (!iconsByName.ContainsKey((string)iconBitmap.Tag))
                     {
-                        dictionary[(string)bitmap2.Tag] = new Dictionary<string, Bitmap>();
+                        iconsByName[(string)iconBitmap.Tag] = new Dictionary<string, Bitmap>();
                     }
                     // Each key maps theme name to bitmap. A later file with the same key replaces
                     // the earlier one, and files from DefaultIcons come after the theme's own
                     // files.
-                    dictionary[(string)bitmap2.Tag][themeName] = bitmap2;
+                    iconsByName[(string)iconBitmap.Tag][themeName] = iconBitmap;
                 }
             }
             // IconNames fixes the row order. Each theme's Icons list is built in this same order,
             // so entries line up by index across themes.
-            this.IconNames = dictionary.Select((x)=>{return x.Key;}).Distinct().OrderBy((string x)=>{return x;}).ToList<string>();
+            this.IconNames = iconsByName.Select((x)=>{return x.Key;}).Distinct().OrderBy((string x)=>{return x;}).ToList<string>();
             this.OnPropertyChanged("IconNames");
-            List<ThemeIcons> list3 = new List<ThemeIcons>();
+            List<ThemeIcons> themeIconsList = new List<ThemeIcons>();
             foreach (string currentTheme in themes)
             {
                 ThemeIcons themeIcons = new ThemeIcons();
                 themeIcons.Name = currentTheme;
-                System.Drawing.Color systemColor = dictionary2[currentTheme].getSystemColor("MenuBar");
+                System.Drawing.Color systemColor = themesByName[currentTheme].getSystemColor("MenuBar");
                 // Color.Empty means the theme defines no MenuBar colour, so a light grey of
                 // 240;240;240 is used instead.
                 if (systemColor == System.Drawing.Color.Empty)
@@ -157,15 +157,15 @@ namespace NaviModel
                 }
                 foreach (string iconName in this.IconNames)
                 {
-                    Bitmap bitmap3;
-                    if (dictionary[iconName].TryGetValue(currentTheme, out bitmap3))
+                    Bitmap themeIcon;
+                    if (iconsByName[iconName].TryGetValue(currentTheme, out themeIcon))
                     {
                         // Only icons of the theme named "Dark" keep their name in Tag.
                         if (currentTheme != "Dark")
                         {
-                            bitmap3.Tag = null;
+                            themeIcon.Tag = null;
                         }
-                        themeIcons.Icons.Add(bitmap3);
+                        themeIcons.Icons.Add(themeIcon);
                     }
                     else
                     {
@@ -175,9 +175,9 @@ namespace NaviModel
                     }
                 }
 
-                list3.Add(themeIcons);
+                themeIconsList.Add(themeIcons);
             }
-            this.Icons2 = list3;
+            this.Icons2 = themeIconsList;
         }
         public event PropertyChangedEventHandler PropertyChanged;
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)

@@ -177,12 +177,12 @@ namespace NaviModel
 			PipetrackerManager ptm = dp.ptm;
 			if (base.ClientRectangle.Contains(PointToClient(Control.MousePosition)) && ptm != null && ptm.isEditing())
 			{
-				Pen pen = new Pen(Color.Black, 4f);
+				Pen blackPen = new Pen(Color.Black, 4f);
 				// A 4 px black ring under a 2 px ring in the edit colour, so the circle stays
 				// visible on any background.
-				g.DrawEllipse(pen, _InvalidationPoint.X - 42, _InvalidationPoint.Y - 42, 84, 84);
-				Pen pen2 = new Pen(ptm.getEditColor(), 2f);
-				g.DrawEllipse(pen2, _InvalidationPoint.X - 42, _InvalidationPoint.Y - 42, 84, 84);
+				g.DrawEllipse(blackPen, _InvalidationPoint.X - 42, _InvalidationPoint.Y - 42, 84, 84);
+				Pen editPen = new Pen(ptm.getEditColor(), 2f);
+				g.DrawEllipse(editPen, _InvalidationPoint.X - 42, _InvalidationPoint.Y - 42, 84, 84);
 			}
 		}
 
@@ -216,38 +216,38 @@ namespace NaviModel
 			{
 				stepCm = cellsize;
 			}
-			List<double> list = new List<double>();
-			List<EVector3D> list2 = new List<EVector3D>();
+			List<double> kps = new List<double>();
+			List<EVector3D> positions = new List<EVector3D>();
 			for (double kp = dKpMinX; kp <= dKpMaxX; kp += kpStep)
 			{
 				EVector3D angle_deg;
 				EVector3D eVector3D = kpProvider.kpToPosition(kp, out angle_deg);
 				if (eVector3D != null)
 				{
-					list.Add(kp);
+					kps.Add(kp);
 					// Positions are scaled by 100 before the DTM lookup, and the returned z is
 					// scaled back by 0.01 below, so GetDTMZ works in the same unit as the *_cm
 					// fields.
-					list2.Add(eVector3D * 100.0);
+					positions.Add(eVector3D * 100.0);
 				}
 			}
-			survey.GetDTMZ(list2, stepCm, null);
-			List<Point> list3 = new List<Point>();
-			for (int i = 0; i < list2.Count; i++)
+			survey.GetDTMZ(positions, stepCm, null);
+			List<Point> groundPoints = new List<Point>();
+			for (int i = 0; i < positions.Count; i++)
 			{
-				double z = list2[i].z;
+				double z = positions[i].z;
 				// Samples whose z is still int.MinValue after GetDTMZ are skipped. The ground
 				// outline then joins the neighbouring samples with a straight edge.
 				if (z != -2147483648.0)
 				{
 					double dz_meter = z * 0.01;
-					getPixelPosition(list[i], dz_meter, pipe, out var dx_px, out var dy_px);
+					getPixelPosition(kps[i], dz_meter, pipe, out var dx_px, out var dy_px);
 					int x = (int)dx_px;
 					int y = (int)dy_px;
-					list3.Add(new Point(x, y));
+					groundPoints.Add(new Point(x, y));
 				}
 			}
-			vGround = list3.ToArray();
+			vGround = groundPoints.ToArray();
 		}
 
 		private void DrawPipeTracker(Graphics g, LongProfilePanel.drawParams dp)
@@ -261,16 +261,16 @@ namespace NaviModel
 			if (ptm.m_bDrawFiltered && lineEnabled(LongProfileWindow.ExtraLines.PipetrackerFiltered))
 			{
 				List<ENMSelectable> list = ptm.wGetChildsOfType(typeof(PipeTrackerRange));
-				Pen pen = new Pen(ptm.FilterColor, 2f);
+				Pen filterPen = new Pen(ptm.FilterColor, 2f);
 				foreach (PipeTrackerRange item in list)
 				{
-					List<int> vIndexes;
-					List<Point> pointLine = GetPointLine(pipe, item.filteredLine.m_PolyLine.m_vPoints, item.filteredLine.m_vKp, m_Lpd.m_dKpMinX, m_Lpd.m_dKpMaxX, out vIndexes);
-					if (pointLine.Count >= 2)
+					List<int> filteredIndexes;
+					List<Point> filteredPoints = GetPointLine(pipe, item.filteredLine.m_PolyLine.m_vPoints, item.filteredLine.m_vKp, m_Lpd.m_dKpMinX, m_Lpd.m_dKpMaxX, out filteredIndexes);
+					if (filteredPoints.Count >= 2)
 					{
 						try
 						{
-							g.DrawLines(pen, pointLine.ToArray());
+							g.DrawLines(filterPen, filteredPoints.ToArray());
 						}
 						catch (Exception)
 						{
@@ -282,25 +282,25 @@ namespace NaviModel
 			{
 				return;
 			}
-			Pen colorBrush = new Pen(ptm.colorGood, 2f);
-			Pen colorBrush2 = new Pen(ptm.colorBad, 2f);
+			Pen goodPen = new Pen(ptm.colorGood, 2f);
+			Pen badPen = new Pen(ptm.colorBad, 2f);
 			foreach (PipContainer drawRange in ptm.drawRanges)
 			{
-				List<int> vIndexes2;
-				List<Point> pointLine2 = GetPointLine(pipe, drawRange.m_vPoints, drawRange.m_vKp, m_Lpd.m_dKpMinX, m_Lpd.m_dKpMaxX, out vIndexes2);
+				List<int> rawIndexes;
+				List<Point> rawPoints = GetPointLine(pipe, drawRange.m_vPoints, drawRange.m_vKp, m_Lpd.m_dKpMinX, m_Lpd.m_dKpMaxX, out rawIndexes);
 				try
 				{
-					for (int i = 1; i < pointLine2.Count; i++)
+					for (int i = 1; i < rawPoints.Count; i++)
 					{
 						// A quality of 16 or more uses the good colour. A segment whose two ends
 						// differ in class is drawn with a gradient between the two colours.
-						Pen pen4 = ((drawRange.m_vQuality[vIndexes2[i - 1]] >= 16.0) ? colorBrush : colorBrush2);
-						Pen pen5 = ((drawRange.m_vQuality[vIndexes2[i]] >= 16.0) ? colorBrush : colorBrush2);
-						if (pen4.Color != pen5.Color)
+						Pen startPen = ((drawRange.m_vQuality[rawIndexes[i - 1]] >= 16.0) ? goodPen : badPen);
+						Pen segmentPen = ((drawRange.m_vQuality[rawIndexes[i]] >= 16.0) ? goodPen : badPen);
+						if (startPen.Color != segmentPen.Color)
 						{
-							pen5 = new Pen(new LinearGradientBrush(pointLine2[i - 1], pointLine2[i], pen4.Color, pen5.Color), 2f);
+							segmentPen = new Pen(new LinearGradientBrush(rawPoints[i - 1], rawPoints[i], startPen.Color, segmentPen.Color), 2f);
 						}
-						g.DrawLine(pen5, pointLine2[i - 1], pointLine2[i]);
+						g.DrawLine(segmentPen, rawPoints[i - 1], rawPoints[i]);
 					}
 				}
 				catch (Exception)
@@ -392,14 +392,14 @@ namespace NaviModel
 			}
 			// Closes the ground polygon by dropping to y1 under the last point, running back under
 			// the first point, and returning to the first point.
-			Point point = new Point(vGround[vGround.Length - 1].X, y1);
-			Point point2 = new Point(vGround[0].X, y1);
-			Point point3 = vGround[0];
+			Point belowLast = new Point(vGround[vGround.Length - 1].X, y1);
+			Point belowFirst = new Point(vGround[0].X, y1);
+			Point firstPoint = vGround[0];
 			Point[] polygon = new Point[vGround.Length + 3];
 			vGround.CopyTo(polygon, 0);
-			polygon[vGround.Length] = point;
-			polygon[vGround.Length + 1] = point2;
-			polygon[vGround.Length + 2] = point3;
+			polygon[vGround.Length] = belowLast;
+			polygon[vGround.Length + 1] = belowFirst;
+			polygon[vGround.Length + 2] = firstPoint;
 			HatchBrush brush = new HatchBrush(HatchStyle.Percent30, Color.SandyBrown, Color.Transparent);
 			try
 			{
@@ -516,13 +516,13 @@ namespace NaviModel
 			{
 				return;
 			}
-			List<List<Point>> list = new List<List<Point>>();
-			Point[] list2 = GetPointLine(pipe, cover.m_vPointList_cm, cover.GetvKpList(), m_Lpd.m_dKpMinX, m_Lpd.m_dKpMaxX, out var vIndexes).ToArray();
-			if (list2.Length < 2)
+			List<List<Point>> coveredSegments = new List<List<Point>>();
+			Point[] linePoints = GetPointLine(pipe, cover.m_vPointList_cm, cover.GetvKpList(), m_Lpd.m_dKpMinX, m_Lpd.m_dKpMaxX, out var vIndexes).ToArray();
+			if (linePoints.Length < 2)
 			{
 				return;
 			}
-			List<Point> list3 = new List<Point>();
+			List<Point> currentSegment = new List<Point>();
 			for (int i = 0; i < vIndexes.Count; i++)
 			{
 				// Uses the cover line's own indices into m_PipeInformation. The cover line is
@@ -531,26 +531,26 @@ namespace NaviModel
 				// are drawn.
 				if (pipe.m_PipeInformation[vIndexes[i]].m_sBurialStatus == "Covered")
 				{
-					list3.Add(list2[i]);
+					currentSegment.Add(linePoints[i]);
 				}
 				else
 				{
-					if (list3.Count > 2)
+					if (currentSegment.Count > 2)
 					{
-						list.Add(list3);
+						coveredSegments.Add(currentSegment);
 					}
-					list3 = new List<Point>();
+					currentSegment = new List<Point>();
 				}
 			}
-			if (list3.Count > 2)
+			if (currentSegment.Count > 2)
 			{
-				list.Add(list3);
+				coveredSegments.Add(currentSegment);
 			}
 			// Rebuilt from R, G and B only, so the cover is always drawn fully opaque.
 			Pen pen = new Pen(Color.FromArgb(cover.col.R, cover.col.G, cover.col.B), 2f);
 			try
 			{
-				foreach (Point[] item in list.Select((List<Point> vCoverSegment) => vCoverSegment.ToArray()))
+				foreach (Point[] item in coveredSegments.Select((List<Point> vCoverSegment) => vCoverSegment.ToArray()))
 				{
 					g.DrawLines(pen, item);
 				}
@@ -636,9 +636,9 @@ namespace NaviModel
 			{
 				if (i > 1)
 				{
-					Point point = list.Last();
-					Point point2 = list[list.Count - 2];
-					if (vAPoints[i].Y == point.Y && point2.Y == point.Y)
+					Point lastKept = list.Last();
+					Point beforeLastKept = list[list.Count - 2];
+					if (vAPoints[i].Y == lastKept.Y && beforeLastKept.Y == lastKept.Y)
 					{
 						list[list.Count - 1] = vAPoints[i];
 					}
@@ -762,7 +762,7 @@ namespace NaviModel
 				firstIndex = Geometry.limit(firstIndex, 0, vKps.Count - 1);
 				lastIndex = Geometry.limit(lastIndex, 0, vKps.Count - 1);
 				// Starts far off screen, so the first point in the span is always kept.
-				Point point = new Point(-10000, -100000);
+				Point lastKept = new Point(-10000, -100000);
 				for (int j = firstIndex; j <= lastIndex; j++)
 				{
 					double kp = vKps[j];
@@ -770,8 +770,8 @@ namespace NaviModel
 					getPixelPosition(kp, dz_meter, pipe, out var dx_px, out var dy_px);
 					int pixelX = (int)Math.Round(dx_px);
 					int pixelY = (int)Math.Round(dy_px);
-					int deltaX = Math.Abs(pixelX - point.X);
-					int deltaY = Math.Abs(pixelY - point.Y);
+					int deltaX = Math.Abs(pixelX - lastKept.X);
+					int deltaY = Math.Abs(pixelY - lastKept.Y);
 					// Drops points within 2 px of the last kept point on both axes. This keeps
 					// dense lines cheap to draw, so the result can have fewer points than the
 					// source.
@@ -781,9 +781,9 @@ namespace NaviModel
 						// look up per-point data such as quality or burial status after points
 						// have been dropped.
 						vIndexes.Add(j);
-						Point point2 = new Point(pixelX, pixelY);
-						list.Add(point2);
-						point = point2;
+						Point keptPoint = new Point(pixelX, pixelY);
+						list.Add(keptPoint);
+						lastKept = keptPoint;
 					}
 				}
 			}
@@ -802,17 +802,17 @@ namespace NaviModel
 				// height is drawn.
 				if (loindex + 1 >= 0 && pipe.m_vPoints_cm.Count > loindex + 1)
 				{
-					double z = pipe.m_vPoints_cm[loindex + 1].z;
-					double z2 = pipe.m_vPoints_cm[loindex].z;
-					double pipeDiameterAt_cm = pipe.getPipeDiameterAt_cm(loindex + 1);
-					double pipeDiameterAt_cm2 = pipe.getPipeDiameterAt_cm(loindex);
+					double zHi = pipe.m_vPoints_cm[loindex + 1].z;
+					double zLo = pipe.m_vPoints_cm[loindex].z;
+					double diameterHi = pipe.getPipeDiameterAt_cm(loindex + 1);
+					double diameterLo = pipe.getPipeDiameterAt_cm(loindex);
 					// In pipe datum mode, heights are shown above the pipe bottom. The bottom (z
 					// minus half the diameter) is interpolated between loindex and loindex+1. With
 					// z going from 1000 to 1100 cm, diameter 50 cm and t_hi 0.5, the bottom is
 					// 1025 cm and 10.25 m is subtracted.
-					double d_cm = (pipeDiameterAt_cm - pipeDiameterAt_cm2) * t_hi + pipeDiameterAt_cm2;
-					double d_cm2 = (z - z2) * t_hi + z2;
-					dz_meter -= (d_cm2 - d_cm * 0.5) * 0.01;
+					double diameter_cm = (diameterHi - diameterLo) * t_hi + diameterLo;
+					double z_cm = (zHi - zLo) * t_hi + zLo;
+					dz_meter -= (z_cm - diameter_cm * 0.5) * 0.01;
 				}
 			}
 			dx_px = m_Lpd.Kp2Px(dx_kp);
@@ -850,11 +850,11 @@ namespace NaviModel
 
 		private IEnumerable<List<Point>> GetPipePolygon(EPipeLine pipe, double dMinKp, double dMaxKp)
 		{
-			List<List<Point>> list = new List<List<Point>>();
-			List<List<Point>> list2 = new List<List<Point>>();
-			List<List<Point>> list3 = new List<List<Point>>();
-			List<Point> list4 = new List<Point>();
-			List<Point> list5 = new List<Point>();
+			List<List<Point>> bottomEdges = new List<List<Point>>();
+			List<List<Point>> topEdges = new List<List<Point>>();
+			List<List<Point>> rings = new List<List<Point>>();
+			List<Point> bottomEdge = new List<Point>();
+			List<Point> topEdge = new List<Point>();
 			int startIndex = 0;
 			int endIndex = 0;
 			// BinarySearch needs ascending KPs. The complement of a negative result is the
@@ -893,46 +893,46 @@ namespace NaviModel
 				double bottomPx = m_Lpd.Meter2Px(bottomZ);
 				double topPx = m_Lpd.Meter2Px(topZ);
 				int x = (int)xPx;
-				int y = (int)bottomPx;
-				int y2 = (int)topPx;
+				int yBottom = (int)bottomPx;
+				int yTop = (int)topPx;
 				// With m_bShowNaPipe off, NA points split the pipe into separate polygons rather
 				// than bridging the gap.
 				if (pipe.m_PipeInformation[i].m_sQuality == "NA" && !m_bShowNaPipe)
 				{
-					if (list4.Count > 1)
+					if (bottomEdge.Count > 1)
 					{
-						list.Add(list4);
-						list2.Add(list5);
-						list4 = new List<Point>();
-						list5 = new List<Point>();
+						bottomEdges.Add(bottomEdge);
+						topEdges.Add(topEdge);
+						bottomEdge = new List<Point>();
+						topEdge = new List<Point>();
 					}
 				}
 				else
 				{
-					list4.Add(new Point(x, y));
-					list5.Add(new Point(x, y2));
+					bottomEdge.Add(new Point(x, yBottom));
+					topEdge.Add(new Point(x, yTop));
 				}
 			}
-			if (list4.Count > 1)
+			if (bottomEdge.Count > 1)
 			{
-				list.Add(list4);
-				list2.Add(list5);
+				bottomEdges.Add(bottomEdge);
+				topEdges.Add(topEdge);
 			}
 			// Each ring is the bottom edge left to right followed by the top edge right to left,
 			// which makes a closed outline.
-			for (int j = 0; j < list.Count; j++)
+			for (int j = 0; j < bottomEdges.Count; j++)
 			{
-				List<Point> collection = list[j];
-				List<Point> list6 = list2[j];
-				List<Point> list7 = new List<Point>();
-				list7.AddRange(collection);
-				for (int topIndex = list6.Count - 1; topIndex >= 0; topIndex--)
+				List<Point> collection = bottomEdges[j];
+				List<Point> ringTop = topEdges[j];
+				List<Point> ring = new List<Point>();
+				ring.AddRange(collection);
+				for (int topIndex = ringTop.Count - 1; topIndex >= 0; topIndex--)
 				{
-					list7.Add(list6[topIndex]);
+					ring.Add(ringTop[topIndex]);
 				}
-				list3.Add(list7);
+				rings.Add(ring);
 			}
-			return list3;
+			return rings;
 		}
 
 		private static bool IsPointOnScreen(int i, List<double> vKpList, double dMinKp, double dMaxKp)
@@ -1123,9 +1123,9 @@ namespace NaviModel
 
 		private bool Contains(Point invalidationCentrum, int invalidationSize, Point point)
 		{
-			EVector2D eVector2D = new EVector2D(invalidationCentrum.X, invalidationCentrum.Y);
-			EVector2D eVector2D2 = new EVector2D(point.X, point.Y);
-			double distance = eVector2D.Distance(eVector2D2);
+			EVector2D centerVec = new EVector2D(invalidationCentrum.X, invalidationCentrum.Y);
+			EVector2D pointVec = new EVector2D(point.X, point.Y);
+			double distance = centerVec.Distance(pointVec);
 			return distance <= (double)invalidationSize;
 		}
 
@@ -1217,8 +1217,8 @@ namespace NaviModel
 
 		public void Zoom(ZoomMode zoomMode)
 		{
-			minmaxd minmaxd = new minmaxd();
-			minmaxd minmaxd2 = new minmaxd();
+			minmaxd kpRange = new minmaxd();
+			minmaxd zRange = new minmaxd();
 			if (zoomMode == ZoomMode.AllPipe)
 			{
 				if (m_vPipes.Count == 0)
@@ -1226,7 +1226,7 @@ namespace NaviModel
 					EMessageBox.ShowError("No pipeline", "Zoom to pipe");
 					return;
 				}
-				expandBoundsPipe(minmaxd, minmaxd2);
+				expandBoundsPipe(kpRange, zRange);
 			}
 			if (zoomMode == ZoomMode.AllPipetracker)
 			{
@@ -1235,12 +1235,12 @@ namespace NaviModel
 					EMessageBox.ShowError("No pipetracker data", "Zoom to pipetracker");
 					return;
 				}
-				expandBoundsPipetracker(minmaxd, minmaxd2);
+				expandBoundsPipetracker(kpRange, zRange);
 			}
-			double min = minmaxd.min;
-			double max = minmaxd.max;
-			double minZ = minmaxd2.min * 0.01;
-			double maxZ = minmaxd2.max * 0.01;
+			double min = kpRange.min;
+			double max = kpRange.max;
+			double minZ = zRange.min * 0.01;
+			double maxZ = zRange.max * 0.01;
 			double centerKp = (min + max) * 0.5;
 			// The data fills 90% of the plot. Vertical bounds arrive in cm and are converted to
 			// metres, and 20 px are left for the label strip.
@@ -1463,10 +1463,10 @@ namespace NaviModel
 				{
 					return vPipes[0].m_vPoints_cm.Last().z * 0.01;
 				}
-				EVector3D eVector3D = Geometry.PointAlongLine(vPipes[0].m_vPoints_cm, vPipes[0].m_vKPList, kp);
-				if (eVector3D != null)
+				EVector3D pipePoint = Geometry.PointAlongLine(vPipes[0].m_vPoints_cm, vPipes[0].m_vKPList, kp);
+				if (pipePoint != null)
 				{
-					return eVector3D.z * 0.01;
+					return pipePoint.z * 0.01;
 				}
 			}
 			PipetrackerManager pipManager = _pipManager;
@@ -1478,10 +1478,10 @@ namespace NaviModel
 					return filteredPointAtKp.z * 0.01;
 				}
 			}
-			EVector3D eVector3D2 = GlobalSingleton.getConvenientPositionForKP_cm(kp);
-			if (eVector3D2 != null)
+			EVector3D convenientPosition = GlobalSingleton.getConvenientPositionForKP_cm(kp);
+			if (convenientPosition != null)
 			{
-				return eVector3D2.z * 0.01;
+				return convenientPosition.z * 0.01;
 			}
 			return 1E+300;
 		}

@@ -269,29 +269,29 @@ namespace NaviModel
         {
             Curve curve = new Curve(v_m, System.Drawing.Color.Black);
             double depth = curve.getDepth();
-            Level level = null;
+            Level targetLevel = null;
             int i = 0;
             int count = base.m_Children.Count;
             while (i < count)
             {
-                Level level2 = (Level)base.m_Children[i];
+                Level existingLevel = (Level)base.m_Children[i];
                 // Levels are matched by exact equality of depth, so depths that differ only by
                 // rounding make separate levels.
-                if (level2.getDepth() == depth)
+                if (existingLevel.getDepth() == depth)
                 {
-                    level = level2;
+                    targetLevel = existingLevel;
                     break;
                 }
                 i++;
             }
-            if (level == null)
+            if (targetLevel == null)
             {
-                level = new Level(depth, us);
+                targetLevel = new Level(depth, us);
                 // A level is created on first use of a depth, so every curve of one depth ends up
                 // under one level.
-                base.AddChildNoLog(level);
+                base.AddChildNoLog(targetLevel);
             }
-            level.AddChildNoLog(curve);
+            targetLevel.AddChildNoLog(curve);
         }
 
         protected override bool Load()
@@ -768,14 +768,14 @@ namespace NaviModel
 				int count = this.polyline.m_vPoints.Count;
 				for (int i = 0; i < count; i++)
 				{
-					EVector3D eVector3D = this.polyline.m_vPoints[i];
-					EVector3D eVector3D2 = curve.polyline.m_vPoints[i];
-					comparison = eVector3D.x.CompareTo(eVector3D2.x);
+					EVector3D thisPoint = this.polyline.m_vPoints[i];
+					EVector3D otherPoint = curve.polyline.m_vPoints[i];
+					comparison = thisPoint.x.CompareTo(otherPoint.x);
 					if (comparison != 0)
 					{
 						return comparison;
 					}
-					comparison = eVector3D.y.CompareTo(eVector3D2.y);
+					comparison = thisPoint.y.CompareTo(otherPoint.y);
 					if (comparison != 0)
 					{
 						return comparison;

@@ -46,24 +46,24 @@ namespace NaviModel
 		/// </summary>
 		public static bool aa()
 		{
-			List<EVector3D> list = new List<EVector3D>();
-			list.Add(new EVector3D(0.5, 0.5, 0.0));
-			list.Add(new EVector3D(1.5, 0.5, 0.0));
-			list.Add(new EVector3D(2.5, 0.5, 0.0));
+			List<EVector3D> firstPoints = new List<EVector3D>();
+			firstPoints.Add(new EVector3D(0.5, 0.5, 0.0));
+			firstPoints.Add(new EVector3D(1.5, 0.5, 0.0));
+			firstPoints.Add(new EVector3D(2.5, 0.5, 0.0));
 			List<EVector3D> v = new List<EVector3D>();
 			v.Add(new EVector3D(3.5, 0.5, 0.0));
 			v.Add(new EVector3D(4.5, 0.5, 0.0));
 			v.Add(new EVector3D(5.5, 0.5, 0.0));
-			MemDB mDB = makedb(list, "DTM1", "F1");
-			MemDB mDB2 = makedb(v, "DTM2", "F2");
+			MemDB firstDb = makedb(firstPoints, "DTM1", "F1");
+			MemDB secondDb = makedb(v, "DTM2", "F2");
 			List<EVector3D> polygon_cm = Alvetro.Utils.LocalGeometry.makeBox(300.0, 50.0, 200.0, 100.0);
-			List<PointEditorCleaning.DtmEntry> list2 = new List<PointEditorCleaning.DtmEntry>();
-			list2.Add(new E(mDB));
-			list2.Add(new E(mDB2));
+			List<PointEditorCleaning.DtmEntry> dtmEntries = new List<PointEditorCleaning.DtmEntry>();
+			dtmEntries.Add(new E(firstDb));
+			dtmEntries.Add(new E(secondDb));
 			string tempFolder = QuickTest.getTempFolder();
-			PointEditorCleaning.run(polygon_cm, list2, tempFolder, null, delete_all_points);
-			int[] depthMap1 = mDB.loadMap(mDB.getFileID("depth.map", create: false), 0, 0, 32);
-			int[] depthMap2 = mDB2.loadMap(mDB2.getFileID("depth.map", create: false), 0, 0, 32);
+			PointEditorCleaning.run(polygon_cm, dtmEntries, tempFolder, null, delete_all_points);
+			int[] depthMap1 = firstDb.loadMap(firstDb.getFileID("depth.map", create: false), 0, 0, 32);
+			int[] depthMap2 = secondDb.loadMap(secondDb.getFileID("depth.map", create: false), 0, 0, 32);
 			return 1 != 0 && depthMap1[0] == 0 && depthMap1[1] == 0 && depthMap1[2] == int.MinValue && depthMap2[3] == int.MinValue && depthMap2[4] == 0 && depthMap2[5] == 0;
 		}
 

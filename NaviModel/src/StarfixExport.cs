@@ -193,32 +193,32 @@ namespace NaviModel
 			List<string> l = new List<string> { "Events", "Track", "Top of Pipe (TOP)", "Bottom of Pipe (BOP)", "Mean Adjacent Seabed Level (MADJ)", "Mean (Undisturbed) Seabed Level (MSBL)", "Top of Cover (TOC)", "Cross Profiles", "Raw PipeTracker" };
 			// Nine flags, one per entry in l and in the same order. The indices are used
 			// throughout this class.
-			List<bool> list = new List<bool> { false, false, false, false, false, false, false, false, false };
-			for (int i = 0; i < list.Count; i++)
+			List<bool> contentFlags = new List<bool> { false, false, false, false, false, false, false, false, false };
+			for (int i = 0; i < contentFlags.Count; i++)
 			{
-				list[i] = Recent.getBool("StarfixContents" + i, false);
+				contentFlags[i] = Recent.getBool("StarfixContents" + i, false);
 			}
-			if (new CheckBoxWindow(l, list, "Choose data to export").ShowDialog() != DialogResult.OK)
+			if (new CheckBoxWindow(l, contentFlags, "Choose data to export").ShowDialog() != DialogResult.OK)
 			{
 				return;
 			}
-			for (int j = 0; j < list.Count; j++)
+			for (int j = 0; j < contentFlags.Count; j++)
 			{
-				Recent.setBool("StarfixContents" + j, list[j]);
+				Recent.setBool("StarfixContents" + j, contentFlags[j]);
 			}
 			// Checked before the settings form opens, so the Track combo is never shown empty.
-			if (list[1] && !Enumerable.Any(GlobalSingleton.DataModel.getSelectables<ETrack>()))
+			if (contentFlags[1] && !Enumerable.Any(GlobalSingleton.DataModel.getSelectables<ETrack>()))
 			{
 				EMessageBox.Show("No Track Found", "Exiting export", "OK", MessageIcon.Error);
 				return;
 			}
-			List<PipetrackerManager> selectables = dataModel.getSelectables<PipetrackerManager>();
-			if (list[8] && selectables.Count == 0)
+			List<PipetrackerManager> pipeTrackers = dataModel.getSelectables<PipetrackerManager>();
+			if (contentFlags[8] && pipeTrackers.Count == 0)
 			{
 				EMessageBox.Show("No Pipe Tracker Found", "Exiting export", "OK", MessageIcon.Error);
 				return;
 			}
-			if (list[2] || list[3] || list[4] || list[5] || list[6] || list[7])
+			if (contentFlags[2] || contentFlags[3] || contentFlags[4] || contentFlags[5] || contentFlags[6] || contentFlags[7])
 			{
 				if (!Enumerable.Any(GlobalSingleton.DataModel.getSelectables<EPipeLine>()))
 				{
@@ -226,7 +226,7 @@ namespace NaviModel
 					return;
 				}
 			}
-			Settings settings = new Settings(list);
+			Settings settings = new Settings(contentFlags);
 			if (!new AutoForm(settings, "Configure Export", 400, true, skin: null, "StarfixExchangeExport", 600).ShowDialog(GlobalSingleton.MF))
 			{
 				return;
@@ -243,9 +243,9 @@ namespace NaviModel
 				endKP = ePipeLine.maxKP;
 			}
 			string contentNames = "";
-			for (int k = 0; k < list.Count; k++)
+			for (int k = 0; k < contentFlags.Count; k++)
 			{
-				if (list[k])
+				if (contentFlags[k])
 				{
 					contentNames = contentNames + l[k] + ",";
 				}
@@ -266,7 +266,7 @@ namespace NaviModel
 				return;
 			}
 			GlobalSingleton.LogMessage(DateTime.Now.ToStringHH() + " StarfixNG.Drawing Exchange File Export Started ");
-			if (list[2] || list[3] || list[4] || list[5] || list[6] || list[7] || list[8])
+			if (contentFlags[2] || contentFlags[3] || contentFlags[4] || contentFlags[5] || contentFlags[6] || contentFlags[7] || contentFlags[8])
 			{
 				ExportData exportData = new ExportData();
 				EPipeLine p = null;
@@ -294,13 +294,13 @@ namespace NaviModel
 						pipe = p,
 						startKP = startKP,
 						endKP = endKP,
-						b_contents = list,
+						b_contents = contentFlags,
 						innerleft = innerleft,
 						innerright = innerright,
 						outerleft = outerleft,
 						outerright = outerright,
 						cover = cover,
-						pipeTrackerManager = (Enumerable.Any(selectables) ? selectables[0] : null),
+						pipeTrackerManager = (Enumerable.Any(pipeTrackers) ? pipeTrackers[0] : null),
 						settings = settings,
 						kpProvider = nMRunline
 					};
@@ -316,37 +316,37 @@ namespace NaviModel
 					pf.Close();
 					// Each tag is added only when its flag is set. Its content may still be empty
 					// if the matching flag lines or records were absent.
-					if (list[2])
+					if (contentFlags[2])
 					{
 						((simpleXMLTag)simpleXMLWriter).addTag("topofpipe").setParam("Version", "1").setParam("Format", "Kp,Easting,Northing,Height")
 							.setContent(exportData.s_topofpipe);
 					}
-					if (list[3])
+					if (contentFlags[3])
 					{
 						((simpleXMLTag)simpleXMLWriter).addTag("bottomofpipe").setParam("Version", "1").setParam("Format", "Kp,Easting,Northing,Height")
 							.setContent(exportData.s_bottomofpipe);
 					}
-					if (list[4])
+					if (contentFlags[4])
 					{
 						((simpleXMLTag)simpleXMLWriter).addTag("meanadjacent").setParam("Version", "1").setParam("Format", "Kp,Easting,Northing,Height")
 							.setContent(exportData.s_meanadjacent);
 					}
-					if (list[5])
+					if (contentFlags[5])
 					{
 						((simpleXMLTag)simpleXMLWriter).addTag("meanseabed").setParam("Version", "1").setParam("Format", "Kp,Easting,Northing,Height")
 							.setContent(exportData.s_meanseabed);
 					}
-					if (list[6])
+					if (contentFlags[6])
 					{
 						((simpleXMLTag)simpleXMLWriter).addTag("topofcover").setParam("Version", "1").setParam("Format", "Kp,Easting,Northing,Height")
 							.setContent(exportData.s_cover);
 					}
-					if (list[7])
+					if (contentFlags[7])
 					{
 						((simpleXMLTag)simpleXMLWriter).addTag("CrossProfiles").setParam("Version", "1").setParam("Format", "DateTime,Kp,Easting,Northing,Height,Heading,PipeDiameter,NoPoints,Delta ENZArrays")
 							.setContent(exportData.s_profile);
 					}
-					if (list[8])
+					if (contentFlags[8])
 					{
 						((simpleXMLTag)simpleXMLWriter).addTag("PipeTracker").setParam("Version", "1").setParam("Format", "Kp,Easting,Northing,Height")
 							.setContent(exportData.s_pipe);
@@ -358,13 +358,13 @@ namespace NaviModel
 					return;
 				}
 			}
-			if (list[0])
+			if (contentFlags[0])
 			{
 				string eventData = "\n";
-				List<NaviModel.Event.Event> selectables2 = dataModel.getSelectables<NaviModel.Event.Event>();
+				List<NaviModel.Event.Event> events = dataModel.getSelectables<NaviModel.Event.Event>();
 				// The value is read but not used.
 				string _ = GlobalSingleton.DataModel.projectSettings.exportSettings.m_sPipeLineSystem;
-				foreach (NaviModel.Event.Event e in selectables2)
+				foreach (NaviModel.Event.Event e in events)
 				{
 					string linkedKpValue = "";
 					if (e.LinkedEvent != null)
@@ -485,22 +485,22 @@ namespace NaviModel
 					}
 					// The order here fixes the column order of each event row. The extra columns
 					// inserted below follow the Format header.
-					List<DynamicEventData.DynamicEventTypes> list2 = new List<DynamicEventData.DynamicEventTypes>();
-					list2.Add(DynamicEventData.DynamicEventTypes.Date);
-					list2.Add(DynamicEventData.DynamicEventTypes.KP);
-					list2.Add(DynamicEventData.DynamicEventTypes.Easting);
-					list2.Add(DynamicEventData.DynamicEventTypes.Northing);
-					list2.Add(DynamicEventData.DynamicEventTypes.Depth);
-					list2.Add(DynamicEventData.DynamicEventTypes.Length);
-					list2.Add(DynamicEventData.DynamicEventTypes.Width);
-					list2.Add(DynamicEventData.DynamicEventTypes.Height);
+					List<DynamicEventData.DynamicEventTypes> eventColumns = new List<DynamicEventData.DynamicEventTypes>();
+					eventColumns.Add(DynamicEventData.DynamicEventTypes.Date);
+					eventColumns.Add(DynamicEventData.DynamicEventTypes.KP);
+					eventColumns.Add(DynamicEventData.DynamicEventTypes.Easting);
+					eventColumns.Add(DynamicEventData.DynamicEventTypes.Northing);
+					eventColumns.Add(DynamicEventData.DynamicEventTypes.Depth);
+					eventColumns.Add(DynamicEventData.DynamicEventTypes.Length);
+					eventColumns.Add(DynamicEventData.DynamicEventTypes.Width);
+					eventColumns.Add(DynamicEventData.DynamicEventTypes.Height);
 					string endKpText = "";
 					if (e.LinkedEvent != null)
 					{
 						endKpText = e.LinkedEvent.GetDynamicValueObject($"[{DynamicEventData.DynamicEventTypes.KP}]", 5, "yyyy/MM/dd HH:mm:ss.fff").ToString();
 					}
 					// The query is lazy, so values are read during the loop below.
-					IEnumerable<Tuple<DynamicEventData.DynamicEventTypes, object>> enumerable = Enumerable.Select(list2, (DynamicEventData.DynamicEventTypes x) => new Tuple<DynamicEventData.DynamicEventTypes, object>(x, e.GetDynamicValueObject($"[{x}]", 5, "yyyy/MM/dd HH:mm:ss.fff")));
+					IEnumerable<Tuple<DynamicEventData.DynamicEventTypes, object>> enumerable = Enumerable.Select(eventColumns, (DynamicEventData.DynamicEventTypes x) => new Tuple<DynamicEventData.DynamicEventTypes, object>(x, e.GetDynamicValueObject($"[{x}]", 5, "yyyy/MM/dd HH:mm:ss.fff")));
 					string eventRow = "";
 					foreach (Tuple<DynamicEventData.DynamicEventTypes, object> item in enumerable)
 					{
@@ -532,7 +532,7 @@ namespace NaviModel
 				((simpleXMLTag)simpleXMLWriter).addTag(l[0]).setParam("Version", "1").setParam("Format", "DateTime, DrametixCode, Type, Description, Kp, EndKp, Easting, Northing, Depth, Length, Width, Height, VideoNumber, DiveNumber, AnomalyNumber, ExportCode, FieldJointNumber, Potential, Wear, Activity, Comment")
 					.setContent(eventData);
 			}
-			if (list[1])
+			if (contentFlags[1])
 			{
 				ETrack eTrack = settings.tracks[settings.etResult];
 				double kpbeg1 = 0.0;
@@ -636,7 +636,7 @@ namespace NaviModel
 			for (double kp = kpStart; kp <= kpEnd; kp += (double)settings.betweenNodes_m * 0.001)
 			{
 				EVector3D position_m = pipe.KpToPipePoint(kp);
-				EVector3D eVector3D = new EVector3D(position_m.X * 0.01, position_m.Y * 0.01, position_m.Z * 0.01);
+				EVector3D scaledPosition = new EVector3D(position_m.X * 0.01, position_m.Y * 0.01, position_m.Z * 0.01);
 				// The fraction is KP divided by range length, not progress from the start, so it
 				// can exceed 1.
 				progressForm.onProgress(kp / kpRange, kp.ToString() + "/" + kpRange);
@@ -655,11 +655,11 @@ namespace NaviModel
 				// Scales the normal so one step is width*100/noOfPoints cm. Example: 2.5 m and 500
 				// points give 0.5 cm, so noOfPoints steps span the full width.
 				nonOneNormalizedNormal.normalize((double)settings.width_m * 100.0 / (double)settings.noOfPoints);
-				EVector3D eVector3D2 = new EVector3D();
+				EVector3D alongDirection = new EVector3D();
 				// Rotates the normal by 90 degrees in plan to get the along-pipe direction. Its
 				// heading is written as Heading.
-				eVector3D2.set(0.0 - nonOneNormalizedNormal.y, nonOneNormalizedNormal.x, 0.0);
-				double r = eVector3D2.heading();
+				alongDirection.set(0.0 - nonOneNormalizedNormal.y, nonOneNormalizedNormal.x, 0.0);
+				double r = alongDirection.heading();
 				int numpoints = settings.noOfPoints;
 				// Depths are positive down in cm. Top of pipe is the centre depth minus half the
 				// diameter.
@@ -672,7 +672,7 @@ namespace NaviModel
 				{
 					deltas = DeltasFromCurrentDTMSurfaceForCrossProfile(tagSettings, delta, position_m, nonOneNormalizedNormal, sur, depth_topOfPipe_cm, deltas, ref numpoints);
 				}
-				string positionFields = kp.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(eVector3D.X, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(eVector3D.Y, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
+				string positionFields = kp.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(scaledPosition.X, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(scaledPosition.Y, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
 				double topOfPipeHeight = 0.0 - depth_topOfPipe_cm * 0.01;
 				exportData.s_profile = exportData.s_profile + unixSeconds + "," + positionFields + Math.Round(topOfPipeHeight, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(r, 2).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + (pipe.getPipeDiameterAtKp_cm(kp) * 0.01).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + numpoints.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + deltas + "\n";
 				// After the profile at exact min KP, the position jumps to the first interval
@@ -753,10 +753,10 @@ namespace NaviModel
 			ETrack eTrack = o[0] as ETrack;
 			NMRunline nMRunline = o[1] as NMRunline;
 			var readOnlyList = eTrack.getRecords();
-			TrackRecord trackRecord = readOnlyList[0];
-			TrackRecord trackRecord2 = readOnlyList[readOnlyList.Count - 1];
-			EVector3D startPoint = new EVector3D((double)trackRecord.x * 0.01, (double)trackRecord.y * 0.01, (double)trackRecord.z * 0.01);
-			EVector3D endPoint = new EVector3D((double)trackRecord2.x * 0.01, (double)trackRecord2.y * 0.01, (double)trackRecord2.z * 0.01);
+			TrackRecord firstRecord = readOnlyList[0];
+			TrackRecord lastRecord = readOnlyList[readOnlyList.Count - 1];
+			EVector3D startPoint = new EVector3D((double)firstRecord.x * 0.01, (double)firstRecord.y * 0.01, (double)firstRecord.z * 0.01);
+			EVector3D endPoint = new EVector3D((double)lastRecord.x * 0.01, (double)lastRecord.y * 0.01, (double)lastRecord.z * 0.01);
 			kpbeg = nMRunline.PositionToKp(startPoint);
 			kpend = nMRunline.PositionToKp(endPoint);
 			int count = readOnlyList.Count;
@@ -785,20 +785,20 @@ namespace NaviModel
 				{
 					break;
 				}
-				EVector3D eVector3D = pipe.m_vPoints_cm[i];
-				EVector3D eVector3D2 = new EVector3D(eVector3D.X * 0.01, eVector3D.Y * 0.01, eVector3D.Z * 0.01);
-				double kp = tagSettings.kpProvider.PositionToKp(eVector3D2);
+				EVector3D vertexCm = pipe.m_vPoints_cm[i];
+				EVector3D vertexM = new EVector3D(vertexCm.X * 0.01, vertexCm.Y * 0.01, vertexCm.Z * 0.01);
+				double kp = tagSettings.kpProvider.PositionToKp(vertexM);
 				// The bounds are strict, so vertices at exactly startKP or endKP are left out.
 				if (!(kp <= tagSettings.startKP) && !(kp >= tagSettings.endKP))
 				{
-					string s_ = kp.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(eVector3D2.X, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(eVector3D2.Y, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
+					string s_ = kp.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(vertexM.X, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Math.Round(vertexM.Y, 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
 					if (tagSettings.b_contents[2])
 					{
-						AddTopOfPipeToTag(ref exportData.s_topofpipe, eVector3D, pipe, i, s_);
+						AddTopOfPipeToTag(ref exportData.s_topofpipe, vertexCm, pipe, i, s_);
 					}
 					if (tagSettings.b_contents[3])
 					{
-						AddBottomOfPipeToTag(ref exportData.s_bottomofpipe, eVector3D, pipe, i, s_);
+						AddBottomOfPipeToTag(ref exportData.s_bottomofpipe, vertexCm, pipe, i, s_);
 					}
 					if (tagSettings.b_contents[4])
 					{
@@ -810,7 +810,7 @@ namespace NaviModel
 					}
 					if (tagSettings.b_contents[6])
 					{
-						AddCoverToTag(tagSettings, ref exportData.s_cover, eVector3D, pipe, i, s_);
+						AddCoverToTag(tagSettings, ref exportData.s_cover, vertexCm, pipe, i, s_);
 					}
 				}
 			}

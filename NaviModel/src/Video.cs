@@ -1010,11 +1010,11 @@ namespace NaviModel
             int m = timespan.Minutes;
             int s = timespan.Seconds;
 
-            string time, str0;
+            string time, millisecondDigits;
             // Miliseconds rounded to nearest third decimal and add missing zeroes
             double tempValue = 0.001 * timespan.Milliseconds;
             // 0.045 formats as "0.045" and then loses its "0.", leaving three zero-padded digits.
-            str0 = tempValue.ToString("F" + 3, CultureInfo.InvariantCulture).Replace("0.", "");
+            millisecondDigits = tempValue.ToString("F" + 3, CultureInfo.InvariantCulture).Replace("0.", "");
 
             time = "";
             if (h < 10)
@@ -1047,7 +1047,7 @@ namespace NaviModel
                 {
                     time += s.ToString();
                 }
-                time = time + "." + str0;
+                time = time + "." + millisecondDigits;
             }
             return time;
         }

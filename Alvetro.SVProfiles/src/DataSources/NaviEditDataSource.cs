@@ -136,11 +136,11 @@ namespace Alvetro.SVProfiles.DataSources
 
                     // The first tuple value is used as the depth key and the other six become the
                     // samples at that depth.
-                    foreach (var (item1, item2, item3, item4, item5, item6, item7) in db_svParametersAtDepth)
+                    foreach (var (depth, soundVelocity, pressure, density, salinity, conductivity, temperature) in db_svParametersAtDepth)
                     {
 
-                        SVPSamplesAtDepth svpsAtDepth = new SVPSamplesAtDepth(item2, item3, item4, item5, item6, item7);
-                        svpProfile.AddSVPSample(item1, svpsAtDepth);
+                        SVPSamplesAtDepth svpsAtDepth = new SVPSamplesAtDepth(soundVelocity, pressure, density, salinity, conductivity, temperature);
+                        svpProfile.AddSVPSample(depth, svpsAtDepth);
                     }
 
 

@@ -47,28 +47,28 @@ namespace NaviModel.BackgroundMap
             this.layers.Clear();
             // Only nested Layer elements are taken, so the top root Layer, which groups the rest,
             // is skipped. Layers with no Name cannot be requested and are left out.
-            foreach (XElement element in doc.Root?.Descendants("Layer").ToList<XElement>())
+            foreach (XElement layerElement in doc.Root?.Descendants("Layer").ToList<XElement>())
             {
-                if (element.Parent.Name == "Layer")
+                if (layerElement.Parent.Name == "Layer")
                 {
-                    XElement element2 = element.Element("Name");
-                    XElement element3 = element.Element("Title");
-                    XElement element4 = element.Element("Abstract");
-                    if (element2 != null)
+                    XElement nameElement = layerElement.Element("Name");
+                    XElement titleElement = layerElement.Element("Title");
+                    XElement abstractElement = layerElement.Element("Abstract");
+                    if (nameElement != null)
                     {
-                        string str = element2.Value;
-                        string str2 = (element3 != null) ? element3.Value : "";
-                        string str3 = "";
-                        if (element4 != null)
+                        string layerName = nameElement.Value;
+                        string layerTitle = (titleElement != null) ? titleElement.Value : "";
+                        string layerAbstract = "";
+                        if (abstractElement != null)
                         {
-                            str3 = element4.Value;
+                            layerAbstract = abstractElement.Value;
                         }
                         bool flag = false;
                         // Duplicate names that appear more than once in the tree are kept only
                         // once, at their first position.
                         foreach (Layer layer in this.layers)
                         {
-                            if (layer.name == str)
+                            if (layer.name == layerName)
                             {
                                 flag = true;
                                 break;
@@ -77,12 +77,12 @@ namespace NaviModel.BackgroundMap
                         if (!flag)
                         {
                             Layer item = new Layer();
-                            item.name = str;
-                            item.title = str2;
+                            item.name = layerName;
+                            item.title = layerTitle;
                             // The enabled state is remembered per server and layer under the key
                             // "<server name>_<layer name>".
                             item.enabled = Alvetro.Utils.Recent.getBool(this.name + "_" + item.name, false);
-                            item.description = this.GetDescription(str, str3);
+                            item.description = this.GetDescription(layerName, layerAbstract);
                             this.layers.Add(item);
                         }
                     }
@@ -192,18 +192,18 @@ namespace NaviModel.BackgroundMap
             int num = 0;
             // Every extra server is cast to ExtraWMSserver, so a list that holds any other kind
             // throws here.
-            foreach (ExtraWMSserver serverW in from x in extraServers select (ExtraWMSserver) x)
+            foreach (ExtraWMSserver extraServer in from x in extraServers select (ExtraWMSserver) x)
             {
                 if (extraServersVisibility[num])
                 {
-                    if (serverW.WMSserver.layers.Count > 0)
+                    if (extraServer.WMSserver.layers.Count > 0)
                     {
-                        foreach (Layer extraLayer in serverW.WMSserver.layers.FindAll(x => x.enabled))
+                        foreach (Layer extraLayer in extraServer.WMSserver.layers.FindAll(x => x.enabled))
                         {
                             path = path + "," + extraLayer.name;
                         }
                         // The opacity goes into the key only for servers that have layers.
-                        path = path + ",opacity_" + serverW.opacity_pct;
+                        path = path + ",opacity_" + extraServer.opacity_pct;
                     }
                     num++;
                 }
@@ -217,13 +217,13 @@ namespace NaviModel.BackgroundMap
                 path = path + "," + this.extraSettings.AppendExtraInfoForCaching();
             }
             num = 0;
-            foreach (ExtraWMSserver serverW2 in from x in extraServers select (ExtraWMSserver) x)
+            foreach (ExtraWMSserver settingsServer in from x in extraServers select (ExtraWMSserver) x)
             {
                 if (extraServersVisibility[num])
                 {
-                    if (serverW2.WMSserver.extraSettings != null)
+                    if (settingsServer.WMSserver.extraSettings != null)
                     {
-                        path = path + "," + serverW2.WMSserver.extraSettings.AppendExtraInfoForCaching();
+                        path = path + "," + settingsServer.WMSserver.extraSettings.AppendExtraInfoForCaching();
                     }
                     num++;
                 }
@@ -259,8 +259,8 @@ namespace NaviModel.BackgroundMap
                 {
                     return null;
                 }
-                EUtil.GetEastingNorthingBBfromTileRequest(level, tx, ty, out EVector2D vectord, out EVector2D vectord2);
-                Stream responseFromURL = this.GetResponseFromURL(this.SetMapURL(vectord, vectord2));
+                EUtil.GetEastingNorthingBBfromTileRequest(level, tx, ty, out EVector2D westNorthCorner, out EVector2D eastSouthCorner);
+                Stream responseFromURL = this.GetResponseFromURL(this.SetMapURL(westNorthCorner, eastSouthCorner));
                 return ((responseFromURL != null) ? new Bitmap(responseFromURL) : null);
             }
             catch (Exception exception)
@@ -282,8 +282,8 @@ namespace NaviModel.BackgroundMap
                 {
                     return null;
                 }
-                EUtil.GetEastingNorthingBBfromTileRequest(level, tx, ty, out EVector2D vectord, out EVector2D vectord2);
-                string url = this.SetMapURL(vectord, vectord2);
+                EUtil.GetEastingNorthingBBfromTileRequest(level, tx, ty, out EVector2D westNorthCorner, out EVector2D eastSouthCorner);
+                string url = this.SetMapURL(westNorthCorner, eastSouthCorner);
                 Stream responseFromURL = this.GetResponseFromURL(url);
                 Bitmap item = (responseFromURL != null) ? new Bitmap(responseFromURL) : null;
                 if (item != null)
@@ -293,7 +293,7 @@ namespace NaviModel.BackgroundMap
                     imgs.Add(item);
                     opas.Add(1f);
                 }
-                List<Thread> list = new List<Thread>();
+                List<Thread> workerThreads = new List<Thread>();
                 int j = 0;
                 // Each visible extra server is fetched on its own background thread. All threads
                 // are joined before baking, so imgs and opas are complete when merged.
@@ -305,13 +305,13 @@ namespace NaviModel.BackgroundMap
                         if (extraServersVisibility[j])
                         {
                             ExtraTMSserver.ImageRequestInfo imgInfo = new ExtraTMSserver.ImageRequestInfo();
-                            string serverUrl = server.WMSserver.SetMapURL(vectord, vectord2);
+                            string serverUrl = server.WMSserver.SetMapURL(westNorthCorner, eastSouthCorner);
                             // imgs and opas are shared by every thread. The worker pairs each
                             // image with its opacity.
                             Thread thread = new Thread(() => this.GetImageFromExtraServer(imgs, opas, serverUrl, (float) server.opacity_pct, imgInfo)) {
                                 IsBackground = true
                             };
-                            list.Add(thread);
+                            workerThreads.Add(thread);
                             thread.Start();
                             j++;
                         }
@@ -322,9 +322,9 @@ namespace NaviModel.BackgroundMap
                         }
                     }
                 }
-                foreach (Thread thread2 in list)
+                foreach (Thread workerThread in workerThreads)
                 {
-                    thread2.Join();
+                    workerThread.Join();
                 }
                 return EUtil.BakeImagesOfSameSizeIntoOne(imgs, opas);
             }
@@ -405,10 +405,10 @@ namespace NaviModel.BackgroundMap
                 Layer layer = this.layers[j];
                 dgc.currentClientObject = layer;
                 string categoryName = !string.IsNullOrWhiteSpace(layer.title) ? layer.title : layer.name;
-                dynamicEntry entry1 = (dynamicEntry) dgc.addBool(categoryName, "enabled", layer.description);
+                dynamicEntry enabledEntry = (dynamicEntry) dgc.addBool(categoryName, "enabled", layer.description);
                 // A toggle saves the choice at once and repaints, so the tile cache key, which is
                 // built from the enabled layers, changes too.
-                entry1.onChanged = (dynamicEntry.onChangedDel) Delegate.Combine(entry1.onChanged, new dynamicEntry.onChangedDel(delegate {
+                enabledEntry.onChanged = (dynamicEntry.onChangedDel) Delegate.Combine(enabledEntry.onChanged, new dynamicEntry.onChangedDel(delegate {
                     this.SaveRecentActiveLayers();
                     bgMap.RepaintBGmapFromRoot();
                 }));
@@ -480,45 +480,45 @@ namespace NaviModel.BackgroundMap
 
         public string SetMapURL(EVector2D westNorthCorner_m, EVector2D eastSouthCorner_m)
         {
-            string str = this.getMapURL;
-            if (str.IndexOf("[url]") >= 0)
+            string mapUrl = this.getMapURL;
+            if (mapUrl.IndexOf("[url]") >= 0)
             {
-                str = str.Replace("[url]", this.urlcode);
+                mapUrl = mapUrl.Replace("[url]", this.urlcode);
             }
-            if (str.IndexOf("[version]") > 0)
+            if (mapUrl.IndexOf("[version]") > 0)
             {
-                str = str.Replace("[version]", this.wmsVersion);
+                mapUrl = mapUrl.Replace("[version]", this.wmsVersion);
             }
-            if (str.IndexOf("[layer]") > 0)
+            if (mapUrl.IndexOf("[layer]") > 0)
             {
-                str = str.Replace("[layer]", this.RequestLayers());
+                mapUrl = mapUrl.Replace("[layer]", this.RequestLayers());
             }
-            if (str.IndexOf("[style]") > 0)
+            if (mapUrl.IndexOf("[style]") > 0)
             {
-                str = str.Replace("[style]", this.style);
+                mapUrl = mapUrl.Replace("[style]", this.style);
             }
-            if (((str.IndexOf("[minE]") > 0) && (str.IndexOf("[minN]") > 0)) && ((str.IndexOf("[maxE]") > 0) && (str.IndexOf("[maxN]") > 0)))
+            if (((mapUrl.IndexOf("[minE]") > 0) && (mapUrl.IndexOf("[minN]") > 0)) && ((mapUrl.IndexOf("[maxE]") > 0) && (mapUrl.IndexOf("[maxN]") > 0)))
             {
                 CultureInfo invariantCulture = CultureInfo.InvariantCulture;
                 // The "R" format with invariant culture writes round-trip numbers with a '.'
                 // decimal point whatever the user's locale.
-                string str2 = westNorthCorner_m.x.ToString("R", (IFormatProvider) invariantCulture);
+                string minEasting = westNorthCorner_m.x.ToString("R", (IFormatProvider) invariantCulture);
                 // The corners are in the order of north-west then south-east, so the minimum
                 // northing comes from the south-east y and the maximum from the north-west y.
-                string str3 = eastSouthCorner_m.y.ToString("R", (IFormatProvider) invariantCulture);
-                string str4 = eastSouthCorner_m.x.ToString("R", (IFormatProvider) invariantCulture);
-                string str5 = westNorthCorner_m.y.ToString("R", (IFormatProvider) invariantCulture);
-                str = str.Replace("[minE]", str2);
-                str = str.Replace("[minN]", str3);
-                str = str.Replace("[maxE]", str4);
-                str = str.Replace("[maxN]", str5);
+                string minNorthing = eastSouthCorner_m.y.ToString("R", (IFormatProvider) invariantCulture);
+                string maxEasting = eastSouthCorner_m.x.ToString("R", (IFormatProvider) invariantCulture);
+                string maxNorthing = westNorthCorner_m.y.ToString("R", (IFormatProvider) invariantCulture);
+                mapUrl = mapUrl.Replace("[minE]", minEasting);
+                mapUrl = mapUrl.Replace("[minN]", minNorthing);
+                mapUrl = mapUrl.Replace("[maxE]", maxEasting);
+                mapUrl = mapUrl.Replace("[maxN]", maxNorthing);
             }
             if (this.extraSettings != null)
             {
                 // Extra settings can add server-specific query parameters after the standard ones.
-                str = this.extraSettings.AppendExtraInfo(str);
+                mapUrl = this.extraSettings.AppendExtraInfo(mapUrl);
             }
-            return str;
+            return mapUrl;
         }
 
         /// <summary>
@@ -527,22 +527,22 @@ namespace NaviModel.BackgroundMap
         /// </summary>
         private string RequestLayers()
         {
-            List<Layer> list = this.layers.FindAll(x => x.enabled);
-            string str = "";
-            string str2 = "%2C";
-            for (int j = 0; j < list.Count; j++)
+            List<Layer> enabledLayers = this.layers.FindAll(x => x.enabled);
+            string layerList = "";
+            string separator = "%2C";
+            for (int j = 0; j < enabledLayers.Count; j++)
             {
-                string name = list[j].name;
-                str += name;
+                string name = enabledLayers[j].name;
+                layerList += name;
                 // The encoding runs on the whole string built so far; names already encoded have
                 // no ':' left, so nothing is encoded twice.
-                str = this.CheckIfLayerNameHadASemiColonAndIfYesReplaceItWithURLencoding(str);
-                if (j != (list.Count - 1))
+                layerList = this.CheckIfLayerNameHadASemiColonAndIfYesReplaceItWithURLencoding(layerList);
+                if (j != (enabledLayers.Count - 1))
                 {
-                    str += str2;
+                    layerList += separator;
                 }
             }
-            return str;
+            return layerList;
         }
 
         private string CheckIfLayerNameHadASemiColonAndIfYesReplaceItWithURLencoding(string layer)

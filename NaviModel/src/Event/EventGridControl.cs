@@ -1779,9 +1779,9 @@ DataGridViewCellContextMenuStripNeededEventArgs dataGridViewCellContextMenuStrip
                 var eventItem = row.DataBoundItem as EventItem;
                 if (eventItem != null)
                 {
-                    Event ev1 = eventItem.m_Ev;
+                    Event rowEvent = eventItem.m_Ev;
                     // LinkEvents runs on the parent collection once for each selected row.
-                    ev1.getParent<EventCollection>().LinkEvents();
+                    rowEvent.getParent<EventCollection>().LinkEvents();
                 }
             }
         
@@ -1800,12 +1800,12 @@ DataGridViewCellContextMenuStripNeededEventArgs dataGridViewCellContextMenuStrip
                 var eventItem = row.DataBoundItem as EventItem;
                 if (eventItem != null)
                 {
-                    Event ev1 = eventItem.m_Ev;
+                    Event rowEvent = eventItem.m_Ev;
 
-                    EventType evType = ev1.m_Parent as EventType;
+                    EventType evType = rowEvent.m_Parent as EventType;
                     if (evType != null)
                     {
-                        evType.ActOnPopupProperties(ev1, true);
+                        evType.ActOnPopupProperties(rowEvent, true);
                     }
                 }
             }
@@ -1909,20 +1909,20 @@ DataGridViewCellContextMenuStripNeededEventArgs dataGridViewCellContextMenuStrip
 
             if (dataGridView1 != null && dataGridView1.SelectedRows.Count > 0)
             {
-                DataGridViewRow row1 = this.dataGridView1.SelectedRows[0];
-                if (row1 == null)
+                DataGridViewRow selectedRow = this.dataGridView1.SelectedRows[0];
+                if (selectedRow == null)
                 {
                     return;
                 }
 
-                int index = row1.Index;
+                int index = selectedRow.Index;
                 if (dataGridView1.Rows.Count > index)
                 {
-                    DataGridViewRow row2 = dataGridView1.Rows[index];
-                    EventItem item = row2.DataBoundItem as EventItem;
-                    if (item != null)
+                    DataGridViewRow candidateRow = dataGridView1.Rows[index];
+                    EventItem selectedItem = candidateRow.DataBoundItem as EventItem;
+                    if (selectedItem != null)
                     {
-                        if (ev == item.m_Ev)
+                        if (ev == selectedItem.m_Ev)
                         {
                             rowToRemove = index;
                         }
@@ -1932,11 +1932,11 @@ DataGridViewCellContextMenuStripNeededEventArgs dataGridViewCellContextMenuStrip
                             {
                                 if (dataGridView1.Rows.Count > i)
                                 {
-                                    row2 = dataGridView1.Rows[i];
+                                    candidateRow = dataGridView1.Rows[i];
                                 }
-                                EventItem item2 = row2.DataBoundItem as EventItem;
-                                if ((item2 != null) &&
-                                    ReferenceEquals(ev, item2.m_Ev))
+                                EventItem scannedItem = candidateRow.DataBoundItem as EventItem;
+                                if ((scannedItem != null) &&
+                                    ReferenceEquals(ev, scannedItem.m_Ev))
                                 {
                                     rowToRemove = i;
                                     break;

@@ -165,11 +165,11 @@ namespace NaviModel.Event
             Log = new ComparisonLog();
             foreach (var type in ec1.EventsByType.Keys.Union(ec2.EventsByType.Keys).OrderBy(k => k))
             {
-                var list1 = ec1.EventsByType.TryGetValue(type, out var l1) ? l1 : new List<Event>();
-                var list2 = ec2.EventsByType.TryGetValue(type, out var l2) ? l2 : new List<Event>();
-                var stats = new TypeStatistics { TypePath = type, Count1 = list1.Count, Count2 = list2.Count };
-                var unmatched = new List<Event>(list2);
-                foreach (var ev in list1)
+                var firstEvents = ec1.EventsByType.TryGetValue(type, out var l1) ? l1 : new List<Event>();
+                var secondEvents = ec2.EventsByType.TryGetValue(type, out var l2) ? l2 : new List<Event>();
+                var stats = new TypeStatistics { TypePath = type, Count1 = firstEvents.Count, Count2 = secondEvents.Count };
+                var unmatched = new List<Event>(secondEvents);
+                foreach (var ev in firstEvents)
                 {
                     var nearest = unmatched.OrderBy(o => Distance2D(ev, o)).FirstOrDefault();
                     double d = nearest == null ? double.MaxValue : Distance2D(ev, nearest);

@@ -558,8 +558,8 @@ namespace NaviModel.Profiles
 						m_iAlignToStringFormCancelCount++;
 						return;
 					}
-					List<List<string>> list = new List<List<string>>();
-					List<ENMSelectable> list2 = new List<ENMSelectable>();
+					List<List<string>> rows = new List<List<string>>();
+					List<ENMSelectable> candidates = new List<ENMSelectable>();
 					foreach (ENMSelectable selectable in GetDataModel().getSelectables<ENMSelectable>())
 					{
 						string empty = string.Empty;
@@ -581,26 +581,26 @@ namespace NaviModel.Profiles
 						}
 						if (!string.IsNullOrEmpty(empty))
 						{
-							list.Add(new List<string>
+							rows.Add(new List<string>
 							{
 								empty,
 								selectable.GetLabel()
 							});
-							list2.Add(selectable);
+							candidates.Add(selectable);
 						}
 					}
 					Alvetro.Utils.ListSelectWindow listSelectWindow = new Alvetro.Utils.ListSelectWindow(new List<string>
 					{
 						"Type",
 						"Object"
-					}, list, multiSelect: false, "Align to...", 0, ColumnHeaderAutoResizeStyle.ColumnContent);
+					}, rows, multiSelect: false, "Align to...", 0, ColumnHeaderAutoResizeStyle.ColumnContent);
 					if (listSelectWindow.ShowDialog(GlobalSingleton.MF) != DialogResult.OK)
 					{
 						m_iAlignToStringFormCancelCount++;
 						return;
 					}
 					alignMode = "Object";
-					m_alignToSelectable = list2[listSelectWindow.selectedIndex];
+					m_alignToSelectable = candidates[listSelectWindow.selectedIndex];
 				}
 				Select(this);
 			}
@@ -677,25 +677,25 @@ namespace NaviModel.Profiles
 			ser.SerializeColor(ref m_oSlaveHeadColour, "SlaveHeadColour", Color.Green);
 			ser.SerializeBool(ref m_bIncludeRejectedPointsInCutLine, "IncludeRejectedPointsInCutLine");
 			ser.SerializeBool(ref m_bDrawProfileNameOn3DProfile, "ShowProfileNameOn3DView");
-			string referenceable = string.Empty;
+			string cacheFileName = string.Empty;
 			// When loading, both file names are joined onto the profiles folder. The selection
 			// file also gets the manager's file extension, matching how it is built when saving.
 			if (ser.IsLoading())
 			{
-				string referenceable2 = string.Empty;
-				ser.SerializeString(ref referenceable2, "ScanSetSelectionFile");
-				m_sScanSetSelectionFile = Path.Combine(ProfilesManager.GetFolderPath(), referenceable2 + ProfilesManager.fileExtension);
-				ser.SerializeString(ref referenceable, "CachePersistenceFileName");
-				m_sCachePersistenceFileNameBaseFullPath = Path.Combine(ProfilesManager.GetFolderPath(), referenceable);
+				string loadedSelectionName = string.Empty;
+				ser.SerializeString(ref loadedSelectionName, "ScanSetSelectionFile");
+				m_sScanSetSelectionFile = Path.Combine(ProfilesManager.GetFolderPath(), loadedSelectionName + ProfilesManager.fileExtension);
+				ser.SerializeString(ref cacheFileName, "CachePersistenceFileName");
+				m_sCachePersistenceFileNameBaseFullPath = Path.Combine(ProfilesManager.GetFolderPath(), cacheFileName);
 			}
 			if (ser.IsSaving())
 			{
 				// The flag list is rebuilt from the current index list on every save. Each entry
 				// pairs a scan's AbsTime with its Selected state.
 				m_bScanSetSelectionFlagsList.Clear();
-				string referenceable3 = m_ScanProfileCache.GetSurveyName() + ".ScanProfileScanSelector." + m_sGUID;
-				ser.SerializeString(ref referenceable3, "ScanSetSelectionFile");
-				m_sScanSetSelectionFile = Path.Combine(ProfilesManager.GetFolderPath(), referenceable3 + ProfilesManager.fileExtension);
+				string savedSelectionName = m_ScanProfileCache.GetSurveyName() + ".ScanProfileScanSelector." + m_sGUID;
+				ser.SerializeString(ref savedSelectionName, "ScanSetSelectionFile");
+				m_sScanSetSelectionFile = Path.Combine(ProfilesManager.GetFolderPath(), savedSelectionName + ProfilesManager.fileExtension);
 				foreach (ScanProfileCache.CacheIndexType item in m_vIndexCacheList)
 				{
 					m_bScanSetSelectionFlagsList.Add(new ScanSetSelectionFlag(item.AbsTime, item.Selected));
@@ -705,9 +705,9 @@ namespace NaviModel.Profiles
 				// output.
 				if (SaveScanSetSelectionList(m_sScanSetSelectionFile, m_bScanSetSelectionFlagsList))
 				{
-					referenceable = m_ScanProfileCache.GetSurveyName() + ".ScanProfile";
-					ser.SerializeString(ref referenceable, "CachePersistenceFileName");
-					m_sCachePersistenceFileNameBaseFullPath = Path.Combine(ProfilesManager.GetFolderPath(), referenceable);
+					cacheFileName = m_ScanProfileCache.GetSurveyName() + ".ScanProfile";
+					ser.SerializeString(ref cacheFileName, "CachePersistenceFileName");
+					m_sCachePersistenceFileNameBaseFullPath = Path.Combine(ProfilesManager.GetFolderPath(), cacheFileName);
 					m_ScanProfileCache.SaveToPersistedCache(m_sCachePersistenceFileNameBaseFullPath);
 				}
 			}
@@ -952,15 +952,15 @@ namespace NaviModel.Profiles
 					}
 				}).ContinueWith(delegate
 				{
-					DockPanel dockPanel2 = GlobalSingleton.MF.DockPanel;
-					if (dockPanel2 != null)
+					DockPanel mainDockPanel = GlobalSingleton.MF.DockPanel;
+					if (mainDockPanel != null)
 					{
 						if (m_oScanSelectorForm == null)
 						{
 							m_oScanSelectorForm = new ScanSetSelectorForm();
 							m_oScanSelectorForm.SetProfile(this, bKeepExistingSelections: false);
 						}
-						m_oScanSelectorForm.Show(dockPanel2, DockState.DockRight);
+						m_oScanSelectorForm.Show(mainDockPanel, DockState.DockRight);
 					}
 				}, TaskScheduler.FromCurrentSynchronizationContext());
 			}
@@ -1312,7 +1312,7 @@ namespace NaviModel.Profiles
 			m_ScanProfileCacheSelectedScan = m_ScanProfileCache.GetFullScan(cacheIndexItemSelected, m_oSurveySelected);
 			if (m_iScansToDisplayBeforeSelected > 0)
 			{
-				List<ScanProfileCacheResult> list = new List<ScanProfileCacheResult>();
+				List<ScanProfileCacheResult> beforeScans = new List<ScanProfileCacheResult>();
 				for (int i = 1; i <= m_iScansToDisplayBeforeSelected; i++)
 				{
 					// Neighbour scans are taken by list position, not by selected flag, so
@@ -1323,11 +1323,11 @@ namespace NaviModel.Profiles
 					{
 						break;
 					}
-					ScanProfileCache.CacheIndexType cacheIndexType = m_vIndexCacheList[beforeIndex];
-					ScanProfileCacheResult item = m_ScanProfileCache.GetFullScan(cacheIndexType, m_oSurveySelected);
-					list.Add(item);
+					ScanProfileCache.CacheIndexType beforeEntry = m_vIndexCacheList[beforeIndex];
+					ScanProfileCacheResult beforeScan = m_ScanProfileCache.GetFullScan(beforeEntry, m_oSurveySelected);
+					beforeScans.Add(beforeScan);
 				}
-				m_ScanProfileCacheSelectedBeforeList = list;
+				m_ScanProfileCacheSelectedBeforeList = beforeScans;
 			}
 			else if (m_ScanProfileCacheSelectedBeforeList.Count > 0)
 			{
@@ -1335,7 +1335,7 @@ namespace NaviModel.Profiles
 			}
 			if (m_iScansToDisplayAfterSelected > 0)
 			{
-				List<ScanProfileCacheResult> list2 = new List<ScanProfileCacheResult>();
+				List<ScanProfileCacheResult> afterScans = new List<ScanProfileCacheResult>();
 				for (int j = 1; j <= m_iScansToDisplayAfterSelected; j++)
 				{
 					int afterIndex = selectedIndex + j;
@@ -1343,11 +1343,11 @@ namespace NaviModel.Profiles
 					{
 						break;
 					}
-					ScanProfileCache.CacheIndexType cacheIndexType2 = m_vIndexCacheList[afterIndex];
-					ScanProfileCacheResult item2 = m_ScanProfileCache.GetFullScan(cacheIndexType2, m_oSurveySelected);
-					list2.Add(item2);
+					ScanProfileCache.CacheIndexType afterEntry = m_vIndexCacheList[afterIndex];
+					ScanProfileCacheResult afterScan = m_ScanProfileCache.GetFullScan(afterEntry, m_oSurveySelected);
+					afterScans.Add(afterScan);
 				}
-				m_ScanProfileCacheSelectedAfterList = list2;
+				m_ScanProfileCacheSelectedAfterList = afterScans;
 			}
 			else if (m_ScanProfileCacheSelectedAfterList.Count > 0)
 			{
@@ -1459,10 +1459,10 @@ namespace NaviModel.Profiles
 				}
 			}
 			EVector3D currentPosInm = new EVector3D(currentPosInCm);
-			EVector3D eVector3D = m_ScanProfileCache.GetFullScan(vIndexCacheList[prevIndex], m_oSurveySelected).m_ScanPlane.OrtogonalProjectionOntoPlane(currentPosInm);
-			double a = currentPosInm.horizontalDistance(eVector3D);
-			EVector3D eVector3D2 = m_ScanProfileCache.GetFullScan(vIndexCacheList[nextIndex], m_oSurveySelected).m_ScanPlane.OrtogonalProjectionOntoPlane(currentPosInm);
-			double b = currentPosInm.horizontalDistance(eVector3D2);
+			EVector3D prevProjected = m_ScanProfileCache.GetFullScan(vIndexCacheList[prevIndex], m_oSurveySelected).m_ScanPlane.OrtogonalProjectionOntoPlane(currentPosInm);
+			double a = currentPosInm.horizontalDistance(prevProjected);
+			EVector3D nextProjected = m_ScanProfileCache.GetFullScan(vIndexCacheList[nextIndex], m_oSurveySelected).m_ScanPlane.OrtogonalProjectionOntoPlane(currentPosInm);
+			double b = currentPosInm.horizontalDistance(nextProjected);
 			// Ties go to the following scan: the preceding scan is chosen only when it is strictly
 			// closer.
 			resultIndex = ((!(a < b)) ? nextIndex : prevIndex);
@@ -1562,10 +1562,10 @@ namespace NaviModel.Profiles
 			}
 			// This list holds one point list per head, indexed by head number. This assumes the
 			// master and slave indices are 0 and 1.
-			List<List<EVector3D>> list = new List<List<EVector3D>>();
-			list.Add(new List<EVector3D>());
+			List<List<EVector3D>> headTracks = new List<List<EVector3D>>();
+			headTracks.Add(new List<EVector3D>());
 			bool masterCutLineDone = false;
-			list.Add(new List<EVector3D>());
+			headTracks.Add(new List<EVector3D>());
 			bool slaveCutLineDone = false;
 			bool showDeleted = profile.drawDeleted();
 			string surveyFileName = m_oSurveySelected?.tree?.db?.getFileName(m_ScanProfileCacheSelectedScan.iFileBlockId);
@@ -1584,69 +1584,69 @@ namespace NaviModel.Profiles
 				{
 					continue;
 				}
-				EVector2D eVector2D = segment.globalBegin;
+				EVector2D segmentBegin = segment.globalBegin;
 				EVector2D globalEnd = segment.globalEnd;
-				double segmentLength = eVector2D.Distance(globalEnd);
-				EVector2D eVector2D2 = (globalEnd - eVector2D).normalize();
-				Color color = m_ScansToDisplayAfterSelectedColour;
-				Color color2 = m_ScansToDisplayBeforeSelectedColour;
-				graphicsBrush.Color = color;
-				foreach (ScanProfileCacheResult item in m_ScanProfileCacheSelectedAfterList)
+				double segmentLength = segmentBegin.Distance(globalEnd);
+				EVector2D segmentDirection = (globalEnd - segmentBegin).normalize();
+				Color afterColour = m_ScansToDisplayAfterSelectedColour;
+				Color beforeColour = m_ScansToDisplayBeforeSelectedColour;
+				graphicsBrush.Color = afterColour;
+				foreach (ScanProfileCacheResult afterScan in m_ScanProfileCacheSelectedAfterList)
 				{
-					if (item == null)
+					if (afterScan == null)
 					{
 						continue;
 					}
-					foreach (List<Tuple<DatabaseRecord, fullData, rawPointInfo>> item2 in item.m_vScanList)
+					foreach (List<Tuple<DatabaseRecord, fullData, rawPointInfo>> afterHeadList in afterScan.m_vScanList)
 					{
-						foreach (Tuple<DatabaseRecord, fullData, rawPointInfo> item3 in item2)
+						foreach (Tuple<DatabaseRecord, fullData, rawPointInfo> afterRecord in afterHeadList)
 						{
-							EVector3D eVector3D = new EVector3D(item3.Item1.E_cm, item3.Item1.N_cm, item3.Item1.depth_cm);
+							EVector3D afterPoint = new EVector3D(afterRecord.Item1.E_cm, afterRecord.Item1.N_cm, afterRecord.Item1.depth_cm);
 							// A point is projected onto the segment direction and drawn only when
 							// it falls strictly between the segment ends, at a position greater
 							// than 0 and less than the segment length.
-							double afterAlong = eVector2D2.dot(new EVector2D(eVector3D) - eVector2D);
+							double afterAlong = segmentDirection.dot(new EVector2D(afterPoint) - segmentBegin);
 							if (!(afterAlong <= 0.0) && !(afterAlong >= segmentLength))
 							{
-								profile.globalToLocalCoordinate(eVector3D.x, eVector3D.y, eVector3D.z, segment, out double x, out double y);
+								profile.globalToLocalCoordinate(afterPoint.x, afterPoint.y, afterPoint.z, segment, out double x, out double y);
 								g.FillRectangle(graphicsBrush, x - 1.5, y - 1.5, 2.0, 2.0);
 							}
 						}
 					}
 				}
-				graphicsBrush.Color = color2;
-				foreach (ScanProfileCacheResult item4 in m_ScanProfileCacheSelectedBeforeList)
+				graphicsBrush.Color = beforeColour;
+				foreach (ScanProfileCacheResult beforeScan in m_ScanProfileCacheSelectedBeforeList)
 				{
-					foreach (List<Tuple<DatabaseRecord, fullData, rawPointInfo>> item5 in item4.m_vScanList)
+					foreach (List<Tuple<DatabaseRecord, fullData, rawPointInfo>> beforeHeadList in beforeScan.m_vScanList)
 					{
-						foreach (Tuple<DatabaseRecord, fullData, rawPointInfo> item6 in item5)
+						foreach (Tuple<DatabaseRecord, fullData, rawPointInfo> beforeRecord in beforeHeadList)
 						{
-							EVector3D eVector3D2 = new EVector3D(item6.Item1.E_cm, item6.Item1.N_cm, item6.Item1.depth_cm);
-							double beforeAlong = eVector2D2.dot(new EVector2D(eVector3D2) - eVector2D);
+							EVector3D beforePoint = new EVector3D(beforeRecord.Item1.E_cm, beforeRecord.Item1.N_cm, beforeRecord.Item1.depth_cm);
+							double beforeAlong = segmentDirection.dot(new EVector2D(beforePoint) - segmentBegin);
 							if (!(beforeAlong <= 0.0) && !(beforeAlong >= segmentLength))
 							{
-								profile.globalToLocalCoordinate(eVector3D2.x, eVector3D2.y, eVector3D2.z, segment, out double x2, out double y2);
+								profile.globalToLocalCoordinate(beforePoint.x, beforePoint.y, beforePoint.z, segment, out double x2, out double y2);
 								g.FillRectangle(graphicsBrush, x2 - 1.5, y2 - 1.5, 2.0, 2.0);
 							}
 						}
 					}
 				}
-				foreach (Tuple<DatabaseRecord, fullData, rawPointInfo> item7 in m_ScanProfileCacheSelectedScan.m_vScanList[masterHead])
+				foreach (Tuple<DatabaseRecord, fullData, rawPointInfo> masterRecord in m_ScanProfileCacheSelectedScan.m_vScanList[masterHead])
 				{
-					EVector3D eVector3D3 = new EVector3D(item7.Item1.E_cm, item7.Item1.N_cm, item7.Item1.depth_cm);
+					EVector3D masterPoint = new EVector3D(masterRecord.Item1.E_cm, masterRecord.Item1.N_cm, masterRecord.Item1.depth_cm);
 					// The cut-line point lists are filled only during the first segment,
 					// controlled by masterCutLineDone and slaveCutLineDone. Rejected points are added only when
 					// IncludeRejectedPointsInCutLine is set.
-					if (!masterCutLineDone && (!item7.Item1.IsRejected || m_bIncludeRejectedPointsInCutLine))
+					if (!masterCutLineDone && (!masterRecord.Item1.IsRejected || m_bIncludeRejectedPointsInCutLine))
 					{
-						list[masterHead].Add(eVector3D3);
+						headTracks[masterHead].Add(masterPoint);
 					}
-					double masterAlong = eVector2D2.dot(new EVector2D(eVector3D3) - eVector2D);
+					double masterAlong = segmentDirection.dot(new EVector2D(masterPoint) - segmentBegin);
 					if (!(masterAlong <= 0.0) && !(masterAlong >= segmentLength))
 					{
 						// Rejected points are drawn in the deleted-point colour only when the
 						// profile shows deleted points; otherwise they are skipped.
-						if (item7.Item1.IsRejected)
+						if (masterRecord.Item1.IsRejected)
 						{
 							if (!showDeleted)
 							{
@@ -1658,7 +1658,7 @@ namespace NaviModel.Profiles
 						{
 							graphicsBrush.Color = m_oMasterHeadColour;
 						}
-						profile.globalToLocalCoordinate(eVector3D3.x, eVector3D3.y, eVector3D3.z, segment, out double x3, out double y3);
+						profile.globalToLocalCoordinate(masterPoint.x, masterPoint.y, masterPoint.z, segment, out double x3, out double y3);
 						if (drawHead1)
 						{
 							g.FillRectangle(graphicsBrush, x3 - 1.5, y3 - 1.5, 2.0, 2.0);
@@ -1666,17 +1666,17 @@ namespace NaviModel.Profiles
 					}
 				}
 				masterCutLineDone = true;
-				foreach (Tuple<DatabaseRecord, fullData, rawPointInfo> item8 in m_ScanProfileCacheSelectedScan.m_vScanList[slaveHeadIdxFromMaster])
+				foreach (Tuple<DatabaseRecord, fullData, rawPointInfo> slaveRecord in m_ScanProfileCacheSelectedScan.m_vScanList[slaveHeadIdxFromMaster])
 				{
-					EVector3D eVector3D4 = new EVector3D(item8.Item1.E_cm, item8.Item1.N_cm, item8.Item1.depth_cm);
-					if (!slaveCutLineDone && (!item8.Item1.IsRejected || m_bIncludeRejectedPointsInCutLine))
+					EVector3D slavePoint = new EVector3D(slaveRecord.Item1.E_cm, slaveRecord.Item1.N_cm, slaveRecord.Item1.depth_cm);
+					if (!slaveCutLineDone && (!slaveRecord.Item1.IsRejected || m_bIncludeRejectedPointsInCutLine))
 					{
-						list[slaveHeadIdxFromMaster].Add(eVector3D4);
+						headTracks[slaveHeadIdxFromMaster].Add(slavePoint);
 					}
-					double slaveAlong = eVector2D2.dot(new EVector2D(eVector3D4) - eVector2D);
+					double slaveAlong = segmentDirection.dot(new EVector2D(slavePoint) - segmentBegin);
 					if (!(slaveAlong <= 0.0) && !(slaveAlong >= segmentLength))
 					{
-						if (item8.Item1.IsRejected)
+						if (slaveRecord.Item1.IsRejected)
 						{
 							if (!showDeleted)
 							{
@@ -1688,7 +1688,7 @@ namespace NaviModel.Profiles
 						{
 							graphicsBrush.Color = m_oSlaveHeadColour;
 						}
-						profile.globalToLocalCoordinate(eVector3D4.x, eVector3D4.y, eVector3D4.z, segment, out double x4, out double y4);
+						profile.globalToLocalCoordinate(slavePoint.x, slavePoint.y, slavePoint.z, segment, out double x4, out double y4);
 						if (drawHead2)
 						{
 							g.FillRectangle(graphicsBrush, x4 - 1.5, y4 - 1.5, 2.0, 2.0);
@@ -1698,7 +1698,7 @@ namespace NaviModel.Profiles
 				slaveCutLineDone = true;
 				// The head track list is replaced only inside the segment loop, so a profile with
 				// no segments keeps the previous tracks.
-				m_vHeadTrackList = list;
+				m_vHeadTrackList = headTracks;
 			}
 		}
 
@@ -1734,13 +1734,13 @@ namespace NaviModel.Profiles
 			// scan is selected.
 			double kpAlongTrack = m_vIndexCacheList[m_iSelectedCacheIndexListItem].dKPAlongTrack;
 			sLegendTitle = "KP " + kpAlongTrack.ToString("F4");
-			EVector3D eVector3D = new EVector3D(m_ScanProfileCacheSelectedScan.m_ScanPlane.m_P);
-			EVector3D eVector3D2 = new EVector3D(m_ScanProfileCacheSelectedScan.m_ScanPlane.m_N);
+			EVector3D centre = new EVector3D(m_ScanProfileCacheSelectedScan.m_ScanPlane.m_P);
+			EVector3D normal = new EVector3D(m_ScanProfileCacheSelectedScan.m_ScanPlane.m_N);
 			if (rln != null)
 			{
 				// The plane point is in cm and the runline works in metres, hence the 0.01 factor.
 				// A result of 1E+300 means there is no KP, and null is returned.
-				double planeKp = rln.PositionToKp(new EVector2D(eVector3D * 0.01));
+				double planeKp = rln.PositionToKp(new EVector2D(centre * 0.01));
 				if (planeKp == 1E+300)
 				{
 					return null;
@@ -1748,53 +1748,53 @@ namespace NaviModel.Profiles
 				// Runline positions 0.003 KP on either side give the runline direction. The scan
 				// normal is flipped when it points against the runline, so the cross-section
 				// always has a consistent orientation.
-				EVector3D eVector3D3 = rln.KpToPosition(planeKp - 0.003);
-				EVector3D eVector3D4 = rln.KpToPosition(planeKp);
-				EVector3D eVector3D5 = rln.KpToPosition(planeKp + 0.003);
-				if (eVector3D3 == null)
+				EVector3D behind = rln.KpToPosition(planeKp - 0.003);
+				EVector3D atKp = rln.KpToPosition(planeKp);
+				EVector3D ahead = rln.KpToPosition(planeKp + 0.003);
+				if (behind == null)
 				{
 					return null;
 				}
-				if (eVector3D4 == null)
+				if (atKp == null)
 				{
 					return null;
 				}
-				if (eVector3D5 == null)
+				if (ahead == null)
 				{
 					return null;
 				}
-				EVector2D eVector2D = new EVector2D(eVector3D3);
-				new EVector2D(eVector3D4);
-				EVector2D eVector2D2 = new EVector2D(eVector3D5);
+				EVector2D behind2D = new EVector2D(behind);
+				new EVector2D(atKp);
+				EVector2D ahead2D = new EVector2D(ahead);
 				sLegendTitle = Alvetro.Utils.EUtil.FormatWithKPUnit(planeKp, 4, true);
-				if ((eVector2D2 - eVector2D).dot(eVector3D2.x, eVector3D2.y) <= 0.0)
+				if ((ahead2D - behind2D).dot(normal.x, normal.y) <= 0.0)
 				{
-					eVector3D2 *= -1.0;
+					normal *= -1.0;
 				}
-				EVector3D eVector3D6 = rln.kpToPosition(planeKp, out EVector3D _);
+				EVector3D runlinePos = rln.kpToPosition(planeKp, out EVector3D _);
 				// The runline position is in metres and is scaled by 100 to cm before it is
 				// projected onto the scan plane. When terrain exists at the plane point, its
 				// height replaces z.
-				EVector3D eVector3D7 = m_ScanProfileCacheSelectedScan.m_ScanPlane.OrtogonalProjectionOntoPlane(eVector3D6 * 100.0);
-				if (EProfile.getTerrainZ(eVector3D.x, eVector3D.y, out double zHeight, 400.0))
+				EVector3D projected = m_ScanProfileCacheSelectedScan.m_ScanPlane.OrtogonalProjectionOntoPlane(runlinePos * 100.0);
+				if (EProfile.getTerrainZ(centre.x, centre.y, out double zHeight, 400.0))
 				{
-					eVector3D7.z = zHeight;
+					projected.z = zHeight;
 				}
-				eVector3D.set(eVector3D7);
+				centre.set(projected);
 			}
 			// The path runs 1000 units along the normal's perpendicular on each side of the centre
 			// point. The digitized-line, track and pipe versions list the two ends in the opposite
 			// order.
-			EVector3D eVector3D8 = new EVector3D(eVector3D2.hatcw());
-			eVector3D8.Scale(1000.0);
+			EVector3D halfSpan = new EVector3D(normal.hatcw());
+			halfSpan.Scale(1000.0);
 			xmin = -10.0;
 			xmax = 10.0;
-			EVector3D item = eVector3D - eVector3D8;
-			EVector3D item2 = eVector3D + eVector3D8;
+			EVector3D negativeEnd = centre - halfSpan;
+			EVector3D positiveEnd = centre + halfSpan;
 			return new List<EVector3D>
 			{
-				item,
-				item2
+				negativeEnd,
+				positiveEnd
 			};
 		}
 
@@ -1805,7 +1805,7 @@ namespace NaviModel.Profiles
 			{
 				return new List<EVector3D>();
 			}
-			EVector3D eVector3D = new EVector3D(m_ScanProfileCacheSelectedScan.m_ScanPlane.m_P);
+			EVector3D centre = new EVector3D(m_ScanProfileCacheSelectedScan.m_ScanPlane.m_P);
 			EVector3D n = new EVector3D(m_ScanProfileCacheSelectedScan.m_ScanPlane.m_N);
 			if (dig != null)
 			{
@@ -1813,24 +1813,24 @@ namespace NaviModel.Profiles
 				dig.getPlaneIntersections(m_ScanProfileCacheSelectedScan.m_ScanPlane, list);
 				if (list.Count > 0)
 				{
-					EVector3D eVector3D2 = m_ScanProfileCacheSelectedScan.m_ScanPlane.OrtogonalProjectionOntoPlane(list[0]);
-					if (EProfile.getTerrainZ(eVector3D.x, eVector3D.y, out double zHeight, 400.0))
+					EVector3D projected = m_ScanProfileCacheSelectedScan.m_ScanPlane.OrtogonalProjectionOntoPlane(list[0]);
+					if (EProfile.getTerrainZ(centre.x, centre.y, out double zHeight, 400.0))
 					{
-						eVector3D2.z = zHeight;
+						projected.z = zHeight;
 					}
-					eVector3D.set(eVector3D2);
+					centre.set(projected);
 				}
 			}
-			EVector3D eVector3D3 = new EVector3D(n.hat());
-			eVector3D3.Scale(1000.0);
+			EVector3D halfSpan = new EVector3D(n.hat());
+			halfSpan.Scale(1000.0);
 			xmin = -10.0;
 			xmax = 10.0;
-			EVector3D item = eVector3D - eVector3D3;
-			EVector3D item2 = eVector3D + eVector3D3;
+			EVector3D negativeEnd = centre - halfSpan;
+			EVector3D positiveEnd = centre + halfSpan;
 			return new List<EVector3D>
 			{
-				item2,
-				item
+				positiveEnd,
+				negativeEnd
 			};
 		}
 
@@ -1841,7 +1841,7 @@ namespace NaviModel.Profiles
 			{
 				return new List<EVector3D>();
 			}
-			EVector3D eVector3D = new EVector3D(m_ScanProfileCacheSelectedScan.m_ScanPlane.m_P);
+			EVector3D centre = new EVector3D(m_ScanProfileCacheSelectedScan.m_ScanPlane.m_P);
 			EVector3D n = new EVector3D(m_ScanProfileCacheSelectedScan.m_ScanPlane.m_N);
 			if (track != null)
 			{
@@ -1853,24 +1853,24 @@ namespace NaviModel.Profiles
 				eDigitizedLine.getPlaneIntersections(m_ScanProfileCacheSelectedScan.m_ScanPlane, list);
 				if (list.Count > 0)
 				{
-					EVector3D eVector3D2 = m_ScanProfileCacheSelectedScan.m_ScanPlane.OrtogonalProjectionOntoPlane(list[0]);
-					if (EProfile.getTerrainZ(eVector3D.x, eVector3D.y, out double zHeight, 400.0))
+					EVector3D projected = m_ScanProfileCacheSelectedScan.m_ScanPlane.OrtogonalProjectionOntoPlane(list[0]);
+					if (EProfile.getTerrainZ(centre.x, centre.y, out double zHeight, 400.0))
 					{
-						eVector3D2.z = zHeight;
+						projected.z = zHeight;
 					}
-					eVector3D.set(eVector3D2);
+					centre.set(projected);
 				}
 			}
-			EVector3D eVector3D3 = new EVector3D(n.hat());
-			eVector3D3.Scale(1000.0);
+			EVector3D halfSpan = new EVector3D(n.hat());
+			halfSpan.Scale(1000.0);
 			xmin = -10.0;
 			xmax = 10.0;
-			EVector3D item = eVector3D - eVector3D3;
-			EVector3D item2 = eVector3D + eVector3D3;
+			EVector3D negativeEnd = centre - halfSpan;
+			EVector3D positiveEnd = centre + halfSpan;
 			return new List<EVector3D>
 			{
-				item2,
-				item
+				positiveEnd,
+				negativeEnd
 			};
 		}
 
@@ -1881,7 +1881,7 @@ namespace NaviModel.Profiles
 			{
 				return new List<EVector3D>();
 			}
-			EVector3D eVector3D = new EVector3D(m_ScanProfileCacheSelectedScan.m_ScanPlane.m_P);
+			EVector3D centre = new EVector3D(m_ScanProfileCacheSelectedScan.m_ScanPlane.m_P);
 			EVector3D n = new EVector3D(m_ScanProfileCacheSelectedScan.m_ScanPlane.m_N);
 			if (pipe != null)
 			{
@@ -1889,24 +1889,24 @@ namespace NaviModel.Profiles
 				pipe.m_polyline.PlaneIntersections(m_ScanProfileCacheSelectedScan.m_ScanPlane, list);
 				if (list.Count > 0)
 				{
-					EVector3D eVector3D2 = m_ScanProfileCacheSelectedScan.m_ScanPlane.OrtogonalProjectionOntoPlane(list[0]);
-					if (EProfile.getTerrainZ(eVector3D.x, eVector3D.y, out double zHeight, 400.0))
+					EVector3D projected = m_ScanProfileCacheSelectedScan.m_ScanPlane.OrtogonalProjectionOntoPlane(list[0]);
+					if (EProfile.getTerrainZ(centre.x, centre.y, out double zHeight, 400.0))
 					{
-						eVector3D2.z = zHeight;
+						projected.z = zHeight;
 					}
-					eVector3D.set(eVector3D2);
+					centre.set(projected);
 				}
 			}
-			EVector3D eVector3D3 = new EVector3D(n.hat());
-			eVector3D3.Scale(1000.0);
+			EVector3D halfSpan = new EVector3D(n.hat());
+			halfSpan.Scale(1000.0);
 			xmin = -10.0;
 			xmax = 10.0;
-			EVector3D item = eVector3D - eVector3D3;
-			EVector3D item2 = eVector3D + eVector3D3;
+			EVector3D negativeEnd = centre - halfSpan;
+			EVector3D positiveEnd = centre + halfSpan;
 			return new List<EVector3D>
 			{
-				item2,
-				item
+				positiveEnd,
+				negativeEnd
 			};
 		}
 

@@ -389,9 +389,9 @@ namespace NaviModel.SVToolbox
             // Despite their names, newItemList holds the items whose ids are not in
             // newItemGuidList, and oldItemList holds those whose ids are.
             var newItemList = new List<IOverlapItem>();
-            foreach (var item in listIndicesOld)
+            foreach (var itemIndex in listIndicesOld)
             {
-                newItemList.Add(_overlapItemList[item]);
+                newItemList.Add(_overlapItemList[itemIndex]);
             }
 
             //2th
@@ -410,11 +410,11 @@ namespace NaviModel.SVToolbox
             // other item below. Pairs between unlisted items are never rebuilt.
             var overlapAreas = ConstructOverlapAreas2(oldItemList, overlapFilter, 0, oldItemList.Count, cb);
             var overlapCount = 1;
-            foreach (var item1 in newItemList)
+            foreach (var newListItem in newItemList)
             {
-                foreach (var item2 in oldItemList)
+                foreach (var oldListItem in oldItemList)
                 {
-                    var overlapArea = new OverlapArea(item1, item2, overlapFilter);
+                    var overlapArea = new OverlapArea(newListItem, oldListItem, overlapFilter);
 
                     //Check if overlap criteria is fulfilled   
                     if (overlapArea.ValidOverlapFilter && overlapArea.HasOverlap)

@@ -321,9 +321,9 @@ namespace NaviModel.SafetyZones
 					// Loading replaces the whole set. Entries are added with makeDirtyIfNeeded
 					// false, so reading a project does not mark it modified.
 					this.Clear();
-					foreach (ESerializable item7 in v)
+					foreach (ESerializable loadedObject in v)
 					{
-						Add((ObservedObjectExt)item7, false);
+						Add((ObservedObjectExt)loadedObject, false);
 					}
 				}
 			}
@@ -597,11 +597,11 @@ namespace NaviModel.SafetyZones
 			var dWarningDistance = _dWarningDistance;
 			var dAlertDistance = _dAlertDistance;
 
-			foreach (var item in _drawList)
+			foreach (var drawEntry in _drawList)
 			{
-				foreach (var item2 in item.Value)
+				foreach (var positionSet in drawEntry.Value)
 				{
-					EVector3D hostPos = item2.hostPerimiterPosition;
+					EVector3D hostPos = positionSet.hostPerimiterPosition;
 
 					//Ensure that we have a valid position
 					if (!EVector3D.isValid(hostPos))
@@ -609,7 +609,7 @@ namespace NaviModel.SafetyZones
 						continue;
 					}
 
-					foreach (var targetPos in item2.positionsTooClose)
+					foreach (var targetPos in positionSet.positionsTooClose)
 					{
 						if (!EVector3D.isValid(targetPos))
 						{

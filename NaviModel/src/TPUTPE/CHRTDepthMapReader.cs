@@ -151,10 +151,10 @@ namespace NaviModel.TPUTPE
 
 		public List<EVector3D> readDepthFileInterpolated()
 		{
-			List<EVector3D> list = new List<EVector3D>();
+			List<EVector3D> depthPoints = new List<EVector3D>();
 			if (!File.Exists(m_strfilePath))
 			{
-				return list;
+				return depthPoints;
 			}
 			StreamReader streamReader = new StreamReader(m_strfilePath);
 			bool firstLine = true;
@@ -164,7 +164,7 @@ namespace NaviModel.TPUTPE
 			int lastCol0 = int.MaxValue;
 			int lastCol1 = int.MaxValue;
 			LowResolutionResult cHRTChartEntry = new LowResolutionResult();
-			List<LowResolutionResult> list2 = new List<LowResolutionResult>();
+			List<LowResolutionResult> lowResEntries = new List<LowResolutionResult>();
 			double highCellResolution = 0.0;
 			int highCellCount = 1;
 			int remainingHighCells = -1;
@@ -285,7 +285,7 @@ namespace NaviModel.TPUTPE
 					// The finished entry is stored only when the next low-resolution line starts.
 					// The very first store is the empty initial entry with a null CellCenter,
 					// which is why null centres are filtered later.
-					list2.Add(cHRTChartEntry);
+					lowResEntries.Add(cHRTChartEntry);
 					cHRTChartEntry = new LowResolutionResult
 					{
 						CellCenter = new EVector3D(cornerX, cornerY, depth_m),
@@ -302,12 +302,12 @@ namespace NaviModel.TPUTPE
 				}
 			}
 			// Flushes the last low-resolution entry, which no following line would store.
-			list2.Add(cHRTChartEntry);
+			lowResEntries.Add(cHRTChartEntry);
 			// Maps is replaced here by the leaf tiles of the existing depth surface. The
 			// low-resolution tiles collected above are not what the surfaces are built from.
-			GetHighResolutionMaps(list2, m_CUBEMaxResolution, out surfaceMapsHighRes, out surfaceMapsHighHypothsisCount, out surfaceMapsHighVariance, out surfaceMapsHighHypothsisStrength, out surfaceMapsHighSoundingCount, out Maps);
+			GetHighResolutionMaps(lowResEntries, m_CUBEMaxResolution, out surfaceMapsHighRes, out surfaceMapsHighHypothsisCount, out surfaceMapsHighVariance, out surfaceMapsHighHypothsisStrength, out surfaceMapsHighSoundingCount, out Maps);
 			streamReader.Close();
-			return list;
+			return depthPoints;
 		}
 
 		private void GetHighResolutionMaps(List<LowResolutionResult> results, double highResolution, out List<int[]> surfaceMapsHighRes1, out List<int[]> surfaceMapsHighHypothsisCount1, out List<int[]> surfaceMapsHighVariance1, out List<int[]> surfaceMapsHighHypothsisStrength1, out List<int[]> surfaceMapsHighSoundingCount1, out List<int[]> maps)
@@ -457,27 +457,27 @@ namespace NaviModel.TPUTPE
 				}
 			}
 			double nearestCellDistance = double.MaxValue;
-			LowResolutionResult lowResolutionResult = null;
+			LowResolutionResult nearestCell = null;
 			if (closestNode == null)
 			{
 				return;
 			}
-			LowResolutionResult lowResolutionResult2 = null;
-			LowResolutionResult lowResolutionResult3 = null;
-			LowResolutionResult lowResolutionResult4 = null;
-			LowResolutionResult lowResolutionResult5 = null;
+			LowResolutionResult lowerLeft = null;
+			LowResolutionResult upperLeft = null;
+			LowResolutionResult lowerRight = null;
+			LowResolutionResult upperRight = null;
 			double minSpacing = double.MaxValue;
 			// minSpacing is the smallest Chebyshev spacing among the first five high-resolution cells,
 			// in metres. It stays double.MaxValue when fewer than two cells exist.
 			for (int i = 0; i < Math.Min(5, closestNode.HighResolutionCellList.Count); i++)
 			{
-				LowResolutionResult lowResolutionResult6 = closestNode.HighResolutionCellList[i];
+				LowResolutionResult firstCell = closestNode.HighResolutionCellList[i];
 				for (int j = 0; j < Math.Min(5, closestNode.HighResolutionCellList.Count); j++)
 				{
 					if (i != j)
 					{
-						LowResolutionResult lowResolutionResult7 = closestNode.HighResolutionCellList[j];
-						double spacing = Math.Max(Math.Abs(lowResolutionResult6.CellCenter.x - lowResolutionResult7.CellCenter.x), Math.Abs(lowResolutionResult6.CellCenter.y - lowResolutionResult7.CellCenter.y));
+						LowResolutionResult secondCell = closestNode.HighResolutionCellList[j];
+						double spacing = Math.Max(Math.Abs(firstCell.CellCenter.x - secondCell.CellCenter.x), Math.Abs(firstCell.CellCenter.y - secondCell.CellCenter.y));
 						if (spacing < minSpacing)
 						{
 							minSpacing = spacing;
@@ -507,65 +507,65 @@ namespace NaviModel.TPUTPE
 					// corner.
 					if (cellDx <= 0.0 && cellDy <= 0.0)
 					{
-						lowResolutionResult2 = highResolutionCell;
+						lowerLeft = highResolutionCell;
 					}
 					else if (cellDx >= 0.0 && cellDy <= 0.0)
 					{
-						lowResolutionResult4 = highResolutionCell;
+						lowerRight = highResolutionCell;
 					}
 					else if (cellDx <= 0.0 && cellDy >= 0.0)
 					{
-						lowResolutionResult3 = highResolutionCell;
+						upperLeft = highResolutionCell;
 					}
 					else if (cellDx >= 0.0 && cellDy >= 0.0)
 					{
-						lowResolutionResult5 = highResolutionCell;
+						upperRight = highResolutionCell;
 					}
 				}
 				double cellDistance = Math.Sqrt(cellDx * cellDx + cellDy * cellDy);
 				if (cellDistance < nearestCellDistance)
 				{
 					nearestCellDistance = cellDistance;
-					lowResolutionResult = highResolutionCell;
+					nearestCell = highResolutionCell;
 				}
 			}
 			int cornerCount = 0;
-			if (lowResolutionResult2 != null)
+			if (lowerLeft != null)
 			{
 				cornerCount++;
 			}
-			if (lowResolutionResult4 != null)
+			if (lowerRight != null)
 			{
 				cornerCount++;
 			}
-			if (lowResolutionResult3 != null)
+			if (upperLeft != null)
 			{
 				cornerCount++;
 			}
-			if (lowResolutionResult5 != null)
+			if (upperRight != null)
 			{
 				cornerCount++;
 			}
-			// Interpolation needs all four corners. Corner 2 supplies (x1,y1) and corner 5
+			// Interpolation needs all four corners. lowerLeft supplies (x1,y1) and upperRight
 			// supplies (x2,y2).
 			if (cornerCount == 4)
 			{
-				depth = BilinearInterpolation(Easting_cm, Northing_cm, lowResolutionResult2.CellCenter.x * 100.0, lowResolutionResult5.CellCenter.x * 100.0, lowResolutionResult2.CellCenter.y * 100.0, lowResolutionResult5.CellCenter.y * 100.0, lowResolutionResult2.Depth_m, lowResolutionResult3.Depth_m, lowResolutionResult4.Depth_m, lowResolutionResult5.Depth_m);
-				hypoCount = BilinearInterpolation(Easting_cm, Northing_cm, lowResolutionResult2.CellCenter.x * 100.0, lowResolutionResult5.CellCenter.x * 100.0, lowResolutionResult2.CellCenter.y * 100.0, lowResolutionResult5.CellCenter.y * 100.0, lowResolutionResult2.hypothesisCount, lowResolutionResult3.hypothesisCount, lowResolutionResult4.hypothesisCount, lowResolutionResult5.hypothesisCount);
-				variance = BilinearInterpolation(Easting_cm, Northing_cm, lowResolutionResult2.CellCenter.x * 100.0, lowResolutionResult5.CellCenter.x * 100.0, lowResolutionResult2.CellCenter.y * 100.0, lowResolutionResult5.CellCenter.y * 100.0, lowResolutionResult2.UncertaintyVariance, lowResolutionResult3.UncertaintyVariance, lowResolutionResult4.UncertaintyVariance, lowResolutionResult5.UncertaintyVariance);
-				hypoStrength = BilinearInterpolation(Easting_cm, Northing_cm, lowResolutionResult2.CellCenter.x * 100.0, lowResolutionResult5.CellCenter.x * 100.0, lowResolutionResult2.CellCenter.y * 100.0, lowResolutionResult5.CellCenter.y * 100.0, lowResolutionResult2.hypothesisStrength, lowResolutionResult3.hypothesisStrength, lowResolutionResult4.hypothesisStrength, lowResolutionResult5.hypothesisStrength);
+				depth = BilinearInterpolation(Easting_cm, Northing_cm, lowerLeft.CellCenter.x * 100.0, upperRight.CellCenter.x * 100.0, lowerLeft.CellCenter.y * 100.0, upperRight.CellCenter.y * 100.0, lowerLeft.Depth_m, upperLeft.Depth_m, lowerRight.Depth_m, upperRight.Depth_m);
+				hypoCount = BilinearInterpolation(Easting_cm, Northing_cm, lowerLeft.CellCenter.x * 100.0, upperRight.CellCenter.x * 100.0, lowerLeft.CellCenter.y * 100.0, upperRight.CellCenter.y * 100.0, lowerLeft.hypothesisCount, upperLeft.hypothesisCount, lowerRight.hypothesisCount, upperRight.hypothesisCount);
+				variance = BilinearInterpolation(Easting_cm, Northing_cm, lowerLeft.CellCenter.x * 100.0, upperRight.CellCenter.x * 100.0, lowerLeft.CellCenter.y * 100.0, upperRight.CellCenter.y * 100.0, lowerLeft.UncertaintyVariance, upperLeft.UncertaintyVariance, lowerRight.UncertaintyVariance, upperRight.UncertaintyVariance);
+				hypoStrength = BilinearInterpolation(Easting_cm, Northing_cm, lowerLeft.CellCenter.x * 100.0, upperRight.CellCenter.x * 100.0, lowerLeft.CellCenter.y * 100.0, upperRight.CellCenter.y * 100.0, lowerLeft.hypothesisStrength, upperLeft.hypothesisStrength, lowerRight.hypothesisStrength, upperRight.hypothesisStrength);
 				// Dividing by the squared spacing in metres gives soundings per square metre. For
 				// example, 10 soundings at 0.5 m spacing give 40.
 				if (minSpacing < double.MaxValue)
 				{
-					soundingCount = BilinearInterpolation(Easting_cm, Northing_cm, lowResolutionResult2.CellCenter.x * 100.0, lowResolutionResult5.CellCenter.x * 100.0, lowResolutionResult2.CellCenter.y * 100.0, lowResolutionResult5.CellCenter.y * 100.0, lowResolutionResult2.primaryHypothesisSoundingCount, lowResolutionResult3.primaryHypothesisSoundingCount, lowResolutionResult4.primaryHypothesisSoundingCount, lowResolutionResult5.primaryHypothesisSoundingCount) / (minSpacing * minSpacing);
+					soundingCount = BilinearInterpolation(Easting_cm, Northing_cm, lowerLeft.CellCenter.x * 100.0, upperRight.CellCenter.x * 100.0, lowerLeft.CellCenter.y * 100.0, upperRight.CellCenter.y * 100.0, lowerLeft.primaryHypothesisSoundingCount, upperLeft.primaryHypothesisSoundingCount, lowerRight.primaryHypothesisSoundingCount, upperRight.primaryHypothesisSoundingCount) / (minSpacing * minSpacing);
 				}
 				else
 				{
-					soundingCount = BilinearInterpolation(Easting_cm, Northing_cm, lowResolutionResult2.CellCenter.x * 100.0, lowResolutionResult5.CellCenter.x * 100.0, lowResolutionResult2.CellCenter.y * 100.0, lowResolutionResult5.CellCenter.y * 100.0, lowResolutionResult2.primaryHypothesisSoundingCount, lowResolutionResult3.primaryHypothesisSoundingCount, lowResolutionResult4.primaryHypothesisSoundingCount, lowResolutionResult5.primaryHypothesisSoundingCount);
+					soundingCount = BilinearInterpolation(Easting_cm, Northing_cm, lowerLeft.CellCenter.x * 100.0, upperRight.CellCenter.x * 100.0, lowerLeft.CellCenter.y * 100.0, upperRight.CellCenter.y * 100.0, lowerLeft.primaryHypothesisSoundingCount, upperLeft.primaryHypothesisSoundingCount, lowerRight.primaryHypothesisSoundingCount, upperRight.primaryHypothesisSoundingCount);
 				}
 			}
-			else if (lowResolutionResult != null && nearestCellDistance < minSpacing * 100.0)
+			else if (nearestCell != null && nearestCellDistance < minSpacing * 100.0)
 			{
 				// Outside the existing model the value is written only with enough support. That
 				// means three corners with spacing under about two grid cells, an edge cell with
@@ -594,17 +594,17 @@ namespace NaviModel.TPUTPE
 						return;
 					}
 				}
-				depth = lowResolutionResult.Depth_m;
-				hypoCount = lowResolutionResult.hypothesisCount;
-				variance = lowResolutionResult.UncertaintyVariance;
-				hypoStrength = lowResolutionResult.hypothesisStrength;
+				depth = nearestCell.Depth_m;
+				hypoCount = nearestCell.hypothesisCount;
+				variance = nearestCell.UncertaintyVariance;
+				hypoStrength = nearestCell.hypothesisStrength;
 				if (minSpacing < double.MaxValue)
 				{
-					soundingCount = (double)lowResolutionResult.primaryHypothesisSoundingCount / (minSpacing * minSpacing);
+					soundingCount = (double)nearestCell.primaryHypothesisSoundingCount / (minSpacing * minSpacing);
 				}
 				else
 				{
-					soundingCount = lowResolutionResult.primaryHypothesisSoundingCount;
+					soundingCount = nearestCell.primaryHypothesisSoundingCount;
 				}
 			}
 		}

@@ -97,12 +97,12 @@ namespace NaviModel.eboss
 		public List<int> medianfilter(int kernelr)
 		{
 			KernelList kernellist = new KernelList(bottom);
-			List<int> list = new List<int>(bottom);
-			List<int> list2 = new List<int>(5);
+			List<int> filtered = new List<int>(bottom);
+			List<int> window = new List<int>(5);
 			// The last entry is never filtered and keeps its own value.
 			for (int i = 0; i < bottom.Count - 1; i++)
 			{
-				list2.Clear();
+				window.Clear();
 				for (int j = -kernelr; j <= kernelr; j++)
 				{
 
@@ -112,17 +112,17 @@ namespace NaviModel.eboss
 					int at = kernellist.getAt(i + j);
 					if (at != -1)
 					{
-						list2.Add(at);
+						window.Add(at);
 					}
 				}
-				if (list2.Count <= 0)
+				if (window.Count <= 0)
 				{
 					continue;
 				}
-				list2.Sort();
-				list[i] = list2[list2.Count / 2];
+				window.Sort();
+				filtered[i] = window[window.Count / 2];
 			}
-			return list;
+			return filtered;
 		}
 
 		public class KernelList

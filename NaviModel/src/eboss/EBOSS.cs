@@ -766,19 +766,19 @@ namespace NaviModel.eboss
 		private static void build_time_vs_dal(List<track_record> track, TimeTable tt)
 		{
 			SimpleGeodesy geodesy = GlobalSingleton.DataModel.GetGeodesy();
-			EVector2D eVector2D = null;
+			EVector2D previousFix = null;
 			double distance = 0.0;
 			foreach (track_record item in track)
 			{
-				EVector2D eVector2D2 = geodesy.LonLat2EN_m(new EVector2D(item.lon_deg, item.lat_deg));
-				if (eVector2D != null)
+				EVector2D currentFix = geodesy.LonLat2EN_m(new EVector2D(item.lon_deg, item.lat_deg));
+				if (previousFix != null)
 				{
 					// The distance along the line adds up planar steps between consecutive fixes
 					// in projected metres. The first fix starts at 0.
-					distance += eVector2D.Distance(eVector2D2);
+					distance += previousFix.Distance(currentFix);
 				}
 				tt.add(item.time_s, distance, item.alt);
-				eVector2D = eVector2D2;
+				previousFix = currentFix;
 			}
 		}
 
