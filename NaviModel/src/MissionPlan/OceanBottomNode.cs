@@ -19,6 +19,7 @@ using Newtonsoft.Json;
 using OpenTK.Graphics.OpenGL;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO.Compression;
@@ -181,11 +182,11 @@ namespace NaviModel.MissionPlan
                 missionPlanView.EModel.Name = "Mission Plan";
                 GlobalSingleton.DataModel.GetViews().AddChild(missionPlanView);
 
-                string userName = "dev";
-                string password = "<password>";
+                string userName = ConfigurationManager.AppSettings["ObnDatabaseUser"];
+                string password = ConfigurationManager.AppSettings["ObnDatabasePassword"];
 
-                string hostName = "dbserver-dev.example";
-                int port = 5672;
+                string hostName = ConfigurationManager.AppSettings["ObnDatabaseHost"];
+                int port = int.Parse(ConfigurationManager.AppSettings["ObnDatabasePort"]);
                 InitializeOceanBottomNodeClient(hostName, port, userName, password);
 
 
@@ -440,11 +441,11 @@ namespace NaviModel.MissionPlan
             // attaches a fresh one.
             currProject.RemoveChild(databaseClient);
 
-            string userName = "dev";
-            string password = "<password>";
+            string userName = ConfigurationManager.AppSettings["ObnDatabaseUser"];
+            string password = ConfigurationManager.AppSettings["ObnDatabasePassword"];
 
-            string hostName = "dbserver-dev.example";
-            int port = 5672;
+            string hostName = ConfigurationManager.AppSettings["ObnDatabaseHost"];
+            int port = int.Parse(ConfigurationManager.AppSettings["ObnDatabasePort"]);
             InitializeOceanBottomNodeClient(hostName, port, userName, password);
         }
 
