@@ -1354,6 +1354,7 @@ namespace NaviModel.Event
                 ser.SerializeDouble(ref m_dWidth, "m_dWidth", int.MinValue);
                 ser.SerializeDouble(ref m_dLength, "m_dLength", int.MinValue);
                 ser.SerializeDouble(ref m_dHeight, "m_dHeight", int.MinValue);
+                ser.SerializeDouble(ref m_dRadius, "m_dRadius", int.MinValue);
                 ser.SerializeDouble(ref m_dDepth_m, "m_dDepth_m", int.MinValue);
                 ser.SerializeDouble(ref m_dGyro, "m_dGyro", int.MinValue);
                 ser.SerializeDouble(ref m_dPitch, "m_dPitch", int.MinValue);
@@ -1397,13 +1398,13 @@ namespace NaviModel.Event
                 {
                     if (m_dRadius != int.MinValue)
                     {
-                        ev.ConvertToObject = new ConvertObject(m_dRadius);
+                        ev.ConvertToObject = new ConvertObject(2 * m_dRadius);
                     }
 
                 }
                 else if (m_dWidth != int.MinValue && m_dLength != int.MinValue && m_dHeight != int.MinValue)
                 {
-                    ev.ConvertToObject = new ConvertObject(m_dWidth, m_dLength, m_dHeight);
+                    ev.ConvertToObject = new ConvertObject(m_dWidth, m_dLength, 0);
                 }
 
                 // Only the dynamic KP property is registered here. The stored KP number itself is

@@ -51,8 +51,9 @@ namespace NaviModel.Event
 
 
         /// <summary>
-        /// A missing file is not an error and leaves the tree unchanged. The file is always read as
-        /// the dashboard format.
+        /// A missing file is not an error and leaves the tree unchanged. A root object with a "rows"
+        /// property is read as the dashboard format; any other file as the event tree that
+        /// SaveEvents writes.
         /// </summary>
         public void LoadEvents(ENMSelectable sel)
         {
@@ -62,7 +63,11 @@ namespace NaviModel.Event
             }
             var jsonString = File.ReadAllText(_filePath);
 
-            ImportElementzItemDashboardJsonFormat(sel, jsonString);
+            var root = JsonDocument.Parse(jsonString).RootElement;
+            if (root.ValueKind == JsonValueKind.Object && root.TryGetProperty("rows", out _))
+                ImportElementzItemDashboardJsonFormat(sel, jsonString);
+            else
+                ImportOrigJsonFormat(sel, jsonString);
         }
 
        

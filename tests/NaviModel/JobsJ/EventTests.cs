@@ -76,6 +76,42 @@ namespace Tests.JobsJ
             Assert.Equal(1.0, W.Do(() => new PolygonEvent("Tri", new Alvetro.Common.MGeometry.EVector3D(500000, 6640000, -30), pts).GetWidth()), 6);
         }
 
+        [Fact] // An old-format circle record converts to a circle of twice its stored radius; an old box record keeps no rotation.
+        public void OldEventRecordsConvertToTheirCircleAndBox()
+        {
+            ConvertObject Old(params (string, string)[] fields) => W.Do(() =>
+            {
+                var ser = new Alvetro.Common.ESerializer.ESerializer("");
+                ser.NMCLISetup("Event");
+                foreach (var (name, value) in fields) ser.Peek().Add(new System.Xml.Linq.XElement(name, value));
+                var ev = new NaviModel.Event.Event();
+                EventHelp.OldEventData.LoadDatafromOldEvents(ev, ser);
+                return ev.ConvertToObject;
+            });
+            var circle = Old(("CircleEvent", "TRUE"), ("m_dRadius", "2.5"));
+            Assert.Equal((ConvertObject.ConvertTo.CircleEvent, 5.0), (circle?.m_ConvertTo, circle?.m_Diameter));
+            var box = Old(("m_dWidth", "2"), ("m_dLength", "3"), ("m_dHeight", "1.5"));
+            Assert.Equal((2.0, 3.0, 0.0), (box.m_Width, box.m_Length, box.m_Rotation));
+        }
+
+        [Fact] // A collection saved by the JSON event adapter loads back from the same file: its type, and its event at its position.
+        public void JsonSavedCollectionLoadsBack()
+        {
+            string fn = Path.Combine(Dir(), "Events.json");
+            var back = W.Do(() =>
+            {
+                var ec = new EventCollection("Saved");
+                var et = new EventType("Debris");
+                ec.AddEventType(et);
+                et.AddChildNoLog(new PointEvent("Can", new Alvetro.Common.MGeometry.EVector3D(500000, 6640000, -30)));
+                new JsonEventAdapter(fn).SaveEvents(ec);
+                var loaded = new EventCollection("Loaded");
+                new JsonEventAdapter(fn).LoadEvents(loaded);
+                return loaded.GetEvents().Select(e => (EventCollectionComparer.EventTypeLite.TypePath(e), e.EModel.Name, e.Location_m.x, e.Location_m.y, e.Location_m.z)).ToArray();
+            });
+            Assert.Equal(new[] { ("Debris", "Can", 500000.0, 6640000.0, -30.0) }, back);
+        }
+
         /// <summary>A tablet line's name, tree path, position, colour and size.</summary>
         static string Key(string line)
         {
