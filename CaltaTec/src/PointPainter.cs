@@ -28,37 +28,38 @@ namespace CaltaTec
         public void DrawGL(GLParameters glp)
         {
             // Points added while the array was full are appended here, growing the array once per
-            // draw.
+            // draw, and counted with the points written since the last clear.
             if (newxyz.Count > 0)
             {
                 var lxyz = new List<double>(xyz);
                 lxyz.AddRange(newxyz);
+                cnt += newxyz.Count;
                 newxyz = new List<double>();
                 xyz = lxyz.ToArray();
             }
 
-            // Colours are taken only while rgba is still null; later queued colours stay in
-            // newRgba and are not drawn.
-            if (rgba == null & newRgba.Count > 0)
+            // Queued colours are appended the same way, so rgba grows along with xyz.
+            if (newRgba.Count > 0)
             {
-                var lrgba = new List<byte>();
+                var lrgba = new List<byte>(rgba ?? new byte[] { });
                 lrgba.AddRange(newRgba);
                 newRgba = new List<byte>();
                 rgba = lrgba.ToArray();
             }
 
             var vCameraPosition_cm = glp.Camera.TargetENZ_cm;
+            var shifted = new double[xyz.Length];
             int i_xyz = 0;
             while (i_xyz < xyz.Length)
             {
-                // Coordinates are shifted relative to the camera target in place, so each call
-                // subtracts the target again from values already shifted.
-                xyz[i_xyz++] -= vCameraPosition_cm.x;
-                xyz[i_xyz++] -= vCameraPosition_cm.y;
-                xyz[i_xyz++] -= vCameraPosition_cm.z;
+                // Coordinates are shifted relative to the camera target into a copy, so the stored
+                // points keep their positions from one draw to the next.
+                shifted[i_xyz] = xyz[i_xyz++] - vCameraPosition_cm.x;
+                shifted[i_xyz] = xyz[i_xyz++] - vCameraPosition_cm.y;
+                shifted[i_xyz] = xyz[i_xyz++] - vCameraPosition_cm.z;
             }
             // cnt counts doubles, so cnt / 3 is the number of points written since the last clear.
-            eGl.DrawVertexArray(xyz, rgba, cnt / 3);
+            eGl.DrawVertexArray(shifted, rgba, cnt / 3);
         }
 
         /// <summary>
