@@ -27,6 +27,8 @@ namespace Tests.GDAL
             Assert.True(geo.hasCRS);
             Assert.False(geo.IsProjected());
             Assert.Equal(4326, geo.GetEPSG());
+            Assert.True(geo.GetEPSG(out int projectedEpsg));
+            Assert.Equal(-1, projectedEpsg);
             Assert.Equal("degree", geo.ScalingXYName);
             Assert.True(geo.IsSame(new RasterCRS(32632).GetWKT()));
             Assert.False(geo.IsSame(new RasterCRS(4269).GetWKT()));

@@ -69,5 +69,22 @@ namespace Tests.SVToolbox
             Assert.Equal(new[] { "Computation completed" }, progress);
             Assert.StartsWith("Overlap: A/B", result.GetReportItem());
         }
+
+        [Fact]
+        public void OverlapStatResult_LoadedIntoAnEmptyResult_KeepsItsStatistics()
+        {
+            string fn = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName() + ".xml");
+            var saved = new OverlapStatResult(new Alvetro.SVToolbox.CrossCheckCalculator.CrossCheckResults { Status = 0, DepthDifference_m = 0.12 }, new Area());
+            var loaded = new OverlapStatResult();
+            try
+            {
+                Assert.True(Alvetro.Common.ESerializer.ESerializer.Save(fn, saved, true) && Alvetro.Common.ESerializer.ESerializer.Load(fn, loaded, null));
+            }
+            finally { System.IO.File.Delete(fn); }
+
+            Assert.True(loaded.HasValidCrossCheckResults);
+            Assert.Equal(0, loaded.Status);
+            Assert.Equal(0.12, loaded.VerticalDisplacement_m, 6);
+        }
     }
 }

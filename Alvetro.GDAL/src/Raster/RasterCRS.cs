@@ -276,7 +276,8 @@ namespace Alvetro.GDAL.Raster
                 string code = srs.GetAttrValue("PROJCS|AUTHORITY", 0);
                 string crs_epsg = srs.GetAttrValue("PROJCS|AUTHORITY", 1);
 
-                epsg = Convert.ToInt32(crs_epsg);
+                // A missing node or a non-numeric code leaves epsg at -1.
+                if (!int.TryParse(crs_epsg, NumberStyles.Integer, new NumberFormatInfo(), out epsg)) epsg = -1;
                 success = true;
             }
 

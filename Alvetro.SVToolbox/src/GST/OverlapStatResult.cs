@@ -165,7 +165,9 @@ namespace Alvetro.SVToolbox.GST
             }
             ser.SerializeInt(ref _selectedIndex, "SelectedIndex");
             // The position is stored in centimetres, matching pos_cm from the overlap area's
-            // midpoint.
+            // midpoint. A result made by the parameterless constructor gets its cross-check
+            // results created here, so loading fills them.
+            if (ser.IsLoading() && crossCheckResults == null) crossCheckResults = new CrossCheckResults();
             ser.SerializeSerializable(crossCheckResults, "CrossCheckResults");
         }
 
