@@ -296,7 +296,8 @@ namespace NaviModel
             int nAbove = 0;
             int nBelow = 0;
             int nEqual = 0;
-            // Each tile is split into 64 by 64 sample points, 4096 per tile.
+            // Each tile is split into 64 by 64 sample points, 4096 per tile; only the points
+            // inside the boundary are kept, since tiles on its edge reach beyond it.
             int subs = 64;
 
             foreach (var i in v.v)
@@ -316,7 +317,8 @@ namespace NaviModel
                         // the first point is 50 cm in.
                         double x = x0 + v.tilesize_cm * (xj+0.5) / subs;
                         double y = y0 + v.tilesize_cm * (yj+0.5) / subs;
-                        l.Add(new EVector3D(x, y, 0));
+                        if (polygon_cm.pointInside(x, y))
+                            l.Add(new EVector3D(x, y, 0));
                     }
                 }
 

@@ -109,6 +109,29 @@ namespace Tests.JobsC
             Assert.Equal(0, r.vBelow + r.aBelow);
         }
 
+        // The newer volume report's calculation (GenerateVolumeReport2.Report: newMethodQ) of a model against itself, the
+        // model one 64 m tile (E0 - 32 .. E0 + 32, N0 .. N0 + 64) at 10 m, inside a 2 x 4 m boundary in the tile: only the
+        // tile's samples inside the boundary count, 8 m² of equal depth.
+        [Fact]
+        public void C19_TheVolumeCalculationCountsOnlyTheSamplesInTheBoundary()
+        {
+            string fn = Path.Combine(Dir(), "flat.db");
+            var db = new CaltaTec.NaviModelDB(new Alvetro.Common.DTM.DTM.Points.Serialization.BlobPackerFactory(), fn, 100, 64, 100);
+            CaltaTec.NaviModelBaseDBTools.createTilePyramid(new System.Collections.Generic.List<int[]> { Enumerable.Repeat(1000, 64 * 64).ToArray() }, "depth.map",
+                new System.Collections.Generic.List<int[]> { new[] { 7812, 96875, 32 } }, db, null);
+            var r = W.Do(() =>
+            {
+                var s = DBSurvey.InitExisting(fn);
+                var dtm = Activator.CreateInstance(Type("NaviModel.DTMSurface"), s, GeometryMapDisplayer.getDisplayers(s.tree.db).First(g => g.name() == "Average"));
+                var box = new Alvetro.Common.MGeometry.EPolygon2D(new[] { (1, 2), (3, 2), (3, 6), (1, 6), (1, 2) }
+                    .Select(p => new Alvetro.Common.MGeometry.EVector2D((E0 + p.Item1) * 100, (N0 + p.Item2) * 100)).ToList());
+                var q = Activator.CreateInstance(Type("NaviModel.newMethodQ"), dtm, dtm, box);
+                return (VolumeReportResult)q.GetType().GetMethod("execute").Invoke(q, new object[] { false, null });
+            });
+            Assert.Equal(8, r.aEqual, 1);
+            Assert.Equal(0, r.aAbove + r.aBelow);
+        }
+
         // The boundary's "Calculate Volume..." needs VolumeCalculation, which the licence table does not grant: the
         // action says so and calculates nothing.
         [Fact]

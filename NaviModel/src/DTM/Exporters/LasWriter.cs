@@ -19,7 +19,8 @@ namespace NaviModel.DTM.Exporters
 
         /// <summary>
         /// Providers are looked up by SurfaceName, matched case-insensitively against "depth.map"
-        /// and "intensity.map". An index stays -1 when its surface is missing.
+        /// and "intensity.map". An index stays -1 when its surface is missing; a missing intensity
+        /// surface gives every point intensity 0.
         /// </summary>
         private List<IValueProvider> _valueProviderList;
         laszip.net.laszip_dll _lasWriter;
@@ -89,14 +90,15 @@ namespace NaviModel.DTM.Exporters
             // This is an estimate. GenerateExport overwrites it with the count actually written,
             // because no-data cells are skipped.
             _header.number_of_point_records = (uint)(GetWidth_px() * GetHeight_px());
-            // Header bounds are set in centimetres, the same unit the point coordinates are scaled
-            // from.
-            _header.min_x = commonBoundingBox_cm.xmin;
-            _header.max_x = commonBoundingBox_cm.xmax;
-            _header.min_y = commonBoundingBox_cm.ymin;
-            _header.max_y = commonBoundingBox_cm.ymax;
-            _header.min_z = commonBoundingBox_cm.zmin;
-            _header.max_z = commonBoundingBox_cm.zmax;
+            // Header bounds are set in metres, the unit the point coordinates are scaled from. The
+            // box holds no depths, so the z bounds start empty and WriteLasPoints widens them to
+            // the points written.
+            _header.min_x = commonBoundingBox_cm.xmin * DBSurveyExporterHelper.CM2M;
+            _header.max_x = commonBoundingBox_cm.xmax * DBSurveyExporterHelper.CM2M;
+            _header.min_y = commonBoundingBox_cm.ymin * DBSurveyExporterHelper.CM2M;
+            _header.max_y = commonBoundingBox_cm.ymax * DBSurveyExporterHelper.CM2M;
+            _header.min_z = double.MaxValue;
+            _header.max_z = double.MinValue;
 
             // A scale of 0.01 stores each coordinate as an integer in hundredths of the source
             // unit.
@@ -167,7 +169,7 @@ namespace NaviModel.DTM.Exporters
         }
         private IValueProvider GetIntensityProvider()
         {
-            return _valueProviderList[_intensityMapProviderIndex];
+            return HasIntensityProvider ? _valueProviderList[_intensityMapProviderIndex] : null;
         }
 
         private bool HasDepthProvider
@@ -199,10 +201,10 @@ namespace NaviModel.DTM.Exporters
                 intensityBuffer.Add(new EVector3D());
             }
 
-            // Both providers are dereferenced without checking. If depth.map or intensity.map is
-            // absent, the -1 index throws.
+            // The depth provider is dereferenced without checking (the settings refuse a survey
+            // without depth.map); a missing intensity provider is passed on as null.
             uint numPointsWritten = WriteLasRows(GetDepthProvider(), GetIntensityProvider(), ref depthBuffer, ref intensityBuffer, progress);
-            // Rewrites the record count in the header once all points are written.
+            // Rewrites the record count and the z bounds in the header once all points are written.
             _header.number_of_point_records = numPointsWritten;
             _lasWriter.laszip_update_header(_header);
             if (progress != null)
@@ -256,6 +258,8 @@ namespace NaviModel.DTM.Exporters
                 p.Y = Convert.ToInt32(depthBuffer[i].y / y_scale_factor);
                 // Depth is negated so positive depths become negative elevations.
                 p.Z = Convert.ToInt32(depthBuffer[i].z * depthMultiplier / z_scale_factor); //negative
+                _header.min_z = Math.Min(_header.min_z, p.Z * z_scale_factor);
+                _header.max_z = Math.Max(_header.max_z, p.Z * z_scale_factor);
 
                 // Convert.ToUInt16 throws OverflowException for intensities that are negative or
                 // above 65535.
@@ -323,8 +327,9 @@ namespace NaviModel.DTM.Exporters
             double intDataMultiplier = 0;
             // The flag is inverted: false means intensity values were read.
             bool hasIntensity = true;
-            // Reads intensity only when its extent is valid. Otherwise every intensity is 0.
-            if (intensityProvider.GlobalBoundingBox.IsValidXY)
+            // Reads intensity only when there is an intensity provider and its extent is valid.
+            // Otherwise every intensity is 0.
+            if (intensityProvider != null && intensityProvider.GlobalBoundingBox.IsValidXY)
             {
                 intValues = intensityProvider.GetValues<int>(bottomLeftCornerPosition_m, numElements, 1, pixelSize_m, pixelSize_m, 0, out intDataMultiplier);
                 hasIntensity = false;

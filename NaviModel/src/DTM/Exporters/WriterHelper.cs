@@ -12,8 +12,9 @@ namespace NaviModel.DTM.Exporters
 
         /// <summary>
         /// Bounding box is in centimetres and outputs are in metres. X snaps down to a cell
-        /// multiple, and so does Y, taken from ymax. Example: xmin 123456 cm at 2 m cells gives
-        /// 1234.56 m, remainder 0.56, so the origin is 1234 m.
+        /// multiple, and Y, taken from ymax, snaps up to one, so the raster starts at or above the
+        /// box. Example: xmin 123456 cm at 2 m cells gives 1234.56 m, remainder 0.56, so the origin
+        /// is 1234 m.
         /// </summary>
         public static void CalcRasterDimensions(EBoundingBox bb, double cellSize_m, out double topLeftX_m, out double topLeftY_m, out int width_px, out int height_px, bool rasterModeIsPixel)
         {
@@ -23,26 +24,31 @@ namespace NaviModel.DTM.Exporters
             // remainder and is left unsnapped.
             if (remainder_m > 0)
                 topLeftX_m = topLeftX_m - remainder_m;
-            // In pixel mode the origin moves half a cell toward negative X and Y, the reverse of
-            // the other overloads.
+            double xMinStart_m = topLeftX_m;
+            // In pixel mode the origin moves half a cell outward, left in X and up in Y, as the
+            // other overloads move it in grid mode; the LAS writer's half-pixel step into the
+            // cell then brings its samples back onto the cells below and right of the snapped
+            // corner.
             if (rasterModeIsPixel)
                 topLeftX_m = topLeftX_m - 0.5 * cellSize_m;
 
             topLeftY_m = bb.ymax * DBSurveyExporterHelper.CM2M;
             remainder_m = topLeftY_m % cellSize_m;
             if (remainder_m > 0)
-                topLeftY_m = topLeftY_m - remainder_m;
+                topLeftY_m = topLeftY_m + (cellSize_m - remainder_m);
+            double yMaxStart_m = topLeftY_m;
             if (rasterModeIsPixel)
-                topLeftY_m = topLeftY_m - 0.5 * cellSize_m;
+                topLeftY_m = topLeftY_m + 0.5 * cellSize_m;
 
-            // Extents round up to whole cells so the raster covers the box. Example: 5.3 m at 2 m
-            // cells becomes 6 m, which is 3 pixels.
-            double width_m = bb.dx * DBSurveyExporterHelper.CM2M;
+            // Extents run from the snapped origin to the far edges of the box and round up to
+            // whole cells, so the raster covers the box. Example: 5.3 m at 2 m cells becomes 6 m,
+            // which is 3 pixels.
+            double width_m = bb.xmax * DBSurveyExporterHelper.CM2M - xMinStart_m;
             remainder_m = width_m % cellSize_m;
             if (remainder_m > 0)
                 width_m += (cellSize_m - remainder_m);
 
-            double height_m = bb.dy * DBSurveyExporterHelper.CM2M;
+            double height_m = yMaxStart_m - bb.ymin * DBSurveyExporterHelper.CM2M;
             remainder_m = height_m % cellSize_m;
             if (remainder_m > 0)
                 height_m += (cellSize_m - remainder_m);
@@ -83,6 +89,7 @@ namespace NaviModel.DTM.Exporters
             double remainder_m = topLeftX_m % cellSize_m;
             if (remainder_m>0)
                 topLeftX_m = topLeftX_m - remainder_m;
+            double xMinStart_m = topLeftX_m;
 
             topLeftY_m = clipGeometry.PosUpperLeft_m.y;
             remainder_m = topLeftY_m % cellSize_m;
@@ -90,6 +97,7 @@ namespace NaviModel.DTM.Exporters
             // geometry.
             if (remainder_m > 0)
                 topLeftY_m = topLeftY_m + (cellSize_m - remainder_m);
+            double yMaxStart_m = topLeftY_m;
             // Grid mode puts pixel centres on cell corners, so the origin shifts half a cell
             // outward: left in X and up in Y.
             if (!rasterModeIsPixel)
@@ -100,12 +108,14 @@ namespace NaviModel.DTM.Exporters
             topLeftY_m = Math.Round(topLeftY_m, DECIMALS);
 
 
-            double width_m = clipGeometry.Width_m;
+            // The extents grow by what the snapping moved the origin, so the raster still reaches
+            // the far edges of the clip geometry.
+            double width_m = clipGeometry.Width_m + (clipGeometry.PosUpperLeft_m.x - xMinStart_m);
             remainder_m = width_m % cellSize_m;
             if (remainder_m > 0)
                 width_m += (cellSize_m - remainder_m);
 
-            double height_m = clipGeometry.Height_m;
+            double height_m = clipGeometry.Height_m + (yMaxStart_m - clipGeometry.PosUpperLeft_m.y);
             remainder_m = height_m % cellSize_m;
             if (remainder_m > 0)
                 height_m += (cellSize_m - remainder_m);
