@@ -216,6 +216,12 @@ namespace NaviModel
                     mat = new EMatrix3D();
                     R = new EVector3D();
                     doCalc();
+                    // No plane can be fitted (for example, every point on one line), so the tile
+                    // is left as it is from here on.
+                    if (mat is null)
+                    {
+                        return;
+                    }
                     double limit = 0.0;
                     lock (points)
                     {
@@ -340,7 +346,8 @@ namespace NaviModel
                 mat[2, 0] = mat[0, 2];
                 mat[2, 1] = mat[1, 2];
                 mat = mat.Inverse();
-                // When the matrix cannot be inverted, Va, Vb and Pc.z are left as they were.
+                // When the matrix cannot be inverted, mat is null and Va, Vb and Pc.z are left as
+                // they were; clean then stops.
                 if (!(mat is null))
                 {
                     EVector3D eVector3D = mat * R;

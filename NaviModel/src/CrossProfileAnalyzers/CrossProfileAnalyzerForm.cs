@@ -238,7 +238,7 @@ namespace NaviModel.CrossProfileAnalyzers
                         {
                             GlobalSingleton.MF_BeginInvoke(() => 
                             {
-                                AnalyzersDone(vSettings);
+                                AnalyzersDone(settings, vSettings);
                             });
                         }
                     });
@@ -330,7 +330,7 @@ namespace NaviModel.CrossProfileAnalyzers
             }
         }
 
-        private static void AnalyzersDone(List<ProfileAnalyzerAndAutoForm> vSettings)
+        private static void AnalyzersDone(AnalyzerSettings analyzerSettings, List<ProfileAnalyzerAndAutoForm> vSettings)
         {
             foreach (var settings in vSettings)
             {
@@ -340,9 +340,8 @@ namespace NaviModel.CrossProfileAnalyzers
             {
                 settings.profAnalyzer.PresentResults();
             }
-            // Uses the static settings field, not a parameter; this clears the restriction that
-            // ProfileRestriction set.
-            settings.SelectedSet.ResetRestriction();
+            // Clears the restriction that ProfileRestriction set on this run's profile set.
+            analyzerSettings.SelectedSet.ResetRestriction();
         }
 
         private static void WriteLogData(ProfileAnalyzerAndAutoForm pSetting)

@@ -97,9 +97,9 @@ namespace NaviModel.EC3D
             if (pc != null)
             {
                 var points = pc.TempAcceptPoints;
-                _previewPts = points.Select(x => x.Item1).ToList();
-                // TempAcceptPoints is read once and then cleared, so a second callback sees null.
-                // The Select above runs before the null check and would throw on null.
+                _previewPts = points?.Select(x => x.Item1).ToList();
+                // TempAcceptPoints is read once and then cleared, so a second callback sees null
+                // and clears the preview points below.
                 pc.TempAcceptPoints = null;
 
                 if (points == null)

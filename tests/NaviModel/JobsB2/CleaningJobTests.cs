@@ -144,5 +144,24 @@ namespace Tests.JobsB2
             var m = new NaviModel.EC3D.MeanDistanceKNeighbours { RightPercent = null, RightInterSection = null, PreviewValues = new float[] { 3.2f, 12.5f, 27.6f } };
             Assert.True(m.GetThreshold(false) > 27.6f, "the threshold " + m.GetThreshold(false));
         }
+
+        [Fact]
+        public void B14_EC3DPreviewOfAPointCloudWithNoResultLeftClearsItsPoints()
+        {
+            // The preview's callback on a point cloud whose result was already taken (a second callback) clears the points.
+            var source = W.Do(() => new NaviModel.EC3D.EC3DPointCloud(new NaviModel.Pointcloud.Memory.MemoryPointCloud(new[] { new EVector3D(100, 200, 300), new EVector3D(400, 500, 600) }) { TempAcceptPoints = null }));
+            W.Do(() => typeof(NaviModel.EC3D.EC3DPointCloud).GetMethod("OnPreCalcDone", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(source, new object[] { null }));
+            Assert.Null(source.GetGlPts());
+        }
+
+        [Fact]
+        public void B14_AutoCleanerLeavesATileWhoseSoundingsLieOnOneLine()
+        {
+            // The auto cleaner's tile of 12 soundings on one east-west line: no plane fits them, so none is marked.
+            var cleaner = new DBSurveyAutoCleaner.stddevCleaner(new DBSurveyAutoCleaner.stddevCleaner.stddevCleanerSettings());
+            cleaner.addPoints(Enumerable.Range(0, 12).Select(i => new Alvetro.Common.BasicStructure.DatabaseRecord(E0 + i, N0, 10, null)));
+            cleaner.clean();
+            Assert.Empty(cleaner.modifyedPoints);
+        }
     }
 }

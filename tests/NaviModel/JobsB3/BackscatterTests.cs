@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Alvetro.Common.DTM.Maps.Indexers;
 using NaviModel;
 using NaviModel.Pointcloud.Memory;
@@ -41,6 +43,20 @@ namespace Tests.JobsB3
             string log = W.Log();
             Assert.Contains($"fileid={files[0].fileID} head=0 globalavg=-20", log);
             Assert.Contains($"fileid={files[1].fileID} head=1 globalavg=-40", log);
+        }
+
+        // The backscatter workbench's "Fan Tvg" filter with "Interpolated" ticked divides by the average interpolated
+        // between the angle cells: at 0.2 deg, 0.4 of the way from the 0 deg cell (average 100) to the 0.5 deg one (300),
+        // that is 180, so 100 becomes 300 (the median of the cells) x 100 / 180.
+        [Fact]
+        public void B16_FanTvgInterpolatedDividesByTheAverageBetweenCells()
+        {
+            var filter = (NaviModel.Equalization.BsFilter)Activator.CreateInstance(typeof(NaviModel.Equalization.BsFilter).Assembly.GetType("NaviModel.BackscatterWorkbench.Filters.FanTvgFilter"));
+            filter.GetType().GetField("interpolated", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(filter, true);
+            var pc = new NaviModel.Equalization.PC();
+            pc.scans.Add(new NaviModel.Equalization.scan(new[] { 0f, 0.2f, 0.5f }.Select(a => new NaviModel.Equalization.point(0, 0, 0, 0, a, a == 0.5f ? 300 : 100)).ToList()));
+            filter.writebs(pc);
+            Assert.Equal(166.7, filter.pc.scans[0].points[1].i, 1);
         }
     }
 }

@@ -107,6 +107,50 @@ namespace Tests.JobsE2
             Assert.False(Line(0.005));
         }
 
+        class RestrictedSet : NaviModel.CrossProfileAnalyzers.ProfileSet
+        {
+            public bool reset;
+            public System.Collections.Generic.IEnumerable<NaviModel.CrossProfileAnalyzers.Profile> GetPreviewProfiles(int nStart, int count) => null;
+            public System.Collections.Generic.IEnumerable<NaviModel.CrossProfileAnalyzers.Profile> GetSelectedProfiles() => null;
+            public int Count() => 0;
+            public void SetRestriction(System.Collections.Generic.List<EVector3D> list, double dist) { }
+            public void ResetRestriction() => reset = true;
+            public string GetLabel() => "Set";
+            public int GetIndexForProfileAroundCameraTarget() => 0;
+            public string GetGUID() => "";
+            public EProfile GetProfile() => null;
+        }
+
+        class NoAnalyzer : NaviModel.CrossProfileAnalyzers.ProfileAnalyzer
+        {
+            public override string AnalyzerName() => "No analysis";
+            public override string AnalyzerDescription() => "";
+            public override SelroNor.AutoForm.Host AnalyzerSettings(Func<System.Collections.Generic.IEnumerable<NaviModel.CrossProfileAnalyzers.Profile>> profileSubset, EProfile profile) => null;
+            public override void PresentResults() { }
+            public override void AnalyzeProfiles(NaviModel.CrossProfileAnalyzers.ProfileSet profileSet, SelroNor.AutoForm.Host settings, progressCallback progress) { }
+        }
+
+        // The profile analyser's run, when done, clears the corridor restriction on its profile set, also when the
+        // analyser's form has been opened again meanwhile (which clears the form's last settings).
+        [Fact]
+        public void TheProfileAnalyserClearsItsRunsRestrictionWhenItsFormWasOpenedAgain()
+        {
+            var w = MainWindow.Checked;
+            var type = typeof(NaviModel.CrossProfileAnalyzers.CrossProfileAnalyzerForm);
+            var set = new RestrictedSet();
+            var analyzer = new NoAnalyzer();
+            var settings = Activator.CreateInstance(type.GetNestedType("AnalyzerSettings", BindingFlags.NonPublic),
+                new System.Collections.Generic.List<NaviModel.CrossProfileAnalyzers.ProfileAnalyzer> { analyzer }, new System.Collections.Generic.List<NaviModel.CrossProfileAnalyzers.ProfileSet> { set });
+            var runType = type.GetNestedType("ProfileAnalyzerAndAutoForm", BindingFlags.NonPublic);
+            var runs = (System.Collections.IList)Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(runType));
+            runs.Add(Activator.CreateInstance(runType, new object[] { analyzer, null }));
+            // The form opened again while the run goes on.
+            w.Do(() => NaviModel.CrossProfileAnalyzers.CrossProfileAnalyzerForm.TestForm());
+            MainWindow.Call(type, "RunAnalyzers", settings, runs);
+            Assert.True(w.Wait(() => set.reset), "not reset: " + w.Failure);
+            w.Do(() => Application.OpenForms.OfType<SelroNor.AutoForm>().First(f => f.Text.StartsWith("Profile Analyser")).Close());
+        }
+
         /// <summary>The path that the map view's frames (EProfile.DrawGL) set for the profile, once its length (in m, at the
         /// profile's width) is that.</summary>
         static void Path(EProfile view, double length) => Assert.True(MainWindow.Checked.Wait(() =>

@@ -146,6 +146,18 @@ namespace Tests.JobsI
         }
 
         [Fact]
+        public void AReferenceModelWithNoModelSetGivesNoHeightsAndKeepsThePositions()
+        {
+            // A dredging reference model before a model is chosen for it: the heights asked for at points are NaN, their
+            // east and north (cm) stay.
+            var reference = W.Do(() => new NaviModel.Dredging.ReferenceSurvey.ReferenceSurveyBase());
+            var points = new System.Collections.Generic.List<EVector3D> { new EVector3D(100000, 200000, 0) };
+            W.Do(() => reference.GetBestZ(ref points));
+            Assert.Equal((100000.0, 200000.0), (points[0].x, points[0].y));
+            Assert.True(double.IsNaN(points[0].z));
+        }
+
+        [Fact]
         public void APointCloudInstrumentKeepsItsDtmAndPointCloudLoggingOptionsThroughSaveAndLoad()
         {
             // DTM only while logging, the point cloud always: each option has its own key, so both read back as set.

@@ -72,9 +72,11 @@ internal class FanTvgFilter : Equalization.BsFilter
 
   public float getCorrectedValue(float a, float r, float i)
   {
-    // An empty or undefined cell yields zero output rather than a division by zero or NaN.
-    double averageAt = this.m.getAverageAt(a, (double) r);
-    if (averageAt == 0.0 || double.IsNaN(averageAt))
+    // Interpolated reads the bilinear average of the neighbouring cells, which marks an empty
+    // spot with int.MinValue. An empty or undefined cell yields zero output rather than a
+    // division by zero or NaN.
+    double averageAt = this.interpolated ? this.m.getAverageAtInterpolated(a, (double) r) : this.m.getAverageAt(a, (double) r);
+    if (averageAt == 0.0 || double.IsNaN(averageAt) || averageAt == (double) int.MinValue)
       return 0.0f;
     // Example: global average 200, intensity 50, cell average 100 gives 100.
     return (float) (this.avgi * (double) i / averageAt);

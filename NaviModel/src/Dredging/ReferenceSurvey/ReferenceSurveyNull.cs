@@ -176,13 +176,13 @@ namespace NaviModel.Dredging.ReferenceSurvey
         }
 
         /// <summary>
-        /// Overwrites every vector in place with NaN, so the caller's list keeps its length but
-        /// holds no usable coordinates. An empty list is left as it is.
+        /// Sets every vector's z to NaN in place, as the single-point GetBestZ returns, and keeps
+        /// its x and y. An empty list is left as it is.
         /// </summary>
         public override void GetBestZ(ref List<EVector3D> vVectors, string surface = "Average")
         {
             foreach(var v in vVectors)
-                v.set(double.NaN, double.NaN, double.NaN);
+                v.z = double.NaN;
         }
 
         /// <summary>
