@@ -7,6 +7,8 @@ namespace CaltaTec
     public class PointPainter
     {
         double[] xyz = new double[] { };
+        // The points shifted to the camera target for drawing, reused from frame to frame.
+        double[] shifted = new double[] { };
 
         List<double> newxyz = new List<double>();
         int cnt, colorCnt;
@@ -48,7 +50,8 @@ namespace CaltaTec
             }
 
             var vCameraPosition_cm = glp.Camera.TargetENZ_cm;
-            var shifted = new double[xyz.Length];
+            if (shifted.Length != xyz.Length)
+                shifted = new double[xyz.Length];
             int i_xyz = 0;
             while (i_xyz < xyz.Length)
             {
