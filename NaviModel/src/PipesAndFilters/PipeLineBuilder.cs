@@ -86,6 +86,19 @@ namespace NaviModel.PipesAndFilters
                             }
                         }
                     }
+
+                    // The input has ended and its last item has left this step, also when the step
+                    // dropped it: the next step's input ends too, or after the last step the
+                    // pipeline has ended.
+                    if (bufferIndexLocal < _pipelineSteps.Count - 1)
+                    {
+                        _buffers[bufferIndexLocal + 1].CompleteAdding();
+                    }
+                    else
+                    {
+                        OnTerminated?.Invoke();
+                        _manualResetEvent?.Set();
+                    }
                 });
                 bufferIndex++;
             }
@@ -126,6 +139,9 @@ namespace NaviModel.PipesAndFilters
 
         public void TerminateWait(int? timeOut = null)
         {
+            // The event is created before Terminate, so a last step that finishes in between
+            // still sets it.
+            _manualResetEvent = new ManualResetEventSlim(false);
             Terminate();
 
             if (_buffers[_buffers.Length - 1].IsCompleted)
@@ -133,9 +149,6 @@ namespace NaviModel.PipesAndFilters
                 return;
             }
 
-            // The event is created after Terminate, so if the last step finishes in between, Set
-            // is never called on it and an untimed wait does not return.
-            _manualResetEvent = new ManualResetEventSlim(false);
             if (timeOut.HasValue)
             {
                 _manualResetEvent.Wait(timeOut.Value);

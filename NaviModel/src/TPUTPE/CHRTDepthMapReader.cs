@@ -344,11 +344,10 @@ namespace NaviModel.TPUTPE
 			};
 			foreach (int[] item in leafMaps)
 			{
-				maps.Add(item);
 				double[] nodeData = v[0].tree.GetNodeData(item[0], item[1], item[2], new ColMode_SlopeDisplayer(cMap));
 				int retryCount = 0;
 				// Node data may not be ready on the first request. The call is retried up to 25
-				// more times, and the tile gets no arrays if it stays null.
+				// more times, and the tile is left out, ID and arrays alike, if it stays null.
 				while (nodeData == null && retryCount < 25)
 				{
 					nodeData = v[0].tree.GetNodeData(item[0], item[1], item[2], new ColMode_SlopeDisplayer(cMap));
@@ -358,6 +357,7 @@ namespace NaviModel.TPUTPE
 				{
 					continue;
 				}
+				maps.Add(item);
 				int[] depthMap = new int[m_NMMapSize * m_NMMapSize];
 				int[] strengthMap = new int[m_NMMapSize * m_NMMapSize];
 				int[] hypothesisCountMap = new int[m_NMMapSize * m_NMMapSize];

@@ -267,10 +267,9 @@ namespace NaviModel.Tide
                 DateTime startTime = firstTidalEntry;
                 DateTime utcStartTime = startTime;
                 // The start time is stored unchanged. Only the UTC column is converted, and only
-                // when the container reports an offset. ToUniversalTime depends on the DateTime's
-                // Kind and the machine's time zone.
-                if (container.HasUtcOffset)
-                    utcStartTime = startTime.ToUniversalTime();
+                // when the samples are in the port's local time: the port's UTC offset is taken off.
+                if (!container.TidalDataInUtc)
+                    utcStartTime = startTime - (container.StartTimeLocal - container.StartTimeUtc);
 
                 comm.Parameters.Add("@startTime", SqlDbType.DateTime).Value = startTime;
                 comm.Parameters.AddWithValue("@startTimeMs", 0);

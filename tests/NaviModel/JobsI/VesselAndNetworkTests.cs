@@ -171,5 +171,27 @@ namespace Tests.JobsI
             });
             Assert.Equal((true, false), (dtm, pc));
         }
+
+        [Fact]
+        public void TheOnlineCleaningPipelineEndsWhenItsLastScansAreDropped()
+        {
+            // Two steps, the second dropping every item (as a scan filter that removes a whole scan): ending the pipeline
+            // while one item is in the second step and one waits for it ends it once both are dropped.
+            var gate = new ManualResetEventSlim();
+            var builder = new NaviModel.PipesAndFilters.PipeLineBuilder<string, string>();
+            builder.AddStep<string, string>(s => s);
+            builder.AddStep<string, string>(s => { gate.Wait(); return null; });
+            var pipeline = builder.GetPipeline();
+            bool terminated = false;
+            pipeline.OnTerminated += () => terminated = true;
+            pipeline.Execute("a");
+            pipeline.Execute("b");
+            Thread.Sleep(300);
+            var wait = System.Threading.Tasks.Task.Run(() => pipeline.TerminateWait());
+            Thread.Sleep(300);
+            gate.Set();
+            Assert.True(wait.Wait(5000));
+            Assert.True(terminated);
+        }
     }
 }
