@@ -109,6 +109,40 @@ namespace Tests.JobsI
             }
         }
 
+        // The gamepad's pitch-assist button toggles the assist: a press while it is on (not locked) switches it off, on the
+        // simulator and on a Flappy vehicle (made as its start makes it; the gamepad mapping it installs is put back).
+        [Fact]
+        public void ThePitchAssistButtonSwitchesAnActiveAssistOff()
+        {
+            var sim = Simulator();
+            var field = Program("NaviModel.ROV_Protocols.ROV").GetField("JoystickHandler");
+            var mapping = field.GetValue(null);
+            object flappy;
+            try { flappy = W.Do(() => Activator.CreateInstance(Program("NaviModel.ROV_Protocols.Code_Name_Flappy.Flappy"), true)); }
+            finally { field.SetValue(null, mapping); }
+            foreach (var (rov, press) in new[] { (sim, "BlueROVJoystickHandler_OnTogglePitchAssist"), (flappy, "FlappyJoystickHandler_OnTogglePitchAssist") })
+            {
+                var mode = Get(Get(rov, "controlState"), "ModeState");
+                Call(rov, press, null, EventArgs.Empty);
+                Assert.True((bool)Get(mode, "PitchAssistOn"));
+                Call(rov, press, null, EventArgs.Empty);
+                Assert.False((bool)Get(mode, "PitchAssistOn"));
+            }
+        }
+
+        // The PRO4 (VideoRay) vehicle's Stop after StartLooping ends its thrust loop (this machine has no port to open).
+        [Fact]
+        public void StopEndsThePro4VehiclesThrustLoop()
+        {
+            var rov = Activator.CreateInstance(Program("NaviModel.ROV_Protocols.PRO4PROTOCOL.PRO4ROV"));
+            Call(rov, "InitializeComponents");
+            Call(rov, "StartLooping");
+            var worker = (System.ComponentModel.BackgroundWorker)Get(rov, "runWorker");
+            Assert.True(Until(() => worker.IsBusy, busy => busy, 5));
+            Call(rov, "Stop");
+            Assert.False(Until(() => worker.IsBusy, busy => !busy, 5));
+        }
+
         [Fact]
         public void OneAltimeterGivesTheDistanceWhileTheOtherReportsItsErrorCode()
         {

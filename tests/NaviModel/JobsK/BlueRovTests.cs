@@ -62,6 +62,9 @@ namespace Tests.JobsK
                 W.Do(() => Call(rov, "ArmDisarmMotors", true));
                 Assert.True(W.Wait(() => peer.Armed, 10));
                 Assert.True(W.Wait(() => peer.Override.target_system == 1 && Enumerable.Range(0, 8).All(i => Math.Abs(Convert.ToInt32(typeof(MAVLink.mavlink_rc_channels_override_t).GetField("chan" + (i + 1) + "_raw").GetValue(peer.Override)) - 1500) <= 400), 10));
+                // With no command the armed thrusters stay at their trim, the neutral 1500 (not at the range's end).
+                System.Threading.Thread.Sleep(1000);
+                Assert.All(Enumerable.Range(1, 8), i => Assert.InRange(Convert.ToInt32(typeof(MAVLink.mavlink_rc_channels_override_t).GetField("chan" + i + "_raw").GetValue(peer.Override)), 1450, 1550));
 
                 // Removing the vehicle disarms it and writes the autopilot's own servo functions back.
                 W.Do(() => rov.m_Parent.RemoveChild(rov, ESelectable.RemoveEvents.Gui_Delete));

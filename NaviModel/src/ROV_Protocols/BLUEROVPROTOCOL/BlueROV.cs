@@ -320,7 +320,7 @@ namespace NaviModel.ROV_Protocols.BLUEROVPROTOCOL
 
         private void BlueROVJoystickHandler_OnTogglePitchAssist(object sender, EventArgs e)
         {
-            if (controlState.ModeState.PitchAssistLocked)
+            if (controlState.ModeState.PitchAssistOn)
             {
                 controllerManager.RemoveBasicController(BasicControllerType.Pitch);
                 return;

@@ -438,9 +438,7 @@ namespace NaviModel.ROV_Protocols.Code_Name_Flappy
 
         private void FlappyJoystickHandler_OnTogglePitchAssist(object sender, System.EventArgs e)
         {
-            // Pitch assist toggles on PitchAssistLocked, while roll assist toggles on
-            // RollAssistOn.
-            if (controlState.ModeState.PitchAssistLocked)
+            if (controlState.ModeState.PitchAssistOn)
             {
                 controllerManager.RemoveBasicController(BasicControllerType.Pitch);
                 return;

@@ -281,12 +281,12 @@ namespace NaviModel.ROV_Protocols.PRO4PROTOCOL
         /// <summary>Stops the ROV from sending and receiving requests.</summary>
         public void Stop()
         {
-            // Only the Run thread is stopped here; the BackgroundWorker loop started by
-            // StartLooping is stopped through TurnOff, which calls StopLooping.
-            if (runThread == null)
+            // The BackgroundWorker loop started by StartLooping is stopped through TurnOff, which
+            // calls StopLooping; a Run thread, if any, is aborted after it.
+            if (runThread == null && runWorker == null)
                 return;
             TurnOff();
-            runThread.Abort();
+            runThread?.Abort();
             runThread = null;
         }
 

@@ -324,7 +324,7 @@ namespace NaviModel.ROV_Protocols.ROV_Simulator
 
         private void BlueROVJoystickHandler_OnTogglePitchAssist(object sender, EventArgs e)
         {
-            if (controlState.ModeState.PitchAssistLocked)
+            if (controlState.ModeState.PitchAssistOn)
                 controllerManager.RemoveBasicController(BasicControllerType.Pitch);
             else
                 controllerManager.AddBasicController(BasicControllerType.Pitch);

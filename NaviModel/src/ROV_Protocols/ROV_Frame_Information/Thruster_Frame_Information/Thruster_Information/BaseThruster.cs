@@ -193,13 +193,13 @@ namespace NaviModel.ROV_Protocols.ROV_Frame_Information.Thruster_Frame_Informati
             // can be attached yet, though.
             this.SpinDirection = spinDirection;
             this.incorrectWiring = incorrectWiring;
-            // Trim is set before the software limits are initialised, so it is clamped against the
-            // still-zero fields. For a 1100..1900 PWM range this leaves trim at 0, not 1500.
-            this.Trim = this.GetZeroValue();
             // The backing fields are written directly so the setters' clamping is bypassed. The
             // full hardware range becomes the default software range.
             this.softwareMinValue = GetMinValue();
             this.softwareMaxValue = GetMaxValue();
+            // Trim is set after the software limits, so a 1100..1900 PWM range keeps its neutral
+            // 1500.
+            this.Trim = this.GetZeroValue();
         }
 
         /// <summary>
