@@ -124,6 +124,7 @@ namespace NaviModel
                                         new XElement("Range", EModel.range.ToString(CultureInfo.InvariantCulture)),
                                         new XElement(zModeTag, EModel._z.ToString(CultureInfo.InvariantCulture)),
                                         new XElement(minDepthOrAltitudeTag, EModel.minDepthorAltitude.ToString(CultureInfo.InvariantCulture)),
+                                        new XElement("HeadingDeg", EModel.heading.ToString(CultureInfo.InvariantCulture)),
                                         new XElement("Retries", EModel.Retries.ToString(CultureInfo.InvariantCulture))
                                     );
             

@@ -286,10 +286,8 @@ namespace NaviModel.RovMission
                             attribute.HasConditions && doubleValue >= minVal && doubleValue <= maxVal
                                 ? (string)null
                                 : ("Value needs to between " + attribute.Min + " and " + attribute.Max));
-                        // This ToString uses the current culture. With a comma-decimal culture,
-                        // 1.5 is stored as "1,5", which the invariant parse above does not read
-                        // back as 1.5.
-                        attribute.Value = doubleValue.ToString();
+                        // Stored in the invariant culture, the form the parse above reads back.
+                        attribute.Value = doubleValue.ToString(CultureInfo.InvariantCulture);
                         break;
                 }
             }

@@ -100,6 +100,38 @@ namespace Tests.JobsG
             Assert.Null(W.Do(() => DM.GetManager<MissionPlan>(false)?.GetChildren<NaviModel.MissionPlan.SaberToothMissionPlan.SaberToothMissionManager>().FirstOrDefault()));
         }
 
+        // An instrument's decimal setting, edited in its settings window under a comma-decimal culture, keeps the invariant
+        // form ("1.5") that the settings read back and the mission export writes.
+        [Fact]
+        public void AnInstrumentsDecimalSettingKeepsItsPointUnderACommaCulture()
+        {
+            var gain = new NaviModel.MissionPlan.Datamodel.MissionPlanning.Instrument.InstrumentValueConfig { Name = "Gain", DisplayName = "Gain", Type = "DOUBLE", Value = "1.5", Min = "0", Max = "10", Unit = "dB" };
+            var instrument = new NaviModel.RovMission.RovInstrument();
+            instrument.Model.m_sName = "Sonar";
+            instrument.Attributes.Add(gain);
+            // The window's thread runs what the test hands it in the test thread's culture.
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                Assert.Equal("1,5", W.Do(() => 1.5.ToString()));
+                W.Form.BeginInvoke(new System.Action(() => Call(instrument, "OnInstrumentSettingsClicked")));
+                var f = W.Settings("Sonar Instrument Settings");
+                W.Do(() => Click(f, "OK"));
+                Assert.Equal("1.5", gain.Value);
+            }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+        }
+
+        // The Sabertooth undock step exports its garage heading, as the dock step does.
+        [Fact]
+        public void TheUndockStepExportsItsGarageHeading()
+        {
+            var undock = W.Do(() => new RovUndockSabertooth());
+            undock.EModel.heading = 135;
+            Assert.Equal("135", (string)W.Do(() => undock.GetSaberToothExportString()).Element("Undock").Element("HeadingDeg"));
+        }
+
         class Near : System.Collections.Generic.IEqualityComparer<EVector3D>
         {
             public bool Equals(EVector3D a, EVector3D b) => System.Math.Abs(a.x - b.x) < 0.01 && System.Math.Abs(a.y - b.y) < 0.01;
