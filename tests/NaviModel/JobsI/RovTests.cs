@@ -110,7 +110,7 @@ namespace Tests.JobsI
         }
 
         // The gamepad's pitch-assist button toggles the assist: a press while it is on (not locked) switches it off, on the
-        // simulator and on a Flappy vehicle (made as its start makes it; the gamepad mapping it installs is put back).
+        // simulator and on a Flappy vehicle (made with its constructor; the gamepad mapping it installs is put back).
         [Fact]
         public void ThePitchAssistButtonSwitchesAnActiveAssistOff()
         {
