@@ -267,10 +267,20 @@ namespace NaviModel.MOVE3
             double median = statContainer.Median;
 
             // The values are copies, so any edits made in these fields never reach the containers.
-            v.DoubleWithTravelTimeUnit("Min", ref min, TravelTimeDecimalOffset);
-            v.DoubleWithTravelTimeUnit("Max", ref max, TravelTimeDecimalOffset);
-            v.DoubleWithTravelTimeUnit("Avg", ref avg, TravelTimeDecimalOffset);
-            v.DoubleWithTravelTimeUnit("Median", ref median, TravelTimeDecimalOffset);
+            // Ranges are shown in the project's XY unit, travel times in seconds.
+            if (UseRange)
+            {
+                v.DoubleWithXYUnit("Min", ref min);
+                v.DoubleWithXYUnit("Max", ref max);
+                v.DoubleWithXYUnit("Avg", ref avg);
+                v.DoubleWithXYUnit("Median", ref median);
+                return;
+            }
+
+            v.DoubleWithTravelTimeUnit("Min", ref min, precision: TravelTimeDecimalOffset);
+            v.DoubleWithTravelTimeUnit("Max", ref max, precision: TravelTimeDecimalOffset);
+            v.DoubleWithTravelTimeUnit("Avg", ref avg, precision: TravelTimeDecimalOffset);
+            v.DoubleWithTravelTimeUnit("Median", ref median, precision: TravelTimeDecimalOffset);
         }
     }
 }

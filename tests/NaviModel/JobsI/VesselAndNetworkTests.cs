@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading;
 using Alvetro.Common.MGeometry;
 using NaviModel;
+using OpenTK.Graphics.OpenGL;
 using Xunit;
 using static Tests.JobsI.Job;
 using static Tests.JobsK.Steps;
@@ -88,6 +89,39 @@ namespace Tests.JobsI
             var manager = Nodes("NmMove3ProjectManager").Single();
             Assert.Equal("Geodetic Networks", manager.EModel.Name);
             Assert.Empty(W.Do(() => manager.getSelectables<NaviModel.MOVE3.NmMove3Project>()));
+        }
+
+        [Fact] // The network's circle is drawn at the scale it is given: 20 px round the centre of a 64 x 64 px frame.
+        public void ANetworkCircleIsDrawnAtItsScale()
+        {
+            int onRing = W.Do(() =>
+            {
+                var form = new System.Windows.Forms.Form { ClientSize = new System.Drawing.Size(64, 64) };
+                var view = new CaltaTec.Controls.OpenGLWinFormsControl { Dock = System.Windows.Forms.DockStyle.Fill };
+                form.Controls.Add(view);
+                try
+                {
+                    form.Show();
+                    view.MakeCurrent();
+                    var fbo = new CaltaTec.Shaders.Fbo();
+                    Assert.True(fbo.init(64, 64) && fbo.initColor(PixelInternalFormat.Rgba, PixelFormat.Rgba, PixelType.UnsignedByte, TextureMagFilter.Nearest) && fbo.Start());
+                    GL.MatrixMode(MatrixMode.Projection); GL.LoadIdentity(); GL.Ortho(-32, 32, -32, 32, -10, 10);
+                    GL.MatrixMode(MatrixMode.Modelview); GL.LoadIdentity();
+                    GL.ClearColor(0, 0, 0, 1); GL.Clear(ClearBufferMask.ColorBufferBit);
+                    GL.Color3((byte)255, (byte)255, (byte)255);
+                    new NaviModel.MOVE3.Helper.GlpHelper().DrawCircle(20);
+                    var px = new byte[64 * 64 * 4];
+                    GL.ReadPixels(0, 0, 64, 64, PixelFormat.Rgba, PixelType.UnsignedByte, px);
+                    fbo.Stop();
+                    fbo.Reset();
+                    return Enumerable.Range(0, 64 * 64).Count(i => px[i * 4] > 0 && Math.Abs(Math.Sqrt(Math.Pow(i % 64 - 31.5, 2) + Math.Pow(i / 64 - 31.5, 2)) - 20) < 2);
+                }
+                finally
+                {
+                    form.Close();
+                }
+            });
+            Assert.True(onRing > 60, onRing + " px on the ring");
         }
 
         [Fact]

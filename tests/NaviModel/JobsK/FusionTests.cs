@@ -80,5 +80,33 @@ namespace Tests.JobsK
             Assert.Equal(223.65, average.ObservationRange_m, 9);
             Assert.Equal(1500, average.SoundVelocity_mps);
         }
+
+        // The measurement selection dialog shows the statistics of an LBL distance as ranges in metres and those of a
+        // travel time as one-way times in seconds, to four decimals.
+        [Fact]
+        public void MeasurementStatisticsShowRangesInMetresAndTravelTimesInSeconds()
+        {
+            var measurements = new System.Collections.Generic.List<IGeodeticNetworkObservationMeasurement>
+            {
+                new GeodeticNetworkFusion2ReaderObservationMeasurement(new DateTime(2021, 3, 4, 5, 6, 7, DateTimeKind.Utc), 0.3, 0.29, 223.6, 10, 1500, 0.05),
+                new GeodeticNetworkFusion2ReaderObservationMeasurement(new DateTime(2021, 3, 4, 5, 7, 7, DateTimeKind.Utc), 0.31, 0.3, 223.7, 10, 1510, 0.06),
+            };
+            string MinRow(bool useRange) => Tests.NaviModelProgram.MainWindow.W.Do(() =>
+            {
+                var dlg = new NaviModel.MOVE3.NmSurveyObservationMeasurementDlg(measurements, new System.Collections.Generic.List<int> { 0, 1 }) { UseRange = useRange };
+                using (var f = new SelroNor.AutoForm(dlg, "Measurements", 400, false, null, null, 600))
+                {
+                    f.Show();
+                    // The user opens the folded "Statistics Selected" section.
+                    var section = Tests.NaviModelProgram.MainWindow.All(f).OfType<System.Windows.Forms.Label>().First(l => l.Text == "Statistics Selected");
+                    typeof(System.Windows.Forms.Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(section, new object[] { EventArgs.Empty });
+                    var table = Tests.NaviModelProgram.MainWindow.All(f).OfType<System.Windows.Forms.TableLayoutPanel>().First();
+                    int row = Enumerable.Range(0, table.RowCount).First(r => table.GetControlFromPosition(0, r)?.Text.StartsWith("Min") == true);
+                    return table.GetControlFromPosition(0, row).Text + " " + table.GetControlFromPosition(1, row).Text;
+                }
+            });
+            Assert.Equal("Min [m] 223.6", MinRow(true));
+            Assert.Equal("Min [s] 0.1450", MinRow(false));
+        }
     }
 }

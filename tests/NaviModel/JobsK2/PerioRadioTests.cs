@@ -111,6 +111,14 @@ namespace Tests.JobsK2
                 // The group's upkeep goes on (it would end on the buoy's stale mapping from before the flush).
                 System.Threading.Thread.Sleep(1000);
                 Assert.Equal("Running", Get(Get(group, "worker"), "Status").ToString());
+
+                // New slot settings that the radio refuses for the buoy (its MMSI now five digits): the buoy's new
+                // channels are released again.
+                Set(Get(west, "Settings"), "MMSI", "99257");
+                W.Do(() => Call(manager, "UpdateGroupSlotSettings", Get(group, "Id"), Activator.CreateInstance(Program("NaviModel.Perio.Channel_Information.SlotSettings"), "4", "500")));
+                Assert.True(W.Wait(() => radio.Heard.Any(l => l.StartsWith("$VATONADD,") && l.Contains(",99257,")), 20), "no edit sent");
+                var occupied = (IDictionary)Get(Get(group, "channelManager"), "occupiedChannels");
+                Assert.True(W.Wait(() => !occupied.Contains(Get(west, "Id")), 10), "channels kept");
             }
         }
 

@@ -116,6 +116,51 @@ namespace Tests.JobsP
             }
         }
 
+        /// <summary>A NaviScan instrument topic (common instrument data) as the DDS controller subscribes it; Attached: a handler listens.</summary>
+        sealed class InstrumentTopic : NaviModel.DDS.Subscribers.IThreadHandledSubscriber<IDL.ALVETRO.NaviScanOutput.CommonInstrumentData_t>
+        {
+            public string TopicName { get; set; }
+            public string TopicType => "CommonInstrumentData_t";
+            public event NaviModel.DDS.Subscribers.ThreadSubscriberDataAvailableHandler<IDL.ALVETRO.NaviScanOutput.CommonInstrumentData_t> DataAvailable;
+            public bool Attached => DataAvailable != null;
+            public void Start() { }
+            public void Stop() { }
+            public bool IsReceivingData() => false;
+            public bool IsRunning() => false;
+            public bool IsMatched() => false;
+            public void Dispose() { }
+        }
+
+        sealed class Controller : NaviModel.DDS.IDDSConnectionController
+        {
+            public readonly List<InstrumentTopic> Topics = new List<InstrumentTopic>();
+            public NaviModel.DDS.Subscribers.IRenriNixDDSSubscriber SubscribeTo(string topicName, string typeName)
+            {
+                Topics.Add(new InstrumentTopic { TopicName = topicName });
+                return Topics.Last();
+            }
+            public List<EMWCore.Models.EDataWriterInfo> GetPublishersForTopic(string topic) => null;
+            public List<EMWCore.Models.EDataReaderInfo> GetAllSubscribers() => null;
+            public List<EMWCore.Models.EDataReaderInfo> GetSubscribersForTopic(string topic) => null;
+            public List<EMWCore.Models.EParticipantInfo> GetParticipants() => null;
+            public void Dispose() { }
+        }
+
+        [Fact] // An instrument topic of a kind without a node gets none; disconnecting still takes the handlers off the others.
+        public void DisconnectReleasesTheInstrumentTopicsAfterOneOfAnUnknownKind()
+        {
+            var controller = new Controller();
+            var handler = new NaviModel.OnlineConnection.ConnectionHandlers.NaviScanDdsConnectionHandler(null, controller, null, null);
+            W.Do(() =>
+            {
+                Assert.Null(handler.SubscribeToPublisher(new EMWCore.Models.EDataWriterInfo { TopicName = "NaviScan/Altimeter", TopicType = "CommonInstrumentData_t" }));
+                Assert.NotNull(handler.SubscribeToPublisher(new EMWCore.Models.EDataWriterInfo { TopicName = "NaviScan/Gyro", TopicType = "CommonInstrumentData_t" }));
+            });
+            Assert.True(controller.Topics[1].Attached);
+            handler.Disconnect();
+            Assert.False(controller.Topics[1].Attached);
+        }
+
         [Fact]
         public void PlaybackReplaysARecordingIntoANewConnection()
         {

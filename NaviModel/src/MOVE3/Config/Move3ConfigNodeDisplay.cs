@@ -76,7 +76,7 @@ namespace NaviModel.MOVE3.Config
 
 			dgc.addCategory("Statistics");
 			dgc.addColor("Color Error Ellipse", "StatErrorEllipseColor", "Color of error ellipse for geodetic network.");
-			dgc.addColor("Pixel Width Error Ellipse", "StatErrorEllipsePixelWidth", "Width in pixels for error ellipse.");
+			dgc.addInt("Pixel Width Error Ellipse", "StatErrorEllipsePixelWidth", "", 1, "Width in pixels for error ellipse.");
 			dgc.addColor("Color Error Ellipse Axis", "StatErrorEllipseAxisColor", "Color of error ellipse axis for geodetic network.");
 
 			dgc.addCategory("Sound Velocity Model");

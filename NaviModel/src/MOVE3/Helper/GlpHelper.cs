@@ -31,11 +31,12 @@ namespace NaviModel.MOVE3.Helper
         }
 
         /// <summary>
-        /// Draws a unit circle as 64 segments in local coordinates.
+        /// Draws a circle of radius dScale as 64 segments in local coordinates.
         /// </summary>
         public void DrawCircle(double dScale)
         {
             eGl.PushMatrix();
+            eGl.Scale(dScale, dScale, dScale);
 
             eGl.BeginLineLoop();
             int kreisUnterteilung = 64;
@@ -47,9 +48,6 @@ namespace NaviModel.MOVE3.Helper
                 eGl.glVertex(dDirectionCos, dHeightCos); //KOS Koordinaten
             }
             eGl.End();
-            // Scale is applied after End and then popped, so it has no effect on the circle
-            // already drawn.
-            eGl.Scale(dScale, dScale, dScale);
             eGl.PopMatrix();
         }
 

@@ -245,23 +245,30 @@ namespace NaviModel.OnlineConnection.ConnectionHandlers
             {
                 if (subscriber is IThreadHandledSubscriber<CommonInstrumentData_t> commonInstrumentSubscriber)
                 {
-                    switch (GetSensorTypeFromPublisherTopic(commonInstrumentSubscriber.TopicName))
+                    try
                     {
-                        case NSSensorType.Position:
-                            commonInstrumentSubscriber.DataAvailable -= HandlePositionData;
-                            break;
-                        case NSSensorType.Gyro:
-                            commonInstrumentSubscriber.DataAvailable -= HandleGyroData;
-                            break;
-                        case NSSensorType.Motion:
-                            commonInstrumentSubscriber.DataAvailable -= HandleMotionData;
-                            break;
-                        case NSSensorType.Bathy:
-                            commonInstrumentSubscriber.DataAvailable -= HandleBathyData;
-                            break;
-                        default:
-                            throw new ArgumentOutOfRangeException();
+                        switch (GetSensorTypeFromPublisherTopic(commonInstrumentSubscriber.TopicName))
+                        {
+                            case NSSensorType.Position:
+                                commonInstrumentSubscriber.DataAvailable -= HandlePositionData;
+                                break;
+                            case NSSensorType.Gyro:
+                                commonInstrumentSubscriber.DataAvailable -= HandleGyroData;
+                                break;
+                            case NSSensorType.Motion:
+                                commonInstrumentSubscriber.DataAvailable -= HandleMotionData;
+                                break;
+                            case NSSensorType.Bathy:
+                                commonInstrumentSubscriber.DataAvailable -= HandleBathyData;
+                                break;
+                            default:
+                                throw new ArgumentOutOfRangeException();
                         }
+                    }
+                    catch (NotImplementedException)
+                    {
+                        // An unknown topic suffix got no handler when it was wrapped.
+                    }
                 }
 
                 if (subscriber is IThreadHandledSubscriber<ScanV4_t> multibeamInstrumentSubscriber)

@@ -47,7 +47,7 @@ namespace NaviModel.Perio.Group_Information.Handlers
                 }
 
                 // Local settings change only when the transmitter accepts the edit. Other results
-                // leave the buoy unchanged but still return true.
+                // leave the buoy unchanged and return false.
                 var result = radio.EditBuoy(action.BuoySettings);
 
                 switch (result)
@@ -60,6 +60,8 @@ namespace NaviModel.Perio.Group_Information.Handlers
                             utility.RegisterChange(ClusterChangeObject.Produce_AddOrUpdate(utility.Buoys[action.BuoyId]));
                         }
                         break;
+                    default:
+                        return false;
                 }
             }
             catch (XmlException)

@@ -27,11 +27,11 @@ namespace NaviModel.NaviPac.PositionFix.View.PositionFixUI.ViewModel
         private const int MaxEllipseRadius = 250;
         private const int EllipseRadiusStep = 10;
         /// <summary>
-        /// Zoom is the span of the visible extent in model units, so this factor widens the view by
-        /// 10% and the zoom-out factor narrows it.
+        /// Zoom is the span of the visible extent in model units, so this factor narrows the view by
+        /// 10% and the zoom-out factor widens it.
         /// </summary>
-        private const double ZoomInFactor = 1.1;
-        private const double ZoomOutFactor = 0.9;
+        private const double ZoomInFactor = 0.9;
+        private const double ZoomOutFactor = 1.1;
 
         #region Event handlers
         public event PropertyChangedEventHandler PropertyChanged;
