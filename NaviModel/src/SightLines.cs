@@ -380,7 +380,7 @@ namespace NaviModel
                 {
                     // A point belongs to a shadow stretch when the link at that point is deeper
                     // than the seabed; each run of such points becomes one polyline.
-                    if (linez[lii] < v[lii].z)
+                    if (linez[lii] > v[lii].z)
                     {
                         if (subLine == null)
                         {

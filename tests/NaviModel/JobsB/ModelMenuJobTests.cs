@@ -1,6 +1,9 @@
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using Alvetro.Common.MGeometry;
 using Xunit;
 using static Tests.JobsB.Job;
 using static Tests.NaviModelProgram.MainWindow;
@@ -15,6 +18,19 @@ namespace Tests.JobsB
         {
             W.Context(Dtm.Value, "Statistics", "Beam count entire model");
             Assert.Equal("Beam count entire model: Beams: 128\nAccepted: 128\nDeleted: 0\nFiles: 2", W.Message("Beam count entire model"));
+        }
+
+        // The transponder colour mode's sight lines over the model: the shadow lines of a link are the stretches where it
+        // runs deeper than the seabed. Here a link from 9 m to 11 m deep over a seabed 10 m deep (cm): its last two points.
+        [Fact]
+        public void C18_ASightLinesShadowIsWhereTheLinkRunsBelowTheSeabed()
+        {
+            var seabed = Enumerable.Range(0, 5).Select(i => new EVector3D(i * 100, 0, 1000)).ToList();
+            var link = new List<double> { 900, 950, 1000, 1050, 1100 };
+            var split = typeof(NaviModel.SightLines).GetNestedType("SightLine", BindingFlags.NonPublic)
+                .GetMethod("splitIntoShadowLines", BindingFlags.NonPublic | BindingFlags.Static);
+            var shadows = (List<List<EVector3D>>)split.Invoke(null, new object[] { seabed, link });
+            Assert.Equal(new[] { 300.0, 400.0 }, shadows.Single().Select(p => p.x));
         }
 
         [Fact]
