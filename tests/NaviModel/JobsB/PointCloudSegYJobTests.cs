@@ -102,6 +102,32 @@ namespace Tests.JobsB
             Assert.Equal(new[] { a, b }, W.Do(() => DM.getSelectables<DatabasePointcloud>().Where(x => x.GetLabel() == "pcA" || x.GetLabel() == "pcB").ToArray()));
         }
 
+        // The point cloud aligner (log command "asl") on two clouds, with two of the project's waypoint files picked for
+        // its points: closed, it removes the files it made and keeps the picked ones in the project.
+        [Fact]
+        public void B12_TheAlignerKeepsThePickedWaypointFilesWhenItCloses()
+        {
+            Cloud("pcS", E0 + 140, 3);
+            Cloud("pcT", E0 + 150, 3);
+            var mine = W.Do(() => new[] { "Src mine", "Tgt mine" }.Select(n => (WaypointFile)DM.GetWaypointManager(true).CreateNewWaypoint(n).m_Parent).ToArray());
+            W.Answer("Yes");
+            W.Form.BeginInvoke(new Action(() => DM.OnLogWindowUserCommand("asl")));
+            foreach (var pick in new[] { "pcS", "pcT", "Src mine", "Tgt mine" })
+            {
+                var list = W.Dialog<Alvetro.Utils.ListSelectWindow>();
+                W.Do(() =>
+                {
+                    list.getListSelectControl().listView1.Items.Cast<System.Windows.Forms.ListViewItem>().First(i => i.Text == pick).Selected = true;
+                    list.DialogResult = System.Windows.Forms.DialogResult.OK;
+                });
+                W.Wait(() => !list.Visible);
+            }
+            var form = W.Until(() => System.Windows.Forms.Application.OpenForms.OfType<NaviModel.Pointcloud.PointCloudAlignerV2.PointCloudAlignForm>().FirstOrDefault(f => f.Visible));
+            W.Do(() => form.Close());
+            Assert.True(W.Wait(() => !form.Visible));
+            Assert.Equal(mine, W.Do(() => DM.getSelectables<WaypointFile>().Intersect(mine).ToArray()));
+        }
+
         // An export whose file name a folder holds fails: the error is reported, and no success after it.
         [Fact]
         public void B12_AFailedCloudExportReportsOnlyItsError()

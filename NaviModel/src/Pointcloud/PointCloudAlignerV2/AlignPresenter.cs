@@ -31,6 +31,8 @@ namespace NaviModel.Pointcloud.PointCloudAlignerV2
         bool _applyScaling;
         bool _target_waypoint;
         WaypointFile _SourcePoints, _TargetPoints;
+        // The project's own files that the user picked for the points; these are never deleted.
+        readonly List<WaypointFile> _pickedWaypoints = new List<WaypointFile>();
         ProjectTree.WaypointManager _PointManager;
 
         PointSelectorTool _PointSelectTool;
@@ -162,6 +164,7 @@ namespace NaviModel.Pointcloud.PointCloudAlignerV2
 
                 _TargetPoints = GlobalSingleton.DataModel.getSelectableFromUser<WaypointFile>("Select target Waypoints",
                                     GlobalSingleton.MF);
+                _pickedWaypoints.AddRange(new[] { _SourcePoints, _TargetPoints });
 
                 // If both selections are cancelled, fresh files are used. If only one is
                 // cancelled, an empty file is created for that side.
@@ -521,9 +524,10 @@ namespace NaviModel.Pointcloud.PointCloudAlignerV2
             _maps._srcNode.Delete();
             _maps._targetNode.SetSelected(true);
             _maps._targetNode.Delete();
-            // The working waypoint files are deleted on close. Only OnExport keeps them as files.
-            _SourcePoints.Delete();
-            _TargetPoints.Delete();
+            // The working waypoint files are deleted on close. Only OnExport keeps them as files;
+            // the files the user picked at the start stay in the project.
+            if (!_pickedWaypoints.Contains(_SourcePoints)) _SourcePoints.Delete();
+            if (!_pickedWaypoints.Contains(_TargetPoints)) _TargetPoints.Delete();
 
             _view.Close();
             _maps.Close();
@@ -1098,15 +1102,15 @@ namespace NaviModel.Pointcloud.PointCloudAlignerV2
                     // update the appropriate waypoint file to use the ones selected
                     if (i == 0)
                     {
-                        // The old file is deleted before it is replaced, so the manager never
-                        // holds two working files for one side.
-                        _SourcePoints.Delete();
+                        // The old working file is deleted before it is replaced, so the manager
+                        // never holds two working files for one side; a picked file stays.
+                        if (!_pickedWaypoints.Contains(_SourcePoints)) _SourcePoints.Delete();
                         _PointManager.AddChild(w1, true);
                         _SourcePoints = (WaypointFile)w1;
                     }
                     else
                     {
-                        _TargetPoints.Delete();
+                        if (!_pickedWaypoints.Contains(_TargetPoints)) _TargetPoints.Delete();
                         _PointManager.AddChild(w1, true);
                         _TargetPoints = (WaypointFile)w1;
                     }
