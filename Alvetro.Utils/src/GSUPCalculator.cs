@@ -47,11 +47,12 @@ namespace Alvetro.Utils
                 var dn = n_cm - n;
                 EVector2D v = new EVector2D(de, dn);
 
-                // Angles of all transponders are kept, not only those within range; the range only
-                // decides whether any score is given.
-                angles.Add(v.anglexDEG());
+                // Only transponders within range are kept, so those beyond it fill no gap.
                 if(v.SquaredLength<range_cm_squared)
+                {
+                    angles.Add(v.anglexDEG());
                     include_count++;
+                }
             }
 
             // No transponder within range means score 0.

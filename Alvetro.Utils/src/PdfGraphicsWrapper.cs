@@ -25,25 +25,29 @@ namespace Alvetro.Utils  {
         /// Depth of SaveState nesting; the y-flip is pushed only when this goes from 0 to 1.
         /// </summary>
         private int stateStack=0;
+        /// <summary>
+        /// The cached color, width, join, cap and dash at each SaveState, brought back with the
+        /// page's own state by RestoreState.
+        /// </summary>
+        private Stack<(Color, double, PdfFile.PdfPage.LineJoins, PdfFile.PdfPage.LineCaps, PdfFile.PdfPage.DashStyle)> savedStyles = new Stack<(Color, double, PdfFile.PdfPage.LineJoins, PdfFile.PdfPage.LineCaps, PdfFile.PdfPage.DashStyle)>();
 	
         public override wGraphicsPath CreatePath() {
             return new PdfPath();
         }
 
         /// <summary>
-        /// Fill and stroke both use the brush color set here; cached color and width are not
-        /// updated, so later ensureColor calls may skip a needed setColor.
+        /// Fill and stroke both use the brush color set here.
         /// </summary>
         public override void FillPath(GraphicsBrush g, wGraphicsPath p)
         {
-            page.setColor(((PdfBrush)g).Color);
+            ensureColor(((PdfBrush)g).Color);
             page.appendString(((PdfPath)p).val);
             page.polygonEnd(PdfFile.PdfPage.strokeType.FillAndStroke);
         }
 
         public override void DrawPath(GraphicsPen g, wGraphicsPath p)
         {
-            page.setColor(((PdfPen)g).Color);
+            ensureColor(((PdfPen)g).Color);
             page.appendString(((PdfPath)p).val);
             page.polygonEnd(PdfFile.PdfPage.strokeType.StrokePath);
         }
@@ -249,6 +253,7 @@ namespace Alvetro.Utils  {
         public override void SaveState() {
             base.SaveState();
             page.saveState();
+            savedStyles.Push((currentColor, currentWidth, currentJoin, currentCap, currentDash));
             if (stateStack == 0) {
                 page.translate(0, Height);
                 page.scale(1, -1);
@@ -264,6 +269,7 @@ namespace Alvetro.Utils  {
         public override void RestoreState() {
             base.RestoreState();
             page.restoreState();
+            (currentColor, currentWidth, currentJoin, currentCap, currentDash) = savedStyles.Pop();
             stateStack--;
             if (stateStack == 0) {
                 transformed = false;

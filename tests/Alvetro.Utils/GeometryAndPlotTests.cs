@@ -40,6 +40,22 @@ namespace Tests.AlvetroUtils
             Assert.Equal(new double[] { 0, 1, 2, 3 }, joined.ConvertAll(p => p.x));
         }
 
+        class Transponders : GSUPCalculator.ITransponderList
+        {
+            public double[][] en_cm;
+            public int getCount() { return en_cm.Length; }
+            public void getTransponderPosition(int i, out double e_cm, out double n_cm) { e_cm = en_cm[i][0]; n_cm = en_cm[i][1]; }
+        }
+
+        [Fact]
+        public void GsupCountsOnlyTheTranspondersWithinRange()
+        {
+            // Three within 10 m, 120 degrees apart, and one 1 km away between two of them.
+            var t = new Transponders { en_cm = new[] {
+                new double[] { 500, 0 }, new double[] { -250, 433 }, new double[] { -250, -433 }, new double[] { 50000, 86603 } } };
+            Assert.Equal(300 * Math.Sin(2 * Math.PI / 3) / 2 / Math.PI, new GSUPCalculator(t, 10).getValue(0, 0), 1);
+        }
+
         [Fact]
         public void AxisLabelsFollowTheProjectQuickTests()
         {

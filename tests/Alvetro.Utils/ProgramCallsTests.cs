@@ -144,5 +144,20 @@ namespace Tests.AlvetroUtils
             h.AddData(p, 2.0, "Depth", "Nav");
             Assert.Equal(3, calls);
         }
+
+        // A record with the time of one already held replaces it, also when the ring has wrapped past its end.
+        [Fact]
+        public void RecordWithAHeldTimeReplacesItInAWrappedRing()
+        {
+            var records = new SortedRecordCollection<int>();
+            var t0 = new System.DateTime(2024, 1, 1);
+            for (int i = 0; i < 32; i++)
+                records.Add(new Record<int>(t0.AddSeconds(i), i));
+            records.RemoveOlderThan(t0.AddSeconds(10));
+            records.Add(new Record<int>(t0.AddSeconds(32), 32));
+            records.Add(new Record<int>(t0.AddSeconds(29), 99));
+            var expected = Enumerable.Range(10, 19).Concat(new[] { 99, 30, 31, 32 });
+            Assert.Equal(expected, records.Select(r => r.Data));
+        }
     }
 }

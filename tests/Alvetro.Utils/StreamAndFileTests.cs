@@ -67,6 +67,52 @@ namespace Tests.AlvetroUtils
         }
 
         [Fact]
+        public void TcpClientSendsFromItsConnectedHandler()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                using (var client = new TCPClientConnection(System.Net.IPAddress.Loopback, ((System.Net.IPEndPoint)listener.LocalEndpoint).Port))
+                {
+                    client.OnStateChanged += s => { if (s == TCPClientConnection.CONNECTION_STATE.CONNECTED) client.Send(Encoding.ASCII.GetBytes("hello")); };
+                    client.Connect();
+                    using (var server = listener.AcceptTcpClient())
+                    {
+                        server.ReceiveTimeout = 5000;
+                        var buf = new byte[5];
+                        int n = server.GetStream().Read(buf, 0, buf.Length);
+                        Assert.Equal("hello", Encoding.ASCII.GetString(buf, 0, n));
+                    }
+                }
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void JobFilesListedFromARelativeFolderAreReadAndAnsweredThere()
+        {
+            string dir = "jobs_" + Guid.NewGuid().ToString("N");
+            Directory.CreateDirectory(dir);
+            try
+            {
+                File.WriteAllBytes(Path.Combine(dir, "a.in"), new byte[] { 1, 2, 3 });
+                string task = Directory.GetFiles(dir, "*.in")[0];
+                var files = new Alvetro.Utils.BumbleBeeGoby.JobHandler.FileHelper(new Alvetro.Utils.BumbleBeeGoby.Log.LogARA(), dir, "out");
+                Assert.Equal(new byte[] { 1, 2, 3 }, files.Read(task));
+                files.Write(task, new byte[] { 4 });
+                Assert.Equal(new byte[] { 4 }, File.ReadAllBytes(Path.Combine(dir, "a.out")));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
         public void LzwAndRc4StreamsRoundTrip()
         {
             byte[] data = Encoding.ASCII.GetBytes(string.Concat(Enumerable.Repeat("TOBEORNOTTOBEORTOBEORNOT#", 40)));
@@ -113,6 +159,47 @@ namespace Tests.AlvetroUtils
             Assert.StartsWith("%PDF", Encoding.ASCII.GetString(bytes, 0, 4));
             Assert.Equal("<meta>survey 7</meta>", PdfFile.PdfMetadata.extractMetadata(bytes));
             Assert.Null(PdfFile.PdfMetadata.extractMetadata(Encoding.ASCII.GetBytes("%PDF-1.4 no metadata")));
+        }
+
+        static string PageText(System.Action<PdfGraphicsWrapper> draw)
+        {
+            var ms = new MemoryStream();
+            var pdf = new PdfFile(ms);
+            var page = pdf.addPage(PdfFile.pageSize.A4);
+            page.pageCompressType = PdfFile.compressTypes.None;
+            draw(new PdfGraphicsWrapper(page, pdf));
+            pdf.Close();
+            return Encoding.ASCII.GetString(ms.ToArray());
+        }
+
+        [Fact]
+        public void PdfPenColorIsSetAgainAfterTheStateItWasSetInIsRestored()
+        {
+            string text = PageText(g =>
+            {
+                var red = g.CreatePen(System.Drawing.Color.Red);
+                g.SaveState();
+                g.DrawLine(red, 0, 0, 10, 10);
+                g.RestoreState();
+                g.DrawLine(red, 0, 0, 20, 20);
+            });
+            Assert.Contains("1 0 0 RG", text.Substring(text.IndexOf("Q\n")));
+        }
+
+        [Fact]
+        public void PdfPenColorIsSetAgainAfterAPathIsFilledInAnother()
+        {
+            string text = PageText(g =>
+            {
+                var black = g.CreatePen(System.Drawing.Color.Black);
+                g.DrawLine(black, 0, 0, 10, 10);
+                var path = g.CreatePath();
+                path.AddLine(0, 0, 5, 5);
+                path.AddLine(5, 5, 0, 5);
+                g.FillPath(g.CreateBrush(System.Drawing.Color.Red), path);
+                g.DrawLine(black, 0, 0, 20, 20);
+            });
+            Assert.Contains("0 0 0 RG", text.Substring(text.IndexOf("B\n")));
         }
     }
 }

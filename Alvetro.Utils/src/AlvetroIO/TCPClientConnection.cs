@@ -206,12 +206,12 @@ namespace Alvetro.Utils.AlvetroIO
                 if (Connected)
                 {
                     Console.WriteLine($"[CONNECT] Successfully connected to {remoteEndPoint.Address}:{remoteEndPoint.Port}");
-                    // CONNECTED is raised before the stream exists, so a Send made from this
-                    // handler is dropped.
-                    OnStateChanged?.Invoke(CONNECTION_STATE.CONNECTED);
 
                     if (stream != null) DisposeStream();
                     stream = client.GetStream();
+                    // CONNECTED is raised once the stream exists, so a Send made from this handler
+                    // goes out.
+                    OnStateChanged?.Invoke(CONNECTION_STATE.CONNECTED);
                     BeginReceiving();
                 }
             } catch (ObjectDisposedException e)

@@ -136,6 +136,7 @@ namespace Alvetro.Utils.LiveData
                     else
                     {
                         Array.Copy(array, position + 1, array, position, Capacity - position - 1);
+                        array[Capacity - 1] = array[0];
                         Array.Copy(array, 1, array, 0, Tail);
                     }
 

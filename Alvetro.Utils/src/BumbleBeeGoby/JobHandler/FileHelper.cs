@@ -22,7 +22,7 @@ namespace Alvetro.Utils.BumbleBeeGoby.JobHandler
 			// "job.". A name with no dot gives an empty stem, so the output is just the result
 			// extension.
 			int pos = FileName.LastIndexOf('.');
-			string extFileName = FileName.Substring(0, pos + 1);
+			string extFileName = Path.GetFileName(FileName.Substring(0, pos + 1));
 
 			string outFile = Path.Combine(_directory, extFileName + _resultExtension);
 			File.WriteAllBytes(outFile, Data);
@@ -33,7 +33,7 @@ namespace Alvetro.Utils.BumbleBeeGoby.JobHandler
 
 		public byte[] Read(string FileName)
 		{
-			string inFile = Path.Combine(_directory, FileName);
+			string inFile = Path.Combine(_directory, Path.GetFileName(FileName));
 			return File.ReadAllBytes(inFile);
 		}
 	}
