@@ -43,9 +43,11 @@ namespace NaviModel
             this.autoForm = new AutoForm(this, "Interactive pipe finder", 300, false);
             this.autoForm.FormClosed += (sender, e) =>
             {
-                // Clearing the start point on close stops the direction arrow from being drawn,
-                // since this object stays registered as a draw target.
+                // On close the start point is cleared and the dialog leaves the draw and timer
+                // lists, so neither arrow is drawn once the dialog is gone.
                 this.start_point = null;
+                GlobalSingleton.DataModel.removeDrawObject(this);
+                GlobalSingleton.DataModel.removeTimerTarget(this);
             };
         }
 

@@ -82,5 +82,19 @@ namespace Tests.JobsG
             Assert.Equal(Route.Length, W.Do(() => pipe.m_vPoints_cm.Count));
             Assert.Empty(W.Do(() => pipe.getSelectables<EFlagLine>()));
         }
+
+        [Fact] // The interactive pipe finder is drawn and ticked while open; its Close takes it out of both lists.
+        public void AClosedPipeFinderIsNoLongerDrawnOrTicked()
+        {
+            var finder = W.Do(() => new PipeAutoDetectorParameters(null));
+            W.Do(() => finder.Show(W.Form, false));
+            var form = W.Settings("Interactive pipe finder");
+            Assert.True(W.Do(() => Listed("drawObjects", finder) && Listed("timerTargets", finder)));
+            W.Do(() => Click(form, "Close"));
+            Assert.False(W.Do(() => Listed("drawObjects", finder) || Listed("timerTargets", finder)));
+        }
+
+        static bool Listed(string list, object o) => ((System.Collections.Generic.List<WeakReference>)typeof(DataModel)
+            .GetField(list, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(DM)).Any(r => r.Target == o);
     }
 }
