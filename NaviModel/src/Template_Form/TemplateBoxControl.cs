@@ -113,10 +113,17 @@ namespace NaviModel.Template_Form
                 // The first entry stays bold from the \b in the header; each later entry starts on
                 // a new line, not bold. ["Title","Text"] gives bold "Title", then plain "Text"
                 // below it. Entries go in as raw RTF, so backslashes and braces in them act as RTF
-                // control.
+                // control; entries that do not make valid RTF are shown as plain lines instead.
                 string txt = string.Join(@"\line\b0", templateDescription);
                 string rtf = @"{\rtf1\ansi\ansicpg1252\deff0\deflang1033{\fonttbl{\f0\fnil\fcharset0 Calibri;}}{\*\generator Msftedit 5.41.21.2510;}\viewkind4\uc1\pard\sa200\sl276\slmult1\lang9\b\f0\fs22 " + txt + @"\par}";
-                richTextBox.Rtf = rtf;
+                try
+                {
+                    richTextBox.Rtf = rtf;
+                }
+                catch (Exception)
+                {
+                    richTextBox.Text = string.Join(Environment.NewLine, templateDescription);
+                }
                 richTextBox.ForeColor = SystemColors.WindowText;
 
                 // Each call to Setup adds another handler to the shared lists, so calling it twice

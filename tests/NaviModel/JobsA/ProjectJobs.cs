@@ -246,5 +246,25 @@ namespace Tests.JobsA
                 Path.Combine(dir, "out"), new ExistingProject { ProjectDirectory = existing }, out var xml));
             Assert.Equal("$$PROJECTNAME.nmp", xml.SelectSingleNode("//NAME").InnerText);
         }
+
+        [Fact] // A UCA template's tile whose description names a folder ('D:\Setups\', not valid as RTF) shows it as text and still
+               // lights up under the pointer.
+        public void TemplateTileWithAFolderInItsDescriptionStillLightsUp()
+        {
+            var active = new System.Drawing.Bitmap(4, 4);
+            var (text, image) = W.Do(() =>
+            {
+                var tile = new NaviModel.Template_Form.TemplateBoxControl();
+                tile.Setup(Dir(), active, null, new System.Collections.Generic.List<string> { "Dredger", @"Setups in 'D:\Setups\'" },
+                    new NaviModel.Template_Form.Highlighter());
+                var picture = All(tile).OfType<PictureBox>().Single();
+                typeof(Control).GetMethod("OnMouseEnter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(picture, new object[] { EventArgs.Empty });
+                var shown = (All(tile).OfType<RichTextBox>().Single().Text, picture.Image);
+                tile.Dispose();
+                return shown;
+            });
+            Assert.Same(active, image);
+            Assert.Contains(@"Setups in 'D:\Setups\'", text);
+        }
     }
 }
