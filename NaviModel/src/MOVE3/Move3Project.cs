@@ -408,35 +408,32 @@ namespace NaviModel.MOVE3
             try
             {
 
-                // Engine exceptions are caught and dropped; whether the run worked shows only in
-                // the returned statistics and reports.
+                // Engine exceptions are rethrown as EMOVE3Exception, as in the preprocessing
+                // steps, so a failed run gives no statistics.
                 GetEMOVE3().GetMove3Engine().Adjust(progressbar1);
 
             }
             catch (Exception E)
             {
-                var message = E.Message;
+                throw new EMOVE3Exception("Error in MOVE3 network adjustment. " + E.Message);
             }
 
 
-            // Statistics are always built, even after a failed run, so callers must check
-            // ComputationType or the report text rather than expect an exception.
             return new Move3Statistics(this);
         }
 
         public Move3Statistics DesignNetwork()
         {
-            // Same pattern as AdjustNetwork: every failure, including failure to create the
-            // progress bar, is swallowed.
+            // Same pattern as AdjustNetwork: an engine failure is rethrown as EMOVE3Exception.
             var progressbar1 = GetEMOVE3().GetComFactory().CreateComObject<MOVE3COMLib.IMOVE3ProgressBar>(Alvetro.GeodeticNetworks.MOVE3.COMFactory.FactoryTypes.MOVE3ProgressBar);
 
             try
             {
                 GetEMOVE3().GetMove3Engine().Design(progressbar1);
             }
-            catch
+            catch (Exception E)
             {
-
+                throw new EMOVE3Exception("Error in MOVE3 network design. " + E.Message);
             }
 
             return new Move3Statistics(this);
