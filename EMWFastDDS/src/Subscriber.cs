@@ -198,7 +198,7 @@ namespace EMWFastDDS
         private void Listen()
         {
             m_TerminateCondition.set_trigger_value(false);
-            do
+            while (!is_stopped())
             {
                 ConditionSeq condSeq = new ConditionSeq();
 
@@ -259,7 +259,6 @@ namespace EMWFastDDS
                     }
                 }
             }
-            while (!is_stopped());
         }
 
         bool is_stopped()

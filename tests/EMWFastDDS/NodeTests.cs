@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Threading.Tasks;
 using EMWCore.Enums;
 using EMWCore.Interfaces;
 using EMWCore.Models;
@@ -30,6 +31,20 @@ namespace Tests.EMWFastDDSLayer
                 Assert.Equal(new[] { 1.5f, -2f, 30f }, got);
                 Assert.Equal("ALVETRO::Geometry::Position32f_t", subscriber.GetTypeName());
                 subscriber.StopListening();
+            }
+        }
+
+        [Fact]
+        public void StopListeningRightAfterStartListening_Returns()
+        {
+            using (var node = new Node(15, "stop-test"))
+            using (var subscriber = node.CreateSubscriber<Position32f_t>("stop"))
+            {
+                for (int i = 0; i < 20; i++)
+                {
+                    subscriber.StartListening();
+                    Assert.True(Task.Run(() => subscriber.StopListening()).Wait(5000));
+                }
             }
         }
 
