@@ -106,14 +106,14 @@ namespace Tests.SLAMBridgePart
         }
 
         [Fact]
-        public void Convert_FlipsZ_AndCountsTimestampsIn100nsTicksFrom0100Utc()
+        public void Convert_FlipsZ_AndCountsTimestampsIn100nsTicksFromTheUnixEpoch()
         {
             var kf = new KeyframeType { Id = 5, TimeStamp = 10000000 };
             kf.HKf0.AddRange(new double[] { 1, 0, 0, 1, 0, 1, 0, 2, 0, 0, 1, 3, 0, 0, 0, 1 });
             var keyframe = SLAMUtility.Convert(kf);
             var landmark = SLAMUtility.Convert(new LandmarkType { X = 1, Y = 2, Z = 3, R = 300 });
 
-            Assert.Equal(new DateTime(1970, 1, 1, 1, 0, 1, DateTimeKind.Utc), keyframe.timeStamp);
+            Assert.Equal(new DateTime(1970, 1, 1, 0, 0, 1, DateTimeKind.Utc), keyframe.timeStamp);
             Assert.Equal(new double[] { 1, 0, 0, 1, 0, 1, 0, 2, 0, 0, 1, -3, 0, 0, 0, 1 }, keyframe.H_kf_0.GetData());
             Assert.Equal(new double[] { 1, 2, -3 }, landmark.p_0.GetData());
             Assert.Equal((byte)44, landmark.R);

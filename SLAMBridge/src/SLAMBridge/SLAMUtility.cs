@@ -52,8 +52,7 @@ namespace SLAMBridge
             result.H_kf_0 = HX * result.H_kf_0 * HX;
             result.id = kft.Id;
             result.heat_level = 0;
-            // The epoch is 01:00 UTC, not midnight, so every converted timestamp gains one hour.
-            DateTime date = new DateTime(1970, 1, 1, 1, 0, 0, DateTimeKind.Utc);
+            DateTime date = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             // TimeStamp is in 100 ns ticks. For example, 10,000,000 ticks is one second after the
             // epoch.
             result.timeStamp = date.AddSeconds(kft.TimeStamp * 1e-7);
