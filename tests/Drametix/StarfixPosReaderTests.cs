@@ -199,6 +199,18 @@ namespace Tests.Drametix
         }
 
         [Fact]
+        public void PosFileReader_ThatCannotOpenAFile_LeavesItClosed()
+        {
+            WritePos(new[] { F(FieldType.SInt32, "Count") }, new object[] { ProcFlags.Good, 1 });
+            byte[] bytes = File.ReadAllBytes(m_Path);
+            bytes[Encoding.ASCII.GetString(bytes).IndexOf("01BD", StringComparison.Ordinal)] = (byte)'X';
+            File.WriteAllBytes(m_Path, bytes);
+
+            Assert.False(PosFileReader.CanOpen(m_Path));
+            using (File.Open(m_Path, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
+        }
+
+        [Fact]
         public void PosFileWriter_OverwritingALongerFile_LeavesNoOldBytes()
         {
             var fields = new[] { F(FieldType.SInt32, "Count") };

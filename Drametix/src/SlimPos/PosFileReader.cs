@@ -47,50 +47,59 @@ namespace Drametix.SlimPos
         /// </exception>
         public PosFileReader([NotNull] string filePath)
         {
-            // The stream is opened before any validation; if the constructor throws, it is not
-            // disposed.
+            // The stream is opened before any validation; if the constructor throws, it and the
+            // group readers made so far are disposed before the exception is passed on.
             m_Stream = File.OpenRead(filePath.NotNull("filePath"));
-
-            var entries = CpioReader.ReadHeaders(m_Stream).ToArray();
-
-            var description = PosDescriptionReader.GetDescriptionFromPosFile(m_Stream, entries);
-
-            var rawDefinition = PosDescriptionReader.Read(description);
-            if (rawDefinition == null)
-                throw new InvalidDataException("Unable to decode description in pos file.");
-
-            int index = 0;
-
-            // Walk all groups and read the definition & prepare group readers
             var groups = new Collection<PosGroupReader>();
-            // Group files are matched by position, so the nth definition group must be stored as
-            // entry "group{n}".
-            foreach (var group in rawDefinition.Groups)
+            try
             {
-                var groupFileName = string.Format(CultureInfo.InvariantCulture, GroupFile, index);
-                var groupFile = entries.SingleOrDefault(x => x.Name == groupFileName);
-                if (groupFile == null)
-                    throw new InvalidDataException("Unable to find pos group " + index);
+                var entries = CpioReader.ReadHeaders(m_Stream).ToArray();
 
-                var reader = new PosGroupReader(groupFile, group, filePath);
-                groups.Add(reader);
-                ++index;
+                var description = PosDescriptionReader.GetDescriptionFromPosFile(m_Stream, entries);
+
+                var rawDefinition = PosDescriptionReader.Read(description);
+                if (rawDefinition == null)
+                    throw new InvalidDataException("Unable to decode description in pos file.");
+
+                int index = 0;
+
+                // Walk all groups and read the definition & prepare group readers
+                // Group files are matched by position, so the nth definition group must be stored as
+                // entry "group{n}".
+                foreach (var group in rawDefinition.Groups)
+                {
+                    var groupFileName = string.Format(CultureInfo.InvariantCulture, GroupFile, index);
+                    var groupFile = entries.SingleOrDefault(x => x.Name == groupFileName);
+                    if (groupFile == null)
+                        throw new InvalidDataException("Unable to find pos group " + index);
+
+                    var reader = new PosGroupReader(groupFile, group, filePath);
+                    groups.Add(reader);
+                    ++index;
+                }
+
+                m_Groups = groups.ToArray();
+                m_Definition = new DescribedData(rawDefinition.ToSingleDefinition());
+
+                // Verify group consistency
+                m_TotalRecords = groups.First().NumberOfRecords;
+                // The combined record buffer is filled by concatenating each group's bytes, so their
+                // sizes must add up exactly to the combined definition size.
+                if (groups.Sum(x => x.RecordSize) != m_Definition.DataSize)
+                    throw new InvalidDataException("Size of groups does not match total record size.");
+
+                m_Buffer = new byte[m_Definition.DataSize];
+                // Loads the first non-deleted record so Definition holds valid data immediately after
+                // construction.
+                FirstRecord();
             }
-
-            m_Groups = groups.ToArray();
-            m_Definition = new DescribedData(rawDefinition.ToSingleDefinition());
-
-            // Verify group consistency
-            m_TotalRecords = groups.First().NumberOfRecords;
-            // The combined record buffer is filled by concatenating each group's bytes, so their
-            // sizes must add up exactly to the combined definition size.
-            if (groups.Sum(x => x.RecordSize) != m_Definition.DataSize)
-                throw new InvalidDataException("Size of groups does not match total record size.");
-
-            m_Buffer = new byte[m_Definition.DataSize];
-            // Loads the first non-deleted record so Definition holds valid data immediately after
-            // construction.
-            FirstRecord();
+            catch
+            {
+                m_Stream.Dispose();
+                foreach (var group in groups)
+                    group.Dispose();
+                throw;
+            }
         }
 
         /// <summary>

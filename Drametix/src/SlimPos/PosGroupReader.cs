@@ -47,27 +47,35 @@ namespace Drametix.SlimPos
             ArgumentHelper.AssertNotNull(definition, "definition");
 
             m_Stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read, 256 * 1024);
-            m_EntryInfo = entryInfo.NotNull("entryInfo");
-
-            // The group header sits at the start of the cpio entry, so the reader positions the
-            // shared file stream there before parsing it.
-            m_Stream.Seek(entryInfo.FileOffset, SeekOrigin.Begin);
-            m_Header = PosHeader.Read(m_Stream, entryInfo.Size);
-
-            // A record size differing from the definition means the definition does not describe
-            // this group, and every field offset would be wrong.
-            if (m_Header.RecordSize != definition.DataSize)
+            try
             {
-                throw new InvalidDataException("Incorrect record size of pos group");
+                m_EntryInfo = entryInfo.NotNull("entryInfo");
+
+                // The group header sits at the start of the cpio entry, so the reader positions the
+                // shared file stream there before parsing it.
+                m_Stream.Seek(entryInfo.FileOffset, SeekOrigin.Begin);
+                m_Header = PosHeader.Read(m_Stream, entryInfo.Size);
+
+                // A record size differing from the definition means the definition does not describe
+                // this group, and every field offset would be wrong.
+                if (m_Header.RecordSize != definition.DataSize)
+                {
+                    throw new InvalidDataException("Incorrect record size of pos group");
+                }
+
+                m_Data = new DescribedData(definition);
+                m_TimeFields = m_Data.ObtainFields().Where(x => x.Field.FieldPurpose == FieldPurpose.TimeAnsi).ToArray();
+
+                // Data starts after the fixed 84-byte header and the leading empty record; for example
+                // with 40-byte records the first record is at 124 bytes into the entry.
+                m_HeaderLength = 84 + m_Header.RecordSize;
+                m_Buffer = new byte[m_Header.RecordSize];
             }
-
-            m_Data = new DescribedData(definition);
-            m_TimeFields = m_Data.ObtainFields().Where(x => x.Field.FieldPurpose == FieldPurpose.TimeAnsi).ToArray();
-
-            // Data starts after the fixed 84-byte header and the leading empty record; for example
-            // with 40-byte records the first record is at 124 bytes into the entry.
-            m_HeaderLength = 84 + m_Header.RecordSize;
-            m_Buffer = new byte[m_Header.RecordSize];
+            catch
+            {
+                m_Stream.Dispose();
+                throw;
+            }
         }
 
         #endregion
