@@ -232,10 +232,10 @@ namespace NaviModel.TowProfileView {
 			double yend = vd.jBottom;
 			double xstart = vd.iLeft;
 			double xend = vd.iRight;
-			// Grid labels follow the user's KP unit, so all four edges are converted before
-			// drawing.
-			ystart = GlobalUnitScheme.GetKPValue(ystart);
-			yend = GlobalUnitScheme.GetKPValue(yend);
+			// Grid labels follow the user's units, KP for x and Z for depth, so all four edges are
+			// converted before drawing.
+			ystart = GlobalUnitScheme.GetZValue(ystart);
+			yend = GlobalUnitScheme.GetZValue(yend);
 			xstart = GlobalUnitScheme.GetKPValue(xstart);
 			xend = GlobalUnitScheme.GetKPValue(xend);
 

@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Alvetro.Common.MGeometry;
+using Alvetro.Utils;
 using NaviModel;
+using NaviModel.TowProfileView;
 using Tests.NaviModelProgram;
 using Xunit;
 using C = Tests.JobsC.Steps;
@@ -173,6 +176,48 @@ namespace Tests.JobsE2
                 // The line is drawn smoothed: the row of the column whose colour is nearest the model's.
                 int y = Enumerable.Range(0, bmp.Height).OrderBy(r => Distance(bmp.GetPixel(x, r), colour)).First();
                 Assert.True(Math.Abs(y - expected) <= tolerance, $"{view.GetLabel()} at {east:F1} m: the terrain line at row {y}, {expected:F0} expected (±{tolerance:F0})");
+            }
+        }
+
+        // The tow profile (KP along the runline against depth) labels its grid's KP in the KP unit and its depth in the
+        // depth unit: with KP shown in metres, a view 100 m deep is still labelled 0 to 100.
+        [Fact]
+        public void TheTowProfileGridLabelsDepthInTheDepthUnitWhateverTheKpUnit()
+        {
+            var depths = MainWindow.Checked.Do(() =>
+            {
+                var tow = new TowDisplay();
+                var vd = (ViewTransformer)typeof(TowDisplay).GetField("vd", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tow);
+                vd.icenter = 0.5; vd.iwidth = 1; vd.jcenter = 50.5; vd.iheight = 100;
+                typeof(ViewTransformer).GetMethod("init", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vd, new object[] { 201, 101 });
+                var u = GlobalUnitScheme.instance;
+                var kp = u.GetKPUnit();
+                void Kp(UnitScheme.LengthUnits k) => u.set(u.GetXYUnit(), u.GetZUnit(), k, u.GetAreaUnit(), u.GetVolumeUnit(), u.GetDirectionUnit(), u.GetTravelTimeUnit(), u.GetSpeedUnit());
+                Kp(UnitScheme.LengthUnits.Meter);
+                try
+                {
+                    using (var b = new Bitmap(201, 101))
+                    using (var g = Graphics.FromImage(b))
+                    {
+                        var texts = new Texts(g, new Rectangle(0, 0, 201, 101));
+                        typeof(TowDisplay).GetMethod("drawgrid", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tow, new object[] { texts });
+                        return texts.Drawn.Where(t => t.ax == 0 && t.ay == 1).Select(t => t.s).ToArray(); // the depth labels
+                    }
+                }
+                finally { Kp(kp); }
+            });
+            Assert.Equal(Enumerable.Range(0, 11).Select(i => (i * 10).ToString()), depths);
+        }
+
+        /// <summary>Graphics on a bitmap that keeps each text drawn with its alignment.</summary>
+        sealed class Texts : FormGraphicsWrapper
+        {
+            public readonly List<(string s, int ax, int ay)> Drawn = new List<(string, int, int)>();
+            public Texts(Graphics g, Rectangle r) : base(g, r) { }
+            public override void DrawString(string s, GraphicsFont f, GraphicsBrush b, double x, double y, int ax, int ay)
+            {
+                Drawn.Add((s, ax, ay));
+                base.DrawString(s, f, b, x, y, ax, ay);
             }
         }
 
