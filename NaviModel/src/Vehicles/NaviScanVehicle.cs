@@ -275,8 +275,8 @@ namespace NaviModel.Vehicles
             string unit = "N"; // N = Nautical mile
             // These direction letters are chosen by sign exactly as the shown code does; when the
             // value is NaN they are replaced with "V" below.
-            string destLatDirection = destLat > 0 ? "W" : "E";
-            string destLonDirection = destLon > 0 ? "N" : "S";
+            string destLatDirection = destLat > 0 ? "N" : "S";
+            string destLonDirection = destLon > 0 ? "E" : "W";
 
             if (double.IsNaN(destLon)) { destLonDirection = "V"; }
             if (double.IsNaN(destLat)) { destLatDirection = "V"; }
@@ -467,8 +467,8 @@ namespace NaviModel.Vehicles
                 double wayPointRangeInNm = Alvetro.Utils.EUtil.m2nauticalmile(data.rangeM);
                 wayPointRangeInNm = Math.Round(wayPointRangeInNm, NMEAdecimals);
                 // This string is not built through FormattableString.Invariant, but each value is
-                // formatted with the invariant culture or rounded first.
-                string rmb = $"$EIRMB,A,{dolInNm},{data.directionToSteer},{data.toID},{data.fromID},{data.destLat.ToString(format, CultureInfo.InvariantCulture)},{data.destLatDirection},{data.destLon.ToString(format, CultureInfo.InvariantCulture)},{data.destLonDirection},{wayPointRangeInNm.ToString(format, CultureInfo.InvariantCulture)},{data.bearingToDestination.ToString(format, CultureInfo.InvariantCulture)},{data.closingVelocityKnots.ToString(format, CultureInfo.InvariantCulture)},{data.status1},A*";
+                // formatted with the invariant culture.
+                string rmb = $"$EIRMB,A,{dolInNm.ToString(CultureInfo.InvariantCulture)},{data.directionToSteer},{data.toID},{data.fromID},{data.destLat.ToString(format, CultureInfo.InvariantCulture)},{data.destLatDirection},{data.destLon.ToString(format, CultureInfo.InvariantCulture)},{data.destLonDirection},{wayPointRangeInNm.ToString(format, CultureInfo.InvariantCulture)},{data.bearingToDestination.ToString(format, CultureInfo.InvariantCulture)},{data.closingVelocityKnots.ToString(format, CultureInfo.InvariantCulture)},{data.status1},A*";
                 AddNmeaChecksumAndTerminator(ref rmb);
                 if (NmeaVerifiedAndLogged(rmb))
                     sendToAutoPilot(rmb);
@@ -493,9 +493,9 @@ namespace NaviModel.Vehicles
         {
             if (NmeaPatters.HasFlag(NmeaPatternTypes.HDT))
             {
-                // The gyro value comes in rounded to 3 decimals but is formatted with the current
-                // culture, so a comma decimal separator is possible.
-                string hdt = $"$EIHDT,{data.gyro},T*";
+                // The gyro value comes in rounded to 3 decimals and is formatted with the invariant
+                // culture, so the decimal separator is always '.'.
+                string hdt = $"$EIHDT,{data.gyro.ToString(CultureInfo.InvariantCulture)},T*";
                 AddNmeaChecksumAndTerminator(ref hdt);
                 if (NmeaVerifiedAndLogged(hdt))
                     sendToAutoPilot(hdt);

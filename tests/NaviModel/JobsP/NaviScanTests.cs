@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using Alvetro.Utils;
 using NaviModel;
@@ -159,6 +162,45 @@ namespace Tests.JobsP
             Assert.True(controller.Topics[1].Attached);
             handler.Disconnect();
             Assert.False(controller.Topics[1].Attached);
+        }
+
+        // A NaviScan vehicle going to a waypoint steers its autopilot (here a peer on 127.0.0.1) with NMEA: HDT gives its
+        // heading, RMB the destination's latitude with N or S and its longitude with E or W; numbers take '.' whatever the
+        // machine's decimal separator.
+        [Fact]
+        public void TheAutopilotGetsTheHeadingAndTheWaypointsHemispheres()
+        {
+            using (var pilot = new Steps.Peer(0, (s, p) =>
+            {
+                string line = "";
+                for (byte[] b; (b = Steps.Read(s, 1)) != null;)
+                    if ((char)b[0] != '\r' && (char)b[0] != '\n') line += (char)b[0];
+                    else if (line.Length > 0) { p.Received.Enqueue(line); line = ""; }
+            }))
+            using (var port = Alvetro.Utils.AlvetroIO.AlvetroIO.CreatePort(new Alvetro.Utils.AlvetroIO.EUri("tcp://127.0.0.1:" + pilot.Port)))
+            {
+                var vehicle = W.Do(() =>
+                {
+                    var wp = new Waypoint(new Alvetro.Common.MGeometry.EVector3D(0, 0, 0));
+                    DM.GetWaypointManager(true).AddContainer("Autopilot").AddWayPoint(wp);
+                    var v = new NaviModel.Vehicles.NaviScanVehicle(77) { NmeaPatters = NaviModel.Vehicles.NaviScanVehicle.NmeaPatternTypes.HDT | NaviModel.Vehicles.NaviScanVehicle.NmeaPatternTypes.RMB };
+                    v.UpdatePosition(new Alvetro.Common.MGeometry.EVector3D(0, 0, 0), 12.5, 0, 0, 0, DateTime.Now);
+                    v.OnNewWaypoint(wp);
+                    GlobalSingleton.LiveDataHandler.AddData(v, 60.5, "Destination Latitude", "Waypoint", "°");
+                    GlobalSingleton.LiveDataHandler.AddData(v, 5.25, "Destination Longitude", "Waypoint", "°");
+                    return v;
+                });
+                var type = typeof(NaviModel.Vehicles.NaviScanVehicle);
+                type.GetField("_autoPilotOutputToAutoPilot", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vehicle, port);
+                // One update as the vehicle's autopilot thread sends it, on a machine whose decimal separator is ','.
+                var culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("nb-NO");
+                try { type.GetMethod("SendAutopilotCommand", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vehicle, null); }
+                finally { Thread.CurrentThread.CurrentCulture = culture; }
+                Assert.True(W.Wait(() => pilot.Received.Count == 2), string.Join("; ", pilot.Received));
+                Assert.StartsWith("$EIHDT,12.5,T*", pilot.Received.First());
+                Assert.Equal(new[] { "60.50000", "N", "5.25000", "E" }, pilot.Received.Last().Split(',').Skip(6).Take(4));
+            }
         }
 
         [Fact]
