@@ -82,5 +82,20 @@ namespace Tests.MGeodesyPart
             SimpleGeodesy geo = SimpleGeodesy.FromEPSG(32632);
             Assert.Equal(0.866047, geo.MeridianConvergenceEN_deg(new EVector3D(555776.2668, 6651832.7354, 0)), 5);
         }
+
+        // A Cartesian reference system listed without a coordinate system gets a default one with X, Y and Z axes.
+        [Fact]
+        public void Cartesian_system_without_coordinate_system_gets_default_axes()
+        {
+            var geodesy = new Alvetro.MGeodesy.EPSG.MGeodesy();
+            var source = Alvetro.MGeodesy.EPSG.GeodesyFactory.CreateSource("test");
+            geodesy.AddObject(Alvetro.MGeodesy.EPSG.GeodesyFactory.CreateCoordinateReferenceSystem(4978, source, "Geocentric", GeodeticObject.cartesian));
+
+            geodesy.CheckCoordinateSystems();
+
+            var axes = geodesy.CoordinateReferenceSystems[4978].CoordinateSystem.Axis;
+            Assert.Equal(new[] { "X", "Y", "Z" }, System.Array.ConvertAll(axes, a => a.Name));
+            Assert.Equal(9001, axes[2].Unit.Code);
+        }
     }
 }

@@ -350,7 +350,7 @@ namespace Alvetro.MGeodesy.EPSG
                     Units[GetDefaultUnit(Definitions.MeasurementType.length)]));
 
             if (CoordinateReferenceSystems[Code].Type == Definitions.GeodeticObject.cartesian)
-                CoordinateSystems.Add(newCode, GeodesyFactory.CreateCoordinateSystem(newCode, mySource, "", Definitions.GeodeticObject.Cartesian_3D, 3,
+                CoordinateSystems.Add(newCode, GeodesyFactory.CreateCoordinateSystem(newCode, mySource, "", Definitions.GeodeticObject.cartesian, 3,
                     Units[GetDefaultUnit(Definitions.MeasurementType.length)]));
 
             CoordinateReferenceSystems[Code].CoordinateSystem = CoordinateSystems[newCode];
