@@ -94,6 +94,26 @@ namespace Tests.MGeodesyDefinitions
             Assert.Equal(51.501211147, wgs.y, 7);
         }
 
+        // Mercator variant C (1044): the false origin maps to the false easting and northing, whichever order the
+        // false-origin latitude (8821) and the standard parallel (8823) are listed in.
+        [Fact]
+        public void Mercator_variant_c_false_origin_maps_to_false_easting_and_northing()
+        {
+            double rad = System.Math.PI / 180;
+            var parallel = new CoordinateOperationMethod.opParam(8823, 42 * rad);
+            var origin = new CoordinateOperationMethod.opParam(8821, 30 * rad);
+            var rest = new[] { new CoordinateOperationMethod.opParam(8802, 51 * rad), new CoordinateOperationMethod.opParam(8826, 1000), new CoordinateOperationMethod.opParam(8827, 2000) };
+            foreach (var first in new[] { parallel, origin })
+            {
+                var pars = new System.Collections.Generic.List<CoordinateOperationMethod.opParam> { first, first == parallel ? origin : parallel };
+                pars.AddRange(rest);
+                var m = new Alvetro.MGeodesy.Definitions.CoordinateOperationMethods.Mercator(pars, new Ellipsoid(6378245, 298.3));
+                EVector3D en = m.projectForward(new EVector3D(51, 30, 0));
+                Assert.Equal(1000, en.x, 6);
+                Assert.Equal(2000, en.y, 6);
+            }
+        }
+
         [Fact]
         public void Unknown_epsg_code_gives_null()
         {

@@ -67,9 +67,9 @@ namespace Alvetro.MGeodesy.Definitions.CoordinateOperationMethods
                     case 8805: SkalFak = p.valueSI; break;
                     case 8801: OrgPhi = p.valueSI * Geometry.RAD2DEG; MercatorType = MercatorTypes.A; break;
                     case 8821: OrgPhi = p.valueSI * Geometry.RAD2DEG; MercatorType = MercatorTypes.C; break;
-                    // 8823 also seeds OrgPhi. If 8821 comes later it overwrites it; if 8821 comes
-                    // earlier, this value replaces the origin latitude.
-                    case 8823: PPhi = p.valueSI * Geometry.RAD2DEG; OrgPhi = PPhi; break;
+                    // 8823 also seeds OrgPhi when no origin latitude has been read. If 8821 comes
+                    // later it overwrites it; if 8821 comes earlier, its value is kept.
+                    case 8823: PPhi = p.valueSI * Geometry.RAD2DEG; OrgPhi = OrgPhi ?? PPhi; break;
                     case 8802: OrgLambda = p.valueSI * Geometry.RAD2DEG; break;
                     case 8806: PPix8807 = p.valueSI; break;
                     case 8807: PPiy8827 = p.valueSI; break;
