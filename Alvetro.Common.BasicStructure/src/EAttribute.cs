@@ -67,18 +67,18 @@ namespace Alvetro.Common.BasicStructure
             }
         }
         /// <summary>
-        /// Sizes are widened to the storage class: 16-bit types go into a byte attribute, 64-bit
-        /// integers into a double, so values may lose range or precision.
+        /// Sizes are widened to the storage class: signed bytes and 16-bit types go into an int
+        /// attribute, 64-bit integers into a double, so values may lose range or precision.
         /// </summary>
         public static EAttribute NewAttributeByTypeSize(string name, DbType type)
         {
             switch (type)
             {
                 case DbType.Byte:
+                    return new EAttributeByte(name);
                 case DbType.Int16:
                 case DbType.SByte:
                 case DbType.UInt16:
-                    return new EAttributeByte(name);
                 case DbType.Int32:
                 case DbType.UInt32:
                     return new EAttributeInt(name);

@@ -56,6 +56,18 @@ namespace Tests.BasicStructure
             Assert.Equal(3f, b.GetFloatValue(AttributesInfo.range_sec));
         }
 
+        [Theory]
+        [InlineData(System.Data.DbType.Int16, -300)]
+        [InlineData(System.Data.DbType.UInt16, 60000)]
+        [InlineData(System.Data.DbType.SByte, -5)]
+        public void AttributeOfANarrowType_KeepsValuesOutsideAByte(System.Data.DbType type, double value)
+        {
+            var att = EAttribute.NewAttributeByTypeSize("depth", type);
+            var record = new DatabaseRecord(1, 2, 3, new AttributesBuffer(1, new AttributesInfo(new List<EAttribute> { att })), 0);
+            att.SetValueAsDouble(record, value);
+            Assert.Equal(value, att.GetValueAsDouble(record));
+        }
+
         [Fact]
         public void GetUniqueID_DependsOnlyOnTheCoordinates()
         {

@@ -54,6 +54,38 @@ namespace Tests.JobsB
             HoldsItsPoints("lidar", 30, E0, E0 + 10, N0, N0 + 8, -12, -2);
         }
 
+        // The same points with a two-byte extra, "amplitude" (an extra-bytes VLR, type 3: unsigned short), of 1000 to
+        // 1029: the cloud's amplitude attribute ranges over those values.
+        [Fact]
+        public void B12_ALasFileKeepsItsTwoByteExtraValues()
+        {
+            string f = Path.Combine(Dir(), "amplitudes.las");
+            using (var w = new BinaryWriter(File.Create(f)))
+            {
+                w.Write(System.Text.Encoding.ASCII.GetBytes("LASF"));
+                w.Write(new byte[20]);
+                w.Write(new byte[] { 1, 2 });
+                w.Write(new byte[68]);
+                w.Write((ushort)227); w.Write(227u + 54 + 192); w.Write(1u); w.Write((byte)0); w.Write((ushort)22); w.Write(30u); w.Write(new byte[20]);
+                foreach (var v in new[] { 0.01, 0.01, 0.01, E0, N0, 0, E0 + 10, E0, N0 + 8, N0, -2, -12 }) w.Write(v);
+                w.Write((ushort)0); w.Write(System.Text.Encoding.ASCII.GetBytes("LASF_Spec".PadRight(16, '\0'))); w.Write((ushort)4); w.Write((ushort)192); w.Write(new byte[32]);
+                w.Write(new byte[] { 0, 0, 3, 0 }); w.Write(System.Text.Encoding.ASCII.GetBytes("amplitude".PadRight(188, '\0')));
+                for (int i = 0; i < 6; i++)
+                    for (int j = 0; j < 5; j++)
+                    {
+                        w.Write(200 * i); w.Write(200 * j); w.Write(-200 - 200 * i);
+                        w.Write((ushort)100); w.Write((byte)9); w.Write((byte)2); w.Write((byte)0); w.Write((byte)0); w.Write((ushort)1);
+                        w.Write((ushort)(1000 + 5 * i + j));
+                    }
+            }
+            W.Answer("Point Cloud");
+            W.Drop(f);
+            HoldsItsPoints("amplitudes", 30, E0, E0 + 10, N0, N0 + 8, -12, -2);
+            var pc = W.Do(() => DM.getSelectables<DatabasePointcloud>().First(x => x.GetLabel() == "amplitudes"));
+            var amplitude = W.Do(() => { pc.databaseViewer.attributesInfo.GetAttribute("amplitude", out Alvetro.Common.BasicStructure.EAttribute a); return a; });
+            Assert.Equal((1000.0, 1029.0), (amplitude.min, amplitude.max));
+        }
+
         /// <summary>An .xyz file of n x n points dropped as "Point Cloud (Database)"; the cloud once its database holds them all.</summary>
         static DatabasePointcloud Cloud(string name, double e0, int n)
         {

@@ -37,6 +37,7 @@ namespace NaviModel.Pointcloud.Database.Loaders {
         private Action<laszip_point, double[], int> gpsTime;
         private Action<laszip_point, double[], int> classificationFlags;
         private Action<laszip_point, double[], int> handleAttribute;
+        private Dictionary<EAttribute, DbType> extraBytesTypes = new Dictionary<EAttribute, DbType>();
 
         /// <summary>
         /// The constructor runs the whole import: it reads the header, builds the attribute layout,
@@ -520,6 +521,7 @@ namespace NaviModel.Pointcloud.Database.Loaders {
                         // already logged it.
                         if (typeInfo != null) {
                             var attribute = EAttribute.NewAttributeByTypeSize(name, typeInfo.Value.type);
+                            extraBytesTypes[attribute] = typeInfo.Value.type;
                             outputAttributes.Add(attribute);
                         }
                     }
@@ -778,6 +780,9 @@ namespace NaviModel.Pointcloud.Database.Loaders {
                 EAttribute inputAttribute = attributesInfo.Attributes_Incl_XYZ[i];
                 int idxInputAttribute = attributesInfo.GetOffSet(inputAttribute.name);
                 int attributeSize = inputAttribute.size;
+                // Each extra is read as the type the file declares, which may be narrower than
+                // the attribute that stores it.
+                DbType fileType = extraBytesTypes[inputAttribute];
 
                 if (inputAttribute != null) {
                     
@@ -788,7 +793,7 @@ namespace NaviModel.Pointcloud.Database.Loaders {
                     // handler stays usable because it is added to the output list first.
                     handleAttribute = (point, attributes, idx) => {
                         byte[] data = point.extra_bytes;
-                        double value = DatabasePipelineUtil.AsDouble(data, tmpSourceOffset, inputAttribute.type);
+                        double value = DatabasePipelineUtil.AsDouble(data, tmpSourceOffset, fileType);
                         attributes[idx] = value;
 
                         // Update min and max for attribute
@@ -798,7 +803,7 @@ namespace NaviModel.Pointcloud.Database.Loaders {
 
                     output.Add(handleAttribute);
                 }
-                currentDataOffset += inputAttribute.size;
+                currentDataOffset += EAttribute.GetAttributeTypeSize(fileType);
             }
 
             return output;
