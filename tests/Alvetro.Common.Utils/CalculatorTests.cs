@@ -17,6 +17,17 @@ namespace Tests.CommonUtils
         }
 
         [Fact]
+        public void Calc_InverseHyperbolicFunctionsAreNotTakenForTheirPrefixes()
+        {
+            var calc = new Calculator();
+            double r;
+            Assert.True(calc.calc("acosh(2)", out r, null));
+            Assert.Equal(System.Math.Log(2 + System.Math.Sqrt(3)), r, 12);
+            Assert.True(calc.calc("asinh(2)", out r, null));
+            Assert.Equal(System.Math.Log(2 + System.Math.Sqrt(5)), r, 12);
+        }
+
+        [Fact]
         public void Calc_LastFormulaOfAListingIsTheResult()
         {
             double r;

@@ -99,7 +99,9 @@ namespace Alvetro.Common.Utils.Calculator
         {
             functions.Add(new fncEntry2(Math.Atan2, "atan2", "atan2(y,x) - Arctan value of x,y (NOTE: Microsoft Excel uses (x,y))"));
             functions.Add(new fncEntry1(Math.Abs, "abs", "abs(x) - Absolute value of x"));
+            functions.Add(new fncEntry1(acosh, "acosh", "acosh(x) - Invers hypobolic cosine"));
             functions.Add(new fncEntry1(Math.Acos, "acos", "acos(x) - Inverse cosine of x"));
+            functions.Add(new fncEntry1(asinh, "asinh", "asinh(x) - Invers hypobolic sine"));
             functions.Add(new fncEntry1(Math.Asin, "asin", "asin(x) - Inverse sine of x"));
             functions.Add(new fncEntry1(Math.Atan, "atan", "atan(x) - Arctan value of x"));
             functions.Add(new fncEntry1(Math.Ceiling, "ceil", "ceil(x) - Round up to nearest integer"));
@@ -118,8 +120,6 @@ namespace Alvetro.Common.Utils.Calculator
             functions.Add(new fncEntry1(Math.Truncate, "trunc", "trunc(x) - Truncate to nearest integer"));
             functions.Add(new fncEntry1(Math.Round, "round", "round(x) - Round to nearest integer"));
 
-            functions.Add(new fncEntry1(acosh, "acosh", "acosh(x) - Invers hypobolic cosine"));
-            functions.Add(new fncEntry1(asinh, "asinh", "asinh(x) - Invers hypobolic sine"));
             // A new Random is created on every call.
             functions.Add(new fncEntry1(d => new Random().NextDouble() * d, "rand", "rand(x) - Returns a random number between 0 and x"));
 
