@@ -41,6 +41,19 @@ namespace Tests.CommonUtils
         }
 
         [Fact]
+        public void Script_IfRunsItsBodyOnlyWhenItsComparisonHolds()
+        {
+            var handler = new Handler();
+            var script = handler.parse("[level] = 9; if ([level] < 10) dev.Low(); if ([level] == \"10\") dev.Ten(); if (!([level] >= 10)) { dev.Below(); }");
+            Assert.Empty(handler.errors);
+
+            var root = new Host { child = new Host() };
+            script.Execute(root);
+
+            Assert.Equal(new[] { "low()", "below()" }, root.child.calls);
+        }
+
+        [Fact]
         public void Script_SyntaxErrorIsReportedWithItsPosition()
         {
             var handler = new Handler();

@@ -170,6 +170,35 @@ namespace Alvetro.Common.Utils.Calculator.Scripter
                 return new System.Collections.Generic.List<string>();
             }
         }
+        //****************
+        public class CompareFnc : ScriptFunction
+        {
+            ScriptFunction left;
+            ScriptFunction right;
+            System.Func<int, bool> holds;
+            public CompareFnc(ScriptFunction leftFnc, ScriptFunction rightFnc, System.Func<int, bool> holdsFnc)
+            {
+                left = leftFnc;
+                right = rightFnc;
+                holds = holdsFnc;
+            }
+            /// <summary>
+            /// Compares the first strings of both sides, as numbers when both are numbers; true is
+            /// "1" and false an empty string, as If and While read them.
+            /// </summary>
+            public override System.Collections.Generic.List<string>  Execute(IScriptable rootNamespace)
+            {
+                System.Collections.Generic.List<string> a = left.Execute(rootNamespace);
+                if (a == null) return null;
+                System.Collections.Generic.List<string> b = right.Execute(rootNamespace);
+                if (b == null) return null;
+                string sa = a.Count > 0 ? a[0] : "", sb = b.Count > 0 ? b[0] : "";
+                double da, db;
+                var inv = System.Globalization.CultureInfo.InvariantCulture;
+                int c = double.TryParse(sa, System.Globalization.NumberStyles.Float, inv, out da) && double.TryParse(sb, System.Globalization.NumberStyles.Float, inv, out db) ? da.CompareTo(db) : string.CompareOrdinal(sa, sb);
+                return new System.Collections.Generic.List<string>(new string[1] { holds(c) ? "1" : "" });
+            }
+        }
         //************************
         public class WhileFnc : ScriptFunction
         {
@@ -430,6 +459,28 @@ namespace Alvetro.Common.Utils.Calculator.Scripter
       case 12: // SubFunction -> list , ';' 
                     { yyval = value_stack.array[value_stack.top - 2]; }
         break;
+      case 13: // BoolExpr -> Value , '=' , '=' , Value 
+                    { yyval.seq = new CompareFnc(value_stack.array[value_stack.top - 4].seq, value_stack.array[value_stack.top - 1].seq, c => c == 0); }
+        break;
+      case 14: // BoolExpr -> Value , '>' , Value 
+                    { yyval.seq = new CompareFnc(value_stack.array[value_stack.top - 3].seq, value_stack.array[value_stack.top - 1].seq, c => c > 0); }
+        break;
+      case 15: // BoolExpr -> Value , '>' , '=' , Value 
+                    { yyval.seq = new CompareFnc(value_stack.array[value_stack.top - 4].seq, value_stack.array[value_stack.top - 1].seq, c => c >= 0); }
+        break;
+      case 16: // BoolExpr -> Value , '<' , Value 
+                    { yyval.seq = new CompareFnc(value_stack.array[value_stack.top - 3].seq, value_stack.array[value_stack.top - 1].seq, c => c < 0); }
+        break;
+      case 17: // BoolExpr -> Value , '<' , '=' , Value 
+                    { yyval.seq = new CompareFnc(value_stack.array[value_stack.top - 4].seq, value_stack.array[value_stack.top - 1].seq, c => c <= 0); }
+        break;
+      // A negation holds when the condition gives no string or an empty one.
+      case 18: // BoolExpr -> '!' , BoolExpr 
+                    { yyval.seq = new CompareFnc(value_stack.array[value_stack.top - 1].seq, new ConstValue(""), c => c == 0); }
+        break;
+      case 19: // BoolExpr -> '(' , BoolExpr , ')' 
+                    { yyval = value_stack.array[value_stack.top - 2]; }
+        break;
       case 20: // list -> Value 
                     { yyval = value_stack.array[value_stack.top - 1]; }
         break;
@@ -523,8 +574,7 @@ namespace Alvetro.Common.Utils.Calculator.Scripter
 	rules[10]=new Rule(-5, new int[]{132,40,-8,41,-7});
 	rules[11]=new Rule(-7, new int[]{123,-3,125});
 	rules[12]=new Rule(-7, new int[]{-4,59});
-	// Comparison rules build no action, so BoolExpr carries no seq value; While and If then
-	// receive the default null test.
+	// The comparison rules build a CompareFnc, which While and If run as their test.
 	rules[13]=new Rule(-8, new int[]{-6,61,61,-6});
 	rules[14]=new Rule(-8, new int[]{-6,62,-6});
 	rules[15]=new Rule(-8, new int[]{-6,62,61,-6});

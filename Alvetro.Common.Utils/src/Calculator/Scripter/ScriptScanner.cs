@@ -93,7 +93,7 @@ namespace Alvetro.Common.Utils.Calculator.Scripter
                 }
                 // Punctuation ends the word before it, and it is returned alone on the next call.
                 if (ch == '.' || ch == ',' || ch == ';' || ch == '(' || ch == ')' || 
-                    ch == '[' || ch == ']' || ch == '{' || ch == '}'|| ch=='=')
+                    ch == '[' || ch == ']' || ch == '{' || ch == '}'|| ch=='=' || ch=='<' || ch=='>' || ch=='!')
                     break;
                  readeridx ++;
                 // A CRLF pair counts once, since only LF advances the line.
@@ -125,6 +125,10 @@ namespace Alvetro.Common.Utils.Calculator.Scripter
                 return (int)Tokens.IN;
             if (buf.ToLower().Equals("foreach"))
                 return (int)Tokens.FOREACH;
+            if (buf.ToLower().Equals("if"))
+                return (int)Tokens.IF;
+            if (buf.ToLower().Equals("while"))
+                return (int)Tokens.WHILE;
             yylval.s = buf;
             return (int)Tokens.String ;
         }
