@@ -102,19 +102,20 @@ namespace Alvetro.Common.Utils
 
         /// <summary>
         /// Splits [min,max] into palette.Length equal bands. Example: 4 colors on 0..8 gives band
-        /// width 2, so value 3 maps to index 2. Values at or below min give index 0, and values
-        /// above max are clamped to the last color.
+        /// width 2, so value 3 maps to index 1. Values below the first band's top give index 0,
+        /// and values at or above max are clamped to the last color. An empty or reversed range
+        /// gives the first color.
         /// </summary>
         public static int GetPaletteColorFromValue(float value, int[] paletteColors, float min, float max)
         {
             int index = 0;
             double range = max - min;
-            if (range == 0)
+            if (range <= 0)
                 return paletteColors[index];
             int number = paletteColors.Length;
             double rangeStep = range / number;
             double rangeCum = min;
-            while (rangeCum < value)
+            while (rangeCum + rangeStep <= value)
             {
                 rangeCum += rangeStep;
                 index++;

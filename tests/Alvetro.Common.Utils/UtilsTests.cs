@@ -33,6 +33,22 @@ namespace Tests.CommonUtils
             Assert.Equal(colors, EPaletteUtils.paletteFromString(s));
         }
 
+        // Four colours on 0..8 make bands of 2: [0,2) is the first colour, [2,4) the second, and so on.
+        [Fact]
+        public void Palette_ValueTakesTheColourOfTheBandItFallsIn()
+        {
+            var colors = new[] { 10, 20, 30, 40 };
+            Assert.Equal(new[] { 10, 10, 20, 20, 40, 40 }, new[] { 0f, 0.5f, 2f, 3f, 7.9f, 8f }.Select(v => EPaletteUtils.GetPaletteColorFromValue(v, colors, 0, 8)));
+        }
+
+        [Fact]
+        public void Palette_ReversedRangeGivesTheFirstColour()
+        {
+            var colour = System.Threading.Tasks.Task.Run(() => EPaletteUtils.GetPaletteColorFromValue(9, new[] { 10, 20 }, 8, 0));
+            Assert.True(colour.Wait(5000));
+            Assert.Equal(10, colour.Result);
+        }
+
         [Fact]
         public void ParseColor_RejectsComponentsOutOfRange()
         {
