@@ -72,18 +72,6 @@ namespace NaviModel.PipesAndFilters
                             {
                                 _buffers[bufferIndexLocal + 1].Add(result);
                             }
-
-                            //Terminates the pipeline if the proper condition is met
-                            int prevBufferIndex = bufferIndexLocal - 1 < 0 ? 0 : bufferIndexLocal - 1;
-                            if (_buffers[prevBufferIndex].IsCompleted)
-                            {
-                                _buffers[bufferIndexLocal].CompleteAdding();
-                                if (isLastBuffer)
-                                {
-                                    OnTerminated?.Invoke();
-                                    _manualResetEvent?.Set();
-                                }
-                            }
                         }
                     }
 
