@@ -37,10 +37,8 @@ namespace NaviModel.EC3D
             out byte[] rgb)
         {
             //The cell nodes are used to create the preview
-            if (points.Count > 50 * maxDrawPointNumber)
+            if (points.Count > maxDrawPointNumber)
             {
-                // The cap only applies above 50 times the cap, so between 5 and 250 million points
-                // every point is drawn.
                 CurrentDrapPointNumber = maxDrawPointNumber;
             }
             else

@@ -146,6 +146,16 @@ namespace Tests.JobsB2
         }
 
         [Fact]
+        public void B14_EC3DPreviewOfMoreThanFiveMillionPointsDrawsFiveMillion()
+        {
+            // The preview's draw arrays of 5,000,001 soundings are capped at 5 million points.
+            var points = Enumerable.Repeat(new Alvetro.Common.BasicStructure.DatabaseRecord(E0, N0, 10, null), 5000001).ToList();
+            int drawn = 0;
+            NaviModel.EC3D.PreparePointsForOpenCL.setupDrawPoints(points, new System.Collections.Generic.List<NaviModel.EC3D.CellNodeInformation>(), 1, 1, new EVector3D(), ref drawn, out _, out var xyz, out _);
+            Assert.Equal((5000000, 15000000), (drawn, xyz.Length));
+        }
+
+        [Fact]
         public void B14_EC3DPreviewOfAPointCloudWithNoResultLeftClearsItsPoints()
         {
             // The preview's callback on a point cloud whose result was already taken (a second callback) clears the points.
