@@ -719,7 +719,10 @@ namespace NaviModel
                 {
                     string fileName = Path.GetFileName(texturePath);
                     string targetPath = Path.Combine(databaseDir, fileName);
-                    File.Copy(texturePath, targetPath);
+                    // A texture already there (shared by another material, or from an earlier
+                    // import) is replaced; one that already is the target is kept as it is.
+                    if (Path.GetFullPath(texturePath) != Path.GetFullPath(targetPath))
+                        File.Copy(texturePath, targetPath, true);
 
                     var projectDir = GlobalSingleton.DataModel.getProjectFolder();
                     return PathTool.getRelativePath(targetPath, projectDir);

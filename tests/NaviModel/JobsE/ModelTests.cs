@@ -31,5 +31,24 @@ namespace Tests.JobsE
                 Assert.Contains(model, W.Do(() => DM.get3DModelManager(false).getSelectables<NM3DObject>()));
             }
         }
+
+        [Fact]
+        public void ObjMaterialsSharingATextureFileBothKeepIt()
+        {
+            // Two materials of the .mtl name the same texture: it is copied beside the model's databases for both.
+            string dir = Directory.CreateDirectory(DataModel.get3DModelsDir()).FullName;
+            using (var bmp = new System.Drawing.Bitmap(2, 2))
+                bmp.Save(Path.Combine(dir, "paint.png"), System.Drawing.Imaging.ImageFormat.Png);
+            File.WriteAllText(Path.Combine(dir, "hull.mtl"), "newmtl Red\nKd 1 0 0\nmap_Kd paint.png\nnewmtl Blue\nKd 0 0 1\nmap_Kd paint.png\n");
+            File.WriteAllText(Path.Combine(dir, "hull.obj"), "mtllib hull.mtl\nv 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nusemtl Red\nf 1 2 3\nusemtl Blue\nf 1 3 4\n");
+            W.Answer();
+            var wp = W.NewWaypoint("Hull");
+            W.Context(wp, "Attach 3D Model", "hull.obj");
+            var model = W.Until(() => wp.m_Object?.GetLabel() == "hull" ? wp.m_Object : null);
+            Assert.True(W.Do(() => model.DatabasesAndInfoReady()), string.Join(" / ", W.Recent));
+            var textures = W.Do(() => model.modelHandler.Structure.allMaterials.Select(m => m.TexPath).ToList());
+            Assert.Equal(2, textures.Count);
+            Assert.All(textures, t => Assert.EndsWith("paint.png", t));
+        }
     }
 }
