@@ -415,9 +415,9 @@ namespace NaviModel.EC3D
                     }
                     else if (_cleaningMethod.Value is float)
                     {
-                        // The displayed value is converted back to the stored scale. For example,
-                        // an edit of "0.5" is stored as 50.
-                        _cleaningMethod.Value = (StripChars(value) * 100);
+                        // The displayed value is converted back to metres and the stored scale.
+                        // For example, an edit of "0.5" in metres is stored as 50.
+                        _cleaningMethod.Value = (float)GlobalUnitScheme.GetXYValueInMeter(StripChars(value)) * 100.0f;
                     }
                     else if (_cleaningMethod.Value is string)
                     {

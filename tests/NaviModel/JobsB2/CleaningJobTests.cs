@@ -156,6 +156,26 @@ namespace Tests.JobsB2
         }
 
         [Fact]
+        public void B14_EC3DDistanceTypedBackInFeetKeepsItsLength()
+        {
+            // A distance method's "Value" cell in a project in feet: the length shown, typed back, is the length kept.
+            var units = W.Do(() => DM.projectSettings.unitSettings);
+            var xy = W.Do(() => units._xyUnit);
+            W.Do(() => { units._xyUnit = Alvetro.Utils.UnitScheme.LengthUnits.InternationalFeet; units.SetUnits(); });
+            try
+            {
+                var m = new NaviModel.EC3D.DistanceToMedian { Diameter_cm = 30.48f };
+                var row = new NaviModel.EC3D.CleaningMethodViewModel(m);
+                W.Do(() => row.Value = row.Value);
+                Assert.Equal(30.48, m.Diameter_cm, 2);
+            }
+            finally
+            {
+                W.Do(() => { units._xyUnit = xy; units.SetUnits(); });
+            }
+        }
+
+        [Fact]
         public void B14_EC3DPreviewOfAPointCloudWithNoResultLeftClearsItsPoints()
         {
             // The preview's callback on a point cloud whose result was already taken (a second callback) clears the points.
