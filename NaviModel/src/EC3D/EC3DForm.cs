@@ -1557,13 +1557,15 @@ namespace NaviModel.EC3D
             if (isLeftSlide)
             {
                 method.MinThresshold = method.GetThreshold(true);
-                this._selectedMethod.MinThresshold = method.MinThresshold;
+                if (this._selectedMethod != null)
+                    this._selectedMethod.MinThresshold = method.MinThresshold;
             }
 
             if (isRightSlide)
             {
                 method.MaxThresshold = method.GetThreshold(false);
-                this._selectedMethod.MaxThresshold = method.MaxThresshold;
+                if (this._selectedMethod != null)
+                    this._selectedMethod.MaxThresshold = method.MaxThresshold;
             }
         }
 
