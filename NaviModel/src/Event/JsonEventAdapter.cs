@@ -413,9 +413,9 @@ namespace NaviModel.Event
                     itemName = new EventType(dto.ItemName);
                     parentEventType.AddEventType(itemName);
 
-                    // The static values go onto the parent type, not the item type. So a later
-                    // item under the same parent overwrites or duplicates them.
-                    AddStaticProperties(parentEventType, dto);
+                    // The static values go onto the item type, so each item keeps its own and
+                    // its events take them when they are added.
+                    AddStaticProperties(itemName, dto);
                 }
                 
                 // Missing coordinates count as 0. A row at easting 0 and northing 0 gets an item
@@ -480,7 +480,7 @@ namespace NaviModel.Event
             if (!dto.CXyzEasting.HasValue || !dto.CXyzNorthing.HasValue || !dto.CXyzDepth.HasValue) return;
             newEv.Location_m = new EVector3D(dto.CXyzEasting.Value, dto.CXyzNorthing.Value, dto.CXyzDepth.Value);
 
-            itemName.AddChild(newEv);
+            itemName.AddEvent(newEv, true, true);
         }
 
         private static void AddDynamicProperties(EventCollection ec)
