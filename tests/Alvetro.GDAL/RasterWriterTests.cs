@@ -94,6 +94,27 @@ namespace Tests.GDAL
         }
 
         [Fact]
+        public void UnsignedBlocks_KeepValuesAboveTheSignedRange()
+        {
+            using (Dataset ds = Mem(DataType.GDT_UInt16, 2, 1))
+            {
+                Band band = ds.GetRasterBand(1);
+                RasterWriterFactory.CreateWriter<ushort>().WriteBlock(band, new ushort[] { 40000, 7 }, (ushort)0, 0, 0, 2, 1, 1);
+                double[] back = new double[2];
+                band.ReadRaster(0, 0, 2, 1, back, 2, 1, 0, 0);
+                Assert.Equal(new double[] { 40000, 7 }, back);
+            }
+            using (Dataset ds = Mem(DataType.GDT_UInt32, 2, 1))
+            {
+                Band band = ds.GetRasterBand(1);
+                RasterWriterFactory.CreateWriter<uint>().WriteBlock(band, new uint[] { 3000000000, 7 }, 0u, 0, 0, 2, 1, 1);
+                double[] back = new double[2];
+                band.ReadRaster(0, 0, 2, 1, back, 2, 1, 0, 0);
+                Assert.Equal(new double[] { 3000000000, 7 }, back);
+            }
+        }
+
+        [Fact]
         public void UnsupportedElementType_Throws()
         {
             using (Dataset ds = Mem(DataType.GDT_Int32, 2, 1))

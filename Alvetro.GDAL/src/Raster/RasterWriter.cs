@@ -106,12 +106,12 @@ namespace Alvetro.GDAL.Raster
             else if (bufferType == typeof(UInt16))
             {
                 SetScaleFactorOnBand(band, scaleFactor);
-                band.WriteRaster(posX, posY, width, height, buffer as short[], width, height, 0, 0);
+                band.WriteRaster(posX, posY, width, height, Array.ConvertAll(buffer as ushort[], v => (int)v), width, height, 0, 0);
             }
             else if (bufferType == typeof(UInt32))
             {
                 SetScaleFactorOnBand(band, scaleFactor);
-                band.WriteRaster(posX, posY, width, height, buffer as int[], width, height, 0, 0);
+                band.WriteRaster(posX, posY, width, height, Array.ConvertAll(buffer as uint[], v => (double)v), width, height, 0, 0);
             }
             else if (bufferType == typeof(Single))
             {
