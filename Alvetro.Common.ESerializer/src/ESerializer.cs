@@ -1863,9 +1863,8 @@ namespace Alvetro.Common.ESerializer
 					return false;
 				}
 				XmlSerializer xmlSerializer = new XmlSerializer(objType);
-				// The reader starts at the wrapper element, not at the inner root that was
-				// written.
-				obj = xmlSerializer.Deserialize(storedElement.CreateReader());
+				// The reader starts at the inner root that was written inside the wrapper element.
+				obj = xmlSerializer.Deserialize(storedElement.Elements().First().CreateReader());
 			}
 			return true;
 		}

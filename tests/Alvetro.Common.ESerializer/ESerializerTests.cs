@@ -167,6 +167,7 @@ namespace Tests.ESerializer
         {
             public Mode Mode;
             public double Gain;
+            public Point Origin;
             public string Label { get; set; }
         }
 
@@ -198,6 +199,17 @@ namespace Tests.ESerializer
             var other = new Holder { S = new Settings { Mode = Mode.Survey } };
             new Alvetro.Common.ESerializer.ESerializer(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml))).Load(other, "Holder", new Factory());
             Assert.Equal(Mode.Survey, other.S.Mode);
+        }
+
+        [Fact]
+        public void SerializeClass_RoundTripsASerializableMember()
+        {
+            var ms = new MemoryStream();
+            new Alvetro.Common.ESerializer.ESerializer(ms).Save(new Holder { S = new Settings { Origin = new Point(3, -4) } }, "Holder");
+
+            var back = new Holder();
+            new Alvetro.Common.ESerializer.ESerializer(new MemoryStream(ms.ToArray())).Load(back, "Holder", new Factory());
+            Assert.Equal(new Point(3, -4), back.S.Origin);
         }
 
         [Fact]
