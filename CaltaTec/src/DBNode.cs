@@ -292,7 +292,7 @@ namespace CaltaTec
                 m_bTextureDirty = false;
             }
             float[] vertices = mesh.getVertexArray();
-            ushort[] indices = mesh.getIndexArray(out int len);
+            int[] indices = mesh.getIndexArray(out int len);
             if (len == 0)
                 return;
             EVector3D o = glp.Camera.TargetENZ_cm;
@@ -308,7 +308,7 @@ namespace CaltaTec
             GL.PushClientAttrib(ClientAttribMask.ClientVertexArrayBit);
             GL.EnableClientState(ArrayCap.VertexArray);
             GL.VertexPointer(3, VertexPointerType.Float, 0, vertices);
-            GL.DrawElements(PrimitiveType.Triangles, len, DrawElementsType.UnsignedShort, indices);
+            GL.DrawElements(PrimitiveType.Triangles, len, DrawElementsType.UnsignedInt, indices);
             GL.PopClientAttrib();
             if (m_Texture != null)
                 eGl.DisableTexture2D();
@@ -390,7 +390,7 @@ namespace CaltaTec
             if (m_Mesh?.priMap != null)
             {
                 float[] v = m_Mesh.getVertexArray();
-                ushort[] idx = m_Mesh.getIndexArray(out int len);
+                int[] idx = m_Mesh.getIndexArray(out int len);
                 double best = double.MaxValue;
                 EVector3D bestN = null;
                 for (int i = 0; i + 2 < len; i += 3)

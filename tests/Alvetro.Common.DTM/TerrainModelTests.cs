@@ -147,6 +147,16 @@ namespace Tests.DTM
         }
 
         [Fact]
+        public void WideMeshIndexesReachTheCornerVerticesPast65535()
+        {
+            var mesh = new DBMeshInfo { _nPriW = 256, priMap = new int[256 * 256] };
+            var idx = mesh.getIndexArray(out int len);
+            Assert.Equal(256 * 256 * 12, len);
+            // The first cell's triangle p0 p1 p2: its centre, then the first two corners after the 256 x 256 centres.
+            Assert.Equal(new[] { 0, 65536, 65537 }, idx.Take(3).Select(i => (int)i));
+        }
+
+        [Fact]
         public void DepthColourModeColoursEachCellByItsPaletteBand()
         {
             var db = BuildModel(out _);

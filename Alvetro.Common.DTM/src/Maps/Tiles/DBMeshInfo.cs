@@ -311,18 +311,18 @@ namespace Alvetro.Common.DTM.Maps.Tiles
         /// of filled elements.
         /// Does NOT fill in an element for cells without data.
         /// </summary>
-        public static int updateIndexArray(ushort[] res, int _nPriW, int[] priMap)
+        public static int updateIndexArray(int[] res, int _nPriW, int[] priMap)
         {
 
             int x = _nPriW;
             int x1 = x + 1; // length of a row of priMap
 
-            ushort i = 0;
-            ushort j = 0;
+            int i = 0;
+            int j = 0;
 
             // Secondary (corner) indices start after the x*x primary ones. The corner grid has x+1
             // columns, so j skips one extra column at the end of each row.
-            ushort doff = (ushort)(x * x);
+            int doff = x * x;
 
             int z = 0;
 
@@ -334,11 +334,11 @@ namespace Alvetro.Common.DTM.Maps.Tiles
                     {
                         // for this set of 4 depth map values,
                         // make 12 control points.
-                        ushort p0 = i;
-                        ushort p1 = (ushort)(doff + j);
-                        ushort p2 = (ushort)(doff + j + 1);
-                        ushort p3 = (ushort)(doff + j + x1 + 1);
-                        ushort p4 = (ushort)(doff + j + x1);
+                        int p0 = i;
+                        int p1 = doff + j;
+                        int p2 = doff + j + 1;
+                        int p3 = doff + j + x1 + 1;
+                        int p4 = doff + j + x1;
 
                         // Create 4 triangles
                         // p0 p1 p2
@@ -373,20 +373,20 @@ namespace Alvetro.Common.DTM.Maps.Tiles
         }
 
         private const int _nPriW_MAX = 512;
-        private static Dictionary<int, ushort[]> _FullIndexArrays = new Dictionary<int, ushort[]>();
+        private static Dictionary<int, int[]> _FullIndexArrays = new Dictionary<int, int[]>();
         private bool m_bUseFullIndex = false;
         /// <summary>
         /// One shared scratch buffer for all meshes, sized for the largest width. Its contents
         /// change on every call that does not use a cached full array.
         /// </summary>
-        private static ushort[] _IndexArray = new ushort[_nPriW_MAX * _nPriW_MAX * 12];
+        private static int[] _IndexArray = new int[_nPriW_MAX * _nPriW_MAX * 12];
 
         /// <summary>
         /// The returned array may be longer than len; only the first len entries are valid.
         /// </summary>
-        public ushort[] getIndexArray(out int len)
+        public int[] getIndexArray(out int len)
         {
-            ushort[] res;
+            int[] res;
 
             if( m_bUseFullIndex )
             {
@@ -405,7 +405,7 @@ namespace Alvetro.Common.DTM.Maps.Tiles
                 m_bUseFullIndex = true;
                 if( !_FullIndexArrays.ContainsKey(_nPriW) )
                 {
-                    res = new ushort[_nPriW * _nPriW * 12];
+                    res = new int[_nPriW * _nPriW * 12];
                     Array.Copy(_IndexArray, res, res.Length);
                     _FullIndexArrays.Add(_nPriW, res);
                 }
