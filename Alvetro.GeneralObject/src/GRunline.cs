@@ -1325,24 +1325,24 @@ namespace Alvetro.GeneralObject
 
                 if (!DescendingKP())
                 {
-                    if (End > kp)
+                    if (Start > kp)
                     {
                         return 1;
                     }
 
-                    if (Start < kp)
+                    if (End < kp)
                     {
                         return -1;
                     }
                 }
                 else
                 {
-                    if (End < kp)
+                    if (Start < kp)
                     {
                         return 1;
                     }
 
-                    if (Start > kp)
+                    if (End > kp)
                     {
                         return -1;
                     }

@@ -93,6 +93,28 @@ namespace Tests.GeneralObject
             Assert.Equal(2.5, result.dBiggestChange, 9);
         }
 
+        [Theory]
+        [InlineData(1.0, 3.0)]
+        [InlineData(3.0, 1.0)]
+        public void RunlineSegment_MatchesAKpBetweenItsEnds(double startKp, double endKp)
+        {
+            var builder = new RunlineBuilder();
+            builder.BuilderStartContainer(new BuilderRecord(new BuilderRecord.Name("route")));
+            foreach (var (x, kp) in new[] { (500000.0, startKp), (502000.0, endKp) })
+            {
+                var rec = new BuilderRecord();
+                rec.addStraightSegmentToList(new BuilderRecord.X(x), new BuilderRecord.Y(6000000), new BuilderRecord.Z(0), new BuilderRecord.KP(kp));
+                builder.BuilderNewItem(rec);
+            }
+            builder.BuilderEndContainer(null);
+            GRunline.Segment segment = ((RunlineContainer)builder.Container).ReferenceRunline.Objects.OfType<GRunline.Segment>().Single();
+
+            Assert.Equal(0, segment.CompareTo(2.0));
+            // Past the segment's far end it lies before the KP, short of its near end after it.
+            Assert.Equal(-1, segment.CompareTo(endKp + (endKp - startKp) / 4));
+            Assert.Equal(1, segment.CompareTo(startKp - (endKp - startKp) / 4));
+        }
+
         [Fact]
         public void RecalcKp_KeepsEachRecordsRejection()
         {
