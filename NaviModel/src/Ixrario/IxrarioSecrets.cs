@@ -302,9 +302,10 @@ namespace NaviModel.Ixrario
                 double yaw = double.Parse(reference.Attributes["yaw"].Value, System.Globalization.CultureInfo.InvariantCulture);
                 double pitch = double.Parse(reference.Attributes["pitch"].Value, System.Globalization.CultureInfo.InvariantCulture);
                 double roll = double.Parse(reference.Attributes["roll"].Value, System.Globalization.CultureInfo.InvariantCulture);
-                SE3.exp(new SE3.Twist() { roll, 0, 0, 0, 0, 0 });
-                SE3.exp(new SE3.Twist() { 0, pitch, 0, 0, 0, 0 });
-                SE3.exp(new SE3.Twist() { 0, 0, yaw, 0, 0, 0 });
+                // The orientation, in degrees, is applied inverted in the same way, as a track
+                // record's H_pose_world is built, so the record reads this roll, pitch and yaw back
+                // as its roll, pitch and heading.
+                mat = new SE3.TF(SE3.TF.H_waypoint_world(roll, pitch, yaw, 0, 0, 0) * (EMatrix)mat);
                 return mat;
             }
             return null;

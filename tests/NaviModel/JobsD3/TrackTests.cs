@@ -99,6 +99,28 @@ namespace Tests.JobsD3
             }
         }
 
+        // A StereoSlam camera file (camera groups under chunk/cameras, each camera's pose a "transform" after its
+        // "reference": longitude, latitude, height and yaw, pitch, roll in degrees): its drop's "Run StereoSlam" makes a
+        // track of the group, where a camera whose transform is the identity sits at its reference's pose.
+        [Fact]
+        public void AStereoSlamCameraFileLoadsAsATrackAtItsReferencesPose()
+        {
+            var w = MainWindow.Instance;
+            string fn = Steps.File("Slam.xml", "<?xml version=\"1.0\"?>", "<document><chunk><cameras><group id=\"0\" label=\"SlamDive\">",
+                "<camera id=\"0\" label=\"Cam_100000_000_13122026_a\"><transform>1 0 0 0 0 1 0 0 0 0 1 0 0 0 0 1</transform>",
+                "<reference x=\"9.01\" y=\"56.02\" z=\"-20\" yaw=\"30\" pitch=\"2\" roll=\"1\" enabled=\"true\"/></camera>",
+                "</group></cameras></chunk></document>");
+            w.Answer("Run StereoSlam");
+            w.Drop(fn);
+            var r = Steps.Records(Steps.Track("SlamDive")).Single();
+            var en = w.Do(() => MainWindow.DM.GetGeodesy().LonLat2EN_m(new Alvetro.Common.MGeometry.EVector2D(9.01, 56.02)));
+            Assert.Equal(new DateTime(2026, 12, 13, 10, 0, 0), r.time);
+            Assert.Equal(en.x * 100, r.x, 3);
+            Assert.Equal(en.y * 100, r.y, 3);
+            Assert.Equal(-2000.0, r.z, 3);
+            Assert.Equal(new[] { 1.0, 2.0, 30.0 }, new[] { r.m_roll, r.m_pitch, r.m_heading }.Select(a => Math.Round(a, 3)));
+        }
+
         // Relative pipe .rep: the vehicle track embedded in it, and a pipe line at the forward/port/up offsets of its
         // rows (heading 0: forward is north, port west, up up); a "1" flag starts the pipe.
         [Fact]
