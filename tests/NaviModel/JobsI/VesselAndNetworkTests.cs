@@ -124,6 +124,29 @@ namespace Tests.JobsI
             Assert.True(onRing > 60, onRing + " px on the ring");
         }
 
+        // A total station's zenith typed in the direction unit goes through the network's converter (the observation itself
+        // lives in the MOVE3 engine, not here), held to a quarter turn in that unit: 95 gon is taken, 2 rad is not.
+        [Fact]
+        public void AZenithIsHeldToAQuarterTurnInTheDirectionUnit()
+        {
+            var (gon, rad) = W.Do(() =>
+            {
+                var u = Alvetro.Utils.GlobalUnitScheme.instance;
+                var unit = u.GetDirectionUnit();
+                void Unit(Alvetro.Utils.UnitScheme.DirectionUnits d) => u.set(u.GetXYUnit(), u.GetZUnit(), u.GetKPUnit(), u.GetAreaUnit(), u.GetVolumeUnit(), d, u.GetTravelTimeUnit(), u.GetSpeedUnit());
+                try
+                {
+                    Unit(Alvetro.Utils.UnitScheme.DirectionUnits.Grade);
+                    double g = NaviModel.MOVE3.Helper.DirectionConverter.UnitToRadHeight(95);
+                    Unit(Alvetro.Utils.UnitScheme.DirectionUnits.Radians);
+                    return (g, NaviModel.MOVE3.Helper.DirectionConverter.UnitToRadHeight(2));
+                }
+                finally { Unit(unit); }
+            });
+            Assert.Equal(95 * Math.PI / 200, gon, 12);
+            Assert.True(double.IsNaN(rad), rad + " rad");
+        }
+
         [Fact]
         public void ANewExcavatorSetupBuildsAConeAtItsBucketTipAndDumpsMaterialIntoItsDtm()
         {

@@ -49,12 +49,12 @@ namespace NaviModel.MOVE3.Helper
         }
 
         /// <summary>
-        /// The ±90 bound is compared with the raw input before conversion, so for gradians or
-        /// radians it is not the same angle limit, e.g. 100 gon is rejected.
+        /// The bound is ±π/2 given in the direction unit (±90 degrees, ±100 gon), the same angle
+        /// limit that RadToUnitHeight checks.
         /// </summary>
         public static double UnitToRadHeight(double val)
         {
-            if (val > 90 || val < -90) return double.NaN;
+            if (val > RadToUnit(Pid2) || val < -RadToUnit(Pid2)) return double.NaN;
 
             switch (GlobalUnitScheme.GetDirectionUnit())
             {
