@@ -86,6 +86,38 @@ namespace Tests.JobsG2
             Assert.Equal(60, W.Do(() => wp.GetTime()), 3);
         }
 
+        // A Grid3D added to a Mobula mission, 2 m below its centre (its "Depth Offset") with two 10 m legs: the path its
+        // timer builds runs the horizontal legs level, its first point with them (the vertical legs, built after them from
+        // the same centre, leave it where it is).
+        [Fact]
+        public void AGrid3DsHorizontalLegsRunLevelFromTheirFirstPoint()
+        {
+            W.Answer("OK");
+            W.Form.BeginInvoke(new Action(() =>
+            {
+                DM.OnLogWindowUserCommand("alvetromissioncontrol");
+                DM.GetViews().GetChildren<TreeViewViewNodeBase>().ToList().ForEach(n => DM.GetViews().RemoveChild(n, ENMSelectable.RemoveEvents.Silent));
+            }));
+            var f = W.Settings("New Vessel Configuration");
+            W.Do(() => All(f).OfType<RadioButton>().First(r => r.Text == "MobulaMission").Checked = true);
+            W.Fill("New Vessel Configuration", ("Vessel Name", "ROV 3"));
+            var v = W.Until(() => DM.GetManager<MissionPlan>(false)?.GetChildren<MissionVehicle>().FirstOrDefault(x => x.EModel.Name == "ROV 3"));
+            W.Click(W.Action(v, "Add Mission"));
+            var m = W.Until(() => v.GetChildren<MobulaMission>().FirstOrDefault());
+            W.Click(W.Action(m, "Grid3D"));
+            var grid = W.Until(() => m.GetChildren<Grid3D>().FirstOrDefault());
+            var s = W.Until(() => Application.OpenForms.OfType<SelroNor.AutoForm>().LastOrDefault(x => x.Visible && x.Text.StartsWith("Settings : ")));
+            W.Do(() =>
+            {
+                Row(s, "Depth Offset").Text = "2";
+                Row(s, "Leg Length").Text = "10";
+                Row(s, "Number of Legs").Text = "2";
+                Click(s, "OK");
+            });
+            var points = W.Until(() => grid.GetPoints_m() is var p && p?.Count == 8 ? p : null);
+            Assert.Equal(new[] { points[3].z, points[3].z, points[3].z }, points.Take(3).Select(p => p.z));
+        }
+
         // A dock homing step's Ha, Hb, Hc and Hd each have their own key in its file, so all four come back as set.
         [Fact]
         public void DockHomingKeepsItsFourHomingValuesThroughSaveAndLoad()

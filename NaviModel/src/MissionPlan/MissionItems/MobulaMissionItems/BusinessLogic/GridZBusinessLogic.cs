@@ -18,9 +18,8 @@ public class GridZBusinessLogic
 
         var points = new List<EVector3D>();
 
-        // This changes the caller's p0 in place; a second call with the same object lowers it
-        // again.
-        p0.z -= model.Height * 100;
+        // A lowered copy: the caller's p0 stays as it was, so each call starts from it again.
+        p0 = new EVector3D(p0.x, p0.y, p0.z - model.Height * 100);
 
         if (!gModel.UsePolygon)
         {
