@@ -37,11 +37,11 @@ namespace NaviModel.Ixrario
             SimpleGeodesy geodesy = GlobalSingleton.DataModel.GetGeodesy();
             foreach (var line in EFile.ReadAllLines(pathToFile))
             {
-                // The pattern requires the 'N' hemisphere literal right after the latitude. Lines
-                // with 'S' never match and are silently dropped. The latitude and longitude are
-                // read as degrees and minutes packed together and turned into degrees. The id group sits
-                // inside a repeated group, so it only captures the last character before the '*'.
-                Regex regex = new Regex("\\$GPGGA,(?<time>[^,]*),(?<lat>[^,]*),N,(?<long>[^,]*),([^,]*,){4}(?<depth>[^,]*),([^,]*,){4}(?<id>[^\\*])*\\*");
+                // The hemisphere letters after the latitude and the longitude give their signs: S
+                // and W are negative. The latitude and longitude are read as degrees and minutes
+                // packed together and turned into degrees. The id group sits inside a repeated
+                // group, so it only captures the last character before the '*'.
+                Regex regex = new Regex("\\$GPGGA,(?<time>[^,]*),(?<lat>[^,]*),(?<ns>[NS]),(?<long>[^,]*),(?<ew>[EW]),([^,]*,){3}(?<depth>[^,]*),([^,]*,){4}(?<id>[^\\*])*\\*");
                 var match = regex.Match(line);
                 if (match.Success)
                 {
@@ -49,8 +49,8 @@ namespace NaviModel.Ixrario
                     // default(DateTime), and that packet sorts first. With only a time of day, the
                     // date part comes from the current date.
                     DateTime.TryParseExact(match.Groups["time"].Value, "HHmmss.fff", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AssumeUniversal, out DateTime time);
-                    double latitude = degMinToDegrees(double.Parse(match.Groups["lat"].Value, System.Globalization.CultureInfo.InvariantCulture));
-                    double longitude = degMinToDegrees(double.Parse(match.Groups["long"].Value, System.Globalization.CultureInfo.InvariantCulture));
+                    double latitude = degMinToDegrees(double.Parse(match.Groups["lat"].Value, System.Globalization.CultureInfo.InvariantCulture)) * (match.Groups["ns"].Value == "S" ? -1 : 1);
+                    double longitude = degMinToDegrees(double.Parse(match.Groups["long"].Value, System.Globalization.CultureInfo.InvariantCulture)) * (match.Groups["ew"].Value == "W" ? -1 : 1);
                     // The first EVector2D component is given the longitude, as the call name
                     // LonLat says. The XML and TSV loaders pass their first column in the same
                     // slot.
