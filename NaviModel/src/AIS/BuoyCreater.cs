@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Threading;
 using System.Windows.Forms;
 using Alvetro;
 using SelroNor;
@@ -29,6 +30,10 @@ namespace NaviModel.AIS
         protected bool                                    slotUsed;
         public string                                    buoyId;
         protected string                                    virtualAtoNFlag;
+        /// <summary>
+        /// Commands this instance has written whose answers have not come yet.
+        /// </summary>
+        protected int                                    answersAwaited;
         private const string SLOT_INTERVAL_CHANNEL_A = "9750";
         private const string SLOT_INTERVAL_CHANNEL_B = "9750";
         private const string SLOT_INTERVAL_CHANNEL_A_TEST = "100000";
@@ -52,9 +57,10 @@ namespace NaviModel.AIS
         public BuoyCreater()
         {
             // Every constructor subscribes to the transmitter's shared ResponseParsed event, so
-            // each instance receives every parsed response, not only the one for its own command.
-            // Only the form-closed handler unsubscribes, and only this constructor path and the
-            // showForm one ever create a form.
+            // each instance receives every parsed response, and Transmitter_ResponseParsed passes
+            // over those that come while it awaits no answer of its own. Only the form-closed
+            // handler unsubscribes, and only this constructor path and the showForm one ever
+            // create a form.
             if (BuoyManager.Transmitter != null)
                 BuoyManager.Transmitter.ResponseParsed  += this.Transmitter_ResponseParsed;
             this.dimensionA                             = "1";
@@ -528,6 +534,11 @@ namespace NaviModel.AIS
         /// <param name="response">The type of response expected from the Transmitter.</param>
         public void Transmitter_ResponseParsed(NavSimSentenceResponse response)
         {
+            // An answer names no command, so it is taken only by an instance that sent one and has
+            // not had its answer yet; the other subscribers of the shared event leave it.
+            if (answersAwaited == 0)
+                return;
+            Interlocked.Decrement(ref answersAwaited);
             string logMessage = "";
             // Each response is matched to an error text; the numbers in brackets follow the
             // transmitter's response codes, which skip 17.

@@ -2,6 +2,7 @@ using NaviModel.AIS.NavSimCommunicationProtocol.NavSimSentences.RequestSentences
 using NaviModel.AIS.NavSimCommunicationProtocol.NavSimSentences.ResponseSentences;
 using NaviModel.AIS.TCP_Communication;
 using System;
+using System.Threading;
 using System.Windows.Forms;
 
 namespace NaviModel.AIS
@@ -22,6 +23,10 @@ namespace NaviModel.AIS
 		public event OnBuoyDeleteFailed BuoyDeleteFailed;
 
 		protected int buoyId = 1;
+		/// <summary>
+		/// Remove commands this instance has written whose answers have not come yet.
+		/// </summary>
+		protected int answersAwaited;
 		protected SelroNor.AutoForm buoyDeleterForm;
 
 		protected abstract bool OnDeleteClick();
@@ -137,11 +142,15 @@ namespace NaviModel.AIS
 		}
 
 		/// <summary>
-		/// This receives every parsed response from the shared transmitter, not only the replies to
-		/// this dialog's remove command. Any SUCCESS therefore reports buoyId as deleted.
+		/// This receives every parsed response from the shared transmitter. An answer names no
+		/// command, so it is taken only while a remove command sent by this instance awaits its
+		/// answer; a SUCCESS then reports buoyId as deleted.
 		/// </summary>
 		public void Transmitter_ResponseParsed(NavSimSentenceResponse response)
 		{
+			if (answersAwaited == 0)
+				return;
+			Interlocked.Decrement(ref answersAwaited);
 			String logMessage = "";
 
 			switch (response.ResponseType)

@@ -1,11 +1,15 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using NaviModel;
 using NaviModel.AIS;
+using NaviModel.AIS.VirtualBuoyInformation;
+using Alvetro.Common.MGeometry;
 using Alvetro.Utils.AIS;
 using SelroNor;
 using Tests.NaviModelProgram;
@@ -70,6 +74,71 @@ namespace Tests.JobsH
             }
             Assert.True(manager.ReceiverConnected);
             BuoyManager.Receiver.CloseConnection();
+            listener.Stop();
+        }
+
+        static byte[] Nmea(string body) => Encoding.ASCII.GetBytes(body + "*" + body.Substring(1).Aggregate(0, (x, c) => x ^ c).ToString("X2") + "\r\n");
+
+        // H51: "Open Transmitter Connection" connects to a NavSim transmitter (a local listener that reports a GNSS fix
+        // and answers each command with success once let). Its answer names no command, so it belongs to the picking
+        // tool's create that sent one: an open Create dialog that has sent nothing neither takes nor logs it, and an
+        // open Delete dialog (buoy ID 1) that has sent nothing does not take buoy 1 out of the tree.
+        [Fact]
+        public void EachBuoyCommandGetsItsOwnAnswer()
+        {
+            var w = MainWindow.Instance;
+            var answer = new SemaphoreSlim(0);
+            var listener = new TcpListener(IPAddress.Loopback, MainWindow.FreePort());
+            listener.Start();
+            listener.BeginAcceptTcpClient(ar =>
+            {
+                var s = listener.EndAcceptTcpClient(ar).GetStream();
+                var fix = Nmea("$VATONSELFDIAG,NS,0042,07,1,5,0");
+                s.Write(fix, 0, fix.Length);
+                for (var reader = new StreamReader(s, Encoding.ASCII); reader.ReadLine() != null;)
+                {
+                    answer.Wait();
+                    var ok = Nmea("$VATONRETVAL,0");
+                    s.Write(ok, 0, ok.Length);
+                }
+            }, null);
+
+            w.Do(() => GlobalSingleton.DataModel.OnLogWindowUserCommand("ais"));
+            var manager = w.Do(() => GlobalSingleton.DataModel.getSelectable<BuoyManager>());
+            w.Context(manager, "Open Transmitter Connection");
+            var dialog = w.Settings("Open TCP connection to transmitter");
+            w.Do(() =>
+            {
+                MainWindow.Row(dialog, "IP Address").Text = "127.0.0.1";
+                MainWindow.Row(dialog, "Port").Text = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
+                MainWindow.Click(dialog, "Connect");
+            });
+            Assert.True(w.Wait(() => BuoyManager.TransmitterGNNSFixReceived), string.Join("; ", w.Messages));
+            var virtualBuoys = w.Do(() => GlobalSingleton.DataModel.GetManager<VirtualBuoyManager>(false));
+            Func<string> ids = () => string.Join(",", virtualBuoys.getSelectables<Buoy>().Select(b => b.BuoyId).OrderBy(i => i));
+            Func<int> acknowledged = () => System.Text.RegularExpressions.Regex.Matches(w.Log(), @"Success\[0\]").Count;
+            int before = acknowledged();
+
+            answer.Release();
+            w.Do(() => new NewVirtualBuoyTool().execute(new EVector3D(500, 600, 0)));
+            Assert.True(w.Wait(() => ids() == "1"), w.Do(ids));
+
+            w.Do(() => new NewVirtualBuoyTool().execute(new EVector3D(700, 600, 0)));
+            w.Context(virtualBuoys, "Create Buoy");
+            var create = w.Settings("Create Buoy");
+            answer.Release();
+            Assert.True(w.Wait(() => ids() == "1,2"), w.Do(ids));
+            w.Do(() => MainWindow.Click(create, "Close"));
+
+            w.Do(() => new NewVirtualBuoyTool().execute(new EVector3D(900, 600, 0)));
+            w.Context(virtualBuoys, "Delete Buoy");
+            var delete = w.Settings("Delete Virtual Buoy");
+            answer.Release();
+            Assert.True(w.Wait(() => ids() == "1,2,3"), w.Do(ids));
+            w.Do(() => MainWindow.Click(delete, "Close"));
+            Assert.Equal(3, acknowledged() - before);
+            Assert.Null(w.Failure);
+            BuoyManager.Transmitter.CloseConnection();
             listener.Stop();
         }
     }

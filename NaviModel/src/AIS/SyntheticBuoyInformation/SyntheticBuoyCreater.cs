@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using Alvetro.Common.MGeometry;
 using NaviModel.AIS.NavSimCommunicationProtocol.NavSimSentences.ResponseSentences;
 
@@ -35,6 +36,7 @@ namespace NaviModel.AIS.SyntheticBuoyInformation
 
             SpecificBuoyManager.AddToMMSIToIDDictionary(buoy.MMSIInteger, buoy.BuoyId);
 
+            Interlocked.Increment(ref answersAwaited);
             BuoyManager.Transmitter.Write(sentence);
             // Marks the slot used so closing the form does not free a slot now held by a broadcast
             // buoy.

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 
 using SelroNor;
 using Alvetro.Common.DTM;
@@ -20,6 +21,7 @@ namespace NaviModel.AIS.SyntheticBuoyInformation
             }
             
             String sentence = this.CreateNavSimSentece();
+            Interlocked.Increment(ref answersAwaited);
             BuoyManager.Transmitter.Write(sentence);
 
             return true;
@@ -44,6 +46,7 @@ namespace NaviModel.AIS.SyntheticBuoyInformation
 
             this.buoyId = id;
             String sentence = this.CreateNavSimSentece();
+            Interlocked.Increment(ref answersAwaited);
             BuoyManager.Transmitter.Write(sentence);
             // Fake OK reply, as in the creater, completes the delete without a transmitter answer.
             if (BuoyManager.CAN_CREATE_FAKE_BUOY)

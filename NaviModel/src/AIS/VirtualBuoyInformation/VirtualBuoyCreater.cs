@@ -1,6 +1,7 @@
 using Alvetro.Utils;
 using NaviModel.AIS.NavSimCommunicationProtocol.NavSimSentences.ResponseSentences;
 using System;
+using System.Threading;
 
 namespace NaviModel.AIS.VirtualBuoyInformation
 {
@@ -47,6 +48,7 @@ namespace NaviModel.AIS.VirtualBuoyInformation
 
             // The map is filled before writing, so a quick response can already find the MMSI.
             SpecificBuoyManager.AddToMMSIToIDDictionary(this.buoy.MMSIInteger, this.buoy.BuoyId);
+            Interlocked.Increment(ref answersAwaited);
             BuoyManager.Transmitter.Write(command); 
             // Marks the slot as used so closing the form does not free it.
             this.slotUsed = true;

@@ -1,5 +1,6 @@
 using NaviModel.AIS.NavSimCommunicationProtocol.NavSimSentences.ResponseSentences;
 using System;
+using System.Threading;
 
 
 namespace NaviModel.AIS.VirtualBuoyInformation
@@ -24,6 +25,7 @@ namespace NaviModel.AIS.VirtualBuoyInformation
 
             string navSimSentence = CreateNavSimSentece();
 
+            Interlocked.Increment(ref answersAwaited);
             BuoyManager.Transmitter.Write(navSimSentence);
             return true;
         }
@@ -48,6 +50,7 @@ namespace NaviModel.AIS.VirtualBuoyInformation
 
             string navSimSentence = CreateNavSimSentece();
 
+            Interlocked.Increment(ref answersAwaited);
             BuoyManager.Transmitter.Write(navSimSentence);
 
             // With fake buoys enabled, a canned success reply is fed straight to the response
