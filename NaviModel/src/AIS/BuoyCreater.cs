@@ -324,7 +324,8 @@ namespace NaviModel.AIS
                     OnCreateClick();
                     break;
                 case 1:
-                    OnCloseClick();
+                    // Closing the window runs OnCloseClick once, through BuoyCreaterForm_FormClosed.
+                    this.buoyCreaterForm.Close();
                     break;
             }
         }
@@ -511,7 +512,7 @@ namespace NaviModel.AIS
             // closed.
             BuoyManager.Transmitter.ResponseParsed      -= this.Transmitter_ResponseParsed;
             this.buoyCreaterForm.FormClosed             -= BuoyCreaterForm_FormClosed;
-            // Closing the window runs the same close logic as the Close button.
+            // The Close button closes the window too, so this is the one place the close logic runs.
             this.OnCloseClick();
         }
         /// <summary>

@@ -82,9 +82,10 @@ namespace Tests.JobsH
         // H51: "Open Transmitter Connection" connects to a NavSim transmitter (a local listener that reports a GNSS fix
         // and answers each command with success once let). Its answer names no command, so it belongs to the picking
         // tool's create that sent one: an open Create dialog that has sent nothing neither takes nor logs it, and an
-        // open Delete dialog (buoy ID 1) that has sent nothing does not take buoy 1 out of the tree.
+        // open Delete dialog (buoy ID 1) that has sent nothing does not take buoy 1 out of the tree. The Create dialog's
+        // Close gives its slot back once, so the two picks after it get buoy IDs 3 and 4.
         [Fact]
-        public void EachBuoyCommandGetsItsOwnAnswer()
+        public void EachBuoyCommandGetsItsOwnAnswerAndSlot()
         {
             var w = MainWindow.Instance;
             var answer = new SemaphoreSlim(0);
@@ -136,7 +137,10 @@ namespace Tests.JobsH
             answer.Release();
             Assert.True(w.Wait(() => ids() == "1,2,3"), w.Do(ids));
             w.Do(() => MainWindow.Click(delete, "Close"));
-            Assert.Equal(3, acknowledged() - before);
+            answer.Release();
+            w.Do(() => new NewVirtualBuoyTool().execute(new EVector3D(1100, 600, 0)));
+            Assert.True(w.Wait(() => ids() == "1,2,3,4"), w.Do(ids));
+            Assert.Equal(4, acknowledged() - before);
             Assert.Null(w.Failure);
             BuoyManager.Transmitter.CloseConnection();
             listener.Stop();
