@@ -243,9 +243,17 @@ namespace NaviModel
                 });
                 return;
             }
-            // In single mode a second pass runs on the target that was just queued.
-            choice = getGeometryModesMapNames().IndexOf(mpc.target);
-            CreateVoidFillerMap(mpc, choice);
+            // In single mode a second pass runs on the target once the first pass has built it,
+            // as each iteration above waits for the one before.
+            Task.Run(() =>
+            {
+                while (m_bCurrentGeneratingMap)
+                {
+                    Thread.Sleep(100);
+                }
+                choice = getGeometryModesMapNames().IndexOf(mpc.target);
+                CreateVoidFillerMap(mpc, choice);
+            });
             return;
         }
 

@@ -101,6 +101,29 @@ namespace Tests.JobsB3
             Assert.InRange(Z(s, "Along", 7.5, 3.5), 1030, 1070);
         }
 
+        // A model of 8 x 11 soundings on the plane 10 + column / 10 m with no soundings in the cells (3..4, 5), and a line
+        // along row 5: "Add Interpolated Values Under Line" with one polynomial fills the gap near the plane in the
+        // surface it names (its second pass reads that surface once the first has made it).
+        [Fact]
+        public void C18_InterpolatedValuesUnderLineWithOnePolynomialFillsTheGap()
+        {
+            var s = W.Dtm("void", JobsC.Steps.Xyz("void", 0, 8, 11, (i, j) => j == 5 && (i == 3 || i == 4) ? double.NaN : 10 + i / 10.0));
+            var line = JobsC.Steps.Line("Crack", (0.5, 5.5), (7.5, 5.5));
+            W.Answer();
+            W.Context(s, "Surfaces", "Add Interpolated Values Under Line");
+            var f = W.Settings("Void Filling In DTM");
+            W.Do(() =>
+            {
+                ((CrackFillingInDTM)JobsP2.Steps.Host(f)).line = line;
+                All(f).SkipWhile(c => c.Text != "Use multiple polynomials").OfType<CheckBox>().First().Checked = false;
+            });
+            W.Fill("Void Filling In DTM", ("Width of void corridor under line", "2"), ("Target Name", "Filled"));
+            Assert.True(W.Wait(() => s.getSurfaces().Contains("Filled") && GlobalSingleton.CmdManager.queueSize() == 0, 60));
+            Assert.Equal(int.MinValue, Z(s, "Average", 3.5, 5.5));
+            Assert.InRange(Z(s, "Filled", 3.5, 5.5), 1015, 1035);
+            Assert.InRange(Z(s, "Filled", 4.5, 5.5), 1025, 1045);
+        }
+
         // "Change Cell Size..." from 1 m to 2 m (after its warning) writes a new model beside the old one, drops it into
         // the project in its place, and each of its cells averages the four soundings under it.
         [Fact]
