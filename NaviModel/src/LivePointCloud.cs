@@ -43,6 +43,12 @@ namespace NaviModel
 		private float[] _points = new float[300000];
 
 		/// <summary>
+		///     Guards the point and intensity arrays and the counters. It is its own object because
+		///     a resize replaces the arrays.
+		/// </summary>
+		private readonly object _pointsLock = new object();
+
+		/// <summary>
 		///     The intensities of the points, stored at the same point index as the positions in points
 		/// </summary>
 		private float[] _intensities;
@@ -342,7 +348,7 @@ namespace NaviModel
 				"Number of points being logged, before overriding old points");
 			entry.onChanged += () =>
 			{
-				lock (_points)
+				lock (_pointsLock)
 				{
 					if (_pointsToLog <= 0)
 					{
@@ -408,14 +414,15 @@ namespace NaviModel
 				}
 			}
 
-			// _points is the lock object for the buffer, the counters and the intensity arrays.
-			// Array.Resize replaces the array, but every resize happens inside this same lock.
-			lock (_points)
+			// _pointsLock guards the buffer, the counters and the intensity arrays, and every resize
+			// happens inside it.
+			lock (_pointsLock)
 			{
-				// Ring buffer: once _pointsToLog points have been written, writing wraps to slot 0
-				// and overwrites the oldest points. _firstRun false then means every slot holds a
-				// point.
-				if (_pCount >= _pointsToLog)
+				// Ring buffer: once the buffer is full, writing wraps to slot 0 and overwrites the
+				// oldest points. _firstRun false then means every slot holds a point. The size is
+				// taken from the buffer, because the property grid sets _pointsToLog before the
+				// resize takes the lock.
+				if (_pCount >= _points.Length / 3)
 				{
 					_pCount = 0;
 					_firstRun = false;
@@ -427,8 +434,8 @@ namespace NaviModel
 				{
 					if (_intensities == null)
 					{
-						_intensities = new float[_pointsToLog];
-						_glIntensities = new float[_pointsToLog];
+						_intensities = new float[_points.Length / 3];
+						_glIntensities = new float[_points.Length / 3];
 					}
 					_intensities[_pCount] = (float)intensity;
 					float intensityWorth = livePointCloudObject.colorMaker.IntensityWorth;
@@ -865,7 +872,7 @@ namespace NaviModel
 			// fallback of 10000 points.
 			if (ser.IsLoading())
 			{
-				lock (_points)
+				lock (_pointsLock)
 				{
 					if (_pointsToLog <= 0)
 					{
@@ -1011,7 +1018,7 @@ namespace NaviModel
 				{
 					// Writes every slot of the buffer as space-separated relative coordinates to a
 					// temporary file, which is deleted after import.
-					lock (_points)
+					lock (_pointsLock)
 					{
 						for (int i = 0; i < _points.Length; i += 3)
 						{
@@ -1038,7 +1045,7 @@ namespace NaviModel
 			int numberOfPoints;
 			// The buffer is copied under the lock and then cleared, so a point cloud that is
 			// created is no longer shown live.
-			lock (_points)
+			lock (_pointsLock)
 			{
 				numberOfPoints = _pointsToLog;
 				if (_firstRun)

@@ -26,27 +26,67 @@ namespace Tests.JobsP2
             return wp;
         });
 
+        /// <summary>A "Live Data Visualiser" whose "Live Data 0" Position row is linked to the source's track, as the row's
+        /// pick links it, added behind the feature check.</summary>
+        static LivePointCloud Cloud(Waypoint source)
+        {
+            W.Form.BeginInvoke(new Action(DM.onNewLivePointCloud));
+            var form = W.Settings("Live Data Visualiser");
+            var cloud = (LivePointCloud)form.onOkClick.Target;
+            W.Do(() => ((LivePointCloudObject)Steps.Field<IList>(Steps.Host(form), "LiveDataSettings")[0]).SetPositionProvider(source, "Track"));
+            W.Answer();
+            W.Form.BeginInvoke(new Action(() => Click(form, "OK")));
+            Assert.Contains("RealtimeData", W.Message("Missing Program Feature"));
+            W.Do(() => Steps.Manager().AddChild(cloud, true));
+            return cloud;
+        }
+
         // "Live Data Visualiser": the positions its source publishes become the cloud's points, kept in cm from the
         // first position.
         [Fact]
         public void TheLivePointCloudGathersThePositionsItsSourcePublishes()
         {
             var crawler = Host("Crawler", 431000, 6530000);
-            W.Form.BeginInvoke(new Action(DM.onNewLivePointCloud));
-            var form = W.Settings("Live Data Visualiser");
-            var cloud = (LivePointCloud)form.onOkClick.Target;
-            // "Live Data 0": its Position row linked to the crawler's track, as the row's pick links it.
-            W.Do(() => ((LivePointCloudObject)Steps.Field<IList>(Steps.Host(form), "LiveDataSettings")[0]).SetPositionProvider(crawler, "Track"));
-            W.Answer();
-            W.Form.BeginInvoke(new Action(() => Click(form, "OK")));
-            Assert.Contains("RealtimeData", W.Message("Missing Program Feature"));
-            W.Do(() => Steps.Manager().AddChild(cloud, true));
+            var cloud = Cloud(crawler);
 
             var live = GlobalSingleton.LiveDataHandler;
             foreach (var p in new[] { new EVector3D(431000, 6530000, -20), new EVector3D(431002.5, 6530001, -21.5), new EVector3D(430999, 6529999, -20.25) })
                 W.Do(() => live.AddPosition(crawler, p, "Track", "Crawler"));
             Assert.True(W.Wait(() => Steps.Field<int>(cloud, "_pCount") == 3), Steps.Field<int>(cloud, "_pCount") + " points");
             Assert.Equal(new float[] { 0, 0, 0, 250, 100, -150, -100, -100, -25 }, Steps.Field<float[]>(cloud, "_points").Take(9).Select(v => (float)Math.Round(v, 2)));
+        }
+
+        // The track published from two threads at once (as two sources' threads publish) while the cloud's "Point buffer
+        // size" row, set as the property grid sets it, goes back and forth between 2 and 3 points: no position fails.
+        [Fact]
+        public void TheLivePointCloudTakesPositionsFromTwoThreadsWhileItsBufferSizeChanges()
+        {
+            var rov = Host("Rov", 431000, 6530000);
+            var cloud = Cloud(rov);
+            var errors = new System.Collections.Concurrent.ConcurrentQueue<Exception>();
+            var end = DateTime.Now.AddSeconds(5);
+            var threads = Enumerable.Range(0, 2).Select(k => new System.Threading.Thread(() =>
+            {
+                try
+                {
+                    while (DateTime.Now < end)
+                        GlobalSingleton.LiveDataHandler.AddPosition(rov, new EVector3D(431000 + k, 6530000, -20), "Track", "Rov");
+                }
+                catch (Exception e)
+                {
+                    errors.Enqueue(e);
+                }
+            })).ToList();
+            threads.ForEach(t => t.Start());
+            W.Do(() =>
+            {
+                var dgc = new dynamicGridContent(cloud);
+                var row = ((System.ComponentModel.ICustomTypeDescriptor)dgc).GetProperties().Cast<System.ComponentModel.PropertyDescriptor>().First(p => p.DisplayName == "Point buffer size");
+                for (int size = 2; DateTime.Now < end; size = 5 - size)
+                    row.SetValue(dgc, size);
+            });
+            threads.ForEach(t => t.Join());
+            Assert.Empty(errors);
         }
 
         // "DTM Difference": the height of one surface minus another's under the object chosen, each time it moves;
