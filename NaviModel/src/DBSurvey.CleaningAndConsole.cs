@@ -899,7 +899,9 @@ namespace NaviModel
                         int.TryParse(param[4], out settings.neighborDistance);
                         cleaner.settings = settings;
                     }
-                    GlobalSingleton.CmdManager.Add("Auto Clean control", cleaner.run,  (object)true);
+                    // run waits for the tile workers it queues, so it runs as a control command on
+                    // its own thread, not on a pool worker that they need.
+                    GlobalSingleton.CmdManager.Add("Auto Clean control", cleaner.run, null, true);
                     return true;
                 }
             }

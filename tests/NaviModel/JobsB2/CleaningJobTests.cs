@@ -184,6 +184,27 @@ namespace Tests.JobsB2
             Assert.Null(source.GetGlPts());
         }
 
+        // "dbsur autoclean 1 50 0 20" (the log window's command, as it reaches the model) with one worker taking the
+        // program's jobs, as on a two-processor machine: the tile workers it queues run, it asks, and the spikes go.
+        [Fact]
+        public void B14_AutoCleanWithOneJobWorkerDeletesTheSpikes()
+        {
+            var s = Spiky("autoclean");
+            int workers = W.Do(() => GlobalSingleton.CmdManager.GetMaxRunners);
+            W.Do(() => GlobalSingleton.CmdManager.start(1));
+            try
+            {
+                W.Answer("Yes");
+                W.Do(() => s.logWindowCommand("dbsur", new ENMSelectable.logWindowParams("autoclean 1 50 0 20")));
+                Assert.Equal("delete?: Delete 2 points?", W.Message("delete?"));
+                Assert.EndsWith("Accepted: 34\nDeleted: 2\nFiles: 1", BeamCount(s, "Deleted: 2\nFiles: 1"));
+            }
+            finally
+            {
+                W.Do(() => GlobalSingleton.CmdManager.start(workers));
+            }
+        }
+
         [Fact]
         public void B14_AutoCleanerLeavesATileWhoseSoundingsLieOnOneLine()
         {
