@@ -64,7 +64,7 @@ namespace NaviModel
 			{
 				EModel.Name = "Point (Unknown info)";
 				// Returning here leaves p and sur unset, so drawing and clicks on this point do
-				// nothing.
+				// nothing, and it has no centre position.
 				return;
 			}
 			file = naviModelBaseDB.getFileName(p.sourceID);
@@ -338,6 +338,10 @@ namespace NaviModel
 
 		public override EVector3D GetCenterPositionENZ_cm()
 		{
+			if (p == null)
+			{
+				return null;
+			}
 			return p.ToEVector3D_m() * 100.0;
 		}
 	}
