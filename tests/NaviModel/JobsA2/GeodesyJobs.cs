@@ -18,7 +18,7 @@ namespace Tests.JobsA2
         // F35: the log command gpggaconvert asks for a log of GPGGA sentences and writes "<file>alvetro" beside it: one
         // position packet a sentence that its pattern reads, sorted by time, E/N in the project's projection, Z = -depth.
         // The fields are degrees and minutes packed together (ddmm.m, dddmm.m): a sentence "lat 6000.0, lon 00900.0" lands
-        // at lon 9, lat 60.
+        // at lon 9, lat 60; S and W make the latitude and longitude negative.
         [Fact]
         public void F35_GpggaConvertWritesThePositionsSortedByTime()
         {
@@ -27,16 +27,18 @@ namespace Tests.JobsA2
             string fn = Path.Combine(MainWindow.Dir(), "nav.log");
             File.WriteAllText(fn, "$GPGGA,120002.000,6000.0,N,00900.0,E,1,08,0.9,25.5,M,46.9,M,,0007*47\n" +
                 "$GPGGA,120001.000,0000.0,N,00900.0,E,1,08,0.9,12.0,M,46.9,M,,0003*41\n" +
-                "$GPGGA,120003.000,6000.0,S,00900.0,E,1,08,0.9,30.0,M,46.9,M,,0009*40\n");
+                "$GPGGA,120003.000,6000.0,S,00900.0,W,1,08,0.9,30.0,M,46.9,M,,0009*40\n");
             w.Form.BeginInvoke(new Action(() => MainWindow.DM.OnLogWindowUserCommand("gpggaconvert")));
             w.FileDialog(fn);
             string text = w.Until(() => File.Exists(fn + "alvetro") && new FileInfo(fn + "alvetro").Length > 0 ? File.ReadAllText(fn + "alvetro") : null);
             var p = text.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(l => new onlinePacket(l.Trim())).ToList();
             double V(int i, string k) => double.Parse(p[i].getValue(k), CultureInfo.InvariantCulture);
-            Assert.Equal(2, p.Count);
+            Assert.Equal(3, p.Count);
             Assert.Equal(new[] { 500000, 0, -12.0 }, new[] { V(0, "E"), V(0, "N"), V(0, "Z") }.Select(v => Math.Round(v, 1)));
             Assert.Equal(new[] { 500000, 6651411.2, -25.5 }, new[] { V(1, "E"), V(1, "N"), V(1, "Z") }.Select(v => Math.Round(v, 1)));
-            Assert.Equal(new[] { "3", "7" }, p.Select(x => x.getValue("O")));
+            var sw = w.Do(() => MainWindow.DM.GetGeodesy().LonLat2EN_m(new Alvetro.Common.MGeometry.EVector2D(-9, -60)));
+            Assert.Equal(new[] { Math.Round(sw.x, 1), Math.Round(sw.y, 1), -30.0 }, new[] { V(2, "E"), V(2, "N"), V(2, "Z") }.Select(v => Math.Round(v, 1)));
+            Assert.Equal(new[] { "3", "7", "9" }, p.Select(x => x.getValue("O")));
         }
 
         // F34: a user's drop asks, per import, for the source's units and Z convention (Options' "Ask user"): the model

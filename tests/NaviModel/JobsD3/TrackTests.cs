@@ -121,28 +121,6 @@ namespace Tests.JobsD3
             Assert.Equal(new[] { 1.0, 2.0, 30.0 }, new[] { r.m_roll, r.m_pitch, r.m_heading }.Select(a => Math.Round(a, 3)));
         }
 
-        // The "gpggaconvert" log command turns a $GPGGA log (the file picked in its dialog) into position packets beside it,
-        // in time order: a southern latitude and a western longitude keep their signs.
-        [Fact]
-        public void GpggaConvertKeepsTheHemispheresOfItsPositions()
-        {
-            var w = MainWindow.Instance;
-            string fn = Steps.File("Fixes.log", "$GPGGA,100001.000,0100.000,S,00900.000,E,1,08,0.9,-15.0,M,0.0,M,,0001*47",
-                "$GPGGA,100000.000,5600.000,N,00030.000,W,1,08,0.9,-10.0,M,0.0,M,,0002*47");
-            w.Answer();
-            w.Form.BeginInvoke(new Action(() => MainWindow.DM.OnLogWindowUserCommand("gpggaconvert")));
-            w.FileDialog(fn);
-            Assert.True(w.Wait(() => File.Exists(fn + "alvetro") && File.ReadAllLines(fn + "alvetro").Length == 2));
-            var packets = File.ReadAllLines(fn + "alvetro").Select(l => new Alvetro.Utils.AlvetroIO.AlvetroOnline.onlinePacket(l)).ToList();
-            var expected = new[] { (-0.5, 56.0, 10.0), (9.0, -1.0, 15.0) }.Select(p => (w.Do(() => MainWindow.DM.GetGeodesy().LonLat2EN_m(new Alvetro.Common.MGeometry.EVector2D(p.Item1, p.Item2))), p.Item3)).ToList();
-            for (int i = 0; i < 2; i++)
-            {
-                Assert.Equal(expected[i].Item1.x, D(packets[i].getValue("E")), 2);
-                Assert.Equal(expected[i].Item1.y, D(packets[i].getValue("N")), 2);
-                Assert.Equal(expected[i].Item2, D(packets[i].getValue("Z")), 2);
-            }
-        }
-
         // Relative pipe .rep: the vehicle track embedded in it, and a pipe line at the forward/port/up offsets of its
         // rows (heading 0: forward is north, port west, up up); a "1" flag starts the pipe.
         [Fact]
