@@ -112,25 +112,6 @@ namespace Tests.JobsJ
             Assert.Equal(new[] { ("Debris", "Can", 500000.0, 6640000.0, -30.0) }, back);
         }
 
-        [Fact] // Two dashboard rows of different items under the same component type and parent export back with their own id, name and description.
-        public void DashboardItemsUnderOneParentExportTheirOwnItemData()
-        {
-            string d = Dir(), fn = Path.Combine(d, "Rows.json"), outFn = Path.Combine(d, "Out.json");
-            File.WriteAllText(fn, "{\"rows\":[" +
-                "{\"itemName\":\"A1\",\"itemId\":11,\"itemDesc\":\"First\",\"parentName\":\"P1\",\"gParentName\":\"Field J\",\"componentType\":\"Anode\",\"cXyzEasting\":500000,\"cXyzNorthing\":6640000,\"cXyzDepth\":-30}," +
-                "{\"itemName\":\"A2\",\"itemId\":12,\"itemDesc\":\"Second\",\"parentName\":\"P1\",\"gParentName\":\"Field J\",\"componentType\":\"Anode\",\"cXyzEasting\":500010,\"cXyzNorthing\":6640000,\"cXyzDepth\":-30}]}");
-            W.Do(() =>
-            {
-                var em = DM.GetEventManager(true);
-                // The rows are in before the import opens the tablet form, which needs WPF that Mono lacks.
-                try { new JsonEventAdapter(fn).LoadEvents(em); } catch (MissingMethodException) { }
-                new JsonEventAdapter(fn).ExportEventsToElementzJson(em.getSelectables<EventCollection>().First(c => c.GetName() == "Field J"), outFn);
-            });
-            var rows = System.Text.Json.JsonDocument.Parse(File.ReadAllText(outFn)).RootElement.GetProperty("rows").EnumerateArray()
-                .Select(r => (r.GetProperty("itemId").GetInt32(), r.GetProperty("itemName").GetString(), r.TryGetProperty("itemDesc", out var desc) ? desc.GetString() : null)).OrderBy(r => r.Item1).ToArray();
-            Assert.Equal(new[] { (11, "A1", "First"), (12, "A2", "Second") }, rows);
-        }
-
         /// <summary>A tablet line's name, tree path, position, colour and size.</summary>
         static string Key(string line)
         {

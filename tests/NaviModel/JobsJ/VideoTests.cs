@@ -112,5 +112,27 @@ namespace Tests.JobsJ
             Assert.Equal(before, W.Do(() => VideoManager.VideoCount()));
             Assert.DoesNotContain(W.Do(() => VideoManager.GetVideoFiles()), x => x.m_sFile == fn);
         }
+
+        // Two dashboard rows of different items under the same component type and parent export back with their own id, name
+        // and description. Last in the group: the import ends by opening the event tablet, whose WPF window half-opens here
+        // and leaves the main window in a state in which a later drop waits for ever.
+        [Fact]
+        public void DashboardItemsUnderOneParentExportTheirOwnItemData()
+        {
+            string d = Dir(), fn = Path.Combine(d, "Rows.json"), outFn = Path.Combine(d, "Out.json");
+            File.WriteAllText(fn, "{\"rows\":[" +
+                "{\"itemName\":\"A1\",\"itemId\":11,\"itemDesc\":\"First\",\"parentName\":\"P1\",\"gParentName\":\"Field J\",\"componentType\":\"Anode\",\"cXyzEasting\":500000,\"cXyzNorthing\":6640000,\"cXyzDepth\":-30}," +
+                "{\"itemName\":\"A2\",\"itemId\":12,\"itemDesc\":\"Second\",\"parentName\":\"P1\",\"gParentName\":\"Field J\",\"componentType\":\"Anode\",\"cXyzEasting\":500010,\"cXyzNorthing\":6640000,\"cXyzDepth\":-30}]}");
+            W.Do(() =>
+            {
+                var em = DM.GetEventManager(true);
+                // The rows are in before the import opens the tablet form, which needs WPF that Mono lacks.
+                try { new NaviModel.Event.JsonEventAdapter(fn).LoadEvents(em); } catch (MissingMethodException) { }
+                new NaviModel.Event.JsonEventAdapter(fn).ExportEventsToElementzJson(em.getSelectables<NaviModel.Event.EventCollection>().First(c => c.GetName() == "Field J"), outFn);
+            });
+            var rows = System.Text.Json.JsonDocument.Parse(File.ReadAllText(outFn)).RootElement.GetProperty("rows").EnumerateArray()
+                .Select(r => (r.GetProperty("itemId").GetInt32(), r.GetProperty("itemName").GetString(), r.TryGetProperty("itemDesc", out var desc) ? desc.GetString() : null)).OrderBy(r => r.Item1).ToArray();
+            Assert.Equal(new[] { (11, "A1", "First"), (12, "A2", "Second") }, rows);
+        }
     }
 }
