@@ -77,8 +77,6 @@ namespace Tests.JobsH
             listener.Stop();
         }
 
-        static byte[] Nmea(string body) => Encoding.ASCII.GetBytes(body + "*" + body.Substring(1).Aggregate(0, (x, c) => x ^ c).ToString("X2") + "\r\n");
-
         // H51: "Open Transmitter Connection" connects to a NavSim transmitter (a local listener that reports a GNSS fix
         // and answers each command with success once let). Its answer names no command, so it belongs to the picking
         // tool's create that sent one: an open Create dialog that has sent nothing neither takes nor logs it, and an
@@ -94,12 +92,12 @@ namespace Tests.JobsH
             listener.BeginAcceptTcpClient(ar =>
             {
                 var s = listener.EndAcceptTcpClient(ar).GetStream();
-                var fix = Nmea("$VATONSELFDIAG,NS,0042,07,1,5,0");
+                var fix = Encoding.ASCII.GetBytes(JobsK2.NavSimRadio.Nmea("$VATONSELFDIAG,NS,0042,07,1,5,0"));
                 s.Write(fix, 0, fix.Length);
                 for (var reader = new StreamReader(s, Encoding.ASCII); reader.ReadLine() != null;)
                 {
                     answer.Wait();
-                    var ok = Nmea("$VATONRETVAL,0");
+                    var ok = Encoding.ASCII.GetBytes(JobsK2.NavSimRadio.Nmea("$VATONRETVAL,0"));
                     s.Write(ok, 0, ok.Length);
                 }
             }, null);

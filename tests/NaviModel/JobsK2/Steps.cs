@@ -116,7 +116,7 @@ namespace Tests.JobsK2
             catch (Exception) { }
         }
 
-        static string Nmea(string body) => body + "*" + body.Substring(1).Aggregate(0, (x, ch) => x ^ ch).ToString("X2") + "\r\n";
+        internal static string Nmea(string body) => body + "*" + body.Substring(1).Aggregate(0, (x, ch) => x ^ ch).ToString("X2") + "\r\n";
 
         static void Write(NetworkStream s, string text)
         {
